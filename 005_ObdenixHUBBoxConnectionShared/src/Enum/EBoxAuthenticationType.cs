@@ -1,0 +1,12 @@
+namespace Obdenix.HUB.BoxConnection.Shared.Enum
+{
+    /// <summary>
+    /// How the hub authenticates against a box.
+    /// </summary>
+    public enum EBoxAuthenticationType
+    {
+        HubTrusted,
+        DeviceUserToken,
+        BasicAuth
+    }
+}

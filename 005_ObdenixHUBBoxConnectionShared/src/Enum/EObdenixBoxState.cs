@@ -1,0 +1,15 @@
+namespace Obdenix.HUB.BoxConnection.Shared.Enum
+{
+    /// <summary>
+    /// Box availability state; Unknown is the default value (0).
+    /// </summary>
+    public enum EObdenixBoxState
+    {
+        Unknown,
+        Unloaded,
+        Querying,
+        Running,
+        Failed,
+        Invalid,
+    }
+}

@@ -1,0 +1,693 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Data;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using Newtonsoft.Json.Linq;
+using Obdenix.Common.Csv;
+using Obdenix.Common.Data;
+
+namespace Obdenix.Runtime;
+
+internal static class DataUpdateHelper
+{
+	public static Dictionary<string, string> Browse(Data data)
+	{
+		Dictionary<string, string> dictionary = new Dictionary<string, string>();
+		if (data != null)
+		{
+			foreach (DataElement item in data.Elements.Where((DataElement e) => e.CanRead))
+			{
+				// The type name drops "Element", so StringElement is reported as "String". A
+				// duplicate name would make Add throw.
+				dictionary.Add(item.Name, ((object)item).GetType().Name.Replace("Element", string.Empty));
+			}
+		}
+		return dictionary;
+	}
+
+	/// <summary>
+	/// Each key is a readable source name and each value holds its type name without the "Element"
+	/// suffix, plus its constraint.
+	/// </summary>
+	public static Dictionary<string, Tuple<string, ElementConstraint>> BrowseVariablesWithConstraints(Data data)
+	{
+		Dictionary<string, Tuple<string, ElementConstraint>> dictionary = new Dictionary<string, Tuple<string, ElementConstraint>>();
+		if (data != null)
+		{
+			foreach (DataElement item in data.Elements.Where((DataElement e) => e.CanRead))
+			{
+				dictionary.Add(item.Name, new Tuple<string, ElementConstraint>(((object)item).GetType().Name.Replace("Element", string.Empty), item.Constraint));
+			}
+		}
+		return dictionary;
+	}
+
+	/// <summary>
+	/// With ignoreLists set, list sources are left out and only single-value sources are returned.
+	/// </summary>
+	public static Dictionary<string, Tuple<string, DataElement>> BrowseVariablesWithValues(Data data, bool ignoreLists)
+	{
+		Dictionary<string, Tuple<string, DataElement>> dictionary = new Dictionary<string, Tuple<string, DataElement>>();
+		if (data != null)
+		{
+			foreach (DataElement item in data.Elements.Where((DataElement e) => e.CanRead))
+			{
+				if (!ignoreLists || !(item is ListElement))
+				{
+					dictionary.Add(item.Name, new Tuple<string, DataElement>(((object)item).GetType().Name.Replace("Element", string.Empty), item));
+				}
+			}
+		}
+		return dictionary;
+	}
+
+	/// <summary>
+	/// Builds the JSON by hand, so text values and names are written without escaping; a quote or
+	/// backslash in a value produces invalid JSON.
+	/// </summary>
+	public static string ReadAsJson(Data data, string name)
+	{
+		if (data == null || data.Elements.Count == 0)
+		{
+			throw new ArgumentException("There are no data sources available.", "data");
+		}
+		if (string.IsNullOrWhiteSpace(name))
+		{
+			throw new ArgumentException("The name of the data source to read must not be empty.", "name");
+		}
+		DataElement dataElement = data[name];
+		if (dataElement == null)
+		{
+			throw new InvalidOperationException("Data element with name '" + name + "' is not available.");
+		}
+		if (!dataElement.CanRead)
+		{
+			throw new InvalidOperationException("Reading data from the element with name '" + name + "' is not allowed. You may allow data pushing for the element using the designer application.");
+		}
+		StringBuilder stringBuilder = new StringBuilder();
+		stringBuilder.Append("{\r\n");
+		switch (dataElement)
+		{
+		case StringElement stringElement:
+			stringBuilder.Append("\t\"value\": \"").Append((object)stringElement.Value ?? string.Empty).Append("\"");
+			break;
+		case NumberElement numberElement:
+			// A null number is written as 0; a non-null double is appended with the current
+			// culture, so a comma decimal separator can appear in the output.
+			stringBuilder.Append("\t\"value\": ").Append((object)numberElement.Value ?? 0);
+			break;
+		case BooleanElement booleanElement:
+			// Booleans are lower-cased to match JSON's true and false literals.
+			stringBuilder.Append("\t\"value\": ").Append(((object)booleanElement.Value ?? ((object)false)).ToString().ToLower());
+			break;
+		case ListElement listElement:
+		{
+			stringBuilder.Append("\t\"columns\": [\r\n");
+			int num = 0;
+			foreach (ListElementColumn column in listElement.Columns)
+			{
+				stringBuilder.Append("\t\t{ \"name\": \"").Append(column.Name).Append("\", \"type\": \"")
+					.Append(column.DataType)
+					.Append("\" }")
+					.Append((num++ < listElement.Columns.Count - 1) ? ",\r\n" : "\r\n");
+			}
+			stringBuilder.Append("\t],\r\n");
+			stringBuilder.Append("\t\"items\": [\r\n");
+			num = 0;
+			// Only object rows are written, yet the comma test counts every item, so a list
+			// holding other items can end with a trailing comma.
+			foreach (ObjectElement item2 in listElement.Items.OfType<ObjectElement>())
+			{
+				stringBuilder.Append("\t\t[\r\n");
+				int num2 = 0;
+				foreach (DataElement property in item2.Properties)
+				{
+					stringBuilder.Append("\t\t\t{ \"name\": \"").Append(property.Name).Append("\", \"value\": ");
+					if (property is StringElement)
+					{
+						stringBuilder.Append("\"").Append((object)property.Value ?? string.Empty).Append("\"");
+					}
+					else if (property is NumberElement)
+					{
+						stringBuilder.Append((object)property.Value ?? 0);
+					}
+					else if (property is BooleanElement)
+					{
+						stringBuilder.Append(((object)property.Value ?? ((object)false)).ToString().ToLower());
+					}
+					stringBuilder.Append((num2++ < item2.Properties.Count - 1) ? " },\r\n" : " }\r\n");
+				}
+				stringBuilder.Append("\t\t]").Append((num++ < listElement.Items.Count - 1) ? ",\r\n" : "\r\n");
+			}
+			stringBuilder.Append("\t]\r\n");
+			break;
+		}
+		default:
+			throw new InvalidOperationException("Data cannot be read from elements of type '" + ((object)dataElement).GetType().Name);
+		}
+		stringBuilder.Append("}\r\n");
+		return stringBuilder.ToString();
+	}
+
+	public static JToken FormToJson(Data data, string[] dataSourceNames)
+	{
+		JArray jArray = new JArray();
+		JArray jArray2 = new JArray();
+		string[] array = dataSourceNames;
+		foreach (string name in array)
+		{
+			DataElement dataElement = data[name];
+			if (dataElement == null)
+			{
+				throw new InvalidOperationException("Data element with name '" + name + "' is not available.");
+			}
+			if (!dataElement.CanRead)
+			{
+				throw new InvalidOperationException("Reading data from the element with name '" + name + "' is not allowed. You may allow data pushing for the element using the designer application.");
+			}
+			if (dataElement is ObdenixListElement obdenixListElement)
+			{
+				JObject jObject = new JObject
+				{
+					{ "Name", dataElement.Name },
+					{ "CanWrite", dataElement.CanWrite }
+				};
+				JArray jArray3 = new JArray();
+				foreach (ListElementColumn column in obdenixListElement.Columns)
+				{
+					JObject item = new JObject
+					{
+						{ "Name", column.Name },
+						{ "ElementName", column.ElementName },
+						{
+							"Type",
+							column.DataType.ToString()
+						}
+					};
+					jArray3.Add(item);
+				}
+				jObject.Add("Columns", jArray3);
+				JArray jArray4 = new JArray();
+				foreach (ObjectElement listRow in obdenixListElement.Items.OfType<ObjectElement>())
+				{
+					JArray jArray5 = new JArray();
+					foreach (DataElement itemProperty in listRow.Properties)
+					{
+						// Properties without a matching column are skipped; matching ignores case
+						// using the current culture.
+						if (!obdenixListElement.Columns.Any((ListElementColumn c) => c.Name.Equals(itemProperty.Name, StringComparison.CurrentCultureIgnoreCase)))
+						{
+							continue;
+						}
+						JObject jObject2 = new JObject
+						{
+							{ "Column", itemProperty.Name }
+						};
+						switch (itemProperty)
+						{
+						case StringElement:
+							jObject2.Add(new JProperty("Value", (object)itemProperty.Value ?? string.Empty));
+							break;
+						case NumberElement:
+							jObject2.Add(new JProperty("Value", (object)itemProperty.Value ?? 0));
+							break;
+						case BooleanElement:
+							jObject2.Add(new JProperty("Value", (object)itemProperty.Value ?? false));
+							break;
+						}
+						jArray5.Add(jObject2);
+					}
+					jArray4.Add(jArray5);
+				}
+				jObject.Add("Items", jArray4);
+				jArray.Add(jObject);
+			}
+			else
+			{
+				JObject jObject3 = new JObject
+				{
+					{ "Name", dataElement.Name }
+				};
+				JObject content = new JObject
+				{
+					{ "CanRead", dataElement.CanRead },
+					{ "CanWrite", dataElement.CanWrite }
+				};
+				jObject3.Add(new JProperty("Accessibility", content));
+				// True only when the element supports upload-defined values and its flag is set.
+				jObject3.Add(new JProperty("SetValueOnUpload", dataElement is IUploadDefinedVariable { SetValueOnUpload: not false }));
+				switch (dataElement)
+				{
+				case StringElement:
+					jObject3.Add(new JProperty("Value", (object)dataElement.Value ?? string.Empty));
+					jObject3.Add(new JProperty("Type", "String"));
+					{
+						// A text constraint is either a fixed value list or a regular expression;
+						// only the matching one is added.
+						if (dataElement.Constraint?.Value is ElementConstraintCollection source)
+						{
+							JObject content3 = new JObject
+							{
+								{
+									"Type",
+									(int)dataElement.Constraint.Type
+								},
+								{
+									"Values",
+									new JArray(source.Select((StringConstraintValue x) => x.Value))
+								}
+							};
+							jObject3.Add(new JProperty("Constraint", content3));
+						}
+						if (dataElement.Constraint?.Value is StringConstraintRegex stringConstraintRegex)
+						{
+							JObject content4 = new JObject
+							{
+								{
+									"Type",
+									(int)dataElement.Constraint.Type
+								},
+								{ "Regex", stringConstraintRegex.Regex }
+							};
+							jObject3.Add(new JProperty("Constraint", content4));
+						}
+						break;
+					}
+				case NumberElement:
+				{
+					jObject3.Add(new JProperty("Value", (object)dataElement.Value ?? 0));
+					jObject3.Add(new JProperty("Type", "Number"));
+					// A number constraint of any other type makes this cast throw.
+					NumberConstraint numberConstraint = (NumberConstraint)dataElement.Constraint?.Value;
+					if (numberConstraint == null)
+					{
+						break;
+					}
+					JObject content2 = new JObject
+					{
+						{
+							"Type",
+							(int)dataElement.Constraint.Type
+						},
+						{ "Min", numberConstraint.Min },
+						{ "Max", numberConstraint.Max },
+						{ "TickSize", numberConstraint.TickSize }
+					};
+					jObject3.Add(new JProperty("Constraint", content2));
+					break;
+				}
+				case BooleanElement:
+					jObject3.Add(new JProperty("Value", (object)dataElement.Value ?? false));
+					jObject3.Add(new JProperty("Type", "Boolean"));
+					break;
+				}
+				jArray2.Add(jObject3);
+			}
+		}
+		return new JObject
+		{
+			{ "ScalarData", jArray2 },
+			{ "ListData", jArray }
+		};
+	}
+
+	public static JToken RowToJson(Data data, string[] dataSourceNames, int lineNumber, string[] columnNames)
+	{
+		JArray jArray = new JArray();
+		JArray jArray2 = new JArray();
+		string[] array = dataSourceNames;
+		foreach (string name in array)
+		{
+			DataElement dataElement = data[name];
+			if (dataElement == null)
+			{
+				throw new InvalidOperationException("Data element with name '" + name + "' is not available.");
+			}
+			if (!dataElement.CanRead)
+			{
+				throw new InvalidOperationException("Reading data from the element with name '" + name + "' is not allowed. You may allow data pushing for the element using the designer application.");
+			}
+			if (dataElement is ObdenixListElement obdenixListElement)
+			{
+				JObject jObject = new JObject
+				{
+					{ "Name", dataElement.Name },
+					{ "CanWrite", dataElement.CanWrite }
+				};
+				JArray jArray3 = new JArray();
+				foreach (ListElementColumn column in obdenixListElement.Columns)
+				{
+					// Column names are matched here with exact case but below with case ignored,
+					// so a name in a different case fails the count check.
+					if (!columnNames.Contains(column.Name))
+					{
+						continue;
+					}
+					JObject item = new JObject
+					{
+						{ "Name", column.Name },
+						{ "ElementName", column.ElementName },
+						{
+							"Type",
+							column.DataType.ToString()
+						}
+					};
+					jArray3.Add(item);
+				}
+				// Any requested name that matched no column makes the counts differ, and the
+				// request is refused.
+				if (columnNames.Length != jArray3.Count)
+				{
+					throw new InvalidOperationException("At least one column name is incorrect and doesn't exist");
+				}
+				jObject.Add("Columns", jArray3);
+				JArray jArray4 = new JArray();
+				IEnumerable<ObjectElement> enumerable = obdenixListElement.Items.OfType<ObjectElement>();
+				// The line number is zero-based over object rows only; for example, with three
+				// rows only 0, 1 and 2 are accepted.
+				if (lineNumber < 0 || lineNumber > enumerable.Count() - 1)
+				{
+					throw new InvalidOperationException($"Couldn't read line at number {lineNumber}");
+				}
+				int num = 0;
+				ObjectElement objectElement = null;
+				foreach (ObjectElement item2 in enumerable)
+				{
+					if (num == lineNumber)
+					{
+						objectElement = item2;
+						break;
+					}
+					num++;
+				}
+				JArray jArray5 = new JArray();
+				foreach (DataElement rowCol in objectElement.Properties)
+				{
+					if (!columnNames.Any((string c) => c.Equals(rowCol.Name, StringComparison.CurrentCultureIgnoreCase)))
+					{
+						continue;
+					}
+					JObject jObject2 = new JObject
+					{
+						{ "Column", rowCol.Name }
+					};
+					switch (rowCol)
+					{
+					case StringElement:
+						jObject2.Add(new JProperty("Value", (object)rowCol.Value ?? string.Empty));
+						break;
+					case NumberElement:
+						jObject2.Add(new JProperty("Value", (object)rowCol.Value ?? 0));
+						break;
+					case BooleanElement:
+						jObject2.Add(new JProperty("Value", (object)rowCol.Value ?? false));
+						break;
+					}
+					jArray5.Add(jObject2);
+				}
+				jArray4.Add(jArray5);
+				jObject.Add("Items", jArray4);
+				jArray.Add(jObject);
+			}
+			else
+			{
+				JObject jObject3 = new JObject
+				{
+					{ "Name", dataElement.Name }
+				};
+				switch (dataElement)
+				{
+				case StringElement:
+					jObject3.Add(new JProperty("Value", (object)dataElement.Value ?? string.Empty));
+					break;
+				case NumberElement:
+					jObject3.Add(new JProperty("Value", (object)dataElement.Value ?? 0));
+					break;
+				case BooleanElement:
+					jObject3.Add(new JProperty("Value", (object)dataElement.Value ?? false));
+					break;
+				}
+				jArray2.Add(jObject3);
+			}
+		}
+		return new JObject
+		{
+			{ "ScalarData", jArray2 },
+			{ "ListData", jArray }
+		};
+	}
+
+	public static ListElementColumnCollection GetColumnsForListElement(Data data, string name)
+	{
+		if (data == null)
+		{
+			return null;
+		}
+		// A null name is looked up as an empty string, so it fails with the "not available" error.
+		name = name ?? string.Empty;
+		DataElement dataElement = data[name];
+		if (dataElement == null)
+		{
+			throw new InvalidOperationException("Data element with name '" + name + "' is not available.");
+		}
+		// A source that exists but is not a list throws rather than returning null; only a null
+		// data argument returns null.
+		return (dataElement as ListElement)?.Columns ?? throw new InvalidOperationException("Data element with name '" + name + "' is not of type list.");
+	}
+
+	public static void Update(Data data, string name, Stream stream)
+	{
+		// With no data source set, the pushed value is dropped without an error.
+		if (data == null)
+		{
+			return;
+		}
+		name = name ?? string.Empty;
+		DataElement dataElement = data[name];
+		if (dataElement == null)
+		{
+			throw new InvalidOperationException("Data element with name '" + name + "' is not available.");
+		}
+		if (!dataElement.CanWrite)
+		{
+			throw new InvalidOperationException("Pushing data into the element with name '" + name + "' is not allowed. You may allow data pushing for the element using the designer application.");
+		}
+		switch (dataElement)
+		{
+		case StringElement element3:
+			UpdateValue(element3, ReadStringValueFromStream(stream));
+			break;
+		case NumberElement element2:
+			UpdateValue(element2, ReadStringValueFromStream(stream));
+			break;
+		case BooleanElement element:
+			UpdateValue(element, ReadStringValueFromStream(stream));
+			break;
+		case ListElement element4:
+			UpdateValue(element4, stream);
+			break;
+		default:
+			throw new InvalidOperationException("Data cannot be pushed to elements of type '" + ((object)dataElement).GetType().Name);
+		}
+		// Change listeners are notified only after the value has been stored; a failed conversion
+		// throws first and raises nothing.
+		dataElement.RaisePropertyChanged(dataElement.Name, true);
+	}
+
+	public static async Task ExecuteInstructionSetAsync(Data data, ObdenixDataInstructionSet instructionSet, CancellationToken cancellationToken)
+	{
+		// Each data source is resolved once however many instructions name it, and every check
+		// runs before any task starts, so a refused source stops the whole batch before anything
+		// is written.
+		IEnumerable<string> distinct = ((IEnumerable<ObdenixDataScalarInstruction>)instructionSet.ScalarInstructions).Select((ObdenixDataScalarInstruction instruction) => instruction.DataSourceName).Distinct();
+		List<Func<Task>> list = new List<Func<Task>>();
+		foreach (string item in distinct)
+		{
+			DataElement dataElement = data[item];
+			// A source that cannot take scalar instructions throws with no message; a missing
+			// source fails the same way because the type test on null is false.
+			if (!(dataElement is IObdenixApiWriteableScalarElement scalarElement))
+			{
+				throw new InvalidOperationException();
+			}
+			DataElement dataElement2 = data[item];
+			if (!dataElement2.CanWrite)
+			{
+				throw new InvalidOperationException("Pushing data into the element with name '" + dataElement2.Name + "' is not allowed. You may allow data pushing for the element using the designer application.");
+			}
+			// The whole instruction set goes to each element; the element picks out the
+			// instructions meant for it.
+			list.Add(() => scalarElement.ExecuteInstructionSetAsync(instructionSet, cancellationToken));
+		}
+		distinct = ((IEnumerable<ObdenixDataListInstruction>)instructionSet.ListInstructions).Select((ObdenixDataListInstruction instruction) => instruction.DataSourceName).Distinct();
+		foreach (string item2 in distinct)
+		{
+			DataElement dataElement3 = data[item2];
+			if (!(dataElement3 is ObdenixListElement obdenixListElement))
+			{
+				throw new InvalidOperationException();
+			}
+			DataElement dataElement4 = data[item2];
+			if (!dataElement4.CanWrite)
+			{
+				throw new InvalidOperationException("Pushing data into the list with name '" + dataElement4.Name + "' is not allowed. You may allow data pushing for the list using the designer application.");
+			}
+			list.Add(() => obdenixListElement.ExecuteInstructionSetAsync(instructionSet, cancellationToken));
+		}
+		// Scalar and list sources are updated concurrently on pool threads, so no order between
+		// sources is kept, and the first failure is rethrown only after all tasks finish.
+		await Task.WhenAll(list.Select((Func<Task> x) => Task.Run(x)));
+	}
+
+	private static string ReadStringValueFromStream(Stream stream)
+	{
+		// A missing stream reads as an empty string, which clears a text source but fails the
+		// number and yes/no conversions.
+		string result = string.Empty;
+		if (stream == null)
+		{
+			return result;
+		}
+		using StreamReader streamReader = new StreamReader(stream);
+		return streamReader.ReadToEnd();
+	}
+
+	private static void UpdateValue(StringElement element, string value)
+	{
+		((DataElement)element).Value = value ?? string.Empty;
+	}
+
+	private static void UpdateValue(NumberElement element, string value)
+	{
+		// NumberStyles.Any with the invariant culture accepts thousands separators, currency signs
+		// and exponents, so "1,000" becomes 1000.
+		if (!double.TryParse(value, NumberStyles.Any, CultureInfo.InvariantCulture, out var result))
+		{
+			throw new InvalidOperationException("Data value pushed cannot be converted into a double value.");
+		}
+		((DataElement)element).Value = result;
+	}
+
+	private static void UpdateValue(BooleanElement element, string value)
+	{
+		// Only "true" or "false", in any case and with surrounding spaces, is accepted; "1" or
+		// "yes" is refused.
+		if (!bool.TryParse(value, out var result))
+		{
+			throw new InvalidOperationException("Data value pushed cannot be converted into a boolean value.");
+		}
+		((DataElement)element).Value = result;
+	}
+
+	private static void UpdateValue(ListElement element, Stream stream)
+	{
+		// Only columns whose Validate call succeeds count as targets, so a header naming a column
+		// that fails validation is refused.
+		ListElementColumn[] array = element.Columns?.Where((ListElementColumn c) => c.Validate()).ToArray();
+		if (array == null || array.Length == 0)
+		{
+			throw new InvalidOperationException("No valid columns found in list element.");
+		}
+		try
+		{
+			using CsvReader csvReader = new CsvReader(stream, ',', EmptyLineBehavior.NoColumns);
+			List<string> list = new List<string>();
+			List<string> list2 = new List<string>();
+			// An empty stream fails here, before the header is checked.
+			if (!csvReader.ReadRow(list2))
+			{
+				throw new Exception("No rows to read.");
+			}
+			ValidateHeaderRow(list2, array);
+			using DataTable dataTable = new DataTable();
+			foreach (string columnName in list2)
+			{
+				// A "_diff_row_" header that comes first adds a uint column before the typed
+				// column of the same name, so the DataTable holds one more column than the header
+				// row has names.
+				if (columnName == "_diff_row_" && dataTable.Columns.Count == 0)
+				{
+					dataTable.Columns.Add(new DataColumn("_diff_row_", typeof(uint)));
+				}
+				// First throws when no column matches instead of returning null, so the null check
+				// below is never reached; a header name is already checked against the valid
+				// columns by ValidateHeaderRow.
+				ListElementColumn listElementColumn = array.First((ListElementColumn c) => c.Name.Equals(columnName, StringComparison.OrdinalIgnoreCase));
+				if (listElementColumn == null)
+				{
+					throw new Exception();
+				}
+				Type type;
+				switch (listElementColumn.DataType)
+				{
+				case ListElementColumnDataType.String:
+					type = typeof(string);
+					break;
+				case ListElementColumnDataType.Number:
+					type = typeof(double);
+					break;
+				case ListElementColumnDataType.Boolean:
+					type = typeof(bool);
+					break;
+				default:
+					throw new ArgumentOutOfRangeException("Invalid data type.");
+				}
+				Type dataType = type;
+				dataTable.Columns.Add(new DataColumn(columnName, dataType));
+			}
+			while (csvReader.ReadRow(list))
+			{
+				// Every data row must carry exactly one field per table column; a short or long
+				// row aborts the whole upload rather than being skipped.
+				if (list.Count != dataTable.Columns.Count)
+				{
+					throw new Exception();
+				}
+				DataRow dataRow = dataTable.NewRow();
+				foreach (string item in list2)
+				{
+					// IndexOf returns the first match, so a header that names the same column
+					// twice maps both positions to the first field.
+					Type type2 = dataTable.Columns[list2.IndexOf(item)].DataType;
+					// Values are converted with the invariant culture, so "1.5" parses as one and
+					// a half on every host, while "1,5" inside a quoted field fails the conversion
+					// and aborts the upload.
+					dataRow[item] = Convert.ChangeType(list[list2.IndexOf(item)], type2, CultureInfo.InvariantCulture);
+				}
+				dataTable.Rows.Add(dataRow);
+				list.Clear();
+			}
+			// An upload with a header but no data rows is rejected.
+			if (dataTable.Rows.Count <= 0)
+			{
+				throw new Exception();
+			}
+		}
+		catch (Exception ex)
+		{
+			Console.WriteLine(ex);
+			throw;
+		}
+	}
+
+	private static void ValidateHeaderRow(IReadOnlyCollection<string> headerRow, ListElementColumn[] validColumns)
+	{
+		if (headerRow.Count == 0)
+		{
+			throw new ArgumentException("List of column names must not be empty.");
+		}
+		foreach (string colName in headerRow)
+		{
+			if (!validColumns.Any((ListElementColumn c) => c.Name.Equals(colName, StringComparison.OrdinalIgnoreCase)))
+			{
+				throw new Exception("Column not found; Invalid request.");
+			}
+		}
+	}
+}

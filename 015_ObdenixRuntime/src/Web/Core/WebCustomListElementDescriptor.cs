@@ -1,0 +1,14 @@
+using Obdenix.Runtime.Scripting;
+
+namespace Obdenix.Runtime.Web.Core
+{
+    /// <summary>
+    /// Script descriptor for custom list elements; it passes isVolatileLoadable: false to the base.
+    /// </summary>
+    internal sealed class WebCustomListElementDescriptor : ListElementBaseDescriptor<WebCustomListElement, WebCustomListElementUserData>
+    {
+        public WebCustomListElementDescriptor(string name) : base(name, isVolatileLoadable: false)
+        {
+        }
+    }
+}

@@ -1,0 +1,3 @@
+namespace Obdenix.HUB.BoxConnection;
+
+public record OnBoxStartedEventArgs(int BoxID);

@@ -1,0 +1,10 @@
+using System.Runtime.CompilerServices;
+
+namespace Obdenix.BuildingBlocks;
+
+/// <summary>
+/// Named ValueCollection of Block objects.
+/// </summary>
+public class BlockCollection : ValueCollection<Block>
+{
+}

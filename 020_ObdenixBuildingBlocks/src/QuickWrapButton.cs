@@ -1,0 +1,9 @@
+namespace Obdenix.BuildingBlocks
+{
+    /// <summary>
+    /// Icon button kept as its own type so that styles can target it separately.
+    /// </summary>
+    public class QuickWrapButton : FlatPathButton
+    {   
+    }
+}

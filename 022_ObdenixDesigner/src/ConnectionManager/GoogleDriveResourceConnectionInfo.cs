@@ -1,0 +1,34 @@
+using System.ComponentModel;
+using Newtonsoft.Json;
+
+namespace Obdenix.Designer.ConnectionManager
+{
+    [DisplayName("GoogleDrive Resource")]
+    public class GoogleDriveResourceConnectionInfo : CloudResourceConnectionInfo
+    {
+        public GoogleDriveResourceConnectionInfo() : base()
+        {
+        }
+
+        /// <summary>
+        /// Clones the properties of this object to another.
+        /// </summary>
+        /// <param name="clone">Another instance where the properties were copied.</param>
+        /// <returns>Clone.</returns>
+        protected override object CloneProperties(object clone)
+        {
+            // Adds no fields of its own; everything is copied by CloudResourceConnectionInfo and
+            // ConnectionInfo.
+            return base.CloneProperties(clone.As<GoogleDriveResourceConnectionInfo>(c =>
+            {
+            }));
+        }
+
+        protected override object CloneOverride()
+        {
+            // Must return this concrete type so the clone keeps the right type for Equals and for
+            // reloading.
+            return new GoogleDriveResourceConnectionInfo();
+        }
+    }
+}

@@ -1,0 +1,23 @@
+using System.Windows;
+using System.Windows.Forms;
+using Obdenix.Designer.Converters;
+using Obdenix.Designer.DataModels;
+using Clipboard = System.Windows.Clipboard;
+using DragDropEffects = System.Windows.DragDropEffects;
+using DragEventArgs = System.Windows.DragEventArgs;
+using IDataObject = System.Windows.IDataObject;
+
+namespace Obdenix.Designer.Controls
+{
+    public partial class EmptyChartInfoEditor
+    {
+        /// <summary>
+        /// Editor panel for empty charts; its content and bindings are set up by
+        /// InitializeComponent.
+        /// </summary>
+        public EmptyChartInfoEditor()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,16 @@
+using ActiproSoftware.Text;
+using ActiproSoftware.Text.Reflection;
+using Obdenix.Designer.Scripting;
+
+namespace Obdenix.Designer.Controls
+{
+    /// <summary>
+    /// Holds a name together with an array of snippet nodes.
+    /// </summary>
+    internal class FilteredSnippet
+    {
+        internal string Name { get; set; }
+
+        internal SnippetNodeItem[] Snippets { get; set; }
+    }
+}

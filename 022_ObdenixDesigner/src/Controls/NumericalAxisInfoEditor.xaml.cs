@@ -1,0 +1,24 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Forms;
+using Obdenix.Designer.Converters;
+using Obdenix.Designer.DataModels;
+using Clipboard = System.Windows.Clipboard;
+using DragDropEffects = System.Windows.DragDropEffects;
+using DragEventArgs = System.Windows.DragEventArgs;
+using IDataObject = System.Windows.IDataObject;
+
+namespace Obdenix.Designer.Controls
+{
+    public partial class NumericalAxisInfoEditor
+    {
+        /// <summary>
+        /// Editor panel for numerical axes; its content and bindings are set up by
+        /// InitializeComponent.
+        /// </summary>
+        public NumericalAxisInfoEditor()
+        {
+            InitializeComponent();
+        }
+    }
+}

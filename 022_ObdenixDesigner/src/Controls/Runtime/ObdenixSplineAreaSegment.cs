@@ -1,0 +1,76 @@
+using System.Windows;
+
+using Obdenix.Designer.Helpers;
+
+using Syncfusion.UI.Xaml.Charts;
+
+namespace Obdenix.Designer.Controls.Runtime
+{
+    /// <summary>
+    /// Represents a customized implementation of the <see cref="SplineAreaSegment"/> class for use in the SfChart.
+    /// This class is specifically used in <see cref="ObdenixSfSplineAreaChart"/>.
+    /// </summary>
+    public class ObdenixSplineAreaSegment : SplineAreaSegment, IObdenixGradientHandling
+    {
+        /// <summary>
+        /// Identifies the <see cref="IsGradient"/> dependency property.
+        /// </summary>
+        public static readonly DependencyProperty IsGradientProperty = DependencyProperty.Register(
+            nameof(IsGradient),
+            typeof(bool),
+            typeof(ObdenixSplineAreaSegment),
+            new PropertyMetadata(false, OnIsGradientPropertyChanged));
+
+        /// <summary>
+        /// Determines if the fill is a gradient.
+        /// </summary>
+        public bool IsGradient
+        {
+            get => (bool)GetValue(IsGradientProperty);
+            set => SetValue(IsGradientProperty, value);
+        }
+
+        /// <summary>
+        /// When the value of <see cref="IsGradient"/> changes an update is triggered so the gradient can be applied.
+        /// </summary>
+        /// <param name="d">The current dependency object.</param>
+        /// <param name="e">An object which describes the information how to update the property.</param>
+        private static void OnIsGradientPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            ((ObdenixSplineAreaSegment)d).OnIsGradientChanged((bool)e.OldValue, (bool)e.NewValue);
+        }
+
+        /// <summary>
+        /// Triggers the update of the fill for <see cref="IsGradient"/>.
+        /// </summary>
+        /// <param name="oldValue">The old value of the property.</param>
+        /// <param name="newValue">The new value of the property.</param>
+        protected virtual void OnIsGradientChanged(bool oldValue, bool newValue)
+        {
+            // Raising the change notification lets bindings and the chart re-read the segment; the
+            // gradient itself is only built in Update.
+            OnPropertyChanged(nameof(IsGradient));
+        }
+
+        /// <summary>
+        /// The gradient will be created before the visual elements are updated.
+        /// </summary>
+        /// <param name="transformer">A <see cref="IChartTransformer"/> to convert the <see cref="ObdenixSplineAreaSegment.YData"/> and <see cref="ObdenixSplineAreaSegment.XData"/> to pixel point.</param>
+        public override void Update(IChartTransformer? transformer)
+        {
+            // Brush replacement happens before the base update so the base draws with the gradient
+            // brush. The current Interior is the input, so each update builds from whatever brush
+            // is set at that moment.
+            if (IsGradient)
+            {
+                // The false argument is passed through to the helper unchanged; this segment
+                // always calls it with false.
+                Interior = SfChartHelper.CreateLinearGradientBrushFrom(Interior, false);
+            }
+
+            // Runs whether or not a gradient was applied, so the geometry always refreshes from
+            // the transformer.
+            base.Update(transformer);
+        }
+    }
+}

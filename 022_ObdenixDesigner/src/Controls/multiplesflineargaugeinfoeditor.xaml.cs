@@ -1,0 +1,20 @@
+using System.Windows;
+using Obdenix.Designer.Editors;
+
+namespace Obdenix.Designer.Controls
+{
+    /// <summary>
+    /// Interaction logic for MultipleSfLinearGaugeInfoEditor.xaml
+    /// </summary>
+    public partial class MultipleSfLinearGaugeInfoEditor
+    {
+        /// <summary>
+        /// Builds the XAML-declared panel; its bindings read from whatever DataContext the host
+        /// assigns.
+        /// </summary>
+        public MultipleSfLinearGaugeInfoEditor()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,20 @@
+using System.Windows;
+using Obdenix.Designer.Editors;
+
+namespace Obdenix.Designer.Controls
+{
+    /// <summary>
+    /// Interaction logic for MultipleSignalBlockInfoEditor.xaml
+    /// </summary>
+    public partial class MultipleSignalBlockInfoEditor
+    {
+        /// <summary>
+        /// Builds the XAML-declared panel; its bindings read from whatever DataContext the host
+        /// assigns.
+        /// </summary>
+        public MultipleSignalBlockInfoEditor()
+        {
+            InitializeComponent();
+        }
+    }
+}

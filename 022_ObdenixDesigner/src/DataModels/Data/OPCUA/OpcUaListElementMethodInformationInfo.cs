@@ -1,0 +1,10 @@
+namespace Obdenix.Designer.DataModels.Data.OPCUA
+{
+    /// <summary>
+    /// Holds no members.
+    /// </summary>
+    class OpcUaListElementMethodInformationInfo
+    {
+
+    }
+}

@@ -1,0 +1,71 @@
+using Obdenix.Designer.Core;
+using System.Collections.ObjectModel;
+using System.Windows;
+using System.Windows.Controls;
+using Obdenix.ExtensionKit;
+
+namespace Obdenix.Designer
+{
+    /// <summary>
+    /// View model for one entry in the extension list, raising change notifications for the
+    /// properties the list view rebinds.
+    /// </summary>
+    internal class ExtensionItemViewModel : ViewModelBase
+    {
+        private bool _installed;
+        private Visibility _visibility;
+        
+        private ObservableCollection<CustomListDefinition> _customListDefinitionList;
+
+        public string Id { get; set; }
+
+        public string Name { get; set; }
+
+        public ObservableCollection<CustomListDefinition> CustomListDefinitionList
+        {
+            get { return _customListDefinitionList; }
+            set { _customListDefinitionList = value; RaisePropertyChanged("CustomListDefinitionList"); }
+        }
+        public ContextMenu ContextMenuExtensions { get; set; }
+        public string ImageUrl { get; set; }
+        public string DetailsUrl { get; set; }
+        public bool Installed
+        {
+            get { return _installed; }
+            set
+            {
+                // Skipping unchanged values avoids redundant notifications to bound controls.
+                if (value == _installed) return;
+                _installed = value;
+                RaisePropertyChanged("Installed");
+                // ShowUpdate is computed from Installed, so its binding must be refreshed whenever
+                // Installed changes.
+                RaisePropertyChanged("ShowUpdate");
+            }
+        }
+        public string DownloadUrl { get; set; }
+        public string Description { get; set; }
+        public string Version { get; set; }
+        public string MinVersion { get; set; }
+        
+        public string Author { get; set; }
+        
+        public string Company { get; set; }
+        
+        public string Copyright { get; set; }
+
+        public bool IsCustom { get; set; }
+        public bool ShowUpdate
+        {
+            // IsCustom raises no notification, so a later change to it only shows once Installed
+            // changes.
+            get { return !IsCustom && Installed; }
+        }
+
+        public Visibility Visibility
+        {
+            get { return _visibility; }
+            set { _visibility = value; RaisePropertyChanged("Visibility"); }
+        }
+    }
+}

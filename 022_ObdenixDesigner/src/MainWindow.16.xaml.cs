@@ -1,0 +1,681 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using Obdenix.Designer;
+using Obdenix.Designer.Controls;
+using Obdenix.Designer.Core;
+using Obdenix.Designer.DataModels;
+using Obdenix.Designer.Helpers;
+using Obdenix.Designer.UI.UndoManager.Actions;
+using Obdenix.Designer.ViewModels;
+
+namespace Obdenix.Designer;
+
+public partial class MainWindow : ObdenixWindow
+{
+	/// <summary>
+	/// Checks whether a dragged group may be dropped on the hovered tree item. The group must come
+	/// from the current screen, and that screen must be the one holding the target.
+	/// changeDropPositionFromBelowToOn is set to false when the target is the last child of its
+	/// parent.
+	/// </summary>
+	private bool CanDropControlGroupOnPackageExplorerTreeView(TreeView? treeView, TreeViewItem? treeViewItem, string data, ref bool changeDropPositionFromBelowToOn)
+	{
+		if (treeView == null || treeViewItem == null || !data.IsNotNullOrEmpty())
+		{
+			return false;
+		}
+		DragData dragData = new DragData(data);
+		int num = Convert.ToInt32(dragData.Value1);
+		int id = Convert.ToInt32(dragData.Value2);
+		string value = dragData.Value3;
+		TreeViewNodeItem treeViewNodeItem = (treeViewItem as FrameworkElement)?.DataContext as TreeViewNodeItem;
+		TreeViewLeafItem treeViewLeafItem = (treeViewItem as FrameworkElement)?.DataContext as TreeViewLeafItem;
+		TreeViewNodeItem treeViewNodeItem2 = null;
+		ScreenInfo screenInfo = null;
+		// The owning screen is found from a node, from a leaf's parent, or is left null when
+		// neither gives a ScreenInfo.
+		if (((treeViewNodeItem != null ? treeViewNodeItem.GetParentScreenNode() : null) ?? (treeViewLeafItem != null ? treeViewLeafItem.Parent?.GetParentScreenNode() : null))?.Object is ScreenInfo screenInfo2 && this.GetScreenIndex(screenInfo2) == num && num == ViewModel.CurrentScreenIndex)
+		{
+			screenInfo = screenInfo2;
+		}
+		if (screenInfo != null)
+		{
+			int num2 = 0;
+			if (treeViewNodeItem?.Object is ControlGroupInfo controlGroupInfo)
+			{
+				num2 = controlGroupInfo.ID;
+			}
+			else if (treeViewLeafItem?.Object is ControlInfo { GroupNumber: >0 } controlInfo)
+			{
+				num2 = controlInfo.GroupNumber;
+			}
+			else if (treeViewLeafItem?.Parent?.Object is ControlInfo { GroupNumber: >0 } controlInfo2)
+			{
+				num2 = controlInfo2.GroupNumber;
+			}
+			// A group that is not a component instance cannot be dropped into a group that belongs
+			// to one.
+			if (num2 > 0 && ComponentHelper.GetComponentInstanceForGroup(screenInfo, num2) != null && screenInfo.Groups.Get(id)?.ComponentInstanceId == null)
+			{
+				return false;
+			}
+		}
+		if (treeViewNodeItem?.Object is ControlGroupInfo controlGroupInfo2)
+		{
+			if (treeViewNodeItem.Parent.IsItemObjectLastChild(controlGroupInfo2))
+			{
+				changeDropPositionFromBelowToOn = false;
+			}
+			treeViewNodeItem2 = treeViewNodeItem.GetParentScreenNode();
+			// A group cannot be dropped on itself or on one of its own descendants, which would
+			// form a cycle.
+			if (treeViewNodeItem2 != null && treeViewNodeItem2.Object is ScreenInfo screenInfo3 && this.GetScreenIndex(screenInfo3) == num && num == ViewModel.CurrentScreenIndex && controlGroupInfo2.ID != id && !screenInfo3.Groups.IsParentOf(id, controlGroupInfo2))
+			{
+				return true;
+			}
+			return false;
+		}
+		if (treeViewLeafItem?.Object is ControlInfo controlInfo3)
+		{
+			TreeViewNodeItem? parent = treeViewLeafItem.Parent;
+			if (parent.IsItemObjectLastChild(controlInfo3))
+			{
+				changeDropPositionFromBelowToOn = false;
+			}
+			treeViewNodeItem2 = (treeViewNodeItem2 ?? parent?.GetParentScreenNode());
+			if (treeViewNodeItem2 != null && treeViewNodeItem2.Object is ScreenInfo screenInfo4 && this.GetScreenIndex(screenInfo4) == num && num == ViewModel.CurrentScreenIndex && controlInfo3.ID != value)
+			{
+				if (controlInfo3.GroupNumber > 0)
+				{
+					// A group may not be moved into a group nested beneath it.
+					if (!screenInfo4.Groups.IsParentOf(id, controlInfo3.GroupNumber))
+					{
+						return true;
+					}
+				}
+				else
+				{
+					return true;
+				}
+			}
+			return false;
+		}
+		if (treeViewLeafItem?.Parent?.Object is ControlInfo controlInfo4)
+		{
+			TreeViewNodeItem? parent2 = treeViewLeafItem.Parent;
+			if (parent2.IsItemObjectLastChild(controlInfo4))
+			{
+				changeDropPositionFromBelowToOn = false;
+			}
+			treeViewNodeItem2 = (treeViewNodeItem2 ?? parent2?.GetParentScreenNode());
+			if (treeViewNodeItem2 != null && treeViewNodeItem2.Object is ScreenInfo screenInfo5 && this.GetScreenIndex(screenInfo5) == num && num == ViewModel.CurrentScreenIndex && controlInfo4.ID != value)
+			{
+				return true;
+			}
+			return false;
+		}
+		if (treeViewNodeItem?.Object is ScreenInfo screenInfo6 && this.GetScreenIndex(screenInfo6) == num && num == ViewModel.CurrentScreenIndex)
+		{
+			return true;
+		}
+		if (treeViewLeafItem?.Parent?.Object is ScreenInfo screenInfo7 && this.GetScreenIndex(screenInfo7) == num && num == ViewModel.CurrentScreenIndex)
+		{
+			return true;
+		}
+		return false;
+	}
+
+	/// <summary>
+	/// A multi-control drag is allowed only when every control in it may be dropped on its own. The
+	/// drop position switches away from "on" when any one check asks for that.
+	/// </summary>
+	private bool CanDropMultiControlsOnPackageExplorerTreeView(TreeView? treeView, TreeViewItem? treeViewItem, string data, ref bool changeDropPositionFromBelowToOn)
+	{
+		if (treeView == null || treeViewItem == null || string.IsNullOrEmpty(data))
+		{
+			return false;
+		}
+		DragData dragData = new DragData(data);
+		int value = Convert.ToInt32(dragData.Value1);
+		// Value2 holds the control IDs separated by ';'. Empty entries are dropped, so an empty
+		// list rejects the drop.
+		string[] source = (dragData.Value2 ?? string.Empty).Split(';', StringSplitOptions.RemoveEmptyEntries);
+		if (source.Length == 0)
+		{
+			return false;
+		}
+		// A selection cannot be dropped onto one of its own controls.
+		if (((treeViewItem as FrameworkElement)?.DataContext as TreeViewLeafItem)?.Object is ControlInfo controlInfo && source.Contains(controlInfo.ID))
+		{
+			return false;
+		}
+		bool flag = changeDropPositionFromBelowToOn;
+		string[] array = source;
+		foreach (string id in array)
+		{
+			// Each check starts from the caller's value, so a change made for one ID does not leak
+			// into the next.
+			bool changeDropPositionFromBelowToOn2 = changeDropPositionFromBelowToOn;
+			// Builds a single-control payload in the same "type|screen|id" layout, for example
+			// "Control|2|btn1".
+			string data2 = $"{DragDataTypes.Control}|{value}|{id}";
+			if (!CanDropControlOnPackageExplorerTreeView(treeView, treeViewItem, data2, ref changeDropPositionFromBelowToOn2))
+			{
+				return false;
+			}
+			if (!changeDropPositionFromBelowToOn2)
+			{
+				flag = false;
+			}
+		}
+		changeDropPositionFromBelowToOn = flag;
+		return true;
+	}
+
+	private void DropItemOnPackageExplorerTreeView(TreeView? treeView, TreeViewItem? treeViewItem, string data)
+	{
+		if (treeView == null || treeViewItem == null || !data.IsNotNullOrEmpty())
+		{
+			return;
+		}
+		DragData dragData = new DragData(data);
+		if (!(((treeViewItem as FrameworkElement)?.DataContext as TreeViewNodeItem) is TreeViewNodeItem treeViewNodeItem))
+		{
+			return;
+		}
+		if (dragData.Type == DragDataTypes.Data)
+		{
+			if (GetDataItem(dragData.Value1) is TreeViewBaseItem treeViewBaseItem)
+			{
+				ViewModel.MoveData(treeViewBaseItem, treeViewNodeItem);
+			}
+		}
+		else if (dragData.Type == DragDataTypes.Variable)
+		{
+			if (GetVariableItem(dragData.Value1) is TreeViewBaseItem treeViewBaseItem2)
+			{
+				ViewModel.MoveVariable(treeViewBaseItem2, treeViewNodeItem);
+			}
+		}
+		else if (dragData.Type == DragDataTypes.TimerScript || dragData.Type == DragDataTypes.ActivationScript || dragData.Type == DragDataTypes.FunctionScript || dragData.Type == DragDataTypes.GlobalEventScript || dragData.Type == DragDataTypes.RefreshedScript || dragData.Type == DragDataTypes.ControlScript)
+		{
+			TreeViewBaseItem? treeViewBaseItem2 = ((dragData.Type == DragDataTypes.ControlScript) ? GetControlScriptLeafInScreen(dragData.Value1, dragData.Value2) : GetScriptItem(dragData.Value1));
+			if (treeViewBaseItem2 != null)
+			{
+				ViewModel.MoveScript(treeViewBaseItem2, treeViewNodeItem);
+			}
+		}
+		else if (dragData.Type == DragDataTypes.Screen)
+		{
+			if (GetScreenItem(dragData.Value1) is TreeViewBaseItem treeViewBaseItem3)
+			{
+				ViewModel.MoveScreen(treeViewBaseItem3, treeViewNodeItem);
+			}
+		}
+		else
+		{
+			if (dragData.Type != DragDataTypes.Resource)
+			{
+				return;
+			}
+			ResourceInfo resourceInfo = ViewModel.Package.Resources.GetByIdOrPathOrSourceValue(dragData.Value1);
+			if (resourceInfo == null)
+			{
+				return;
+			}
+			// A resource still bound to a screen element cannot be moved; the move is refused with
+			// a message.
+			if (ViewModel.Package.IsResourceElementUsed(resourceInfo))
+			{
+				MessageBoxHelper.Show(this, ResourcesHelper.GetValue("MainWindow_ResourceCannotBeMoved_SinceIt_sStillBoundedToAtLeastOneScree"));
+				return;
+			}
+			// The item is looked up by the dragged value first and then by the resource's path,
+			// since either one may name the tree leaf.
+			TreeViewLeafItem? treeViewLeafItem = GetResourceItem(dragData.Value1) ?? GetResourceItem(resourceInfo.Path);
+			if (treeViewLeafItem != null)
+			{
+				ViewModel.MoveResource(treeViewLeafItem, treeViewNodeItem);
+			}
+		}
+	}
+
+	private void DropFolderOnPackageExplorerTreeView(TreeView? treeView, TreeViewItem? treeViewItem, string data)
+	{
+		if (treeView == null || treeViewItem == null || !data.IsNotNullOrEmpty())
+		{
+			return;
+		}
+		DragData dragData = new DragData(data);
+		if (!(((treeViewItem as FrameworkElement)?.DataContext as TreeViewNodeItem) is TreeViewNodeItem treeViewNodeItem))
+		{
+			return;
+		}
+		if (dragData.Type == DragDataTypes.DataFolder)
+		{
+			if (GetDataFolderNode(dragData.Value1) is TreeViewNodeItem treeViewNodeItem2)
+			{
+				ViewModel.MoveDataFolder(treeViewNodeItem2, treeViewNodeItem);
+			}
+		}
+		else if (dragData.Type == DragDataTypes.VariableFolder)
+		{
+			if (GetVariableFolderNode(dragData.Value1) is TreeViewNodeItem treeViewNodeItem3)
+			{
+				ViewModel.MoveVariableFolder(treeViewNodeItem3, treeViewNodeItem);
+			}
+		}
+		else if (dragData.Type == DragDataTypes.TimerScript || dragData.Type == DragDataTypes.ActivationScript || dragData.Type == DragDataTypes.FunctionScript || dragData.Type == DragDataTypes.GlobalEventScript || dragData.Type == DragDataTypes.RefreshedScript || dragData.Type == DragDataTypes.ControlScript)
+		{
+			TreeViewNodeItem? treeViewNodeItem3 = ((dragData.Type == DragDataTypes.ControlScript) ? GetControlScriptFolderInScreen(dragData.Value1, dragData.Value2) : GetScriptFolderNode(dragData.Value1));
+			if (treeViewNodeItem3 != null)
+			{
+				ViewModel.MoveScriptFolder(treeViewNodeItem3, treeViewNodeItem);
+			}
+		}
+		else
+		{
+			if (dragData.Type != DragDataTypes.ResourceFolder)
+			{
+				return;
+			}
+			bool flag = false;
+			// One bound resource anywhere under the folder blocks moving the whole folder. A null
+			// path is treated as empty.
+			foreach (ResourceInfo item in ViewModel.Package.Resources.GetResourcesBelowPath(dragData.Value1 ?? string.Empty))
+			{
+				if (ViewModel.Package.IsResourceElementUsed(item))
+				{
+					flag = true;
+					break;
+				}
+			}
+			if (flag)
+			{
+				MessageBoxHelper.Show(this, ResourcesHelper.GetValue("MainWindow_ResourceCannotBeMoved_SinceAtLeastOneResourceIsStillBoundedT"));
+			}
+			else if (GetResourceFolderNode(dragData.Value1) is TreeViewNodeItem treeViewNodeItem4)
+			{
+				ViewModel.MoveResourceFolder(treeViewNodeItem4, treeViewNodeItem);
+			}
+		}
+	}
+
+	private void DropControlOnPackageExplorerTreeView(TreeView? treeView, TreeViewItem? treeViewItem, string data, DropPosition dropPosition)
+	{
+		if (treeView == null || treeViewItem == null || !data.IsNotNullOrEmpty())
+		{
+			return;
+		}
+		DragData cp = new DragData(data);
+		string? value = cp.Value2;
+		TreeViewNodeItem? treeViewNodeItem = (treeViewItem as FrameworkElement)?.DataContext as TreeViewNodeItem;
+		TreeViewLeafItem? treeViewLeafItem = (treeViewItem as FrameworkElement)?.DataContext as TreeViewLeafItem;
+		ScreenInfo? screenInfo = null;
+		TreeViewNodeItem? treeViewNodeItem2 = null;
+		int screenIndex = Convert.ToInt32(cp.Value1);
+		if (treeViewNodeItem != null)
+		{
+			if (treeViewNodeItem.Type == TreeViewNodeItemTypes.Screen)
+			{
+				treeViewNodeItem2 = treeViewNodeItem;
+				screenInfo = treeViewNodeItem.Object as ScreenInfo;
+			}
+			else
+			{
+				treeViewNodeItem2 = treeViewNodeItem?.GetParentScreenNode();
+				screenInfo = treeViewNodeItem2?.Object as ScreenInfo;
+			}
+		}
+		else if (treeViewLeafItem != null)
+		{
+			treeViewNodeItem2 = treeViewLeafItem?.GetParentScreenNode();
+			screenInfo = treeViewNodeItem2?.Object as ScreenInfo;
+		}
+		if (treeViewNodeItem2 == null || screenInfo == null)
+		{
+			return;
+		}
+		ControlInfo? byID = screenInfo.Controls.GetByID(value);
+		// A control found on the target screen is accepted only when the drag came from that same
+		// screen.
+		if (byID != null && ViewModel.Package.Screens.IndexOf(screenInfo) != screenIndex)
+		{
+			return;
+		}
+		// The original group number is kept so component propagation can compare it after
+		// GroupNumber is overwritten.
+		int groupNumber = byID?.GroupNumber ?? 0;
+		IDisposable disposable;
+		if (treeViewNodeItem?.Object is ScreenInfo)
+		{
+			if (byID.GroupNumber == 0)
+			{
+				if (treeViewNodeItem.Children.Count == 1)
+				{
+					// Dropping a lone ungrouped control onto its own screen node would not change
+					// the hierarchy, so no undo scope is opened.
+					return;
+				}
+				// Skips the drop when the control is already the screen's first child, since
+				// re-adding it would leave the order unchanged.
+				if (treeViewNodeItem.First() is TreeViewBaseItem treeViewBaseItem && treeViewBaseItem.IsControl(out var control) && control == byID)
+				{
+					return;
+				}
+			}
+			disposable = App.UndoManager.BeginScopeWithGeneralCompositeAction(screenIndex, ResourcesHelper.GetValue("UndoManager_RearrangedControlInHierarchy_0", "#[ONSCREEN]#"));
+			try
+			{
+				// The control is removed before any index is computed, so the indices below are
+				// measured without it and it is never counted twice.
+				Designer.RemoveControl(byID);
+				// Runs while the control still holds its old group number, so the group it leaves
+				// can be dropped if that empties it.
+				Designer.RemoveGroupIfEmpty(byID.GroupNumber, -1);
+				byID.GroupNumber = 0;
+				Designer.AddControl(byID);
+				// groupNumber was captured before the move, so propagation sees both the old group
+				// and the new one.
+				HandleComponentPropagationAfterDrop(screenInfo, screenIndex, byID, groupNumber);
+				return;
+			}
+			finally
+			{
+				disposable?.Dispose();
+			}
+		}
+		if (treeViewNodeItem?.Object is ControlGroupInfo controlGroupInfo)
+		{
+			if (dropPosition == DropPosition.Above)
+			{
+				if (byID.GroupNumber == controlGroupInfo.ParentID)
+				{
+					int num = Designer.Model.CalculateGroupIndexForControl(byID);
+					int num2 = Designer.Model.CalculateGroupIndexForGroup(controlGroupInfo.ID);
+					// When the control already sits directly after the target group in the same
+					// parent (own index = group index + 1), the drop would change nothing, so it
+					// is skipped.
+					if (num > -1 && num2 > -1 && num == num2 + 1)
+					{
+						return;
+					}
+				}
+				disposable = App.UndoManager.BeginScopeWithGeneralCompositeAction(screenIndex, ResourcesHelper.GetValue("UndoManager_RearrangedControlInHierarchy_0", "#[ONSCREEN]#"));
+				try
+				{
+					Designer.RemoveControl(byID);
+					// addOne: false gives the index in front of the group; the Below branch passes
+					// true to land after it.
+					int controlIndexInGroupForSurface = treeViewNodeItem2.CalculateControlIndexInGroupForSurface(controlGroupInfo.ID, addOne: false);
+					int parentID = controlGroupInfo.ParentID;
+					int groupIndexInGroup = treeViewNodeItem2.CalculateGroupIndexForGroup(controlGroupInfo.ID);
+					Designer.RemoveGroupIfEmpty(byID.GroupNumber, -1);
+					byID.GroupNumber = parentID;
+					AdjustVisibilityAndLockState(byID, parentID);
+					Designer.AddControlAtIndex(byID, controlIndexInGroupForSurface, parentID, groupIndexInGroup, refresh: true);
+					HandleComponentPropagationAfterDrop(screenInfo, screenIndex, byID, groupNumber);
+					return;
+				}
+				finally
+				{
+					disposable?.Dispose();
+				}
+			}
+			if (dropPosition == DropPosition.On)
+			{
+				if (controlGroupInfo.ID == byID.GroupNumber)
+				{
+					// Dropping a control onto its own group when it is the only child, or already
+					// the first child, leaves the order unchanged.
+					if (treeViewNodeItem.Children.Count == 1)
+					{
+						return;
+					}
+					TreeViewBaseItem treeViewBaseItem2 = treeViewNodeItem.First();
+					if (treeViewBaseItem2 != null && treeViewBaseItem2.IsControl(out var control2) && control2 == byID)
+					{
+						return;
+					}
+				}
+				disposable = App.UndoManager.BeginScopeWithGeneralCompositeAction(screenIndex, ResourcesHelper.GetValue("UndoManager_RearrangedControlInHierarchy_0", "#[ONSCREEN]#"));
+				try
+				{
+					Designer.RemoveControl(byID);
+					int controlIndexInGroupForSurface2 = treeViewNodeItem2.CalculateControlIndexInGroupForSurface(controlGroupInfo.ID, addOne: false);
+					// The target group is passed as the group to keep, so it is not removed when
+					// the control moves into it.
+					Designer.RemoveGroupIfEmpty(byID.GroupNumber, controlGroupInfo.ID);
+					byID.GroupNumber = controlGroupInfo.ID;
+					AdjustVisibilityAndLockState(byID, controlGroupInfo);
+					Designer.AddControlAtIndex(byID, controlIndexInGroupForSurface2, controlGroupInfo.ID, 0, refresh: true);
+					HandleComponentPropagationAfterDrop(screenInfo, screenIndex, byID, groupNumber);
+					return;
+				}
+				finally
+				{
+					disposable?.Dispose();
+				}
+			}
+			if (dropPosition == DropPosition.Below || dropPosition == DropPosition.BelowNode)
+			{
+				disposable = App.UndoManager.BeginScopeWithGeneralCompositeAction(screenIndex, ResourcesHelper.GetValue("UndoManager_RearrangedControlInHierarchy_0", "#[ONSCREEN]#"));
+				try
+				{
+					Designer.RemoveControl(byID);
+					// Same steps as the Above branch, but the control index and the group index
+					// are both shifted by one so the control lands after the group.
+					int controlIndexInGroupForSurface3 = treeViewNodeItem2.CalculateControlIndexInGroupForSurface(controlGroupInfo.ID, addOne: true);
+					int parentID2 = controlGroupInfo.ParentID;
+					int groupIndexInGroup2 = treeViewNodeItem2.CalculateGroupIndexForGroup(controlGroupInfo.ID) + 1;
+					Designer.RemoveGroupIfEmpty(byID.GroupNumber, -1);
+					byID.GroupNumber = parentID2;
+					AdjustVisibilityAndLockState(byID, parentID2);
+					Designer.AddControlAtIndex(byID, controlIndexInGroupForSurface3, parentID2, groupIndexInGroup2, refresh: true);
+					HandleComponentPropagationAfterDrop(screenInfo, screenIndex, byID, groupNumber);
+					return;
+				}
+				finally
+				{
+					disposable?.Dispose();
+				}
+			}
+		}
+		else
+		{
+			if (!(treeViewLeafItem?.Object is ControlInfo controlInfo))
+			{
+				return;
+			}
+			// A control inside a component instance's group cannot be grouped with another
+			// control, so "on" is treated as "above".
+			if (dropPosition == DropPosition.On && ComponentHelper.GetComponentInstanceForGroup(screenInfo, controlInfo.GroupNumber) != null)
+			{
+				dropPosition = DropPosition.Above;
+			}
+			if (dropPosition == DropPosition.Above)
+			{
+				if (byID.GroupNumber == controlInfo.GroupNumber)
+				{
+					int num3 = Designer.Model.CalculateGroupIndexForControl(byID);
+					int num4 = Designer.Model.CalculateGroupIndexForControl(controlInfo);
+					// Same no-op check as for groups: the control already sits directly after the
+					// target in the same group.
+					if (num3 > -1 && num4 > -1 && num3 == num4 + 1)
+					{
+						return;
+					}
+				}
+				disposable = App.UndoManager.BeginScopeWithGeneralCompositeAction(screenIndex, ResourcesHelper.GetValue("UndoManager_RearrangedControlInHierarchy_0", "#[ONSCREEN]#"));
+				try
+				{
+					Designer.RemoveControl(byID);
+					// Surface order and tree order run in opposite directions, so "above" in the
+					// tree is the target's surface index plus one.
+					int controlIndexInSurface = treeViewNodeItem2.CalculateControlIndexForSurface(controlInfo) + 1;
+					int groupNumber2 = controlInfo.GroupNumber;
+					int groupIndexInSurface = treeViewNodeItem2.CalculateGroupIndexForControl(controlInfo);
+					byID.GroupNumber = groupNumber2;
+					AdjustVisibilityAndLockState(byID, groupNumber2);
+					Designer.AddControlAtIndex(byID, controlIndexInSurface, groupNumber2, groupIndexInSurface, refresh: true);
+					HandleComponentPropagationAfterDrop(screenInfo, screenIndex, byID, groupNumber);
+					return;
+				}
+				finally
+				{
+					disposable?.Dispose();
+				}
+			}
+			if (dropPosition == DropPosition.On)
+			{
+				disposable = App.UndoManager.BeginScopeWithGeneralCompositeAction(screenIndex, ResourcesHelper.GetValue("UndoManager_RearrangedControlInHierarchy_0", "#[ONSCREEN]#"));
+				try
+				{
+					// Dropping on a control forms a new group from both controls; the helper does
+					// the removal and re-adding itself.
+					ControlGroupingHelper.GroupControlWithControl(Designer, treeViewNodeItem2, byID, controlInfo);
+					HandleComponentPropagationAfterDrop(screenInfo, screenIndex, byID, groupNumber);
+					return;
+				}
+				finally
+				{
+					disposable?.Dispose();
+				}
+			}
+			if (dropPosition == DropPosition.Below || dropPosition == DropPosition.BelowNode)
+			{
+				disposable = App.UndoManager.BeginScopeWithGeneralCompositeAction(screenIndex, ResourcesHelper.GetValue("UndoManager_RearrangedControlInHierarchy_0", "#[ONSCREEN]#"));
+				try
+				{
+					Designer.RemoveControl(byID);
+					int controlIndexInSurface2 = treeViewNodeItem2.CalculateControlIndexForSurface(controlInfo);
+					int groupNumber3 = controlInfo.GroupNumber;
+					// "Below" keeps the target's surface index and places the control one step
+					// later in the group order.
+					int groupIndexInSurface2 = treeViewNodeItem2.CalculateGroupIndexForControl(controlInfo) + 1;
+					byID.GroupNumber = groupNumber3;
+					AdjustVisibilityAndLockState(byID, groupNumber3);
+					Designer.AddControlAtIndex(byID, controlIndexInSurface2, groupNumber3, groupIndexInSurface2, refresh: true);
+					HandleComponentPropagationAfterDrop(screenInfo, screenIndex, byID, groupNumber);
+					return;
+				}
+				finally
+				{
+					disposable?.Dispose();
+				}
+			}
+		}
+	}
+
+	/// <summary>
+	/// Handles z-order override marking and propagation after a BringToFront/SendToBack/BringForward/SendBackwards operation.
+	/// </summary>
+	private void HandleZOrderComponentPropagation(ControlInfo[] selectedControls, ControlGroupInfo[] selectedGroups)
+	{
+		// Only the first control or group that belongs to a component instance is handled; the
+		// method returns right after it. A non-master instance is only marked as overridden. A
+		// master instance pushes its new order to its copies.
+		if (Designer.Model is not ScreenInfo screenInfo) return;
+
+		// Mark affected controls/groups with HasZOrderOverride = true
+		foreach (ControlInfo ctrl in selectedControls)
+		{
+			if (ctrl.GroupNumber > 0)
+			{
+				ComponentInstanceInfo? instance = ComponentHelper.GetComponentInstanceForGroup(screenInfo, ctrl.GroupNumber);
+				if (instance != null)
+				{
+					if (!ComponentHelper.IsMasterInstance(instance))
+					{
+						instance.HasZOrderOverride = true;
+					}
+					else
+					{
+						ComponentDefinitionInfo? def = ComponentHelper.GetDefinition(instance);
+						if (def != null)
+						{
+							List<(string ComponentId, int ScreenIndex, List<(string ControlId, int ZIndexOverride)> Changes)> changes = ComponentHelper.PropagateZOrderChange(def);
+							if (changes.Count > 0)
+							{
+								// The propagation is recorded as its own undo action, and only
+								// when some copy actually changed.
+								App.UndoManager.Add(new ComponentZOrderPropagationAction(def.ComponentId, changes));
+								// Propagation changes the screen data; the surface panels of
+								// copies on the screen being edited still need their z-index
+								// updated.
+								SyncSurfaceZOrderForSlaves(def);
+							}
+						}
+					}
+					return; // Only need to process one
+				}
+			}
+		}
+
+		foreach (ControlGroupInfo grp in selectedGroups)
+		{
+			// The group's own instance is checked first and then its parent's, so a subgroup
+			// inside a component counts too.
+			ComponentInstanceInfo? instance = ComponentHelper.GetComponentInstanceForGroup(screenInfo, grp.ID)
+				?? ComponentHelper.GetComponentInstanceForGroup(screenInfo, grp.ParentID);
+			if (instance != null)
+			{
+				if (!ComponentHelper.IsMasterInstance(instance))
+				{
+					instance.HasZOrderOverride = true;
+				}
+				else
+				{
+					ComponentDefinitionInfo? def = ComponentHelper.GetDefinition(instance);
+					if (def != null)
+					{
+						List<(string ComponentId, int ScreenIndex, List<(string ControlId, int ZIndexOverride)> Changes)> changes = ComponentHelper.PropagateZOrderChange(def);
+						if (changes.Count > 0)
+						{
+							App.UndoManager.Add(new ComponentZOrderPropagationAction(def.ComponentId, changes));
+							SyncSurfaceZOrderForSlaves(def);
+						}
+					}
+				}
+				return;
+			}
+		}
+	}
+
+	/// <summary>
+	/// Syncs the panel z-index of slave controls displayed on the current surface with their position in the screen's control list.
+	/// </summary>
+	private void SyncSurfaceZOrderForSlaves(ComponentDefinitionInfo definition)
+	{
+		if (!(Designer?.Model is ScreenInfo currentScreen)) return;
+		if (Core.ObdenixProject.Package == null) return;
+
+		int currentIdx = ViewModel.CurrentScreenIndex;
+		foreach (ComponentInstanceInfo instance in ComponentHelper.GetInstances(definition.ComponentId))
+		{
+			// The master already shows the new order, so only the copies on the current screen are
+			// updated.
+			if (instance.InstanceId == definition.MasterInstanceId) continue;
+			if (instance.ScreenIndex != currentIdx) continue;
+
+			foreach (string slaveControlId in instance.ControlIdMap.Values)
+			{
+				Controls.DesignerControl? ctrlWrapper = Designer.GetControlByID(slaveControlId);
+				if (ctrlWrapper == null) continue;
+
+				int zIndex = -1;
+				// The z-index is the control's position in the screen's control list. A control
+				// that is not in the list keeps its current z-index.
+				for (int i = 0; i < currentScreen.Controls.Count; i++)
+				{
+					if (currentScreen.Controls[i].ID == slaveControlId) { zIndex = i; break; }
+				}
+				if (zIndex >= 0)
+					System.Windows.Controls.Panel.SetZIndex(ctrlWrapper, zIndex);
+			}
+		}
+	}
+}

@@ -1,0 +1,17 @@
+using Obdenix.Designer.Core;
+
+namespace Obdenix.Designer.Scripting.Mocks
+{
+    // No [MockBlock] attribute here - this is passed as method parameter and not to be used as property in another block.
+    public class RightTappedRoutedEventArgsMock : RoutedEventArgsMock
+  { 
+        /// <summary>
+        /// Gets a value indicating whether this event was caused by an USB pointer (mouse) or a touch device
+        /// </summary>
+        public PointerDeviceTypeMock PointerDeviceType
+        {
+            // Getter only, so handlers read the device type but cannot change it.
+            get;
+        }
+    }
+}

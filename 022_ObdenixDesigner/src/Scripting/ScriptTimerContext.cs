@@ -1,0 +1,6 @@
+namespace Obdenix.Designer.Scripting
+{
+    internal class ScriptTimerContext
+    {
+    }
+}

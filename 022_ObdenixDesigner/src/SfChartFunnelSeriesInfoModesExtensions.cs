@@ -1,0 +1,19 @@
+using Obdenix.Designer.DataModels;
+using Syncfusion.UI.Xaml.Charts;
+
+namespace Obdenix.Designer
+{
+  internal static class SfChartFunnelSeriesInfoModesExtensions
+  {
+    /// <summary>
+    /// Only Linear maps to ValueIsHeight; every other value, including unknown ones, becomes
+    /// ValueIsWidth.
+    /// </summary>
+    public static ChartFunnelMode ToChartFunnelMode(this SfChartFunnelSeriesInfoModes value)
+      => value switch
+      {
+        SfChartFunnelSeriesInfoModes.Linear => ChartFunnelMode.ValueIsHeight,
+        _ => ChartFunnelMode.ValueIsWidth,
+      };
+  }
+}

@@ -1,0 +1,37 @@
+#region Using Directives
+
+using ActiproSoftware.Windows.Controls.SyntaxEditor.IntelliPrompt;
+using ActiproSoftware.Windows.Controls.SyntaxEditor.IntelliPrompt.Implementation;
+
+#endregion
+
+namespace Obdenix.Designer.SyntaxEditor
+{
+    /// <summary>
+    /// Completion item for Lua identifiers that passes text, image, description and auto-complete
+    /// text to CompletionItem. The parameterless constructor leaves these to be set through
+    /// properties.
+    /// </summary>
+    public class LuaIdentifierCompletionItem : CompletionItem
+    {
+        /// Initializes a new instance of the LuaIdentifierCompletionItem class.
+        public LuaIdentifierCompletionItem()
+        {
+        }
+
+
+        /// Initializes a new instance of the LuaIdentifierCompletionItem class.
+        public LuaIdentifierCompletionItem(string text, IImageSourceProvider imageSourceProvider, IContentProvider descriptionProvider)
+            : base(text, imageSourceProvider, descriptionProvider)
+        {
+        }
+
+
+        /// Initializes a new instance of the LuaIdentifierCompletionItem class.
+        public LuaIdentifierCompletionItem(string text, IImageSourceProvider imageSourceProvider, IContentProvider descriptionProvider,
+            string autoCompletePreText, string autoCompletePostText)
+            : base(text, imageSourceProvider, descriptionProvider, autoCompletePreText, autoCompletePostText)
+        {
+        }
+    }
+}

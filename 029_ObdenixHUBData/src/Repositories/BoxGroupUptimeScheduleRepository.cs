@@ -1,0 +1,30 @@
+using Microsoft.EntityFrameworkCore;
+using Obdenix.HUB.Data.Models;
+
+namespace Obdenix.HUB.Data.Repositories;
+
+public class BoxGroupUptimeScheduleRepository : Repository<BoxGroupUptimeSchedule>
+{
+    public BoxGroupUptimeScheduleRepository(ObdenixHubDataBaseContext context)
+        : base(context)
+    {
+    }
+
+    public async Task<BoxGroupUptimeSchedule> GetScheduleById(int id)
+    {
+        return await Context.BoxGroupUptimeSchedules.FirstOrDefaultAsync(s => s.BoxGroupUptimeScheduleId == id);
+    }
+    public async Task<BoxGroupUptimeSchedule> GetScheduleByBoxGroupId(int id)
+    {
+        return await Context.BoxGroupUptimeSchedules.FirstOrDefaultAsync(s => s.BoxGroupId == id);
+    }
+    /// <summary>
+    /// Removal is only staged until SaveChanges. If no schedule has this id, schedule is null and
+    /// Remove receives null.
+    /// </summary>
+    public async Task RemoveScheduleById(int id)
+    {
+        var schedule = await Context.BoxGroupUptimeSchedules.FirstOrDefaultAsync(s => s.BoxGroupUptimeScheduleId == id);
+        Context.BoxGroupUptimeSchedules.Remove(schedule);
+    }
+}

@@ -1,0 +1,11 @@
+using Obdenix.HUB.Data.Models;
+
+namespace Obdenix.HUB.Data.Repositories
+{
+    /// <summary>
+    /// Repository contract for MCP OAuth tokens, adding nothing beyond the generic operations.
+    /// </summary>
+    public interface IMcpOauthTokenRepository : IRepository<McpOauthToken>
+    {
+    }
+}

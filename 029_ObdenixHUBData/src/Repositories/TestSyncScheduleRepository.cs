@@ -1,0 +1,17 @@
+using Microsoft.EntityFrameworkCore;
+using Obdenix.HUB.Common.Enums.System;
+using Obdenix.HUB.Data.Models;
+
+namespace Obdenix.HUB.Data.Repositories
+{
+    /// <summary>
+    /// Schedule repository with no members beyond the inherited base operations.
+    /// </summary>
+    public class TestSyncScheduleRepository : Repository<TestSyncSchedule>
+    {
+        public TestSyncScheduleRepository(ObdenixHubDataBaseContext context) : base(context)
+        {
+            
+        }
+    }
+}

@@ -1,0 +1,17 @@
+using Microsoft.EntityFrameworkCore;
+using Obdenix.HUB.Common.Enums.System;
+using Obdenix.HUB.Data.Models;
+
+namespace Obdenix.HUB.Data.Repositories
+{
+    /// <summary>
+    /// User group repository relying entirely on the inherited base operations.
+    /// </summary>
+    public class TestSyncUserGroupRepository : Repository<TestSyncUserGroup>
+    {
+        public TestSyncUserGroupRepository(ObdenixHubDataBaseContext context) : base(context)
+        {
+            
+        }
+    }
+}

@@ -1,0 +1,52 @@
+using Obdenix.Common.Core.Core;
+using Obdenix.HUB.RuntimeWrapper.Core;
+using System;
+using System.Linq;
+
+namespace Obdenix.HUB.RuntimeWrapper.Helpers
+{
+    /// <summary>
+    /// Maps app-data URIs to Windows paths. Text matching neither scheme is returned unchanged.
+    /// </summary>
+    static class UriSchemeHelper
+    {
+        public static string ConvertPbmxDataSchemeToLocalFolder(string text, string obdeNixID)
+        {
+            if (string.IsNullOrEmpty(RuntimeApplicationData.FlowFolder))
+            {
+                var localStatePath = FolderPaths.ObdenixLocalStatePath;
+
+                var converted = text;
+                
+                if (text.Contains("ts-pbmxdata"))
+                {
+                    converted = text.Replace("ts-pbmxdata://", localStatePath + "/Obdenixs/" + obdeNixID + "/").Replace('/', '\\');
+                }
+                else if (text.Contains("ms-appdata:///Local/"))
+                {
+                    converted = text.Replace("ms-appdata:///Local", localStatePath ?? "").Replace('/', '\\');
+                }
+
+                return converted;
+            }
+            else
+            {
+                var projectFolderPath = RuntimeApplicationData.FlowFolder;
+
+                var converted = text;
+                if (text.Contains("ts-pbmxdata"))
+                {
+                    // With a flow folder, the project ID is not added, because the folder is
+                    // already project-specific.
+                    converted = text.Replace("ts-pbmxdata://", projectFolderPath + "/").Replace('/', '\\');
+                }
+                else if (text.Contains("ms-appdata:///Local/"))
+                {
+                    converted = text.Replace("ms-appdata:///Local", projectFolderPath ?? "").Replace('/', '\\');
+                }
+
+                return converted;
+            }
+        }
+    }
+}

@@ -1,0 +1,78 @@
+using System;
+using System.Collections.Generic;
+using MoonSharp.Interpreter;
+using Obdenix.HUB.RuntimeWrapper.Core;
+using Obdenix.Runtime;
+
+namespace Obdenix.HUB.RuntimeWrapper.Scripting.Modules;
+
+[MoonSharpModule(Namespace = "__internal__")]
+internal class InternalModule
+{
+    public static void MoonSharpInit(Table globalTable, Table ioTable)
+    {
+    }
+
+    /// <summary>
+    /// Fills the function's declared parameters by position from the remaining arguments;
+    /// undeclared or missing ones stay null.
+    /// </summary>
+    [MoonSharpModuleMethod(Name = "__checkfuncparams__")]
+    public static DynValue CheckFuncParams(ScriptExecutionContext executionContext,
+        CallbackArguments args)
+    {
+        string functionName = args.AsType(0, "__checkfuncparams__", DataType.String).String;
+
+        // An unknown function name skips the check and returns nil without error.
+        FunctionScript? script = RuntimeApplicationData.FunctionScriptCollection[functionName];
+
+        if (script is not null)
+        {
+            List<string> parameterNames = new();
+            Dictionary<string, object?> parameterDictionary = new();
+
+            foreach (FunctionScriptParameter parameter in script.Parameters)
+            {
+                parameterNames.Add(parameter.ParameterName);
+                // Add throws if two parameters share a name.
+                parameterDictionary.Add(parameter.ParameterName, null);
+            }
+
+            if (args.Count > 1)
+            {
+                for (int i = 1; i < args.Count; i++)
+                {
+                    object? parameterValue = args[i].ToObject();
+
+                    // Maps argument i to the declared parameter at i - 1; passing more arguments
+                    // than declared parameters throws ArgumentOutOfRangeException.
+                    parameterDictionary[parameterNames[i - 1]] = parameterValue;
+                }
+            }
+
+            if (!script.CheckFunctionParameters(parameterDictionary, out string errorMessage))
+            {
+                // The function name is appended so the script error shows which call failed.
+                throw new Exception(errorMessage + $" [Function={functionName}]");
+            }
+        }
+
+        return DynValue.Nil;
+    }
+
+    [MoonSharpModuleMethod(Name = "__checkflowtriggers__")]
+    public static DynValue CheckFlowTriggers(ScriptExecutionContext executionContext,
+        CallbackArguments args)
+    {
+        string functionName = args.AsType(0, "__checkflowtriggers__", DataType.String).String;
+
+        // An unknown function name starts no flows.
+        FunctionScript? script = RuntimeApplicationData.FunctionScriptCollection[functionName];
+        if (script is not null)
+        {
+            RuntimeApplication.Current.FlowManager.StartFlowsTriggeredByFunction(script.Name);
+        }
+
+        return DynValue.Nil;
+    }
+}

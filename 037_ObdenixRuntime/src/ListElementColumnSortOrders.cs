@@ -1,0 +1,11 @@
+namespace Obdenix.Runtime
+{
+    /// <summary>
+    /// Sort direction of a list column.
+    /// </summary>
+    public enum ListElementColumnSortOrders
+    {
+        Ascending,
+        Descending,
+    }
+}

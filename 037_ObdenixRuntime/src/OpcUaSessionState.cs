@@ -1,0 +1,11 @@
+namespace Obdenix.Runtime
+{
+    public enum OpcUaSessionState
+    {
+        /// <summary>
+        /// Whether an OPC UA session is open.
+        /// </summary>
+        SessionClosed,
+        SessionEstablished
+    }
+}

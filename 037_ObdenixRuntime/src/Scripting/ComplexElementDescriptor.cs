@@ -1,0 +1,72 @@
+using MoonSharp.Interpreter;
+using MoonSharp.Interpreter.Interop.BasicDescriptors;
+using MoonSharp.Interpreter.Interop.StandardDescriptors.HardwiredDescriptors;
+using System;
+
+namespace Obdenix.Runtime.Scripting
+{
+    public abstract class ComplexElementDescriptor<TElement, TUserData> : HardwiredMemberDescriptor where TElement : DataElement where TUserData : DynamicUserData<TElement> 
+    {
+        protected TUserData UserData { get; set; }
+
+        public ComplexElementDescriptor(string name) : this(name, false)
+        {
+        }
+
+        /// <summary>
+        /// Members are always readable; they are writable only when isReadOnly is false.
+        /// </summary>
+        public ComplexElementDescriptor(string name, bool isReadOnly) 
+            : base(typeof(TUserData), name, false, isReadOnly ? MemberDescriptorAccess.CanRead : MemberDescriptorAccess.CanRead | MemberDescriptorAccess.CanWrite)
+        {
+        }
+
+        protected override object GetValueImpl(Script script, object obj)
+        {
+            if (obj is IDataElementProvider provider && provider.GetElement(Name) is TElement element)
+            {
+                // One user data object is created per descriptor and then rebound to each new
+                // element, so a value read earlier changes when the member is read again.
+                if (UserData == null)
+                {
+                    UserData = (TUserData)Activator.CreateInstance(typeof(TUserData), element)!;
+                }
+                else
+                {
+                    UserData.SetValue(element);
+                }
+                UserData.Parent = obj as DynamicUserData;
+
+                return UserData;
+            }
+
+            // Returns nil to the script when the object has no element of this name and type.
+            return null;
+        }
+
+        protected override void SetValueImpl(Script script, object obj, object value)
+        {
+            if (value == null)
+            {
+                throw new ScriptRuntimeException("Nil value is not valid for data element '" + Name + "'.");
+            }
+
+            // The type must match exactly; subclasses of TUserData are rejected.
+            if (value.GetType() != typeof(TUserData))
+            {
+                throw new ScriptRuntimeException("Type of value is not valid for data element '" + Name + "'.");
+            }
+
+            (obj as IDataElementProvider).RunIfNotNull(p =>
+            {
+                // A copy is stored under this member's name, so the source element keeps its own
+                // name and later changes to it do not reach this one.
+                TElement element = (TElement)((TUserData)value).Value.Copy();
+                element.Name = Name;
+                p.AddOrUpdateElement(element);
+            });
+        }
+
+
+    }
+}

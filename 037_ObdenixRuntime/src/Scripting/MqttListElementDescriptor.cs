@@ -1,0 +1,21 @@
+using Obdenix.Common.Settings;
+using Obdenix.Runtime.ConnectionManager;
+using Obdenix.Runtime.Refresh;
+
+namespace Obdenix.Runtime.Scripting;
+
+/// <summary>
+/// Registers the MQTT list element type with its script wrapper; it is writable by default.
+/// </summary>
+public class MqttListElementDescriptor : ConnectionListElementDescriptor<MqttListElement, MqttListElementUserData>
+{
+    public MqttListElementDescriptor(string name)
+        : this(name, false)
+    {
+    }
+
+    public MqttListElementDescriptor(string name, bool isReadOnly)
+        : base(name, isReadOnly)
+    {
+    }
+}

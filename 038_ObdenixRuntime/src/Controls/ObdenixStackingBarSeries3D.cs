@@ -1,0 +1,105 @@
+using System.Collections;
+using System.Windows.Input;
+using Syncfusion.UI.Xaml.Charts;
+
+namespace Obdenix.Runtime.Controls;
+
+/// <summary>
+/// StackingBarSeries is a graphical representation of stacking bars in which all the adjacent bars are stacked 
+/// together having data from a different dimension. 
+/// It is used to represent the composition with a comparison between categories.
+/// </summary>
+/// <remarks>
+/// <para>
+/// <see cref="ObdenixStackingBarSeries3D"/> is used to display stacking bars in <see cref="ObdenixChart"/>.
+/// </para>
+/// <para>
+/// Supports both <see cref="Series.ItemsSource"/> and series bindings.
+/// </para>
+///
+/// ## Bindings
+///
+/// The stacking bar series supports both `ItemsSource` and series `Bindings`.
+///
+/// ```xml
+/// <chart:SfChart>
+///     <chart:SfChart.PrimaryAxis>
+///         <chart:CategoryAxis/>
+///     </chart:SfChart.PrimaryAxis>
+///     <chart:SfChart.SecondaryAxis>
+///         <chart:NumericalAxis/>
+///     </chart:SfChart.SecondaryAxis>
+///     <chart:StackingBarSeries XBindingPath="Name" YBindingPath="Price" ItemsSource="{Binding data}"/>
+/// </chart:SfChart>
+/// ```
+///
+/// ```xml
+/// <chart:SfChart>
+///     <chart:SfChart.PrimaryAxis>
+///         <chart:CategoryAxis/>
+///     </chart:SfChart.PrimaryAxis>
+///     <chart:SfChart.SecondaryAxis>
+///         <chart:NumericalAxis/>
+///     </chart:SfChart.SecondaryAxis>
+///     <chart:StackingBarSeries ItemsSource="{Binding data}">
+///         <chart:StackingBarSeries.XBindingPath>Name</chart:StackingBarSeries.XBindingPath>
+///         <chart:StackingBarSeries.YBindingPath>Price</chart:StackingBarSeries.YBindingPath>
+///     </chart:StackingBarSeries>
+/// </chart:SfChart>
+/// ```
+/// # Tracking point
+///
+/// You can get the detailed information about a segment at the touched point. Use the `MouseMove` event of 
+/// <see cref="ObdenixChart"/> and the `GetDataPoint` method of <see cref="ChartSeries"/> to get the current data 
+/// point information of the series.
+///
+/// ```C#
+/// private void Chart_MouseMove(object sender, MouseEventArgs e)
+/// {
+///     // The GetDataPoint method provides information about the current pointer position .
+///    ChartPoint<Model,double,double> pointInfo = (sender as StackingBarSeries).GetDataPoint(e.GetPosition(Chart));
+/// }
+/// ```
+/// The data point holds the current Index, XValue, YValue and Position. The stacked series offers you the extra 
+/// **SegmentIndex** property to identify the current segment.
+///
+/// _**View sample in Obdenix - Design to get the `DataPonit` based on position.**_
+///
+/// ## See also
+///
+/// * See [Rounded Corner](https://help.syncfusion.com/wpf/cartesian-charts/series-elements/rounded-corner) how to obtain rounded corners to the segments of stacking bar series.
+/// * [Multiple Axes](https://help.syncfusion.com/wpf/cartesian-charts/axes/multi-axes) multiple axes in the chart.
+/// * [Stacking Bar Series](https://help.syncfusion.com/wpf/cartesian-charts/series/stacking-bar-series) - To know more about getting started with Stacking Bar Series.
+/// </remarks>
+/// <seealso cref="ObdenixStackingBarSeries" />
+/// <seealso cref="ObdenixChart" />
+public class ObdenixStackingBarSeries3D : StackingBarSeries3D, IObdenixChartSeries
+{
+    /// <summary>
+    /// A redirected special source returns early and is never passed to the base handler. Unlike
+    /// the 2D series, this series makes no call to handle other special sources.
+    /// </summary>
+    protected override void OnDataSourceChanged(IEnumerable oldValue, IEnumerable newValue)
+    {
+        if (this.MayRedirectBindingForSpecialSource(newValue))
+            return;
+        base.OnDataSourceChanged(oldValue, newValue);
+    }
+
+    /// <summary>
+    /// Empty override, so the base class's mouse-move handling never runs for this 3D series.
+    /// </summary>
+    protected override void OnMouseMove(MouseEventArgs e)
+    {
+    }
+
+    /// <summary>
+    /// Converts a special source into chart items and assigns them as ItemsSource. A failed
+    /// conversion, including null input, leaves the current ItemsSource in place.
+    /// </summary>
+    public void UpdateFromSpecialSource(IEnumerable? newValue)
+    {
+        if (this.TryConvertSpecialSource(newValue, out var newItemsSource))
+            ItemsSource = newItemsSource;
+    }
+}

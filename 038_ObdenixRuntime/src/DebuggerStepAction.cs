@@ -1,0 +1,13 @@
+namespace Obdenix.Runtime
+{
+    /// <summary>
+    /// Debugger message with no data beyond its ActionType.
+    /// </summary>
+    public class DebuggerStepAction : DebuggerActionBase
+    {
+        public DebuggerStepAction() : base ()
+        {
+
+        }
+    }
+}

@@ -1,0 +1,5 @@
+using Obdenix.Common;
+
+namespace Obdenix.Runtime
+{
+}

@@ -1,0 +1,10 @@
+namespace Obdenix.Runtime;
+
+internal class FolderManager : IFolderManager
+{
+    public string? GetProjectFolder(string? obdenixId = null)
+    {
+        // Null whenever FolderHelper yields no directory for the id.
+        return FolderHelper.GetObdenixFolder(obdenixId)?.FullName;
+    }
+}

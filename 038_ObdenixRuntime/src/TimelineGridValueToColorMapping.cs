@@ -1,0 +1,20 @@
+using System.Diagnostics;
+using System.Windows.Media;
+
+namespace Obdenix.Runtime
+{
+    [DebuggerDisplay("{DataValue} - {Color}")]
+    internal class TimelineGridValueToColorMapping
+    {
+        public string DataValue { get; set; }
+        public Color Color { get; set; }
+
+        /// <summary>
+        /// A mapping needs a non-blank data value; the color is not checked.
+        /// </summary>
+        public bool Validate()
+        {
+            return !DataValue.IsNullOrWhiteSpace();
+        }
+    }
+}

@@ -1,0 +1,41 @@
+using Microsoft.AspNetCore.Mvc;
+
+using Obdenix.HUB.BLL.Abstractions.Services;
+using Obdenix.HUB.Data.Common.Enums;
+using Obdenix.HUB.Web.Common.Attributes;
+using Obdenix.HUB.Web.Common.DTO;
+
+namespace Obdenix.HUB.Controllers
+{
+    public class BoxController : BaseApiAuthController
+    {
+        #region Services
+
+        private readonly IBoxService _boxService;
+        #endregion
+
+        #region Constructor
+
+        public BoxController(IBoxService boxService, IAuthSessionService session, ISecurityService security) : base(session, security)
+        {
+            _boxService = boxService;
+        }
+        #endregion
+
+        #region Methods
+
+        /// <summary>
+        /// POST basetext/GetBoxTypes  POST, no json in body return BOXTYPES
+        /// Gets box types.
+        /// </summary>
+        [HttpPost]
+        [HUBAuthorize([AccessRightEnum.Read, AccessRightEnum.Update], false)]
+        public async Task<ActionResult<ResponseResult>> GetBoxTypes()
+        {
+            var result = await _boxService.GetBoxTypesAsync();
+
+            return Json(result);
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace Obdenix.WebServer.Core.Attributes
+{
+    /// <summary>
+    /// Ein leeres Passwort ist erlaubt.
+    /// </summary>
+    public class AllowEmptyPasswordAttribute : Attribute
+    {
+    }
+}

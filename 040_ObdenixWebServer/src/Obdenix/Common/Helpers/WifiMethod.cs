@@ -1,0 +1,9 @@
+#nullable enable
+
+namespace Obdenix.Common.Helpers;
+
+public enum WifiMethod {
+    Default,
+    Enterprise,
+    Wps
+}

@@ -1,0 +1,13 @@
+using Obdenix.Common.Settings.Models.System;
+using PipeCommunication;
+
+namespace Obdenix.WebServer.Services;
+
+/// <summary>
+/// Pipe client for the management server.
+/// </summary>
+public class ManagementService : PipeClientService
+{
+	public ManagementService() : base("ManagementServerPipeName", "Management")
+	{ }
+}

@@ -19,7 +19,7 @@ namespace Obdenix.SlmpNet462
             await ConnectAsync(address, port).ConfigureAwait(false);
         }
 
-        public async Task<List<ushort>> SendRequestAsync(Request request, CancellationToken cancellationToken)
+        public async Task<List<ushort>> SendRequestAsync(Request request, CancellationToken cancellationToken = default)
         {
             // Sized for 32 bytes plus two per requested item, so 10 words need 52 bytes. A single
             // ReadAsync fills at most this much, and a reply split across TCP segments is read

@@ -1,4 +1,5 @@
 using Obdenix.Common.Win32;
+using Structs = Obdenix.Common.Win32.Structs;
 using System;
 using System.Diagnostics;
 using System.Runtime.InteropServices;

@@ -412,6 +412,9 @@ namespace Obdenix.Common.Logging
                 case LogPeriod.Yesterday:
                     dayStart = DateTime.Now.AddDays(-1).Date;
                     break;
+                case LogPeriod.LastMinute:
+                    dayStart = DateTime.Now.AddMinutes(-1);
+                    break;
             }
 
             // Covers the whole day up to 23:59:59; with LogPeriod.All both bounds stay null and no
@@ -428,7 +431,7 @@ namespace Obdenix.Common.Logging
                     // Each entry is stored as message, level and timestamp separated by "<!>";
                     // bare line breaks between entries are dropped.
                     var entryListTemp = sumFile.Split(new[] { "<!>" }, StringSplitOptions.None)
-                        .Where(s => s != "\r\n")
+                        .Where(s => s != "\r\n" && s != "\n")
                         .ToList();
                     if (entryListTemp.Count > 0 && string.IsNullOrWhiteSpace(entryListTemp[0]))
                     {

@@ -1,0 +1,9 @@
+namespace Obdenix.Common.Types
+{
+    public enum KeyboardLayout
+    {
+        None,
+        English,
+        German
+    }
+}

@@ -70,7 +70,10 @@ namespace Obdenix.ExtensionKit.Hosting
             _name = "PBEKP:" + Guid.NewGuid().ToString("N").ToUpper();
             // Manual reset keeps the event signalled, so both the worker's ready signal and
             // ReportFatalError release the wait below.
-            _readyEvent = new EventWaitHandle(false, EventResetMode.ManualReset, _name + ".Ready");
+            // Named events exist only on Windows; elsewhere a ready file stands in for the name.
+            _readyEvent = OperatingSystem.IsWindows()
+                ? new EventWaitHandle(false, EventResetMode.ManualReset, _name + ".Ready")
+                : ReadyFile.Watch(_name + ".Ready");
 
             // The pipe server is started before the worker so it exists when the worker tries to
             // connect.
@@ -146,12 +149,12 @@ namespace Obdenix.ExtensionKit.Hosting
         protected void StartProcess()
         {
             var directoryName = Path.GetDirectoryName(GetType().Assembly.Location);
-            var processFileName = Path.Combine(directoryName, @"Obdenix.ExtensionKit.Process64\Obdenix.ExtensionKit.Process64.exe");
+            var processFileName = Path.Combine(directoryName, ToLocalPath(@"Obdenix.ExtensionKit.Process64\Obdenix.ExtensionKit.Process64.exe"));
 
             if (!File.Exists(processFileName))
             {
                 // Fallback for a layout where the worker sits in a sibling folder one level up.
-                processFileName = Path.Combine(directoryName, @"..\Obdenix.ExtensionKit.Process64\Obdenix.ExtensionKit.Process64.exe");
+                processFileName = Path.Combine(directoryName, ToLocalPath(@"..\Obdenix.ExtensionKit.Process64\Obdenix.ExtensionKit.Process64.exe"));
 
                 if (!File.Exists(processFileName))
                 {
@@ -179,6 +182,14 @@ namespace Obdenix.ExtensionKit.Hosting
             {
                 throw new InvalidOperationException("Extension process has terminated unexpectedly.");
             }
+        }
+
+        /// <summary>
+        /// Outside Windows the path separator is '/' and the program has no ".exe".
+        /// </summary>
+        private static string ToLocalPath(string path)
+        {
+            return OperatingSystem.IsWindows() ? path : path.Replace('\\', '/')[..^".exe".Length];
         }
 
         /// <summary>

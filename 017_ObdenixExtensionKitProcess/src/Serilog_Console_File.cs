@@ -101,7 +101,7 @@ public class ExtensionSerilog : ExtensionLog
             // log-20240101.txt; only the five newest are kept, and shared lets several processes
             // append to the same file.
             logger = logger.WriteTo.File(
-               Constants.ObdenixCurrentUserLocalStateProcess64LogsFolder + "\\log-.txt",
+               Path.Combine(Constants.ObdenixCurrentUserLocalStateProcess64LogsFolder, "log-.txt"),
                 outputTemplate: "{Timestamp:yyyy-MM-dd HH:mm:ss.fff zzz} [{Level:u3}] ({ProcessID:5}) {Message:lj}{NewLine}{Exception}",
                 shared: true,
                 rollingInterval: RollingInterval.Day,

@@ -97,7 +97,10 @@ public class ExtensionHost : IExtensionHost, IServiceProvider, IAppHost
                 throw new InvalidOperationException($"Pipe '{_pipeName}' communication could not be established.");
 
             /* signal host is ready */
-            if (EventWaitHandle.TryOpenExisting(_pipeName + ".Ready", out var host))
+            // Named events exist only on Windows; elsewhere the host watches for a ready file.
+            if (!OperatingSystem.IsWindows())
+                ReadyFile.Set(_pipeName + ".Ready");
+            else if (EventWaitHandle.TryOpenExisting(_pipeName + ".Ready", out var host))
                 host.Set();
 
             /* wait until stopped or error */
@@ -349,11 +352,11 @@ public class ExtensionHost : IExtensionHost, IServiceProvider, IAppHost
             {
                 switch (commandMessage.ID)
                 {
-                    case (uint)ExtensionCommand.StopExtension:
+                    case CommandMessage.CommandID.UnloadExtension:
                         Stop();
                         return;
 
-                    case (uint)ExtensionCommand.UpdateElements:
+                    case CommandMessage.CommandID.SetElementNames:
                         if (_dataService != null)
                             _dataService.ElementNames = (commandMessage.Data ?? string.Empty).Split('|', StringSplitOptions.RemoveEmptyEntries);
                         return;

@@ -10,7 +10,7 @@ using Result_CustomListColumnCollection = Obdenix.ExtensionKit.Result<Obdenix.Ex
 using Result_CustomListExecuteReturnContext = Obdenix.ExtensionKit.Result<Obdenix.ExtensionKit.CustomListExecuteReturnContext>;
 using Result_CustomListFunctionDefinitionCollection = Obdenix.ExtensionKit.Result<Obdenix.ExtensionKit.CustomListFunctionDefinitionCollection>;
 using Result_CustomListObjectElementCollection = Obdenix.ExtensionKit.Result<Obdenix.ExtensionKit.CustomListObjectElementCollection>;
-using Result_ExtensionData = Obdenix.ExtensionKit.Result<Obdenix.ExtensionKit.ExtensionData>;
+using Result_ExtensionData = Obdenix.ExtensionKit.Result<Obdenix.ExtensionKit.Hosting.Core.ExtensionData>;
 using Result_T = Obdenix.ExtensionKit.Result<object>;
 
 namespace Obdenix.ExtensionKit.Hosting.Core

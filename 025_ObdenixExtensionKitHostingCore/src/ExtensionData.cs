@@ -1,6 +1,3 @@
-using Obdenix.ExtensionKit.Hosting.Core.HostConnection;
-using Obdenix.ExtensionKit.Hosting.Core.HostConnection.Json;
-using Obdenix.ExtensionKit.Hosting.Core.Utilities;
 using System.Collections.Generic;
 using System.Text.Json.Serialization;
 using System.Runtime.Serialization;

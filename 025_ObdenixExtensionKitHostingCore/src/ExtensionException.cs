@@ -1,5 +1,3 @@
-using Obdenix.ExtensionKit.Hosting.Core.HostConnection.Json;
-using Obdenix.ExtensionKit.Hosting.Core.Loader;
 using System;
 
 namespace Obdenix.ExtensionKit.Hosting.Core

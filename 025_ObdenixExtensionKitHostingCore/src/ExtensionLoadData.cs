@@ -1,5 +1,3 @@
-using Obdenix.ExtensionKit.Hosting.Core.HostConnection;
-using Obdenix.ExtensionKit.Hosting.Core.HostConnection.Json;
 using System.Text.Json.Serialization;
 using System.Runtime.Serialization;
 

@@ -144,7 +144,9 @@ public abstract class ExtensionPipeBase<T> : IDisposable where T : PipeStream
     {
         try
         {
-            this.PipeStream?.WaitForPipeDrain();
+            // Waiting for the drain is a Windows pipe call only.
+            if (OperatingSystem.IsWindows())
+                this.PipeStream?.WaitForPipeDrain();
         }
         finally
         {
@@ -493,7 +495,7 @@ public abstract class ExtensionPipeBase<T> : IDisposable where T : PipeStream
 
         // Read length of message.
         var stream = this.PipeStream;
-        _ = stream?.ReadAsync(dataLength, 0, dataLengthBytesCount)
+        _ = stream?.ReadFrameAsync(dataLength, dataLengthBytesCount)
             .ContinueWith(t =>
             {
                 if (t.IsFaulted || t.IsCanceled || t.Result == 0)
@@ -510,7 +512,7 @@ public abstract class ExtensionPipeBase<T> : IDisposable where T : PipeStream
                     var messageData = new byte[dataSize];
 
                     // Read the messageData.
-                    _ = this.PipeStream.ReadAsync(messageData, 0, dataSize)
+                    _ = this.PipeStream.ReadFrameAsync(messageData, dataSize)
                     .ContinueWith((t2) =>
                     {
                         if (t2.IsFaulted || t2.IsCanceled || t2.Result == 0)

@@ -9,7 +9,7 @@ using Result_CustomListColumnCollection = Obdenix.ExtensionKit.Result<Obdenix.Ex
 using Result_CustomListExecuteReturnContext = Obdenix.ExtensionKit.Result<Obdenix.ExtensionKit.CustomListExecuteReturnContext>;
 using Result_CustomListFunctionDefinitionCollection = Obdenix.ExtensionKit.Result<Obdenix.ExtensionKit.CustomListFunctionDefinitionCollection>;
 using Result_CustomListObjectElementCollection = Obdenix.ExtensionKit.Result<Obdenix.ExtensionKit.CustomListObjectElementCollection>;
-using Result_ExtensionData = Obdenix.ExtensionKit.Result<Obdenix.ExtensionKit.ExtensionData>;
+using Result_ExtensionData = Obdenix.ExtensionKit.Result<Obdenix.ExtensionKit.Hosting.Core.ExtensionData>;
 using Result_T = Obdenix.ExtensionKit.Result<object>;
 
 #pragma warning disable CA1416
@@ -29,8 +29,9 @@ namespace Obdenix.ExtensionKit.Hosting.Core
             : base(log, pipeName)
         {
             // Message mode keeps each written message as one unit on the pipe, so the reader gets
-            // whole messages rather than partial byte runs.
-            PipeStream = new NamedPipeServerStream(pipeName, PipeDirection.InOut, NamedPipeServerStream.MaxAllowedServerInstances, PipeTransmissionMode.Message, PipeOptions.Asynchronous);
+            // whole messages rather than partial byte runs. Only Windows has message mode; elsewhere
+            // the pipe carries bytes and the length prefix alone frames each message.
+            PipeStream = new NamedPipeServerStream(pipeName, PipeDirection.InOut, NamedPipeServerStream.MaxAllowedServerInstances, OperatingSystem.IsWindows() ? PipeTransmissionMode.Message : PipeTransmissionMode.Byte, PipeOptions.Asynchronous);
 
             // connect (async)
             PipeStream.BeginWaitForConnection(OnConnected, null);

@@ -1,5 +1,5 @@
 using Result = Obdenix.ExtensionKit.Result;
-using Result_ExtensionData = Obdenix.ExtensionKit.Result<Obdenix.ExtensionKit.ExtensionData>;
+using Result_ExtensionData = Obdenix.ExtensionKit.Result<Obdenix.ExtensionKit.Hosting.Core.ExtensionData>;
 
 namespace Obdenix.ExtensionKit.Hosting.Core
 {

@@ -1,0 +1,61 @@
+using Obdenix.ExtensionKit;
+using Obdenix.ExtensionKit.Hosting;
+using Xunit;
+
+namespace ExtensionKit.Tests;
+
+public class ExtensionKitRuleTests
+{
+    private sealed class PasswordList : CustomListBase
+    {
+        public string SeenPassword { get; private set; }
+
+        protected override CustomListDefinition GetDefinitionOverride() => new()
+        {
+            ID = "P",
+            PropertyInputDefaults = { new CustomListPropertyDefinition { Name = "Password", TypeDefinition = TypeDefinition.String.With(masked: true) } },
+        };
+
+        protected override CustomListColumnCollection GetColumnsOverride(CustomListData data) => [];
+
+        protected override CustomListObjectElementCollection GetItemsOverride(CustomListData data)
+        {
+            SeenPassword = data.Properties["Password"];
+            return [];
+        }
+    }
+
+    [Fact]
+    public void A_masked_property_reaches_the_list_unmasked()
+    {
+        var list = new PasswordList();
+        list.GetDefinition();
+
+        var result = list.GetItems(new CustomListData { Properties = { { "Password", PropertyHelper.Encode("sécret") } } });
+
+        Assert.True(result.Succeeded());
+        Assert.Equal("sécret", list.SeenPassword);
+    }
+
+    [Fact]
+    public void A_catalog_in_the_old_namespace_is_read()
+    {
+        var folder = Directory.CreateTempSubdirectory().FullName;
+        File.WriteAllText(Path.Combine(folder, "Extensions.xml"), $"""
+            <ExtensionCatalog xmlns="{ExtensionCatalog.OldExtensionNamespace}">
+              <Extensions><Extension ID="Old" Path="Old.dll" Class="Old.Extension" /></Extensions>
+            </ExtensionCatalog>
+            """);
+
+        try
+        {
+            var entry = Assert.Single(new ExtensionCatalog(folder).ReadExtensionsFromFile());
+
+            Assert.Equal(("Old", "Old.dll", "Old.Extension"), (entry.ID, entry.Path, entry.Class));
+        }
+        finally
+        {
+            Directory.Delete(folder, true);
+        }
+    }
+}

@@ -50,6 +50,12 @@ namespace Obdenix.Uninstaller {
             }
         }
 
+        /// <summary>Product version from the embedded manifest.json.</summary>
+        public static global::System.String ProductVersion => SetupInfo.ProductVersion;
+
+        /// <summary>The user's answer to the data folder prompt, acted on once the uninstall is done.</summary>
+        public static bool RemoveDataFolder { get; set; }
+
         public static global::ZalveLix.Tasks.Models.ManifestInfo SetupInfo {
             get {
                 if (_setupInfo is null) {

@@ -222,11 +222,11 @@ namespace Obdenix.Runtime.UiSetup.Services
             setupBuilder
                 .StopService(ManagementServiceName, 30)
                 .RemoveService(ManagementServiceName)
-                .KillProcess(ManagementServiceName, killChildren: true, waitForExitSeconds: 10)
+                .KillProcess(ManagementServiceName, waitForExit: true, timeoutSeconds: 10)
                 .StopService(WebServerServiceName, 30)
                 .RemoveService(WebServerServiceName)
-                .KillProcess(WebServerServiceName, killChildren: true, waitForExitSeconds: 10)
-                .KillProcess("Obdenix.Runtime.Wpf", killChildren: true, waitForExitSeconds: 10);
+                .KillProcess(WebServerServiceName, waitForExit: true, timeoutSeconds: 10)
+                .KillProcess("Obdenix.Runtime.Wpf", waitForExit: true, timeoutSeconds: 10);
 
             // Write recovery PowerShell script (deploys with each install/update)
             setupBuilder.WriteTextFile(@"C:\ProgramData\Obdenix\recovery.ps1", @"
@@ -437,7 +437,7 @@ Restart-Computer -Force
                 "$t = New-ScheduledTaskTrigger -AtStartup; " +
                 "$p = New-ScheduledTaskPrincipal -UserId 'SYSTEM' -RunLevel Highest; " +
                 "Register-ScheduledTask -TaskName 'ObdenixRecovery' -Action $a -Trigger $t -Principal $p -Force | Out-Null",
-                overwrite: true, timeout: 300, displayName: "Registering recovery task");
+                waitForExit: true, timeoutSeconds: 300, displayName: "Registering recovery task");
 
             // Pre-flight: only create the rename-style backup (ManagementService_backup,
             // WebServer_backup, Runtime_backup) when the install drive has enough free
@@ -450,9 +450,9 @@ Restart-Computer -Force
             {
                 LogService.Log("Backup strategy: rename old install dirs to *_backup (rollback available).");
                 setupBuilder
-                    .RenameDirectory(@"{OldInstallPath}\ManagementService", @"{OldInstallPath}\ManagementService_backup", overwrite: true)
-                    .RenameDirectory(@"{OldInstallPath}\WebServer", @"{OldInstallPath}\WebServer_backup", overwrite: true)
-                    .RenameDirectory(@"{OldInstallPath}\Runtime", @"{OldInstallPath}\Runtime_backup", overwrite: true);
+                    .RenameDirectory(@"{OldInstallPath}\ManagementService", @"{OldInstallPath}\ManagementService_backup", continueOnFailure: true)
+                    .RenameDirectory(@"{OldInstallPath}\WebServer", @"{OldInstallPath}\WebServer_backup", continueOnFailure: true)
+                    .RenameDirectory(@"{OldInstallPath}\Runtime", @"{OldInstallPath}\Runtime_backup", continueOnFailure: true);
             }
             else
             {
@@ -544,7 +544,7 @@ Restart-Computer -Force
                 "if ($null -eq $node) { $node = $settings.AppendChild($xml.CreateElement('Setting')); " +
                 "$attr = $xml.CreateAttribute('Name'); $attr.Value = $name; $node.Attributes.Append($attr) | Out-Null }; " +
                 "$node.InnerText = $desired; $xml.Save($path)",
-                overwrite: true, timeout: 300, displayName: "Configuring WebServer");
+                waitForExit: true, timeoutSeconds: 300, displayName: "Configuring WebServer");
 
 
             // Copy role/user config files
@@ -560,22 +560,22 @@ Restart-Computer -Force
             // further installation work.
             setupBuilder.InstallService(ManagementServiceName, "Obdenix ManagementService",
                     @"{InstallPath}\ManagementService\Obdenix.ManagementService.exe",
-                    startupType: ServiceStartType.Automatic)
+                    startType: ServiceStartType.Auto)
                 .SetServiceFailure(ManagementServiceName,
-                    resetPeriodSeconds: 0,
-                    firstFailureAction: ServiceFailureAction.Restart,
-                    secondFailureAction: ServiceFailureAction.Restart,
-                    thirdFailureAction: ServiceFailureAction.Restart)
+                    resetPeriod: 0,
+                    action1: ServiceFailureAction.Restart,
+                    action2: ServiceFailureAction.Restart,
+                    action3: ServiceFailureAction.Restart)
                 .WriteRegistryKey(@"{HKLM}\SYSTEM\CurrentControlSet\Services\Obdenix.ManagementService", @"Start", "2", RegistryValueKind.DWord);
 
             setupBuilder.InstallService(WebServerServiceName, "Obdenix WebServer",
                     @"{InstallPath}\WebServer\Obdenix.WebServer.exe",
-                    startupType: ServiceStartType.Automatic)
+                    startType: ServiceStartType.Auto)
                 .SetServiceFailure(WebServerServiceName,
-                    resetPeriodSeconds: 0,
-                    firstFailureAction: ServiceFailureAction.Restart,
-                    secondFailureAction: ServiceFailureAction.Restart,
-                    thirdFailureAction: ServiceFailureAction.Restart)
+                    resetPeriod: 0,
+                    action1: ServiceFailureAction.Restart,
+                    action2: ServiceFailureAction.Restart,
+                    action3: ServiceFailureAction.Restart)
                 .WriteRegistryKey(@"{HKLM}\SYSTEM\CurrentControlSet\Services\Obdenix.WebServer", @"Start", "2", RegistryValueKind.DWord);
 
             // Add certificates
@@ -589,22 +589,22 @@ Restart-Computer -Force
             // Firewall rules
             setupBuilder
                 .ExecutePowerShell("$r = Get-NetFirewallRule -DisplayName 'Obdenix Runtime 40404' 2> $null; if (-Not $r) {netsh advfirewall firewall add rule name='Obdenix Runtime 40404' dir=in action=allow protocol=TCP localport=40404}",
-                    overwrite: true, timeout: 300, displayName: "Configuring firewall rule (port 40404)")
+                    waitForExit: true, timeoutSeconds: 300, displayName: "Configuring firewall rule (port 40404)")
                 .ExecutePowerShell("$r = Get-NetFirewallRule -DisplayName 'Obdenix Runtime 40405' 2> $null; if (-Not $r) {netsh advfirewall firewall add rule name='Obdenix Runtime 40405' dir=in action=allow protocol=TCP localport=40405}",
-                    overwrite: true, timeout: 300, displayName: "Configuring firewall rule (port 40405)")
+                    waitForExit: true, timeoutSeconds: 300, displayName: "Configuring firewall rule (port 40405)")
                 .ExecutePowerShell("$r = Get-NetFirewallRule -DisplayName 'Obdenix Runtime 40408' 2> $null; if (-Not $r) {netsh advfirewall firewall add rule name='Obdenix Runtime 40408' dir=in action=allow protocol=TCP localport=40408}",
-                    overwrite: true, timeout: 300, displayName: "Configuring firewall rule (port 40408)")
+                    waitForExit: true, timeoutSeconds: 300, displayName: "Configuring firewall rule (port 40408)")
                 .ExecutePowerShell("$r = Get-NetFirewallRule -DisplayName 'Obdenix Runtime 40409' 2> $null; if (-Not $r) {netsh advfirewall firewall add rule name='Obdenix Runtime 40409' dir=in action=allow protocol=TCP localport=40409}",
-                    overwrite: true, timeout: 300, displayName: "Configuring firewall rule (port 40409)")
+                    waitForExit: true, timeoutSeconds: 300, displayName: "Configuring firewall rule (port 40409)")
                 .ExecutePowerShell("$r = Get-NetFirewallRule -DisplayName 'Obdenix Runtime 40410' 2> $null; if (-Not $r) {netsh advfirewall firewall add rule name='Obdenix Runtime 40410' dir=in action=allow protocol=TCP localport=40410}",
-                    overwrite: true, timeout: 300, displayName: "Configuring firewall rule (port 40410)")
+                    waitForExit: true, timeoutSeconds: 300, displayName: "Configuring firewall rule (port 40410)")
                 .ExecutePowerShell("$r = Get-NetFirewallRule -DisplayName 'Obdenix Runtime 48898' 2> $null; if (-Not $r) {netsh advfirewall firewall add rule name='Obdenix Runtime 48898' dir=in action=allow protocol=TCP localport=48898}",
-                    overwrite: true, timeout: 300, displayName: "Configuring firewall rule (port 48898)");
+                    waitForExit: true, timeoutSeconds: 300, displayName: "Configuring firewall rule (port 48898)");
 
             // SMB signing
             setupBuilder.ExecutePowerShell(
                 "Set-SmbServerConfiguration -RequireSecuritySignature $true -Confirm:$false",
-                overwrite: true, timeout: 300, displayName: "Configuring SMB security");
+                waitForExit: true, timeoutSeconds: 300, displayName: "Configuring SMB security");
 
             // Update performance counters (lodctr /R)
             setupBuilder.ExecuteCommand("lodctr", "/R");
@@ -654,8 +654,8 @@ Restart-Computer -Force
             {
                 setupBuilder.ExecutePowerShell(
                     "Remove-ItemProperty -Path 'HKLM:\\Software\\Microsoft\\Windows\\CurrentVersion\\Run' -Name 'Obdenix Runtime' -ErrorAction SilentlyContinue",
-                    overwrite: true,
-                    timeout: 300,
+                    waitForExit: true,
+                    timeoutSeconds: 300,
                     displayName: "Removing autostart registry entry");
             }
 
@@ -672,11 +672,11 @@ Restart-Computer -Force
 
             // Uninstall tasks
             setupBuilder
-                .AddUninstallTask(new KillProcessTask("Obdenix.Runtime.Wpf", killChildren: true, waitForExitSeconds: 10))
-                .AddUninstallTask(new ExecutePowerShellTask("Remove-NetFirewallRule -DisplayName 'Obdenix Runtime 40404' -ErrorAction SilentlyContinue; Remove-NetFirewallRule -DisplayName 'Obdenix Runtime 40405' -ErrorAction SilentlyContinue; Remove-NetFirewallRule -DisplayName 'Obdenix Runtime 40408' -ErrorAction SilentlyContinue; Remove-NetFirewallRule -DisplayName 'Obdenix Runtime 40409' -ErrorAction SilentlyContinue; Remove-NetFirewallRule -DisplayName 'Obdenix Runtime 40410' -ErrorAction SilentlyContinue; Remove-NetFirewallRule -DisplayName 'Obdenix Runtime 48898' -ErrorAction SilentlyContinue", overwrite: true, timeout: 300) { DisplayName = "Removing firewall rules" });
+                .AddUninstallTask(new KillProcessTask("Obdenix.Runtime.Wpf", waitForExit: true, timeoutSeconds: 10))
+                .AddUninstallTask(new ExecutePowerShellTask("Remove-NetFirewallRule -DisplayName 'Obdenix Runtime 40404' -ErrorAction SilentlyContinue; Remove-NetFirewallRule -DisplayName 'Obdenix Runtime 40405' -ErrorAction SilentlyContinue; Remove-NetFirewallRule -DisplayName 'Obdenix Runtime 40408' -ErrorAction SilentlyContinue; Remove-NetFirewallRule -DisplayName 'Obdenix Runtime 40409' -ErrorAction SilentlyContinue; Remove-NetFirewallRule -DisplayName 'Obdenix Runtime 40410' -ErrorAction SilentlyContinue; Remove-NetFirewallRule -DisplayName 'Obdenix Runtime 48898' -ErrorAction SilentlyContinue", waitForExit: true, timeoutSeconds: 300) { DisplayName = "Removing firewall rules" });
 
             // Save uninstall manifest
-            setupBuilder.SaveUninstallManifest(@"{InstallPath}/Runtime/Uninstall/uninstall.json", "{ProductName}", "{VersionNumber}", "{InstallPath}", overwrite: true);
+            setupBuilder.SaveUninstallManifest(@"{InstallPath}/Runtime/Uninstall/uninstall.json", "{ProductName}", "{VersionNumber}", "{InstallPath}", deleteInstallDirectory: true);
 
             // Cleanup of old backups and the recovery task: if a version-check reboot is
             // expected on the ManagementService start, it runs before the services are
@@ -692,7 +692,7 @@ Restart-Computer -Force
                 setupBuilder.ExecutePowerShell(
                     "Unregister-ScheduledTask -TaskName 'ObdenixRecovery' -Confirm:$false -ErrorAction SilentlyContinue; " +
                     @"Remove-Item 'C:\ProgramData\Obdenix\recovery.ps1' -Force -ErrorAction SilentlyContinue",
-                    overwrite: true, timeout: 300, displayName: "Cleaning up recovery task");
+                    waitForExit: true, timeoutSeconds: 300, displayName: "Cleaning up recovery task");
             }
 
             // Start services (deferred from earlier so they're the last mutation).
@@ -708,7 +708,7 @@ Restart-Computer -Force
                 setupBuilder.ExecutePowerShell(
                     "Unregister-ScheduledTask -TaskName 'ObdenixRecovery' -Confirm:$false -ErrorAction SilentlyContinue; " +
                     @"Remove-Item 'C:\ProgramData\Obdenix\recovery.ps1' -Force -ErrorAction SilentlyContinue",
-                    overwrite: true, timeout: 300, displayName: "Cleaning up recovery task");
+                    waitForExit: true, timeoutSeconds: 300, displayName: "Cleaning up recovery task");
             }
 
             return setupBuilder;
@@ -750,11 +750,11 @@ Restart-Computer -Force
             setupBuilder
                 .StopService(ManagementServiceName, 30)
                 .RemoveService(ManagementServiceName)
-                .KillProcess(ManagementServiceName, killChildren: true, waitForExitSeconds: 10)
+                .KillProcess(ManagementServiceName, waitForExit: true, timeoutSeconds: 10)
                 .StopService(WebServerServiceName, 30)
                 .RemoveService(WebServerServiceName)
-                .KillProcess(WebServerServiceName, killChildren: true, waitForExitSeconds: 10)
-                .KillProcess("Obdenix.Runtime.Wpf", killChildren: true, waitForExitSeconds: 10);
+                .KillProcess(WebServerServiceName, waitForExit: true, timeoutSeconds: 10)
+                .KillProcess("Obdenix.Runtime.Wpf", waitForExit: true, timeoutSeconds: 10);
 
             // Delete new Runtime subdirectories
             setupBuilder
@@ -764,24 +764,24 @@ Restart-Computer -Force
 
             // Restore from backups
             setupBuilder
-                .RenameDirectory(@"{OldInstallPath}\ManagementService_backup", @"{OldInstallPath}\ManagementService", overwrite: false)
-                .RenameDirectory(@"{OldInstallPath}\WebServer_backup", @"{OldInstallPath}\WebServer", overwrite: false)
-                .RenameDirectory(@"{OldInstallPath}\Runtime_backup", @"{OldInstallPath}\Runtime", overwrite: false);
+                .RenameDirectory(@"{OldInstallPath}\ManagementService_backup", @"{OldInstallPath}\ManagementService", continueOnFailure: false)
+                .RenameDirectory(@"{OldInstallPath}\WebServer_backup", @"{OldInstallPath}\WebServer", continueOnFailure: false)
+                .RenameDirectory(@"{OldInstallPath}\Runtime_backup", @"{OldInstallPath}\Runtime", continueOnFailure: false);
 
             // Re-install services (using restored code)
             setupBuilder
                 .InstallService(ManagementServiceName, "Obdenix ManagementService",
                     @"{OldInstallPath}\ManagementService\Obdenix.ManagementService.exe",
-                    startupType: ServiceStartType.Automatic)
+                    startType: ServiceStartType.Auto)
                 .InstallService(WebServerServiceName, "Obdenix WebServer",
                     @"{OldInstallPath}\WebServer\Obdenix.WebServer.exe",
-                    startupType: ServiceStartType.Automatic);
+                    startType: ServiceStartType.Auto);
 
             // Cleanup: remove recovery task and script (rollback done)
             setupBuilder.ExecutePowerShell(
                 "Unregister-ScheduledTask -TaskName 'ObdenixRecovery' -Confirm:$false -ErrorAction SilentlyContinue; " +
                 @"Remove-Item 'C:\ProgramData\Obdenix\recovery.ps1' -Force -ErrorAction SilentlyContinue",
-                overwrite: true, timeout: 300, displayName: "Cleaning up recovery task");
+                waitForExit: true, timeoutSeconds: 300, displayName: "Cleaning up recovery task");
 
             // Start services last (same as normal install)
             setupBuilder.StartService(ManagementServiceName, 30);

@@ -24,8 +24,16 @@ namespace Obdenix.Uninstaller.Pages {
         /// Removal begins only once ProgressPage has loaded, not when this button is clicked.
         /// </summary>
         private void StartButton_Click(object sender, global::System.Windows.RoutedEventArgs e) {
-            this.NavigationService.Navigate(new ProgressPage());
+            global::System.Windows.Controls.Page next = null;
+            ChooseComponentsPage(ref next);
+            this.NavigationService.Navigate(next ?? new ProgressPage());
         }
+
+        /// <summary>
+        /// Sets the component selection page when the manifest lists components; built with the
+        /// component pages only.
+        /// </summary>
+        partial void ChooseComponentsPage(ref global::System.Windows.Controls.Page next);
     }
 }
 

@@ -10,11 +10,26 @@ namespace Obdenix.Uninstaller.Pages {
         private global::System.Threading.CancellationTokenSource _cancellationTokenSource;
         private global::ZalveLix.Tasks.Builders.SetupBuilder _uninstaller;
 
+        private global::ZalveLix.Tasks.Models.UninstallManifest _manifest;
+        private global::System.Collections.Generic.IReadOnlyList<string> _selectedComponentIds;
+
         public ProgressPage() {
             InitializeComponent();
             versionLabel.Content = "Version " + global::Obdenix.Uninstaller.App.SetupInfo.Version;
             this.Loaded += ProgressPage_Loaded;
         }
+
+        /// <summary>
+        /// Removes the manifest's tasks and those of the required and selected components.
+        /// </summary>
+        public ProgressPage(global::ZalveLix.Tasks.Models.UninstallManifest manifest,
+            global::System.Collections.Generic.IReadOnlyList<string> selectedComponentIds) : this() {
+            _manifest = manifest;
+            _selectedComponentIds = selectedComponentIds;
+        }
+
+        /// <summary>Runs after a component uninstall has finished, when the component pages are built.</summary>
+        partial void OnComponentsUninstalled();
 
         /// <summary>
         /// async void keeps the Loaded handler signature; RunUninstallAsync catches its own
@@ -40,8 +55,9 @@ namespace Obdenix.Uninstaller.Pages {
                     return;
                 }
 
-                _uninstaller = global::ZalveLix.Tasks.Builders.SetupBuilder
-                    .FromUninstallManifest(uninstallJsonPath);
+                _uninstaller = _manifest is null
+                    ? global::ZalveLix.Tasks.Builders.SetupBuilder.FromUninstallManifest(uninstallJsonPath)
+                    : global::ZalveLix.Tasks.Builders.SetupBuilder.FromUninstallManifest(_manifest, _selectedComponentIds);
 
                 if (_uninstaller is null) {
                     ShowError("Failed to load uninstall manifest.");
@@ -63,6 +79,8 @@ namespace Obdenix.Uninstaller.Pages {
                 // A cancelled token surfaces here as OperationCanceledException, which ends the
                 // app without an error box.
                 await _uninstaller.ExecuteAsync(progress, _cancellationTokenSource.Token);
+                if (_manifest is not null)
+                    OnComponentsUninstalled();
 
                 Dispatcher.Invoke(() => {
                     NavigationService.Navigate(new FinishedPage());

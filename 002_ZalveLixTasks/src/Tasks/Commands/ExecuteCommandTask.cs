@@ -70,7 +70,7 @@ public class ExecuteCommandTask : ISetupTask
         if (!string.IsNullOrEmpty(resolvedWorkingDir))
             startInfo.WorkingDirectory = resolvedWorkingDir;
 
-        using var process = Process.Start(startInfo);
+        using var process = System.Diagnostics.Process.Start(startInfo);
 
         if (process == null)
         {

@@ -42,7 +42,7 @@ public class ExecutePowerShellTask : ISetupTask
             CreateNoWindow = true
         };
 
-        using var process = Process.Start(startInfo);
+        using var process = System.Diagnostics.Process.Start(startInfo);
 
         if (process == null)
         {

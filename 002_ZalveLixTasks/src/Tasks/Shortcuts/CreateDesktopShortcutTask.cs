@@ -61,7 +61,7 @@ public class CreateDesktopShortcutTask : ISetupTask, IReversibleTask
         return Task.CompletedTask;
     }
 
-    private static void CreateShortcut(string shortcutPath, string targetPath, string workingDirectory, string? arguments, string? description, string? iconPath)
+    internal static void CreateShortcut(string shortcutPath, string targetPath, string workingDirectory, string? arguments, string? description, string? iconPath)
     {
         Type? shellType = Type.GetTypeFromProgID("WScript.Shell");
         if (shellType == null)

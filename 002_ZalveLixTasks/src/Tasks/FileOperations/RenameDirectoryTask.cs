@@ -1,0 +1,59 @@
+using ZalveLix.Tasks.Interfaces;
+using ZalveLix.Tasks.Models;
+
+namespace ZalveLix.Tasks.Tasks.FileOperations;
+
+/// <summary>
+/// Renames (moves) a directory. A missing source is nothing to do; an existing target is
+/// deleted first. With ContinueOnFailure a failed rename is reported and the setup goes on.
+/// </summary>
+public class RenameDirectoryTask : ISetupTask, IReversibleTask
+{
+    public string SourceDirectory { get; set; } = string.Empty;
+    public string TargetDirectory { get; set; } = string.Empty;
+    public bool ContinueOnFailure { get; set; }
+
+    private string? _renamedFrom;
+    private string? _renamedTo;
+
+    public RenameDirectoryTask() { }
+
+    public RenameDirectoryTask(string sourceDirectory, string targetDirectory, bool continueOnFailure = false)
+    {
+        SourceDirectory = sourceDirectory;
+        TargetDirectory = targetDirectory;
+        ContinueOnFailure = continueOnFailure;
+    }
+
+    public Task ExecuteAsync(ITaskContext context, IProgress<TaskProgress>? progress = null, CancellationToken cancellationToken = default)
+    {
+        string source = context.Resolve(SourceDirectory);
+        string target = context.Resolve(TargetDirectory);
+
+        if (!Directory.Exists(source))
+        {
+            progress?.Report(new TaskProgress { Message = $"Directory to rename does not exist: {source}" });
+            return Task.CompletedTask;
+        }
+
+        progress?.Report(new TaskProgress { Message = $"Renaming directory: {source} -> {target}" });
+        try
+        {
+            if (Directory.Exists(target))
+                DeleteDirectoryTask.DeleteTree(target);
+            Directory.Move(source, target);
+            _renamedFrom = source;
+            _renamedTo = target;
+        }
+        catch (Exception ex) when (ContinueOnFailure && ex is IOException or UnauthorizedAccessException)
+        {
+            progress?.Report(new TaskProgress { Message = $"Could not rename {source}: {ex.Message}. Continuing..." });
+        }
+
+        return Task.CompletedTask;
+    }
+
+    /// <summary>Moves the directory back, only after this task has moved it.</summary>
+    public ISetupTask? CreateReverseTask(ITaskContext context)
+        => _renamedFrom is null ? null : new RenameDirectoryTask(_renamedTo!, _renamedFrom, ContinueOnFailure);
+}

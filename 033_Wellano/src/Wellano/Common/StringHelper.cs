@@ -96,7 +96,7 @@ namespace Wellano.Common
             ParseHexString(hexString, bytes, bytesOffset, bytesCount);
         }
 
-        public static byte[]? ParseHexString(string? hexString)
+        public static byte[]? ParseHexString(this string? hexString)
         {
             if (hexString is null)
             {
@@ -203,7 +203,7 @@ namespace Wellano.Common
             return new string(hs);
         }
 
-        public static string? TrimEndSpace(string? value)
+        public static string? TrimEndSpace(this string? value)
         {
             if (string.IsNullOrEmpty(value))
             {
@@ -228,7 +228,7 @@ namespace Wellano.Common
         /// <summary>
         /// Maps null, empty and all-whitespace input to null.
         /// </summary>
-        public static string? TrimNull(string? value)
+        public static string? TrimNull(this string? value)
         {
             if (string.IsNullOrEmpty(value))
             {
@@ -240,7 +240,7 @@ namespace Wellano.Common
             return value.Length == 0 ? null : value;
         }
 
-        public static string? ToUpperTrimNull(string? value)
+        public static string? ToUpperTrimNull(this string? value)
         {
             if (string.IsNullOrEmpty(value))
             {
@@ -255,12 +255,12 @@ namespace Wellano.Common
         }
 
 
-        public static bool IsAsciiDigit(in char value)
+        public static bool IsAsciiDigit(this in char value)
         {
             return '0' <= value && value <= '9';
         }
 
-        public static int AsciiDigitToInt(in char value)
+        public static int AsciiDigitToInt(this in char value)
         {
             // Expects a digit checked by IsAsciiDigit; other characters give values outside 0 to
             // 9.
@@ -277,7 +277,7 @@ namespace Wellano.Common
             throw new ArgumentOutOfRangeException();
         }
 
-        public static string ToIso8601Duration(in TimeSpan timeSpanValue)
+        public static string ToIso8601Duration(this in TimeSpan timeSpanValue)
         {
             // Hours are the truncated total, so they can exceed 24 and may have more than two
             // digits: 1 day 2 h 3 min gives PT26H03M00.000S.

@@ -13,6 +13,8 @@ namespace Wellano.Ogc
 
         CircularString(in WellKnownSerializableList<T> points, in Srid? srid) : base(points, srid) { }
 
+        public CircularString() : this(new WellKnownSerializableList<T>(), null) { }
+
         public override Geometry<WellKnownSerializableList<T>> With(in WellKnownSerializableList<T> value, in Srid? maybeSrid) => new CircularString<T>(in value, in maybeSrid);
     }
 }

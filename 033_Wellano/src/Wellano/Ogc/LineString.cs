@@ -11,6 +11,8 @@ namespace Wellano.Ogc
         public override WkbGeometryType WkbGeometryType => WkbGeometryType.LineString;
         
         LineString(in WellKnownSerializableList<T> points, in Srid? srid) : base(points, srid) { }
+
+        public LineString() : this(new WellKnownSerializableList<T>(), null) { }
         
         public override Geometry<WellKnownSerializableList<T>> With(in WellKnownSerializableList<T> value,
             in Srid? maybeSrid) => new LineString<T>(value, maybeSrid);

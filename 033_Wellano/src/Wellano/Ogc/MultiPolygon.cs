@@ -13,10 +13,12 @@ namespace Wellano.Ogc
 
         MultiPolygon(in WellKnownSerializableList<Polygon<T>> items, in Srid? srid) : base(items, srid) { }
 
+        public MultiPolygon() : this(new WellKnownSerializableList<Polygon<T>>(), null) { }
+
         /// <summary>
         /// Builds a multi-polygon that has no coordinate-system id.
         /// </summary>
-        public MultiPolygon(in IEnumerable<Polygon<T>> value) : this(value, srid: null) { }
+        public MultiPolygon(in IEnumerable<Polygon<T>> value) : this(new WellKnownSerializableList<Polygon<T>>(value), srid: null) { }
 
         public override Geometry<WellKnownSerializableList<Polygon<T>>> With(in WellKnownSerializableList<Polygon<T>> value, in Srid? maybeSrid) => new MultiPolygon<T>(value, maybeSrid);
     }

@@ -13,6 +13,8 @@ namespace Wellano.Ogc
         Polygon(in WellKnownSerializableList<WellKnownSerializableList<T>> rings, in Srid? srid) : base(rings, srid)
         {
         }
+
+        public Polygon() : this(new WellKnownSerializableList<WellKnownSerializableList<T>>(), null) { }
         
         public override Geometry<WellKnownSerializableList<WellKnownSerializableList<T>>> With(
             in WellKnownSerializableList<WellKnownSerializableList<T>> value, in Srid? maybeSrid) =>

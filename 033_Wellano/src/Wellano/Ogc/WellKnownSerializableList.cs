@@ -22,6 +22,8 @@ namespace Wellano.Ogc
 
         public WellKnownSerializableList(in IEnumerable<T> items) => this.items = items;
 
+        public WellKnownSerializableList() : this(Array.Empty<T>()) { }
+
         public void AsText(in StringBuilder builder)
         {
             // Stays true until the first item is seen, so a list with no items prints EMPTY

@@ -4,14 +4,7 @@ using System.Collections.Generic;
 using ERPConnect;
 
 using Wellano.Common;
-using Wellano.Common.Collections;
-using Wellano.Common.Database.Metadata;
-using Wellano.Common.Diagnostics;
-using Wellano.Common.IO;
-using Wellano.Database;
-using Wellano.Extensions;
 using Wellano.Json;
-using Wellano.Sapiens.SAP.Scribe.Common;
 
 namespace Wellano.Extractors.Common
 {

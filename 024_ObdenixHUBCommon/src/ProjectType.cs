@@ -6,5 +6,13 @@ namespace Obdenix.HUB.Common;
 public enum ProjectType
 {
     Hub,
-    HubApi
+    HubApi,
+
+    // Other names the shared code uses for the same two hosts: the Hub runs the MQTT server, the
+    // named pipe server and the box connections.
+    HUB = Hub,
+    Box = Hub,
+    Host = Hub,
+    Obdenix = Hub,
+    PublicApi = HubApi
 }

@@ -58,7 +58,7 @@ namespace Obdenix.HUB.Data
         /// The property is named Version, the same as its entity type. Inside this class, Version
         /// in a type position still refers to the entity.
         /// </summary>
-        public virtual DbSet<Version> Version { get; set; }
+        public virtual DbSet<Models.Version> Version { get; set; }
         public virtual DbSet<VersionHistory> VersionHistory { get; set; }
         public virtual DbSet<UserPreference> UserPreferences { get; set; }
         public virtual DbSet<UserBoxGroupPreference> UserBoxGroupPreferences { get; set; }

@@ -7,5 +7,7 @@ public enum StartupFailureOutcome
 {
     Served,
     Recovered,
-    CouldNotServe
+    CouldNotServe,
+    Stopped,
+    Resolved = Recovered
 }

@@ -18,7 +18,7 @@ public static class LogHelper
     {
         // Only files whose creation date is after today minus five days are read, e.g. on the
         // 10th, files from the 6th onward.
-        var files = Directory.GetFiles(Path.GetDirectoryName(loggingPath) + "\\logs", "*.log", SearchOption.AllDirectories).Where(x => (new FileInfo(x).CreationTime.Date > DateTime.Today.Date.AddDays(-5)));
+        var files = Directory.GetFiles(Path.Combine(Path.GetDirectoryName(loggingPath), "logs"), "*.log", SearchOption.AllDirectories).Where(x => (new FileInfo(x).CreationTime.Date > DateTime.Today.Date.AddDays(-5)));
         var entries = new List<LogEntry>();
         DateTime? exportFrom = null;
         switch (logPeriod)
@@ -79,10 +79,10 @@ public static class LogHelper
                 {
                     "[DBG]" => LogLevel.Debug,
                     "[ERR]" => LogLevel.Error,
-                    "[FTL]" => LogLevel.Fatal,
+                    "[FTL]" => LogLevel.Critical,
                     "[INF]" => LogLevel.Info,
                     "[VRB]" => LogLevel.Verbose,
-                    "[WRN]" => LogLevel.Warn,
+                    "[WRN]" => LogLevel.Warning,
                     _ => entry.Level
                 };
 

@@ -10,7 +10,6 @@ using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Caching.Memory;
 using Obdenix.HUB.Common.Services;
 using Obdenix.HUB.Data.Common.Cache;
-using Obdenix.HUB.Data.Common.QueryOptions;
 using Obdenix.HUB.Data.Extensions;
 using Obdenix.HUB.Data.Models;
 

@@ -265,7 +265,7 @@ namespace Obdenix.HUB.Data.Repositories
         public Task<long> SumTotalActiveVersionSizeAsync()
         {
             return Entities
-                .Select(b => b.Size)
+                .Select(b => (long)b.Size)
                 .SumAsync();
         }
 
@@ -281,14 +281,14 @@ namespace Obdenix.HUB.Data.Repositories
             {
                 return Entities
                     .Where(b => (fullPaths.Any(p => b.Path.StartsWith(p)) || fullPaths.Contains(b.Path + b.Filename)) && b.IsDirectory == false)
-                    .Select(b => b.Size)
+                    .Select(b => (long)b.Size)
                     .SumAsync();
             }
 
             return Entities
                 .Where(b => (fullPaths.Any(p => b.Path.StartsWith(p))  || fullPaths.Contains(b.Path + b.Filename)) && b.IsDirectory == false)
                 .SelectMany(b => b.Versions)
-                .Select(v => v.Size)
+                .Select(v => (long)v.Size)
                 .SumAsync();
         }
 
@@ -313,7 +313,7 @@ namespace Obdenix.HUB.Data.Repositories
             return Entities
                 .Include(b => b.Versions)
                 .SelectMany(b => b.Versions)
-                .Select(v => v.Size)
+                .Select(v => (long)v.Size)
                 .SumAsync();
         }
     }

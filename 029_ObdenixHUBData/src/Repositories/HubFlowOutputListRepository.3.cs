@@ -7,9 +7,7 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 using Obdenix.HUB.Common.Resources;
 using Obdenix.HUB.Data.Common.Helpers;
-using Obdenix.HUB.Data.Contexts;
 using Obdenix.HUB.Data.Models;
-using Obdenix.HUB.Data.Repositories.Base;
 using Serilog;
 
 namespace Obdenix.HUB.Data.Repositories;
@@ -17,7 +15,7 @@ namespace Obdenix.HUB.Data.Repositories;
 public partial class HubFlowOutputListRepository : Repository<HubFlowOutputList>
 {
     public async Task<Tuple<DataTable, int, Dictionary<string, List<object>>>> GetHubFlowOutputListEntriesAsync(
-        string? userId, string? tableName, int pageIndex, int pageSize, 
+        int userId, string? tableName, int pageIndex, int pageSize, 
         string? filterParams, List<Tuple<string, bool>>? sortingParams)
     {
         var _table = new { tableName = tableName };

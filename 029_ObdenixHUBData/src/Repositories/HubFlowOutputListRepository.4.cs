@@ -12,7 +12,7 @@ using Obdenix.HUB.Data.Models;
 
 namespace Obdenix.HUB.Data.Repositories;
 
-public class HubFlowOutputListRepository : Repository<HubFlowOutputList>
+public partial class HubFlowOutputListRepository : Repository<HubFlowOutputList>
 {
     public async Task<Tuple<DataTable, int, Dictionary<string, List<object>>>> GetListData(string userGroupKey, string name,
       int? hubFlowOutputListId, VariableListFilterOptionModel filterOptionModel, 

@@ -1,4 +1,3 @@
-using Obdenix.HUB.Data.Common.Data;
 using Obdenix.HUB.Data.Common.Helpers;
 using Obdenix.HUB.Data.Common.Models;
 using Obdenix.HUB.Data.Models;
@@ -10,7 +9,6 @@ using System.Text;
 using System.Threading.Tasks;
 using Microsoft.Data.SqlClient;
 using Microsoft.EntityFrameworkCore;
-using Obdenix.HUB.Common.Database.Models;
 using Obdenix.HUB.Common.Resources;
 
 namespace Obdenix.HUB.Data.Repositories;
@@ -88,7 +86,7 @@ public partial class HubFlowOutputListRepository : Repository<HubFlowOutputList>
                 var match = group?.UserGroupHubFlowProjects
                                    .SelectMany(p => p.HubFlowProject?.HubFlows ?? Enumerable.Empty<HubFlow>())
                                    .SelectMany(f => f.HubFlowOutputLists ?? Enumerable.Empty<HubFlowOutputList>())
-                                   .FirstOrDefault(hfol => hfol.Name.Equals(name, StringComparison.InvariantCultureIgnoreCase));
+                                   .FirstOrDefault(hfol => hfol.DataName.Equals(name, StringComparison.InvariantCultureIgnoreCase));
 
                 if (match is not null)
                 {
@@ -164,7 +162,7 @@ public partial class HubFlowOutputListRepository : Repository<HubFlowOutputList>
             // single exception.
             if (analyzedFormattedSqlScript.Errors?.Count > 0)
             {
-                throw new Exception(string.Join(Environment.NewLine, analyzedFormattedSqlScript.Errors));
+                throw new Exception(string.Join(System.Environment.NewLine, analyzedFormattedSqlScript.Errors));
             }
 
             // The validator's formatted script is executed as returned. maxRows, skipRows, sort

@@ -2,9 +2,6 @@ using System.Data;
 using System.Text;
 using Microsoft.Data.SqlClient;
 using Microsoft.EntityFrameworkCore;
-using Obdenix.HUB.Common.Enums;
-using Obdenix.HUB.Common.Modules;
-using Obdenix.HUB.Data.Common.Extensions;
 using Obdenix.HUB.Data.Common.Helpers;
 using Obdenix.HUB.Data.Models;
 

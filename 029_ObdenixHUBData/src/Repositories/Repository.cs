@@ -8,7 +8,7 @@ namespace Obdenix.HUB.Data.Repositories;
 /// Generic base that works on one DbSet; none of its add, update or remove methods save, so the
 /// caller must call SaveChanges on the shared context.
 /// </summary>
-public class Repository<TEntity> where TEntity : class
+public class Repository<TEntity> : IRepository<TEntity> where TEntity : class
 {
 	#region PROTECTED FIELDS
 

@@ -23,6 +23,12 @@ namespace Obdenix.HUB.Data.Repositories
 			_connectionString = Context.Database.GetDbConnection().ConnectionString;
 		}
 
+        /// <summary>
+        /// The connections the user may see: those assigned to a user group the user belongs to.
+        /// </summary>
+        private IQueryable<SharedConnection> GetUserSharedConnectionsQuery(int userId)
+            => Context.SharedConnections.Where(c => c.UserGroupSharedConnections.Any(g => g.UserGroup.UserGroupUsers.Any(u => u.UserId == userId)));
+
         public Task<List<SharedConnection>> GetUserSharedConnectionsAsync(int userId)
         {
             return GetUserSharedConnectionsQuery(userId).ToListAsync();

@@ -1,5 +1,4 @@
 #nullable enable
-using Obdenix.HUB.Common.Constants;
 using Obdenix.HUB.Data.Models;
 
 namespace Obdenix.HUB.Data.Repositories

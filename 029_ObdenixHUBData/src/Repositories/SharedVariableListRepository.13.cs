@@ -8,7 +8,6 @@ using Obdenix.HUB.Common.Helpers;
 using Obdenix.HUB.Data.Common.Helpers;
 using Obdenix.HUB.Data.Common.Models;
 using Obdenix.HUB.Data.Common.Models.VariableListFilterOptionModels;
-using Obdenix.HUB.Data.Common.Repositorys;
 using Obdenix.HUB.Data.Models;
 
 namespace Obdenix.HUB.Data.Repositories;

@@ -7,7 +7,6 @@ using Obdenix.HUB.Data.Common.Helpers;
 using Obdenix.HUB.Common.Resources;
 using Obdenix.HUB.Data.Common.Models;
 using Obdenix.HUB.Data.Common.Models.VariableListFilterOptionModels;
-using Obdenix.HUB.Data.Managers;
 using Obdenix.HUB.Data.Models;
 
 namespace Obdenix.HUB.Data.Repositories

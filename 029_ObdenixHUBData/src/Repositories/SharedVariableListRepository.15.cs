@@ -30,7 +30,7 @@ public partial class SharedVariableListRepository : Repository<SharedVariableLis
 
         // The name is quoted as an identifier because table names cannot be passed as SQL
         // parameters.
-        var quotedTableName = $"[variablelist].{tableName.QuoteIdentifier()}";
+        var quotedTableName = $"[variablelist].{DataTableHelper.QuoteIdentifier(tableName)}";
 
         var filterClause = await BuildStrictFilterWhereClauseAsync(conn, quotedTableName, filterParams);
         if (string.IsNullOrEmpty(filterClause))

@@ -4,7 +4,6 @@ using Obdenix.HUB.Common.Extensions;
 using Obdenix.HUB.Data;
 using Obdenix.HUB.Data.Common.Helpers;
 using Obdenix.HUB.Data.Common.Models;
-using Obdenix.HUB.Data.Helpers;
 using Obdenix.HUB.Data.Models;
 using Obdenix.HUB.Data.Repositories;
 using Serilog;

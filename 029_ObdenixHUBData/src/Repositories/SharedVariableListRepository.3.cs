@@ -30,7 +30,7 @@ namespace Obdenix.HUB.Data.Repositories
 
             // The fallback runs whenever no constant count was parsed, including when invert is
             // true.
-            return parsedRowsCount ?? await this.CalculateFilteredRowsCountAsync(tableName, userId, filterParams, invert);
+            return parsedRowsCount ?? await this.CountEntriesByFilterAsync(tableName, userId, filterParams, invert);
         }
 
 
@@ -116,9 +116,9 @@ namespace Obdenix.HUB.Data.Repositories
         public async Task<bool> DeleteTable(int sharedVariableListID, string tableName, bool shouldDeleteGroup = false, int sharedVariableListGroupId = 0)
         {
             bool ret;
-            // FirstAsync throws when the list has no schema row, so nothing is dropped for an
-            // unknown list.
-            var sharedVariableListSchema = await _db.SharedVariableListSchemas.Where(p => p.SharedVariableListId == sharedVariableListID).FirstAsync();
+            // FirstAsync throws when the list has no row, so nothing is dropped for an unknown
+            // list.
+            var sharedVariableList = await Context.SharedVariableLists.Where(p => p.SharedVariableListId == sharedVariableListID).FirstAsync();
             using (var connection = new SqlConnection(_connectionString))
             {
                 await connection.OpenAsync();
@@ -184,16 +184,10 @@ namespace Obdenix.HUB.Data.Repositories
                     await command.ExecuteNonQueryAsync();
                 }
 
-                // Row-level security is regenerated after the drops so remaining policies reflect
-                // the current set of lists.
-                var sqlFactory = new SqlRowLevelSecurityFactory(connection);
-                await sqlFactory.GenerateSecurityAsync(_db);
-
-                // Metadata rows are removed only after the SQL objects are dropped. The result is
+                // The list row is removed only after the SQL objects are dropped. The result is
                 // true when SaveChanges wrote at least one change.
-                _db.SharedVariableListSchemas.RemoveRange(sharedVariableListSchema);
-                _db.SharedVariableList.Remove(_db.SharedVariableList.Where(p => p.Id == sharedVariableListID).First());
-                ret = (await _db.SaveChangesAsync()) > 0;
+                Context.SharedVariableLists.Remove(sharedVariableList);
+                ret = (await Context.SaveChangesAsync()) > 0;
             }
 
             return ret;
@@ -405,18 +399,58 @@ namespace Obdenix.HUB.Data.Repositories
         {
             await using var conn = new SqlConnection(_connectionString);
             await conn.OpenAsync().ConfigureAwait(false);
+            var filterParameters = new List<SqlParameter>();
 
             var querySting =
                 $"SELECT * from variablelist.{DataTableHelper.QuoteIdentifier(tableName)} WITH (NOLOCK)" +
-                $" {GetFilterCondition(filterOptionModel)} ORDER BY ID {(isAscendingOrder ? "ASC" : "DESC")} " +
+                $" {await GetFilterConditionAsync(conn, tableName, filterOptionModel, filterParameters)} ORDER BY ID {(isAscendingOrder ? "ASC" : "DESC")} " +
                 $"{(skipRows == null && maxRows == null ? string.Empty : $" OFFSET {(skipRows == null ? 0 : skipRows)} ROWS FETCH NEXT {(maxRows == null ? "10000000" : $"{maxRows}")} ROWS ONLY")}";
 
             var cmd = new SqlCommand(querySting, conn);
+            cmd.Parameters.AddRange(filterParameters.ToArray());
             var reader = await cmd.ExecuteReaderAsync().ConfigureAwait(false);
 
             var dt = new DataTable();
             dt.Load(reader);
             return dt;
+        }
+
+        /// <summary>
+        /// The WHERE clause of a filter's conditions: the rows that meet all conditions of the AND
+        /// block, or all conditions of any OR block. The values go into <paramref name="parameters"/>;
+        /// a column a condition names must be a column of the list. Empty when there is no condition.
+        /// </summary>
+        private static async Task<string> GetFilterConditionAsync(SqlConnection conn, string tableName, VariableListFilterOptionModel filterOptionModel, List<SqlParameter> parameters)
+        {
+            var conditionModel = filterOptionModel?.VariableListFilterConditionModel;
+            var andBlock = conditionModel?.AndBlockConditionItems ?? new List<ContitionBlockItemModel>();
+            var orBlocks = (conditionModel?.OrBlockItems ?? new List<OrBlockItemModel>()).Where(b => b.AndBlockConditionItems?.Count > 0).ToList();
+            if (andBlock.Count == 0 && orBlocks.Count == 0)
+            {
+                return string.Empty;
+            }
+
+            // The column types decide how each value is compared.
+            var structure = new DataTable();
+            await using (var cmd = new SqlCommand($"SELECT * FROM variablelist.{DataTableHelper.QuoteIdentifier(tableName)} WHERE 1 = 0", conn))
+            await using (var reader = await cmd.ExecuteReaderAsync().ConfigureAwait(false))
+            {
+                structure.Load(reader);
+            }
+
+            string Block(IEnumerable<ContitionBlockItemModel> conditions) => "(" + string.Join(" AND ", conditions.Select(condition =>
+            {
+                var column = structure.Columns[condition.LeftValue] ?? throw new Exception($"The filter column '{condition.LeftValue}' does not exist in the list.");
+                return DataTableHelper.QuoteIdentifier(column.ColumnName) + DataTableHelper.GetSqlOperator(condition.Operator, column.DataType, condition.RightValue, parameters);
+            })) + ")";
+
+            var blocks = new List<string>();
+            if (andBlock.Count > 0)
+            {
+                blocks.Add(Block(andBlock));
+            }
+            blocks.AddRange(orBlocks.Select(b => Block(b.AndBlockConditionItems)));
+            return "WHERE " + string.Join(" OR ", blocks);
         }
 
 
@@ -464,7 +498,7 @@ namespace Obdenix.HUB.Data.Repositories
         private async Task<bool> CanUserManageOtherLists(int userId)
         {
             // True when the user's visible lists include at least one owned by another user.
-            return await GetUserSharedVariableListsQuery(userId).AnyAsync(p => p.UserId != userId);
+            return await GetUserSharedVariableListsQuery(userId).AnyAsync(p => p.OwnerUserId != userId);
         }
 
 
@@ -514,7 +548,7 @@ namespace Obdenix.HUB.Data.Repositories
         /// <returns>List Id</returns>
         public async Task<int> CreateNewTableAsync(string tableName, string description, int? userId, List<SharedVariableListSchemaColumnData> columns, int? userGroupId = null, bool? createValidations = true)
         {
-            return (await this.CreateNewTableWithRowsAsync(tableName, description, userId, columns, null, userGroupId, createValidations)).Item1;
+            return await this.CreateSharedVariableListBySchemaAsync(tableName, columns, description, userId, userGroupId, createValidations);
         }
 
 
@@ -529,8 +563,29 @@ namespace Obdenix.HUB.Data.Repositories
         /// <returns>(Variable List Id, row ids)</returns>
         public async Task<(int, List<long>)> CreateNewTableWithRowsAsync(string tableName, string description, int? userId, List<SharedVariableListSchemaColumnData> columns, Dictionary<long, List<SharedVariableListDataRowItemModel>> rows)
         {
-            return await this.CreateNewTableWithRowsAsync(tableName, description, userId, columns, rows, null, true);
+            return await this.CreateAndFillListAsync(tableName, columns, rows, description, userId);
         }
 
+        /// <summary>
+        /// A row count that the count query alone tells, without reading the table: a query that
+        /// selects a whole number ("SELECT 0"). For any other query, or none, null: the caller counts.
+        /// </summary>
+        private static Task<int?> TryGetConstantCountAsync(string countQuery)
+        {
+            var match = countQuery == null ? null : System.Text.RegularExpressions.Regex.Match(countQuery.Trim(), @"^SELECT\s+(\d+)\s*;?$", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+            return Task.FromResult(match is { Success: true } && int.TryParse(match.Groups[1].Value, out var count) ? count : (int?)null);
+        }
+    }
+
+    /// <summary>
+    /// Count queries of list filters that can be written without the list's column types: only the
+    /// empty filter's, which counts every row. A filter with conditions gives null.
+    /// </summary>
+    internal static class TableFilterHelper
+    {
+        public static string GetSqlServerCountQuery(string tableName, string filterParams)
+            => string.IsNullOrWhiteSpace(filterParams)
+                ? $"SELECT COUNT(*) FROM [variablelist].{DataTableHelper.QuoteIdentifier(tableName)}"
+                : null;
     }
 }

@@ -10,10 +10,8 @@ using Microsoft.Data.SqlClient;
 using Microsoft.EntityFrameworkCore;
 using Obdenix.HUB.Data.Common.Helpers;
 using Obdenix.HUB.Data.Common.Models;
-using Obdenix.HUB.Data.Models.Enums;
 using System.ComponentModel;
 using Obdenix.HUB.Common.Resources;
-using Obdenix.HUB.Data.Common.Models.Enums;
 using Newtonsoft.Json;
 
 namespace Obdenix.HUB.Data.Repositories
@@ -48,9 +46,9 @@ namespace Obdenix.HUB.Data.Repositories
                     commandText.AppendLine("BEGIN TRY");
 
                     // The structure is read under the old name because the table is only renamed
-                    // by the batch below. forceTableUpdate makes it reflect the current schema,
-                    // not a cached copy.
-                    var existingTableStructure = await GetDataTableStructureAsync(sharedVariableList.Name, userId, forceTableUpdate: true).ConfigureAwait(false);
+                    // by the batch below. It is read from the database, so it reflects the current
+                    // schema.
+                    var existingTableStructure = await GetDataTableStructureAsync(sharedVariableList.Name, userId).ConfigureAwait(false);
                     // The compare ignores case, so a change that only alters the casing of the
                     // name does not rename the table.
                     if (!sharedVariableList.Name.Equals(tableName, StringComparison.OrdinalIgnoreCase))
@@ -265,7 +263,7 @@ namespace Obdenix.HUB.Data.Repositories
                         // position with the supplied list, after skipping ID. This assumes the
                         // supplied list is at least as long as the table's columns other than ID,
                         // which holds when each column maps to an entry.
-                        existingTableStructure = await GetDataTableStructureAsync(tableName, userId, forceTableUpdate: true);
+                        existingTableStructure = await GetDataTableStructureAsync(tableName, userId);
                         foreach (DataColumn column in existingTableStructure.Columns)
                         {
                             if (index == -1)

@@ -1,12 +1,9 @@
 using Microsoft.Data.SqlClient;
 using Microsoft.EntityFrameworkCore;
-using Obdenix.HUB.Common.Logging;
-using Obdenix.HUB.Common.Sorting;
 using Obdenix.HUB.Data.Common.Enums;
 using Obdenix.HUB.Data.Common.Helpers;
 using Obdenix.HUB.Data.Common.Models;
 using Obdenix.HUB.Data.Common.Models.VariableListFilterOptionModels;
-using Obdenix.HUB.Data.Helpers;
 using Obdenix.HUB.Data.Models;
 using System;
 using System.Collections.Generic;
@@ -31,7 +28,7 @@ public partial class SharedVariableListRepository : Repository<SharedVariableLis
 		return WriteWithCapacityRetryAsync(
 			tableName,
 			capacityWrites,
-			() => UpdateTableDataCoreAsync(tableName, rows, deletedRowIDs, userID));
+			() => SaveVariableListRows(rows, tableName, deletedRowIDs));
 	}
 
 	public async Task<DataTable> GetAllTableDataAsync(string tableName)

@@ -6,7 +6,6 @@ using Obdenix.HUB.Common;
 using Obdenix.HUB.Data.Common.Helpers;
 using Obdenix.HUB.Data.Common.Models.InstructionModels;
 using Obdenix.HUB.Data.Models;
-using PermissionType = Obdenix.HUB.Data.Models.PermissionType;
 
 namespace Obdenix.HUB.Data.Repositories;
 

@@ -374,15 +374,15 @@ public partial class SharedVariableListRepository : Repository<SharedVariableLis
             // and gets no MaxLength.
             if (dataType.Equals("bit", StringComparison.OrdinalIgnoreCase))
             {
-                column.Type = SharedVariableListColumnTypeEnum.bool_;
+                column.Type = SharedVariableListColumnTypeEnum.Boolean;
             }
             else if (dataType.Equals("float", StringComparison.OrdinalIgnoreCase))
             {
-                column.Type = SharedVariableListColumnTypeEnum.float_;
+                column.Type = SharedVariableListColumnTypeEnum.Number;
             }
             else if (dataType.Equals("nvarchar", StringComparison.OrdinalIgnoreCase))
             {
-                column.Type = SharedVariableListColumnTypeEnum.string_;
+                column.Type = SharedVariableListColumnTypeEnum.String;
                 // A missing CHARACTER_MAXIMUM_LENGTH becomes -1. SQL Server itself reports
                 // nvarchar(max) as -1.
                 column.MaxLength = reader["CHARACTER_MAXIMUM_LENGTH"] is int i ? i : -1;

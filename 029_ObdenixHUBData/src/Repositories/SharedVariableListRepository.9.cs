@@ -239,4 +239,7 @@ public partial class SharedVariableListRepository : Repository<Models.SharedVari
             }
         }
     }
+
+    /// <summary>The next parameter name of a batch, "@p0", "@p1", ...; counts <paramref name="p"/> on.</summary>
+    private static string GetNextParameterName(ref int p) => "@p" + p++;
 }

@@ -10,7 +10,6 @@ using System.Data.Common;
 using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
-using Obdenix.HUB.Data.Common.Constants;
 using Obdenix.HUB.Data.Common.Helpers;
 
 namespace Obdenix.HUB.Data.Repositories
@@ -24,6 +23,12 @@ namespace Obdenix.HUB.Data.Repositories
         {
             _connectionString = Context.Database.GetDbConnection().ConnectionString;
         }
+
+        /// <summary>
+        /// The lists the user may see: those assigned to a user group the user belongs to.
+        /// </summary>
+        private IQueryable<SharedVariableList> GetUserSharedVariableListsQuery(int userId)
+            => Context.SharedVariableLists.Where(l => l.UserGroupSharedVariableLists.Any(g => g.UserGroup.UserGroupUsers.Any(u => u.UserId == userId)));
 
         public Task<List<SharedVariableList>> GetSharedVariableListsAsync()
         {

@@ -6,7 +6,6 @@ using System.Text.Json;
 using Microsoft.Data.SqlClient;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using static Obdenix.HUB.Data.Helpers.SharedVariableListColumnTypeHelper;
 using System;
 using System.Linq;
 using System.Security.Cryptography;

@@ -1,5 +1,4 @@
 using Microsoft.EntityFrameworkCore;
-using Obdenix.HUB.Common.Enums.System;
 using Obdenix.HUB.Data.Models;
 
 namespace Obdenix.HUB.Data.Repositories

@@ -31,8 +31,8 @@ public class UserGroupAccessRightRepository(ObdenixHubDataBaseContext context) :
     {
         // user referenced in the admin group
         return await (from g in Context.Users
-                      from al in g.UserGroups
-                      where al.UserGroup.UserGroupAccessRights.Any(ar => ar.AccessRight.Id == 1) && g.Id == userId
+                      from al in g.UserGroupUsers
+                      where al.UserGroup.UserGroupAccessRights.Any(ar => ar.AccessRight.AccessRightId == 1) && g.UserId == userId
                       select g).AnyAsync();
     }
 
@@ -40,7 +40,7 @@ public class UserGroupAccessRightRepository(ObdenixHubDataBaseContext context) :
     {
         // Returns every right link of every group the user is assigned to, so the same right can
         // appear once per group.
-        return await Context.UserGroupAccessRights.Where(u => u.UserGroup.UserAssigments.Any(a => a.User.Id == userId)).ToListAsync();
+        return await Context.UserGroupAccessRights.Where(u => u.UserGroup.UserGroupUsers.Any(a => a.UserId == userId)).ToListAsync();
     }
 
     public async Task<List<AccessRight>> GetAccessRightNamesByUserId(int userId)
@@ -62,11 +62,11 @@ public class UserGroupAccessRightRepository(ObdenixHubDataBaseContext context) :
     public async Task<bool> HasUserAccessRight(int userId, string accessRightName)
     {
         var permission = await (from t in Context.UserGroupAccessRights
-                                where (from h in Context.UserAssignments
+                                where (from h in Context.UserGroupUsers
                                        where h.UserId == userId && t.UserGroupId == h.UserGroupId
                                        select h).Any()
                                 where (from i in Context.AccessRights
-                                       where accessRightName == i.Name && t.AccessRightId == i.Id
+                                       where accessRightName == i.Name && t.AccessRightId == i.AccessRightId
                                        select i).Any()
                                 select t).AnyAsync();
 
@@ -79,8 +79,8 @@ public class UserGroupAccessRightRepository(ObdenixHubDataBaseContext context) :
     /// </summary>
     public async Task<List<AccessRight>> GetAccessRightsByUserId(int userId) => await (from ar in Context.AccessRights
                                                                                        from uga in Context.UserGroupAccessRights
-                                                                                       from ua in Context.UserAssignments
-                                                                                       where ar.Id == uga.AccessRightId && uga.UserGroupId == ua.UserGroupId && ua.UserId == userId
+                                                                                       from ua in Context.UserGroupUsers
+                                                                                       where ar.AccessRightId == uga.AccessRightId && uga.UserGroupId == ua.UserGroupId && ua.UserId == userId
                                                                                        select ar
                                                                                ).ToListAsync();
 }

@@ -141,7 +141,7 @@ namespace Obdenix.HUB.Data.Repositories
         public async Task<List<User>> GetAllAdminUsersAsync()
         {
             return await Entities
-                .Where(u => u.IsAdminUser)
+                .Where(u => u.UserGroupUsers.Any(g => g.UserGroup.UserGroupAccessRights.Any(ar => ar.AccessRightId == 1)))
                 .ToListAsync();
         }
 
@@ -176,11 +176,10 @@ namespace Obdenix.HUB.Data.Repositories
 
         public async Task<bool> IsAdmin(int userId)
         {
-            User? user = await Context.Users
-                .FirstOrDefaultAsync(p => p.UserId == userId);
-
-            // False both for a missing user and for a non-admin.
-            return user is { IsAdminUser: true };
+            // Admins are the members of a group holding the administrator right (ID 1). False both
+            // for a missing user and for a non-admin.
+            return await Context.Users
+                .AnyAsync(p => p.UserId == userId && p.UserGroupUsers.Any(g => g.UserGroup.UserGroupAccessRights.Any(ar => ar.AccessRightId == 1)));
         }
     }
 }

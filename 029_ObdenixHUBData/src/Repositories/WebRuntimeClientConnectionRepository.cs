@@ -127,6 +127,39 @@ public class WebRuntimeClientConnectionRepository : Repository<ObdenixLinkClient
     }
 
     /// <summary>
+    /// Ends one session of the row (its foreground WebSocket closed): one open session fewer, and
+    /// the row's disconnect time is now. An unknown row is ignored.
+    /// </summary>
+    public async Task CloseConnectionAsync(long connectionId)
+    {
+        var connection = await Context.ObdenixLinkClientConnections
+            .FirstOrDefaultAsync(c => c.ObdenixLinkClientConnectionId == connectionId).ConfigureAwait(false);
+        if (connection == null)
+            return;
+
+        connection.OpenSessions = Math.Max(0, connection.OpenSessions - 1);
+        connection.DisconnectedAt = DateTime.UtcNow;
+        await Context.SaveChangesAsync().ConfigureAwait(false);
+    }
+
+    /// <summary>
+    /// Closes every open session, as after a restart, when no runtime sends its disconnects.
+    /// </summary>
+    public async Task CloseAllOpenConnectionsAsync()
+    {
+        var now = DateTime.UtcNow;
+        var open = await Context.ObdenixLinkClientConnections
+            .Where(c => c.OpenSessions > 0).ToListAsync().ConfigureAwait(false);
+        foreach (var connection in open)
+        {
+            connection.OpenSessions = 0;
+            connection.DisconnectedAt = now;
+        }
+
+        await Context.SaveChangesAsync().ConfigureAwait(false);
+    }
+
+    /// <summary>
     /// Per-device count of distinct instances with at least one open session — a
     /// single-instance device that opens a second tab stays "1 instance".
     /// </summary>

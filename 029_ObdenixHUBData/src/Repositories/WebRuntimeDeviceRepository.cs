@@ -82,6 +82,25 @@ namespace Obdenix.HUB.Data.Repositories
         }
 
         /// <summary>
+        /// Records that the device was seen; written at most once per
+        /// <see cref="LastSeenWriteInterval"/>, so the proxy hot path does not hammer the database.
+        /// An unknown device is ignored.
+        /// </summary>
+        public async Task TouchAsync(int webRuntimeDeviceId, string ipAddress, string userAgent)
+        {
+            var now = DateTime.UtcNow;
+            var device = await Context.ObdenixLinkDevices
+                .FirstOrDefaultAsync(d => d.ObdenixLinkDeviceId == webRuntimeDeviceId)
+                .ConfigureAwait(false);
+            if (device == null || now - device.LastSeen < LastSeenWriteInterval) return;
+
+            device.LastSeen = now;
+            device.LastIpAddress = Truncate(ipAddress, 64);
+            device.LastUserAgent = Truncate(userAgent, 512);
+            await Context.SaveChangesAsync().ConfigureAwait(false);
+        }
+
+        /// <summary>
         /// Returns every enrolled device (admin "Web Runtime Devices" view), licensed devices first, then by most recent activity.
         /// </summary>
         public Task<List<ObdenixLinkDevice>> GetAllAsync()

@@ -7,6 +7,16 @@ namespace Obdenix.HUB.Data.Common.Enums
         /// </summary>
         NONE = -1,
         READ,
-        WRITE
+        WRITE,
+
+        // The names the file management code uses for the same three levels; rights are compared
+        // by level (a higher level includes the lower ones).
+        None = NONE,
+        Read = READ,
+        ReadOnlyAccess = READ,
+        Edit = WRITE,
+        Full = WRITE,
+        FullAccess = WRITE,
+        ReadWriteExecute = WRITE
     }
 }

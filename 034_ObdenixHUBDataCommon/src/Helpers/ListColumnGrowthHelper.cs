@@ -74,7 +74,7 @@ public static class ListColumnGrowthHelper
         {
             var loaded = await LoadStringColumnLengthsAsync(conn, schema, physicalTable).ConfigureAwait(false);
             ListColumnCapacityCache.Set(cacheKey, loaded);
-            cached = loaded;
+            cached = ListColumnCapacityCache.Get(cacheKey);
         }
 
         foreach (var (column, newLength) in DataTableHelper.ComputeWidenActions(cached, stringValues))

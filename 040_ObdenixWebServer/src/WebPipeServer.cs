@@ -5,7 +5,7 @@ using Obdenix.WebServer.Helpers;
 using Obdenix.WebServer.Services.MessageBrokerService;
 using Obdenix.WebServer.Services.ObdenixHubAuthentication;
 using Obdenix.WebServer.Services.UserManagement;
-using PipeCommunication;
+using Obdenix.HUB.Common.PipeCommunication;
 using System;
 using System.Text.Json;
 using System.Threading.Tasks;
@@ -20,16 +20,18 @@ namespace Obdenix.WebServer;
 public class WebPipeServer
 {
 	private NamedPipeServer _pipeServer;
+	private CancellationTokenSource _cancellation;
 
 	public void Start()
 	{
 		_pipeServer = new NamedPipeServer("WebServerPipeName", "Web Server", HandleClientRequestAsync);
-		_pipeServer.Start();
+		_cancellation = new CancellationTokenSource();
+		_ = _pipeServer.RunAsync(_cancellation.Token);
 	}
 
 	public async Task StopAsync()
 	{
-		_pipeServer?.Stop();
+		_cancellation?.Cancel();
 		await Log.Info("The Web Server pipe server has stopped.").ConfigureAwait(false);
 	}
 

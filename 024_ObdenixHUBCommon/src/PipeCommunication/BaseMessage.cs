@@ -29,5 +29,19 @@ namespace Obdenix.HUB.Common.PipeCommunication
         /// In case the HTTP response is not successful this property should indicate the status code.
         /// </summary>
         public int? StatusCode { get; set; }
+
+        /// <summary>
+        /// The media type of Content or FileBytes, as the web server sends it on (e.g. "text/html").
+        /// </summary>
+        public string ContentType { get; set; }
+
+        /// <summary>
+        /// When set, FileBytes holds a file the web server returns as it is, named FileName and, with
+        /// ShowFileInBrowser, shown inline.
+        /// </summary>
+        public bool IsFile { get; set; }
+        public byte[] FileBytes { get; set; }
+        public string FileName { get; set; }
+        public bool ShowFileInBrowser { get; set; }
     }
 }

@@ -19,11 +19,12 @@ using Obdenix.Common.Helpers;
 using Obdenix.Common.Logging;
 using Obdenix.ManagementService.CertificateManagement;
 using Obdenix.ManagementService.Core;
-using Obdenix.ManagementService.Core.ControllerModel.Controllers;
 using Obdenix.ManagementService.Services;
 using Windows.Devices.WiFi;
 using Obdenix.ManagementService.Update;
-using PipeCommunication;
+using Obdenix.ManagementService.Administration;
+using Obdenix.ManagementService.Network;
+using Obdenix.HUB.Common.PipeCommunication;
 
 namespace Obdenix.ManagementService
 {
@@ -47,6 +48,14 @@ namespace Obdenix.ManagementService
 		/// </summary>
 		private NamedPipeServer _pipeServer;
 
+		private CancellationTokenSource _cancellation;
+
+		private static DeviceController Device => ControllerModel.Controllers.Device;
+
+		private static NetworkController Network => ControllerModel.Controllers.Network;
+
+		private static UserController Users => ControllerModel.Controllers.Users;
+
 		/// <summary>
 		/// Start the management server
 		/// </summary>
@@ -60,7 +69,8 @@ namespace Obdenix.ManagementService
 
 			//Create and start the management server
 			_pipeServer = new NamedPipeServer("ManagementServerPipeName", "Management", HandleClientRequestAsync);
-			_pipeServer.Start();
+			_cancellation = new CancellationTokenSource();
+			_ = _pipeServer.RunAsync(_cancellation.Token);
 		}
 
 		/// <summary>
@@ -69,7 +79,7 @@ namespace Obdenix.ManagementService
 		public async Task StopAsync()
 		{
 			// Stop the management service
-			_pipeServer?.Stop();
+			_cancellation?.Cancel();
 
 			await Log.Info(@"The Management server has stopped.").ConfigureAwait(false);
 		}

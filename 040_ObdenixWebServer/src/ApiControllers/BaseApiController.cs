@@ -12,6 +12,11 @@ namespace Obdenix.WebServer.ApiControllers
     [ApiController]
     public abstract class BaseApiController : ControllerBase
     {
+        protected const string CanManageLogsRole = Role.CanManageLogsRoleName;
+        protected const string CanManageUsersRole = Role.CanManageUsersRoleName;
+        protected const string CanSetSystemSettingsRole = Role.CanSetSystemSettingsRoleName;
+        protected const string CanUseCloudCommunicationRole = Role.CanUseCloudCommunicationRoleName;
+
         private readonly IServiceProvider _serviceProvider;
 
         /// <summary>

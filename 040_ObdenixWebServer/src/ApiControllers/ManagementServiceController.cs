@@ -4,34 +4,22 @@ using System.Net;
 using System.IO.Compression;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Http.Extensions;
-using Obdenix.WebServer.Models;
-using Obdenix.WebServer.Models.ModelJsonKeys;
 using Obdenix.WebServer.Services.UserManagement;
-using Obdenix.WebServer.LogicControllers.ControllerModel.Attributes;
-using Obdenix.WebServer.LogicControllers.ControllerModel.Controllers;
-using Obdenix.WebServer.LogicControllers.ControllerModel.HttpOutput;
 using Microsoft.AspNetCore.Mvc;
 using Obdenix.WebServer.Core.Attributes;
 using Obdenix.WebServer.Core.Filters;
 using Obdenix.WebServer.Core.ModelBinders;
-using Obdenix.WebServer.Events;
 using Obdenix.WebServer.Helpers;
 using Obdenix.WebServer.Services;
-using PipeCommunication.Enums;
 using Newtonsoft.Json.Linq;
 using System.Security.Cryptography;
 
-using Obdenix.Common.Serialization;
 using Obdenix.Common.Exceptions;
 using Obdenix.Common.Logging;
 using Obdenix.Common.Helpers;
-using Obdenix.WebServer.Extensions;
-using Obdenix.Common.Json;
-using Obdenix.WebServer.Setup;
 using System.Net.Http.Headers;
 using System.Net.Http.Json;
 using Microsoft.AspNetCore.Http.Timeouts;
-using Environment = Obdenix.WebServer.LogicControllers.ControllerModel.Controllers.Environment;
 
 namespace Obdenix.WebServer.ApiControllers
 {
@@ -39,6 +27,8 @@ namespace Obdenix.WebServer.ApiControllers
     [Authorize(AuthenticationSchemes = "TokenAuthentication,BasicAuthentication,DeviceUserTokenAuthentication")]
     public class ManagementServiceController(IServiceProvider serviceProvider) : BaseApiController(serviceProvider)
     {
+        private static LogicControllers.EnvironmentController Environment => LogicControllers.ControllerModel.Controllers.Environment;
+
         #region Update runtime
 
         [HttpPut("runtime/")]

@@ -9,7 +9,7 @@ using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Authorization;
 using Newtonsoft.Json.Linq;
-using PipeCommunication;
+using Obdenix.HUB.Common.PipeCommunication;
 using Obdenix.Common.Logging;
 using Obdenix.WebServer.Core;
 using Obdenix.WebServer.Core.Attributes;
@@ -106,7 +106,7 @@ namespace Obdenix.WebServer.ApiControllers
 
         [HttpPost("/api/datadebugger/runscript")]
         [Authorize(Roles = "CanSetSystemSettings")]
-        public async Task<object> ApiDataDebuggerRunScriptAsync([ReadBodyContent(forceStringResult: false)] string script, CancellationToken cancellationToken)
+        public async Task<object> ApiDataDebuggerRunScriptAsync([ReadBodyContent(false)] string script, CancellationToken cancellationToken)
         {
             var result = await RuntimeManagementService.RequestAsync("ApiDataDebuggerRunScript", script, cancellationToken).ConfigureAwait(false);
             return result;
@@ -143,7 +143,7 @@ namespace Obdenix.WebServer.ApiControllers
         [Authorize(Roles = "CanWriteData")]
         [ProducesResponseType(typeof(void), StatusCodes.Status200OK)]
         [SwaggerRequestExample(typeof(string), typeof(PostApiRuntimeData))]
-        public async Task<object> ApiRuntimeDataAsync([ReadBodyContent(forceStringResult: false)] string content, [FromQuery] string obdenixId, CancellationToken cancellationToken)
+        public async Task<object> ApiRuntimeDataAsync([ReadBodyContent(false)] string content, [FromQuery] string obdenixId, CancellationToken cancellationToken)
         {
             var newInput = new JObject
             {
@@ -341,7 +341,7 @@ namespace Obdenix.WebServer.ApiControllers
         }
 
         [HttpPost("/api/setvoipdata")]
-        public async Task<object> ApiSetVoipDataAsync([ReadBodyContent(forceStringResult: false)] string voip, CancellationToken cancellationToken)
+        public async Task<object> ApiSetVoipDataAsync([ReadBodyContent(false)] string voip, CancellationToken cancellationToken)
         {
             var result = await RuntimeManagementService.RequestAsync("ApiSetVoip", voip, cancellationToken).ConfigureAwait(false);
             return result;
@@ -397,7 +397,7 @@ namespace Obdenix.WebServer.ApiControllers
         [HttpPost("/api/connections")]
         [Authorize(Roles = "CanSetSystemSettings")]
         [SwaggerRequestExample(typeof(object), typeof(PostApiConnections))]
-        public async Task<object> ApiConnectionsAsync([ReadBodyContent(forceStringResult: false)] string content, CancellationToken cancellationToken)
+        public async Task<object> ApiConnectionsAsync([ReadBodyContent(false)] string content, CancellationToken cancellationToken)
         {
             var result = await RuntimeManagementService.RequestAsync("ApiConnections", content, cancellationToken).ConfigureAwait(false);
             return result;

@@ -9,7 +9,7 @@ using Obdenix.WebServer.Core.Filters;
 using Obdenix.WebServer.Core.ModelBinders;
 using Obdenix.WebServer.Helpers;
 using Obdenix.WebServer.Services.UserManagement;
-using PipeCommunication;
+using Obdenix.HUB.Common.PipeCommunication;
 using System;
 
 namespace Obdenix.WebServer.ApiControllers

@@ -9,6 +9,7 @@ using Obdenix.WebServer.Core.Attributes;
 using Obdenix.WebServer.Core.Filters;
 using Obdenix.WebServer.Core.ModelBinders;
 using Obdenix.WebServer.Helpers;
+using LogLevel = Obdenix.Common.Logging.LogLevel;
 using Obdenix.WebServer.Services.MessageBrokerService;
 using Obdenix.WebServer.Services.ObdenixHubAuthentication;
 using Obdenix.WebServer.Services.UserManagement;
@@ -27,7 +28,6 @@ using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
-using Obdenix.WebServer.LogicControllers.ControllerModel.Controllers;
 using Asp.Versioning;
 
 namespace Obdenix.WebServer.ApiControllers

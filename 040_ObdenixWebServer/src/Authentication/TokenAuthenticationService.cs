@@ -14,7 +14,7 @@ using System.Security.Cryptography;
 #nullable enable
 namespace Obdenix.WebServer.Authentication {
     internal class TokenAuthenticationService {
-        public static async Task<(string?, bool)> ValidateTokenSignatureAndGetHubUrlAsync(string authToken) {
+        public static async Task<(string?, bool Result)> ValidateTokenSignatureAndGetHubUrlAsync(string authToken) {
             List<ObdenixHubPublicKey> obdenixHubInstances = await ObdenixHubPublicKeyService.GetAllKeysAsync();
             
             foreach (ObdenixHubPublicKey obdenixHubInstance in obdenixHubInstances) {

@@ -1,5 +1,4 @@
-using Obdenix.Common.Settings.Models.System;
-using PipeCommunication;
+using Obdenix.HUB.Common.PipeCommunication;
 
 namespace Obdenix.WebServer.Services;
 

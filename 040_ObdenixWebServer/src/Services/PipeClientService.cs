@@ -1,6 +1,5 @@
 using Obdenix.Common.Exceptions;
-using Obdenix.Common.Extensions;
-using PipeCommunication;
+using Obdenix.HUB.Common.PipeCommunication;
 using System;
 using System.Threading;
 using System.Threading.Tasks;
@@ -22,14 +21,14 @@ public abstract class PipeClientService
 	/// <summary>
 	///   Sends a message of the specified message type to the server and awaits the response.
 	/// </summary>
-	/// <param name="messageType">The message type to request.</param>
+	/// <param name="apiPath">The message type to request.</param>
 	/// <param name="content">The content to send.</param>
 	/// <returns>An awaitable Task containing the response.</returns>
-	public virtual async Task<PipeServerResponse> RequestAsync(string messageType, object content = null, CancellationToken cancellationToken = default)
+	public virtual async Task<PipeServerResponse> RequestAsync(string apiPath, object content = null, CancellationToken cancellationToken = default)
 	{
 		var request = new PipeServerRequest
 		{
-			MessageType = messageType,
+			MessageType = apiPath,
 			Content = content
 		};
 

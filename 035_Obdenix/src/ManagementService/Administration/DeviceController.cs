@@ -6,7 +6,7 @@ using Obdenix.Common.Helpers;
 using Obdenix.Common.Logging;
 using Obdenix.ManagementService.Core;
 using Obdenix.ManagementService.Helpers;
-using PipeCommunication;
+using Obdenix.HUB.Common.PipeCommunication;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;

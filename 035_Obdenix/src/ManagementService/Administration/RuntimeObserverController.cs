@@ -1,10 +1,11 @@
 using Obdenix.Common;
 using Obdenix.Common.Logging;
 using Obdenix.ManagementService.Core;
-using PipeCommunication;
+using Obdenix.HUB.Common.PipeCommunication;
 using System;
 using System.Threading.Tasks;
 using System.Timers;
+using Timer = System.Timers.Timer;
 using Microsoft.Win32;
 
 namespace Obdenix.ManagementService.Administration

@@ -199,7 +199,7 @@ public sealed class NetworkController : IDisposable {
         // This stops at the first connection that fails. Connections earlier in the list stay
         // applied, and the exception carries only the failing reason.
         foreach (var connection in connections) {
-            if (!IPv4ConnectionHelper.TrySetConnection(connection, ref reason)) {
+            if (!IPv4ConnectionHelper.TrySetConnection(connection, out reason)) {
                 throw new Exception(reason);
             }
 

@@ -7,7 +7,7 @@ using System.Text;
 using System.Threading.Tasks;
 using System.Xml;
 using System.Xml.Linq;
-using PipeCommunication;
+using Obdenix.HUB.Common.PipeCommunication;
 using Obdenix.Common;
 using Obdenix.Common.Exceptions;
 using Obdenix.Common.Helpers;

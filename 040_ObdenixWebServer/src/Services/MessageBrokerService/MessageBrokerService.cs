@@ -5,12 +5,8 @@ using Obdenix.Common;
 using Obdenix.Common.Logging;
 using Obdenix.Common.AzureServiceBus.Models;
 using Obdenix.WebServer.Authentication;
-using Obdenix.WebServer.Authorization;
-using Obdenix.WebServer.Controllers.V1;
 using Obdenix.WebServer.Helpers;
-using Obdenix.WebServer.HelperServices;
 using Obdenix.WebServer.Services.MessageBrokerService.Attributes;
-using Obdenix.WebServer.Services.System;
 using Obdenix.WebServer.Services.UserManagement;
 using System;
 using System.Collections.Generic;
@@ -396,7 +392,7 @@ namespace Obdenix.WebServer.Services.MessageBrokerService
 
                                 var validatedUserInfo = await UserManagementService.AuthenticateAsync(username, password);
 
-                                return (validatedUserInfo.User, null, validatedUserInfo.ErrorMessage);
+                                return (validatedUserInfo.user, null, validatedUserInfo.errorMessage);
                             }
                             else
                             {

@@ -59,8 +59,8 @@ namespace Obdenix.WebServer.Services.ObdenixHubAuthentication
         /// <param name="publicKey">The public key to add or update.</param>
         public static async Task AddOrUpdateObdenixHubKeyAsync(string url, string publicKey)
         {
-            url.ThrowIfNullOrEmpty();
-            publicKey.ThrowIfNullOrEmpty();
+            url.ThrowIfNullOrEmpty(nameof(url));
+            publicKey.ThrowIfNullOrEmpty(nameof(publicKey));
             await _obdenixHubPublicKeySemaphore.WaitAsync().ConfigureAwait(false);
             try
             {
@@ -89,7 +89,7 @@ namespace Obdenix.WebServer.Services.ObdenixHubAuthentication
         /// <param name="url">The URL of the Obdenix Hub to remove.</param>
         public static async Task RemoveObdenixHubKeyAsync(string url)
         {
-            url.ThrowIfNullOrEmpty();
+            url.ThrowIfNullOrEmpty(nameof(url));
             await _obdenixHubPublicKeySemaphore.WaitAsync().ConfigureAwait(false);
             try
             {
@@ -116,7 +116,7 @@ namespace Obdenix.WebServer.Services.ObdenixHubAuthentication
         /// <returns>The Obdenix Hub public key or <c>null</c> if not found.</returns>
         public static async Task<ObdenixHubPublicKey?> GetKeyAsync(string url)
         {
-            url.ThrowIfNullOrEmpty();
+            url.ThrowIfNullOrEmpty(nameof(url));
             await _obdenixHubPublicKeySemaphore.WaitAsync().ConfigureAwait(false);
             try
             {

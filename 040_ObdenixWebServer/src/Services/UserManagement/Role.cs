@@ -59,7 +59,7 @@ public class Role
 	/// returns all eleven names. Example: a role created with new Role("x") yields only
 	/// "CanTakeScreenshot".
 	/// </summary>
-	public IList<string> GetAvailableRoleNames(bool all = false)
+	public List<string> GetAvailableRoleNames(bool all = false)
 	{
 		List<string> list = new List<string>();
 		if (CanManageLogs || all)

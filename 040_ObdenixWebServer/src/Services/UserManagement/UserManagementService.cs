@@ -25,7 +25,7 @@ public static class UserManagementService
         private static List<User> _users;
         private static FileInfo _usersFile;
 
-        public static async Task<(User,string)> AuthenticateAsync(string username, string password)
+        public static async Task<(User user, string errorMessage)> AuthenticateAsync(string username, string password)
         {
             string message = string.Empty;
             string dation = string.Empty;
@@ -43,8 +43,8 @@ public static class UserManagementService
                 }
 
                 string authMailAdresse = null;
-                if (user == null && WindowsUserHelper.ValidateWindowsCredentials(username, password, ref dation,
-                        ref authMailAdresse))
+                if (user == null && WindowsUserHelper.ValidateWindowsCredentials(username, password, out dation,
+                        out authMailAdresse))
                 {
                     var userGroupsToCheck = dation.IsNullOrWhiteSpace()
                         ? new[] { "Administrators" }
@@ -576,14 +576,14 @@ public static class UserManagementService
             return role;
         }
 
-        public static async Task<Role> RoleGetByUsernameAsync(bool isWindowsAdminUser, string userName)
+        public static async Task<Role> RoleGetByUsernameAsync(bool isWindowsAdminUser, string username)
         {
             if (isWindowsAdminUser)
             {
                 return new Role
                 {
-                    Name = userName,
-                    ID = userName,
+                    Name = username,
+                    ID = username,
                     CanManageLogs = true,
                     CanManageUsers = true,
                     CanManageVisualizations = true,
@@ -600,7 +600,7 @@ public static class UserManagementService
 
             var users = await UsersGetAllAsync().ConfigureAwait(false);
 
-            var userObject = users.FirstOrDefault(p => p.Username.Equals(userName, StringComparison.OrdinalIgnoreCase));
+            var userObject = users.FirstOrDefault(p => p.Username.Equals(username, StringComparison.OrdinalIgnoreCase));
             var role = await RoleGetAsync(userObject);
             return role;
         }

@@ -10,5 +10,6 @@ public sealed class ProxyPostSwaggerExampleModel : ISwaggerExample<string>
 {
 	public string Name => "Example 1";
 	public string Summary => null;
+	public string Description => null;
 	string ISwaggerExample<string>.Value => @"Enable=1&Address=TestAddress&BypassProxyOnLocal=1&BypassList=bypassAddress1;bypassAddress2";
 }

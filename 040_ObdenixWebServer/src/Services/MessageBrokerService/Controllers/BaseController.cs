@@ -2,7 +2,7 @@ using System;
 using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json;
 using Obdenix.Common.AzureServiceBus.Models;
-using PipeCommunication;
+using Obdenix.HUB.Common.PipeCommunication;
 
 namespace Obdenix.WebServer.Services.MessageBrokerService.Controllers
 {
@@ -22,7 +22,7 @@ namespace Obdenix.WebServer.Services.MessageBrokerService.Controllers
             _serviceProvider = serviceProvider;
         }
 
-        protected MessageBrokerResponse Result(PipeServerResponse pipeServerResponse, (string, string)[] properties = null)
+        protected MessageBrokerResponse Result(PipeServerResponse pipeServerResponse, params (string, string)[] properties)
         {
             return new MessageBrokerResponse
             {

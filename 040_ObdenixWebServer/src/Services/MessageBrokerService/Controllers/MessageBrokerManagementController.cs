@@ -7,10 +7,9 @@ using Obdenix.Common.Logging;
 using Obdenix.WebServer.ApiControllers;
 using Obdenix.WebServer.Core.Proxy;
 using Obdenix.WebServer.Helpers;
-using Obdenix.WebServer.LogicControllers.ControllerModel.Controllers;
 using Obdenix.WebServer.Services.MessageBrokerService.Attributes;
 using Obdenix.WebServer.Services.UserManagement;
-using PipeCommunication;
+using Obdenix.HUB.Common.PipeCommunication;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -22,7 +21,6 @@ using System.Threading.Tasks;
 using System.Xml;
 using System.Xml.Linq;
 using static Obdenix.Common.AzureServiceBus.Models.MessageBrokerResponse;
-using Environment = Obdenix.WebServer.LogicControllers.ControllerModel.Controllers.Environment;
 
 namespace Obdenix.WebServer.Services.MessageBrokerService.Controllers
 {
@@ -30,6 +28,8 @@ namespace Obdenix.WebServer.Services.MessageBrokerService.Controllers
     [ActionController]
     internal class MessageBrokerManagementController : BaseController
     {
+        private static LogicControllers.EnvironmentController Environment => LogicControllers.ControllerModel.Controllers.Environment;
+
         public MessageBrokerManagementController(IServiceProvider serviceProvider) : base(serviceProvider)
         {
         }

@@ -6,6 +6,7 @@ using Obdenix.Common.Logging;
 using Obdenix.WebServer.Authentication;
 using Obdenix.WebServer.Core;
 using Obdenix.WebServer.Helpers;
+using LogLevel = Obdenix.Common.Logging.LogLevel;
 using Obdenix.WebServer.Services.UserManagement;
 using System;
 using System.Collections.Generic;
@@ -40,7 +41,7 @@ namespace Obdenix.WebServer.Services.MessageBrokerService.Controllers
         /// <returns>A <see cref="MessageBrokerResponse"/> containing all data required by the method</returns>
         [ControllerMethod("ApiAddDefaultUsers")]
         [Authorize(Roles = "CanSetSystemSettings")]
-        public async Task<object> ApiAddDefaultAdminUser(Dictionary<string, object> parameters)
+        public async Task<MessageBrokerResponse> ApiAddDefaultAdminUser(Dictionary<string, object> parameters)
         {
             await UserManagementService
                 .AddDefaultUserAndRoleAsync((string)parameters.GetValueOrDefault("passwordHash")).ConfigureAwait(false);

@@ -38,6 +38,14 @@ namespace Obdenix.BuildingBlocks
         /// </summary>
         private string[] _loopTypeNames = new[] { "controls_for", "controls_repeat", "controls_whileuntil" };
 
+        /// <summary>
+        /// Output descriptions for BlockDescription.
+        /// </summary>
+        public static class Category
+        {
+            public const string Statement = "Statement";
+        }
+
         public InputCollection Inputs { get; private set; } = new InputCollection();
         public BlockState State { get; } = new BlockState();
         public BlockCollection ChildBlocks { get; } = new BlockCollection();
@@ -547,6 +555,11 @@ namespace Obdenix.BuildingBlocks
         {
         }
 
+        protected void RaiseBlockChangedCustomEvent(CustomEventInfo customInfo)
+        {
+            Blockx.Events.RaiseBlockChangedCustomEvent(this, customInfo);
+        }
+
         /// <summary>
         /// A single flag sets both healing modes.
         /// </summary>
@@ -998,7 +1011,7 @@ namespace Obdenix.BuildingBlocks
         /// The unordered list is this block's live ChildBlocks, not a copy. The ordered list
         /// follows input order, with the next block last.
         /// </summary>
-        public BlockCollection GetChildBlocks(bool ordered)
+        public BlockCollection GetChildBlocks(bool ordered = false)
         {
             if (!ordered)
             {
@@ -3209,7 +3222,7 @@ namespace Obdenix.BuildingBlocks
 
         protected string Loc(string text)
         {
-            return Blockx.Loc(text, null);
+            return Blockx.Loc(text);
         }
 
         protected string Loc(string text, object arg)

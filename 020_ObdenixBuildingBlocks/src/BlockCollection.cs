@@ -7,4 +7,5 @@ namespace Obdenix.BuildingBlocks;
 /// </summary>
 public class BlockCollection : ValueCollection<Block>
 {
+    public static implicit operator Block[](BlockCollection blocks) => blocks?.ToArray();
 }

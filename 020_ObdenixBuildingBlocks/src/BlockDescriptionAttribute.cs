@@ -61,6 +61,18 @@ public class BlockDescriptionAttribute : Attribute
     }
 
     /// <summary>
+    /// Named form for callers that spell the parts differently: output type, fields or
+    /// parameter info, details or usage description, and examples. With no arguments, the parts
+    /// are set as named properties.
+    /// </summary>
+    public BlockDescriptionAttribute(string description = null, string output = null, string parameters = null,
+        string notes = null, string example = null, string outputType = null, string fields = null,
+        string paramsInfo = null, string details = null, string usageDescription = null, string examples = null)
+        : this(description, output ?? outputType, parameters ?? fields ?? paramsInfo, notes ?? details ?? usageDescription, example ?? examples)
+    {
+    }
+
+    /// <summary>
     /// Initializes the <see cref="BlockDescriptionAttribute" /> class.
     /// </summary>
     /// <param name="obsoleteReason">The reason for obsoleting.</param>
@@ -75,31 +87,44 @@ public class BlockDescriptionAttribute : Attribute
     /// Gets the description.
     /// </summary>
     /// <value>The description.</value>
-    public string Description { get; }
+    public string Description { get; set; }
 
     /// <summary>
     /// Gets the description of the output.
     /// </summary>
     /// <value>The description of the output.</value>
-    public string Output { get; }
+    public string Output { get; set; }
 
     /// <summary>
     /// Gets the description of the parameters.
     /// </summary>
     /// <value>The description of the parameters.</value>
-    public string Parameters { get; }
+    public string Parameters { get; set; }
 
     /// <summary>
     /// Gets the notes.
     /// </summary>
     /// <value>The notes.</value>
-    public string Notes { get; }
+    public string Notes { get; set; }
 
     /// <summary>
     /// Gets the example.
     /// </summary>
     /// <value>The example.</value>
-    public string Example { get; }
+    public string Example { get; set; }
+
+    // Other names callers use for the same parts.
+    public string ReturnType { get => Output; set => Output = value; }
+    public string Outputs { get => Output; set => Output = value; }
+    public string Type { get => Output; set => Output = value; }
+    public string ReturnInfo { get => Output; set => Output = value; }
+    public string InputType { get => Parameters; set => Parameters = value; }
+    public string Block_I { get => Parameters; set => Parameters = value; }
+    public string Parameter { get => Parameters; set => Parameters = value; }
+    public string Values { get => Parameters; set => Parameters = value; }
+    public string Warning { get => Notes; set => Notes = value; }
+    public string XmlExample { get => Example; set => Example = value; }
+    public string Xml { get => Example; set => Example = value; }
 
     /// <summary>
     /// Gets the reason for obsoleting.

@@ -11,9 +11,6 @@ using System.Windows.Media;
 using System.Windows.Media.Animation;
 using Obdenix.Common;
 using Obdenix.Controls;
-using Obdenix.ExperienceDesigner.PluginFramework;
-using Obdenix.ExperienceDesigner.PluginFramework.DragDrop;
-using Obdenix.ExperienceDesigner.PluginFramework.Events;
 
 
 namespace Obdenix.BuildingBlocks

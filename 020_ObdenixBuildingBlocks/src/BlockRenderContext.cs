@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using ObdeNix.Common.Infrastructure;
 using System.Windows;
-using Obdenix.BuildingBlocks.CollectionExtensions;
-using Obdenix.BuildingBlocks.ElementExtensions;
 
 namespace Obdenix.BuildingBlocks
 {

@@ -1,4 +1,3 @@
-using Obdenix.BuildingBlocks.Extensions;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,5 +1,4 @@
-using ObdeNix.Localization;
-using Obdenix.BuildingBlocks.Extensions;
+using Obdenix.Localization;
 using System;
 using System.Linq;
 using System.Reflection;

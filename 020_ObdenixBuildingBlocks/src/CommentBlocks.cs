@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
-using Obdenix.BuildingBlocks.Codecomponents.Lua;
 
 namespace Obdenix.BuildingBlocks
 {
@@ -32,10 +31,10 @@ namespace Obdenix.BuildingBlocks
         public AddCommentBlock(Workspace workspace, string typeName, string id, string data, string state)
             : base(workspace, typeName, id, data, state)
         {
-            AppendDummyInput(name: "SLINP").AppendFieldTextInput(text: string.Empty, name: "TEXTSL")
+            AppendDummyInput(name: "SLINP").AppendFieldTextInput(defaultValue: string.Empty, name: "TEXTSL")
                                            .AppendField(CreatePathIconField(isMultilineTextInput: false));
 
-            AppendDummyInput(name: "MLINP").AppendFieldMultilineTextInput(text: string.Empty, name: "TEXTML")
+            AppendDummyInput(name: "MLINP").AppendFieldMultilineTextInput(defaultValue: string.Empty, name: "TEXTML")
                                            .AppendField(CreatePathIconField(isMultilineTextInput: true));
 
             // This call must come after both inputs exist, because it reads both fields and hides
@@ -43,8 +42,7 @@ namespace Obdenix.BuildingBlocks
             UpdateTextInput();
 
             SetColour(
-                color: (System.Windows.Media.Color)System.Windows.Media.ColorConverter.ConvertFromString("#C8C8C8"),
-                useColorInXmlExport: false
+                value: (System.Windows.Media.Color)System.Windows.Media.ColorConverter.ConvertFromString("#C8C8C8")
             );
 
             SetPreviousStatement(true);
@@ -173,7 +171,7 @@ namespace Obdenix.BuildingBlocks
             string iconData = isMultilineTextInput ? SingleLinePathIcon :
                                                      MultiLinesPathIcon;
 
-            var fieldPath = new FieldPath(path: iconData, iconHeight: 18d, iconWidth: 18d);
+            var fieldPath = new FieldPath(data: iconData, width: 18d, height: 18d);
 
             fieldPath.Control.ToolTip = Loc(isMultilineTextInput ? "AddCommentBlock_SingleLineTextInput_ToolTip" :
                                                                    "AddCommentBlock_MultilineTextInput_ToolTip");

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Windows;
 using System.Windows.Threading;
-using ObdeNix.Common.Infrastructure;
 
 namespace Obdenix.BuildingBlocks
 {
@@ -350,7 +349,7 @@ namespace Obdenix.BuildingBlocks
 
         private void UpdateRelatedBlocksAboutChange(Block block)
         {
-            foreach (Block descendantBlock in block.GetDescendantBlocks(orderedByXY: false))
+            foreach (Block descendantBlock in block.GetDescendantBlocks(ordered: false))
             {
                 descendantBlock.UpdateAfterConnectionChanged();
             }
@@ -360,7 +359,7 @@ namespace Obdenix.BuildingBlocks
         {
             if (parentBlock.IsDisabled())
             {
-                foreach (Block descendentBlock in childBlock.GetDescendantBlocks(orderedByXY: false))
+                foreach (Block descendentBlock in childBlock.GetDescendantBlocks(ordered: false))
                 {
                     descendentBlock.SetDirty();
                     descendentBlock.SetOutlineDirty();

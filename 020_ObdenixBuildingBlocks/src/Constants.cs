@@ -194,6 +194,14 @@ namespace Obdenix.BuildingBlocks
             }
         }
 
+        /// <summary>
+        /// Tags of block context-menu items, as the variable blocks set them.
+        /// </summary>
+        public static class ContextMenuActionId
+        {
+            public const string CreateOppositeBlock = "CREATEOPPOSITEBLOCK";
+        }
+
         public static string XmlNamespace = "http://schemas.obdenix.com/buildingblocks/xml";
         public static bool ShowIndicatorForNonCandidate = true;
         public static bool ConvertUnknownBlockAttributesIntoBlockState = true;

@@ -1,7 +1,7 @@
 using System;
 using System.Windows;
 using Obdenix.Common;
-using ObdeNix.Localization;
+using Obdenix.Localization;
 
 namespace Obdenix.BuildingBlocks
 {

@@ -1,7 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using Obdenix.Common;
-using ObdeNix.Localization;
+using Obdenix.Localization;
 
 namespace Obdenix.BuildingBlocks
 {

@@ -1,5 +1,5 @@
 using Obdenix.Common;
-using ObdeNix.Localization;
+using Obdenix.Localization;
 
 namespace Obdenix.BuildingBlocks
 {

@@ -1,5 +1,4 @@
 using System;
-using Obdenix.BuildingBlocks.Codecomponents.Lua;
 
 namespace Obdenix.BuildingBlocks
 {

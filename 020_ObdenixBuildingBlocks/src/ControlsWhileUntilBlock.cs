@@ -1,6 +1,6 @@
 using Obdenix.Common;
 using System;
-using ObdeNix.Localization;
+using Obdenix.Localization;
 
 namespace Obdenix.BuildingBlocks
 {

@@ -1,4 +1,3 @@
-using Obdenix.Controls.TextView;
 using System;
 
 namespace Obdenix.BuildingBlocks

@@ -71,6 +71,7 @@ namespace Obdenix.BuildingBlocks
         CentreAroundSpecialElements,
         CentreOfRow,
         TopOfRow,
+        CentreOfInput,
     }
 
 

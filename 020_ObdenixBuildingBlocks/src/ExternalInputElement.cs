@@ -1,6 +1,6 @@
 using System;
 using System.Windows;
-using ObdeNix.Common;
+using Obdenix.Common;
 
 namespace Obdenix.BuildingBlocks
 {

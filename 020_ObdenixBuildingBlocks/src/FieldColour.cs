@@ -8,7 +8,6 @@ using System.Windows.Media;
 
 using Obdenix.Common;
 using Obdenix.Controls;
-using Obdenix.Common.Red.BuildingBlocks;
 
 namespace Obdenix.BuildingBlocks
 {

@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Media;
-using Obdenix.Common.Red.BuildingBlocks;
 using Obdenix.Controls;
 
 namespace Obdenix.BuildingBlocks

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Obdenix.Common;
-using Obdenix.Common.Red.BuildingBlocks;
 using System.Linq;
 using System.Windows.Controls;
 using System.Windows.Input;

@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Imaging;
 using Obdenix.Common;
-using Obdenix.Common.Red.BuildingBlocks;
 
 namespace Obdenix.BuildingBlocks
 {

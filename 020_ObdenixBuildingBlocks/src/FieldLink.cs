@@ -3,7 +3,6 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
-using Obdenix.Common.Red.BuildingBlocks;
 
 namespace Obdenix.BuildingBlocks
 {

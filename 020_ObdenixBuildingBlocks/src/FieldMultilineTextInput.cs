@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Controls;
-using Obdenix.Common.Red.BuildingBlocks;
 
 namespace Obdenix.BuildingBlocks
 {

@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using Obdenix.Controls;
-using Obdenix.Controls.FlatEditableTextBlock;
 
 namespace Obdenix.BuildingBlocks
 {

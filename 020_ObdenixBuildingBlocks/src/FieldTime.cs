@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using Obdenix.Controls;
-using Obdenix.Controls.FlatTimePicker;
 
 namespace Obdenix.BuildingBlocks
 {

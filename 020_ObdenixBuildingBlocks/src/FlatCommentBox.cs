@@ -1,4 +1,4 @@
-using ObdeNix.Localization;
+using Obdenix.Localization;
 using Obdenix.Common;
 using System;
 using System.Windows;

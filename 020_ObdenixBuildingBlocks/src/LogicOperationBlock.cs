@@ -47,7 +47,7 @@ namespace Obdenix.BuildingBlocks
             string op      = (string)GetFieldValue("OP") == "AND" ? "and" : "or";
             // Operands are generated at this block's own precedence so nested expressions get
             // parenthesised when needed.
-            Order  outer   = op == "and" ? Order.Logicalanding : Order.Logicaloring;
+            Order  outer   = op == "and" ? Order.And : Order.Or;
             string argLeft  = Blockx.Lua.ValueToCode(this, "A", outer);
             string argRight = Blockx.Lua.ValueToCode(this, "B", outer);
 

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using Obdenix.Common;
 using Obdenix.Controls;
-using ObdeNix.Localization;
+using Obdenix.Localization;
 
 namespace Obdenix.BuildingBlocks
 {

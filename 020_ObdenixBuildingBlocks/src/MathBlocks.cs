@@ -1,6 +1,5 @@
 using System;
 using System.Globalization;
-using Obdenix.BuildingBlocks.Codecomponents.Lua;
 
 namespace Obdenix.BuildingBlocks
 {
@@ -75,7 +74,7 @@ namespace Obdenix.BuildingBlocks
             // tostring entry is appended.
             ContextMenuOptions menu = base.GetWrappingBlockOptionsForContextMenu() ?? new ContextMenuOptions();
 
-            menu.Add(ActionId: "TOSTRING", ActionHeader: "tostring");
+            menu.Add("TOSTRING", "tostring");
             return menu;
         }
 
@@ -88,7 +87,7 @@ namespace Obdenix.BuildingBlocks
             switch (GetContextMenuActionID(sender))
             {
                 case "WRAPIN-TOSTRING":
-                    WrapInBlock(blockXml: WrapInToStringXml);
+                    WrapInBlock(xml: WrapInToStringXml);
                     break;
             }
         }
@@ -153,7 +152,7 @@ namespace Obdenix.BuildingBlocks
         public MathNumberPositiveIntegerBlock(Workspace workspace, string typeName, string id) : base(workspace, typeName, id)
         {
             base.AppendDummyInput().AppendField(this.Loc("_General_NumberPositiveInteger"))
-                                   .AppendFieldNumber(value: 100, min: 0, step: 1, name: "NUM");
+                                   .AppendFieldNumber(defaultValue: 100, minimum: 0, maximum: null, precision: 1, name: "NUM");
             base.SetColour(310);
             base.SetOutput(true, new string[] { "Number" });
         }
@@ -347,7 +346,7 @@ namespace Obdenix.BuildingBlocks
         {
             base.AppendValueInput("NUM").SetCheck(new string[] { "Number" })
                                         .AppendField(this.Loc("_General_RoundWithDecimals"))
-                                        .AppendFieldNumber(value: 2, min: 1, step: 1, name: "DEC");
+                                        .AppendFieldNumber(defaultValue: 2, minimum: 1, maximum: null, precision: 1, name: "DEC");
 
             base.SetColour(Constants.BlocksHueMath);
             base.SetOutput(true, new string[] { "Number" });

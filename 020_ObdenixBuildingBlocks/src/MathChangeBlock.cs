@@ -1,6 +1,6 @@
 using System;
 using Obdenix.Common;
-using ObdeNix.Localization;
+using Obdenix.Localization;
 
 namespace Obdenix.BuildingBlocks
 {

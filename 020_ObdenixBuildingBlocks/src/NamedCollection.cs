@@ -1,4 +1,3 @@
-using Obdenix.BuildingBlocks.Extensions;
 using System;
 
 namespace Obdenix.BuildingBlocks

@@ -1,6 +1,5 @@
 namespace Obdenix.BuildingBlocks
 {
-    using Blockx;
 
     using Newtonsoft.Json.Linq;
 

@@ -199,7 +199,7 @@ namespace Obdenix.BuildingBlocks
 							Block[] blocks = block.GetDescendantBlocks(false);
 							foreach (Block b in blocks)
 							{
-								string[] ids = b.GetVariableIDs();
+								string[] ids = b.GetVariableIDs().ToArray();
 								foreach (string variableID in ids)
 								{
 									if (variableID == id)

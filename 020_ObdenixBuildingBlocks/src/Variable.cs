@@ -87,6 +87,21 @@ namespace Obdenix.BuildingBlocks
         }
 
         /// <summary>
+        /// The Lua value a variable of this type starts with, as the generated definitions set
+        /// it; null for other types.
+        /// </summary>
+        public string GetDefaultValueString()
+        {
+            switch (Type)
+            {
+                case "String": return "''";
+                case "Number": return "0";
+                case "Boolean": return "false";
+                default: return null;
+            }
+        }
+
+        /// <summary>
         /// Writes this <see cref="Variable"/> to the passed in <see cref="XmlTextWriter"/>.
         /// </summary>
         /// <param name="writer">The <see cref="XmlTextWriter"/> to write this <see cref="Variable"/> to.</param>

@@ -3,7 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 
-using ObdeNix.Localization;
+using Obdenix.Localization;
 
 namespace Obdenix.BuildingBlocks
 {

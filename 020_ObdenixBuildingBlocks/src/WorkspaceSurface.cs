@@ -439,6 +439,15 @@ public class WorkspaceSurface : TemplatedControl
 
 	public virtual XElement UpdateBlockXmlElementBeforeLoading(XElement element)
 	{
+		return MigrateBlockXmlElement(element);
+	}
+
+	/// <summary>
+	/// The migrations of UpdateBlockXmlElementBeforeLoading; they need no surface, so saved scripts
+	/// can be migrated without an editor.
+	/// </summary>
+	protected static XElement MigrateBlockXmlElement(XElement element)
+	{
 		try
 		{
 			// Each migration acts only when the block's "type" attribute is non-empty and matches.

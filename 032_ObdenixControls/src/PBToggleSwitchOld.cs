@@ -1,4 +1,3 @@
-using Obdenix.Controls._;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;

@@ -2,7 +2,6 @@ using System;
 using System.Windows.Controls;
 using System.Windows;
 using System.Windows.Media;
-using Obdenix.Controls.Models;
 
 namespace Obdenix.Controls
 {

@@ -23,7 +23,9 @@ public enum VideoSourceTypes
     [DescriptionExtended(null, "_General_Stream")]
     Stream,
     [DescriptionExtended(null, "_General_CaptureDevice")]
-    CaptureDevice
+    CaptureDevice,
+    [DescriptionExtended(null, "_General_Media")]
+    MediaUri
 }
 
 /// <summary>

@@ -11,7 +11,7 @@ namespace Obdenix.Controls.Helpers
         /// registration with Unregister using the same delegate, since the descriptor keeps the
         /// target referenced until then.
         /// </summary>
-        public static void RegisterPropertyChangedCallback(DependencyObject? value, DependencyProperty property, EventHandler callback)
+        public static void RegisterPropertyChangedCallback(this DependencyObject? value, DependencyProperty property, EventHandler callback)
         {
             if (value == null)
                 return;
@@ -21,7 +21,7 @@ namespace Obdenix.Controls.Helpers
                 ?.AddValueChanged(value, callback);
         }
 
-        public static void UnregisterPropertyChangedCallback(DependencyObject? value, DependencyProperty property, EventHandler callback)
+        public static void UnregisterPropertyChangedCallback(this DependencyObject? value, DependencyProperty property, EventHandler callback)
         {
             if (value == null)
                 return;

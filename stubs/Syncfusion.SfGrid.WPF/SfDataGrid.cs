@@ -1,0 +1,338 @@
+// Stand-in for Syncfusion.SfGrid.WPF (Syncfusion's data grid; paid licence, not served). A plain
+// control deriving from Control with the properties, columns and events the code and XAML use; it
+// draws nothing of its own. No licence logic.
+using System.Collections;
+using System.Collections.ObjectModel;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Data;
+using System.Windows.Markup;
+using System.Windows.Media;
+using Syncfusion.Data;
+using Syncfusion.UI.Xaml.ScrollAxis;
+
+[assembly: XmlnsDefinition("http://schemas.syncfusion.com/wpf", "Syncfusion.UI.Xaml.Grid")]
+
+namespace Syncfusion.UI.Xaml.Grid;
+
+public enum GridLengthUnitType { None, Auto, AutoLastColumnFill, AutoWithLastColumnFill, SizeToCells, SizeToHeader, Star }
+public enum AddNewRowPosition { None, FixedTop, Top, Bottom }
+public enum EditTrigger { OnTap, OnDoubleTap }
+public enum GridLinesVisibility { None, Horizontal, Vertical, Both }
+public enum NavigationMode { Cell, Row }
+public enum GridSelectionMode { None, Single, Multiple, Extended }
+public enum GridSelectionUnit { Row, Cell, Any }
+public enum GridValidationMode { None, InEdit, InView }
+public enum UseDrawing { None, Default }
+public enum ScrollAxisBehavior { Enabled, Disabled, UseScrollBarVisibility }
+
+public class GridColumn : DependencyObject
+{
+    public static readonly DependencyProperty HeaderTextProperty = DependencyProperty.Register(nameof(HeaderText), typeof(string), typeof(GridColumn));
+    public static readonly DependencyProperty MappingNameProperty = DependencyProperty.Register(nameof(MappingName), typeof(string), typeof(GridColumn));
+    public static readonly DependencyProperty WidthProperty = DependencyProperty.Register(nameof(Width), typeof(double), typeof(GridColumn), new PropertyMetadata(double.NaN));
+    public static readonly DependencyProperty ColumnSizerProperty = DependencyProperty.Register(nameof(ColumnSizer), typeof(GridLengthUnitType), typeof(GridColumn));
+    public static readonly DependencyProperty AllowEditingProperty = DependencyProperty.Register(nameof(AllowEditing), typeof(bool), typeof(GridColumn), new PropertyMetadata(true));
+    public static readonly DependencyProperty HeaderTemplateProperty = DependencyProperty.Register(nameof(HeaderTemplate), typeof(DataTemplate), typeof(GridColumn));
+    public static readonly DependencyProperty IsHiddenProperty = DependencyProperty.Register(nameof(IsHidden), typeof(bool), typeof(GridColumn));
+
+    public string HeaderText { get => (string)GetValue(HeaderTextProperty); set => SetValue(HeaderTextProperty, value); }
+    public string MappingName { get => (string)GetValue(MappingNameProperty); set => SetValue(MappingNameProperty, value); }
+    public double Width { get => (double)GetValue(WidthProperty); set => SetValue(WidthProperty, value); }
+    public GridLengthUnitType ColumnSizer { get => (GridLengthUnitType)GetValue(ColumnSizerProperty); set => SetValue(ColumnSizerProperty, value); }
+    public bool AllowEditing { get => (bool)GetValue(AllowEditingProperty); set => SetValue(AllowEditingProperty, value); }
+    public DataTemplate HeaderTemplate { get => (DataTemplate)GetValue(HeaderTemplateProperty); set => SetValue(HeaderTemplateProperty, value); }
+    public bool IsHidden { get => (bool)GetValue(IsHiddenProperty); set => SetValue(IsHiddenProperty, value); }
+
+    public double ActualWidth => double.IsNaN(Width) ? 0 : Width;
+    public double MinimumWidth { get; set; }
+    public bool AllowResizing { get; set; }
+    public bool IsReadOnly { get; set; }
+    public BindingBase DisplayBinding { get; set; }
+    public BindingBase ValueBinding { get; set; }
+}
+
+public class GridTextColumn : GridColumn
+{
+}
+
+/// <summary>DataContext of the record context menu: the record it was opened on.</summary>
+public class GridRecordContextMenuInfo
+{
+    public object Record { get; init; }
+    public SfDataGrid DataGrid { get; init; }
+}
+
+public class GridColumnContextMenuInfo
+{
+    public GridColumn Column { get; init; }
+    public SfDataGrid DataGrid { get; init; }
+}
+
+public class GridCheckBoxColumn : GridColumn
+{
+    public bool IsThreeState { get; set; }
+}
+
+/// <summary>A cell of the grid; its DataContext is the row's record.</summary>
+public class GridCell : ContentControl
+{
+    public GridColumn Column { get; set; }
+    public GridColumnBase ColumnBase { get; set; }
+}
+
+public class GridColumnBase
+{
+    public int RowIndex { get; set; }
+    public int ColumnIndex { get; set; }
+    public GridColumn GridColumn { get; set; }
+}
+
+public class GridHeaderCellControl : ContentControl
+{
+    public GridColumn Column { get; set; }
+}
+
+public class GridRowHeaderCell : ContentControl
+{
+    public int RowIndex { get; set; }
+}
+
+public enum ContextMenuType { RecordCell, Header, GroupDropAreaItem, GroupCaption, GroupSummary, TableSummary }
+
+public class GridCellTappedEventArgs : EventArgs
+{
+    public object OriginalSender { get; init; }
+    public GridColumn Column { get; init; }
+    public object Record { get; init; }
+    public RowColumnIndex RowColumnIndex { get; init; }
+    public System.Windows.Input.MouseButton ChangedButton { get; init; }
+}
+
+public class GridContextMenuEventArgs : EventArgs
+{
+    public ContextMenuType ContextMenuType { get; init; }
+    public RowColumnIndex RowColumnIndex { get; init; }
+    public object ContextMenuInfo { get; init; }
+    public bool Handled { get; set; }
+}
+
+public class GridItemsSourceChangedEventArgs : EventArgs
+{
+    public object OldItemsSource { get; init; }
+    public object NewItemsSource { get; init; }
+}
+
+public class GridNumericColumn : GridColumn
+{
+    public int NumberDecimalDigits { get; set; }
+}
+
+public class GridTemplateColumn : GridColumn
+{
+    public static readonly DependencyProperty CellTemplateProperty = DependencyProperty.Register(nameof(CellTemplate), typeof(DataTemplate), typeof(GridTemplateColumn));
+    public static readonly DependencyProperty EditTemplateProperty = DependencyProperty.Register(nameof(EditTemplate), typeof(DataTemplate), typeof(GridTemplateColumn));
+
+    public DataTemplate CellTemplate { get => (DataTemplate)GetValue(CellTemplateProperty); set => SetValue(CellTemplateProperty, value); }
+    public DataTemplate EditTemplate { get => (DataTemplate)GetValue(EditTemplateProperty); set => SetValue(EditTemplateProperty, value); }
+}
+
+public class Columns : ObservableCollection<GridColumn>
+{
+    public GridColumn this[string mappingName] => this.FirstOrDefault(c => c.MappingName == mappingName);
+}
+
+public class AutoGeneratingColumnArgs : EventArgs
+{
+    public AutoGeneratingColumnArgs(GridColumn column) => Column = column;
+    public GridColumn Column { get; set; }
+    public bool Cancel { get; set; }
+}
+
+public class GridCurrentCell
+{
+    public int RowIndex { get; set; } = -1;
+    public int ColumnIndex { get; set; } = -1;
+    public GridColumn Column { get; set; }
+    public object Item { get; set; }
+    public bool IsEditing { get; set; }
+}
+
+public class CurrentCellManager
+{
+    public GridCurrentCell CurrentCell { get; set; }
+    public RowColumnIndex CurrentRowColumnIndex { get; set; }
+
+    public bool EndEdit(bool canCommit = true)
+    {
+        if (CurrentCell == null || !CurrentCell.IsEditing) return false;
+        CurrentCell.IsEditing = false;
+        return true;
+    }
+}
+
+/// <summary>Commits or cancels the row being added through the add-new row.</summary>
+public class GridAddNewRowController(SfDataGrid grid)
+{
+    public void CommitAddNew() => grid.View?.CommitEdit();
+    public void CancelAddNew() => grid.View?.CommitEdit();
+}
+
+public class GridSelectionController
+{
+    public CurrentCellManager CurrentCellManager { get; } = new();
+}
+
+public class SfDataGrid : Control
+{
+    public static readonly DependencyProperty ItemsSourceProperty = DependencyProperty.Register(nameof(ItemsSource), typeof(object), typeof(SfDataGrid), new PropertyMetadata(null, OnItemsSourceChanged));
+    public static readonly DependencyProperty SelectedItemProperty = DependencyProperty.Register(nameof(SelectedItem), typeof(object), typeof(SfDataGrid), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
+    public static readonly DependencyProperty SelectedIndexProperty = DependencyProperty.Register(nameof(SelectedIndex), typeof(int), typeof(SfDataGrid), new PropertyMetadata(-1));
+    public static readonly DependencyProperty ColumnSizerProperty = DependencyProperty.Register(nameof(ColumnSizer), typeof(GridLengthUnitType), typeof(SfDataGrid));
+    public static readonly DependencyProperty HeaderContextMenuProperty = DependencyProperty.Register(nameof(HeaderContextMenu), typeof(ContextMenu), typeof(SfDataGrid));
+    public static readonly DependencyProperty RecordContextMenuProperty = DependencyProperty.Register(nameof(RecordContextMenu), typeof(ContextMenu), typeof(SfDataGrid));
+    public static readonly DependencyProperty HeaderRowTrackBrushProperty = DependencyProperty.Register(nameof(HeaderRowTrackBrush), typeof(Brush), typeof(SfDataGrid));
+    public static readonly DependencyProperty RowTrackBrushProperty = DependencyProperty.Register(nameof(RowTrackBrush), typeof(Brush), typeof(SfDataGrid));
+    public static readonly DependencyProperty AllowEditingProperty = DependencyProperty.Register(nameof(AllowEditing), typeof(bool), typeof(SfDataGrid));
+
+    public object ItemsSource { get => GetValue(ItemsSourceProperty); set => SetValue(ItemsSourceProperty, value); }
+    public object SelectedItem { get => GetValue(SelectedItemProperty); set => SetValue(SelectedItemProperty, value); }
+    public int SelectedIndex { get => (int)GetValue(SelectedIndexProperty); set => SetValue(SelectedIndexProperty, value); }
+    public GridLengthUnitType ColumnSizer { get => (GridLengthUnitType)GetValue(ColumnSizerProperty); set => SetValue(ColumnSizerProperty, value); }
+    public ContextMenu HeaderContextMenu { get => (ContextMenu)GetValue(HeaderContextMenuProperty); set => SetValue(HeaderContextMenuProperty, value); }
+    public ContextMenu RecordContextMenu { get => (ContextMenu)GetValue(RecordContextMenuProperty); set => SetValue(RecordContextMenuProperty, value); }
+    public Brush HeaderRowTrackBrush { get => (Brush)GetValue(HeaderRowTrackBrushProperty); set => SetValue(HeaderRowTrackBrushProperty, value); }
+    public Brush RowTrackBrush { get => (Brush)GetValue(RowTrackBrushProperty); set => SetValue(RowTrackBrushProperty, value); }
+    public bool AllowEditing { get => (bool)GetValue(AllowEditingProperty); set => SetValue(AllowEditingProperty, value); }
+
+    public Columns Columns { get; set; } = new();
+    public ObservableCollection<object> SelectedItems { get; } = [];
+    public CollectionViewAdv View { get; private set; }
+    public GridSelectionController SelectionController { get; } = new();
+
+    public bool AutoGenerateColumns { get; set; } = true;
+    public bool AllowDeleting { get; set; }
+    public bool AllowDraggingRows { get; set; }
+    public bool AllowFiltering { get; set; }
+    public bool AllowSorting { get; set; } = true;
+    public bool ShowRowHeader { get; set; }
+    public UseDrawing UseDrawing { get; set; }
+    public double RowHeight { get; set; } = 24;
+    public double HeaderRowHeight { get; set; } = 24;
+    public AddNewRowPosition AddNewRowPosition { get; set; }
+    public EditTrigger EditTrigger { get; set; }
+    public GridLinesVisibility GridLinesVisibility { get; set; }
+    public NavigationMode NavigationMode { get; set; }
+    public GridSelectionMode SelectionMode { get; set; } = GridSelectionMode.Single;
+    public GridSelectionUnit SelectionUnit { get; set; }
+    public GridValidationMode RowValidationMode { get; set; }
+    public ScrollAxisBehavior HorizontalScrollBehavior { get; set; }
+    public ScrollAxisBehavior VerticalScrollBehavior { get; set; }
+    public ScrollBarVisibility VerticalScrollBarVisibility { get; set; } = ScrollBarVisibility.Auto;
+
+    public event EventHandler<AutoGeneratingColumnArgs> AutoGeneratingColumn;
+    public event EventHandler<GridItemsSourceChangedEventArgs> ItemsSourceChanged;
+    public event EventHandler<GridContextMenuEventArgs> GridContextMenuOpening;
+    public event EventHandler<GridCellTappedEventArgs> CellTapped;
+    public event EventHandler<GridSelectionChangedEventArgs> SelectionChanged;
+    public event EventHandler<CurrentCellActivatingEventArgs> CurrentCellActivating;
+    public event EventHandler<CurrentCellBeginEditEventArgs> CurrentCellBeginEdit;
+    public event EventHandler<CurrentCellEndEditEventArgs> CurrentCellEndEdit;
+    public event EventHandler<CurrentCellValidatingEventArgs> CurrentCellValidating;
+    public event EventHandler<CurrentCellValueChangedEventArgs> CurrentCellValueChanged;
+    public event EventHandler<GridCopyPasteEventArgs> GridCopyContent;
+    public event EventHandler<GridCopyPasteEventArgs> GridPasteContent;
+    public event EventHandler<RecordDeletingEventArgs> RecordDeleting;
+    public event EventHandler<RecordDeletedEventArgs> RecordDeleted;
+    public event EventHandler<RowValidatingEventArgs> RowValidating;
+
+    public GridAddNewRowController GetAddNewRowController() => new(this);
+
+    private static void OnItemsSourceChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+    {
+        var grid = (SfDataGrid)d;
+        grid.View = e.NewValue is IEnumerable items ? new CollectionViewAdv(items) : null;
+        if (grid.AutoGenerateColumns) grid.GenerateColumns();
+        grid.ItemsSourceChanged?.Invoke(grid, new GridItemsSourceChangedEventArgs { OldItemsSource = e.OldValue, NewItemsSource = e.NewValue });
+    }
+
+    /// <summary>One text column per column of a DataTable/DataView source, offered to AutoGeneratingColumn.</summary>
+    private void GenerateColumns()
+    {
+        Columns.Clear();
+        var table = ItemsSource as System.Data.DataTable ?? (ItemsSource as System.Data.DataView)?.Table;
+        if (table == null) return;
+        foreach (System.Data.DataColumn dataColumn in table.Columns)
+        {
+            var args = new AutoGeneratingColumnArgs(new GridTextColumn { MappingName = dataColumn.ColumnName, HeaderText = dataColumn.ColumnName });
+            AutoGeneratingColumn?.Invoke(this, args);
+            if (!args.Cancel && args.Column != null) Columns.Add(args.Column);
+        }
+    }
+}
+
+public class GridSelectionChangedEventArgs : EventArgs
+{
+    public IList<object> AddedItems { get; init; } = [];
+    public IList<object> RemovedItems { get; init; } = [];
+}
+
+public class CurrentCellActivatingEventArgs : EventArgs
+{
+    public RowColumnIndex CurrentRowColumnIndex { get; init; }
+    public RowColumnIndex PreviousRowColumnIndex { get; init; }
+    public bool Cancel { get; set; }
+}
+
+public class CurrentCellBeginEditEventArgs : EventArgs
+{
+    public RowColumnIndex RowColumnIndex { get; init; }
+    public bool Cancel { get; set; }
+    public GridColumn Column { get; init; }
+}
+
+public class CurrentCellEndEditEventArgs : EventArgs
+{
+    public RowColumnIndex RowColumnIndex { get; init; }
+}
+
+public class CurrentCellValidatingEventArgs : EventArgs
+{
+    public GridColumn Column { get; init; }
+    public object NewValue { get; set; }
+    public object OldValue { get; init; }
+    public object RowData { get; init; }
+    public bool IsValid { get; set; } = true;
+    public string ErrorMessage { get; set; }
+}
+
+public class CurrentCellValueChangedEventArgs : EventArgs
+{
+    public RowColumnIndex RowColumnIndex { get; init; }
+    public GridColumn Column { get; init; }
+    public object Record { get; init; }
+}
+
+public class GridCopyPasteEventArgs : EventArgs
+{
+    public bool Handled { get; set; }
+}
+
+public class RecordDeletingEventArgs : EventArgs
+{
+    public bool Cancel { get; set; }
+    public ObservableCollection<object> Items { get; init; } = [];
+}
+
+public class RecordDeletedEventArgs : EventArgs
+{
+    public ObservableCollection<object> Items { get; init; } = [];
+}
+
+public class RowValidatingEventArgs : EventArgs
+{
+    public object RowData { get; init; }
+    public int RowIndex { get; init; }
+    public bool IsValid { get; set; } = true;
+    public Dictionary<string, string> ErrorMessages { get; } = [];
+}

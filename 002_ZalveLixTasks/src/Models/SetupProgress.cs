@@ -14,6 +14,9 @@ public class SetupProgress
     /// <summary>Set on the report sent when a task failed.</summary>
     public bool IsFailed { get; set; }
 
+    /// <summary>Set on the report sent after the last task finished.</summary>
+    public bool IsComplete { get; set; }
+
     /// <summary>The error of the failed task, on a failed report.</summary>
     public Exception? Error { get; set; }
 

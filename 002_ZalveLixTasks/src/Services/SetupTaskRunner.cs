@@ -115,7 +115,8 @@ public class SetupTaskRunner
                 {
                     CurrentTaskIndex = index,
                     TotalTasks = total,
-                    OverallPercentComplete = (index + 1) * 100.0 / total
+                    OverallPercentComplete = (index + 1) * 100.0 / total,
+                    IsComplete = index == total - 1
                 });
             }
         }

@@ -278,7 +278,7 @@ namespace Obdenix.HUB.Setup.Services
 
         /// <summary>
         /// Classifies an existing database as <see cref="DatabaseContent.Empty"/> (no user objects),
-        /// <see cref="DatabaseContent.SetupInstalled"/> (carries the setup marker table
+        /// <see cref="DatabaseContent.ObdenixHub"/> (carries the setup marker table
         /// <c>VersionHistory</c>) or <see cref="DatabaseContent.Foreign"/> (non-empty but without it).
         /// </summary>
         public static async Task<DatabaseContent> ClassifyDatabaseAsync(
@@ -308,7 +308,7 @@ namespace Obdenix.HUB.Setup.Services
                 return DatabaseContent.Empty;
             }
 
-            return reader.GetInt32(1) > 0 ? DatabaseContent.SetupInstalled : DatabaseContent.Foreign;
+            return reader.GetInt32(1) > 0 ? DatabaseContent.ObdenixHub : DatabaseContent.Foreign;
         }
 
         /// <summary>

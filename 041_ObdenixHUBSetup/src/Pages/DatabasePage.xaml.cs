@@ -338,7 +338,7 @@ public partial class DatabasePage : Page
         StatusText.Text = string.Empty;
 
         // A database that is reused or cleared needs a login that may set it up.
-        if (content is DatabaseContent.HubDatabase or DatabaseContent.NotEmpty)
+        if (content is DatabaseContent.ObdenixHub or DatabaseContent.Foreign)
         {
             SetInfo("Checking whether the database login can set up the database...");
             var (canSetUp, reason) = await DatabaseService.TryCanAdminMapLoginAsync(server, database, adminSqlAuth, adminUser, adminPassword, PreCheckTimeoutSeconds);
@@ -355,7 +355,7 @@ public partial class DatabasePage : Page
         }
 
         // Only a database that is neither empty nor a Hub database has to be cleared first.
-        if (content is not DatabaseContent.NotEmpty)
+        if (content is not DatabaseContent.Foreign)
             return true;
 
         bool confirmed = ConfirmDialog.Confirm(

@@ -320,7 +320,7 @@ public partial class DatabaseUserPage : Page
                 App.State.AdminUseSqlAuth,
                 App.State.AdminUsername,
                 App.State.AdminPassword,
-                timeoutSeconds: PreCheckTimeoutSeconds);
+                connectTimeoutSeconds: PreCheckTimeoutSeconds);
             if (!_isActive) return false;
             if (!canCreate)
             {
@@ -352,7 +352,7 @@ public partial class DatabaseUserPage : Page
                     App.State.AdminUseSqlAuth,
                     App.State.AdminUsername,
                     App.State.AdminPassword,
-                    timeoutSeconds: PreCheckTimeoutSeconds);
+                    connectTimeoutSeconds: PreCheckTimeoutSeconds);
                 if (!_isActive) return false;
                 if (!canMap)
                 {
@@ -395,7 +395,7 @@ public partial class DatabaseUserPage : Page
                 // connect timeout.
                 await DatabaseService.CheckConnectionAsync(
                     DatabaseService.BuildHubConnectionString(server, "master", username, password,
-                        tcpConnectTimeoutSeconds: PreCheckTimeoutSeconds));
+                        connectTimeoutSeconds: PreCheckTimeoutSeconds));
             }
             catch (Microsoft.Data.SqlClient.SqlException ex) when (DatabaseService.IsCannotOpenDatabase(ex))
             {
@@ -430,7 +430,7 @@ public partial class DatabaseUserPage : Page
             {
                 await DatabaseService.CheckConnectionAsync(
                     DatabaseService.BuildHubConnectionString(server, database, username, password,
-                        tcpConnectTimeoutSeconds: PreCheckTimeoutSeconds));
+                        connectTimeoutSeconds: PreCheckTimeoutSeconds));
                 if (!_isActive) return false;
                 StatusText.Text = string.Empty;
                 return true;
@@ -454,7 +454,7 @@ public partial class DatabaseUserPage : Page
                 App.State.AdminUseSqlAuth,
                 App.State.AdminUsername,
                 App.State.AdminPassword,
-                timeoutSeconds: PreCheckTimeoutSeconds);
+                connectTimeoutSeconds: PreCheckTimeoutSeconds);
             if (!_isActive) return false;
             if (!canMap)
             {

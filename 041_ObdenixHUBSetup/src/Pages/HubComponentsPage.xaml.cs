@@ -102,7 +102,7 @@ namespace Obdenix.HUB.Setup.Pages
             var willInstall = WizardNavigator.HubComponentsIsLastInput(
                 updateBinaries: UpdateBinariesBox.IsChecked == true,
                 createBackup: CreateBackupBox.IsChecked == true,
-                configureIis: ConfigureIisBox.IsChecked == true,
+                configureHubService: ConfigureIisBox.IsChecked == true,
                 configureDatabase: ConfigureDatabaseBox.IsChecked == true);
 
             NextButton.Content = willInstall ? WizardNavigator.InstallVerb() : "Next";

@@ -1,3 +1,4 @@
+using Obdenix.HUB.Setup.Services;
 using System.Windows;
 using System.Windows.Controls;
 

@@ -73,7 +73,7 @@ namespace Obdenix.HUB.Setup.Services
 
                     // A Move decision counts only when the source actually holds entries; an empty
                     // folder has nothing to move.
-                    if (decision.Kind == HubDataMigrationPlanner.DecisionKind.Move
+                    if (decision.Kind == HubDataMigrationPlanner.DecisionKind.Migrate
                         && FolderHasContent(decision.Source))
                     {
                         LogService.Log($"Data-folder probe: {spec.SettingName} resolves to \"{decision.Source}\", inside the install folder.");
@@ -82,7 +82,7 @@ namespace Obdenix.HUB.Setup.Services
 
                     // The legacy source is checked as well, since data can sit at the old location
                     // even when the current one is empty.
-                    if (decision.Kind == HubDataMigrationPlanner.DecisionKind.Move
+                    if (decision.Kind == HubDataMigrationPlanner.DecisionKind.Migrate
                         && decision.LegacySource != null
                         && FolderHasContent(decision.LegacySource))
                     {

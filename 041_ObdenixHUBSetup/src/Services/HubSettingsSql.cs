@@ -41,7 +41,7 @@ internal static class HubSettingsSql
         private readonly SqlConnection _connection;
         public SqlStore(SqlConnection connection) => _connection = connection;
 
-        public async Task<(bool Exists, string? Value)> ReadAsync(string settingName, CancellationToken cancellationToken)
+        public async Task<(bool Found, string? Value)> ReadAsync(string settingName, CancellationToken cancellationToken)
         {
             await using var cmd = new SqlCommand(
                 "SELECT SettingValue FROM Settings WHERE SettingName = @n", _connection);

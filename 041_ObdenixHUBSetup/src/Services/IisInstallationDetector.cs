@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Obdenix.HUB.Setup.Models;
+using Obdenix.HUB.Setup.Shared.Services;
 
 namespace Obdenix.HUB.Setup.Services
 {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using Obdenix.HUB.Setup.App;
+using static Obdenix.HUB.Setup.App;
 using Obdenix.HUB.Setup.Models;
 using Obdenix.HUB.Setup.Shared.Services;
 using ZalveLix.Tasks;
@@ -96,7 +96,7 @@ namespace Obdenix.HUB.Setup.Services
             if (current.HasValue)
             {
                 // True maps to LocalUsers, false to Windows sign-in.
-                State.UserAuthMode = current.Value ? UserAuthMode.LocalUsers : UserAuthMode.Windows;
+                State.UserAuthMode = current.Value ? UserAuthMode.LocalUsers : UserAuthMode.AdUsers;
                 LogService.Log(
                     $"Update: preserving existing user-auth mode (LocalUsers={current.Value}) from {appSettingsPath}");
             }

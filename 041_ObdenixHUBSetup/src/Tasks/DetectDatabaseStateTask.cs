@@ -95,10 +95,10 @@ namespace Obdenix.HUB.Setup.Tasks
                     // Hub database (upgrade in place) or foreign content.
                     DatabaseContent content = dbExists
                         ? await DatabaseService.ClassifyDatabaseAsync(c, dbName!, cancellationToken).ConfigureAwait(false)
-                        : DatabaseContent.Absent;
+                        : DatabaseContent.Missing;
                     bool dbEmpty = content == DatabaseContent.Empty;
                     bool isHubDatabase = content == DatabaseContent.ObdenixHub;
-                    bool isForeignDatabase = content == DatabaseContent.ForeignObjects;
+                    bool isForeignDatabase = content == DatabaseContent.Foreign;
 
                     if (isForeignDatabase)
                     {

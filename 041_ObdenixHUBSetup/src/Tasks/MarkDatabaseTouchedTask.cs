@@ -1,7 +1,7 @@
 using System;
 using System.Threading;
 using System.Threading.Tasks;
-using Obdenix.HUB.Setup.App;
+using static Obdenix.HUB.Setup.App;
 using Obdenix.HUB.Setup.Services;
 using ZalveLix.Tasks.Interfaces;
 using ZalveLix.Tasks.Models;

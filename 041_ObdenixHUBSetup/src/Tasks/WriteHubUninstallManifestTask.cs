@@ -401,8 +401,7 @@ namespace Obdenix.HUB.Setup.Tasks
             var fromSetup = context.Resolve($"{{{variableName}}}");
             return !string.IsNullOrWhiteSpace(fromSetup)
                 ? fromSetup
-                : PreviousManifestFirewallRules.For(manifestPath, componentId, legacyComponentId,
-                    preferPrevious: true);
+                : PreviousManifestFirewallRules.For(manifestPath, componentId, legacyComponentId);
         }
 
         /// <summary>

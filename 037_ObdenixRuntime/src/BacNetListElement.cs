@@ -7,7 +7,6 @@ using System.Xml.Linq;
 using Newtonsoft.Json;
 using Obdenix.Common;
 using Obdenix.Common.DataReload;
-using Obdenix.Common.Expressions;
 using Obdenix.Common.Logging;
 
 namespace Obdenix.Runtime
@@ -403,7 +402,7 @@ namespace Obdenix.Runtime
                         // Objects that share an address and type name are sent in one SubscribeCov
                         // call, with their instances de-duplicated.
                         foreach (var group in selectedPropertyReferences
-                                    .Where(x => x != null && x.ObjectType != BacNetObjectTypes.OBJECT_DEVICE && !string.IsNullOrEmpty(x.Address))
+                                    .Where(x => x != null && x.ObjectType != BacNetNodeType.Device && !string.IsNullOrEmpty(x.Address))
                                     .GroupBy(s => (s.Address, s.TypeName)))
                         {
                             try
@@ -461,7 +460,7 @@ namespace Obdenix.Runtime
                         continue;
                     }
 
-                    if (selectedProperty.ObjectType == BacNetObjectTypes.OBJECT_DEVICE)
+                    if (selectedProperty.ObjectType == BacNetNodeType.Device)
                     {
                         Log.Verbose($"BacNetListElement: Skipping device node: {selectedProperty.TypeName}");
                         continue;
@@ -592,7 +591,7 @@ namespace Obdenix.Runtime
                     // A null list falls back to an empty one, so the grouping below has nothing to
                     // iterate instead of throwing.
                     foreach (var group in (SelectedProperties?
-                                .Where(x => x != null && x.ObjectType != BacNetObjectTypes.OBJECT_DEVICE && !string.IsNullOrEmpty(x.TypeName) && !string.IsNullOrEmpty(x.Address)) ?? new List<BacNetObjectReference>())
+                                .Where(x => x != null && x.ObjectType != BacNetNodeType.Device && !string.IsNullOrEmpty(x.TypeName) && !string.IsNullOrEmpty(x.Address)) ?? new List<BacNetObjectReference>())
                                 .GroupBy(s => (s.Address, s.TypeName)))
                     {
                         try

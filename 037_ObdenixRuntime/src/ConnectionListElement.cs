@@ -15,7 +15,7 @@ public class ConnectionListElement : ListElement
         {
             // Checks access on every read, so reading this property can fail for callers without
             // the ConnectionCollection permission.
-            RuntimeApplication.Current.CheckAccess(BasicPermissionTypes.ConnectionCollection);
+            RuntimeApplication.Current.CheckAccess(RA.ConnectionCollection);
 
             // Resolved afresh on each read from the application-wide collection, so it follows
             // changes to ConnectionId.

@@ -11,7 +11,7 @@ namespace Obdenix.Runtime
         /// a digit or '_' becomes '_', and a leading digit gets a '_' prefix: "3 Größe" becomes
         /// "_3_Grosse".
         /// </summary>
-        public static string ConvertToValidName(string text)
+        public static string ConvertToValidName(this string text)
         {
             if (String.IsNullOrEmpty(text))
             {

@@ -295,7 +295,7 @@ namespace Obdenix.Runtime
         /// Notifies only when the value differs according to the default comparer. For arrays this
         /// compares references, not contents.
         /// </summary>
-        public virtual void SetProperty<T>(T value, ref T field, string propertyName)
+        public virtual void SetProperty<T>(T value, ref T field, [System.Runtime.CompilerServices.CallerMemberName] string propertyName = null)
         {
             if (!EqualityComparer<T>.Default.Equals(field, value))
             {

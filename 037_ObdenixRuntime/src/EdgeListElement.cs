@@ -246,7 +246,7 @@ namespace Obdenix.Runtime
             await base.SetupOverrideAsync().ConfigureAwait(false);
 
             // Without a defined type the setup stops before touching the database or any device.
-            if (EdgeType == ObdenixEdgeType.None)
+            if (EdgeType == ObdenixEdgeType.Unknown)
             {
                 Log.Error($"Type of edge must be defined in '{Name}'");
                 return;
@@ -370,7 +370,7 @@ namespace Obdenix.Runtime
             base.LoadDataFromXml(element);
 
             // An unknown or missing EdgeType attribute becomes None, which stops the setup later.
-            EdgeType = Enum.TryParse(element.AttributeValueOrDefault("EdgeType"), out ObdenixEdgeType result) ? result : ObdenixEdgeType.None;
+            EdgeType = Enum.TryParse(element.AttributeValueOrDefault("EdgeType"), out ObdenixEdgeType result) ? result : ObdenixEdgeType.Unknown;
 
             foreach (XElement subelement in element.Elements())
             {
@@ -420,7 +420,7 @@ namespace Obdenix.Runtime
                             obj.Name = element.Value;
                             break;
                         case nameof(ObdenixEdgeDevice.EdgeType):
-                            device.EdgeType = Enum.TryParse(element.Value, out ObdenixEdgeType result) ? result : ObdenixEdgeType.None;
+                            device.EdgeType = Enum.TryParse(element.Value, out ObdenixEdgeType result) ? result : ObdenixEdgeType.Unknown;
                             break;
                         case nameof(ObdenixEdgeDevice.EdgeId):
                             device.EdgeId = element.Value;

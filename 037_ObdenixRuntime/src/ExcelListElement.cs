@@ -6,7 +6,6 @@ using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
 using System.Xml.Linq;
-using Obdenix.Common.Core.ExtensionMethods;
 using Obdenix.Common.Core.ThreadHandling;
 using Obdenix.Common.Logging;
 

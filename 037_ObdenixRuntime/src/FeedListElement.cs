@@ -8,7 +8,6 @@ using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using System.Xml;
 using System.Xml.Linq;
-using Obdenix.Common.Core.ExtensionMethods;
 using Obdenix.Common.Logging;
 
 namespace Obdenix.Runtime;

@@ -482,7 +482,7 @@ namespace Obdenix.Runtime
                             {
                                 // A null return value is treated like void.
                                 funcRetVal ??= DynValue.Void;
-                                if (funcStep.Continuation == RunFunctionFlowStepContinuation.IfReturnsFalse)
+                                if (funcStep.Continuation == RunFunctionFlowStepContinuation.False)
                                 {
                                     // Continues on nil, NaN, void, false or a number <= 0; true, a
                                     // number > 0, strings and tables stop the flow. Returning 0

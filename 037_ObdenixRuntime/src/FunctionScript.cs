@@ -1,12 +1,10 @@
 using MoonSharp.Interpreter;
 using MoonSharp.Interpreter.Loaders;
-using Obdenix.Common.Core.Guards;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
-using static Obdenix.Runtime.FlowElement;
 
 namespace Obdenix.Runtime
 {

@@ -5,7 +5,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Xml.Linq;
 using Google.Apis.Auth.OAuth2.Responses;
-using Obdenix.Common.Core.ExtensionMethods;
 using Obdenix.Common.Core.ThreadHandling;
 using Obdenix.Common.Logging;
 using Obdenix.Runtime.ConnectionManager;

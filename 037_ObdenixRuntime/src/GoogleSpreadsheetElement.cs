@@ -4,7 +4,6 @@ using System.Diagnostics;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Xml.Linq;
-using Obdenix.Common.Core.ExtensionMethods;
 using Obdenix.Common.Core.ThreadHandling;
 using Obdenix.Common.Logging;
 using Obdenix.Runtime.ConnectionManager;

@@ -17,7 +17,7 @@ internal static class HubFilesHelper
     /// directory is listed before its contents. One request is made per directory visited.
     /// </summary>
     public static async Task<List<(int HeadId, string Name, string FilePath, DateTime Modified, DateTime Created, string Type, long Size, bool IsDirectory)>>
-     GetFilesRecursiveAsync(string path, CancellationToken token)
+     GetFilesRecursiveAsync(string path, CancellationToken token = default)
     {
         var all = new List<(int HeadId, string Name, string FilePath, DateTime Modified, DateTime Created, string Type, long Size, bool IsDirectory)>();
         var fileManager = await GetFilesAsync(path, token);
@@ -57,7 +57,7 @@ internal static class HubFilesHelper
     /// subdirectories appear as entries but are not opened.
     /// </summary>
     public static async Task<List<(int HeadId, string Name, string FilePath, DateTime Modified, DateTime Created, string Type, long Size, bool IsDirectory)>>
-        GetFilesFlatAsync(string path, CancellationToken token)
+        GetFilesFlatAsync(string path, CancellationToken token = default)
         {
             var all = new List<(int HeadId, string Name, string FilePath, DateTime Modified, DateTime Created, string Type, long Size, bool IsDirectory)>();
             var fileManager = await GetFilesAsync(path, token);
@@ -97,7 +97,7 @@ internal static class HubFilesHelper
         string? key = null;
 
         RuntimeApplication.Current.CheckAccess(
-            PermissionRequirement.ObdenixHubData
+            RA.ObdenixHubData
         );
 
         url = RuntimeApplication.Current.ObdenixHubUrl;

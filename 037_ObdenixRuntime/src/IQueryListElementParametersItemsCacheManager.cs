@@ -8,6 +8,6 @@ namespace Obdenix.Runtime
     /// </summary>
     public interface IQueryListElementParametersItemsCacheManager
     {
-        (bool, string) Reload(QueryListElement queryElement, Dictionary<string, object> parameterValues);
+        (bool Success, string Key) Reload(QueryListElement queryElement, Dictionary<string, object> parameterValues);
     }
 }

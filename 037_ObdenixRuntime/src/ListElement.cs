@@ -38,7 +38,7 @@ public class ListElement : DataElement<ObjectElementCollection>, IListElement
   private void OnItemsChanged(object? sender, EventArgs e)
   {
     // Change handling runs only where this check passes, outside runtime and preview modes.
-    if (!RuntimeApplication.Current.CheckAccess(allowRuntime: false, allowPreview: false, permission: [RA.Data, RA.ConditionalFormatting]))
+    if (!RuntimeApplication.Current.CheckAccess(abort: false, log: false, flags: [RA.Data, RA.ConditionalFormatting]))
       return;
 
     var hasDataChanged = HasDataChanged(out var itemsHash);

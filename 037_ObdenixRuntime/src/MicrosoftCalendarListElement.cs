@@ -40,12 +40,12 @@ namespace Obdenix.Runtime
         {
             if (_fromPreparedText == null)
             {
-                _fromPreparedText = await ScriptHelper.PrepareEvalTextAsync(From, plainText: true);
+                _fromPreparedText = await ScriptHelper.PrepareEvalTextAsync(From, evalParameters: true);
             }
 
             if (_toPreparedText == null)
             {
-                _toPreparedText = await ScriptHelper.PrepareEvalTextAsync(To, plainText: true);
+                _toPreparedText = await ScriptHelper.PrepareEvalTextAsync(To, evalParameters: true);
             }
 
             var from = await ScriptHelper.EvalPreparedTextAsync(_fromPreparedText);

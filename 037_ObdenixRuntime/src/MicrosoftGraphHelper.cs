@@ -10,7 +10,7 @@ using System.Net.Http.Headers;
 using System.Text;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using static Obdenix.Runtime.ConnectionManager;
+using Obdenix.Runtime.ConnectionManager;
 using System.Threading.Tasks;
 using System.Threading;
 
@@ -34,7 +34,7 @@ namespace Obdenix.Runtime
         /// <param name="scope">The requested scope.</param>
         /// <param name="cancellationToken">The cancellation token.</param>
         /// <returns>The refresh token.</returns>
-        public async Task<string> GetRefreshToken(string code, string scope, CancellationToken cancellationToken)
+        public async Task<string> GetRefreshToken(string code, string scope, CancellationToken cancellationToken = default)
         {
             using (var httpClient = new HttpClient())
             {
@@ -64,7 +64,7 @@ namespace Obdenix.Runtime
         /// <param name="scope">The requested scope.</param>
         /// <param name="cancellationToken">The cancellation token.</param>
         /// <returns>The access token response.</returns>
-        public async Task<AccessTokenResponse> GetAccessToken(string refreshToken, string scope, CancellationToken cancellationToken)
+        public async Task<AccessTokenResponse> GetAccessToken(string refreshToken, string scope, CancellationToken cancellationToken = default)
         {
             using (var httpClient = new HttpClient())
             {
@@ -94,7 +94,7 @@ namespace Obdenix.Runtime
         /// <param name="refreshToken">The refresh token.</param>
         /// <param name="cancellationToken">The cancellation token.</param>
         /// <returns>The access token.</returns>
-        public async Task<string> GetAccessTokenFromRefreshToken(string refreshToken, CancellationToken cancellationToken)
+        public async Task<string> GetAccessTokenFromRefreshToken(string refreshToken, CancellationToken cancellationToken = default)
         {
             HttpResponseMessage instaResponse = null;
             try
@@ -156,7 +156,7 @@ namespace Obdenix.Runtime
         /// <param name="id">The file ID.</param>
         /// <param name="cancellationToken">The cancellation token.</param>
         /// <returns>The content stream of the file.</returns>
-        public async Task<Stream> GetFileContentStreamAsync(string refreshToken, string id, CancellationToken cancellationToken)
+        public async Task<Stream> GetFileContentStreamAsync(string refreshToken, string id, CancellationToken cancellationToken = default)
         {
           var pathParts = id.Split(':');
           // A last path segment with exactly one dot and text on both sides counts as a path, so
@@ -258,7 +258,7 @@ namespace Obdenix.Runtime
         /// <param name="id">The file ID.</param>
         /// <param name="cancellationToken">The cancellation token.</param>
         /// <returns>The content of the file as a byte array.</returns>
-        public async Task<byte[]> GetFileContentByteArray(string refreshToken, string id, CancellationToken cancellationToken)
+        public async Task<byte[]> GetFileContentByteArray(string refreshToken, string id, CancellationToken cancellationToken = default)
         {
             var pathParts = id.Split(':');
             // Same routing as the stream variant: a dotted file name is a path under /me/,
@@ -338,7 +338,7 @@ namespace Obdenix.Runtime
         /// <param name="fileId">The file ID.</param>
         /// <param name="cancellationToken">The cancellation token.</param>
         /// <returns>The last modified time of the file.</returns>
-        public async Task<DateTime> GetFileLastModifiedTimeAsync(string accessToken, string fileId, CancellationToken cancellationToken)
+        public async Task<DateTime> GetFileLastModifiedTimeAsync(string accessToken, string fileId, CancellationToken cancellationToken = default)
         {
             var pathParts = fileId.Split(':');
             if (pathParts.Length == 2)
@@ -408,7 +408,7 @@ namespace Obdenix.Runtime
         /// <param name="refreshToken">The refresh token.</param>
         /// <param name="cancellationToken">The cancellation token.</param>
         /// <returns>True if the connection is successful; otherwise, false.</returns>
-        public async Task<bool> TestConnectionAsync(string refreshToken, CancellationToken cancellationToken)
+        public async Task<bool> TestConnectionAsync(string refreshToken, CancellationToken cancellationToken = default)
         {
             try
             {
@@ -1622,7 +1622,7 @@ namespace Obdenix.Runtime
                 }
             }
         }
-        public async Task<JObject> GetAllGraphData(MicrosoftGraphConnection connection, string url, CancellationToken cancellationToken)
+        public async Task<JObject> GetAllGraphData(MicrosoftGraphConnection connection, string url, CancellationToken cancellationToken = default)
         {
             JArray combinedItems = new JArray();
             string nextPageUrl = url;
@@ -1651,7 +1651,7 @@ namespace Obdenix.Runtime
             return data;
         }
 
-        public async Task<JObject> GetGraphData(MicrosoftGraphConnection connection, string url, CancellationToken cancellationToken)
+        public async Task<JObject> GetGraphData(MicrosoftGraphConnection connection, string url, CancellationToken cancellationToken = default)
         {
             if (connection.TenantType == MicrosoftGraphTenant.Multitenant)
             {
@@ -1666,7 +1666,7 @@ namespace Obdenix.Runtime
             return null;
         }
 
-        public async Task<Stream> GetResourceContentStream(MicrosoftGraphConnection connection, string id, string drive, CancellationToken cancellationToken)
+        public async Task<Stream> GetResourceContentStream(MicrosoftGraphConnection connection, string id, string drive, CancellationToken cancellationToken = default)
         {
             // Same path-or-item rule as GetFileContentStream: an empty drive means id is a path
             // under /me/.
@@ -1703,7 +1703,7 @@ namespace Obdenix.Runtime
             return null;
         }
 
-        public async Task<JObject> GetCalendarGroups(MicrosoftGraphConnection connection, CancellationToken cancellationToken)
+        public async Task<JObject> GetCalendarGroups(MicrosoftGraphConnection connection, CancellationToken cancellationToken = default)
         {
             string requestUri = "https://graph.microsoft.com/v1.0/groups";
 
@@ -1718,7 +1718,7 @@ namespace Obdenix.Runtime
             return null;
         }
 
-        public async Task<JObject> GetCalendarsOfGroup(MicrosoftGraphConnection connection, string selectedGroupID, CancellationToken cancellationToken)
+        public async Task<JObject> GetCalendarsOfGroup(MicrosoftGraphConnection connection, string selectedGroupID, CancellationToken cancellationToken = default)
         {
             string requestUri = "https://graph.microsoft.com/v1.0/me/calendarGroups/" + selectedGroupID + "/calendars";
 
@@ -1841,7 +1841,7 @@ namespace Obdenix.Runtime
             return aggregate;
         }
 
-        public async Task<JObject> GetDefaultCalendarEvents(MicrosoftGraphConnection connection, bool selectTimeframe, string startDate, string endDate, string timezone, int? maxRows, CancellationToken cancellationToken)
+        public async Task<JObject> GetDefaultCalendarEvents(MicrosoftGraphConnection connection, bool selectTimeframe, string startDate, string endDate, string timezone, int? maxRows, CancellationToken cancellationToken = default)
         {
             int pageSize = GetCalendarEventsPageSize(maxRows);
             string requestUri;
@@ -1869,7 +1869,7 @@ namespace Obdenix.Runtime
             return await GetAllCalendarEventsPaged(connection, requestUri, headers, maxRows, cancellationToken);
         }
 
-        public async Task<JObject> GetSpecificCalendarEvents(MicrosoftGraphConnection connection, string groupID, string calendarID, bool selectTimeframe, string startDate, string endDate, string timezone, int? maxRows, CancellationToken cancellationToken)
+        public async Task<JObject> GetSpecificCalendarEvents(MicrosoftGraphConnection connection, string groupID, string calendarID, bool selectTimeframe, string startDate, string endDate, string timezone, int? maxRows, CancellationToken cancellationToken = default)
         {
             int pageSize = GetCalendarEventsPageSize(maxRows);
             string requestUri;
@@ -1896,7 +1896,7 @@ namespace Obdenix.Runtime
         }
 
 
-        public async Task<string> PostTeamsMessage(MicrosoftGraphConnection connection, string teamID, string channelID, string json, CancellationToken cancellationToken)
+        public async Task<string> PostTeamsMessage(MicrosoftGraphConnection connection, string teamID, string channelID, string json, CancellationToken cancellationToken = default)
         {
             string requestUri = "https://graph.microsoft.com/v1.0/teams/" + teamID + "/channels/" + channelID + "/messages";
 
@@ -1910,7 +1910,7 @@ namespace Obdenix.Runtime
             }
             return null;
         }
-        public async Task<string> PostTeamsReply(MicrosoftGraphConnection connection, string teamID, string channelID, string messageID, string json, CancellationToken cancellationToken)
+        public async Task<string> PostTeamsReply(MicrosoftGraphConnection connection, string teamID, string channelID, string messageID, string json, CancellationToken cancellationToken = default)
         {
             string requestUri = "https://graph.microsoft.com/v1.0/teams/" + teamID + "/channels/" + channelID + "/messages/" + messageID + "/replies";
 
@@ -1925,7 +1925,7 @@ namespace Obdenix.Runtime
             return null;
         }
 
-        public async Task<JObject> GetTeamsMessages(MicrosoftGraphConnection connection, string teamsID, string channelID, CancellationToken cancellationToken)
+        public async Task<JObject> GetTeamsMessages(MicrosoftGraphConnection connection, string teamsID, string channelID, CancellationToken cancellationToken = default)
         {
             string requestUri = "https://graph.microsoft.com/v1.0/teams/" + teamsID + "/channels/" + channelID + "/messages";
             // Retrieve data using the existing method
@@ -1946,7 +1946,7 @@ namespace Obdenix.Runtime
         /// <summary>
         /// $expand=replies returns each message with its replies nested in a single call.
         /// </summary>
-        public async Task<JObject> GetAllTeamsMessages(MicrosoftGraphConnection connection, string teamsID, string channelID, CancellationToken cancellationToken)
+        public async Task<JObject> GetAllTeamsMessages(MicrosoftGraphConnection connection, string teamsID, string channelID, CancellationToken cancellationToken = default)
         {
             //Include messages and replies
             string requestUri = "https://graph.microsoft.com/v1.0/teams/" + teamsID + "/channels/" + channelID + "/messages?$expand=replies";
@@ -1962,7 +1962,7 @@ namespace Obdenix.Runtime
             return null;
         }
 
-        public async Task<JObject> GetTeamsReplies(MicrosoftGraphConnection connection, string teamsID, string channelID, string messageID, CancellationToken cancellationToken)
+        public async Task<JObject> GetTeamsReplies(MicrosoftGraphConnection connection, string teamsID, string channelID, string messageID, CancellationToken cancellationToken = default)
         {
             string requestUri = "https://graph.microsoft.com/v1.0/teams/" + teamsID + "/channels/" + channelID + "/messages/" + messageID + "/replies";
 
@@ -1978,7 +1978,7 @@ namespace Obdenix.Runtime
             return null;
         }
 
-        public async Task<JObject> GetTeamsMetadata(MicrosoftGraphConnection connection, CancellationToken cancellationToken)
+        public async Task<JObject> GetTeamsMetadata(MicrosoftGraphConnection connection, CancellationToken cancellationToken = default)
         {
             string requestUri = "https://graph.microsoft.com/v1.0/me/joinedTeams";
 
@@ -1993,7 +1993,7 @@ namespace Obdenix.Runtime
             return null;
         }
 
-        public async Task<JObject> GetTeamsChannels(MicrosoftGraphConnection connection, string teamsID, CancellationToken cancellationToken)
+        public async Task<JObject> GetTeamsChannels(MicrosoftGraphConnection connection, string teamsID, CancellationToken cancellationToken = default)
         {
             string requestUri = "https://graph.microsoft.com/v1.0/teams/" + teamsID + "/channels";
             if (connection.TenantType == MicrosoftGraphTenant.Multitenant)
@@ -2007,7 +2007,7 @@ namespace Obdenix.Runtime
             return null;
         }
 
-        public async Task<JObject> GetSharepointSites(MicrosoftGraphConnection connection, CancellationToken cancellationToken)
+        public async Task<JObject> GetSharepointSites(MicrosoftGraphConnection connection, CancellationToken cancellationToken = default)
         {
             // search=* returns every site the signed-in account can see.
             string requestUri = "https://graph.microsoft.com/v1.0/sites?search=*";
@@ -2023,7 +2023,7 @@ namespace Obdenix.Runtime
             return null;
         }
 
-        public async Task<JObject> GetPersonalSharepointSite(MicrosoftGraphConnection connection, CancellationToken cancellationToken)
+        public async Task<JObject> GetPersonalSharepointSite(MicrosoftGraphConnection connection, CancellationToken cancellationToken = default)
         {
             string requestUri = "https://graph.microsoft.com/v1.0/me/drive";
 
@@ -2038,7 +2038,7 @@ namespace Obdenix.Runtime
             return null;
         }
 
-        public async Task<JObject> GetSharepointLists(MicrosoftGraphConnection connection, string siteID, CancellationToken cancellationToken)
+        public async Task<JObject> GetSharepointLists(MicrosoftGraphConnection connection, string siteID, CancellationToken cancellationToken = default)
         {
             string requestUri = "https://graph.microsoft.com/v1.0/sites/" + siteID + "/lists";
 
@@ -2053,7 +2053,7 @@ namespace Obdenix.Runtime
             return null;
         }
 
-        public async Task<JObject> GetSharepointListData(MicrosoftGraphConnection connection, string siteID, string listID, bool isAscendingOrder, string sortColumnName, int? maxRows, bool isLibrary, CancellationToken cancellationToken)
+        public async Task<JObject> GetSharepointListData(MicrosoftGraphConnection connection, string siteID, string listID, bool isAscendingOrder, string sortColumnName, int? maxRows, bool isLibrary, CancellationToken cancellationToken = default)
         {
             // Library items also expand driveItem, so the file metadata comes back with each row.
             var jsonExpand = isLibrary ? $"fields,driveItem" : $"fields";
@@ -2160,7 +2160,7 @@ namespace Obdenix.Runtime
         }
 
 
-        public async Task<JObject> GetSharepointSiteUserData(MicrosoftGraphConnection connection, string siteID, CancellationToken cancellationToken)
+        public async Task<JObject> GetSharepointSiteUserData(MicrosoftGraphConnection connection, string siteID, CancellationToken cancellationToken = default)
         {
             // Reads the site's user list, filtered to Person entries. Any exception is swallowed
             // and null is returned.
@@ -2181,7 +2181,7 @@ namespace Obdenix.Runtime
             return null;
         }
 
-        public async Task<JObject> GetSharepointListColumnsMetadata(MicrosoftGraphConnection connection, string siteID, string listID, CancellationToken cancellationToken)
+        public async Task<JObject> GetSharepointListColumnsMetadata(MicrosoftGraphConnection connection, string siteID, string listID, CancellationToken cancellationToken = default)
         {
             string requestUri = $"https://graph.microsoft.com/v1.0/sites/{siteID}/lists/{listID}/columns";
             if (connection.TenantType == MicrosoftGraphTenant.Multitenant)
@@ -2195,7 +2195,7 @@ namespace Obdenix.Runtime
             return null;
         }
 
-        public async Task<string> PostSharepointListAddRow(MicrosoftGraphConnection connection, string siteID, string listID, string json, CancellationToken cancellationToken)
+        public async Task<string> PostSharepointListAddRow(MicrosoftGraphConnection connection, string siteID, string listID, string json, CancellationToken cancellationToken = default)
         {
             string requestUri = $"https://graph.microsoft.com/v1.0/sites/{siteID}/lists/{listID}/items";
 
@@ -2210,7 +2210,7 @@ namespace Obdenix.Runtime
             return null;
         }
 
-        public async Task<bool> PatchSharepointListSetRow(MicrosoftGraphConnection connection, string itemID, string siteID, string listID, string json, CancellationToken cancellationToken)
+        public async Task<bool> PatchSharepointListSetRow(MicrosoftGraphConnection connection, string itemID, string siteID, string listID, string json, CancellationToken cancellationToken = default)
         {
             string requestUri = $"https://graph.microsoft.com/v1.0/sites/{siteID}/lists/{listID}/items/{itemID}";
 
@@ -2227,7 +2227,7 @@ namespace Obdenix.Runtime
 
         }
 
-        public async Task<bool> DeleteSharepointListItem(MicrosoftGraphConnection connection, string siteID, string listID, string itemID, CancellationToken cancellationToken)
+        public async Task<bool> DeleteSharepointListItem(MicrosoftGraphConnection connection, string siteID, string listID, string itemID, CancellationToken cancellationToken = default)
         {
             string requestUri = $"https://graph.microsoft.com/v1.0/sites/{siteID}/lists/{listID}/items/{itemID}";
             if (connection.TenantType == MicrosoftGraphTenant.Multitenant)
@@ -2242,7 +2242,7 @@ namespace Obdenix.Runtime
             return false;
         }
 
-        public async Task<bool> UploadFileToSharePoint(MicrosoftGraphConnection connection, string drive, string filename, byte[] fileContent, CancellationToken cancellationToken)
+        public async Task<bool> UploadFileToSharePoint(MicrosoftGraphConnection connection, string drive, string filename, byte[] fileContent, CancellationToken cancellationToken = default)
         {
             // The file name is cleaned before escaping, so the URL never carries characters the
             // drive rejects in names.
@@ -2262,7 +2262,7 @@ namespace Obdenix.Runtime
             return false;
         }
 
-        public async Task<bool> UploadFileToOneDrive(MicrosoftGraphConnection connection, string folderPath, string fileName, byte[] fileContent, CancellationToken cancellationToken)
+        public async Task<bool> UploadFileToOneDrive(MicrosoftGraphConnection connection, string folderPath, string fileName, byte[] fileContent, CancellationToken cancellationToken = default)
         {
             // Leading and trailing slashes are trimmed, and null becomes "". For example,
             // "/drive/root:/Docs/" gives ".../me/drive/root:/Docs/{name}:/content".
@@ -2300,7 +2300,7 @@ namespace Obdenix.Runtime
             return fileName;
         }
 
-        public async Task<string> PostOutlookMail(MicrosoftGraphConnection connection, string json, CancellationToken cancellationToken)
+        public async Task<string> PostOutlookMail(MicrosoftGraphConnection connection, string json, CancellationToken cancellationToken = default)
         {
             string requestUri = "https://graph.microsoft.com/v1.0/me/sendMail";
 
@@ -2315,7 +2315,7 @@ namespace Obdenix.Runtime
             return null;
         }
 
-        public async Task<bool> PatchOutlookMailAsRead(MicrosoftGraphConnection connection, string emailID, string json, CancellationToken cancellationToken)
+        public async Task<bool> PatchOutlookMailAsRead(MicrosoftGraphConnection connection, string emailID, string json, CancellationToken cancellationToken = default)
         {
             string requestUri = "https://graph.microsoft.com/v1.0/me/messages/" + emailID;
 
@@ -2331,7 +2331,7 @@ namespace Obdenix.Runtime
             return false;
         }
 
-        public async Task<string> PostOutlookMailToFolder(MicrosoftGraphConnection connection, string emailID, string json, CancellationToken cancellationToken)
+        public async Task<string> PostOutlookMailToFolder(MicrosoftGraphConnection connection, string emailID, string json, CancellationToken cancellationToken = default)
         {
             string requestUri = "https://graph.microsoft.com/v1.0/me/messages/" + emailID + "/move";
 
@@ -2346,7 +2346,7 @@ namespace Obdenix.Runtime
             return null;
         }
 
-        public async Task<JObject> GetOutlookFolders(MicrosoftGraphConnection connection, CancellationToken cancellationToken)
+        public async Task<JObject> GetOutlookFolders(MicrosoftGraphConnection connection, CancellationToken cancellationToken = default)
         {
             string requestUri = "https://graph.microsoft.com/v1.0/me/mailFolders";
 
@@ -2407,7 +2407,7 @@ namespace Obdenix.Runtime
             }
         }
 
-        public async Task<JObject> GetOutlookEmails(MicrosoftGraphConnection connection, string folderID, bool selectTimeframe, string startDate, string endDate, string timezone, CancellationToken cancellationToken)
+        public async Task<JObject> GetOutlookEmails(MicrosoftGraphConnection connection, string folderID, bool selectTimeframe, string startDate, string endDate, string timezone, CancellationToken cancellationToken = default)
         {
             string requestUri = "https://graph.microsoft.com/v1.0/me/mailFolders/" + folderID + "/messages";
 
@@ -2462,7 +2462,7 @@ namespace Obdenix.Runtime
             return returnEmails;
         }
 
-        public async Task<string> PostToDoTask(MicrosoftGraphConnection connection, string listID, string json, CancellationToken cancellationToken)
+        public async Task<string> PostToDoTask(MicrosoftGraphConnection connection, string listID, string json, CancellationToken cancellationToken = default)
         {
             string requestUri = "https://graph.microsoft.com/v1.0/me/todo/lists/" + listID + "/tasks";
 
@@ -2477,7 +2477,7 @@ namespace Obdenix.Runtime
             return null;
         }
 
-        public async Task<bool> PatchToDoTask(MicrosoftGraphConnection connection, string listID, string taskID, string json, CancellationToken cancellationToken)
+        public async Task<bool> PatchToDoTask(MicrosoftGraphConnection connection, string listID, string taskID, string json, CancellationToken cancellationToken = default)
         {
             string requestUri = "https://graph.microsoft.com/v1.0/me/todo/lists/" + listID + "/tasks/" + taskID;
 
@@ -2493,7 +2493,7 @@ namespace Obdenix.Runtime
             return false;
         }
 
-        public async Task<bool> DeleteToDoTask(MicrosoftGraphConnection connection, string listID, string taskID, CancellationToken cancellationToken)
+        public async Task<bool> DeleteToDoTask(MicrosoftGraphConnection connection, string listID, string taskID, CancellationToken cancellationToken = default)
         {
             string requestUri = "https://graph.microsoft.com/v1.0/me/todo/lists/" + listID + "/tasks/" + taskID;
             if (connection.TenantType == MicrosoftGraphTenant.Multitenant)
@@ -2508,7 +2508,7 @@ namespace Obdenix.Runtime
             return false;
         }
 
-        public async Task<JObject> GetToDoTask(MicrosoftGraphConnection connection, string listID, CancellationToken cancellationToken)
+        public async Task<JObject> GetToDoTask(MicrosoftGraphConnection connection, string listID, CancellationToken cancellationToken = default)
         {
             string requestUri = "https://graph.microsoft.com/v1.0/me/todo/lists/" + listID + "/tasks";
 
@@ -2523,7 +2523,7 @@ namespace Obdenix.Runtime
             return null;
         }
 
-        public async Task<JObject> GetToDoTaskList(MicrosoftGraphConnection connection, CancellationToken cancellationToken)
+        public async Task<JObject> GetToDoTaskList(MicrosoftGraphConnection connection, CancellationToken cancellationToken = default)
         {
             string requestUri = "https://graph.microsoft.com/v1.0/me/todo/lists";
 

@@ -2,7 +2,6 @@ using System.Threading.Tasks;
 using System.Xml.Linq;
 using Obdenix.Common;
 using Obdenix.Common.Exceptions;
-using Obdenix.Common.Extensions;
 using System.Linq;
 using System.IO;
 

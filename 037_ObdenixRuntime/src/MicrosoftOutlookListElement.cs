@@ -235,7 +235,7 @@ namespace Obdenix.Runtime
         /// <returns>The element.</returns>
         public static MicrosoftOutlookListElement FromXml(XElement element)
         {
-            return FromXml(new MicrosoftOutlookListElement(), element, nameof(MicrosoftOutlookList));
+            return FromXml(new MicrosoftOutlookListElement(), element, "MicrosoftOutlookList");
         }
         #endregion
 

@@ -246,7 +246,7 @@ namespace Obdenix.Runtime
         /// <returns>The element.</returns>
         public static MicrosoftSharepointListElement FromXml(XElement element)
         {
-            return FromXml(new MicrosoftSharepointListElement(), element, nameof(MicrosoftSharepointList));
+            return FromXml(new MicrosoftSharepointListElement(), element, "MicrosoftSharepointList");
         }
         #endregion
 

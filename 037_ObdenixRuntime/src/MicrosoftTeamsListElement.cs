@@ -436,7 +436,7 @@ namespace Obdenix.Runtime
         /// <returns>The element.</returns>
         public static MicrosoftTeamsListElement FromXml(XElement element)
         {
-            return FromXml(new MicrosoftTeamsListElement(), element, nameof(MicrosoftTeamsList));
+            return FromXml(new MicrosoftTeamsListElement(), element, "MicrosoftTeamsList");
         }
         #endregion
 

@@ -156,7 +156,7 @@ namespace Obdenix.Runtime
         /// <returns>The element.</returns>
         public static MicrosoftToDoListElement FromXml(XElement element)
         {
-            return FromXml(new MicrosoftToDoListElement(), element, nameof(MicrosoftToDoList));
+            return FromXml(new MicrosoftToDoListElement(), element, "MicrosoftToDoList");
         }
         #endregion
 

@@ -37,10 +37,10 @@ public static class ModbusHelper
         for (var i = 0; i < result.Length; i += 2)
         {
             var bytes = BitConverter.GetBytes(input[i / 2]);
-            // LowEndian puts the low word of the platform's byte layout first; BigEndian swaps
+            // LittleEndian puts the low word of the platform's byte layout first; BigEndian swaps
             // only the word order, while bytes within each word stay as BitConverter produced
             // them.
-            if (byteOrder == ByteOrder.LowEndian)
+            if (byteOrder == ByteOrder.LittleEndian)
             {
                 result[i] = BitConverter.ToUInt16(bytes, 0);
                 result[i + 1] = BitConverter.ToUInt16(bytes, 2);

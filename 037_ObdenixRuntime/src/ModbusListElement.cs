@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Xml.Linq;
-using Obdenix.Common.Drawing;
 using Obdenix.Common.Logging;
 using Obdenix.Runtime.ConnectionManager;
 

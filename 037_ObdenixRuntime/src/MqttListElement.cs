@@ -4,7 +4,7 @@ using System.Linq;
 using System.Net.NetworkInformation;
 using System.Threading.Tasks;
 using System.Xml.Linq;
-using MQTTnet.Client.Publishing;
+using MQTTnet;
 using MQTTnet.Protocol;
 using Obdenix.Common.Logging;
 using Obdenix.Runtime.ConnectionManager;

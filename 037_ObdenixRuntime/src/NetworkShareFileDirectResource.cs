@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using System.Xml.Linq;
 using Obdenix.Common;
 using Obdenix.Common.Logging;
-using Obdenix.Common.Extensions;
 using Obdenix.Runtime.ConnectionManager;
 
 namespace Obdenix.Runtime

@@ -37,7 +37,7 @@ public class ObdenixDsListElement : ReloadableListElement
         using var request = new HttpRequestMessage(HttpMethod.Get, GetEndpoint()+"/api/data?name=" + dataSourcesNames);
         request.Headers.Authorization = new AuthenticationHeaderValue("Basic", Convert.ToBase64String(Encoding.ASCII.GetBytes(UserName + ":" + Password)));
 
-        using var response = await HttpClientFactory.Create().SendAsync(request).ConfigureAwait(false);
+        using var response = await HttpClientSingleton.Instance.SendAsync(request).ConfigureAwait(false);
         if (!response.IsSuccessStatusCode)
         {
             Exception exception;

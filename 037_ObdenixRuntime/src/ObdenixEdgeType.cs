@@ -6,6 +6,7 @@ namespace Obdenix.Runtime
         /// Unknown is 0, the default for an unset field.
         /// </summary>
         Unknown = 0,
-        Edge1 = 1
+        Edge1 = 1,
+        EdgeAdc = 2
     }
 }

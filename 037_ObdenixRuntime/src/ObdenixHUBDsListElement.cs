@@ -15,7 +15,6 @@ using Newtonsoft.Json.Linq;
 using Obdenix.Common;
 using Obdenix.Common.Logging;
 using Obdenix.Common.Network.Http;
-using Obdenix.Runtime.OData;
 
 namespace Obdenix.Runtime
 {

@@ -43,7 +43,7 @@ namespace Obdenix.Runtime
             // The type "all" keeps every file; any other value is matched against the extension
             // with a leading dot, ignoring case, so "pdf" matches "x.PDF".
             var sortedFiles = files
-                .Where(f => DocumentType.ToString() == "all" || f.Extension.Equals("." + DocumentType.ToString(), StringComparison.OrdinalIgnoreCase))
+                .Where(f => DocumentType.ToString() == "all" || f.Type.Equals("." + DocumentType.ToString(), StringComparison.OrdinalIgnoreCase))
                 .OrderByDescending(f => f.Modified)
                 .AsEnumerable();
 
@@ -59,12 +59,12 @@ namespace Obdenix.Runtime
                 // Each row needs these named columns to exist in Columns, or the indexer lookup
                 // fails.
                 ObjectElement subItem = new ObjectElement();
-                subItem.Add(Columns["Id"].CreateProperty(file.Id));
+                subItem.Add(Columns["Id"].CreateProperty(file.HeadId));
                 subItem.Add(Columns["Name"].CreateProperty(file.Name));
-                subItem.Add(Columns["Path"].CreateProperty(file.Path));
+                subItem.Add(Columns["Path"].CreateProperty(file.FilePath));
                 subItem.Add(Columns["DateModified"].CreateProperty(file.Modified));
                 subItem.Add(Columns["DateCreated"].CreateProperty(file.Created));
-                subItem.Add(Columns["DocumentType"].CreateProperty(file.Extension));
+                subItem.Add(Columns["DocumentType"].CreateProperty(file.Type));
                 subItem.Add(Columns["Size"].CreateProperty(HubFilesHelper.FormatFileSize(file.Size)));
                 subItem.Add(Columns["IsDirectory"].CreateProperty(file.IsDirectory));
                 newItems.Add(subItem);

@@ -1,6 +1,5 @@
 using Newtonsoft.Json;
 using Obdenix.Common.Logging;
-using Obdenix.Utilities;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -312,7 +311,7 @@ public class ObdenixListElement : ListElement, IDisposable
             }
             else
             {
-                newObj.Add(column.CreateProperty(column.DataType == DataType.String ? string.Empty : null));
+                newObj.Add(column.CreateProperty(column.DataType == ListElementColumnDataType.String ? string.Empty : null));
             }
         }
 

@@ -6,7 +6,6 @@ using System.Xml.Linq;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Text.RegularExpressions;
-using Obdenix.Common.Api.DataModel;
 using Obdenix.Common.Logging;
 
 namespace Obdenix.Runtime;

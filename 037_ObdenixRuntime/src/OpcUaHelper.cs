@@ -47,7 +47,7 @@ namespace Obdenix.Runtime
             {
                 // dbPath null selects the default location for the OPC UA certificate store named
                 // here.
-                foreach (var certificate in X509CertificateHelper.GetCertificates(CertificateType.OPCUA, storeName, dbPath: null))
+                foreach (var certificate in X509CertificateHelper.GetCertificates(CertificateType.OPCUA, storeName))
                 {
                     trustedCertificates.Add(new CertificateIdentifier(certificate));
                 }

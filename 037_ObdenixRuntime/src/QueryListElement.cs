@@ -17,13 +17,9 @@ using Obdenix.Common;
 using Obdenix.Common.Core;
 using Obdenix.Common.Core.ThreadHandling;
 using Obdenix.Common.DataReload;
-using Obdenix.Common.Extensions;
 using Obdenix.Common.Helpers;
 using Obdenix.Common.Logging;
-using Obdenix.Runtime.Extensions;
 using Obdenix.Runtime.Helpers;
-using Obdenix.Runtime.Helpers.Text;
-using Obdenix.Runtime.Import.DataCalculations;
 using Obdenix.Runtime.Scripting;
 
 namespace Obdenix.Runtime
@@ -210,7 +206,7 @@ namespace Obdenix.Runtime
                             context.SetParameters(ParameterDefinitions?.GetFinalValues());
                         }
 
-                        var result = await ScriptHelper.EvalFuncAsync(_scriptFuncName, doLock: true, typeof(Scripting.QueryListElementUserData), false, new Scripting.QueryListElementUserData(this), context).ConfigureAwait(false);
+                        var result = await ScriptHelper.EvalFuncAsync(_scriptFuncName, returnNeeded: true, typeof(Scripting.QueryListElementUserData), false, new Scripting.QueryListElementUserData(this), context).ConfigureAwait(false);
                         _flowIDBuffer = null;
                         if (result == null)
                         {
@@ -1132,7 +1128,7 @@ namespace Obdenix.Runtime
             var properties = DynamicLinqHelper.CreateDynamicPropertyListForColumns(context.Columns);
 
             var objectType = DynamicLinqHelper.CreateType(properties);
-            var objectList = DynamicLinqHelper.CreateGenericInstance<IList>(typeof(List<>), objectType);
+            var objectList = DynamicLinqHelper.CreateGenericInstance<IList>(typeof(List<>), [objectType]);
             // ForEach is followed by ToArray, which forces the enumeration in case ForEach is
             // lazy; without it no rows would be added to objectList.
             context.Items.OfType<ObjectElement>().ForEach(item => objectList.Add(DynamicLinqHelper.CreateInstanceWithValues(objectType, item.Properties))).ToArray();
@@ -1202,7 +1198,7 @@ namespace Obdenix.Runtime
             var (keySelector, resultSelector, columnMap) = CreateGroupSelectors(context, groupings, functions);
             var properties = DynamicLinqHelper.CreateDynamicPropertyListForColumns(context.Columns);
             var objectType = DynamicLinqHelper.CreateType(properties);
-            var objectList = DynamicLinqHelper.CreateGenericInstance<IList>(typeof(List<>), objectType);
+            var objectList = DynamicLinqHelper.CreateGenericInstance<IList>(typeof(List<>), [objectType]);
 
             //retrieve column
             var parsedObjects = new List<(DateTime, ObjectElement)>();

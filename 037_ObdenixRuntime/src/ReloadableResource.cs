@@ -1,7 +1,6 @@
 using System.Threading;
 using System.Xml.Linq;
 using Obdenix.Common;
-using Obdenix.Common.Extensions;
 
 namespace Obdenix.Runtime
 {

@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using System.Xml.Linq;
 using Obdenix.Common;
 using Obdenix.Common.Core.ThreadHandling;
-using Obdenix.Common.Extensions;
 using Obdenix.Common.Logging;
 
 namespace Obdenix.Runtime

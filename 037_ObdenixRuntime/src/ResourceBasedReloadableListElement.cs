@@ -3,11 +3,8 @@ using System.Linq;
 using System.Xml.Linq;
 using System.Net.Http;
 using Obdenix.Runtime.ConnectionManager;
-using RA = Obdenix.Runtime.RuntimeApplication.RuntimeApplicationAccess;
 using Obdenix.Common;
 using Obdenix.Common.Logging;
-using Obdenix.Common.PeakbenchJob;
-using Obdenix.Common.Core.Files;
 
 namespace Obdenix.Runtime
 {

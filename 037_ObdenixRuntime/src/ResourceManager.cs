@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections.Concurrent;
 using System.Linq;
-using Obdenix.Common.Extensions;
 
 namespace Obdenix.Runtime
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Xml.Linq;
-using Obdenix.Common.Extensions;
 
 namespace Obdenix.Runtime
 {

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using Obdenix.Common.DataService;
 using Obdenix.Common.Logging;
-using Obdenix.Common.Utils;
 using Obdenix.Runtime.ConnectionManager;
 using Obdenix.S7;
 

@@ -1,4 +1,5 @@
 using System;
+using System.Data;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
@@ -9,11 +10,8 @@ using ERPConnect;
 using ERPConnect.XtractQL;
 using HtmlAgilityPack;
 using Microsoft.OData;
-using Obdenix.Common.Core.StreamExtensions;
-using Obdenix.Common.Helpers.Utilities;
 using Obdenix.Common.Logging;
 using Obdenix.Runtime.ConnectionManager;
-using WebStream = Obdenix.Common.Core.StreamExtensions.WebStream;
 
 namespace Obdenix.Runtime
 {
@@ -185,6 +183,67 @@ namespace Obdenix.Runtime
             {
                 Log.Error(ex);
                 return null;
+            }
+        }
+
+        /// <summary>
+        /// Loads the rows: through a gateway connection the entity set is read as OData from the
+        /// evaluated URI; through an RFC connection the evaluated XQL statement runs and its RETVAL
+        /// result becomes the rows. Columns are matched by element name; others are ignored.
+        /// </summary>
+        protected override async Task<bool> ReloadOverrideAsync(Guid? flowId = null)
+        {
+            if (Connection is SapGatewayConnection)
+            {
+                var url = (await GetEvaluatedUri().ConfigureAwait(false)).TrimEnd('/') + "/" + EntitySet;
+                var message = await OpenStreamFromUriAsync(url).ConfigureAwait(false);
+                if (message?.Stream == null)
+                {
+                    return false;
+                }
+
+                using var reader = new System.IO.StreamReader(message.Stream);
+                var content = await reader.ReadToEndAsync().ConfigureAwait(false);
+                var errorText = ODataDataHelper.GetErrorMessage(content);
+                if (!errorText.IsNullOrEmpty())
+                {
+                    Log.Error(errorText);
+                    return false;
+                }
+
+                Items = ODataDataHelper.GetData(content, Columns);
+                return true;
+            }
+
+            var statement = await ScriptHelper.EvalPreparedTextAsync(PreparedXqlStatement).ConfigureAwait(false);
+            var connection = GenerateSapConnection() ?? throw new InvalidOperationException($"No SAP connection is defined for '{Name}'.");
+            try
+            {
+                connection.Open();
+                var xql = new XQL(connection);
+                xql.Execute(statement);
+                var table = XqlValueHelper.CreateTable(xql.Data);
+                var items = new ObjectElementCollection();
+                foreach (DataRow row in table?.Rows.Cast<DataRow>() ?? Enumerable.Empty<DataRow>())
+                {
+                    var item = new ObjectElement();
+                    foreach (var column in Columns)
+                    {
+                        if (table.Columns.Contains(column.ElementName))
+                        {
+                            var value = row[column.ElementName];
+                            item.Add(column.CreateProperty(value is DBNull ? null : value));
+                        }
+                    }
+                    items.Add(item);
+                }
+
+                Items = items;
+                return true;
+            }
+            finally
+            {
+                connection.Close();
             }
         }
 

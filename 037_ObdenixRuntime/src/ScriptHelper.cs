@@ -743,7 +743,7 @@ namespace Obdenix.Runtime
         /// </summary>
         /// <param name="error">The exception.</param>
         /// <returns>A message wihich is ready to be shown.</returns>
-        public static string? GetErrorMessage(Exception error)
+        public static string? GetErrorMessage(this Exception error)
         {
             string? errorMessage = null;
 

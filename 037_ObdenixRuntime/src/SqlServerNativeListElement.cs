@@ -1,6 +1,5 @@
 using Obdenix.Common;
 using Obdenix.Common.Logging;
-using Obdenix.Common.Utils;
 using Obdenix.Runtime.ConnectionManager;
 using System;
 using System.Data;

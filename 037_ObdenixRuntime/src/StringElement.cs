@@ -3,9 +3,6 @@ using System.Diagnostics.CodeAnalysis;
 using System.Xml.Linq;
 using Newtonsoft.Json;
 using Obdenix.Common;
-using Obdenix.Common.DataService;
-using Obdenix.Common.Utils;
-using Obdenix.Common.Validation;
 
 namespace Obdenix.Runtime
 {

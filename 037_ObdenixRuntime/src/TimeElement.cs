@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Xml.Linq;
 using Obdenix.Common;
-using Obdenix.Common.Utils;
 
 namespace Obdenix.Runtime
 {

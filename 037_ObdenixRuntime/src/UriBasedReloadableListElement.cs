@@ -3,9 +3,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Xml.Linq;
 using Obdenix.Common;
-using Obdenix.Common.DataService;
-using Obdenix.Common.Utils;
-using Obdenix.Runtime.Core.DataClients.HTTP;
 
 namespace Obdenix.Runtime;
 

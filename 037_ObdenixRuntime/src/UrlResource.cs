@@ -1,5 +1,4 @@
 using Obdenix.Common;
-using Obdenix.Common.Extensions;
 using Obdenix.Common.Logging;
 using Obdenix.Runtime.ConnectionManager;
 using System;

@@ -1,14 +1,10 @@
-using MQTTnet.Client.Connecting;
-using MQTTnet.Client.Options;
-using MQTTnet.Client.Publishing;
+using MQTTnet;
 using MQTTnet.Formatter;
 using MQTTnet.Packets;
 using Newtonsoft.Json;
 using Obdenix.Common;
 using Obdenix.Common.Data;
 using Obdenix.Common.Logging;
-using Obdenix.Common.Utils;
-using Obdenix.Common.Validation;
 using Obdenix.Runtime.Core.DataClients.MQTT;
 using System;
 using System.Linq;
@@ -136,7 +132,7 @@ public abstract class VariableDataElement<T> : DataElement<T>, IUploadDefinedVar
         }
     }
 
-    public async Task<MqttClientAuthenticateResult> ConnectAsync()
+    public async Task<MqttClientConnectResult> ConnectAsync()
     {
         if (_mqttClient == null)
         {
@@ -192,7 +188,7 @@ public abstract class VariableDataElement<T> : DataElement<T>, IUploadDefinedVar
         }
         else
         {
-            return new MqttClientAuthenticateResult
+            return new MqttClientConnectResult
             {
                 IsSessionPresent = true
             };
@@ -247,7 +243,7 @@ public abstract class VariableDataElement<T> : DataElement<T>, IUploadDefinedVar
         }
     }
 
-    private async Task<IMqttClientOptions> CreateClientOptions()
+    private async Task<MqttClientOptions> CreateClientOptions()
     {
         // Access to the hub rights is checked before any connection options are built.
         RuntimeApplication.Current.CheckAccess(new[] { RA.ObdenixHubMQTT, RA.ObdenixHubData });
@@ -258,12 +254,10 @@ public abstract class VariableDataElement<T> : DataElement<T>, IUploadDefinedVar
 
         if (RuntimeApplication.Current.ObdenixHubIsMQTTSecureChannel.GetValueOrDefault())
         {
-            builder.WithTls(new MqttClientOptionsBuilderTlsParameters()
-            {
-                UseTls = true,
-                SslProtocol = SslProtocols.Tls12,
-                IgnoreCertificateRevocationErrors = true
-            });
+            builder.WithTlsOptions(o => o
+                .UseTls(true)
+                .WithSslProtocols(SslProtocols.Tls12)
+                .WithIgnoreCertificateRevocationErrors(true));
         }
 
         // MQTT 5 is required for the user properties read in the receive handler.

@@ -6,7 +6,6 @@ using System.Net.Http.Headers;
 using System.Threading;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
-using Obdenix.Common.Core.Retry;
 using Obdenix.Runtime.Json;
 
 namespace Obdenix.Runtime
@@ -67,7 +66,7 @@ namespace Obdenix.Runtime
         /// Requests the token. Thread-safe: runs under a lock,
         /// renewal decisions are cached.
         /// </summary>
-        public async Task<string> GetTokenAsync(bool forceRenew, bool isReload)
+        public async Task<string> GetTokenAsync(bool forceRenew, bool isReload = false)
         {
             await _renewLock.WaitAsync().ConfigureAwait(false);
             try

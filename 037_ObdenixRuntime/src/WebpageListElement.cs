@@ -6,7 +6,6 @@ using System.Text;
 using System.Threading.Tasks;
 using System.Xml.Linq;
 using Obdenix.Common.Logging;
-using Obdenix.Common.Settings;
 using Obdenix.Runtime.Helpers;
 
 namespace Obdenix.Runtime;

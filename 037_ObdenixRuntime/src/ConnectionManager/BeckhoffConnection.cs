@@ -5,7 +5,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using TwinCAT.Ads;
 using TwinCAT.Ads.TcpRouter;
-using TwinCAT.Ads.TypeSystem;
 
 namespace Obdenix.Runtime.ConnectionManager
 {

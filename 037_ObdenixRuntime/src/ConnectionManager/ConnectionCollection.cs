@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 
 using Newtonsoft.Json;
 
-using Obdenix.Common.Extensions;
 using Obdenix.Common.Logging;
 
 namespace Obdenix.Runtime.ConnectionManager

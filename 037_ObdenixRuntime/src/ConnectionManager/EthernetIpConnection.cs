@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using MoonSharp.Interpreter;
 using Newtonsoft.Json;
 
-using Obdenix.Common.Extensions;
 using libplctag;
 
 namespace Obdenix.Runtime.ConnectionManager

@@ -1,6 +1,5 @@
 using MoonSharp.Interpreter;
 using Newtonsoft.Json;
-using Obdenix.Common.Extensions;
 using Obdenix.Common.Logging;
 using Obdenix.Runtime.Json;
 using System;
@@ -133,7 +132,7 @@ namespace Obdenix.Runtime.ConnectionManager
                 throw new InvalidOperationException("Modbus client not initialized.");
             }
 
-            var convertedRegisters = ModbusHelper.ConvertFromFloat(value, toLittleEndian ? ByteOrder.ABCD : ByteOrder.CDAB);
+            var convertedRegisters = ModbusHelper.ConvertFromFloat(value, toLittleEndian ? ByteOrder.LittleEndian : ByteOrder.BigEndian);
             this.WriteMultipleRegisters(address, convertedRegisters);
         }
 

@@ -1,6 +1,4 @@
-using MQTTnet.Client.Connecting;
-using MQTTnet.Client.Options;
-using MQTTnet.Client.Publishing;
+using MQTTnet;
 using Newtonsoft.Json;
 using Obdenix.Common;
 using Obdenix.Common.Logging;
@@ -123,7 +121,7 @@ namespace Obdenix.Runtime.ConnectionManager
             Password = string.Empty;
             ClientIDScriptID = Guid.NewGuid().ToString().Replace("-", string.Empty);
         }
-        public async Task<MqttClientAuthenticateResult> ConnectAsync()
+        public async Task<MqttClientConnectResult> ConnectAsync()
         {
             if (MqttClient == null)
             {
@@ -134,7 +132,7 @@ namespace Obdenix.Runtime.ConnectionManager
             {
                 return await MqttClient.ConnectAsync(await CreateClientOptions().ConfigureAwait(false)).ConfigureAwait(false);
             }
-            return new MqttClientAuthenticateResult() { IsSessionPresent = true };
+            return new MqttClientConnectResult() { IsSessionPresent = true };
         }
         public async Task<bool> DisconnectAsync()
         {
@@ -191,7 +189,7 @@ namespace Obdenix.Runtime.ConnectionManager
 
             return null;
         }
-        private async Task<IMqttClientOptions> CreateClientOptions()
+        private async Task<MqttClientOptions> CreateClientOptions()
         {
             var clientOptionsBuilder = new MqttClientOptionsBuilder();
 
@@ -221,15 +219,12 @@ namespace Obdenix.Runtime.ConnectionManager
             // Check whether TLS security shall be used
             if (Certificate != null || UseTls)
             {
-                var tlsOptions = new MqttClientOptionsBuilderTlsParameters()
-                {
-                    UseTls = UseTls
-                };
+                var tlsOptions = new MqttClientTlsOptionsBuilder().UseTls(UseTls);
                 if (Certificate != null)
                 {
-                    tlsOptions.Certificates = new List<X509Certificate>() { Certificate };
+                    tlsOptions.WithClientCertificates(new List<X509Certificate2>() { Certificate });
                 }
-                clientOptionsBuilder.WithTls(tlsOptions);
+                clientOptionsBuilder.WithTlsOptions(tlsOptions.Build());
             }
 
             // ClientID als Text oder SkriptObjekt

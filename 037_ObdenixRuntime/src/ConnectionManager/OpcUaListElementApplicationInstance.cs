@@ -1,8 +1,6 @@
 using System.Security.Cryptography.X509Certificates;
 using Newtonsoft.Json;
 using Obdenix.Common;
-using Obdenix.Common.Serializer;
-using Obdenix.Runtime.Core.PBUI;
 using Obdenix.Runtime.Helpers;
 
 namespace Obdenix.Runtime.ConnectionManager

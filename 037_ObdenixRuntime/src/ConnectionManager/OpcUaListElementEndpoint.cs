@@ -1,7 +1,6 @@
 using Newtonsoft.Json;
 using Opc.Ua;
 using Obdenix.Common;
-using Obdenix.Runtime.Core.PBUI;
 using System;
 using System.Linq;
 using System.Threading.Tasks;

@@ -2,8 +2,6 @@ using System.Security.Cryptography.X509Certificates;
 using Newtonsoft.Json;
 using Opc.Ua;
 using Obdenix.Common;
-using Obdenix.Common.Serializer;
-using Obdenix.Runtime.Core.PBUI;
 using Obdenix.Runtime.Helpers;
 using Obdenix.Runtime.Json;
 using System;

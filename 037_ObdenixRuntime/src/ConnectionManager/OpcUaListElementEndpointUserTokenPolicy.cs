@@ -1,5 +1,3 @@
-using Obdenix.Common.Serializer;
-using Obdenix.Runtime.Core.PBUI;
 
 namespace Obdenix.Runtime.ConnectionManager
 {

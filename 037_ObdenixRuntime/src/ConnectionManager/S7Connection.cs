@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Common = Obdenix.Common;
-using Obdenix.Common.Expressions;
-using Obdenix.Common.Extensions;
 using System.Threading.Tasks;
 using Obdenix.S7;
 

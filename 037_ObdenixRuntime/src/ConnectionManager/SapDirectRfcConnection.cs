@@ -1,9 +1,7 @@
-using Obdenix.Common.Expressions;
 using Common = Obdenix.Common;
 using System.Net.Http;
 using Newtonsoft.Json;
 using Obdenix.Runtime.Json;
-using Obdenix.Common.Extensions;
 
 namespace Obdenix.Runtime.ConnectionManager
 {

@@ -3,7 +3,6 @@ using System.Net.Http;
 using Obdenix.Runtime.Json;
 using Newtonsoft.Json;
 using Common = Obdenix.Common;
-using Obdenix.Common.Extensions;
 
 namespace Obdenix.Runtime.ConnectionManager
 {

@@ -1,7 +1,6 @@
 using System.Data.SqlClient;
 
 using Common = Obdenix.Common;
-using Obdenix.Common.Expressions;
 using Newtonsoft.Json;
 using Obdenix.Runtime.Json;
 using Newtonsoft.Json.Linq;

@@ -4,7 +4,6 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Obdenix.Common;
 using Obdenix.Common.Logging;
-using Obdenix.Common.Serialization;
 using Obdenix.Runtime.ConnectionManager;
 using Obdenix.Runtime.Json;
 using Obdenix.Runtime.JSON;

@@ -126,7 +126,7 @@ namespace Obdenix.Runtime.Helpers
                                 }
                             }
                         }
-                        else
+                        else if (result2.Length == 0)
                         {
                             if (!element.HasElements)
                             {

@@ -8,6 +8,7 @@ using System.Net;
 using System.Threading.Tasks;
 using System.Xml.Linq;
 using Obdenix.Slmp;
+using Obdenix.SlmpNet462;
 
 namespace Obdenix.Runtime.Mitsubishi
 {

@@ -3,7 +3,6 @@ namespace Obdenix.Runtime.Scripting;
 using MoonSharp.Interpreter;
 using MoonSharp.Interpreter.Interop;
 using Obdenix.Common.Logging;
-using Obdenix.Common.Utilities;
 using Obdenix.Runtime.ConnectionManager;
 using System.Runtime.CompilerServices;
 

@@ -651,7 +651,7 @@ namespace Obdenix.Runtime.Scripting
                     if (!(current.Value is ListElement listElement))
                         break;
 
-                    listElement.Update(null);
+                    listElement.Update(e: null);
                     return;
                 }
 

@@ -1,5 +1,5 @@
+using MoonSharp.Interpreter.Interop;
 using Obdenix.Common.Logging;
-using Obdenix.Common.Pdk.Scripting;
 using System.Collections.Generic;
 
 namespace Obdenix.Runtime.Scripting

@@ -4,12 +4,9 @@ using MoonSharp.Interpreter.REPL;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
 using Obdenix.Common;
-using Obdenix.Common.Extension;
 using Obdenix.Common.Logging;
 using Obdenix.Runtime.ConnectionManager;
 using Obdenix.Runtime.Helpers;
-using Obdenix.Runtime.Helpers.TypeConversion;
-using Obdenix.Runtime.Internal.IoC;
 using System;
 using System.IO;
 using System.Linq;
@@ -421,7 +418,7 @@ namespace Obdenix.Runtime.Scripting
           client = new HttpClient(handler);
           // For the custom grant type the token travels in the query string. The url built here is
           // only local, though, so these parameters never reach the request that the caller sends.
-          if (oAuth.ServerInformation.GrantType == OAuthGrantType.Custom)
+          if (oAuth.ServerInformation.GrantType == (int)OAuthServerInformation.GrantTypes.OAuth1)
           {
             if(url.Contains("?"))
             {

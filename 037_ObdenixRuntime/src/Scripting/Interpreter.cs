@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using Obdenix.Common.Extensions;
 using Obdenix.Common.Logging;
 using MoonSharp.Interpreter;
 using MoonSharp.Interpreter.Debugging;

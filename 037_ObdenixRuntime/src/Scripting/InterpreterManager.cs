@@ -5,7 +5,6 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Obdenix.Common;
-using Obdenix.Common.Extensions;
 using Obdenix.Common.Logging;
 using MoonSharp.Interpreter;
 

@@ -38,7 +38,7 @@ namespace Obdenix.Runtime.Scripting
         json1 = regex2.Replace(json1, "/");
       }
 
-      return DynValue.NewTable(MoonSharp.Interpreter.Serialization.Json.JsonTableConverter.JsonToTable(json1, executionContext.GetScript()));
+      return DynValue.NewTable(MoonSharp.Interpreter.Serialization.Json.JsonTableConverter.ParseString(json1, executionContext.GetScript()).Table);
     }
 
     [MoonSharpModuleMethod(Name = GetValueFromPathName)]

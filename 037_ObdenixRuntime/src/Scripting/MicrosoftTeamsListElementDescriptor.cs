@@ -1,6 +1,3 @@
-using Obdenix.Common.Settings;
-using Obdenix.Runtime.Serializing;
-using Obdenix.Runtime.Serializing.Fbx;
 
 namespace Obdenix.Runtime.Scripting;
 

@@ -2,7 +2,6 @@ using MoonSharp.Interpreter;
 using MoonSharp.Interpreter.Interop;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using Obdenix.Runtime.Refresh;
 using System;
 using System.Threading;
 

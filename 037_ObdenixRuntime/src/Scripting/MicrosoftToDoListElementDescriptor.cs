@@ -1,4 +1,3 @@
-using Obdenix.Common.Settings;
 
 namespace Obdenix.Runtime.Scripting;
 

@@ -1,7 +1,4 @@
-using Obdenix.Common.Settings;
 using Obdenix.Runtime.Mitsubishi;
-using Obdenix.Runtime.Serializing;
-using Obdenix.Runtime.Serializing.Fbx;
 
 namespace Obdenix.Runtime.Scripting;
 

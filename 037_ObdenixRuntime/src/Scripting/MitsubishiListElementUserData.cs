@@ -2,7 +2,6 @@ using MoonSharp.Interpreter;
 using MoonSharp.Interpreter.Interop;
 using Obdenix.Runtime.ConnectionManager;
 using Obdenix.Runtime.Mitsubishi;
-using Obdenix.Runtime.Refresh;
 using Obdenix.Slmp;
 using System;
 

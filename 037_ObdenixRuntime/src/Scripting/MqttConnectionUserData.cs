@@ -1,7 +1,6 @@
 using MoonSharp.Interpreter;
 using MoonSharp.Interpreter.Interop;
 using MQTTnet;
-using MQTTnet.Client.Publishing;
 using Obdenix.Common.Logging;
 using Obdenix.Runtime.ConnectionManager;
 

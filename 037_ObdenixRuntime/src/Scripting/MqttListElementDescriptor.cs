@@ -1,6 +1,4 @@
-using Obdenix.Common.Settings;
 using Obdenix.Runtime.ConnectionManager;
-using Obdenix.Runtime.Refresh;
 
 namespace Obdenix.Runtime.Scripting;
 

@@ -1,11 +1,9 @@
 using MoonSharp.Interpreter;
 using MoonSharp.Interpreter.Interop;
 using MQTTnet;
-using MQTTnet.Client.Publishing;
 using MQTTnet.Protocol;
 using Obdenix.Common.Logging;
 using Obdenix.Runtime.ConnectionManager;
-using Obdenix.Runtime.Refresh;
 
 namespace Obdenix.Runtime.Scripting;
 

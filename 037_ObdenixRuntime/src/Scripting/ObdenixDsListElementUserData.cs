@@ -68,7 +68,7 @@ namespace Obdenix.Runtime.Scripting
         {
             // Row operations are refused on single indexed command sources, which take only the
             // column operations SetValue, AddValue and SubstractValue.
-            if (Value.DataSourceType == DataSourceType.SingleIndexedCommand)
+            if (Value.DataSourceType == ObdenixDataSourceType.Variable)
             {
                 throw new InvalidOperationException();
             }
@@ -101,7 +101,7 @@ namespace Obdenix.Runtime.Scripting
         [MoonSharpVisible(true)]
         public bool InsertEntry(ushort index, object data)
         {
-            if (Value.DataSourceType == DataSourceType.SingleIndexedCommand)
+            if (Value.DataSourceType == ObdenixDataSourceType.Variable)
             {
                 throw new InvalidOperationException();
             }
@@ -164,7 +164,7 @@ namespace Obdenix.Runtime.Scripting
         [MoonSharpVisible(true)]
         public bool SetEntry(ushort index, object data)
         {
-            if (Value.DataSourceType == DataSourceType.SingleIndexedCommand)
+            if (Value.DataSourceType == ObdenixDataSourceType.Variable)
             {
                 throw new InvalidOperationException();
             }
@@ -220,7 +220,7 @@ namespace Obdenix.Runtime.Scripting
         {
             // Column operations apply only to single indexed command sources and to columns the
             // list already has.
-            if (Value.DataSourceType != DataSourceType.SingleIndexedCommand)
+            if (Value.DataSourceType != ObdenixDataSourceType.Variable)
             {
                 throw new InvalidOperationException();
             }
@@ -248,7 +248,7 @@ namespace Obdenix.Runtime.Scripting
         [MoonSharpVisible(true)]
         public void AddValue(string column, object obj)
         {
-            if (Value.DataSourceType != DataSourceType.SingleIndexedCommand)
+            if (Value.DataSourceType != ObdenixDataSourceType.Variable)
             {
                 throw new InvalidOperationException();
             }
@@ -273,7 +273,7 @@ namespace Obdenix.Runtime.Scripting
         [MoonSharpVisible(true)]
         public void SubstractValue(string column, object obj)
         {
-            if (Value.DataSourceType != DataSourceType.SingleIndexedCommand)
+            if (Value.DataSourceType != ObdenixDataSourceType.Variable)
             {
                 throw new InvalidOperationException();
             }

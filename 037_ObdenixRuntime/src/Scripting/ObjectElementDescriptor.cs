@@ -1,8 +1,5 @@
 using System;
 using Obdenix.Common;
-using Obdenix.Common.Settings;
-using Obdenix.Runtime.Serializing;
-using Obdenix.Runtime.Serializing.Fbx;
 
 namespace Obdenix.Runtime.Scripting;
 

@@ -12,7 +12,7 @@ namespace Obdenix.Runtime.Scripting
     /// </summary>
     public class OdbcConnectionUserData : ConnectionUserData<GenericOdbcConnection>, IDisposable
     {
-        public OdbcConnection OdbcConnection { get; private set; }
+        public System.Data.Odbc.OdbcConnection OdbcConnection { get; private set; }
 
         [MoonSharpVisible(true)]
         public string ConnectionString { get; }
@@ -25,7 +25,7 @@ namespace Obdenix.Runtime.Scripting
         {
             // A fresh OdbcConnection is built from the connection string, so this wrapper owns it
             // and disposes it, separately from the wrapped GenericOdbcConnection.
-            OdbcConnection = new OdbcConnection {ConnectionString = odbcConnection.ConnectionString};
+            OdbcConnection = new System.Data.Odbc.OdbcConnection {ConnectionString = odbcConnection.ConnectionString};
         }
 
         [MoonSharpVisible(true)]

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Opc.Ua;
 using Opc.Ua.Client;
 using MoonSharp.Interpreter;
-using Obdenix.Runtime.Interface;
 using Convert = System.Convert;
 
 

@@ -6,7 +6,6 @@ using MoonSharp.Interpreter;
 using MoonSharp.Interpreter.Interop;
 using Opc.Ua;
 using Opc.Ua.Client;
-using Obdenix.Runtime.Interface;
 
 namespace Obdenix.Runtime.Scripting
 {

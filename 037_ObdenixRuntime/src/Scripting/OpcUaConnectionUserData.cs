@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Obdenix.Common.Configuration.Data;
 using Obdenix.Runtime.ConnectionManager;
 using MoonSharp.Interpreter;
 using MoonSharp.Interpreter.Interop;

@@ -1,7 +1,5 @@
-using Obdenix.Common.Configuration.Data;
 using Obdenix.Common.Logging;
 using Obdenix.Runtime.ConnectionManager;
-using Obdenix.Runtime.Interface;
 using MoonSharp.Interpreter;
 using MoonSharp.Interpreter.Interop;
 using Opc.Ua;

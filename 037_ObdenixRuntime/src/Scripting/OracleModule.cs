@@ -2,9 +2,6 @@ using System;
 using System.Data;
 using MoonSharp.Interpreter;
 using Obdenix.Runtime.ConnectionManager;
-using Obdenix.Runtime.Scripting.Expressions;
-using Obdenix.Runtime.Variables;
-using Obdenix.Runtime.Variables.DataList;
 
 namespace Obdenix.Runtime.Scripting
 {

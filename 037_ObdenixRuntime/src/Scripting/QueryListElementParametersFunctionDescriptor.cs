@@ -35,7 +35,7 @@ namespace Obdenix.Runtime.Scripting
             {
                 // Defaults are not applied here, so only parameters that already carry a value get
                 // a script-side default; the others become required arguments.
-                var parameterValues = query.ParameterDefinitions.GetFinalValues(null, useDefaultValuesIfNotAvailable: false);
+                var parameterValues = query.ParameterDefinitions.GetFinalValues(null, ignoreBindingAndUseDefaultValue: false);
                 if (parameterValues == null)
                     parameterValues = new();
 
@@ -104,7 +104,7 @@ namespace Obdenix.Runtime.Scripting
 
             // Here defaults are applied, so every defined parameter has a key that positional
             // arguments can overwrite.
-            var parameterValues = Query.ParameterDefinitions.GetFinalValues(null, useDefaultValuesIfNotAvailable: true);
+            var parameterValues = Query.ParameterDefinitions.GetFinalValues(null, ignoreBindingAndUseDefaultValue: true);
             if (parameterValues != null &&
                 pars != null)
             {
@@ -121,7 +121,7 @@ namespace Obdenix.Runtime.Scripting
                 }
 
                 // Update parameter values Property ...
-                parameterValues = Query.ParameterDefinitions.GetFinalValues(parameterValues, useDefaultValuesIfNotAvailable: false);
+                parameterValues = Query.ParameterDefinitions.GetFinalValues(parameterValues, ignoreBindingAndUseDefaultValue: false);
             }
 
             // The reload runs through the dispatcher and its result is awaited synchronously
@@ -130,9 +130,9 @@ namespace Obdenix.Runtime.Scripting
                 return RuntimeApplication.Current.QueryListElementParametersItemsCacheManager.Reload(Query, parameterValues);
             });
             // A failed reload is logged and reported to the script as false and is never thrown.
-            if (!reloadResult.success)
+            if (!reloadResult.Success)
             {
-                Log.Warning($"A reload of the parameterized data flow is not possible since there are no available items (key: {reloadResult.key ?? "n/a"}).");
+                Log.Warning($"A reload of the parameterized data flow is not possible since there are no available items (key: {reloadResult.Key ?? "n/a"}).");
                 return false;
             }
 

@@ -91,7 +91,7 @@ namespace Obdenix.Runtime.Scripting
             }
             // Final values are computed without defaults, so parameters not supplied by the script
             // are left to GetFinalValues to fill from the current state.
-            parameterValues = Value.ParameterDefinitions.GetFinalValues(parameterValues, useDefaultValuesIfNotAvailable: false) ;
+            parameterValues = Value.ParameterDefinitions.GetFinalValues(parameterValues, ignoreBindingAndUseDefaultValue: false) ;
 
             // The reload goes through the dispatcher, and the script waits for its result.
             var reloadResult = DispatcherHelper.Run(() => {
@@ -99,9 +99,9 @@ namespace Obdenix.Runtime.Scripting
             });
             // A failed reload is logged and returned as false so that scripts can branch on it
             // without error handling.
-            if (!reloadResult.success)
+            if (!reloadResult.Success)
             {
-                Log.Warning($"A reload of the parameterized data flow is not possible since there are no available items (key: {reloadResult.key ?? "n/a"}).");
+                Log.Warning($"A reload of the parameterized data flow is not possible since there are no available items (key: {reloadResult.Key ?? "n/a"}).");
                 return false;
             }
 

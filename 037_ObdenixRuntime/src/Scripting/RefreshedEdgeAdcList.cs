@@ -1,4 +1,3 @@
-using Obdenix.Common.Pdk.Scripting;
 using MoonSharp.Interpreter.Interop;
 
 namespace Obdenix.Runtime.Scripting

@@ -2,7 +2,6 @@ using MoonSharp.Interpreter;
 using MoonSharp.Interpreter.Interop.BasicDescriptors;
 using Obdenix.Common;
 using Obdenix.Runtime.ConnectionManager;
-using Obdenix.Runtime.Logging;
 
 
 namespace Obdenix.Runtime.Scripting

@@ -1,7 +1,6 @@
 using MoonSharp.Interpreter;
 using MoonSharp.Interpreter.Interop;
 using Obdenix.Runtime.ConnectionManager;
-using Obdenix.Runtime.Logging;
 
 namespace Obdenix.Runtime.Scripting
 {

@@ -1,3 +1,4 @@
+using MoonSharp.Interpreter.Interop;
 using ERPConnect;
 using MoonSharp.Interpreter;
 using Obdenix.Common.Logging;

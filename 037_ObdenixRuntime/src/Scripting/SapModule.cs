@@ -3,10 +3,6 @@ using ERPConnect.Utils;
 using ERPConnect.XtractQL;
 using MoonSharp.Interpreter;
 using Obdenix.Common.Logging;
-using Obdenix.Runtime.DataLists.ConnectionManager;
-using Obdenix.Runtime.Scripting.Expressions;
-using Obdenix.Runtime.Variables;
-using Obdenix.Runtime.Variables.DataList;
 
 namespace Obdenix.Runtime.Scripting
 {

@@ -3,7 +3,6 @@ using MoonSharp.Interpreter.Interop;
 using MoonSharp.Interpreter.Loaders;
 using MoonSharp.Interpreter.Interop.RegistrationPolicies;
 using Obdenix.Common.Logging;
-using Obdenix.Common.PerfomanceTracking;
 using Obdenix.Runtime.SessionRecording;
 using System;
 using System.Collections.Generic;
@@ -158,7 +157,7 @@ namespace Obdenix.Runtime.Scripting
         /// <param name="args">Arguments for calling the function</param>
         /// <returns>Returns an object if return value is necessary.
         /// If there is no return value or an error occurred then the result is null.</returns>
-        public virtual object EvalFunc(string funcName, bool returnNeeded, Type returnType, bool allowVoidResult, params object[] args)
+        public virtual object EvalFunc(string funcName, bool returnNeeded, Type returnType, bool allowVoidResult = false, params object[] args)
         {
             ScriptHolder script = null;
             using SessionOperation operation = SessionRecorder.BeginScript(funcName);
@@ -269,8 +268,17 @@ namespace Obdenix.Runtime.Scripting
         /// Evaluate a function and return the result of the function without a <paramref name="flowID">flowID</paramref>. See EvalFuncAsync
         /// for further information.
         /// </summary>
-        public Task<object> EvalFuncAsync(string funcName, bool returnNeeded, Type returnType, bool allowVoidResult, params object[] args) => EvalFuncAsync(funcName: funcName, returnNeeded: returnNeeded,
+        public Task<object> EvalFuncAsync(string funcName, bool returnNeeded, Type returnType, bool allowVoidResult = false, params object[] args) => EvalFuncAsync(funcName: funcName, returnNeeded: returnNeeded,
             returnType: returnType, allowVoidResult: allowVoidResult, flowID: null, args: args);
+
+        /// <summary>
+        /// Runs a function without checking its result; with <paramref name="contextFlowID"/> the
+        /// flow continues with the function's return value. The call always goes through the
+        /// interpreter pool, so a function may call Load() or Send() again without blocking
+        /// (<paramref name="executeBodyBlocks"/> is false for such flow steps).
+        /// </summary>
+        public Task<object> EvalFuncAsync(string funcName, bool executeBodyBlocks = true, Guid? contextFlowID = null, params object[] args) =>
+            EvalFuncAsync(funcName, false, null, true, contextFlowID, args);
 
         /// <summary>
         /// This method evaluates the funcName and returns a System.object.

@@ -3,10 +3,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Text.RegularExpressions;
 using MoonSharp.Interpreter;
-using Obdenix.Runtime.Scripting.DataTables;
-using Obdenix.Runtime.Scripting.Expressions;
-using Obdenix.Runtime.Variables;
-using Obdenix.Runtime.Variables.DataList;
 
 namespace Obdenix.Runtime.Scripting
 {

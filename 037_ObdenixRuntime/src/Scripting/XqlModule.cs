@@ -82,7 +82,7 @@ namespace Obdenix.Runtime.Scripting
 
                                 // Columns of any other data type write nothing, yet the comma
                                 // separators are still added, so positions stay aligned.
-                                if (currentItem.DataType == ListElementColumnDataType.Text)
+                                if (currentItem.DataType == ListElementColumnDataType.String)
                                 {
                                     sb.Append("'").Append(value?.ToString() ?? "").Append("'");
                                 }

@@ -17,6 +17,8 @@ namespace Obdenix.Runtime.SessionRecording
         ConditionalFormatting,
         Timer,
         Script,
-        Error
+        Error,
+        ReloadData,
+        ReloadQuery
     }
 }

@@ -8,7 +8,6 @@ using System.Threading;
 using ERPConnect;
 using ERPConnect.Queries;
 using ERPConnect.Utils;
-using ERPConnect.TABLES;
 using ERPConnect.BW;
 using ERPConnect.XtractQL.Helpers;
 

@@ -60,7 +60,7 @@ namespace Obdenix.Runtime.Helpers.CloudHelper
                 if (rows < -1) throw new ArgumentOutOfRangeException(nameof(rows));
 
                 var list = new SharePointList(_sharepointManager, listName);
-                return list.LoadItems(rows);
+                return list.LoadItems(rows, -1);
             }
             catch (Exception ex)
             {

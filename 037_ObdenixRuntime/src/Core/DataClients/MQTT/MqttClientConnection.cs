@@ -5,13 +5,6 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using MQTTnet;
-using MQTTnet.Client;
-using MQTTnet.Client.Connecting;
-using MQTTnet.Client.Disconnecting;
-using MQTTnet.Client.Options;
-using MQTTnet.Client.Publishing;
-using MQTTnet.Client.Subscribing;
-using MQTTnet.Client.Unsubscribing;
 using MQTTnet.Exceptions;
 using MQTTnet.Packets;
 using MQTTnet.Protocol;
@@ -85,7 +78,7 @@ namespace Obdenix.Runtime.Core.DataClients.MQTT
         }
 
 
-        public async Task<MqttClientAuthenticateResult> ConnectAsync(IMqttClientOptions clientOptions,
+        public async Task<MqttClientConnectResult> ConnectAsync(MqttClientOptions clientOptions,
             CancellationToken? cancellationToken = default, bool canReconnect = true)
         {
             try
@@ -99,7 +92,7 @@ namespace Obdenix.Runtime.Core.DataClients.MQTT
                 // ignored until the client disconnects.
                 if (_client != null && _client.IsConnected)
                 {
-                    return new MqttClientAuthenticateResult
+                    return new MqttClientConnectResult
                     {
                         ResultCode = MqttClientConnectResultCode.Success
                     };
@@ -116,16 +109,16 @@ namespace Obdenix.Runtime.Core.DataClients.MQTT
 
                 if (_client == null)
                 {
-                    MqttFactory factory = new MqttFactory();
+                    MqttClientFactory factory = new MqttClientFactory();
                     _client = factory.CreateMqttClient();
                 // The handlers are attached only when the client is created, so a reused client
                 // keeps the handlers it already had and none are added twice.
-                _client.UseConnectedHandler(async e => { await ClientConnectedHandlerAsync(e).ConfigureAwait(false); });
-                    _client.UseDisconnectedHandler(async e => { await ClientDisconnectedHandlerAsync(e).ConfigureAwait(false); });
+                _client.ConnectedAsync += async e => { await ClientConnectedHandlerAsync(e).ConfigureAwait(false); };
+                    _client.DisconnectedAsync += async e => { await ClientDisconnectedHandlerAsync(e).ConfigureAwait(false); };
                     // The lambda does not await this handler, so messages are processed in the
                     // background and can overlap, which is what _messageReceivedSemaphore guards
                     // against.
-                    _client.UseApplicationMessageReceivedHandler(e => { ApplicationMessageReceivedHandlerAsync(e); });
+                    _client.ApplicationMessageReceivedAsync += e => { ApplicationMessageReceivedHandlerAsync(e); return Task.CompletedTask; };
                     // Set before connecting, so a first connect that fails also starts the retry
                     // loop in ClientDisconnectedHandlerAsync.
                     _reconnect = true;
@@ -141,8 +134,8 @@ namespace Obdenix.Runtime.Core.DataClients.MQTT
                 await _client.ReconnectAsync().ConfigureAwait(false);
 
                 return _client.IsConnected
-                    ? new MqttClientAuthenticateResult {ResultCode = MqttClientConnectResultCode.Success}
-                    : new MqttClientAuthenticateResult
+                    ? new MqttClientConnectResult {ResultCode = MqttClientConnectResultCode.Success}
+                    : new MqttClientConnectResult
                         {ResultCode = MqttClientConnectResultCode.UnspecifiedError};
             }
             catch (TaskCanceledException e)
@@ -151,7 +144,7 @@ namespace Obdenix.Runtime.Core.DataClients.MQTT
                 // This catch does not schedule a retry.
                 await Log.Error($"Mqtt could not connect. Will retry in {_retryDelay.TotalSeconds} seconds.", e.Message)
                     .ConfigureAwait(false);
-                return new MqttClientAuthenticateResult
+                return new MqttClientConnectResult
                 {
                     ResultCode = MqttClientConnectResultCode.ServerUnavailable,
                 };
@@ -161,7 +154,7 @@ namespace Obdenix.Runtime.Core.DataClients.MQTT
                 if (e is MqttCommunicationException commEx)
                 {
                     Log.Error("Mqtt Could not connect.", commEx.Message);
-                    return new MqttClientAuthenticateResult
+                    return new MqttClientConnectResult
                     {
                         ResultCode = MqttClientConnectResultCode.UnspecifiedError,
                         ReasonString = commEx.Message
@@ -200,7 +193,7 @@ namespace Obdenix.Runtime.Core.DataClients.MQTT
                     {
                         // Topics are stored in _topics even while disconnected, so
                         // ResubscribeAsync subscribes to them after the connection is made.
-                        subscribeOptionsBuilder.WithTopicFilter(subscription.Key, subscription.Value, null, null);
+                        subscribeOptionsBuilder.WithTopicFilter(subscription.Key, subscription.Value);
 
                         _topics.Add(subscription.Key, subscription.Value);
                     }
@@ -211,7 +204,7 @@ namespace Obdenix.Runtime.Core.DataClients.MQTT
                         // the higher QoS is added to the batch sent below.
                         if (_topics[subscription.Key] < subscription.Value)
                         {
-                            subscribeOptionsBuilder.WithTopicFilter(subscription.Key, subscription.Value, null, null);
+                            subscribeOptionsBuilder.WithTopicFilter(subscription.Key, subscription.Value);
                             _topics[subscription.Key] = subscription.Value;
 
                             if (_client?.IsConnected == true)
@@ -520,7 +513,7 @@ namespace Obdenix.Runtime.Core.DataClients.MQTT
                     foreach (KeyValuePair<string, MqttQualityOfServiceLevel> subscription in _topics)
                     {
                         unsubscribeOptionsBuilder.WithTopicFilter(subscription.Key);
-                        subscribeOptionsBuilder.WithTopicFilter(subscription.Key, subscription.Value, null, null);
+                        subscribeOptionsBuilder.WithTopicFilter(subscription.Key, subscription.Value);
                     }
 
                     await _client.UnsubscribeAsync(unsubscribeOptionsBuilder.Build()).ConfigureAwait(false);
@@ -548,7 +541,7 @@ namespace Obdenix.Runtime.Core.DataClients.MQTT
         }
 
 
-        public async Task<MqttClientPublishResult> PublishAsync(string topic, string message, bool retainFlag)
+        public async Task<MqttClientPublishResult> PublishAsync(string topic, string message, bool retainFlag = false)
         {
             try
             {
@@ -587,9 +580,9 @@ namespace Obdenix.Runtime.Core.DataClients.MQTT
         {
             await this.TryRunAsync(async () =>
             {
-                if (args.AuthenticateResult.ResultCode != MqttClientConnectResultCode.Success)
+                if (args.ConnectResult.ResultCode != MqttClientConnectResultCode.Success)
                 {
-                    Log.Error("MQTT client could not connect: " + args.AuthenticateResult.ReasonString);
+                    Log.Error("MQTT client could not connect: " + args.ConnectResult.ReasonString);
                 }
                 else
                 {

@@ -1,0 +1,135 @@
+// Stand-in for Beckhoff's TwinCAT ADS client (TwinCAT.Ads, TwinCAT.Ads.TcpRouter,
+// TwinCAT.TypeSystem). The TwinCAT PLC and its AMS router are devices this machine lacks and are
+// not rebuilt: connecting keeps the address, and reading or writing a symbol reports that the
+// target did not answer (AdsErrorException, TargetMachineNotFound).
+using System;
+using System.Collections.Generic;
+using System.Net;
+using System.Threading;
+using System.Threading.Tasks;
+using TwinCAT.TypeSystem;
+
+namespace TwinCAT.Ads
+{
+    public enum AdsErrorCode
+    {
+        NoError = 0,
+        TargetPortNotFound = 6,
+        TargetMachineNotFound = 7,
+        ClientPortNotOpen = 1864,
+        DeviceSymbolNotFound = 1808,
+    }
+
+    public class AdsErrorException : Exception
+    {
+        public AdsErrorException(string message, AdsErrorCode errorCode) : base(message) => ErrorCode = errorCode;
+
+        public AdsErrorCode ErrorCode { get; }
+    }
+
+    public sealed class AmsNetId
+    {
+        private readonly byte[] _bytes;
+
+        public AmsNetId(string netId)
+        {
+            var parts = (netId ?? string.Empty).Split('.');
+            if (parts.Length != 6)
+            {
+                throw new FormatException($"'{netId}' is not an AMS Net ID (six dotted bytes).");
+            }
+            _bytes = Array.ConvertAll(parts, byte.Parse);
+        }
+
+        public override string ToString() => string.Join(".", _bytes);
+    }
+
+    public class AdsClient : IDisposable
+    {
+        public AmsNetId Address { get; private set; }
+        public int Port { get; private set; }
+        public bool IsConnected => Address != null;
+
+        public void Connect(string netId, int port)
+        {
+            Address = new AmsNetId(netId);
+            Port = port;
+        }
+
+        public ISymbol ReadSymbol(string symbolPath) => throw NotFound();
+
+        public object ReadValue(ISymbol symbol) => throw NotFound();
+
+        public Task<ResultWrite> WriteSymbolAsync(string symbolPath, object value, CancellationToken cancel) => Task.FromException<ResultWrite>(NotFound());
+
+        private AdsErrorException NotFound() =>
+            new AdsErrorException($"No TwinCAT target answered at {Address}:{Port}.", AdsErrorCode.TargetMachineNotFound);
+
+        public void Dispose() => Address = null;
+    }
+
+    public class ResultWrite
+    {
+        public AdsErrorCode ErrorCode { get; set; }
+    }
+}
+
+namespace TwinCAT.Ads.TcpRouter
+{
+    using TwinCAT.Ads;
+
+    public class Route
+    {
+        public Route(string name, AmsNetId netId, IPAddress[] addresses)
+        {
+            Name = name;
+            NetId = netId;
+            Addresses = addresses;
+        }
+
+        public string Name { get; }
+        public AmsNetId NetId { get; }
+        public IPAddress[] Addresses { get; }
+    }
+
+    public class AmsTcpIpRouter
+    {
+        private readonly List<Route> _routes = new List<Route>();
+
+        public AmsTcpIpRouter(AmsNetId localNetId) => LocalNetId = localNetId;
+
+        public AmsNetId LocalNetId { get; }
+        public IReadOnlyList<Route> Routes => _routes;
+        public bool IsRunning { get; private set; }
+
+        public bool AddRoute(Route route)
+        {
+            _routes.Add(route);
+            return true;
+        }
+
+        public Task StartAsync(CancellationToken cancel)
+        {
+            IsRunning = true;
+            return Task.CompletedTask;
+        }
+
+        public void Stop() => IsRunning = false;
+    }
+}
+
+namespace TwinCAT.TypeSystem
+{
+    public enum DataTypeCategory
+    {
+        Unknown = 0, Primitive = 1, Alias = 2, Enum = 3, Array = 4, Struct = 5, FunctionBlock = 6,
+        Program = 7, Function = 8, SubRange = 9, String = 10, Bitset = 12, Pointer = 13, Union = 14, Reference = 15,
+    }
+
+    public interface ISymbol
+    {
+        string InstancePath { get; }
+        string TypeName { get; }
+        DataTypeCategory Category { get; }
+    }
+}

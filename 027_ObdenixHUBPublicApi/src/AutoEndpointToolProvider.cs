@@ -4,7 +4,6 @@ using System.Security.Claims;
 using System.Text.Json;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
-using Microsoft.Build.Framework;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 using Obdenix.HUB.Common;
@@ -524,7 +523,7 @@ namespace Obdenix.HUB.Public.Api
         private static bool IsPropertyRequired(PropertyInfo property)
         {
             // Check for Required attribute
-            if (property.GetCustomAttribute<RequiredAttribute>() != null)
+            if (property.GetCustomAttribute<System.ComponentModel.DataAnnotations.RequiredAttribute>() != null)
                 return true;
                 
             // Check for common required properties (Name, etc.)

@@ -6,7 +6,6 @@ using Microsoft.AspNetCore.Authentication.JwtBearer;
 using Microsoft.AspNetCore.Authentication.Negotiate;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.IdentityModel.Tokens;
-using MQTTnet.AspNetCore.Extensions;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Http;
@@ -65,6 +64,7 @@ namespace Obdenix.HUB
         /// <param name="services"></param>
         public void ConfigureServices(IServiceCollection services)
         {
+            BLL.Constants.ApplicationConstants.ApplicationSettingsParams.CertificateSerialNumber = Configuration["ApplicationSettings:CertificateSerialNumber"];
             services.RegisterDataAccess(Configuration, "ObdenixHub");
             services.RegisterObdenixBoxConnection(Configuration);
             services.RegisterSignalR();
@@ -174,24 +174,19 @@ namespace Obdenix.HUB
                 }
 
                 MqttServerOptionsBuilder mqttServerBuilder = new MqttServerOptionsBuilder()
-                    .WithDefaultEndpointPort(mqttPort)
-                    .WithConnectionValidator(new MqttServerConnectionValidatorDelegate(ValidateMqttConnectionAsync))
-                    .WithSubscriptionInterceptor(new MqttServerSubscriptionInterceptorDelegate(ValidateMqttSubscriptionAsync))
-                    .WithApplicationMessageInterceptor(c =>
-                    {
-                    })
-                    .WithClientMessageQueueInterceptor(s => { })
-                    .WithApplicationMessageInterceptor(c =>
-                    {
-                    });
+                    .WithDefaultEndpoint()
+                    .WithDefaultEndpointPort(mqttPort);
 
-                IMqttServerOptions mqttServerOptions = mqttServerBuilder.Build();
-                services.AddHostedMqttServer(mqttServerOptions).AddMqttConnectionHandler().AddConnections().AddMqttTcpServerAdapter();
+                MqttServerOptions mqttServerOptions = mqttServerBuilder.Build();
+                // The broker is started by MQTTHubServer, and only while its setting is on.
+                MqttServer mqttBroker = new MqttServerFactory().CreateMqttServer(mqttServerOptions);
+                mqttBroker.ValidatingConnectionAsync += ValidateMqttConnectionAsync;
+                mqttBroker.InterceptingSubscriptionAsync += ValidateMqttSubscriptionAsync;
                 Serilog.Log.Information("MQTT Server Configured");
 
                 // The enabled flag comes from the database, while the options built above are
                 // registered either way.
-                services.AddSingleton<IMqttHubServer>(s => new MQTTHubServer(s.GetService<IMqttServer>(), s.GetService<IMqttServerOptions>(), s.GetService<IServiceProvider>(), mqttServerEnabled));
+                services.AddSingleton<IMqttHubServer>(s => new MQTTHubServer(mqttBroker, mqttServerOptions, s.GetService<IServiceProvider>(), mqttServerEnabled));
                 services.AddSingleton<IMqttDataExchangeClient, MqttDataExchangeClient>();
 
                 services.AddMemoryCache();
@@ -201,7 +196,7 @@ namespace Obdenix.HUB
             }
         }
 
-        private async Task ValidateMqttSubscriptionAsync(MqttSubscriptionInterceptorContext context)
+        private async Task ValidateMqttSubscriptionAsync(InterceptingSubscriptionEventArgs context)
         {
             // A new service is built from the connection string on every subscription, so changes
             // to the topic rules apply without a restart.
@@ -209,15 +204,15 @@ namespace Obdenix.HUB
             bool validationResult = await authenticationService.ValidateTopic(context.TopicFilter.Topic);
             if (validationResult)
             {
-                context.AcceptSubscription = true;
+                context.ProcessSubscription = true;
             }
             else
             {
-                context.AcceptSubscription = false;
+                context.ProcessSubscription = false;
             }
         }
 
-        private async Task ValidateMqttConnectionAsync(MqttConnectionValidatorContext context)
+        private async Task ValidateMqttConnectionAsync(ValidatingConnectionEventArgs context)
         {
             MQTTHubServerAuthenticationService authenticationService = new(Configuration["ConnectionStrings:ObdenixConnection"]);
             // The client's password field carries the user group key. The user name is never

@@ -18,6 +18,9 @@ public class BoxConnectionInfo
     public int? UserGroupId { get; set; }
     public bool FullBoxAccess { get; set; }
 
+    /// <summary>The address the box is reached at: its IP address, or its host name when none is stored.</summary>
+    public string Address => string.IsNullOrWhiteSpace(IPAddress) ? Hostname : IPAddress;
+
     private BoxConnectionInfo() { }
     public BoxConnectionInfo(Box box, UserGroupBox userGroupBox)
     {
@@ -34,7 +37,7 @@ public class BoxConnectionInfo
         IsWindowsAdminUser = userGroupBox.IsWindowsAdminUser ?? false;
     }
 
-    public BoxConnectionInfo(string hostname, string ipAddress, string username, string password, bool? connectionEncrypted,
+    public BoxConnectionInfo(string hostname, string ipAddress, string username, string password, bool? connectionEncrypted = null,
                              byte[] jwtPrivateKey = null, bool isHubAuthTrusted = false, int? boxId = null, string deviceId = null, bool fullBoxAccess = false,
                              bool isWindowsAdminUser = false)
     {
@@ -51,7 +54,7 @@ public class BoxConnectionInfo
         IsWindowsAdminUser = isWindowsAdminUser;
     }
 
-    public BoxConnectionInfo(string hostname, string ipAddress, bool? connectionEncrypted,
+    public BoxConnectionInfo(string hostname, string ipAddress, bool? connectionEncrypted = null,
                              byte[] jwtPrivateKey = null, bool isHubAuthTrusted = false, int? boxId = null, int? userGroupId = null, bool fullBoxAccess = false)
     {
         Hostname = hostname;

@@ -48,7 +48,7 @@ public class BoxRuntime
             if (_name != value)
             {
                 // we only pass in the actual value to ‘object value’ but not send the whole object bc of circular references 
-                _signalrBoxNotificationService.SendBoxUpdatedNotificationAsync(BoxID, value, BoxActionEnum.Name);
+                _signalrBoxNotificationService.SendBoxUpdatedNotificationAsync(BoxID, value, BoxActionEnum.NameUpdate);
             }
 
             _name = value;
@@ -63,7 +63,7 @@ public class BoxRuntime
             if (_runtimeVersion != value)
             {
                 // we only pass in the actual value to ‘object value’ but not send the whole object bc of circular references 
-                _signalrBoxNotificationService.SendBoxUpdatedNotificationAsync(BoxID, value, BoxActionEnum.RuntimeVersion);
+                _signalrBoxNotificationService.SendBoxUpdatedNotificationAsync(BoxID, value, BoxActionEnum.RuntimeVersionUpdate);
             }
 
             _runtimeVersion = value;
@@ -81,7 +81,7 @@ public class BoxRuntime
             if (_ipAddress != value)
             {
                 // we only pass in the actual value to ‘object value’ but not send the whole object bc of circular references 
-                _signalrBoxNotificationService.SendBoxUpdatedNotificationAsync(BoxID, value, BoxActionEnum.IPAddress);
+                _signalrBoxNotificationService.SendBoxUpdatedNotificationAsync(BoxID, value, BoxActionEnum.IpAddressUpdate);
             }
 
             _ipAddress = value;
@@ -99,7 +99,7 @@ public class BoxRuntime
             if (_isHubAuthTrusted != value)
             {
                 // we only pass in the actual value to ‘object value’ but not send the whole object bc of circular references 
-                _signalrBoxNotificationService.SendBoxUpdatedNotificationAsync(BoxID, value, BoxActionEnum.IsHubAuthTrusted);
+                _signalrBoxNotificationService.SendBoxUpdatedNotificationAsync(BoxID, value, BoxActionEnum.HubAuthTrustedUpdate);
             }
 
             _isHubAuthTrusted = value;
@@ -114,7 +114,7 @@ public class BoxRuntime
             if (_state != value)
             {
                 // we only pass in the actual value to ‘object value’ but not send the whole object bc of circular references 
-                _signalrBoxNotificationService.SendBoxUpdatedNotificationAsync(BoxID, value.ToString(), BoxActionEnum.State);
+                _signalrBoxNotificationService.SendBoxUpdatedNotificationAsync(BoxID, value.ToString(), BoxActionEnum.StateUpdate);
 
                 if (value == Shared.Enum.EObdenixBoxState.Working)
                 {
@@ -137,7 +137,7 @@ public class BoxRuntime
             if (_isBoxUpdatingInProcess != value)
             {
                 // we only pass in the actual value to ‘object value’ but not send the whole object bc of circular references 
-                _signalrBoxNotificationService.SendBoxUpdatedNotificationAsync(BoxID, value, BoxActionEnum.IsBoxUpdatingInProcess);
+                _signalrBoxNotificationService.SendBoxUpdatedNotificationAsync(BoxID, value, BoxActionEnum.BoxUpdatingInProcessUpdate);
             }
 
             _isBoxUpdatingInProcess = value;

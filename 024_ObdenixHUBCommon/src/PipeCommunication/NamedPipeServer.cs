@@ -29,6 +29,13 @@ namespace Obdenix.HUB.Common.PipeCommunication
             _pipeServerFriendlyName = pipeServerFriendlyName;
             HandleClientRequestCallbackAsync = handleClientRequestCallbackAsync;
 
+            // Windows accounts and pipe access rules exist only on Windows; elsewhere the pipe
+            // keeps the platform's default access.
+            if (!OperatingSystem.IsWindows())
+            {
+                return;
+            }
+
             // The account names are resolved from well-known SIDs, so the rules keep working on
             // systems with localized account names.
             var authenticatedUsersAccount = (NTAccount)new SecurityIdentifier(WellKnownSidType.AuthenticatedUserSid, null).Translate(typeof(NTAccount));

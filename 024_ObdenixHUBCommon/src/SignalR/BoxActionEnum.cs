@@ -13,5 +13,7 @@ public enum BoxActionEnum
     BoxUpdatingInProcessUpdate = 5,
     PullBoxes = 6,
     ScreenshotUpdate = 7,
-    StateMessageUpdate = 8
+    StateMessageUpdate = 8,
+    Write = 9,
+    Archive = 10
 }

@@ -51,7 +51,7 @@ public class SharedVariableListController: BaseController
     /// <response code="200">Returns the list of variable lists.</response>
     /// <response code="500">Returns an error message if the retrieval fails.</response>
     [HttpGet]
-    [McpEndpoint("get_lists", "Retrieves shared variable list", hasWriteAccess: true)]
+    [McpEndpoint("get_lists", "Retrieves shared variable list", isReadonly: true)]
     [Authorize(Policy = "ReadLists")]
     public async Task<IActionResult> GetLists()
     {
@@ -76,11 +76,11 @@ public class SharedVariableListController: BaseController
     [HttpPost]
     [Route("list")]
     [Authorize(Policy = "ReadLists")]
-    [McpEndpoint("get_list_by_sql", "Retrieves shared variable list by sql", hasWriteAccess: true)]
+    [McpEndpoint("get_list_by_sql", "Retrieves shared variable list by sql", isReadonly: true)]
     public async Task<ActionResult<ResponseResult>> GetListDataBySqlScript([FromBody] GetVariableListDataPlainSqlRequest sqlScript)
     {
         var lists = await _userGroupService.GetUserGroupKey(UserGroupId);
-        var data = await _sharedVariableListService.GetSharedVariableListDataByUserGroupKeyAsync(lists, sqlCommand: sqlScript.Sql, format: sqlScript.Format);
+        var data = await _sharedVariableListService.GetSharedVariableListDataByUserGroupKeyAsync(lists, sqlScript: sqlScript.Sql, format: sqlScript.Format);
         
         if (string.Equals(sqlScript.Format, "csv", StringComparison.OrdinalIgnoreCase))
         {
@@ -99,7 +99,7 @@ public class SharedVariableListController: BaseController
     [HttpGet]
     [Route("list")]
     [Authorize(Policy = "ReadLists")]
-    [McpEndpoint("get_list", "Retrieves shared variable list data with optional sorting, pagination, and formatting options", hasWriteAccess: true)]
+    [McpEndpoint("get_list", "Retrieves shared variable list data with optional sorting, pagination, and formatting options", isReadonly: true)]
     public async Task<ActionResult<ResponseResult>> GetListData([FromQuery] GetVariableListDataRequest param)
     {
         var lists = await _userGroupService.GetUserGroupKey(UserGroupId);
@@ -143,7 +143,7 @@ public class SharedVariableListController: BaseController
     /// <returns>An object containing the unique identifier of the newly added record.</returns>
     [HttpPost("items")]
     [Authorize(Policy = "WriteLists")]
-    [McpEndpoint("add_list_record", "Adds a new list item to the shared variable list", hasWriteAccess: false)]
+    [McpEndpoint("add_list_record", "Adds a new list item to the shared variable list", isReadonly: false)]
     public async Task<IActionResult> AddListItem([FromBody] AddVariableListItemRequest request)
     {
         try
@@ -166,7 +166,7 @@ public class SharedVariableListController: BaseController
     [HttpPut("items")]
     [Authorize(Policy = "WriteLists")]
     [SuccessPostResult]
-    [McpEndpoint("update_list_record", "Updates a shared variable list record", hasWriteAccess: false)]
+    [McpEndpoint("update_list_record", "Updates a shared variable list record", isReadonly: false)]
     public async Task<IActionResult> UpdateListItem([FromBody] UpdateVariableListItemRequest request)
     {
         try
@@ -189,7 +189,7 @@ public class SharedVariableListController: BaseController
     [HttpDelete("items")]
     [Authorize(Policy = "WriteLists")]
     [SuccessPostResult]
-    [McpEndpoint("delete_list_record", "Deletes a shared variable list record", hasWriteAccess: false)]
+    [McpEndpoint("delete_list_record", "Deletes a shared variable list record", isReadonly: false)]
     public async Task<IActionResult> DeleteListItem([FromBody] DeleteVariableListItemRequest request)
     {
         try

@@ -4,6 +4,8 @@ using Obdenix.HUB.BLL.DTO.Response.HubFlows;
 using Obdenix.HUB.Public.Api.Models.Responses.HubFlows;
 using HubFlowOutputListDto = Obdenix.HUB.BLL.DTO.Response.HubFlows.HubFlowOutputListResponse;
 using HubFlowOutputListModel = Obdenix.HUB.Public.Api.Models.Responses.HubFlows.HubFlowOutputListResponse;
+using HubFlowProjectResponse = Obdenix.HUB.Public.Api.Models.Responses.HubFlows.HubFlowProjectResponse;
+using HubFlowResponse = Obdenix.HUB.Public.Api.Models.Responses.HubFlows.HubFlowResponse;
 
 namespace Obdenix.HUB.Public.Api.MappingProfiles;
 
@@ -50,11 +52,23 @@ public sealed class HubFlowProfile: Profile
   }
 
   // parameter converter for a list of HubFlowOutputListProjectResponse to a list of HubFlowProjectResponse
-  private sealed class HubFlowProjectParameterConverter : ITypeConverter<List<HubFlowOutputListProjectResponse>, List<HubFlowProjectResponse>>;
+  private sealed class HubFlowProjectParameterConverter : ITypeConverter<List<HubFlowOutputListProjectResponse>, List<HubFlowProjectResponse>>
+  {
+    public List<HubFlowProjectResponse> Convert(List<HubFlowOutputListProjectResponse> source, List<HubFlowProjectResponse> destination, ResolutionContext context)
+      => source?.Select(item => context.Mapper.Map<HubFlowProjectResponse>(item)).ToList() ?? [];
+  }
 
   // parameter converter for a list of HubFlowOutputListFlowResponse to a list of HubFlowResponse
-  private sealed class HubFlowParameterConverter : ITypeConverter<List<HubFlowOutputListFlowResponse>, List<HubFlowResponse>>;
+  private sealed class HubFlowParameterConverter : ITypeConverter<List<HubFlowOutputListFlowResponse>, List<HubFlowResponse>>
+  {
+    public List<HubFlowResponse> Convert(List<HubFlowOutputListFlowResponse> source, List<HubFlowResponse> destination, ResolutionContext context)
+      => source?.Select(item => context.Mapper.Map<HubFlowResponse>(item)).ToList() ?? [];
+  }
 
   // parameter converter for a list of HubFlowOutputListResponse to a list of HubFlowOutputListResponse
-  private sealed class HubFlowOutputListParameterConverter : ITypeConverter<List<HubFlowOutputListDto>, List<HubFlowOutputListModel>>;
+  private sealed class HubFlowOutputListParameterConverter : ITypeConverter<List<HubFlowOutputListDto>, List<HubFlowOutputListModel>>
+  {
+    public List<HubFlowOutputListModel> Convert(List<HubFlowOutputListDto> source, List<HubFlowOutputListModel> destination, ResolutionContext context)
+      => source?.Select(item => context.Mapper.Map<HubFlowOutputListModel>(item)).ToList() ?? [];
+  }
 }

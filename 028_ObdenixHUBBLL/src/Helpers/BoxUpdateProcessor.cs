@@ -628,8 +628,8 @@ namespace Obdenix.HUB.BLL.Helpers
                     AvailableBoxVersion = new BoxVersion(File.ReadAllText(fullPath + @"\Extracted\version.txt"));
                     AvailableBoxBranch = ReadBranchMarker(fullPath);
 
-                    _ = _signalrBoxOverviewNotificationService.SendToAllBoxOverviewUpdatedNotificationAsync(AvailableBoxVersion, BoxOverviewActionEnum.UpdateFileLoaded);
-                    _ = _signalrBoxOverviewNotificationService.SendToAllBoxOverviewUpdatedNotificationAsync(AvailableBoxBranch, BoxOverviewActionEnum.UpdateFileBranchLoaded);
+                    _ = _signalrBoxOverviewNotificationService.SendToAllBoxOverviewUpdatedNotificationAsync(AvailableBoxVersion, BoxOverviewActionEnum.AvailableBoxVersionUpdate);
+                    _ = _signalrBoxOverviewNotificationService.SendToAllBoxOverviewUpdatedNotificationAsync(AvailableBoxBranch, BoxOverviewActionEnum.AvailableBoxBranchUpdate);
                 }
                 catch (Exception ex)
                 {
@@ -643,7 +643,7 @@ namespace Obdenix.HUB.BLL.Helpers
         internal async Task<string> UpdateBoxAsync(int boxId, BoxConnection.Models.BoxConnectionInfo boxConnection)
         {
             //validation
-            if (!ObdenixBoxesPool.Boxes.ContainsKey(boxId) || ObdenixBoxesPool.Boxes[boxId].State != EObdenixBoxState.Running)
+            if (!ObdenixBoxesPool.Boxes.ContainsKey(boxId) || ObdenixBoxesPool.Boxes[boxId].State != EObdenixBoxState.Working)
             {
                 throw new Exception(ResourcesHelper.GetValue("_General_TheBoxIsNotRunning"));
             }

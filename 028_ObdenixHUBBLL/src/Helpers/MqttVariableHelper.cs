@@ -1,5 +1,4 @@
 using MQTTnet;
-using MQTTnet.Client.Options;
 using Obdenix.HUB.Data.Models;
 
 namespace Obdenix.HUB.BLL.Helpers;
@@ -18,7 +17,7 @@ public class MqttVariableHelper
         // fixed user name, so a topic without a backslash sends the whole topic.
         string userGroupKey = topic.Split('\\')[0];
 
-        MqttFactory factory = new MqttFactory();
+        MqttClientFactory factory = new MqttClientFactory();
         var mqttClient = factory.CreateMqttClient();
 
         try

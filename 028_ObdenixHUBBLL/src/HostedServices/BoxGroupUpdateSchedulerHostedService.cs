@@ -116,7 +116,7 @@ public class BoxGroupUpdateSchedulerHostedService : BackgroundService
             {
                 // Only connected boxes are updated now; boxes missing from the pool or not
                 // connected go to the retry pool.
-                if (ObdenixBoxesPool.Boxes.ContainsKey(box.BoxId) && ObdenixBoxesPool.Boxes[box.BoxId].State == EObdenixBoxState.Connected)
+                if (ObdenixBoxesPool.Boxes.ContainsKey(box.BoxId) && ObdenixBoxesPool.Boxes[box.BoxId].State == EObdenixBoxState.Working)
                 {
                     // we can not await this here, since we need to be able to schedule more than one update at once
                     updates.Add(_boxUpdateProcessor.UpdateBoxAsync(box.BoxId, new BoxConnectionInfo(box.Box, box)), box);
@@ -197,7 +197,7 @@ public class BoxGroupUpdateSchedulerHostedService : BackgroundService
                 _boxRetryPool.Remove(boxId);
                 Log.Error("Box '" + box.Name + "' does not respond and cannot be updated.");
             }
-            else if (ObdenixBoxesPool.Boxes.ContainsKey(box.BoxId) && ObdenixBoxesPool.Boxes[boxId].State != EObdenixBoxState.Connected)
+            else if (ObdenixBoxesPool.Boxes.ContainsKey(box.BoxId) && ObdenixBoxesPool.Boxes[boxId].State != EObdenixBoxState.Working)
             {
                 Log.Warning($"Updating Obdenix Box '{box.Name}' try {_boxRetryPool[boxId] + 1} of 3 failed. The box is not available.");
                 _boxRetryPool[boxId]++;

@@ -196,7 +196,7 @@ public class WolSchedulerHostedService : BackgroundService
       // A box is woken when it is not in the pool, or when its state is anything other than
       // Running or Initializing.
       if (!ObdenixBoxesPool.Boxes.ContainsKey(box.BoxId) ||
-          (ObdenixBoxesPool.Boxes[box.BoxId].State != EObdenixBoxState.Running &&
+          (ObdenixBoxesPool.Boxes[box.BoxId].State != EObdenixBoxState.Working &&
            ObdenixBoxesPool.Boxes[box.BoxId].State != EObdenixBoxState.Initializing))
       {
         Log.Verbose($"Box {box.Box.Name} is not running executing startup...");
@@ -245,7 +245,7 @@ public class WolSchedulerHostedService : BackgroundService
       // A shutdown is sent to boxes that are missing from the pool, Running, or NotReachable.
       // Every other state counts as already shut down.
       if (!ObdenixBoxesPool.Boxes.ContainsKey(userGroupBox.BoxId) ||
-          ObdenixBoxesPool.Boxes[userGroupBox.BoxId].State == EObdenixBoxState.Running ||
+          ObdenixBoxesPool.Boxes[userGroupBox.BoxId].State == EObdenixBoxState.Working ||
           ObdenixBoxesPool.Boxes[userGroupBox.BoxId].State == EObdenixBoxState.NotReachable)
       {
         Log.Verbose($"Box {userGroupBox.Box.Name} is running executing shutdown...");

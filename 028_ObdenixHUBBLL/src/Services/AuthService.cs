@@ -52,7 +52,7 @@ public class AuthService : IAuthService
     /// </summary>
     /// <param name="loginRequest">Credentials to login.</param>
     /// <returns>A result statement.</returns>
-    public async Task<ResponseResult<LoginResponse>> LoginAsync(DTO.LoginRequest loginRequest, bool useSso = false)
+    public async Task<ResponseResult<LoginResponse>> LoginAsync(DTO.Request.Auth.LoginRequest loginRequest, bool useSso = false)
     {
         var httpContext = _httpContextAccessor?.HttpContext;
         var windowsIdentity = httpContext?.User.Identity;
@@ -64,11 +64,7 @@ public class AuthService : IAuthService
         {
             if (string.IsNullOrWhiteSpace(loginRequest.UserName) || string.IsNullOrWhiteSpace(loginRequest.UserPassword))
             {
-                return new ResponseResult<LoginResponse>
-                {
-                    ErrorCode = 400,
-                    ResultMessage = ResourcesHelper.GetValue("_General_CredentialAreMissing")
-                };
+                return new ResponseResult<LoginResponse>(statusCode: 400, error: ResourcesHelper.GetValue("_General_CredentialAreMissing"));
             }
 
             userName = loginRequest.UserName;
@@ -79,11 +75,7 @@ public class AuthService : IAuthService
             // identity type is rejected with 419.
             if (!(windowsIdentity is WindowsIdentity identity && identity.IsAuthenticated))
             {
-                return new ResponseResult<LoginResponse>
-                {
-                    ErrorCode = 419,
-                    ResultMessage = "The authentication via SSO failed."
-                };
+                return new ResponseResult<LoginResponse>(statusCode: 419, error: "The authentication via SSO failed.");
             }
 
             (userName, authenticated) = WindowsUserHelper.GetUser(windowsIdentity.Name);
@@ -117,26 +109,18 @@ public class AuthService : IAuthService
                 userName,
                 useSso ? null : loginRequest.UserPassword,
                 useMachineContext,
-                validatePassword: !useSso);
+                checkPassword: !useSso);
 
             // Invalid credentials are checked before principal existence, so a wrong password
             // reports invalid credentials even when the user would not be found.
             if (!credentialResult.CredentialsValid)
             {
-                return new ResponseResult<LoginResponse>
-                {
-                    ErrorCode = 419,
-                    ResultMessage = ResourcesHelper.GetValue("_General_InvalidCredentials")
-                };
+                return new ResponseResult<LoginResponse>(statusCode: 419, error: ResourcesHelper.GetValue("_General_InvalidCredentials"));
             }
 
             if (!credentialResult.PrincipalFound)
             {
-                return new ResponseResult<LoginResponse>
-                {
-                    ErrorCode = 419,
-                    ResultMessage = ResourcesHelper.GetValue("_General_UserNotFound")
-                };
+                return new ResponseResult<LoginResponse>(statusCode: 419, error: ResourcesHelper.GetValue("_General_UserNotFound"));
             }
 
             // Matches the domain user name case-insensitively by lowercasing both sides, so
@@ -229,10 +213,7 @@ public class AuthService : IAuthService
 
             if (!_securityService.IsAuthorized)
             {
-                return new ResponseResult<LoginResponse>
-                {
-                    ResultMessage = ResourcesHelper.GetValue("_General_LoginFailed")
-                };
+                return new ResponseResult<LoginResponse>(error: ResourcesHelper.GetValue("_General_LoginFailed"));
             }
 
             // The connection string is read here, while the scoped context is still valid. The
@@ -251,7 +232,7 @@ public class AuthService : IAuthService
 
                     await using var dbContext = new ObdenixHubDataBaseContext(optionsBuilder.Options);
                     var database = new ObdenixHUBDatabase(dbContext);
-                    _ = await database.SharedVariableListColumnUserSettingRepository.CleanRepositoryForUserAsync(_session.UserID, user.UserName)
+                    await database.SharedVariableListColumnUserSettingRepository.CleanRepositoryForUserAsync(_session.UserID, user.UserName)
                         .ConfigureAwait(false);
                 }
                 catch
@@ -260,18 +241,12 @@ public class AuthService : IAuthService
                 }
             });
 
-            return new ResponseResult<LoginResponse>
-            {
-                Result = response
-            };
+            return new ResponseResult<LoginResponse>(data: response);
         }
         catch (Exception e)
         {
             Log.Error(e, e.Message);
-            return new ResponseResult<LoginResponse>
-            {
-                ResultMessage = e.Message
-            };
+            return new ResponseResult<LoginResponse>(error: e.Message);
         }
 
     }
@@ -302,15 +277,12 @@ public class AuthService : IAuthService
                 })
                 .ToList();
 
-            return new ResponseResult<List<AvailableUserResponse>>
-            {
-                Result = users
-            };
+            return new ResponseResult<List<AvailableUserResponse>>(data: users);
         }
         catch (Exception e)
         {
             Log.Error(e, e.Message);
-            return new ResponseResult { ResultMessage = ResourcesHelper.GetValue("AuthControllerHandler_ErrorOnGettingUsers") };
+            return new ResponseResult(error: ResourcesHelper.GetValue("AuthControllerHandler_ErrorOnGettingUsers"));
         }
     }
 
@@ -324,11 +296,7 @@ public class AuthService : IAuthService
         // A blank key is rejected with 401 before any database lookup.
         if (string.IsNullOrWhiteSpace(apiKey))
         {
-            return new ResponseResult
-            {
-                ResultMessage = "The api key required for this operation are missing. Please provide the necessary api key and try again.",
-                ErrorCode = 401
-            };
+            return new ResponseResult(error: "The api key required for this operation are missing. Please provide the necessary api key and try again.", statusCode: 401);
         }
 
         var key = await _obdenixDatabase
@@ -337,25 +305,18 @@ public class AuthService : IAuthService
 
         if (key == null)
         {
-            return new ResponseResult
-            {
-                ResultMessage = "The api key provided is incorrect. Please double-check your api key and try again.",
-                ErrorCode = 401
-            };
+            return new ResponseResult(error: "The api key provided is incorrect. Please double-check your api key and try again.", statusCode: 401);
         }
 
         // The token subject string has the form "<scopes>,UserGroupId;<id>". For example, scopes
         // "read" and group 5 give "read,UserGroupId;5".
         var jwt = _jwtService.GenerateToken($"{key.Scopes},UserGroupId;{key.UserGroupID}");
 
-        return new ResponseResult<object>
-        {
-            Result = new
+        return new ResponseResult<object>(data: new
             {
                 AccessToken = jwt.token,
                 AccessTokenValidUntil = jwt.validUntil.ToString("yyyy-MM-ddTHH:mm:ss.ff") ?? "NoExpiration"
-            }
-        };
+            });
     }
 
     /// <summary>
@@ -369,11 +330,7 @@ public class AuthService : IAuthService
         // A blank user name or password is rejected with 400 before the directory is contacted.
         if (string.IsNullOrWhiteSpace(username) || string.IsNullOrWhiteSpace(password))
         {
-            return new ResponseResult<TokenResponse>
-            {
-                ResultMessage = ResourcesHelper.GetValue("_General_CredentialAreMissing"),
-                ErrorCode = 400
-            };
+            return new ResponseResult<TokenResponse>(error: ResourcesHelper.GetValue("_General_CredentialAreMissing"), statusCode: 400);
         }
 
         try
@@ -397,11 +354,7 @@ public class AuthService : IAuthService
 
                         if (user == null)
                         {
-                            return new ResponseResult<TokenResponse>
-                            {
-                                ResultMessage = ResourcesHelper.GetValue("_General_UserNotFound"),
-                                ErrorCode = 400
-                            };
+                            return new ResponseResult<TokenResponse>(error: ResourcesHelper.GetValue("_General_UserNotFound"), statusCode: 400);
                         }
 
                         // The access token lifetime is UserAccessTokenExpirationMinutes from now.
@@ -414,35 +367,21 @@ public class AuthService : IAuthService
                         // the second argument is null.
                         var userGroups = await _obdenixDatabase.UserGroupUserRepository.GetAllAsync(g => g.UserId == user.UserId, ug => ug.UserGroup);
 
-                        return new ResponseResult<TokenResponse>
-                        {
-                            Result = new TokenResponse(accessToken.token, accessToken.validUntil.ToString("yyyy-MM-ddTHH:mm:ss.ff"), refreshToken, refreshTokenValidUntil
+                        return new ResponseResult<TokenResponse>(data: new TokenResponse(accessToken.token, accessToken.validUntil.ToString("yyyy-MM-ddTHH:mm:ss.ff"), refreshToken, refreshTokenValidUntil
                                 .ToString("yyyy-MM-ddTHH:mm:ss.ff"), userGroups.Select(g => new TokenUserGroupsResponse(string.Empty, null, g.UserGroup.Key))
-                                .ToList())
-                        };
+                                .ToList()));
                     }
 
-                    return new ResponseResult<TokenResponse>
-                    {
-                        ResultMessage = ResourcesHelper.GetValue("_General_UserNotFound"),
-                        ErrorCode = 400
-                    };
+                    return new ResponseResult<TokenResponse>(error: ResourcesHelper.GetValue("_General_UserNotFound"), statusCode: 400);
                 }
 
-                return new ResponseResult<TokenResponse>
-                {
-                    ResultMessage = ResourcesHelper.GetValue("_General_InvalidCredentials"),
-                    ErrorCode = 400
-                };
+                return new ResponseResult<TokenResponse>(error: ResourcesHelper.GetValue("_General_InvalidCredentials"), statusCode: 400);
             }
         }
         catch (Exception e)
         {
             Log.Error(e, e.Message);
-            return new ResponseResult<TokenResponse>
-            {
-                ResultMessage = e.Message
-            };
+            return new ResponseResult<TokenResponse>(error: e.Message);
         }
     }
 
@@ -465,11 +404,7 @@ public class AuthService : IAuthService
                 refreshToken.ExpiryDate < DateTime.UtcNow ||
                 refreshToken.User == null)
             {
-                return new ResponseResult<bool>
-                {
-                    ResultMessage = "Invalid or expired refresh token",
-                    ErrorCode = 400
-                };
+                return new ResponseResult<bool>(error: "Invalid or expired refresh token", statusCode: 400);
             }
 
             var accessToken = _jwtService.GenerateToken($"UserId;{refreshToken.User.UserId}", DateTime.UtcNow.AddMinutes(_jwtOptions.Value.UserAccessTokenExpirationMinutes));
@@ -477,26 +412,20 @@ public class AuthService : IAuthService
 
             // The new refresh token records the old token's Id as the one it replaces, linking the
             // rotation chain.
-            var rfToken = await _jwtService.AddRefreshToken(refreshTokenValidUntil, refreshToken.User.UserId, replacedById: refreshToken.Id);
+            var rfToken = await _jwtService.AddRefreshToken(refreshTokenValidUntil, refreshToken.User.UserId, oldRefreshTokenId: refreshToken.Id);
 
-            return new ResponseResult<object>
-            {
-                Result = new
+            return new ResponseResult<object>(data: new
                 {
                     AccessToken = accessToken.token,
                     AccessTokenValidUntil = accessToken.validUntil.ToString("yyyy-MM-ddTHH:mm:ss.ff"),
                     RefreshToken = rfToken,
                     RefreshTokenValidUntil = refreshTokenValidUntil.ToString("yyyy-MM-ddTHH:mm:ss.ff")
-                }
-            };
+                });
         }
         catch (Exception e)
         {
             Log.Error(e, e.Message);
-            return new ResponseResult<TokenResponse>
-            {
-                ResultMessage = e.Message
-            };
+            return new ResponseResult<TokenResponse>(error: e.Message);
         }
     }
 }

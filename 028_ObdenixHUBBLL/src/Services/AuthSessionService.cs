@@ -1,6 +1,7 @@
 using Microsoft.AspNetCore.Http;
 using Obdenix.HUB.BLL.Abstractions.Services;
 using Obdenix.HUB.Common;
+using Obdenix.HUB.Common.Resources;
 using Obdenix.HUB.Data;
 using Obdenix.HUB.Data.Models;
 
@@ -93,7 +94,7 @@ namespace Obdenix.HUB.BLL.Services
             // A SessionId of 0 after saving means the database assigned no key.
             if (session.SessionId == 0)
             {
-                throw new InvalidOperationException(Resources.ResourcesHelper.GetValue("_General_FailedToCreateNewSession"));
+                throw new InvalidOperationException(ResourcesHelper.GetValue("_General_FailedToCreateNewSession"));
             }
 
             // RefreshData replaces the key set above with the stored one, so the cookie carries
@@ -113,13 +114,13 @@ namespace Obdenix.HUB.BLL.Services
         {
             // SessionID 0 means no session was restored or created.
             if(SessionID == 0)
-                throw new InvalidOperationException(Resources.ResourcesHelper.GetValue("_General_SessionCanNotBeExtendedSessionNotExist"));
+                throw new InvalidOperationException(ResourcesHelper.GetValue("_General_SessionCanNotBeExtendedSessionNotExist"));
             
             var sessionData = await _obdenixDatabase.Sessions.FirstOrDefaultAsync(p => p.SessionId == SessionID);
 
             if (sessionData == null)
             {
-                throw new InvalidOperationException(Resources.ResourcesHelper.GetValue("_General_FailedToExtendSession"));
+                throw new InvalidOperationException(ResourcesHelper.GetValue("_General_FailedToExtendSession"));
             }
             
             sessionData.Expires = DateTime.Now.AddHours(3);
@@ -144,13 +145,13 @@ namespace Obdenix.HUB.BLL.Services
         public async Task LogoutAsync()
         {
             if(SessionID == 0)
-                throw new InvalidOperationException(Resources.ResourcesHelper.GetValue("_General_SessionCanNotBeEndedSessionDoesNotExist"));
+                throw new InvalidOperationException(ResourcesHelper.GetValue("_General_SessionCanNotBeEndedSessionDoesNotExist"));
             
             var session = await _obdenixDatabase.Sessions.FirstOrDefaultAsync(p => p.SessionId == SessionID);
             
             if (session == null)
             {
-                throw new InvalidOperationException(Resources.ResourcesHelper.GetValue("_General_FailedToEndSession"));
+                throw new InvalidOperationException(ResourcesHelper.GetValue("_General_FailedToEndSession"));
             }
             
             session.LogoutTime = DateTime.Now;

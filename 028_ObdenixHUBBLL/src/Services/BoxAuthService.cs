@@ -1,3 +1,4 @@
+using HttpCodes = System.Net.HttpStatusCode;
 using Obdenix.HUB.BLL.Abstractions.Services;
 using Obdenix.HUB.Data;
 using Obdenix.HUB.Web.Common.DTO;
@@ -12,9 +13,8 @@ using Obdenix.HUB.BoxConnection.Shared.Models;
 using System.Collections.Generic;
 using Obdenix.HUB.Common;
 using Obdenix.HUB.Common.Resources;
-using Obdenix.HUB.Data.Helpers;
 using Obdenix.HUB.Data.Models;
-using Obdenix.HUB.BLL.DTO.Request.ExternalAPI;
+using Obdenix.HUB.BLL.DTO.Request.ExternalApi;
 using Obdenix.HUB.BLL.DTO.Response.ExternalAPI;
 using Obdenix.HUB.Data.Repositories;
 using Obdenix.HUB.Data.Common.Helpers;
@@ -119,8 +119,8 @@ namespace Obdenix.HUB.BLL.Services
                 var boxSecretKey = Convert.FromBase64String(CryptoHelper.BoxKeysEncryptionKey);
                 var boxSecretInitVector = Convert.FromBase64String(CryptoHelper.BoxKeysEncryptionIv);
                 var keys = CryptoHelper.GenerateRsaKeys();
-                var privateKey = CryptoHelper.EncryptBytes(keys.PrivateKey, boxSecretKey, boxSecretInitVector);
-                var publicKey = CryptoHelper.EncryptBytes(keys.PublicKey, boxSecretKey, boxSecretInitVector);
+                var privateKey = CryptoHelper.EncryptBytes(keys.private_key, boxSecretKey, boxSecretInitVector);
+                var publicKey = CryptoHelper.EncryptBytes(keys.public_key, boxSecretKey, boxSecretInitVector);
                 if(existingBox != null)
                 {
                     if(existingBox.IsHubAuthTrusted)
@@ -173,7 +173,7 @@ namespace Obdenix.HUB.BLL.Services
 
 
                 await _obdenixDatabase.SaveChangesAsync();
-                return new ResponseResult<object>(null, null, new {publicKey = Convert.ToBase64String(keys.PublicKey)});
+                return new ResponseResult<object>(null, null, new {publicKey = Convert.ToBase64String(keys.public_key)});
             }
             catch(Exception e)
             {
@@ -397,8 +397,8 @@ namespace Obdenix.HUB.BLL.Services
                 var refreshTokenRandomString = await _jwtService.AddRefreshToken(refreshTokenValidUntil, refreshTokenItem.UserId, refreshTokenItem.BoxId, refreshTokenItem.UserGroupId, refreshTokenItem.Id);
                 var newMultimediaMenuObject = new
                 {
-                    accessToken = accessToken.Key,
-                    accessTokenValidUntil = accessToken.ValidUntil.ToString("yyyy-MM-ddTHH:mm:ss.ff"),
+                    accessToken = accessToken.token,
+                    accessTokenValidUntil = accessToken.validUntil.ToString("yyyy-MM-ddTHH:mm:ss.ff"),
                     refreshToken = refreshTokenRandomString,
                     refreshTokenValidUntil = refreshTokenValidUntil.ToString("yyyy-MM-ddTHH:mm:ss.ff")
                 };
@@ -417,7 +417,7 @@ namespace Obdenix.HUB.BLL.Services
             var accessToken = _jwtService.GenerateBoxToken(jwtPrivateKey, userGroupId, boxId);
             var refreshTokenValidUntil = DateTime.UtcNow.AddMonths(6);
             var refreshTokenRandomString = await _jwtService.AddRefreshToken(refreshTokenValidUntil, _jwtService.UserId, boxId, userGroupId, oldRefreshTokenId);
-            return new BoxTokenResponse(accessToken.Key, accessToken.ValidUntil.ToString("yyyy-MM-ddTHH:mm:ss.ff"), refreshTokenRandomString, refreshTokenValidUntil.ToString("yyyy-MM-ddTHH:mm:ss.ff"));
+            return new BoxTokenResponse(accessToken.token, accessToken.validUntil.ToString("yyyy-MM-ddTHH:mm:ss.ff"), refreshTokenRandomString, refreshTokenValidUntil.ToString("yyyy-MM-ddTHH:mm:ss.ff"));
         }
         #endregion
     }

@@ -6,11 +6,9 @@ using Newtonsoft.Json.Linq;
 using Obdenix.HUB.BoxConnection;
 using Obdenix.HUB.BoxConnection.Exceptions;
 using Obdenix.HUB.BoxConnection.Helpers;
-using Obdenix.HUB.BoxConnection.Interfaces;
 using Obdenix.HUB.BoxConnection.Models;
 using Obdenix.HUB.Common.Resources;
 using Obdenix.HUB.Data;
-using Obdenix.HUB.Data.Interfaces;
 using Obdenix.HUB.Data.Models;
 using Obdenix.HUB.Data.Repositories;
 using Obdenix.HUB.Web.Common.DTO;
@@ -131,20 +129,20 @@ public abstract partial class BoxBaseService
 
             // This first connection is always unencrypted. It is only used to ask the device
             // whether the channel is encrypted, and that answer is used for every later call.
-            var boxConnectionInfo = new BoxConnectionInfo(boxHostname, boxIPAddress, ConnectionEncrypted: false, boxTrustRequest.JwtPrivateKey, TrustedConnection: true, boxId: box.BoxId);
+            var boxConnectionInfo = new BoxConnectionInfo(boxHostname, boxIPAddress, connectionEncrypted: false, boxTrustRequest.JwtPrivateKey, isHubAuthTrusted: true, boxId: box.BoxId);
 
             var connectionEncryted = await ObdenixBoxConnection.GetChannelEncryptionInfoAsync(boxConnectionInfo);
 
             // if no hostname is known, attempt to get name by found IP Address
             if ((string.IsNullOrWhiteSpace(boxHostname) || boxHostname.Equals(boxIPAddress, StringComparison.InvariantCulture)) && !string.IsNullOrWhiteSpace(boxIPAddress))
             {
-                var sbsHost = await ObdenixBoxConnection.GetHostnameAsyncAsync(new BoxConnectionInfo(boxIPAddress, boxIPAddress, ConnectionEncrypted: connectionEncryted, boxTrustRequest.JwtPrivateKey, TrustedConnection: true, boxId: box.BoxId));
+                var sbsHost = await ObdenixBoxConnection.GetHostnameAsyncAsync(new BoxConnectionInfo(boxIPAddress, boxIPAddress, connectionEncrypted: connectionEncryted, boxTrustRequest.JwtPrivateKey, isHubAuthTrusted: true, boxId: box.BoxId));
                 string? name = sbsHost.Data;
                 if (name is not null)
                     boxHostname = name;
             }
 
-            boxConnectionInfo = new BoxConnectionInfo(boxHostname, boxIPAddress, ConnectionEncrypted: connectionEncryted, boxTrustRequest.JwtPrivateKey, TrustedConnection: true, boxId: box.BoxId);
+            boxConnectionInfo = new BoxConnectionInfo(boxHostname, boxIPAddress, connectionEncrypted: connectionEncryted, boxTrustRequest.JwtPrivateKey, isHubAuthTrusted: true, boxId: box.BoxId);
             var boxInfoResult = await ObdenixBoxConnection.GetBoxInfoAsync(boxConnectionInfo);
 
             // Only a newly registered box takes its name, physical addresses and screenshot from

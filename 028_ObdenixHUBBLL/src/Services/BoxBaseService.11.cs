@@ -17,7 +17,6 @@ using Obdenix.HUB.Common.Resources;
 using Obdenix.HUB.Data.Common.Models;
 using Obdenix.HUB.Data.Models;
 using Obdenix.HUB.Data.Repositories;
-using Obdenix.HUB.Web.Common.Auth;
 using Obdenix.HUB.Web.Common.DTO;
 using Serilog;
 
@@ -25,7 +24,7 @@ namespace Obdenix.HUB.BLL.Services;
 
 public abstract partial class BoxBaseService
 {
-    public async Task<Stream> ExportLogsAsync(BoxExportLogsRequest boxBaseParams)
+    public async Task<Stream> ExportBoxLogsAsync(BoxExportLogsRequest boxBaseParams)
     {
         try
         {
@@ -36,14 +35,13 @@ public abstract partial class BoxBaseService
                 var result =
                     await ObdenixBoxConnection.LoadLogsFromAllEndpointsAsync(
                         new BoxConnectionInfo(box, await ObdenixDatabase.UserGroupRepository.GetUserGroupBoxAsync(boxBaseParams.BoxID, Session.UserID)),
-                        boxBaseParams.ExportAll ? ELogPeriod.ALL : boxBaseParams.Period);
+                        boxBaseParams.ExportAll ? ELogPeriod.All : boxBaseParams.Period);
 
                 // When ExportAll is set the level filter is ignored and every entry from the ALL
-                // period is exported; otherwise only entries at or above the requested level are
-                // kept.
+                // period is exported; otherwise only entries of the requested levels are kept.
                 var boxLogs = boxBaseParams.ExportAll
                     ? result.Item1.Data
-                    : result.Item1.Data.Where(p => (int)p.Level >= boxBaseParams.Level);
+                    : result.Item1.Data.Where(p => boxBaseParams.Levels?.Contains(p.Level) ?? true);
 
                 var logCsvBuilder = new StringBuilder();
 

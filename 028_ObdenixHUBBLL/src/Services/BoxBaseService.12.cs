@@ -30,13 +30,13 @@ public abstract partial class BoxBaseService
     /// Every failure, including an exception, comes back as a ResponseResult with errors and no
     /// data.
     /// </summary>
-    private async Task<ResponseResult<BoxAddResponse>> AddAsync_Helper(BoxSetDefaultUserPasswordRequest boxSetPasswordParams)
+    public async Task<ResponseResult<BoxAddResponse>> SetDefaultUserPasswordAsync(BoxSetDefaultUserPasswordRequest boxSetPasswordParams)
     {
         try
         {
             if (boxSetPasswordParams.NewPassword.Length == 0)
             {
-                return new ResponseResult<BoxAddResponse>(null, new List<string> { ResourcesHelper.GetValue("BoxBaseControllerHandler_NewPasswordIsNotDefined") }, Data: default);
+                return new ResponseResult<BoxAddResponse>(null, new List<string> { ResourcesHelper.GetValue("BoxBaseControllerHandler_NewPasswordIsNotDefined") }, data: default);
             }
 
             // Any validation error code other than "PASSWORD_TOO_SHORT" is reported as the
@@ -45,24 +45,24 @@ public abstract partial class BoxBaseService
             if (!passwordValidation.IsValid)
             {
                 return passwordValidation.ErrorCode == "PASSWORD_TOO_SHORT"
-                    ? new ResponseResult<BoxAddResponse>(null, new List<string> { "The password must be at least 12 characters long." }, Data: default)
-                    : new ResponseResult<BoxAddResponse>(null, new List<string> { "The password must contain at least one upper case letter, one lower case letter, a number and a special character." }, Data: default);
+                    ? new ResponseResult<BoxAddResponse>(null, new List<string> { "The password must be at least 12 characters long." }, data: default)
+                    : new ResponseResult<BoxAddResponse>(null, new List<string> { "The password must contain at least one upper case letter, one lower case letter, a number and a special character." }, data: default);
             }
 
             if (boxSetPasswordParams.NewConfirmPassword.Length == 0)
             {
-                return new ResponseResult<BoxAddResponse>(null, new List<string> { ResourcesHelper.GetValue("BoxBaseControllerHandler_TheConfirmationOfTheNewPasswordIsNotDefined") }, Data: default);
+                return new ResponseResult<BoxAddResponse>(null, new List<string> { ResourcesHelper.GetValue("BoxBaseControllerHandler_TheConfirmationOfTheNewPasswordIsNotDefined") }, data: default);
             }
 
             // The comparison is ordinal and case-sensitive, so "Abc" and "abc" do not match.
             if (!boxSetPasswordParams.NewPassword.Equals(boxSetPasswordParams.NewConfirmPassword))
             {
-                return new ResponseResult<BoxAddResponse>(null, new List<string> { ResourcesHelper.GetValue("BoxBaseControllerHandler_NewPasswordAndTheConfirmationOfTheNewPasswordDoNotMatch") }, Data: default);
+                return new ResponseResult<BoxAddResponse>(null, new List<string> { ResourcesHelper.GetValue("BoxBaseControllerHandler_NewPasswordAndTheConfirmationOfTheNewPasswordDoNotMatch") }, data: default);
             }
 
             if (!BoxHelper.IsHostnameOrIpAddress(boxSetPasswordParams.HostnameOrIPAddress, out IPAddress ipAddress))
             {
-                return new ResponseResult<BoxAddResponse>(null, new List<string> { ResourcesHelper.GetValue("BoxControllerHandler_TheDeviceNameOrIPAddressIsNotValid") }, Data: default);
+                return new ResponseResult<BoxAddResponse>(null, new List<string> { ResourcesHelper.GetValue("BoxControllerHandler_TheDeviceNameOrIPAddressIsNotValid") }, data: default);
             }
 
             // Exactly one of hostname and ipAddress is kept: a literal IP leaves hostname null,
@@ -104,7 +104,7 @@ public abstract partial class BoxBaseService
 
             if (responseResult.HasErrors)
             {
-                return new ResponseResult<BoxAddResponse>(null, responseResult.Errors, Data: default);
+                return new ResponseResult<BoxAddResponse>(null, responseResult.Errors, data: default);
             }
 
             return new ResponseResult<BoxAddResponse>(null, null, responseResult.Data);
@@ -112,14 +112,14 @@ public abstract partial class BoxBaseService
         catch (Exception e)
         {
             Log.Error(e, e.Message);
-            return new ResponseResult<BoxAddResponse>(null, new List<string> { e.Message }, Data: default);
+            return new ResponseResult<BoxAddResponse>(null, new List<string> { e.Message }, data: default);
         }
     }
 
     /// <summary>
     /// Gets the update state of a box.
     /// </summary>
-    private async Task<ResponseResult> GetBoxProcessStateAsync(int boxId)
+    public async Task<ResponseResult> GetBoxProcessStateAsync(int boxId)
     {
         try
         {
@@ -170,7 +170,7 @@ public abstract partial class BoxBaseService
                 return null;
             }
 
-            BoxLicenseInfo info = await GetBoxLicenseInfoAsync(boxConnectionInfo, licenseCache);
+            BoxLicenseInfo info = await GetBoxLicenseAsync(boxConnectionInfo, licenseCache);
             // If the license is unknown or the license type needs no datasource check, no warning
             // is produced.
             if (info?.License == null || !DatasourceLicenseHelper.RequiresLicenseCheck(info.License.Value))

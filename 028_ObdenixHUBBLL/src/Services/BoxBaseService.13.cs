@@ -75,7 +75,7 @@ namespace Obdenix.HUB.BLL.Services
                         return new ResponseResult(message.ToString());
                     }
 
-                    return new ResponseResult<bool>(true);
+                    return new ResponseResult<bool>(data: true);
                 }
                 else
                 {

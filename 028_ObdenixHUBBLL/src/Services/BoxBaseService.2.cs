@@ -105,7 +105,7 @@ public abstract partial class BoxBaseService
             }
             else
             {
-                return new ResponseResult() { Error = new List<string>() { ResourcesHelper.GetValue("_General_BoxCouldNotBeFound") } };
+                return new ResponseResult(errors: new List<string>() { ResourcesHelper.GetValue("_General_BoxCouldNotBeFound") });
             }
         }
         catch (Exception ex)
@@ -113,7 +113,7 @@ public abstract partial class BoxBaseService
             // Any exception is logged and turned into an error result carrying its message, so
             // callers never see it thrown.
             Log.Error(ex, ex.Message);
-            return new ResponseResult() { Error = new List<string>() { ex.Message } };
+            return new ResponseResult(errors: new List<string>() { ex.Message });
         }
     }
 
@@ -154,7 +154,7 @@ public abstract partial class BoxBaseService
             boxWiFi.AvailableNetworks.Add(boxAvailableNetworkResponse);
         }
 
-        return new ResponseResult<BoxWiFiResponse> { Data = boxWiFi };
+        return new ResponseResult<BoxWiFiResponse>(data: boxWiFi);
     }
 
     /// <summary>
@@ -167,7 +167,7 @@ public abstract partial class BoxBaseService
         // A missing box is returned as a result whose Data is null, not as an error.
         var box = await ObdenixDatabase.Boxes.FirstOrDefaultAsync(p => p.BoxId == boxId);
 
-        return new ResponseResult<Box> { Data = box };
+        return new ResponseResult<Box>(data: box);
     }
 
     public async Task<ResponseResult> ConnectBoxWiFi(BoxConnectWiFiRequest boxConnectWiFiParams)
@@ -191,22 +191,22 @@ public abstract partial class BoxBaseService
                 // instead of an exception.
                 if (!result.Data)
                 {
-                    return new ResponseResult() { Error = new List<string>() { ResourcesHelper.GetValue("BoxBaseControllerHandler_BoxCouldNotBeConnectedToSelectedWifi") } };
+                    return new ResponseResult(errors: new List<string>() { ResourcesHelper.GetValue("BoxBaseControllerHandler_BoxCouldNotBeConnectedToSelectedWifi") });
                 }
             }
             else
             {
-                return new ResponseResult() { Error = new List<string>() { ResourcesHelper.GetValue("_General_BoxCouldNotBeFound") } };
+                return new ResponseResult(errors: new List<string>() { ResourcesHelper.GetValue("_General_BoxCouldNotBeFound") });
             }
         }
         catch (Exception ex)
         {
             Log.Error(ex, ex.Message);
-            return new ResponseResult() { Error = new List<string>() { ex.Message } };
+            return new ResponseResult(errors: new List<string>() { ex.Message });
         }
 
         // Success returns a bool result, while the failure paths return a plain ResponseResult.
-        return new ResponseResult<bool> { Data = true };
+        return new ResponseResult<bool>(data: true);
     }
 
     public async Task<ResponseResult> DisconnectBoxWiFi(int boxId)
@@ -228,21 +228,21 @@ public abstract partial class BoxBaseService
 
                 if (!result.Data)
                 {
-                    return new ResponseResult() { Error = new List<string>() { ResourcesHelper.GetValue("BoxBaseControllerHandler_BoxCouldNotBeDisconnectedFromWifi") } };
+                    return new ResponseResult(errors: new List<string>() { ResourcesHelper.GetValue("BoxBaseControllerHandler_BoxCouldNotBeDisconnectedFromWifi") });
                 }
             }
             else
             {
-                return new ResponseResult() { Error = new List<string>() { ResourcesHelper.GetValue("_General_BoxCouldNotBeFound") } };
+                return new ResponseResult(errors: new List<string>() { ResourcesHelper.GetValue("_General_BoxCouldNotBeFound") });
             }
         }
         catch (Exception ex)
         {
             Log.Error(ex, ex.Message);
-            return new ResponseResult() { Error = new List<string>() { ex.Message } };
+            return new ResponseResult(errors: new List<string>() { ex.Message });
         }
 
-        return new ResponseResult<bool> { Data = true };
+        return new ResponseResult<bool>(data: true);
     }
 
     public async Task<ResponseResult> Restart(int boxId)
@@ -268,13 +268,13 @@ public abstract partial class BoxBaseService
             }
             else
             {
-                return new ResponseResult() { Error = new List<string>() { ResourcesHelper.GetValue("BoxBaseControllerHandler_BoxCouldNotBeRestarted") } };
+                return new ResponseResult(errors: new List<string>() { ResourcesHelper.GetValue("BoxBaseControllerHandler_BoxCouldNotBeRestarted") });
             }
         }
         catch (Exception ex)
         {
             Log.Error(ex, ex.Message);
-            return new ResponseResult() { Error = new List<string>() { ex.Message } };
+            return new ResponseResult(errors: new List<string>() { ex.Message });
         }
     }
     
@@ -331,17 +331,17 @@ public abstract partial class BoxBaseService
                 // The stored value is the same Base64 string that is returned to the caller.
                 await ObdenixDatabase.Boxes.SaveBoxScreenshotAsync(box.BoxId, imageBase64String);
 
-                return new ResponseResult<string>() { Data = imageBase64String };
+                return new ResponseResult<string>(data: imageBase64String);
             }
             else
             {
-                return new ResponseResult() { Error = new List<string>() { ResourcesHelper.GetValue("_General_BoxDidNotFound") } };
+                return new ResponseResult(errors: new List<string>() { ResourcesHelper.GetValue("_General_BoxDidNotFound") });
             }
         }
         catch (Exception ex)
         {
             Log.Error(ex, ex.Message);
-            return new ResponseResult() { Error = new List<string>() { ex.Message } };
+            return new ResponseResult(errors: new List<string>() { ex.Message });
         }
     }
 
@@ -405,17 +405,17 @@ public abstract partial class BoxBaseService
                     }
                 }
 
-                return new ResponseResult<BoxPropertyResponse>() { Data = boxPropertyResponse };
+                return new ResponseResult<BoxPropertyResponse>(data: boxPropertyResponse);
             }
             else
             {
-                return new ResponseResult() { Error = new List<string>() { ResourcesHelper.GetValue("_General_BoxDidNotFound") } };
+                return new ResponseResult(errors: new List<string>() { ResourcesHelper.GetValue("_General_BoxDidNotFound") });
             }
         }
         catch (Exception ex)
         {
             Log.Error(ex, ex.Message);
-            return new ResponseResult() { Error = new List<string>() { ex.Message } };
+            return new ResponseResult(errors: new List<string>() { ex.Message });
         }
     }
 
@@ -435,7 +435,7 @@ public abstract partial class BoxBaseService
             if (string.IsNullOrWhiteSpace(boxSaveBoxIdAndLicenseRequest.BoxIdValue) ||
                 string.IsNullOrWhiteSpace(boxSaveBoxIdAndLicenseRequest.License))
             {
-                return new ResponseResult() { Error = new List<string>() { ResourcesHelper.GetValue("BoxBaseControllerHandler_ThePropertyNameMustNotBeEmpty") } };
+                return new ResponseResult(errors: new List<string>() { ResourcesHelper.GetValue("BoxBaseControllerHandler_ThePropertyNameMustNotBeEmpty") });
             }
 
             var result = await ObdenixBoxConnection.GetBoxPropertiesAsync(new BoxConnectionInfo(box, userGroupBox));
@@ -450,7 +450,7 @@ public abstract partial class BoxBaseService
                 // Both properties must exist, otherwise nothing is written back to the box.
                 if (boxIdProperty == null || licenseProperty == null)
                 {
-                    return new ResponseResult { Error = new List<string> { "The BoxId or License property could not be found on the box" } };
+                    return new ResponseResult(errors: new List<string> { "The BoxId or License property could not be found on the box" });
                 }
 
                 boxIdProperty.Value = boxSaveBoxIdAndLicenseRequest.License;
@@ -464,13 +464,13 @@ public abstract partial class BoxBaseService
             }
             else
             {
-                return new ResponseResult() { Error = new List<string>() { ResourcesHelper.GetValue("_General_BoxDidNotFound") } };
+                return new ResponseResult(errors: new List<string>() { ResourcesHelper.GetValue("_General_BoxDidNotFound") });
             }
         }
         catch (Exception ex)
         {
             Log.Error(ex, ex.Message);
-            return new ResponseResult() { Error = new List<string>() { ex.Message } };
+            return new ResponseResult(errors: new List<string>() { ex.Message });
         }
     }
 }

@@ -13,7 +13,6 @@ using Obdenix.HUB.Common.Helpers;
 using Newtonsoft.Json;
 using Obdenix.HUB.BoxConnection.Shared.Models;
 using Obdenix.HUB.Common;
-using Obdenix.HUB.Data.Enums;
 using System.Collections.Generic;
 using Obdenix.HUB.Common.Resources;
 namespace Obdenix.HUB.BLL.Services

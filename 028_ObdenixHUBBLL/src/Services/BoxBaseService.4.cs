@@ -3,7 +3,6 @@ using Newtonsoft.Json.Serialization;
 using Obdenix.HUB.BLL.Abstractions.Services;
 using Obdenix.HUB.BLL.DTO.Request.Box;
 using Obdenix.HUB.BLL.DTO.Response;
-using Obdenix.HUB.BLL.Exceptions;
 using Obdenix.HUB.BLL.Extensions;
 using Obdenix.HUB.BLL.Helpers;
 using Obdenix.HUB.BoxConnection;

@@ -2,11 +2,9 @@ using Microsoft.AspNetCore.Http;
 using Obdenix.HUB.BLL.Abstractions.Services;
 using Obdenix.HUB.BLL.DTO.Request.Box;
 using Obdenix.HUB.BLL.DTO.Response;
-using Obdenix.HUB.BLL.DTO.Response.Downloads;
 using Obdenix.HUB.BLL.Helpers;
 using Obdenix.HUB.BoxConnection;
 using Obdenix.HUB.BoxConnection.Models;
-using Obdenix.HUB.BoxConnection.Shared.Downloading;
 using Obdenix.HUB.BoxConnection.Shared.Enum;
 using Obdenix.HUB.Common;
 using Obdenix.HUB.Common.Helpers;
@@ -47,7 +45,7 @@ namespace Obdenix.HUB.BLL.Services
                 var atLeastOneBoxIsAvailable = false;
                 foreach (var box in boxes)
                 {
-                    if (ObdenixBoxesPool.Boxes.ContainsKey(box.BoxId) && ObdenixBoxesPool.Boxes[box.BoxId].State == EObdenixBoxState.Connected)
+                    if (ObdenixBoxesPool.Boxes.ContainsKey(box.BoxId) && ObdenixBoxesPool.Boxes[box.BoxId].State == EObdenixBoxState.Working)
                     {
                         updateTaskDict.Add(BoxUpdateProcessor.UpdateBoxAsync(box.BoxId, new BoxConnectionInfo(box.Box, box)), box);
                     }
@@ -105,16 +103,16 @@ namespace Obdenix.HUB.BLL.Services
                     var response = await ObdenixBoxConnection.ResetBoxAsync(new BoxConnectionInfo(box, userGroupBox));
                     if (!response.Data)
                     {
-                        return new ResponseResult(response: new List<string>() { ResourcesHelper.GetValue("BoxBaseControllerHandler_ThereWasAnErrorOnResetBox") });
+                        return new ResponseResult(errors: new List<string>() { ResourcesHelper.GetValue("BoxBaseControllerHandler_ThereWasAnErrorOnResetBox") });
                     }
                     return new ResponseResult<bool>(data: true);
                 }
-                return new ResponseResult(response: new List<string>() { ResourcesHelper.GetValue("_General_BoxDidNotFound") });
+                return new ResponseResult(errors: new List<string>() { ResourcesHelper.GetValue("_General_BoxDidNotFound") });
             }
             catch (Exception exc)
             {
                 Log.Error(exc, exc.Message);
-                return new ResponseResult(response: new List<string>() { exc.Message });
+                return new ResponseResult(errors: new List<string>() { exc.Message });
             }
         }
 
@@ -127,15 +125,15 @@ namespace Obdenix.HUB.BLL.Services
                 {
                     if (boxSetPasswordParams.Password.Length == 0)
                     {
-                        return new ResponseResult(response: new List<string> { ResourcesHelper.GetValue("BoxBaseControllerHandler_OldPasswordPsNotDefined") });
+                        return new ResponseResult(errors: new List<string> { ResourcesHelper.GetValue("BoxBaseControllerHandler_OldPasswordPsNotDefined") });
                     }
                     if (!userGroupBox.Password.Equals(boxSetPasswordParams.Password))
                     {
-                        return new ResponseResult(response: new List<string>() { ResourcesHelper.GetValue("BoxBaseControllerHandler_OldPasswordIsIncorrect") });
+                        return new ResponseResult(errors: new List<string>() { ResourcesHelper.GetValue("BoxBaseControllerHandler_OldPasswordIsIncorrect") });
                     }
                     if (boxSetPasswordParams.NewPassword.Length == 0)
                     {
-                        return new ResponseResult(response: new List<string> { ResourcesHelper.GetValue("BoxBaseControllerHandler_NewPasswordIsNotDefined") });
+                        return new ResponseResult(errors: new List<string> { ResourcesHelper.GetValue("BoxBaseControllerHandler_NewPasswordIsNotDefined") });
                     }
 
                     var validationResult = PasswordHelper.ValidatePassword(boxSetPasswordParams.NewPassword, false);
@@ -143,22 +141,22 @@ namespace Obdenix.HUB.BLL.Services
                     {
                         if (validationResult.ErrorCode == "PASSWORD_TOO_SHORT")
                         {
-                            return new ResponseResult(response: new List<string> { "The password must be at least 12 characters long." });
+                            return new ResponseResult(errors: new List<string> { "The password must be at least 12 characters long." });
                         }
-                        return new ResponseResult(response: new List<string> { "The password must contain at least one upper case letter, one lower case letter, a number and a special character." });
+                        return new ResponseResult(errors: new List<string> { "The password must contain at least one upper case letter, one lower case letter, a number and a special character." });
                     }
 
                     if (boxSetPasswordParams.NewConfirmPassword.Length == 0)
                     {
-                        return new ResponseResult(response: new List<string> { ResourcesHelper.GetValue("BoxBaseControllerHandler_TheConfirmationOfTheNewPasswordIsNotDefined") });
+                        return new ResponseResult(errors: new List<string> { ResourcesHelper.GetValue("BoxBaseControllerHandler_TheConfirmationOfTheNewPasswordIsNotDefined") });
                     }
                     if (!boxSetPasswordParams.NewPassword.Equals(boxSetPasswordParams.NewConfirmPassword))
                     {
-                        return new ResponseResult(response: new List<string> { ResourcesHelper.GetValue("BoxBaseControllerHandler_NewPasswordAndTheConfirmationOfTheNewPasswordDoNotMatch") });
+                        return new ResponseResult(errors: new List<string> { ResourcesHelper.GetValue("BoxBaseControllerHandler_NewPasswordAndTheConfirmationOfTheNewPasswordDoNotMatch") });
                     }
                     if (boxSetPasswordParams.NewPassword.Equals(boxSetPasswordParams.Password))
                     {
-                        return new ResponseResult(response: new List<string> { ResourcesHelper.GetValue("BoxBaseControllerHandler_NewAndOldPasswordAreTheSame") });
+                        return new ResponseResult(errors: new List<string> { ResourcesHelper.GetValue("BoxBaseControllerHandler_NewAndOldPasswordAreTheSame") });
                     }
 
 
@@ -181,12 +179,12 @@ namespace Obdenix.HUB.BLL.Services
                     await ObdenixDatabase.SaveChangesAsync();
                     return new ResponseResult<bool>(data: true);
                 }
-                return new ResponseResult(response: new List<string>() { ResourcesHelper.GetValue("_General_BoxDidNotFound") });
+                return new ResponseResult(errors: new List<string>() { ResourcesHelper.GetValue("_General_BoxDidNotFound") });
             }
             catch (Exception exc)
             {
                 Log.Error(exc, exc.Message);
-                return new ResponseResult(response: new List<string>() { exc.Message });
+                return new ResponseResult(errors: new List<string>() { exc.Message });
             }
         }
 
@@ -209,12 +207,12 @@ namespace Obdenix.HUB.BLL.Services
                     }
                     return new ResponseResult<BoxProxyResponse>(data: proxy);
                 }
-                return new ResponseResult(response: new List<string>() { ResourcesHelper.GetValue("_General_BoxDidNotFound") });
+                return new ResponseResult(errors: new List<string>() { ResourcesHelper.GetValue("_General_BoxDidNotFound") });
             }
             catch (Exception exc)
             {
                 Log.Error(exc, exc.Message);
-                return new ResponseResult(response: new List<string>() { exc.Message });
+                return new ResponseResult(errors: new List<string>() { exc.Message });
             }
         }
 
@@ -252,12 +250,12 @@ namespace Obdenix.HUB.BLL.Services
                     return new ResponseResult<bool>(data: true);
                 }
 
-                return new ResponseResult(response: new List<string>() { ResourcesHelper.GetValue("_General_BoxDidNotFound") });
+                return new ResponseResult(errors: new List<string>() { ResourcesHelper.GetValue("_General_BoxDidNotFound") });
             }
             catch (Exception exc)
             {
                 Log.Error(exc, exc.Message);
-                return new ResponseResult(response: new List<string>() { exc.Message });
+                return new ResponseResult(errors: new List<string>() { exc.Message });
             }
         }
 
@@ -270,18 +268,18 @@ namespace Obdenix.HUB.BLL.Services
                 {
                     if (string.IsNullOrWhiteSpace(boxSetHostnameParams.Hostname))
                     {
-                        return new ResponseResult(response: new List<string>() { ResourcesHelper.GetValue("BoxBaseControllerHandler_TheNewDeviceMustNotBeEmpty") });
+                        return new ResponseResult(errors: new List<string>() { ResourcesHelper.GetValue("BoxBaseControllerHandler_TheNewDeviceMustNotBeEmpty") });
                     }
 
                     var regex = new Regex(@"^(([a-zA-Z0-9]|[a-zA-Z0-9][a-zA-Z0-9\-_]*[a-zA-Z0-9_])\.)*([A-Za-z0-9]|[A-Za-z0-9][A-Za-z0-9\-_]*[A-Za-z0-9_])$");
                     if (!regex.IsMatch(boxSetHostnameParams.Hostname ?? string.Empty))
                     {
-                        return new ResponseResult(response: new List<string>() { ResourcesHelper.GetValue("BoxBaseControllerHandler_TheNewDeviceNameIsNotAValidHostname") });
+                        return new ResponseResult(errors: new List<string>() { ResourcesHelper.GetValue("BoxBaseControllerHandler_TheNewDeviceNameIsNotAValidHostname") });
                     }
 
                     if (boxSetHostnameParams.Hostname.Equals(box.Name))
                     {
-                        return new ResponseResult(response: new List<string>() { ResourcesHelper.GetValue("BoxBaseControllerHandler_TheNewDeviceNameIsTheSameAsTheCurrentDeviceName") });
+                        return new ResponseResult(errors: new List<string>() { ResourcesHelper.GetValue("BoxBaseControllerHandler_TheNewDeviceNameIsTheSameAsTheCurrentDeviceName") });
                     }
 
                     var userGroupBox = await ObdenixDatabase.UserGroupRepository.GetUserGroupBoxAsync(boxSetHostnameParams.BoxID, Session.UserID);
@@ -298,12 +296,12 @@ namespace Obdenix.HUB.BLL.Services
 
                     return new ResponseResult<bool>(data: true);
                 }
-                return new ResponseResult(response: new List<string>() { ResourcesHelper.GetValue("_General_BoxDidNotFound") });
+                return new ResponseResult(errors: new List<string>() { ResourcesHelper.GetValue("_General_BoxDidNotFound") });
             }
             catch (Exception exc)
             {
                 Log.Error(exc, exc.Message);
-                return new ResponseResult(response: new List<string>() { exc.Message });
+                return new ResponseResult(errors: new List<string>() { exc.Message });
             }
         }
 
@@ -340,12 +338,12 @@ namespace Obdenix.HUB.BLL.Services
 
                     return new ResponseResult<BoxConnnectionResponse>(data: result);
                 }
-                return new ResponseResult(response: new List<string>() { ResourcesHelper.GetValue("_General_BoxDidNotFound") });
+                return new ResponseResult(errors: new List<string>() { ResourcesHelper.GetValue("_General_BoxDidNotFound") });
             }
             catch (Exception exc)
             {
                 Log.Error(exc, exc.Message);
-                return new ResponseResult(response: new List<string>() { exc.Message });
+                return new ResponseResult(errors: new List<string>() { exc.Message });
             }
         }
     }

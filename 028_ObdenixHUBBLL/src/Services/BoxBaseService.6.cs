@@ -8,7 +8,6 @@ using Obdenix.HUB.BoxConnection;
 using Obdenix.HUB.BoxConnection.Models;
 using Obdenix.HUB.BoxConnection.Shared.Models;
 using Obdenix.HUB.BoxConnection.Shared.Models.BoxLogging;
-using Obdenix.HUB.BoxConnection.Shared.Models.BoxProcessState;
 using Obdenix.HUB.Data;
 using Obdenix.HUB.Data.Models;
 using Obdenix.HUB.Web.Common.DTO;
@@ -27,16 +26,8 @@ using Obdenix.HUB.BLL.Helpers;
 
 namespace Obdenix.HUB.BLL.Services
 {
-    public abstract class BoxBaseService
+    public abstract partial class BoxBaseService
     {
-        protected BoxUpdateProcessor BoxUpdateProcessor { get; }
-
-        protected IObdenixHUBDatabase ObdenixDatabase { get; }
-
-        public IAuthSessionService Session { get; set; }
-
-        public ObdenixBoxConnection ObdenixBoxConnection { get; }
-
         public async Task<ResponseResult> SaveBoxIpAddressAsync(BoxSaveIPAddressRequest boxSetPasswordParams)
         {
             try
@@ -55,32 +46,32 @@ namespace Obdenix.HUB.BLL.Services
                     {
                         if (string.IsNullOrEmpty(boxSetPasswordParams.IPAddress))
                         {
-                            return new ResponseResult(null) { Errors = new List<string> { ResourcesHelper.GetValue("BoxBaseControllerHandler_TheIPAddressMustBeDefined") } };
+                            return new ResponseResult(errors: new List<string> { ResourcesHelper.GetValue("BoxBaseControllerHandler_TheIPAddressMustBeDefined") });
                         }
 
                         if (!IPAddress.TryParse(boxSetPasswordParams.IPAddress, out IPAddress IPaddress))
                         {
-                            return new ResponseResult(null) { Errors = new List<string> { ResourcesHelper.GetValue("BoxBaseControllerHandler_TheIPAddressIsNotValid") } };
+                            return new ResponseResult(errors: new List<string> { ResourcesHelper.GetValue("BoxBaseControllerHandler_TheIPAddressIsNotValid") });
                         }
 
                         if (string.IsNullOrEmpty(boxSetPasswordParams.SubnetMask))
                         {
-                            return new ResponseResult(null) { Errors = new List<string> { ResourcesHelper.GetValue("BoxBaseControllerHandler_TheSubnetMaskMustBeDefined") } };
+                            return new ResponseResult(errors: new List<string> { ResourcesHelper.GetValue("BoxBaseControllerHandler_TheSubnetMaskMustBeDefined") });
                         }
 
                         if (!IPAddress.TryParse(boxSetPasswordParams.SubnetMask, out IPaddress))
                         {
-                            return new ResponseResult(null) { Errors = new List<string> { ResourcesHelper.GetValue("BoxBaseControllerHandler_TheSubnetMaskIsNotValid") } };
+                            return new ResponseResult(errors: new List<string> { ResourcesHelper.GetValue("BoxBaseControllerHandler_TheSubnetMaskIsNotValid") });
                         }
 
                         if (string.IsNullOrEmpty(boxSetPasswordParams.DefaultGateway))
                         {
-                            return new ResponseResult(null) { Errors = new List<string> { ResourcesHelper.GetValue("BoxBaseControllerHandler_TheDefaultGatewayMustBeDefined") } };
+                            return new ResponseResult(errors: new List<string> { ResourcesHelper.GetValue("BoxBaseControllerHandler_TheDefaultGatewayMustBeDefined") });
                         }
 
                         if (!IPAddress.TryParse(boxSetPasswordParams.DefaultGateway, out IPaddress))
                         {
-                            return new ResponseResult(null) { Errors = new List<string> { ResourcesHelper.GetValue("BoxBaseControllerHandler_TheDefaultGatewayIsNotValid") } };
+                            return new ResponseResult(errors: new List<string> { ResourcesHelper.GetValue("BoxBaseControllerHandler_TheDefaultGatewayIsNotValid") });
                         }
 
                         connection.IPAddress = boxSetPasswordParams.IPAddress;
@@ -92,12 +83,12 @@ namespace Obdenix.HUB.BLL.Services
                     {
                         if (string.IsNullOrEmpty(boxSetPasswordParams.PreferredDns))
                         {
-                            return new ResponseResult(null) { Errors = new List<string> { ResourcesHelper.GetValue("BoxBaseControllerHandler_ThePreferedDnsMustBeDefined") } };
+                            return new ResponseResult(errors: new List<string> { ResourcesHelper.GetValue("BoxBaseControllerHandler_ThePreferedDnsMustBeDefined") });
                         }
 
                         if (!IPAddress.TryParse(boxSetPasswordParams.PreferredDns, out IPAddress IPaddress))
                         {
-                            return new ResponseResult(null) { Errors = new List<string> { ResourcesHelper.GetValue("BoxBaseControllerHandler_ThePreferedDnsIsNotValid") } };
+                            return new ResponseResult(errors: new List<string> { ResourcesHelper.GetValue("BoxBaseControllerHandler_ThePreferedDnsIsNotValid") });
                         }
 
                         connection.PreferredDnsAddress = boxSetPasswordParams.PreferredDns;
@@ -106,7 +97,7 @@ namespace Obdenix.HUB.BLL.Services
                         {
                             if (!System.Net.IPAddress.TryParse(boxSetPasswordParams.AlternateDns, out IPaddress))
                             {
-                                return new ResponseResult(null) { Errors = new List<string> { ResourcesHelper.GetValue("BoxBaseControllerHandler_TheAlternateDnsIsNotValid") } };
+                                return new ResponseResult(errors: new List<string> { ResourcesHelper.GetValue("BoxBaseControllerHandler_TheAlternateDnsIsNotValid") });
                             }
 
                             connection.AlternateDnsAddress = boxSetPasswordParams.AlternateDns;
@@ -143,12 +134,12 @@ namespace Obdenix.HUB.BLL.Services
                     return new ResponseResult<BoxConnnectionResponse>(null, null, result);
                 }
 
-                return new ResponseResult(null) { Errors = new List<string>() { ResourcesHelper.GetValue("_General_BoxDidNotFound") } };
+                return new ResponseResult(errors: new List<string>() { ResourcesHelper.GetValue("_General_BoxDidNotFound") });
             }
             catch (Exception ex)
             {
                 Log.Error(ex, ex.Message);
-                return new ResponseResult(null) { Errors = new List<string>() { ex.Message } };
+                return new ResponseResult(errors: new List<string>() { ex.Message });
             }
         }
 
@@ -168,7 +159,7 @@ namespace Obdenix.HUB.BLL.Services
             catch (Exception ex)
             {
                 Log.Error(ex, ex.Message);
-                return new ResponseResult(null) { Errors = new List<string>() { ex.Message } };
+                return new ResponseResult(errors: new List<string>() { ex.Message });
             }
         }
 
@@ -188,7 +179,7 @@ namespace Obdenix.HUB.BLL.Services
             catch (Exception ex)
             {
                 Log.Error(ex, ex.Message);
-                return new ResponseResult(null) { Errors = new List<string>() { ex.Message } };
+                return new ResponseResult(errors: new List<string>() { ex.Message });
             }
         }
 
@@ -202,7 +193,7 @@ namespace Obdenix.HUB.BLL.Services
             catch (Exception ex)
             {
                 Log.Error(ex, ex.Message);
-                return new ResponseResult(null) { Errors = new List<string>() { ex.Message } };
+                return new ResponseResult(errors: new List<string>() { ex.Message });
             }
         }
 
@@ -246,13 +237,12 @@ namespace Obdenix.HUB.BLL.Services
                     return new ResponseResult<BoxManageUsersResponse>(null, null, usersAndRolesResult);
                 }
 
-                return new ResponseResult(null)
-                { Errors = new List<string>() { ResourcesHelper.GetValue("_General_BoxDidNotFound") } };
+                return new ResponseResult(errors: new List<string>() { ResourcesHelper.GetValue("_General_BoxDidNotFound") });
             }
             catch (Exception ex)
             {
                 Log.Error(ex, ex.Message);
-                return new ResponseResult(null) { Errors = new List<string>() { ex.Message } };
+                return new ResponseResult(errors: new List<string>() { ex.Message });
             }
         }
 
@@ -325,13 +315,10 @@ namespace Obdenix.HUB.BLL.Services
                                 // if the provided user id is a temp value with a leading minus, generate a new guid as id
                                 if (string.IsNullOrWhiteSpace(user.Password))
                                 {
-                                    return new ResponseResult(null)
-                                    {
-                                        Errors = new List<string>()
+                                    return new ResponseResult(errors: new List<string>()
                                         {
                                             $"Password for user {user.Username} is not defined."
-                                        }
-                                    };
+                                        });
                                 }
 
                                 // Password Validierung
@@ -340,23 +327,17 @@ namespace Obdenix.HUB.BLL.Services
                                 {
                                     if (validationResult.ErrorCode == "PASSWORD_TOO_SHORT")
                                     {
-                                        return new ResponseResult(null)
-                                        {
-                                            Errors = new List<string>()
+                                        return new ResponseResult(errors: new List<string>()
                                             {
                                                 $"The password for user {user.Username} must be at least 12 characters long."
-                                            }
-                                        };
+                                            });
                                     }
                                     else
                                     {
-                                        return new ResponseResult(null)
-                                        {
-                                            Errors = new List<string>()
+                                        return new ResponseResult(errors: new List<string>()
                                             {
                                                 $"The password for user {user.Username} must contain at least one upper case letter, one lower case letter, a number and a special character."
-                                            }
-                                        };
+                                            });
                                     }
                                 }
 
@@ -383,8 +364,7 @@ namespace Obdenix.HUB.BLL.Services
                     }
                     else
                     {
-                        return new ResponseResult(null)
-                        { Errors = new List<string>() { ResourcesHelper.GetValue("_General_BoxDidNotFound") } };
+                        return new ResponseResult(errors: new List<string>() { ResourcesHelper.GetValue("_General_BoxDidNotFound") });
                     }
                 }
                 return new ResponseResult<bool>(null, null, true);
@@ -392,7 +372,7 @@ namespace Obdenix.HUB.BLL.Services
             catch (Exception ex)
             {
                 Log.Error(ex, ex.Message);
-                return new ResponseResult(null) { Errors = new List<string>() { ex.Message } };
+                return new ResponseResult(errors: new List<string>() { ex.Message });
             }
         }
 
@@ -414,13 +394,12 @@ namespace Obdenix.HUB.BLL.Services
                     return new ResponseResult<BoxLogResponse>(null, null, resultLogsListSorted);
                 }
 
-                return new ResponseResult(null)
-                { Errors = new List<string>() { ResourcesHelper.GetValue("_General_BoxDidNotFound") } };
+                return new ResponseResult(errors: new List<string>() { ResourcesHelper.GetValue("_General_BoxDidNotFound") });
             }
             catch (Exception ex)
             {
                 Log.Error(ex, ex.Message);
-                return new ResponseResult(null) { Errors = new List<string>() { ex.Message } };
+                return new ResponseResult(errors: new List<string>() { ex.Message });
             }
         }
 
@@ -438,13 +417,12 @@ namespace Obdenix.HUB.BLL.Services
                     return new ResponseResult<bool>(null, null, true);
                 }
 
-                return new ResponseResult(null)
-                { Errors = new List<string>() { ResourcesHelper.GetValue("_General_BoxDidNotFound") } };
+                return new ResponseResult(errors: new List<string>() { ResourcesHelper.GetValue("_General_BoxDidNotFound") });
             }
             catch (Exception ex)
             {
                 Log.Error(ex, ex.Message);
-                return new ResponseResult(null) { Errors = new List<string>() { ex.Message } };
+                return new ResponseResult(errors: new List<string>() { ex.Message });
             }
         }
     }

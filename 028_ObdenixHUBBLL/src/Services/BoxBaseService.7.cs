@@ -8,23 +8,20 @@ using System.Threading.Tasks;
 using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.Primitives;
 using Newtonsoft.Json.Linq;
-using Obdenix.HUB.BLL.Abstractions.Options;
 using Obdenix.HUB.BLL.Abstractions.Services;
 using Obdenix.HUB.BLL.Constants;
+using Obdenix.HUB.BLL.Helpers;
 using Obdenix.HUB.BLL.DTO.Request.Box;
 using Obdenix.HUB.BLL.DTO.Response;
 using Obdenix.HUB.BoxConnection;
 using Obdenix.HUB.BoxConnection.Exceptions;
 using Obdenix.HUB.BoxConnection.Models;
-using Obdenix.HUB.BoxConnection.Shared.Constants;
 using Obdenix.HUB.BoxConnection.Shared.Models;
 using Obdenix.HUB.Common;
-using Obdenix.HUB.Common.Enums;
 using Obdenix.HUB.Common.Extensions;
 using Obdenix.HUB.Common.Resources;
 using Obdenix.HUB.Data;
 using Obdenix.HUB.Data.Repositories;
-using Obdenix.HUB.Hardware;
 using Obdenix.HUB.Web.Common.DTO;
 using Serilog;
 
@@ -80,7 +77,7 @@ namespace Obdenix.HUB.BLL.Services
                     // below relies on it, because only these names reach it.
                     if (!(certificateStoreName == EStoreName.Root.ToString() ||
                           certificateStoreName == EStoreName.My.ToString() ||
-                          certificateStoreName == EStoreName.CA.ToString()))
+                          certificateStoreName == EStoreName.CertificateAuthority.ToString()))
                     {
                         throw new ArgumentException(ResourcesHelper.GetValue("BoxControllerHandler_WrongStoreName"));
                     }

@@ -49,7 +49,7 @@ namespace Obdenix.HUB.BLL.Services
 
                 BoxCredentialsUpdateResponse result = await ProbeBoxCredentialsAsync(box, userGroupBox);
 
-                return new ResponseResult<BoxCredentialsUpdateResponse>(placeholders: result);
+                return new ResponseResult<BoxCredentialsUpdateResponse>(data: result);
             }
             catch (Exception ex)
             {
@@ -111,14 +111,14 @@ namespace Obdenix.HUB.BLL.Services
                 BoxGroup boxGroup = await ObdenixDatabase.BoxGroups.FirstOrDefaultAsync(b => b.BoxGroupId == boxGroupId);
                 if (boxGroup is null)
                 {
-                    return new ResponseResult<bool>(placeholders: false);
+                    return new ResponseResult<bool>(data: false);
                 }
 
                 boxGroup.Name = groupName;
                 ObdenixDatabase.BoxGroups.Update(boxGroup);
                 await ObdenixDatabase.SaveChangesAsync();
                 await _signalrBoxOverviewNotificationService.SendBoxGroupNameChangeNotificationAsync(boxGroup.UserGroupId, boxGroup.BoxGroupId, groupName);
-                return new ResponseResult<bool>(placeholders: true);
+                return new ResponseResult<bool>(data: true);
             }
             catch (Exception ex)
             {
@@ -139,7 +139,7 @@ namespace Obdenix.HUB.BLL.Services
                     if (!userGroupIds.Contains(userGroupId))
                     {
                         return new ResponseResult<object>(errors: new List<string> {
-                            "The one of the requested user group does not exists!"}, placeholders: null, statusCode: 400);
+                            "The one of the requested user group does not exists!"}, data: null, statusCode: 400);
                     }
                 }
 
@@ -147,7 +147,7 @@ namespace Obdenix.HUB.BLL.Services
                 {
                     addTrustedBoxTasks.Add(
                         (boxTrustRequestItemRequest.Id,
-                            AddTrustedBoxAsync(
+                            AuthenticateBox(
                                 boxTrustRequestItemRequest.Id,
                                 boxTrustRequestItemRequest.UserGroupID,
                                 boxTrustRequestItemRequest.Permissions)));
@@ -159,7 +159,7 @@ namespace Obdenix.HUB.BLL.Services
                 var unresolvedBoxResultPalceholders = addTrustedBoxTasks.Where(t => t.Item2.Result.HasErrors)
                     .Select(t => new { requestId = t.Item1, error = t.Item2.Result.Errors[0] }).ToList();
 
-                return new ResponseResult<object>(placeholders: new
+                return new ResponseResult<object>(data: new
                 {
                     resolvedRequestIds,
                     unresolvedBoxResultPalceholders
@@ -168,7 +168,7 @@ namespace Obdenix.HUB.BLL.Services
             catch (Exception ex)
             {
                 Log.Error(ex, ex.Message);
-                return new ResponseResult<object>(errors: new List<string> { ex.Message }, placeholders: null);
+                return new ResponseResult<object>(errors: new List<string> { ex.Message }, data: null);
             }
         }
 
@@ -290,7 +290,7 @@ namespace Obdenix.HUB.BLL.Services
                         if (!skipBoxValues
                             && variables.Count > 0
                             && ObdenixBoxesPool.Boxes.TryGetValue(boxId, out BoxRuntime runtime)
-                            && runtime.State == EObdenixBoxState.Connected)
+                            && runtime.State == EObdenixBoxState.Working)
                         {
                             connectionInfos[boxId] = await GetBoxConnectionInfoAsync(boxId, boxGroupId);
                         }
@@ -345,7 +345,7 @@ namespace Obdenix.HUB.BLL.Services
                 BoxGroupApplication boxGroupApplication = await ObdenixDatabase.BoxGroupApplicationRepository.GetByBoxGroupId(boxGroupId);
                 if (boxGroupApplication is null)
                 {
-                    return new ResponseResult<FileManagementFileResponse>(placeholders: null);
+                    return new ResponseResult<FileManagementFileResponse>(data: null);
                 }
 
                 FileManagementBlobHead fileHead = await ObdenixDatabase.FileManagementBlobHeadRepository.GetByIdAsync(boxGroupApplication.FileManagementBlobHeadId);
@@ -374,7 +374,7 @@ namespace Obdenix.HUB.BLL.Services
                 ObdenixDatabase.BoxGroupApplicationRepository.Remove(groupApplication);
                 ObdenixDatabase.BoxScheduledAppUploadRepository.RemoveRange(schedules);
                 await ObdenixDatabase.SaveChangesAsync();
-                return new ResponseResult<bool>(placeholders: true);
+                return new ResponseResult<bool>(data: true);
             }
             catch (Exception ex)
             {

@@ -9,25 +9,16 @@ using Obdenix.HUB.Common;
 using Obdenix.HUB.BLL.Abstractions.Services;
 using Obdenix.HUB.BLL.DTO.Request;
 using Obdenix.HUB.BLL.DTO.Request.Box;
-using Obdenix.HUB.BLL.DTO.Request.BoxForce;
 using Obdenix.HUB.BLL.DTO.Response;
 using Obdenix.HUB.BoxConnection;
 using Obdenix.HUB.BoxConnection.Models;
 using Obdenix.HUB.BoxConnection.Shared;
 using Obdenix.HUB.BoxConnection.Shared.Enum;
-using Obdenix.HUB.BoxConnection.Shared.Exceptions;
 using Obdenix.HUB.BoxConnection.Shared.Models;
-using Obdenix.HUB.BoxConnection.Shared.Models.Backup;
-using Obdenix.HUB.Common.Exceptions;
 using Obdenix.HUB.Common.Helpers;
-using Obdenix.HUB.Common.Security;
 using Obdenix.HUB.Data.Extensions;
 using System.Web;
-using Obdenix.HUB.BoxConnection.Shared.Exceptions.Push;
 using Obdenix.HUB.BLL.Abstractions;
-using Obdenix.HUB.BLL.Mapping;
-using Obdenix.HUB.BLL.Services.DataSyncService;
-using Obdenix.HUB.BoxConnection.Models.Datasources.Definition;
 using Obdenix.HUB.Common.Models;
 using Obdenix.HUB.Data.Repositories;
 using Obdenix.HUB.Flows;
@@ -35,16 +26,8 @@ using Obdenix.HUB.Web.Common.DTO;
 #nullable enable
 namespace Obdenix.HUB.BLL.Services;
 
-public abstract class BoxBaseService
+public abstract partial class BoxBaseService
 {
-    private readonly IFileManagementStorageService _storage;
-
-    protected IObdenixHUBDatabase ObdenixDatabase { get; }
-
-    public IAuthSessionService Session { get; set; }
-
-    public ObdenixBoxConnection ObdenixBoxConnection { get; }
-
     public async Task<ResponseResult> UploadApplicationToBoxGroupAsync(List<int> boxIds, long headId, int boxGroupId, Dictionary<int, string> uploadDefinedVariables)
     {
         try
@@ -71,7 +54,7 @@ public abstract class BoxBaseService
             {
                 // Only boxes present in the pool and Active are uploaded now; missing or inactive
                 // boxes fall through to scheduling.
-                if (ObdenixBoxesPool.Boxes.TryGetValue(boxId, out var runtime) && runtime.State == EObdenixBoxState.Active)
+                if (ObdenixBoxesPool.Boxes.TryGetValue(boxId, out var runtime) && runtime.State == EObdenixBoxState.Working)
                 {
                     string? uploadDefinedDataString = null;
                     // A box with no entry, or a null dictionary, keeps null, which makes the
@@ -159,7 +142,7 @@ public abstract class BoxBaseService
             var bytes = await _storage.LoadFileAsync(fileName);
             // The indexer throws if the box is not in the pool; the outer catch then turns that
             // into the generic error result.
-            if (ObdenixBoxesPool.Boxes[boxId].State != EObdenixBoxState.Active)
+            if (ObdenixBoxesPool.Boxes[boxId].State != EObdenixBoxState.Working)
             {
                 // With no group id given, the group comes from the current user's user group,
                 // which must contain this box, or the lookup result is null.
@@ -218,10 +201,11 @@ public abstract class BoxBaseService
         var restrictedDatasources = DatasourceLicenseHelper.GetRestrictedDatasources(package);
         if (restrictedDatasources.Count > 0)
         {
-            var boxLicenseInfo = await GetBoxLicenseInfoAsync(boxConnectionInfo, licenseCache);
+            var boxLicenseInfo = await GetBoxLicenseAsync(boxConnectionInfo, licenseCache);
             // Validation runs with a null licence and device id when the box could not be probed
             // or reported no licence.
-            var isValid = DatasourceLicenseHelper.ValidateDatasources(restrictedDatasources, boxLicenseInfo?.License, boxLicenseInfo?.DeviceId);
+            var license = boxLicenseInfo?.License ?? LicenseHelper.License.BadLicense;
+            var isValid = !DatasourceLicenseHelper.RequiresLicenseCheck(license) || DatasourceLicenseHelper.GetDatasourcesNotCoveredBy(restrictedDatasources, license).Count == 0;
             if (!isValid)
             {
                 // Every restricted data source is listed, not only those the licence rejects,
@@ -255,13 +239,13 @@ public abstract class BoxBaseService
             }
             var props = await propsTask;
 
-            var licenseValue = props.FirstOrDefault(p => p.Name == "License")?.Value;
-            var deviceIdValue = props.FirstOrDefault(p => p.Name.Equals("BoxId", StringComparison.OrdinalIgnoreCase))?.Value;
+            var licenseValue = props.Data?.FirstOrDefault(p => p.Name == "License")?.Value;
+            var deviceIdValue = props.Data?.FirstOrDefault(p => p.Name.Equals("BoxId", StringComparison.OrdinalIgnoreCase))?.Value;
 
             BoxLicenseInfo? info = null;
             if (!string.IsNullOrEmpty(licenseValue))
             {
-                var license = LicenseHelper.ParseLicense(licenseValue);
+                var license = LicenseHelper.GetLicense(null, null, licenseValue);
                 info = new BoxLicenseInfo { License = license, DeviceId = deviceIdValue };
             }
 
@@ -278,7 +262,7 @@ public abstract class BoxBaseService
         }
     }
 
-    private sealed class BoxLicenseInfo
+    public sealed class BoxLicenseInfo
     {
         public LicenseHelper.License? License { get; init; }
         public string? DeviceId { get; init; }
@@ -414,7 +398,7 @@ public abstract class BoxBaseService
     {
         // Box values are fetched only when there are variables and the box is currently Active;
         // otherwise the list returns unchanged.
-        if (variables.Count > 0 && ObdenixBoxesPool.Boxes.TryGetValue(boxId, out var runtime) && runtime.State == EObdenixBoxState.Active)
+        if (variables.Count > 0 && ObdenixBoxesPool.Boxes.TryGetValue(boxId, out var runtime) && runtime.State == EObdenixBoxState.Working)
         {
             var boxConnectionInfo = await GetBoxConnectionInfoAsync(boxId);
             await ReadVariableBoxValuesAsync(boxConnectionInfo, manifestId, variables);

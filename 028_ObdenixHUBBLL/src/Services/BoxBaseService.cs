@@ -2,7 +2,6 @@ using Microsoft.Extensions.DependencyInjection;
 using Obdenix.HUB.BLL.Abstractions.Services;
 using Obdenix.HUB.BLL.DTO.Request.Box;
 using Obdenix.HUB.BLL.DTO.Response;
-using Obdenix.HUB.BLL.DTO.Response.BoxesList;
 using Obdenix.HUB.BLL.Helpers;
 using Obdenix.HUB.BLL.SignalR.Services.BoxOverview;
 using Obdenix.HUB.BoxConnection;
@@ -86,6 +85,11 @@ namespace Obdenix.HUB.BLL.Services
 
             return await security.HasUserAccessRight(AccessRightEnum.DataProtectionAdministrator.ToString());
         }
+
+        /// <summary>
+        /// Registers a box with the given credentials; the box service implements it.
+        /// </summary>
+        public abstract Task<ResponseResult<BoxAddResponse>> AddAsync(BoxSaveRequest boxSaveParams, bool checkBoxDefaultUser = false);
 
         public BoxBaseService(IObdenixHUBDatabase obdenixDatabase, IAuthSessionService session, ObdenixBoxConnection obdenixBoxConnection, BoxUpdateProcessor boxUpdateProcessor, IBoxAuthService boxAuthService, IServiceProvider serviceProvider, ISignalrBoxOverviewNotificationService signalrBoxOverviewNotificationService, IFileManagementStorageService storageService)
         {
@@ -355,7 +359,7 @@ namespace Obdenix.HUB.BLL.Services
 
                     // With no variables to ask for, the app is deployed now: installed at once if
                     // the box is online, otherwise scheduled for when it can be reached.
-                    if (uploadDefinedVariables.IsNullOrEmpty())
+                    if (uploadDefinedVariables == null || uploadDefinedVariables.Count == 0)
                     {
                         // The box must already be in the in-memory pool; the indexer is expected
                         // to throw if it is not, and the catch returns that as an error.
@@ -363,7 +367,7 @@ namespace Obdenix.HUB.BLL.Services
                         if (boxInfo.State == EObdenixBoxState.Available)
                         {
                             //Our box is online, we need to install the application immediately
-                            await UploadApplicationFromHubStorageAsync(boxSetGroupParams.BoxID, blobHead.FileManagementBlobHeadId);
+                            await UploadApplicationFromHubStorageAsync(boxSetGroupParams.BoxID, blobHead.FileManagementBlobHeadId, null);
                         }
                         else
                         {

@@ -58,7 +58,7 @@ namespace Obdenix.HUB.BLL.Services
 
                 await _obdenixDatabase.SaveChangesAsync();
 
-                return new ResponseResult<BoxGroupScheduledUpdateResponse>(new BoxGroupScheduledUpdateResponse(scheduledUpdate));
+                return new ResponseResult<BoxGroupScheduledUpdateResponse>(data: new BoxGroupScheduledUpdateResponse(scheduledUpdate));
             }
             catch (Exception ex)
             {
@@ -80,11 +80,11 @@ namespace Obdenix.HUB.BLL.Services
 
                     await _obdenixDatabase.SaveChangesAsync();
 
-                    return new ResponseResult<bool>(true);
+                    return new ResponseResult<bool>(data: true);
                 }
                 else
                 {
-                    return new ResponseResult<bool>(false);
+                    return new ResponseResult<bool>(data: false);
                 }
             }
             catch (Exception ex)
@@ -104,9 +104,9 @@ namespace Obdenix.HUB.BLL.Services
                 if (scheduledUpdate == null)
                 {
 
-                    return new ResponseResult<bool>(false);
+                    return new ResponseResult<bool>(data: false);
                 }
-                return new ResponseResult<BoxGroupScheduledUpdateResponse>(new BoxGroupScheduledUpdateResponse(scheduledUpdate));
+                return new ResponseResult<BoxGroupScheduledUpdateResponse>(data: new BoxGroupScheduledUpdateResponse(scheduledUpdate));
             }
             catch (Exception ex)
             {
@@ -126,7 +126,7 @@ namespace Obdenix.HUB.BLL.Services
                 var responseModel = new BoxGroupUpdateHistoryListResponse();
                 responseModel.UpdateHistory = updateHistory.Select(p => new BoxGroupUpdateHistoryResponse(p)).ToList();
 
-                return new ResponseResult<BoxGroupUpdateHistoryListResponse>(responseModel);
+                return new ResponseResult<BoxGroupUpdateHistoryListResponse>(data: responseModel);
             }
             catch (Exception ex)
             {
@@ -144,7 +144,7 @@ namespace Obdenix.HUB.BLL.Services
                 await _obdenixDatabase.BoxGroupScheduledUpdateHistoryRepository.DeleteUserGroupUpdatesHistoryAsync(userGroupId);
                 await _obdenixDatabase.SaveChangesAsync();
 
-                return new ResponseResult<bool>(true);
+                return new ResponseResult<bool>(data: true);
             }
             catch (Exception ex)
             {

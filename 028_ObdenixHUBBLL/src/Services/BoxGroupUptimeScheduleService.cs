@@ -25,11 +25,11 @@ namespace Obdenix.HUB.BLL.Services
                 if (schedule != null)
                 {
                     var scheduleResponseModel = new BoxGroupUptimeScheduleResponse(schedule);
-                    return new ResponseResult<BoxGroupUptimeScheduleResponse>(scheduleResponseModel);
+                    return new ResponseResult<BoxGroupUptimeScheduleResponse>(data: scheduleResponseModel);
                 }
                 else
                 {
-                    return new ResponseResult<bool>(false);
+                    return new ResponseResult<bool>(data: false);
                 }
             }
             catch (Exception ex)
@@ -54,11 +54,11 @@ namespace Obdenix.HUB.BLL.Services
 
                     await _obdenixDatabase.SaveChangesAsync();
 
-                    return new ResponseResult<bool>(true);
+                    return new ResponseResult<bool>(data: true);
                 }
                 else
                 {
-                    return new ResponseResult<bool>(false);
+                    return new ResponseResult<bool>(data: false);
                 }
             }
             catch (Exception ex)
@@ -83,7 +83,7 @@ namespace Obdenix.HUB.BLL.Services
 
                 await _obdenixDatabase.SaveChangesAsync();
 
-                return new ResponseResult<bool>(true);
+                return new ResponseResult<bool>(data: true);
             }
             catch (Exception ex)
             {
@@ -99,7 +99,7 @@ namespace Obdenix.HUB.BLL.Services
                 await _obdenixDatabase.BoxGroupUptimeScheduleRepository.RemoveScheduleById(scheduleId);
                 await _obdenixDatabase.SaveChangesAsync();
 
-                return new ResponseResult<bool>(true);
+                return new ResponseResult<bool>(data: true);
             }
             catch (Exception ex)
             {

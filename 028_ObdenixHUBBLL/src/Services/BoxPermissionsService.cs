@@ -57,7 +57,7 @@ namespace Obdenix.HUB.BLL.Services
                         400);
                 }
 
-                return new ResponseResult<BoxPermissionResponse>(new BoxPermissionResponse(
+                return new ResponseResult<BoxPermissionResponse>(data: new BoxPermissionResponse(
 
                     userGroupBox.BoxPermission.ManageUsers,
                     userGroupBox.BoxPermission.ManageLogs,

@@ -23,7 +23,6 @@ using Obdenix.HUB.Common.Resources;
 using Obdenix.HUB.Common.Services;
 using Obdenix.HUB.Common.SignalR;
 using Obdenix.HUB.Common.SignalR.Abstraction;
-using Obdenix.HUB.Common.SignalR.Dto;
 using Obdenix.HUB.Data;
 using Obdenix.HUB.Data.Models;
 using Obdenix.HUB.Web.Common.DTO;
@@ -109,8 +108,7 @@ public class BoxService(
             var groupIds = boxes.GroupBy(p => p.BoxGroupID).Select(p => p.Key).ToHashSet();
 
             var boxGroups = (await ObdenixDatabase.BoxGroups.FindAsync(p => groupIds.Contains(p.BoxGroupId),
-                disableAsNoTracking: false,
-                continuedProperties: nameof(UserGroup.BoxGroups))).
+                asNoTracking: true)).
                 OrderBy(p => p.BoxGroupId).
                 OrderByDescending(p => p.IsDefault).ThenBy(p => p.Name).ToList();
             var response = new BoxListResponse
@@ -155,10 +153,10 @@ public class BoxService(
                 foreach (var box in boxes)
                 {
                     var screenshotBase64 = boxScreenshots[box.BoxID];
-                    var thumbnail = await _thumbnailService.GetOrCreateThumbnail(screenshotBase64, 0.5, "jpeg", options: 35);
+                    var thumbnail = await _thumbnailService.GetOrCreateThumbnail(screenshotBase64, 0.5, "jpeg", quality: 35);
 
                     await _signalrBoxNotificationService.SendBoxUpdatedNotificationAsync(box.BoxID, thumbnail,
-                        BoxActionEnum.ThumbnailChanged,
+                        BoxActionEnum.ScreenshotUpdate,
                         signalRConnectionId);
 
                     await Task.Delay(30);
@@ -351,7 +349,7 @@ public class BoxService(
                 {
                     boxConnectionInfo = new BoxConnectionInfo(box.Name, box.IPAddress, box.Username,
                         box.Password, box.ConnectionEncrypted, box.JwtPrivateKey, box.IsHubAuthTrusted,
-                        box.BoxId, IsWindowsAdminUser: box.IsWindowsAdminUser ?? false);
+                        box.BoxId, isWindowsAdminUser: box.IsWindowsAdminUser ?? false);
                     var screenshotBase64 = await ObdenixBoxConnection.TakeScreenshotAsync(boxConnectionInfo);
                     if (screenshotBase64 != null && screenshotBase64.Length > 0)
                     {

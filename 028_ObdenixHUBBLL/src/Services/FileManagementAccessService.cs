@@ -5,6 +5,7 @@ using Obdenix.HUB.Data;
 using Obdenix.HUB.Data.Common.Enums;
 using Obdenix.HUB.Data.Common.Models;
 using Obdenix.HUB.Data.Models;
+using FileManagementUserGroupAccessRight = Obdenix.HUB.Data.Models.FileManagementUserGroupAccessRight;
 using Obdenix.HUB.Web.Common.DTO;
 using Serilog;
 using System;
@@ -26,7 +27,7 @@ namespace Obdenix.HUB.BLL.Services
         }
 
 
-        public async Task<ResponseResult> UpdateAccessRightsAsync(long blobHeadId, List<FileManagementUserGroupAccessRight> accessRights)
+        public async Task<ResponseResult> UpdateAccessRightsAsync(long blobHeadId, List<DTO.Request.FileManagement.FileManagementUserGroupAccessRight> accessRights)
         {
             try
             {

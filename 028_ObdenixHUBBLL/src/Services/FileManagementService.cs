@@ -386,7 +386,7 @@ namespace Obdenix.HUB.BLL.Services
                     }
                     else
                     {
-                        long size = await _obdenixDatabase.FileManagementBlobHeadRepository.SumSizeAsync(new List<string>() { head.Path + head.Filename });
+                        long size = await _obdenixDatabase.FileManagementBlobHeadRepository.SumSizeAsync(new List<string>() { head.Path + head.Filename }, false);
                         FileManagementFileResponse fileResponse = new FileManagementFileResponse(head, "dd.MM.yyyy, HH:mm:ss");
                         fileResponse.size = (int)size;
                         fileResponses.Add(fileResponse);
@@ -501,7 +501,7 @@ namespace Obdenix.HUB.BLL.Services
                     }
                     else
                     {
-                        long size = await _obdenixDatabase.FileManagementBlobHeadRepository.SumSizeAsync(new List<string>() { head.Path + head.Filename });
+                        long size = await _obdenixDatabase.FileManagementBlobHeadRepository.SumSizeAsync(new List<string>() { head.Path + head.Filename }, false);
                         FileManagementFileResponse fileResponse = new FileManagementFileResponse(head, "dd.MM.yyyy, HH:mm:ss");
                         fileResponse.size = (int)size;
                         fileResponses.Add(fileResponse);
@@ -721,7 +721,7 @@ namespace Obdenix.HUB.BLL.Services
 
                 IEnumerable<Box> availableBoxes = await _obdenixDatabase.Boxes.GetAllByUserGroupAsync(group.UserGroupId);
                 availableBoxes = availableBoxes
-                    .Where(b => ObdenixBoxesPool.Boxes.ContainsKey(b.BoxId) && ObdenixBoxesPool.Boxes[b.BoxId].State == EObdenixBoxState.Connected).ToList();
+                    .Where(b => ObdenixBoxesPool.Boxes.ContainsKey(b.BoxId) && ObdenixBoxesPool.Boxes[b.BoxId].State == EObdenixBoxState.Working).ToList();
 
                 FileManagementAvailableBoxesResponse response = new FileManagementAvailableBoxesResponse();
                 response.boxes = availableBoxes.Select(b => new BoxItemResponse(b)).ToList();
@@ -1026,7 +1026,7 @@ namespace Obdenix.HUB.BLL.Services
 
         private async Task<bool> ExceedsCopyLimitAsync(List<string> fullPaths)
         {
-            long size = await _obdenixDatabase.FileManagementBlobHeadRepository.SumSizeAsync(fullPaths);
+            long size = await _obdenixDatabase.FileManagementBlobHeadRepository.SumSizeAsync(fullPaths, false);
             int numFiles = await _obdenixDatabase.FileManagementBlobHeadRepository.SumFilesAsync(fullPaths);
 
             return size > 100000000 || numFiles > 100;
@@ -1034,7 +1034,7 @@ namespace Obdenix.HUB.BLL.Services
 
         private async Task<bool> ExceedsDownloadLimitAsync(List<string> fullPaths)
         {
-            long size = await _obdenixDatabase.FileManagementBlobHeadRepository.SumSizeAsync(fullPaths, isDownload: true);
+            long size = await _obdenixDatabase.FileManagementBlobHeadRepository.SumSizeAsync(fullPaths, activeOnly: true);
             int numFiles = await _obdenixDatabase.FileManagementBlobHeadRepository.SumFilesAsync(fullPaths);
 
             return size > 100000000 || numFiles > 300;
@@ -1063,7 +1063,7 @@ namespace Obdenix.HUB.BLL.Services
 
         private async Task<bool> ExceedsDiskspaceAsync(List<string> fullPaths)
         {
-            long sizeToAdd = await _obdenixDatabase.FileManagementBlobHeadRepository.SumSizeAsync(fullPaths);
+            long sizeToAdd = await _obdenixDatabase.FileManagementBlobHeadRepository.SumSizeAsync(fullPaths, false);
 
             return await ExceedsDiskspaceAsync(sizeToAdd);
         }
@@ -1231,7 +1231,7 @@ namespace Obdenix.HUB.BLL.Services
             {
                 using (var ms = new MemoryStream(bytes))
                 {
-                    uniqueName = await _storageService.SaveFileAsync(head.UniqueNameOnDisk ?? head.Filename, ms, isNewHead: true);
+                    uniqueName = await _storageService.SaveFileAsync(head.UniqueNameOnDisk ?? head.Filename, ms, newFile: true);
                 }
             }
             catch (FileManagementException e)
@@ -1370,7 +1370,7 @@ namespace Obdenix.HUB.BLL.Services
             {
                 using (var ms = new MemoryStream(bytes))
 			    {
-                    await _storageService.SaveFileAsync(head.UniqueNameOnDisk ?? head.Filename, ms, isNewHead: false);
+                    await _storageService.SaveFileAsync(head.UniqueNameOnDisk ?? head.Filename, ms, newFile: false);
                 }
             }
             catch (Exception e)

@@ -28,6 +28,7 @@ using Obdenix.HUB.BLL.DTO.Request.ExternalWebAPI;
 using Obdenix.HUB.BLL.DTO.Response.SharedVariableLists.ExternalWebAPI;
 using Obdenix.HUB.BLL.SignalR.Services.FlowProjects;
 using Obdenix.HUB.Common;
+using Obdenix.HUB.Common.PipeCommunication;
 using Obdenix.HUB.Common.JsonConverters;
 using Obdenix.HUB.Common.Models;
 using Obdenix.HUB.Common.Resources;
@@ -39,7 +40,6 @@ using Obdenix.HUB.Data.Common.Models.VariableListFilterOptionModels;
 using Obdenix.HUB.Data.Models;
 using Obdenix.HUB.Flows.Common.Helpers;
 using Obdenix.HUB.Flows.Common.Logging;
-using Obdenix.HUB.Flows.Common.Models;
 using Obdenix.HUB.Flows.Common.PipeCommunication;
 using Obdenix.HUB.Flows.Helpers;
 using Obdenix.HUB.Flows.Models;
@@ -668,7 +668,7 @@ public class FlowManagementService : IFlowManagementService
             using var archive = new ZipArchive(stream);
 
             string? errorMessage = null;
-            if (!Obdenix.HUB.Common.PackageHelper.GetFlowProjectErrors(archive, ref errorMessage))
+            if (!Obdenix.HUB.Common.PackageHelper.GetFlowProjectErrors(archive, out errorMessage))
             {
                 Log.Error($"Flow '{flowApplicationFile.FileName}' could not be uploaded: {errorMessage}");
                 return new ResponseResult(errorMessage, null, 400);
@@ -1090,7 +1090,7 @@ public class FlowManagementService : IFlowManagementService
                 }
             }
 
-            var logs = await GetFlowLogsAsync(dbFlow.HubFlowProject.ApplicationId, request.LogPeriod ?? LogPeriod.Day).ConfigureAwait(false);
+            var logs = await GetFlowLogsAsync(dbFlow.HubFlowProject.ApplicationId, request.LogPeriod ?? LogPeriod.Today).ConfigureAwait(false);
             var functionTriggers = await GetFunctionTriggersAsync(dbFlow.HubFlowProject.ApplicationId, steps).ConfigureAwait(false);
             var triggerPreference = await GetTriggerPreferenceAsync(request.HubFlowId, this._session.UserID).ConfigureAwait(false);
 
@@ -1445,7 +1445,7 @@ public class FlowManagementService : IFlowManagementService
                 result.Columns.Add(new SharedVariableListColumnMetaDataResponse
                 {
                     Name = "PB_ID_",
-                    DataType = SharedVariableListColumnTypeEnum.Integer.ToString(),
+                    DataType = SharedVariableListColumnTypeEnum.Number.ToString(),
                     IsReadOnly = true,
                     Width = colSetting?.Width ?? -1,
                     DisplayIndex = colSetting?.DisplayIndex ?? -1,
@@ -1534,7 +1534,7 @@ public class FlowManagementService : IFlowManagementService
                 return new ResponseResult<HubFlowLogResponse>("Insufficient permissions for the requested Hub Flow", null, null, 403);
             }
 
-            var logItems = await GetFlowLogsAsync(hubFlow.HubFlowProject.ApplicationId, request.LogPeriod.GetValueOrDefault(LogPeriod.Day));
+            var logItems = await GetFlowLogsAsync(hubFlow.HubFlowProject.ApplicationId, request.LogPeriod.GetValueOrDefault(LogPeriod.Today));
 
             var hubFlowLogResponse = new HubFlowLogResponse
             {
@@ -2220,16 +2220,16 @@ public class FlowManagementService : IFlowManagementService
     {
         return oprt switch
         {
-            HubListDataFilterChangerOperators.EQ => RuleChangerDataOperators.Eqal,
-            HubListDataFilterChangerOperators.LT => RuleChangerDataOperators.LessThen,
-            HubListDataFilterChangerOperators.LE => RuleChangerDataOperators.LessEqalThen,
-            HubListDataFilterChangerOperators.GT => RuleChangerDataOperators.GreaterThen,
-            HubListDataFilterChangerOperators.GE => RuleChangerDataOperators.GreaterEqalThen,
-            HubListDataFilterChangerOperators.NE => RuleChangerDataOperators.NotEqual,
-            HubListDataFilterChangerOperators.StartWith => RuleChangerDataOperators.StartWith,
-            HubListDataFilterChangerOperators.EndsWith => RuleChangerDataOperators.EndWith,
+            HubListDataFilterChangerOperators.EQ => RuleChangerDataOperators.EqualTo,
+            HubListDataFilterChangerOperators.LT => RuleChangerDataOperators.LessThan,
+            HubListDataFilterChangerOperators.LE => RuleChangerDataOperators.LessThanOrEqualTo,
+            HubListDataFilterChangerOperators.GT => RuleChangerDataOperators.GreaterThan,
+            HubListDataFilterChangerOperators.GE => RuleChangerDataOperators.GreaterThanOrEqualTo,
+            HubListDataFilterChangerOperators.NE => RuleChangerDataOperators.NotEqualTo,
+            HubListDataFilterChangerOperators.StartWith => RuleChangerDataOperators.StartsWith,
+            HubListDataFilterChangerOperators.EndsWith => RuleChangerDataOperators.EndsWith,
             HubListDataFilterChangerOperators.Contains => RuleChangerDataOperators.Contains,
-            _ => RuleChangerDataOperators.Eqal
+            _ => RuleChangerDataOperators.EqualTo
         };
     }
 

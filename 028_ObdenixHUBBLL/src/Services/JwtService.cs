@@ -38,7 +38,7 @@ namespace Obdenix.HUB.BLL.Services
         public bool IsJwtAuth => _httpContextAccessor.HttpContext?.Request.Headers.Authorization
             .FirstOrDefault()?.StartsWith("Bearer ") == true;
 
-        public (string value, DateTime expireDate) GenerateToken(
+        public (string token, DateTime validUntil) GenerateToken(
             string scopes,
             DateTime? validUntil = null,
             SigningCredentials signingCredentials = null)
@@ -46,7 +46,7 @@ namespace Obdenix.HUB.BLL.Services
             return JwtHelper.GenerateToken(scopes, _jwtOptions, validUntil, signingCredentials);
         }
 
-        public (string value, DateTime expireDate) GenerateBoxToken(
+        public (string token, DateTime validUntil) GenerateBoxToken(
             byte[] jwtPrivateKey,
             int userGroupId,
             int boxId)
@@ -68,6 +68,46 @@ namespace Obdenix.HUB.BLL.Services
                 scopes,
                 now.AddMinutes(_jwtOptions.BoxAccessTokenExpirationMinutes),
                 signingCredentials);
+        }
+
+        /// <summary>
+        /// Checks a box access token against the key of the box it names: the signature must come
+        /// from that box's private key and the token must not have expired.
+        /// </summary>
+        public async Task<(bool isValid, int userGroupId, int boxId)> ValidateBoxJwtToken(string token)
+        {
+            try
+            {
+                var handler = new System.IdentityModel.Tokens.Jwt.JwtSecurityTokenHandler();
+                var jwt = handler.ReadJwtToken(token);
+                if (!int.TryParse(jwt.Claims.FirstOrDefault(c => c.Type == "BoxId")?.Value, out var boxId) ||
+                    !int.TryParse(jwt.Claims.FirstOrDefault(c => c.Type == "UserGroupId")?.Value, out var userGroupId))
+                {
+                    return (false, 0, 0);
+                }
+
+                var box = await _obdenixDatabase.Boxes.FirstOrDefaultAsync(b => b.BoxId == boxId);
+                if (box?.JwtPrivateKey == null)
+                {
+                    return (false, 0, 0);
+                }
+
+                var key = CryptoHelper.DecryptBytes(box.JwtPrivateKey, Convert.FromBase64String(CryptoHelper.BoxKeysEncryptionKey), Convert.FromBase64String(CryptoHelper.BoxKeysEncryptionIv));
+                using var rsaKey = RSA.Create();
+                rsaKey.ImportRSAPrivateKey(key, out _);
+                handler.ValidateToken(token, new TokenValidationParameters
+                {
+                    ValidateIssuer = false,
+                    ValidateAudience = false,
+                    ValidateLifetime = true,
+                    IssuerSigningKey = new RsaSecurityKey(rsaKey.ExportParameters(false))
+                }, out _);
+                return (true, userGroupId, boxId);
+            }
+            catch (Exception ex) when (ex is SecurityTokenException or ArgumentException)
+            {
+                return (false, 0, 0);
+            }
         }
 
         public async Task<string> AddRefreshToken(

@@ -1,9 +1,6 @@
 using Obdenix.HUB.BLL.Abstractions;
 using Obdenix.HUB.Data.Common.Enums;
 using MQTTnet;
-using MQTTnet.Client;
-using MQTTnet.Client.Connecting;
-using MQTTnet.Client.Options;
 using Serilog;
 using System;
 using System.Collections.Generic;
@@ -26,7 +23,7 @@ internal record MqttPublishMessage(string Topic, string Payload, MqttDataExchang
 public class MqttDataExchangeClient : IMqttDataExchangeClient, IAsyncDisposable
 {
     private IMqttClient _client;
-    private readonly MqttFactory _factory;
+    private readonly MqttClientFactory _factory;
     private readonly SemaphoreSlim _semaphore = new(1, 1);
     private readonly Channel<MqttPublishMessage> _publishQueue = Channel.CreateUnbounded<MqttPublishMessage>();
     private System.Threading.Timer _reconnectTimer;
@@ -55,7 +52,7 @@ public class MqttDataExchangeClient : IMqttDataExchangeClient, IAsyncDisposable
 
     public MqttDataExchangeClient()
     {
-        _factory = new MqttFactory();
+        _factory = new MqttClientFactory();
         // The queue consumer starts at construction and runs until the channel writer is completed
         // in DisposeAsync.
         _ = ProcessPublishQueueAsync();
@@ -178,17 +175,17 @@ public class MqttDataExchangeClient : IMqttDataExchangeClient, IAsyncDisposable
             switch (qos)
             {
                 case MqttDataExchangeQoS.AtMostOnce:
-                    message.WithAtMostOnceQoS();
+                    message.WithQualityOfServiceLevel(MQTTnet.Protocol.MqttQualityOfServiceLevel.AtMostOnce);
                     break;
                 case MqttDataExchangeQoS.AtLeastOnce:
-                    message.WithAtLeastOnceQoS();
+                    message.WithQualityOfServiceLevel(MQTTnet.Protocol.MqttQualityOfServiceLevel.AtLeastOnce);
                     break;
                 case MqttDataExchangeQoS.ExactlyOnce:
-                    message.WithExactlyOnceQoS();
+                    message.WithQualityOfServiceLevel(MQTTnet.Protocol.MqttQualityOfServiceLevel.ExactlyOnce);
                     break;
                 // Any unknown QoS value falls back to at-most-once.
                 default:
-                    message.WithAtMostOnceQoS();
+                    message.WithQualityOfServiceLevel(MQTTnet.Protocol.MqttQualityOfServiceLevel.AtMostOnce);
                     break;
             }
 
@@ -225,15 +222,15 @@ public class MqttDataExchangeClient : IMqttDataExchangeClient, IAsyncDisposable
             // Configure authentication
             switch (_authType)
             {
-                case MqttDataExchangeAuthType.UsernamePassword:
-                case MqttDataExchangeAuthType.CertificateAndUsernamePassword:
+                case MqttDataExchangeAuthType.Basic:
+                case MqttDataExchangeAuthType.CertificateBasic:
                     options.WithCredentials(_username, _password);
                     break;
             }
 
             // Client-certificate authentication requires TLS+PFX upfront — fail fast if those are missing
             bool usesClientCertificate = _authType == MqttDataExchangeAuthType.Certificate ||
-                _authType == MqttDataExchangeAuthType.CertificateAndUsernamePassword;
+                _authType == MqttDataExchangeAuthType.CertificateBasic;
 
             if (usesClientCertificate)
             {
@@ -266,11 +263,11 @@ public class MqttDataExchangeClient : IMqttDataExchangeClient, IAsyncDisposable
                 }
 
                 // Client-certificate authentication always uses TLS, even when _useTls is false.
-                options.WithTls(BuildTlsParameters(_cert));
+                options.WithTlsOptions(BuildTlsParameters(_cert));
             }
             else if (_useTls)
             {
-                options.WithTls(BuildTlsParameters(null));
+                options.WithTlsOptions(BuildTlsParameters(null));
             }
 
             var result = await _client.ConnectAsync(options.Build(), CancellationToken.None);
@@ -311,9 +308,9 @@ public class MqttDataExchangeClient : IMqttDataExchangeClient, IAsyncDisposable
         }
     }
 
-    private MqttClientOptionsBuilderTlsParameters BuildTlsParameters(X509Certificate2 clientCertificate)
+    private MqttClientTlsOptions BuildTlsParameters(X509Certificate2 clientCertificate)
     {
-        var tlsParams = new MqttClientOptionsBuilderTlsParameters
+        var tlsParams = new MqttClientTlsOptions
         {
             UseTls = true,
             SslProtocol = System.Security.Authentication.SslProtocols.Tls12,
@@ -325,13 +322,13 @@ public class MqttDataExchangeClient : IMqttDataExchangeClient, IAsyncDisposable
 
         if (clientCertificate != null)
         {
-            tlsParams.Certificates = new List<X509Certificate> { clientCertificate };
+            tlsParams.ClientCertificatesProvider = new DefaultMqttCertificatesProvider(new List<X509Certificate> { clientCertificate });
         }
 
         return tlsParams;
     }
 
-    private bool ValidateServerCertificate(MqttClientCertificateValidationCallbackContext context)
+    private bool ValidateServerCertificate(MqttClientCertificateValidationEventArgs context)
     {
         try
         {

@@ -569,7 +569,7 @@ namespace Obdenix.HUB.BLL.Services
             // makes index 1 throw here, before EnqueuePublishAsync and outside its try block, so
             // the caller sees the exception.
             await EnqueuePublishAsync(MqttDataExchangeEntityType.Variable, variable.MqttVariableId,
-                variable.Topic.Split('\\')[1], MqttDataExchangeAction.Set, new MqttDataExchangePayload { Value = value });
+                variable.Topic.Split('\\')[1], MqttDataExchangeAction.Update, new MqttDataExchangePayload { Value = value });
         }
 
         public async Task PublishListChangesAsync(int sharedVariableListId, string listName,

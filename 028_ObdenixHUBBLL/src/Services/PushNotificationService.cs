@@ -2,7 +2,7 @@ using MediatR;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.IdentityModel.Tokens;
 using Obdenix.HUB.BLL.Abstractions.Services;
-using Obdenix.HUB.BLL.DTO.Commands.Datasets;
+using Obdenix.HUB.Common;
 using Obdenix.HUB.Data;
 using Obdenix.HUB.Data.Common.Helpers;
 using Obdenix.HUB.Data.Models;

@@ -3,7 +3,6 @@ using Obdenix.HUB.BLL.Abstractions;
 using Obdenix.HUB.BLL.Abstractions.Services;
 using Obdenix.HUB.BLL.DTO.Response;
 using Obdenix.HUB.BLL.DTO.Response.Licensing;
-using Obdenix.HUB.BLL.Exceptions;
 using Obdenix.HUB.BLL.Helpers;
 using Obdenix.HUB.BLL.DTO.Request.Settings;
 using Obdenix.HUB.BLL.Licensing;

@@ -87,7 +87,7 @@ public class SharedConnectionService : ISharedConnectionService
             }
             else
             {
-                return new ResponseResult(message: ResourcesHelper.GetValue("SharedConnectionControllerHandler_TheConnectionCouldNotBeFound"));
+                return new ResponseResult(error: ResourcesHelper.GetValue("SharedConnectionControllerHandler_TheConnectionCouldNotBeFound"));
             }
 
             // The repository's boolean is returned as it stands, so false can mean the delete did
@@ -97,7 +97,7 @@ public class SharedConnectionService : ISharedConnectionService
         catch (Exception ex)
         {
             Log.Error(ex, ex.Message);
-            return new ResponseResult(message: ResourcesHelper.GetValue("SharedConnectionControllerHandler_DeletingSharedConnectionIsFailed"));
+            return new ResponseResult(error: ResourcesHelper.GetValue("SharedConnectionControllerHandler_DeletingSharedConnectionIsFailed"));
         }
     }
 
@@ -112,12 +112,12 @@ public class SharedConnectionService : ISharedConnectionService
             // touches storage.
             if (string.IsNullOrEmpty(sharedConnectionSaveParams.Name))
             {
-                return new ResponseResult(message: ResourcesHelper.GetValue("_General_TheNameIsRequired"));
+                return new ResponseResult(error: ResourcesHelper.GetValue("_General_TheNameIsRequired"));
             }
 
             if (!sharedConnectionSaveParams.SharedConnectionTypeID.HasValue)
             {
-                return new ResponseResult(message: ResourcesHelper.GetValue("SharedConnectionControllerHandler_TheTypeIsRequired"));
+                return new ResponseResult(error: ResourcesHelper.GetValue("SharedConnectionControllerHandler_TheTypeIsRequired"));
             }
 
             var sharedConnection = new SharedConnection();
@@ -128,7 +128,7 @@ public class SharedConnectionService : ISharedConnectionService
                 sharedConnection = await _obdenixDatabase.SharedConnectionRepository.GetUserSharedConnectionAsync(sharedConnectionSaveParams.SharedConnectionID.Value, _session.UserID);
 
                 if (sharedConnection == null)
-                    return new ResponseResult(message: "The requested shared connection was not found.", status: StatusCodes.Status404NotFound);
+                    return new ResponseResult(error: "The requested shared connection was not found.", statusCode: StatusCodes.Status404NotFound);
             }
             else
             {
@@ -160,7 +160,7 @@ public class SharedConnectionService : ISharedConnectionService
         catch (Exception ex)
         {
             Log.Error(ex, ex.Message);
-            return new ResponseResult(message: ResourcesHelper.GetValue("SharedConnectionControllerHandler_ThereWasAnErrorOnSavingSharedConnection"));
+            return new ResponseResult(error: ResourcesHelper.GetValue("SharedConnectionControllerHandler_ThereWasAnErrorOnSavingSharedConnection"));
         }
     }
 
@@ -185,7 +185,7 @@ public class SharedConnectionService : ISharedConnectionService
         catch (Exception ex)
         {
             Log.Error(ex, ex.Message);
-            return new ResponseResult(message: ResourcesHelper.GetValue("SharedConnectionControllerHandler_GettingSharedConnectionTypesIsFailed"));
+            return new ResponseResult(error: ResourcesHelper.GetValue("SharedConnectionControllerHandler_GettingSharedConnectionTypesIsFailed"));
         }
     }
 

@@ -7,11 +7,8 @@ using PCLCrypto;
 using Obdenix.HUB.BLL.Abstractions.Services;
 using Obdenix.HUB.BLL.DTO.Request.SharedVariableLists;
 using Obdenix.HUB.BLL.DTO.Response.SharedVariableLists;
-using Obdenix.HUB.Common.Converters;
 using Obdenix.HUB.Data;
-using Obdenix.HUB.Data.Common.QueryHelper;
 using Obdenix.HUB.Data.Models;
-using Obdenix.HUB.Data.QueryHelpers;
 using Obdenix.HUB.Flows.Common;
 using Obdenix.HUB.Web.Common.DTO;
 using Obdenix.HUB.Web.Common.Exceptions;
@@ -23,7 +20,7 @@ namespace Obdenix.HUB.BLL.Services
 
     public partial class SharedVariableListService : ISharedVariableListService
     {
-        public async Task<ResponseResult<SharedVariableListPermissionsResponse>> GetSharedVariableListPermissionsAsync(int sharedVariableListId, int userGroupId, bool validateAgainstCurrentUserGroup = false)
+        public async Task<ResponseResult<SharedVariableListPermissionsResponse>> GetVariableListPermissionsAsync(int sharedVariableListId, int userGroupId, bool validateAgainstCurrentUserGroup = false)
         {
             var permissions = await _obdenixDatabase.SharedVariableListRepository.GetVariableListPermissionsAsync(sharedVariableListId, userGroupId);
             SharedVariableList list;

@@ -29,7 +29,7 @@ namespace Obdenix.HUB.BLL.Services
         public async Task<ResponseResult<List<BulkListOperationOutcome>>> DeleteVariableListsAsync(
             BulkDeleteVariableListsRequest request)
         {
-            var validationError = ValidateBulkListIds(request.SharedVariableListIds);
+            var validationError = ValidateBulkListIds(request.Lists?.Select(l => l.SharedVariableListID).ToList());
 
             if (!string.IsNullOrEmpty(validationError))
                 return new ResponseResult<List<BulkListOperationOutcome>>(validationError);
@@ -38,7 +38,7 @@ namespace Obdenix.HUB.BLL.Services
             // Duplicate ids are collapsed, so each list is looked up and deleted once and gets
             // exactly one outcome. The size limit is checked before this, on the raw count
             // including duplicates.
-            var uniqueListIds = request.SharedVariableListIds.Distinct().ToList();
+            var uniqueListIds = request.Lists.Select(l => l.SharedVariableListID).Distinct().ToList();
 
             for (var i = 0; i < uniqueListIds.Count; i++)
             {
@@ -52,39 +52,35 @@ namespace Obdenix.HUB.BLL.Services
                 {
                     outcomes.Add(new BulkListOperationOutcome
                     {
-                        SharedVariableListId = uniqueListIds[i],
+                        SharedVariableListID = uniqueListIds[i],
                         Success = false,
-                        ErrorMessage = Resources.ResourcesHelper.GetValue(ResourceKeys._General_TheVariableListCouldNotBeFound)
+                        Error = ResourcesHelper.GetValue("_General_TheVariableListCouldNotBeFound")
                     });
 
                     continue;
                 }
 
-                // CreatedAt is read before deletion so it can still be reported once the row is
-                // gone.
-                var createdAt = listModel.CreatedAt;
-
                 // Lists are deleted one at a time through the single-list path, so one failure is
                 // recorded in its outcome and does not stop the rest.
-                var deleteResult = await DeleteVariableListAsync(new SharedVariableListDeleteRequest
+                var deleteResult = await DeleteVariableList(new SharedVariableListBaseRequest
                 {
-                    Id = uniqueListIds[i]
+                    SharedVariableListID = uniqueListIds[i],
+                    ExistingSharedVariableGroupId = request.Lists.First(l => l.SharedVariableListID == uniqueListIds[i]).ExistingSharedVariableGroupId
                 }).ConfigureAwait(false);
 
                 outcomes.Add(new BulkListOperationOutcome
                 {
-                    CreatedAt = createdAt,
-                    SharedVariableListId = uniqueListIds[i],
-                    Success = deleteResult.Success,
-                    ErrorMessage = deleteResult.Success
+                    SharedVariableListID = uniqueListIds[i],
+                    Success = !deleteResult.HasErrors,
+                    Error = !deleteResult.HasErrors
                         ? null
-                        : deleteResult.Error ?? string.Empty
+                        : string.Join(", ", deleteResult.Errors)
                 });
             }
 
             // The overall result holds the per-list outcomes even when some or all deletes failed;
             // only an empty or oversized id set fails the whole request.
-            return new ResponseResult<List<BulkListOperationOutcome>>(outcomes);
+            return new ResponseResult<List<BulkListOperationOutcome>>(data: outcomes);
         }
 
         private static string ValidateBulkListIds(IReadOnlyCollection<int> ids)
@@ -131,7 +127,7 @@ namespace Obdenix.HUB.BLL.Services
         {
             if (string.IsNullOrEmpty(name))
             {
-                return new ResponseResult(Resources.ResourcesHelper.GetValue(
+                return new ResponseResult(ResourcesHelper.GetValue(
                     "_General_TheNameIsRequired"));
             }
 
@@ -145,14 +141,14 @@ namespace Obdenix.HUB.BLL.Services
             if (columns == null || !columns.Any())
             {
                 return new ResponseResult(
-                    Resources.ResourcesHelper.GetValue(
+                    ResourcesHelper.GetValue(
                             "SharedVariableListControllerHandler_AtLeastOneColumnShouldBeSpecified"));
             }
 
             if (columns.Any(p => string.IsNullOrEmpty(p.Name)))
             {
                 return new ResponseResult(
-                    Resources.ResourcesHelper.GetValue(
+                    ResourcesHelper.GetValue(
                             "SharedVariableListControllerHandler_ColumnNameShouldBeDefined"));
             }
 
@@ -160,7 +156,7 @@ namespace Obdenix.HUB.BLL.Services
             if (columns.Any(p => p.Name.Equals("ID", StringComparison.OrdinalIgnoreCase)))
             {
                 return new ResponseResult(
-                    Resources.ResourcesHelper.GetValue(
+                    ResourcesHelper.GetValue(
                             "SharedVariableListControllerHandler_TheIDColumnIsReservedByVariableListsTablePleaseChooseAnotherColumnName"));
             }
 
@@ -237,13 +233,13 @@ namespace Obdenix.HUB.BLL.Services
         {
             if (string.IsNullOrWhiteSpace(columnTitle))
             {
-                return Resources.ResourcesHelper.GetValue(
+                return ResourcesHelper.GetValue(
                     "SharedVariableListControllerHandler_ColumnNameShouldBeDefined");
             }
 
             if (columnTitle.Equals("ID", StringComparison.OrdinalIgnoreCase))
             {
-                return Resources.ResourcesHelper.GetValue(
+                return ResourcesHelper.GetValue(
                     "SharedVariableListControllerHandler_TheIDColumnIsReservedByVariableListsTablePleaseChooseAnotherColumnName");
             }
 
@@ -516,17 +512,17 @@ namespace Obdenix.HUB.BLL.Services
                 else
                 {
                     return new ResponseResult(
-                        Resources.ResourcesHelper.GetValue(
+                        ResourcesHelper.GetValue(
                             "_General_TheVariableListCouldNotBeFound"));
                 }
 
-                return new ResponseResult<SharedVariableListDataResponse>(columnsAndValuesResult);
+                return new ResponseResult<SharedVariableListDataResponse>(data: columnsAndValuesResult);
             }
             catch (Exception e)
             {
                 Log.Error(e, e.Message);
                 return new ResponseResult(
-                    Resources.ResourcesHelper.GetValue(
+                    ResourcesHelper.GetValue(
                         "SharedVariableListControllerHandler_GettingSharedVariableListDataIsFailed"));
             }
         }

@@ -7,9 +7,7 @@ using Obdenix.HUB.BLL.Abstractions.Services;
 using Obdenix.HUB.BLL.DTO.Request.MqttDataExchange;
 using Obdenix.HUB.BLL.DTO.Request.SharedVariableLists;
 using Obdenix.HUB.BLL.DTO.Response.SharedVariableLists;
-using Obdenix.HUB.BLL.DTO.Response.SharedVariablesData;
 using Obdenix.HUB.BLL.SignalR.Services.List;
-using Obdenix.HUB.BLL.SignalR.SPL.List;
 using Obdenix.HUB.Common;
 using Obdenix.HUB.Common.Resources;
 using Obdenix.HUB.Data;
@@ -23,7 +21,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using Obdenix.HUB.Web.Common.DTO.SignalR.List.Notification;
 
 #endregion
 
@@ -135,7 +132,7 @@ public partial class SharedVariableListService : ISharedVariableListService
             }
 
             // 4. Return Success Result
-            return new ResponseResult<bool>(result: true);
+            return new ResponseResult<bool>(data: true);
         }
         catch (Microsoft.Data.SqlClient.SqlException ex) when (ex.Number is 2628 or 8152)
         {
@@ -242,7 +239,7 @@ public partial class SharedVariableListService : ISharedVariableListService
                         // KeyNotFoundException here and aborts the whole save.
                         SharedVariableListColumnTypeEnum varType = columns[colName.ToString()].Type;
 
-                        if (varType != SharedVariableListColumnTypeEnum.IdKey)
+                        if (varType != SharedVariableListColumnTypeEnum.Identifier)
                         {
                             SharedVariableListDataRowItemModel model = new()
                             {
@@ -290,7 +287,7 @@ public partial class SharedVariableListService : ISharedVariableListService
                 // Send item-level updates so SingleList bindings refresh without a full reload
                 await _signalrNotificationService.SendListUpdatedNotificationAsync(vList.SharedVariableListId, dataModelRows, saveParams.DeletedRowIDs);
 
-                return new ResponseResult<bool>(result: true);
+                return new ResponseResult<bool>(data: true);
             }
 
             var notFoundMessage = ResourcesHelper.GetValue("_General_TheSharedVariableListWasNotFound");

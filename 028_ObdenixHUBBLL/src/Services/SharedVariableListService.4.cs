@@ -3,10 +3,8 @@ using Obdenix.HUB.BLL.Abstractions.Services;
 using Obdenix.HUB.BLL.DTO.Request.SharedVariableLists;
 using Obdenix.HUB.BLL.DTO.Response.SharedVariableLists;
 using Obdenix.HUB.BLL.DTO.Response.SharedVariableLists.ExternalWebAPI;
-using Obdenix.HUB.BLL.DTO.Response.UserGroupVariables;
 using Obdenix.HUB.BLL.Notifications;
 using Obdenix.HUB.Common;
-using Obdenix.HUB.Common.Constants;
 using Obdenix.HUB.Common.Extensions;
 using Obdenix.HUB.Common.Resources;
 using Obdenix.HUB.Data;
@@ -43,8 +41,8 @@ namespace Obdenix.HUB.BLL.Services
 										var varValue = new SharedVariableListDataRowItemModel() { ColumnName = Convert.ToString(ColumnName), Value = Value, Type = Type };
 										await _obdenixDatabase.SharedVariableListRepository.UpdateTableCellDataAsync(vList.Name, updateParams.RowId, varValue, _session.UserID);
 										await UpdateMqttVariablesBoundToCellAsync(vList.SharedVariableListId, updateParams.RowId, varValue, mqttServer, port);
-										await this.PublishMqttListDataAsync(rowItems: new Dictionary<long, List<SharedVariableListDataRowItemModel>>() { [updateParams.RowId] = new List<SharedVariableListDataRowItemModel>(1){ varValue }  }, listName: vList.Name);
-										return new ResponseResult<bool>(error: null, errors: null, response: true);
+										await this.PublishMqttListDataAsync(rows: new Dictionary<long, List<SharedVariableListDataRowItemModel>>() { [updateParams.RowId] = new List<SharedVariableListDataRowItemModel>(1){ varValue }  }, listName: vList.Name);
+										return new ResponseResult<bool>(error: null, errors: null, data: true);
 								}
 								else
 								{
@@ -84,7 +82,7 @@ namespace Obdenix.HUB.BLL.Services
 								var saveResult = await _obdenixDatabase.SharedVariableListRepository.SaveUserSharedVariableListDataAsync(instructionSet, userGroupId: userGroupId);
 								if (ApplicationContext.CurrentProject == ProjectType.Box)
 								{
-										await this.PublishMqttListDataAsync(instructionSetResult: new(instructionSet, saveResult.insertedRecordIds));
+										await this.PublishMqttListDataAsync(instructionSet: new(instructionSet, saveResult.insertedRecordIds));
 								}
 								else
 								{
@@ -98,9 +96,9 @@ namespace Obdenix.HUB.BLL.Services
 								var userGroup = await _obdenixDatabase.UserGroupRepository.GetUserGroupAsync(userGroupId);
 								var response = new VariableListDataResponse(await _obdenixDatabase.SharedVariableListRepository.GetSharedVariableListDataAsync(userGroup.Key, dataSourceName, true, 1, new()
 								{
-										SqlScript = $"select * from {dataSourceName} where Id ={saveResult.insertedRecordIds[0].InsertedRecordId} "
+										SqlScript = $"select * from {dataSourceName} where Id ={saveResult.insertedRecordIds[0].id} "
 								}));
-								return new ResponseResult<VariableListDataResponse>(response);
+								return new ResponseResult<VariableListDataResponse>(data: response);
 						}
 						catch (Exception ex)
 						{
@@ -130,7 +128,7 @@ namespace Obdenix.HUB.BLL.Services
 								
 								if (ApplicationContext.CurrentProject == ProjectType.Box)
 								{
-										await this.PublishMqttListDataAsync(affectedLine: new List<long>(1) { rowId }, listName: listName);
+										await this.PublishMqttListDataAsync(updatedIds: new List<long>(1) { rowId }, listName: listName);
 								}
 								else
 								{
@@ -140,7 +138,7 @@ namespace Obdenix.HUB.BLL.Services
 												InsertedRecordIds = null
 										});
 								}
-								return new ResponseResult<bool>(response: true);
+								return new ResponseResult<bool>(data: true);
 						}
 						catch (Exception ex)
 						{
@@ -169,7 +167,7 @@ namespace Obdenix.HUB.BLL.Services
 								
 								if (ApplicationContext.CurrentProject == ProjectType.Box)
 								{
-										await this.PublishMqttListDataAsync(deletedLines: new[] { lineNumber }, listName: dataSourceName);
+										await this.PublishMqttListDataAsync(deletedRowIds: new[] { lineNumber }, listName: dataSourceName);
 								}
 								else
 								{
@@ -179,7 +177,7 @@ namespace Obdenix.HUB.BLL.Services
 												InsertedRecordIds = null
 										});
 								}
-								return new ResponseResult<bool>(response: true);
+								return new ResponseResult<bool>(data: true);
 						}
 						catch (Exception ex)
 						{
@@ -205,7 +203,7 @@ namespace Obdenix.HUB.BLL.Services
 										response.Add(vList);
 								}
 								
-								return new ResponseResult<List<VariableListResponse>>(response: response);
+								return new ResponseResult<List<VariableListResponse>>(data: response);
 						}
 						catch (Exception ex)
 						{

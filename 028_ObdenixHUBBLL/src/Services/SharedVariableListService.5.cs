@@ -250,7 +250,7 @@ namespace Obdenix.HUB.BLL.Services
 
                 if (userGroup == null)
                 {
-                    return new ResponseResult("User group not found.", errorStatusCode: 404);
+                    return new ResponseResult("User group not found.", statusCode: 404);
                 }
 
                 var schemaColumns = MapToSchemaColumns(request.Columns);
@@ -299,7 +299,7 @@ namespace Obdenix.HUB.BLL.Services
 
                 if (list == null)
                 {
-                    return new ResponseResult("Variable list not found.", errorStatusCode: 404);
+                    return new ResponseResult("Variable list not found.", statusCode: 404);
                 }
 
                 var userId = (await this._obdenixDatabase.UserGroupRepository.GetUserGroupAsync(userGroupKey))?
@@ -349,7 +349,7 @@ namespace Obdenix.HUB.BLL.Services
 
                 if (list == null)
                 {
-                    return new ResponseResult("Variable list not found.", errorStatusCode: 404);
+                    return new ResponseResult("Variable list not found.", statusCode: 404);
                 }
 
                 var userGroupSharedVariableList =

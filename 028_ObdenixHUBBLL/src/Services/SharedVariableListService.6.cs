@@ -14,7 +14,6 @@ using Obdenix.HUB.Common.Resources;
 using Obdenix.HUB.Data;
 using Obdenix.HUB.Data.Common.Enums;
 using Obdenix.HUB.Data.Common.Helpers;
-using Obdenix.HUB.Data.Common.Models.HubFlowOutputListModels;
 using Obdenix.HUB.Data.Common.Models.VariableListFilterOptionModels;
 using Obdenix.HUB.Data.Models;
 using Obdenix.HUB.Web.Common.DTO;

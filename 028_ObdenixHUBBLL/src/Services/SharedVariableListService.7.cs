@@ -7,8 +7,8 @@ using Obdenix.HUB.BLL.Helpers;
 using Obdenix.HUB.Common;
 using Obdenix.HUB.Data;
 using Obdenix.HUB.Data.Common;
-using Obdenix.HUB.Data.Common.Constants;
 using Obdenix.HUB.Data.Common.Enums;
+using Obdenix.HUB.Data.Common.Models;
 using Obdenix.HUB.Data.Common.Models.InstructionModels;
 using Obdenix.HUB.Data.Common.Models.VariableListFilterOptionModels;
 using Obdenix.HUB.Data.Models;
@@ -56,7 +56,7 @@ public partial class SharedVariableListService : ISharedVariableListService
         result.Columns.Add(new SharedVariableListColumnMetaDataResponse
         {
             Name = "ID",
-            DataType = SharedVariableListColumnTypeEnum.Int64.ToString(),
+            DataType = SharedVariableListColumnTypeEnum.Number.ToString(),
             IsReadOnly = true,
             Width = idColumnSettings?.Width ?? -1,
             DisplayIndex = idColumnSettings?.DisplayIndex ?? -1,
@@ -269,16 +269,16 @@ public partial class SharedVariableListService : ISharedVariableListService
         // Unknown operators fall back to Equals instead of failing.
         return oprt switch
         {
-            HubListDataFilterChangerOperators.EQ => RuleChangerDataOperators.Equals,
-            HubListDataFilterChangerOperators.LT => RuleChangerDataOperators.LowerThen,
-            HubListDataFilterChangerOperators.LE => RuleChangerDataOperators.LowerOrEqual,
-            HubListDataFilterChangerOperators.GT => RuleChangerDataOperators.GreaterThen,
-            HubListDataFilterChangerOperators.GE => RuleChangerDataOperators.GreaterOrEqual,
-            HubListDataFilterChangerOperators.NE => RuleChangerDataOperators.NotEqual,
+            HubListDataFilterChangerOperators.EQ => RuleChangerDataOperators.EqualTo,
+            HubListDataFilterChangerOperators.LT => RuleChangerDataOperators.LessThan,
+            HubListDataFilterChangerOperators.LE => RuleChangerDataOperators.LessThanOrEqualTo,
+            HubListDataFilterChangerOperators.GT => RuleChangerDataOperators.GreaterThan,
+            HubListDataFilterChangerOperators.GE => RuleChangerDataOperators.GreaterThanOrEqualTo,
+            HubListDataFilterChangerOperators.NE => RuleChangerDataOperators.NotEqualTo,
             HubListDataFilterChangerOperators.StartWith => RuleChangerDataOperators.StartsWith,
             HubListDataFilterChangerOperators.EndsWith => RuleChangerDataOperators.EndsWith,
             HubListDataFilterChangerOperators.Contains => RuleChangerDataOperators.Contains,
-            _ => RuleChangerDataOperators.Equals
+            _ => RuleChangerDataOperators.EqualTo
         };
     }
 
@@ -329,7 +329,7 @@ public partial class SharedVariableListService : ISharedVariableListService
         }
 
         // Saves even when nothing was unbound.
-        await _obdenixDatabase.SaveChangesAsync(CancellationToken.None);
+        await _obdenixDatabase.SaveChangesAsync();
     }
 
     /// <summary>
@@ -368,7 +368,7 @@ public partial class SharedVariableListService : ISharedVariableListService
                         await _obdenixDatabase.MqttVariableRepository.UnbindVariable(mqttVariable.MqttVariableId);
                         // Saves after each unbind, unlike ClearList, which saves once after its
                         // loop.
-                        await _obdenixDatabase.SaveChangesAsync(CancellationToken.None);
+                        await _obdenixDatabase.SaveChangesAsync();
                     }
                 }
                 //TABLE
@@ -380,7 +380,7 @@ public partial class SharedVariableListService : ISharedVariableListService
                         await _obdenixDatabase.MqttVariableRepository.UnbindVariable(mqttVariable.MqttVariableId);
                     }
 
-                    await _obdenixDatabase.SaveChangesAsync(CancellationToken.None);
+                    await _obdenixDatabase.SaveChangesAsync();
                 }
             }
         }
@@ -402,7 +402,7 @@ public partial class SharedVariableListService : ISharedVariableListService
             await _obdenixDatabase.MqttVariableRepository.UnbindVariable(mqttVariable.MqttVariableId);
         }
 
-        await _obdenixDatabase.SaveChangesAsync(CancellationToken.None);
+        await _obdenixDatabase.SaveChangesAsync();
     }
 
     private async Task UnbindMqttVariablesOfDeletedRows(int listId, List<long> deletedRowIds)
@@ -421,7 +421,7 @@ public partial class SharedVariableListService : ISharedVariableListService
             }
         }
 
-        await _obdenixDatabase.SaveChangesAsync(CancellationToken.None);
+        await _obdenixDatabase.SaveChangesAsync();
     }
 
     #endregion

@@ -3,25 +3,18 @@ using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.Options;
 using Newtonsoft.Json;
 using PCLCrypto;
-using Obdenix.Function.Flowbroker.Support.Function.Variables.List.Operations;
-using Obdenix.HUB.Args;
 using Obdenix.HUB.BLL.Abstractions.Services;
-using Obdenix.HUB.BLL.Args.Queries.DataSets;
-using Obdenix.HUB.BLL.Args.Queries.SharedVariableLists;
 using Obdenix.HUB.BLL.DTO.Response.SharedVariableLists;
-using Obdenix.HUB.BLL.DTO.SharedVariableLists;
-using Obdenix.HUB.BLL.Services.SharedVariableLists;
 using Obdenix.HUB.BLL.SignalR.Services.List;
 using Obdenix.HUB.Common;
 using Obdenix.HUB.Data;
 using Obdenix.HUB.Data.Common.Enums;
-using Obdenix.HUB.Data.Common.Exceptions;
 using Obdenix.HUB.Data.Common.Helpers;
 using Obdenix.HUB.Data.Common.Models;
 using Obdenix.HUB.Data.Common.Models.InstructionModels;
 using Obdenix.HUB.Data.Models;
 using Obdenix.HUB.Web.Common.DTO;
-using Obdenix.Hub.Flows.Common.Models;
+using Obdenix.HUB.Flows.Common.Models;
 using System.Data;
 
 namespace Obdenix.HUB.BLL.Services
@@ -82,7 +75,7 @@ namespace Obdenix.HUB.BLL.Services
         }
 
         /// <summary>
-        /// Adjusts the maximum allowed length of every string (<see cref="SharedVariableListColumnTypeEnum.Text"/>)
+        /// Adjusts the maximum allowed length of every string (<see cref="SharedVariableListColumnTypeEnum.String"/>)
         /// column in the import based on the largest actual value per column, rounded up to a capacity tier.
         /// </summary>
         private static void ApplyImportedStringColumnLengths(List<SharedVariableListSchemaColumnData> columns,
@@ -94,7 +87,7 @@ namespace Obdenix.HUB.BLL.Services
 
             foreach (var item in rows.Values.SelectMany(row => row))
             {
-                if (item.Type != SharedVariableListColumnTypeEnum.Text)
+                if (item.Type != SharedVariableListColumnTypeEnum.String)
                 {
                     continue;
                 }
@@ -110,7 +103,7 @@ namespace Obdenix.HUB.BLL.Services
 
             foreach (var column in columns)
             {
-                if (column.Type != SharedVariableListColumnTypeEnum.Text)
+                if (column.Type != SharedVariableListColumnTypeEnum.String)
                 {
                     continue;
                 }
@@ -226,7 +219,7 @@ namespace Obdenix.HUB.BLL.Services
                 if (listName is not null || listId.HasValue)
                 {
                     // Check if any target list is connected to something
-                    if (updatedListId != null && !await _mqttDataExchangeService.CheckConnectionAsync(MqttDataExchangeEntityType.SharedList, updatedListId.Value))
+                    if (updatedListId != null && !await _mqttDataExchangeService.CheckConnectionAsync(MqttDataExchangeEntityType.List, updatedListId.Value))
                         return;
 
                     if (listName != null)
@@ -237,7 +230,7 @@ namespace Obdenix.HUB.BLL.Services
                             return;
 
                         // List connected to something, don't break here, so the INSERT/UPDATE operations will also executed!
-                        if (updatedListId == null && !await _mqttDataExchangeService.CheckConnectionAsync(MqttDataExchangeEntityType.SharedList, list.Value))
+                        if (updatedListId == null && !await _mqttDataExchangeService.CheckConnectionAsync(MqttDataExchangeEntityType.List, list.Value))
                             return;
 
                         // From here on both id and name are resolved, which the null-forgiving
@@ -288,7 +281,7 @@ namespace Obdenix.HUB.BLL.Services
                         await _mqttDataExchangeService.PublishListChangesAsync(
                             updatedListId!.Value,
                             updatedListName!,
-                            MqttDataExchangeAction.Insert,
+                            MqttDataExchangeAction.Add,
                             addedJson);
                     }
                     if (updatedIds is { Count: > 0 })
@@ -364,7 +357,7 @@ namespace Obdenix.HUB.BLL.Services
                             {
                                 // An unconnected list returns from the whole method, so later
                                 // groups in the same batch are not published either.
-                                if (!await _mqttDataExchangeService.CheckConnectionAsync(MqttDataExchangeEntityType.SharedList, list.Value))
+                                if (!await _mqttDataExchangeService.CheckConnectionAsync(MqttDataExchangeEntityType.List, list.Value))
                                     return;
 
                                 var freshData = await _obdenixDatabase.SharedVariableListRepository
@@ -373,7 +366,7 @@ namespace Obdenix.HUB.BLL.Services
                                 await _mqttDataExchangeService.PublishListChangesAsync(
                                     list.Value,
                                     addedIdsGroup.Key,
-                                    MqttDataExchangeAction.Insert,
+                                    MqttDataExchangeAction.Add,
                                     json);
                             }
                         }
@@ -388,16 +381,16 @@ namespace Obdenix.HUB.BLL.Services
                         {
                             // As above, returning here skips all remaining list groups, not just
                             // this one.
-                            if (!await _mqttDataExchangeService.CheckConnectionAsync(MqttDataExchangeEntityType.SharedList, list.Value))
+                            if (!await _mqttDataExchangeService.CheckConnectionAsync(MqttDataExchangeEntityType.List, list.Value))
                                 return;
 
                             // DELETE messages for removed rows
-                            var deleteInstructions = listInstructionGroup.Where(x => x.Action == ObdenixHUBDataListInstructionType.DELETE).ToList();
+                            var deleteInstructions = listInstructionGroup.Where(x => x.OpCode == ObdenixHUBDataListInstructionType.Delete).ToList();
                             // Within each list, DELETE is published before INSERT/UPDATE so
                             // consumers remove rows before receiving changes for that list.
                             if (deleteInstructions.Count > 0)
                             {
-                                var deletedJson = JsonConvert.SerializeObject(deleteInstructions.Select(x => x.Index));
+                                var deletedJson = JsonConvert.SerializeObject(deleteInstructions.Select(x => x.LineNumber));
                                 await _mqttDataExchangeService.PublishListChangesAsync(
                                     list.Value,
                                     listInstructionGroup.Key,
@@ -406,11 +399,11 @@ namespace Obdenix.HUB.BLL.Services
                             }
 
                             // INSERT / UPDATE messages for new or changed rows
-                            var updatedInstructions = listInstructionGroup.Where(x => x.Action is ObdenixHUBDataListInstructionType.INSERT or ObdenixHUBDataListInstructionType.UPDATE).ToList();
+                            var updatedInstructions = listInstructionGroup.Where(x => x.OpCode is ObdenixHUBDataListInstructionType.Insert or ObdenixHUBDataListInstructionType.Update).ToList();
                             if (updatedInstructions.Count > 0)
                             {
                                 var freshData = await _obdenixDatabase.SharedVariableListRepository
-                                    .GetDataTableAsync(listInstructionGroup.Key, updatedInstructions.Select(x => (long)x.Index).ToList());
+                                    .GetDataTableAsync(listInstructionGroup.Key, updatedInstructions.Select(x => x.LineNumber).ToList());
                                 var updatedJson = JsonConvert.SerializeObject(freshData);
                                 await _mqttDataExchangeService.PublishListChangesAsync(
                                     list.Value,
@@ -420,7 +413,7 @@ namespace Obdenix.HUB.BLL.Services
                             }
 
                             // ScriptExecute status message
-                            if (listInstructionGroup.Any(x => x.Action == ObdenixHUBDataListInstructionType.EXECUTESCRIPT))
+                            if (listInstructionGroup.Any(x => x.OpCode == ObdenixHUBDataListInstructionType.EXECUTESCRIPT))
                             {
                                 await _mqttDataExchangeService.PublishListChangesAsync(
                                     list.Value,
@@ -546,9 +539,9 @@ namespace Obdenix.HUB.BLL.Services
                     // for them.
                     types.Add(column.Type switch
                     {
-                        SharedVariableListColumnTypeEnum.Text => typeof(string),
-                        SharedVariableListColumnTypeEnum.Bool => typeof(bool),
-                        SharedVariableListColumnTypeEnum.Decimal => typeof(double),
+                        SharedVariableListColumnTypeEnum.String => typeof(string),
+                        SharedVariableListColumnTypeEnum.Boolean => typeof(bool),
+                        SharedVariableListColumnTypeEnum.Number => typeof(double),
                         _ => throw new ArgumentOutOfRangeException()
                     });
                     colNames.Add(column.Name);
@@ -607,24 +600,24 @@ namespace Obdenix.HUB.BLL.Services
                     // a value that parses neither way falls through to Text.
                     if (bool.TryParse(cell, out var _))
                     {
-                        colDict.Add(normalizedColumnNames[i], SharedVariableListColumnTypeEnum.Bool);
+                        colDict.Add(normalizedColumnNames[i], SharedVariableListColumnTypeEnum.Boolean);
                         continue;
                     }
                     if (double.TryParse(cell, _pointSeparator, out var _))
                     {
-                        colDict.Add(normalizedColumnNames[i], SharedVariableListColumnTypeEnum.Decimal);
+                        colDict.Add(normalizedColumnNames[i], SharedVariableListColumnTypeEnum.Number);
                         continue;
                     }
                     // The comma-separator attempt lets values such as "1,5" become Decimal when
                     // the point-separator parse fails.
                     if (double.TryParse(cell, _commaSeparator, out var _))
                     {
-                        colDict.Add(normalizedColumnNames[i], SharedVariableListColumnTypeEnum.Decimal);
+                        colDict.Add(normalizedColumnNames[i], SharedVariableListColumnTypeEnum.Number);
                         continue;
                     }
 
                     // Duplicate normalized titles make Add throw.
-                    colDict.Add(normalizedColumnNames[i], SharedVariableListColumnTypeEnum.Text);
+                    colDict.Add(normalizedColumnNames[i], SharedVariableListColumnTypeEnum.String);
                 }
             }
             else

@@ -3,14 +3,10 @@ using System.Linq.Expressions;
 using PCLCrypto;
 using Microsoft.EntityFrameworkCore;
 using Newtonsoft.Json.Linq;
-using Obdenix.HUB.BLL.Abstractions.Configuration;
 using Obdenix.HUB.BLL.Abstractions.Services;
-using Obdenix.HUB.BLL.DTO.Instructions;
 using Obdenix.HUB.BLL.DTO.Request.SharedVariableLists;
 using Obdenix.HUB.BLL.DTO.Response.SharedVariableLists;
-using Obdenix.HUB.BLL.Factories;
 using Obdenix.HUB.BLL.Helpers;
-using Obdenix.HUB.Common.Enums;
 using Obdenix.HUB.Common.Extensions;
 using Obdenix.HUB.Data.Common.Enums;
 using Obdenix.HUB.Data.Common.Models;
@@ -235,7 +231,7 @@ public partial class SharedVariableListService : ISharedVariableListService
         {
             ColumnName = name,
             Value = new JValue(value),
-            Type = SharedVariableListColumnTypeEnum.TextColumn,
+            Type = SharedVariableListColumnTypeEnum.String,
         };
     }
 
@@ -245,7 +241,7 @@ public partial class SharedVariableListService : ISharedVariableListService
         {
             ColumnName = name,
             Value = new JValue(value),
-            Type = SharedVariableListColumnTypeEnum.NumberColumn,
+            Type = SharedVariableListColumnTypeEnum.Number,
         };
     }
 
@@ -255,7 +251,7 @@ public partial class SharedVariableListService : ISharedVariableListService
         {
             ColumnName = name,
             Value = new JValue(value),
-            Type = SharedVariableListColumnTypeEnum.NumberColumn,
+            Type = SharedVariableListColumnTypeEnum.Number,
         };
     }
 

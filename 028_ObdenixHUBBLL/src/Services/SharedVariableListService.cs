@@ -9,7 +9,6 @@ using Obdenix.HUB.Data;
 using Obdenix.HUB.Data.Common.Enums;
 using Obdenix.HUB.Data.Common.Models;
 using Obdenix.HUB.Data.Common.Models.InstructionModels;
-using Obdenix.HUB.Data.Menus;
 using Obdenix.HUB.Data.Models;
 using Obdenix.HUB.Data.Repositories;
 using Obdenix.HUB.Web.Common.DTO;
@@ -111,7 +110,7 @@ public partial class SharedVariableListService : ISharedVariableListService
                     VariableLists = variableLists,
                     MqttDataExchangeBaseTopic = baseTopicSetting?.SettingValue ?? string.Empty
                 };
-                var ruslt = new ResponseResult<DTO.Response.SharedVariableLists.GetVariableListsResponse>(response: response);
+                var ruslt = new ResponseResult<DTO.Response.SharedVariableLists.GetVariableListsResponse>(data: response);
                 return ruslt;
             }
             else
@@ -121,7 +120,7 @@ public partial class SharedVariableListService : ISharedVariableListService
                     ListGroups = new List<SharedVariableListGroupResponse>(),
                     VariableLists = new List<SharedVariableListResponse>(),
                 };
-                var ruslt = new ResponseResult<DTO.Response.SharedVariableLists.GetVariableListsResponse>(response: response);
+                var ruslt = new ResponseResult<DTO.Response.SharedVariableLists.GetVariableListsResponse>(data: response);
                 return ruslt;
             }
         }
@@ -138,13 +137,13 @@ public partial class SharedVariableListService : ISharedVariableListService
     {
         try
         {
-            if (request?.ListIds == null || request.ListIds.Count == 0)
+            if (request?.SharedVariableListIDs == null || request.SharedVariableListIDs.Count == 0)
                 return new ResponseResult<List<BulkListOperationOutcome>>(
                     error: "No lists were specified.");
 
             // The limit is checked on the raw count, so 101 ids fail even if they contain
             // duplicates.
-            if (request.ListIds.Count > MaxBulkListOperationCount)
+            if (request.SharedVariableListIDs.Count > MaxBulkListOperationCount)
                 return new ResponseResult<List<BulkListOperationOutcome>>(
                     error: $"Cannot move more than {MaxBulkListOperationCount} lists in one operation.");
 
@@ -178,26 +177,26 @@ public partial class SharedVariableListService : ISharedVariableListService
                     groupMembership.Add(g);
             }
 
-            var results = new List<BulkListOperationOutcome>(request.ListIds.Count);
+            var results = new List<BulkListOperationOutcome>(request.SharedVariableListIDs.Count);
 
             // Duplicate ids are handled once, so there can be fewer outcomes than requested ids.
             // Each list is saved on its own, so a failure on one list leaves the earlier moves
             // committed.
-            foreach (var listId in request.ListIds.Distinct())
+            foreach (var listId in request.SharedVariableListIDs.Distinct())
             {
                 // A failure on one list is recorded in its outcome instead of aborting the batch.
                 // The outer catch only covers failures before or after the loop.
                 try
                 {
                     var list = await _obdenixDatabase.SharedVariableListRepository
-                        .FindFirstAsync(x => x.SharedVariableListId == listId,
+                        .FirstOrDefaultAsync(x => x.SharedVariableListId == listId,
                             new System.Linq.Expressions.Expression<System.Func<SharedVariableList, object>>[]
                                 { x => x.UserGroupSharedVariableLists });
 
                     if (list == null)
                     {
                         results.Add(new BulkListOperationOutcome
-                            { SharedVariableListId = listId, Error = "List not found." });
+                            { SharedVariableListID = listId, Error = "List not found." });
                         continue;
                     }
 
@@ -205,7 +204,7 @@ public partial class SharedVariableListService : ISharedVariableListService
                     if (list.OwnerUserId != moveUserId)
                     {
                         results.Add(new BulkListOperationOutcome
-                            { SharedVariableListId = listId, Error = "You do not own this list." });
+                            { SharedVariableListID = listId, Error = "You do not own this list." });
                         continue;
                     }
 
@@ -223,7 +222,7 @@ public partial class SharedVariableListService : ISharedVariableListService
                             {
                                 UserGroupId = request.UserGroupId,
                                 SharedVariableListId = listId,
-                                SharedVariableListGroupId = request.SharedVariableFolderGroupId
+                                SharedVariableListGroupId = request.SharedVariableListGroupId
                             });
                         }
                         else
@@ -238,7 +237,7 @@ public partial class SharedVariableListService : ISharedVariableListService
                             {
                                 UserGroupId = request.UserGroupId,
                                 SharedVariableListId = listId,
-                                SharedVariableListGroupId = request.SharedVariableFolderGroupId
+                                SharedVariableListGroupId = request.SharedVariableListGroupId
                             });
                         }
                     }
@@ -250,22 +249,22 @@ public partial class SharedVariableListService : ISharedVariableListService
                         var userGroupSharedVariableList =
                             list.UserGroupSharedVariableLists.FirstOrDefault(o => o.UserGroupId == request.UserGroupId);
                         if (userGroupSharedVariableList != null)
-                            userGroupSharedVariableList.SharedVariableListGroupId = request.SharedVariableFolderGroupId;
+                            userGroupSharedVariableList.SharedVariableListGroupId = request.SharedVariableListGroupId;
                     }
 
                     _obdenixDatabase.SharedVariableListRepository.Update(list);
                     await _obdenixDatabase.SaveChangesAsync();
 
-                    results.Add(new BulkListOperationOutcome { SharedVariableListId = listId });
+                    results.Add(new BulkListOperationOutcome { SharedVariableListID = listId });
                 }
                 catch (Exception ex)
                 {
                     Log.Error(ex, ex.Message);
-                    results.Add(new BulkListOperationOutcome { SharedVariableListId = listId, Error = ex.Message });
+                    results.Add(new BulkListOperationOutcome { SharedVariableListID = listId, Error = ex.Message });
                 }
             }
 
-            return new ResponseResult<List<BulkListOperationOutcome>>(response: results);
+            return new ResponseResult<List<BulkListOperationOutcome>>(data: results);
         }
         catch (Exception ex)
         {
@@ -322,7 +321,7 @@ public partial class SharedVariableListService : ISharedVariableListService
                 Name = group.Name
             };
 
-            return new ResponseResult<DTO.Response.SharedVariableLists.SharedVariableListGroupResponse>(response: response);
+            return new ResponseResult<DTO.Response.SharedVariableLists.SharedVariableListGroupResponse>(data: response);
         }
         catch (Exception ex)
         {
@@ -408,7 +407,7 @@ public partial class SharedVariableListService : ISharedVariableListService
                 return new ResponseResult(Obdenix.HUB.Common.Resources.ResourcesHelper.GetValue("_General_TheVariableListCouldNotBeFound"));
             }
 
-            return new ResponseResult<bool>(response: result);
+            return new ResponseResult<bool>(data: result);
         }
         catch (Exception ex)
         {
@@ -433,7 +432,7 @@ public partial class SharedVariableListService : ISharedVariableListService
             var count = await _obdenixDatabase.SharedVariableListRepository.GetFilteredRowsCountAsync(
                 dbModel.Name, _session.UserID, request.FilterParams, request.Invert);
 
-            return new ResponseResult<int>(response: count);
+            return new ResponseResult<int>(data: count);
         }
         catch (Exception ex)
         {
@@ -493,7 +492,7 @@ public partial class SharedVariableListService : ISharedVariableListService
                 }
             }
 
-            return new ResponseResult<int>(response: deletedRowIds.Count);
+            return new ResponseResult<int>(data: deletedRowIds.Count);
         }
         catch (Exception ex)
         {
@@ -539,7 +538,7 @@ public partial class SharedVariableListService : ISharedVariableListService
                 return new ResponseResult(Obdenix.HUB.Common.Resources.ResourcesHelper.GetValue("_General_TheVariableListCouldNotBeFound"));
             }
 
-            return new ResponseResult<bool>(response: result);
+            return new ResponseResult<bool>(data: result);
         }
         catch (Exception ex)
         {

@@ -952,7 +952,7 @@ namespace Obdenix.HUB.BLL.Services
         {
             // Systemspalten werden nicht in das Schema der Kopie übernommen.
             var schemaColumns = (await obdenixDatabase.SharedVariableListRepository.GetVariableListSchemaDataAsync(
-                sourceList.SharedVariableListId)).Where(d => d.Type != SharedVariableListColumnTypeEnum.SystemColumn).ToList();
+                sourceList.SharedVariableListId)).Where(d => d.Type != SharedVariableListColumnTypeEnum.Identifier).ToList();
 
             var result = await testObdenixHubDatabase.SharedVariableListRepository.CreateNewTableAsync(
                 sourceList.Name,
@@ -1395,7 +1395,7 @@ namespace Obdenix.HUB.BLL.Services
             // columns still take part. CreateListInTestDbAsync, by contrast, drops every system
             // column from the copied schema.
             return columns
-                .Where(c => c.Type != SharedVariableListColumnTypeEnum.SystemColumn
+                .Where(c => c.Type != SharedVariableListColumnTypeEnum.Identifier
                             || !string.Equals(c.Name, "ID", StringComparison.OrdinalIgnoreCase))
                 .Select(c => (Name: c.Name.ToLowerInvariant(), Type: c.Type, StringCapacity: StringCapacityOf(c)))
                 .OrderBy(c => c.Name)
@@ -1405,7 +1405,7 @@ namespace Obdenix.HUB.BLL.Services
 
         private static int StringCapacityOf(SharedVariableListSchemaColumnData column)
         {
-            if (column.Type != SharedVariableListColumnTypeEnum.StringType)
+            if (column.Type != SharedVariableListColumnTypeEnum.String)
             {
                 return 0;
             }

@@ -345,10 +345,10 @@ namespace Obdenix.HUB.BLL.Services
                 }
 
                 await _obdenixDatabase.UserGroupRepository.SaveUserGroupAsync(
-                    userGroupId: param.UserGroupID,
+                    userGroupID: param.UserGroupID,
                     name: param.Name,
                     key: param.Key,
-                    currentUserId: _authSessionService.UserID);
+                    userId: _authSessionService.UserID);
 
                 return new ResponseResult<bool>(null, null, true);
             }
@@ -866,7 +866,7 @@ namespace Obdenix.HUB.BLL.Services
                                 continue;
                             }
 
-                            var boxUserRoleStatus = await _obdenixBoxConnection.GetBoxUserRoleAsync(new BoxConnectionInfo(box.Name, box.IPAddress, userBox.UserName, userBox.Password, encrypted: box.ConnectionEncrypted, jwtPrivateKey: box.JwtPrivateKey, isHubAuthTrusted: box.IsHubAuthTrusted, boxId: box.BoxId, webEncrypt: null, isJwtAuth: false, isWindowsAdminUser: box.IsWindowsAdminUser == true));
+                            var boxUserRoleStatus = await _obdenixBoxConnection.GetBoxUserRoleAsync(new BoxConnectionInfo(box.Name, box.IPAddress, userBox.UserName, userBox.Password, connectionEncrypted: box.ConnectionEncrypted, jwtPrivateKey: box.JwtPrivateKey, isHubAuthTrusted: box.IsHubAuthTrusted, boxId: box.BoxId, isWindowsAdminUser: box.IsWindowsAdminUser == true));
                             // Accepting the credentials isn't enough: the account must also be
                             // able to take screenshots.
                             if (!boxUserRoleStatus.Data.CanTakeScreenshot)

@@ -221,7 +221,7 @@ namespace Obdenix.HUB.BLL.Services
                     // Negotiate is passed so the Windows validator may try Negotiate
                     // authentication as well. An invalid password and an unknown account both map
                     // to InvalidCredentials, so the caller cannot tell them apart.
-                    if (!WindowsCredentialValidator.Validate(enteredUserName, password, isPrincipalContextTypeMachine, includeNegotiate: true).IsValid)
+                    if (!WindowsCredentialValidator.Validate(enteredUserName, password, isPrincipalContextTypeMachine).IsValid)
                     {
                         return new WebRuntimeUserLoginResult { Error = WebRuntimeUserLoginError.InvalidCredentials };
                     }

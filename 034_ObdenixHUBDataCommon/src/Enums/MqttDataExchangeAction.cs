@@ -8,5 +8,6 @@ public enum MqttDataExchangeAction
     Update = 0,
     Add = 1,
     Delete =2,
-    Clear =3
+    Clear =3,
+    ScriptExecute = 4
 }

@@ -10,5 +10,6 @@ public enum SharedVariableListColumnTypeEnum
     Identifier,
     String,
     Boolean,
-    Number
+    Number,
+    Unknown
 }

@@ -742,7 +742,7 @@ namespace Obdenix.HUB.Controllers
 
         var organizationId = _authSessionService.OrganizationID.GetValueOrDefault();
 
-        var boxUpdateResult = await _backgroundOperations.EnqueueAsync(operationRequest, BackgroundOperationType.ExportMonitoringData,
+        var boxUpdateResult = await _backgroundOperations.EnqueueAsync(operationRequest, BackgroundOperationType.BoxRuntimeUpdateDownload,
         _authSessionService.UserID, organizationId);
             
 

@@ -3,20 +3,14 @@ using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Routing;
 using Obdenix.HUB.BLL.Abstractions.Services;
 using Obdenix.HUB.BLL.DTO.Request.Box;
-using Obdenix.HUB.BLL.DTO.Response.Box;
 using Obdenix.HUB.BLL.Helpers;
 using Obdenix.HUB.Common;
 using Obdenix.HUB.Common.Helpers;
-using Obdenix.HUB.Common.Logger;
 using Obdenix.HUB.Common.Resources;
 using Obdenix.HUB.Data.Common.Enums;
-using Obdenix.HUB.Data.Exceptions;
 using Obdenix.HUB.Web.Common;
 using Obdenix.HUB.Web.Common.Attributes;
 using Obdenix.HUB.Web.Common.DTO;
-using Obdenix.HUB.Web.Common.Files;
-using Obdenix.HUB.Web.Common.Helpers;
-using Obdenix.HUB.Web.Common.Models;
 using System.IO.Compression;
 
 namespace Obdenix.HUB.Controllers
@@ -25,7 +19,7 @@ namespace Obdenix.HUB.Controllers
     /// Provides API methods for <see cref="Box"/>es.
     /// </summary>
     [ApiController]
-    public class BoxController : BoxBaseController
+    public partial class BoxController : BoxBaseController
     {
         /// <summary>
         /// Kept alongside the base controller's copy so this controller can call the certificate

@@ -7,20 +7,9 @@ using Obdenix.HUB.Web.Common.DTO;
 
 namespace Obdenix.HUB.Controllers
 {
-    public class BoxController : BaseApiAuthController
+    // The rest of BoxController, its services and constructor, stands in BoxController.2.cs.
+    public partial class BoxController
     {
-        #region Services
-
-        private readonly IBoxService _boxService;
-        #endregion
-
-        #region Constructor
-
-        public BoxController(IBoxService boxService, IAuthSessionService session, ISecurityService security) : base(session, security)
-        {
-            _boxService = boxService;
-        }
-        #endregion
 
         #region Methods
 

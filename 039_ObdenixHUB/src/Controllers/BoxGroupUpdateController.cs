@@ -5,12 +5,7 @@ using Obdenix.HUB.BLL.DTO.Request.Box;
 using Microsoft.AspNetCore.Mvc;
 using Obdenix.HUB.BLL.Abstractions.Services;
 using Obdenix.HUB.Common;
-using Obdenix.HUB.BLL.Abstractions.Validators;
-using Obdenix.HUB.Web.Common.Models;
-using Obdenix.HUB.Web.Common.Helpers;
-using Obdenix.HUB.Data.Entity.Models;
 using System.ComponentModel.DataAnnotations;
-using Obdenix.HUB.Common.ValidationAttributes;
 using Obdenix.HUB.Common.Resources;
 
 namespace Obdenix.HUB.Controllers

@@ -3,13 +3,9 @@ using Obdenix.HUB.Web.Common.Attributes;
 using Obdenix.HUB.Web.Common.DTO;
 using Microsoft.AspNetCore.Mvc;
 using Obdenix.HUB.BLL.Abstractions.Services;
-using Obdenix.HUB.Web.Common.Models;
 using Obdenix.HUB.BLL.DTO.Request.Box;
-using Obdenix.HUB.BLL.DTO.Response.Box;
 using Obdenix.HUB.Common;
-using Obdenix.HUB.BLL.Abstractions.Validators;
 using System.ComponentModel.DataAnnotations;
-using Obdenix.HUB.Data.Exceptions;
 
 namespace Obdenix.HUB.Controllers
 {

@@ -5,7 +5,6 @@ using Obdenix.HUB.Data.Common.Enums;
 using Obdenix.HUB.Web.Common;
 using Obdenix.HUB.Web.Common.Attributes;
 using Obdenix.HUB.Web.Common.DTO;
-using Obdenix.HUB.Web.Common.Models;
 
 namespace Obdenix.HUB.Controllers
 {

@@ -17,7 +17,7 @@ namespace Obdenix.HUB.Controllers
     /// <summary>
     /// Access needs one of the listed rights; every action in this controller inherits this check.
     /// </summary>
-    [HUBAuthorizeAttribute(accessRight: new AccessRightEnum[] { AccessRightEnum.SHARED_VARIABLE_LIST, AccessRightEnum.USER_ADMINISTRATION })]
+    [HUBAuthorizeAttribute(accessRights: new AccessRightEnum[] { AccessRightEnum.SHARED_VARIABLE_LIST, AccessRightEnum.USER_ADMINISTRATION })]
     public class SharedVariableListController : BaseApiAuthController
     {
         private readonly ISharedVariableListService _sharedVariableListService;
@@ -189,7 +189,7 @@ namespace Obdenix.HUB.Controllers
             // id, which the client uses to follow progress.
             var result = await _backgroundOperations.EnqueueAsync(
                 request,
-                BackgroundOperationType.Import,
+                BackgroundOperationType.ListImport,
                 _authSessionService.UserID,
                 _authSessionService.OrganizationID ?? default,
                 request.Name

@@ -3,7 +3,6 @@ using Obdenix.HUB.BLL.DTO.Request.AccessRight;
 using Obdenix.HUB.BLL.DTO.Request.UserManagement;
 using Obdenix.HUB.Data.Common.Enums;
 using Obdenix.HUB.Web.Common.Attributes;
-using Obdenix.HUB.Web.Common.Constants;
 using Obdenix.HUB.Web.Common.DTO;
 using Microsoft.AspNetCore.Mvc;
 
@@ -150,7 +149,7 @@ public class UserManagementController : BaseApiAuthController
     [HUBAuthorize(new[] { default(AccessRightEnum) }, true)]
     public async Task<ActionResult<ResponseResult>> deleteUserForce([FromBody] UserDeleteRequest getParam)
     {
-        ResponseResult response = await _userManagementService.DeleteUserAsync(getParam, deleteAllByBoxes: true);
+        ResponseResult response = await _userManagementService.DeleteUserAsync(getParam, ignoreAdminUserGroupValidation: true);
         return Json(response);
     }
 

@@ -4,7 +4,6 @@ using Obdenix.HUB.BLL.DTO.Request.SharedVariableLists;
 using Obdenix.HUB.Data;
 using Obdenix.HUB.Web.Common.DTO;
 using Microsoft.AspNetCore.Mvc;
-using static Obdenix.HUB.Web.Common.Constants.CustomHTTPHeaderKeys;
 
 namespace Obdenix.HUB.Controllers;
 

@@ -623,11 +623,11 @@ public class WebRuntimeProxyMiddleware
         // outage never reads as a wrong password.
         var message = result?.Error switch
         {
-            WebRuntimeUserLoginError.EmptyUserName =>
+            WebRuntimeUserLoginError.MissingCredentials =>
                 "Please enter your user name and password.",
             WebRuntimeUserLoginError.InvalidCredentials =>
                 "Invalid user name or password.",
-            WebRuntimeUserLoginError.MissingLicense =>
+            WebRuntimeUserLoginError.NotLicensed =>
                 "This account is not licensed for Obdenix LINK. " +
                 "Ask your Hub administrator to switch on its LINK user license.",
             _ =>
@@ -636,7 +636,7 @@ public class WebRuntimeProxyMiddleware
 
         // One second per wrong password slows an online guess to something hopeless without
         // making a real sign-in feel stuck.
-        if (result == null || result.Error != WebRuntimeUserLoginError.EmptyUserName)
+        if (result == null || result.Error != WebRuntimeUserLoginError.MissingCredentials)
         {
             // Tied to RequestAborted, so a client that gives up ends the wait. The resulting
             // cancellation exception then ends this request.

@@ -31,7 +31,7 @@ namespace Obdenix.HUB.Public.Api.Core.Extensions;
 /// <summary>
 ///   Class with extension methods for services container.
 /// </summary>
-public static class ServiceCollectionExtensions
+public static partial class ServiceCollectionExtensions
 {
     /// <summary>
     ///   The key under which the symmetric centralised box key encryption key is stored in the database.
@@ -261,7 +261,7 @@ public static class ServiceCollectionExtensions
                 // documented paths.
                 options.SubstituteApiVersionInUrl = true;
             })
-            .EnableApiVersionBinding();
+            .AddMvc();
     }
 
     /// <summary>

@@ -4,8 +4,6 @@ using System.Security.Claims;
 using System.Security.Cryptography;
 using Microsoft.AspNetCore.Http;
 using Microsoft.IdentityModel.Tokens;
-using Obdenix.HUB.BLL.Abstractions.Facades;
-using Obdenix.HUB.Data.Common.Entities;
 using Obdenix.HUB.Web.Common.DTO;
 
 namespace Obdenix.HUB.Public.Api.MCP.OAuth;

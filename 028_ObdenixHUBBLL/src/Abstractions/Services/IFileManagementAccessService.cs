@@ -19,7 +19,7 @@ namespace Obdenix.HUB.BLL.Abstractions.Services
         /// location is a storage path, so rights can be checked before a head exists there.
         /// </summary>
         Task<bool> CheckAccessRightsAsync(string location, FileManagementAccessEnum access);
-        Task<ResponseResult> UpdateAccessRightsAsync(long blobHeadId, List<FileManagementUserGroupAccessRight> accessRights);
+        Task<ResponseResult> UpdateAccessRightsAsync(long blobHeadId, List<DTO.Request.FileManagement.FileManagementUserGroupAccessRight> accessRights);
         Task<ResponseResult> DeleteAccessRightsAsync(long blobHeadId, int groupId);
         Task<ResponseResult> GetAccessRightsAsync(long blobHeadId);
         /// <summary>

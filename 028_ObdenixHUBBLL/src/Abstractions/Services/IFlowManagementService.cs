@@ -10,11 +10,8 @@ using Obdenix.HUB.Web.Common.DTO;
 using Microsoft.AspNetCore.SignalR;
 using Microsoft.Extensions.Logging;
 using Obdenix.HUB.BLL.DTO.Response.SharedVariableLists;
-using Obdenix.HUB.BLL.HubServers.Classes;
-using Obdenix.HUB.Flows.Common.Enums;
 using Obdenix.HUB.Data;
 using Obdenix.HUB.Data.Models;
-using Obdenix.HUB.BLL.Managers;
 
 namespace Obdenix.HUB.BLL.Abstractions.Services;
 
@@ -50,7 +47,7 @@ public interface IFlowManagementService
     /// <summary>
     /// Returns a pair of a name and a stream; the caller owns the stream and must dispose it.
     /// </summary>
-    Task<(string, Stream)> DownloadFlowProjectFileAsync(HubFlowProjectRequest param);
+    Task<(string fileName, Stream fileStream)> DownloadFlowProjectFileAsync(HubFlowProjectRequest param);
     Task<ResponseResult> RenameFlowProjectAsync(HubFlowProjectRenameRequest param);
     Task<ResponseResult> DeleteFlowProjectAsync(HubFlowProjectRequest param);
 

@@ -28,9 +28,9 @@ public interface IJwtService
     /// <param name="validUntil">defines the expiration time from when the token becomes valid, default already defines a suitable expiration time</param>
     /// <param name="signingCredentials">custom credentials to sign the token (e.g. when modifying the secret), otherwise default key stored in appsettings is used</param>
     /// <returns></returns>
-    (string token, DateTime expireDate) GenerateToken(string scopes, DateTime? validUntil = null, SigningCredentials? signingCredentials = null);
+    (string token, DateTime validUntil) GenerateToken(string scopes, DateTime? validUntil = null, SigningCredentials? signingCredentials = null);
     
-    (string token, DateTime expireDate) GenerateBoxToken(byte[] jwtPrivateKey, int userGroupId, int boxId);
+    (string token, DateTime validUntil) GenerateBoxToken(byte[] jwtPrivateKey, int userGroupId, int boxId);
  
     /// <summary>
     /// The group and box ids in the tuple are only meaningful when isValid is true.

@@ -1,29 +1,18 @@
 using System.Text.Json;
 using Newtonsoft.Json.Linq;
-using Obdenix.HUB.BLL.DTO.Request.Security;
 using Obdenix.HUB.BLL.DTO.Request.SharedVariableLists;
 using Obdenix.HUB.BLL.Extensions;
 using Obdenix.HUB.BLL.HostedServices;
-using Obdenix.HUB.BLL.HubServers.Classes;
-using Obdenix.HUB.Common.Constants;
 using Obdenix.HUB.Common.PipeCommunication;
 using Obdenix.HUB.Data.Common;
-using Obdenix.HUB.Data.Common.Constants;
 using Obdenix.HUB.Data.Common.Enums;
 using Obdenix.HUB.Data.Common.Models;
 using Obdenix.HUB.Data.Common.Models.InstructionModels;
 using Obdenix.HUB.Data.Models;
 using Obdenix.HUB.Data.Repositories;
-using Obdenix.HUB.Web.Common.Constants;
 using Obdenix.HUB.Web.Common.DTO;
-using SharedVariableData = Obdenix.HUB.Data.Common.Models.InstructionModels.ObdenixHUBDataInstruction;
-using Obdenix.HUB.BLL.DTO.Request.Licensing;
 using Obdenix.HUB.BLL.Services;
-using Obdenix.Hub.Flows.Common.Constants;
-using Obdenix.Hub.Flows.Common.Enums;
-using Obdenix.Hub.Flows.Common.Models;
-using HealthStatus = Obdenix.Hub.Flows.Common.Enums.HealthStatus;
-using Obdenix.HUB.BLL.HubServers;
+using Obdenix.HUB.Flows.Common.Models;
 
 namespace Obdenix.HUB.BLL.Abstractions.Services;
 

@@ -1,5 +1,4 @@
 using System.Security.Principal;
-using Obdenix.HUB.BLL.DTO.Request.Security;
 using Obdenix.HUB.BLL.DTO.Response.Security;
 using Obdenix.HUB.Web.Common.DTO;
 

@@ -2,7 +2,6 @@ using Obdenix.HUB.BLL.DTO.Request.Settings;
 using Obdenix.HUB.Web.Common.DTO;
 using Obdenix.HUB.Data.Models;
 using System.Threading.Tasks;
-using Obdenix.HUB.BLL.HubServers;
 
 namespace Obdenix.HUB.BLL.Abstractions.Services;
 

@@ -14,12 +14,12 @@ public class ListChangesNotificationHandler : INotificationHandler<ListChangesNo
     private readonly HubNamedPipeClient? _hubNamedPipeClient;
     
     /// <summary>
-    /// The pipe client is resolved only when running as the Hub project; in every other project it
-    /// stays null.
+    /// The pipe client to the Hub is resolved only outside the Hub project, the only place it is
+    /// registered and the notification is published.
     /// </summary>
     public ListChangesNotificationHandler(IServiceProvider serviceProvider)
     {
-        if (ApplicationContext.CurrentProject == ProjectType.Hub)
+        if (ApplicationContext.CurrentProject != ProjectType.Hub)
         {
             _hubNamedPipeClient = (HubNamedPipeClient?)serviceProvider.GetService(typeof(HubNamedPipeClient));
         }

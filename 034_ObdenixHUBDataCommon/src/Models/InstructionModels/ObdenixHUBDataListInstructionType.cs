@@ -9,6 +9,7 @@ public enum ObdenixHUBDataListInstructionType
     Remove,
     Set,
     Clear,
+    EXECUTESCRIPT,
 
     // The names the HUB's list code uses for the same four operations: a new row, a row removed
     // by its ID, a row (or cell) set by its ID, the list cleared.

@@ -40,10 +40,10 @@ public class BaseBoxAuthApiJwtController : BaseApiController
                 string token = authHeader.Substring("Bearer ".Length);
 
                 var tokenValidationResult = await _jwtService.ValidateBoxJwtToken(token);
-                if (tokenValidationResult.IsValid)
+                if (tokenValidationResult.isValid)
                 {
-                    UserGroupId = tokenValidationResult.UserGroupId;
-                    BoxId = tokenValidationResult.BoxId;
+                    UserGroupId = tokenValidationResult.userGroupId;
+                    BoxId = tokenValidationResult.boxId;
                     IsAuthenticated = true;
                     await base.OnActionExecutionAsync(context, next);
                     return;

@@ -1,4 +1,3 @@
-using Obdenix.HUB.Data.Common.Extensions;
 using System.Security.Cryptography;
 
 namespace Obdenix.HUB.BLL.DTO.Request.ApiKey;

@@ -111,6 +111,17 @@ public class MoveListToGroupRequest
 	public int? SharedVariableListGroupId { get; set; }
 	public int UserGroupId { get; set; }
 
+	/// <summary>
+	/// FolderOnly moves the lists to the target folder; ChangeFolderAndGroup also moves them to the
+	/// target user group.
+	/// </summary>
+	public MoveMode Mode { get; set; }
+}
+
+public enum MoveMode
+{
+	FolderOnly,
+	ChangeFolderAndGroup
 }
 public class OptimizeColumnLengthRequest
 {

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using Obdenix.HUB.Common;
-using Obdenix.HUB.Data.BlobStorageEntities;
-using Obdenix.HUB.Data.DAO.Enums;
 
 namespace Obdenix.HUB.BLL.DTO.Request.WebRuntime;
 

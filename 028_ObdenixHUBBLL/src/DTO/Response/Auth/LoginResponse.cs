@@ -1,6 +1,5 @@
 using Obdenix.HUB.BLL.DTO.Response.BoxTrustRequest;
 using Obdenix.HUB.BLL.DTO.Response.UserGroups;
-using Obdenix.HUB.Data.DAO;
 
 namespace Obdenix.HUB.BLL.DTO.Response.Auth;
 

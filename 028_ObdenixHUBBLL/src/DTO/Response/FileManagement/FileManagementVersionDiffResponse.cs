@@ -1,4 +1,3 @@
-using Obdenix.HUB.FilemanagerUserSpace;
 
 namespace Obdenix.HUB.BLL.DTO.Response.FileManagement;
 

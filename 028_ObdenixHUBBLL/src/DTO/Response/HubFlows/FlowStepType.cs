@@ -11,5 +11,6 @@ namespace Obdenix.HUB.BLL.DTO.Response.HubFlows
         Trigger,
         Loading,
         Output,
+        ExecuteFunction,
     }
 }

@@ -1,4 +1,4 @@
-using Obdenix.Hub.Flows.Common.Models;
+using Obdenix.HUB.Flows.Common.Models;
 
 namespace Obdenix.HUB.BLL.DTO.Response.HubFlows;
 

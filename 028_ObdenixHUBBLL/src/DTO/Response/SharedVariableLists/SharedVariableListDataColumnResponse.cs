@@ -40,13 +40,13 @@ namespace Obdenix.HUB.BLL.DTO.Response.SharedVariableLists
                 // Only Int64, bool, string and Double are mapped. Any other column type, such as
                 // Int32 or DateTime, keeps the enum's default value for Type.
                 if (column.DataType == typeof(Int64))
-                    this.Type = SharedVariableListColumnTypeEnum.Int64;
+                    this.Type = SharedVariableListColumnTypeEnum.Number;
                 else if (column.DataType == typeof(bool))
                     this.Type = SharedVariableListColumnTypeEnum.Boolean;
                 else if (column.DataType == typeof(string))
                     this.Type = SharedVariableListColumnTypeEnum.String;
                 else if (column.DataType == typeof(Double))
-                    this.Type = SharedVariableListColumnTypeEnum.Double;
+                    this.Type = SharedVariableListColumnTypeEnum.Number;
             }
         }
 

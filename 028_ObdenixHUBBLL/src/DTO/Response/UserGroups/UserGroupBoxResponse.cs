@@ -1,4 +1,3 @@
-using Obdenix.HUB.BLL.DTO.Request.UserGroups;
 using Obdenix.HUB.Data.Models;
 
 namespace Obdenix.HUB.BLL.DTO.Response.UserGroups;
@@ -54,20 +53,20 @@ public class UserGroupBoxResponse
         if (IsHubAuthTrusted && dbModel.BoxPermission != null)
         {
             BoxPermissionId = dbModel.BoxPermission.BoxPermissionId;
-            // Names come from nameof on BoxPermissionDTO, so renaming a DTO property changes the
+            // Names come from nameof on BoxPermission, so renaming a property changes the
             // key the front end sees.
             Permissions = new List<BoxPermissionItem>
             {
-                new BoxPermissionItem() { Name = nameof(BoxPermissionDTO.ManageUsers), IsSelected = dbModel.BoxPermission.ManageUsers },
-                new BoxPermissionItem() { Name = nameof(BoxPermissionDTO.ManageLogs), IsSelected = dbModel.BoxPermission.ManageLogs },
-                new BoxPermissionItem() { Name = nameof(BoxPermissionDTO.ManageApplications), IsSelected = dbModel.BoxPermission.ManageApplications },
-                new BoxPermissionItem() { Name = nameof(BoxPermissionDTO.ReadData), IsSelected = dbModel.BoxPermission.ReadData },
-                new BoxPermissionItem() { Name = nameof(BoxPermissionDTO.WriteData), IsSelected = dbModel.BoxPermission.WriteData },
-                new BoxPermissionItem() { Name = nameof(BoxPermissionDTO.SetProperties), IsSelected = dbModel.BoxPermission.SetProperties },
-                new BoxPermissionItem() { Name = nameof(BoxPermissionDTO.SetResources), IsSelected = dbModel.BoxPermission.SetResources },
-                new BoxPermissionItem() { Name = nameof(BoxPermissionDTO.TakeScreenshot), IsSelected = dbModel.BoxPermission.TakeScreenshot },
-                new BoxPermissionItem() { Name = nameof(BoxPermissionDTO.SystemSettings), IsSelected = dbModel.BoxPermission.SystemSettings },
-                new BoxPermissionItem() { Name = nameof(BoxPermissionDTO.AllowCloudCommunication), IsSelected = dbModel.BoxPermission.AllowCloudCommunication }
+                new BoxPermissionItem() { Name = nameof(Obdenix.HUB.Data.Models.BoxPermission.ManageUsers), IsSelected = dbModel.BoxPermission.ManageUsers },
+                new BoxPermissionItem() { Name = nameof(Obdenix.HUB.Data.Models.BoxPermission.ManageLogs), IsSelected = dbModel.BoxPermission.ManageLogs },
+                new BoxPermissionItem() { Name = nameof(Obdenix.HUB.Data.Models.BoxPermission.ManageApplications), IsSelected = dbModel.BoxPermission.ManageApplications },
+                new BoxPermissionItem() { Name = nameof(Obdenix.HUB.Data.Models.BoxPermission.ReadData), IsSelected = dbModel.BoxPermission.ReadData },
+                new BoxPermissionItem() { Name = nameof(Obdenix.HUB.Data.Models.BoxPermission.WriteData), IsSelected = dbModel.BoxPermission.WriteData },
+                new BoxPermissionItem() { Name = nameof(Obdenix.HUB.Data.Models.BoxPermission.SetProperties), IsSelected = dbModel.BoxPermission.SetProperties },
+                new BoxPermissionItem() { Name = nameof(Obdenix.HUB.Data.Models.BoxPermission.SetResources), IsSelected = dbModel.BoxPermission.SetResources },
+                new BoxPermissionItem() { Name = nameof(Obdenix.HUB.Data.Models.BoxPermission.TakeScreenshot), IsSelected = dbModel.BoxPermission.TakeScreenshot },
+                new BoxPermissionItem() { Name = nameof(Obdenix.HUB.Data.Models.BoxPermission.SystemSettings), IsSelected = dbModel.BoxPermission.SystemSettings },
+                new BoxPermissionItem() { Name = nameof(Obdenix.HUB.Data.Models.BoxPermission.AllowCloudCommunication), IsSelected = dbModel.BoxPermission.AllowCloudCommunication }
             };
         }
     }

@@ -1,3 +1,4 @@
+using Obdenix.HUB.Data.Common.Enums;
 using Obdenix.HUB.BLL.DTO.Response.ApiKey;
 using Obdenix.HUB.BLL.DTO.Response.HubFlows;
 using Obdenix.HUB.BLL.DTO.Response.SharedConnections;
@@ -78,7 +79,7 @@ public class UserGroupResponse
 
         AccessRights = dbModel.UserGroupAccessRights.Select(p => p.AccessRightId).ToList();
         // Admin flag is derived from the same access rights, so the two can't disagree.
-        IsAdminUserGroup = dbModel.UserGroupAccessRights.Any(p => p.AccessRightId == (int)AccessRights_Enum.Administration);
+        IsAdminUserGroup = dbModel.UserGroupAccessRights.Any(p => p.AccessRightId == (int)AccessRightEnum.Admin);
     }
 }
 

@@ -1,4 +1,3 @@
-using Obdenix.HUB.Web.Common.Helper;
 
 namespace Obdenix.HUB.BLL.DTO.Response.WebRuntime;
 

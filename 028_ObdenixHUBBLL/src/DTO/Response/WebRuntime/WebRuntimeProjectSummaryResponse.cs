@@ -1,5 +1,4 @@
 using Obdenix.HUB.Data.Models;
-using Obdenix.HUB.Web.Common.Helper;
 
 namespace Obdenix.HUB.BLL.DTO.Response.WebRuntime;
 

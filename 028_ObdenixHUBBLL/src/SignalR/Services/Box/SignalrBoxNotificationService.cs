@@ -35,12 +35,12 @@ internal class SignalrBoxNotificationService : SignalrNotificationServiceBase, I
             };
 
             // Routing rules:
-            // - UpdateBoxesPulledByBrowser → its own entity group.
-            // - Sensitive ops → BoxActivity entity.
+            // - PullBoxes → the box group, like every pull request.
+            // - Sensitive ops → the privileged box group.
             // - Everything else → Box entity.
-            var entityType = action == BoxActionEnum.UpdateBoxesPulledByBrowser
-                ? SignalrEntityEnum.BoxesPulledByBrowser
-                : (IsSensitiveBoxAction(action) ? SignalrEntityEnum.BoxActivity : SignalrEntityEnum.Box);
+            var entityType = action == BoxActionEnum.PullBoxes
+                ? SignalrEntityEnum.Box
+                : (IsSensitiveBoxAction(action) ? SignalrEntityEnum.BoxPrivileged : SignalrEntityEnum.Box);
 
             // SendOnly: deliver to one connection only, bypassing the group fan-out.
             await SendBoxUpdateNotificationToGroupAsync(notificationPayload, boxId, entityType, sendOnlyToConnectionId, cancellationToken).ConfigureAwait(false);
@@ -93,9 +93,9 @@ internal class SignalrBoxNotificationService : SignalrNotificationServiceBase, I
         // targets a single client.
         if (sendOnlyToConnectionId == null)
         {
-            return SendNotificationToGroupAsync(entity, boxId, payload, HubMethods.BoxUpdated, cancellationToken);
+            return SendNotificationToGroupAsync(entity, boxId, payload, Obdenix.HUB.BLL.SignalR.Core.Constants.ClientMethodNameBoxUpdated, cancellationToken);
         }
 
-        return SendNotificationToClientAsync(payload, HubMethods.BoxUpdated, sendOnlyToConnectionId, cancellationToken);
+        return SendNotificationToClientAsync(payload, Obdenix.HUB.BLL.SignalR.Core.Constants.ClientMethodNameBoxUpdated, sendOnlyToConnectionId, cancellationToken);
     }
 }

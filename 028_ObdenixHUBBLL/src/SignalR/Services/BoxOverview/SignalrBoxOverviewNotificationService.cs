@@ -53,7 +53,7 @@ internal class SignalrBoxOverviewNotificationService : SignalrNotificationServic
                 boxId = boxId,
                 boxGroupId = boxGroupId,
                 boxGroupName = boxGroupName,
-                action = BoxOverviewActionEnum.BoxGroupUpdate.ToString()
+                action = BoxOverviewActionEnum.BoxGroupChange.ToString()
             };
 
             await SendBoxesOverviewUpdateNotificationToGroupAsync(notificationPayload, userGroupId).ConfigureAwait(false);
@@ -75,7 +75,7 @@ internal class SignalrBoxOverviewNotificationService : SignalrNotificationServic
             {
                 boxGroupId = boxGroupId,
                 boxGroupName = boxGroupName,
-                action = BoxOverviewActionEnum.BoxGroupNameUpdate.ToString()
+                action = BoxOverviewActionEnum.BoxGroupNameChange.ToString()
             };
 
             await SendBoxesOverviewUpdateNotificationToGroupAsync(notificationPayload, userGroupId).ConfigureAwait(false);
@@ -148,7 +148,7 @@ internal class SignalrBoxOverviewNotificationService : SignalrNotificationServic
             };
 
             // Send notification to each group
-            await SendNotificationToGroupsAsync(boxesOverviewGroups, notificationPayload, HubMethods.BoxOverviewUpdated).ConfigureAwait(false);
+            await SendNotificationToGroupsAsync(boxesOverviewGroups, notificationPayload, Obdenix.HUB.BLL.SignalR.Core.Constants.ClientMethodNameBoxOverviewUpdated).ConfigureAwait(false);
         }
         catch (Exception ex)
         {
@@ -163,6 +163,6 @@ internal class SignalrBoxOverviewNotificationService : SignalrNotificationServic
     /// <param name="userGroupId">The user group ID of the updated box.</param>
     private Task SendBoxesOverviewUpdateNotificationToGroupAsync(object payload, int userGroupId)
     {
-        return SendNotificationToGroupAsync(SignalrEntityEnum.BoxesOverview, userGroupId, payload, HubMethods.BoxOverviewUpdated);
+        return SendNotificationToGroupAsync(SignalrEntityEnum.BoxesOverview, userGroupId, payload, Obdenix.HUB.BLL.SignalR.Core.Constants.ClientMethodNameBoxOverviewUpdated);
     }
 }

@@ -27,7 +27,7 @@ internal class SignalrFlowProjectsNotificationService : SignalrNotificationServi
         try
         {
             // Send notification to the specific user group
-            await SendNotificationToGroupAsync(SignalrEntityEnum.FlowProjects, userGroupId, projectData, HubMethods.FlowProjectsUpdated).ConfigureAwait(false);
+            await SendNotificationToGroupAsync(SignalrEntityEnum.FlowProjects, userGroupId, projectData, Obdenix.HUB.BLL.SignalR.Core.Constants.ClientMethodNameFlowProjectsUpdated).ConfigureAwait(false);
         }
         catch (Exception ex)
         {
@@ -52,7 +52,7 @@ internal class SignalrFlowProjectsNotificationService : SignalrNotificationServi
                 return;
             }
 
-            await SendNotificationToGroupAsync(SignalrEntityEnum.FlowProjects, userGroupId, stepState, HubMethods.FlowStepStateUpdated).ConfigureAwait(false);
+            await SendNotificationToGroupAsync(SignalrEntityEnum.FlowProjects, userGroupId, stepState, Obdenix.HUB.BLL.SignalR.Core.Constants.ClientMethodNameFlowStepStateUpdated).ConfigureAwait(false);
         }
         catch (Exception ex)
         {
@@ -75,7 +75,7 @@ internal class SignalrFlowProjectsNotificationService : SignalrNotificationServi
                 return;
             }
 
-            await SendNotificationToGroupAsync(SignalrEntityEnum.FlowProjects, userGroupId, logUpdate, HubMethods.FlowLogUpdated).ConfigureAwait(false);
+            await SendNotificationToGroupAsync(SignalrEntityEnum.FlowProjects, userGroupId, logUpdate, Obdenix.HUB.BLL.SignalR.Core.Constants.ClientMethodNameFlowLogUpdated).ConfigureAwait(false);
         }
         catch (Exception ex)
         {

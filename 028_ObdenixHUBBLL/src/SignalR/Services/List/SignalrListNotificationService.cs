@@ -80,7 +80,7 @@ internal class SignalrListNotificationService : SignalrNotificationServiceBase, 
             {
                 if(listData.TryGetValue(instruction.DataSourceName, out int listId))
                 {
-                    if (instruction.OpCode == ObdenixHUBDataListInstructionType.Change)
+                    if (instruction.OpCode == ObdenixHUBDataListInstructionType.Set)
                     {
                         var updatedData = new Dictionary<long, List<object>>();
                         // A Change with null Data sends nothing, so an empty row update is never
@@ -135,7 +135,7 @@ internal class SignalrListNotificationService : SignalrNotificationServiceBase, 
                 action = ActionEnum.Clear.ToString(),
                 data = true
             };
-            await SendNotificationToGroupAsync(SignalrEntityEnum.List, sharedVariableListId, notificationPayload, HubMethods.ListUpdated);
+            await SendNotificationToGroupAsync(SignalrEntityEnum.List, sharedVariableListId, notificationPayload, Obdenix.HUB.BLL.SignalR.Core.Constants.ClientMethodNameListUpdated);
         }
         catch (Exception ex)
         {
@@ -158,7 +158,7 @@ internal class SignalrListNotificationService : SignalrNotificationServiceBase, 
                 action = ActionEnum.StructureChanged.ToString(),
                 data = true
             };
-            await SendNotificationToGroupAsync(SignalrEntityEnum.List, sharedVariableListId, notificationPayload, HubMethods.ListUpdated);
+            await SendNotificationToGroupAsync(SignalrEntityEnum.List, sharedVariableListId, notificationPayload, Obdenix.HUB.BLL.SignalR.Core.Constants.ClientMethodNameListUpdated);
         }
         catch (Exception ex)
         {
@@ -179,7 +179,7 @@ internal class SignalrListNotificationService : SignalrNotificationServiceBase, 
             action = ActionEnum.Add.ToString(),
             data = true
         };
-        return SendNotificationToGroupAsync(SignalrEntityEnum.List, sharedVariableListId, notificationPayload, HubMethods.ListUpdated);
+        return SendNotificationToGroupAsync(SignalrEntityEnum.List, sharedVariableListId, notificationPayload, Obdenix.HUB.BLL.SignalR.Core.Constants.ClientMethodNameListUpdated);
     }
 
     /// <summary>
@@ -195,7 +195,7 @@ internal class SignalrListNotificationService : SignalrNotificationServiceBase, 
             action = ActionEnum.Update.ToString(),
             data = data
         };
-        return SendNotificationToGroupAsync(SignalrEntityEnum.List, sharedVariableListId, notificationPayload, HubMethods.ListUpdated);
+        return SendNotificationToGroupAsync(SignalrEntityEnum.List, sharedVariableListId, notificationPayload, Obdenix.HUB.BLL.SignalR.Core.Constants.ClientMethodNameListUpdated);
     }
 
     /// <summary>
@@ -211,6 +211,6 @@ internal class SignalrListNotificationService : SignalrNotificationServiceBase, 
             action = ActionEnum.Delete.ToString(),
             data = deletedRowIds
         };
-        return SendNotificationToGroupAsync(SignalrEntityEnum.List, sharedVariableListId, notificationPayload, HubMethods.ListUpdated);
+        return SendNotificationToGroupAsync(SignalrEntityEnum.List, sharedVariableListId, notificationPayload, Obdenix.HUB.BLL.SignalR.Core.Constants.ClientMethodNameListUpdated);
     }
 }

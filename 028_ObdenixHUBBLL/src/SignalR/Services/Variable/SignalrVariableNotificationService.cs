@@ -30,7 +30,7 @@ internal class SignalrVariableNotificationService : SignalrNotificationServiceBa
             var variable = new
             {
                 variableId = variableId,
-                action = VariableActionEnum.VariableUpdated.ToString(),
+                action = VariableActionEnum.ValueUpdate.ToString(),
                 value = new { value, dateTime }
             };
 
@@ -50,7 +50,7 @@ internal class SignalrVariableNotificationService : SignalrNotificationServiceBa
             var variable = new
             {
                 variableId = variableId,
-                action = VariableActionEnum.VariableDeleted.ToString(),
+                action = VariableActionEnum.Delete.ToString(),
                 value = true,
             };
 
@@ -73,7 +73,7 @@ internal class SignalrVariableNotificationService : SignalrNotificationServiceBa
             var notificationObj = new
             {
                 variableId = variable.MqttVariableId,
-                action = VariableActionEnum.VariableAdded.ToString(),
+                action = VariableActionEnum.Add.ToString(),
                 value = variable
             };
 
@@ -86,7 +86,7 @@ internal class SignalrVariableNotificationService : SignalrNotificationServiceBa
     }
     
     /// <summary>
-    /// Same message shape as an add, but with the AttributesUpdated action.
+    /// Same message shape as an add, but with the Update action.
     /// </summary>
     public async Task SendVariableUpdateNotificationAsync(MqttVariableResponse variable)
     {
@@ -95,7 +95,7 @@ internal class SignalrVariableNotificationService : SignalrNotificationServiceBa
             var notificationObj = new
             {
                 variableId = variable.MqttVariableId,
-                action = VariableActionEnum.AttributesUpdated.ToString(),
+                action = VariableActionEnum.Update.ToString(),
                 value = variable
             };
 

@@ -1,0 +1,45 @@
+namespace Obdenix.HUB.Flows.Common.Models;
+
+/// <summary>
+/// One executed step (or the trigger) of a flow's last run; Error holds the step's failure, if any.
+/// </summary>
+public class FlowStepExecutionModel
+{
+    public int Index { get; set; }
+
+    public bool IsTrigger { get; set; }
+
+    public Exception Error { get; set; }
+}
+
+/// <summary>
+/// The executed steps of a flow's last run, as the runtime service reports them to the hub.
+/// </summary>
+public class FlowStepExecutionModelCollection : List<FlowStepExecutionModel>
+{
+    public void TriggerExecuted(int index)
+    {
+        Add(new FlowStepExecutionModel { Index = index, IsTrigger = true });
+    }
+
+    /// <summary>
+    /// Records the step; returns true when the step was not recorded before or its error changed.
+    /// </summary>
+    public bool StepExecuted(int index, Exception error = null)
+    {
+        var execution = this.FirstOrDefault(e => !e.IsTrigger && e.Index == index);
+        if (execution == null)
+        {
+            Add(new FlowStepExecutionModel { Index = index, Error = error });
+            return true;
+        }
+
+        if (execution.Error?.Message == error?.Message)
+        {
+            return false;
+        }
+
+        execution.Error = error;
+        return true;
+    }
+}

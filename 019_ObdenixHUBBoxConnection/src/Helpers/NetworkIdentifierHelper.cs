@@ -1,0 +1,33 @@
+using System.Net;
+using System.Net.Sockets;
+using System.Text.RegularExpressions;
+
+namespace Obdenix.HUB.BoxConnection.Helpers;
+
+/// <summary>
+/// Tells IP addresses and host names apart.
+/// </summary>
+public static class NetworkIdentifierHelper
+{
+    // RFC 1123: labels of 1 to 63 letters, digits and hyphens, not starting or ending with a
+    // hyphen, at most 253 characters in all.
+    private static readonly Regex HostnameRegex = new(@"^(?=.{1,253}$)([A-Za-z0-9]([A-Za-z0-9-]{0,61}[A-Za-z0-9])?)(\.[A-Za-z0-9]([A-Za-z0-9-]{0,61}[A-Za-z0-9])?)*\.?$", RegexOptions.Compiled);
+
+    public static NetworkIdentifierType GetIdentifierType(string text)
+    {
+        if (string.IsNullOrWhiteSpace(text))
+        {
+            return NetworkIdentifierType.Unknown;
+        }
+        if (IPAddress.TryParse(text, out var address))
+        {
+            return address.AddressFamily == AddressFamily.InterNetworkV6 ? NetworkIdentifierType.IPv6 : NetworkIdentifierType.IPv4;
+        }
+        return HostnameRegex.IsMatch(text) && !text.All(c => char.IsDigit(c) || c == '.') ? NetworkIdentifierType.Dns : NetworkIdentifierType.Unknown;
+    }
+
+    /// <summary>True for a host name; IP addresses, also those written in dotted digits only, are none.</summary>
+    public static bool IsValidHostname(string text) => GetIdentifierType(text) == NetworkIdentifierType.Dns;
+
+    public static bool IsIPv6(string text) => GetIdentifierType(text) == NetworkIdentifierType.IPv6;
+}

@@ -1,0 +1,189 @@
+using System.Diagnostics;
+using System.IO.Pipes;
+using System.Net.Http.Json;
+using Serilog;
+
+namespace Obdenix.HUB.Flows.Helpers;
+
+/// <summary>
+/// Starts and stops the web runtime processes (Obdenix.Runtime.Web) the hub hosts. Each listens on
+/// its own named pipe, and the hub speaks HTTP to it over that pipe.
+/// </summary>
+public static class WebRuntimeManagementHelper
+{
+    private static readonly TimeSpan StartTimeout = TimeSpan.FromSeconds(30);
+    private static readonly TimeSpan StopTimeout = TimeSpan.FromSeconds(10);
+
+    public static string WebRuntimeExecutablePath => Path.Combine(AppContext.BaseDirectory, "ObdenixRuntimeWeb", "Obdenix.Runtime.Web",
+        OperatingSystem.IsWindows() ? "Obdenix.Runtime.Web.exe" : "Obdenix.Runtime.Web");
+
+    /// <summary>An HTTP client whose every connection is a new connection to the runtime's pipe.</summary>
+    public static HttpMessageInvoker CreatePipeInvoker(string pipeName)
+    {
+        var handler = new SocketsHttpHandler
+        {
+            UseProxy = false,
+            AllowAutoRedirect = false,
+            UseCookies = false,
+            ConnectCallback = async (_, cancellationToken) =>
+            {
+                var pipe = new NamedPipeClientStream(".", pipeName, PipeDirection.InOut, PipeOptions.Asynchronous);
+                try
+                {
+                    await pipe.ConnectAsync(cancellationToken).ConfigureAwait(false);
+                    return pipe;
+                }
+                catch
+                {
+                    await pipe.DisposeAsync().ConfigureAwait(false);
+                    throw;
+                }
+            }
+        };
+        return new HttpMessageInvoker(handler);
+    }
+
+    /// <summary>The names of the named pipes that exist on this machine.</summary>
+    public static HashSet<string> GetExistingPipeNames()
+    {
+        try
+        {
+            if (OperatingSystem.IsWindows())
+            {
+                return Directory.GetFiles(@"\\.\pipe\").Select(Path.GetFileName).ToHashSet(StringComparer.OrdinalIgnoreCase);
+            }
+            // Elsewhere .NET pipes are Unix domain sockets named CoreFxPipe_{name} in the temp folder.
+            return Directory.GetFiles(Path.GetTempPath(), "CoreFxPipe_*").Select(p => Path.GetFileName(p)["CoreFxPipe_".Length..]).ToHashSet(StringComparer.Ordinal);
+        }
+        catch (Exception ex) when (ex is IOException or UnauthorizedAccessException)
+        {
+            Log.Warning(ex, "Could not list the named pipes.");
+            return new HashSet<string>();
+        }
+    }
+
+    /// <summary>
+    /// Starts the web runtime of one instance in the instance's folder, where its project.pbmx
+    /// lies, and waits until it listens on its pipe.
+    /// </summary>
+    public static async Task<Process> StartWebRuntimeProcessAsync(string instanceId, string runtimesFolder, string pipeName, string boardId)
+    {
+        var instanceFolder = Path.Combine(runtimesFolder, instanceId);
+        var startInfo = new ProcessStartInfo
+        {
+            FileName = WebRuntimeExecutablePath,
+            WorkingDirectory = instanceFolder,
+            UseShellExecute = false,
+            CreateNoWindow = true
+        };
+        startInfo.ArgumentList.Add("--listen-pipe");
+        startInfo.ArgumentList.Add(pipeName);
+        startInfo.ArgumentList.Add("--headless");
+        startInfo.ArgumentList.Add("--context");
+        startInfo.ArgumentList.Add("Hub");
+        startInfo.ArgumentList.Add("-Log");
+        startInfo.ArgumentList.Add(Path.Combine(instanceFolder, "runtime.log"));
+
+        var process = Process.Start(startInfo) ?? throw new InvalidOperationException($"Could not start the web runtime for board {boardId}.");
+        await File.WriteAllTextAsync(PidFile(pipeName), process.Id.ToString()).ConfigureAwait(false);
+
+        var deadline = DateTime.UtcNow + StartTimeout;
+        while (DateTime.UtcNow < deadline)
+        {
+            if (process.HasExited)
+            {
+                throw new InvalidOperationException($"The web runtime of instance {instanceId} ended with code {process.ExitCode} while starting.");
+            }
+            await using var pipe = new NamedPipeClientStream(".", pipeName, PipeDirection.InOut, PipeOptions.Asynchronous);
+            try
+            {
+                await pipe.ConnectAsync(500).ConfigureAwait(false);
+                return process;
+            }
+            catch (Exception ex) when (ex is TimeoutException or IOException)
+            {
+                await Task.Delay(250).ConfigureAwait(false);
+            }
+        }
+
+        process.Kill(true);
+        process.Dispose();
+        throw new TimeoutException($"The web runtime of instance {instanceId} did not listen on its pipe within {StartTimeout.TotalSeconds:0} seconds.");
+    }
+
+    /// <summary>Sends the stored variable values to the board's data endpoint of the running runtime.</summary>
+    public static async Task SetRuntimeVariablesAsync(string pipeName, string boardId, IDictionary<string, string> variables)
+    {
+        using var invoker = CreatePipeInvoker(pipeName);
+        using var request = new HttpRequestMessage(HttpMethod.Post, $"http://localhost/api/boards/{boardId}/data")
+        {
+            Content = JsonContent.Create(variables)
+        };
+        using var response = await invoker.SendAsync(request, CancellationToken.None).ConfigureAwait(false);
+        if (!response.IsSuccessStatusCode)
+        {
+            Log.Warning("The web runtime on pipe {PipeName} refused the stored variables: {StatusCode}", pipeName, (int)response.StatusCode);
+        }
+    }
+
+    /// <summary>Ends a web runtime process, waiting for it a little before it is killed.</summary>
+    public static async Task StopRuntimeProcessAsync(int? pid)
+    {
+        if (pid == null)
+        {
+            return;
+        }
+        Process process;
+        try
+        {
+            process = Process.GetProcessById(pid.Value);
+        }
+        catch (ArgumentException)
+        {
+            return;
+        }
+        using (process)
+        {
+            try
+            {
+                process.CloseMainWindow();
+                using var wait = new CancellationTokenSource(StopTimeout);
+                await process.WaitForExitAsync(wait.Token).ConfigureAwait(false);
+            }
+            catch (Exception ex) when (ex is OperationCanceledException or InvalidOperationException)
+            {
+                if (!process.HasExited)
+                {
+                    process.Kill(true);
+                }
+            }
+        }
+    }
+
+    /// <summary>
+    /// Kills the web runtime an earlier hub run left listening on this pipe, found by the process id
+    /// that run wrote when it started it.
+    /// </summary>
+    public static void TryKillOrphanedRuntime(string pipeName)
+    {
+        try
+        {
+            if (!File.Exists(PidFile(pipeName)) || !int.TryParse(File.ReadAllText(PidFile(pipeName)), out var pid))
+            {
+                return;
+            }
+            using var process = Process.GetProcessById(pid);
+            if (process.ProcessName.StartsWith("Obdenix.Runtime.Web", StringComparison.OrdinalIgnoreCase))
+            {
+                process.Kill(true);
+                Log.Information("Killed the orphaned web runtime {Pid} on pipe {PipeName}", pid, pipeName);
+            }
+        }
+        catch (Exception ex) when (ex is ArgumentException or InvalidOperationException or IOException or System.ComponentModel.Win32Exception)
+        {
+            Log.Verbose(ex, "No orphaned web runtime on pipe {PipeName}", pipeName);
+        }
+    }
+
+    private static string PidFile(string pipeName) => Path.Combine(Path.GetTempPath(), pipeName + ".pid");
+}

@@ -11,6 +11,7 @@ using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
 using Obdenix.Common.Csv;
 using Obdenix.Common.Data;
+using Obdenix.Designer.DataModels;
 
 namespace Obdenix.Runtime;
 

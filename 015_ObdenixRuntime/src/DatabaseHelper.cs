@@ -62,7 +62,7 @@ namespace Obdenix.Runtime
             if (directExternalAccess)
             {
                 DatabaseAccessibility access = ReadVariableAccessibility(obdenixID, name);
-                if (!access.HasFlag(DatabaseAccessibility.ExternalReadEnabled))
+                if (!access.HasFlag(DatabaseAccessibility.Read))
                 {
                     throw new UnauthorizedAccessException($"Reading variable {name} not allowed.");
                 }
@@ -110,7 +110,7 @@ namespace Obdenix.Runtime
             if (directExternalAccess)
             {
                 DatabaseAccessibility access = ReadVariableAccessibility(obdenixID, name);
-                if (!access.HasFlag(DatabaseAccessibility.ExternalReadEnabled))
+                if (!access.HasFlag(DatabaseAccessibility.Read))
                 {
                     throw new UnauthorizedAccessException($"Reading variable {name} not allowed.");
                 }
@@ -142,7 +142,7 @@ namespace Obdenix.Runtime
             if (directExternalAccess)
             {
                 DatabaseAccessibility access = ReadVariableAccessibility(obdenixId, name);
-                if (!access.HasFlag(DatabaseAccessibility.ExternalWriteEnabled))
+                if (!access.HasFlag(DatabaseAccessibility.Write))
                 {
                     throw new UnauthorizedAccessException($"Writing variable {name} not allowed.");
                 }
@@ -896,10 +896,10 @@ namespace Obdenix.Runtime
         /// </summary>
         public static DatabaseAccessibility ParseAccessibility(bool canRead, bool canWrite)
         {
-            var accessibility = canRead ? DatabaseAccessibility.ExternalReadEnabled : DatabaseAccessibility.None;
+            var accessibility = canRead ? DatabaseAccessibility.Read : DatabaseAccessibility.None;
             // Write is added to read with a bitwise OR. For example, (true, true) gives
             // ExternalReadEnabled | ExternalWriteEnabled, and (false, true) gives only write.
-            accessibility = canWrite ? accessibility | DatabaseAccessibility.ExternalWriteEnabled : accessibility;
+            accessibility = canWrite ? accessibility | DatabaseAccessibility.Write : accessibility;
             return accessibility;
         }
         #endregion DATABASE_ACCESS

@@ -1,5 +1,6 @@
 using System;
 using System.Xml.Linq;
+using Obdenix.Designer;
 
 
 namespace Obdenix.Runtime

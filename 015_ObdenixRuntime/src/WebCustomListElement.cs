@@ -8,6 +8,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Xml.Linq;
+using Obdenix.Designer;
 
 
 namespace Obdenix.Runtime
@@ -234,7 +235,7 @@ namespace Obdenix.Runtime
 
                     return new NumberElement { Name = column.Name, Value = value };
 
-                case ListElementColumnDataType.Bool:
+                case ListElementColumnDataType.Boolean:
                     {
                         if (value == null)
                         {

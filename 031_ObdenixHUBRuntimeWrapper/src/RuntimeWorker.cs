@@ -10,7 +10,6 @@ using Newtonsoft.Json.Linq;
 using Obdenix.Common.Logging;
 using Obdenix.ExtensionKit.Hosting;
 using Obdenix.ExtensionKit.Hosting.Core;
-using Obdenix.ExtensionKit.Hosting.Core.Service;
 using Obdenix.HUB.RuntimeWrapper.Core;
 using Obdenix.HUB.RuntimeWrapper.Core.Extensions;
 using Obdenix.HUB.RuntimeWrapper.ExtensionKit;
@@ -116,11 +115,11 @@ public class RuntimeWorker
         RuntimeApplication.Current.FolderManager = new FolderManager(workingFolder);
         RuntimeApplication.Current.ResourceManager = new ResourceManager();
         RuntimeApplication.Current.DatabaseManager = new DatabaseManager();
-        RuntimeApplication.Current.ToDynValueFunc = (element, listElementUserData) => element.ToDynValue(listElementUserData);
-        RuntimeApplication.Current.ToMemberDescriptorFunc = (element, name, isReadOnly) => element.ToMemberDescriptor(name, isReadOnly);
-        RuntimeApplication.Current.ToListUserDataFunc = element => element.ToListUserData();
-        RuntimeApplication.Current.ToListMemberDescriptorFunc = (element, name) => element.ToListMemberDescriptor(name);
-        RuntimeApplication.Current.ToDataSourceFromXmlFunc = element => element.ToDataSourceFromXml();
+        RuntimeApplication.Current.ToDynValueFunc = DataDescriptorHelper.ToDynValue;
+        RuntimeApplication.Current.ToMemberDescriptorFunc = DataDescriptorHelper.ToMemberDescriptor;
+        RuntimeApplication.Current.ToListUserDataFunc = DataDescriptorHelper.ToListUserData;
+        RuntimeApplication.Current.ToListMemberDescriptorFunc = DataDescriptorHelper.ToListMemberDescriptor;
+        RuntimeApplication.Current.ToDataSourceFromXmlFunc = DataCreatorHelper.ToDataSourceFromXml;
 
         RuntimeApplication.Current.HandleScriptErrorAction = (exception, customMessage) =>
         {
@@ -185,7 +184,9 @@ public class RuntimeWorker
 
         // This subscription is added after LoadData starts. CleanupAsync unsubscribes this
         // handler, so a CleanupAsync that runs within LoadData can precede this line.
-        SystemEvents.TimeChanged += SystemEvents_TimeChanged;
+        // SystemEvents exist on Windows only; elsewhere the one-second timer alone keeps time elements current.
+        if (OperatingSystem.IsWindows())
+            SystemEvents.TimeChanged += SystemEvents_TimeChanged;
     }
 
     public ExternalFunctionManager ExternalFunctionManager { get; private set; }
@@ -207,6 +208,8 @@ public class RuntimeWorker
                 break;
             // User log entries are logged at Information with a "USR: " prefix and the UserLog
             // property. They are also forwarded as Info to the flow log update, without awaiting.
+            // Scripts write them through Log.User (level User).
+            case LogLevel.User:
             case LogLevel.UserLog:
                 var text = "USR: " + (e.Message ?? string.Empty);
                 Log.ForContext("UserLog", true).Information(e.Exception, text);
@@ -237,7 +240,7 @@ public class RuntimeWorker
     private async void LoadData()
     {
         string projectId = null;
-        Data data = null;
+        Obdenix.Runtime.Data data = null;
         FunctionScriptCollection functionScripts = new FunctionScriptCollection();
         FlowCollection flowCollection = null;
         FlowManager flowManager = RuntimeApplicationData.FlowManager;
@@ -404,13 +407,13 @@ public class RuntimeWorker
                 Log.Information("No Obdenix Hub connection available.");
             }
 
-            data = Data.FromXml(obdenixDataXml);
+            data = Obdenix.Runtime.Data.FromXml(obdenixDataXml);
             data.PropertyChanged += OnDataPropertyChanged;
 
             // get all resources from obdenix.xml
             if (obdenixResourcesXml != null)
             {
-                Resources resources = Resources.FromXml(obdenixResourcesXml);
+                Resources.FromXml(obdenixResourcesXml);
             }
 
             Runtime.RuntimeApplication.Current.HubFlowStepManager = new HubFlowStepManager();
@@ -618,7 +621,7 @@ public class RuntimeWorker
 
     private void OnDataPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs args)
     {
-        var data = sender as Data;
+        var data = sender as Obdenix.Runtime.Data;
         var element = data?.Elements.FirstOrDefault(e => e.Name.Equals(args.PropertyName));
         var timeElement = element as TimeElement;
     }
@@ -630,7 +633,8 @@ public class RuntimeWorker
             // Timeout.InfiniteTimeSpan for both the due time and the period stops the timer
             // without disposing it, so LoadData can restart it.
             _timeElementTimer.Change(Timeout.InfiniteTimeSpan, Timeout.InfiniteTimeSpan);
-            SystemEvents.TimeChanged -= SystemEvents_TimeChanged;
+            if (OperatingSystem.IsWindows())
+                SystemEvents.TimeChanged -= SystemEvents_TimeChanged;
             await RuntimeApplicationData.CleanupAsync().ConfigureAwait(false);
         }
         catch (Exception ex)

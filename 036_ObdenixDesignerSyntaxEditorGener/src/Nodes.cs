@@ -4,7 +4,6 @@ namespace Obdenix.Designer.SyntaxEditor.Generated
     using ActiproSoftware.Text;
     using ActiproSoftware.Text.Parsing;
     using ActiproSoftware.Text.Parsing.Implementation;
-    using Obdenix.Designer.SyntaxEditor;
 
     
     /// <summary>

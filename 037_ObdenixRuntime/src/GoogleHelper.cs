@@ -53,6 +53,15 @@ namespace Obdenix.Runtime
             token.ExpiresInSeconds = 3600;
         }
 
+        /// <summary>Exports a Google Docs document as HTML; fileDetails is the file's Drive JSON (its "id").</summary>
+        public async Task<string> GetHtmlFromDoc(string refreshToken, string fileDetails, CancellationToken cancellationToken)
+        {
+            var fileId = (string)JObject.Parse(fileDetails)["id"];
+            var accessToken = await GetAccessTokenFromRefreshToken(refreshToken, cancellationToken).ConfigureAwait(false);
+            using var response = await SendAsync($"https://www.googleapis.com/drive/v3/files/{Uri.EscapeDataString(fileId)}/export?mimeType=text/html", accessToken, cancellationToken).ConfigureAwait(false);
+            return await response.Content.ReadAsStringAsync(cancellationToken).ConfigureAwait(false);
+        }
+
         /// <summary>Downloads a Drive file's content; the token is the stored refresh token.</summary>
         public async Task<byte[]> GetFileContentByteArray(string refreshToken, string fileId, CancellationToken cancellationToken)
         {

@@ -38,7 +38,8 @@ namespace Obdenix.HUB.Common.PipeCommunication
         // Wait for the pipe to drain (all data to be read)
         public void WaitForPipeDrain()
         {
-            _pipeStream.WaitForPipeDrain();
+            // Windows only: elsewhere the call throws and the pipe has nothing to wait for.
+            if (OperatingSystem.IsWindows()) _pipeStream.WaitForPipeDrain();
         }
     }
 }

@@ -1,6 +1,7 @@
 using Newtonsoft.Json.Linq;
 using Obdenix.Common.Exceptions;
 using Obdenix.Common.Logging;
+using Obdenix.HUB.Common.PipeCommunication;
 using Obdenix.HUB.Flows.Common.Models;
 using Obdenix.HUB.Flows.Common.PipeCommunication;
 using Obdenix.HUB.RuntimeWrapper;
@@ -13,6 +14,7 @@ namespace Obdenix.HUB.RuntimeService.PipeCommunication
     {
         private RuntimeWorker? _runtimeWorker;
         private NamedPipeServer? _pipeServer;
+        private CancellationTokenSource? _pipeServerCancellation;
         private Func<Task> _applicationShutdownAction;
         private Func<Task> _deleteLogsAsync;
         /// <summary>
@@ -58,12 +60,13 @@ namespace Obdenix.HUB.RuntimeService.PipeCommunication
         public void Start(string pipeServerName)
         {
             _pipeServer = new NamedPipeServer(pipeServerName, pipeServerName, HandleClientRequestAsync);
-            _pipeServer.Start();
+            _pipeServerCancellation = new CancellationTokenSource();
+            _ = _pipeServer.RunAsync(_pipeServerCancellation.Token);
         }
 
         public async Task StopAsync()
         {
-            _pipeServer?.Stop();
+            _pipeServerCancellation?.Cancel();
             Log.Verbose("The runtime pipe server server has stopped.");
         }
 

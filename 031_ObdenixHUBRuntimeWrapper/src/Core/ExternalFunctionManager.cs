@@ -3,7 +3,6 @@ using System.Text.Json;
 using Newtonsoft.Json.Linq;
 using Obdenix.Common.Logging;
 using Obdenix.HUB.Common;
-using Obdenix.HUB.Flows.Common.Interfaces;
 using Obdenix.Runtime;
 
 namespace Obdenix.HUB.RuntimeWrapper.Core;
@@ -182,7 +181,7 @@ public sealed class ExternalFunctionManager
         {
             case FunctionScriptParameterType.Number:
                 return (double)0;
-            case FunctionScriptParameterType.Text:
+            case FunctionScriptParameterType.String:
                 return string.Empty;
             case FunctionScriptParameterType.Boolean:
                 return false;
@@ -207,7 +206,7 @@ public sealed class ExternalFunctionManager
             case FunctionScriptParameterType.Number:
                 return CoerceToNumber(value);
                 
-            case FunctionScriptParameterType.Text:
+            case FunctionScriptParameterType.String:
                 return CoerceToString(value);
                 
             case FunctionScriptParameterType.Boolean:

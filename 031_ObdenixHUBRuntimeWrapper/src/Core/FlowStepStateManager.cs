@@ -3,6 +3,7 @@ using System.Linq;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Obdenix.Common.Logging;
+using Obdenix.HUB.Common.PipeCommunication;
 using Obdenix.HUB.Flows.Common.Models;
 using Obdenix.HUB.Flows.Common.PipeCommunication;
 

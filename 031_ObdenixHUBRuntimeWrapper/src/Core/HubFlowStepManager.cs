@@ -30,7 +30,7 @@ internal class HubFlowStepManager : IHubFlowStepManager
 
             // Reached only after the step finished without error; a failure jumps to the cancel
             // path instead.
-            FlowManager.Current.ContinueFlow(flowID);
+            FlowManager.Current.ContinueFlow(flowID, (MoonSharp.Interpreter.DynValue)null);
         }
         catch (Exception ex)
         {

@@ -21,7 +21,7 @@ internal static class RuntimeApplicationData
 
     public static string AssociatedAddress { get; set; }
 
-    public static Data Data => RuntimeApplication.Current.Data;
+    public static Obdenix.Runtime.Data Data => RuntimeApplication.Current.Data;
 
     public static ConnectionCollection Connections => RuntimeApplication.Current.ConnectionCollection;
 

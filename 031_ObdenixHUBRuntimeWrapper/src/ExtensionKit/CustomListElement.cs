@@ -1,4 +1,5 @@
 using Obdenix.ExtensionKit.Hosting;
+using Obdenix.ExtensionKit;
 using Obdenix.HUB.RuntimeWrapper.Core;
 using Obdenix.Runtime;
 using System.Collections.Specialized;

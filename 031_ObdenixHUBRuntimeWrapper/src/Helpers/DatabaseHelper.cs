@@ -3,7 +3,6 @@ using System.Data.Common;
 using System.Globalization;
 using Microsoft.Data.SqlClient;
 using Obdenix.Common;
-using Obdenix.Hub.Flows.Common;
 using Obdenix.Runtime;
 
 namespace Obdenix.HUB.RuntimeWrapper.Helpers;

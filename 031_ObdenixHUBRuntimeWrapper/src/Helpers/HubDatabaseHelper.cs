@@ -9,7 +9,6 @@ using System.Text.Json;
 using Obdenix.HUB.Data.Common.Helpers;
 using Obdenix.Common.Logging;
 using Obdenix.HUB.RuntimeWrapper.Database.HubModels;
-using Obdenix.HUB.RuntimeWrapper.FlowSteps;
 
 namespace Obdenix.HUB.RuntimeWrapper.Helpers
 {
@@ -249,7 +248,7 @@ namespace Obdenix.HUB.RuntimeWrapper.Helpers
 
 			// Replace empties the table inside the same transaction, so a failing insert also
 			// restores the rows the truncate removed.
-			if (action == OutputToListFlowStepAction.Replace)
+			if (action == OutputToListFlowStepAction.Override)
 			{
 				sqlStatement.AppendLine($"TRUNCATE TABLE flowlist.{DataTableHelper.QuoteIdentifier(outputTableName)}");
 				sqlStatement.AppendLine();

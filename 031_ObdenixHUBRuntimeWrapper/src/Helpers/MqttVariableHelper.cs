@@ -1,17 +1,14 @@
 using MQTTnet;
 using MQTTnet.Adapter;
-using MQTTnet.Client;
 using Obdenix.HUB.RuntimeWrapper.Database.HubModels;
 using Obdenix.Common.Logging;
 using System;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using MQTTnet.Client.Disconnecting;
 using MQTTnet.Formatter;
 using MQTTnet.Diagnostics;
 using System.Security.Authentication;
-using MQTTnet.Client.Options;
 
 namespace Obdenix.HUB.RuntimeWrapper.Helpers
 {
@@ -30,10 +27,10 @@ namespace Obdenix.HUB.RuntimeWrapper.Helpers
                 // sent as the password. A topic with no backslash sends the whole topic.
                 var userGroupKey = topic.Split('\\')[0];
 
-                MqttFactory factory = new MqttFactory();
+                var factory = new MqttClientFactory();
                 using (var mqttClient = factory.CreateMqttClient())
                 {
-                    IMqttClientOptions options = null;
+                    MqttClientOptions options = null;
                     // Both branches use the same server and credentials; only the cloud hub branch
                     // adds TLS 1.2.
                     if(!cloudHub)
@@ -48,11 +45,7 @@ namespace Obdenix.HUB.RuntimeWrapper.Helpers
                         options = new MqttClientOptionsBuilder()
                             .WithTcpServer(mqttServer, port)
                             .WithCredentials("UserGroupKey", userGroupKey)
-                            .WithTls(new MqttClientOptionsBuilderTlsParameters
-                            {
-                                UseTls = true,
-                                SslProtocol = SslProtocols.Tls12
-                            })
+                            .WithTlsOptions(o => o.UseTls().WithSslProtocols(SslProtocols.Tls12))
                             .Build();
                     }
                     
@@ -67,7 +60,7 @@ namespace Obdenix.HUB.RuntimeWrapper.Helpers
                     await mqttClient.PublishAsync(message, CancellationToken.None);
 
                     var disconnectOptions = new MqttClientDisconnectOptions();
-                    disconnectOptions.ReasonCode = MqttClientDisconnectReason.NormalDisconnection;
+                    disconnectOptions.Reason = MqttClientDisconnectOptionsReason.NormalDisconnection;
                     await mqttClient.DisconnectAsync(disconnectOptions, CancellationToken.None);
                 }
             }

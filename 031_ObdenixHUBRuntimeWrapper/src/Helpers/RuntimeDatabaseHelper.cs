@@ -1,7 +1,5 @@
 using Microsoft.Data.Sqlite;
-using Obdenix.Common.Core.Core;
 using Obdenix.Common.Core.Versioning;
-using Obdenix.Common.Extensions;
 using Obdenix.Common.Helpers;
 using Obdenix.HUB.RuntimeWrapper.Core;
 using Obdenix.Runtime;
@@ -34,9 +32,9 @@ namespace Obdenix.HUB.RuntimeWrapper.Helpers
         /// </summary>
         public static DatabaseAccessibility ParseAccessibility(bool canRead, bool canWrite)
         {
-            var flags = canRead ? DatabaseAccessibility.CanRead : DatabaseAccessibility.None;
+            var flags = canRead ? DatabaseAccessibility.Read : DatabaseAccessibility.None;
 
-            flags |= canWrite ? DatabaseAccessibility.CanWrite : DatabaseAccessibility.None;
+            flags |= canWrite ? DatabaseAccessibility.Write : DatabaseAccessibility.None;
             return flags;
         }
 
@@ -50,7 +48,7 @@ namespace Obdenix.HUB.RuntimeWrapper.Helpers
             if (directExternalAccess)
             {
                 var accessibility = ReadVariableAccessibility(obdenixID, name);
-                if (!accessibility.HasFlag(DatabaseAccessibility.CanRead))
+                if (!accessibility.HasFlag(DatabaseAccessibility.Read))
                 {
                     throw new System.UnauthorizedAccessException($"Reading variable {name} not allowed.");
                 }
@@ -115,7 +113,7 @@ namespace Obdenix.HUB.RuntimeWrapper.Helpers
             if (directExternalAccess)
             {
                 var accessibility = ReadVariableAccessibility(obdenixId, name);
-                if (!accessibility.HasFlag(DatabaseAccessibility.CanWrite))
+                if (!accessibility.HasFlag(DatabaseAccessibility.Write))
                 {
                     throw new System.UnauthorizedAccessException($"Writing variable {name} not allowed.");
                 }

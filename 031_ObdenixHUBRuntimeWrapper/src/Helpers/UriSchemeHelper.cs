@@ -1,4 +1,3 @@
-using Obdenix.Common.Core.Core;
 using Obdenix.HUB.RuntimeWrapper.Core;
 using System;
 using System.Linq;

@@ -26,7 +26,7 @@ internal class HubScriptEvaluator : ScriptEvaluator
             DataDescriptorHelper.ToListMemberDescriptor;
     }
 
-    public HubScriptEvaluator(Data? data, FlowCollection? flows)
+    public HubScriptEvaluator(Obdenix.Runtime.Data? data, FlowCollection? flows)
         : base(data, flows)
     {
     }

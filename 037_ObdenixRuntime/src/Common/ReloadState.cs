@@ -21,5 +21,10 @@ namespace Obdenix.Common.DataReload
         ReloadExecuted,
         ReloadPause,
         Invalid,
+        // The reload options of the definition (the web runtime writes them when it updates older packages).
+        OnStartup,
+        OnReloadFlow,
+        OnDataflowSource,
+        Interval,
     }
 }

@@ -10,7 +10,6 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Obdenix.Common.Logging;
 using Obdenix.Runtime.ConnectionManager;
-using Obdenix.Runtime.Data;
 using Obdenix.Runtime.Helpers;
 using Obdenix.Runtime.Scripting;
 
@@ -463,7 +462,7 @@ public sealed partial class BoardRuntime : IAsyncDisposable
 				case NumberElement:
 					// Numbers are parsed with the invariant culture, so "3.5" is accepted and
 					// "3,5" is not.
-					if (!double.TryParse(value, NumberStyles.Any, CultureInfo.InvariantCulture, out var number))
+					if (!double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out var number))
 						return false;
 
 					_data.SetDataElement(bindingPath, number);
@@ -1183,7 +1182,7 @@ public sealed partial class BoardRuntime : IAsyncDisposable
 	/// <summary>
 	/// Runs a timer, a global script function or a reloadable list reload. The resulting data changes are synced to the clients by the usual code.
 	/// </summary>
-	public async Task<bool> RunScriptActionAsync(string kind, string name, IReadOnlyList<string>? args)
+	public async Task<bool> RunScriptActionAsync(string kind, string name, IReadOnlyList<string>? args = null)
 	{
 		try
 		{

@@ -4,7 +4,6 @@ using Obdenix.Common.DataReload;
 using Obdenix.Common.Logging;
 using Obdenix.Runtime.ConnectionManager;
 using Obdenix.Runtime.Helpers;
-using Obdenix.Runtime.ServiceProvider;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -154,8 +153,8 @@ internal static class PackageLoadingExitPoints
             switch (element.Name.LocalName)
             {
                 case "JSonList":
-                case nameof(CsvList):
-                case nameof(XmlList):
+                case "CsvList":
+                case "XmlList":
                     {
                         var uriAttribute = element.Attribute("Uri");
                         // Only absolute URIs are moved onto a connection; relative or missing Uri
@@ -176,7 +175,7 @@ internal static class PackageLoadingExitPoints
                         connectionsObject[connection.Id] = JObject.FromObject(connection);
 
                         uriAttribute.Remove();
-                        element.SetAttributeValue("FileSource", FileSourceType.Remote.ToString());
+                        element.SetAttributeValue("FileSource", FileSourceType.URL.ToString());
                         element.SetAttributeValue("ConnectionId", connection.Id);
                         element.SetAttributeValue("UrlPath", uri.PathAndQuery);
                         element.SetElementValue(ns + "HttpMethod", "GET");
@@ -225,7 +224,7 @@ internal static class PackageLoadingExitPoints
                 continue;
 
             element.SetAttributeValue("Source", connection.FileIdentifier);
-            element.SetAttributeValue("FileSource", FileSourceType.Local.ToString());
+            element.SetAttributeValue("FileSource", FileSourceType.File.ToString());
 
             connectionIdElement.Remove();
             // The connection is removed from the JSON once its file is inlined. A second list
@@ -452,7 +451,7 @@ internal static class PackageLoadingExitPoints
                         // Only a QueryList that triggered its reload flow on data change is mapped
                         // to OnDataflowSource; this check comes before the interval check so such
                         // a list never becomes Interval.
-                        if (elementName == nameof(QueryList) && triggerReloadFlowOnDataChange == "True")
+                        if (elementName == "QueryList" && triggerReloadFlowOnDataChange == "True")
                         {
                             csvListElement.Add(new XElement(ns + "ReloadState", (int)ReloadState.OnDataflowSource));
                             dataChanged = true;

@@ -105,11 +105,11 @@ public static partial class PowerBiRenderer
     private static async Task<string> GetAccessTokenAsync(MicrosoftPowerBIConnection connection, CancellationToken cancellationToken)
     {
         // For the common tenant type, the connection's own tenant and client IDs are not used.
-        var tenantId = connection.TenantType == MicrosoftGraphTenant.CommonTenant
+        var tenantId = connection.TenantType == MicrosoftGraphTenant.Multitenant
             ? "YOUR_TENANT_ID"
             : connection.TenantID;
 
-        var clientId = connection.TenantType == MicrosoftGraphTenant.CommonTenant
+        var clientId = connection.TenantType == MicrosoftGraphTenant.Multitenant
             ? "YOUR_CLIENT_ID"
             : connection.ClientID;
 

@@ -9,8 +9,8 @@ public sealed record RuntimeActionDescriptor(
     string Label,
     string Shortcut,
     bool Available,
-    string Reason,
-    RuntimeActionPrompt Prompt);
+    string Reason = null,
+    RuntimeActionPrompt Prompt = null);
 
 public sealed record RuntimeActionOutcome(
     bool Ok,

@@ -74,11 +74,11 @@ namespace Obdenix.Runtime.Web.Core
 
                 new RuntimeActionDescriptor(DefaultVisualization, "Default visualization (Ctrl+4)", "4",
                     hasDefaultBoard,
-                    reason: hasDefaultBoard ? null : "No default visualization is installed."),
+                    Reason: hasDefaultBoard ? null : "No default visualization is installed."),
                 new RuntimeActionDescriptor(PreviousScreen, "Previous screen (Ctrl+5)", "5", hasBoard,
-                    reason: hasBoard ? null : NoBoardRunning),
+                    Reason: hasBoard ? null : NoBoardRunning),
                 new RuntimeActionDescriptor(NextScreen, "Next screen (Ctrl+6)", "6", hasBoard,
-                    reason: hasBoard ? null : NoBoardRunning),
+                    Reason: hasBoard ? null : NoBoardRunning),
 
                 Device(JoinDomain, "Join domain (Ctrl+7)", "7",
                     new RuntimeActionPrompt("domain", "Please enter your windows credentials.",
@@ -87,11 +87,11 @@ namespace Obdenix.Runtime.Web.Core
                     new RuntimeActionPrompt("timeserver", "Change Timeserver", string.Empty)),
 
                 new RuntimeActionDescriptor(SwitchVisualization, "Switch visualization (Ctrl+9)", "9", boardCount > 0,
-                    reason: boardCount > 0 ? null : "No visualization is installed on this runtime.",
-                    prompt: new RuntimeActionPrompt("visualization", "Switch Visualization", string.Empty)),
+                    Reason: boardCount > 0 ? null : "No visualization is installed on this runtime.",
+                    Prompt: new RuntimeActionPrompt("visualization", "Switch Visualization", string.Empty)),
                 new RuntimeActionDescriptor(CleanProjectData, "Clean project data (Ctrl+0)", "0", hasActiveBoard,
-                    reason: hasActiveBoard ? null : NoBoardRunning,
-                    prompt: new RuntimeActionPrompt("confirm", "Clean project data",
+                    Reason: hasActiveBoard ? null : NoBoardRunning,
+                    Prompt: new RuntimeActionPrompt("confirm", "Clean project data",
                         "This deletes all stored variable values of the current visualization. Continue?"))
             };
         }

@@ -9,7 +9,6 @@ using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Obdenix.Common.Logging;
 using Obdenix.Runtime.ConnectionManager;
-using Obdenix.Runtime.Data;
 using Obdenix.Runtime.Scripting;
 using MoonSharp.Interpreter;
 using MoonSharp.Interpreter.Interop;

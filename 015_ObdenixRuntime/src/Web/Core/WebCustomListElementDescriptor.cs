@@ -3,11 +3,11 @@ using Obdenix.Runtime.Scripting;
 namespace Obdenix.Runtime.Web.Core
 {
     /// <summary>
-    /// Script descriptor for custom list elements; it passes isVolatileLoadable: false to the base.
+    /// Script descriptor for custom list elements.
     /// </summary>
     internal sealed class WebCustomListElementDescriptor : ListElementBaseDescriptor<WebCustomListElement, WebCustomListElementUserData>
     {
-        public WebCustomListElementDescriptor(string name) : base(name, isVolatileLoadable: false)
+        public WebCustomListElementDescriptor(string name) : base(name)
         {
         }
     }

@@ -3,7 +3,6 @@ using MoonSharp.Interpreter;
 using MoonSharp.Interpreter.Interop;
 using MoonSharp.Interpreter.Interop.BasicDescriptors;
 using Obdenix.ExtensionKit;
-using Obdenix.ExtensionKit.Hosting.Core.Model.Scripting;
 using System;
 using System.Collections.Generic;
 

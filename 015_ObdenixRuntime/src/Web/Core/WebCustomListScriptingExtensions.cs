@@ -1,7 +1,6 @@
 using Obdenix.Runtime.Scripting;
 using MoonSharp.Interpreter;
 using Obdenix.ExtensionKit;
-using Obdenix.ExtensionKit.Hosting.Core.Model.Scripting;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -198,6 +197,6 @@ internal static class WebCustomListScriptingExtensions
             ? objectElement.ToTable(script)
             : value is CustomListObjectElementCollection collectionElement
                 ? collectionElement.ToTable(script)
-                : value.ToDynValue(script);
+                : value.ToDynValue();
     }
 }

@@ -278,7 +278,7 @@ internal static class WebDataDebugger
         }
 
         // User visible functions, and reloads with their function name.
-        IEnumerable<FunctionScript> functionScripts = runtime.FunctionScripts?.Where(function => function.IsUserVisible).OrderBy(function => function.Name) ?? [];
+        IEnumerable<FunctionScript> functionScripts = runtime.FunctionScripts?.Where(function => function.IsUserVisible).OrderBy(function => function.Name) ?? Enumerable.Empty<FunctionScript>();
         // One entry per event, so an element with several events yields several ScriptReload nodes
         // with the same name. Their relative order follows the element's event order.
         List<(string DataElementName, Event ReloadEvent)> reloadEntries = data.Elements

@@ -104,8 +104,8 @@ namespace Obdenix.Runtime.Web.Core
                     var element = FindElement(controlName);
                     // QueryListElement is tested first, so its order relative to
                     // ObdenixListElement matters if one derives from the other.
-                    var kindLabel = element is Obdenix.Runtime.Data.QueryListElement ? "Dataflow"
-                                  : element is Obdenix.Runtime.Data.ObdenixListElement ? "Variable list"
+                    var kindLabel = element is Obdenix.Runtime.QueryListElement ? "Dataflow"
+                                  : element is Obdenix.Runtime.ObdenixListElement ? "Variable list"
                                   : "Data source";
                     return $"{eventKind} script of {kindLabel} {element?.Name ?? controlName}";
                 }
@@ -132,7 +132,7 @@ namespace Obdenix.Runtime.Web.Core
             return input;
         }
 
-        private static global::Obdenix.Runtime.Data.DataElement FindElement(string name)
+        private static global::Obdenix.Runtime.DataElement FindElement(string name)
         {
             var root = global::Obdenix.Runtime.RuntimeApplication.Current;
             if (root == null) return null;

@@ -5,14 +5,10 @@ using System.Threading;
 using System.Threading.Tasks;
 using MoonSharp.Interpreter;
 using MoonSharp.Interpreter.Interop;
-using Obdenix.Common.Non_Windows_Helpers;
 using Obdenix.ExtensionKit;
 using Obdenix.Runtime.ConnectionManager;
-using Obdenix.Runtime.ConnectionManager.DataModel;
-using Obdenix.Runtime.Data;
 using Obdenix.Common.Helpers;
 using Obdenix.Common.Logging;
-using Obdenix.Common.MQTT;
 using Obdenix.Runtime.Scripting;
 
 namespace Obdenix.Runtime.Web.Core;
@@ -76,7 +72,7 @@ internal sealed class WebScriptEvaluator : ScriptEvaluator
     }
 
     public WebScriptEvaluator(
-        Data.Data data,
+        Data data,
         FlowCollection flows,
         ScreenStateStore screenState,
         WebTimerCollection timers,

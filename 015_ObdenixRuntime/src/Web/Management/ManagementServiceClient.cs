@@ -1,7 +1,6 @@
 using Newtonsoft.Json.Linq;
-using Obdenix.Common.CommandLine;
 using Obdenix.Common.Logging;
-using PipeCommunication;
+using Obdenix.HUB.Common.PipeCommunication;
 using System.Security.Cryptography.X509Certificates;
 
 namespace Obdenix.Runtime.Web.Management;
@@ -115,7 +114,7 @@ public class ManagementServiceClient
         }
     }
 
-    public async Task<string> CallRestartDeviceAsync(ushort delay)
+    public async Task<string> CallRestartDeviceAsync(ushort delay = 0)
     {
         try
         {
@@ -131,7 +130,7 @@ public class ManagementServiceClient
         }
     }
 
-    public async Task<string> CallShutdownDeviceAsync(ushort delay)
+    public async Task<string> CallShutdownDeviceAsync(ushort delay = 0)
     {
         try
         {

@@ -17,14 +17,11 @@ using Obdenix.Common.Logging;
 using Obdenix.Common.Models;
 using Obdenix.Common.Types;
 using Obdenix.Common.Win32.Enums;
-using Obdenix.Runtime.Data.Survalid.DataValueStore;
+using PipeCommunication = Obdenix.HUB.Common.PipeCommunication;
 using Obdenix.Runtime.Helpers;
-using Obdenix.Runtime.Management;
 using Obdenix.Runtime.Scripting;
-using Obdenix.Runtime.Utils;
 using Obdenix.Runtime.Web.Core;
 using Obdenix.Runtime.Web.Management.WebPortal;
-using Obdenix.Runtime.Web.Management.WebPortal.Sections;
 
 namespace Obdenix.Runtime.Web.Management;
 
@@ -1689,7 +1686,7 @@ internal sealed class RuntimeManagementServer
 
             foreach (var ipv4Connection in connections)
             {
-                IPv4ConnectionHelper.TrySetConnection(ipv4Connection, ref updateStatus);
+                IPv4ConnectionHelper.TrySetConnection(ipv4Connection, out updateStatus);
 
                 // The status is recorded per connection id. The later fresh read is what gets
                 // returned, carrying these statuses.

@@ -6,7 +6,7 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Obdenix.Common.Helpers;
 using Obdenix.Common.Logging;
-using PipeCommunication;
+using Obdenix.HUB.Common.PipeCommunication;
 using Windows.Networking;
 using Windows.Networking.Connectivity;
 

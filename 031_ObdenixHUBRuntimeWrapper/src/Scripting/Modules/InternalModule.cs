@@ -75,4 +75,25 @@ internal class InternalModule
 
         return DynValue.Nil;
     }
+
+    /// <summary>
+    /// Runs the body function, then the finally function even when the body fails; returns the
+    /// body's result. Function scripts with flow triggers wrap their body in it.
+    /// </summary>
+    [MoonSharpModuleMethod(Name = "__with_finally__")]
+    public static DynValue WithFinally(ScriptExecutionContext executionContext,
+        CallbackArguments args)
+    {
+        DynValue body = args.AsType(0, "__with_finally__", DataType.Function);
+        DynValue finallyFunction = args.AsType(1, "__with_finally__", DataType.Function);
+
+        try
+        {
+            return executionContext.Call(body);
+        }
+        finally
+        {
+            executionContext.Call(finallyFunction);
+        }
+    }
 }

@@ -28,7 +28,7 @@ internal class ObdenixHubModule
         // Message must be a non-nil string, otherwise MoonSharp raises a script error; priority 0
         // is info.
         string message =
-            args.AsType(argNum: 0, funcName: "sendinfo", dataType: DataType.String, allowNil: false).String;
+            args.AsType(argNum: 0, funcName: "sendinfo", type: DataType.String, allowNil: false).String;
         return Send(executionContext, args, priority: 0, message);
     }
 
@@ -40,7 +40,7 @@ internal class ObdenixHubModule
     {
         // Priority 1 is warning.
         string message =
-            args.AsType(argNum: 0, funcName: "sendwarning", dataType: DataType.String, allowNil: false).String;
+            args.AsType(argNum: 0, funcName: "sendwarning", type: DataType.String, allowNil: false).String;
         return Send(executionContext, args, priority: 1, message);
     }
 
@@ -52,7 +52,7 @@ internal class ObdenixHubModule
     {
         // Priority 2 is problem.
         string message =
-            args.AsType(argNum: 0, funcName: "sendproblem", dataType: DataType.String, allowNil: false).String;
+            args.AsType(argNum: 0, funcName: "sendproblem", type: DataType.String, allowNil: false).String;
 
         return Send(executionContext, args, priority: 2, message);
     }

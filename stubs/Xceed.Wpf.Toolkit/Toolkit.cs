@@ -1,0 +1,326 @@
+// Stand-in for Xceed.Wpf.Toolkit (Xceed's Extended WPF Toolkit, not served): the property grid, its
+// attributes and type editors, the up-down boxes, colour picker/canvas, split button and watermark
+// password box, with the members the code and XAML use. Plain controls deriving from the WPF base
+// that fits; they draw nothing of their own.
+using System.Collections;
+using System.Collections.ObjectModel;
+using System.ComponentModel;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.Windows.Markup;
+using System.Windows.Media;
+using Xceed.Wpf.Toolkit.PropertyGrid;
+
+[assembly: XmlnsDefinition("http://schemas.xceed.com/wpf/xaml/toolkit", "Xceed.Wpf.Toolkit")]
+[assembly: XmlnsDefinition("http://schemas.xceed.com/wpf/xaml/toolkit", "Xceed.Wpf.Toolkit.PropertyGrid")]
+
+namespace Xceed.Wpf.Toolkit
+{
+    /// <summary>A value box with optional bounds and an increment; T is the (nullable) value type.</summary>
+    public class UpDownBase<T> : Control
+    {
+        public static readonly DependencyProperty ValueProperty = DependencyProperty.Register(nameof(Value), typeof(T), typeof(UpDownBase<T>),
+            new FrameworkPropertyMetadata(default(T), FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, null, (d, v) => ((UpDownBase<T>)d).Clamp((T)v)));
+        public static readonly DependencyProperty MinimumProperty = DependencyProperty.Register(nameof(Minimum), typeof(T), typeof(UpDownBase<T>));
+        public static readonly DependencyProperty MaximumProperty = DependencyProperty.Register(nameof(Maximum), typeof(T), typeof(UpDownBase<T>));
+
+        public T Value { get => (T)GetValue(ValueProperty); set => SetValue(ValueProperty, value); }
+        public T Minimum { get => (T)GetValue(MinimumProperty); set => SetValue(MinimumProperty, value); }
+        public T Maximum { get => (T)GetValue(MaximumProperty); set => SetValue(MaximumProperty, value); }
+        public T Increment { get; set; }
+        public string FormatString { get; set; }
+        public bool IsReadOnly { get; set; }
+
+        private object Clamp(T value)
+        {
+            if (value == null) return value;
+            var comparer = Comparer<T>.Default;
+            if (Minimum != null && comparer.Compare(value, Minimum) < 0) return Minimum;
+            if (Maximum != null && comparer.Compare(value, Maximum) > 0) return Maximum;
+            return value;
+        }
+    }
+
+    public class IntegerUpDown : UpDownBase<int?>
+    {
+    }
+
+    public class DoubleUpDown : UpDownBase<double?>
+    {
+    }
+
+    public class ColorItem
+    {
+        public ColorItem(Color? color, string name)
+        {
+            Color = color;
+            Name = name;
+        }
+
+        public Color? Color { get; set; }
+        public string Name { get; set; }
+    }
+
+    public class ColorPicker : Control
+    {
+        public static readonly DependencyProperty SelectedColorProperty = DependencyProperty.Register(nameof(SelectedColor), typeof(Color?), typeof(ColorPicker),
+            new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnSelectedColorChanged));
+        public static readonly DependencyProperty AvailableColorsProperty = DependencyProperty.Register(nameof(AvailableColors), typeof(ObservableCollection<ColorItem>), typeof(ColorPicker));
+        public static readonly DependencyProperty RecentColorsProperty = DependencyProperty.Register(nameof(RecentColors), typeof(ObservableCollection<ColorItem>), typeof(ColorPicker));
+        public static readonly DependencyProperty StandardColorsProperty = DependencyProperty.Register(nameof(StandardColors), typeof(ObservableCollection<ColorItem>), typeof(ColorPicker));
+
+        public Color? SelectedColor { get => (Color?)GetValue(SelectedColorProperty); set => SetValue(SelectedColorProperty, value); }
+        public ObservableCollection<ColorItem> AvailableColors { get => (ObservableCollection<ColorItem>)GetValue(AvailableColorsProperty); set => SetValue(AvailableColorsProperty, value); }
+        public ObservableCollection<ColorItem> RecentColors { get => (ObservableCollection<ColorItem>)GetValue(RecentColorsProperty); set => SetValue(RecentColorsProperty, value); }
+        public ObservableCollection<ColorItem> StandardColors { get => (ObservableCollection<ColorItem>)GetValue(StandardColorsProperty); set => SetValue(StandardColorsProperty, value); }
+        public string AvailableColorsHeader { get; set; }
+        public string StandardColorsHeader { get; set; }
+        public string RecentColorsHeader { get; set; }
+        public bool IsOpen { get; set; }
+
+        /// <summary>The selected colour as #AARRGGBB, or empty when none is selected.</summary>
+        public string SelectedColorText => SelectedColor?.ToString() ?? string.Empty;
+
+        public event RoutedPropertyChangedEventHandler<Color?> SelectedColorChanged;
+        public event RoutedEventHandler Opened;
+        public event RoutedEventHandler Closed;
+
+        private static void OnSelectedColorChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            var picker = (ColorPicker)d;
+            picker.SelectedColorChanged?.Invoke(picker, new RoutedPropertyChangedEventArgs<Color?>((Color?)e.OldValue, (Color?)e.NewValue));
+        }
+
+        protected void OnOpened() => Opened?.Invoke(this, new RoutedEventArgs());
+        protected void OnClosed() => Closed?.Invoke(this, new RoutedEventArgs());
+    }
+
+    public class ColorCanvas : Control
+    {
+        public static readonly DependencyProperty SelectedColorProperty = DependencyProperty.Register(nameof(SelectedColor), typeof(Color?), typeof(ColorCanvas),
+            new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault,
+                (d, e) => ((ColorCanvas)d).SelectedColorChanged?.Invoke(d, new RoutedPropertyChangedEventArgs<Color?>((Color?)e.OldValue, (Color?)e.NewValue))));
+
+        public Color? SelectedColor { get => (Color?)GetValue(SelectedColorProperty); set => SetValue(SelectedColorProperty, value); }
+        public bool UsingAlphaChannel { get; set; } = true;
+
+        public event RoutedPropertyChangedEventHandler<Color?> SelectedColorChanged;
+    }
+
+    public class DropDownButton : ContentControl
+    {
+        public static readonly DependencyProperty IsOpenProperty = DependencyProperty.Register(nameof(IsOpen), typeof(bool), typeof(DropDownButton));
+
+        public bool IsOpen { get => (bool)GetValue(IsOpenProperty); set => SetValue(IsOpenProperty, value); }
+        public object DropDownContent { get; set; }
+
+        public event RoutedEventHandler Click;
+
+        protected void OnClick() => Click?.Invoke(this, new RoutedEventArgs());
+    }
+
+    public class SplitButton : DropDownButton
+    {
+    }
+
+    public class WatermarkPasswordBox : TextBox
+    {
+        public static readonly DependencyProperty PasswordProperty = DependencyProperty.Register(nameof(Password), typeof(string), typeof(WatermarkPasswordBox),
+            new FrameworkPropertyMetadata(string.Empty, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
+
+        public string Password { get => (string)GetValue(PasswordProperty); set => SetValue(PasswordProperty, value); }
+        public object Watermark { get; set; }
+    }
+}
+
+namespace Xceed.Wpf.Toolkit.Core
+{
+    public class CancelRoutedEventArgs : RoutedEventArgs
+    {
+        public bool Cancel { get; set; }
+    }
+}
+
+namespace Xceed.Wpf.Toolkit.Primitives
+{
+    public class Selector : ItemsControl
+    {
+        public IList SelectedItems { get; } = new ObservableCollection<object>();
+    }
+}
+
+namespace Xceed.Wpf.Toolkit.PropertyGrid
+{
+    using Xceed.Wpf.Toolkit.PropertyGrid.Attributes;
+
+    /// <summary>One property of the selected object as the grid shows it.</summary>
+    public class PropertyItem : Control
+    {
+        public object Instance { get; init; }
+        public PropertyDescriptor PropertyDescriptor { get; init; }
+        public string PropertyName => PropertyDescriptor?.Name;
+        public string DisplayName { get; set; }
+        public string Category { get; set; }
+        public bool IsReadOnly { get; set; }
+        public object Value { get; set; }
+        public FrameworkElement Editor { get; set; }
+    }
+
+    public class PropertyDefinition : DependencyObject
+    {
+        public IList TargetProperties { get; set; } = new List<object>();
+        public string DisplayName { get; set; }
+        public string Category { get; set; }
+        public string Description { get; set; }
+        public bool? IsBrowsable { get; set; }
+        public bool IsExpandable { get; set; }
+        public int? DisplayOrder { get; set; }
+    }
+
+    public class PropertyDefinitionCollection : ObservableCollection<PropertyDefinition>
+    {
+    }
+
+    public class PropertyValueChangedEventArgs(RoutedEvent routedEvent, object source, object oldValue, object newValue) : RoutedEventArgs(routedEvent, source)
+    {
+        public object OldValue { get; } = oldValue;
+        public object NewValue { get; } = newValue;
+    }
+
+    public class PropertyGrid : Control
+    {
+        public static readonly DependencyProperty SelectedObjectProperty = DependencyProperty.Register(nameof(SelectedObject), typeof(object), typeof(PropertyGrid));
+
+        public object SelectedObject { get => GetValue(SelectedObjectProperty); set => SetValue(SelectedObjectProperty, value); }
+        public string SelectedObjectTypeName { get; set; }
+        public string SelectedObjectName { get; set; }
+        public bool AutoGenerateProperties { get; set; } = true;
+        public bool IsReadOnly { get; set; }
+        public bool ShowSearchBox { get; set; } = true;
+        public bool ShowSortOptions { get; set; } = true;
+        public bool ShowSummary { get; set; } = true;
+        public bool ShowTitle { get; set; } = true;
+        public bool IsCategorized { get; set; } = true;
+        public PropertyDefinitionCollection PropertyDefinitions { get; } = [];
+        public PropertyItem SelectedPropertyItem { get; set; }
+
+        public event EventHandler<PropertyValueChangedEventArgs> PropertyValueChanged;
+
+        public void Update() { }
+    }
+}
+
+namespace Xceed.Wpf.Toolkit.PropertyGrid.Attributes
+{
+    public class Item
+    {
+        public string DisplayName { get; set; }
+        public object Value { get; set; }
+    }
+
+    public class ItemCollection : List<Item>
+    {
+        public void Add(object value) => Add(value, value?.ToString());
+        public void Add(object value, string displayName) => Add(new Item { Value = value, DisplayName = displayName });
+    }
+
+    public interface IItemsSource
+    {
+        ItemCollection GetValues();
+    }
+
+    [AttributeUsage(AttributeTargets.Property)]
+    public class ItemsSourceAttribute(Type type) : Attribute
+    {
+        public Type Type { get; } = type;
+    }
+
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+    public class CategoryOrderAttribute(string name, int order) : Attribute
+    {
+        public string Name { get; } = name;
+        public int Order { get; } = order;
+    }
+
+    [AttributeUsage(AttributeTargets.Property)]
+    public class PropertyOrderAttribute(int order) : Attribute
+    {
+        public int Order { get; } = order;
+    }
+
+    [AttributeUsage(AttributeTargets.Property)]
+    public class ExpandablePropertyAttribute : Attribute
+    {
+    }
+}
+
+namespace Xceed.Wpf.Toolkit.PropertyGrid.Editors
+{
+    public interface ITypeEditor
+    {
+        FrameworkElement ResolveEditor(PropertyItem propertyItem);
+    }
+
+    /// <summary>Makes an editor control and binds its value property to the property item's value.</summary>
+    public class TypeEditor<T> : ITypeEditor where T : FrameworkElement, new()
+    {
+        protected T Editor { get; set; }
+        protected DependencyProperty ValueProperty { get; set; }
+
+        public virtual FrameworkElement ResolveEditor(PropertyItem propertyItem)
+        {
+            Editor = CreateEditor();
+            SetValueDependencyProperty();
+            SetControlProperties(propertyItem);
+            ResolveValueBinding(propertyItem);
+            return Editor;
+        }
+
+        protected virtual T CreateEditor() => new();
+        protected virtual void SetValueDependencyProperty() { }
+        protected virtual void SetControlProperties(PropertyItem propertyItem) { }
+
+        protected virtual void ResolveValueBinding(PropertyItem propertyItem)
+        {
+            if (ValueProperty == null || propertyItem == null) return;
+            System.Windows.Data.BindingOperations.SetBinding(Editor, ValueProperty, new System.Windows.Data.Binding(nameof(PropertyItem.Value))
+            {
+                Source = propertyItem,
+                Mode = propertyItem.IsReadOnly ? System.Windows.Data.BindingMode.OneWay : System.Windows.Data.BindingMode.TwoWay
+            });
+        }
+    }
+
+    public class DoubleUpDownEditor : TypeEditor<DoubleUpDown>
+    {
+        protected override void SetValueDependencyProperty() => ValueProperty = DoubleUpDown.ValueProperty;
+    }
+
+    public class IntegerUpDownEditor : TypeEditor<IntegerUpDown>
+    {
+        protected override void SetValueDependencyProperty() => ValueProperty = IntegerUpDown.ValueProperty;
+    }
+
+    public class ColorEditor : TypeEditor<ColorPicker>
+    {
+        protected override void SetValueDependencyProperty() => ValueProperty = ColorPicker.SelectedColorProperty;
+    }
+
+    public class PropertyGridEditorColorPicker : ColorPicker
+    {
+    }
+
+    public class ComboBoxEditor : TypeEditor<ComboBox>
+    {
+        protected override void SetValueDependencyProperty() => ValueProperty = Selector.SelectedItemProperty;
+
+        protected override void ResolveValueBinding(PropertyItem propertyItem)
+        {
+            Editor.ItemsSource = CreateItemsSource(propertyItem);
+            base.ResolveValueBinding(propertyItem);
+        }
+
+        protected virtual IEnumerable CreateItemsSource(PropertyItem propertyItem) => null;
+    }
+}

@@ -1,0 +1,54 @@
+using System.IO.Compression;
+using System.Xml.Linq;
+
+namespace HubRuntime.Tests;
+
+/// <summary>
+/// Builds a flow project package as the Designer uploads it to the hub: a manifest, the project
+/// with one flow (a function trigger and one function step) and the project's function scripts.
+/// </summary>
+internal static class FlowPackage
+{
+    public const string FlowId = "3f2b6c1e-8d4a-4f7e-9c2b-5a1d7e6f8b90";
+
+    private static readonly XNamespace ManifestNs = "http://schemas.wellano-software.com/pbmx/2015/manifest";
+    private static readonly XNamespace ProjectNs = "http://schemas.wellano-software.com/pbmx/2015";
+
+    public static byte[] Build(string applicationId)
+    {
+        var manifest = new XElement(ManifestNs + "Manifest",
+            new XElement(ManifestNs + "ID", applicationId),
+            new XElement(ManifestNs + "Title", "Test flows"));
+
+        var project = new XElement(ProjectNs + "Obdenix",
+            new XElement(ProjectNs + "Data"),
+            new XElement(ProjectNs + "Flows",
+                new XElement(ProjectNs + "Flow", new XAttribute("ID", FlowId), new XAttribute("Name", "Work flow"),
+                    new XElement(ProjectNs + "Triggers", new XElement(ProjectNs + "Function", new XAttribute("Name", "notify"))),
+                    new XElement(ProjectNs + "Steps", new XElement(ProjectNs + "RunFunction", new XAttribute("Name", "work"))))));
+
+        const string functions = """
+            [
+              { "Name": "work", "Script": "Log('work done')\nreturn true" },
+              { "Name": "notify", "CheckFlowTriggersInRuntime": true, "Script": "return count",
+                "Parameters": [ { "ParameterName": "count", "ParameterType": "Number" } ] }
+            ]
+            """;
+
+        using var stream = new MemoryStream();
+        using (var archive = new ZipArchive(stream, ZipArchiveMode.Create))
+        {
+            Write(archive, "Manifest.xml", manifest.ToString());
+            Write(archive, "Obdenix.xml", project.ToString());
+            Write(archive, "Connections.pbcx", "{}");
+            Write(archive, "Resources/ScriptFunctionCollection.json", functions);
+        }
+        return stream.ToArray();
+    }
+
+    private static void Write(ZipArchive archive, string name, string content)
+    {
+        using var writer = new StreamWriter(archive.CreateEntry(name).Open());
+        writer.Write(content);
+    }
+}

@@ -25,8 +25,6 @@ using System.Threading;
 using Syncfusion.Licensing;
 using System.Globalization;
 using Obdenix.Controls;
-using Obdenix.Runtime.Data;
-using Obdenix.Runtime.Views;
 
 namespace Obdenix.Runtime
 {

@@ -1,5 +1,4 @@
 using Obdenix.Common.Logging;
-using Obdenix.Common.Reflection;
 
 using System;
 using System.Xml.Linq;

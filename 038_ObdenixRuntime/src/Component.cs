@@ -1,4 +1,3 @@
-using Obdenix.Common.Json;
 
 namespace Obdenix.Runtime
 {

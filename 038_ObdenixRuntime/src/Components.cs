@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using Obdenix.Common;
-using Obdenix.Runtime.Data;
 
 namespace Obdenix.Runtime
 {

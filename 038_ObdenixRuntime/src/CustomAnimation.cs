@@ -29,6 +29,11 @@ namespace Obdenix.Runtime
             this.DisplayName = displayName;
         }
 
+        /// <summary>
+        /// A copy with the same settings, so an animation set can be cloned step by step.
+        /// </summary>
+        public abstract CustomAnimation Clone();
+
         public string DisplayName { get; }
 
         public double Duration { get; set; } = DefaultDuration;

@@ -1,4 +1,3 @@
-using Obdenix.Common.Xml;
 using System;
 
 namespace Obdenix.Runtime

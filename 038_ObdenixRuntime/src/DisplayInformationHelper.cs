@@ -24,24 +24,24 @@ internal static class DisplayInformationHelper
         try
         {
             // Stays null when no window is given, which leads to the empty-rectangle result below.
-            Screen screen = null;
+            System.Windows.Forms.Screen screen = null;
             if (value != null)
             {
                 // A preview index is used only when it is within range; an index at or beyond the
                 // screen count falls through to the single-monitor or handle lookup.
-                if (previewScreen.HasValue && Screen.AllScreens.Length > previewScreen.Value)
+                if (previewScreen.HasValue && System.Windows.Forms.Screen.AllScreens.Length > previewScreen.Value)
                 {
-                    screen = Screen.AllScreens[previewScreen.Value];
+                    screen = System.Windows.Forms.Screen.AllScreens[previewScreen.Value];
                 }
                 else if (SystemInformation.MonitorCount == 1)
                 {
-                    screen = Screen.PrimaryScreen;
+                    screen = System.Windows.Forms.Screen.PrimaryScreen;
                 }
                 else
                 {
                     // With several monitors the screen is found from the native window handle, so
                     // the window must already have a handle for this to be accurate.
-                    screen = Screen.FromHandle(new WindowInteropHelper(value).Handle);
+                    screen = System.Windows.Forms.Screen.FromHandle(new WindowInteropHelper(value).Handle);
                 }
             }
 

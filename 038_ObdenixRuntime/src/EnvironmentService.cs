@@ -9,7 +9,7 @@ using Obdenix.Common;
 using Obdenix.Common.Logging;
 using Obdenix.Common.Models;
 using Obdenix.Common.Services;
-using PipeCommunication;
+using Obdenix.HUB.Common.PipeCommunication;
 
 namespace Obdenix.Runtime
 {

@@ -10,10 +10,8 @@ using System.Security.Cryptography;
 
 using Obdenix;
 using Obdenix.Common;
-using Obdenix.Common.Scripting;
 using Obdenix.ExtensionKit;
 using Obdenix.Runtime;
-using Obdenix.Runtime.Data;
 using Obdenix.Runtime.Controls;
 
 using MoonSharp.Interpreter;

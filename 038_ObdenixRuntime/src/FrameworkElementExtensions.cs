@@ -139,7 +139,7 @@ namespace Obdenix.Runtime
                     if (definition != null)
                     {
                         // do not animate NoAnimation definitions
-                        if (definition.Type == CustomAnimationType.NoAnimation)
+                        if (definition.Type == CustomAnimationTypes.None)
                             return;
 
                         if (definition.AnimationSet.Count > 0)

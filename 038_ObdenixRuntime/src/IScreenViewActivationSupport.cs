@@ -1,7 +1,6 @@
 using NLog;
 using Obdenix.Common;
 using Obdenix.Runtime.Controls;
-using Obdenix.ViewElementLib.ViewElement.Cache;
 using System.Windows.Controls;
 
 namespace Obdenix.Runtime

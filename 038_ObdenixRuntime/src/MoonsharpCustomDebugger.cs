@@ -184,7 +184,7 @@ namespace Obdenix.Runtime
         public void UpdateBreakPoints(IEnumerable<int> breakpoints)
         {
             // Does nothing until MoonSharp has supplied the debug service.
-            _debugService?.ResetBreakPoints(SourceCode, new HashSet<int>(breakpoints));
+            _debugService?.ResetBreakPoints(SourceCode, breakpoints.Distinct().ToDictionary(line => line, line => (DynamicExpression)null));
         }
 
         #region IDebugger
@@ -257,7 +257,7 @@ namespace Obdenix.Runtime
             return DebuggerCaps.CanDebugSourceCode | DebuggerCaps.HasLineBasedBreakpoints;
         }
 
-        void IDebugger.Update(WatchType watchType, IEnumerable<WatchItem> items)
+        void IDebugger.Update(WatchType watchType, IEnumerable<WatchItem> items, int stackFrameIndex)
         {
             if (watchType == WatchType.Locals)
             {

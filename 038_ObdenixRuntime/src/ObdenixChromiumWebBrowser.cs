@@ -3,8 +3,8 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using CefSharp;
 using CefSharp.Wpf;
-using Obdenix.Runtime.Controls;
 using HwndChromiumWebBrowser = CefSharp.Wpf.HwndHost.ChromiumWebBrowser;
+using Obdenix.Runtime.Controls;
 
 namespace Obdenix.Runtime;
 

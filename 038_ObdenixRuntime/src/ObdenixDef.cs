@@ -1,6 +1,5 @@
 using Obdenix.Common;
 using Obdenix.Common.Logging;
-using Obdenix.Common.Reflection;
 
 using System;
 using System.Xml.Linq;

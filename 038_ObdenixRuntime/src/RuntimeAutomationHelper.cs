@@ -29,7 +29,7 @@ namespace Obdenix.Runtime
         /// A null id becomes an empty string; the base id is stored as well, so ApplyRowIndex can
         /// add a suffix again later.
         /// </summary>
-        internal static void AssignControlId(System.Windows.DependencyObject element, string id)
+        internal static void AssignControlId(this System.Windows.DependencyObject element, string id)
         {
             if (element == null)
             {

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Threading.Tasks;
-using Obdenix.Runtime.Controls.ViewerEngines.Web.CefSharp;
 
 namespace Obdenix.Runtime
 {

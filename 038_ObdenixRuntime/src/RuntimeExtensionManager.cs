@@ -1,4 +1,3 @@
-using Obdenix.Common.Configuration;
 using Obdenix.ExtensionKit.Hosting;
 
 namespace Obdenix.Runtime

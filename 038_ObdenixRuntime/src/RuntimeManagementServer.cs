@@ -8,6 +8,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using Obdenix.Common;
 using Obdenix.Common.Models;
 using Obdenix.Common.Core.ThreadHandling;
 using Obdenix.Common.Core.Versioning;
@@ -18,8 +19,9 @@ using Obdenix.Common.Win32;
 using Obdenix.Common.Win32.Enums;
 using Obdenix.Runtime.Helpers;
 using Obdenix.Runtime.Management;
-using Obdenix.Runtime.Notifications;
+using PipeCommunication = Obdenix.HUB.Common.PipeCommunication;
 using Obdenix.Runtime.RuntimePageControls;
+using Obdenix.Runtime.Scripting;
 using System.Reflection;
 using System.Windows.Input;
 using System.Runtime.InteropServices;
@@ -31,7 +33,6 @@ using Windows.Devices.WiFi;
 using Windows.Networking;
 using Windows.Networking.Connectivity;
 using Microsoft.AspNetCore.StaticFiles;
-using Proxy = Obdenix.Common.Types.Proxy;
 using System.Net.Http;
 using Microsoft.Win32;
 using AudioSwitcher.AudioApi;
@@ -42,10 +43,8 @@ using Newtonsoft.Json.Converters;
 using System.Security.Cryptography.X509Certificates;
 using CefSharp;
 using System.ComponentModel;
-using Obdenix.Runtime.RuntimePages;
 using CefSharp.Wpf;
 using System.Speech.Synthesis;
-using Windows.ApplicationModel.WebUI;
 using Windows.Media.Capture;
 using SIPSorcery.SIP;
 
@@ -682,8 +681,7 @@ namespace Obdenix.Runtime
                             // running dashboard uses the new content.
                             resource.Reload();
 
-                            // Content here is the page object, not HTML built from it.
-                            result.Content = new OverviewPage(username, role);
+                            result.Content = new OverviewPage(username, role).Build(RuntimePage.Current);
                             result.ContentType = "text/html";
                             return result;
                         }
@@ -811,7 +809,7 @@ namespace Obdenix.Runtime
             {
                 RuntimeVersion = _version.ToString(),
                 InitialRuntimeVersion = iniVer,
-                BranchName = VersionHelper.GetBranchName(),
+                BranchName = Helpers.VersionHelper.GetBranchName(),
                 ScreenHeight = size.Height,
                 ScreenWidth = size.Width,
                 DefaultID = defaultObdenix ?? string.Empty,
@@ -904,14 +902,14 @@ namespace Obdenix.Runtime
 
                             switch (pair.Value.Item2.Type)
                             {
-                                case ConstraintType.Enumeration:
+                                case ConstraintType.StringConstraint:
                                     var enumConstraint = (ElementConstraintCollection)pair.Value.Item2.Value;
                                     varList.Append(pair.Value.Item2.Type);
                                     varList.Append("\", \"values\": [");
                                     varList.Append(string.Join(",", enumConstraint.Select(x => "\"" + x.Value + "\"")));
                                     varList.Append("]");
                                     break;
-                                case ConstraintType.Number:
+                                case ConstraintType.NumberConstraint:
                                     var numberConstraint = (NumberConstraint)pair.Value.Item2.Value;
                                     // Min, max and tick size go in through interpolation, which
                                     // uses the current culture. The numbers come out as valid JSON
@@ -1198,7 +1196,7 @@ namespace Obdenix.Runtime
                         // Only scalar "set" instructions are stored for a dashboard that is not
                         // running. Other opcodes are skipped with a warning, list instructions are
                         // ignored, and the reply is still OK.
-                        if (scalarInstruction.OpCode != ObdenixDataScalarInstructionType.SetScalar)
+                        if (scalarInstruction.OpCode != ObdenixDataScalarInstructionType.Set)
                         {
                             Log.Warning(scalarInstruction.DataSourceName + ": For upload defined variables only 'set' is valid.");
                             continue;
@@ -2283,9 +2281,9 @@ namespace Obdenix.Runtime
                 // effect. Unknown return types are read as strings.
                 var type = function.ReturnType switch
                 {
-                    FunctionScriptParameterType.NoParameter => null,
+                    FunctionScriptParameterType.None => null,
                     FunctionScriptParameterType.Boolean => typeof(bool),
-                    FunctionScriptParameterType.ObdenixNumber => typeof(double),
+                    FunctionScriptParameterType.Number => typeof(double),
                     FunctionScriptParameterType.String => typeof(string),
                     _ => typeof(string)
                 };

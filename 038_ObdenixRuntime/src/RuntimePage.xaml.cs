@@ -21,7 +21,6 @@ using System.Windows.Media.Animation;
 using System.Windows.Threading;
 using Microsoft.Win32;
 using Obdenix.Common;
-using Obdenix.Common.Drawing;
 using Obdenix.Common.Helpers;
 using Obdenix.Common.Logging;
 using Obdenix.ExtensionKit;
@@ -29,9 +28,7 @@ using Obdenix.ExtensionKit.Hosting;
 using Obdenix.ExtensionKit.Hosting.Core;
 using Obdenix.Runtime.Controls;
 using Obdenix.Runtime.Dialogs;
-using Obdenix.Runtime.Extensions;
 using Obdenix.Runtime.Management;
-using Obdenix.Runtime.Providers;
 using Obdenix.Runtime.Scripting;
 
 using libplctag.NativeImport;

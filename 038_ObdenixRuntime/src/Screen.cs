@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Markup;
 using System.Xml.Linq;
 using Obdenix.Common.DataReload;
-using static Obdenix.XElementExtensions;
 using static Obdenix.Runtime.UriSchemeHelper;
 
 namespace Obdenix.Runtime

@@ -13,7 +13,7 @@ namespace Obdenix.Runtime
             {
                 // The sound name maps to the resource "Obdenix.Common.Sounds.{name}.wav" in the
                 // assembly that contains Crypto.
-                using (var stream = typeof(Obdenix.Common.Crypto).Assembly.GetManifestResourceStream("Obdenix.Common.Sounds." + soundName + ".wav"))
+                using (var stream = typeof(Obdenix.Common.CryptoBase).Assembly.GetManifestResourceStream("Obdenix.Common.Sounds." + soundName + ".wav"))
                 {
                     _soundPlayer.Stream = stream ?? throw new System.ArgumentException("Sound with name '" + soundName + "' is not available.");
                     _soundPlayer.Load();

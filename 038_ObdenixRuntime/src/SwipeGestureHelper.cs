@@ -27,9 +27,9 @@ namespace Obdenix.Runtime
         /// </summary>
         /// <param name="startPosition">The start position of the touch point.</param>
         /// <param name="endPosition">The end position of the touch point.</param>
-        /// <param name="minimumOffset">The minimum offset the touch point should move in either X or Y direction to be detected a s swipe gesture.</param>
+        /// <param name="minimumOffset">The minimum offset the touch point should move in either X or Y direction to be detected a s swipe gesture; 50 device-independent pixels when not given.</param>
         /// <returns>The <see cref="SwipeGestureDirection"/> detected.</returns>
-        public static SwipeGestureDirection DetectSwipeGestureByPosition(Point startPosition, Point endPosition, int minimumOffset)
+        public static SwipeGestureDirection DetectSwipeGestureByPosition(Point startPosition, Point endPosition, int minimumOffset = 50)
         {
             // The axis with the larger movement decides the direction. Equal movement on both axes
             // gives Unknown.

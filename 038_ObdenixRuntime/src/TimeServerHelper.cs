@@ -1,7 +1,6 @@
 using System;
 using System.Threading.Tasks;
 using Obdenix.Common.Logging;
-using Obdenix.Common.ManagementService.ApiClasses;
 using Newtonsoft.Json.Linq;
 
 namespace Obdenix.Runtime

@@ -1,6 +1,5 @@
 using System.Xml.Linq;
 using Newtonsoft.Json;
-using static Obdenix.XElementExtensions;
 
 namespace Obdenix.Runtime
 {
@@ -72,7 +71,7 @@ namespace Obdenix.Runtime
 			timer.Script = element.AttributeValueOrDefault("Script", string.Empty);
 			timer.IsEnabled = element.AttributeValueOrDefault("IsEnabled", true);
 
-			var timerScheduleString = element.AttributeValueOrDefault<string>("ScheduleDataJson", null);
+			var timerScheduleString = element.AttributeValueOrDefault("ScheduleDataJson", (string)null);
 			// The schedule JSON is read only for OnSchedule timers; in any other mode it is
 			// ignored and Schedule stays null.
 			if (timerScheduleString != null && timer.Mode == TimerModes.OnSchedule)

@@ -1,4 +1,3 @@
-using Obdenix.Runtime.Data;
 
 namespace Obdenix.Runtime
 {

@@ -33,7 +33,6 @@ using Obdenix.Runtime.Core.Sip;
 using Obdenix.Runtime.ConnectionManager;
 using Obdenix.Runtime.Helpers;
 using Obdenix.Runtime.Scripting;
-using TaskExtensions = Obdenix.TaskExtensions;
 
 namespace Obdenix.Runtime
 {
@@ -462,7 +461,7 @@ namespace Obdenix.Runtime
 
                 if (properties != null && properties.Count > 0)
                 {
-                    properties.ForEach(kvp => propertyCollection.Add(new Common.Property { Name = kvp.Key, Value = kvp.Value }));
+                    properties.ForEach(kvp => propertyCollection.Add(new Property { Name = kvp.Key, Value = kvp.Value }));
                 }
 
                 // The runtime element is rebuilt for each project and added to the data, so

@@ -12,7 +12,7 @@ namespace Obdenix.Runtime
         /// first match at each level; a missing name makes First throw. An empty path returns the
         /// root itself.
         /// </summary>
-        public static XElement GetToken(XElement root, string path)
+        public static XElement GetToken(this XElement root, string path)
         {
             string[] tokens = path.Split('.');
             XElement element;
@@ -33,13 +33,13 @@ namespace Obdenix.Runtime
             return element;
         }
 
-        public static void RemoveToken(XElement element, string path)
+        public static void RemoveToken(this XElement element, string path)
         {
             XElement aimedElement = GetToken(element, path);
             aimedElement.Remove();
         }
 
-        public static void AddEmptyToken(XElement element, string path)
+        public static void AddEmptyToken(this XElement element, string path)
         {
             XNamespace ns = element.GetDefaultNamespace();
 
@@ -53,7 +53,7 @@ namespace Obdenix.Runtime
             container.Add(newElement);
         }
 
-        public static void AddTokens(XElement root, IEnumerable<XElement> element, string toPath)
+        public static void AddTokens(this XElement root, IEnumerable<XElement> element, string toPath)
         {
             XNamespace ns = root.GetDefaultNamespace();
             string[] tokens = toPath.Split('.');

@@ -10,7 +10,6 @@ using System.Windows.Media;
 using Obdenix.Common.Logging;
 using Obdenix.Controls.DataDebugger;
 using Obdenix.Runtime.RuntimePageControls;
-using Obdenix.Runtime.Data;
 using Obdenix.Runtime.RuntimePageControls.ViewModels;
 
 namespace Obdenix.Runtime.Controls;

@@ -5,8 +5,6 @@ namespace Obdenix.Runtime.Controls
 	using System.Windows;
 	using System.Windows.Controls;
 	using System.Windows.Data;
-	using Obdenix.Common.Extensions;
-	using Obdenix.Common.LogManagement;
 	using Obdenix.ExtensionKit;
 	using System.Collections.Concurrent;
 	using System.Collections.Generic;

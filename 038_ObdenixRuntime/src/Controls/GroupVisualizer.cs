@@ -1,6 +1,5 @@
 namespace Obdenix.Runtime.Controls
 {
-	using Obdenix.Common.Extensions;
 	using System;
 	using System.Linq;
 	using System.Windows;

@@ -12,7 +12,6 @@ using System.Windows.Data;
 using System.Windows.Media;
 using Obdenix.Common;
 using Obdenix.Common.Logging;
-using Obdenix.Runtime.RuntimePageControls.Models;
 using Obdenix.Runtime.RuntimePageControls.ViewModels;
 using Log = Obdenix.Common.Logging.Log;
 
@@ -507,7 +506,7 @@ public partial class LoggingPanel : INotifyPropertyChanged
         var viewer = RuntimePage.Current.ViewerEngine;
         if (viewer != null)
         {
-            var folder = viewer.ObdenixID.GetObdenixFolder();
+            var folder = FolderHelper.GetObdenixFolder(viewer.ObdenixID);
             if (folder.Exists)
             {
                 Process.Start(new ProcessStartInfo(folder.FullName) { UseShellExecute = true });

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Windows;
-using Obdenix.Common.Visualization;
 using Syncfusion.UI.Xaml.Charts;
 
 namespace Obdenix.Runtime.Controls

@@ -5,8 +5,6 @@ namespace Obdenix.Runtime.Controls
 	using System.Windows.Controls;
 	using System.Windows.Media;
 	using System.Windows.Media.Imaging;
-	using Obdenix.Common.Extensions;
-	using Obdenix.Common.LogManagement;
 	using System.Threading.Tasks;
 
 	/// <summary>

@@ -6,7 +6,6 @@ using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
-using Obdenix.Common.Configuration;
 using Obdenix.Common.Logging;
 using XamlAnimatedGif;
 

@@ -61,7 +61,7 @@ namespace Obdenix.Runtime.Controls
         /// <summary>
         /// The dependency property for the LabelPosition property
         /// </summary>
-        public static readonly DependencyProperty LabelPositionProperty = DependencyProperty.Register("LabelPosition", typeof(ControlLabelPlacement), typeof(ObdenixCheckBox), new PropertyMetadata(ControlLabelPlacement.RIGHT));
+        public static readonly DependencyProperty LabelPositionProperty = DependencyProperty.Register("LabelPosition", typeof(ControlLabelPlacement), typeof(ObdenixCheckBox), new PropertyMetadata(ControlLabelPlacement.Right));
 
         /// <summary>
         /// The dependency property for the <see cref="CornerRadius"/> property

@@ -11,7 +11,6 @@ using System.Windows.Media;
 using System.Windows.Shapes;
 using System.Windows.Threading;
 using Obdenix.Common.Logging;
-using Obdenix.Runtime.Data;
 
 namespace Obdenix.Runtime.Controls;
 

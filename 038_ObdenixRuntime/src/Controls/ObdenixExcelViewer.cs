@@ -10,7 +10,6 @@ using System.Text;
 using Syncfusion.ExcelChartToImageConverter;
 using Syncfusion.UI.Xaml.Charts;
 using Syncfusion.XlsIO;
-using Obdenix.Common.Resource;
 
 namespace Obdenix.Runtime.Controls
 {

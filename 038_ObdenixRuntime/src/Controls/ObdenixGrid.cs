@@ -85,7 +85,7 @@ namespace Obdenix.Runtime.Controls
         }
 
         public static readonly DependencyProperty FileSourceProperty =
-            DependencyProperty.Register("FileSource", typeof(FileSourceType), typeof(ObdenixGrid), new PropertyMetadata(FileSourceType.Undefined));
+            DependencyProperty.Register("FileSource", typeof(FileSourceType), typeof(ObdenixGrid), new PropertyMetadata(FileSourceType.Unknown));
 
         [Category("Feed")]
         [Browsable(false)]
@@ -249,7 +249,7 @@ namespace Obdenix.Runtime.Controls
                             found = resourceManager.TryGetOrUseNewInstance(new FileResource(Source), out resource);
                             break;
 
-                        case FileSourceType.Url:
+                        case FileSourceType.URL:
                             found = resourceManager.TryGetOrUseNewInstance(new UrlResource(Source, WebAuthScheme, WebAuthParameter), out resource);
                             break;
 
@@ -265,7 +265,7 @@ namespace Obdenix.Runtime.Controls
                             found = resourceManager.TryGetOrUseNewInstance(new SharePointResource(Source, Token), out resource);
                             break;
 
-                        case FileSourceType.MicrosoftGraph:
+                        case FileSourceType.Office365:
                             found = resourceManager.TryGetOrUseNewInstance(new MicrosoftGraphResource(Source, Token), out resource);
                             break;
                         case FileSourceType.GoogleDrive:

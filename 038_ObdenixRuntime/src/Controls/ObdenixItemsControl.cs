@@ -1,7 +1,6 @@
 using Obdenix.Common.Logging;
 using Obdenix.Controls;
 using Obdenix.Controls.Helpers;
-using Obdenix.ExtensionKit.Plugin.Controls;
 using Obdenix.Runtime.Scripting;
 using Syncfusion.Windows.Controls.Input;
 using System;
@@ -57,7 +56,7 @@ namespace Obdenix.Runtime.Controls
             DependencyProperty.Register("DragAndDropMode",
             typeof(DragAndDropMode),
             typeof(ObdenixItemsControl),
-            new PropertyMetadata(DragAndDropMode.None));
+            new PropertyMetadata(DragAndDropMode.Disabled));
 
         /// <summary>
         /// Is / Gets the <see cref="ShadowDepthProperty"/>
@@ -333,7 +332,7 @@ namespace Obdenix.Runtime.Controls
             DependencyObject templatedParent = ShadowFrame?.TemplatedParent;
             // Drag and drop is wired only when a mode is set at template time; setting
             // DragAndDropMode later does not attach the handlers.
-            if (DragAndDropMode != DragAndDropMode.None && templatedParent != null)
+            if (DragAndDropMode != DragAndDropMode.Disabled && templatedParent != null)
             {
                 // The drop handler sits on the shadow frame's templated parent so that dragging
                 // over the header also shows the drop adorner.
@@ -724,15 +723,15 @@ namespace Obdenix.Runtime.Controls
             var sourceVisual = (ObdenixItemsControl)dropInfo.DragInfo.VisualSource;
             var targetVisual = (ObdenixItemsControl)dropInfo.VisualTarget;
 
-            if (DragAndDropMode == DragAndDropMode.None)
+            if (DragAndDropMode == DragAndDropMode.Disabled)
             {
                 dropInfo.Effects = DragDropEffects.None;
                 return;
             }
 
-            // Reordering allows drops only within the same control; a drop from another list
+            // WithinList allows drops only within the same control; a drop from another list
             // leaves Effects unset, so it is not accepted.
-            if (this.DragAndDropMode == DragAndDropMode.Reordering)
+            if (this.DragAndDropMode == DragAndDropMode.WithinList)
             {
                 if (sourceVisual == targetVisual)
                 {
@@ -740,7 +739,7 @@ namespace Obdenix.Runtime.Controls
                     dropInfo.Effects = DragDropEffects.Copy;
                 }
             }
-            else if (DragAndDropMode == DragAndDropMode.DragDrop)
+            else if (DragAndDropMode == DragAndDropMode.WithOtherLists)
             {
                 // Cross-list drops need a matching, non-empty GroupKey on both controls plus data
                 // and a target collection; lists with an empty GroupKey never exchange items.

@@ -401,11 +401,11 @@ namespace Obdenix.Runtime.Controls
                     this.VerticalLayoutPart.Visibility = Visibility.Collapsed;
                     this.LegacyVerticalLayoutPart.Visibility = Visibility.Collapsed;
 
-                    // Only Default picks the new layout; Legacy and any other value fall back to
+                    // Only New picks the new layout; Legacy and any other value fall back to
                     // the legacy layout.
                     switch (layout)
                     {
-                        case ObdenixLinearGaugeLayouts.Default:
+                        case ObdenixLinearGaugeLayouts.New:
 
                             this.NewLayoutPart.Visibility = Visibility.Visible;
                             this.LegacyLayoutPart.Visibility = Visibility.Collapsed;
@@ -431,7 +431,7 @@ namespace Obdenix.Runtime.Controls
 
                     switch (layout)
                     {
-                        case ObdenixLinearGaugeLayouts.Default:
+                        case ObdenixLinearGaugeLayouts.New:
 
                             this.VerticalLayoutPart.Visibility = Visibility.Visible;
                             this.LegacyVerticalLayoutPart.Visibility = Visibility.Collapsed;

@@ -1,10 +1,6 @@
 using MoonSharp.Interpreter.Interop;
-using Obdenix.Common.Controls;
 using Obdenix.Common.Logging;
-using Obdenix.Common.Resources;
 using Obdenix.Controls;
-using Resource = Obdenix.Common.Resources.Resource;
-using Obdenix.Runtime.Resources;
 using Syncfusion.Pdf.Parsing;
 using Syncfusion.Windows.PdfViewer;
 using System;
@@ -233,7 +229,7 @@ namespace Obdenix.Runtime.Controls
         protected override bool CreateResourceIfNeeded()
         {
             // Base64 documents need no pdf resource.
-            if (PdfSourceType == PdfSourceTypes.Base64Value)
+            if (PdfSourceType == PdfSourceTypes.Base64)
                 return false;
             return base.CreateResourceIfNeeded();
         }

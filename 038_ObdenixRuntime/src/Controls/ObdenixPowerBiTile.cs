@@ -1,9 +1,7 @@
 using CefSharp;
 using Newtonsoft.Json.Linq;
 using Obdenix.Common.Logging;
-using Obdenix.Common.Messages;
 using Obdenix.ExtensionKit;
-using Obdenix.Runtime.Common;
 using Obdenix.Runtime.ConnectionManager;
 using System;
 using System.Collections.Generic;
@@ -201,12 +199,12 @@ namespace Obdenix.Runtime.Controls
                 Connection = (MicrosoftPowerBIConnection)RuntimeApplication.Current.ConnectionCollection[ConnectionId];
                 if (Connection != null)
                 {
-                    if (Connection.TenantType == MicrosoftGraphTenant.UserTenant)
+                    if (Connection.TenantType == MicrosoftGraphTenant.Singletenant)
                     {
                         ClientId = Connection.ClientID;
                         TenantId = Connection.TenantID;
                     }
-                    else if (Connection.TenantType == MicrosoftGraphTenant.Common)
+                    else if (Connection.TenantType == MicrosoftGraphTenant.Multitenant)
                     {
                         ClientId = "YOUR_CLIENT_ID";
                         TenantId = "YOUR_TENANT_ID";
@@ -532,8 +530,8 @@ namespace Obdenix.Runtime.Controls
             // Get the refresh token from database
             bool useDatabaseToken = false;
 
-            string tenantID = connection.TenantType == MicrosoftGraphTenant.Common ? "YOUR_TENANT_ID" : connection.TenantID;
-            string clientID = connection.TenantType == MicrosoftGraphTenant.Common ? "YOUR_CLIENT_ID" : connection.ClientID;
+            string tenantID = connection.TenantType == MicrosoftGraphTenant.Multitenant ? "YOUR_TENANT_ID" : connection.TenantID;
+            string clientID = connection.TenantType == MicrosoftGraphTenant.Multitenant ? "YOUR_CLIENT_ID" : connection.ClientID;
 
             HttpClient client = null;
 

@@ -1,6 +1,5 @@
 using Obdenix.Common.Logging;
 using Obdenix.Runtime.ConnectionManager;
-using Obdenix.Runtime.Controls.Design.Google;
 using Obdenix.Runtime.Helpers;
 using System;
 using System.Collections.Generic;
@@ -60,7 +59,7 @@ namespace Obdenix.Runtime.Controls
         public static readonly DependencyProperty FileSourceProperty = DependencyProperty.Register(
             nameof(FileSource),
             typeof(FileSourceType), typeof(ObdenixResourceControl<TBaseControl>),
-            new PropertyMetadata(FileSourceType.None));
+            new PropertyMetadata(FileSourceType.Unknown));
 
         /// <summary>
         /// Identifies the <see cref="ResourceID"/> dependency property.
@@ -436,17 +435,17 @@ namespace Obdenix.Runtime.Controls
                         case FileSourceType.SharePoint:
                             resourceWasUsed = resourceManager.TryGetOrUseNewInstance(new SharePointResource(Source, Token), out resource);
                             break;
-                        case FileSourceType.MSGraph:
+                        case FileSourceType.Office365:
                             resourceWasUsed = resourceManager.TryGetOrUseNewInstance(new MicrosoftGraphResource(Source, Token), out resource);
                             break;
                         case FileSourceType.GoogleDrive:
                             resourceWasUsed = resourceManager.TryGetOrUseNewInstance(new GoogleDriveResource(Source, Token), out resource);
                             break;
-                        case FileSourceType.Network:
+                        case FileSourceType.NetworkShareFileDirect:
                             resourceWasUsed = resourceManager.TryGetOrUseNewInstance(new NetworkShareFileDirectResource(Source), out resource);
                             break;
                         default:
-                            // Thrown for FileSourceType.None or any other unlisted type; the catch
+                            // Thrown for FileSourceType.Unknown or any other unlisted type; the catch
                             // below logs it and returns false.
                             throw new NotImplementedException();
                     }

@@ -7,7 +7,6 @@ using Obdenix.Common;
 using Obdenix.Common.Logging;
 using Obdenix.Controls;
 using Obdenix.Runtime.Helpers;
-using static Obdenix.FontHelper;
 
 namespace Obdenix.Runtime.Controls;
 

@@ -7,9 +7,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using Obdenix.Runtime.Core.Events;
-using Obdenix.Runtime.Data;
 using Obdenix.Runtime.Scripting;
-using Obdenix.Runtime.WPF.Extensions;
 
 namespace Obdenix.Runtime.Controls
 {

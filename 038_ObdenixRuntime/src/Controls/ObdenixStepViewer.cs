@@ -737,10 +737,10 @@ namespace Obdenix.Runtime.Controls
                 // On a cache hit the STEP bytes are never read or tessellated. The parts list
                 // comes from the cache if it holds one; if it does not, the rows stay as they were
                 // and _parts stays empty.
-                if (StepMeshCacheHelper.TryRead(cacheFilePath, null, ref cache))
+                if (StepMeshCacheHelper.TryRead(cacheFilePath, null, out cache))
                 {
                     IReadOnlyList<StepMeshPart> parts = null;
-                    if (StepMeshCacheHelper.TryReadParts(cache, ref parts))
+                    if (StepMeshCacheHelper.TryReadParts(cache, out parts))
                     {
                         _parts = parts;
                         FillList();

@@ -658,8 +658,8 @@ namespace Obdenix.Runtime.Controls
             else
             {
                 string colWidths = string.Empty;
-                foreach (var col in columns)
-                    colWidths += col.Width + ",";
+                foreach (var column in columns)
+                    colWidths += column.Width + ",";
 
                 // The trailing comma left by the loop is removed, so each column width appears
                 // once.

@@ -118,7 +118,7 @@ namespace Obdenix.Runtime.Controls
             }
             catch (Exception exc)
             {
-                Logging.Log.Error(exc);
+                Common.Logging.Log.Error(exc);
             }
 
             SelectedTemplateName = null;
@@ -291,7 +291,7 @@ namespace Obdenix.Runtime.Controls
                     string[] blockParts = blockString.Split(new char[] { '#' }, StringSplitOptions.RemoveEmptyEntries);
                     if (blockParts.Length != 2)
                     {
-                        Logging.Log.Warning($"Template selection block '{blockString}' is not valid.");
+                        Common.Logging.Log.Warning($"Template selection block '{blockString}' is not valid.");
                         continue;
                     }
 
@@ -320,7 +320,7 @@ namespace Obdenix.Runtime.Controls
                     }
                     catch (Exception exc)
                     {
-                        Logging.Log.Error(exc);
+                        Common.Logging.Log.Error(exc);
                     }
                 }
             }
@@ -388,7 +388,7 @@ namespace Obdenix.Runtime.Controls
                     string[] ruleParts = ruleString.Split(new char[] { ';' });
                     if (ruleParts.Length != 3)
                     {
-                        Logging.Log.Warning($"Template selection rule '{ruleString}' is not valid.");
+                        Common.Logging.Log.Warning($"Template selection rule '{ruleString}' is not valid.");
                         continue;
                     }
 
@@ -422,7 +422,7 @@ namespace Obdenix.Runtime.Controls
                     }
                     catch (Exception exc)
                     {
-                        Logging.Log.Error(exc);
+                        Common.Logging.Log.Error(exc);
                     }
                 }
             }

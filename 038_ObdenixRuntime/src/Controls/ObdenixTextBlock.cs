@@ -271,7 +271,7 @@ namespace Obdenix.Runtime.Controls
             }
             catch (Exception exc)
             {
-                Logging.Log.Error(exc);
+                Common.Logging.Log.Error(exc);
             }
         }
 
@@ -283,7 +283,7 @@ namespace Obdenix.Runtime.Controls
             }
             catch (Exception exc)
             {
-                Logging.Log.Error(exc);
+                Common.Logging.Log.Error(exc);
             }
         }
 
@@ -306,7 +306,7 @@ namespace Obdenix.Runtime.Controls
             }
             catch (Exception exc)
             {
-                Logging.Log.Error(exc);
+                Common.Logging.Log.Error(exc);
             }
         }
 

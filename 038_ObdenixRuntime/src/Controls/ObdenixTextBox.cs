@@ -3,12 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
-using Obdenix.Common.DataTypes.Numeric;
 using Obdenix.Controls;
-using Obdenix.Controls.Texts;
-using Obdenix.Controls.TextBoxs;
-using Obdenix.Runtime.Binding;
-using Obdenix.Runtime.Binding.Parser;
 using Obdenix.Runtime.Helpers;
 
 namespace Obdenix.Runtime.Controls;
@@ -381,7 +376,7 @@ public class ObdenixTextBox : ObdenixFontBasedControl<PBUniversalTextBox>
             // Captured before the write-back, since assigning Text below makes Text and the inner
             // text equal and would hide the change.
             var hasChanged = Text?.Equals(BaseControl.InnerText) == false;
-            if (IsNumberElement() || BaseControl.InputType == PBTextBoxInputType.Number)
+            if (IsNumberElement() || BaseControl.InputType == PBTextBoxInputType.Numeric)
             {
                 var originalInnerText = BaseControl.InnerText;
                 var convertedText = KeyboardHelper.ConvertToCSharpNumericFormat(originalInnerText);
@@ -421,7 +416,7 @@ public class ObdenixTextBox : ObdenixFontBasedControl<PBUniversalTextBox>
                         // Saved before the write-back because putting back the inner text can move
                         // the caret.
                         var caretPos = BaseControl.GetCaretPosition();
-                        if (IsNumberElement() || BaseControl.InputType == PBTextBoxInputType.Number)
+                        if (IsNumberElement() || BaseControl.InputType == PBTextBoxInputType.Numeric)
                         {
                             var originalInnerText = BaseControl.InnerText;
                             var convertedText = KeyboardHelper.ConvertToCSharpNumericFormat(originalInnerText);
@@ -466,7 +461,7 @@ public class ObdenixTextBox : ObdenixFontBasedControl<PBUniversalTextBox>
 
         protected virtual void NormalizeText()
         {
-            if (IsNumberElement() || BaseControl.InputType == PBTextBoxInputType.Number)
+            if (IsNumberElement() || BaseControl.InputType == PBTextBoxInputType.Numeric)
             {
                 // Only the decimal separator changes here, and the inner text is written only when
                 // it differs, so no TextChanged fires for values that are already normalized.
@@ -521,11 +516,11 @@ public class ObdenixTextBox : ObdenixFontBasedControl<PBUniversalTextBox>
                 var resolvedSource = bindingExpression.ResolvedSource;
                 var element = resolvedSource switch
                 {
-                    Obdenix.Runtime.Data.Data data => data.Elements?[propertyName],
-                    Obdenix.Runtime.Data.ObjectElement objectElement => objectElement.Properties?[propertyName],
+                    Obdenix.Runtime.Data data => data.Elements?[propertyName],
+                    Obdenix.Runtime.ObjectElement objectElement => objectElement.Properties?[propertyName],
                     _ => null
                 };
-                return element is Obdenix.Runtime.Data.ObdenixNumberElement || element is Obdenix.Runtime.Data.NumberElement;
+                return element is Obdenix.Runtime.ObdenixNumberElement || element is Obdenix.Runtime.NumberElement;
             }
         }
 

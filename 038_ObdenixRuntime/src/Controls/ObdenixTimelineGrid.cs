@@ -1061,5 +1061,18 @@ namespace Obdenix.Runtime.Controls
             Timestamp,
             Duration
         }
+
+        /// <summary>
+        /// Orders the entries by their duration column, read as a date in the given format.
+        /// </summary>
+        private List<ObjectElement> SortByDate(List<ObjectElement> entries, string format)
+        {
+            if (entries.Count < 1)
+            {
+                return entries;
+            }
+
+            return entries.OrderBy(e => DateTime.ParseExact(e.Properties[ColumnNameDuration].Value.ToString(), format, CultureInfo.InvariantCulture)).ToList();
+        }
     }
 }

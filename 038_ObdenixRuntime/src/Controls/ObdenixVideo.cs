@@ -401,7 +401,7 @@ public class ObdenixVideo : ObdenixResourceControl<PBMediaElement>
                     // The catch below logs that failure.
                     var graphConnection = (ConnectionManager.MicrosoftGraphConnection)RuntimeApplication.Current.ConnectionCollection[connection];
 
-                    var helper = new Runtime.Helpers.MicrosoftGraphHelper();
+                    var helper = new Runtime.MicrosoftGraphHelper();
 
                     bool success = await helper.UploadFileToOneDrive(graphConnection, folder, filename, data);
 
@@ -439,7 +439,7 @@ public class ObdenixVideo : ObdenixResourceControl<PBMediaElement>
 
                     var graphConnection = (ConnectionManager.MicrosoftGraphConnection)RuntimeApplication.Current.ConnectionCollection[connection];
 
-                    var helper = new Runtime.Helpers.MicrosoftGraphHelper();
+                    var helper = new Runtime.MicrosoftGraphHelper();
 
                     bool success = await helper.UploadFileToSharePoint(graphConnection, folder, filename, data);
 

@@ -7,7 +7,6 @@ using System.Windows.Controls;
 using System.Windows.Threading;
 using CefSharp;
 using Obdenix.Common.Logging;
-using Obdenix.Runtime.Controls.Runtime;
 using CefSharp.Wpf;
 using System.Diagnostics;
 using System.IO;

@@ -1,5 +1,3 @@
-using Obdenix.Common.Controls;
-using Obdenix.Common.Extensions;
 using Obdenix.Common.Logging;
 using Obdenix.Controls.Helpers;
 using System;

@@ -1,12 +1,8 @@
-using Obdenix.ViewElementLib.ViewElement.Cache;
 
 namespace Obdenix.Runtime.Controls
 {
-    namespace Obdenix.Runtime.Controls
-    {
         public partial class RecorderControl
         {
 
         }
     }
-}

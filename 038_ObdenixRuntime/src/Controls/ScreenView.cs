@@ -411,7 +411,7 @@ internal class ScreenView : ContentControl
 
                 // The root grid is scanned together with its tile descendants; Union drops
                 // duplicates.
-                foreach (var uiElement in new UIElement[] { grid }.Union(grid.GetDescendentsBasedOn<UIElement>(typeof(ObdenixTile))))
+                foreach (var uiElement in new UIElement[] { grid }.Union(grid.GetDescendentsBasedOn<UIElement>(new[] { typeof(ObdenixTile) })))
                 {
                     var script = ObdenixXaml.GetEventScripts(uiElement);
                     if (!script.IsNullOrWhiteSpace())

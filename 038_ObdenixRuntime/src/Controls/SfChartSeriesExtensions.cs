@@ -1,7 +1,6 @@
 using Obdenix.Common;
 using Obdenix.Common.Logging;
 using Obdenix.ExtensionKit.Hosting;
-using Obdenix.Runtime.Data;
 using Syncfusion.UI.Xaml.Charts;
 using System;
 using System.Collections;

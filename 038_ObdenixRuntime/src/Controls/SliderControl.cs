@@ -1,13 +1,8 @@
-using Obdenix.Controls.Designer;
-using Obdenix.Controls.Designer.Core;
-using Obdenix.ViewElementLib.ViewElement.Cache;
 using System.CodeDom;
 using System.Windows;
 
 namespace Obdenix.Runtime.Controls
 {
-    namespace Obdenix.Runtime.Controls
-    {
         public partial class SliderControl : IValueTransmitter, IValueReceiver
         {
             /// <summary>
@@ -16,4 +11,3 @@ namespace Obdenix.Runtime.Controls
             public event SliderValueChangedEventHandler NotifySliderOfValueChanged;
         }
     }
-}

@@ -1,4 +1,3 @@
-using Obdenix.Controls.Designer.Core;
 using Obdenix.Runtime.Scripting;
 
 namespace Obdenix.Runtime.Controls

@@ -17,7 +17,7 @@ namespace Obdenix.Runtime.Controls
 		/// Each call subscribes the mouse handlers again, so Add and Remove calls must be paired
 		/// one to one for the element.
 		/// </summary>
-		public static void AddTappedHandler(DependencyObject d, TappedEventHandler handler)
+		public static void AddTappedHandler(this DependencyObject d, TappedEventHandler handler)
 		{
 			UIElement uIElement = d as UIElement;
 			if (uIElement != null)

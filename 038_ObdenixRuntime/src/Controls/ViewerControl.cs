@@ -1,11 +1,7 @@
 using Obdenix.Common;
-using Obdenix.ViewElementLib.ViewElement;
-using Obdenix.ViewElementLib.ViewElement.Cache;
 
 namespace Obdenix.Runtime.Controls
 {
-    namespace Obdenix.Runtime.Controls
-    {
         public partial class ViewerControl
         {
             /// <summary>
@@ -14,4 +10,3 @@ namespace Obdenix.Runtime.Controls
             public event SliderValueChangedEventHandler NotifyViewerOfSliderValueChanged;
         }
     }
-}

@@ -1,5 +1,4 @@
 using Obdenix.Common;
-using Obdenix.Data;
 using System.Threading.Tasks;
 using System.Xml.Serialization;
 

@@ -1,3 +1,4 @@
+using System.IO;
 using Obdenix.Common.Csv;
 using System.Data;
 using System.Globalization;

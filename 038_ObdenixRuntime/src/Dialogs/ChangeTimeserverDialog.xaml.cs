@@ -1,6 +1,5 @@
 using System.Windows;
 using Newtonsoft.Json.Linq;
-using Obdenix.Common.Extensions;
 using Obdenix.Common.Logging;
 
 namespace Obdenix.Runtime.Dialogs

@@ -15,8 +15,6 @@ using Obdenix.Runtime.ConnectionManager;
 using Obdenix.Runtime.Controls;
 using Obdenix.Runtime.Helpers;
 using Obdenix.Runtime.Mitsubishi;
-using Obdenix.Runtime.OpcUa;
-using Obdenix.Runtime.SiemensS7;
 using Obdenix.Common.DataReload;
 using Obdenix.Common.Helpers;
 using Obdenix.Common.Logging;
@@ -727,10 +725,10 @@ namespace Obdenix.Runtime.ExitPoints
 
                                         switch (sourceType)
                                         {
-                                            case FileSourceType.Url:
+                                            case FileSourceType.URL:
                                                 conn = new UrlResourceConnection();
                                                 break;
-                                            case FileSourceType.NetworkShare:
+                                            case FileSourceType.NetworkShareFileDirect:
                                                 conn = new NetworkShareFileDirectResourceConnection();
                                                 break;
                                             // Sources other than URL and network share get no
@@ -1443,7 +1441,7 @@ namespace Obdenix.Runtime.ExitPoints
                                     }
                                     case ExcelUsernamePasswordConnection excelConn when conn.GetType().Equals(typeof(ExcelUsernamePasswordConnection)):
                                     {
-                                        sourceType = FileSourceType.NetworkShare; // 7
+                                        sourceType = FileSourceType.NetworkShareFileDirect; // 7
                                         NetworkShareFileDirectResourceConnection cn = new NetworkShareFileDirectResourceConnection()
                                         {
                                             UserName = excelConn.Username,

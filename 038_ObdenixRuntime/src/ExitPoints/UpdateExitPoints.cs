@@ -1,3 +1,4 @@
+using System.IO;
 using Obdenix.Common.Core.Versioning;
 
 namespace Obdenix.Runtime.ExitPoints

@@ -104,7 +104,7 @@ internal static class ObdenixHubHelper
         try
         {
             using var response = await Common.Network.Http.HttpClientSingleton.Instance
-                                             .SendProxyAwareAsync(request).ConfigureAwait(continueOnCapturedContext: false);
+                                             .SendProxyAwareAsync(request, CancellationToken.None).ConfigureAwait(continueOnCapturedContext: false);
             var responseContent = await response.Content.ReadAsStringAsync().ConfigureAwait(continueOnCapturedContext: false);
 
             if (response.IsSuccessStatusCode)

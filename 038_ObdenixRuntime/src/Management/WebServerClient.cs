@@ -5,7 +5,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Obdenix.Common.Helpers;
 using Obdenix.Common.Logging;
-using PipeCommunication;
+using Obdenix.HUB.Common.PipeCommunication;
 using Windows.Networking;
 
 /// <summary>

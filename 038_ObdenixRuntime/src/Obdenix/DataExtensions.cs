@@ -1,3 +1,5 @@
+using Obdenix.Runtime;
+
 namespace Obdenix
 {
     internal static class DataExtensions

@@ -12,6 +12,12 @@ namespace Obdenix
 {
     internal static class DependencyObjectExtensions
     {
+        /// <summary>
+        /// The object as <typeparamref name="T"/>, for property-changed callbacks that get their
+        /// owner as a DependencyObject; throws when it is another type.
+        /// </summary>
+        public static T CastTo<T>(this DependencyObject value) where T : DependencyObject => (T)value;
+
         #region Methods
 
         /// <summary>

@@ -1,6 +1,7 @@
 namespace Obdenix.Runtime.Scripting
 {
   using MoonSharp.Interpreter;
+  using MoonSharp.Interpreter.Interop;
   using MoonSharp.Interpreter.Interop.BasicDescriptors;
   using MoonSharp.Interpreter.Interop.StandardDescriptors.HardwiredDescriptors;
   using System.Reflection;

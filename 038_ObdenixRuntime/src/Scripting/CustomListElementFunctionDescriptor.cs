@@ -59,6 +59,16 @@ namespace Obdenix.Runtime.Scripting
         }
 
         /// <summary>
+        /// Runs the function on the extension with the script's arguments; one result comes back as
+        /// a value, several as a tuple.
+        /// </summary>
+        protected override object Invoke(Script script, object obj, object[] pars, int argscount)
+        {
+            var parameters = Web.Core.WebCustomListScriptingExtensions.ToFunctionParameters(pars?.Cast<DynValue>());
+            return Web.Core.WebCustomListScriptingExtensions.ToReturnValue(script, CustomList.ExecuteFunction(Function.Name, parameters));
+        }
+
+        /// <summary>
         /// Builds one member per named function; returns an empty map when any argument is null.
         /// </summary>
         public static IReadOnlyDictionary<string, IMemberDescriptor> CreateMembers(Type type, CustomListElement customList, CustomListFunctionDefinitionCollection functions)

@@ -1,5 +1,6 @@
 using MoonSharp.Interpreter;
 using Obdenix.ExtensionKit;
+using Obdenix.Runtime.Web.Core;
 
 namespace Obdenix.Runtime.Scripting
 {

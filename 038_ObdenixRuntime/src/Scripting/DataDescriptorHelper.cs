@@ -2,7 +2,6 @@ using MoonSharp.Interpreter.Interop.BasicDescriptors;
 using MoonSharp.Interpreter;
 using Obdenix.Runtime;
 using Obdenix.Runtime.ConnectionManager;
-using Obdenix.Runtime.DataSources;
 using MoonSharp.Interpreter.Interop;
 
 namespace Obdenix.Runtime.Scripting

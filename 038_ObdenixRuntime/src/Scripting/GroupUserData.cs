@@ -3,7 +3,6 @@ using MoonSharp.Interpreter.Interop;
 using Obdenix.Runtime;
 using Obdenix.Runtime.ConnectionManager;
 using Obdenix.Runtime.Controls;
-using Obdenix.Runtime.ExtensionHost.Core;
 using Obdenix.Runtime.Helpers;
 using Obdenix.Runtime.Scripting;
 using System;

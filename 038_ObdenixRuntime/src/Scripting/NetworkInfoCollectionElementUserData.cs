@@ -1,6 +1,5 @@
 using MoonSharp.Interpreter;
 using MoonSharp.Interpreter.Interop;
-using Obdenix.Runtime.ExtensionHost.Core;
 using System.Linq;
 
 namespace Obdenix.Runtime.Scripting

@@ -8,10 +8,10 @@ namespace Obdenix.Runtime.Scripting
             // item's Properties from these columns. The property keys used below must match the
             // column names exactly.
             var listElement = new ListElement();
-            listElement.Columns.Add(new ListElementColumn { Name = nameof(NetworkInfo.Name), ElementName = nameof(NetworkInfo.Name), DataType = ListElementColumnDataType.Text });
-            listElement.Columns.Add(new ListElementColumn { Name = nameof(NetworkInfo.Ipv4), ElementName = nameof(NetworkInfo.Ipv4), DataType = ListElementColumnDataType.Text });
-            listElement.Columns.Add(new ListElementColumn { Name = nameof(NetworkInfo.Ipv6), ElementName = nameof(NetworkInfo.Ipv6), DataType = ListElementColumnDataType.Text });
-            listElement.Columns.Add(new ListElementColumn { Name = nameof(NetworkInfo.IsWlan), ElementName = nameof(NetworkInfo.IsWlan), DataType = ListElementColumnDataType.BoolValue });
+            listElement.Columns.Add(new ListElementColumn { Name = nameof(NetworkInfo.Name), ElementName = nameof(NetworkInfo.Name), DataType = ListElementColumnDataType.String });
+            listElement.Columns.Add(new ListElementColumn { Name = nameof(NetworkInfo.Ipv4), ElementName = nameof(NetworkInfo.Ipv4), DataType = ListElementColumnDataType.String });
+            listElement.Columns.Add(new ListElementColumn { Name = nameof(NetworkInfo.Ipv6), ElementName = nameof(NetworkInfo.Ipv6), DataType = ListElementColumnDataType.String });
+            listElement.Columns.Add(new ListElementColumn { Name = nameof(NetworkInfo.IsWlan), ElementName = nameof(NetworkInfo.IsWlan), DataType = ListElementColumnDataType.Boolean });
             if (networks != null)
             {
                 foreach (var network in networks)

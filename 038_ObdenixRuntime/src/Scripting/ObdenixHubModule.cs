@@ -219,7 +219,7 @@ namespace Obdenix.Runtime.Scripting
                     {
                         ((HttpContent)content).Headers.ContentType = new MediaTypeHeaderValue("application/json");
                         request.Content = (HttpContent)content;
-                        using (var httpResponse = Common.Network.Http.HttpClientSingleton.Instance.SendProxyAwareAsync(request).ConfigureAwait(false).GetAwaiter().GetResult())
+                        using (var httpResponse = Common.Network.Http.HttpClientSingleton.Instance.SendProxyAwareAsync(request, CancellationToken.None).ConfigureAwait(false).GetAwaiter().GetResult())
                         {
                             if (!httpResponse.IsSuccessStatusCode)
                             {

@@ -1,6 +1,7 @@
 using MoonSharp.Interpreter;
 using Obdenix.ExtensionKit;
 using Obdenix.Runtime.Scripting;
+using Obdenix.Runtime.Web.Core;
 
 namespace Obdenix.Runtime.Scripting
 {

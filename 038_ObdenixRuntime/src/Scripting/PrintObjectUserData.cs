@@ -69,7 +69,7 @@ namespace Obdenix.Runtime.Scripting
                     throw new InvalidOperationException("Resource is not available.");
 
                 string result;
-                using (var resourceStream = resource.GetStreamDirectlyAsync().WaitAndUnwrapException())
+                using (var resourceStream = resource.GetStreamDirectlyAsync().GetAwaiter().GetResult())
                 using (var reader = new StreamReader(resourceStream))
                     result = reader.ReadToEnd();
 

@@ -3,8 +3,6 @@ using MoonSharp.Interpreter.CoreLib;
 using MoonSharp.Interpreter.Interop;
 using MoonSharp.Interpreter.Loaders;
 using Obdenix.Common.Logging;
-using Obdenix.Runtime.Data.Services;
-using Obdenix.Runtime.Scripting.ScriptUtils;
 
 namespace Obdenix.Runtime.Scripting
 {

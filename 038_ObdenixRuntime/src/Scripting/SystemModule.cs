@@ -1,7 +1,6 @@
 using MoonSharp.Interpreter;
 using MoonSharp.Interpreter.Interop.RegistrationPolicies;
 using Obdenix.Common.Logging;
-using Obdenix.Runtime.Data.Interfaces;
 using System;
 using System.Threading;
 using System.Threading.Tasks;

@@ -37,7 +37,7 @@ namespace Obdenix.Runtime.Helpers.Logging
 
                     // Script and Position
                     var errorPositionInfo = ScriptHelper.GetScriptErrorPositionInfo(logEntry.Exception);
-                    logErrorDetails.Position = errorPositionInfo.position;
+                    logErrorDetails.Position = errorPositionInfo.DecoratedMessage;
                     var functionName = ScriptHelper.GetScriptErrorFunctionName(logEntry.Exception);
 
                     bool changedFunctionName = false;
@@ -46,7 +46,7 @@ namespace Obdenix.Runtime.Helpers.Logging
                     var scriptFromDataException = logEntry.Exception?.Data?["Script"]?.ToString();
                     if (scriptFromDataException != null)
                     {
-                        logErrorDetails.Script = ScriptLoggingHelper.FormatScript(scriptFromDataException, errorPositionInfo.lineNumbers);
+                        logErrorDetails.Script = ScriptLoggingHelper.FormatScript(scriptFromDataException, errorPositionInfo.AffectedLines);
                     }
                     else
                     {
@@ -61,7 +61,7 @@ namespace Obdenix.Runtime.Helpers.Logging
                             var scriptHolder = InterpreterManager.Instance.GetScriptHolder(functionName);
                             // Holder scripts drop their first and last line before the error
                             // section is cut out.
-                            logErrorDetails.Script = ScriptLoggingHelper.FormatScript(scriptHolder?.ScriptCode, errorPositionInfo.lineNumbers, true);
+                            logErrorDetails.Script = ScriptLoggingHelper.FormatScript(scriptHolder?.ScriptCode, errorPositionInfo.AffectedLines, true);
                         }
                     }
 

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Net;
 using System.Text;
 using System.Text.Encodings.Web;
-using Obdenix.Configuration;
 
 namespace Obdenix.Runtime.Management.WebPortal
 {

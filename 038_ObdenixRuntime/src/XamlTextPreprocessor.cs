@@ -1,0 +1,57 @@
+using System.Text.RegularExpressions;
+
+namespace Obdenix.Runtime
+{
+    /// <summary>
+    /// What <see cref="XamlTextPreprocessor"/> rewrites in a screen's or style's XAML.
+    /// </summary>
+    public class XamlTextPreprocessorConfiguration
+    {
+        public static XamlTextPreprocessorConfiguration Default { get; } = new();
+
+        /// <summary>Rewrites "ts-pbmxdata://" resource URIs to file URIs in the package's folder.</summary>
+        public bool ConvertPbmxDataUris { get; init; } = true;
+
+        /// <summary>Rewrites "~CF://" custom font URIs to file URIs in the package's folder.</summary>
+        public bool ConvertCustomFontUris { get; init; } = true;
+    }
+
+    /// <summary>
+    /// Rewrites the package-relative URIs in a XAML text before XamlReader parses it, so that
+    /// images, media and fonts load from the package's local folder.
+    /// </summary>
+    public class XamlTextPreprocessor
+    {
+        private static readonly Regex _pbmxDataUri = new(@"ts-pbmxdata://[^""'<>\s]*", RegexOptions.Compiled);
+        private static readonly Regex _customFontUri = new(@"~CF://[^""'<>\s#]*", RegexOptions.Compiled);
+
+        private readonly string _obdenixID;
+        private readonly XamlTextPreprocessorConfiguration _configuration;
+
+        public XamlTextPreprocessor(string obdenixID, XamlTextPreprocessorConfiguration configuration)
+        {
+            _obdenixID = obdenixID;
+            _configuration = configuration ?? XamlTextPreprocessorConfiguration.Default;
+        }
+
+        public string Execute(string xaml)
+        {
+            if (string.IsNullOrEmpty(xaml))
+            {
+                return xaml;
+            }
+
+            if (_configuration.ConvertPbmxDataUris)
+            {
+                xaml = _pbmxDataUri.Replace(xaml, m => UriSchemeHelper.ConvertPbmxDataSchemeToLocalFolderInUriStyle(m.Value, _obdenixID));
+            }
+
+            if (_configuration.ConvertCustomFontUris)
+            {
+                xaml = _customFontUri.Replace(xaml, m => UriSchemeHelper.GettingCustomFontUrlBasedOnSetFontFamily(m.Value, _obdenixID));
+            }
+
+            return xaml;
+        }
+    }
+}

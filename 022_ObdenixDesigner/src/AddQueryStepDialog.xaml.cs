@@ -1,7 +1,7 @@
 using Obdenix.Designer.Controls;
 using Obdenix.Designer.DataModels;
 using Obdenix.Designer.Views;
-using ObdeNix.Localization;
+using Obdenix.Localization;
 using System.Collections;
 using System.ComponentModel;
 using System.Diagnostics.CodeAnalysis;

@@ -1,5 +1,5 @@
 using Obdenix.Designer.Controls;
-using ObdeNix.Localization;
+using Obdenix.Localization;
 using System.Diagnostics.CodeAnalysis;
 using System.Windows;
 using Obdenix.Designer.Helpers;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Obdenix.Designer.Controls.DataWindow;
 using Obdenix.Designer.Core;
 using MainWindow = Obdenix.Designer.Controls.MainWindow;
 using TreeViewLeafItem = Obdenix.Designer.Core.TreeViewLeafItem;

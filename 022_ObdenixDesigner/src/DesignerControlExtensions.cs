@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using System.Linq;
-using Obdenix.Common.Resources;
 using Obdenix.Designer.Controls;
 using Obdenix.Designer.DataModels;
 using Obdenix.Localization;

@@ -3,7 +3,6 @@ using Obdenix.Designer.Core;
 using Obdenix.Designer.DataModels;
 using Obdenix.Designer.Helpers;
 using Obdenix.Designer.Helpers.ElementInfoHelpers;
-using Obdenix.Designer.Localization;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -12,7 +11,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Obdenix.Designer.ConnectionManager;
-using Obdenix.ExtensionKit.Hosting.Core.NativePlatform;
 using System.Windows.Media;
 
 namespace Obdenix.Designer

@@ -1,7 +1,6 @@
 using Newtonsoft.Json.Linq;
 using Obdenix.Common.Exceptions;
 using Obdenix.Common.Helpers;
-using Obdenix.Common.Net;
 using Obdenix.Designer.ConnectionManager;
 using Obdenix.Designer.Controls;
 using Obdenix.Designer.Core;

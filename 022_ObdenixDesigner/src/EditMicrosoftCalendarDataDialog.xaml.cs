@@ -1,5 +1,3 @@
-using ERPConnect.Structures;
-using Obdenix.ExtensionKit.Model;
 using Obdenix.Localization;
 using System;
 using System.Collections.Generic;
@@ -9,7 +7,6 @@ using System.Text;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Navigation;
-using Obdenix.Common.Designer;
 using Obdenix.Common.Helpers;
 using Obdenix.Designer.ConnectionManager;
 using Obdenix.Designer.Controls;

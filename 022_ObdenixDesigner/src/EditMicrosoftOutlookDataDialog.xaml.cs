@@ -13,7 +13,6 @@ using Obdenix.Designer.Core;
 using Obdenix.Designer.DataModels;
 using Obdenix.Designer.Helpers;
 using Obdenix.Designer.Helpers.ElementInfoHelpers;
-using Obdenix.ExtensionKit.IDE;
 using Obdenix.Localization;
 using CheckBox = System.Windows.Controls.CheckBox;
 using DateTime = System.DateTime;

@@ -8,7 +8,6 @@ using System.Threading.Tasks;
 using System.Windows.Controls;
 using Obdenix.Designer.Core;
 using System.Windows.Navigation;
-using Obdenix.ExtensionKit.Manifest;
 using System.ComponentModel;
 using Obdenix.Designer.DataModels;
 using Obdenix.Designer.ConnectionManager;

@@ -1,4 +1,3 @@
-using ActiproSoftware.Windows.Extensions;
 
 using Obdenix.Designer.Controls;
 using Obdenix.Designer.Core;

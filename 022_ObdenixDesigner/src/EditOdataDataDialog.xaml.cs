@@ -5,7 +5,6 @@ using Obdenix.Designer.DataModels;
 using Obdenix.Designer.DataModels.Data.OData;
 using Obdenix.Designer.Helpers;
 using Obdenix.Designer.Helpers.ElementInfoHelpers;
-using ObdeNix.Designer.Resources.Localization;
 using Obdenix.Localization;
 using Syncfusion.Windows.Tools.Controls;
 

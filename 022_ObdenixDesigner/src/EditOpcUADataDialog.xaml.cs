@@ -14,7 +14,6 @@ namespace Obdenix.Designer
     using System.Windows.Controls;
     using System.Windows.Input;
     using System.Windows.Navigation;
-    using BuildingBlocks.Common.Helper;
     using Common.Exceptions;
     using Controls;
     using Core;
@@ -24,7 +23,6 @@ namespace Obdenix.Designer
     using ConnectionManager;
     using DataModels;
     using DataModels.ConnectionManager;
-    using Files;
     using Helpers;
     using Helpers.ElementInfoHelpers;
     using Opc.Ua;

@@ -6,17 +6,14 @@ using System.Text;
 using System.Threading.Tasks;
 using System.Windows;
 using Obdenix.Common.Exceptions;
-using Obdenix.Common.Extensions;
 using Obdenix.Common.Helpers;
 using Obdenix.Designer.ConnectionManager;
 using Obdenix.Designer.Controls;
 using Obdenix.Designer.Core;
 using Obdenix.Designer.DataModels;
-using Obdenix.Designer.Delegates;
 using Obdenix.Designer.Helpers;
 using Obdenix.Designer.Helpers.ElementInfoHelpers;
 using Obdenix.Designer.ViewModels;
-using Obdenix.Designer.Views.InMemory;
 using Obdenix.Localization;
 using Syncfusion.SfSkinManager;
 

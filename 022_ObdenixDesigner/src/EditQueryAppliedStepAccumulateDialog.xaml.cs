@@ -1,7 +1,7 @@
 using Obdenix.Designer.DataModels;
 using Obdenix.Designer.Helpers;
 using Obdenix.Designer.Views;
-using ObdeNix.Localization;
+using Obdenix.Localization;
 using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;

@@ -5,7 +5,7 @@ using Obdenix.Designer.DataModels;
 using Obdenix.Designer.Helpers;
 using Obdenix.Designer.Scripting;
 using Obdenix.Designer.Views;
-using ObdeNix.Localization;
+using Obdenix.Localization;
 using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;

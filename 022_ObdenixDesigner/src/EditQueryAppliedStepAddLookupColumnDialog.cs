@@ -8,8 +8,6 @@ using Obdenix.Designer.Controls;
 using Obdenix.Designer.Core;
 using Obdenix.Designer.DataModels;
 using Obdenix.Designer.Helpers;
-using Obdenix.Designer.ViewModels.Sources.Lists;
-using Obdenix.Designer.ViewModels.Sources.Lists.Queries;
 
 namespace Obdenix.Designer
 {

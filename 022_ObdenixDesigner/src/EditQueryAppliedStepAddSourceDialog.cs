@@ -5,8 +5,6 @@ using System.Windows;
 using Obdenix.Designer.Controls;
 using Obdenix.Designer.Core;
 using Obdenix.Designer.DataModels;
-using Obdenix.Designer.Models.Data.Interfaces;
-using Obdenix.Designer.ViewModels.Sources.Lists.Queries;
 
 namespace Obdenix.Designer
 {

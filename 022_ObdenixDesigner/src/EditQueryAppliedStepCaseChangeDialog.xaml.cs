@@ -1,11 +1,9 @@
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
-using Obdenix.Designer.TypeParsers;
 using Obdenix.Designer.DataModels;
 using Obdenix.Designer.Core;
 using Obdenix.Designer.Controls;
-using Obdenix.Designer.Resources;
 using Obdenix.Designer.Helpers;
 using Obdenix.Designer.Views;
 

@@ -1,10 +1,8 @@
 using Obdenix.Common.Helpers;
-using Obdenix.Common.Utils;
 using Obdenix.Designer.Controls;
 using Obdenix.Designer.Core;
 using Obdenix.Designer.DataModels;
 using Obdenix.Designer.Helpers;
-using Obdenix.Designer.Resources.Language;
 using Obdenix.Designer.Views;
 using System;
 using System.Collections.Generic;

@@ -1,7 +1,6 @@
 using Obdenix.Designer.Controls;
 using Obdenix.Designer.DataModels;
 using Obdenix.Designer.Helpers;
-using Obdenix.Designer.Resources.Language;
 using Obdenix.Designer.Views;
 using System;
 using System.Collections.Generic;

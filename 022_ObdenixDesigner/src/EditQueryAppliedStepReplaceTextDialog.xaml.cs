@@ -1,5 +1,4 @@
 using Obdenix.Designer.DataModels;
-using Obdenix.Designer.Resources.Language;
 using Obdenix.Designer.Views;
 using System;
 using System.Windows;

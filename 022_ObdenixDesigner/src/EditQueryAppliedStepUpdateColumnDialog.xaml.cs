@@ -1,11 +1,8 @@
 using Obdenix.Designer.Controls;
 using Obdenix.Designer.DataModels;
-using Obdenix.Designer.Export;
 using Obdenix.Designer.Helpers;
-using Obdenix.Designer.Manager;
 using Obdenix.Designer.Scripting;
 using Obdenix.Designer.Views;
-using Obdenix.ExtensionKit.ErpConnect;
 using System;
 using System.Windows;
 using System.Windows.Controls;

@@ -27,10 +27,8 @@ using ActiproSoftware.Text.Utility;
 using ActiproSoftware.Windows.Controls.SyntaxEditor;
 using ActiproSoftware.Windows.Controls.SyntaxEditor.IntelliPrompt;
 using ActiproSoftware.Windows.Controls.SyntaxEditor.IntelliPrompt.Implementation;
-using ActiproSoftware.Windows.Media;
 using Microsoft.Win32;
 using Obdenix.BuildingBlocks;
-using Obdenix.BuildingBlocks.Blockx;
 using Obdenix.BuildingBlocks.Blockx.ControlsFlow;
 using Obdenix.BuildingBlocks.Blockx.MathOp;
 using Obdenix.BuildingBlocks.Blockx.Variables;
@@ -43,10 +41,7 @@ using Obdenix.Designer.Scripting;
 using Obdenix.Designer.SyntaxEditor;
 using Obdenix.Designer.SyntaxEditor.Debugger;
 using Obdenix.Designer.Views;
-using Obdenix.Designer.Views.Script;
 using Obdenix.Localization;
-using PInvoke;
-using Syncfusion.SfRichTextBoxAdv;
 using Timer = System.Timers.Timer;
 
 namespace Obdenix.Designer

@@ -10,7 +10,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
-using ActiproSoftware.Windows.Extensions;
 using Obdenix.Common.Exceptions;
 using Obdenix.Designer.Controls;
 using Obdenix.Designer.Controls.Runtime;

@@ -60,7 +60,7 @@ namespace Obdenix.Designer
 
 			LocalizationManager.SetResourceValue(
 				LocalizationManager.Property(this, TitleProperty),
-				nameof(Properties.Resources.EditXmlDataDialog_EditXMLData)
+				nameof(Obdenix.Resources.EditXmlDataDialog_EditXMLData)
 			);
 
 			this.Editing = true;
@@ -154,7 +154,7 @@ namespace Obdenix.Designer
 
 				TaskRunnerResult taskResult = await TaskRunner.RunAsync(
 						this,
-						ResourcesHelper.GetValue(nameof(Properties.Resources._General_LoadingXMLData_)),
+						ResourcesHelper.GetValue(nameof(Obdenix.Resources._General_LoadingXMLData_)),
 						async cancellationToken => xmlData = await this._elementInfoHelper!.GetXmlDataAsync(cancellationToken).ConfigureAwait(false)
 				).ConfigureAwait(true);
 
@@ -190,7 +190,7 @@ namespace Obdenix.Designer
 
 				TaskRunnerResult taskResult = await TaskRunner.RunAsync(
 						this,
-						ResourcesHelper.GetValue(nameof(Properties.Resources._General_LoadingXMLData_)),
+						ResourcesHelper.GetValue(nameof(Obdenix.Resources._General_LoadingXMLData_)),
 						async cancellationToken => await this._elementInfoHelper!.GetPreviewDataAsync(cancellationToken).ConfigureAwait(true)
 				).ConfigureAwait(true);
 
@@ -204,7 +204,7 @@ namespace Obdenix.Designer
 					if (results.Errors.Count > 0)
 					{
 						StringBuilder message = new StringBuilder();
-						message.AppendLine(ResourcesHelper.GetValue(nameof(Properties.Resources._General_TheFollowingIssuesAreDetected)));
+						message.AppendLine(ResourcesHelper.GetValue(nameof(Obdenix.Resources._General_TheFollowingIssuesAreDetected)));
 						message.AppendLine();
 
 						foreach (ValidationResult result in results.Errors)
@@ -236,8 +236,8 @@ namespace Obdenix.Designer
 					// A trimmed name shorter than two characters gets the length message; other
 					// rejects get the character-set message.
 					MessageBoxHelper.Show(this, this.NameTextBox.Text.Trim().Length < 2
-							? ResourcesHelper.GetValue(nameof(Properties.Resources._General_TheDataSourceNameIsInvalid_AtLeastTwoDigitsAreRequired_Pleas))
-							: ResourcesHelper.GetValue(nameof(Properties.Resources.General_YouAreUsingAnInvalidDataSourceName_PleaseUseOnlyLettersAndNu))
+							? ResourcesHelper.GetValue(nameof(Obdenix.Resources._General_TheDataSourceNameIsInvalid_AtLeastTwoDigitsAreRequired_Pleas))
+							: ResourcesHelper.GetValue(nameof(Obdenix.Resources.General_YouAreUsingAnInvalidDataSourceName_PleaseUseOnlyLettersAndNu))
 					);
 					return;
 				}
@@ -246,7 +246,7 @@ namespace Obdenix.Designer
 				if (this._elementInfoHelper!.LastPreviewData == null || !this._elementInfoHelper.LastPreviewData.HasData())
 				{
 					MessageBoxHelper.Show(this,
-						ResourcesHelper.GetValue(nameof(Properties.Resources._General_ColumnsMustNotBeEmpty_HaveYouLoadedDataFromTheSource_))
+						ResourcesHelper.GetValue(nameof(Obdenix.Resources._General_ColumnsMustNotBeEmpty_HaveYouLoadedDataFromTheSource_))
 					);
 
 					return;
@@ -260,7 +260,7 @@ namespace Obdenix.Designer
 				// disabled.
 				if (!this.Editing && data.Elements[this.NameTextBox.Text] != null)
 				{
-					MessageBoxHelper.Show(this, ResourcesHelper.GetValue(nameof(Properties.Resources._General_TheDefinedObjectNameIsAlreadyDefined_)));
+					MessageBoxHelper.Show(this, ResourcesHelper.GetValue(nameof(Obdenix.Resources._General_TheDefinedObjectNameIsAlreadyDefined_)));
 					return;
 				}
 
@@ -376,12 +376,12 @@ namespace Obdenix.Designer
 
 					int result = MessageBoxHelper.Select(
 						this,
-						ResourcesHelper.GetValue(nameof(Properties.Resources._General_DoYouWantToUpdateTheConnectionsForTheFollowingDatasources_)) + conList.ToString(),
+						ResourcesHelper.GetValue(nameof(Obdenix.Resources._General_DoYouWantToUpdateTheConnectionsForTheFollowingDatasources_)) + conList.ToString(),
 						new Dictionary<string, int>
 						{
-							{ ResourcesHelper.GetValue(nameof(Properties.Resources._General_UpdateAll)), 1 },
-							{ ResourcesHelper.GetValue(nameof(Properties.Resources._General_CreateNew)), 2 },
-							{ ResourcesHelper.GetValue(nameof(Properties.Resources._General_Cancel)), 0 },
+							{ ResourcesHelper.GetValue(nameof(Obdenix.Resources._General_UpdateAll)), 1 },
+							{ ResourcesHelper.GetValue(nameof(Obdenix.Resources._General_CreateNew)), 2 },
+							{ ResourcesHelper.GetValue(nameof(Obdenix.Resources._General_Cancel)), 0 },
 						}
 					);
 

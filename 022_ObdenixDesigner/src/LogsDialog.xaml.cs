@@ -2,7 +2,6 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Obdenix.Common;
 using Obdenix.Common.Exceptions;
-using Obdenix.Common.Extensions;
 using Obdenix.Common.Logging;
 using Obdenix.Common.Network.Http;
 using Obdenix.Designer.Core;

@@ -1,17 +1,6 @@
-using ObdeNix.Localization.Language;
 using Obdenix.Common;
-using Obdenix.Common.AbstractionLayer;
-using Obdenix.Common.Authentication;
 using Obdenix.Common.Core.Versioning;
 using Obdenix.Common.Helpers;
-using Obdenix.Common.Profile;
-using Obdenix.Common.SecurityTokenService;
-using Obdenix.DataModels;
-using Obdenix.Designer.AdapterBase.Parameters;
-using Obdenix.Designer.AdapterExtensions.Parameters;
-using Obdenix.Designer.ApiServices.ObdenixHub;
-using Obdenix.Designer.ApiServices.ObdenixHub.Models;
-using Obdenix.Designer.ApiServices.ObdenixHub.Requests;
 using Obdenix.Designer.Controls;
 using Obdenix.Designer.ConnectionManager;
 using Obdenix.Designer.Core;
@@ -19,10 +8,8 @@ using Obdenix.Designer.DataModels;
 using Obdenix.Designer.Extensions;
 using Obdenix.Designer.Helpers;
 using Obdenix.Designer.ViewModels;
-using Obdenix.Designer.ViewModels.UserControls;
 using Obdenix.Designer.Views;
 using Obdenix.ExtensionKit;
-using Obdenix.ExtensionKit.DataSourceAdapters;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -31,7 +18,6 @@ using System.Linq;
 using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
-using Obdenix.Designer.Routing;
 
 namespace Obdenix.Designer
 {

@@ -6,7 +6,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Controls.Primitives;
 using System.Windows.Media;
-using ActiproSoftware.Windows.Extensions;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using MoonSharp.Interpreter;

@@ -11,7 +11,6 @@ using Obdenix.Common;
 using Obdenix.Designer.Controls;
 using Obdenix.Designer.Core;
 using Obdenix.Designer.DataModels;
-using Obdenix.Designer.Globals;
 using Obdenix.Designer.ViewModels;
 using Obdenix.ExtensionKit;
 using TreeViewItem = System.Windows.Controls.TreeViewItem;

@@ -1,7 +1,4 @@
-using Obdenix.Designer.Extension;
 using Obdenix.Designer.Helpers;
-using Obdenix.Designer.Management;
-using Obdenix.Designer.Services;
 using System;
 using System.IO;
 using System.Linq;
@@ -9,36 +6,24 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
-using Obdenix.Designer.Helpers.Logging;
 using Obdenix.Designer.Controls;
-using ObdeNix.Localization;
+using Obdenix.Localization;
 using Obdenix.ExtensionKit;
 using Obdenix.Designer.Core;
-using Obdenix.Designer.Client;
 using Syncfusion.Windows.Shared;
 using Obdenix.Designer.ViewModels;
 using System.IO.Compression;
-using Obdenix.Designer.Views.Scripting;
 using Xceed.Wpf.Toolkit;
 using Syncfusion.Windows.Edit;
 using System.ComponentModel;
-using Obdenix.Designer.Resources;
 using PackageInfo = Obdenix.Designer.DataModels.PackageInfo;
 using ScreenInfo = Obdenix.Designer.DataModels.ScreenInfo;
 using System.Collections.Generic;
 using System.Windows.Media.Animation;
-using Obdenix.Designer.Interfaces;
-using Obdenix.Designer.Client.WebService;
-using Obdenix.Designer.Views.PackageExplorer;
-using Obdenix.Designer.Management.LicenseManagement;
 using Obdenix.Designer.Properties;
-using Obdenix.Designer.Windows;
 using Obdenix.Designer.DataModels;
 using Obdenix.Designer.Views;
-using Obdenix.Designer.Common;
 using Obdenix.Designer;
-using Obdenix.Designer.Controls.Dialogs;
-using Obdenix.Designer.Views.Templates;
 
 namespace Obdenix.Designer
 {

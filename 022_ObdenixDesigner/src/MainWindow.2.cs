@@ -13,25 +13,11 @@ using Obdenix.Designer.Helpers;
 using Obdenix.Designer.ViewModels;
 using Obdenix.Designer.Views.Data;
 using Obdenix.Designer.Controls;
-using Obdenix.Designer.Controls.TypeEditors;
-using Obdenix.Designer.Controls.ScreenControls;
 
 using Obdenix.Common;
 using Obdenix.Common.Data;
-using Obdenix.Common.Export;
 using Obdenix.Common.Helpers;
-using Obdenix.Common.Json;
-using Obdenix.Common.Package;
-using Obdenix.Common.Security;
-using Obdenix.Common.Platforms;
-using Obdenix.Common.Extensions;
-using Obdenix.Common.Serialization;
-using Obdenix.BuildingBlocks.Entities;
-using Obdenix.BuildingBlocks.Properties;
-using Obdenix.BuildingBlocks.VariableExplorer;
 
-using PBDataFlow.Entities;
-using BACnetDesigner;
 
 
 namespace Obdenix.Designer

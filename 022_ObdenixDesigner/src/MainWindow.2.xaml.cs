@@ -15,15 +15,10 @@ using System.Windows.Threading;
 using Obdenix.Designer.Controls;
 using Obdenix.Designer.Core;
 using Obdenix.Designer.DataModels;
-using Obdenix.Designer.Extensibility;
-using Obdenix.Designer.Generated;
 using Obdenix.Designer.Helpers;
 using Obdenix.Designer.ViewModels;
 using Obdenix.Localization;
 using Syncfusion.UI.Xaml.Grid;
-using Obdenix.Common.ExtensionHelpers;
-using Obdenix.ExtensionKit.DataSources;
-using ObdeNix.Design;
 using Obdenix.Common;
 
 namespace Obdenix.Designer

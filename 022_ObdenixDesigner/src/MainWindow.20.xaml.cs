@@ -14,7 +14,6 @@ using Newtonsoft.Json;
 using System.Windows.Controls.Primitives;
 using Syncfusion.Windows.Tools;
 using System.Reflection;
-using Syncfusion.SfRichTextBoxAdv.XPSToDocIO;
 using Syncfusion.Windows.Tools.Controls;
 using Syncfusion.XlsIO;
 using ContextMenu = System.Windows.Controls.ContextMenu;
@@ -24,19 +23,12 @@ using MessageBoxResult = Obdenix.Designer.Dialogs.MessageBoxResult;
 using Thickness = System.Windows.Thickness;
 using TreeView = System.Windows.Controls.TreeView;
 using TreeViewItem = System.Windows.Controls.TreeViewItem;
-using Obdenix.Common.Messaging;
 using Obdenix.Designer.Controls;
 using Obdenix.Designer.DataModels;
-using Obdenix.Designer.Dialogs;
-using Obdenix.Designer.Localization;
 using Obdenix.Designer.Helpers;
-using Obdenix.Designer.Helpers.Analytics;
-using Obdenix.Designer.Helpers.Deployment;
 using Obdenix.Designer.UI.Dialogs;
 using Obdenix.Designer.ViewModels;
-using Obdenix.Common.Authentication.DataSourceOAuth;
 using Obdenix.Designer.Core;
-using Obdenix.Designer.UI.Controls;
 using Obdenix.Localization;
 
 namespace Obdenix.Designer

@@ -11,16 +11,13 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Markup;
 using System.Windows.Navigation;
-using Obdenix.Designer.Commands;
 using Obdenix.Designer.Controls;
 using Obdenix.Designer.ConnectionManager;
-using Obdenix.Designer.Controls.Pages;
 using Obdenix.Designer.Core;
 using Obdenix.Designer.DataModels;
 using Obdenix.Designer.Extensions;
 using Obdenix.Designer.Helpers;
 using Obdenix.Designer.ViewModels;
-using Obdenix.Designer.ViewModels.ConfigChangeHandlers;
 using Obdenix.Common.Helpers;
 using Obdenix.Designer.UI;
 

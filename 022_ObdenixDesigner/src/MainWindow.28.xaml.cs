@@ -7,7 +7,7 @@ using Obdenix.Designer.DataModels;
 using Obdenix.Designer.Helpers;
 using Obdenix.ExtensionKit.Hosting;
 using Obdenix.Localization;
-using ObdeNix.Localization;
+using Obdenix.Localization;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -4,9 +4,7 @@ namespace Obdenix.Designer
     using Obdenix.Designer.Controls;
     using Obdenix.Designer.Core;
     using Obdenix.Designer.DataModels;
-    using Obdenix.Designer.Dialogs;
     using Obdenix.Designer.Helpers;
-    using Obdenix.Designer.Localization;
     using Obdenix.Designer.ViewModels;
     using System;
     using System.Linq;

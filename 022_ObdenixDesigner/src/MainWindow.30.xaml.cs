@@ -16,22 +16,15 @@ namespace Obdenix.Designer
     using Syncfusion.SfSkinManager;
     using Syncfusion.Windows.Shared;
     using Syncfusion.Windows.Tools.Controls;
-    using Obdenix.Common.Extensions;
-    using Obdenix.Common.Contracts;
-    using Obdenix.BuildingBlocks.Extensions;
     using Obdenix.ExtensionKit;
     using Obdenix.ExtensionKit.Hosting;
     using Obdenix.ExtensionKit.Hosting.Core;
-    using Obdenix.ExtensionKit.UI;
     using Obdenix.Designer.Controls;
     using Obdenix.Designer.Core;
-    using Obdenix.Designer.Exchange;
     using Obdenix.Designer.Helpers;
     using Obdenix.Designer.ViewModels;
     using Obdenix.Designer.Views;
-    using PInvoke;
     using System.Text;
-    using Obdenix.ExtensionKit.Hosting.Ext;
 
     public partial class MainWindow
     {

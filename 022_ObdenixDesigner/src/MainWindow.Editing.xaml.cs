@@ -3,17 +3,14 @@ using System.Linq;
 using System.Security.Cryptography;
 using Microsoft.Win32;
 using Obdenix.Common.Exceptions;
-using Obdenix.Designer.Builder;
 using Obdenix.Designer.Controls;
 using Obdenix.Designer.Core;
 using Obdenix.Designer.DataModels;
 using Obdenix.Designer.Helpers;
-using Obdenix.Designer.Localization;
 using Obdenix.Designer.ViewModels;
 using Obdenix.Designer.Views;
 using Obdenix.Designer.Views.Data;
 using Obdenix.ExtensionKit;
-using Obdenix.Flow.Helpers;
 namespace Obdenix.Designer;
 
 public partial class MainWindow

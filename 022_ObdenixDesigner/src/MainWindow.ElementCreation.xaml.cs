@@ -1,7 +1,6 @@
 using System.Security.Cryptography;
 using Microsoft.Win32;
 using Obdenix.Common.Exceptions;
-using Obdenix.Designer.Builder;
 using Obdenix.Designer.Controls;
 using Obdenix.Designer.Core;
 using Obdenix.Designer.DataModels;
@@ -10,7 +9,6 @@ using Obdenix.Designer.ViewModels;
 using Obdenix.Designer.Views;
 using Obdenix.Designer.Views.Data;
 using Obdenix.ExtensionKit;
-using Obdenix.Flow.Helpers;
 namespace Obdenix.Designer;
 
 public partial class MainWindow

@@ -1,9 +1,8 @@
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
 using Opc.Ua;
-using ObdeNix.Localization;
+using Obdenix.Localization;
 using Obdenix.Designer.Controls;
-using Obdenix.Designer.DialogBoxes;
 using Obdenix.Designer.Helpers;
 using Obdenix.Designer.ViewModels;
 using Obdenix.ExtensionKit;

@@ -4,7 +4,6 @@ using Obdenix.Designer.Controls;
 using Obdenix.Designer.Core;
 using Obdenix.Designer.Core.X509Certificates;
 using Obdenix.Designer.Helpers;
-using Obdenix.Designer.Views.LogViewer.Models;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -62,7 +61,7 @@ namespace Obdenix.Designer
             // The grid formats the Valid from and Valid to dates with its Language. Setting it to
             // the current localization culture shows dates in that culture rather than the WPF
             // default.
-            CertificatesGrid.Language = XmlLanguage.GetLanguage(ObdeNix.Localization.LocalizationManager.CurrentCulture.Name);
+            CertificatesGrid.Language = XmlLanguage.GetLanguage(Obdenix.Localization.LocalizationManager.CurrentCulture.Name);
         }
 
         #endregion

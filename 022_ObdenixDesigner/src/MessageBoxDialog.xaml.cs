@@ -5,7 +5,6 @@ using System.Windows.Input;
 using System.Windows.Media.Imaging;
 using Obdenix.Common.Exceptions;
 using Obdenix.Designer.Controls;
-using Obdenix.Designer.ApplicationServices;
 using Obdenix.Designer.Core;
 using Obdenix.Designer.Helpers;
 using Obdenix.Localization;

@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using CefSharp.Wpf;
 using Obdenix.Common;
-using Obdenix.Common.Resources;
 using System.Collections.Generic;
 using Obdenix.Localization;
 using Obdenix.Designer.Helpers;

@@ -1,4 +1,3 @@
-using Obdenix.Designer.Components;
 using Obdenix.Designer.Controls;
 using Obdenix.Designer.Core;
 using Obdenix.Designer.DataModels;

@@ -1,4 +1,3 @@
-using Obdenix.Designer.Components;
 using Obdenix.Designer.DataModels;
 using Obdenix.Designer.Helpers;
 using System.Collections.Generic;

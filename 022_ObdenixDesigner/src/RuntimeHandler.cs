@@ -1,6 +1,5 @@
 using System.Diagnostics;
 using Obdenix.Common.Exceptions;
-using PInvoke;
 using System;
 using System.IO;
 using System.Linq;

@@ -11,8 +11,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using Obdenix.Designer.Core;
 using Obdenix.Designer.DataModels;
-using Obdenix.Designer.Persistence.Extensions;
-using Obdenix.Designer.Persistence.Json.DSL;
 using Obdenix.Designer.ViewModels;
 
 namespace Obdenix.Designer;

@@ -9,7 +9,6 @@ using System.Windows.Automation;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Media;
-using Obdenix.Designer.Core.Common;
 using Obdenix.Designer.Core.DataClients.BacNet;
 using Obdenix.Designer.Core.DataClients.BacNet.TreeViewDemo;
 using Obdenix.Designer.Helpers;

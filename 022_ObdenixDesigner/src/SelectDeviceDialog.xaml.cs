@@ -10,7 +10,6 @@ using System.Windows.Controls;
 using System.Windows.Threading;
 using Obdenix.Common;
 using Obdenix.Common.Core.Versioning;
-using Obdenix.Common.Enumerators;
 using Obdenix.Common.Network.Http;
 using Obdenix.Designer.Controls;
 using Obdenix.Designer.Core;
@@ -18,7 +17,6 @@ using Obdenix.Designer.Core.Versioning;
 using Obdenix.Designer.DataModels;
 using Obdenix.Designer.Helpers;
 using Obdenix.Designer.Views.Administration;
-using Obdenix.Designer.Views.Customization;
 using Obdenix.Common.Models;
 
 namespace Obdenix.Designer

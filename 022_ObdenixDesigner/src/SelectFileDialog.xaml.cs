@@ -15,7 +15,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using ObdeNix.Localization;
+using Obdenix.Localization;
 
 namespace Obdenix.Designer
 {

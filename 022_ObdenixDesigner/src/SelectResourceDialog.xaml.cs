@@ -9,8 +9,6 @@ using Obdenix.Designer.DataModels;
 using Obdenix.Designer.Helpers;
 using Obdenix.Designer.Views;
 using Obdenix.Designer.Views.ConnectionManager;
-using Obdenix.Designer.Views.Controls.Connection;
-using Obdenix.Designer.Views.Hub;
 
 namespace Obdenix.Designer
 {

@@ -1,7 +1,7 @@
 using Obdenix.Common.Types;
 using Obdenix.Designer.Core;
 using Obdenix.Designer.Helpers;
-using Obdenix.Designer.Helpers.EdgeHelper;
+using static Obdenix.Designer.Helpers.EdgeHelper;
 using System;
 using System.Net;
 using System.Windows;

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using Obdenix.ColorTool;
 using Obdenix.Designer.Core;
 using Obdenix.Designer.Controls;
 using Obdenix.Designer.DataModels;

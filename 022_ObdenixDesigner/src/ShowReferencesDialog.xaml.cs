@@ -1,7 +1,7 @@
 using Obdenix.Designer.Controls;
 using Obdenix.Designer.Core;
 using Obdenix.Designer.DataModels;
-using ObdeNix.Localization;
+using Obdenix.Localization;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -12,7 +12,7 @@ using System.Windows.Markup;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using PIC = System.Globalization.CultureInfo;
-using RES = ObdeNix.Localization.ResourcesHelper;
+using RES = Obdenix.ResourcesHelper;
 
 
 namespace Obdenix.Designer

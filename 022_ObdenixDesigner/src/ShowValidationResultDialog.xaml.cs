@@ -1,6 +1,5 @@
 using Obdenix.Designer.Controls;
 using Obdenix.Designer.Scripting;
-using Obdenix.Core;
 using System.IO;
 using System.Windows.Controls;
 using System.Windows;

@@ -1,12 +1,10 @@
 using Obdenix.Designer.Core;
-using Obdenix.Designer.Core.Builders;
 using Obdenix.Designer.Core.DataClients;
 using Obdenix.Designer.Core.DataClients.MQTT;
 using Obdenix.Designer.Core.DataClients.MQTT.HubVariables;
 using Obdenix.Designer.DataModels;
 using Obdenix.Designer.DataModels.Data;
 using Obdenix.Designer.Helpers;
-using Obdenix.Designer.Support;
 using Syncfusion.UI.Xaml.Grid;
 using System;
 using System.Collections.Generic;

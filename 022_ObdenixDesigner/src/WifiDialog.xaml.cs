@@ -2,7 +2,7 @@ namespace Obdenix.Designer
 {
     using Obdenix.Designer.Core;
     using Obdenix.Designer.DataModels;
-    using Obdenix.Designer.DataModels.Network.WlanNetworkResponse;
+    using static Obdenix.Designer.DataModels.Network.WlanNetworkResponse;
     using Obdenix.Designer.Helpers;
     using System;
     using System.Collections.Generic;

@@ -7,7 +7,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using Azure.Messaging.ServiceBus;
 using Newtonsoft.Json;
-using Obdenix.Common.AzureServiceBus.Exceptions;
 using Obdenix.Common.AzureServiceBus.Models;
 using Obdenix.Common.Network.Http;
 using Obdenix.Designer.Helpers;

@@ -1,16 +1,12 @@
 using Azure.Messaging.ServiceBus;
 using Newtonsoft.Json.Linq;
 using Obdenix.Common.AzureServiceBus;
-using Obdenix.Common.AzureServiceBus.Exceptions;
 using Obdenix.Common.AzureServiceBus.Models;
 using Obdenix.Common.Exceptions;
 using Obdenix.Designer.Core;
-using Obdenix.Designer.Core.Abstractions;
 using Obdenix.Designer.Core.Events;
-using Obdenix.Designer.Core.Localization;
 using Obdenix.Designer.DataModels;
 using Obdenix.Designer.Helpers;
-using Obdenix.Designer.Managers;
 using System;
 using System.Collections.Generic;
 using System.Linq;

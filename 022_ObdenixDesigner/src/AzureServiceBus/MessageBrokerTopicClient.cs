@@ -1,6 +1,5 @@
 using Azure.Messaging.ServiceBus;
 using Newtonsoft.Json.Linq;
-using Obdenix.Common.AzureServiceBus.Exceptions;
 using Obdenix.Common.AzureServiceBus.Models;
 using Obdenix.Designer.Core.Events;
 using Obdenix.Designer.Helpers;

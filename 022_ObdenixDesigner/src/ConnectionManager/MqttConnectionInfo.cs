@@ -8,7 +8,6 @@ using Obdenix.Designer.Helpers;
 using Obdenix.Designer.Json;
 using Obdenix.Designer.Views.ConnectionManager;
 
-using MQTTnet.Client.Options;
 
 using System;
 using System.Collections.Generic;

@@ -1,8 +1,6 @@
 using Newtonsoft.Json.Linq;
 using Obdenix.Designer.DataModels;
 using Obdenix.Designer.Helpers;
-using Obdenix.Designer.Misc;
-using Obdenix.Designer.UI.Primitives;
 using Obdenix.ExtensionKit;
 using Syncfusion.Windows.Controls.Input;
 using System;

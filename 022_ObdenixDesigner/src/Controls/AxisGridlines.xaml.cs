@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Forms;
-using Obdenix.Designer.Converters;
 using Obdenix.Designer.DataModels;
 using Clipboard = System.Windows.Clipboard;
 using DragDropEffects = System.Windows.DragDropEffects;

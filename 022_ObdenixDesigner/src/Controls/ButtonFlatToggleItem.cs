@@ -1,7 +1,6 @@
 using Obdenix.Controls;
 using Obdenix.Controls.Helpers;
 using Obdenix.Designer.Core;
-using Obdenix.Designer.Core.Interfaces;
 using Obdenix.Designer.DataModels;
 using Obdenix.Designer.Helpers;
 using System;

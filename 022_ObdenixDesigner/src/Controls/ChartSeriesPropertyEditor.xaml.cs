@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Obdenix.Designer.Core;
 using Obdenix.Designer.DataModels;
-using Obdenix.Designer.Utilities;
 using Obdenix.Designer.Core;
 
 namespace Obdenix.Designer.Controls

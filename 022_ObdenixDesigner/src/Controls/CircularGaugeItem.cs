@@ -1,11 +1,8 @@
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
-using Obdenix.ExtensionKit.DataModels.Attributes;
 using Obdenix.Designer.DataModels;
 using Obdenix.Designer.Helpers;
-using Obdenix.Designer.Helpers.DataBinding;
-using Obdenix.Designer.Helpers.Mvvm;
 
 namespace Obdenix.Designer.Controls
 {

@@ -1,4 +1,3 @@
-using Obdenix.Common.DataModel;
 using Obdenix.Designer.DataModels;
 using Obdenix.ExtensionKit;
 using System.Windows;

@@ -1,6 +1,5 @@
 using System;
 using System.Windows;
-using Obdenix.Designer.Converter;
 using Obdenix.Designer.Helpers;
 using Obdenix.Designer.ViewModels;
 

@@ -1,4 +1,3 @@
-using Obdenix.Designer.Localization;
 
 namespace Obdenix.Designer.Controls;
 

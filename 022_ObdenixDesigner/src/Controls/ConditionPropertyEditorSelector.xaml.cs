@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using Obdenix.Designer.Localization;
 using Obdenix.Designer.ViewModels;
 
 namespace Obdenix.Designer.Controls;

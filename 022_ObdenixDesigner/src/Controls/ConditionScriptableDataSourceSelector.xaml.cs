@@ -3,8 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Obdenix.Designer.DataModels;
-using Obdenix.Designer.Interfaces;
-using Obdenix.Designer.Localization;
 
 namespace Obdenix.Designer.Controls;
 

@@ -8,7 +8,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Threading;
 using MoonSharp.Interpreter.Interop;
-using Obdenix.ControlExtensionSdk.Helpers;
 using Obdenix.Designer.ConnectionManager;
 using Obdenix.Designer.Core;
 using Obdenix.Designer.DataModels;

@@ -12,7 +12,6 @@ using System.Windows.Forms;
 using System.Windows.Media;
 using System.Windows.Threading;
 using Obdenix.Common.Exceptions;
-using Obdenix.Designer.Commands;
 using Obdenix.Designer.Core;
 using Obdenix.Designer.DataModels;
 using ColorConverter = System.Windows.Media.ColorConverter;

@@ -3,17 +3,9 @@ using System.ComponentModel;
 using System.Text;
 using System.Windows;
 using System.Windows.Controls;
-using Obdenix.CertificateViewer;
 using Obdenix.Controls;
 using Obdenix.Designer.DataModels;
 using Obdenix.ExtensionKit;
-using Obdenix.ExtensionKit.DesignInterface;
-using Obdenix.ExtensionKit.DesignInterface.Helpers;
-using Obdenix.ExtensionKit.DesignInterface.Helpers.ResourceListHelper;
-using Obdenix.ExtensionKit.DesignInterface.UIComponents;
-using Obdenix.ExtensionKit.Helpers;
-using Obdenix.ExtensionKit.I18N;
-using Obdenix.ExtensionKit.Validation;
 
 namespace Obdenix.Designer.Controls
 {

@@ -1,4 +1,3 @@
-using Obdenix.ExtensionKit.Helpers;
 using System;
 using System.ComponentModel;
 using System.Windows;

@@ -1,6 +1,4 @@
-using Obdenix.Designer.Controls.Locking.Extensions;
 using Obdenix.Designer.DataModels;
-using Obdenix.Designer.Events;
 using Obdenix.Designer.Extensions;
 using Obdenix.Designer.Helpers;
 using System;

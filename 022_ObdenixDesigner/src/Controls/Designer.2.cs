@@ -13,12 +13,9 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Shapes;
-using Obdenix.Controls.Extensions;
 using Obdenix.Controls.Helpers;
-using Obdenix.Designer.Converters;
 using Obdenix.Designer.Core;
 using Obdenix.Designer.DataModels;
-using Obdenix.Designer.Dialogs;
 using Obdenix.Designer.Helpers;
 using Obdenix.Localization;
 

@@ -6,13 +6,9 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using Obdenix.Designer.Controls.Adorners;
 using Obdenix.Designer.Core;
 using Obdenix.Designer.DataModels;
-using Obdenix.Designer.EditorUI.Input;
 using Obdenix.Designer.Helpers;
-using Obdenix.Designer.Model;
-using Obdenix.Designer.Utils;
 using Point = System.Windows.Point;
 
 namespace Obdenix.Designer.Controls

@@ -1,6 +1,5 @@
-using ObdeNix.Localization;
+using Obdenix.Localization;
 using Obdenix.Designer.DataModels;
-using Obdenix.Designer.Undo;
 using System;
 using System.Collections;
 using System.Collections.Generic;

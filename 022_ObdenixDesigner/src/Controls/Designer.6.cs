@@ -9,8 +9,6 @@ using Obdenix.Common;
 using Obdenix.Designer.Core;
 using Obdenix.Designer.DataModels;
 using Obdenix.Designer.Helpers;
-using Obdenix.Designer.Services;
-using Obdenix.Designer.UI.PackageExplorer;
 using Obdenix.Designer.UI.UndoManager.Actions;
 using Clipboard = System.Windows.Clipboard;
 using Point = System.Windows.Point;

@@ -1,9 +1,7 @@
-using Obdenix.Designer.Controls.Base;
 using Obdenix.Designer.Core;
 using Obdenix.Designer.DataModels;
 using Obdenix.Designer.Helpers;
 using Obdenix.Designer.UI.UndoManager.Actions;
-using Obdenix.Designer.UI.UndoManager.ViewModels;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;

@@ -1,4 +1,3 @@
-using Obdenix.Designer.Events;
 using Obdenix.Designer.Extensions;
 using System.Windows;
 using System.Windows.Documents;

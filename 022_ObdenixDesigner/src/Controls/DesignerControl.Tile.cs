@@ -10,7 +10,6 @@ using System.Windows.Media;
 using Obdenix.Designer;
 using Obdenix.Designer.Core;
 using Obdenix.Designer.DataModels;
-using Obdenix.Designer.DataModels.Definition;
 using Obdenix.Designer.Helpers;
 using Obdenix.Designer.Properties;
 using Obdenix.Designer.UI;

@@ -11,7 +11,7 @@ namespace Obdenix.Designer.Controls
         private readonly DistanceResizeChrome _distanceChrome;
 
         public DistanceResizeAdorner(Designer designer, UIElement surface, DesignerControl control,
-            Core.BaselineCollection baselinesX, Core.BaselineCollection baselinesY) : base(surface, designer)
+            BaselineCollection baselinesX, BaselineCollection baselinesY) : base(surface, designer)
         {
             _distanceChrome = new DistanceResizeChrome(control, baselinesX, baselinesY);
             Visuals.Add(_distanceChrome);
@@ -21,7 +21,7 @@ namespace Obdenix.Designer.Controls
         /// The values are passed by ref, so the chrome may adjust the proposed position and size
         /// before the caller applies them.
         /// </summary>
-        public void Update(Core.Direction direction, ref double x, ref double y, ref double width, ref double height)
+        public void Update(Direction direction, ref double x, ref double y, ref double width, ref double height)
         {
             _distanceChrome.Update(direction, ref x, ref y, ref width, ref height);
         }

@@ -1,5 +1,4 @@
 using Obdenix.Designer.DataModels;
-using Obdenix.Designer.Tools;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;

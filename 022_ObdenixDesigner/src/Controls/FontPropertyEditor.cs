@@ -1,11 +1,10 @@
 using Obdenix.Common.Core;
 using Obdenix.Controls;
-using Obdenix.Controls.Extensions;
 using Obdenix.Designer.Core;
 using Obdenix.Designer.DataModels;
 using Obdenix.Designer.Extensions;
 using Obdenix.Designer.ViewModels;
-using ObdeNix.Localization;
+using Obdenix.Localization;
 using System;
 using System.Linq;
 using System.Windows;

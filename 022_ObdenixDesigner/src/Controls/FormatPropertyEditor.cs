@@ -1,4 +1,3 @@
-using Obdenix.Controls.PropertyGrid.Editors;
 using Obdenix.Designer.Extensions;
 using System.Windows;
 

@@ -1,4 +1,3 @@
-using PInvoke;
 using Syncfusion.UI.Xaml.Gauges;
 using System.Windows;
 using System.Windows.Controls;

@@ -1,4 +1,3 @@
-using Obdenix.Designer.Cloud.Helpers;
 using Obdenix.Designer.Helpers;
 using Obdenix.Designer.Views.Administration.ManageBoxViews;
 using Obdenix.Localization;

@@ -1,10 +1,6 @@
-using Obdenix.Designer.Controls.Helper;
-using Obdenix.Designer.Controls.PropertyEditControls;
 using Obdenix.Designer.Core;
-using Obdenix.Designer.Core.Tune;
 using Obdenix.Designer.DataModels;
 using Obdenix.Designer.Helpers;
-using Obdenix.Designer.Helpers.Base;
 using Obdenix.Designer.UI;
 using Obdenix.Designer.UI.DesignerTemplates;
 using Obdenix.Controls.Helpers;

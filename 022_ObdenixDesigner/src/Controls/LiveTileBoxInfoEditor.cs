@@ -1,4 +1,3 @@
-using Obdenix.Designer.ViewModel;
 
 namespace Obdenix.Designer.Controls
 {

@@ -1,5 +1,4 @@
 using ActiproSoftware.Text;
-using ActiproSoftware.Text.Reflection;
 using Obdenix.Designer.Scripting;
 
 namespace Obdenix.Designer.Controls

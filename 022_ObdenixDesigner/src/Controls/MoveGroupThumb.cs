@@ -9,7 +9,6 @@ using System.Windows.Media;
 using Obdenix.Designer.Core;
 using Obdenix.Designer.DataModels;
 using Obdenix.Designer.Helpers;
-using Obdenix.Designer.Undo;
 
 namespace Obdenix.Designer.Controls;
 

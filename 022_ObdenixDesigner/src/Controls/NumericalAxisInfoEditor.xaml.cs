@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Forms;
-using Obdenix.Designer.Converters;
 using Obdenix.Designer.DataModels;
 using Clipboard = System.Windows.Clipboard;
 using DragDropEffects = System.Windows.DragDropEffects;

@@ -11,7 +11,6 @@ using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Media;
 using Obdenix.Designer.DataModels;
-using Obdenix.Designer.Dialogs;
 using Obdenix.Designer.Helpers;
 using Obdenix.Designer.Helpers.ElementInfoHelpers;
 using Syncfusion.UI.Xaml.Grid;

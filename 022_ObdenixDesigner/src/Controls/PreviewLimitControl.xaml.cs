@@ -1,4 +1,3 @@
-using Obdenix.Designer.Dialogs;
 using Obdenix.Designer.Helpers;
 using System.Windows;
 using System.Windows.Annotations;

@@ -1,4 +1,3 @@
-using Obdenix.Designer.Actions;
 using Obdenix.Designer.Core;
 using Obdenix.Designer.Helpers;
 using System;

@@ -14,9 +14,7 @@ using Obdenix.Designer.Core;
 using Obdenix.Designer.DataModels;
 using Obdenix.Designer.Helpers;
 using Obdenix.Common.Core.Versioning;
-using Obdenix.Designer.Dialogs;
 using Syncfusion.UI.Xaml.Grid;
-using Syncfusion.UI.Xaml.Grid.Helpers;
 using Syncfusion.Windows.Shared;
 
 namespace Obdenix.Designer.Controls

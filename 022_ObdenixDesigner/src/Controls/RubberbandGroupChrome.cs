@@ -1,8 +1,6 @@
 using Obdenix.Controls;
 using Obdenix.Designer.Core;
 using Obdenix.Designer.DataModels;
-using Obdenix.Designer.Elements;
-using Obdenix.Designer.UIStudio;
 using System;
 using System.Collections.Generic;
 using System.Linq;

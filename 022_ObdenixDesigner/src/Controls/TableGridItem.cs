@@ -8,7 +8,6 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Obdenix.Controls.Helpers;
 using Obdenix.Designer.Core;
-using Obdenix.Designer.Core.Extensions;
 using Obdenix.Designer.DataModels;
 using Obdenix.Designer.Helpers;
 using Obdenix.Designer.Properties;

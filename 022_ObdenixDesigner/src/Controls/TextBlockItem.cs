@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Media;
 using Obdenix.Designer.Core;
-using Obdenix.Designer.Core.Extensions;
 using Obdenix.Designer.DataModels;
 using Obdenix.Designer.Helpers;
 using Obdenix.Controls;

@@ -7,7 +7,6 @@ using System.Windows.Media;
 using Obdenix.Controls;
 using Obdenix.Controls.Helpers;
 using Obdenix.Designer.DataModels;
-using Obdenix.Designer.Windows.Util;
 using Visibility = System.Windows.Visibility;
 using Obdenix.Designer.Helpers;
 

@@ -1,10 +1,7 @@
-using Obdenix.Controls.Extensions;
 using Obdenix.Designer.DataModels;
-using Obdenix.Designer.DataModels.Query;
 using Obdenix.Designer.Helpers;
-using Obdenix.Designer.Menus;
 using Obdenix.Designer.UI.DesignerTemplates;
-using ObdeNix.Localization;
+using Obdenix.Localization;
 using System;
 using System.Collections;
 using System.Collections.Generic;

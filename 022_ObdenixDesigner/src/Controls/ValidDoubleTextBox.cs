@@ -7,7 +7,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 
 using Obdenix.Common;
-using Obdenix.Designer.Events;
 using Obdenix.Designer.Helpers;
 
 namespace Obdenix.Designer.Controls;

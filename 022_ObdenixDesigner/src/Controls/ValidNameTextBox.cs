@@ -6,7 +6,6 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Threading;
 
 using Obdenix.Controls;
-using Obdenix.Designer.Events;
 using Obdenix.Designer.Helpers;
 
 namespace Obdenix.Designer.Controls;

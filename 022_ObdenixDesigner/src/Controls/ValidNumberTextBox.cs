@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Obdenix.Controls;
-using Obdenix.Designer.Events;
 using Obdenix.Designer.Helpers;
 
 namespace Obdenix.Designer.Controls;

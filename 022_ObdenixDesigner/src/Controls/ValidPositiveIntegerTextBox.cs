@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Obdenix.Controls;
-using Obdenix.Designer.Events;
 
 namespace Obdenix.Designer.Controls;
 

@@ -9,7 +9,6 @@ using Obdenix.Controls;
 using Obdenix.Designer.Core;
 using Obdenix.Designer.DataModels;
 using Obdenix.Designer.Helpers;
-using Obdenix.Common.Utilities;
 
 /// <summary>
 /// Represents a designer item for a video.

@@ -1,6 +1,5 @@
 using Obdenix.Controls;
 using Obdenix.Designer.Core;
-using Obdenix.Designer.Core.Interfaces;
 using Obdenix.Designer.DataModels;
 using Obdenix.Designer.Helpers;
 using System;

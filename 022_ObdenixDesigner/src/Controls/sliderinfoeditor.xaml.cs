@@ -1,5 +1,4 @@
 using System.Windows.Controls;
-using Obdenix.Common.Extensions;
 
 namespace Obdenix.Designer.Controls
 {

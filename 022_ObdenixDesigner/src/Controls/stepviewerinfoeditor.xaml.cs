@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Windows;
-using Obdenix.Common.Extensions;
 using Obdenix.Designer.Core;
 using Obdenix.Designer.DataModels;
 using Obdenix.Designer.Helpers;

@@ -13,6 +13,13 @@ namespace Obdenix.Designer.Core
         #region Constants.
 
         /// <summary>
+        /// Prefixes of the resource keys the property grid shows, e.g. "_General" + "_Left".
+        /// </summary>
+        public const string ResourceGeneral = "_General";
+        public const string ResourcePaddingInfo = "PaddingInfo";
+        public const string ResourcePDFViewerInfo = "PDFViewerInfo";
+
+        /// <summary>
         /// General network timeout in seconds; the short period below is for quick reachability
         /// checks.
         /// </summary>

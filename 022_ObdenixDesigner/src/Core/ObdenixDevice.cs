@@ -13,8 +13,6 @@ using System.Threading.Tasks;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Obdenix.Common;
-using Obdenix.Common.AzureServiceBus.Exceptions;
-using Obdenix.Common.AzureServiceBus.Messages;
 using Obdenix.Common.Core.Versioning;
 using Obdenix.Common.Exceptions;
 using Obdenix.Common.Helpers;

@@ -1,4 +1,3 @@
-using Obdenix.ExtensionKit.Remote.Device;
 
 namespace Obdenix.Designer.Core;
 

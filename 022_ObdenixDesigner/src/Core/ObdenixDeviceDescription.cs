@@ -1,4 +1,3 @@
-using Obdenix.BuildingBlocks.CustomObjects.LocalDevice;
 
 namespace Obdenix.Designer.Core;
 

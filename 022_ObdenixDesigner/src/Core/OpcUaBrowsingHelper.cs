@@ -1,6 +1,5 @@
 using Opc.Ua;
 using Opc.Ua.Client;
-using Opc.Ua.Client.ComplexTypes;
 using Obdenix.Designer.DataModels;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

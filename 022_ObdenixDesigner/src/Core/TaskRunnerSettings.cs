@@ -1,4 +1,3 @@
-using ActiproSoftware.Text.Collections.Specialized;
 
 namespace Obdenix.Designer.Core
 {

@@ -1,7 +1,6 @@
 using System.Runtime.Serialization;
 using Newtonsoft.Json;
 using Obdenix.Designer.Core;
-using Obdenix.Designer.DataModels.Scripting;
 using System.Xml;
 
 namespace Obdenix.Designer.DataModels {

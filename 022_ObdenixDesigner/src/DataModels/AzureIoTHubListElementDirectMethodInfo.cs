@@ -1,6 +1,5 @@
 using System.Runtime.Serialization;
 using Obdenix.Designer.Core;
-using Obdenix.Designer.DataModels.Scripting;
 using System.Xml;
 
 namespace Obdenix.Designer.DataModels {

@@ -2,7 +2,6 @@ using System.Runtime.Serialization;
 using System.Xml;
 using Newtonsoft.Json;
 using Obdenix.Designer.Core;
-using Obdenix.Designer.DataModels.Scripting;
 
 namespace Obdenix.Designer.DataModels {
     [DisplayIcon("pb_datasource_azure_iot_hub")]

@@ -5,7 +5,6 @@ using Newtonsoft.Json;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using Obdenix.Designer.Core.DataClients.BacNet.TreeViewDemo;
-using BACnet;
 
 namespace Obdenix.Designer.DataModels {
     [DisplayIcon("pb_datasource_bacnet")]

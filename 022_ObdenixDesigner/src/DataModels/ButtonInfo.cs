@@ -12,7 +12,7 @@ using Obdenix.Designer.Helpers;
 using Obdenix.Designer.Scripting;
 using Obdenix.Designer.Scripting.Mocks;
 using Obdenix.Designer.UI.DesignerTemplates;
-using Obdenix.Designer.Utility;
+using ProjectColorsConverters = Obdenix.Designer.Utility.ProjectColorsConverters;
 using Obdenix.Designer.Views;
 using Obdenix.Localization;
 using Xceed.Wpf.Toolkit.PropertyGrid.Attributes;

@@ -1,4 +1,3 @@
-using Obdenix.Common.Extensions;
 using System.Linq;
 
 namespace Obdenix.Designer.DataModels

@@ -6,24 +6,17 @@ using System.ComponentModel.DataAnnotations;
 using System.Diagnostics;
 using System.Linq;
 using Newtonsoft.Json;
-using Obdenix.Designer.Conditions;
 using Obdenix.Designer.Controls;
 using Obdenix.Designer.ConnectionManager;
 using Obdenix.Designer.Core;
-using Obdenix.Designer.Core.Extensions;
-using Obdenix.Designer.Data;
 using Obdenix.Designer.Helpers;
-using Obdenix.Designer.Resources;
 using Obdenix.Designer.Scripting.Mocks;
-using Obdenix.Designer.Serializer;
 using Obdenix.Designer.UI.DesignerTemplates;
-using Obdenix.Designer.UserPreferences;
 using Obdenix.Designer.Views;
 using Obdenix.Localization;
-using ObdeNix.Localization;
+using Obdenix.Localization;
 using Xceed.Wpf.Toolkit.PropertyGrid.Attributes;
 using ObjectExtensions = Obdenix.Designer.Core.Extensions.ObjectExtensions;
-using Obdenix.Common.Resources;
 
 namespace Obdenix.Designer.DataModels
 {

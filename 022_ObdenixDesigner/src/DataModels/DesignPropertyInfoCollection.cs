@@ -1,4 +1,3 @@
-using Obdenix.Designer.Controls.PropertyGrid.Categories;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
@@ -7,8 +6,6 @@ using System.ComponentModel;
 using System.Linq;
 using System.Reflection;
 using Obdenix.Common.Exceptions;
-using Obdenix.Designer.Algorithm;
-using Obdenix.Designer.Threading;
 
 namespace Obdenix.Designer.DataModels
 {

@@ -1,9 +1,7 @@
 using Newtonsoft.Json;
 using Obdenix.Common;
 using Obdenix.Designer.Core;
-using Obdenix.Designer.Core.Authorization;
 using Obdenix.Designer.Core.Edge;
-using Obdenix.Designer.Core.Extensions;
 using Obdenix.Designer.DataModels.Data.PBEdge;
 using Obdenix.Designer.Helpers;
 using System.Linq;

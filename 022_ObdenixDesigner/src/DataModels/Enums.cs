@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using System.ComponentModel.DataAnnotations;
-using Obdenix.Common.Attributes;
 using Obdenix.Designer.Helpers;
 using Obdenix.Localization;
 

@@ -87,7 +87,7 @@ namespace Obdenix.Designer.DataModels
         /// Validates the function script parameter info.
         /// </summary>
         /// <param name="messages">The message collection the warnings and errors should be added to.</param>
-        public override void Validate(Core.ValidationResultCollection messages)
+        public override void Validate(global::Obdenix.Designer.Core.ValidationResultCollection messages)
         {
             // Invoke the base method
             base.Validate(messages);

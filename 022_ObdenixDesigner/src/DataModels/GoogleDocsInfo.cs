@@ -1,6 +1,5 @@
 using Obdenix.Designer.Controls;
 using Obdenix.Designer.Core;
-using Obdenix.Designer.Providers.LocalPersister;
 using Obdenix.Designer.Scripting;
 using Obdenix.Localization;
 using System.Collections;
@@ -8,7 +7,6 @@ using System.ComponentModel;
 using System.ComponentModel.DataAnnotations;
 using System.Xml;
 using Obdenix.Designer.ViewModels;
-using Obdenix.Designer.Utility.Upload;
 using Obdenix.Designer.Scripting.Mocks;
 using Obdenix.ExtensionKit.Hosting;
 using Obdenix.Designer.Views;

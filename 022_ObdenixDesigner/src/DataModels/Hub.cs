@@ -9,10 +9,8 @@ using Obdenix.Common;
 using System.Net.Http;
 using System.Globalization;
 using Obdenix.Designer.ConnectionManager;
-using Obdenix.Designer.Localization;
 using Microsoft.Win32;
 using Obdenix.Common.Exceptions;
-using Obdenix.Common.ExceptionMessages;
 
 namespace Obdenix.Designer.DataModels
 {

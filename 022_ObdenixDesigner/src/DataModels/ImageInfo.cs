@@ -1,11 +1,9 @@
 using Obdenix.Controls;
-using Obdenix.Designer.Commands;
 using Obdenix.Designer.Controls;
 using Obdenix.Designer.Core;
 using Obdenix.Designer.Helpers;
 using Obdenix.Designer.Scripting;
 using Obdenix.Designer.Scripting.Mocks;
-using Obdenix.Designer.Utils;
 using Obdenix.Designer.Views;
 using Obdenix.Localization;
 using System;
@@ -22,7 +20,6 @@ using Xceed.Wpf.Toolkit.PropertyGrid.Attributes;
 using Newtonsoft.Json;
 using Obdenix.Designer.JSON;
 using Obdenix.Designer.UI.DesignerTemplates;
-using Obdenix.Designer.Scripting.Xaml;
 
 namespace Obdenix.Designer.DataModels
 {

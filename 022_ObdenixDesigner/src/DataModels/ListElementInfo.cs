@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
 using Newtonsoft.Json;
-using Obdenix.Designer.Windows;
 
 namespace Obdenix.Designer.DataModels;
 

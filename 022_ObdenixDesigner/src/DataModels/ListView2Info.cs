@@ -1,14 +1,11 @@
 using Obdenix.Common.Helpers;
 using Obdenix.Controls;
-using Obdenix.Designer.Commands;
 using Obdenix.Designer.Controls;
 using Obdenix.Designer.Core;
 using Obdenix.Designer.Helpers;
-using Obdenix.Designer.Persistence;
 using Obdenix.Designer.Scripting;
 using Obdenix.Designer.Scripting.Mocks;
 using Obdenix.Designer.UI.DesignerTemplates;
-using Obdenix.Designer.Utils.Helpers;
 using Obdenix.Designer.Views;
 using Obdenix.Localization;
 using System;

@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.ComponentModel.DataAnnotations;
 using System.Xml;
 
-using Obdenix.Designer.Collections;
 using Obdenix.Designer.Controls;
 using System.Globalization;
 using Obdenix.Designer.Core;

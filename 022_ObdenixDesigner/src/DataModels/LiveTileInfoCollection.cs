@@ -1,5 +1,4 @@
 using System.Xml;
-using Obdenix.Designer.Collections;
 
 namespace Obdenix.Designer.DataModels
 {

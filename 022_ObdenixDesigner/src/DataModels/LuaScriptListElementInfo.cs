@@ -1,5 +1,4 @@
 using MoonSharp.Interpreter;
-using Obdenix.Designer.Connections;
 using Obdenix.Designer.Core;
 using System.Xml;
 

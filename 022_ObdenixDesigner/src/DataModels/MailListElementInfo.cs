@@ -1,4 +1,3 @@
-using Obdenix.Designer.Connections;
 using Obdenix.Designer.Core;
 using System.Runtime.Serialization;
 using System.Xml;

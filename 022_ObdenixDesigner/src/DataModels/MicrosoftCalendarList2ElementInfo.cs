@@ -1,11 +1,8 @@
-using Obdenix.Designer.Connections.MicrosoftSchedule;
 using Obdenix.Designer.Controls;
 using Obdenix.Designer.Core;
-using Obdenix.Designer.Scheduler;
 using Obdenix.Designer.Utility;
 using System.Collections.Generic;
 using System.Xml;
-using Obdenix.Designer.Windows;
 using Newtonsoft.Json;
 using Obdenix.Designer.ConnectionManager;
 using System.Runtime.Serialization;

@@ -2,7 +2,6 @@ using System;
 using Obdenix.Designer.Core;
 using Obdenix.Designer.DataModels.Data.OData;
 using System.Xml;
-using Obdenix.Designer.Models;
 
 namespace Obdenix.Designer.DataModels
 {

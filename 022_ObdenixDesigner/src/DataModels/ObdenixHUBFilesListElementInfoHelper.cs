@@ -1,7 +1,5 @@
 using Obdenix.Common.Core.Versioning;
 using Obdenix.Designer.Core;
-using Obdenix.Designer.Core.Polling;
-using Obdenix.Designer.Core.TextTemplates;
 using Obdenix.Designer.Helpers;
 using System;
 using System.Data;

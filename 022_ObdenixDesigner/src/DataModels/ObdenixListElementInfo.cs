@@ -1,7 +1,6 @@
 using System;
 using System.Xml;
 using Obdenix.Designer.Core;
-using Obdenix.Designer.Core.Extensions;
 
 namespace Obdenix.Designer.DataModels;
 

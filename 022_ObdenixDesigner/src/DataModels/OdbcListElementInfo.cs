@@ -1,3 +1,4 @@
+using Obdenix.Designer.ConnectionManager;
 namespace Obdenix.Designer.DataModels
 {
   using ConnectionManager;

@@ -1,13 +1,10 @@
 using System.Globalization;
 using Newtonsoft.Json;
 using System.Xml;
-using OPCUADataChange;
 using Obdenix.Common.DataReload;
-using Obdenix.Designer.Connection.Models;
 using Obdenix.Designer.ConnectionManager;
 using Obdenix.Designer.Controls;
 using Obdenix.Designer.Core;
-using Obdenix.Designer.Core.Authorization;
 
 namespace Obdenix.Designer.DataModels;
 

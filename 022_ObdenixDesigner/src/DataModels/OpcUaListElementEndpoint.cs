@@ -261,7 +261,7 @@ namespace Obdenix.Designer.DataModels
             }));
         }
 
-        public override void Validate(Core.ValidationResultCollection messages)
+        public override void Validate(global::Obdenix.Designer.Core.ValidationResultCollection messages)
         {
             base.Validate(messages);
 
@@ -289,8 +289,8 @@ namespace Obdenix.Designer.DataModels
         private string _userName;
         private string _password;
         private string _certificateThumbprint;
-        private Core.X509Certificates.DirectoryX509Certificate2 _certificate;
-        private Core.X509Certificates.DirectoryX509Certificate2 _storedCertificate;
+        private global::Obdenix.Designer.Core.X509Certificates.DirectoryX509Certificate2 _certificate;
+        private global::Obdenix.Designer.Core.X509Certificates.DirectoryX509Certificate2 _storedCertificate;
 
         #endregion
 
@@ -337,7 +337,7 @@ namespace Obdenix.Designer.DataModels
         /// Certificate
         /// </summary>
         [JsonIgnore]
-        public Core.X509Certificates.DirectoryX509Certificate2 Certificate
+        public global::Obdenix.Designer.Core.X509Certificates.DirectoryX509Certificate2 Certificate
         {
             // The certificate is loaded lazily by thumbprint from the temporary package folder and
             // cached. It stays null while no thumbprint is set.
@@ -347,7 +347,7 @@ namespace Obdenix.Designer.DataModels
                     !string.IsNullOrEmpty(CertificateThumbprint))
                 {
                     _certificate = X509CertificateHelper.GetCertificate(
-                        Core.X509Certificates.CertificateType.OPCUA,
+                        global::Obdenix.Designer.Core.X509Certificates.CertificateType.OPCUA,
                         System.Security.Cryptography.X509Certificates.StoreName.My,
                         MainWindow.Current.ViewModel.TempPackageFolderPath,
                            CertificateThumbprint);
@@ -368,7 +368,7 @@ namespace Obdenix.Designer.DataModels
                     // self-contained.
                     var path = MainWindow.Current.ViewModel.TempPackageFolderPath;
                     var cert = X509CertificateHelper.GetCertificate(
-                        Core.X509Certificates.CertificateType.OPCUA,
+                        global::Obdenix.Designer.Core.X509Certificates.CertificateType.OPCUA,
                         System.Security.Cryptography.X509Certificates.StoreName.My,
                         path,
                        _certificate.Thumbprint);
@@ -376,7 +376,7 @@ namespace Obdenix.Designer.DataModels
                     if (cert == null)
                     {
                         X509CertificateHelper.AddCertificate(
-                            Core.X509Certificates.CertificateType.OPCUA,
+                            global::Obdenix.Designer.Core.X509Certificates.CertificateType.OPCUA,
                             System.Security.Cryptography.X509Certificates.StoreName.My,
                             path,
                             _certificate);
@@ -391,7 +391,7 @@ namespace Obdenix.Designer.DataModels
         /// <summary>
         /// StoredCertificate
         /// </summary>
-        public Core.X509Certificates.DirectoryX509Certificate2 StoredCertificate
+        public global::Obdenix.Designer.Core.X509Certificates.DirectoryX509Certificate2 StoredCertificate
         {
             get { return _storedCertificate; }
             set { SetProperty(value, ref _storedCertificate); }
@@ -489,7 +489,7 @@ namespace Obdenix.Designer.DataModels
             return true;
         }
 
-        public override void Validate(Core.ValidationResultCollection messages)
+        public override void Validate(global::Obdenix.Designer.Core.ValidationResultCollection messages)
         {
             base.Validate(messages);
         }
@@ -638,7 +638,7 @@ namespace Obdenix.Designer.DataModels
             return true;
         }
 
-        public override void Validate(Core.ValidationResultCollection messages)
+        public override void Validate(global::Obdenix.Designer.Core.ValidationResultCollection messages)
         {
             base.Validate(messages);
         }

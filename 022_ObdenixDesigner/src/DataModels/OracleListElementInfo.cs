@@ -1,10 +1,7 @@
 using System.Data;
 using Newtonsoft.Json;
-using Obdenix.Designer.Connection.Models;
 using Obdenix.Designer.ConnectionManager;
 using Obdenix.Designer.Core;
-using Obdenix.Designer.Core.Authorization;
-using Obdenix.Designer.Core.Extensions;
 using Obdenix.Common;
 using Obdenix.Designer.Helpers;
 

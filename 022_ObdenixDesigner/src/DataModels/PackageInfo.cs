@@ -8,17 +8,11 @@ using ActiproSoftware.Text.Parsing;
 using ActiproSoftware.Text.Parsing.LLParser.Implementation;
 using Newtonsoft.Json;
 using Obdenix.Common.Data;
-using Obdenix.Common.Json;
 using Obdenix.Controls;
 using Obdenix.Designer.Core;
-using Obdenix.Designer.DataModels.Sources;
 using Obdenix.Designer.Helpers;
-using Obdenix.Designer.Models.ConnectionManager.BasePackage;
 using Obdenix.Designer.SyntaxEditor;
-using Obdenix.Types;
-using Obdenix.Designer.DataModels.Primitives;
 using Obdenix.Designer.ConnectionManager;
-using Obdenix.Designer.DataModels.QueryLists;
 
 namespace Obdenix.Designer.DataModels
 {

@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.ComponentModel.DataAnnotations;
 using System.Text.Json.Serialization;
 using System.Xml;
-using Obdenix.Common.Extensions;
 using Obdenix.Controls;
 using Obdenix.Designer.Controls;
 using Obdenix.Designer.Core;

@@ -3,7 +3,6 @@ using System.Runtime.Serialization;
 using System.Text;
 using Obdenix.Designer.Controls;
 using Obdenix.Designer.Core;
-using Obdenix.Designer.Interfaces;
 using Obdenix.Localization;
 
 namespace Obdenix.Designer.DataModels;

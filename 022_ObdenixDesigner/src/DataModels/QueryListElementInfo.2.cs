@@ -5,7 +5,6 @@ using Obdenix.Common.DataReload;
 using Obdenix.Common.Helpers;
 using Obdenix.Designer.Core;
 using Obdenix.Designer.Helpers;
-using Obdenix.Designer.Providers.Helpers;
 using Obdenix.Designer.Scripting;
 using System;
 using System.Collections;

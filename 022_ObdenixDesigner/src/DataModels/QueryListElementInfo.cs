@@ -13,19 +13,12 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Obdenix.BuildingBlocks;
 using Obdenix.Common;
-using Obdenix.Common.Dataflow;
 using Obdenix.Designer.Controls;
 using Obdenix.Designer.Core;
-using Obdenix.Designer.ExcelIntegration;
-using Obdenix.Designer.Interfaces;
-using Obdenix.Designer.Studio.Dataflows;
-using Obdenix.Designer.Studio.Extensions;
 using Obdenix.ExtensionKit;
 using Obdenix.ExtensionKit.Hosting;
 using Obdenix.Localization;
-using ObdeNix.Localization;
-using ObdeNix.Localization.Other;
-using Syncfusion.Windows.Controls.Notification;
+using Obdenix.Localization;
 
 namespace Obdenix.Designer.DataModels;
 

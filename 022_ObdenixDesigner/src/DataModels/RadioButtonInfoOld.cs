@@ -1,8 +1,5 @@
 using Newtonsoft.Json;
-using Obdenix.Controls.Charts.Base;
-using Obdenix.Designer.Configuration;
 using Obdenix.Designer.Controls;
-using Obdenix.Designer.Converter;
 using Obdenix.Designer.Core;
 using Obdenix.Designer.Helpers;
 using Obdenix.Designer.JSON;

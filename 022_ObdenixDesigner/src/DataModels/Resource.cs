@@ -3,7 +3,6 @@ using Obdenix.Common;
 using Obdenix.Common.Exceptions;
 using Obdenix.Designer.Core;
 using Obdenix.Designer.Helpers;
-using Obdenix.Designer.Localization;
 using Obdenix.Designer.ViewModels;
 using System;
 using System.ComponentModel;
@@ -15,10 +14,8 @@ using System.Windows.Controls;
 using System.Windows.Media.Imaging;
 using System.Xml;
 using Obdenix.Designer.ConnectionManager;
-using Obdenix.Common.ExceptionMessages;
 using Google.Apis.Auth.OAuth2;
 using Google.Apis.Drive.v3;
-using Google.Apis.Drive.v3.Data;
 using Google.Apis.Services;
 
 namespace Obdenix.Designer.DataModels

@@ -1,8 +1,7 @@
 using Newtonsoft.Json;
 using Obdenix.Designer.ConnectionManager;
 using Obdenix.Designer.Controls;
-using Obdenix.Designer.Controls.DataBoundControls;
-using Obdenix.Designer.Controls.TextBlockItem;
+using static Obdenix.Designer.Controls.TextBlockItem;
 using Obdenix.Designer.Core;
 using System.Collections.Generic;
 using System.Xml;

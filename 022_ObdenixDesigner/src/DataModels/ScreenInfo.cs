@@ -8,7 +8,6 @@ using Obdenix.Localization;
 using System.ComponentModel.DataAnnotations;
 using System.Globalization;
 using System.Windows.Media;
-using DisplayAttribute = System.ComponentModel.DataAnnotations.DisplayAttribute;
 
 namespace Obdenix.Designer.DataModels;
 

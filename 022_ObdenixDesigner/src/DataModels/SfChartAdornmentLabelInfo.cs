@@ -1,3 +1,4 @@
+using Xceed.Wpf.Toolkit.PropertyGrid.Attributes;
 using System;
 using System.ComponentModel;
 using System.ComponentModel.DataAnnotations;
@@ -5,7 +6,6 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Xml;
-using Obdenix.ContentBuilder;
 using Obdenix.Designer.Controls;
 using Obdenix.Designer.Core;
 using Obdenix.Designer.Helpers;

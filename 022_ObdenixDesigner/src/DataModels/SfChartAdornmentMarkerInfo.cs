@@ -2,7 +2,7 @@ using Obdenix.Designer.Controls;
 using Obdenix.Designer.Core;
 using Obdenix.Designer.UI.DesignerTemplates;
 using Xceed.Wpf.Toolkit.PropertyGrid.Attributes;
-using Resources = ObdeNix.Localization.Resources;
+using Resources = Obdenix.Resources;
 
 namespace Obdenix.Designer.DataModels;
 

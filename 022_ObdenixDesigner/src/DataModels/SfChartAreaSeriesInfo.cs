@@ -3,7 +3,6 @@ using System.Collections;
 using System.ComponentModel;
 using System.ComponentModel.DataAnnotations;
 using System.Xml;
-using Obdenix.BuildingBlocks.Charts;
 using Obdenix.Common;
 using Obdenix.Designer.Controls;
 using Obdenix.Designer.Core;

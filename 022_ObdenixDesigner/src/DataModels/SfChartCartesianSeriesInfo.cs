@@ -1,7 +1,7 @@
 using System.Xml;
 using Obdenix.Designer.Controls;
 using Obdenix.Designer.Core;
-using Resources = ObdeNix.Localization.Resources;
+using Resources = Obdenix.Resources;
 
 namespace Obdenix.Designer.DataModels;
 

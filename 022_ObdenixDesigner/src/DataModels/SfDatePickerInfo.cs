@@ -10,13 +10,11 @@ using Obdenix.Designer.Core;
 using Obdenix.Designer.Controls;
 using Obdenix.Designer.Helpers;
 using Obdenix.Designer.Scripting;
-using Obdenix.Designer.Styling;
 using Obdenix.Designer.UI.DesignerTemplates;
 using Obdenix.Designer.Utility;
 using Obdenix.Designer.Views;
 using Obdenix.Localization;
 using System.Windows;
-using Obdenix.Designer.Controls.Enums;
 using Obdenix.Designer.Scripting.Mocks;
 
 namespace Obdenix.Designer.DataModels

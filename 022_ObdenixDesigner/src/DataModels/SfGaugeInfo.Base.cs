@@ -9,7 +9,7 @@ using System.Xml;
 
 using Xceed.Wpf.Toolkit.PropertyGrid.Attributes;
 
-using ObdeNix.Localization;
+using Obdenix.Localization;
 
 using Obdenix.Designer.Controls;
 using Obdenix.Designer.Core;

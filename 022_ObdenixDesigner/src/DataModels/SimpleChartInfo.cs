@@ -7,7 +7,6 @@ using System.ComponentModel.DataAnnotations;
 using System.Linq;
 using Newtonsoft.Json;
 using Obdenix.Designer.Controls;
-using Obdenix.Common.Extensions;
 using Obdenix.Designer.Core;
 using Obdenix.Designer.Views;
 using Obdenix.Localization;
@@ -34,7 +33,7 @@ namespace Obdenix.Designer.DataModels
         /// <summary>
         /// Gets or sets the source binding expression of the series.
         /// </summary>
-        [Display(Name = "_General_Source", GroupName = "_General_General", Order = 3, ResourceType = typeof(Properties.Resources))]
+        [Display(Name = "_General_Source", GroupName = "_General_General", Order = 3, ResourceType = typeof(Obdenix.Resources))]
         [Category("Gen")]
         [Editor(typeof(ListSourceEditor), typeof(ListSourceEditor))]
         public string Source
@@ -47,7 +46,7 @@ namespace Obdenix.Designer.DataModels
         /// <summary>
         /// Gets or sets the XAxis binding path of the series.
         /// </summary>
-        [Display(Name = "_General_XAxis", GroupName = "_General_General", Order = 4, ResourceType = typeof(Properties.Resources))]
+        [Display(Name = "_General_XAxis", GroupName = "_General_General", Order = 4, ResourceType = typeof(Obdenix.Resources))]
         [Category("Gen")]
         [Editor(typeof(SfChartSeriesPrimaryAxisListColumnEditor), typeof(SfChartSeriesPrimaryAxisListColumnEditor))]
         public string? XBindingPath
@@ -64,7 +63,7 @@ namespace Obdenix.Designer.DataModels
         /// <summary>
         /// Gets or sets the YAxis binding path of the series.
         /// </summary>
-        [Display(Name = "_General_YAxis", GroupName = "_General_General", Order = 5, ResourceType = typeof(Properties.Resources))]
+        [Display(Name = "_General_YAxis", GroupName = "_General_General", Order = 5, ResourceType = typeof(Obdenix.Resources))]
         [Category("Gen")]
         [Editor(typeof(SfChartSeriesSecondaryAxisListColumnEditor), typeof(SfChartSeriesSecondaryAxisListColumnEditor))]
         public string? YBindingPath
@@ -101,7 +100,7 @@ namespace Obdenix.Designer.DataModels
         /// <summary>
         /// Gets or sets the custom colors.
         /// </summary>
-        [Display(Name = "_General_Colors", GroupName = "_General_Appearance", Order = 1, ResourceType = typeof(Properties.Resources))]
+        [Display(Name = "_General_Colors", GroupName = "_General_Appearance", Order = 1, ResourceType = typeof(Obdenix.Resources))]
         [Category("App")]
         [EditorParameter("CustomColorsOrPalette")]
         public string? CustomColors
@@ -116,7 +115,7 @@ namespace Obdenix.Designer.DataModels
         /// <summary>
         /// Gets or sets whether the Labels Data should be shown or not.
         /// </summary>
-        [Display(Name = "_General_ShowLabel", GroupName = "_General_Appearance", Order = 3, ResourceType = typeof(Properties.Resources))]
+        [Display(Name = "_General_ShowLabel", GroupName = "_General_Appearance", Order = 3, ResourceType = typeof(Obdenix.Resources))]
         [Category("App")]
         public bool ShowLabel
         {
@@ -131,7 +130,7 @@ namespace Obdenix.Designer.DataModels
         /// <summary>
         /// Gets or sets the font of the Labels Data.
         /// </summary>
-        [Display(Name = "_General_LabelFont", GroupName = "_General_Appearance", Order = 4, ResourceType = typeof(Properties.Resources))]
+        [Display(Name = "_General_LabelFont", GroupName = "_General_Appearance", Order = 4, ResourceType = typeof(Obdenix.Resources))]
         [Editor(typeof(FontPropertyEditor), typeof(FontPropertyEditor))]
         [ConditionalFormattingProperty(typeof(ConditionFontEditor))]
         [Category("App")]

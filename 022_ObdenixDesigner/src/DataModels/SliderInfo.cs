@@ -1,3 +1,4 @@
+using Obdenix.Localization;
 using System;
 using System.Diagnostics;
 using System.ComponentModel.DataAnnotations;

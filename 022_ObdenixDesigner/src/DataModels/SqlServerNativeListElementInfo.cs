@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Obdenix.Designer.Controls;
 using Newtonsoft.Json;
 using Obdenix.Designer.Core;
-using Obdenix.Designer.Factories;
 using Obdenix.Designer.Helpers;
 using Obdenix.Designer.ConnectionManager;
 using System.Xml;

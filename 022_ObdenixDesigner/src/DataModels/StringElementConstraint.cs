@@ -1,5 +1,4 @@
 using Obdenix.Designer.Core;
-using Obdenix.Designer.Factories;
 using Obdenix.Designer.Utility.JSON;
 using Obdenix.Designer.Views;
 using Newtonsoft.Json;

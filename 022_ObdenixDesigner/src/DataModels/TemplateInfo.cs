@@ -1,6 +1,5 @@
 using Obdenix.Designer.Controls;
 using Obdenix.Designer.Core;
-using Obdenix.Designer.DataModels.Localization;
 using Obdenix.Designer.Scripting;
 using System;
 using System.Collections;

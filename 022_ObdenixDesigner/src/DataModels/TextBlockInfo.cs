@@ -1,8 +1,6 @@
 using Obdenix.Designer.Controls;
 using Obdenix.Designer.Core;
-using Obdenix.Designer.DataModels.Localization;
 using Obdenix.Designer.Helpers;
-using Obdenix.Designer.Helpers.Extensions;
 using Obdenix.Designer.Scripting;
 using Obdenix.Designer.Scripting.Mocks;
 using Obdenix.Designer.Views;

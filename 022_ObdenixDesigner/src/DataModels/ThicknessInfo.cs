@@ -5,7 +5,6 @@ using System.Linq.Expressions;
 using Obdenix.Controls;
 using Obdenix.Designer.Core;
 using Obdenix.Designer.Scripting;
-using Obdenix.Designer.Theming;
 using Obdenix.Designer.UI.DesignerTemplates;
 
 namespace Obdenix.Designer.DataModels

@@ -132,7 +132,7 @@ namespace Obdenix.Designer.DataModels
         /// Validates a timer.
         /// </summary>
         /// <param name="messages">The message collection add warning and errors to.</param>
-        public override void Validate(Core.ValidationResultCollection messages)
+        public override void Validate(global::Obdenix.Designer.Core.ValidationResultCollection messages)
         {
             var packageInfo = Core.ObjectContext.Get<PackageInfo>();
             var screen = Core.ObjectContext.Get<ScreenInfo>();

@@ -5,7 +5,6 @@ using Obdenix.Designer.Extensions;
 using Obdenix.Designer.Helpers;
 using Obdenix.Designer.Scripting;
 using Obdenix.Designer.Scripting.Mocks;
-using Obdenix.Designer.Serialization.Xaml;
 using Obdenix.Designer.UI.DesignerTemplates;
 using Obdenix.Designer.Views;
 using Obdenix.Localization;

@@ -9,7 +9,6 @@ using System.Threading.Tasks;
 using System.Xml;
 using Newtonsoft.Json;
 using Obdenix.Common.Exceptions;
-using Obdenix.Common.FileFormat;
 using Obdenix.Designer.ConnectionManager;
 using Obdenix.Designer.Controls;
 using Obdenix.Designer.Extensions;

@@ -6,7 +6,6 @@ using Obdenix.Designer.Extensions;
 using Obdenix.Designer.Helpers;
 using Obdenix.Designer.JSON;
 using Obdenix.Designer.Scripting.Mocks;
-using Obdenix.Designer.Serialization.Xaml;
 using Obdenix.ExtensionKit;
 using Obdenix.Localization;
 using System.Collections;

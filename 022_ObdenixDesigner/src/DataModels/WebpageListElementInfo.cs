@@ -1,7 +1,6 @@
 using Obdenix.Designer.Controls;
 using Newtonsoft.Json;
 using Obdenix.Designer.Core;
-using Obdenix.Designer.Factories;
 using Obdenix.Designer.Helpers;
 using Obdenix.Designer.ConnectionManager;
 using System.Xml;

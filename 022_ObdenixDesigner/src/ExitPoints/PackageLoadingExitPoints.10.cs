@@ -2,7 +2,6 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Opc.Ua;
 using Obdenix.Common;
-using Obdenix.Common.Collections;
 using Obdenix.Common.Core.Versioning;
 using Obdenix.Common.Exceptions;
 using Obdenix.Designer.ConnectionManager;

@@ -5,9 +5,6 @@ using Obdenix.Common;
 using Obdenix.Designer.ConnectionManager;
 using Obdenix.Designer.DataModels;
 using Obdenix.Designer.Helpers;
-using Obdenix.Designer.Helpers.Exceptions;
-using Obdenix.Designer.Helpers.Extensions;
-using Obdenix.Designer.Helpers.Json;
 using Obdenix.Designer.Core;
 using System;
 using System.Collections.Generic;
@@ -18,7 +15,6 @@ using System.Xml.Serialization;
 using System.Windows.Media;
 using Opc.Ua;
 using MemberInfo = Obdenix.Designer.DataModels.MemberInfo;
-using Obdenix.Designer.Enums;
 
 namespace Obdenix.Designer.ExitPoints
 {

@@ -1,15 +1,10 @@
-using ActiproSoftware.Windows.Controls.SkinningManager;
 using MoonSharp.Interpreter;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using Obdenix.Designer.AppearanceManager;
-using Obdenix.Designer.Cache;
 using Obdenix.Designer.ConnectionManager;
 using Obdenix.Designer.Controls;
 using Obdenix.Designer.DataModels;
-using Obdenix.Designer.Execution;
 using Obdenix.Designer.Helpers;
-using Obdenix.Designer.UserLicense;
 using Obdenix.ExtensionKit.Hosting.Core;
 using System;
 using System.Collections.Generic;
@@ -21,11 +16,8 @@ using System.Text.RegularExpressions;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using Obdenix.Designer.AppearanceManager.Elements.Container;
-using Obdenix.Designer.AppearanceManager.Elements.SfChart;
 using Obdenix.Designer.DataModels.Data.PBEdge;
 using Obdenix.Designer.Core;
-using Obdenix.Designer.Services;
 
 namespace Obdenix.Designer.ExitPoints
 {

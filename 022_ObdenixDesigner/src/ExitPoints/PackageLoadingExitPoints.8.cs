@@ -4,10 +4,6 @@ using Obdenix.Designer.ConnectionManager;
 using Obdenix.Designer.Core;
 using Obdenix.Designer.DataModels;
 using Obdenix.Designer.Helpers;
-using Obdenix.Designer.Mvvm;
-using Obdenix.Designer.Utils;
-using Obdenix.Designer.Utils.Protection;
-using PInvoke;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -15,10 +11,8 @@ using System.IO.Compression;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Windows;
-using static PInvoke.Kernel32;
 using static Obdenix.Designer.Helpers.ScriptHelper;
 using static Obdenix.Designer.Helpers.RepositoryService;
-using Obdenix.Designer.Helpers.UpdateInfo;
 using System.Resources;
 
 namespace Obdenix.Designer.ExitPoints

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using Obdenix.Common;
 using Obdenix.Common.Core.Versioning;
-using Obdenix.Common.Core.Versioning.Evaluators;
 using Obdenix.Designer.Core;
 using Obdenix.Designer.DataModels;
 using Obdenix.Designer.Helpers;

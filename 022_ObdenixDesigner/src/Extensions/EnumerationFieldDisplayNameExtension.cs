@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Markup;
-using Obdenix.Common.Attributes;
 using Obdenix.Localization;
 
 namespace Obdenix.Designer.Extensions

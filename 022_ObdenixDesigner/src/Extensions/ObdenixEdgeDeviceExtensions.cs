@@ -1,5 +1,4 @@
 using Obdenix.Designer.Core;
-using Obdenix.Designer.Util;
 
 namespace Obdenix.Designer.Extensions
 {

@@ -1,4 +1,3 @@
-using Obdenix.Designer.Resources;
 
 namespace Obdenix.Designer.Helpers;
 

@@ -5,13 +5,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Obdenix.Designer.DataModels;
-using Obdenix.Designer.ElementCreators;
 using Obdenix.Designer.Helpers.ElementInfoHelpers;
-using Obdenix.Designer.Helpers.MonitoredSqlHelpers;
-using Obdenix.Designer.ViewModel.ElementCreation;
-using Obdenix.ExtensionKit.Plugin;
-using Obdenix.ExtensionKit.Visual;
-using Obdenix.ExtensionKit.Visual.Configuration;
 using System.Text.Json.Nodes;
 
 namespace Obdenix.Designer.Helpers;

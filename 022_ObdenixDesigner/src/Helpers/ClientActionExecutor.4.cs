@@ -9,7 +9,6 @@ using System.Text.Json.Nodes;
 using System.Threading.Tasks;
 using Obdenix.Designer.DataModels;
 using Obdenix.Designer.RestClient;
-using Obdenix.Designer.Windows;
 
 namespace Obdenix.Designer.Helpers
 {

@@ -8,7 +8,6 @@ using System.Text.Json;
 using System.Text.Json.Nodes;
 using System.Xml.XPath;
 using Obdenix.ExtensionKit;
-using Obdenix.Designer.AIApiHelper;
 using Obdenix.Designer.ConnectionManager;
 using Obdenix.Designer.Core;
 using Obdenix.Designer.DataModels;

@@ -12,18 +12,9 @@ using System.Threading.Tasks;
 using System.Windows;
 using Obdenix.Designer.Core;
 using Obdenix.Designer.Core.DataClients.BacNet.TreeViewDemo;
-using Obdenix.Designer.Core.DataClients.MsGraph;
-using Obdenix.Designer.Core.DataClients.MsGraph.Enums;
-using Obdenix.Designer.Core.MoonSharphelper;
 using Obdenix.Designer.DataModels;
 using Obdenix.Designer.Helpers.ElementInfoHelpers;
-using Obdenix.Designer.Services;
-using Obdenix.Designer.Services.Hub;
-using Obdenix.Designer.Dialogs;
-using Obdenix.Designer.Dialogs.Datasource;
-using Obdenix.Designer.Utils;
 using Obdenix.Common;
-using Obdenix.Designer.DataModels.Boxes;
 
 namespace Obdenix.Designer.Helpers
 {

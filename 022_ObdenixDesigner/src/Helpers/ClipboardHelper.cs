@@ -5,7 +5,6 @@ using System.Linq;
 using System.Windows;
 using Newtonsoft.Json;
 using Obdenix.Common;
-using Obdenix.Common.Extensions;
 using Obdenix.Designer.ConnectionManager;
 using Obdenix.Designer.Controls;
 using Obdenix.Designer.Core;
@@ -15,7 +14,6 @@ using System.IO;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading;
-using Obdenix.Designer.ViewModels.Screen;
 
 namespace Obdenix.Designer.Helpers
 {

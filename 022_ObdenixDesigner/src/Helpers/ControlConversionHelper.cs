@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Obdenix.Designer.Core;
 using Obdenix.Designer.DataModels;
-using Obdenix.Designer.Shared.Controls;
-using ObdeNix.Localization.Resources;
 
 namespace Obdenix.Designer.Helpers
 {

@@ -13,8 +13,6 @@ using Obdenix.Common.Exceptions;
 using Obdenix.Common.Network.Http;
 using Obdenix.Designer.DataModels;
 using System.Globalization;
-using Obdenix.Designer.DataModels.FileSystem;
-using Obdenix.Designer.DataModels.IoT;
 using Obdenix.Designer.DataModels.Network;
 using Obdenix.Designer.RestClient;
 using Task = System.Threading.Tasks.Task;

@@ -1,13 +1,7 @@
-using Opc.Ua.Bindings;
 using Obdenix.Common;
-using Obdenix.Common.AzureServiceBus.Exceptions;
-using Obdenix.Common.IO;
-using Obdenix.Common.LicenceManagement;
 using Obdenix.Common.Network.Http;
-using Obdenix.Common.Result;
 using Obdenix.Designer.AzureServiceBus;
 using Obdenix.Designer.Core;
-using Obdenix.Designer.Dialogs;
 using Obdenix.Designer.ViewModels;
 using System;
 using System.Collections.Generic;

@@ -7,7 +7,6 @@ using Obdenix.Common.Helpers;
 using Obdenix.Common.Network.Http;
 using Obdenix.Designer.AzureServiceBus;
 using Obdenix.Designer.Core;
-using Obdenix.ExtensionKit.Entity;
 using Obdenix.Designer.DataModels;
 using System;
 using System.Collections.Generic;

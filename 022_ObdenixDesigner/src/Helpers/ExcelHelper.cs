@@ -1,3 +1,4 @@
+using System.IO;
 using System.Globalization;
 using Obdenix.Common.Exceptions;
 using Syncfusion.XlsIO;

@@ -1,6 +1,5 @@
 using Obdenix.Common;
 using Obdenix.Common.Exceptions;
-using Obdenix.Common.IO;
 using System;
 
 namespace Obdenix.Designer.Helpers

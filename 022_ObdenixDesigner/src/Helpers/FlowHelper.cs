@@ -1,5 +1,4 @@
 using Obdenix.Designer.DataModels;
-using Obdenix.ExtensionKit.Private.UI;
 using System.Collections.Generic;
 using System.Linq;
 

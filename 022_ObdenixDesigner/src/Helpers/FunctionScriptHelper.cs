@@ -1,4 +1,3 @@
-using Obdenix.Common.Extensions;
 using Obdenix.Designer.DataModels;
 using Obdenix.Designer.SyntaxEditor;
 using Obdenix.Designer.SyntaxEditor.Generated;

@@ -1,5 +1,4 @@
 using Obdenix.Designer.DataModels;
-using Obdenix.Designer.ExtensionKit.cs.Helpers;
 using System;
 using System.Data;
 using System.Data.Common;

@@ -4,14 +4,13 @@ using Obdenix.Common.Exceptions;
 using Obdenix.Designer.Core;
 using Obdenix.Designer.Helpers;
 using Obdenix.Designer.RestClient;
-using Obdenix.Designer.Usercontrols;
+using Obdenix.Designer.UserControls;
 using Obdenix.Designer.ViewModels;
 using Obdenix.ExtensionKit;
 using System;
 using System.Collections.Generic;
 using System.Reflection;
 using System.Windows;
-using TryUI;
 
 namespace Obdenix.Designer.Helpers
 {

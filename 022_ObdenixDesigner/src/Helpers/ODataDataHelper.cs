@@ -6,7 +6,6 @@ using Newtonsoft.Json.Linq;
 using System;
 using System.Xml;
 using System.Xml.Linq;
-using Obdenix.Designer.ExtensionKit.cs.Helpers;
 
 namespace Obdenix.Designer.Helpers
 {

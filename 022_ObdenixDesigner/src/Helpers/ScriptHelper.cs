@@ -2,11 +2,8 @@ using Obdenix.BuildingBlocks;
 using Obdenix.Common.Core.Versioning;
 using Obdenix.Designer.Controls;
 using Obdenix.Designer.Core;
-using Obdenix.Designer.Core.Scripting;
 using Obdenix.Designer.DataModels;
-using Obdenix.Designer.Models;
 using Obdenix.Designer.Scripting;
-using Obdenix.Designer.Scripting.Functions;
 using Obdenix.Designer.ViewModels;
 using Syncfusion.Data.Extensions;
 using System;
@@ -17,8 +14,6 @@ using System.Text.RegularExpressions;
 using System.Windows.Controls;
 using System.Xml.Linq;
 using System.Xml.XPath;
-using Obdenix.Designer.Scripting.Mock;
-using SnippetsEditor;
 using Path = System.IO.Path;
 
 namespace Obdenix.Designer.Helpers

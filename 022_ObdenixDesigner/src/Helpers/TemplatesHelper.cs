@@ -12,7 +12,6 @@ using Newtonsoft.Json.Linq;
 using Obdenix.Designer.Controls;
 using Obdenix.Designer.Core;
 using Obdenix.Designer.DataModels;
-using Obdenix.Designer.TreeViewNodes;
 using Obdenix.Localization;
 
 namespace Obdenix.Designer.Helpers

@@ -1,7 +1,6 @@
 using Newtonsoft.Json;
 using Obdenix.Common;
 using Obdenix.Common.Exceptions;
-using Obdenix.Common.Localization;
 using Obdenix.Designer.Core;
 using Obdenix.Designer.Extensions;
 using System;

@@ -1,7 +1,6 @@
 using Obdenix.Designer.Controls;
 using Obdenix.Designer.Core;
 using Obdenix.Designer.Helpers;
-using Obdenix.Designer.Resources;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Diagnostics;

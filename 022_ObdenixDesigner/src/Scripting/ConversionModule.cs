@@ -1,12 +1,10 @@
 using Obdenix.Designer.Scripting.Mocks;
 using MoonSharp.Interpreter;
-using Obdenix.Designer.Configuration;
 using System.Windows;
 using ERPConnect;
 using Obdenix.Designer.DataModels;
 using System.Dynamic;
 using Obdenix.Designer.Core;
-using Obdenix.Designer.Scripting.Fields;
 using Obdenix.Common;
 
 namespace Obdenix.Designer.Scripting

@@ -1,3 +1,5 @@
+using MoonSharp.Interpreter;
+using Obdenix.Designer.DataModels;
 using Obdenix.Designer.Scripting.Descriptors;
 using Obdenix.Designer.Scripting.Descriptors.Mitsubishi;
 

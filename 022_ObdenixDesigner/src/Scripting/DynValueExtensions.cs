@@ -1,3 +1,5 @@
+using Obdenix.Designer.DataModels;
+using MoonSharp.Interpreter;
 using Obdenix.Designer.Helpers;
 
 namespace Obdenix.Designer.Scripting;

@@ -1,3 +1,6 @@
+using System.Security;
+using System.Reflection;
+using System.Collections.ObjectModel;
 using Obdenix.Designer.Scripting.Mocks;
 
 namespace Obdenix.Designer.Scripting;

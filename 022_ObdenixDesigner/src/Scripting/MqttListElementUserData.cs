@@ -3,7 +3,7 @@ using MoonSharp.Interpreter.Interop;
 using Obdenix.Common.Exceptions;
 using Obdenix.Common.Helpers;
 using Obdenix.Designer.DataModels;
-using ObdeNix.Localization;
+using Obdenix.Localization;
 
 namespace Obdenix.Designer.Scripting
 {

@@ -1,6 +1,5 @@
 using MoonSharp.Interpreter.Interop;
 using Obdenix.Designer.DataModels;
-using Obdenix.Designer.ListElementSources;
 using System.ComponentModel;
 
 namespace Obdenix.Designer.Scripting

@@ -1,7 +1,6 @@
 using System;
 using MoonSharp.Interpreter;
 using MoonSharp.Interpreter.Interop;
-using Obdenix.ExtensionKit.Device;
 
 namespace Obdenix.Designer.Scripting
 {

@@ -4,7 +4,6 @@ using Obdenix.Designer.DataModels;
 using Obdenix.Designer.ViewModels;
 using MoonSharp.Interpreter;
 using MoonSharp.Interpreter.Interop;
-using Obdenix.ExtensionKit.Device;
 
 namespace Obdenix.Designer.Scripting
 {

@@ -1,3 +1,5 @@
+using MoonSharp.Interpreter;
+using System.Diagnostics.CodeAnalysis;
 namespace Obdenix.Designer.Scripting;
 
 [SuppressMessage(

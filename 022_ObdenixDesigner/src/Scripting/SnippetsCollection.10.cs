@@ -5,10 +5,8 @@ using System.Linq;
 using System.Reflection;
 using Obdenix.BuildingBlocks;
 using Obdenix.Common;
-using Obdenix.Designer.ControlDelegates;
 using Obdenix.Designer.Core;
 using Obdenix.Designer.DataModels;
-using Obdenix.Designer.EditorViewModel;
 
 namespace Obdenix.Designer.Scripting
 {

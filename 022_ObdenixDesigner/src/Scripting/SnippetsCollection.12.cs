@@ -1,10 +1,7 @@
 using Obdenix.BuildingBlocks;
 using Obdenix.Designer.Core;
 using Obdenix.Designer.DataModels;
-using Obdenix.Designer.Functions;
 using Obdenix.Designer.Helpers;
-using Obdenix.Designer.ViewModels.WorkSpace;
-using Syncfusion.Windows.Themes;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

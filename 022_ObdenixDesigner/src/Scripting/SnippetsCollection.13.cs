@@ -9,12 +9,8 @@ using Obdenix.BuildingBlocks;
 using Obdenix.Common.Helpers;
 using Obdenix.Designer.Core;
 using Obdenix.Designer.DataModels;
-using Obdenix.Designer.DataModels.Extensions;
 using Obdenix.Designer.Helpers;
-using Obdenix.Designer.Nodes;
-using Obdenix.Designer.Scripting.Fields;
 using Obdenix.Designer.Scripting.Mocks;
-using Obdenix.Designer.Scripting.Scintilla;
 using Window = System.Windows.Window;
 
 namespace Obdenix.Designer.Scripting

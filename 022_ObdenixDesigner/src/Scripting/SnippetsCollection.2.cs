@@ -4,7 +4,6 @@ using System.Linq;
 using System.Reflection;
 using MoonSharp.Interpreter.Interop;
 using Obdenix.Designer.DataModels;
-using Obdenix.Designer.Language;
 using Obdenix.Designer.Properties;
 using Obdenix.Designer.Scripting.Mocks;
 using Syncfusion.Data.Extensions;

@@ -1,9 +1,7 @@
 using Newtonsoft.Json;
 using Obdenix.Common;
 using Obdenix.Designer.Core;
-using Obdenix.Designer.Core.Data;
 using Obdenix.Designer.Core.Edge;
-using Obdenix.Designer.Core.Watermarking;
 using Obdenix.Designer.DataModels;
 using Obdenix.Designer.Properties;
 using Obdenix.Designer.ViewModels;

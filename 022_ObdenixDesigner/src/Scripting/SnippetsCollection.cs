@@ -4,28 +4,15 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using Obdenix.Designer.DataModels;
 using Obdenix.Designer.Helpers;
-using Obdenix.Designer.ProjectItems.ASP.Api;
-using Obdenix.Designer.ProjectItems.ASP.Api.Lua;
-using Obdenix.Designer.ProjectItems.ASP.Api.Math;
-using Obdenix.Designer.ProjectItems.ASP.Api.Net;
-using Obdenix.Designer.ProjectItems.ASP.Api.Stats;
-using Obdenix.Designer.ProjectItems.ASP.Api.Text;
-using Obdenix.Designer.ProjectItems.ASP.Api.Text.Json;
-using Obdenix.Designer.ProjectItems.ASP.Api.Xml;
-using Obdenix.Designer.Scripting.TemplateFunctions;
-using Obdenix.Designer.Scripting.TemplateParameters;
-using Obdenix.Designer.ScriptTasks;
 using ActiproSoftware.Windows.Controls.SyntaxEditor;
 using MoonSharp.Interpreter;
 using Newtonsoft.Json;
 using Obdenix.BuildingBlocks;
-using Obdenix.BuildingBlocks.Frames;
-using Obdenix.Designer.Scripting.Blocks.Fragments;
 using System.Xml.XPath;
 using System.Xml.Xsl;
 using System.Xml.Serialization;
 using Newtonsoft.Json.Linq;
-using ObdeNix.Localization;
+using Obdenix.Localization;
 
 namespace Obdenix.Designer.Scripting
 {

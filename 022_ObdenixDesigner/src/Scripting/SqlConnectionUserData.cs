@@ -1,11 +1,7 @@
-using ObdeNix.Localization;
+using Obdenix.Localization;
 using Obdenix.Designer.ConnectionManager;
 using Obdenix.Designer.DataModels;
-using Obdenix.Designer.DataModels.ConnectionDataListElementInfos;
-using Obdenix.Designer.Export;
 using Obdenix.Designer.Properties;
-using Obdenix.Designer.Scripting.EasyScriptModule;
-using Obdenix.Designer.Scripting.LuaModule;
 using System;
 using MoonSharp.Interpreter;
 using MoonSharp.Interpreter.Interop;

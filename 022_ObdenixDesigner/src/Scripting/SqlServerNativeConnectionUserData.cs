@@ -4,7 +4,7 @@ using MoonSharp.Interpreter.Interop;
 using MoonSharp.Interpreter.Interop.StandardDescriptors.HardwiredDescriptors;
 using Obdenix.Common.Exceptions;
 using Obdenix.Designer.DataModels;
-using ObdeNix.Localization;
+using Obdenix.Localization;
 
 namespace Obdenix.Designer.Scripting;
 

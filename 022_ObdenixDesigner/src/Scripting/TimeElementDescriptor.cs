@@ -5,7 +5,6 @@ using MoonSharp.Interpreter.Interop;
 using MoonSharp.Interpreter.Interop.BasicDescriptors;
 using MoonSharp.Interpreter.Interop.StandardDescriptors.HardwiredDescriptors;
 using Obdenix.Designer.DataModels;
-using Obdenix.Designer.Workspace;
 
 namespace Obdenix.Designer.Scripting
 {

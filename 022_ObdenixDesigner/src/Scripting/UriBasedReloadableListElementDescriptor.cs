@@ -1,4 +1,4 @@
-using ObdeNix.Localization;
+using Obdenix.Localization;
 using Obdenix.Designer.DataModels;
 using System;
 using System.Net.Http;

@@ -1,15 +1,10 @@
-using ActiproSoftware.Text.Wpf;
-using ActiproSoftware.Windows.Controls.Common.Controls;
 using ActiproSoftware.Windows.Controls.SyntaxEditor;
 using ActiproSoftware.Windows.Controls.SyntaxEditor.IntelliPrompt;
 using ActiproSoftware.Windows.Controls.SyntaxEditor.IntelliPrompt.Implementation;
-using ActiproSoftware.Windows.Controls.SyntaxEditor.Operations;
-using ActiproSoftware.Windows.Extensions;
-using ActiproSoftware.Windows.Input;
 using Newtonsoft.Json;
 using Obdenix.Designer.Helpers;
 using Obdenix.Designer.Scripting;
-using ObdeNix.Localization;
+using Obdenix.Localization;
 using System;
 using System.Collections.Generic;
 using System.Linq;

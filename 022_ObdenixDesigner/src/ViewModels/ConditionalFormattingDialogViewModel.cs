@@ -14,7 +14,7 @@ using System.Collections;
 using System.ComponentModel.DataAnnotations;
 using System.Collections.Specialized;
 using System.Data;
-using ObdeNix.Localization;
+using Obdenix.Localization;
 
 namespace Obdenix.Designer.ViewModels;
 

@@ -1,6 +1,5 @@
 using Obdenix.Designer.Controls;
 using Obdenix.Designer.DataModels;
-using Obdenix.Designer.lists.flow.external;
 using Obdenix.Designer.Themes;
 using System;
 using System.Collections.Generic;

@@ -1,7 +1,6 @@
 using Obdenix.Designer.Controls;
 using Obdenix.Designer.DataModels;
 using Obdenix.Designer.Helpers;
-using Obdenix.Designer.PackageTemplates.DataModels;
 using Obdenix.Designer.Views;
 using Obdenix.ExtensionKit.Hosting;
 using System;
@@ -18,10 +17,6 @@ using System.Windows.Controls;
 using System.Windows.Threading;
 using Xceed.Wpf.Toolkit;
 using Obdenix.Designer.Core;
-using Obdenix.Designer.Services.AIPortal;
-using Obdenix.Designer.Actions;
-using Obdenix.Designer.Services.Android;
-using Obdenix.Designer.Views.FileManagement;
 
 
 namespace Obdenix.Designer.ViewModels

@@ -11,60 +11,16 @@ using Microsoft.Win32;
 
 using CefSharp;
 
-using Obdenix.Extensionkit;
+using Obdenix.ExtensionKit;
 using Obdenix.Common.Core;
-using Obdenix.Common.Core.Downloading;
-using Obdenix.Common.Core.Helpers;
 using Obdenix.Common.Core.Versioning;
 
-using BuildingBlocks.Extensions;
 
 using Obdenix.Designer.Core;
-using Obdenix.Designer.Commands;
 using Obdenix.Designer.Controls;
-using Obdenix.Designer.Dialogs;
 using Obdenix.Designer.DataModels;
 using Obdenix.Designer.Helpers;
-using Obdenix.Designer.Converters;
-using Obdenix.Designer.Managers;
-using Obdenix.Designer.Controls.Playground;
-using Obdenix.Common.Core.Drivers.Mitsubishi;
-using Obdenix.Designer.GlobalEditor;
-using Obdenix.ExtensionKit.Base;
-using Obdenix.ExtensionKit.DataSourceSettingsSerialization;
-using Obdenix.ExtensionKit.Enumerations;
-using Obdenix.ExtensionKit.Hosting.Interface;
-using Obdenix.ExtensionKit.Hosting.Comparer;
 using Obdenix.ExtensionKit.Hosting.Core;
-using Obdenix.ExtensionKit.Hosting.Core.DataFlow;
-using Obdenix.ExtensionKit.Hosting.Core.Test;
-using Obdenix.ExtensionKit.Types;
-using Obdenix.ExtensionKit.Cloud.Hub;
-using Obdenix.ExtensionKit.Cloud.Hub.Dtos;
-using Obdenix.ExtensionKit.Hosting.ConfigurationPropertyValues;
-using Obdenix.ExtensionKit.DataSourceSettingsSerialization.IObdenixPersistXml;
-using Obdenix.ExtensionKit.DataSourceSettingsSerialization.ConcreteComposites;
-using Obdenix.Designer.ViewModels.DataSources.EditConditionViewModels;
-using Obdenix.Common.Core.Drivers.LibPlc;
-using Obdenix.Designer.Core.DataSources.FileTransfer;
-using Obdenix.Designer.Core.DataSources.Conditions;
-using Obdenix.Designer.Core.DataSources.Structures;
-using Obdenix.ExtensionKit.Hosting.Core.DataFlow.DataSource;
-using Obdenix.Common.Core.Drivers.ODBC;
-using Obdenix.Designer.Dialogs.Datasource.CustomSqlConnectionStringEditorPad;
-using Obdenix.ExtensionKit.DraggableObjects.Dtos;
-using Obdenix.Designer.Dialogs.OverviewResources;
-using Obdenix.Designer.Dialogs.ResourcesOverviewDialog;
-using Obdenix.Designer.Core.TableMetadata;
-using Obdenix.Designer.Core.TableMetadata.Adapters;
-using Obdenix.Designer.Core.TableMetadata.Pad;
-using Obdenix.Designer.Templates;
-using Obdenix.Designer.Controls.D3MapEditor;
-using Obdenix.Designer.Providers;
-using Obdenix.ExtensionKit.Hosting.ControlInformationPropertyValues.Interfaces;
-using Obdenix.ExtensionKit.Hosting.Core.Connections.Interfaces;
-using Obdenix.ExtensionKit.Hosting.Core.DataFlow.Models;
-using Obdenix.Common.Core.Drivers.Sql;
 
 namespace Obdenix.Designer.ViewModels;
 

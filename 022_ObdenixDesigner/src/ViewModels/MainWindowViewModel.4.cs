@@ -1,12 +1,10 @@
 using Obdenix.Designer.Controls;
 using Obdenix.Designer.Core.Versioning;
 using Obdenix.Designer.Helpers;
-using Obdenix.Designer.Helpers.jsonserializer;
 using Obdenix.Designer.ExitPoints;
 
 namespace Obdenix.Designer.ViewModels;
 
-using ActiproSoftware.Windows.Extensions;
 using Core;
 using Obdenix.Common.Core.Versioning;
 using Newtonsoft.Json;
@@ -14,7 +12,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Dynamic;
 using DataModels;
-using DataModels.HubDataModels;
 using System;
 using System.IO;
 using System.IO.Compression;

@@ -2,7 +2,6 @@ using Obdenix.Common.Exceptions;
 using Obdenix.Designer.Core;
 using Obdenix.Designer.DataModels;
 using Obdenix.Designer.Helpers;
-using Obdenix.Designer.Models;
 using Syncfusion.Windows.Shared;
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,3 @@
-using ActiproSoftware.Windows.Extensions;
 using Google.Apis.Auth.OAuth2;
 using Microsoft.Win32;
 using Newtonsoft.Json;

@@ -9,7 +9,6 @@ using Obdenix.Designer.ConnectionManager;
 using Obdenix.Designer.Controls;
 using Obdenix.Designer.DataModels;
 using Obdenix.Designer.Helpers;
-using Obdenix.Designer.Models;
 using Obdenix.Designer.Properties;
 using System;
 using System.Windows;

@@ -5,7 +5,6 @@ using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Input;
 using Syncfusion.UI.Xaml.Charts;
-using Obdenix.Designer.Data;
 using Obdenix.Runtime.Controls;
 
 using SfChartSegment = Syncfusion.UI.Xaml.Charts.ChartSegment;

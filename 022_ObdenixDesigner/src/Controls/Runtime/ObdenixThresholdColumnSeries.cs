@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
 using Obdenix.Designer.Helpers;
-using Obdenix.Runtime.Data;
 using Syncfusion.UI.Xaml.Charts;
 
 namespace Obdenix.Designer.Controls.Runtime;

@@ -14,7 +14,6 @@ using System.Text;
 using System.Net;
 using System.Net.NetworkInformation;
 using MailBee;
-using Obdenix.ExtensionKit.RuntimeTypes;
 
 namespace Obdenix.Designer.Helpers.ElementInfoHelpers;
 

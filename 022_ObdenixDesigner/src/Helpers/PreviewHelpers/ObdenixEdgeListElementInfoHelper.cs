@@ -1,3 +1,4 @@
+using Obdenix.Common.Core.DataClients;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -4,9 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using Obdenix.ExtensionKit;
-using Obdenix.ExtensionKit.BlockDescriptions;
-using Obdenix.ExtensionKit.BlockHelpers;
-using Obdenix.ExtensionKit.BlockModels;
 using Obdenix.Localization;
 
 namespace Obdenix.BuildingBlocks;
@@ -141,7 +138,7 @@ public class PBMicrosoftSharepointAddEntryWithReturnValueBlock : ListBlock
         sb.AppendLine(" })");
         // Returned with FunctionCall order because this block is an output block whose call is
         // placed inside other expressions.
-        return (sb.ToString(), Order.FunctionCall);
+        return (sb.ToString(), Order.High);
     }
     protected virtual void UpdateInputs(string list, bool raiseEvent = true)
     {
@@ -239,7 +236,7 @@ public class PBMicrosoftSharepointRemoveEntryBlock : ListBlock
         string list = (string)GetFieldValue("LIST");
         // The ITEM value is inserted as is; if nothing is connected, the generated call gets no
         // argument text.
-        string item = Lua.ValueToCode(this, "ITEM", Order.FunctionCall);
+        string item = Lua.ValueToCode(this, "ITEM", Order.High);
         return $"data.{list}.removeentry({item})\n";
     }
 }
@@ -295,8 +292,8 @@ public class PBMicrosoftSharePointSaveBase64WithConnectionBlock : Block
         string path = (string)GetFieldValue("FOLDER");
         // Unconnected filename or base64 inputs fall back to the empty Lua string '' so the call
         // still has three arguments.
-        string filename = Lua.ValueToCode(this, "FILENAME", Order.FunctionCall) ?? "''";
-        string base64 = Lua.ValueToCode(this, "BASE64", Order.FunctionCall) ?? "''";
+        string filename = Lua.ValueToCode(this, "FILENAME", Order.High) ?? "''";
+        string base64 = Lua.ValueToCode(this, "BASE64", Order.High) ?? "''";
         // Without a connection a Lua comment is emitted instead of a call, so the script still
         // runs but does nothing here.
         if (connection.IsNullOrEmpty())
@@ -402,7 +399,7 @@ public class PBMicrosoftSharePointSaveScreenshotWithConnectionBlock : Block
         string path = (string)GetFieldValue("FOLDER");
         // Unlike the base64 block there is no '' fallback here, so an unconnected filename leaves
         // the second argument empty.
-        string filename = Lua.ValueToCode(this, "FILENAME", Order.FunctionCall);
+        string filename = Lua.ValueToCode(this, "FILENAME", Order.High);
         if (connection.IsNullOrEmpty())
         {
             return "-- !!! The block lacks the connection !!!\n";
@@ -525,7 +522,7 @@ public class PBMicrosoftSharepointSetEntryBlock : ListBlock
     public override CodeInfo GenerateCode()
     {
         //Daten holen
-        string item = Lua.ValueToCode(this, "ITEM", Order.FunctionCall);
+        string item = Lua.ValueToCode(this, "ITEM", Order.High);
         string listName = (string)GetFieldValue("LIST");
         Designer.DataModels.ListElementColumnInfo[] columns = DataHelper.GetListColumns(listName);
 
@@ -640,8 +637,8 @@ public class PBMicrosoftTeamsSendMessageWithConnectionBlock : Block
     public override CodeInfo GenerateCode()
     {
         string datasource = (string)GetFieldValue("DATASOURCE");
-        string message = Lua.ValueToCode(this, "MESSAGE", Order.FunctionCall);
-        string subject = Lua.ValueToCode(this, "SUBJECT", Order.FunctionCall);
+        string message = Lua.ValueToCode(this, "MESSAGE", Order.High);
+        string subject = Lua.ValueToCode(this, "SUBJECT", Order.High);
         // Only null is checked here, so an empty datasource name still produces a call on "data.".
         if (datasource == null)
         {
@@ -691,8 +688,8 @@ public class PBMicrosoftTeamsSendMessageWithReturnValueWithConnectionBlock : Blo
     public override CodeInfo GenerateCode()
     {
         string datasource = (string)GetFieldValue("DATASOURCE");
-        string message = Lua.ValueToCode(this, "MESSAGE", Order.FunctionCall);
-        string subject = Lua.ValueToCode(this, "SUBJECT", Order.FunctionCall);
+        string message = Lua.ValueToCode(this, "MESSAGE", Order.High);
+        string subject = Lua.ValueToCode(this, "SUBJECT", Order.High);
         if (datasource == null)
         {
             // This comment text is returned as the value's code, so it ends up inside the
@@ -701,7 +698,7 @@ public class PBMicrosoftTeamsSendMessageWithReturnValueWithConnectionBlock : Blo
         }
         // Same call as the statement version but without a newline, so it can be used as a value,
         // for example as ITEM for a reply.
-        return ($"data.{datasource}.sendmessage({message}, {subject})", Order.FunctionCall);
+        return ($"data.{datasource}.sendmessage({message}, {subject})", Order.High);
     }
 }
 
@@ -746,9 +743,9 @@ public class PBMicrosoftTeamsSendReplyWithConnectionBlock : Block
     public override CodeInfo GenerateCode()
     {
         // ITEM comes first in the call, so the message to reply to is given before the reply text.
-        string item = Lua.ValueToCode(this, "ITEM", Order.FunctionCall);
+        string item = Lua.ValueToCode(this, "ITEM", Order.High);
         string datasource = (string)GetFieldValue("DATASOURCE");
-        string reply = Lua.ValueToCode(this, "REPLY", Order.FunctionCall);
+        string reply = Lua.ValueToCode(this, "REPLY", Order.High);
         if (datasource == null)
         {
             return "-- !!! The block lacks the datasource !!!\n";

@@ -1,8 +1,4 @@
 using System;
-using BlockPrograming.Blocks;
-using BlockPrograming.Blocks.Logic;
-using BlockPrograming.Code;
-using Obdenix.Designer.BlockDesignerInterface;
 using Obdenix.Designer.DataModels;
 using Obdenix.ExtensionKit;
 using System.Collections.Generic;
@@ -203,7 +199,7 @@ namespace Obdenix.BuildingBlocks
                 {
                     // The index i advances for every parameter, including unsupported ones,
                     // matching the _p numbering from UpdateInputs.
-                    var value = Blockx.Lua.ValueToCode(this, $"_p{i}", Order.MemberIndex);
+                    var value = Blockx.Lua.ValueToCode(this, $"_p{i}", Order.High);
 
                     if (value != null)
                     {
@@ -346,7 +342,7 @@ namespace Obdenix.BuildingBlocks
             for (int i = 0; i < _parameterNames.Length; i++)
             {
                 var paramType = _parameterTypes[i];
-                var value = Blockx.Lua.ValueToCode(this, $"_p{i}", Order.MemberIndex);
+                var value = Blockx.Lua.ValueToCode(this, $"_p{i}", Order.High);
 
                 // An empty socket falls back to a typed default. A type other than number, string
                 // or boolean adds nothing, so later arguments move one position left.
@@ -630,7 +626,7 @@ namespace Obdenix.BuildingBlocks
 
                 if (isExtensionParameter)
                 {
-                    var value = Blockx.Lua.ValueToCode(this, $"_p{i}", Order.MemberIndex);
+                    var value = Blockx.Lua.ValueToCode(this, $"_p{i}", Order.High);
 
                     if (value != null)
                     {

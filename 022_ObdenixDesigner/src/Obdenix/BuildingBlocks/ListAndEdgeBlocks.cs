@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Blockx;
-using ObdeNix.Localization;
+using static Obdenix.BuildingBlocks.Blockx;
+using Obdenix.Localization;
 using Obdenix.Common.Helpers;
 using Obdenix.Designer.Core;
 using Obdenix.Designer.Core.Edge;

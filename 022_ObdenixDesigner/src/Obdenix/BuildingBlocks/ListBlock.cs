@@ -1,4 +1,3 @@
-using Blockx;
 
 namespace Obdenix.BuildingBlocks
 {

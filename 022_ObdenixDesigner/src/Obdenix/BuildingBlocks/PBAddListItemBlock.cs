@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Text;
-using Blockx;
+using static Obdenix.BuildingBlocks.Blockx;
 using Obdenix.Designer.DataModels;
 
 namespace Obdenix.BuildingBlocks
@@ -36,7 +36,7 @@ namespace Obdenix.BuildingBlocks
         /// </summary>
         public override CodeInfo GenerateCode()
         {
-            string listArg = Lua.ValueToCode(this, "VALUE", Order.ADDITION);
+            string listArg = Lua.ValueToCode(this, "VALUE", Order.Additive);
             // Both a connected list value and a resolved list name are needed, because the columns
             // come from the list name.
             if (listArg == null || connectedList == null)
@@ -55,7 +55,7 @@ namespace Obdenix.BuildingBlocks
             {
                 sb.Append(columnInfo.Name).Append("=");
 
-                var valueArg = Lua.ValueToCode(this, $"_p{count}", Order.ADDITION);
+                var valueArg = Lua.ValueToCode(this, $"_p{count}", Order.Additive);
                 if (valueArg != null)
                 {
                     sb.Append(valueArg);

@@ -1,8 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using Obdenix.BuildingBlocks;
-using Blockly.Core;
-using Obdenix.BuildingBlocks.Extensions;
 
 namespace Obdenix.BuildingBlocks;
 

@@ -1,5 +1,4 @@
 using System.Linq;
-using Blockx;
 using Obdenix.Designer;
 using Obdenix.Designer.DataModels;
 

@@ -1,4 +1,4 @@
-using Blockx;
+using static Obdenix.BuildingBlocks.Blockx;
 
 namespace Obdenix.BuildingBlocks
 {

@@ -1,4 +1,4 @@
-using Blockx;
+using static Obdenix.BuildingBlocks.Blockx;
 using Obdenix.BuildingBlocks;
 using Obdenix.Designer.DataModels;
 using System.Collections.Generic;

@@ -1,4 +1,3 @@
-using Blockx;
 using Obdenix.Common;
 using ColorConstants = Obdenix.BuildingBlocks.Constants;
 using System;

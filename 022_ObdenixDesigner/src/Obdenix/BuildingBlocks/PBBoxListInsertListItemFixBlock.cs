@@ -3,7 +3,7 @@ using System.Linq;
 using System.Text;
 using System.Text.Json;
 using System.Collections.Generic;
-using Blockx;
+using static Obdenix.BuildingBlocks.Blockx;
 using Obdenix.Common;
 using Obdenix.Designer.DataModels;
 using Obdenix.ExtensionKit;

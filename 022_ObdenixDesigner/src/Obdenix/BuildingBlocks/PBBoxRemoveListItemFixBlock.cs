@@ -1,4 +1,4 @@
-using Blockx;
+using static Obdenix.BuildingBlocks.Blockx;
 using Obdenix.Common;
 using Obdenix.Designer.DataModels;
 using Obdenix.ExtensionKit;

@@ -3,10 +3,7 @@ using System.Linq;
 using System.Text;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
-using PeakProject.Blocks;
-using Obdenix.Blockly.Core.Blocks;
 using Obdenix.Designer;
-using Obdenix.Designer.BuildingBlocks.CustomEvent.Event;
 using Obdenix.Designer.DataModels;
 
 namespace Obdenix.BuildingBlocks;
@@ -104,7 +101,7 @@ public class PBBoxSetListItemFixBlock : ListBlock
         {
             sbLine.Append(column.Name);
             sbLine.Append("=");
-            var paramCode = Lua.ValueToCode(this, "_p" + i, Order.Addition);
+            var paramCode = Lua.ValueToCode(this, "_p" + i, Order.Additive);
             if (paramCode != null)
             {
                 sbLine.Append(paramCode);

@@ -1,9 +1,4 @@
 using System;
-using BlockPrograming.Blocks;
-using BlockPrograming.Blocks.Logic;
-using BlockPrograming.Code;
-using Obdenix.Designer.BlockDesignerInterface;
-using Obdenix.Designer.Hubs.ListEditor;
 using Obdenix.ExtensionKit.Hosting.Core;
 
 namespace Obdenix.BuildingBlocks
@@ -58,9 +53,9 @@ namespace Obdenix.BuildingBlocks
         {
             // An unconnected input yields an empty string, so the emitted call can have an empty
             // argument slot, which is not valid script.
-            string value = Blockx.Lua.ValueToCode(this, "VALUE", Order.Range) ?? string.Empty;
-            string inp = Blockx.Lua.ValueToCode(this, "INPFMT", Order.Range) ?? string.Empty;
-            string output = Blockx.Lua.ValueToCode(this, "OUTFMT", Order.Range) ?? string.Empty;
+            string value = Blockx.Lua.ValueToCode(this, "VALUE", Order.None) ?? string.Empty;
+            string inp = Blockx.Lua.ValueToCode(this, "INPFMT", Order.None) ?? string.Empty;
+            string output = Blockx.Lua.ValueToCode(this, "OUTFMT", Order.None) ?? string.Empty;
 
             // The whole call is a single function call, so it is returned as Atomic and needs no
             // parentheses where it is used.

@@ -1,9 +1,4 @@
 using System;
-using BlockPrograming.Blocks;
-using BlockPrograming.Blocks.Logic;
-using BlockPrograming.Code;
-using Obdenix.Designer.BlockDesignerInterface;
-using Obdenix.Designer.Hubs.ListEditor;
 using Obdenix.ExtensionKit.Hosting.Core;
 
 namespace Obdenix.BuildingBlocks
@@ -53,12 +48,12 @@ namespace Obdenix.BuildingBlocks
 
         public override CodeInfo GenerateCode()
         {
-            string value = Blockx.Lua.ValueToCode(this, "VALUE", Order.Range) ?? string.Empty;
-            string inp = Blockx.Lua.ValueToCode(this, "INPFMT", Order.Range) ?? string.Empty;
+            string value = Blockx.Lua.ValueToCode(this, "VALUE", Order.None) ?? string.Empty;
+            string inp = Blockx.Lua.ValueToCode(this, "INPFMT", Order.None) ?? string.Empty;
             // Dropdown values come only from the fixed EN/DE/FR/ES list, so they are quoted
             // straight into the script without escaping.
             string inpLang = GetFieldValue("LANGINP");
-            string output = Blockx.Lua.ValueToCode(this, "OUTFMT", Order.Range) ?? string.Empty;
+            string output = Blockx.Lua.ValueToCode(this, "OUTFMT", Order.None) ?? string.Empty;
             string outpLang = GetFieldValue("LANGOUT");
 
             // Argument order is value, input format, input language, output format, output

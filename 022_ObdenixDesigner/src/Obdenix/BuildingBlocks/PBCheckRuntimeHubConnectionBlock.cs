@@ -1,4 +1,3 @@
-using Obdenix.BuildingBlocks.Constants;
 using System;
 
 namespace Obdenix.BuildingBlocks
@@ -22,9 +21,9 @@ namespace Obdenix.BuildingBlocks
 
         public override CodeInfo GenerateCode()
         {
-            // Returned with Order.Member rather than Atomic, so callers that bind tighter than
+            // Returned with Order.High rather than Atomic, so callers that bind tighter than
             // member access will wrap the call in parentheses.
-            return ("obdenixhub.checkconnection()", Order.Member);
+            return ("obdenixhub.checkconnection()", Order.High);
         }
     }
 }

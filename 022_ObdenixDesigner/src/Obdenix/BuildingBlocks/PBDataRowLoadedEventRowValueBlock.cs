@@ -1,4 +1,3 @@
-using Blockx;
 using Obdenix.Designer;
 using Obdenix.Designer.DataModels;
 

@@ -1,5 +1,4 @@
 using System;
-using Blockx;
 
 namespace Obdenix.BuildingBlocks
 {

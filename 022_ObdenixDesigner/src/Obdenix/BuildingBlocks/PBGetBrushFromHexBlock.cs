@@ -1,6 +1,6 @@
 using System;
 using System.Linq;
-using Blockx;
+using static Obdenix.BuildingBlocks.Blockx;
 
 namespace Obdenix.BuildingBlocks
 {

@@ -96,7 +96,7 @@ namespace Obdenix.BuildingBlocks
             for (uint index = 0u; index < _filters; index++)
             {
                 var column = GetFieldValue($"COL{index}") as string;
-                var valueCode = Blockx.Lua.ValueToCode(this, $"VAL{index}", Order.SubExpression);
+                var valueCode = Blockx.Lua.ValueToCode(this, $"VAL{index}", Order.None);
                 if (!string.IsNullOrEmpty(column) && !string.IsNullOrEmpty(valueCode))
                 {
                     // Column names that are not Lua identifiers use bracket keys, e.g. "my col"

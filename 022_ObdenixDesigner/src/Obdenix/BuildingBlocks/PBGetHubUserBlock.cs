@@ -1,4 +1,3 @@
-using Obdenix.BuildingBlocks.Constants;
 using System;
 using System.Linq;
 
@@ -26,7 +25,7 @@ namespace Obdenix.BuildingBlocks
         {
             // The description says this is an empty string when the function was not called from
             // the hub, so callers should test for empty rather than nil.
-            return ("obdenix.gethubuser()", Order.Member);
+            return ("obdenix.gethubuser()", Order.High);
         }
     }
 }

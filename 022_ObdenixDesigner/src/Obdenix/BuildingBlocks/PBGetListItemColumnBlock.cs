@@ -1,6 +1,6 @@
-using Blockx;
+using static Obdenix.BuildingBlocks.Blockx;
 using Obdenix.Common.Helpers;
-using ObdeNix.Localization;
+using Obdenix.Localization;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,4 +1,3 @@
-using Obdenix.BuildingBlocks.Constants;
 using System;
 
 namespace Obdenix.BuildingBlocks
@@ -31,9 +30,9 @@ namespace Obdenix.BuildingBlocks
 
         public override CodeInfo GenerateCode()
         {
-            // A call, not a field, so it returns Order.Member; the matching setter is
+            // A call, not a field, so it returns Order.High; the matching setter is
             // PBSetRuntimeHubUrlBlock.
-            return ("obdenixhub.geturl()", Order.Member);
+            return ("obdenixhub.geturl()", Order.High);
         }
     }
 }

@@ -1,5 +1,5 @@
 using System;
-using Blockx;
+using static Obdenix.BuildingBlocks.Blockx;
 
 namespace Obdenix.BuildingBlocks
 {

@@ -1,4 +1,3 @@
-using Obdenix.BuildingBlocks.Constants;
 using System;
 
 namespace Obdenix.BuildingBlocks
@@ -77,7 +76,7 @@ namespace Obdenix.BuildingBlocks
             if (_action == "getcelltext")
             {
                 // An empty column socket falls back to column 0.
-                var arg1 = Lua.ValueToCode(this, "COLINDEX", Order.Member) ?? "0";
+                var arg1 = Lua.ValueToCode(this, "COLINDEX", Order.High) ?? "0";
 
                 // Every table call passes e, so the generated code must run where the Lua variable
                 // e is in scope.
@@ -85,23 +84,23 @@ namespace Obdenix.BuildingBlocks
             }
             if (_action == "setcelltext")
             {
-                var arg1 = Lua.ValueToCode(this, "COLINDEX", Order.Member) ?? "0";
+                var arg1 = Lua.ValueToCode(this, "COLINDEX", Order.High) ?? "0";
                 // An empty text socket writes an empty Lua string, so the cell is cleared rather
                 // than the call failing.
-                var arg2 = Lua.ValueToCode(this, "TEXT", Order.Sub) ?? "''";
+                var arg2 = Lua.ValueToCode(this, "TEXT", Order.Additive) ?? "''";
 
                 return $"table.setcelltext(e, {arg1}, {arg2})\n";
             }
             if (_action == "colorrowtext")
             {
                 // With no colour attached, the row text is coloured brushes.red.
-                var arg1 = Lua.ValueToCode(this, "COLOR", Order.Member) ?? "brushes.red";
+                var arg1 = Lua.ValueToCode(this, "COLOR", Order.High) ?? "brushes.red";
 
                 return $"table.colorrowtext(e, {arg1})\n";
             }
             if (_action == "colorrowbackground")
             {
-                var arg1 = Lua.ValueToCode(this, "COLOR", Order.Member) ?? "brushes.red";
+                var arg1 = Lua.ValueToCode(this, "COLOR", Order.High) ?? "brushes.red";
 
                 // The action is colorrowbackground but the Lua call is table.colorrow; the two
                 // names do not match.

@@ -186,7 +186,7 @@ public class PBHttpCallBlock : Block
     {
         string method = GetFieldValue("METHOD") ?? "GET";
         string connectionUid = GetFieldValue("CONNECTION") ?? "NOCON";
-        string endpoint = Blockx.Lua.ValueToCode(this, "ENDPOINT", Order.MemberIndexing) ?? "''";
+        string endpoint = Blockx.Lua.ValueToCode(this, "ENDPOINT", Order.High) ?? "''";
 
         // Specials for GET/POST
         string body = null;
@@ -197,7 +197,7 @@ public class PBHttpCallBlock : Block
         if (method != "GET" && method != "DELETE")
         {
             // An empty or whitespace body becomes the Lua literal nil.
-            body = Blockx.Lua.ValueToCode(this, "BODY", Order.MemberIndexing);
+            body = Blockx.Lua.ValueToCode(this, "BODY", Order.High);
 
             if (body.IsNullOrWhiteSpace())
             {
@@ -225,7 +225,7 @@ public class PBHttpCallBlock : Block
             for (int i = 0; i < _headers; i++)
             {
                 string hdrname = GetFieldValue("HDRNAME" + i);
-                string hdrvalue = Blockx.Lua.ValueToCode(this, "HDRVAL" + i, Order.MemberIndexing);
+                string hdrvalue = Blockx.Lua.ValueToCode(this, "HDRVAL" + i, Order.High);
 
                 if (hdrname.IsNotNullOrWhiteSpace())
                 {

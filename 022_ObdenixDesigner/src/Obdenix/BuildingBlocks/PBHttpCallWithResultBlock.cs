@@ -174,7 +174,7 @@ public class PBHttpCallWithResultBlock : Block
     {
         string method = GetFieldValue("METHOD") ?? "GET";
         string connectionUid = GetFieldValue("CONNECTION") ?? "NOCON";
-        string endpoint = Blockx.Lua.ValueToCode(this, "ENDPOINT", Order.MemberIndexing) ?? "''";
+        string endpoint = Blockx.Lua.ValueToCode(this, "ENDPOINT", Order.High) ?? "''";
 
         // Specials for GET/POST
         bool noBody = true;
@@ -186,7 +186,7 @@ public class PBHttpCallWithResultBlock : Block
         // case.
         if (method != "GET" && method != "DELETE")
         {
-            body = Blockx.Lua.ValueToCode(this, "BODY", Order.MemberIndexing);
+            body = Blockx.Lua.ValueToCode(this, "BODY", Order.High);
 
             if (body.IsNullOrWhiteSpace())
             {
@@ -216,7 +216,7 @@ public class PBHttpCallWithResultBlock : Block
             for (int i = 0; i < _headers; i++)
             {
                 string hdrname = GetFieldValue("HDRNAME" + i);
-                string hdrvalue = Blockx.Lua.ValueToCode(this, "HDRVAL" + i, Order.MemberIndexing);
+                string hdrvalue = Blockx.Lua.ValueToCode(this, "HDRVAL" + i, Order.High);
 
                 if (hdrname.IsNotNullOrWhiteSpace())
                 {

@@ -1,5 +1,5 @@
 using System.Windows;
-using Blockx;
+using static Obdenix.BuildingBlocks.Blockx;
 
 namespace Obdenix.BuildingBlocks
 {
@@ -30,26 +30,26 @@ namespace Obdenix.BuildingBlocks
         /// </summary>
         public override CodeInfo GenerateCode()
         {
-            var jsonTextArg = Lua.ValueToCode(this, "JSONTEXT", Order.FUNCTIONCALL);
-            var jsonPathArg = Lua.ValueToCode(this, "JSONPATH", Order.FUNCTIONCALL);
-            var jsonErrArg = Lua.ValueToCode(this, "JSONETXT", Order.FUNCTIONCALL);
+            var jsonTextArg = Lua.ValueToCode(this, "JSONTEXT", Order.High);
+            var jsonPathArg = Lua.ValueToCode(this, "JSONPATH", Order.High);
+            var jsonErrArg = Lua.ValueToCode(this, "JSONETXT", Order.High);
 
             // Without JSON text and a path there is nothing to look up, so the result is the
             // literal ''.
             if (jsonTextArg.IsNullOrWhiteSpace() || jsonPathArg.IsNullOrWhiteSpace())
             {
-                return ("''", Order.ATOMIC);
+                return ("''", Order.Atomic);
             }
 
             // The error value is optional. When it is empty, the call has only two arguments.
             if (jsonErrArg.IsNullOrWhiteSpace())
             {
-                return ($"json.getvaluefrompath({jsonTextArg}, {jsonPathArg})", Order.ATOMIC);
+                return ($"json.getvaluefrompath({jsonTextArg}, {jsonPathArg})", Order.Atomic);
             }
 
             // The arguments were generated at FUNCTIONCALL order, so they need no extra
             // parentheses inside the argument list.
-            return ($"json.getvaluefrompath({jsonTextArg}, {jsonPathArg}, {jsonErrArg})", Order.ATOMIC);
+            return ($"json.getvaluefrompath({jsonTextArg}, {jsonPathArg}, {jsonErrArg})", Order.Atomic);
         }
 
         public override bool HasDefaultQuickAddBlock(Connection connection)

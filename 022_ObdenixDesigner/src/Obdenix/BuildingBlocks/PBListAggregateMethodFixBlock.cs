@@ -1,4 +1,3 @@
-using Blockx;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -61,11 +60,11 @@ class PBListAggregateMethodFixBlock : ListBlock
 
         // An unset list or column yields the literal 0 instead of an incomplete Lua expression.
         if (list.IsNullOrEmpty() || field.IsNullOrEmpty())
-            return ("0", Order.ATOMIC);
+            return ("0", Order.Atomic);
 
         // The FUNC key is lowercased to form the Lua method name, so MIN becomes min and
         // COUNTDISTINCT becomes countdistinct.
-        return ($"data.{list}.{function?.ToLowerInvariant()}('{field}')", Order.ATOMIC);
+        return ($"data.{list}.{function?.ToLowerInvariant()}('{field}')", Order.Atomic);
     }
 
     private void OnListFieldSelectionChanged(object sender, SelectionChangedEventArgs e)

@@ -1,4 +1,3 @@
-using Blockx;
 
 namespace Obdenix.BuildingBlocks;
 
@@ -32,8 +31,8 @@ class PBListCountBlock : ListBlock
         string list = (string)GetFieldValue("LIST");
         // An unset or empty list name yields 0 so the generated expression stays valid.
         if (list.IsNullOrEmpty())
-            return ("0", Order.ATOMIC);
+            return ("0", Order.Atomic);
 
-        return ("data." + list + ".count", Order.ATOMIC);
+        return ("data." + list + ".count", Order.Atomic);
     }
 }

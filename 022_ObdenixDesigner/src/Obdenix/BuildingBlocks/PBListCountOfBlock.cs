@@ -1,4 +1,4 @@
-using Blockx;
+using static Obdenix.BuildingBlocks.Blockx;
 
 namespace Obdenix.BuildingBlocks;
 
@@ -19,8 +19,8 @@ public class PBListCountOfBlock : Block
 
     public override CodeInfo GenerateCode()
     {
-        var value = Lua.ValueToCode(this, "VALUE", Order.FUNCTION_CALL);
+        var value = Lua.ValueToCode(this, "VALUE", Order.High);
         // With nothing connected the result is 0.
-        return (value != null ? value + ".count" : "0", Order.FUNCTION_CALL);
+        return (value != null ? value + ".count" : "0", Order.High);
     }
 }

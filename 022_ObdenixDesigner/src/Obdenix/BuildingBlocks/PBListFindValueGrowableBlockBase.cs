@@ -1,4 +1,4 @@
-using Blockx;
+using static Obdenix.BuildingBlocks.Blockx;
 using System.Text.RegularExpressions;
 using System.Windows;
 using System.Windows.Controls;
@@ -109,12 +109,12 @@ public abstract class PBListFindValueGrowableBlockBase : ListBlock
         var conditions = new List<string>();
         // The main condition is always added, with "null" when VALUE is empty; filter rows are
         // only added when both their column and value are set.
-        AddCondition(conditions, (string?)GetFieldValue("COLUMN"), Lua.ValueToCode(this, "VALUE", Order.NONE) ?? "null");
+        AddCondition(conditions, (string?)GetFieldValue("COLUMN"), Lua.ValueToCode(this, "VALUE", Order.None) ?? "null");
 
         for (uint index = 1; index <= _filters; index++)
         {
             var column = (string?)GetFieldValue($"COL{index}");
-            var value = Lua.ValueToCode(this, $"VAL{index}", Order.NONE);
+            var value = Lua.ValueToCode(this, $"VAL{index}", Order.None);
             if (!string.IsNullOrEmpty(column) && !string.IsNullOrEmpty(value))
                 AddCondition(conditions, column, value);
         }
@@ -122,7 +122,7 @@ public abstract class PBListFindValueGrowableBlockBase : ListBlock
         // Example: COLUMN Name = "A" and COL1 "Order No" = 5 give { Name = "A", ["Order No"] = 5
         // }.
         var where = "{ " + string.Join(", ", conditions) + " }";
-        return ($"data.{list}.{FunctionName}({where})", Order.ATOMIC);
+        return ($"data.{list}.{FunctionName}({where})", Order.Atomic);
     }
 
     static void AddCondition(List<string> parts, string column, string value)

@@ -1,4 +1,3 @@
-using Blockx;
 using System.Reflection;
 
 namespace Obdenix.BuildingBlocks;
@@ -45,8 +44,8 @@ class PBListMemberBlock : ListBlock
     {
         var list = (string)GetFieldValue("LIST");
         if (list.IsNullOrEmpty())
-            return (_outputType == DataHelper.DataTypeNumber ? "0" : _outputType == DataHelper.DataTypeBoolean ? "false" : "''", Order.ATOMIC);
+            return (_outputType == DataHelper.DataTypeNumber ? "0" : _outputType == DataHelper.DataTypeBoolean ? "false" : "''", Order.Atomic);
 
-        return ("data." + list + "." + _luaMember, Order.ATOMIC);
+        return ("data." + list + "." + _luaMember, Order.Atomic);
     }
 }

@@ -1,8 +1,6 @@
 using System;
 using System.Linq;
 using System.Windows.Controls;
-using Blockx;
-using Blockx.Lua;
 using Obdenix.Designer.DataModels;
 using static Obdenix.BuildingBlocks.Constants;
 

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using Obdenix.BuildingBlocks.Constants;
-using Obdenix.Common.Extensions;
 using Obdenix.Designer;
 using Obdenix.Designer.ConnectionManager;
 using Obdenix.Designer.Helpers;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Obdenix.BuildingBlocks.Constants;
 
 namespace Obdenix.BuildingBlocks;
 

@@ -1,8 +1,6 @@
 using System;
 using System.Text;
 using System.Windows.Controls;
-using Obdenix.BuildingBlocks.Constants;
-using Obdenix.Common.Extensions;
 using Obdenix.Designer.DataModels;
 
 namespace Obdenix.BuildingBlocks;

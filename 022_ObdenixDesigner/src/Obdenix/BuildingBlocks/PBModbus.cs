@@ -1,6 +1,6 @@
 namespace Obdenix.BuildingBlocks
 {
-    using Blockx;
+    using static Obdenix.BuildingBlocks.Blockx;
     using Blockx.Lua;
 
     using static Constants;

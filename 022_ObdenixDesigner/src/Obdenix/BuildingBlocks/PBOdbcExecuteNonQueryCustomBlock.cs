@@ -1,7 +1,7 @@
 namespace Obdenix.BuildingBlocks
 {
     using System.Text;
-    using Blockx;
+    using static Obdenix.BuildingBlocks.Blockx;
     using Blockx.Lua;
 
     using static Constants;

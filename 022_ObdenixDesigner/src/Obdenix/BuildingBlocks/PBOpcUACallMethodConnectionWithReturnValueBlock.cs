@@ -1,6 +1,4 @@
 using ActiproSoftware.Windows;
-using Blockly.Core;
-using Blockly.Core.Extensions;
 using Newtonsoft.Json;
 using Obdenix.Designer;
 using Obdenix.Designer.ConnectionManager;
@@ -128,7 +126,7 @@ namespace Obdenix.BuildingBlocks
                 for (var i = 0; i < totalInputsToAdd; i++)
                 {
                     // resolve connected block code for input
-                    var valueCode = Blockx.Lua.ValueToCode(this, $"Parameter-{i}", Order.NONE);
+                    var valueCode = Blockx.Lua.ValueToCode(this, $"Parameter-{i}", Order.None);
                     if (valueCode is null)
                     {
                         valueCode = "''";
@@ -141,7 +139,7 @@ namespace Obdenix.BuildingBlocks
 
             result.Append(")");
 
-            return (result.ToString(), Order.NONE);
+            return (result.ToString(), Order.None);
         }
 
         /// <summary>

@@ -1,4 +1,4 @@
-using Blockx;
+using static Obdenix.BuildingBlocks.Blockx;
 using Opc.Ua;
 using Obdenix.Designer;
 using Obdenix.Designer.ConnectionManager;

@@ -1,4 +1,4 @@
-using Blockx;
+using static Obdenix.BuildingBlocks.Blockx;
 using Opc.Ua;
 using Obdenix.Designer;
 using Obdenix.Designer.ConnectionManager;
@@ -130,7 +130,7 @@ namespace Obdenix.BuildingBlocks
                 return "-- !!! Selected variable not found in cache. !!!\n";
 
             // Get value from input
-            string valueCode = Lua.ValueToCode(this, ValueInputName, Blockx.Order.Atomic);
+            string valueCode = Lua.ValueToCode(this, ValueInputName, Order.Atomic);
 
             // Format based on data type
             string currentDataType = State?.Get("CurrentDataType") ?? "STRING";

@@ -1,6 +1,6 @@
 using System;
 using System.Text;
-using Blockx;
+using static Obdenix.BuildingBlocks.Blockx;
 using Obdenix.ExtensionKit;
 
 namespace Obdenix.BuildingBlocks
@@ -18,7 +18,7 @@ namespace Obdenix.BuildingBlocks
         /// </summary>
         string _type;
 
-        public PBOracleExecuteNonQueryCustomBlock(Blockx.Workspace workspace, string typeName, string id, string data) : base(workspace, typeName, id, data)
+        public PBOracleExecuteNonQueryCustomBlock(Workspace workspace, string typeName, string id, string data) : base(workspace, typeName, id, data)
         {
             var connections = ConnectionHelper.GetOracleConnections();
 
@@ -63,7 +63,7 @@ namespace Obdenix.BuildingBlocks
                 string conVarName = Lua.Names.GetDistinctName("con");
                 // An empty STATEMENT input generates executenonquery('') rather than failing to
                 // generate.
-                string stmt = Lua.ValueToCode(this, "STATEMENT", Blockx.Order.Atomic) ?? "''";
+                string stmt = Lua.ValueToCode(this, "STATEMENT", Order.Atomic) ?? "''";
 
                 StringBuilder sb = new StringBuilder();
                 sb.AppendLine($"local {conVarName} = connections.getfromid('{con}')");

@@ -1,6 +1,4 @@
-using Obdenix.BuildingBlocks.Constants;
 using Obdenix.Designer.DataModels;
-using Obdenix.Designer.Services;
 using System;
 using System.Linq;
 using System.Text;

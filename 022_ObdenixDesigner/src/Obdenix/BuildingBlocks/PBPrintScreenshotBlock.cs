@@ -1,4 +1,3 @@
-using Obdenix.BuildingBlocks.Constants;
 
 namespace Obdenix.BuildingBlocks
 {

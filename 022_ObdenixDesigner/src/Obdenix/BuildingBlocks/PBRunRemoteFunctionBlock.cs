@@ -10,7 +10,7 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media;
-using Blockx;
+using static Obdenix.BuildingBlocks.Blockx;
 using Newtonsoft.Json.Linq;
 using Obdenix.Common.Network.Http;
 using Obdenix.Designer;
@@ -556,7 +556,7 @@ namespace Obdenix.BuildingBlocks
             string jsonArg = "'{";
             foreach (var p in selectedFunction.Parameters)
             {
-                var arg = Lua.ValueToCode(this, $"PARAM_{p.ParameterName}", Order.ADDITION);
+                var arg = Lua.ValueToCode(this, $"PARAM_{p.ParameterName}", Order.Additive);
                 if (arg == null)
                 {
                     // Unconnected parameters fall back to a type default. Types that are not
@@ -588,7 +588,7 @@ namespace Obdenix.BuildingBlocks
             // emitted as a statement line.
             if (selectedFunction.ReturnType != FunctionScriptParameterType.None)
             {
-                return (code, Order.ATOMIC);
+                return (code, Order.Atomic);
             }
 
             return (code + "\n");

@@ -1,5 +1,4 @@
 using Obdenix.BuildingBlocks;
-using Obdenix.BuildingBlocks.Extensions;
 
 namespace Obdenix.BuildingBlocks;
 

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using Obdenix.BuildingBlocks;
-using Obdenix.BuildingBlocks.Extensions;
 
 namespace Obdenix.BuildingBlocks;
 

@@ -1,9 +1,5 @@
 namespace Obdenix.BuildingBlocks
 {
-    using Blockly.Models;
-    using Blockly.Models.Blocks;
-    using ConnectionManager;
-    using Helpers;
     using Obdenix.Designer;
     using System.Collections.Generic;
     using System.Windows;

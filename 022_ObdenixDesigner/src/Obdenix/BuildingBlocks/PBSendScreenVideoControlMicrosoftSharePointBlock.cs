@@ -86,11 +86,11 @@ namespace Obdenix.BuildingBlocks
         {
             string conn = (string)GetFieldValue("CONNECTION");
             string folder = (string)GetFieldValue("FOLDER");
-            string fileName = ValueToCode("FILENAME", Order.NONE);
+            string fileName = ValueToCode("FILENAME", Order.None);
             // An empty width or height input becomes the script literal '' rather than being left
             // out of the call.
-            string width = ValueToCode("WIDTH", Order.NONE) ?? "''";
-            string height = ValueToCode("HEIGHT", Order.NONE) ?? "''";
+            string width = ValueToCode("WIDTH", Order.None) ?? "''";
+            string height = ValueToCode("HEIGHT", Order.None) ?? "''";
 
             // A missing connection produces a script comment instead of a call, so the generated
             // script still runs.

@@ -1,4 +1,3 @@
-using Obdenix.BuildingBlocks.Constants;
 using System;
 
 namespace Obdenix.BuildingBlocks
@@ -24,7 +23,7 @@ namespace Obdenix.BuildingBlocks
         public override CodeInfo GenerateCode()
         {
             // An unattached socket sets an empty group key.
-            var groupKey = Lua.ValueToCode(this, "GROUPKEY",Order.Member) ?? "''";
+            var groupKey = Lua.ValueToCode(this, "GROUPKEY",Order.High) ?? "''";
             return $"obdenixhub.setgroupkey({groupKey})\n";
         }
     }

@@ -1,4 +1,3 @@
-using Obdenix.BuildingBlocks.Constants;
 using System;
 
 namespace Obdenix.BuildingBlocks
@@ -25,7 +24,7 @@ namespace Obdenix.BuildingBlocks
         {
             // An unattached socket passes Lua false, not an empty string as the group key block
             // does, so the runtime gets a boolean here.
-            var hubUrl = Lua.ValueToCode(this, "HUBURL", Order.Member) ?? "false";
+            var hubUrl = Lua.ValueToCode(this, "HUBURL", Order.High) ?? "false";
             return $"obdenixhub.seturl({hubUrl})\n";
         }
     }

@@ -1,7 +1,5 @@
 namespace Obdenix.BuildingBlocks
 {
-    using Blockly.Models;
-    using Blockly.Models.Blocks;
     using Obdenix.Designer;
     using System.Collections.Generic;
     using System.Windows;

@@ -1,4 +1,3 @@
-using Obdenix.BuildingBlocks.Constants;
 using System;
 
 namespace Obdenix.BuildingBlocks

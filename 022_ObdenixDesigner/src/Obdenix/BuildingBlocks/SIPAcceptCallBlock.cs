@@ -1,7 +1,5 @@
 namespace Obdenix.BuildingBlocks
 {
-    using Blockly.Models;
-    using Blockly.Models.Blocks;
 
     /// <summary>
     /// Emits a call accepting the incoming phone call; it has no fields or inputs.

@@ -8,20 +8,7 @@ namespace Obdenix.BuildingBlocks
     using System.Runtime.CompilerServices;
     using System.Windows.Forms;
     using Obdenix.ExtensionKit;
-    using Obdenix.ExtensionKit.FormControls.ComboBoxControl;
-    using Obdenix.ExtensionKit.FormControls.NumericUpDownControl;
-    using Obdenix.ExtensionKit.FormControls.PictureBoxControl;
-    using Obdenix.ExtensionKit.FormControls.SwitchControl;
-    using Obdenix.ExtensionKit.FormControls.TextBoxControl;
-    using Obdenix.ExtensionKit.FormControls.MultiTextBoxControl;
-    using Obdenix.ExtensionKit.FormControls.TemperatureControl;
-    using Obdenix.ExtensionKit.FormControls.LatLngControl;
-    using Obdenix.ExtensionKit.FormControls.PositionControl;
-    using Obdenix.ExtensionKit.FormControls.CheckBoxControl;
-    using Obdenix.ExtensionKit.DomainClasses;
-    using Obdenix.ExtensionKit.FormControls.MultiPositionControl;
-    using Obdenix.ExtensionKit.FormControls.NumericIntervalControl;
-    using Blockx;
+    using static Obdenix.BuildingBlocks.Blockx;
     using Obdenix.Common;
     using Obdenix.Designer.Helpers;
     using System.Windows;
@@ -133,7 +120,7 @@ namespace Obdenix.BuildingBlocks
         /// </summary>
         public override CodeInfo GenerateCode()
         {
-            return new CodeInfo("obdenix.getproxyaddress()", Order.FunctionCall);
+            return new CodeInfo("obdenix.getproxyaddress()", Order.High);
         }
     }
 
@@ -154,7 +141,7 @@ namespace Obdenix.BuildingBlocks
 
         public override CodeInfo GenerateCode()
         {
-            return new CodeInfo("obdenix.getproxybypasslist()", Order.FunctionCall);
+            return new CodeInfo("obdenix.getproxybypasslist()", Order.High);
         }
     }
 
@@ -175,7 +162,7 @@ namespace Obdenix.BuildingBlocks
 
         public override CodeInfo GenerateCode()
         {
-            return new CodeInfo("obdenix.getproxybypasslocal()", Order.FunctionCall);
+            return new CodeInfo("obdenix.getproxybypasslocal()", Order.High);
         }
     }
 
@@ -196,7 +183,7 @@ namespace Obdenix.BuildingBlocks
 
         public override CodeInfo GenerateCode()
         {
-            return new CodeInfo("obdenix.getproxystate()", Order.FunctionCall);
+            return new CodeInfo("obdenix.getproxystate()", Order.High);
         }
     }
 
@@ -302,10 +289,10 @@ namespace Obdenix.BuildingBlocks
         /// </summary>
         public override CodeInfo GenerateCode()
         {
-            string address = Lua.ValueToCode(this, "ADDRESS", Order.FunctionCall) ?? "''";
-            string bypassList = Lua.ValueToCode(this, "BYPASSLIST", Order.FunctionCall) ?? "''";
-            string skipLocal = Lua.ValueToCode(this, "SKIPLOCAL", Order.FunctionCall) ?? "false";
-            string enabled = Lua.ValueToCode(this, "ENABLED", Order.FunctionCall) ?? "false";
+            string address = Lua.ValueToCode(this, "ADDRESS", Order.High) ?? "''";
+            string bypassList = Lua.ValueToCode(this, "BYPASSLIST", Order.High) ?? "''";
+            string skipLocal = Lua.ValueToCode(this, "SKIPLOCAL", Order.High) ?? "false";
+            string enabled = Lua.ValueToCode(this, "ENABLED", Order.High) ?? "false";
 
             return $"obdenix.setproxy({address}, {bypassList}, {skipLocal}, {enabled})\n";
         }
@@ -386,15 +373,15 @@ namespace Obdenix.BuildingBlocks
 
         public override CodeInfo GenerateCode()
         {
-            var headertext = Lua.ValueToCode(this, "HEADER", Order.FunctionCall) ?? "''";
-            var bodytext = Lua.ValueToCode(this, "TEXT", Order.FunctionCall) ?? "''";
+            var headertext = Lua.ValueToCode(this, "HEADER", Order.High) ?? "''";
+            var bodytext = Lua.ValueToCode(this, "TEXT", Order.High) ?? "''";
 
             // Function names are emitted without quotes, so Lua receives them as identifiers. A
             // missing field value becomes the Lua literal nil.
             if (_withCustomAnswers)
             {
-                var answer1 = Lua.ValueToCode(this, "ANSWER1", Order.FunctionCall) ?? "''";
-                var answer2 = Lua.ValueToCode(this, "ANSWER2", Order.FunctionCall) ?? "''";
+                var answer1 = Lua.ValueToCode(this, "ANSWER1", Order.High) ?? "''";
+                var answer2 = Lua.ValueToCode(this, "ANSWER2", Order.High) ?? "''";
                 var answer1fun = GetFieldValue("ANSWER1FUNC") as string ?? "nil";
                 var answer2fun = GetFieldValue("ANSWER2FUNC") as string ?? "nil";
 
@@ -472,7 +459,7 @@ namespace Obdenix.BuildingBlocks
             var selectedDurationIndex = GetFieldValue<string>("DURATIONSELECTOR");
             string code;
             var durationSeconds = GetFieldValue<double>("DURATION");
-            var text = Lua.ValueToCode(this, "MESSAGE", Order.FunctionCall) ?? "''";
+            var text = Lua.ValueToCode(this, "MESSAGE", Order.High) ?? "''";
 
             // The "INF" comparison ignores case. Only "INFO" selects the message options; any
             // other TYPE value, including "ERROR", selects the error options.

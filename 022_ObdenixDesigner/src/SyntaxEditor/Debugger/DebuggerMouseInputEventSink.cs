@@ -5,10 +5,8 @@ using System;
 using ActiproSoftware.Text;
 using ActiproSoftware.Windows.Controls.SyntaxEditor;
 using ActiproSoftware.Text.Utility;
-using ActiproSoftware.Windows.Input;
 using ActiproSoftware.Text.Implementation;
 using ActiproSoftware.Text.Tagging.Implementation;
-using ActiproSoftware.Windows.Controls.SyntaxEditor.Indicators;
 
 /// <summary>
 /// Toggles breakpoints when the indicator margin is clicked and raises BreakpointUpdated after a

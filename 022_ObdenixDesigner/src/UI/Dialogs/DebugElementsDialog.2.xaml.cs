@@ -1,12 +1,7 @@
-using ControlDeveloperKit.Components;
 using Obdenix.Designer.Controls;
 using Obdenix.Designer.Core;
-using Obdenix.Designer.DataDefinitions;
-using Obdenix.Designer.Dispatchers;
 using Obdenix.Designer.Helpers;
-using Obdenix.Designer.ScriptInterpreter.Lua;
 using Obdenix.ExtensionKit;
-using Obdenix.ExtensionKit.Darkmode;
 using Syncfusion.Windows.Controls.Input;
 using Syncfusion.Windows.Tools.Controls;
 using System.Collections.Generic;

@@ -3,13 +3,8 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using Obdenix.Common.Logging;
-using Obdenix.Designer.Api;
-using Obdenix.Designer.Api.Models.ManageBox;
 using Obdenix.Designer.Core;
-using Obdenix.Designer.ErrorHandling;
-using Obdenix.Designer.Framework;
 using Obdenix.Designer.Helpers;
-using Obdenix.Designer.ViewModels.Base;
 
 namespace Obdenix.Designer.ViewModels.ManageBox
 {

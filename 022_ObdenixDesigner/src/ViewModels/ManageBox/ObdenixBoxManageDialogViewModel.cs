@@ -27,10 +27,8 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
 using Obdenix.Common.Core.Versioning;
-using Obdenix.Common.Core.Http;
 using Obdenix.Common.Helpers;
 using Obdenix.Common.Network.Http;
-using Obdenix.Common.Resources;
 using Obdenix.Common.Data;
 
 using Obdenix;
@@ -44,9 +42,6 @@ using Obdenix.Designer.Views.Data;
 using Obdenix.Designer.DataModels;
 using Obdenix.Designer.DataModels.Data.PBEdge;
 using Obdenix.Designer.Views.ViewModels.ManageBox;
-using Obdenix.Common.AzureServiceBus.Exceptions;
-using Obdenix.ExtensionKit.StorageItems;
-using Obdenix.Designer.DataModels.PValue.ExtensionDataStorage;
 
 using License = Obdenix.Designer.DataModels.License;
 

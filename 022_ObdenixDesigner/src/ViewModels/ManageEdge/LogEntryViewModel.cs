@@ -1,4 +1,3 @@
-using Obdenix.Common.ErrorHandling;
 using Obdenix.Designer.ViewModels.ManageBox;
 using System;
 using Obdenix.Designer.Core;

@@ -1,5 +1,4 @@
 using System.Diagnostics.CodeAnalysis;
-using Obdenix.Designer.DataModel.Extensions;
 using Obdenix.Designer.DataModels;
 
 namespace Obdenix.Designer.Views.Controls;

@@ -16,7 +16,6 @@ using Obdenix.Designer.Core;
 using Obdenix.Designer.DataModels;
 using Obdenix.Designer.DataModels.PreviewDataHelper.PbDataSource;
 using Obdenix.Designer.Helpers;
-using Obdenix.ExtensionKit.DataSource;
 using Obdenix.Localization;
 
 #endregion

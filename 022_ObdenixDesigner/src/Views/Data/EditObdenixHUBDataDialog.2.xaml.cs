@@ -1,11 +1,8 @@
 using Obdenix.Common.Core.Versioning;
 using Obdenix.Common.Exceptions;
-using Obdenix.Designer.Controls.TextEditors;
-using Obdenix.Designer.Converters;
 using Obdenix.Designer.Core;
 using Obdenix.Designer.DataModels;
 using Obdenix.Designer.Helpers;
-using Obdenix.Designer.Views.Resources;
 using Obdenix.Localization;
 using System;
 using System.Globalization;

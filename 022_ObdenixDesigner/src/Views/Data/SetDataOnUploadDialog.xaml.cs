@@ -1,15 +1,11 @@
-using PInvoke;
 using Obdenix.Common;
 using Obdenix.Common.Data;
-using Obdenix.Designer.Contracts;
 using Obdenix.Designer.Controls;
 using Obdenix.Designer.Core;
 using Obdenix.Designer.Core.Edge;
-using Obdenix.Designer.Core.Package;
 using Obdenix.Designer.DataModels;
 using Obdenix.Designer.DataModels.Data.PBEdge;
 using Obdenix.Designer.Helpers;
-using Obdenix.Designer.ViewModels.Infrastructure;
 using Syncfusion.Data.Extensions;
 using Syncfusion.Windows.Shared;
 using System;

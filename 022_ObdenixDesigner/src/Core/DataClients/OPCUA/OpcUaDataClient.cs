@@ -2,7 +2,6 @@ using Opc.Ua;
 using Opc.Ua.Client;
 using Opc.Ua.Configuration;
 using Obdenix.Common.Exceptions;
-using Obdenix.Common.Extensions;
 using Obdenix.Common.Logging;
 using Obdenix.Designer.Helpers;
 using Obdenix.Designer.DataModels;
@@ -12,7 +11,6 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Globalization;
-using Obdenix.Designer.DataModels.OPCUA;
 
 namespace Obdenix.Designer.Core.DataClients.OPCUA;
 

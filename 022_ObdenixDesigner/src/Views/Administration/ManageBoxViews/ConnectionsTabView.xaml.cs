@@ -2,7 +2,7 @@ using Obdenix.Common.Types;
 using Obdenix.Designer.Controls;
 using Obdenix.Designer.Core;
 using Obdenix.Designer.DataModels;
-using Obdenix.Designer.DataModels.Network.WlanNetworkResponse;
+using static Obdenix.Designer.DataModels.Network.WlanNetworkResponse;
 using Obdenix.Designer.Helpers;
 using Obdenix.Designer.Views.ViewModels.ManageBox;
 using System;
@@ -15,7 +15,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
-using WPF.Converter;
 
 namespace Obdenix.Designer.Views.Administration.ManageBoxViews
 {

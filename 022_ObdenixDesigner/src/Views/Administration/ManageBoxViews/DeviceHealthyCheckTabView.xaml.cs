@@ -21,7 +21,6 @@ using Obdenix.Designer.Core.X509Certificates;
 using Obdenix.Designer.DataModels;
 using Obdenix.Designer.Helpers;
 using Obdenix.Designer.RestClient;
-using Obdenix.Designer.Resources;
 using Obdenix.Designer.Views.ViewModels.ManageBox;
 
 namespace Obdenix.Designer.Views.Administration.ManageBoxViews;

@@ -1,12 +1,9 @@
 using Obdenix.Common;
-using Obdenix.Common.AzureServiceBus.Exceptions;
 using Obdenix.Common.Core.Versioning;
 using Obdenix.Common.Exceptions;
 using Obdenix.Common.Helpers;
 using Obdenix.Common.Network;
-using Obdenix.Common.Network.Exceptions;
 using Obdenix.Common.Network.Http;
-using Obdenix.Common.Platform.Exceptions;
 using Obdenix.Common.Types;
 using Obdenix.Common.Win32.Enums;
 using Obdenix.Common.Win32.Structs;

@@ -14,7 +14,6 @@ using Obdenix.Designer.Core;
 using Obdenix.Common.Exceptions;
 using Obdenix.Common.Logging;
 using Obdenix.Designer.Helpers;
-using Obdenix.Designer.ViewModels.Designer;
 using System.Windows.Controls;
 using System.Windows.Input;
 using LogLevel = Obdenix.Common.Logging.LogLevel;

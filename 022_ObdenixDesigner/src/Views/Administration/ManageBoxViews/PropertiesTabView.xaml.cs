@@ -11,7 +11,6 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
-using Syncfusion.UI.Xaml.Grid.Helpers;
 
 namespace Obdenix.Designer.Views.Administration.ManageBoxViews
 {

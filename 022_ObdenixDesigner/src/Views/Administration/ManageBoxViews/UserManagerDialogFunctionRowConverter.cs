@@ -4,7 +4,6 @@ using System.Windows.Data;
 using Syncfusion.UI.Xaml.Grid;
 using System.Windows;
 using System.Data;
-using Syncfusion.UI.Xaml.Grid.Helpers;
 
 namespace Obdenix.Designer.Views.Administration.ManageBoxViews
 {

@@ -20,7 +20,6 @@ using Syncfusion.UI.Xaml.Grid;
 using System;
 using System.Data.Common;
 using System.Windows.Input;
-using Obdenix.Designer.DataProfiling;
 using Syncfusion.Data.Extensions;
 using Syncfusion.UI.Xaml.ScrollAxis;
 

@@ -12,7 +12,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using Newtonsoft.Json.Linq;
 using Obdenix.Designer.Core;
-using Obdenix.Designer.DataModels.Network.WlanNetworkResponse;
+using static Obdenix.Designer.DataModels.Network.WlanNetworkResponse;
 using Obdenix.Designer.Helpers;
 using Obdenix.Designer.Views.ViewModels.ManageEdge;
 

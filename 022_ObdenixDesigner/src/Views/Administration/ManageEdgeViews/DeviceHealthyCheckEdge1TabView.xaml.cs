@@ -1,4 +1,3 @@
-using Obdenix.Common.Core.Extensions;
 using Obdenix.Common.Core.Versioning;
 using Obdenix.Designer.Controls;
 using Obdenix.Designer.Core;

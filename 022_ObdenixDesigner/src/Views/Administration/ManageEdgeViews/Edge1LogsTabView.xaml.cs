@@ -1,4 +1,3 @@
-using Obdenix.Designer.Controls.ManageEdgeControls;
 using Obdenix.Designer.Core;
 using Obdenix.Designer.Helpers;
 using Obdenix.Designer.ViewModels.ManageEdge;

@@ -14,8 +14,6 @@ using Obdenix.Designer.Controls;
 using Obdenix.Designer.Core;
 using Obdenix.Designer.Core.Edge;
 using Obdenix.Designer.Helpers;
-using Obdenix.Designer.Localization;
-using Obdenix.Designer.Views.ViewModels.ManageEdge.EdgePanelsModels;
 using Obdenix.Designer.Views.ViewModels.ManageEdgeViewModels;
 
 namespace Obdenix.Designer.Views.Administration.ManageEdgeViews

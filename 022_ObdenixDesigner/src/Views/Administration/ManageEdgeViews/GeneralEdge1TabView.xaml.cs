@@ -4,14 +4,9 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
-using Obdenix.Designer.Backup;
 using Obdenix.Designer.Controls;
 using Obdenix.Designer.Core;
-using Obdenix.Designer.Core.EdgeUpdate;
 using Obdenix.Designer.Helpers;
-using Obdenix.Designer.Helpers.EdgeUpdate;
-using Obdenix.Designer.Localization;
-using Obdenix.Designer.Views.Administration.ManageEdgeViews.EdgeLicensePanel;
 using Obdenix.Designer.Views.ViewModels.ManageEdge;
 
 namespace Obdenix.Designer.Views.Administration.ManageEdgeViews

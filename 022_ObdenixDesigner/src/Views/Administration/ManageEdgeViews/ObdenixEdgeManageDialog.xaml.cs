@@ -2,7 +2,7 @@ using Obdenix.Designer.AzureServiceBus;
 using Obdenix.Designer.Controls;
 using Obdenix.Designer.Helpers;
 using Obdenix.Designer.Views.ViewModels.ManageEdge;
-using ObdeNix.Localization;
+using Obdenix.Localization;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

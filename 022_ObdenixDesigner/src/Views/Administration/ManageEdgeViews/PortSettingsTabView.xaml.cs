@@ -17,7 +17,6 @@ using Obdenix.Designer.DataModels.Core.Edge;
 using Obdenix.Designer.Helpers;
 using Obdenix.Designer.Views.ViewModels.ManageEdgeViewModels;
 using Syncfusion.UI.Xaml.Grid;
-using Syncfusion.UI.Xaml.Grid.Helpers;
 using Obdenix.Designer.Views.Administration.ManageEdgeViews;
 
 namespace Obdenix.Designer.Views.Administration.ManageEdgeViews

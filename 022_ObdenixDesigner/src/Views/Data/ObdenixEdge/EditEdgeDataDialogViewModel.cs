@@ -11,7 +11,6 @@ using Obdenix.Designer.DataModels;
 using Obdenix.Designer.DataModels.Data.PBEdge;
 using Obdenix.Designer.Helpers;
 using Obdenix.Designer.Helpers.PreviewHelpers;
-using Obdenix.Designer.Views.Data.Sql;
 using Syncfusion.UI.Xaml.Grid;
 using Syncfusion.Windows.Shared;
 

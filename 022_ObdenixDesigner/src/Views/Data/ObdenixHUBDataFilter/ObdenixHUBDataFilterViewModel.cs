@@ -7,7 +7,6 @@ using Obdenix.Designer.DataModels;
 using Obdenix.Designer.DataModels.Data;
 using System.Linq;
 using System.ComponentModel;
-using Obdenix.Designer.Core.PropertyWindow;
 
 namespace Obdenix.Designer.Views.Data.ObdenixHUBDataFilter
 {

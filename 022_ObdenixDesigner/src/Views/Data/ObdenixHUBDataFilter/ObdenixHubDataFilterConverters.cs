@@ -12,8 +12,6 @@ using System.Windows.Media.Animation;
 using Obdenix.Designer.Core;
 using Obdenix.Designer.DataModels;
 using Obdenix.Designer.DataModels.Data;
-using Obdenix.Designer.DataModels.Expressions;
-using Obdenix.Designer.Expressions.ImageLibrary;
 
 namespace Obdenix.Designer.Views.Data.ObdenixHUBDataFilter
 {

@@ -6,7 +6,7 @@ using System.Reflection;
 using System.Windows.Controls.Primitives;
 using Obdenix.Common.Types;
 using Obdenix.Designer.Core;
-using Obdenix.Designer.DataModels.Network.WlanNetworkResponse;
+using static Obdenix.Designer.DataModels.Network.WlanNetworkResponse;
 using Obdenix.Designer.Views.Administration.ManageBoxViews;
 
 namespace Obdenix.Designer.Views.ViewModels.ManageBox;

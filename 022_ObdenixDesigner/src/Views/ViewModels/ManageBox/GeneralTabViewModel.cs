@@ -1,12 +1,8 @@
 using Obdenix.Common.Types;
 using Obdenix.Designer.Core;
 using Obdenix.Designer.DataModels;
-using Obdenix.Designer.Models;
-using Obdenix.Designer.Utils.Cloud;
 using Obdenix.Designer.Views.Administration.ManageBoxViews;
-using Obdenix.Designer.Views.ViewModels.Extensions;
 using Obdenix.Designer.Views.ViewModels.ManageBox;
-using Obdenix.ExtensionKit.Utils;
 using System;
 using System.Collections;
 using System.Collections.Generic;

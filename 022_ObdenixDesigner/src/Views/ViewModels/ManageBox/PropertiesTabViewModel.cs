@@ -5,8 +5,6 @@ using System.Windows.Controls;
 using Newtonsoft.Json;
 using Obdenix.Designer.Core;
 using Obdenix.Designer.DataModels;
-using Obdenix.Designer.Utils.Cloud;
-using Obdenix.Designer.Utils.Json;
 using Obdenix.Designer.Views.Administration.ManageBoxViews;
 
 namespace Obdenix.Designer.Views.ViewModels.ManageBox

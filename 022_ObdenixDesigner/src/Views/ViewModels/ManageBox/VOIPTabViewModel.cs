@@ -1,7 +1,5 @@
 using Obdenix.Designer.Core;
 using Obdenix.Designer.DataModels;
-using Obdenix.Designer.Utils.Cloud;
-using Obdenix.Designer.Utils.Json;
 using Obdenix.Designer.Views.Administration.ManageBoxViews;
 using System.Windows.Controls;
 

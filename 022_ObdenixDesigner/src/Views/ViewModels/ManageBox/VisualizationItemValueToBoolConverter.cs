@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Data;
 using Obdenix.Common;
 using Obdenix.Designer.Core;
-using Obdenix.Designer.Utils.Extensions;
 using Obdenix.Designer.Views.Administration.ManageBoxViews;
 
 namespace Obdenix.Designer.Views.ViewModels.ManageBox

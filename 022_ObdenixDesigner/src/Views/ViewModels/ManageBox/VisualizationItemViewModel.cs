@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using Obdenix.Designer.Core;
-using Obdenix.Designer.Utils.Extensions;
 using Obdenix.Designer.Views.Administration.ManageBoxViews;
 
 namespace Obdenix.Designer.Views.ViewModels.ManageBox

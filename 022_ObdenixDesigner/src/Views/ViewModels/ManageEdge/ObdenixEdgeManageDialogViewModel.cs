@@ -1,12 +1,9 @@
 using Obdenix.Common.Core.Versioning;
-using Obdenix.Designer.Configuration;
 using Obdenix.Designer.Core;
 using Obdenix.Designer.Core.Edge;
 using Obdenix.Designer.Core.Versioning;
 using Obdenix.Designer.Helpers;
-using Obdenix.Designer.Views.Administration.IoTManageViews;
 using Obdenix.Designer.Views.Administration.ManageEdgeViews;
-using Obdenix.Designer.Views.Dialogs;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -1,0 +1,19 @@
+using System.Windows;
+
+namespace Obdenix.Designer.Controls
+{
+    /// <summary>
+    /// The Designer's label: its text may be given as <see cref="Text"/> as well as Content.
+    /// </summary>
+    public class Label : System.Windows.Controls.Label
+    {
+        public static readonly DependencyProperty TextProperty = DependencyProperty.Register(
+            nameof(Text), typeof(string), typeof(Label), new PropertyMetadata(null, (d, e) => ((Label)d).Content = e.NewValue));
+
+        public string Text
+        {
+            get => (string)GetValue(TextProperty);
+            set => SetValue(TextProperty, value);
+        }
+    }
+}

@@ -1,0 +1,25 @@
+using System;
+
+namespace Obdenix.Designer.DataModels
+{
+    /// <summary>
+    /// Limits the values a scalar data element or a function parameter may take.
+    /// </summary>
+    public abstract class DataElementConstraint : ICloneable
+    {
+        public ConstraintType Type { get; set; }
+
+        public abstract object Clone();
+    }
+
+    /// <summary>
+    /// How a string constraint limits its values: not at all, to a list of values, or by a
+    /// regular expression.
+    /// </summary>
+    public enum ConstraintSingleVariableType
+    {
+        None,
+        Values,
+        Regex
+    }
+}

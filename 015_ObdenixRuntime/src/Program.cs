@@ -4,6 +4,7 @@ using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.Logging;
 using Obdenix.Runtime.Web;
 using Obdenix.Runtime.Web.Core;
+using Obdenix.Runtime.Web.Management;
 
 // The start of the web runtime, with the arguments Obdenix.Runtime.Web.Sidecar passes:
 // --urls=<url> or --listen-pipe <name>, --headless, --context Hub|Preview, --preview, -Log <file>.
@@ -56,39 +57,59 @@ var boardsFolder = Path.Combine(AppContext.BaseDirectory, "Boards");
 var gate = new SemaphoreSlim(1, 1);
 PbmxPackage package = null;
 BoardRuntime runtime = null;
+// The boards stored in this run, by id; the management server lists, activates and deletes them.
+var boards = new Dictionary<string, PbmxPackage>();
 
-app.MapPost("/api/board", async (HttpRequest request) =>
+// Stops the running board and plays the given one (or none); callers hold the gate.
+async Task PlayAsync(PbmxPackage next)
+{
+	if (runtime != null)
+		await runtime.DisposeAsync();
+	(package, runtime) = (null, null);
+	if (next == null)
+		return;
+	var started = new BoardRuntime(next, logger);
+	await started.StartAsync();
+	(package, runtime) = (next, started);
+}
+
+async Task<T> GatedAsync<T>(Func<Task<T>> action)
 {
 	await gate.WaitAsync();
 	try
 	{
-		if (runtime != null)
-			await runtime.DisposeAsync();
-		runtime = null;
-		package = null;
-
-		// The package is read whole first: the zip reader needs a seekable stream.
-		using var body = new MemoryStream();
-		await request.Body.CopyToAsync(body);
-		body.Position = 0;
-		PbmxPackage loaded;
-		try
-		{
-			loaded = await PbmxPackage.ExtractAsync(body, boardsFolder);
-		}
-		catch (Exception ex) when (ex is IOException or InvalidDataException or System.Xml.XmlException)
-		{
-			return Results.BadRequest(new { error = ex.Message });
-		}
-
-		var started = new BoardRuntime(loaded, logger);
-		await started.StartAsync();
-		(package, runtime) = (loaded, started);
-		return Results.Ok(new { id = loaded.Id, title = loaded.Title });
+		return await action();
 	}
 	finally
 	{
 		gate.Release();
+	}
+}
+
+// Stores a package and plays it.
+async Task<PbmxPackage> SetCurrentBoardAsync(Stream body, string id)
+{
+	await PlayAsync(null);
+	var loaded = await PbmxPackage.ExtractAsync(body, boardsFolder, id);
+	boards[loaded.Id] = loaded;
+	await PlayAsync(loaded);
+	return loaded;
+}
+
+app.MapPost("/api/board", async (HttpRequest request) =>
+{
+	// The package is read whole first: the zip reader needs a seekable stream.
+	using var body = new MemoryStream();
+	await request.Body.CopyToAsync(body);
+	body.Position = 0;
+	try
+	{
+		var loaded = await GatedAsync(() => SetCurrentBoardAsync(body, null));
+		return Results.Ok(new { id = loaded.Id, title = loaded.Title });
+	}
+	catch (Exception ex) when (ex is IOException or InvalidDataException or System.Xml.XmlException)
+	{
+		return Results.BadRequest(new { error = ex.Message });
 	}
 });
 
@@ -108,6 +129,40 @@ app.MapPost("/api/bindings", (BindingWrite write) =>
 app.MapGet("/api/scripts", () => runtime == null ? NoBoard() : Results.Ok(runtime.ListScripts()));
 app.MapPost("/api/scripts", async (ScriptRun run) =>
 	runtime == null ? NoBoard() : Results.Ok(new { ran = await runtime.RunScriptActionAsync(run.Kind, run.Name, run.Args) }));
+
+// The box web server hands the portal's pages and the management calls to this server over its pipe.
+if (!preview)
+{
+	Obdenix.Runtime.RuntimeApplication.Current.HostName = System.Net.Dns.GetHostName();
+	var managementServiceClient = new ManagementServiceClient();
+	var managementServer = new RuntimeManagementServer(new RuntimeManagementContext
+	{
+		GetActiveRuntime = () => runtime,
+		GetActiveBoardId = () => package?.Id,
+		Boards = boards,
+		BoardsFolder = boardsFolder,
+		ActivateBoardAsync = id => GatedAsync(async () => { await PlayAsync(boards[id]); return runtime; }),
+		SetCurrentBoardAsync = (body, id) => GatedAsync(() => SetCurrentBoardAsync(body, id)),
+		StopActiveBoardAsync = () => GatedAsync(async () => { await PlayAsync(null); return true; }),
+		DeleteBoardAsync = id => GatedAsync(async () =>
+		{
+			if (package?.Id == id)
+				await PlayAsync(null);
+			if (boards.Remove(id, out var removed))
+				Directory.Delete(removed.FolderPath, true);
+			return true;
+		}),
+		// A browser shows the board that plays; there is no display to switch or capture.
+		ShowBoard = _ => { },
+		CaptureScreenshotAsync = () => Task.FromResult<byte[]>(null),
+		ManagementServiceClient = managementServiceClient,
+		WebServerClient = new WebServerClient(managementServiceClient),
+		Architecture = System.Runtime.InteropServices.RuntimeInformation.OSArchitecture.ToString(),
+		Version = Obdenix.Runtime.VersionHelper.GetCurrentVersion().ToString()
+	});
+	managementServer.Start();
+	app.Lifetime.ApplicationStopping.Register(managementServer.Stop);
+}
 
 app.Run();
 

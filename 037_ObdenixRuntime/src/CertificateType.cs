@@ -9,6 +9,7 @@ namespace Obdenix.Runtime
         All,
         MQTT,
         OPCUA,
-        LocalMachine
+        LocalMachine,
+        VisualizationCertificate
     }
 }

@@ -28,6 +28,12 @@ namespace Obdenix.Runtime
 
         public string Password { get; set; }
 
+        /// <summary>The device's cloud ID at the HUB; the message broker topic client is keyed by it. Null when the device has none.</summary>
+        public string CloudId { get; set; }
+
+        /// <summary>The HUB URL that queries through the message broker go to.</summary>
+        public string CloudHubUrl { get; set; }
+
         /// <summary>True: connect by IP address; false: by host name; null: host name when known.</summary>
         public bool? UseIpAddress { get; set; }
 

@@ -109,6 +109,9 @@ namespace Obdenix.Runtime
 
         public Func<Task<bool>> CheckTimeserverFuncAsync { get; set; }
 
+        /// <summary>Starts listening on an edge device's message broker topic (device, message handler, error handler, reconnect).</summary>
+        public Func<ObdenixEdgeDevice, EventHandler<Obdenix.Common.AzureServiceBus.TopicMessageReceivedEventArgs>, EventHandler<ExceptionEventArgs>, bool, Task> MessageBrokerServiceStartTopicServerAsyncFunc { get; set; }
+
         public Action<Flow, FlowTrigger, string> LogFlowStartAction { get; set; }
 
         public Action<Flow, FlowStep, Exception> LogFlowStepAction { get; set; }

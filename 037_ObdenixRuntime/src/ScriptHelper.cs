@@ -401,7 +401,8 @@ namespace Obdenix.Runtime
         /// <param name="text">The text.</param>
         /// <param name="evalParameters"></param>
         /// <returns></returns>
-        public static async Task<string> EvalTextAsync(string id, string text, bool evalParameters = true)
+        /// <param name="returnTextOnError">True: a script error returns the text unevaluated instead of throwing.</param>
+        public static async Task<string> EvalTextAsync(string id, string text, bool evalParameters = true, bool returnTextOnError = false)
         {
             id.GetOrThrowIfNullOrWhiteSpace(nameof(id));
 
@@ -418,6 +419,8 @@ namespace Obdenix.Runtime
                         // the same function names.
                         int funcIndex = 1;
 
+                        try
+                        {
                         return await EvalCodeBlocksAsync(text, evalParameters, async script =>
                         {
                             // For example, id "grid1" gives functions named from "Script: grid1
@@ -437,6 +440,11 @@ namespace Obdenix.Runtime
                             // never stays in the output as raw code.
                             return (result as string) ?? string.Empty;
                         }).ConfigureAwait(false);
+                        }
+                        catch (Exception) when (returnTextOnError)
+                        {
+                            return text;
+                        }
                     }
                 }
             }
@@ -451,7 +459,8 @@ namespace Obdenix.Runtime
         /// <param name="text">The text.</param>
         /// <param name="evalParameters"></param>
         /// <returns></returns>
-        public static string EvalText(string id, string text, bool evalParameters = true)
+        /// <param name="returnTextOnError">True: a script error returns the text unevaluated instead of throwing.</param>
+        public static string EvalText(string id, string text, bool evalParameters = true, bool returnTextOnError = false)
         {
             // Synchronous twin of EvalTextAsync; the same naming and fallback rules apply.
             id.GetOrThrowIfNullOrWhiteSpace(nameof(id));
@@ -465,6 +474,8 @@ namespace Obdenix.Runtime
                         var scriptEvaluator = RuntimeApplication.Current.ScriptEvaluator;
                         int funcIndex = 1;
 
+                        try
+                        {
                         return EvalCodeBlocks(text, evalParameters, (script) =>
                         {
                             string funcName = GetFuncName(nameFormat: "Script: {0} {1}", id, (funcIndex++).ToString());
@@ -478,6 +489,11 @@ namespace Obdenix.Runtime
                             var result = scriptEvaluator.EvalFunc(funcName, true, typeof(string));
                             return (result as string) ?? string.Empty;
                         });
+                        }
+                        catch (Exception) when (returnTextOnError)
+                        {
+                            return text;
+                        }
                     }
                 }
             }

@@ -33,6 +33,8 @@ namespace GongSolutions.Wpf.DragDrop
     {
         void DragOver(IDropInfo dropInfo);
         void Drop(IDropInfo dropInfo);
+        void DragEnter(IDropInfo dropInfo) { }
+        void DragLeave(IDropInfo dropInfo) { }
     }
 
     public static class DropTargetAdorners
@@ -77,12 +79,12 @@ namespace GongSolutions.Wpf.DragDrop
         public static readonly DependencyProperty IsDropTargetProperty = DependencyProperty.RegisterAttached("IsDropTarget", typeof(bool), typeof(DragDrop));
         public static readonly DependencyProperty DropHandlerProperty = DependencyProperty.RegisterAttached("DropHandler", typeof(IDropTarget), typeof(DragDrop));
 
-        public static bool GetIsDragSource(UIElement target) => (bool)target.GetValue(IsDragSourceProperty);
-        public static void SetIsDragSource(UIElement target, bool value) => target.SetValue(IsDragSourceProperty, value);
-        public static bool GetIsDropTarget(UIElement target) => (bool)target.GetValue(IsDropTargetProperty);
-        public static void SetIsDropTarget(UIElement target, bool value) => target.SetValue(IsDropTargetProperty, value);
-        public static IDropTarget GetDropHandler(UIElement target) => (IDropTarget)target.GetValue(DropHandlerProperty);
-        public static void SetDropHandler(UIElement target, IDropTarget value) => target.SetValue(DropHandlerProperty, value);
+        public static bool GetIsDragSource(DependencyObject target) => (bool)target.GetValue(IsDragSourceProperty);
+        public static void SetIsDragSource(DependencyObject target, bool value) => target.SetValue(IsDragSourceProperty, value);
+        public static bool GetIsDropTarget(DependencyObject target) => (bool)target.GetValue(IsDropTargetProperty);
+        public static void SetIsDropTarget(DependencyObject target, bool value) => target.SetValue(IsDropTargetProperty, value);
+        public static IDropTarget GetDropHandler(DependencyObject target) => (IDropTarget)target.GetValue(DropHandlerProperty);
+        public static void SetDropHandler(DependencyObject target, IDropTarget value) => target.SetValue(DropHandlerProperty, value);
     }
 }
 

@@ -280,6 +280,10 @@ public abstract partial class ChartSegment
     public virtual UIElement CreateVisual(Size size) => null;
     public virtual void Update(IChartTransformer transformer) { }
     public virtual UIElement GetRenderedVisual() => null;
+
+    /// <summary>Raised when a segment property the visual shows has changed.</summary>
+    public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
+    protected void OnPropertyChanged(string propertyName) => PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(propertyName));
 }
 
 public partial class ColumnSegment

@@ -3,7 +3,9 @@ using System.IO.Pipes;
 using System.Net;
 using System.Net.Http.Json;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Text.Json;
+using Obdenix.HUB.Common.PipeCommunication;
 using Obdenix.Runtime.Web.Sidecar;
 using Xunit;
 
@@ -81,6 +83,20 @@ public sealed class BoardFixture : IAsyncLifetime
 		}
 
 		return stream.ToArray();
+	}
+}
+
+internal static class PipeFolder
+{
+	/// <summary>
+	/// Off Windows a pipe is a socket file in the temp folder, and the runtimes these tests start listen on the
+	/// box's fixed management pipe name: a folder of their own keeps them apart from other test runs on this machine.
+	/// </summary>
+	[ModuleInitializer]
+	internal static void Isolate()
+	{
+		if (!OperatingSystem.IsWindows())
+			Environment.SetEnvironmentVariable("TMPDIR", Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "obdenix-web-runtime-tests")).FullName);
 	}
 }
 
@@ -196,6 +212,39 @@ public sealed class WebRuntimeTests(BoardFixture board) : IClassFixture<BoardFix
 		var squares = await board.WaitForAsync("Squares", list => list.GetProperty("rows").GetArrayLength() == 4);
 
 		Assert.Equal(["1", "4", "9", "16"], BoardFixture.Column(squares, "Square"));
+	}
+
+	[Fact]
+	public async Task The_management_pipe_answers_the_portal_page_and_the_data_calls_the_box_web_server_relays()
+	{
+		// A runtime of its own: the last one started holds the management pipe.
+		using var runtime = ObdenixWebRuntime.Start(new ObdenixWebRuntimeOptions { ExecutablePath = BoardFixture.ExecutablePath });
+		using var client = new HttpClient { BaseAddress = new Uri(runtime.BaseUrl) };
+		var id = (await (await client.PostAsync("/api/board", new ByteArrayContent(BoardFixture.BuildPackage()))).Content.ReadFromJsonAsync<JsonElement>()).GetProperty("id").GetString();
+		for (var i = 0; i < 100 && (await client.GetFromJsonAsync<JsonElement>("/api/data/Products")).GetProperty("rows").GetArrayLength() < 3; i++)
+			await Task.Delay(100);
+		// As the box web server sends them (RuntimeManagementService).
+		var pipe = new NamedPipeClient("RuntimeManagementServerPipeName", "Runtime Management");
+		Task<PipeServerResponse> Request(string messageType, object content) => pipe.Request(new PipeServerRequest { MessageType = messageType, Content = content });
+
+		var page = await Request("GetOverviewPage", new Dictionary<string, object> { ["username"] = "admin", ["role"] = new { CanManageVisualizations = true, CanWriteData = true } });
+		var data = await Request("ApiGetRuntimeData", new Dictionary<string, object> { ["name"] = "Greeting" });
+		var unknown = await Request("ApiNoSuchCall", null);
+
+		var html = (string)page.Content;
+		Assert.Equal("text/html", page.ContentType);
+		Assert.Contains("<span class=\"sidemenu-board-title\">Shop</span>", html);
+		Assert.Contains("data-name=\"Greeting\" data-writable=\"false\"><div class=\"variable-name\">Greeting</div><div class=\"variable-type\">ObdenixString</div><div class=\"variable-value\">Hello world</div>", html);
+		Assert.Contains("<div class=\"variable-list-count\">3</div>", html);
+		Assert.DoesNotContain("___###!", html);
+		Assert.Equal("Hello world", JsonDocument.Parse((string)data.Content).RootElement.GetProperty("ScalarData")[0].GetProperty("Value").GetString());
+		Assert.Equal(501, unknown.StatusCode);
+
+		// The board switch the portal offers: stopped, then played again.
+		await Request("ApiDeactivate", id);
+		Assert.Equal(HttpStatusCode.NotFound, (await client.GetAsync("/api/snapshot")).StatusCode);
+		await Request("ApiActivate", id);
+		Assert.Equal(HttpStatusCode.OK, (await client.GetAsync("/api/snapshot")).StatusCode);
 	}
 
 	[Fact]

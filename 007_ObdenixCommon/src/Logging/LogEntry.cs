@@ -49,7 +49,7 @@ namespace Obdenix.Common.Logging
 
         [JsonIgnore]
         [System.Text.Json.Serialization.JsonIgnore]
-        public Exception Exception { get; }
+        public Exception Exception { get; set; }
 
         /// <summary>
         /// Message alone, exception text alone, or both split by a newline; empty when both are null.

@@ -26,5 +26,10 @@ namespace Obdenix.Common.DataReload
         OnReloadFlow,
         OnDataflowSource,
         Interval,
+        // The names the WPF runtime migrates older packages to (3.10.0.0): OnStartup -> OnPackageLoading,
+        // OnReloadFlow -> OnTriggerReloadFlow, a non-zero reload interval -> OnTimer.
+        OnPackageLoading,
+        OnTimer,
+        OnTriggerReloadFlow,
     }
 }

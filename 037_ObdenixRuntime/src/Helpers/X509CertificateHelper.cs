@@ -153,5 +153,64 @@ namespace Obdenix.Runtime.Helpers
                 }
             }
         }
+
+        /// <summary>
+        /// Reads the edge data signing certificates a package ships, keyed by edge ID: the files
+        /// "{edge ID}.cer" in the package's System\EdgeDataSigningCertificates folder.
+        /// </summary>
+        /// <param name="obdenixId">The obdenix identifier of the package.</param>
+        public static Dictionary<string, X509Certificate2> LoadEdgeDataSigningCertificatesFromPackage(string obdenixId)
+        {
+            RuntimeApplication.Current.CheckAccess(new[] { RA.FolderManager });
+            var folder = Path.Combine(RuntimeApplication.Current.FolderManager.GetProjectFolder(obdenixId), "System", "EdgeDataSigningCertificates");
+            var certificates = new Dictionary<string, X509Certificate2>();
+            if (Directory.Exists(folder))
+            {
+                foreach (var file in Directory.GetFiles(folder, "*.cer"))
+                {
+                    certificates[Path.GetFileNameWithoutExtension(file)] = X509CertificateLoader.LoadCertificateFromFile(file);
+                }
+            }
+            return certificates;
+        }
+
+        /// <summary>The stored edge data signing certificate of an edge device; null when none is stored.</summary>
+        public static X509Certificate2 LoadEdgeDataSigningCertificate(string edgeId)
+        {
+            var file = GetEdgeDataSigningCertificateFile(edgeId);
+            return File.Exists(file) ? X509CertificateLoader.LoadCertificateFromFile(file) : null;
+        }
+
+        /// <summary>Stores the edge data signing certificate of an edge device, replacing the one stored before.</summary>
+        public static async Task SaveEdgeDataSigningCertificateAsync(string edgeId, X509Certificate2 certificate)
+        {
+            var file = GetEdgeDataSigningCertificateFile(edgeId);
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
+            await File.WriteAllBytesAsync(file, certificate.Export(X509ContentType.Cert)).ConfigureAwait(false);
+        }
+
+        /// <summary>Removes the stored edge data signing certificates that have expired.</summary>
+        public static Task CleanEdgeDataSigningCertificatesAsync()
+        {
+            var folder = Path.GetDirectoryName(GetEdgeDataSigningCertificateFile("_"));
+            if (Directory.Exists(folder))
+            {
+                foreach (var file in Directory.GetFiles(folder, "*.cer"))
+                {
+                    using var certificate = X509CertificateLoader.LoadCertificateFromFile(file);
+                    if (certificate.NotAfter < DateTime.Now)
+                    {
+                        File.Delete(file);
+                    }
+                }
+            }
+            return Task.CompletedTask;
+        }
+
+        private static string GetEdgeDataSigningCertificateFile(string edgeId)
+        {
+            RuntimeApplication.Current.CheckAccess(new[] { RA.LocalCertificatesFolder });
+            return Path.Combine(RuntimeApplication.Current.LocalCertificatesFolder, "EdgeDataSigning", edgeId + ".cer");
+        }
     }
 }

@@ -17,8 +17,10 @@ using Obdenix.Common.Logging;
 using Obdenix.Common.Models;
 using Obdenix.Common.Types;
 using Obdenix.Common.Win32.Enums;
+using Obdenix.Designer.DataModels;
 using PipeCommunication = Obdenix.HUB.Common.PipeCommunication;
 using Obdenix.Runtime.Helpers;
+using Obdenix.Runtime.Management;
 using Obdenix.Runtime.Scripting;
 using Obdenix.Runtime.Web.Core;
 using Obdenix.Runtime.Web.Management.WebPortal;
@@ -74,6 +76,7 @@ internal sealed class RuntimeManagementServer
     private static readonly FileExtensionContentTypeProvider _contentTypeProvider = new();
 
     private PipeCommunication.NamedPipeServer _pipeServer;
+    private CancellationTokenSource _pipeServerCancellation;
     private readonly RuntimeManagementContext _context;
 
     private WebEnvironmentService _environmentStore;
@@ -367,7 +370,7 @@ internal sealed class RuntimeManagementServer
     {
         _pipeServer = new PipeCommunication.NamedPipeServer("RuntimeManagementServerPipeName",
             "Runtime Management", HandleClientRequestAsync);
-        _pipeServer.Start();
+        _ = _pipeServer.RunAsync((_pipeServerCancellation = new CancellationTokenSource()).Token);
         Log.Info("The Runtime Management server has started.");
     }
 
@@ -376,7 +379,7 @@ internal sealed class RuntimeManagementServer
     /// </summary>
     public void Stop()
     {
-        _pipeServer?.Stop();
+        _pipeServerCancellation?.Cancel();
         Log.Info("The Runtime Management server has stopped.");
     }
 
@@ -1936,7 +1939,7 @@ internal sealed class RuntimeManagementServer
         // appear as keys in the result.
         foreach (StoreName store in Enum.GetValues(typeof(StoreName)))
         {
-            var collection = X509CertificateHelper.GetCertificates(CertificateType.Visualization, store, null);
+            var collection = X509CertificateHelper.GetCertificates(CertificateType.VisualizationCertificate, store, null);
 
             if (collection.Count > 0)
             {
@@ -2312,11 +2315,11 @@ internal sealed class RuntimeManagementServer
                 return result;
             }
 
-            // The evaluator needs a CLR type for the result. Void passes null and asks the
+            // The evaluator needs a CLR type for the result. None passes null and asks the
             // evaluator to expect no value, and unknown return types are read as strings.
             var returnType = function.ReturnType switch
             {
-                FunctionScriptParameterType.Void => null,
+                FunctionScriptParameterType.None => null,
                 FunctionScriptParameterType.Boolean => typeof(bool),
                 FunctionScriptParameterType.Number => typeof(double),
                 FunctionScriptParameterType.String => typeof(string),

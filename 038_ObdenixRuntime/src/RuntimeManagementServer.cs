@@ -53,6 +53,7 @@ namespace Obdenix.Runtime
     internal class RuntimeManagementServer
     {
         private PipeCommunication.NamedPipeServer _pipeServer;
+        private CancellationTokenSource _pipeServerCancellation;
         private System.IO.Stream _screenshotStream;
         private readonly object _screenshotLock = new object();
         /// <summary>
@@ -107,13 +108,14 @@ namespace Obdenix.Runtime
                 "RuntimeManagementServerPipeName",
                 "Runtime Management",
                 HandleClientRequestAsync);
-            _pipeServer.Start();
+            _pipeServerCancellation = new CancellationTokenSource();
+            _ = _pipeServer.RunAsync(_pipeServerCancellation.Token);
         }
 
         public void Stop()
         {
             // Stop is allowed before Start, because of the null-conditional.
-            _pipeServer?.Stop();
+            _pipeServerCancellation?.Cancel();
             Log.Info("The Management server has stopped.");
         }
 

@@ -537,7 +537,7 @@ namespace Obdenix.Runtime
                         //  ( Write by Child and Init SetValue)...this is the normal case. Actually it is the access used in the edges 
                         //  at designer side. If the value comes from Hub, or from another writen obdenix (not using an edge), than
                         //  there the access mode is written as two-way but there is no derivation of a child obdenix.
-                        await DatabaseHelper.SaveVariableValueToDatabaseAsync(obdeNixID, variable.Key, variable.Value, DatabaseAccessibility.Both, false).ConfigureAwait(false);
+                        await DatabaseHelper.SaveVariableValueToDatabaseAsync(obdeNixID, variable.Key, variable.Value, DatabaseAccessibility.Read | DatabaseAccessibility.Write, false).ConfigureAwait(false);
                     }
                 }
 

@@ -71,7 +71,7 @@ namespace Obdenix.Runtime.Controls
         /// CreateResourceIfNeeded is skipped.
         /// </summary>
         public static readonly DependencyProperty ImageSourceTypeProperty = DependencyProperty.Register("ImageSourceType", typeof(Obdenix.Controls.ImageSourceTypes), typeof(ObdenixCachedImage),
-            new PropertyMetadata(Obdenix.Controls.ImageSourceTypes.Url));
+            new PropertyMetadata(Obdenix.Controls.ImageSourceTypes.Resource));
 
         public static readonly DependencyProperty Base64ImageProperty = DependencyProperty.Register("Base64Image", typeof(string), typeof(ObdenixCachedImage),
             new PropertyMetadata(null, OnBase64ImagePropertyChanged));

@@ -841,7 +841,7 @@ public class ObdenixDrawingArea : ObdenixControl<System.Windows.Controls.InkCanv
                     System.Windows.Markup.XamlWriter.Save(_drawingCanvas.Strokes, ms);
                     // Saving and loading both check for write access before they touch the
                     // database.
-                    RuntimeApplication.Current.CheckAccess(new[] { default(RA), RA.WriteAccess });
+                    RuntimeApplication.Current.CheckAccess(new[] { default(RA), RA.DatabaseManager });
                     IDatabaseManager databaseManager = RuntimeApplication.Current.DatabaseManager;
                     var access = databaseManager.ParseAccessibility(true, true);
                     // The drawing is stored under this control's ID as UTF-8 XAML text.
@@ -854,7 +854,7 @@ public class ObdenixDrawingArea : ObdenixControl<System.Windows.Controls.InkCanv
 
         private void LoadDrawing()
         {
-            RuntimeApplication.Current.CheckAccess(new[] { default(RA), RA.WriteAccess });
+            RuntimeApplication.Current.CheckAccess(new[] { default(RA), RA.DatabaseManager });
             IDatabaseManager databaseManager = RuntimeApplication.Current.DatabaseManager;
             databaseManager.ParseAccessibility(true, true);
             string xaml = databaseManager.ReadVariableValue(RuntimeApplication.Current.ProjectID, ID, false);

@@ -58,7 +58,7 @@ public class ObdenixVideo : ObdenixResourceControl<PBMediaElement>
 
     #region SourceType
     public static readonly DependencyProperty SourceTypeProperty =
-        DependencyProperty.Register(nameof(SourceType), typeof(string), typeof(ObdenixVideo), new PropertyMetadata(VideoSourceTypes.Web.ToString()));
+        DependencyProperty.Register(nameof(SourceType), typeof(string), typeof(ObdenixVideo), new PropertyMetadata(VideoSourceTypes.MediaUri.ToString()));
 
     public string SourceType
     {
@@ -117,7 +117,7 @@ public class ObdenixVideo : ObdenixResourceControl<PBMediaElement>
 
     #region CameraResolution
     public static readonly DependencyProperty CameraResolutionProperty =
-        DependencyProperty.Register(nameof(CameraResolution), typeof(string), typeof(ObdenixVideo), new PropertyMetadata(VideoSourceResolution.P1080.ToString()));
+        DependencyProperty.Register(nameof(CameraResolution), typeof(string), typeof(ObdenixVideo), new PropertyMetadata(VideoSourceResolution.FullHD_1920x1080.ToString()));
 
     public string CameraResolution
     {
@@ -240,7 +240,7 @@ public class ObdenixVideo : ObdenixResourceControl<PBMediaElement>
         DispatcherHelper.Run(() =>
         {
             // Camera feeds have no position to resume from, so Start restarts them instead.
-            if (SourceType == VideoSourceTypes.Camera.ToString())
+            if (SourceType == VideoSourceTypes.CaptureDevice.ToString())
             {
                 Restart();
                 return;
@@ -291,7 +291,7 @@ public class ObdenixVideo : ObdenixResourceControl<PBMediaElement>
 
             // Only camera and file sources go through VLC, so other types are ignored without
             // logging.
-            if (SourceType == VideoSourceTypes.Camera.ToString() ||
+            if (SourceType == VideoSourceTypes.CaptureDevice.ToString() ||
                 SourceType == VideoSourceTypes.File.ToString())
             {
                 _stoppedByScreenChange = false;
@@ -327,7 +327,7 @@ public class ObdenixVideo : ObdenixResourceControl<PBMediaElement>
     {
         DispatcherHelper.Run(async () =>
         {
-            if (SourceType == VideoSourceTypes.Camera.ToString() ||
+            if (SourceType == VideoSourceTypes.CaptureDevice.ToString() ||
                 SourceType == VideoSourceTypes.File.ToString())
             {
                 _stoppedByScreenChange = false;
@@ -360,7 +360,7 @@ public class ObdenixVideo : ObdenixResourceControl<PBMediaElement>
     {
         DispatcherHelper.Run(async () =>
         {
-            if (SourceType == VideoSourceTypes.Camera.ToString() ||
+            if (SourceType == VideoSourceTypes.CaptureDevice.ToString() ||
                 SourceType == VideoSourceTypes.File.ToString())
             {
                 _stoppedByScreenChange = false;
@@ -387,7 +387,7 @@ public class ObdenixVideo : ObdenixResourceControl<PBMediaElement>
     {
         DispatcherHelper.Run(async () =>
         {
-            if (SourceType == VideoSourceTypes.Camera.ToString() ||
+            if (SourceType == VideoSourceTypes.CaptureDevice.ToString() ||
                 SourceType == VideoSourceTypes.File.ToString())
             {
                 _stoppedByScreenChange = false;
@@ -427,7 +427,7 @@ public class ObdenixVideo : ObdenixResourceControl<PBMediaElement>
     {
         DispatcherHelper.Run(async () =>
         {
-            if (SourceType == VideoSourceTypes.Camera.ToString() ||
+            if (SourceType == VideoSourceTypes.CaptureDevice.ToString() ||
                 SourceType == VideoSourceTypes.File.ToString())
             {
                 _stoppedByScreenChange = false;
@@ -468,7 +468,7 @@ public class ObdenixVideo : ObdenixResourceControl<PBMediaElement>
 
         DispatcherHelper.Run(async () =>
         {
-            if (SourceType == VideoSourceTypes.Camera.ToString() ||
+            if (SourceType == VideoSourceTypes.CaptureDevice.ToString() ||
                 SourceType == VideoSourceTypes.File.ToString())
             {
                 _stoppedByScreenChange = false;
@@ -496,7 +496,7 @@ public class ObdenixVideo : ObdenixResourceControl<PBMediaElement>
     {
         // No Web(New)
 
-        if (SourceType != VideoSourceTypes.Web.ToString())
+        if (SourceType != VideoSourceTypes.MediaUri.ToString())
         {
             UpdateSource(newValue);
             return;
@@ -553,7 +553,7 @@ public class ObdenixVideo : ObdenixResourceControl<PBMediaElement>
     protected override void UpdateSource(string source)
     {
         // No Web(New)
-        if (SourceType != VideoSourceTypes.Web.ToString())
+        if (SourceType != VideoSourceTypes.MediaUri.ToString())
         {
             // Cleared during the swap so OnBaseControlMediaEnded does not loop the old media. It
             // is set again once play has been requested, without waiting for it.
@@ -576,7 +576,7 @@ public class ObdenixVideo : ObdenixResourceControl<PBMediaElement>
     private void OnLoaded(object sender, RoutedEventArgs e)
     {
         // Handle Camera
-        if (SourceType == VideoSourceTypes.Camera.ToString())
+        if (SourceType == VideoSourceTypes.CaptureDevice.ToString())
         {
             // Camera settings must be applied before Source and SourceType are set below.
             BaseControl.CameraIndex = CameraIndex;
@@ -585,7 +585,7 @@ public class ObdenixVideo : ObdenixResourceControl<PBMediaElement>
         }
 
         // others
-        if (SourceType != VideoSourceTypes.Web.ToString())
+        if (SourceType != VideoSourceTypes.MediaUri.ToString())
         {
             BaseControl.Source = Url;
 
@@ -625,7 +625,7 @@ public class ObdenixVideo : ObdenixResourceControl<PBMediaElement>
     protected override bool CreateResourceIfNeeded()
     {
         // Web ressource
-        if (SourceType == VideoSourceTypes.Web.ToString())
+        if (SourceType == VideoSourceTypes.MediaUri.ToString())
         {
             return base.CreateResourceIfNeeded();
         }

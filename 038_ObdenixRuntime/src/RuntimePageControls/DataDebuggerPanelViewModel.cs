@@ -263,7 +263,7 @@ public class DataDebuggerPanelViewModel : INotifyPropertyChanged
     /// </returns>
     public DataDebuggerTreeViewHiddenRootNodeItem BuildDataExplorerTree()
     {
-        var hiddenRoot = new DataDebuggerTreeViewHiddenRootNodeItem("DataExplorer");
+        var hiddenRoot = new DataDebuggerTreeViewHiddenRootNodeItem("DataExplorer", DataDebuggerTreeViewNodeItemTypes.Root);
 
         var data = RuntimePage.Current.ViewerEngine.Obdenix.Data;
 

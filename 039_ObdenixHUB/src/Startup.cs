@@ -316,6 +316,8 @@ namespace Obdenix.HUB
             app.UseAuthorization();
 
             app.MapSignalRHubs();
+            // The health checks registered above; the request log leaves out this endpoint's "Health checks" name.
+            app.UseEndpoints(endpoints => endpoints.MapHealthChecks("/health"));
             BLL.Helpers.BoxUpdateProcessor boxUpdateProcessor = serviceProvider.GetService<BLL.Helpers.BoxUpdateProcessor>();
             // Runs on a background task. Startup does not wait for it, and any exception stays on
             // that task.

@@ -335,48 +335,43 @@ public class AuthService : IAuthService
 
         try
         {
-            // The context type follows the same configuration switch as LoginAsync. The using
-            // block below disposes it on every return path.
-            var ctx = Convert.ToBoolean(_configuration["SiteSettings:IsPrincipalContextTypeMachine"])
-                ? new PrincipalContext(ContextType.Machine)
-                : new PrincipalContext(ContextType.Domain);
-
-            using (ctx)
+            // The context type follows the same configuration switch as LoginAsync; the check is
+            // the one LoginAsync makes.
+            var credentials = WindowsCredentialValidator.Validate(username, password,
+                Convert.ToBoolean(_configuration["SiteSettings:IsPrincipalContextTypeMachine"]));
+            if (credentials.CredentialsValid)
             {
-                if (ctx.ValidateCredentials(username, password, ContextOptions.Negotiate))
+                // Valid credentials alone are not enough: the principal must be found in the
+                // directory, and the user must already exist in the database. This method
+                // never creates users.
+                if (credentials.PrincipalFound)
                 {
-                    // Valid credentials alone are not enough: the principal must be found in the
-                    // directory, and the user must already exist in the database. This method
-                    // never creates users.
-                    if (UserPrincipal.FindByIdentity(ctx, username) != null)
+                    var user = await _obdenixDatabase.Users.FirstOrDefaultAsync(p => p.DomainUserName.ToLower() == username.ToLower());
+
+                    if (user == null)
                     {
-                        var user = await _obdenixDatabase.Users.FirstOrDefaultAsync(p => p.DomainUserName.ToLower() == username.ToLower());
-
-                        if (user == null)
-                        {
-                            return new ResponseResult<TokenResponse>(error: ResourcesHelper.GetValue("_General_UserNotFound"), statusCode: 400);
-                        }
-
-                        // The access token lifetime is UserAccessTokenExpirationMinutes from now.
-                        // For example, a value of 15 gives tokens valid for a quarter hour.
-                        var accessToken = _jwtService.GenerateToken($"UserId;{user.UserId}", DateTime.UtcNow.AddMinutes(_jwtOptions.Value.UserAccessTokenExpirationMinutes));
-                        // Refresh tokens are valid for six calendar months from issue, in UTC.
-                        var refreshTokenValidUntil = DateTime.UtcNow.AddMonths(6);
-                        var refreshToken = await _jwtService.AddRefreshToken(refreshTokenValidUntil, userId: user.UserId);
-                        // Each group is returned with only its Key filled; the name is empty and
-                        // the second argument is null.
-                        var userGroups = await _obdenixDatabase.UserGroupUserRepository.GetAllAsync(g => g.UserId == user.UserId, ug => ug.UserGroup);
-
-                        return new ResponseResult<TokenResponse>(data: new TokenResponse(accessToken.token, accessToken.validUntil.ToString("yyyy-MM-ddTHH:mm:ss.ff"), refreshToken, refreshTokenValidUntil
-                                .ToString("yyyy-MM-ddTHH:mm:ss.ff"), userGroups.Select(g => new TokenUserGroupsResponse(string.Empty, null, g.UserGroup.Key))
-                                .ToList()));
+                        return new ResponseResult<TokenResponse>(error: ResourcesHelper.GetValue("_General_UserNotFound"), statusCode: 400);
                     }
 
-                    return new ResponseResult<TokenResponse>(error: ResourcesHelper.GetValue("_General_UserNotFound"), statusCode: 400);
+                    // The access token lifetime is UserAccessTokenExpirationMinutes from now.
+                    // For example, a value of 15 gives tokens valid for a quarter hour.
+                    var accessToken = _jwtService.GenerateToken($"UserId;{user.UserId}", DateTime.UtcNow.AddMinutes(_jwtOptions.Value.UserAccessTokenExpirationMinutes));
+                    // Refresh tokens are valid for six calendar months from issue, in UTC.
+                    var refreshTokenValidUntil = DateTime.UtcNow.AddMonths(6);
+                    var refreshToken = await _jwtService.AddRefreshToken(refreshTokenValidUntil, userId: user.UserId);
+                    // Each group is returned with only its Key filled; the name is empty and
+                    // the second argument is null.
+                    var userGroups = await _obdenixDatabase.UserGroupUserRepository.GetAllAsync(g => g.UserId == user.UserId, ug => ug.UserGroup);
+
+                    return new ResponseResult<TokenResponse>(data: new TokenResponse(accessToken.token, accessToken.validUntil.ToString("yyyy-MM-ddTHH:mm:ss.ff"), refreshToken, refreshTokenValidUntil
+                            .ToString("yyyy-MM-ddTHH:mm:ss.ff"), userGroups.Select(g => new TokenUserGroupsResponse(string.Empty, null, g.UserGroup.Key))
+                            .ToList()));
                 }
 
-                return new ResponseResult<TokenResponse>(error: ResourcesHelper.GetValue("_General_InvalidCredentials"), statusCode: 400);
+                return new ResponseResult<TokenResponse>(error: ResourcesHelper.GetValue("_General_UserNotFound"), statusCode: 400);
             }
+
+            return new ResponseResult<TokenResponse>(error: ResourcesHelper.GetValue("_General_InvalidCredentials"), statusCode: 400);
         }
         catch (Exception e)
         {

@@ -27,6 +27,12 @@ public static class WindowsCredentialValidator
     /// </param>
     public static Result Validate(string userName, string password, bool machineContext, bool checkPassword = true)
     {
+        // Linux has no Windows account store: its local accounts stand in for the machine's.
+        if (!OperatingSystem.IsWindows())
+        {
+            return LocalAccountValidator.Validate(userName, password, machineContext, checkPassword);
+        }
+
         // Machine checks local accounts; Domain needs the host to reach a domain controller.
         var contextType = machineContext ? ContextType.Machine : ContextType.Domain;
         using var ctx = new PrincipalContext(contextType);

@@ -13,6 +13,9 @@ namespace Obdenix.HUB.DataBase;
 
 public class DataBaseUpdateProcessor
 {
+    // The scripts' folder below the working directory, with the separator of the system the Hub runs on.
+    private static readonly string UpdateScriptsFolder = "\\DataBase\\UpdateScripts\\".Replace('\\', Path.DirectorySeparatorChar);
+
     /// <summary>
     /// Brings the Hub database up to the version the Hub code expects by applying,
     /// in order, every update script whose version is above the current one.
@@ -30,7 +33,7 @@ public class DataBaseUpdateProcessor
 
         VersionsUpdate(connectionString);
 
-        List<string> files = Directory.GetFiles(Directory.GetCurrentDirectory() + "\\DataBase\\UpdateScripts\\").ToList();
+        List<string> files = Directory.GetFiles(Directory.GetCurrentDirectory() + UpdateScriptsFolder).ToList();
         List<DataBaseVersion> versions = [];
         foreach (string file in files)
         {
@@ -74,7 +77,7 @@ public class DataBaseUpdateProcessor
                         {
                             reader.Close();
 
-                            string setupScript = File.ReadAllText(Directory.GetCurrentDirectory() + "\\DataBase\\UpdateScripts\\1.23.0.0_fresh_install_fix.sql");
+                            string setupScript = File.ReadAllText(Directory.GetCurrentDirectory() + UpdateScriptsFolder + "1.23.0.0_fresh_install_fix.sql");
                             IEnumerable<string> batches = Regex.Split(setupScript, @"^\s*GO\s*$", RegexOptions.IgnoreCase | RegexOptions.Multiline);
                             foreach (string b in batches)
                             {
@@ -96,7 +99,7 @@ public class DataBaseUpdateProcessor
                     }
                     else
                     {
-                        string setupScript = File.ReadAllText(Directory.GetCurrentDirectory() + "\\DataBase\\UpdateScripts\\" + ddb);
+                        string setupScript = File.ReadAllText(Directory.GetCurrentDirectory() + UpdateScriptsFolder + ddb);
                         IEnumerable<string> batches = Regex.Split(setupScript, @"^\s*GO\s*$", RegexOptions.IgnoreCase | RegexOptions.Multiline);
                         foreach (string b in batches)
                         {
@@ -133,7 +136,7 @@ public class DataBaseUpdateProcessor
         try
         {
             conn2.Open();
-            string setupScript = File.ReadAllText(Directory.GetCurrentDirectory() + "\\DataBase\\UpdateScripts\\settings.sql");
+            string setupScript = File.ReadAllText(Directory.GetCurrentDirectory() + UpdateScriptsFolder + "settings.sql");
             IEnumerable<string> batches = Regex.Split(setupScript, @"^\s*GO\s*$", RegexOptions.IgnoreCase | RegexOptions.Multiline);
             foreach (string b in batches)
             {
@@ -257,7 +260,7 @@ public class DataBaseUpdateProcessor
         try
         {
             conn.Open();
-            string setupScript = File.ReadAllText(Directory.GetCurrentDirectory() + "\\DataBase\\UpdateScripts\\VersionsUpdate.sql");
+            string setupScript = File.ReadAllText(Directory.GetCurrentDirectory() + UpdateScriptsFolder + "VersionsUpdate.sql");
             IEnumerable<string> batches = Regex.Split(setupScript, @"^\s*GO\s*$", RegexOptions.IgnoreCase | RegexOptions.Multiline);
             foreach (string b in batches)
             {

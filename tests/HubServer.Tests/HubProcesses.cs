@@ -1,0 +1,177 @@
+using System.Diagnostics;
+using System.Net;
+using System.Net.Sockets;
+using Microsoft.Data.Sqlite;
+using Obdenix.HUB.Data.Common.Enums;
+
+namespace HubServer.Tests;
+
+/// <summary>
+/// The HUB (039) and its public API (027) started from their output folders, as the README starts them, on free
+/// loopback ports over one database file of the stand-in; two local accounts of this machine to sign in with.
+/// </summary>
+public sealed class HubProcesses : IDisposable
+{
+    public const string Password = "Hub#Passw0rd1";
+
+    private readonly List<Process> _processes = [];
+    private readonly string _folder = Directory.CreateTempSubdirectory("hub-tests-").FullName;
+
+    public HubProcesses()
+    {
+        var suffix = Environment.ProcessId % 100000;
+        AdminAccount = $"hubadm{suffix}";
+        UserAccount = $"hubusr{suffix}";
+        AddAccount(AdminAccount, "Hub Admin");
+        AddAccount(UserAccount, "Hub User");
+        DatabaseFile = Path.Combine(_folder, "ObdenixHub.db");
+        try
+        {
+            Hub = Start("039_ObdenixHUB", "Obdenix.HUB.dll", "/health");
+            SeedAccessRights();
+            // The first account to sign in becomes the HUB's admin.
+            Admin = Client(Hub);
+            SignIn(Admin, AdminAccount, Password).EnsureSuccessStatusCode();
+            PublicApi = Start("027_ObdenixHUBPublicApi", "Obdenix.HUB.Public.Api.dll", "/.well-known/oauth-authorization-server");
+        }
+        catch
+        {
+            Dispose();
+            throw;
+        }
+    }
+
+    public string AdminAccount { get; }
+
+    public string UserAccount { get; }
+
+    public string DatabaseFile { get; }
+
+    public Uri Hub { get; }
+
+    public Uri PublicApi { get; }
+
+    /// <summary>Signed in as the first account, the HUB's admin.</summary>
+    public HttpClient Admin { get; }
+
+    public static HttpResponseMessage SignIn(HttpClient client, string userName, string password)
+        => client.PostAsync("api/Auth/login", Json(new { userName, userPassword = password })).Result;
+
+    public static StringContent Json(object value) => new(System.Text.Json.JsonSerializer.Serialize(value), System.Text.Encoding.UTF8, "application/json");
+
+    public HttpClient Client(Uri baseAddress) => new(new HttpClientHandler { UseCookies = true, CookieContainer = new CookieContainer() }) { BaseAddress = baseAddress };
+
+    public void Execute(string sql, params (string Name, object Value)[] parameters)
+    {
+        using var connection = new SqliteConnection($"Data Source={DatabaseFile}");
+        connection.Open();
+        using var command = connection.CreateCommand();
+        command.CommandText = sql;
+        foreach (var (name, value) in parameters)
+        {
+            command.Parameters.AddWithValue(name, value);
+        }
+
+        command.ExecuteNonQuery();
+    }
+
+    public Uri Start(string part, string assembly, string readyPath, string databaseFile = null, HttpStatusCode ready = HttpStatusCode.OK)
+    {
+        var root = AppContext.BaseDirectory;
+        while (!File.Exists(Path.Combine(root, "Program.sln")))
+        {
+            root = Path.GetDirectoryName(root.TrimEnd(Path.DirectorySeparatorChar));
+        }
+
+        var configuration = new DirectoryInfo(AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar)).Parent!.Name;
+        var folder = Path.Combine(root, part, "bin", configuration, "net10.0");
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        var address = new Uri($"http://127.0.0.1:{((IPEndPoint)listener.LocalEndpoint).Port}");
+        listener.Stop();
+
+        var start = new ProcessStartInfo("dotnet") { WorkingDirectory = folder, UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
+        foreach (var argument in new[] { Path.Combine(folder, assembly), $"--Kestrel:Endpoints:Http:Url={address}", $"--ConnectionStrings:ObdenixConnection=Data Source={databaseFile ?? DatabaseFile}" })
+        {
+            start.ArgumentList.Add(argument);
+        }
+
+        var process = Process.Start(start)!;
+        process.OutputDataReceived += (_, _) => { };
+        process.ErrorDataReceived += (_, _) => { };
+        process.BeginOutputReadLine();
+        process.BeginErrorReadLine();
+        _processes.Add(process);
+
+        using var client = new HttpClient { BaseAddress = address };
+        for (var attempt = 0; attempt < 120; attempt++)
+        {
+            try
+            {
+                if (client.GetAsync(readyPath).Result.StatusCode == ready)
+                {
+                    return address;
+                }
+            }
+            catch (AggregateException)
+            {
+            }
+
+            Thread.Sleep(500);
+        }
+
+        throw new InvalidOperationException($"{assembly} did not answer at {address}{readyPath}.");
+    }
+
+    // The schema ships no AccessRights rows yet; the first user's admin group needs the admin right (1) there.
+    private void SeedAccessRights()
+    {
+        foreach (var right in Enum.GetValues<AccessRightEnum>())
+        {
+            Execute("INSERT OR IGNORE INTO AccessRights (AccessRightId, Name) VALUES ($id, $name)", ("$id", (int)right), ("$name", right.ToString()));
+        }
+    }
+
+    private static void AddAccount(string name, string fullName)
+    {
+        Run("useradd", "-M", "-c", fullName, name);
+        RunWithInput("chpasswd", $"{name}:{Password}");
+    }
+
+    private static void Run(string file, params string[] arguments) => RunWithInput(file, null, arguments);
+
+    private static void RunWithInput(string file, string input, params string[] arguments)
+    {
+        var start = new ProcessStartInfo(file) { UseShellExecute = false, RedirectStandardInput = true };
+        foreach (var argument in arguments)
+        {
+            start.ArgumentList.Add(argument);
+        }
+
+        using var process = Process.Start(start)!;
+        if (input != null)
+        {
+            process.StandardInput.WriteLine(input);
+        }
+
+        process.StandardInput.Close();
+        process.WaitForExit();
+    }
+
+    public void Dispose()
+    {
+        foreach (var process in _processes)
+        {
+            process.Kill(entireProcessTree: true);
+            process.WaitForExit();
+            process.Dispose();
+        }
+
+        Run("userdel", AdminAccount);
+        Run("userdel", UserAccount);
+        Directory.Delete(_folder, recursive: true);
+    }
+}
+
+[CollectionDefinition(nameof(HubProcesses))]
+public sealed class HubProcessesCollection : ICollectionFixture<HubProcesses>;

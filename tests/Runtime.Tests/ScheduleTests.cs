@@ -1,6 +1,9 @@
 using Xunit;
 using Obdenix.Designer.DataModels;
 
+// The tests share RuntimeApplication.Current, so they run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Obdenix.Runtime.Tests;
 
 /// <summary>

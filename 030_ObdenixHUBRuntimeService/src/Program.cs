@@ -102,6 +102,12 @@ namespace Obdenix.HUB.RuntimeService
             // The path is relative to the application base directory, so appsettings.json is read
             // from the parent folder of the executable.
             var appSettingsFile = "..\\appsettings.json";
+            if (!OperatingSystem.IsWindows())
+            {
+                // Off Windows a backslash is no separator: the same parent folder's file is named with '/'.
+                appSettingsFile = appSettingsFile.Replace('\\', Path.DirectorySeparatorChar);
+            }
+
             var resolvedPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, appSettingsFile);
             if (!File.Exists(resolvedPath))
             {

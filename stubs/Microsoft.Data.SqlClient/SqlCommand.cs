@@ -1,6 +1,6 @@
 // Stand-in for Microsoft.Data.SqlClient.SqlCommand: runs the command text on the stand-in's SQLite connection as
-// it is given. T-SQL that SQLite does not take (TOP, [dbo]. names, stored procedures, MERGE, ...) is not rewritten:
-// SQLite refuses it and the caller gets a SqlException.
+// it is given (schema-qualified names resolve, see SqlServerStandIn). T-SQL that SQLite does not take (TOP, NOLOCK,
+// stored procedures, BEGIN TRY, DECLARE, ...) is not rewritten: SQLite refuses it and the caller gets a SqlException.
 using System.Data;
 using System.Data.Common;
 using Microsoft.Data.Sqlite;

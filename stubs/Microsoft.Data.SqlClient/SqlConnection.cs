@@ -46,13 +46,12 @@ public sealed class SqlConnection : DbConnection
         try
         {
             Inner.Open();
+            SqlServerStandIn.PrepareConnection(Inner);
         }
         catch (SqliteException ex)
         {
             throw new SqlException(ex);
         }
-
-        SqlServerStandIn.AddBuiltInFunctions(Inner);
     }
 
     public override async Task OpenAsync(CancellationToken cancellationToken)
@@ -60,13 +59,12 @@ public sealed class SqlConnection : DbConnection
         try
         {
             await Inner.OpenAsync(cancellationToken);
+            SqlServerStandIn.PrepareConnection(Inner);
         }
         catch (SqliteException ex)
         {
             throw new SqlException(ex);
         }
-
-        SqlServerStandIn.AddBuiltInFunctions(Inner);
     }
 
     public override void Close() => Inner.Close();

@@ -1,6 +1,6 @@
 // Stand-in for the SQL Server database the HUB's setup creates: when a context first opens a SQLite file that holds
 // no tables, the context's model creates its schema there; every opened connection gets the SQL Server built-in
-// functions the model's default and computed values call (getdate, getutcdate, newid, object_name).
+// functions and the schemas the HUB names (see SqlServerStandIn).
 using System.Collections.Concurrent;
 using System.Data.Common;
 using Microsoft.Data.SqlClient;
@@ -30,7 +30,7 @@ internal sealed class SqlServerStandInConnectionInterceptor : DbConnectionInterc
     private static void Prepare(DbConnection connection, DbContext context)
     {
         var sqlite = (SqliteConnection)connection;
-        SqlServerStandIn.AddBuiltInFunctions(sqlite);
+        SqlServerStandIn.PrepareConnection(sqlite);
 
         if (context == null || IsPrepared(sqlite.ConnectionString, context.GetType()))
         {

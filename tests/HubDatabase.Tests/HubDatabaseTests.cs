@@ -95,6 +95,9 @@ public sealed class HubDatabaseTests : IDisposable
     public void Dispose()
     {
         _services.Dispose();
-        File.Delete(_file);
+        foreach (var file in new[] { _file, Path.ChangeExtension(_file, "variablelist.db"), Path.ChangeExtension(_file, "flowlist.db") })
+        {
+            File.Delete(file);
+        }
     }
 }

@@ -11,6 +11,9 @@ internal static class FlowPackage
 {
     public const string FlowId = "3f2b6c1e-8d4a-4f7e-9c2b-5a1d7e6f8b90";
 
+    /// <summary>A second flow, whose one step writes the CSV list Readings to its HUB output list.</summary>
+    public const string OutputFlowId = "7c41d0aa-52e3-4b8f-a6d1-0e9b3c2f4a17";
+
     private static readonly XNamespace ManifestNs = "http://schemas.wellano-software.com/pbmx/2015/manifest";
     private static readonly XNamespace ProjectNs = "http://schemas.wellano-software.com/pbmx/2015";
 
@@ -21,11 +24,19 @@ internal static class FlowPackage
             new XElement(ManifestNs + "Title", "Test flows"));
 
         var project = new XElement(ProjectNs + "Obdenix",
-            new XElement(ProjectNs + "Data"),
+            new XElement(ProjectNs + "Data",
+                new XElement(ProjectNs + "CsvList", new XAttribute("Name", "Readings"), new XAttribute("FileSource", "File"), new XAttribute("Source", "ts-pbmxdata://Resources/readings.csv"),
+                    new XElement(ProjectNs + "Columns",
+                        new XElement(ProjectNs + "Column", new XAttribute("Name", "Sensor"), new XAttribute("ElementName", "Sensor"), new XAttribute("DataType", "String")),
+                        new XElement(ProjectNs + "Column", new XAttribute("Name", "Value"), new XAttribute("ElementName", "Value"), new XAttribute("DataType", "Number"))),
+                    new XElement(ProjectNs + "Delimiter", ";"), new XElement(ProjectNs + "FirstRowContainsColumns", "True"))),
             new XElement(ProjectNs + "Flows",
                 new XElement(ProjectNs + "Flow", new XAttribute("ID", FlowId), new XAttribute("Name", "Work flow"),
                     new XElement(ProjectNs + "Triggers", new XElement(ProjectNs + "Function", new XAttribute("Name", "notify"))),
-                    new XElement(ProjectNs + "Steps", new XElement(ProjectNs + "RunFunction", new XAttribute("Name", "work"))))));
+                    new XElement(ProjectNs + "Steps", new XElement(ProjectNs + "RunFunction", new XAttribute("Name", "work")))),
+                new XElement(ProjectNs + "Flow", new XAttribute("ID", OutputFlowId), new XAttribute("Name", "Output flow"),
+                    new XElement(ProjectNs + "Triggers"),
+                    new XElement(ProjectNs + "Steps", new XElement(ProjectNs + "OutputToList", new XAttribute("Name", "Readings"), new XAttribute("Action", "Override"))))));
 
         const string functions = """
             [
@@ -42,6 +53,7 @@ internal static class FlowPackage
             Write(archive, "Obdenix.xml", project.ToString());
             Write(archive, "Connections.pbcx", "{}");
             Write(archive, "Resources/ScriptFunctionCollection.json", functions);
+            Write(archive, "Resources/readings.csv", "Sensor;Value\nT1;21.5\nT2;19\n");
         }
         return stream.ToArray();
     }

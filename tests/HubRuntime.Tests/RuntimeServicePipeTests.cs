@@ -14,7 +14,7 @@ namespace HubRuntime.Tests;
 /// into the hub's flows folder, the service is started with -appid, -workfolder and
 /// -parentprocess, and every command goes over the pipe "{hub process id}_{application id}".
 /// </summary>
-public sealed class RuntimeServicePipeTests : IDisposable
+public sealed partial class RuntimeServicePipeTests : IDisposable
 {
     private readonly string _flowsFolder = Path.Combine(Path.GetTempPath(), "HubRuntimeTests_" + Guid.NewGuid().ToString("N"));
     private Process _service;
@@ -135,5 +135,8 @@ public sealed class RuntimeServicePipeTests : IDisposable
         }
         _service?.Dispose();
         try { Directory.Delete(_flowsFolder, true); } catch (IOException) { }
+        DisposeHubDatabase();
     }
+
+    partial void DisposeHubDatabase();
 }

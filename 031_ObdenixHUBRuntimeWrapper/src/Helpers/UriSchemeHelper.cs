@@ -5,7 +5,8 @@ using System.Linq;
 namespace Obdenix.HUB.RuntimeWrapper.Helpers
 {
     /// <summary>
-    /// Maps app-data URIs to Windows paths. Text matching neither scheme is returned unchanged.
+    /// Maps app-data URIs to local paths (with the system's separator: a backslash on Windows). Text matching neither
+    /// scheme is returned unchanged.
     /// </summary>
     static class UriSchemeHelper
     {
@@ -19,11 +20,11 @@ namespace Obdenix.HUB.RuntimeWrapper.Helpers
                 
                 if (text.Contains("ts-pbmxdata"))
                 {
-                    converted = text.Replace("ts-pbmxdata://", localStatePath + "/Obdenixs/" + obdeNixID + "/").Replace('/', '\\');
+                    converted = text.Replace("ts-pbmxdata://", localStatePath + "/Obdenixs/" + obdeNixID + "/").Replace('/', Path.DirectorySeparatorChar);
                 }
                 else if (text.Contains("ms-appdata:///Local/"))
                 {
-                    converted = text.Replace("ms-appdata:///Local", localStatePath ?? "").Replace('/', '\\');
+                    converted = text.Replace("ms-appdata:///Local", localStatePath ?? "").Replace('/', Path.DirectorySeparatorChar);
                 }
 
                 return converted;
@@ -37,11 +38,11 @@ namespace Obdenix.HUB.RuntimeWrapper.Helpers
                 {
                     // With a flow folder, the project ID is not added, because the folder is
                     // already project-specific.
-                    converted = text.Replace("ts-pbmxdata://", projectFolderPath + "/").Replace('/', '\\');
+                    converted = text.Replace("ts-pbmxdata://", projectFolderPath + "/").Replace('/', Path.DirectorySeparatorChar);
                 }
                 else if (text.Contains("ms-appdata:///Local/"))
                 {
-                    converted = text.Replace("ms-appdata:///Local", projectFolderPath ?? "").Replace('/', '\\');
+                    converted = text.Replace("ms-appdata:///Local", projectFolderPath ?? "").Replace('/', Path.DirectorySeparatorChar);
                 }
 
                 return converted;

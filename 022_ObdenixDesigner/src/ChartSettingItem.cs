@@ -1,5 +1,6 @@
 using Obdenix.Designer.DataModels;
 using System.Reflection;
+using PropertyInfo = System.Reflection.PropertyInfo;
 
 namespace Obdenix.Designer
 {

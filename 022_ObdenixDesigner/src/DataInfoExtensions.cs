@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Obdenix.Designer.Core;
-using MainWindow = Obdenix.Designer.Controls.MainWindow;
+using MainWindow = Obdenix.Designer.MainWindow;
 using TreeViewLeafItem = Obdenix.Designer.Core.TreeViewLeafItem;
 using TreeViewNodeItem = Obdenix.Designer.Core.TreeViewNodeItem;
 using TreeViewNodeItemTypes = Obdenix.Designer.Core.TreeViewNodeItemTypes;

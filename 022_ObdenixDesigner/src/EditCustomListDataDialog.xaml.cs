@@ -23,6 +23,7 @@ using Obdenix.ExtensionKit;
 using Obdenix.ExtensionKit.Hosting;
 using Obdenix.Localization;
 using Syncfusion.UI.Xaml.Grid;
+using PropertyInfo = Obdenix.Designer.DataModels.PropertyInfo;
 
 namespace Obdenix.Designer;
 

@@ -14,6 +14,7 @@ using Obdenix.Designer.DataModels;
 using Obdenix.Designer.Helpers;
 using Obdenix.Designer.Views;
 using FunctionScriptHelper = Obdenix.Designer.Helpers.FunctionScriptHelper;
+using ValidationResult = Obdenix.Designer.Core.ValidationResult;
 
 namespace Obdenix.Designer
 {

@@ -20,7 +20,7 @@ namespace Obdenix.Designer
 
         private GoogleSpreadsheet2ElementInfo _innerElement;
         private Helpers.ElementInfoHelpers.GoogleSpreadsheet2ElementInfoHelper _elementInfoHelper;
-        private Helpers.GoogleHelper _helper;
+        private GoogleHelper _helper;
         private bool _internalChange;
         private string _displayName;
 
@@ -478,7 +478,7 @@ namespace Obdenix.Designer
 
             try
             {
-                (await Core.TaskRunner.RunOnCurrentThreadAsync(this, ResourcesHelper.GetValue("EditGoogleSpreadsheetDataDialog_LoadingGoogleSheets_"), async (cancellationToken) =>
+                (await Core.TaskRunner.RunOnCurrentThreadAsync(this, ResourcesHelper.GetValue("EditGoogleSpreadsheetDataDialog_LoadingGoogleSheets_"), async (System.Threading.CancellationToken cancellationToken) =>
                 {
                     var properties = await _helper.GetAllSheetsAsync(_innerConnection.Token, _innerElement.FileIdentifier, cancellationToken);
 

@@ -24,6 +24,7 @@ using Syncfusion.Windows.Shared;
 using Binding = System.Windows.Data.Binding;
 using RichTextBox = System.Windows.Controls.RichTextBox;
 using ValidationResult = Obdenix.Designer.Core.ValidationResult;
+using JetBrains.Annotations;
 
 namespace Obdenix.Designer
 {

@@ -18,7 +18,6 @@ using Obdenix.Designer.Helpers.ElementInfoHelpers;
 using Obdenix.Localization;
 using Syncfusion.UI.Xaml.Grid;
 using MessageBox = System.Windows.MessageBox;
-using StringExtensions = Obdenix.Common.Helpers.StringExtensions;
 using System.Net.Http;
 using System.Windows.Navigation;
 using System.Security.Cryptography.X509Certificates;

@@ -14,7 +14,7 @@ namespace Obdenix.Designer
     /// <summary>
     /// Interaction logic for EditNetworkFilesDataDialog.xaml
     /// </summary>
-    public partial class EditNetworkFilesDataDialog : ObdenixWindow, ConnectionManager.ISharedConnectionDialog
+    public partial class EditNetworkFilesDataDialog : ObdenixWindow, ISharedConnectionDialog
     {
         private NetworkFilesListElementInfo _innerElement = null;
         private ConnectionManager.NetworkShareFileDirectResourceConnectionInfo _innerConnection = null;

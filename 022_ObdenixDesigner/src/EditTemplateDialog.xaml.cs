@@ -19,6 +19,7 @@ using Obdenix.Designer.DataModels;
 using Obdenix.Designer.Helpers;
 using Obdenix.Designer.ViewModels;
 using Obdenix.Localization;
+using PropertyInfo = System.Reflection.PropertyInfo;
 
 namespace Obdenix.Designer
 {

@@ -13,14 +13,12 @@ using Obdenix.Designer.DataModels;
 using Obdenix.Designer.Helpers;
 using Obdenix.Designer.ViewModels;
 using Xceed.Wpf.Toolkit;
-using SearchMode = Obdenix.Designer.Core.SearchMode;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
 using System.Windows.Documents.DocumentStructures;
 using Path = System.IO.Path;
 using System.Threading.Tasks;
-using ExportButtons = Obdenix.Designer.Controls.ExportButtons;
 using Button = System.Windows.Controls.Button;
 using System.ComponentModel;
 
@@ -634,7 +632,7 @@ public partial class MainWindow : ObdenixWindow
   {
     this.TryRunWithDispatcher(() =>
     {
-      var visualConnectionsJsonContent = this.ViewModel.Package.Connections.ToJson();
+      var visualConnectionsJsonContent = this.ViewModel.Package.Connections.ToJson(null);
 
       string outputFilePath = Path.GetTempFileName();
       File.WriteAllText(outputFilePath, visualConnectionsJsonContent);

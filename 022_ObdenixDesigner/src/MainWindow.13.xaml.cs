@@ -21,6 +21,7 @@ using Obdenix.Designer.DataModels;
 using Obdenix.Designer.Helpers;
 using Obdenix.Designer.ViewModels;
 using Obdenix.Designer.Views.Administration;
+using PropertyInfo = System.Reflection.PropertyInfo;
 
 namespace Obdenix.Designer
 {

@@ -362,7 +362,7 @@ namespace Obdenix.Designer
                             ExecuteCommand(this.ViewModel?.ViewResourceCommand, leaf);
                             e.Handled = true;
                         }
-                        else if (leaf.Type == TreeViewLeafItemTypes.Control && leaf.IsControl(out var controlInfo))
+                        else if (leaf.Type == TreeViewLeafItemTypes.Control && leaf.IsControl(out ControlInfo controlInfo))
                         {
                             this.Designer.InvokeAction(controlInfo);
                             e.Handled = true;

@@ -362,7 +362,7 @@ public partial class MainWindow : ObdenixWindow
 				}
 				// Skips the drop when the control is already the screen's first child, since
 				// re-adding it would leave the order unchanged.
-				if (treeViewNodeItem.First() is TreeViewBaseItem treeViewBaseItem && treeViewBaseItem.IsControl(out var control) && control == byID)
+				if (treeViewNodeItem.First() is TreeViewBaseItem treeViewBaseItem && treeViewBaseItem.IsControl(out ControlInfo control) && control == byID)
 				{
 					return;
 				}
@@ -436,7 +436,7 @@ public partial class MainWindow : ObdenixWindow
 						return;
 					}
 					TreeViewBaseItem treeViewBaseItem2 = treeViewNodeItem.First();
-					if (treeViewBaseItem2 != null && treeViewBaseItem2.IsControl(out var control2) && control2 == byID)
+					if (treeViewBaseItem2 != null && treeViewBaseItem2.IsControl(out ControlInfo control2) && control2 == byID)
 					{
 						return;
 					}

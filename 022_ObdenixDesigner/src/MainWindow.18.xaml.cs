@@ -331,9 +331,9 @@ namespace Obdenix.Designer
                         var containingItem = designerIcon.GetParentOfType<TreeViewItem>();
                         // A leaf must hold a control and a node must hold a group; any other tree
                         // item under the pin does nothing.
-                        if (containingItem?.Header is TreeViewLeafItem treeViewItem && treeViewItem.IsControl(out var controlInfoModel))
+                        if (containingItem?.Header is TreeViewLeafItem treeViewItem && treeViewItem.IsControl(out ControlInfo controlInfoModel))
                             Designer.LockOrUnlockControlIfPossible(controlInfoModel);
-                        else if (containingItem?.Header is TreeViewNodeItem treeViewIten && treeViewIten.IsGroup(out var instanceInfoModel))
+                        else if (containingItem?.Header is TreeViewNodeItem treeViewIten && treeViewIten.IsGroup(out ControlGroupInfo instanceInfoModel))
                             Designer.LockOrUnlockControlGroupIfPossible(instanceInfoModel);
                     }
                 }
@@ -350,9 +350,9 @@ namespace Obdenix.Designer
                     if (sender is ValriMexIcon designerIcon)
                     {
                         var containingItem = designerIcon.GetParentOfType<TreeViewItem>();
-                        if (containingItem?.Header is TreeViewLeafItem treeViewItem && treeViewItem.IsControl(out var controlInfoModel))
+                        if (containingItem?.Header is TreeViewLeafItem treeViewItem && treeViewItem.IsControl(out ControlInfo controlInfoModel))
                             Designer.ShowOrHideControlIfPossible(controlInfoModel);
-                        else if (containingItem?.Header is TreeViewNodeItem treeViewIten && treeViewIten.IsGroup(out var instanceInfoModel))
+                        else if (containingItem?.Header is TreeViewNodeItem treeViewIten && treeViewIten.IsGroup(out ControlGroupInfo instanceInfoModel))
                             Designer.ShowOrHideControlGroupIfPossible(instanceInfoModel);
                     }
                 }

@@ -257,7 +257,7 @@ namespace Obdenix.Designer
         /// Returns false if the file name is too long or, when checkIfExisting is set, already
         /// present under resourcePath.
         /// </summary>
-        public bool IsResourceFileValid(string resourcePath, string path, bool showErrors, bool checkIfExisting)
+        public bool IsResourceFileValid(string resourcePath, string path, bool showErrors = true, bool checkIfExisting = false)
         {
             var filename = Path.GetFileName(path);
 
@@ -302,7 +302,7 @@ namespace Obdenix.Designer
             return false;
         }
 
-        public bool IsResourceUrlExisting(string resourcePath, string url, bool showErrors)
+        public bool IsResourceUrlExisting(string resourcePath, string url, bool showErrors = true)
         {
             // An existing web resource matches when its connection host and its UrlPath, joined
             // with no separator, equal url exactly and case-sensitively. Resources with no

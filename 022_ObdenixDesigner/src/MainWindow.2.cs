@@ -22,7 +22,7 @@ using Obdenix.Common.Helpers;
 
 namespace Obdenix.Designer
 {
-    public partial class MainWindow : ObdenixWindow, IComponentConnector, IStyleConnector
+    public partial class MainWindow : ObdenixWindow, IComponentConnector
     {
         #region Show references
 

@@ -20,6 +20,7 @@ using Obdenix.Designer.ViewModels;
 using Obdenix.Localization;
 using Syncfusion.UI.Xaml.Grid;
 using Obdenix.Common;
+using Timer = System.Timers.Timer;
 
 namespace Obdenix.Designer
 {

@@ -18,8 +18,6 @@ using Syncfusion.Windows.Tools.Controls;
 using Syncfusion.XlsIO;
 using ContextMenu = System.Windows.Controls.ContextMenu;
 using MenuItem = System.Windows.Controls.MenuItem;
-using MessageBoxImage = Obdenix.Designer.Dialogs.MessageBoxImage;
-using MessageBoxResult = Obdenix.Designer.Dialogs.MessageBoxResult;
 using Thickness = System.Windows.Thickness;
 using TreeView = System.Windows.Controls.TreeView;
 using TreeViewItem = System.Windows.Controls.TreeViewItem;
@@ -30,6 +28,7 @@ using Obdenix.Designer.UI.Dialogs;
 using Obdenix.Designer.ViewModels;
 using Obdenix.Designer.Core;
 using Obdenix.Localization;
+using PropertyInfo = System.Reflection.PropertyInfo;
 
 namespace Obdenix.Designer
 {

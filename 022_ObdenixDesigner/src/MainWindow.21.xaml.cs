@@ -27,8 +27,6 @@ using System.Windows.Media.Animation;
 using System.Windows.Threading;
 using System.Xml.Linq;
 using Obdenix.Common;
-using DataColumnInfo = Obdenix.Designer.DataModels.DataColumnInfo;
-using DataColumnInfoCollection = Obdenix.Designer.DataModels.DataColumnInfoCollection;
 using Point = System.Windows.Point;
 using TreeViewItem = System.Windows.Controls.TreeViewItem;
 using UserControl = System.Windows.Controls.UserControl;

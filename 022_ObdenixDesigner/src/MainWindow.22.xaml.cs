@@ -43,13 +43,10 @@ using System.Windows.Resources;
 using System.Windows.Shell;
 using System.Windows.Threading;
 using Binding = System.Windows.Data.Binding;
-using Builder = Syncfusion.Windows.Edit.Builder;
 using Button = System.Windows.Controls.Button;
 using CheckBox = System.Windows.Controls.CheckBox;
 using ComboBox = System.Windows.Controls.ComboBox;
 using ContentControl = System.Windows.Controls.ContentControl;
-using CopyMode = Obdenix.Designer.DataModels.CopyMode;
-using Data = Obdenix.Designer.Core.Data;
 using DataFormats = System.Windows.DataFormats;
 using DataObject = System.Windows.DataObject;
 using DialogResult = System.Windows.Forms.DialogResult;
@@ -57,13 +54,11 @@ using HorizontalAlignment = System.Windows.HorizontalAlignment;
 using Label = System.Windows.Controls.Label;
 using MessageBox = System.Windows.MessageBox;
 using MessageBoxButtons = System.Windows.Forms.MessageBoxButtons;
-using MessageBoxIcon = System.Windows.MessageBoxIcon;
 using MessageBoxResult = System.Windows.MessageBoxResult;
 using MouseEventArgs = System.Windows.Input.MouseEventArgs;
 using MouseEventHandler = System.Windows.Input.MouseEventHandler;
 using OpenFileDialog = Microsoft.Win32.OpenFileDialog;
 using Path = System.IO.Path;
-using ReferenceTypeControls = Obdenix.ExtensionKit.Hosting.Core.Controls;
 using ScrollViewer = System.Windows.Controls.ScrollViewer;
 using System.Net.Http;
 using System.Net.Http.Json;
@@ -71,6 +66,7 @@ using Obdenix.Designer.Controls;
 using System.Windows.Shapes;
 using MoonSharp.Interpreter.Loaders;
 using static Obdenix.Designer.Controls.PbChatControl;
+using static Obdenix.Designer.Helpers.AIApiHelper;
 
 namespace Obdenix.Designer
 {

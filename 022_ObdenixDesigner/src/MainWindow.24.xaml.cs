@@ -23,7 +23,7 @@ using Obdenix.Designer.UI;
 
 namespace Obdenix.Designer
 {
-    public partial class MainWindow : ObdenixWindow, IComponentConnector, IStyleConnector
+    public partial class MainWindow : ObdenixWindow, IComponentConnector
     {
         /// <summary>
         /// Deleting is refused while any screen still binds the resource, and the user must

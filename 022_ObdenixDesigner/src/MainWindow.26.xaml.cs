@@ -1,8 +1,5 @@
-global using Search = Obdenix.Designer.Search;
 global using System.Management;
 global using System.Security.Cryptography;
-global using static Obdenix.Common.Extensions;
-global using static Obdenix.Common.NetworkInformationHelper;
 using ERPConnect;
 using Obdenix.Common;
 using Obdenix.Designer.Controls;
@@ -25,8 +22,6 @@ using System.Windows.Input;
 using System.Windows.Media.Animation;
 using System.Windows.Media.Imaging;
 using ActiproSoftware.Text;
-using Template = Obdenix.Common.Models.Template;
-using TreeItem = Obdenix.Common.Models.TreeItem;
 using Keys = System.Windows.Forms.Keys;
 
 

@@ -18,6 +18,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Threading;
+using FileHelper = Obdenix.Designer.Helpers.FileHelper;
 
 namespace Obdenix.Designer
 {

@@ -14,7 +14,6 @@ using Obdenix.Designer.DataModels;
 using Obdenix.Designer.Helpers;
 using Newtonsoft.Json;
 using Obdenix.Localization;
-using Logger = Obdenix.Designer.Common.Logger;
 using Exception = System.Exception;
 
 namespace Obdenix.Designer

@@ -14,10 +14,4 @@ namespace Obdenix.Designer;
 public partial class MainWindow : ObdenixWindow
 {
     internal ScreenDesigner Designer;
-
-    /// <summary>
-    /// The DataContext is assumed to be a MainWindowViewModel. The null-forgiving operator
-    /// suppresses the compiler warning, and if the DataContext is another type, this returns null.
-    /// </summary>
-    internal MainWindowViewModel ViewModel => (base.DataContext as MainWindowViewModel)!;
 }

@@ -30,7 +30,6 @@ using Serilog;
 using Newtonsoft.Json.Linq;
 using Path = System.IO.Path;
 using Size = System.Windows.Size;
-using Request = Obdenix.Designer.Helpers.Dialogs.Request;
 using Obdenix.Designer.UI.UndoManager;
 using System.Security.Cryptography;
 using Obdenix.Localization;

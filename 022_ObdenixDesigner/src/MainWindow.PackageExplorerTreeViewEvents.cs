@@ -276,14 +276,14 @@ namespace Obdenix.Designer
                     // second time through its group.
                     if (KeyboardHelper.IsCtrlPressed() || KeyboardHelper.IsShiftPressed())
                     {
-                        if ((item.Header as TreeViewLeafItem)?.IsControl(out var controlModel) == true && this.Designer.IsParentGroupSelected(controlModel))
+                        if ((item.Header as TreeViewLeafItem)?.IsControl(out ControlInfo controlModel) == true && this.Designer.IsParentGroupSelected(controlModel))
                         {
                             // The control check returns early, so the group check only runs for
                             // items that are not controls.
                             e.Continue = false;
                             return;
                         }
-                        if ((item.Header as TreeViewNodeItem)?.IsGroup(out var groupModel) == true && this.Designer.IsParentGroupSelected(groupModel))
+                        if ((item.Header as TreeViewNodeItem)?.IsGroup(out ControlGroupInfo groupModel) == true && this.Designer.IsParentGroupSelected(groupModel))
                         {
                             e.Continue = false;
                         }
@@ -432,7 +432,7 @@ namespace Obdenix.Designer
             var selectedControlModels = this.Designer.SelectedControlModels.ToArray();
             var selectedGroups = this.Designer.GetSelectedGroupsAndSingleControls(selectedControlModels, true, out var selectedControls);
 
-            if (node.IsGroup(out var model))
+            if (node.IsGroup(out ControlGroupInfo model))
             {
                 // Nothing is done when this group is already the only selection with no single
                 // controls. This avoids a redundant screen switch and reselection.
@@ -521,7 +521,7 @@ namespace Obdenix.Designer
 
         private void SelectControlOnly(TreeViewLeafItem item)
         {
-            if (item.IsControl(out var model))
+            if (item.IsControl(out ControlInfo model))
             {
                 if (this.Designer.SelectedItems.Count == 0
                     || this.Designer.IsMultipleSelection()
@@ -550,7 +550,7 @@ namespace Obdenix.Designer
             // The screen is switched before checking for a control, so a node on another screen
             // still brings that screen up.
             SwitchScreenIfNeeded(item);
-            if (item.IsControl(out var model))
+            if (item.IsControl(out ControlInfo model))
             {
                 if (model.GroupNumber > 0)
                 {
@@ -567,7 +567,7 @@ namespace Obdenix.Designer
 
         private void DeselectControl(TreeViewLeafItem item)
         {
-            if (item.IsControl(out var model))
+            if (item.IsControl(out ControlInfo model))
             {
                 using (ObjectContext.BeginScope(true))
                 {

@@ -36,7 +36,6 @@ namespace Obdenix.Designer;
 
 public partial class MainWindow : ObdenixWindow
 {
-    private CancellationTokenSource _updateDevicesStateCts;
 
     private ScrollViewer _menuScrollViewer;
     private string _extensionsSnapshotFolderPath;
@@ -47,14 +46,12 @@ public partial class MainWindow : ObdenixWindow
 
     public static MainWindow Current { get; private set; }
 
-    private Point _dragStartPoint;
     private TreeViewItem _dragTreeViewItem;
     private Cursor _dragDropCursor;
     private System.Windows.Media.Animation.Storyboard _debugPanelStoryboard;
     private DesignPropertyInfo _multipleSelectionModel;
     private MenuItem _reuseCloudResourceConnectionsMenuItem;
     private List<ObdenixDevice> _devices;
-    private string _useCasesMenuSelectedTemplates;
 
     public string UseCasesMenuSelectedTemplates
     {
@@ -73,7 +70,7 @@ public partial class MainWindow : ObdenixWindow
 
     internal DesignerExtensionManager ExtensionManager { get; private set; }
 
-    internal UndoBlock UndoBlock { get; } = new();
+    internal UndoBlock UndoBlock { get; }
 
     internal Obdenix.Designer.ViewModels.MainWindowViewModel ViewModel
     {
@@ -105,11 +102,7 @@ public partial class MainWindow : ObdenixWindow
     private int _recentFilesColumnCount;
 
     private List<CreateWithAIExample> _aiExamples;
-    private readonly List<AIApiHelper.ChatHistoryItem> _createWithAiHistory = new();
     private bool _createWithAiChatHooked;
-    private string _createWithAiTheme;
-    private int _createWithAiWidth;
-    private int _createWithAiHeight;
     private Guid? _createWithAiSessionId;
     private bool _createWithAiChatDragHooked;
     private bool _createWithAiChatDragging;
@@ -117,7 +110,6 @@ public partial class MainWindow : ObdenixWindow
     private double _createWithAiChatStartOffsetH;
     private double _createWithAiChatStartOffsetV;
 
-    private readonly List<AIApiHelper.ChatHistoryItem> _editWithAiHistory = new();
     /// <summary>
     /// Index into the edit history that marks how far the AI edits have been applied.
     /// </summary>

@@ -6,6 +6,7 @@ using System.Windows.Media.Imaging;
 using Obdenix.Common.Exceptions;
 using Obdenix.Designer.Controls;
 using Obdenix.Designer.Core;
+using Obdenix.Designer.DataModels;
 using Obdenix.Designer.Helpers;
 using Obdenix.Localization;
 

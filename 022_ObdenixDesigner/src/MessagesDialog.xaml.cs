@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows;
+using ValidationResult = Obdenix.Designer.Core.ValidationResult;
 
 namespace Obdenix.Designer
 {

@@ -4,6 +4,7 @@ using System.Windows.Controls;
 using Obdenix.Designer.ConnectionManager;
 using Obdenix.Designer.Controls;
 using Obdenix.Designer.Helpers;
+using ComboBoxItem = System.Windows.Controls.ComboBoxItem;
 
 namespace Obdenix.Designer;
 

@@ -5,7 +5,7 @@ using static Obdenix.Designer.Helpers.EdgeHelper;
 using System;
 using System.Net;
 using System.Windows;
-using static Obdenix.Designer.Helpers.EdgeHelper.EdgeHelper;
+using static Obdenix.Designer.Helpers.EdgeHelper;
 
 namespace Obdenix.Designer
 {

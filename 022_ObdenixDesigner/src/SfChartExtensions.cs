@@ -1,4 +1,5 @@
 using Obdenix.Designer.Controls.Runtime;
+using Obdenix.Runtime.Controls;
 using Obdenix.Designer.Core;
 using Obdenix.Designer.DataModels;
 using Obdenix.Designer.Helpers;

@@ -16,6 +16,7 @@ using Obdenix.Designer.Core;
 using Obdenix.Designer.Helpers;
 using Obdenix.Designer.Controls;
 using Obdenix.Designer.Controls.Runtime;
+using Obdenix.Runtime.Controls;
 
 using System.Collections.Generic;
 using Obdenix.Designer.DataModels;

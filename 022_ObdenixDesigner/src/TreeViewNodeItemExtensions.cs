@@ -86,7 +86,7 @@ internal static class TreeViewNodeItemExtensions
                 // inserting.
                 foreach (var node in screenNode.GetNodeDescendants())
                 {
-                    if (node.IsGroup(out var group) && group.ID == groupID)
+                    if (node.IsGroup(out ControlGroupInfo group) && group.ID == groupID)
                     {
                         var count = node.Children.Count;
 
@@ -126,7 +126,7 @@ internal static class TreeViewNodeItemExtensions
             {
                 foreach (var node in screenNode.GetNodeDescendants())
                 {
-                    if (node.IsGroup(out var group) && group.ID == groupID)
+                    if (node.IsGroup(out ControlGroupInfo group) && group.ID == groupID)
                     {
                         node.Children.RemoveAt(groupIndex);
 
@@ -164,7 +164,7 @@ internal static class TreeViewNodeItemExtensions
                 // receives groupNode.
                 foreach (var node in screenNode.GetNodeDescendants())
                 {
-                    if (node.IsGroup(out var group) && group.ID == parentGroupID)
+                    if (node.IsGroup(out ControlGroupInfo group) && group.ID == parentGroupID)
                     {
                         groupNode.Parent = node;
 
@@ -198,7 +198,7 @@ internal static class TreeViewNodeItemExtensions
             {
                 foreach (var node in screenNode.GetNodeDescendants())
                 {
-                    if (node.IsGroup(out var group) && group.ID == parentGroupID)
+                    if (node.IsGroup(out ControlGroupInfo group) && group.ID == parentGroupID)
                     {
                         node.Children.RemoveAt(parentGroupIndex);
 
@@ -248,7 +248,7 @@ internal static class TreeViewNodeItemExtensions
     /// </summary>
     public static TreeViewNodeItem GetGroupNode(this TreeViewNodeItem node, int id)
     {
-        return node?.Flatten(true, false).FirstOrDefault(item => id == 0 && item.IsScreen() || item.IsGroup(out var group) && group.ID == id) as TreeViewNodeItem;
+        return node?.Flatten(true, false).FirstOrDefault(item => id == 0 && item.IsScreen() || item.IsGroup(out ControlGroupInfo group) && group.ID == id) as TreeViewNodeItem;
     }
 
     /// <summary>
@@ -300,7 +300,7 @@ internal static class TreeViewNodeItemExtensions
         {
             foreach (var childItem in node.Items())
             {
-                if (childItem.IsControl(out _))
+                if (childItem.IsControl(out ControlInfo _))
                 {
                     // Add the item to the front
                     flatControls.Insert(0, childItem);

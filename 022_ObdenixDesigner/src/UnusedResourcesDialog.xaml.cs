@@ -3,6 +3,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using Obdenix.Designer.DataModels;
 using Obdenix.Designer.Helpers;
 using Syncfusion.UI.Xaml.Grid;
 

@@ -1,5 +1,6 @@
 using System.Reflection;
 using Obdenix.Designer.DataModels;
+using PropertyInfo = System.Reflection.PropertyInfo;
 
 namespace Obdenix.Designer
 {

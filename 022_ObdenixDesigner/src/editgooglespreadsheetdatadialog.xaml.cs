@@ -16,6 +16,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Navigation;
+using ValidationResult = Obdenix.Designer.Core.ValidationResult;
 
 namespace Obdenix.Designer
 {

@@ -13,6 +13,7 @@ using System.Text;
 using Obdenix.Localization;
 using Obdenix.Designer.Helpers.ElementInfoHelpers;
 using Obdenix.Designer.Controls;
+using ComboBoxItem = System.Windows.Controls.ComboBoxItem;
 
 namespace Obdenix.Designer
 {

@@ -143,9 +143,9 @@ namespace Obdenix.Designer.ConnectionManager
             GenerateClientID();
         }
 
-        public IMqttClientOptions CreateClientOptions()
+        public MQTTnet.MqttClientOptions CreateClientOptions()
         {
-            var builder = new MQTTnet.Client.Options.MqttClientOptionsBuilder();
+            var builder = new MQTTnet.MqttClientOptionsBuilder();
 
             // Server may hold script code, which is evaluated to get the host for each new set of
             // options.
@@ -175,15 +175,14 @@ namespace Obdenix.Designer.ConnectionManager
             // UseTls itself is still passed as given.
             if (Certificate != null || UseTls)
             {
-                var tlsParameters = new MQTTnet.Client.Options.MqttClientOptionsBuilderTlsParameters();
-                tlsParameters.UseTls = UseTls;
+                var tlsParameters = new MQTTnet.MqttClientTlsOptionsBuilder().UseTls(UseTls);
 
                 if (Certificate != null)
                 {
-                    tlsParameters.Certificates = new List<X509Certificate>() { Certificate };
+                    tlsParameters.WithClientCertificates(new List<X509Certificate2>() { Certificate });
                 }
 
-                builder.WithTls(tlsParameters);
+                builder.WithTlsOptions(tlsParameters.Build());
             }
             
             var clientId = (ScriptHelper.ContainsCode(ClientID ?? string.Empty) ? ScriptHelper.EvalText(ClientID) : ClientID ?? "");

@@ -114,7 +114,7 @@ namespace Obdenix.Designer.ConnectionManager
         /// <param name="tempPackageUri">The temporary package URI.</param>
         /// <param name="cancellationToken">The cancellation token.</param>
         /// <returns>A task</returns>
-        public async Task InitializeConnectionAsync(string tempPackageUri, CancellationToken? cancellationToken)
+        public async Task InitializeConnectionAsync(string tempPackageUri, CancellationToken? cancellationToken = null)
         {
             try
             {

@@ -295,7 +295,7 @@ namespace Obdenix.Designer.Controls
         /// <summary>
         /// verändert die Auswahlmöglichkeiten an Authorisierungswegen
         /// </summary>
-        public void ModifyAuthOptions(List<DataModels.Authentication> auths)
+        public void ModifyAuthOptions(List<Authentication> auths)
         {
             // Called before the template is applied, the options are dropped, not kept for later.
             if (this.AuthenticationTypeComboBox == null) return;

@@ -8,7 +8,7 @@ using Obdenix.Common.Core;
 using Obdenix.Designer.DataModels;
 using Obdenix.Designer.Core;
 using Obdenix.Designer.Helpers;
-using ObjectContext = Obdenix.Designer.Core.ObjectContext;
+using ObjectContext = Obdenix.Runtime.ObjectContext;
 
 namespace Obdenix.Designer.Controls
 {

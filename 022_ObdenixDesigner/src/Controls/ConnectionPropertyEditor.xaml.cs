@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using Obdenix.Designer.DataModels;
-using DesignerBinding = Obdenix.Designer.Core.DesignerBinding;
+using DesignerBinding = Obdenix.Designer.Controls.DesignerBinding;
 
 namespace Obdenix.Designer.Controls
 {

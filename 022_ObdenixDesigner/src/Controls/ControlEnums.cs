@@ -1,12 +1,68 @@
 namespace Obdenix.Designer.Controls
 {
     /// <summary>
-    /// The way a control is moved or resized from, as a compass direction.
+    /// How a horizontal stack panel aligns its row.
+    /// </summary>
+    public enum HorizontalFlow
+    {
+        Left,
+        Center,
+        Right
+    }
+
+    /// <summary>
+    /// The side a draggable list view shows its drag handle on.
+    /// </summary>
+    public enum PbDraggableListViewDragIconPosition
+    {
+        Left,
+        Right
+    }
+
+    /// <summary>
+    /// The side a text block shows its icon on.
+    /// </summary>
+    public enum TextBlockWithIconPosition
+    {
+        Left,
+        Right
+    }
+
+    /// <summary>
+    /// The editor a code text box shows.
+    /// </summary>
+    public enum CodeTextBoxTypes
+    {
+        TextBox,
+        PasswordBox,
+        CheckBox
+    }
+
+    /// <summary>
+    /// Whether a flow control edits a UI flow or a data flow.
+    /// </summary>
+    public enum FlowUserControlTypes
+    {
+        UI,
+        Data
+    }
+
+    /// <summary>
+    /// A direction of the arrow keys.
+    /// </summary>
+    public enum Directions
+    {
+        Left,
+        Up,
+        Right,
+        Down
+    }
+    /// <summary>
+    /// The handle of a resize chrome (a compass point), or none.
     /// </summary>
     public enum Direction
     {
         None,
-        Default,
         North,
         NorthEast,
         East,
@@ -18,27 +74,17 @@ namespace Obdenix.Designer.Controls
     }
 
     /// <summary>
-    /// Which rows a dataflow's row-range step keeps: the first ones, the last ones, a range, or one.
+    /// How a selected control is marked: the main (primary) selection or one of several.
     /// </summary>
-    public enum DataflowRangeDirection
+    public enum SelectionTypes
     {
-        Top,
-        Last,
-        Range,
-        Get
+        Main,
+        Primary,
+        Secondary
     }
 
     /// <summary>
-    /// How a background image fills the screen or tile.
-    /// </summary>
-    public enum BackgroundImageStretches
-    {
-        None,
-        Fill
-    }
-
-    /// <summary>
-    /// The kinds of value a format selection offers formats for.
+    /// Which formats a format selection box offers.
     /// </summary>
     public enum FormatSelectionTypes
     {
@@ -51,45 +97,20 @@ namespace Obdenix.Designer.Controls
     }
 
     /// <summary>
-    /// How far the user may edit a request header: not at all, only its value, or fully.
-    /// </summary>
-    public enum UserEditableHeader
-    {
-        None,
-        Value,
-        Full
-    }
-
-    /// <summary>
-    /// The part a selected control plays in the selection; its resize handles are coloured by it.
-    /// </summary>
-    public enum SelectionTypes
-    {
-        Main,
-        Primary,
-        Secondary
-    }
-
-    /// <summary>
-    /// How a string constraint limits a value: to a list of values, or by a regular expression.
+    /// How a string constraint is given: a list of allowed values or a regular expression.
     /// </summary>
     public enum StringConstraintType
     {
         Values,
         Regex
     }
-
     /// <summary>
-    /// The aggregate functions a dataflow's group step offers; the names are those the runtime
-    /// passes to Dynamic LINQ, and DistCount counts distinct values.
+    /// What a guide-list entry does when clicked: open a link, connect a device or update it.
     /// </summary>
-    public enum AggregateFunctions
+    public enum Category
     {
-        Sum,
-        Average,
-        Min,
-        Max,
-        Count,
-        DistCount
+        Connect,
+        Uri,
+        Update
     }
 }

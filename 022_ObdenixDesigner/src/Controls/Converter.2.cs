@@ -1,6 +1,6 @@
 using System; using System.Collections; using System.Collections.Generic; using System.Globalization;
 using System.Linq; using System.Windows; using System.Windows.Data;
-using Obdenix.Common.Resources; using Obdenix.Designer.DataModels; using Obdenix.Designer.Views.Data.ObdenixHUBDataFilter;
+using Obdenix.Designer.DataModels; using Obdenix.Designer.Views.Data.ObdenixHUBDataFilter;
 
 namespace Obdenix.Designer.Controls
 {

@@ -1,5 +1,4 @@
 using System.Windows;
-using DesignerBinding = Obdenix.Designer.Core.DesignerBinding;
 
 namespace Obdenix.Designer.Controls
 {

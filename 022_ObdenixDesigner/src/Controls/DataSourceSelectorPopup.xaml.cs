@@ -1,5 +1,4 @@
 using AutoCompleteTextBox = Obdenix.Designer.Controls.AutoCompleteTextBox;
-using ValriMexButton = Obdenix.Designer.Controls.ValriMexButton;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -13,6 +12,7 @@ using System.Windows.Threading;
 using Obdenix.Designer.Core;
 using Obdenix.Designer.DataModels;
 using Obdenix.Designer.Helpers;
+using Obdenix.Designer.Views.Data.ObdenixHUBDataFilter;
 
 
 namespace Obdenix.Designer.Controls

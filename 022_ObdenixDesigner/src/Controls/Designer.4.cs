@@ -815,13 +815,13 @@ namespace Obdenix.Designer.Controls
                 if (Keyboard.Modifiers == ModifierKeys.Control || Keyboard.Modifiers == ModifierKeys.Shift)
                 {
                     control.UpdateBounds(
-                        bounds: new Point(20, 20),
+                        position: new Point(20, 20),
                         size: new Size(Surface.ActualWidth / 2 - 20, Surface.ActualHeight / 2 - 20));
                 }
                 else
                 {
                     control.UpdateBounds(
-                        bounds: new Point(0, 0),
+                        position: new Point(0, 0),
                         size: new Size(Surface.ActualWidth / 2, Surface.ActualHeight / 2));
                 }
             });
@@ -839,13 +839,13 @@ namespace Obdenix.Designer.Controls
                     // With the margin, full-width layouts lose 40 units, 20 on each side: 1000
                     // wide becomes 960.
                     control.UpdateBounds(
-                        bounds: new Point(20, 20),
+                        position: new Point(20, 20),
                         size: new Size(Surface.ActualWidth - 40, Surface.ActualHeight / 2 - 20));
                 }
                 else
                 {
                     control.UpdateBounds(
-                        bounds: new Point(0, 0),
+                        position: new Point(0, 0),
                         size: new Size(Surface.ActualWidth, Surface.ActualHeight / 2));
                 }
             });
@@ -864,13 +864,13 @@ namespace Obdenix.Designer.Controls
                     // starts at exactly width/2, for example 500 on a 1000-wide surface, and stops
                     // 20 short of the right edge.
                     control.UpdateBounds(
-                        bounds: new Point(Surface.ActualWidth / 2, 20),
+                        position: new Point(Surface.ActualWidth / 2, 20),
                         size: new Size(Surface.ActualWidth / 2 - 20, Surface.ActualHeight / 2 - 20));
                 }
                 else
                 {
                     control.UpdateBounds(
-                        bounds: new Point(Surface.ActualWidth / 2, 0),
+                        position: new Point(Surface.ActualWidth / 2, 0),
                         size: new Size(Surface.ActualWidth / 2, Surface.ActualHeight / 2));
                 }
             });
@@ -888,13 +888,13 @@ namespace Obdenix.Designer.Controls
                     // Bottom halves start at height/2 with no margin at the midpoint and stop 20
                     // above the bottom edge.
                     control.UpdateBounds(
-                        bounds: new Point(20, Surface.ActualHeight / 2),
+                        position: new Point(20, Surface.ActualHeight / 2),
                         size: new Size(Surface.ActualWidth / 2 - 20, Surface.ActualHeight / 2 - 20));
                 }
                 else
                 {
                     control.UpdateBounds(
-                        bounds: new Point(0, Surface.ActualHeight / 2),
+                        position: new Point(0, Surface.ActualHeight / 2),
                         size: new Size(Surface.ActualWidth / 2, Surface.ActualHeight / 2));
                 }
             });
@@ -910,13 +910,13 @@ namespace Obdenix.Designer.Controls
                 if (Keyboard.Modifiers == ModifierKeys.Control || Keyboard.Modifiers == ModifierKeys.Shift)
                 {
                     control.UpdateBounds(
-                        bounds: new Point(20, Surface.ActualHeight / 2),
+                        position: new Point(20, Surface.ActualHeight / 2),
                         size: new Size(Surface.ActualWidth - 40, Surface.ActualHeight / 2 - 20));
                 }
                 else
                 {
                     control.UpdateBounds(
-                        bounds: new Point(0, Surface.ActualHeight / 2),
+                        position: new Point(0, Surface.ActualHeight / 2),
                         size: new Size(Surface.ActualWidth, Surface.ActualHeight / 2));
                 }
             });
@@ -932,13 +932,13 @@ namespace Obdenix.Designer.Controls
                 if (Keyboard.Modifiers == ModifierKeys.Control || Keyboard.Modifiers == ModifierKeys.Shift)
                 {
                     control.UpdateBounds(
-                        bounds: new Point(Surface.ActualWidth / 2, Surface.ActualHeight / 2),
+                        position: new Point(Surface.ActualWidth / 2, Surface.ActualHeight / 2),
                         size: new Size(Surface.ActualWidth / 2 - 20, Surface.ActualHeight / 2 - 20));
                 }
                 else
                 {
                     control.UpdateBounds(
-                        bounds: new Point(Surface.ActualWidth / 2, Surface.ActualHeight / 2),
+                        position: new Point(Surface.ActualWidth / 2, Surface.ActualHeight / 2),
                         size: new Size(Surface.ActualWidth / 2, Surface.ActualHeight / 2));
                 }
             });
@@ -956,13 +956,13 @@ namespace Obdenix.Designer.Controls
                     // The left column keeps 20 at the top, bottom and left edges: 480×560 at
                     // (20,20) on a 1000×600 surface.
                     control.UpdateBounds(
-                        bounds: new Point(20, 20),
+                        position: new Point(20, 20),
                         size: new Size(Surface.ActualWidth / 2 - 20, Surface.ActualHeight - 40));
                 }
                 else
                 {
                     control.UpdateBounds(
-                        bounds: new Point(0, 0),
+                        position: new Point(0, 0),
                         size: new Size(Surface.ActualWidth / 2, Surface.ActualHeight));
                 }
             });

@@ -245,7 +245,7 @@ namespace Obdenix.Designer.Controls
                 {
                     CreateUndoActionsForRemovedGroup(subGroupNode, subGroup, selectedGroups, selectedSingleControls, actions, selectedControls);
                 }
-                else if (treeNodeItem.IsControl(out var subControl) && selectedSingleControls.Contains(subControl))
+                else if (treeNodeItem.IsControl(out ControlInfo subControl) && selectedSingleControls.Contains(subControl))
                 {
                     CreateUndoActionsForRemovedControl(subControl, actions, selectedControls);
                 }
@@ -291,11 +291,11 @@ namespace Obdenix.Designer.Controls
             // check sub items and create corresponding undo actions
             foreach (var treeNodeItem in groupNode.Items())
             {
-                if (treeNodeItem.IsGroup(out var subGroup))
+                if (treeNodeItem.IsGroup(out ControlGroupInfo subGroup))
                 {
                     CreateUndoActionsForRemovedGroup(treeNodeItem as TreeViewNodeItem, subGroup, selectedGroups, selectedSingleControls, actions, selectedControls);
                 }
-                else if (treeNodeItem.IsControl(out var control))
+                else if (treeNodeItem.IsControl(out ControlInfo control))
                 {
                     if (isCompleteGroup || selectedSingleControls.Contains(control))
                     {
@@ -502,7 +502,7 @@ namespace Obdenix.Designer.Controls
                 {
                     // Groups belonging to a component instance stay even when empty, and the check
                     // on the parent below is skipped for them as well.
-                    if (node.IsGroup(out var group) && group.ComponentInstanceId is not null)
+                    if (node.IsGroup(out ControlGroupInfo group) && group.ComponentInstanceId is not null)
                         return;
                     // The group is removed before its parent is checked, because the parent counts
                     // as empty only once this child node is gone.

@@ -14,7 +14,7 @@ namespace Obdenix.Designer.Controls
     {
         #region Private fields
 
-        private Designer.Designer _designer;
+        private Designer _designer;
         private DesignerSurface _surface;
         private DesignerControl _control;
 
@@ -26,7 +26,7 @@ namespace Obdenix.Designer.Controls
         /// Gets the designer.
         /// </summary>
         /// <returns></returns>
-        protected abstract Designer.Designer GetDesignerCore();
+        protected abstract Designer GetDesignerCore();
 
         /// <summary>
         /// Called when [drag started core].
@@ -63,7 +63,7 @@ namespace Obdenix.Designer.Controls
         /// <summary>
         /// Gets the containing designer instance. 
         /// </summary>
-        protected Designer.Designer ContainingDesigner
+        protected Designer ContainingDesigner
         {
             get
             {
@@ -150,7 +150,7 @@ namespace Obdenix.Designer.Controls
         /// Gets the designer.
         /// </summary>
         /// <returns></returns>
-        protected Designer.Designer GetDesigner()
+        protected Designer GetDesigner()
         {
             return GetDesignerCore().GetOrThrowIfNullWithMessageOnly("No designer instance available.");
         }

@@ -181,7 +181,7 @@ namespace Obdenix.Designer.Controls
         }
     }
 
-    class EditQueryParameterBindingItem : Obdenix.Designer.Core.NotifyableObject
+    class EditQueryParameterBindingItem : NotifyableObject
     {
         private string _name = null;
         private object _value = null;

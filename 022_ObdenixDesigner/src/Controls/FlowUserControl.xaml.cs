@@ -280,7 +280,7 @@ public partial class FlowUserControl : UserControl
         }
     }
 
-    public void SetFlow(FlowInfo flow, FlowInfoCollection flows, bool showFlowReferences)
+    public void SetFlow(FlowInfo flow, FlowInfoCollection flows, bool showFlowReferences = false)
     {
         // Both arguments must be non-null. CommitFlowRename reads Flow and Flows.
         Flow = flow.GetOrThrowIfNull(nameof(flow));

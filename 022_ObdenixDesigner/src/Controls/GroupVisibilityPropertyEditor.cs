@@ -2,6 +2,7 @@ using System;
 using System.Reflection;
 using System.Windows;
 using Obdenix.Designer.DataModels;
+using PropertyInfo = System.Reflection.PropertyInfo;
 
 namespace Obdenix.Designer.Controls;
 

@@ -25,7 +25,7 @@ namespace Obdenix.Designer.Controls
 {
     internal class LuaScriptBox : TemplateControl, INotifyPropertyChanged
     {
-        public SyntaxEditor Editor { get; set; }
+        public ActiproSoftware.Windows.Controls.SyntaxEditor.SyntaxEditor Editor { get; set; }
         internal SnippetsCollection Snippets { get; set; }
         internal IScriptEditorControl EditorControl { get; set; }
         internal BlocksEditor BlocksEditor { get; set; }

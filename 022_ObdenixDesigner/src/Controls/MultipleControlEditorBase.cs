@@ -6,6 +6,7 @@ using System.Windows;
 using Obdenix.Designer.Core;
 using Obdenix.Designer.DataModels;
 using Obdenix.Designer.Helpers;
+using PropertyInfo = System.Reflection.PropertyInfo;
 
 namespace Obdenix.Designer.Controls;
 

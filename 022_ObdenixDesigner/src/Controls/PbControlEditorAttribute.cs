@@ -23,13 +23,13 @@ namespace Obdenix.Designer.Controls
 
         public PbControlEditorAttribute(Type editor)
         {
-            Editor = editor.GetOrThrowIfNull();
+            Editor = editor.GetOrThrowIfNull(nameof(editor));
         }
 
         public PbControlEditorAttribute(Type editor, Type multipleControlEditor)
         {
-            Editor = editor.GetOrThrowIfNull();
-            MultipleControlEditor = multipleControlEditor.GetOrThrowIfNull();
+            Editor = editor.GetOrThrowIfNull(nameof(editor));
+            MultipleControlEditor = multipleControlEditor.GetOrThrowIfNull(nameof(multipleControlEditor));
         }
     }
 }

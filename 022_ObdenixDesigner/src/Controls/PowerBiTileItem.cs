@@ -11,7 +11,6 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 
-using ErrorDialog = Obdenix.Common.ErrorDialog;
 
 namespace Obdenix.Designer.Controls
 {

@@ -10,6 +10,7 @@ using System.Linq;
 using System.Reflection;
 using System.Windows;
 using System.Windows.Controls;
+using PropertyInfo = System.Reflection.PropertyInfo;
 
 namespace Obdenix.Designer.Controls
 {

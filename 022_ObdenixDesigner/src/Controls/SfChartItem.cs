@@ -1,5 +1,6 @@
 using Obdenix.Designer.Controls;
 using Obdenix.Designer.Controls.Runtime;
+using Obdenix.Runtime.Controls;
 using Obdenix.Designer.Core;
 using Obdenix.Designer.DataModels;
 using Obdenix.Designer.Helpers;
@@ -21,7 +22,7 @@ using System.Xml;
 namespace Obdenix.Designer.Controls
 {
     [DisplayName("Advanced Chart")]
-    class SfChartItem : FontBasedDesignerControl<CustomControls.ObdenixChart, SfChartInfo>
+    class SfChartItem : FontBasedDesignerControl<ObdenixChart, SfChartInfo>
     {
         private readonly IList<string> _bindingElementList;
 

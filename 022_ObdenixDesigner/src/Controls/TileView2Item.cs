@@ -426,7 +426,7 @@ namespace Obdenix.Designer.Controls
             }
         }
 
-        protected override bool IsDropPossible(Designer.Core.DragData dragData)
+        protected override bool IsDropPossible(Core.DragData dragData)
         {
             if (dragData.Type == Core.DragDataTypes.Data ||
                 dragData.Type == Core.DragDataTypes.Query ||
@@ -444,7 +444,7 @@ namespace Obdenix.Designer.Controls
             return base.IsDropPossible(dragData);
         }
 
-        protected override bool DoDrop(Designer.Core.DragData dragData)
+        protected override bool DoDrop(Core.DragData dragData)
         {
             if (dragData.Type == Core.DragDataTypes.Data ||
                 dragData.Type == Core.DragDataTypes.Query ||

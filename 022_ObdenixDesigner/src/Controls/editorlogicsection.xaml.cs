@@ -4,7 +4,6 @@ using System.Net.Http;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using static System.Native.GDI32;
 using System.Windows.Controls.Primitives;
 using Obdenix.Designer.DataModels;
 using Obdenix.Designer.Helpers;

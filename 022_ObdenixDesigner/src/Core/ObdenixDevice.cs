@@ -236,7 +236,7 @@ namespace Obdenix.Designer.Core
             }
         }
 
-        public ObdenixDescription[] Obdenixs
+        internal ObdenixDescription[] Obdenixs
         {
             get => _obdeNixs ?? Array.Empty<ObdenixDescription>();
             set

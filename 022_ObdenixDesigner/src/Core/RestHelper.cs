@@ -266,7 +266,7 @@ namespace Obdenix.Designer.Core
 
         #region READ
 
-        public static async Task<string> ReadFileAsync(string uri, string username, string password, CancellationToken cancellationToken, bool addProxyAuth = false)
+        public static async Task<string> ReadFileAsync(string uri, string username = null, string password = null, CancellationToken cancellationToken = default, bool addProxyAuth = false)
         {
             var request = new HttpRequestMessage(HttpMethod.Get, uri);
 

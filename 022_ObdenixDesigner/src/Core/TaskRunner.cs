@@ -19,7 +19,7 @@ namespace Obdenix.Designer.Core
         // Prevents that the GUI is blocked by long-running operations on the current thread.
         public static Task<TaskRunnerResult> RunOnCurrentThreadAsync(Window owner, string label, Func<Task> operation)
         {
-            return RunOnCurrentThreadAsync(owner, new(label), operation);
+            return RunOnCurrentThreadAsync(owner, new TaskRunnerSettings(label), operation);
         }
 
         public static Task<TaskRunnerResult> RunOnCurrentThreadAsync(Window owner, TaskRunnerSettings settings, Func<Task> operation)
@@ -33,7 +33,7 @@ namespace Obdenix.Designer.Core
         // Prevents that the GUI is blocked by long-running operations on the current thread.
         public static Task<TaskRunnerResult> RunOnCurrentThreadAsync(Window owner, string label, Func<TaskRunnerProgress, Task> operation)
         {
-            return RunOnCurrentThreadAsync(owner, new(label, null), operation);
+            return RunOnCurrentThreadAsync(owner, new TaskRunnerSettings(label, null), operation);
         }
 
         public static Task<TaskRunnerResult> RunOnCurrentThreadAsync(Window owner, TaskRunnerSettings settings, Func<TaskRunnerProgress, Task> operation)
@@ -46,7 +46,7 @@ namespace Obdenix.Designer.Core
         // Prevents that the GUI is blocked by long-running operations on the current thread.
         public static Task<TaskRunnerResult> RunOnCurrentThreadAsync(Window owner, string label, Func<CancellationToken, Task> operation)
         {
-            return RunOnCurrentThreadAsync(owner, new(label, null), operation);
+            return RunOnCurrentThreadAsync(owner, new TaskRunnerSettings(label, null), operation);
         }
 
         public static Task<TaskRunnerResult> RunOnCurrentThreadAsync(Window owner, TaskRunnerSettings settings, Func<CancellationToken, Task> operation)
@@ -61,7 +61,7 @@ namespace Obdenix.Designer.Core
         // Prevents that the GUI is blocked by long-running operations on the current thread.
         public static Task<TaskRunnerResult> RunOnCurrentThreadAsync(Window owner, string label, Func<TaskRunnerProgress, CancellationToken, Task> operation)
         {
-            return RunOnCurrentThreadAsync(owner, new(label, null), operation);
+            return RunOnCurrentThreadAsync(owner, new TaskRunnerSettings(label, null), operation);
         }
 
         public static Task<TaskRunnerResult> RunOnCurrentThreadAsync(Window owner, TaskRunnerSettings settings, Func<TaskRunnerProgress, CancellationToken, Task> operation)
@@ -79,7 +79,7 @@ namespace Obdenix.Designer.Core
         // Prevents that the GUI is blocked by long-running operations on the current thread.
         public static Task<TaskRunnerResult> RunAsync(Window owner, string label, Action operation)
         {
-            return RunAsync(owner, new(label), operation);
+            return RunAsync(owner, new TaskRunnerSettings(label), operation);
         }
 
         public static Task<TaskRunnerResult> RunAsync(Window owner, TaskRunnerSettings settings, Action operation)
@@ -94,7 +94,7 @@ namespace Obdenix.Designer.Core
         // Prevents that the GUI is blocked by long-running operations on the current thread.
         public static Task<TaskRunnerResult> RunAsync(Window owner, string label, Action<TaskRunnerProgress> operation)
         {
-            return RunAsync(owner, new(label, null), operation);
+            return RunAsync(owner, new TaskRunnerSettings(label, null), operation);
         }
 
         public static Task<TaskRunnerResult> RunAsync(Window owner, TaskRunnerSettings settings, Action<TaskRunnerProgress> operation)
@@ -108,7 +108,7 @@ namespace Obdenix.Designer.Core
         // Prevents that the GUI is blocked by long-running operations on the current thread.
         public static Task<TaskRunnerResult> RunAsync(Window owner, string label, Action<CancellationToken> operation)
         {
-            return RunAsync(owner, new(label, null), operation);
+            return RunAsync(owner, new TaskRunnerSettings(label, null), operation);
         }
 
         public static Task<TaskRunnerResult> RunAsync(Window owner, TaskRunnerSettings settings, Action<CancellationToken> operation)
@@ -124,7 +124,7 @@ namespace Obdenix.Designer.Core
         // Prevents that the GUI is blocked by long-running operations on the current thread.
         public static Task<TaskRunnerResult> RunAsync(Window owner, string label, Action<TaskRunnerProgress, CancellationToken> operation)
         {
-            return RunAsync(owner, new(label, null), operation);
+            return RunAsync(owner, new TaskRunnerSettings(label, null), operation);
         }
 
         public static Task<TaskRunnerResult> RunAsync(Window owner, TaskRunnerSettings settings, Action<TaskRunnerProgress, CancellationToken> operation)
@@ -139,7 +139,7 @@ namespace Obdenix.Designer.Core
         // Prevents that the GUI is blocked by long-running operations on the current thread.
         public static Task<TaskRunnerResult> RunAsync(Window owner, string label, Func<Task> operation)
         {
-            return RunAsync(owner, new(label, null), operation);
+            return RunAsync(owner, new TaskRunnerSettings(label, null), operation);
         }
 
         public static Task<TaskRunnerResult> RunAsync(Window owner, TaskRunnerSettings settings, Func<Task> operation)
@@ -152,7 +152,7 @@ namespace Obdenix.Designer.Core
         // Prevents that the GUI is blocked by long-running operations on the current thread.
         public static Task<TaskRunnerResult> RunAsync(Window owner, string label, Func<TaskRunnerProgress, Task> operation)
         {
-            return RunAsync(owner, new(label, null), operation);
+            return RunAsync(owner, new TaskRunnerSettings(label, null), operation);
         }
 
         public static Task<TaskRunnerResult> RunAsync(Window owner, TaskRunnerSettings settings, Func<TaskRunnerProgress, Task> operation)
@@ -167,7 +167,7 @@ namespace Obdenix.Designer.Core
         // Can be cancelled using a CancellationToken.
         public static Task<TaskRunnerResult> RunAsync(Window owner, string label, Func<CancellationToken, Task> operation, int millisecondsTimeout = 0)
         {
-            return RunAsync(owner, new(label, null), operation, millisecondsTimeout);
+            return RunAsync(owner, new TaskRunnerSettings(label, null), operation, millisecondsTimeout);
         }
 
         public static Task<TaskRunnerResult> RunAsync(Window owner, TaskRunnerSettings settings, Func<CancellationToken, Task> operation, int millisecondsTimeout = 0)
@@ -188,7 +188,7 @@ namespace Obdenix.Designer.Core
         // Can be cancelled using a CancellationToken.
         public static Task<TaskRunnerResult> RunAsync(Window owner, string label, Func<TaskRunnerProgress, CancellationToken, Task> operation)
         {
-            return RunAsync(owner, new(label, null), operation);
+            return RunAsync(owner, new TaskRunnerSettings(label, null), operation);
         }
 
         public static Task<TaskRunnerResult> RunAsync(Window owner, TaskRunnerSettings settings, Func<TaskRunnerProgress, CancellationToken, Task> operation)

@@ -149,7 +149,7 @@ internal class ButtonInfo : ControlInfo, IFontBasedControl
         Order = 2)]
     [Category("App")]
     [Editor(typeof(ResourcePropertyEditor), typeof(ResourcePropertyEditor))]
-    [ConditionalFormattingProperty(typeof(ConditionResourcePropertyEditor), nameof(ConditionResourcePropertyEditor.SelectedIdPropertyName.ResourceID))]
+    [ConditionalFormattingProperty(typeof(ConditionResourcePropertyEditor), "ResourceID")]
     public ResourceInfo IconResource
     {
         get => _iconResource;

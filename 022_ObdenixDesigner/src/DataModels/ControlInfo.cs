@@ -1150,7 +1150,7 @@ namespace Obdenix.Designer.DataModels
         /// </summary>
         /// <param name="oldName">The old name of the data element.</param>
         /// <param name="newName">The changed (new) name of the data element.</param>
-        public virtual void UpdateDataElementReferences(string oldName, string newName) => BindingHelper.UpdateElementName(null, oldName, newName, this, true);
+        public virtual void UpdateDataElementReferences(string oldName, string newName) => BindingHelper.UpdateElementName((string[])null, oldName, newName, this, true);
 
         /// <summary>
         /// Checks whether the control is a resource control or not. 

@@ -71,4 +71,46 @@ namespace Obdenix.Designer.DataModels
         Text,
         Document
     }
+
+    /// <summary>
+    /// A control's font style.
+    /// </summary>
+    public enum ControlInfoFontStyles
+    {
+        Normal,
+        Italic
+    }
+
+    /// <summary>
+    /// A control's font weight.
+    /// </summary>
+    public enum ControlInfoFontWeights
+    {
+        Normal,
+        Light,
+        Medium,
+        Bold,
+        Black
+    }
+    /// <summary>
+    /// How a screen's background image is stretched, in the order of WPF's <see cref="System.Windows.Media.Stretch"/>.
+    /// </summary>
+    public enum BackgroundImageStretches
+    {
+        None,
+        Fill,
+        Uniform,
+        UniformToFill
+    }
+
+    /// <summary>
+    /// Which rows a take-rows step keeps: the first or last n, a range, or a single row.
+    /// </summary>
+    public enum DataflowRangeDirection
+    {
+        Top,
+        Last,
+        Range,
+        Get
+    }
 }

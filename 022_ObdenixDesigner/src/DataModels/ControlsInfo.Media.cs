@@ -16,7 +16,7 @@ using Obdenix.Designer.Views;
 using Obdenix.Localization;
 using Obdenix.Localization;
 using Xceed.Wpf.Toolkit.PropertyGrid.Attributes;
-using ObjectExtensions = Obdenix.Designer.Core.Extensions.ObjectExtensions;
+using ObjectExtensions = Obdenix.Designer.Core.ObjectExtensions;
 
 namespace Obdenix.Designer.DataModels
 {
@@ -80,7 +80,7 @@ namespace Obdenix.Designer.DataModels
 
 		protected override object CloneProperties(object clone)
 		{
-			return base.CloneProperties(ObjectExtensions.As(clone, delegate(PhotoFrameInfo c)
+			return base.CloneProperties(global::Obdenix.Designer.Core.ObjectExtensions.As(clone, delegate(PhotoFrameInfo c)
 			{
 				c.Source = Source;
 				c.Interval = Interval;
@@ -344,7 +344,7 @@ namespace Obdenix.Designer.DataModels
 
 		protected override object CloneProperties(object clone)
 		{
-			return base.CloneProperties(ObjectExtensions.As(clone, delegate(PowerBiTileInfo c)
+			return base.CloneProperties(global::Obdenix.Designer.Core.ObjectExtensions.As(clone, delegate(PowerBiTileInfo c)
 			{
 				c.RefreshInterval = RefreshInterval;
 				c.ReportId = ReportId;

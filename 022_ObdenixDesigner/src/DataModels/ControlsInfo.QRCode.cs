@@ -16,7 +16,7 @@ using System;
 using Obdenix.Designer.ConnectionManager;
 using Obdenix.Designer.Scripting;
 using Xceed.Wpf.Toolkit.PropertyGrid.Attributes;
-using ObjectExtensions = Obdenix.Designer.Core.Extensions.ObjectExtensions;
+using ObjectExtensions = Obdenix.Designer.Core.ObjectExtensions;
 
 namespace Obdenix.Designer.DataModels
 {
@@ -35,7 +35,7 @@ namespace Obdenix.Designer.DataModels
 
 		private string _color;
 
-		private Core.PBBarcodeFormat _type;
+		private Obdenix.Designer.Core.PBBarcodeFormat _type;
 
 		[Display(Name = "_General_Value", GroupName = "_General_General", Order = 3, ResourceType = typeof(Resources))]
 		[Category("Gen")]
@@ -74,10 +74,10 @@ namespace Obdenix.Designer.DataModels
 
 		[Display(Name = "_General_Type", GroupName = "_General_Appearance", Order = 18, ResourceType = typeof(Resources))]
 		[Category("Gen")]
-		[ItemsSource(typeof(ControlInfoEnumItemsSource<Core.PBBarcodeFormat>))]
+		[ItemsSource(typeof(ControlInfoEnumItemsSource<Obdenix.Designer.Core.PBBarcodeFormat>))]
 		[ConditionalFormattingProperty(typeof(ConditionColorEditor), null)]
         [CopyableStyle]
-		public Core.PBBarcodeFormat Type
+		public Obdenix.Designer.Core.PBBarcodeFormat Type
 		{
 			get
 			{
@@ -102,7 +102,7 @@ namespace Obdenix.Designer.DataModels
             // The default color comes from the package theme at construction time, so a later
             // theme change does not alter existing controls.
             Color = PackageThemeService.QrCode.Color;
-            Type = Core.PBBarcodeFormat.QR_Code;
+            Type = Obdenix.Designer.Core.PBBarcodeFormat.QR_Code;
 		}
 
 		protected override object CloneOverride()
@@ -112,7 +112,7 @@ namespace Obdenix.Designer.DataModels
 
 		protected override object CloneProperties(object clone)
 		{
-			return base.CloneProperties(ObjectExtensions.As(clone, delegate(QRCodeInfo c)
+			return base.CloneProperties(global::Obdenix.Designer.Core.ObjectExtensions.As(clone, delegate(QRCodeInfo c)
 			{
 				// Only these three fields are specific to this control; the rest are copied by the
 				// base.

@@ -17,7 +17,7 @@ using Obdenix.Designer.ConnectionManager;
 using Obdenix.Designer.Scripting;
 using Xceed.Wpf.Toolkit.PropertyGrid.Attributes;
 using Obdenix.Controls;
-using ObjectExtensions = Obdenix.Designer.Core.Extensions.ObjectExtensions;
+using ObjectExtensions = Obdenix.Designer.Core.ObjectExtensions;
 
 namespace Obdenix.Designer.DataModels
 {
@@ -243,7 +243,7 @@ namespace Obdenix.Designer.DataModels
 
 		protected override object CloneProperties(object clone)
 		{
-			return base.CloneProperties(ObjectExtensions.As(clone, delegate(RadioButtonInfo c)
+			return base.CloneProperties(global::Obdenix.Designer.Core.ObjectExtensions.As(clone, delegate(RadioButtonInfo c)
 			{
 				c.IsChecked = IsChecked;
 				c.Text = Text;

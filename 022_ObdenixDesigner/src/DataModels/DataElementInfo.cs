@@ -88,6 +88,11 @@ namespace Obdenix.Designer.DataModels
         public virtual IList<string> GetDataElementReferences() => new List<string>();
 
         /// <summary>
+        /// Tells whether this element refers to the given data element.
+        /// </summary>
+        public virtual bool IsDataElementUsed(DataElementInfo element) => GetDataElementReferences().Contains(element.Name);
+
+        /// <summary>
         /// Renames the references to a data element that this element holds.
         /// </summary>
         public virtual void UpdateDataElementReferences(string oldName, string newName)

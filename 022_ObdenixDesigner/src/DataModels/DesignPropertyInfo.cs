@@ -16,7 +16,7 @@ namespace Obdenix.Designer.DataModels
             DesignPropertyChanged?.Invoke(this, new DesignPropertyChangedEventArgs(propertyName, oldValue, newValue));
         }
 
-        public override bool SetProperty<T>(T value, ref T field, string propertyName)
+        public override bool SetProperty<T>(T value, ref T field, [System.Runtime.CompilerServices.CallerMemberName] string propertyName = null)
         {
             // The old value is captured before the base call overwrites the field, so listeners
             // get both old and new values.

@@ -93,7 +93,7 @@ namespace Obdenix.Designer.DataModels
         }
 
 
-        public virtual bool SetProperty<T>(T value, ref T field, string propertyName)
+        public virtual bool SetProperty<T>(T value, ref T field, [System.Runtime.CompilerServices.CallerMemberName] string propertyName = null)
         {
             // Setting an equal value is a no-op: no event is raised and the object is not marked
             // as changed.
@@ -125,6 +125,16 @@ namespace Obdenix.Designer.DataModels
             
             // ReSharper disable once ExplicitCallerInfoArgument
             return SetProperty(value, ref field, propertyName);
+        }
+
+        /// <summary>
+        /// Sets a child object under the calling property's name; see the overload below.
+        /// </summary>
+        public bool SetProperty<T>(T value, ref T field, bool raiseHasChanged,
+            [System.Runtime.CompilerServices.CallerMemberName] string propertyName = null)
+            where T : INotifyPropertyChanged
+        {
+            return SetProperty(value, ref field, propertyName, raiseHasChanged);
         }
 
         public virtual bool SetProperty<T>(
@@ -442,6 +452,17 @@ namespace Obdenix.Designer.DataModels
         protected virtual object CloneOverride()
         {
             throw new NotSupportedException();
+        }
+
+        /// <summary>
+        /// Validates each item of the collection.
+        /// </summary>
+        public virtual void Validate(ValidationResultCollection messages)
+        {
+            foreach (var item in this)
+            {
+                item.Validate(messages);
+            }
         }
 
         public bool ValidateIndex(int index)

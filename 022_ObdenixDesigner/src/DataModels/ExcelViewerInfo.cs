@@ -40,7 +40,7 @@ namespace Obdenix.Designer.DataModels
             GroupName = nameof(Resources._General_General),
             Order = 3,
             ResourceType = typeof(Resources))]
-        [Category(nameof(Resources.Gen))]
+        [Category("Gen")]
         [JsonConverter(typeof(SharedResourceInfoJsonConverter))]
         public ResourceInfo Resource
         {
@@ -53,7 +53,7 @@ namespace Obdenix.Designer.DataModels
             GroupName = nameof(Resources._General_General),
             Order = 4,
             ResourceType = typeof(Resources))]
-        [Category(nameof(Resources.Gen))]
+        [Category("Gen")]
         [Editor(typeof(ExcelViewerFileIdPropertyEditor), typeof(ExcelViewerFileIdPropertyEditor))]
         public string? Chart
         {
@@ -67,7 +67,7 @@ namespace Obdenix.Designer.DataModels
             Description = nameof(Resources._General_NumberOfSecondsBetweenTwoRefreshes_0_NoRefresh_),
             Order = 5,
             ResourceType = typeof(Resources))]
-        [Category(nameof(Resources.Gen))]
+        [Category("Gen")]
         [Editor(typeof(UIntegerUpDownEditor), typeof(UIntegerUpDownEditor))]
         public int RefreshTime
         {
@@ -81,7 +81,7 @@ namespace Obdenix.Designer.DataModels
             Description = nameof(Resources.ExcelViewerInfo_ExcelWorksheet),
             Order = 6,
             ResourceType = typeof(Resources))]
-        [Category(nameof(Resources.Gen))]
+        [Category("Gen")]
         public string? WorkSheet
         {
             get => _workSheet;
@@ -93,7 +93,7 @@ namespace Obdenix.Designer.DataModels
             GroupName = nameof(Resources._General_Appearance),
             Order = 0,
             ResourceType = typeof(Resources))]
-        [Category(nameof(Resources.App))]
+        [Category("App")]
         [CopyableStyle]
         public bool OverrideDefaults
         {
@@ -106,7 +106,7 @@ namespace Obdenix.Designer.DataModels
             GroupName = nameof(Resources._General_Appearance),
             Order = 1,
             ResourceType = typeof(Resources))]
-        [Category(nameof(Resources.App))]
+        [Category("App")]
         [Editor(typeof(FontPropertyEditor), typeof(FontPropertyEditor))]
         [ConditionalFormattingProperty(typeof(ConditionFontEditor), null)]
         [CopyableStyle]
@@ -121,7 +121,7 @@ namespace Obdenix.Designer.DataModels
             GroupName = nameof(Resources._General_Appearance),
             Order = 2,
             ResourceType = typeof(Resources))]
-        [Category(nameof(Resources.App))]
+        [Category("App")]
         [Editor(typeof(FontPropertyEditor), typeof(FontPropertyEditor))]
         [ConditionalFormattingProperty(typeof(ConditionFontEditor), null)]
         [CopyableStyle]
@@ -136,7 +136,7 @@ namespace Obdenix.Designer.DataModels
             GroupName = nameof(Resources._General_Appearance),
             Order = 3,
             ResourceType = typeof(Resources))]
-        [Category(nameof(Resources.App))]
+        [Category("App")]
         [DisplayName("Primary Axis Font")]
         [Editor(typeof(FontPropertyEditor), typeof(FontPropertyEditor))]
         [ConditionalFormattingProperty(typeof(ConditionFontEditor), null)]
@@ -152,7 +152,7 @@ namespace Obdenix.Designer.DataModels
             GroupName = nameof(Resources._General_Appearance),
             Order = 4,
             ResourceType = typeof(Resources))]
-        [Category(nameof(Resources.App))]
+        [Category("App")]
         [Editor(typeof(FontPropertyEditor), typeof(FontPropertyEditor))]
         [ConditionalFormattingProperty(typeof(ConditionFontEditor), null)]
         [CopyableStyle]
@@ -167,7 +167,7 @@ namespace Obdenix.Designer.DataModels
             GroupName = nameof(Resources._General_Appearance),
             Order = 5,
             ResourceType = typeof(Resources))]
-        [Category(nameof(Resources.App))]
+        [Category("App")]
         [Editor(typeof(FontPropertyEditor), typeof(FontPropertyEditor))]
         [ConditionalFormattingProperty(typeof(ConditionFontEditor), null)]
         [CopyableStyle]
@@ -182,7 +182,7 @@ namespace Obdenix.Designer.DataModels
             GroupName = nameof(Resources._General_Appearance),
             Order = 6,
             ResourceType = typeof(Resources))]
-        [Category(nameof(Resources.App))]
+        [Category("App")]
         [Editor(typeof(FontPropertyEditor), typeof(FontPropertyEditor))]
         [ConditionalFormattingProperty(typeof(ConditionFontEditor), null)]
         [CopyableStyle]

@@ -70,9 +70,9 @@ namespace Obdenix.Designer.DataModels
         public FlowTriggerInfoCollection Triggers
         {
             get => _triggers;
-            // keepEvents keeps change notifications hooked up when the collection instance is
+            // raiseEventForHasChanges keeps change notifications hooked up when the collection instance is
             // replaced, for example by cloning.
-            set => SetProperty(value, ref _triggers, nameof(Triggers), keepEvents: true);
+            set => SetProperty(value, ref _triggers, nameof(Triggers), raiseEventForHasChanges: true);
         }
 
         /// <summary>
@@ -81,7 +81,7 @@ namespace Obdenix.Designer.DataModels
         public FlowStepInfoCollection Steps
         {
             get => _steps;
-            set => SetProperty(value, ref _steps, nameof(Steps), keepEvents: true);
+            set => SetProperty(value, ref _steps, nameof(Steps), raiseEventForHasChanges: true);
         }
 
         /// <summary>

@@ -40,12 +40,12 @@ namespace Obdenix.Designer.DataModels
         }
 
         [Display(Name = nameof(Resources.GoogleDocsInfo_Data_Document), GroupName = nameof(Resources._General_General), Description = nameof(Resources.GoogleDocsInfo_DetailsOfTheGoogleFile), Order = 3, ResourceType = typeof(Resources))]
-        [Category(nameof(Resources.Gen))]
+        [Category("Gen")]
         [Editor(typeof(GoogleDocsFileIdPropertyEditor), typeof(GoogleDocsFileIdPropertyEditor))]
         public string DocumentName { get => _documentName; set => SetProperty(value ?? string.Empty, ref _documentName); }
 
         [Display(Name = nameof(Resources._General_ReloadInterval), GroupName = nameof(Resources._General_General), Description = nameof(Resources._General_NumberOfSecondsBetweenTwoRefreshes_0_NoRefresh_), Order = 4, ResourceType = typeof(Resources))]
-        [Category(nameof(Resources.Gen))]
+        [Category("Gen")]
         [Editor(typeof(UIntegerUpDownEditor), typeof(UIntegerUpDownEditor))]
         public int RefreshTime { get => _refreshtime; set => SetProperty(value, ref _refreshtime); }
 
@@ -54,7 +54,7 @@ namespace Obdenix.Designer.DataModels
         /// starts unauthorized.
         /// </summary>
         [Display(Name = nameof(Resources._General_IsAuthorized), GroupName = nameof(Resources._General_General), Order = 5, ResourceType = typeof(Resources))]
-        [Category(nameof(Resources.Gen))]
+        [Category("Gen")]
         public bool IsAuthorized { get => _isAuthorized; set => SetProperty(value, ref _isAuthorized); }
 
         /// <summary>

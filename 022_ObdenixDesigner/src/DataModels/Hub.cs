@@ -326,7 +326,7 @@ namespace Obdenix.Designer.DataModels
         private string _connectionId;
 
         [JsonIgnore]
-        public ConnectionManager.ConnectionInfo Connection
+        public global::Obdenix.Designer.ConnectionManager.ConnectionInfo Connection
         {
             get
             {

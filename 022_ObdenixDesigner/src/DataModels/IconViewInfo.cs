@@ -31,7 +31,7 @@ namespace Obdenix.Designer.DataModels
         private string _secondaryColor;
 
         [Display(Name = nameof(Resources._General_Icon), GroupName = nameof(Resources._General_General), Description = nameof(Resources.IconViewInfo_DefaultOrMainIcon), Order = 3, ResourceType = typeof(Resources))]
-        [Category(nameof(Resources.Gen))]
+        [Category("Gen")]
         [Editor(typeof(IconPropertyEditor), typeof(IconPropertyEditor))]
         [ConditionalFormattingProperty(typeof(ConditionIconEditor), null)]
         [ProjectColor(typeof(ProjectColorsConverters.IconViewColorConvertor), null)]
@@ -147,7 +147,7 @@ namespace Obdenix.Designer.DataModels
         /// No element name of its own is passed in; the helper is given only the control and the
         /// name to look for, so any match comes from this control's other bindings.
         /// </summary>
-        public override bool IsDataElementUsed(DataElementInfo element) => BindingHelper.ContainsElementName(null, element?.Name, this, true);
+        public override bool IsDataElementUsed(DataElementInfo element) => BindingHelper.ContainsElementName((string[])null, element?.Name, this, true);
 
         public override void ToXaml(XmlTextWriter writer)
         {

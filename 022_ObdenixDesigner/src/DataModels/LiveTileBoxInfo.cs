@@ -18,7 +18,7 @@ namespace Obdenix.Designer.DataModels
     [DisplayIcon("pb_control_live_tile_box")]
     [AssociatedMock(typeof(LiveTileBoxMock))]
     [AssociatedVisual(typeof(LiveTileBoxItem))]
-    [AssociatedEvent(nameof(LiveTileBoxItem.TileChanged), typeof(TileChangedRoutedEventArgsMock))]
+    [AssociatedEvent("TileChanged", typeof(TileChangedRoutedEventArgsMock))]
     [PbControlEditor(typeof(LiveTileBoxInfoEditor), typeof(MultipleLiveTileBoxInfoEditor))]
     class LiveTileBoxInfo : ControlInfo
     {

@@ -15,11 +15,11 @@ namespace Obdenix.Designer.DataModels
         ///   Ignored during JSON serialization due to circular reference.
         /// </summary>
         [JsonIgnore]
-        public new ConnectionManager.MicrosoftGraphConnectionInfo Connection
+        public new global::Obdenix.Designer.ConnectionManager.MicrosoftGraphConnectionInfo Connection
         {
             // The cast yields null when the base connection is of another type, so callers must
             // handle a null connection.
-            get { return base.Connection as ConnectionManager.MicrosoftGraphConnectionInfo; }
+            get { return base.Connection as global::Obdenix.Designer.ConnectionManager.MicrosoftGraphConnectionInfo; }
             set
             {
                 base.Connection = value;

@@ -12,7 +12,7 @@ namespace Obdenix.Designer.DataModels
         ///   Ignored during JSON serialization due to circular reference.
         /// </summary>
         [JsonIgnore]
-        public new ConnectionManager.MicrosoftGraphConnectionInfo Connection
+        public new global::Obdenix.Designer.ConnectionManager.MicrosoftGraphConnectionInfo Connection
         {
             get { return base.Connection; }
             set

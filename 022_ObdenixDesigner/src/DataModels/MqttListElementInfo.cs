@@ -51,7 +51,7 @@ namespace Obdenix.Designer.DataModels
       }
       set
       {
-        SetProperty(value, ref _subscriptions, propagateChanged: true);
+        SetProperty(value, ref _subscriptions, raiseHasChanged: true);
       }
     }
 

@@ -1,6 +1,6 @@
 namespace Obdenix.Designer.DataModels
 {
-	public class ODataEntitySetInfoCollection : Obdenix.Designer.Core.InfoObjectCollection<Obdenix.Designer.DataModels.ODataEntitySetInfo>
+	public class ODataEntitySetInfoCollection : Obdenix.Designer.DataModels.InfoObjectCollection<Obdenix.Designer.DataModels.ODataEntitySetInfo>
 	{
 		public ODataEntitySetInfo this[string name]
 		{

@@ -233,6 +233,11 @@ namespace Obdenix.Designer.DataModels
         }
 
         public override string VisibleName => "Dummy Resource";
+
+        /// <summary>
+        /// A placeholder holds only the ID of a shared resource, so it has no content of its own.
+        /// </summary>
+        public override Task<Stream> GetStream(CancellationToken cancellationToken, ConnectionInfo connection = null) => Task.FromResult<Stream>(null);
     }
 
     class FileResourceInfo : ResourceInfo

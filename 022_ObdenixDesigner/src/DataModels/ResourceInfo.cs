@@ -27,7 +27,7 @@ namespace Obdenix.Designer.DataModels
         [JsonIgnore]
         public abstract string VisibleName { get; }
 
-        public abstract Task<Stream> GetStream(CancellationToken cancellationToken, ConnectionInfo connection = null);
+        public abstract Task<Stream> GetStream(CancellationToken cancellationToken = default, ConnectionInfo connection = null);
 
         public string ID { get; set; }
 

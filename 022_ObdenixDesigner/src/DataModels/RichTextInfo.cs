@@ -49,7 +49,7 @@ namespace Obdenix.Designer.DataModels
             get => _resource;
             // Associated objects are notified as well, so anything that depends on the resource
             // follows a change of it.
-            set => SetProperty(value, ref _resource, notifyAssociatedObjectsOfChange: true);
+            set => SetProperty(value, ref _resource, raiseHasChanged: true);
         }
 
         [Display(Name = "_General_ReloadInterval", GroupName = "_General_General", Description = "_General_NumberOfSecondsBetweenTwoRefreshes_0_NoRefresh_", Order = 4, ResourceType = typeof(Resources))]

@@ -17,7 +17,7 @@ namespace Obdenix.Designer.DataModels
 		private S7ListElementPrimitiveVariableInfoCollection? _primitives;
 		public S7ListElementPrimitiveVariableInfoCollection? Primitives { get => _primitives; set => SetProperty(value, ref _primitives); }
 		[JsonIgnore]
-		public ConnectionManager.S7ConnectionInfo? Connection { get => base.Connection as ConnectionManager.S7ConnectionInfo; set => base.Connection = value; }
+		public global::Obdenix.Designer.ConnectionManager.S7ConnectionInfo? Connection { get => base.Connection as global::Obdenix.Designer.ConnectionManager.S7ConnectionInfo; set => base.Connection = value; }
 
 		public S7ListElementInfo()
 			: this(null)

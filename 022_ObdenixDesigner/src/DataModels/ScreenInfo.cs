@@ -89,7 +89,7 @@ public class ScreenInfo : RootInfo
         get { return _activationScript; }
         set
         {
-            SetProperty(value, ref _activationScript, raiseChangedEvent: true);
+            SetProperty(value, ref _activationScript, raiseHasChanged: true);
         }
     }
 

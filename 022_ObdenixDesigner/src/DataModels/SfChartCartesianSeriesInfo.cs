@@ -16,7 +16,7 @@ public abstract class SfChartCartesianSeriesInfo : SfChartSeriesInfo
     private bool _isTransposed;
 
     [Display(GroupName = nameof(Resources._General_General), Name = nameof(Resources.SfChartCartesianSeriesInfo_FlipAxis), Order = 3, ResourceType = typeof(Resources))]
-    [Category(nameof(Resources.Gen))]
+    [Category("Gen")]
     [ShowInGrid(false)]
     public bool IsTransposed
     {
@@ -27,7 +27,7 @@ public abstract class SfChartCartesianSeriesInfo : SfChartSeriesInfo
     private SfChartTrendLineInfoCollection _trendLines;
 
     [Display(GroupName = nameof(Resources._General_General), Name = nameof(Resources._General_Trendlines), Order = 4, ResourceType = typeof(Resources))]
-    [Category(nameof(Resources.Gen))]
+    [Category("Gen")]
     [Editor(typeof(SfChartTrendLinesPropertyEditor), typeof(SfChartTrendLinesPropertyEditor))]
     public SfChartTrendLineInfoCollection TrendLines
     {

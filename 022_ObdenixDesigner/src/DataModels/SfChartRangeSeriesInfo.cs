@@ -19,7 +19,7 @@ abstract class SfChartRangeSeriesInfo : SfChartCartesianSeriesInfo
     /// <summary>
     /// Gets or sets the low bounds binding path
     /// </summary>
-    [Display(Name = "_General_LowBindingColumn", GroupName = "_General_General", Order = 2, ResourceType = typeof(Resources.Resources))]
+    [Display(Name = "_General_LowBindingColumn", GroupName = "_General_General", Order = 2, ResourceType = typeof(Resources))]
     [Category("Gen")]
     [Editor(typeof(ChartsYAxisListSourceEditor), typeof(ChartsYAxisListSourceEditor))]
     public string LowBindingPath
@@ -31,7 +31,7 @@ abstract class SfChartRangeSeriesInfo : SfChartCartesianSeriesInfo
     /// <summary>
     /// Gets or sets the High bounds binding path
     /// </summary>
-    [Display(Name = "_General_HighBindingColumn", GroupName = "_General_General", Order = 3, ResourceType = typeof(Resources.Resources))]
+    [Display(Name = "_General_HighBindingColumn", GroupName = "_General_General", Order = 3, ResourceType = typeof(Resources))]
     [Category("Gen")]
     [Editor(typeof(ChartsYAxisListSourceEditor), typeof(ChartsYAxisListSourceEditor))]
     public string HighBindingPath

@@ -15,7 +15,7 @@ using Obdenix.Designer.Helpers;
 using Obdenix.Designer.UI.DesignerTemplates;
 using Obdenix.Designer.Utility.ProjectColorsConverters;
 using Xceed.Wpf.Toolkit.PropertyGrid.Attributes;
-using Resources = Obdenix.Designer.Resources.Resources;
+using Resources = Obdenix.Resources;
 
 namespace Obdenix.Designer.DataModels;
 

@@ -5,7 +5,6 @@ using System.ComponentModel.DataAnnotations;
 using System.Diagnostics;
 using System.Globalization;
 using System.Xml;
-using PackageHelper = Obdenix.Designer.Core.PackageHelper;
 using Obdenix.Designer.Core;
 using Obdenix.Designer.Controls;
 using Obdenix.Designer.Helpers;

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
-using PackageHelper = Obdenix.Designer.Core.PackageHelper;
 using System.ComponentModel.DataAnnotations;
 using System.ComponentModel;
 using Obdenix.Designer.Core;

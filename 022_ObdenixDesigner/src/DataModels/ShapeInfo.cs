@@ -20,7 +20,7 @@ namespace Obdenix.Designer.DataModels
         {
             // With no value expression, only bindings held on the control itself can make a data
             // element count as used.
-            return BindingHelper.ContainsElementName(null, element?.Name, this);
+            return BindingHelper.ContainsElementName((string[])null, element?.Name, this);
         }
     }
 }

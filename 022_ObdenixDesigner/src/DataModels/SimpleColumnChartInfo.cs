@@ -14,7 +14,7 @@ namespace Obdenix.Designer.DataModels
     /// The default column chart.
     /// </summary>
     [DebuggerDisplay("Column Chart")]
-    [LocalizedDisplayName(nameof(Strings.SimpleColumnChartInfo_ColumnChart))]
+    [LocalizedDisplayName("SimpleColumnChartInfo_ColumnChart")]
     [DisplayIcon("pb_control_chart")]
     [AssociatedVisual(typeof(SimpleColumnChartItem))]
     [AssociatedDialog(typeof(ControlPropertiesDialog))]

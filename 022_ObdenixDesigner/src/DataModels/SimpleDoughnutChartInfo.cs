@@ -14,7 +14,7 @@ namespace Obdenix.Designer.DataModels
     /// The default doughnut chart.
     /// </summary>
     [DebuggerDisplay("Doughnut Chart")]
-    [LocalizedDisplayName(nameof(Strings.SimpleDoughnutChartInfo_DoughnutChart))]
+    [LocalizedDisplayName("SimpleDoughnutChartInfo_DoughnutChart")]
     [DisplayIcon("pb_control_chart")]
     [AssociatedVisual(typeof(SimpleDoughnutChartItem))]
     [AssociatedDialog(typeof(ControlPropertiesDialog))]

@@ -14,7 +14,7 @@ namespace Obdenix.Designer.DataModels
     /// The default Line chart.
     /// </summary>
     [DebuggerDisplay("Line Chart")]
-    [LocalizedDisplayName(nameof(Strings.SimpleLineChartInfo_LineChart))]
+    [LocalizedDisplayName("SimpleLineChartInfo_LineChart")]
     [DisplayIcon("pb_control_chart")]
     [AssociatedVisual(typeof(SimpleLineChartItem))]
     [AssociatedDialog(typeof(ControlPropertiesDialog))]

@@ -14,7 +14,7 @@ namespace Obdenix.Designer.DataModels;
 /// The default pie chart.
 /// </summary>
 [DebuggerDisplay("Pie Chart")]
-[LocalizedDisplayName(nameof(Strings._General_PieChart))]
+[LocalizedDisplayName("_General_PieChart")]
 [DisplayIcon("pb_control_chart")]
 [AssociatedVisual(typeof(SimplePieChartItem))]
 [AssociatedDialog(typeof(ControlPropertiesDialog))]

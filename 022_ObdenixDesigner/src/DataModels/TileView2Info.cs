@@ -29,7 +29,7 @@ namespace Obdenix.Designer.DataModels
     [DisplayIcon("pb_control_tile_view")]
     [AssociatedMock(typeof(TileView2Mock))]
     [AssociatedVisual(typeof(TileView2Item))]
-    [AssociatedEvent(nameof(ElementDropped), typeof(ElementDroppedEventArgsMock))]
+    [AssociatedEvent("ElementDropped", typeof(ElementDroppedEventArgsMock))]
     [AssociatedDialog(typeof(ControlPropertiesDialog))]
     [PbControlEditor(typeof(TileViewInfoEditor), typeof(MultipleTileViewInfoEditor))]
     internal class TileView2Info : ControlInfo

@@ -15,7 +15,6 @@ using System.Diagnostics;
 using System.Text.Json.Serialization;
 using System.Xml;
 using Xceed.Wpf.Toolkit.PropertyGrid.Attributes;
-using static Obdenix.Designer.Serialization.Xaml.RenderInfoConverter;
 
 namespace Obdenix.Designer.DataModels
 {

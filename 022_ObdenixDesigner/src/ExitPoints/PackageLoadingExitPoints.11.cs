@@ -15,7 +15,7 @@ namespace Obdenix.Designer.ExitPoints
     /// PackageLoading exit point class
     /// has to be in this namespace or otherwise the pluginloader does not find this class
     /// </summary>
-    public static class PackageLoadingExitPoints
+    public static partial class PackageLoadingExitPoints
     {
         /// <summary>
         /// Extracts the S7 connection from the package JSON and adds it to the connections object

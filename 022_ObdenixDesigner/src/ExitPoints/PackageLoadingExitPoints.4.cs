@@ -14,7 +14,6 @@ using System.Linq;
 using System.Xml.Serialization;
 using System.Windows.Media;
 using Opc.Ua;
-using MemberInfo = Obdenix.Designer.DataModels.MemberInfo;
 
 namespace Obdenix.Designer.ExitPoints
 {

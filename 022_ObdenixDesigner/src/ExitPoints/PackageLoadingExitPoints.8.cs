@@ -12,7 +12,6 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using System.Windows;
 using static Obdenix.Designer.Helpers.ScriptHelper;
-using static Obdenix.Designer.Helpers.RepositoryService;
 using System.Resources;
 
 namespace Obdenix.Designer.ExitPoints

@@ -7,6 +7,7 @@ using System.Text;
 using System.Text.Json;
 using System.Text.Json.Nodes;
 using System.Threading.Tasks;
+using MQTTnet;
 using Obdenix.Designer.DataModels;
 using Obdenix.Designer.RestClient;
 
@@ -129,7 +130,7 @@ namespace Obdenix.Designer.Helpers
                         // installed, so the result only loses dataElementJson.
                         try
                         {
-                            elementJson = JsonHelper.SerializeObject(element, writeIndented: false);
+                            elementJson = JsonHelper.SerializeObject(element, format: false);
                         }
                         catch { }
                     }
@@ -281,10 +282,10 @@ namespace Obdenix.Designer.Helpers
                 return Wrap(carrierError);
             }
 
-            MQTTnet.Client.IMqttClient? client = null;
+            MQTTnet.IMqttClient? client = null;
             try
             {
-                MQTTnet.Client.Options.IMqttClientOptions options;
+                MQTTnet.MqttClientOptions options;
                 // The receive handler runs on client threads while the result is read here, so
                 // every access to "seen" takes this lock.
                 object sync = new object();
@@ -293,14 +294,13 @@ namespace Obdenix.Designer.Helpers
                 {
                     options = connection!.CreateClientOptions();
 
-                    MQTTnet.MqttFactory factory = new MQTTnet.MqttFactory();
+                    MQTTnet.MqttClientFactory factory = new MQTTnet.MqttClientFactory();
                     client = factory.CreateMqttClient();
-                    client.UseApplicationMessageReceivedHandler(args =>
+                    client.ApplicationMessageReceivedAsync += args =>
                     {
                         string? topic = args.ApplicationMessage?.Topic;
-                        if (string.IsNullOrEmpty(topic)) return;
-                        byte[] payload = args.ApplicationMessage?.Payload ?? Array.Empty<byte>();
-                        string text = Encoding.UTF8.GetString(payload);
+                        if (string.IsNullOrEmpty(topic)) return Task.CompletedTask;
+                        string text = args.ApplicationMessage.ConvertPayloadToString() ?? string.Empty;
                         // Payloads are decoded as UTF-8 and cut to 200 chars plus an ellipsis;
                         // only the last payload per topic is kept.
                         if (text.Length > 200) text = text.Substring(0, 200) + "…";
@@ -311,14 +311,14 @@ namespace Obdenix.Designer.Helpers
                             // 0 + 1.
                             seen[topic] = (previous.Count + 1, text);
                         }
-                    });
+                        return Task.CompletedTask;
+                    };
                     await client.ConnectAsync(options, ct).ConfigureAwait(false);
                     // QoS 0 (at most once) is enough for discovery, since lost messages only lower
                     // the counts.
-                    await client.SubscribeAsync(new MQTTnet.MqttTopicFilter[]
-                    {
+                    await client.SubscribeAsync(
                     new MQTTnet.MqttTopicFilterBuilder().WithTopic(topicFilter).WithQualityOfServiceLevel(MQTTnet.Protocol.MqttQualityOfServiceLevel.AtMostOnce).Build()
-                    }).ConfigureAwait(false);
+                    ).ConfigureAwait(false);
 
                     // Cancellation during the wait is rethrown and reported as "cancelled"; the
                     // client is still disposed in the finally.

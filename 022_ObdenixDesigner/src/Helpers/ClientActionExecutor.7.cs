@@ -237,7 +237,7 @@ internal static partial class ClientActionExecutor
             // 1) Columns: query the remote Obdenix Box FIRST. If this fails
             //    nothing has been installed, so there is no half-created
             //    element to clean up.
-            var dt = await DeviceHelper.GetObdenixListDataSourceContentAsync(device, chosen, dataSourceType, cap: 5, ct)
+            var dt = await DeviceHelper.GetObdenixListDataSourceContentAsync(device, chosen, dataSourceType, maxRows: 5, ct)
                                        .ConfigureAwait(false);
             // A reply with no columns is rejected before anything is installed, so a column-less
             // element never enters the catalog.
@@ -439,7 +439,7 @@ internal static partial class ClientActionExecutor
                 // Trim to 5 rows BEFORE serializing, so the agent gets a
                 // consistent envelope shape regardless of result size.
                 TrimPreviewToCap(sqlElem, dt, cap: 5);
-                var payload = BuildPreviewPayload(dt, cap: 5);
+                var payload = BuildPreviewPayload(dt, limit: 5);
                 // The envelope's own "status" field becomes the result status, falling back to
                 // "ok" when it has none.
                 return new ActionExecutionResult(payload.ToJsonString(), payload["status"]?.GetValue<string>() ?? "ok");
@@ -458,7 +458,7 @@ internal static partial class ClientActionExecutor
                 var dt = helper.LastPreviewData?.DataTable;
 
                 TrimPreviewToCap(sapElem, dt, cap: 5);
-                var payload = BuildPreviewPayload(dt, cap: 5);
+                var payload = BuildPreviewPayload(dt, limit: 5);
                 return new ActionExecutionResult(payload.ToJsonString(), payload["status"]?.GetValue<string>() ?? "ok");
             }
 
@@ -477,7 +477,7 @@ await helper.GetPreviewDataAsync(connectionInfo, ct).ConfigureAwait(false);
 var dt = helper.LastPreviewData?.DataTable;
 
 TrimPreviewToCap(odbcElem, dt, cap: 5);
-var payload = BuildPreviewPayload(dt, cap: 5);
+var payload = BuildPreviewPayload(dt, limit: 5);
 return new ActionExecutionResult(payload.ToJsonString(), payload["status"]?.GetValue<string>() ?? "ok");
             }
 

@@ -217,7 +217,7 @@ internal static partial class ClientActionExecutor
     /// Returns null when the property is absent, not an array or unreadable, and drops non-string
     /// and blank entries; an array with none left yields an empty list.
     /// </summary>
-    private static List<string> TryGetStringArray(ClientActionRequest action, string property)
+    private static List<string> TryGetStringArray(AIApiHelper.ClientActionRequest action, string property)
     {
         try
         {

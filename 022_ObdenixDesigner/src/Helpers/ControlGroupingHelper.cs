@@ -11,7 +11,7 @@ namespace Obdenix.Designer.Helpers;
 
 internal static class ControlGroupingHelper
 {
-    public static void AdjustVisibilityAndLockState(Designer designer, ControlInfo control, int groupID)
+    public static void AdjustVisibilityAndLockState(Controls.Designer designer, ControlInfo control, int groupID)
     {
         AdjustVisibilityAndLockState(control, designer.Model.Groups.Get(groupID));
     }
@@ -34,7 +34,7 @@ internal static class ControlGroupingHelper
         }
     }
 
-    public static ControlGroupInfo CopyGroupNodeAtIndex(Designer designer, TreeViewNodeItem screenNode, TreeViewNodeItem node, int parentGroupID, int parentGroupIndex)
+    public static ControlGroupInfo CopyGroupNodeAtIndex(Controls.Designer designer, TreeViewNodeItem screenNode, TreeViewNodeItem node, int parentGroupID, int parentGroupIndex)
     {
         // The overload that drops the control count; the count is only needed by callers that keep
         // their own running index.
@@ -46,7 +46,7 @@ internal static class ControlGroupingHelper
     /// descendant control into the copy; controlCount returns how many controls were moved, child
     /// groups included. A node that is not a group yields null and a count of 0.
     /// </summary>
-    public static ControlGroupInfo CopyGroupNodeAtIndex(Designer designer, TreeViewNodeItem screenNode, TreeViewNodeItem node, int parentGroupID, int parentGroupIndex, out int controlCount)
+    public static ControlGroupInfo CopyGroupNodeAtIndex(Controls.Designer designer, TreeViewNodeItem screenNode, TreeViewNodeItem node, int parentGroupID, int parentGroupIndex, out int controlCount)
     {
         ControlGroupInfo copiedGroup = null;
         controlCount = 0;
@@ -189,7 +189,7 @@ internal static class ControlGroupingHelper
     /// Ungroups a node by moving its direct controls into parentGroupID and copying its child
     /// groups there. Nothing happens if the node is not a group.
     /// </summary>
-    public static void CopyGroupNodeChildrenAtIndex(Designer designer, TreeViewNodeItem screenNode, TreeViewNodeItem node, int parentGroupID, int parentGroupIndex)
+    public static void CopyGroupNodeChildrenAtIndex(Controls.Designer designer, TreeViewNodeItem screenNode, TreeViewNodeItem node, int parentGroupID, int parentGroupIndex)
     {
         if(node.IsGroup(out ControlGroupInfo nodeGroup))
         {
@@ -224,7 +224,7 @@ internal static class ControlGroupingHelper
     /// Moves a group to another sibling slot within its parent. Returns null on null input, a
     /// screen node, a negative or unchanged slot, or a slot that holds nothing.
     /// </summary>
-    public static ControlGroupInfo MoveGroupToSlot(Designer designer, TreeViewNodeItem screenNode, ControlGroupInfo group, int targetSlot)
+    public static ControlGroupInfo MoveGroupToSlot(Controls.Designer designer, TreeViewNodeItem screenNode, ControlGroupInfo group, int targetSlot)
     {
         if(designer == null || screenNode == null || group == null)
         {
@@ -302,7 +302,7 @@ internal static class ControlGroupingHelper
     /// Wraps two distinct controls in a new group placed where targetControl stood, and returns
     /// null for null input or the same control twice.
     /// </summary>
-    public static ControlGroupInfo GroupControlWithControl(Designer designer, TreeViewNodeItem screenNode, ControlInfo control, ControlInfo targetControl)
+    public static ControlGroupInfo GroupControlWithControl(Controls.Designer designer, TreeViewNodeItem screenNode, ControlInfo control, ControlInfo targetControl)
     {
         if(designer == null || screenNode == null || control == null || targetControl == null || control == targetControl)
         {
@@ -359,7 +359,7 @@ internal static class ControlGroupingHelper
     /// or the first control belongs to a component instance. controlsRect is always set, even when
     /// this returns null.
     /// </summary>
-    public static ControlGroupInfo CreateNewGroupFromSelection(Designer designer, int screenIndex, bool handleUndo, out Rect controlsRect)
+    public static ControlGroupInfo CreateNewGroupFromSelection(Controls.Designer designer, int screenIndex, bool handleUndo, out Rect controlsRect)
     {
         var screenNode = designer.GetCurrentScreenNode();
         var screenInfo = designer.Model as ScreenInfo;
@@ -519,7 +519,7 @@ internal static class ControlGroupingHelper
     /// otherwise each selected group's children are moved up into its parent in a single undo
     /// scope.
     /// </summary>
-    public static bool UngroupSelection(Designer designer, int screenIndex)
+    public static bool UngroupSelection(Controls.Designer designer, int screenIndex)
     {
         if(!designer.IsMultipleSelection())
         {

@@ -329,7 +329,7 @@ namespace Obdenix.Designer.Helpers
         /// Any failure while creating or showing the dialog is swallowed, so showing a message
         /// never throws back into the caller.
         /// </summary>
-        public static void Show(string text, MessageBoxDialog.MessageBoxType type, Window owner, bool showOnTop, bool showHorizontalScrollBar = false)
+        public static void Show(string text, MessageBoxDialog.MessageBoxType type, Window owner, bool showOnTop = false, bool showHorizontalScrollBar = false)
         {
             try
             {

@@ -457,7 +457,7 @@ namespace Obdenix.Designer.Helpers
         /// </summary>
         /// <param name="chatSlim">When true, produce a slim archive containing only Obdenix.json, Connections.pbcx
         /// and Resources\ScriptFunctionCollection.json. When false, the full folder is archived.</param>
-        public static string CreateZipArchiveFromTempFolder(PackageInfo package, string tempPackageFolderPath, bool uploading, bool autoSaving = false, bool chatSlim = false)
+        public static string CreateZipArchiveFromTempFolder(PackageInfo package, string tempPackageFolderPath, bool uploading = false, bool autoSaving = false, bool chatSlim = false)
         {
             // The scope is disposed when the block exits, including when an exception is thrown.
             using (ObjectContext.BeginScope(false))

@@ -1,5 +1,6 @@
 using Obdenix.Designer.Controls;
 using Obdenix.Designer.Controls.Runtime;
+using Obdenix.Runtime.Controls;
 using Obdenix.Designer.Core;
 using Obdenix.Designer.DataModels;
 using System;

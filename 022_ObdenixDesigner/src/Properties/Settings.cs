@@ -163,6 +163,17 @@ namespace Obdenix.Designer.Properties
             set => this[nameof(ObdenixDevices)] = value;
         }
 
+        /// <summary>
+        /// The recent-file list as the XML of <see cref="Core.RecentFileList"/>.
+        /// </summary>
+        [UserScopedSetting]
+        [DefaultSettingValue("")]
+        public string RecentFileList
+        {
+            get => (string)this[nameof(RecentFileList)];
+            set => this[nameof(RecentFileList)] = value;
+        }
+
         [UserScopedSetting]
         [DefaultSettingValue("")]
         public string ObdenixEdgeDevices

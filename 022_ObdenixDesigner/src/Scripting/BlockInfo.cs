@@ -1,6 +1,7 @@
 using Obdenix.BuildingBlocks;
 using Obdenix.Designer.DataModels;
 using System.Windows;
+using Constants = Obdenix.BuildingBlocks.Constants;
 
 #nullable enable
 

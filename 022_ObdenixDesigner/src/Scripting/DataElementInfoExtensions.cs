@@ -1,4 +1,5 @@
 using MoonSharp.Interpreter;
+using MoonSharp.Interpreter.Interop.BasicDescriptors;
 using Obdenix.Designer.DataModels;
 using Obdenix.Designer.Scripting.Descriptors;
 using Obdenix.Designer.Scripting.Descriptors.Mitsubishi;

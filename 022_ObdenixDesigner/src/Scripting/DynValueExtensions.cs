@@ -1,5 +1,6 @@
 using Obdenix.Designer.DataModels;
 using MoonSharp.Interpreter;
+using MoonSharp.Interpreter.Interop.BasicDescriptors;
 using Obdenix.Designer.Helpers;
 
 namespace Obdenix.Designer.Scripting;

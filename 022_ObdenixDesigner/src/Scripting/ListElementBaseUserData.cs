@@ -13,6 +13,7 @@ using Obdenix.Designer.Extensions;
 using Obdenix.Designer.Helpers;
 using Obdenix.Designer.Scripting.Mocks;
 using static MoonSharp.Interpreter.DynValue;
+using PropertyInfo = System.Reflection.PropertyInfo;
 
 #endregion
 

@@ -7,13 +7,12 @@ using Obdenix.BuildingBlocks;
 using Obdenix.Common;
 using Obdenix.Designer.Core;
 using Obdenix.Designer.DataModels;
+using PropertyInfo = System.Reflection.PropertyInfo;
 
 namespace Obdenix.Designer.Scripting
 {
     internal partial class SnippetsCollection
 	{
-		public Type MockType { get; set; }
-
 		/// <summary>
 		/// Adds one collapsed subgroup for this control under node, then fills it from the mock
 		/// type named by AssociatedMockAttribute. A control type without that attribute gets only

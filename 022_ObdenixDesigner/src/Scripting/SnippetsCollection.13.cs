@@ -4,6 +4,7 @@ using System.Linq;
 using System.Text;
 using System.Windows.Media;
 using System.Reflection;
+using PropertyInfo = System.Reflection.PropertyInfo;
 using MoonSharp.Interpreter;
 using Obdenix.BuildingBlocks;
 using Obdenix.Common.Helpers;

@@ -13,18 +13,6 @@ namespace Obdenix.Designer.Scripting
 {
     partial class SnippetsCollection
     {
-        public Type ScriptType { get; set; }
-
-        public Type? MockType { get; set; }
-
-        public PackageInfo Package { get; set; }
-
-        public object? ScriptData { get; set; }
-
-        public IScriptEventArgs ScriptEventArgs { get; set; }
-
-        public LuaSnippetsAdditionalDataTypes CurrentAdditionalDataType { get; set; }
-
         /// <summary>
         /// Adds the snippet groups that describe the data available to the script being edited and
         /// returns how many top-level items were added. The checks run in a fixed order: global

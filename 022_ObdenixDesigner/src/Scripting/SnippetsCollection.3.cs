@@ -5,7 +5,6 @@ using Obdenix.Designer.DataModels;
 using Obdenix.Designer.Helpers;
 using System;
 using System.Linq;
-using static Obdenix.Designer.Core.Gallery;
 
 namespace Obdenix.Designer.Scripting
 {

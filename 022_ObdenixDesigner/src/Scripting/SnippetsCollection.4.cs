@@ -5,7 +5,6 @@ using System.Text;
 using Obdenix.BuildingBlocks;
 using Obdenix.Designer.DataModels;
 using Obdenix.Designer.Extensions;
-using Screen = Obdenix.Designer.DataModels.Screen;
 
 namespace Obdenix.Designer.Scripting;
 

@@ -13,15 +13,11 @@ using System.Security.Cryptography;
 using System.Windows.Media;
 using System.Xml.XPath;
 using Obdenix.BuildingBlocks;
-using static Obdenix.Common.CommonTranslations;
 
 namespace Obdenix.Designer.Scripting
 {
-    internal class SnippetsCollection
+    internal partial class SnippetsCollection
     {
-        public PackageInfo Package { get; set; }
-        public LuaSnippetsAdditionalDataTypes CurrentAdditionalDataType { get; set; }
-
         public void AddLuaItemsForBasics(ObservableCollection<SnippetNodeItem> codeSnippets)
         {
             var luaBasicsNode = new LuaFirstLevelSnippetNodeItem(ResourcesHelper.GetValue("_General_BASICS"))

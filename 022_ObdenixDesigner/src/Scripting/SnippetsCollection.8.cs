@@ -8,6 +8,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Reflection;
 using System.Text;
+using PropertyInfo = System.Reflection.PropertyInfo;
 
 namespace Obdenix.Designer.Scripting;
 

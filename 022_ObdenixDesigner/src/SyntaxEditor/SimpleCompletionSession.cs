@@ -51,7 +51,7 @@ namespace Obdenix.Designer.SyntaxEditor
 
         #region AddFunctionsAndVariables
 
-        public void AddFunctionsAndVariables(SyntaxEditor editor)
+        public void AddFunctionsAndVariables(ActiproSoftware.Windows.Controls.SyntaxEditor.SyntaxEditor editor)
         {
             //lösche veraltete CustomCompletionItems
             this.Items.RemoveAll(a => a is LuaIdentifierCompletionItem);
@@ -83,7 +83,7 @@ namespace Obdenix.Designer.SyntaxEditor
         #endregion AddFunctionsAndVariables
 
         #region AddPrecedingIndices
-        public void AddPrecedingIndices(SyntaxEditor editor)
+        public void AddPrecedingIndices(ActiproSoftware.Windows.Controls.SyntaxEditor.SyntaxEditor editor)
         {
             if (editor == null)
             {

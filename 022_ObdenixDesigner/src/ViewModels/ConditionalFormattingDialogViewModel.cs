@@ -15,6 +15,7 @@ using System.ComponentModel.DataAnnotations;
 using System.Collections.Specialized;
 using System.Data;
 using Obdenix.Localization;
+using PropertyInfo = System.Reflection.PropertyInfo;
 
 namespace Obdenix.Designer.ViewModels;
 

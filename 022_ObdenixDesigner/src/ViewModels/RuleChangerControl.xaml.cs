@@ -123,7 +123,7 @@ namespace Obdenix.Designer.ViewModels
     public class ContitionBlockItem : INotifyPropertyChanged
     {
 
-        public Obdenix.Designer.Controls.ObdenixRuleChangerDataOperators Operator { get; set; }
+        public ObdenixRuleChangerDataOperators Operator { get; set; }
 
         private Obdenix.Designer.DataModels.DataElementInfoTypes? _leftValueType;
         public Obdenix.Designer.DataModels.DataElementInfoTypes? LeftValueType

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using PropertyInfo = System.Reflection.PropertyInfo;
 using System.Windows;
 using System.Windows.Controls;
 using Obdenix.Common.Helpers;

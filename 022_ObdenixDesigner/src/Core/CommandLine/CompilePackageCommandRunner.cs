@@ -19,6 +19,7 @@ using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using System.Reflection;
+using PropertyInfo = System.Reflection.PropertyInfo;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Text.RegularExpressions;

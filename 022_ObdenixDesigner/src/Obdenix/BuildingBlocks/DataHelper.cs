@@ -16,6 +16,7 @@ using Obdenix.Designer.Extensions;
 using Obdenix.Designer.Helpers;
 using Obdenix.Designer.Scripting;
 using Obdenix.ExtensionKit;
+using DataElementInfoExtensions = Obdenix.Designer.DataElementInfoExtensions;
 
 namespace Obdenix.BuildingBlocks;
 

@@ -7,7 +7,7 @@ using Obdenix.Common.Helpers;
 using Obdenix.Designer.Core;
 using Obdenix.Designer.Core.Edge;
 using System.Windows.Controls;
-using ValidationHelper = Obdenix.Designer.Core.ValidationHelper;
+using ValidationHelper = Obdenix.BuildingBlocks.ValidationHelper;
 
 namespace Obdenix.BuildingBlocks
 {

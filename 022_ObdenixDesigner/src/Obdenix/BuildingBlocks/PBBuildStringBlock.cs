@@ -3,7 +3,7 @@ using System.Linq;
 using System.Windows;
 using Obdenix.Common;
 using Obdenix.Designer.Core;
-using StringExtensions = Obdenix.ExtensionKit.StringExtensions;
+using StringExtensions = Obdenix.StringExtensions;
 
 namespace Obdenix.BuildingBlocks;
 

@@ -9,6 +9,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls.Primitives;
 using System.Windows.Controls;
+using TextBox = System.Windows.Controls.TextBox;
 using Xceed.Wpf.Toolkit;
 using System.Windows.Media;
 using System.Windows.Input;

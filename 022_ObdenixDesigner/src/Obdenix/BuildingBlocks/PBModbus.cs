@@ -1,7 +1,6 @@
 namespace Obdenix.BuildingBlocks
 {
     using static Obdenix.BuildingBlocks.Blockx;
-    using Blockx.Lua;
 
     using static Constants;
 

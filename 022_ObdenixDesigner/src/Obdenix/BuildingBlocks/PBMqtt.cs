@@ -2,7 +2,6 @@ namespace Obdenix.BuildingBlocks
 {
     using System;
     using static Obdenix.BuildingBlocks.Blockx;
-    using Blockx.Lua;
 
     using static Constants;
 

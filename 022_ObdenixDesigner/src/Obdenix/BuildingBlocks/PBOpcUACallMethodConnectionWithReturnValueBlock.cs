@@ -9,7 +9,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Input;
-using Input = Blockly.Core.Input;
+using Input = Obdenix.BuildingBlocks.Input;
 using Size = System.Windows.Size;
 
 namespace Obdenix.BuildingBlocks

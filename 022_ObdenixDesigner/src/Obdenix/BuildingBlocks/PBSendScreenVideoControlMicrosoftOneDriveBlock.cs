@@ -6,7 +6,6 @@ using Obdenix.Designer.ConnectionManager;
 using Obdenix.Designer.Core;
 using Obdenix.Designer.Helpers;
 using Obdenix.ExtensionKit;
-using Constants = Obdenix.ExtensionKit.Constants;
 
 namespace Obdenix.BuildingBlocks;
 
@@ -71,7 +70,7 @@ public class PBSendScreenVideoControlMicrosoftOneDriveBlock : Block
             .SetCheck("Number")
             .AppendField(Loc("_General_Resolution_Height").ToLower());
 
-        this.SetColour(ExtensionKit.Constants.BlocksHueFunctions);
+        this.SetColour(Constants.BlocksHueFunctions);
         this.SetPreviousStatement(true);
         this.SetNextStatement(true);
 

@@ -1,5 +1,6 @@
 using System.Linq;
 using System.Reflection;
+using PropertyInfo = System.Reflection.PropertyInfo;
 using Obdenix.Designer;
 using Obdenix.Designer.Core;
 using Obdenix.Designer.DataModels;

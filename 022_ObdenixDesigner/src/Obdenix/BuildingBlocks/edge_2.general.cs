@@ -698,7 +698,7 @@ namespace Obdenix.BuildingBlocks
     [BlockDescription(@"Edge is not supported")]
     public class PBEdgeRefreshedBlock : Block
     {
-        private Obdenix.Designer.Core.Edge.ObdenixEdgeType _edgeType;
+        private ObdenixEdgeType _edgeType;
         /// <summary>
         /// Only data equal to "Edge1" selects the Edge1 option set. Null, empty or any other value
         /// falls back to EdgeAdc.

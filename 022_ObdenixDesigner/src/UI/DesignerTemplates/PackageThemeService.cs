@@ -8,6 +8,7 @@ using System.Drawing;
 using System.Linq;
 using System.Reflection;
 using System;
+using PropertyInfo = System.Reflection.PropertyInfo;
 
 namespace Obdenix.Designer.UI.DesignerTemplates;
 

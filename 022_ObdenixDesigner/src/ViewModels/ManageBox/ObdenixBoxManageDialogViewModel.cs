@@ -43,7 +43,7 @@ using Obdenix.Designer.DataModels;
 using Obdenix.Designer.DataModels.Data.PBEdge;
 using Obdenix.Designer.Views.ViewModels.ManageBox;
 
-using License = Obdenix.Designer.DataModels.License;
+using License = Obdenix.Runtime.License;
 
 namespace Obdenix.Designer.ViewModels.ManageBox
 {

@@ -85,7 +85,7 @@ namespace Obdenix.Designer.Core.DataClients.MQTT
             }
         }
 
-        public async Task<MqttClientAuthenticateResult> ConnectAsync(IMqttClientOptions clientOptions, System.Threading.CancellationToken? cancellationToken = default, bool canReconnect = true)
+        public async Task<MqttClientConnectResult> ConnectAsync(MqttClientOptions clientOptions, System.Threading.CancellationToken? cancellationToken = default, bool canReconnect = true)
         {
             try
             {
@@ -94,12 +94,12 @@ namespace Obdenix.Designer.Core.DataClients.MQTT
                 // options passed in here have no effect until a disconnect.
                 if (_client != null && _client.IsConnected)
                 {
-                    return new MqttClientAuthenticateResult() { ResultCode = MqttClientConnectResultCode.Success };
+                    return new MqttClientConnectResult() { ResultCode = MqttClientConnectResultCode.Success };
                 }
                 // A clean session or a call that may not reconnect needs a brand-new client.
                 // Otherwise the old client is kept and ReconnectAsync below reuses its earlier
                 // options and session.
-                if (clientOptions.CleanSession == true || canReconnect == false)
+                if (clientOptions.CleanSession || canReconnect == false)
                 {
                     _client?.Dispose();
                     _client = null;
@@ -107,20 +107,21 @@ namespace Obdenix.Designer.Core.DataClients.MQTT
 
                 if (_client == null)
                 {
-                    var factory = new MqttFactory();
+                    var factory = new MqttClientFactory();
                     _client = factory.CreateMqttClient();
-                    _client.UseConnectedHandler(async e =>
+                    _client.ConnectedAsync += async e =>
                     {
                         await ClientConnectedHandlerAsync(e);
-                    });
-                    _client.UseDisconnectedHandler(async e =>
+                    };
+                    _client.DisconnectedAsync += async e =>
                     {
                         await ClientDisconnectedHandlerAsync(e);
-                    });
-                    _client.UseApplicationMessageReceivedHandler(e =>
+                    };
+                    _client.ApplicationMessageReceivedAsync += e =>
                     {
                         ApplicationMessageReceivedHandlerAsync(e);
-                    });
+                        return Task.CompletedTask;
+                    };
                     // Set before connecting so that a drop right after the connection is retried
                     // by the disconnected handler.
                     _reconnect = true;
@@ -134,8 +135,8 @@ namespace Obdenix.Designer.Core.DataClients.MQTT
                 await _client.ReconnectAsync().ConfigureAwait(false);
 
                 return _client.IsConnected
-                    ? new MqttClientAuthenticateResult() { ResultCode = MqttClientConnectResultCode.Success }
-                    : new MqttClientAuthenticateResult() { ResultCode = MqttClientConnectResultCode.UnspecifiedError };
+                    ? new MqttClientConnectResult() { ResultCode = MqttClientConnectResultCode.Success }
+                    : new MqttClientConnectResult() { ResultCode = MqttClientConnectResultCode.UnspecifiedError };
             }
             catch (Exception ex)
             {
@@ -474,10 +475,10 @@ namespace Obdenix.Designer.Core.DataClients.MQTT
             await this.TryRunAsync(async () =>
             {
                 // Turns a rejected connect into a message that includes the broker's reason text.
-                if (args.AuthenticateResult.ResultCode != MqttClientConnectResultCode.Success)
+                if (args.ConnectResult.ResultCode != MqttClientConnectResultCode.Success)
                 {
                     throw new MessageException(ResourcesHelper.GetValue("MqttClientConnection_MQTTClientCouldNotConnect_") +
-                                               args.AuthenticateResult.ReasonString);
+                                               args.ConnectResult.ReasonString);
                 }
 
                 if (!_client.IsConnected)

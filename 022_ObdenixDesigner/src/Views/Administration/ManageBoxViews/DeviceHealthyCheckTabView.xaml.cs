@@ -351,7 +351,7 @@ public partial class DeviceHealthyCheckTabView
         {
             // This continues on the captured context so the view model is updated from the calling
             // thread.
-            Devmode mode = await DeviceHelper.GetDisplayInformationAsync(Device, _cts.Token).ConfigureAwait(true);
+            Devmode mode = await DeviceHelper.GetScreenResolutionAsync(Device, _cts.Token).ConfigureAwait(true);
             ViewModel.ResolutionText = $"{mode.dmPelsWidth}x{mode.dmPelsHeight}";
             // The warning appears only when RunOnBox parses as true and the resolution is above
             // full HD; any other RunOnBox text counts as false.

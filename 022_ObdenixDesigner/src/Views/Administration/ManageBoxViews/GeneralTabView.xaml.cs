@@ -180,7 +180,7 @@ namespace Obdenix.Designer.Views.Administration.ManageBoxViews
         }
         private async Task LoadDisplayInformationAsync(CancellationToken cancellationToken)
         {
-            Devmode devMode = await DeviceHelper.GetDisplayInformationAsync(Device, cancellationToken).ConfigureAwait(true);
+            Devmode devMode = await DeviceHelper.GetScreenResolutionAsync(Device, cancellationToken).ConfigureAwait(true);
             // The orientation is stored twice so SaveDataAsync only sends it when the selection
             // differs from what the box reported.
             ViewModel.OldOrientationIndex = (int)(ViewModel.SelectedOrientationIndex = (int)devMode.dmDisplayOrientation);

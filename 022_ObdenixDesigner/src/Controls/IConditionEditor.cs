@@ -1,0 +1,12 @@
+using System.Windows;
+using Obdenix.Designer.ViewModels;
+
+namespace Obdenix.Designer.Controls;
+
+/// <summary>
+/// Creates the value editor of a rule's THEN block; <see cref="ConditionEditor{T}"/> implements it.
+/// </summary>
+public interface IConditionEditor
+{
+    FrameworkElement ResolveEditor(ThenBlockItem thenBlockItem);
+}

@@ -1,0 +1,4 @@
+namespace Obdenix.Designer.DataModels
+{
+    public delegate void DesignPropertyChangedEventHandler(object sender, DesignPropertyChangedEventArgs e);
+}

@@ -192,7 +192,7 @@ public class PBHttpCallBlock : Block
         string body = null;
         // A distinct name is reserved even when no body is sent, so generated locals never clash
         // with user variables.
-        string tmpBody = Blockx.Lua.Names.GetDistinctName("body");
+        string tmpBody = Blockx.Lua.Names.GetDistinctName("body", NameType.Variable);
 
         if (method != "GET" && method != "DELETE")
         {
@@ -211,7 +211,7 @@ public class PBHttpCallBlock : Block
         }
 
         // Handle headers
-        string tmpHeaders = Blockx.Lua.Names.GetDistinctName("headers");
+        string tmpHeaders = Blockx.Lua.Names.GetDistinctName("headers", NameType.Variable);
         var localhdrcode = new StringBuilder();
         int nValidHeaders = 0;
 

@@ -179,7 +179,7 @@ public class PBHttpCallWithResultBlock : Block
         // Specials for GET/POST
         bool noBody = true;
         string body = null;
-        string tmpBody = Blockx.Lua.Names.GetDistinctName("body");
+        string tmpBody = Blockx.Lua.Names.GetDistinctName("body", NameType.Variable);
 
         // noBody is true only for GET and DELETE. For the other methods the body argument is
         // always passed, as nil when it is empty, so the callback stays the last argument in every
@@ -203,7 +203,7 @@ public class PBHttpCallWithResultBlock : Block
         
         
         // Handle headers
-        string tmpHeaders = Blockx.Lua.Names.GetDistinctName("headers");
+        string tmpHeaders = Blockx.Lua.Names.GetDistinctName("headers", NameType.Variable);
         var localhdrcode = new StringBuilder();
         int nValidHeaders = 0;
 
@@ -242,8 +242,8 @@ public class PBHttpCallWithResultBlock : Block
         }
         
         // Success and Error variables
-        var statusVar = Blockx.Lua.Names.GetName(GetFieldValue("HTTPSTATUSCODEVAR"));
-        var errorVar = Blockx.Lua.Names.GetName(GetFieldValue("HTTPERRORTEXTSVAR"));
+        var statusVar = Blockx.Lua.Names.GetName((string)GetFieldValue("HTTPSTATUSCODEVAR"), NameType.Variable);
+        var errorVar = Blockx.Lua.Names.GetName((string)GetFieldValue("HTTPERRORTEXTSVAR"), NameType.Variable);
         var statusAndError = $"function(r) {statusVar} = r.status {errorVar} = r.error end";
 
         // Generate Code

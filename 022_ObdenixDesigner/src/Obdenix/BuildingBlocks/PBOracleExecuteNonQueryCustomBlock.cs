@@ -60,7 +60,7 @@ namespace Obdenix.BuildingBlocks
             {
                 // A unique local name is used so that several of these blocks in one scope do not
                 // shadow each other's connection variable.
-                string conVarName = Lua.Names.GetDistinctName("con");
+                string conVarName = Lua.Names.GetDistinctName("con", NameType.Variable);
                 // An empty STATEMENT input generates executenonquery('') rather than failing to
                 // generate.
                 string stmt = Lua.ValueToCode(this, "STATEMENT", Order.Atomic) ?? "''";

@@ -39,7 +39,7 @@ namespace Obdenix.BuildingBlocks
                 return "-- !!! The block lacks the connection !!!\n";
             }
 
-            var connVarName = Blockx.Lua.Names.GetDistinctName("con");
+            var connVarName = Blockx.Lua.Names.GetDistinctName("con", NameType.Variable);
             var stmtCode = Blockx.Lua.ValueToCode(this, "STATEMENT", Order.None) ?? "''";
 
             var codeBuilder = new StringBuilder();

@@ -139,8 +139,8 @@ namespace Obdenix.BuildingBlocks
                 return "-- !!! The block lacks the connection or stored procedure !!!\n";
             }
             
-            var connVarName = Blockx.Lua.Names.GetDistinctName("con");
-            var paramVarName = Blockx.Lua.Names.GetDistinctName("params");
+            var connVarName = Blockx.Lua.Names.GetDistinctName("con", NameType.Variable);
+            var paramVarName = Blockx.Lua.Names.GetDistinctName("params", NameType.Variable);
             var inputParamInputs = GetInputsWhereNameStartsWith("PARMINP-").ToArray();
             var luaParams = new Dictionary<string, string>();
             var csharpOut = new Dictionary<string, string>();

@@ -12,6 +12,25 @@ namespace Obdenix {
     public partial class Resources {
 
         /// <summary>
+        ///   Looks up a localized string similar to Gen.
+        /// </summary>
+        public static string Gen {
+            get {
+                return ResourceManager.GetString("Gen", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to App.
+        /// </summary>
+        public static string App {
+            get {
+                return ResourceManager.GetString("App", resourceCulture);
+            }
+        }
+        
+
+        /// <summary>
         ///   Looks up a localized string similar to BorderSize property must not be negative..
         /// </summary>
         public static string TableGridInfo_BorderSizePropertyMustNotBeNegative_ {

@@ -202,6 +202,18 @@ namespace Obdenix.BuildingBlocks
             public const string CreateOppositeBlock = "CREATEOPPOSITEBLOCK";
         }
 
+        // Type keys of the product blocks that name their key through TypeNameAttribute; each is the block's own type name.
+        public const string TypeKeyPbTimerStop = "pb_timer_stop";
+        public const string TypeKeyPbTimerStart = "pb_timer_start";
+        public const string TypeKeyPbTimerIsEnabled = "pb_timer_is_enabled";
+        public const string TypeKeyPbTextBuild = "pb_text_build";
+        public const string TypeKeyPbSipCall = "pb_sip_call";
+        public const string TypeKeyPbSipDeclineCall = "pb_sip_declinecall";
+        public const string TypeKeyPbSendScreenVideoControlOneDrive = "pb_send_screen_video_control_one_drive";
+        public const string TypeKeyPbSendScreenVideoControlEmail = "pb_send_screen_video_control_email";
+        public const string TypeKeyPbSendScreenVideoControlEmailInBody = "pb_send_screen_video_control_email_in_body";
+        public const string TypeKeyPbScreenVideoControlAsBase64 = "pb_screen_video_control_to_base64";
+
         public static string XmlNamespace = "http://schemas.obdenix.com/buildingblocks/xml";
         public static bool ShowIndicatorForNonCandidate = true;
         public static bool ConvertUnknownBlockAttributesIntoBlockState = true;

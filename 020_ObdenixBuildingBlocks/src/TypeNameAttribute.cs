@@ -34,6 +34,14 @@ public class TypeNameAttribute : Attribute
             : null;
     }
 
+    /// <summary>
+    /// Takes the alternative type name from the public constant <paramref name="keyMemberName"/> of <paramref name="keyType"/>.
+    /// </summary>
+    public TypeNameAttribute(string typeName, Type keyType, string keyMemberName)
+        : this(typeName, (string)keyType.GetField(keyMemberName)?.GetValue(null))
+    {
+    }
+
     public string TypeName { get; }
 
     public string[] AlternativeTypeNames { get; }

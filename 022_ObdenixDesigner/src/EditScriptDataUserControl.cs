@@ -1087,7 +1087,7 @@ namespace Obdenix.Designer
                         switch (mqttList.MessageType)
                         {
                             case MqttMessageType.Simple:
-                            case MqttMessageType.Json:
+                            case MqttMessageType.Dynamic:
                                 _snippets.ScriptEventArgs = new RefreshedMqttListElementInfoTitleContext();
                                 break;
                             case MqttMessageType.Advanced:

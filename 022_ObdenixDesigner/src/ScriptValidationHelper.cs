@@ -93,7 +93,7 @@ namespace Obdenix.Designer
                         else
                             scriptInstance.TryValidateEdgeRefreshedScript(scriptText, new RefreshedEdgeAdcListElementInfoContext(), out message);
                     }
-                    else if (dataElementInfo is MqttListElementInfo lei && lei.MessageType == MqttMessageType.Uns)
+                    else if (dataElementInfo is MqttListElementInfo lei && lei.MessageType == MqttMessageType.Advanced)
                         scriptInstance.TryValidateMqttRefreshedScript(scriptText, new RefreshedMqttListElementInfoContext(), out message);
                     else if (dataElementInfo is OpcUaListElementInfo opcI)
                     {

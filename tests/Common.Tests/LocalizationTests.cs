@@ -31,5 +31,31 @@ namespace Common.Tests
                 LocalizationManager.CurrentCulture = culture;
             }
         }
+
+        private class Node
+        {
+            public string Name { get; set; }
+        }
+
+        [Fact]
+        public void ResourceValueOnAPlainPropertyFollowsTheCulture()
+        {
+            var culture = LocalizationManager.CurrentCulture;
+            try
+            {
+                LocalizationManager.CurrentCulture = CultureInfo.GetCultureInfo("en-US");
+                var node = new Node();
+                LocalizationManager.Property(node, typeof(Node).GetProperty(nameof(Node.Name))).SetResourceValue("SetBoxTimeInformationDialog_TimeZone");
+                Assert.Equal("Time zone", node.Name);
+
+                LocalizationManager.CurrentCulture = CultureInfo.GetCultureInfo("zh-CN");
+                LocalizationManager.UpdateValues();
+                Assert.Equal("时区", node.Name);
+            }
+            finally
+            {
+                LocalizationManager.CurrentCulture = culture;
+            }
+        }
     }
 }

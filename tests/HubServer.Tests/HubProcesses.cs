@@ -2,7 +2,6 @@ using System.Diagnostics;
 using System.Net;
 using System.Net.Sockets;
 using Microsoft.Data.Sqlite;
-using Obdenix.HUB.Data.Common.Enums;
 
 namespace HubServer.Tests;
 
@@ -28,7 +27,6 @@ public sealed class HubProcesses : IDisposable
         try
         {
             Hub = Start("039_ObdenixHUB", "Obdenix.HUB.dll", "/health");
-            SeedAccessRights();
             // The first account to sign in becomes the HUB's admin.
             Admin = Client(Hub);
             SignIn(Admin, AdminAccount, Password).EnsureSuccessStatusCode();
@@ -123,13 +121,57 @@ public sealed class HubProcesses : IDisposable
         throw new InvalidOperationException($"{assembly} did not answer at {address}{readyPath}.");
     }
 
-    // The schema ships no AccessRights rows yet; the first user's admin group needs the admin right (1) there.
-    private void SeedAccessRights()
+    /// <summary>
+    /// A box: the box web server (040) on the loopback address given, at the ports the HUB's box connection calls,
+    /// over a copy of its example local state (user ObdenixAdmin).
+    /// </summary>
+    public void StartBox(string address)
     {
-        foreach (var right in Enum.GetValues<AccessRightEnum>())
+        var root = AppContext.BaseDirectory;
+        while (!File.Exists(Path.Combine(root, "Program.sln")))
         {
-            Execute("INSERT OR IGNORE INTO AccessRights (AccessRightId, Name) VALUES ($id, $name)", ("$id", (int)right), ("$name", right.ToString()));
+            root = Path.GetDirectoryName(root.TrimEnd(Path.DirectorySeparatorChar));
         }
+
+        var state = Path.Combine(_folder, "box-" + address);
+        Directory.CreateDirectory(state);
+        foreach (var file in Directory.GetFiles(Path.Combine(root, "040_ObdenixWebServer", "example", "LocalState"), "*", SearchOption.AllDirectories))
+        {
+            var target = Path.Combine(state, Path.GetRelativePath(Path.Combine(root, "040_ObdenixWebServer", "example", "LocalState"), file));
+            Directory.CreateDirectory(Path.GetDirectoryName(target)!);
+            File.Copy(file, target);
+        }
+
+        var configuration = new DirectoryInfo(AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar)).Parent!.Name;
+        var folder = Path.Combine(root, "040_ObdenixWebServer", "bin", configuration, "net10.0-windows10.0.19041.0");
+        var start = new ProcessStartInfo("dotnet") { WorkingDirectory = folder, UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
+        foreach (var argument in new[] { Path.Combine(folder, "Obdenix.WebServer.dll"), "--urls", $"http://{address}:40404;https://{address}:40405", "--LocalStateDir", state })
+        {
+            start.ArgumentList.Add(argument);
+        }
+
+        var process = Process.Start(start)!;
+        process.OutputDataReceived += (_, _) => { };
+        process.ErrorDataReceived += (_, _) => { };
+        process.BeginOutputReadLine();
+        process.BeginErrorReadLine();
+        _processes.Add(process);
+
+        using var client = new HttpClient { BaseAddress = new Uri($"http://{address}:40404") };
+        for (var attempt = 0; attempt < 60; attempt++)
+        {
+            try
+            {
+                client.GetAsync("/").Wait();
+                return;
+            }
+            catch (AggregateException)
+            {
+                Thread.Sleep(500);
+            }
+        }
+
+        throw new InvalidOperationException($"The box did not answer at {address}:40404.");
     }
 
     private static void AddAccount(string name, string fullName)

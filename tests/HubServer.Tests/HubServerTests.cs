@@ -167,4 +167,167 @@ public sealed class HubServerTests(HubProcesses hub)
         Assert.Equal(HttpStatusCode.ServiceUnavailable, page.StatusCode);
         Assert.Contains("could not start", await page.Content.ReadAsStringAsync());
     }
+
+    /// <summary>The admin gives its own group the named rights through the access-right job; returns the group.</summary>
+    private async Task<int> GrantAsync(params string[] names)
+    {
+        var data = (await ReadAsync(await hub.Admin.PostAsync("api/UserManagement/GetUserManagementData", null))).GetProperty("data");
+        var rights = data.GetProperty("accessRights").EnumerateArray().ToDictionary(r => r.GetProperty("name").GetString(), r => r.GetProperty("id").GetInt32());
+        var group = (await ReadAsync(await hub.Admin.PostAsync("api/Security/GetSecurity", null))).GetProperty("data").GetProperty("userGroupID").GetInt32();
+        foreach (var name in names)
+        {
+            // A right the group holds already is refused (400) and stays.
+            await hub.Admin.PostAsync("api/UserManagement/SaveUserGroupAccessRight", HubProcesses.Json(new { userGroupId = group, accessRightId = rights[name], selected = true }));
+        }
+
+        return group;
+    }
+
+    [Fact]
+    public async Task ApiKeys_AreMadeForTheGroup_AndAnUnknownScopeIsRefused()
+    {
+        using var user = hub.Client(hub.Hub);
+        HubProcesses.SignIn(user, hub.UserAccount, HubProcesses.Password);
+        var group = await GrantAsync("ApiKeys");
+        var refused = await user.PostAsync("api/ApiKeys/GetAll", HubProcesses.Json(new { userGroupId = group }));
+
+        async Task<JsonElement> CreateAsync(string scopes)
+            => await ReadAsync(await hub.Admin.PostAsync("api/ApiKeys/Create", HubProcesses.Json(new { expiresInDays = 30, scopes, userGroupId = group })));
+        var lists = await CreateAsync("read:lists");
+        var files = await CreateAsync("read:files,write:files");
+        var unknown = await CreateAsync("read:everything");
+        var all = (await ReadAsync(await hub.Admin.PostAsync("api/ApiKeys/GetAll", HubProcesses.Json(new { userGroupId = group })))).GetProperty("data");
+
+        Assert.Equal(HttpStatusCode.Forbidden, refused.StatusCode);
+        Assert.False(lists.GetProperty("hasErrors").GetBoolean());
+        Assert.False(files.GetProperty("hasErrors").GetBoolean());
+        Assert.True(unknown.GetProperty("hasErrors").GetBoolean());
+        var ids = all.EnumerateArray().Select(k => k.GetProperty("apiKeyId").GetInt32()).ToList();
+        Assert.Contains(lists.GetProperty("data").GetProperty("apiKeyId").GetInt32(), ids);
+        Assert.Contains(files.GetProperty("data").GetProperty("apiKeyId").GetInt32(), ids);
+    }
+
+    [Fact]
+    public async Task Notifications_KeepEachEmailSettingOfTheGroup_AndAnUnknownOneIsNotDeleted()
+    {
+        var refused = await hub.Admin.PostAsync("api/Notification/AddEmailNotificationSetting", HubProcesses.Json(new { emailAddress = "ops@example.com", isEnabled = true }));
+        await GrantAsync("AllowNotAssignedUserAccessNotifications");
+
+        foreach (var address in new[] { "ops@example.com", "night@example.com" })
+        {
+            Assert.False((await ReadAsync(await hub.Admin.PostAsync("api/Notification/AddEmailNotificationSetting", HubProcesses.Json(new { emailAddress = address, isEnabled = true })))).GetProperty("hasErrors").GetBoolean());
+        }
+
+        var unknown = await hub.Admin.PostAsync("api/Notification/DeleteEmailNotificationSetting", HubProcesses.Json(new { emailNotificationSettingId = 999999 }));
+        // The page that lists them reads notifications through T-SQL the stand-in does not take: the rows are read here.
+        using var connection = new Microsoft.Data.Sqlite.SqliteConnection($"Data Source={hub.DatabaseFile}");
+        connection.Open();
+        using var command = connection.CreateCommand();
+        command.CommandText = "SELECT group_concat(EmailAddress) FROM EmailNotificationSettings";
+        var page = (string)command.ExecuteScalar();
+
+        Assert.Equal(HttpStatusCode.Forbidden, refused.StatusCode);
+        Assert.NotEqual(HttpStatusCode.OK, unknown.StatusCode);
+        Assert.Contains("ops@example.com", page);
+        Assert.Contains("night@example.com", page);
+    }
+
+    [Fact]
+    public async Task AccessRights_ShipWithTheSchema_AndTheAdminGrantsThemToGroups()
+    {
+        var data = (await ReadAsync(await hub.Admin.PostAsync("api/UserManagement/GetUserManagementData", null))).GetProperty("data");
+        var rights = data.GetProperty("accessRights").EnumerateArray().ToDictionary(r => r.GetProperty("name").GetString(), r => r.GetProperty("id").GetInt32());
+        var adminGroup = (await ReadAsync(await hub.Admin.PostAsync("api/Security/GetSecurity", null))).GetProperty("data").GetProperty("userGroupID").GetInt32();
+        using var user = hub.Client(hub.Hub);
+        HubProcesses.SignIn(user, hub.UserAccount, HubProcesses.Password);
+
+        var refusedBefore = await hub.Admin.PostAsync("api/SharedConnection/SaveSharedConnection", HubProcesses.Json(new { name = "" }));
+        var grants = new[] { "Connections", "Lists" }.Select(name => hub.Admin.PostAsync("api/UserManagement/SaveUserGroupAccessRight", HubProcesses.Json(new { userGroupId = adminGroup, accessRightId = rights[name], selected = true })).Result).ToList();
+        var adminRight = await hub.Admin.PostAsync("api/UserManagement/SaveUserGroupAccessRight", HubProcesses.Json(new { userGroupId = adminGroup, accessRightId = 1, selected = false }));
+
+        Assert.Equal((int)Obdenix.HUB.Data.Common.Enums.AccessRightEnum.Settings, rights["Settings"]);
+        Assert.Equal(HttpStatusCode.Forbidden, refusedBefore.StatusCode);
+        Assert.All(grants, g => Assert.Equal(HttpStatusCode.OK, g.StatusCode));
+        Assert.True((await ReadAsync(await hub.Admin.PostAsync("api/SharedConnection/SaveSharedConnection", HubProcesses.Json(new { name = "" })))).GetProperty("hasErrors").GetBoolean());
+        Assert.Equal(HttpStatusCode.BadRequest, adminRight.StatusCode);
+        Assert.Equal(HttpStatusCode.Forbidden, (await user.PostAsync("api/UserManagement/GetUserManagementData", null)).StatusCode);
+    }
+
+    [Fact]
+    public async Task Settings_SavesEachValue_AndRefusesAnExternalUrlThatDoesNotParse()
+    {
+        async Task<JsonElement> SaveAsync(string name, string value)
+            => await ReadAsync(await hub.Admin.PostAsync("api/Settings/Save", HubProcesses.Json(new { originalName = name, name, value })));
+
+        var url = await SaveAsync("ExternalHubUrl", "http://127.0.0.1:20588");
+        var smtp = await SaveAsync("SMTPServer", "127.0.0.1");
+        var wrong = await SaveAsync("ExternalHubUrl", "not a url");
+        var list = await (await hub.Admin.PostAsync("api/Settings/List", null)).Content.ReadAsStringAsync();
+
+        Assert.False(url.GetProperty("hasErrors").GetBoolean());
+        Assert.False(smtp.GetProperty("hasErrors").GetBoolean());
+        Assert.True(wrong.GetProperty("hasErrors").GetBoolean());
+        Assert.Contains("http://127.0.0.1:20588", list);
+        Assert.Contains("127.0.0.1", list);
+        Assert.DoesNotContain("BoxUpdatePackageFolder", list);
+    }
+
+    [Fact]
+    public async Task Boxes_AreAddedThroughTheBoxesWebServer_AndAnInvalidAddressIsRefused()
+    {
+        var refused = await hub.Admin.PostAsync("api/Box/Add", HubProcesses.Json(new { hostnameOrIPAddress = "127.0.0.1", username = "ObdenixAdmin", password = "Admin#Passw0rd12" }));
+        await GrantAsync("Read", "Create");
+        hub.StartBox("127.0.0.1");
+
+        async Task<JsonElement> AddAsync(string address)
+            => await ReadAsync(await hub.Admin.PostAsync("api/Box/Add", HubProcesses.Json(new { hostnameOrIPAddress = address, username = "ObdenixAdmin", password = "Admin#Passw0rd12" })));
+        var box = await AddAsync("127.0.0.1");
+        var invalid = await AddAsync("not a host!");
+
+        Assert.Equal(HttpStatusCode.Forbidden, refused.StatusCode);
+        // The box's web server answers, and hands the HUB its own runtime management service's absence (a Windows
+        // service of the box, followed through the code).
+        Assert.Contains("'Runtime Management' server is not reachable", box.GetProperty("errors")[0].GetString());
+        Assert.True(invalid.GetProperty("hasErrors").GetBoolean());
+        Assert.NotEqual(box.GetProperty("errors")[0].GetString(), invalid.GetProperty("errors")[0].GetString());
+    }
+
+    [Fact]
+    public async Task FileManagement_CreatesFolders_AndRefusesASecondFolderOfTheSameName()
+    {
+        async Task<JsonElement> CreateAsync(string name)
+            => await ReadAsync(await hub.Admin.PostAsync("api/FileManagement/CreateDirectory", HubProcesses.Json(new { location = "/", directoryName = name })));
+        using var user = hub.Client(hub.Hub);
+        HubProcesses.SignIn(user, hub.UserAccount, HubProcesses.Password);
+
+        var reports = await CreateAsync("reports");
+        var exports = await CreateAsync("exports");
+        var again = await CreateAsync("reports");
+        var list = await (await hub.Admin.PostAsync("api/FileManagement/List", HubProcesses.Json(new { location = "/" }))).Content.ReadAsStringAsync();
+
+        Assert.False(reports.GetProperty("hasErrors").GetBoolean(), reports.ToString());
+        Assert.False(exports.GetProperty("hasErrors").GetBoolean());
+        Assert.True(again.GetProperty("hasErrors").GetBoolean());
+        Assert.Contains("reports", list);
+        Assert.Contains("exports", list);
+        Assert.Equal(HttpStatusCode.Forbidden, (await user.PostAsync("api/FileManagement/List", HubProcesses.Json(new { location = "/" }))).StatusCode);
+    }
+
+    [Fact]
+    public async Task UserGroups_AreSavedEachUnderItsName_AndADuplicateNameIsRefused()
+    {
+        async Task<JsonElement> SaveAsync(string name)
+            => await ReadAsync(await hub.Admin.PostAsync("api/UserManagement/SaveUserGroup", HubProcesses.Json(new { name, key = Guid.NewGuid().ToString() })));
+
+        var operators = await SaveAsync("Operators");
+        var viewers = await SaveAsync("Viewers");
+        var duplicate = await SaveAsync("operators");
+        var groups = (await ReadAsync(await hub.Admin.PostAsync("api/UserManagement/GetUserManagementData", null))).GetProperty("data").GetProperty("userGroups").ToString();
+
+        Assert.False(operators.GetProperty("hasErrors").GetBoolean(), operators.ToString());
+        Assert.False(viewers.GetProperty("hasErrors").GetBoolean());
+        Assert.Contains("There is already a user group with name: Operators", duplicate.GetProperty("errors")[0].GetString());
+        Assert.Contains("\"Operators\"", groups);
+        Assert.Contains("\"Viewers\"", groups);
+    }
 }

@@ -9,10 +9,11 @@ public sealed class PublicApiTests(HubProcesses hub)
 {
     private async Task<string> TokenForAsync(string scopes)
     {
-        // An API key of the admin's group, as the HUB's API key job stores it.
-        var key = Guid.NewGuid().ToString("N");
-        hub.Execute("INSERT INTO ApiKeys (UserGroupID, Key, Scopes, CreatedDate, IsActive, Revoked) VALUES (1, $key, $scopes, $now, 1, 0)",
-            ("$key", key), ("$scopes", scopes), ("$now", DateTime.UtcNow));
+        // An API key of the admin's group, made by the HUB's API key job once the group holds that right.
+        var group = JsonDocument.Parse(await (await hub.Admin.PostAsync("api/Security/GetSecurity", null)).Content.ReadAsStringAsync()).RootElement.GetProperty("data").GetProperty("userGroupID").GetInt32();
+        await hub.Admin.PostAsync("api/UserManagement/SaveUserGroupAccessRight", HubProcesses.Json(new { userGroupId = group, accessRightId = (int)Obdenix.HUB.Data.Common.Enums.AccessRightEnum.ApiKeys, selected = true }));
+        var created = await hub.Admin.PostAsync("api/ApiKeys/Create", HubProcesses.Json(new { expiresInDays = 1, scopes, userGroupId = group }));
+        var key = JsonDocument.Parse(await created.Content.ReadAsStringAsync()).RootElement.GetProperty("data").GetProperty("key").GetString();
         using var client = hub.Client(hub.PublicApi);
         client.DefaultRequestHeaders.Add("apiKey", key);
         var body = JsonDocument.Parse(await client.GetStringAsync("v1/auth/token")).RootElement;

@@ -21,5 +21,13 @@ namespace Obdenix.Localization
         }
 
         public abstract void SetValue(object value);
+
+        /// <summary>
+        /// Shows the text of the resource key in this property, and again on each <see cref="LocalizationManager.UpdateValues"/>.
+        /// </summary>
+        public void SetResourceValue(string resourceKey)
+        {
+            LocalizationManager.SetResourceValue(this, resourceKey);
+        }
     }
 }

@@ -21,7 +21,7 @@ namespace Obdenix.HUB.Data.Interceptors
             if ((bool)eventData?.Command?.CommandText?.Contains(UseNoLock + ":"))
             {
                 // Extract table names between "UseNoLock::" and "\r\n"
-                var tableNamesWithAliasSeparateByComma = eventData.Command.CommandText.Split(UseNoLock + ":")[1].Split("\r")[0].Split(",");
+                var tableNamesWithAliasSeparateByComma = eventData.Command.CommandText.Split(UseNoLock + ":")[1].Split('\r', '\n')[0].Split(",");
                 // Trimming lets the tag be written as "TableA, TableB". Each entry is matched
                 // against the bracketed name EF emits, e.g. [TableA].
                 var tableNames = tableNamesWithAliasSeparateByComma.Select(x => x.Trim()).ToList();

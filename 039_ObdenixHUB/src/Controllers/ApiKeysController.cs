@@ -14,7 +14,7 @@ using Web.Common.DTO;
 /// Access is granted when the caller holds either of these rights; every action below inherits the
 /// check unless it carries its own attribute that ignores controller rights.
 /// </summary>
-[HUBAuthorize(new[] { AccessRightEnum.UserGroup, AccessRightEnum.ApiKeys }, false)]
+[HUBAuthorize(new[] { AccessRightEnum.UserGroupAdministrator, AccessRightEnum.ApiKeys }, false)]
 public class ApiKeysController : BaseApiAuthController
 {
 	private readonly IApiKeyService _apiKeyService;

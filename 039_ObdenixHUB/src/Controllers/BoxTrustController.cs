@@ -32,7 +32,7 @@ namespace Obdenix.HUB.Controllers
         /// Returns a <see cref="ResponseResult"/> with <see cref="ResponseResult.Data"/> contains the requested data
         /// </summary>
         [HttpPost]
-        [HUBAuthorize(new AccessRightEnum[] { AccessRightEnum.APIWebModules, AccessRightEnum.BoxTrust }, false)]
+        [HUBAuthorize(new AccessRightEnum[] { AccessRightEnum.APIWebModules, AccessRightEnum.AP_BoxTrust }, false)]
         public async Task<ActionResult<ResponseResult>> AddTrustedBoxes([FromBody] TrustedBoxesSaveRequest trustedBoxesSaveRequest)
         {
             // Only the inner list of trust requests is passed on; a missing body fails here before

@@ -29,7 +29,7 @@ namespace Obdenix.HUB.Controllers
 
         [HttpPost]
         [RequestSizeLimit(20971520)]
-        [HUBAuthorizeAttribute(new[] { AccessRightEnum.PbtUploadPublish, AccessRightEnum.Administration })]
+        [HUBAuthorizeAttribute(new[] { AccessRightEnum.PbtUploadPublish, AccessRightEnum.Admin })]
         public async Task<ActionResult<ResponseResult>> Upload([FromForm] IFormCollection formCollection)
         {
             try
@@ -56,7 +56,7 @@ namespace Obdenix.HUB.Controllers
 
         [HttpPost]
         [FileManagementAccessAttribute(FileManagementAccessEnum.Read)]
-        [HUBAuthorizeAttribute(new[] { AccessRightEnum.PbtUploadPublish, AccessRightEnum.Administration })]
+        [HUBAuthorizeAttribute(new[] { AccessRightEnum.PbtUploadPublish, AccessRightEnum.Admin })]
         public async Task<ActionResult> Download([FromBody] FileManagementDownloadReqeust request)
         {
             var result = await _fileManagementService.DownloadAsync(request.fileIds.ToList(), request.fullPaths.ToList());
@@ -70,7 +70,7 @@ namespace Obdenix.HUB.Controllers
 
         [HttpPost]
         [FileManagementAccessAttribute(FileManagementAccessEnum.Read)]
-        [HUBAuthorizeAttribute(new[] { AccessRightEnum.PbtUploadPublish, AccessRightEnum.Administration })]
+        [HUBAuthorizeAttribute(new[] { AccessRightEnum.PbtUploadPublish, AccessRightEnum.Admin })]
         public async Task<ActionResult<ResponseResult>> CreateDirectory([FromBody] FileManagementCreateDirectoryRequest request)
         {
             return await _fileManagementService.CreateDirectoryAsync(request.location, request.directoryName);
@@ -78,14 +78,14 @@ namespace Obdenix.HUB.Controllers
 
         [HttpPost]
         [FileManagementAccessAttribute(FileManagementAccessEnum.Read)]
-        [HUBAuthorizeAttribute(new[] { AccessRightEnum.PbtUploadPublish, AccessRightEnum.Administration })]
+        [HUBAuthorizeAttribute(new[] { AccessRightEnum.PbtUploadPublish, AccessRightEnum.Admin })]
         public async Task<ActionResult<ResponseResult>> List([FromBody] FileManagementLocationRequest request)
         {
             return await _fileManagementService.ListFilesAsync(request.location);
         }
 
         [HttpPost]
-        [HUBAuthorizeAttribute(new[] { AccessRightEnum.PbtUploadPublish, AccessRightEnum.Administration })]
+        [HUBAuthorizeAttribute(new[] { AccessRightEnum.PbtUploadPublish, AccessRightEnum.Admin })]
         public async Task<ActionResult<ResponseResult>> Hierarchy()
         {
             return await _fileManagementService.GetHierarchyAsync();
@@ -93,7 +93,7 @@ namespace Obdenix.HUB.Controllers
 
         [HttpPost]
         [FileManagementAccessAttribute(FileManagementAccessEnum.Read)]
-        [HUBAuthorizeAttribute(new[] { AccessRightEnum.PbtUploadPublish, AccessRightEnum.Administration })]
+        [HUBAuthorizeAttribute(new[] { AccessRightEnum.PbtUploadPublish, AccessRightEnum.Admin })]
         public async Task<ActionResult<ResponseResult>> Search([FromBody] FileManagementSearchRequest request)
         {
             return await _fileManagementService.SearchFilesAsync(request.location, request.searchString, request.caseSensitive);
@@ -101,7 +101,7 @@ namespace Obdenix.HUB.Controllers
 
         [HttpPost]
         [FileManagementAccessAttribute(FileManagementAccessEnum.Edit)]
-        [HUBAuthorizeAttribute(new[] { AccessRightEnum.PbtUploadPublish, AccessRightEnum.Administration })]
+        [HUBAuthorizeAttribute(new[] { AccessRightEnum.PbtUploadPublish, AccessRightEnum.Admin })]
         public async Task<ActionResult<ResponseResult>> Delete([FromBody] FileManagementListBaseRequest request)
         {
             return await _fileManagementService.DeleteFilesAsync(request.fileIds.ToList());
@@ -109,7 +109,7 @@ namespace Obdenix.HUB.Controllers
 
         [HttpPost]
         [FileManagementAccessAttribute(FileManagementAccessEnum.Edit)]
-        [HUBAuthorizeAttribute(new[] { AccessRightEnum.PbtUploadPublish, AccessRightEnum.Administration })]
+        [HUBAuthorizeAttribute(new[] { AccessRightEnum.PbtUploadPublish, AccessRightEnum.Admin })]
         public async Task<ActionResult<ResponseResult>> Rename([FromBody] FileManagementRenameRequest request)
         {
             return await _fileManagementService.RenameFileAsync(request.fileId, request.newName);
@@ -117,7 +117,7 @@ namespace Obdenix.HUB.Controllers
 
         [HttpPost]
         [FileManagementAccessAttribute(FileManagementAccessEnum.Read)]
-        [HUBAuthorizeAttribute(new[] { AccessRightEnum.PbtUploadPublish, AccessRightEnum.Administration })]
+        [HUBAuthorizeAttribute(new[] { AccessRightEnum.PbtUploadPublish, AccessRightEnum.Admin })]
         public async Task<ActionResult<ResponseResult>> Details([FromBody] FileManagementBaseRequest request)
         {
             return await _fileManagementService.GetDetailsAsync(request.fileId);
@@ -125,7 +125,7 @@ namespace Obdenix.HUB.Controllers
 
         [HttpPost]
         [FileManagementAccessAttribute(FileManagementAccessEnum.Edit)]
-        [HUBAuthorizeAttribute(new[] { AccessRightEnum.PbtUploadPublish, AccessRightEnum.Administration })]
+        [HUBAuthorizeAttribute(new[] { AccessRightEnum.PbtUploadPublish, AccessRightEnum.Admin })]
         public async Task<ActionResult<ResponseResult>> Copy([FromBody] FileManagementMoveRequest request)
         {
             return await _fileManagementService.CopyFilesAsync(request.destination, request.fileIds.ToList(), request.fullPaths.ToList(), request.overwrite);
@@ -133,7 +133,7 @@ namespace Obdenix.HUB.Controllers
 
         [HttpPost]
         [FileManagementAccessAttribute(FileManagementAccessEnum.Edit)]
-        [HUBAuthorizeAttribute(new[] { AccessRightEnum.PbtUploadPublish, AccessRightEnum.Administration })]
+        [HUBAuthorizeAttribute(new[] { AccessRightEnum.PbtUploadPublish, AccessRightEnum.Admin })]
         public async Task<ActionResult<ResponseResult>> Move([FromBody] FileManagementMoveRequest request)
         {
             return await _fileManagementService.MoveFilesAsync(request.destination, request.fileIds.ToList(), request.overwrite);
@@ -141,7 +141,7 @@ namespace Obdenix.HUB.Controllers
 
         [HttpPost]
         [FileManagementAccessAttribute(FileManagementAccessEnum.Read)]
-        [HUBAuthorizeAttribute(new[] { AccessRightEnum.PbtUploadPublish, AccessRightEnum.Administration })]
+        [HUBAuthorizeAttribute(new[] { AccessRightEnum.PbtUploadPublish, AccessRightEnum.Admin })]
         public async Task<ActionResult> ImagePreview([FromBody] FileManagementVersionRequest request)
         {
             try
@@ -164,7 +164,7 @@ namespace Obdenix.HUB.Controllers
 
         [HttpPost]
         [FileManagementAccessAttribute(FileManagementAccessEnum.Read)]
-        [HUBAuthorizeAttribute(new[] { AccessRightEnum.PbtUploadPublish, AccessRightEnum.Administration })]
+        [HUBAuthorizeAttribute(new[] { AccessRightEnum.PbtUploadPublish, AccessRightEnum.Admin })]
         public async Task<ActionResult> PbmxPreview([FromBody] FileManagementVersionRequest request)
         {
             try
@@ -187,7 +187,7 @@ namespace Obdenix.HUB.Controllers
 
         [HttpPost]
         [FileManagementAccessAttribute(FileManagementAccessEnum.Read)]
-        [HUBAuthorizeAttribute(new[] { AccessRightEnum.PbtUploadPublish, AccessRightEnum.Administration })]
+        [HUBAuthorizeAttribute(new[] { AccessRightEnum.PbtUploadPublish, AccessRightEnum.Admin })]
         public async Task<ActionResult<ResponseResult>> GetFileVersions([FromBody] FileManagementBaseRequest request)
         {
             return await _fileManagementService.GetFileVersionsAsync(request.fileId);
@@ -195,7 +195,7 @@ namespace Obdenix.HUB.Controllers
 
         [HttpPost]
         [FileManagementAccessAttribute(FileManagementAccessEnum.Edit)]
-        [HUBAuthorizeAttribute(new[] { AccessRightEnum.PbtUploadPublish, AccessRightEnum.Administration })]
+        [HUBAuthorizeAttribute(new[] { AccessRightEnum.PbtUploadPublish, AccessRightEnum.Admin })]
         public async Task<ActionResult<ResponseResult>> SetFileActiveVersion([FromBody] FileManagementVersionRequest request)
         {
             return await _fileManagementService.SetFileActiveVersionAsync(request.versionId);
@@ -203,7 +203,7 @@ namespace Obdenix.HUB.Controllers
 
         [HttpPost]
         [FileManagementAccessAttribute(FileManagementAccessEnum.Read)]
-        [HUBAuthorizeAttribute(new[] { AccessRightEnum.PbtUploadPublish, AccessRightEnum.Administration })]
+        [HUBAuthorizeAttribute(new[] { AccessRightEnum.PbtUploadPublish, AccessRightEnum.Admin })]
         public async Task<ActionResult> DownloadFileVersion([FromBody] FileManagementVersionRequest request)
         {
             var result = await _fileManagementService.DownloadFileVersionAsync(request.versionId);
@@ -219,7 +219,7 @@ namespace Obdenix.HUB.Controllers
 
         [HttpPost]
         [FileManagementAccessAttribute(FileManagementAccessEnum.Edit)]
-        [HUBAuthorizeAttribute(new[] { AccessRightEnum.PbtUploadPublish, AccessRightEnum.Administration })]
+        [HUBAuthorizeAttribute(new[] { AccessRightEnum.PbtUploadPublish, AccessRightEnum.Admin })]
         public async Task<ActionResult<ResponseResult>> DeleteFileVersion([FromBody] FileManagementVersionRequest request)
         {
             return await _fileManagementService.DeleteFileVersionAsync(request.versionId);
@@ -236,7 +236,7 @@ namespace Obdenix.HUB.Controllers
 
         [HttpPost]
         [FileManagementAccessAttribute(FileManagementAccessEnum.Edit)]
-        [HUBAuthorizeAttribute(new[] { AccessRightEnum.PbtUploadPublish, AccessRightEnum.Administration })]
+        [HUBAuthorizeAttribute(new[] { AccessRightEnum.PbtUploadPublish, AccessRightEnum.Admin })]
         public async Task<ActionResult<ResponseResult>> GetAccessRights([FromBody] FileManagementBaseRequest request)
         {
             return await _fileManagementAccessService.GetAccessRightsAsync(request.fileId);
@@ -244,7 +244,7 @@ namespace Obdenix.HUB.Controllers
 
         [HttpPost]
         [FileManagementAccessAttribute(FileManagementAccessEnum.Edit)]
-        [HUBAuthorizeAttribute(new[] { AccessRightEnum.PbtUploadPublish, AccessRightEnum.Administration })]
+        [HUBAuthorizeAttribute(new[] { AccessRightEnum.PbtUploadPublish, AccessRightEnum.Admin })]
         public async Task<ActionResult<ResponseResult>> UpdateAccessRights([FromBody] FileManagementAccessRightUpdateRequest request)
         {
             return await _fileManagementAccessService.UpdateAccessRightsAsync(request.fileId, request.accessRights);
@@ -252,7 +252,7 @@ namespace Obdenix.HUB.Controllers
 
         [HttpPost]
         [FileManagementAccessAttribute(FileManagementAccessEnum.Edit)]
-        [HUBAuthorizeAttribute(new[] { AccessRightEnum.PbtUploadPublish, AccessRightEnum.Administration })]
+        [HUBAuthorizeAttribute(new[] { AccessRightEnum.PbtUploadPublish, AccessRightEnum.Admin })]
         public async Task<ActionResult<ResponseResult>> DeleteAccessRights([FromBody] FilemanagementAccessRightDeleteRequest request)
         {
             return await _fileManagementAccessService.DeleteAccessRightsAsync(request.fileId, request.userGroupId);
@@ -276,7 +276,7 @@ namespace Obdenix.HUB.Controllers
 
         [HttpPost]
         [FileManagementAccessAttribute(FileManagementAccessEnum.Read)]
-        [HUBAuthorizeAttribute(new[] { AccessRightEnum.Administration, AccessRightEnum.DataAdministration, AccessRightEnum.DataReadOnly})]
+        [HUBAuthorizeAttribute(new[] { AccessRightEnum.Admin, AccessRightEnum.DataAdministration, AccessRightEnum.DataReadOnly})]
         public async Task<ActionResult<ResponseResult>> GetBoxGroupUploadDefinedVariables([FromBody] FileManagementUploadToBoxGroupRequest request)
         {
             return await _boxService.GetUploadDefinedVariablesFromHubStorageAsync(request.boxIds, request.fileId, request.boxGroupId, request.skipBoxValues);
@@ -289,7 +289,7 @@ namespace Obdenix.HUB.Controllers
         }
 
         [HttpPost]
-        [HUBAuthorizeAttribute(new[] { AccessRightEnum.PbtUploadPublish, AccessRightEnum.Administration })]
+        [HUBAuthorizeAttribute(new[] { AccessRightEnum.PbtUploadPublish, AccessRightEnum.Admin })]
         public async Task<ActionResult<ResponseResult>> GetDiskUsage()
         {
             return await _fileManagementService.GetDiskUsageAsync();

@@ -22,7 +22,7 @@ namespace Obdenix.HUB.Controllers;
 /// </summary>
 [HUBAuthorize( new[]
                {
-                   AccessRightEnum.User_Administration,
+                   AccessRightEnum.Users,
                    AccessRightEnum.FlowUse
                } )]
 public class FlowController : BaseApiAuthController
@@ -48,7 +48,7 @@ public class FlowController : BaseApiAuthController
     [HUBAuthorize( new[]
                    {
                        AccessRightEnum.FlowUse,
-                       AccessRightEnum.User_Administration
+                       AccessRightEnum.Users
                    } )]
     public async Task<ActionResult<ResponseResult>> GetFlowProjects()
     {
@@ -66,7 +66,7 @@ public class FlowController : BaseApiAuthController
     [HUBAuthorize( new[]
                    {
                        AccessRightEnum.FlowUse,
-                       AccessRightEnum.User_Administration
+                       AccessRightEnum.Users
                    } )]
     public async Task<ActionResult<ResponseResult>> IsFlowRunning(
         [FromBody] string applicationId,
@@ -83,7 +83,7 @@ public class FlowController : BaseApiAuthController
     [HUBAuthorize( new[]
                    {
                        AccessRightEnum.FlowUse,
-                       AccessRightEnum.User_Administration
+                       AccessRightEnum.Users
                    } )]
     public async Task<ActionResult<ResponseResult>> StartFlowManually(
         [FromBody] HubFlowTriggerRequest param )
@@ -99,7 +99,7 @@ public class FlowController : BaseApiAuthController
     [HUBAuthorize( new[]
                    {
                        AccessRightEnum.FlowUse,
-                       AccessRightEnum.User_Administration
+                       AccessRightEnum.Users
                    } )]
     public async Task<IActionResult> DownloadFlowProjectFile(
         [FromBody] HubFlowProjectRequest param )
@@ -125,7 +125,7 @@ public class FlowController : BaseApiAuthController
     [HUBAuthorize( new[]
                    {
                        AccessRightEnum.FlowUse,
-                       AccessRightEnum.User_Administration
+                       AccessRightEnum.Users
                    } )]
     public async Task<ActionResult<ResponseResult>> DeleteFlowProject(
         [FromBody] HubFlowProjectRequest param )
@@ -140,7 +140,7 @@ public class FlowController : BaseApiAuthController
     [HUBAuthorize( new[]
                    {
                        AccessRightEnum.FlowUse,
-                       AccessRightEnum.User_Administration
+                       AccessRightEnum.Users
                    } )]
     public async Task<ActionResult<ResponseResult>> RenameFlowProject(
         [FromBody] HubFlowProjectRenameRequest param )
@@ -155,7 +155,7 @@ public class FlowController : BaseApiAuthController
     [HUBAuthorize( new[]
                    {
                        AccessRightEnum.FlowUse,
-                       AccessRightEnum.User_Administration
+                       AccessRightEnum.Users
                    } )]
     public async Task<ActionResult<ResponseResult>> DeleteFlowProjectLogFiles(
         [FromBody] HubFlowProjectRequest param )
@@ -171,7 +171,7 @@ public class FlowController : BaseApiAuthController
     [HUBAuthorize( new[]
                    {
                        AccessRightEnum.FlowUse,
-                       AccessRightEnum.User_Administration
+                       AccessRightEnum.Users
                    } )]
     public async Task<ActionResult<ResponseResult>> StartFlowProject(
         [FromBody] HubFlowProjectRequest param )
@@ -187,7 +187,7 @@ public class FlowController : BaseApiAuthController
     [HUBAuthorize( new[]
                    {
                        AccessRightEnum.FlowUse,
-                       AccessRightEnum.User_Administration
+                       AccessRightEnum.Users
                    } )]
     public async Task<ActionResult<ResponseResult>> StopFlowProject(
         [FromBody] HubFlowProjectRequest param )
@@ -202,7 +202,7 @@ public class FlowController : BaseApiAuthController
     [HUBAuthorize( new[]
                    {
                        AccessRightEnum.FlowUse,
-                       AccessRightEnum.User_Administration
+                       AccessRightEnum.Users
                    } )]
     public async Task<ActionResult<ResponseResult>> GetFlowDetails(
         [FromBody] HubFlowRequest param )
@@ -217,7 +217,7 @@ public class FlowController : BaseApiAuthController
     [HUBAuthorize( new[]
                    {
                        AccessRightEnum.FlowUse,
-                       AccessRightEnum.User_Administration
+                       AccessRightEnum.Users
                    } )]
     public async Task<ActionResult<ResponseResult>> GetFlowLogs(
         [FromBody] HubFlowRequest param )
@@ -232,7 +232,7 @@ public class FlowController : BaseApiAuthController
     [HUBAuthorize( new[]
                    {
                        AccessRightEnum.FlowUse,
-                       AccessRightEnum.User_Administration
+                       AccessRightEnum.Users
                    } )]
     public async Task<ActionResult<ResponseResult>> GetFlowLists()
     {
@@ -246,7 +246,7 @@ public class FlowController : BaseApiAuthController
     [HUBAuthorize( new[]
                    {
                        AccessRightEnum.FlowUse,
-                       AccessRightEnum.User_Administration
+                       AccessRightEnum.Users
                    } )]
     public async Task<ActionResult<ResponseResult>> GetFlowListData(
         [FromBody] SharedVariableListGetDataRequest getParam )
@@ -263,7 +263,7 @@ public class FlowController : BaseApiAuthController
     [HUBAuthorize( new[]
                    {
                        AccessRightEnum.FlowUse,
-                       AccessRightEnum.User_Administration
+                       AccessRightEnum.Users
                    } )]
     public async Task<ActionResult<ResponseResult>> GetFlowListMetaData(
         [FromBody]
@@ -297,7 +297,7 @@ public class FlowController : BaseApiAuthController
     [HUBAuthorize( new[]
                    {
                        AccessRightEnum.FlowUse,
-                       AccessRightEnum.User_Administration
+                       AccessRightEnum.Users
                    } )]
     public async Task<ActionResult<ResponseResult>> DeleteHubFlowListDataAll(
         [FromBody] SharedVariableListBaseRequest getParam )
@@ -314,7 +314,7 @@ public class FlowController : BaseApiAuthController
     [HUBAuthorize( new[]
                    {
                        AccessRightEnum.FlowUse,
-                       AccessRightEnum.User_Administration
+                       AccessRightEnum.Users
                    } )]
     public async Task<IActionResult> UpdateColumnWidth(
         [FromBody]
@@ -328,7 +328,7 @@ public class FlowController : BaseApiAuthController
     [HUBAuthorize( new[]
                    {
                        AccessRightEnum.FlowUse,
-                       AccessRightEnum.User_Administration
+                       AccessRightEnum.Users
                    } )]
     public async Task<IActionResult> UpdateColumnIndices(
         [FromBody]
@@ -342,7 +342,7 @@ public class FlowController : BaseApiAuthController
     [HUBAuthorize( new[]
                    {
                        AccessRightEnum.FlowUse,
-                       AccessRightEnum.User_Administration
+                       AccessRightEnum.Users
                    } )]
     public async Task<IActionResult> UpdateSorting([FromBody] SortRequest viewModel)
     {
@@ -354,7 +354,7 @@ public class FlowController : BaseApiAuthController
     [HUBAuthorize( new[]
                    {
                        AccessRightEnum.FlowUse,
-                       AccessRightEnum.User_Administration
+                       AccessRightEnum.Users
                    } )]
     public async Task<IActionResult> UpdateRowsPerPage([FromBody] RowsPerPageRequest viewModel)
     {
@@ -366,7 +366,7 @@ public class FlowController : BaseApiAuthController
     [HUBAuthorize( new[]
                    {
                        AccessRightEnum.FlowUse,
-                       AccessRightEnum.User_Administration
+                       AccessRightEnum.Users
                    } )]
     public async Task<IActionResult> UpdateFilter([FromBody] FilterRequest viewModel)
     {
@@ -378,7 +378,7 @@ public class FlowController : BaseApiAuthController
     [HUBAuthorize( new[]
                    {
                        AccessRightEnum.FlowUse,
-                       AccessRightEnum.User_Administration
+                       AccessRightEnum.Users
                    } )]
     public async Task<IActionResult> UpdateColumnVisibility([FromBody] SharedVariableListMetaDataRequest viewModel)
     {
@@ -390,7 +390,7 @@ public class FlowController : BaseApiAuthController
     [HUBAuthorize( new[]
                    {
                        AccessRightEnum.FlowUse,
-                       AccessRightEnum.User_Administration
+                       AccessRightEnum.Users
                    } )]
     public async Task<IActionResult> DeleteUserSettings([FromBody] SharedVariableListBaseRequest param) {
         // The ID is nullable in the request type, so it is checked before .Value is read. A

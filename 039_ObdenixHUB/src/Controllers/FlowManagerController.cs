@@ -40,7 +40,7 @@ namespace Obdenix.HUB.Controllers
         /// </summary>
         /// <returns></returns>
         [HttpPost]
-        [HUBAuthorize(new AccessRightEnum[] { AccessRightEnum.ManageFlows, AccessRightEnum.Admin })]
+        [HUBAuthorize(new AccessRightEnum[] { AccessRightEnum.ManageHubFlows, AccessRightEnum.Admin })]
         public async Task<ActionResult<ResponseResult>> UploadFlow()
         {
             var cts = new CancellationTokenSource();
@@ -99,7 +99,7 @@ namespace Obdenix.HUB.Controllers
         /// </summary>
         /// <returns></returns>
         [HttpGet]
-        [HUBAuthorize(new AccessRightEnum[] { AccessRightEnum.ManageFlows, AccessRightEnum.Admin })]
+        [HUBAuthorize(new AccessRightEnum[] { AccessRightEnum.ManageHubFlows, AccessRightEnum.Admin })]
         public async Task<ActionResult<ResponseResult>> GetFlows()
         {
             return Json(_flowService.GetFlows());
@@ -111,7 +111,7 @@ namespace Obdenix.HUB.Controllers
         /// <param name="flowId">The flow id.</param>
         /// <returns><c>true</c> if the flow is running; otherwise, <c>false</c>.</returns>
         [HttpGet]
-        [HUBAuthorize(new AccessRightEnum[] { AccessRightEnum.ManageFlows, AccessRightEnum.Admin })]
+        [HUBAuthorize(new AccessRightEnum[] { AccessRightEnum.ManageHubFlows, AccessRightEnum.Admin })]
         public async Task<ActionResult<ResponseResult>> IsRunning([FromQuery] string flowId)
         {
             return Json(_flowService.IsFlowRunning(flowId));
@@ -122,7 +122,7 @@ namespace Obdenix.HUB.Controllers
         /// </summary>
         /// <returns></returns>
         [HttpGet]
-        [HUBAuthorize(new AccessRightEnum[] { AccessRightEnum.ManageFlows, AccessRightEnum.Admin })]
+        [HUBAuthorize(new AccessRightEnum[] { AccessRightEnum.ManageHubFlows, AccessRightEnum.Admin })]
         public async Task<ActionResult<ResponseResult>> GetFlowLists()
         {
             var result = await _flowService.GetFlowListsByUserGroupKeyAsync(UserGroupKey, false);
@@ -138,7 +138,7 @@ namespace Obdenix.HUB.Controllers
         /// <returns></returns>
         [HttpPost]
         [HttpGet]
-        [HUBAuthorize(new AccessRightEnum[] { AccessRightEnum.ManageFlows, AccessRightEnum.Admin })]
+        [HUBAuthorize(new AccessRightEnum[] { AccessRightEnum.ManageHubFlows, AccessRightEnum.Admin })]
         public async Task<ActionResult<ResponseResult>> GetFlowListData(int id, bool isAscendingOrder, int? maxRows)
         {
             string body;

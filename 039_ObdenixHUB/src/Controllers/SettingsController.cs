@@ -11,7 +11,7 @@ namespace Obdenix.HUB.Controllers {
   /// <summary>
   /// Both View and Administrator rights are listed for every action in this controller.
   /// </summary>
-  [HUBAuthorize(new[] { AccessRightEnum.View, AccessRightEnum.Administrator })]
+  [HUBAuthorize(new[] { AccessRightEnum.Settings, AccessRightEnum.Admin })]
   public class SettingsController : BaseApiAuthController {
     private readonly ISettingsService _settingsService;
     private readonly IMqttHubServer _mqttHubServer;

@@ -33,7 +33,7 @@ namespace Obdenix.HUB.Controllers {
     }
 
     [HttpPost]
-    [HUBAuthorize(new[] { AccessRightEnum.View, AccessRightEnum.Connection })]
+    [HUBAuthorize(new[] { AccessRightEnum.Connections })]
     public async Task<ActionResult<ResponseResult>> SaveSharedConnection([FromBody] SharedConnectionSaveRequest sharedConnectionSaveParams) {
       var result = await _sharedConnectionService.SaveSharedConnectionAsync(sharedConnectionSaveParams);
       // The save result is returned as ActionResult directly, while the other actions wrap their
@@ -42,7 +42,7 @@ namespace Obdenix.HUB.Controllers {
     }
 
     [HttpPost]
-    [HUBAuthorize(new[] { AccessRightEnum.View, AccessRightEnum.Connection })]
+    [HUBAuthorize(new[] { AccessRightEnum.Connections })]
     public async Task<ActionResult<ResponseResult>> DeleteConnection([FromBody] SharedConnectionBaseRequest getParam) {
       var result = await _sharedConnectionService.DeleteConnection(getParam);
       return Json(result);

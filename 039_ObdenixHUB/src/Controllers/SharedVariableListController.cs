@@ -17,7 +17,7 @@ namespace Obdenix.HUB.Controllers
     /// <summary>
     /// Access needs one of the listed rights; every action in this controller inherits this check.
     /// </summary>
-    [HUBAuthorizeAttribute(accessRights: new AccessRightEnum[] { AccessRightEnum.SHARED_VARIABLE_LIST, AccessRightEnum.USER_ADMINISTRATION })]
+    [HUBAuthorizeAttribute(accessRights: new AccessRightEnum[] { AccessRightEnum.Lists, AccessRightEnum.Users })]
     public class SharedVariableListController : BaseApiAuthController
     {
         private readonly ISharedVariableListService _sharedVariableListService;

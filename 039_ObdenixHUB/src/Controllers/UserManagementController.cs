@@ -12,7 +12,7 @@ namespace Obdenix.HUB.Controllers;
 /// Every action in this controller requires the Administration or Box_Management access right
 /// unless the action carries its own HUBAuthorize attribute.
 /// </summary>
-[HUBAuthorize(accessRights: new[] { AccessRightEnum.Administration, AccessRightEnum.Box_Management })]
+[HUBAuthorize(accessRights: new[] { AccessRightEnum.Admin, AccessRightEnum.BoxesManage })]
 public class UserManagementController : BaseApiAuthController
 {
     private readonly IUserManagementService _userManagementService;
@@ -186,7 +186,7 @@ public class UserManagementController : BaseApiAuthController
     // The test tag, test switch, sync schedule and sync actions each require Administration, with
     // true as the attribute's second argument.
     [HttpPost]
-    [HUBAuthorize(new[] { AccessRightEnum.Administration }, true)]
+    [HUBAuthorize(new[] { AccessRightEnum.Admin }, true)]
     public async Task<ActionResult<ResponseResult>> SaveUserGroupTestTag([FromBody] SaveUserGroupTestTagRequest request)
     {
         ResponseResult response = await _userManagementService.SaveUserGroupTestTag(request.UserGroupID, request.Selected);
@@ -196,7 +196,7 @@ public class UserManagementController : BaseApiAuthController
 
 
     [HttpPost]
-    [HUBAuthorize(new[] { AccessRightEnum.Administration }, true)]
+    [HUBAuthorize(new[] { AccessRightEnum.Admin }, true)]
     public async Task<ActionResult<ResponseResult>> SaveTestSwitch([FromBody] SaveTestSwitchRequest request)
     {
         ResponseResult response = await _userManagementService.SaveTestSwitch(request.Enabled);
@@ -204,7 +204,7 @@ public class UserManagementController : BaseApiAuthController
     }
 
     [HttpPost]
-    [HUBAuthorize(new[] { AccessRightEnum.Administration }, true)]
+    [HUBAuthorize(new[] { AccessRightEnum.Admin }, true)]
     public async Task<ActionResult<ResponseResult>> SaveTestSyncSchedule([FromBody] SaveTestSyncScheduleRequest request)
     {
         // The day of week and time of day are passed to the service as given; no range check is
@@ -214,7 +214,7 @@ public class UserManagementController : BaseApiAuthController
     }
 
     [HttpPost]
-    [HUBAuthorize(new[] { AccessRightEnum.Administration }, true)]
+    [HUBAuthorize(new[] { AccessRightEnum.Admin }, true)]
     public async Task<ActionResult<ResponseResult>> DeleteTestSyncSchedule([FromBody] int testSyncScheduleId)
     {
         ResponseResult response = await _userManagementService.DeleteTestSyncSchedule(testSyncScheduleId);
@@ -222,7 +222,7 @@ public class UserManagementController : BaseApiAuthController
     }
 
     [HttpPost]
-    [HUBAuthorize(new[] { AccessRightEnum.Administration }, true)]
+    [HUBAuthorize(new[] { AccessRightEnum.Admin }, true)]
     public async Task<ActionResult<ResponseResult>> SyncTestData()
     {
         ResponseResult response = await _userManagementService.SyncTestData();

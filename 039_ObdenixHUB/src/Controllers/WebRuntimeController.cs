@@ -13,7 +13,7 @@ namespace Obdenix.HUB.Controllers
     /// them; changing one without the other leaves the stricter rule in force only where both
     /// apply.
     /// </summary>
-    [HUBAuthorize(new[] { AccessRightEnum.Administration, AccessRightEnum.ConfigSetupPage })]
+    [HUBAuthorize(new[] { AccessRightEnum.Admin, AccessRightEnum.Settings })]
     public class WebRuntimeController : BaseApiAuthController
     {
         private readonly IWebRuntimeService _webRuntimeService;
@@ -30,7 +30,7 @@ namespace Obdenix.HUB.Controllers
         /// travel in a JSON body and clients must never switch these to GET.
         /// </summary>
         [HttpPost]
-        [HUBAuthorize(new[] { AccessRightEnum.ConfigSetupPage, AccessRightEnum.Administration })]
+        [HUBAuthorize(new[] { AccessRightEnum.Settings, AccessRightEnum.Admin })]
         public async Task<ActionResult<ResponseResult>> GetWebRuntimes()
         {
             // The service result is passed through unchanged; any failure state or status inside
@@ -44,7 +44,7 @@ namespace Obdenix.HUB.Controllers
         }
 
         [HttpPost]
-        [HUBAuthorize(new[] { AccessRightEnum.ConfigSetupPage, AccessRightEnum.Administration })]
+        [HUBAuthorize(new[] { AccessRightEnum.Settings, AccessRightEnum.Admin })]
         public async Task<ActionResult<ResponseResult>> GetWebRuntimeSourceFiles()
         {
             var result = await _webRuntimeService.GetSourceFilesAsync();
@@ -53,7 +53,7 @@ namespace Obdenix.HUB.Controllers
         }
 
         [HttpPost]
-        [HUBAuthorize(new[] { AccessRightEnum.ConfigSetupPage, AccessRightEnum.Administration })]
+        [HUBAuthorize(new[] { AccessRightEnum.Settings, AccessRightEnum.Admin })]
         public async Task<ActionResult<ResponseResult>> CreateFromFile([FromBody] WebRuntimeCreateRequest param)
         {
             // Creation takes only the stored file's head identifier; the runtime is built from a
@@ -64,7 +64,7 @@ namespace Obdenix.HUB.Controllers
         }
 
         [HttpPost]
-        [HUBAuthorize(new[] { AccessRightEnum.ConfigSetupPage, AccessRightEnum.Administration })]
+        [HUBAuthorize(new[] { AccessRightEnum.Settings, AccessRightEnum.Admin })]
         public async Task<ActionResult<ResponseResult>> CreateWebRuntimeInstance([FromBody] WebRuntimeProjectRequest param)
         {
             // Instances are created under an application identified by ApplicationId, not by
@@ -75,7 +75,7 @@ namespace Obdenix.HUB.Controllers
         }
 
         [HttpPost]
-        [HUBAuthorize(new[] { AccessRightEnum.ConfigSetupPage, AccessRightEnum.Administration })]
+        [HUBAuthorize(new[] { AccessRightEnum.Settings, AccessRightEnum.Admin })]
         public async Task<ActionResult<ResponseResult>> StartWebRuntimeInstance([FromBody] WebRuntimeInstanceRequest param)
         {
             // Start, stop, delete and the instance rename all take InstanceId from the shared
@@ -86,7 +86,7 @@ namespace Obdenix.HUB.Controllers
         }
 
         [HttpPost]
-        [HUBAuthorize(new[] { AccessRightEnum.ConfigSetupPage, AccessRightEnum.Administration })]
+        [HUBAuthorize(new[] { AccessRightEnum.Settings, AccessRightEnum.Admin })]
         public async Task<ActionResult<ResponseResult>> StopWebRuntimeInstance([FromBody] WebRuntimeInstanceRequest param)
         {
             var result = await _webRuntimeService.StopInstanceAsync(param.InstanceId);
@@ -95,7 +95,7 @@ namespace Obdenix.HUB.Controllers
         }
 
         [HttpPost]
-        [HUBAuthorize(new[] { AccessRightEnum.ConfigSetupPage, AccessRightEnum.Administration })]
+        [HUBAuthorize(new[] { AccessRightEnum.Settings, AccessRightEnum.Admin })]
         public async Task<ActionResult<ResponseResult>> DeleteWebRuntimeInstance([FromBody] WebRuntimeInstanceRequest param)
         {
             var result = await _webRuntimeService.DeleteInstanceAsync(param.InstanceId);
@@ -104,7 +104,7 @@ namespace Obdenix.HUB.Controllers
         }
 
         [HttpPost]
-        [HUBAuthorize(new[] { AccessRightEnum.ConfigSetupPage, AccessRightEnum.Administration })]
+        [HUBAuthorize(new[] { AccessRightEnum.Settings, AccessRightEnum.Admin })]
         public async Task<ActionResult<ResponseResult>> DeleteWebRuntime([FromBody] WebRuntimeProjectRequest param)
         {
             // Deleting takes the application id, so it acts on the whole runtime rather than one
@@ -115,7 +115,7 @@ namespace Obdenix.HUB.Controllers
         }
 
         [HttpPost]
-        [HUBAuthorize(new[] { AccessRightEnum.ConfigSetupPage, AccessRightEnum.Administration })]
+        [HUBAuthorize(new[] { AccessRightEnum.Settings, AccessRightEnum.Admin })]
         public async Task<ActionResult<ResponseResult>> UpdateWebRuntimeToCurrentFileVersion([FromBody] WebRuntimeProjectRequest param)
         {
             // Only the application id is sent; the service decides which file version counts as
@@ -126,7 +126,7 @@ namespace Obdenix.HUB.Controllers
         }
 
         [HttpPost]
-        [HUBAuthorize(new[] { AccessRightEnum.ConfigSetupPage, AccessRightEnum.Administration })]
+        [HUBAuthorize(new[] { AccessRightEnum.Settings, AccessRightEnum.Admin })]
         public async Task<ActionResult<ResponseResult>> RenameWebRuntime([FromBody] WebRuntimeRenameRequest param)
         {
             // The name is forwarded without validation here, so empty or duplicate names are left
@@ -137,7 +137,7 @@ namespace Obdenix.HUB.Controllers
         }
 
         [HttpPost]
-        [HUBAuthorize(new[] { AccessRightEnum.ConfigSetupPage, AccessRightEnum.Administration })]
+        [HUBAuthorize(new[] { AccessRightEnum.Settings, AccessRightEnum.Admin })]
         public async Task<ActionResult<ResponseResult>> RenameWebRuntimeInstance([FromBody] WebRuntimeInstanceRenameRequest param)
         {
             var result = await _webRuntimeService.RenameInstanceAsync(param.InstanceId, param.Name);
@@ -154,7 +154,7 @@ namespace Obdenix.HUB.Controllers
         /// <param name="param">Request containing the unique identifier of the web runtime instance</param>
         /// <returns>A ResponseResult containing a WebRuntimeInstanceClientsResponse object.</returns>
         [HttpPost]
-        [HUBAuthorize(new[] { AccessRightEnum.ConfigSetupPage, AccessRightEnum.Administration })]
+        [HUBAuthorize(new[] { AccessRightEnum.Settings, AccessRightEnum.Admin })]
         public async Task<ActionResult<ResponseResult>> GetWebRuntimeInstanceClients([FromBody] WebRuntimeInstanceRequest param)
         {
             // Reads the client list; FindWebRuntimeInstanceClients is the call that refreshes it.
@@ -168,7 +168,7 @@ namespace Obdenix.HUB.Controllers
         /// </summary>
         /// <returns>A ResponseResult containing a WebRuntimeLicenseUsageResponse object.</returns>
         [HttpPost]
-        [HUBAuthorize(new[] { AccessRightEnum.ConfigSetupPage, AccessRightEnum.Administration })]
+        [HUBAuthorize(new[] { AccessRightEnum.Settings, AccessRightEnum.Admin })]
         public async Task<ActionResult<ResponseResult>> GetWebRuntimeLicenseUsage()
         {
             var result = await _webRuntimeService.GetLicenseUsageAsync();
@@ -180,7 +180,7 @@ namespace Obdenix.HUB.Controllers
         /// Gets all web runtime deployment devices (device registrations).
         /// </summary>
         [HttpPost]
-        [HUBAuthorize(new[] { AccessRightEnum.ConfigSetupPage, AccessRightEnum.Administration })]
+        [HUBAuthorize(new[] { AccessRightEnum.Settings, AccessRightEnum.Admin })]
         public async Task<ActionResult<ResponseResult>> GetWebRuntimeDevices()
         {
             var result = await _webRuntimeService.GetDevicesAsync();
@@ -192,7 +192,7 @@ namespace Obdenix.HUB.Controllers
         /// Sets the licensed state for a web runtime deployment device.
         /// </summary>
         [HttpPost]
-        [HUBAuthorize(new[] { AccessRightEnum.ConfigSetupPage, AccessRightEnum.Administration })]
+        [HUBAuthorize(new[] { AccessRightEnum.Settings, AccessRightEnum.Admin })]
         public async Task<ActionResult<ResponseResult>> SetWebRuntimeDeviceLicense([FromBody] WebRuntimeDeviceLicenseRequest param)
         {
             // Licensing is set per deployment device, not per instance, so it applies across every
@@ -206,7 +206,7 @@ namespace Obdenix.HUB.Controllers
         /// Renames a web runtime deployment device.
         /// </summary>
         [HttpPost]
-        [HUBAuthorize(new[] { AccessRightEnum.ConfigSetupPage, AccessRightEnum.Administration })]
+        [HUBAuthorize(new[] { AccessRightEnum.Settings, AccessRightEnum.Admin })]
         public async Task<ActionResult<ResponseResult>> RenameWebRuntimeDevice([FromBody] WebRuntimeDeviceRenameRequest param)
         {
             var result = await _webRuntimeService.RenameDeviceAsync(param.DeviceId, param.Name);
@@ -220,7 +220,7 @@ namespace Obdenix.HUB.Controllers
         /// <param name="param">The request containing the web runtime instance ID to find clients for</param>
         /// <returns>A response indicating success or failure of the refresh operation</returns>
         [HttpPost]
-        [HUBAuthorize(new[] { AccessRightEnum.ConfigSetupPage, AccessRightEnum.Administration })]
+        [HUBAuthorize(new[] { AccessRightEnum.Settings, AccessRightEnum.Admin })]
         public async Task<ActionResult<ResponseResult>> FindWebRuntimeInstanceClients([FromBody] WebRuntimeInstanceRequest param)
         {
             // Triggers a refresh of client information rather than just reading it, so repeated
@@ -236,7 +236,7 @@ namespace Obdenix.HUB.Controllers
         /// <param name="param">The client rename request containing instance id, device id and new name.</param>
         /// <returns>A response indicating success or failure of the rename operation.</returns>
         [HttpPost]
-        [HUBAuthorize(new[] { AccessRightEnum.ConfigSetupPage, AccessRightEnum.Administration })]
+        [HUBAuthorize(new[] { AccessRightEnum.Settings, AccessRightEnum.Admin })]
         public async Task<ActionResult<ResponseResult>> RenameWebRuntimeInstanceClient([FromBody] WebRuntimeClientRenameRequest param)
         {
             // A client is addressed by both instance and device id, so the same device may carry
@@ -252,7 +252,7 @@ namespace Obdenix.HUB.Controllers
         /// <param name="param">Contains the web runtime instance ID to get resources for.</param>
         /// <returns>ResponseResult containing a WebRuntimeInstanceResourcesResponse object.</returns>
         [HttpPost]
-        [HUBAuthorize(new[] { AccessRightEnum.ConfigSetupPage, AccessRightEnum.Administration })]
+        [HUBAuthorize(new[] { AccessRightEnum.Settings, AccessRightEnum.Admin })]
         public async Task<ActionResult<ResponseResult>> GetWebRuntimeInstanceResources([FromBody] WebRuntimeInstanceRequest param)
         {
             var result = await _webRuntimeService.GetInstanceResourcesAsync(param.InstanceId);
@@ -266,7 +266,7 @@ namespace Obdenix.HUB.Controllers
         /// <param name="param">Contains the web runtime instance ID to get logs for.</param>
         /// <returns>ResponseResult containing a WebRuntimeInstanceLogsResponse object.</returns>
         [HttpPost]
-        [HUBAuthorize(new[] { AccessRightEnum.ConfigSetupPage, AccessRightEnum.Administration })]
+        [HUBAuthorize(new[] { AccessRightEnum.Settings, AccessRightEnum.Admin })]
         public async Task<ActionResult<ResponseResult>> GetWebRuntimeInstanceLogs([FromBody] WebRuntimeInstanceRequest param)
         {
             var result = await _webRuntimeService.GetInstanceLogsAsync(param.InstanceId);
@@ -280,7 +280,7 @@ namespace Obdenix.HUB.Controllers
         /// <param name="param">Contains the web runtime instance ID and export format type.</param>
         /// <returns>Returns a file download with the logs.</returns>
         [HttpPost]
-        [HUBAuthorize(new[] { AccessRightEnum.ConfigSetupPage, AccessRightEnum.Administration })]
+        [HUBAuthorize(new[] { AccessRightEnum.Settings, AccessRightEnum.Admin })]
         public async Task<IActionResult> ExportWebRuntimeInstanceLogs([FromBody] WebRuntimeExportLogsRequest param)
         {
             var result = await _webRuntimeService.ExportInstanceLogsAsync(param);
@@ -302,7 +302,7 @@ namespace Obdenix.HUB.Controllers
         /// Clears all logs for a specific web runtime instance.
         /// </summary>
         [HttpPost]
-        [HUBAuthorize(new[] { AccessRightEnum.ConfigSetupPage, AccessRightEnum.Administration })]
+        [HUBAuthorize(new[] { AccessRightEnum.Settings, AccessRightEnum.Admin })]
         public async Task<ActionResult<ResponseResult>> ClearWebRuntimeInstanceLogs([FromBody] WebRuntimeInstanceRequest param)
         {
             var result = await _webRuntimeService.ClearInstanceLogsAsync(param.InstanceId);
@@ -316,7 +316,7 @@ namespace Obdenix.HUB.Controllers
         /// <param name="param">Contains the web runtime instance ID to get defined variables for.</param>
         /// <returns>ResponseResult containing a BoxUploadDefinedVariablesResponse object.</returns>
         [HttpPost]
-        [HUBAuthorize(new[] { AccessRightEnum.ConfigSetupPage, AccessRightEnum.Administration })]
+        [HUBAuthorize(new[] { AccessRightEnum.Settings, AccessRightEnum.Admin })]
         public async Task<ActionResult<ResponseResult>> GetWebRuntimeInstanceVariables([FromBody] WebRuntimeInstanceRequest param)
         {
             var result = await _webRuntimeService.GetInstanceVariablesAsync(param.InstanceId);
@@ -330,7 +330,7 @@ namespace Obdenix.HUB.Controllers
         /// <param name="param">Contains the web runtime instance ID and variables to set.</param>
         /// <returns>A response indicating success or failure of the operation.</returns>
         [HttpPost]
-        [HUBAuthorize(new[] { AccessRightEnum.ConfigSetupPage, AccessRightEnum.Administration })]
+        [HUBAuthorize(new[] { AccessRightEnum.Settings, AccessRightEnum.Admin })]
         public async Task<ActionResult<ResponseResult>> SetWebRuntimeInstanceVariables([FromBody] WebRuntimeInstanceVariablesRequest param)
         {
             // The variables collection is passed straight to the service; whether it replaces or
@@ -346,7 +346,7 @@ namespace Obdenix.HUB.Controllers
         /// <param name="param">Contains the web runtime instance ID to get access information for.</param>
         /// <returns>ResponseResult containing a WebRuntimeInstanceAccessResponse object.</returns>
         [HttpPost]
-        [HUBAuthorize(new[] { AccessRightEnum.ConfigSetupPage, AccessRightEnum.Administration })]
+        [HUBAuthorize(new[] { AccessRightEnum.Settings, AccessRightEnum.Admin })]
         public async Task<ActionResult<ResponseResult>> GetWebRuntimeInstanceAccess([FromBody] WebRuntimeInstanceRequest param)
         {
             var result = await _webRuntimeService.GetInstanceAccessAsync(param.InstanceId);
@@ -360,7 +360,7 @@ namespace Obdenix.HUB.Controllers
         /// <param name="param">Contains the web runtime instance ID and enabled state for access control.</param>
         /// <returns>ResponseResult containing the updated access control information.</returns>
         [HttpPost]
-        [HUBAuthorize(new[] { AccessRightEnum.ConfigSetupPage, AccessRightEnum.Administration })]
+        [HUBAuthorize(new[] { AccessRightEnum.Settings, AccessRightEnum.Admin })]
         public async Task<ActionResult<ResponseResult>> SetWebRuntimeInstanceAccessControl([FromBody] WebRuntimeInstanceAccessRequest param)
         {
             // Only the enabled flag is sent; the access code itself is changed only through the
@@ -376,7 +376,7 @@ namespace Obdenix.HUB.Controllers
         /// <param name="param">Contains the web runtime instance ID to regenerate access code for.</param>
         /// <returns>ResponseResult containing access information with the new access code.</returns>
         [HttpPost]
-        [HUBAuthorize(new[] { AccessRightEnum.ConfigSetupPage, AccessRightEnum.Administration })]
+        [HUBAuthorize(new[] { AccessRightEnum.Settings, AccessRightEnum.Admin })]
         public async Task<ActionResult<ResponseResult>> RegenerateWebRuntimeInstanceAccessCode([FromBody] WebRuntimeInstanceRequest param)
         {
             // Regenerating replaces the code, so clients holding the old code need the new one
@@ -390,7 +390,7 @@ namespace Obdenix.HUB.Controllers
         /// Returns the current overview page layout state for the Web Runtime page.
         /// </summary>
         [HttpPost]
-        [HUBAuthorize(new[] { AccessRightEnum.ConfigSetupPage, AccessRightEnum.Administration })]
+        [HUBAuthorize(new[] { AccessRightEnum.Settings, AccessRightEnum.Admin })]
         public async Task<ActionResult<ResponseResult>> GetWebRuntimesOverviewState()
         {
             var result = await _webRuntimeService.GetOverviewStateAsync();
@@ -402,7 +402,7 @@ namespace Obdenix.HUB.Controllers
         /// Saves the overview page layout state for the Web Runtime page.
         /// </summary>
         [HttpPost]
-        [HUBAuthorize(new[] { AccessRightEnum.ConfigSetupPage, AccessRightEnum.Administration })]
+        [HUBAuthorize(new[] { AccessRightEnum.Settings, AccessRightEnum.Admin })]
         public async Task<ActionResult<ResponseResult>> SaveWebRuntimesOverviewState([FromBody] WebRuntimeOverviewStateRequest param)
         {
             // The whole request object is handed to the service, so new layout fields need no
@@ -416,7 +416,7 @@ namespace Obdenix.HUB.Controllers
         /// Gets the current instance list sort order.
         /// </summary>
         [HttpPost]
-        [HUBAuthorize(new[] { AccessRightEnum.ConfigSetupPage, AccessRightEnum.Administration })]
+        [HUBAuthorize(new[] { AccessRightEnum.Settings, AccessRightEnum.Admin })]
         public async Task<ActionResult<ResponseResult>> GetWebRuntimeListSort([FromBody] WebRuntimeListSortRequest param)
         {
             // The null-conditional lets an empty or missing body reach the service with a null
@@ -431,7 +431,7 @@ namespace Obdenix.HUB.Controllers
         ///  Saves the instance list sort order.
         /// </summary>
         [HttpPost]
-        [HUBAuthorize(new[] { AccessRightEnum.ConfigSetupPage, AccessRightEnum.Administration })]
+        [HUBAuthorize(new[] { AccessRightEnum.Settings, AccessRightEnum.Admin })]
         public async Task<ActionResult<ResponseResult>> SaveWebRuntimeListSort([FromBody] WebRuntimeListSortRequest param)
         {
             // Unlike the read call, the whole request is passed without a null check, so a missing

@@ -11,7 +11,7 @@ namespace Obdenix.HUB.Controllers;
 /// Callers need at least one of these rights, not all of them. The check is done by the
 /// HUBAuthorize attribute and the base class, so every action here inherits it.
 /// </summary>
-[HUBAuthorize(new[] { AccessRightEnum.AdminPanel, AccessRightEnum.IsSystemAdministrator })]
+[HUBAuthorize(new[] { AccessRightEnum.Admin })]
 public class WebRuntimeUserController : BaseApiAuthController
 {
     private readonly IWebRuntimeService _webRuntimeService;

@@ -65,9 +65,17 @@ namespace Obdenix.Localization
         /// <summary>
         /// The dependency property of the object, to set a localized value on.
         /// </summary>
-        public static LocalizedProperty Property(DependencyObject target, DependencyProperty property)
+        public static LocalizedProperty Property(this DependencyObject target, DependencyProperty property)
         {
             return new LocalizedDependencyProperty(target, property);
+        }
+
+        /// <summary>
+        /// Sets the dependency property of the object to the text of the resource key, and again on each <see cref="UpdateValues"/>.
+        /// </summary>
+        public static void SetResourceValue(this DependencyObject target, DependencyProperty property, string resourceKey)
+        {
+            SetResourceValue(Property(target, property), resourceKey);
         }
     }
 }

@@ -265,7 +265,7 @@ namespace Obdenix.BuildingBlocks
 
                 // ConfigureAwait(false) means the rest of this method can run off the UI thread,
                 // so it only touches the list and never any controls.
-                using var response = await HttpClientSingleton.Instance.SendProxyAwareAsync(request).ConfigureAwait(false);
+                using var response = await HttpClientSingleton.Instance.SendProxyAwareAsync(request, CancellationToken.None).ConfigureAwait(false);
                 if (response.StatusCode == HttpStatusCode.Unauthorized)
                 {
                     throw new BlockException(ResourcesHelper.GetValue("PbRunRemoteFunctionBlock_InvalidCredentials"));

@@ -8,8 +8,9 @@ GO
 IF SCHEMA_ID(N'flowlist') IS NULL EXEC(N'CREATE SCHEMA [flowlist]');
 GO
 
+-- An access right's id is its AccessRightEnum value (settings.sql inserts the rows), so it is not generated.
 CREATE TABLE [AccessRights] (
-    [AccessRightId] int NOT NULL IDENTITY,
+    [AccessRightId] int NOT NULL,
     [Name] nvarchar(max) NULL,
     [Description] nvarchar(max) NULL,
     CONSTRAINT [PK_AccessRights] PRIMARY KEY ([AccessRightId])

@@ -31,7 +31,7 @@ public class BoxAuthController : BaseApiJwtController
     /// <param name="joinHubRequest">Username, password and HostArguments</param>
     /// <returns>ResponseResult.</returns>
     [HttpPost("join-hub")]
-    [HUBAuthorize(new[] { AccessRightEnum.AdminPanel, AccessRightEnum.IsSystemAdministrator })]
+    [HUBAuthorize(new[] { AccessRightEnum.Admin })]
     public async Task<ActionResult<ResponseResult>> JoinHub([Required][FromBody] JoinHubRequest joinHubRequest)
     {
         // The service result is returned as is. Status and body come from the service, not from
@@ -105,7 +105,7 @@ public class BoxAuthController : BaseApiJwtController
     /// <param name="joinHubRequest">Username, password and HostArguments</param>
     /// <returns>ResponseResult.</returns>
     [HttpPost("leave-hub")]
-    [HUBAuthorize(new[] { AccessRightEnum.AdminPanel, AccessRightEnum.IsSystemAdministrator })]
+    [HUBAuthorize(new[] { AccessRightEnum.Admin })]
     public async Task<ActionResult<ResponseResult>> LeaveHub([Required][FromBody] LeaveHubRequest joinHubRequest)
     {
         // Besides the user credentials, the box's own access token is passed along, so leaving

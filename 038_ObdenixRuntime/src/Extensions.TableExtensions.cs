@@ -21,7 +21,7 @@ using Syncfusion.XlsIO;
 
 namespace Obdenix.Runtime
 {
-    static class TableExtensions
+    static class RuntimeTableExtensions
     {
         /// <summary>
         /// Exposes each named child of the grid to scripts under its name. Existing table entries

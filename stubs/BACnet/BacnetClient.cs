@@ -8,6 +8,9 @@ namespace System.IO.BACnet
 {
     public enum BacnetAddressTypes { None, IP, MSTP, Ethernet, ArcNet, LonTalk, PTP, IPV6 }
 
+    /// <summary>The segmentation a device supports (the BACnet segmentation-supported values).</summary>
+    public enum BacnetSegmentations { SEGMENTATION_BOTH = 0, SEGMENTATION_TRANSMIT = 1, SEGMENTATION_RECEIVE = 2, SEGMENTATION_NONE = 3 }
+
     public enum BacnetMaxSegments : byte { MAX_SEG0 = 0, MAX_SEG2 = 0x10, MAX_SEG4 = 0x20, MAX_SEG8 = 0x30, MAX_SEG16 = 0x40, MAX_SEG32 = 0x50, MAX_SEG64 = 0x60, MAX_SEG65 = 0x70 }
 
     public enum BacnetConfirmedServices : byte

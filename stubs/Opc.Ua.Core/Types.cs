@@ -692,6 +692,7 @@ namespace Opc.Ua
         public MessageSecurityMode SecurityMode { get; set; }
         public string SecurityPolicyUri { get; set; }
         public UserTokenPolicyCollection UserIdentityTokens { get; set; } = new UserTokenPolicyCollection();
+        public byte[] ServerCertificate { get; set; }
     }
 
     public class EndpointConfiguration
@@ -838,6 +839,18 @@ namespace Opc.Ua
 
     public static class X509Utils
     {
+        /// <summary>True when both names hold the same fields with the same values, in any order and case.</summary>
+        public static bool CompareDistinguishedName(string name1, string name2)
+        {
+            static string[] Fields(string name) => (name ?? string.Empty)
+                .Split(new[] { ',', '/' }, StringSplitOptions.RemoveEmptyEntries)
+                .Select(f => string.Join("=", f.Split('=').Select(p => p.Trim().Trim('"'))).ToUpperInvariant())
+                .OrderBy(f => f, StringComparer.Ordinal)
+                .ToArray();
+
+            return Fields(name1).SequenceEqual(Fields(name2));
+        }
+
         /// <summary>The first URI of the certificate's subject alternative name, or null.</summary>
         public static string GetApplicationUriFromCertificate(X509Certificate2 certificate)
         {

@@ -19,21 +19,6 @@ public class ColorPicker : Control
     public System.Windows.Media.Color Color { get => (System.Windows.Media.Color)GetValue(ColorProperty); set => SetValue(ColorProperty, value); }
 }
 
-public class ComboBoxItemAdv : ComboBoxItem
-{
-}
-
-/// <summary>Combo box that can select several items.</summary>
-public class ComboBoxAdv : ComboBox
-{
-    protected override DependencyObject GetContainerForItemOverride() => new ComboBoxItemAdv();
-
-    public static readonly DependencyProperty SelectedItemsProperty = DependencyProperty.Register(nameof(SelectedItems), typeof(IEnumerable), typeof(ComboBoxAdv), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
-
-    public bool AllowMultiSelect { get; set; }
-    public IEnumerable SelectedItems { get => (IEnumerable)GetValue(SelectedItemsProperty); set => SetValue(SelectedItemsProperty, value); }
-}
-
 public enum MaxValidation { OnKeyPress, OnLostFocus }
 public enum MinValidation { OnKeyPress, OnLostFocus }
 public enum PasteMode { Default, Advanced }

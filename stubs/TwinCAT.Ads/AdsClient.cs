@@ -131,5 +131,8 @@ namespace TwinCAT.TypeSystem
         string InstancePath { get; }
         string TypeName { get; }
         DataTypeCategory Category { get; }
+        string InstanceName { get; }
+        IDataType DataType { get; }
+        IList<ISymbol> SubSymbols { get; }
     }
 }

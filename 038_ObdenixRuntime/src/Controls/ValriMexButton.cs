@@ -24,6 +24,32 @@ public class ValriMexButton : Button
         DependencyProperty.Register(nameof(IconHeight), typeof(double), typeof(ValriMexButton),
             new PropertyMetadata(18.0));
 
+    /// <summary>
+    /// The icon as a geometry (a Path's data), for buttons drawn from a path resource rather than an icon key.
+    /// </summary>
+    public static readonly DependencyProperty IconPathProperty =
+        DependencyProperty.Register(nameof(IconPath), typeof(System.Windows.Media.Geometry), typeof(ValriMexButton),
+            new PropertyMetadata(null));
+
+    /// <summary>
+    /// A named preset look (e.g. "ClearSmall", "Refresh") that a theme style can trigger on.
+    /// </summary>
+    public static readonly DependencyProperty PbStyleProperty =
+        DependencyProperty.Register(nameof(PbStyle), typeof(string), typeof(ValriMexButton),
+            new PropertyMetadata(string.Empty));
+
+    public System.Windows.Media.Geometry IconPath
+    {
+        get => (System.Windows.Media.Geometry)GetValue(IconPathProperty);
+        set => SetValue(IconPathProperty, value);
+    }
+
+    public string PbStyle
+    {
+        get => (string)GetValue(PbStyleProperty);
+        set => SetValue(PbStyleProperty, value);
+    }
+
     public string Icon
     {
         get => (string)GetValue(IconProperty);

@@ -290,6 +290,84 @@ public sealed class HubServerTests(HubProcesses hub)
         Assert.Contains("'Runtime Management' server is not reachable", box.GetProperty("errors")[0].GetString());
         Assert.True(invalid.GetProperty("hasErrors").GetBoolean());
         Assert.NotEqual(box.GetProperty("errors")[0].GetString(), invalid.GetProperty("errors")[0].GetString());
+
+        // The list answers for the admin's group; the box that its web server did not let in is not among them,
+        // and details of a box the HUB does not hold are refused.
+        var list = await ReadAsync(await hub.Admin.PostAsync("api/Box/List", null));
+        var details = await ReadAsync(await hub.Admin.PostAsync("api/Box/GetDetails", HubProcesses.Json(new { boxID = 999999 })));
+        Assert.False(list.GetProperty("hasErrors").GetBoolean(), list.ToString());
+        Assert.DoesNotContain("127.0.0.1", list.GetProperty("data").ToString());
+        Assert.True(details.GetProperty("hasErrors").GetBoolean(), details.ToString());
+    }
+
+    [Fact]
+    public async Task HubFlows_AreUploadedStartedAndReportTheirStepStates_AndAnUnknownFlowIsRefused()
+    {
+        var key = (await ReadAsync(await hub.Admin.PostAsync("api/Security/GetSecurity", null))).GetProperty("data").GetProperty("userGroupKey").GetString();
+        await GrantAsync("ManageHubFlows", "FlowUse");
+        using var designer = hub.Client(hub.Hub);
+        designer.DefaultRequestHeaders.Add("UserGroupKey", key);
+        var applicationId = "flows" + Guid.NewGuid().ToString("N")[..8];
+
+        // The HUB's own trial licence (made at its first check, with ten flows) lets the Designer's upload in.
+        // Its output-list flow is taken out: the HUB makes that list's table with a T-SQL batch (BEGIN TRY) the stand-in refuses.
+        using var package = new MemoryStream();
+        package.Write(HubRuntime.Tests.FlowPackage.Build(applicationId));
+        using (var archive = new System.IO.Compression.ZipArchive(package, System.IO.Compression.ZipArchiveMode.Update, leaveOpen: true))
+        {
+            var entry = archive.GetEntry("Obdenix.xml");
+            System.Xml.Linq.XDocument xml;
+            using (var read = entry.Open())
+            {
+                xml = System.Xml.Linq.XDocument.Load(read);
+            }
+
+            xml.Descendants().Single(e => (string)e.Attribute("ID") == HubRuntime.Tests.FlowPackage.OutputFlowId).Remove();
+            entry.Delete();
+            using var writer = new StreamWriter(archive.CreateEntry("Obdenix.xml").Open());
+            writer.Write(xml.ToString());
+        }
+
+        // The runtime service reads the HUB's connection string from the HUB's appsettings.json (RuntimeService/../).
+        var settingsFile = Path.Combine(AppContext.BaseDirectory, "../../../../../039_ObdenixHUB/bin", new DirectoryInfo(AppContext.BaseDirectory.TrimEnd('/')).Parent!.Name, "net10.0/appsettings.json");
+        var settings = await File.ReadAllTextAsync(settingsFile);
+        var ours = System.Text.Json.Nodes.JsonNode.Parse(settings)!;
+        ours["ConnectionStrings"]!["ObdenixConnection"] = $"Data Source={hub.DatabaseFile}";
+        await File.WriteAllTextAsync(settingsFile, ours.ToJsonString());
+        JsonElement upload;
+        try
+        {
+            var form = new MultipartFormDataContent { { new ByteArrayContent(package.ToArray()), "Obdenix.pbfx", "Obdenix.pbfx" } };
+            upload = await ReadAsync(await designer.PostAsync("api/FlowManager/UploadFlow", form));
+            await Task.Delay(5000);
+        }
+        finally
+        {
+            await File.WriteAllTextAsync(settingsFile, settings);
+        }
+
+        Assert.False(upload.GetProperty("hasErrors").GetBoolean(), upload.ToString());
+        var project = (await ReadAsync(await hub.Admin.PostAsync("api/Flow/GetFlowProjects", null))).GetProperty("data").EnumerateArray().Single(p => p.GetProperty("applicationId").GetString() == applicationId);
+        var flowId = project.GetProperty("child").EnumerateArray().Single(f => f.GetProperty("name").GetString() == "Work flow").GetProperty("hubFlowId").GetInt32();
+
+        // The runtime service (030, from RuntimeService/ beside the HUB) loads the project in the background.
+        JsonElement started = default, details = default;
+        for (var attempt = 0; attempt < 30; attempt++)
+        {
+            started = await ReadAsync(await hub.Admin.PostAsync("api/Flow/StartFlowManually", HubProcesses.Json(new { hubFlowId = flowId })));
+            await Task.Delay(500);
+            details = (await ReadAsync(await hub.Admin.PostAsync("api/Flow/GetFlowDetails", HubProcesses.Json(new { hubFlowId = flowId })))).GetProperty("data");
+            if (details.GetProperty("steps").EnumerateArray().Any(s => s.GetProperty("data").GetString() == "work" && s.GetProperty("state").GetInt32() == 1))
+            {
+                break;
+            }
+        }
+
+        var unknown = await ReadAsync(await hub.Admin.PostAsync("api/Flow/StartFlowManually", HubProcesses.Json(new { hubFlowId = 999999 })));
+
+        Assert.False(started.GetProperty("hasErrors").GetBoolean(), started.ToString());
+        Assert.Contains(details.GetProperty("steps").EnumerateArray(), s => s.GetProperty("data").GetString() == "work" && s.GetProperty("state").GetInt32() == 1);
+        Assert.Equal(400, unknown.GetProperty("statusCode").GetInt32());
     }
 
     [Fact]

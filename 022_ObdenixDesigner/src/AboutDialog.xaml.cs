@@ -3,6 +3,7 @@ using Obdenix.Designer.Controls;
 using Obdenix.Designer.Core;
 using Obdenix.Designer.DataModels;
 using Obdenix.Designer.Helpers;
+using Versioning = Obdenix.Designer.Core.Versioning;
 using System;
 using System.Windows;
 using System.Windows.Controls;

@@ -472,7 +472,7 @@ namespace Obdenix.Designer
         {
             await this.TryRunAsync(async () =>
             {
-                var dialog = new Core.OpenFileDialog
+                var dialog = new Obdenix.Designer.OpenFileDialog
                 {
                     InitialDirectory = FileDialogHelper.GetFileDialogPath(),
                     Title = "Open Obdenix Extension Package",

@@ -9,7 +9,7 @@ namespace Obdenix.Designer
 	/// were added.
 	/// </summary>
 	[DebuggerDisplay("Actions = {Actions.Count}")]
-	internal class CompositeUndoAction : UndoAction
+	internal class CompositeUndoAction : UndoAction, IEnumerable<UndoAction>
 	{
 		#region Public
 
@@ -60,6 +60,14 @@ namespace Obdenix.Designer
 				return $"{TitlePrefix} {itemText} on screen {ScreenIndex + 1}";
 			}
 		}
+
+		/// <summary>
+		/// The child actions in the order they were added; lets a composite be built with a
+		/// collection initializer.
+		/// </summary>
+		public IEnumerator<UndoAction> GetEnumerator() => Actions.GetEnumerator();
+
+		System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
 
 		public virtual void Add(UndoAction action)
 		{

@@ -651,8 +651,8 @@ internal static class ControlInfoExtensions
                 if (tileInfo.Source.IsNullOrEmpty() != true && tileInfo.Source.StartsWith("{") && tileInfo.Source.EndsWith("}"))
                     displayName = "{" + tileInfo.Source.Substring(1, tileInfo.Source.Length - 2) + "[" + tileInfo.SourceIndex + "]}";
                 break;
-            case nameof(ListView2Info): displayName = ((ListView2Info)value).Source.GetBoundSourceName(); break;
-            case nameof(TileView2Info): displayName = ((TileView2Info)value).Source.GetBoundSourceName(); break;
+            case nameof(ListView2Info): displayName = ControlInfoHelper.GetBoundSourceName(((ListView2Info)value).Source); break;
+            case nameof(TileView2Info): displayName = ControlInfoHelper.GetBoundSourceName(((TileView2Info)value).Source); break;
 
             // Display *Value
             case nameof(SignalBlockInfo): displayName = ((SignalBlockInfo)value).Value; break;
@@ -685,7 +685,7 @@ internal static class ControlInfoExtensions
             // Timeline
             case nameof(TimelineGridInfo): displayName = ((TimelineGridInfo)value).Source; break;
 
-            case nameof(TableGridInfo): displayName = ((TableGridInfo)value).Source.GetBoundSourceName(); break;
+            case nameof(TableGridInfo): displayName = ControlInfoHelper.GetBoundSourceName(((TableGridInfo)value).Source); break;
             case nameof(ComboBoxInfo): displayName = ((ComboBoxInfo)value).Source; break;
             case nameof(TextTickerInfo): displayName = ((TextTickerInfo)value).Text; break;
 

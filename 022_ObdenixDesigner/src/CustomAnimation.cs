@@ -45,7 +45,7 @@ abstract class CustomAnimation
 	public double Delay { get; set; }
 
 	/// <summary>
-	/// Animation easing type ; default is EaseLinear
+	/// Animation easing type ; default is Default (no easing, linear)
 	/// </summary>
 	public CustomAnimationEasingTypes EasingType { get; set; }
 
@@ -158,7 +158,7 @@ abstract class CustomAnimation
 	{
 		var delay = this.Delay == 0 ? string.Empty : this.Delay.ToString();
 		var duration = this.Duration == DefaultDuration ? string.Empty : this.Duration.ToString();
-		var easing = this.EasingType == CustomAnimationEasingTypes.EaseLinear ? string.Empty : this.EasingType.ToString();
+		var easing = this.EasingType == CustomAnimationEasingTypes.Default ? string.Empty : this.EasingType.ToString();
 		// The first field must match the class name without "Animation", because
 		// FromStringRepresentation rebuilds the type name from it.
 		return $"{this.GetType().Name.Replace("Animation", string.Empty)};{duration};{delay};{easing}";

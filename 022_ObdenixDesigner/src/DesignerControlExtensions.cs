@@ -64,13 +64,13 @@ namespace Obdenix.Designer
                             (value_?.GetType().GetCustomAttributes(typeof(DisplayNameAttribute), true)?
                             .Cast<DisplayNameAttribute>().FirstOrDefault());
             string displayName = displayNameAttribute?.DisplayName;
-            if (displayName.IsNull())
+            if (displayName == null)
             {
                 // Removes every "Item" occurrence, not only a suffix.
                 displayName = value.GetType().Name.Replace("Item", string.Empty);
             }
 
-            if (value_.IsNull())
+            if (value_ == null)
             {
                 return displayName;
             }
@@ -82,7 +82,7 @@ namespace Obdenix.Designer
             // are returned in full.
             if (displayInBracket.StartsWith("[") && displayInBracket.EndsWith("]"))
             {
-                displayName = displayName.CheckTextLength(25);
+                displayName = ControlInfoExtensions.CheckTextLength(displayName, 25);
             }
             
             return displayName;

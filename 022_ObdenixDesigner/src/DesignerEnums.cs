@@ -41,6 +41,32 @@ namespace Obdenix.Designer
         SharePoint,
         Dropbox
     }
+
+    /// <summary>
+    /// The part of a designer window that has the keyboard focus, so a shortcut (copy, paste,
+    /// delete) acts on that part.
+    /// </summary>
+    public enum DesignerFocusableParts
+    {
+        DesignSurface,
+        PbControlEditor,
+        PackageExplorer,
+        TemplateExplorer,
+        TileExplorer,
+        SearchBoxControl,
+        FlowEditor
+    }
+
+    /// <summary>
+    /// The Modbus read functions a Modbus data source offers; each value is its function code.
+    /// </summary>
+    public enum ModbusDatasourceFunctionCode : byte
+    {
+        COILS = 1,
+        DISCRETEINPUTS = 2,
+        HOLDINGREGISTERS = 3,
+        INPUTREGISTERS = 4
+    }
 }
 
 /// <summary>

@@ -253,6 +253,48 @@ namespace Obdenix.Designer
 
         #region Auxiliar Methods
 
+        /// <summary>
+        /// Fills the form from the element; in create mode a new element is made first.
+        /// </summary>
+        private void WindowLoaded()
+        {
+            foreach (BacNetSubscriptionType subscriptionType in Enum.GetValues(typeof(BacNetSubscriptionType)))
+            {
+                SubscriptionComboBox.Items.Add(subscriptionType);
+            }
+
+            if (_innerElement == null)
+            {
+                _innerElement = new BacNetListElementInfo { BacNetTreeCache = _bacNetTreeCache };
+            }
+
+            _elementInfoHelper = new BacNetElementInfoHelper(_innerElement);
+            BacNetListColumnsGrid.InfoHelper = _elementInfoHelper;
+            ReloadIndicator.SetElement(_innerElement);
+
+            if (_innerElement.SelectedProperties != null)
+            {
+                _selectedBacNetReferences = _innerElement.SelectedProperties.ToList();
+            }
+
+            if (Editing)
+            {
+                NameTextBox.IsEnabled = false;
+                _elementInfoHelper.InitDataTable();
+            }
+            else
+            {
+                NameTextBox.Focus();
+            }
+
+            NameTextBox.Text = _innerElement.Name;
+            PortTextBox.Text = _innerElement.Port.ToString();
+            IpAddressTextBox.Text = _innerElement.IpAddress;
+            DeviceIdTextBox.Text = _innerElement.DeviceId.ToString();
+            // Raises OnSubscriptionSelectionChanged, which shows the inputs of the selected type.
+            SubscriptionComboBox.SelectedItem = _innerElement.SubscriptionType;
+        }
+
         private bool FormToElement()
         {
             var subscriptionType = SubscriptionComboBox.SelectionBoxItem;

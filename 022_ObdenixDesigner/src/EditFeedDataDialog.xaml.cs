@@ -213,7 +213,7 @@ namespace Obdenix.Designer
                         _elementInfoHelper.ClearPreviewData();
                         throw new MessageException(msg.ToString());
                     }
-                }, errorHandledCallback: () =>
+                }, handleErrorsFunc: () =>
                 {
                     if (result.IsFaulted && result.Errors.Count > 0)
                     {

@@ -94,7 +94,7 @@ namespace Obdenix.Designer
             ReturnTypeComboBox.SelectedItem = InnerScript.ReturnType;
 
             // The remote call URL section is shown only for Application packages.
-            var editingBuildingBlock = ObdenixProject.Package.Type != PackageType.Application;
+            var editingBuildingBlock = ObdenixProject.Package.Type != PackageInfoTypes.UI;
             APICallLabel.Visibility = editingBuildingBlock ? Visibility.Collapsed : Visibility.Visible;
             APICallUrlSection.Visibility = APICallLabel.Visibility;
         });

@@ -305,7 +305,7 @@ namespace Obdenix.Designer
 
                         throw new MessageException(sb.ToString());
                     }
-                }, canShowResult: true, canShowError: true, canShowExit: true);
+                });
             }
             catch (Exception exc)
             {
@@ -366,7 +366,7 @@ namespace Obdenix.Designer
                     return;
                 }).ConfigureAwait(true);
 
-                result.Handle(null, canShowResult: true, canShowError: true, canShowExit: true);
+                result.Handle(null);
 
                 if (result.IsFaulted || result.IsCanceled)
                 {

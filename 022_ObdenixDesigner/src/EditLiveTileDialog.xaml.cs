@@ -531,7 +531,7 @@ namespace Obdenix.Designer
                 Visual item = args.Item as Visual;
                 // When the item is a Visual, its own designer acts. Otherwise this dialog's
                 // designer acts.
-                DesignerControl designerControl = item != null ? item.GetDesigner() : this.Designer;
+                Controls.Designer designerControl = item != null ? item.GetDesigner() : this.Designer;
                 designerControl.HideSelectedControls();
             });
         }
@@ -541,7 +541,7 @@ namespace Obdenix.Designer
             this.TryRunWithDispatcher(() =>
             {
                 Visual item = args.Item as Visual;
-                DesignerControl designerControl = item != null ? item.GetDesigner() : this.Designer;
+                Controls.Designer designerControl = item != null ? item.GetDesigner() : this.Designer;
                 designerControl.FixSelectedControls();
             });
         }

@@ -50,7 +50,7 @@ namespace Obdenix.Designer
 
     private void OnLoaded(object sender, RoutedEventArgs e)
     {
-      TryRun(() =>
+      this.TryRun(() =>
       {
         if (Editing)
         {
@@ -89,7 +89,7 @@ namespace Obdenix.Designer
 
     private void OnOKButtonClick(object sender, RoutedEventArgs e)
     {
-      TryRun(() =>
+      this.TryRun(() =>
       {
         if (ConvertHelper.ValidateAndCleanDataSourceName(NameTextBox.Text, out var cleanedName))
         {
@@ -251,7 +251,7 @@ namespace Obdenix.Designer
 
     private void OnListColumnsGridSelectionChanged(object sender, SelectionChangedEventArgs e)
     {
-      TryRun(() =>
+      this.TryRun(() =>
       {
         DeleteButton.IsEnabled = ListColumnsGrid.SelectedIndex > -1;
       });
@@ -259,7 +259,7 @@ namespace Obdenix.Designer
 
     private void OnLoadDataButtonClick(object sender, RoutedEventArgs e)
     {
-      TryRun(async () =>
+      this.TryRun(async () =>
       {
         // The script is written into Element before the preview runs, because GetPreviewData
         // evaluates Element.Script.
@@ -281,7 +281,7 @@ namespace Obdenix.Designer
 
     private void OnNewButtonClick(object sender, RoutedEventArgs e)
     {
-      TryRun(() =>
+      this.TryRun(() =>
       {
         using (ObjectContext.BeginScope(false))
         {
@@ -309,7 +309,7 @@ namespace Obdenix.Designer
 
     private void OnDeleteButtonClick(object sender, RoutedEventArgs e)
     {
-      TryRun(() =>
+      this.TryRun(() =>
       {
         if (ListColumnsGrid.SelectedIndex > -1)
         {
@@ -327,7 +327,7 @@ namespace Obdenix.Designer
       var data = new DataTable();
       string queryText = "No data.";
 
-      await TryRunAsync(async () =>
+      await this.TryRunAsync(async () =>
       {
         // The preview reads at most 200 JSON entries. Entries that fail are logged and skipped,
         // and they don't count toward this cap.

@@ -191,7 +191,7 @@ namespace Obdenix.Designer
             {
                 if(!FormToElement()) return;
 
-                if(!NameTextBox.Text.IsElementNameValid())
+                if(!ConvertHelper.IsElementNameValid(NameTextBox.Text))
                 {
                     MessageBoxHelper.Show(
                         this,
@@ -206,7 +206,7 @@ namespace Obdenix.Designer
                 // the package's connections. This keeps the name of a shared connection.
                 if(MainWindow.Current?.ViewModel?.Package?.Connections?[InnerConnection.Id] == null)
                 {
-                    _innerConnection.Name = _innerElement.Name.CreateNameFromString();
+                    _innerConnection.Name = ConnectionManagerHelper.CreateNameFromString(_innerElement.Name);
                 }
 
                 var selectedGroup = CalendarGroupsComboBox.SelectedItem as MicrosoftCalendarGroupInfo;

@@ -147,7 +147,7 @@ namespace Obdenix.Designer
 						MessageBoxHelper.ShowError(this, sb.ToString());
 						this._elementInfoHelper.ClearPreviewData();
 					}
-				}, catchAll: true, pleaseWaitLabel: true, errorLog: true, successLog: false, startMessage: "", finishMessage: "");
+				});
 
 			}
 			catch (Exception exception)
@@ -206,7 +206,7 @@ namespace Obdenix.Designer
 				this.Element.MicrosoftSharepointListColumns = (List<string>)this.SortByColumnComboBox.ItemsSource;
 
 				// A missing or unknown Tag falls back to List.
-				this.Element.MicrosoftSharepointListType = Enum.TryParse((this.SharepointListType.SelectedItem as System.Windows.Controls.ComboBoxItem)?.Tag?.ToString(), out MicrosoftSharepointListType listType) ? listType : MicrosoftSharepointListType.List;
+				this.Element.MicrosoftSharepointListType = Enum.TryParse((this.SharepointListType.SelectedItem as System.Windows.Controls.ComboBoxItem)?.Tag?.ToString(), out MicrosoftSharepointListType listType) ? listType : MicrosoftSharepointListType.SharepointList;
 
 				this._innerElement.Connection = this._innerConnection;
 
@@ -283,7 +283,7 @@ namespace Obdenix.Designer
 			this._innerElement.IsAscendingOrder = this.IsAscendingOrderCheckbox.IsChecked.Value;
 			this._innerElement.SortColumnName = this.SortByColumnComboBox.SelectedItem?.ToString();
 			this._innerElement.MaxItems = this.MaxRowsTextBox.MaxRows.ToString(CultureInfo.InvariantCulture);
-			this._innerElement.MicrosoftSharepointListType = Enum.TryParse((this.SharepointListType.SelectedItem as System.Windows.Controls.ComboBoxItem)?.Tag?.ToString(), out MicrosoftSharepointListType listType) ? listType : MicrosoftSharepointListType.List;
+			this._innerElement.MicrosoftSharepointListType = Enum.TryParse((this.SharepointListType.SelectedItem as System.Windows.Controls.ComboBoxItem)?.Tag?.ToString(), out MicrosoftSharepointListType listType) ? listType : MicrosoftSharepointListType.SharepointList;
 
 			// The connection control returns null when its input is not usable, and the whole form
 			// is then rejected.
@@ -385,10 +385,10 @@ namespace Obdenix.Designer
 				// Old sites are cleared before loading. If the call returns nothing, the box stays
 				// empty.
 				this.SharepointSitesComboBox.ItemsSource = null;
-				// Failures are handled and logged inside Handle (catchAll), so execution continues
+				// Failures are reported inside Handle, so execution continues
 				// to the check below even when loading fails.
 				await Core.TaskRunner.RunAsync(this, ResourcesHelper.GetValue("_General_LoadingData_"), this._elementInfoHelper.GetSharepointSites).ConfigureAwait(true)
-				.Handle(handleFailAction: null, catchAll: true, pleaseWaitLabel: true, errorLog: true, successLog: false, startMessage: "", finishMessage: "");
+				.Handle();
 
 				if (this._innerElement.MicrosoftSharepointSiteInfoCollection != null && this._innerElement.MicrosoftSharepointSiteInfoCollection.Count > 0)
 				{
@@ -428,7 +428,7 @@ namespace Obdenix.Designer
 				// reloading.
 				this.SharepointListsComboBox.ItemsSource = null;
 				await Core.TaskRunner.RunAsync(this, ResourcesHelper.GetValue("_General_LoadingData_"), this._elementInfoHelper.GetSharepointLists).ConfigureAwait(true)
-				.Handle(handleFailAction: null, catchAll: true, pleaseWaitLabel: true, errorLog: true, successLog: false, startMessage: "", finishMessage: "");
+				.Handle();
 
 				if (this._innerElement.MicrosoftSharepointListInfoCollection != null && this._innerElement.MicrosoftSharepointListInfoCollection.Count > 0)
 				{
@@ -463,7 +463,7 @@ namespace Obdenix.Designer
 					this._innerElement.SelectedListID = listInfo.Id;
 
 					await Core.TaskRunner.RunAsync(this, ResourcesHelper.GetValue("_General_LoadingData_"), this._elementInfoHelper.GetSharepointListsColumns).ConfigureAwait(true)
-					.Handle(handleFailAction: null, catchAll: true, pleaseWaitLabel: true, errorLog: true, successLog: false, startMessage: "", finishMessage: "");
+					.Handle();
 
 					// The sort box changes only when columns came back; otherwise it keeps its
 					// previous items.
@@ -508,7 +508,7 @@ namespace Obdenix.Designer
 				{
 					this.SharepointListsComboBox.ItemsSource = null;
 					await Core.TaskRunner.RunAsync(this, ResourcesHelper.GetValue("_General_LoadingData_"), this._elementInfoHelper.GetSharepointLists).ConfigureAwait(true)
-					.Handle(handleFailAction: null, catchAll: true, pleaseWaitLabel: true, errorLog: true, successLog: false, startMessage: "", finishMessage: "");
+					.Handle();
 
 					if (this._innerElement.MicrosoftSharepointListInfoCollection != null && this._innerElement.MicrosoftSharepointListInfoCollection.Count > 0)
 					{
@@ -523,7 +523,7 @@ namespace Obdenix.Designer
 		{
 			// The label switches between list and document library wording to match the selected
 			// type.
-			this.SharePointListLabel.Content = this._innerElement.MicrosoftSharepointListType == MicrosoftSharepointListType.List ? ResourcesHelper.GetValue("General_SharepointList") : ResourcesHelper.GetValue("FileSourceType_SharePoint");
+			this.SharePointListLabel.Content = this._innerElement.MicrosoftSharepointListType == MicrosoftSharepointListType.SharepointList ? ResourcesHelper.GetValue("General_SharepointList") : ResourcesHelper.GetValue("FileSourceType_SharePoint");
 		}
 	}
 

@@ -360,7 +360,7 @@ namespace Obdenix.Designer
 				}
 				await TaskRunner.RunAsync(this, ResourcesHelper.GetValue("_General_LoadingData_"),
 						_elementInfoHelper.GetToDoTaskList).ConfigureAwait(true)
-					.Handle(when: true);
+					.Handle();
 				// The combo box is enabled only when at least one list came back; an empty result
 				// leaves it disabled.
 				if (_innerElement.MicrosoftToDoTaskInfoCollection != null && _innerElement.MicrosoftToDoTaskInfoCollection.Count > 0)

@@ -664,7 +664,7 @@ namespace Obdenix.Designer
                 }
             }
 
-            if (!loadingBoxesResult.Handle(hideCompleted: true))
+            if (!loadingBoxesResult.Handle())
             {
                 return false;
             }
@@ -701,7 +701,7 @@ namespace Obdenix.Designer
                     }).ConfigureAwait(true);
                     
 
-                    if (result.Handle(hideCompleted:true))
+                    if (result.Handle())
                     {
                         var globalDesignerConnections = ConnectionManagerHelper.ReadDesignerGlobalConnections(innerDesignerPassword, "HUBLocalCon.pbcx");
 

@@ -230,7 +230,7 @@ namespace Obdenix.Designer
             var userToken = this._innerConnection?.UserToken;
 
             var dlg = new ManageX509CertificatesDialog(
-                Core.X509Certificates.CertificateType.OPCUA,
+                CertificateType.OPCUA,
                 new List<System.Security.Cryptography.X509Certificates.StoreName> { System.Security.Cryptography.X509Certificates.StoreName.My },
                 new Tuple<string, System.Security.Cryptography.X509Certificates.StoreName>(userToken.Certificate?.Thumbprint, System.Security.Cryptography.X509Certificates.StoreName.My),
                 false,
@@ -255,7 +255,7 @@ namespace Obdenix.Designer
             }
 
             var dlg = new ManageX509CertificatesDialog(
-                Core.X509Certificates.CertificateType.OPCUA,
+                CertificateType.OPCUA,
                 new List<System.Security.Cryptography.X509Certificates.StoreName> { System.Security.Cryptography.X509Certificates.StoreName.My },
                 new Tuple<string, System.Security.Cryptography.X509Certificates.StoreName>(applicationInstance.ClientCertificate?.Thumbprint, System.Security.Cryptography.X509Certificates.StoreName.My),
                 true,
@@ -274,7 +274,7 @@ namespace Obdenix.Designer
         private void OnServerCertificateButtonClick(object sender, RoutedEventArgs args) => this.TryRun(() =>
         {
             var dlg = new ManageX509CertificatesDialog(
-                Core.X509Certificates.CertificateType.OPCUA,
+                CertificateType.OPCUA,
                 new List<System.Security.Cryptography.X509Certificates.StoreName> { System.Security.Cryptography.X509Certificates.StoreName.Root, System.Security.Cryptography.X509Certificates.StoreName.TrustedPeople },
                 null,
                 false,
@@ -565,9 +565,9 @@ namespace Obdenix.Designer
             {
                 dataTable.Rows.Clear();
 
-                // Single mode always shows exactly one row, so an empty row is put back after
+                // Simple mode always shows exactly one row, so an empty row is put back after
                 // clearing.
-                if (this._innerElement.MessageType == OpcUaMessageType.Single && dataTable.Rows.Count == 0)
+                if (this._innerElement.MessageType == OpcUaMessageType.Simple && dataTable.Rows.Count == 0)
                 {
                     dataTable.Rows.Add(dataTable.NewRow());
                 }
@@ -839,8 +839,8 @@ namespace Obdenix.Designer
         {
             switch (this._innerElement.MessageType)
             {
-                case OpcUaMessageType.Single:
-                case OpcUaMessageType.Queued:
+                case OpcUaMessageType.Simple:
+                case OpcUaMessageType.Dynamic:
                     break;
 
                 case OpcUaMessageType.Advanced:
@@ -904,21 +904,21 @@ namespace Obdenix.Designer
             var dataTable = this.ListenerGrid.InfoHelper?.LastPreviewData?.DataTable;
             if (dataTable != null && dataTable.Columns.Count > 0)
             {
-                if (this._innerElement.MessageType == OpcUaMessageType.Single && dataTable.Rows.Count == 0)
+                if (this._innerElement.MessageType == OpcUaMessageType.Simple && dataTable.Rows.Count == 0)
                 {
                     dataTable.Rows.Add(dataTable.NewRow());
                 }
             }
 
-            // Single mode shows one row, so columns size to their content. The queued modes fill
+            // Simple mode shows one row, so columns size to their content. The other modes fill
             // the width instead.
             switch (this._innerElement.MessageType)
             {
-                case OpcUaMessageType.Single:
+                case OpcUaMessageType.Simple:
                     this.ListenerGrid.ColumnSizer = GridLengthUnitType.None;
                     break;
 
-                case OpcUaMessageType.Queued:
+                case OpcUaMessageType.Dynamic:
                 case OpcUaMessageType.Advanced:
                     this.ListenerGrid.ColumnSizer = GridLengthUnitType.Star;
                     break;
@@ -929,8 +929,8 @@ namespace Obdenix.Designer
         {
             switch (this._innerElement.MessageType)
             {
-                case OpcUaMessageType.Single:
-                case OpcUaMessageType.Queued:
+                case OpcUaMessageType.Simple:
+                case OpcUaMessageType.Dynamic:
                     this.QueueSizeStackPanel.Visibility = Visibility.Collapsed;
                     break;
 
@@ -1089,7 +1089,7 @@ namespace Obdenix.Designer
                     {
                         // The trust prompt appears only when the certificate is not already in
                         // TrustedPeople for this package folder.
-                        if (serverCert != null && X509CertificateHelper.GetCertificate(Core.X509Certificates.CertificateType.OPCUA, System.Security.Cryptography.X509Certificates.StoreName.TrustedPeople, this._tempPackageFolderPath, serverCert.Thumbprint) == null)
+                        if (serverCert != null && X509CertificateHelper.GetCertificate(CertificateType.OPCUA, System.Security.Cryptography.X509Certificates.StoreName.TrustedPeople, this._tempPackageFolderPath, serverCert.Thumbprint) == null)
                         {
                             this.TrustServerCertificate(serverCert);
                         }
@@ -1358,7 +1358,7 @@ namespace Obdenix.Designer
 
         private void TrustServerCertificate(Core.X509Certificates.DirectoryX509Certificate2 serverCertificate)
         {
-            var trustedCerts = X509CertificateHelper.GetCertificates(Core.X509Certificates.CertificateType.OPCUA, System.Security.Cryptography.X509Certificates.StoreName.TrustedPeople, this._tempPackageFolderPath);
+            var trustedCerts = X509CertificateHelper.GetCertificates(CertificateType.OPCUA, System.Security.Cryptography.X509Certificates.StoreName.TrustedPeople, this._tempPackageFolderPath);
 
             if (serverCertificate != null)
             {
@@ -1367,7 +1367,7 @@ namespace Obdenix.Designer
                 {
                     if (MessageBoxHelper.Confirm(this, ResourcesHelper.GetValue("_General_AddTheServerCertificateToTheTrustedCertificates_")))
                     {
-                        X509CertificateHelper.TrustCertificate(Core.X509Certificates.CertificateType.OPCUA, this._tempPackageFolderPath, serverCertificate);
+                        X509CertificateHelper.TrustCertificate(CertificateType.OPCUA, this._tempPackageFolderPath, serverCertificate);
                     }
                 }
             }

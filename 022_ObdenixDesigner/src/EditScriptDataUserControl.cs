@@ -39,6 +39,7 @@ using Obdenix.Designer.SyntaxEditor;
 using Obdenix.Designer.SyntaxEditor.Debugger;
 using Obdenix.Designer.Views;
 using Obdenix.Localization;
+using static Obdenix.Resources;
 using Timer = System.Timers.Timer;
 
 namespace Obdenix.Designer
@@ -1073,7 +1074,7 @@ namespace Obdenix.Designer
                 {
                     if (DataElementInfo is EdgeListElementInfo edgeList)
                     {
-                        if (edgeList.EdgeType != Core.Edge.ObdenixEdgeType.Edge1)
+                        if (edgeList.EdgeType != ObdenixEdgeType.Edge1)
                         {
                             _snippets.ScriptEventArgs = new RefreshedEdgeAdcListElementInfoContext();
                         }

@@ -40,7 +40,7 @@ namespace Obdenix.Designer
 
 		public bool ContainsDefinition(FormatConverter converter) => ContainsDefinition(converter, out _);
 		/// <summary>
-		/// Compares converters by their full encoded text, spacers included, so two converters with
+		/// Compares converters by their encoded text without the name (the separators stay), so two converters with
 		/// different names but the same settings count as a match. Null or empty converters never
 		/// match.
 		/// </summary>
@@ -48,9 +48,9 @@ namespace Obdenix.Designer
 		{
 			if ((converter != null) && !converter.IsEmpty)
 			{
-				var definition = converter.ToString(ignoreSpacer: false);
+				var definition = converter.ToString(withName: false);
 
-				var defConverter = this.FirstOrDefault(c => c.ToString(ignoreSpacer: false) == definition);
+				var defConverter = this.FirstOrDefault(c => c.ToString(withName: false) == definition);
 				if (defConverter != null)
 				{
 					defaultConverter = defConverter;

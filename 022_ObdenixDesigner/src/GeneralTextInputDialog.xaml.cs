@@ -155,12 +155,15 @@ namespace Obdenix.Designer
             _inputTextBox.Focus();
         }
 
-        public GeneralTextInputDialog(string title, string text, Validation validation, bool useValidTextBox)
+        /// <summary>
+        /// Callers that pass no useValidTextBox get the plain text box; the validation still runs on OK.
+        /// </summary>
+        public GeneralTextInputDialog(string title, string text, Validation validation, bool useValidTextBox = false)
             : this(title, string.Empty, text, string.Empty, validation, useValidTextBox)
         {
         }
 
-        public GeneralTextInputDialog(string title, string valueDefault, string text, Validation validation, bool useValidTextBox)
+        public GeneralTextInputDialog(string title, string valueDefault, string text, Validation validation, bool useValidTextBox = false)
             : this(title, valueDefault, text, string.Empty, validation, useValidTextBox)
         {
         }

@@ -52,7 +52,7 @@ namespace Obdenix.Designer
                 var fileDialog = new OpenFileDialog
                 {
                     InitialDirectory = FileDialogHelper.GetFileDialogPath(),
-                    Title = ResourcesHelper.GetValue(nameof(Localization.Resources.ImportX509CertificateDialog_OpenClientCertificateFile)),
+                    Title = ResourcesHelper.GetValue(nameof(Obdenix.Resources.ImportX509CertificateDialog_OpenClientCertificateFile)),
                     AddExtension = true,
                     RestoreDirectory = true,
                     Filter = "Certificate Files (*.crt;*.cer;*.der;*.pem;*.pfx;*.p12;*.p7b)" +
@@ -96,7 +96,7 @@ namespace Obdenix.Designer
                 if (string.IsNullOrWhiteSpace(path) || !File.Exists(path))
                 {
                     MessageBoxHelper.ShowError(this,
-                        ResourcesHelper.GetValue(nameof(Localization.Resources.ImportX509CertificateDialog_NoCertificateCouldBeFoundUnderTheSpecifiedPath_)));
+                        ResourcesHelper.GetValue(nameof(Obdenix.Resources.ImportX509CertificateDialog_NoCertificateCouldBeFoundUnderTheSpecifiedPath_)));
 
                     return;
                 }
@@ -112,7 +112,7 @@ namespace Obdenix.Designer
                 else
                 {
                     MessageBoxHelper.ShowError(this,
-                        ResourcesHelper.GetValue(nameof(Localization.Resources
+                        ResourcesHelper.GetValue(nameof(Obdenix.Resources
                             .ImportX509CertificateDialog_AStorageLocationMustBeSelected_)));
 
                     return;
@@ -127,7 +127,7 @@ namespace Obdenix.Designer
                 else
                 {
                     MessageBoxHelper.ShowError(this,
-                        ResourcesHelper.GetValue(nameof(Localization.Resources
+                        ResourcesHelper.GetValue(nameof(Obdenix.Resources
                             .ImportX509CertificateDialog_APurposeMustBeSelected_)));
 
                     return;
@@ -160,7 +160,7 @@ namespace Obdenix.Designer
                         // ask the user whether to try again. Declining returns with no result and
                         // the dialog stays open.
                         if (tries == 0 || MessageBoxHelper.Confirm(this,
-                                ResourcesHelper.GetValue(nameof(Localization.Resources
+                                ResourcesHelper.GetValue(nameof(Obdenix.Resources
                                     .ImportX509CertificateDialog_PasswordNotValid_DoYouWantToEnterThePasswordAgain_))))
                         {
                             var dialog = new PasswordGetDialog
@@ -202,7 +202,7 @@ namespace Obdenix.Designer
                 }
 
                 MessageBoxHelper.ShowError(this,
-                    ResourcesHelper.GetValue(nameof(Localization.Resources
+                    ResourcesHelper.GetValue(nameof(Obdenix.Resources
                         .ImportX509CertificateDialog_NoCertificateCouldBeImported_PleaseCheckThePathAndPassword_)));
             });
         }

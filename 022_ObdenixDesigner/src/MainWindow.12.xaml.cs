@@ -39,11 +39,11 @@ public partial class MainWindow : ObdenixWindow
       // Refuses deletion while any image is still bound to a resource in the folder.
       if (!this.ViewModel.CanDeleteResourceFolder(nodeItem))
       {
-        MessageBoxHelper.Show(this, this.ResourcesHelper.GetValue("MainWindow_ResourceFolderCannotBeDeleted_SinceAtLeastOneImageIsStillBou"));
+        MessageBoxHelper.Show(this, ResourcesHelper.GetValue("MainWindow_ResourceFolderCannotBeDeleted_SinceAtLeastOneImageIsStillBou"));
         return;
       }
 
-      if (!MessageBoxHelper.Confirm(this, string.Format(this.ResourcesHelper.GetValue("_General_DoYouReallyWantToDeleteTheFolder_0_"), nodeItem.Name)))
+      if (!MessageBoxHelper.Confirm(this, string.Format(ResourcesHelper.GetValue("_General_DoYouReallyWantToDeleteTheFolder_0_"), nodeItem.Name)))
         return;
 
       this.ViewModel.DeleteResourceFolder(nodeItem);
@@ -83,7 +83,7 @@ public partial class MainWindow : ObdenixWindow
           script = new ActivationScriptInfo() { Script = string.Empty, Name = "Activation" };
 
         var dialog = new EditScriptDataDialog(
-          script, scriptOwner: screen) { Owner = this };
+          script, infoObject: screen) { Owner = this };
 
         dialog.ScriptEditorControl.UpdatedOrAddedScript += (scriptEditorControl, eventArgs) =>
         {
@@ -128,7 +128,7 @@ public partial class MainWindow : ObdenixWindow
         if (eventArgs.Item is ControlInfo control)
         {
           var dialog = new EditScriptDataDialog(
-            eventArgs.EventScript, control: control) { Owner = this };
+            eventArgs.EventScript, eventControl: control) { Owner = this };
 
           if (dialog.ShowDialog() == true)
             this.ViewModel.UpdateScriptsInPackageExplorer(false);
@@ -169,7 +169,7 @@ public partial class MainWindow : ObdenixWindow
               if (!groupNames.IsUnique(groupName, m => m, StringComparison.OrdinalIgnoreCase))
               {
                 MessageBoxHelper.ShowError(this,
-                  this.ResourcesHelper.GetValue("MainWindow_ThisNameIsAlreadyUsedByAnotherControlGroup"));
+                  ResourcesHelper.GetValue("MainWindow_ThisNameIsAlreadyUsedByAnotherControlGroup"));
                 return false;
               }
             }
@@ -179,8 +179,8 @@ public partial class MainWindow : ObdenixWindow
 
           var dialog =
             new GeneralTextInputDialog(
-              this.ResourcesHelper.GetValue("_General_RenameGroup"), group.Name,
-              this.ResourcesHelper.GetValue("_General_GroupName"), validation, true)
+              ResourcesHelper.GetValue("_General_RenameGroup"), group.Name,
+              ResourcesHelper.GetValue("_General_GroupName"), validation, true)
               { Owner = this };
 
           // Renames only on OK, and only for a non-blank name that differs from the old one
@@ -226,7 +226,7 @@ public partial class MainWindow : ObdenixWindow
 
         if (!File.Exists(packageFilePath))
         {
-          MessageBoxHelper.ShowWarning(this, this.ResourcesHelper.GetValue("MainWindow_NoObdenixPackageWithNameObdenix_zipOrObdenix_pbmxAvail"));
+          MessageBoxHelper.ShowWarning(this, ResourcesHelper.GetValue("MainWindow_NoObdenixPackageWithNameObdenix_zipOrObdenix_pbmxAvail"));
           return;
         }
       }
@@ -307,7 +307,7 @@ public partial class MainWindow : ObdenixWindow
       // is wiped only when this is the single one left (count == 1), so a cache another live
       // process is using is never deleted.
       int processCount = new string[] { "Obdenix.Runtime.Wpf", "Obdenix.Designer" }.Sum(name => Process.GetProcessesByName(name).Length);
-      var localCacheFolderInfo = new DirectoryInfo(Common.Constants.ObdenixCurrentUserLocalCacheDir);
+      var localCacheFolderInfo = new DirectoryInfo(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Obdenix", "LocalCache"));
 
       if (processCount == 1 && localCacheFolderInfo.Exists)
         localCacheFolderInfo.Delete(true);

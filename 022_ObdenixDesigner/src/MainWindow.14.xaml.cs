@@ -524,7 +524,7 @@ namespace Obdenix.Designer
                                 var screenInfo = selectedNode.Object as ScreenInfo;
                                 if (screenInfo != null)
                                 {
-                                    DataObject data = new DataObject("Item", $"{DragDataTypes.Screen}|{PackageExplorerTreeView.GetItemIndex(selectedNode)}");
+                                    DataObject data = new DataObject("Item", $"{DragDataTypes.Screen}|{selectedNode.Name}");
                                     DragDrop.DoDragDrop(treeViewItem, data, DragDropEffects.Copy | DragDropEffects.Move);
                                 }
 
@@ -536,10 +536,9 @@ namespace Obdenix.Designer
                                 var controlGroupInfo = selectedNode.Object as ControlGroupInfo;
                                 if (controlGroupInfo != null)
                                 {
-                                    // Groups are identified by their path of indices within the
-                                    // tree, so the payload refers to the group's position at drag
-                                    // time, not to a stable ID.
-                                    DataObject data = new DataObject("ControlGroup", $"{Designer.PackageExplorerDragDataTypes.ControlGroup}|{selectedNode.GetPathIndices()}");
+                                    // Groups are identified by the index of their screen and
+                                    // their ID, as the group drop reads them.
+                                    DataObject data = new DataObject("ControlGroup", $"{DragDataTypes.ControlGroup}|{selectedNode.GetPathIndices()}");
                                     DragDrop.DoDragDrop(treeViewItem, data, DragDropEffects.Copy | DragDropEffects.Move);
                                 }
 
@@ -550,7 +549,7 @@ namespace Obdenix.Designer
                                 var controlGroupInfo = selectedNode.Object as ControlGroupInfo;
                                 if (controlGroupInfo != null)
                                 {
-                                    DataObject data = new DataObject("ControlGroup", $"{Designer.PackageExplorerDragDataTypes.ComponentGroup}|{selectedNode.GetPathIndices()}");
+                                    DataObject data = new DataObject("ControlGroup", $"{DragDataTypes.ComponentGroup}|{selectedNode.GetPathIndices()}");
                                     DragDrop.DoDragDrop(treeViewItem, data, DragDropEffects.Copy | DragDropEffects.Move);
                                 }
 
@@ -558,13 +557,12 @@ namespace Obdenix.Designer
                             }
                             case TreeViewNodeItemTypes.VariableNode:
                             {
-                                var variableInfo = selectedNode.Object as VariableInfo;
+                                var variableInfo = selectedNode.Object as DataElementInfo;
                                 if (variableInfo != null)
                                 {
-                                    // Variables travel under the "MultiControls" format, so the
-                                    // tree and canvas route them through the multi-control checks
-                                    // and drop path.
-                                    DataObject data = new DataObject("MultiControls", $"{Designer.PackageExplorerDragDataTypes.Variable}|{selectedNode.GetPathIndices()}");
+                                    // Variables travel under the "Item" format with their key, as
+                                    // the item drop reads them (GetVariableItem).
+                                    DataObject data = new DataObject("Item", $"{DragDataTypes.Variable}|{selectedNode.Data}");
                                     DragDrop.DoDragDrop(treeViewItem, data, DragDropEffects.Copy | DragDropEffects.Move);
                                 }
 
@@ -686,7 +684,7 @@ namespace Obdenix.Designer
                             e.Effects = DragDropEffects.None;
                         }
 
-                        this.SetDropPosition(treeViewItemControl, e, showMenu);
+                        SetDropPosition(treeViewItemControl, e, showMenu);
                     }
 
                     e.Handled = true;
@@ -759,7 +757,7 @@ namespace Obdenix.Designer
                             e.Effects = DragDropEffects.None;
                         }
 
-                        this.SetDropPosition(treeViewItemControl, e, showMenu);
+                        SetDropPosition(treeViewItemControl, e, showMenu);
                     }
 
                     e.Handled = true;
@@ -775,7 +773,7 @@ namespace Obdenix.Designer
                 // Leaving the tree hides file-drop feedback and clears the drop-position marker so
                 // neither stays after the pointer leaves.
                 this.PackageExplorerDropFeedbackLayer.Visibility = Visibility.Collapsed;
-                this.ResetDropPosition(e);
+                ResetDropPosition(e);
 
                 e.Handled = true;
             });
@@ -800,7 +798,7 @@ namespace Obdenix.Designer
                         // The drop position is read before it is reset, since the reset clears the
                         // value the control and group drops need.
                         dropPosition = (DropPosition)treeViewItemControl.GetValue(DragDropProperties.DropPositionForTargetProperty);
-                        this.ResetDropPosition(treeViewItemControl);
+                        ResetDropPosition(treeViewItemControl);
                     }
 
                     // Files are checked first; a data object with files and an internal format is
@@ -815,7 +813,7 @@ namespace Obdenix.Designer
                             var dropTargetNode = (treeViewItemControl as FrameworkElement)?.DataContext as TreeViewNodeItem;
                             // Files dropped on a non-resource node go to the resources root
                             // instead of being placed under that node.
-                            if (dropTargetNode != null && !this.IsResourceNode(dropTargetNode))
+                            if (dropTargetNode != null && !IsResourceNode(dropTargetNode))
                             {
                                 dropTargetNode = null;
                             }

@@ -408,15 +408,15 @@ public partial class MainWindow : ObdenixWindow
 				try
 				{
 					Designer.RemoveControl(byID);
-					// addOne: false gives the index in front of the group; the Below branch passes
-					// true to land after it.
-					int controlIndexInGroupForSurface = treeViewNodeItem2.CalculateControlIndexInGroupForSurface(controlGroupInfo.ID, addOne: false);
+					// firstIndex: true gives the index in front of the group; the Below branch passes
+					// false to land after it.
+					int controlIndexInGroupForSurface = treeViewNodeItem2.CalculateControlIndexInGroupForSurface(controlGroupInfo.ID, firstIndex: true);
 					int parentID = controlGroupInfo.ParentID;
 					int groupIndexInGroup = treeViewNodeItem2.CalculateGroupIndexForGroup(controlGroupInfo.ID);
 					Designer.RemoveGroupIfEmpty(byID.GroupNumber, -1);
 					byID.GroupNumber = parentID;
 					AdjustVisibilityAndLockState(byID, parentID);
-					Designer.AddControlAtIndex(byID, controlIndexInGroupForSurface, parentID, groupIndexInGroup, refresh: true);
+					Designer.AddControlAtIndex(byID, controlIndexInGroupForSurface, parentID, groupIndexInGroup);
 					HandleComponentPropagationAfterDrop(screenInfo, screenIndex, byID, groupNumber);
 					return;
 				}
@@ -445,13 +445,13 @@ public partial class MainWindow : ObdenixWindow
 				try
 				{
 					Designer.RemoveControl(byID);
-					int controlIndexInGroupForSurface2 = treeViewNodeItem2.CalculateControlIndexInGroupForSurface(controlGroupInfo.ID, addOne: false);
+					int controlIndexInGroupForSurface2 = treeViewNodeItem2.CalculateControlIndexInGroupForSurface(controlGroupInfo.ID, firstIndex: true);
 					// The target group is passed as the group to keep, so it is not removed when
 					// the control moves into it.
 					Designer.RemoveGroupIfEmpty(byID.GroupNumber, controlGroupInfo.ID);
 					byID.GroupNumber = controlGroupInfo.ID;
 					AdjustVisibilityAndLockState(byID, controlGroupInfo);
-					Designer.AddControlAtIndex(byID, controlIndexInGroupForSurface2, controlGroupInfo.ID, 0, refresh: true);
+					Designer.AddControlAtIndex(byID, controlIndexInGroupForSurface2, controlGroupInfo.ID, 0);
 					HandleComponentPropagationAfterDrop(screenInfo, screenIndex, byID, groupNumber);
 					return;
 				}
@@ -468,13 +468,13 @@ public partial class MainWindow : ObdenixWindow
 					Designer.RemoveControl(byID);
 					// Same steps as the Above branch, but the control index and the group index
 					// are both shifted by one so the control lands after the group.
-					int controlIndexInGroupForSurface3 = treeViewNodeItem2.CalculateControlIndexInGroupForSurface(controlGroupInfo.ID, addOne: true);
+					int controlIndexInGroupForSurface3 = treeViewNodeItem2.CalculateControlIndexInGroupForSurface(controlGroupInfo.ID, firstIndex: false);
 					int parentID2 = controlGroupInfo.ParentID;
 					int groupIndexInGroup2 = treeViewNodeItem2.CalculateGroupIndexForGroup(controlGroupInfo.ID) + 1;
 					Designer.RemoveGroupIfEmpty(byID.GroupNumber, -1);
 					byID.GroupNumber = parentID2;
 					AdjustVisibilityAndLockState(byID, parentID2);
-					Designer.AddControlAtIndex(byID, controlIndexInGroupForSurface3, parentID2, groupIndexInGroup2, refresh: true);
+					Designer.AddControlAtIndex(byID, controlIndexInGroupForSurface3, parentID2, groupIndexInGroup2);
 					HandleComponentPropagationAfterDrop(screenInfo, screenIndex, byID, groupNumber);
 					return;
 				}
@@ -520,7 +520,7 @@ public partial class MainWindow : ObdenixWindow
 					int groupIndexInSurface = treeViewNodeItem2.CalculateGroupIndexForControl(controlInfo);
 					byID.GroupNumber = groupNumber2;
 					AdjustVisibilityAndLockState(byID, groupNumber2);
-					Designer.AddControlAtIndex(byID, controlIndexInSurface, groupNumber2, groupIndexInSurface, refresh: true);
+					Designer.AddControlAtIndex(byID, controlIndexInSurface, groupNumber2, groupIndexInSurface);
 					HandleComponentPropagationAfterDrop(screenInfo, screenIndex, byID, groupNumber);
 					return;
 				}
@@ -558,7 +558,7 @@ public partial class MainWindow : ObdenixWindow
 					int groupIndexInSurface2 = treeViewNodeItem2.CalculateGroupIndexForControl(controlInfo) + 1;
 					byID.GroupNumber = groupNumber3;
 					AdjustVisibilityAndLockState(byID, groupNumber3);
-					Designer.AddControlAtIndex(byID, controlIndexInSurface2, groupNumber3, groupIndexInSurface2, refresh: true);
+					Designer.AddControlAtIndex(byID, controlIndexInSurface2, groupNumber3, groupIndexInSurface2);
 					HandleComponentPropagationAfterDrop(screenInfo, screenIndex, byID, groupNumber);
 					return;
 				}

@@ -21,6 +21,7 @@ using Obdenix.Localization;
 using Syncfusion.UI.Xaml.Grid;
 using Obdenix.Common;
 using Timer = System.Timers.Timer;
+using Versioning = Obdenix.Designer.Core.Versioning;
 
 namespace Obdenix.Designer
 {

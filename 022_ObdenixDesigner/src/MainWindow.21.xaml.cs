@@ -398,7 +398,7 @@ namespace Obdenix.Designer
 
         private void OnCreateWithAIAttachClick(object sender, RoutedEventArgs e)
         {
-            var openFileDialog = new Core.OpenFileDialog
+            var openFileDialog = new Obdenix.Designer.OpenFileDialog
             {
                 Multiselect = true,
                 Filter = "All supported (Images, PDF, Data)|*.png;*.jpg;*.jpeg;*.gif;*.webp;*.pdf;*.csv;*.json;*.xml;*.md;*.txt;*.log;*.yaml;*.yml;*.html;*.htm|All files (*.*)|*.*"

@@ -93,7 +93,7 @@ namespace Obdenix.Designer
                     // Sends the working copy of the history plus the pending attachments; only
                     // this first request carries attachments, the follow-up requests inside the
                     // loop send history alone.
-                    chatResponse = await Obdenix.Designer.Helpers.AIApiHelper.CreateChatAsync(httpClient, history, userHash, _createWithAiSessionId, CancellationToken.None, CreateWithAIChatControl.GetAttachments()).ConfigureAwait(true);
+                    chatResponse = await Obdenix.Designer.Helpers.AIApiHelper.CreateChatAsync(httpClient, history, userHash, _createWithAiSessionId?.ToString(), CancellationToken.None, CreateWithAIChatControl.GetAttachments()).ConfigureAwait(true);
                     DumpChatResponseForDiagnostics("CreateChat", _createWithAiSessionId, chatResponse, history);
 
                     int actionsExecuted = 0;
@@ -205,7 +205,7 @@ namespace Obdenix.Designer
                         {
                             // No attachments here, so files the user attached are not uploaded
                             // again on each loop step.
-                            chatResponse = await Obdenix.Designer.Helpers.AIApiHelper.CreateChatAsync(httpClient, history, userHash, _createWithAiSessionId, CancellationToken.None).ConfigureAwait(true);
+                            chatResponse = await Obdenix.Designer.Helpers.AIApiHelper.CreateChatAsync(httpClient, history, userHash, _createWithAiSessionId?.ToString(), CancellationToken.None).ConfigureAwait(true);
                             DumpChatResponseForDiagnostics("CreateChat-loop", _createWithAiSessionId, chatResponse, history);
                         }
                         catch (Exception ex)

@@ -248,7 +248,7 @@ public partial class MainWindow : ObdenixWindow
                     // the loop as a whole.
                     httpClient.Timeout = TimeSpan.FromMinutes(10);
                     chatResponse = await AIApiHelper.ChatAsync(
-                        httpClient, pbmxBytes, chatHttpHistory, _editWithAiSessionId, cancellationToken, chatAttachments);
+                        httpClient, pbmxBytes, chatHttpHistory, _editWithAiSessionId?.ToString(), cancellationToken, chatAttachments);
                     DumpChatResponseForDiagnostics("Chat", _editWithAiSessionId, chatResponse, chatHttpHistory);
 
                     // ── Client-action loop (Peakbot Visual Edit). The server returns intent
@@ -373,7 +373,7 @@ public partial class MainWindow : ObdenixWindow
                         try
                         {
                             chatResponse = await AIApiHelper.ChatAsync(
-                                httpClient, pbmxBytes, chatHttpHistory, _editWithAiSessionId, cancellationToken, null);
+                                httpClient, pbmxBytes, chatHttpHistory, _editWithAiSessionId?.ToString(), cancellationToken, null);
                             DumpChatResponseForDiagnostics("Chat-loop", _editWithAiSessionId, chatResponse, chatHttpHistory);
                         }
                         catch

@@ -109,7 +109,7 @@ public partial class MainWindow : ObdenixWindow
     /// segment count throws IndexOutOfRangeException. A trailing separator yields an empty last
     /// segment, which level 1 then replaces.
     /// </summary>
-    internal static string SetNthPart(string path, string newValue, int level)
+    internal static string RenameElementName(string path, string newValue, int level = 1)
     {
         // Any '/' makes '/' the only separator, so in a mixed path backslashes stay inside
         // segments and the rejoined path uses '/' alone.

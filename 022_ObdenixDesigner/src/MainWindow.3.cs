@@ -352,7 +352,7 @@ namespace Obdenix.Designer
 
                     if (dialog.ShowDialog() == true)
                     {
-                        var element = this.ViewModel.Package.Data.Elements[(string)e.Item.Object];
+                        var element = this.ViewModel.Package.Data.Elements[(string)(e.Item as TreeViewBaseItem).Object];
                         if ((object)element != null)
                         {
                             // The element is removed under its old name before renaming and added

@@ -22,6 +22,7 @@ namespace Obdenix.Designer
     using Obdenix.Designer.Controls;
     using Obdenix.Designer.Core;
     using Obdenix.Designer.Helpers;
+    using Versioning = Obdenix.Designer.Core.Versioning;
     using Obdenix.Designer.ViewModels;
     using Obdenix.Designer.Views;
     using System.Text;

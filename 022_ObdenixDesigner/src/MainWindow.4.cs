@@ -460,9 +460,9 @@ namespace Obdenix.Designer
         // Snapshots a screen tab's view state (screen, zoom, offset, selection) before its UI is replaced.
         private void CaptureViewState(DocumentViewModel document)
         {
-            // Only screen packages have a designer surface; flow packages keep no view state, and
+            // Only UI packages have a designer surface; data packages keep no view state, and
             // null documents are ignored.
-            if (document?.Package == null || document.Package.Type != PackageType.Screen)
+            if (document?.Package == null || document.Package.Type != PackageInfoTypes.UI)
             {
                 return;
             }
@@ -496,7 +496,7 @@ namespace Obdenix.Designer
                 return;
             }
 
-            if (document.Package == null || document.Package.Type != PackageType.Screen)
+            if (document.Package == null || document.Package.Type != PackageInfoTypes.UI)
             {
                 return;
             }
@@ -538,7 +538,7 @@ namespace Obdenix.Designer
 
         public void SetViews(PackageInfo package)
         {
-            if (package.Type == PackageType.Screen)
+            if (package.Type == PackageInfoTypes.UI)
             {
                 ExplorerGridSplitter.Margin = new Thickness(-10, 20, 0, 0);
                 FlowEditorGrid.Visibility = Visibility.Collapsed;

@@ -284,9 +284,9 @@ namespace Obdenix.Designer
                 item.CommandParameter = value;
                 item.Tag = "RENAME";
                 contextMenu.Items.Add(item);
-                // The refresh-script entry only appears for Play packages, and so does the
+                // The refresh-script entry only appears for UI packages, and so does the
                 // separator after it.
-                if (ViewModel.Package.Type == PackageTypes.Play)
+                if (ViewModel.Package.Type == PackageInfoTypes.UI)
                 {
                     item = new MenuItem();
                     item.SetResourceValue(HeaderedItemsControl.HeaderProperty, "_General_EditRefreshScript");
@@ -362,7 +362,7 @@ namespace Obdenix.Designer
                 item.CommandTarget = this;
                 item.CommandParameter = value;
                 contextMenu.Items.Add(item);
-                if (ViewModel.Package.Type == PackageTypes.Play)
+                if (ViewModel.Package.Type == PackageInfoTypes.UI)
                 {
                     item = new MenuItem();
                     item.SetValue(AutomationProperties.AutomationIdProperty, "Explorer_ContextMenu_DataSource_EditReloadedScript");
@@ -466,7 +466,7 @@ namespace Obdenix.Designer
                 item.CommandTarget = this;
                 item.CommandParameter = value;
                 contextMenu.Items.Add(item);
-                if (ViewModel.Package.Type == PackageTypes.Play)
+                if (ViewModel.Package.Type == PackageInfoTypes.UI)
                 {
                     item = new MenuItem();
                     item.SetResourceValue(HeaderedItemsControl.HeaderProperty, "_General_EditRefreshScript");
@@ -1363,7 +1363,7 @@ namespace Obdenix.Designer
                 item.CommandTarget = this;
                 item.CommandParameter = value;
                 contextMenu.Items.Add(item);
-                if (ViewModel.Package.Type == PackageTypes.Play)
+                if (ViewModel.Package.Type == PackageInfoTypes.UI)
                 {
                     contextMenu.Items.Add(new Separator());
                     item = new MenuItem();
@@ -1484,7 +1484,7 @@ namespace Obdenix.Designer
                     item.CommandParameter = value;
                     contextMenu.Items.Add(item);
                 }
-                if (ViewModel.Package.Type == PackageTypes.Play)
+                if (ViewModel.Package.Type == PackageInfoTypes.UI)
                 {
                     item = new MenuItem();
                     item.SetValue(AutomationProperties.AutomationIdProperty, "Explorer_ContextMenu_DataSource_EditReloadedScript");

@@ -97,9 +97,9 @@ public partial class MainWindow
     private void OnNewCommandExecuted(object sender, string parameter)
     {
         // "BS" forces a visual template. Otherwise the new package has the same type as the
-        // current one: a template stays a template, and everything else becomes data.
+        // current one: a UI package (template) stays one, and everything else becomes data.
         if (parameter != null && parameter == "BS" ||
-            ViewModel.Package is {Type: PackageInfoTypes.Template})
+            ViewModel.Package is {Type: PackageInfoTypes.UI})
         {
             CreateNewTemplate();
         }
@@ -568,9 +568,9 @@ public partial class MainWindow
                             .Last()
                             .Split('♠')  //splitting HUB path
                             .Last()
-                : "Obdenix.{0}".ReplaceWith(ViewModel.Package.Type == PackageInfoTypes.Template ? "pbmx" : "pbfx");
+                : "Obdenix.{0}".ReplaceWith(ViewModel.Package.Type == PackageInfoTypes.UI ? "pbmx" : "pbfx");
 
-        var extension = ViewModel.Package.Type == PackageInfoTypes.Template ? "pbmx" : "pbfx";
+        var extension = ViewModel.Package.Type == PackageInfoTypes.UI ? "pbmx" : "pbfx";
 
         var dialog = new SaveFileDialog
         {

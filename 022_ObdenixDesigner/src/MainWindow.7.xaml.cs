@@ -172,9 +172,9 @@ public partial class MainWindow
 
             // Plain script lists and hub lists pass their in-memory items to the dialog;
             // reloadable lists pass null.
-            bool isScript = e.Item.Object is ListElementInfo and not ReloadableListElementInfo;
-            bool isHubList = e.Item.Object is ObdenixHUBDsListElementInfo;
-            string name = isHubList ? ((ObdenixHUBDsListElementInfo)e.Item.Object).DataSource.Name : e.Item.Name;
+            bool isScript = (e.Item as TreeViewBaseItem).Object is ListElementInfo and not ReloadableListElementInfo;
+            bool isHubList = (e.Item as TreeViewBaseItem).Object is ObdenixHUBDsListElementInfo;
+            string name = isHubList ? ((ObdenixHUBDsListElementInfo)(e.Item as TreeViewBaseItem).Object).DataSource.Name : (e.Item as TreeViewBaseItem).Name;
 
             var dialog = new AddListToHubDialog(name, columns, isScript, isScript || isHubList ? listElement.Items : null, isHubList) {Owner = this};
 
@@ -193,7 +193,7 @@ public partial class MainWindow
                     {
                         if (isHubList)
                         {
-                            await ObdenixHUBHelper.CreateHubListOnHubAsync(hubInfo.HubUrl, hubInfo.UserGroupKey, (ObdenixHUBDsListElementInfo)e.Item.Object, dialog.ListName, selectedColumns, includeData, CancellationToken.None);
+                            await ObdenixHUBHelper.CreateHubListOnHubAsync(hubInfo.HubUrl, hubInfo.UserGroupKey, (ObdenixHUBDsListElementInfo)(e.Item as TreeViewBaseItem).Object, dialog.ListName, selectedColumns, includeData, CancellationToken.None);
                         }
                         else
                         {
@@ -601,7 +601,7 @@ public partial class MainWindow
             }
             else
             {
-                ClipboardHelper.SetDataElement(dataElement);
+                ClipboardHelper.SetDataElement(dataElement, null);
             }
         });
     }

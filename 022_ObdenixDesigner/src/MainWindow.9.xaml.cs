@@ -437,7 +437,7 @@ namespace Obdenix.Designer
                 {
                     var existingNames = ObdenixProject.Package?.ComponentDefinitions
                         ?.Where(d => d != component).Select(d => d.Name) ?? Enumerable.Empty<string>();
-                    var dlg = new TextInputDialog(ResourcesHelper.GetValue("Component_Rename_Title"),
+                    var dlg = new GeneralTextInputDialog(ResourcesHelper.GetValue("Component_Rename_Title"),
                         component.Name, ResourcesHelper.GetValue("_General_ComponentName"),
                         newName => !string.IsNullOrWhiteSpace(newName) &&
                             !existingNames.Contains(newName, StringComparer.OrdinalIgnoreCase))
@@ -633,8 +633,8 @@ namespace Obdenix.Designer
                         Margin = new ThicknessInfo(bounds.Left, bounds.Top)
                     };
 
-                    var indexInGroup = this.Designer.GetCurrentScreenNode().CalculateControlIndexInGroupForSurface(newGroup.ID, skipLocked: false);
-                    this.Designer.AddControlAtBottom(controlModel, indexInGroup, newGroup.ID, selectControl: true);
+                    var indexInGroup = this.Designer.GetCurrentScreenNode().CalculateControlIndexInGroupForSurface(newGroup.ID, firstIndex: true);
+                    this.Designer.AddControlAtBottom(controlModel, indexInGroup, newGroup.ID);
                 }
 
                 if (newGroup != null)

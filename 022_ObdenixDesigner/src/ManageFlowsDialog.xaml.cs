@@ -1,3 +1,4 @@
+using Obdenix.Common.DataReload;
 using Obdenix.Common;
 using Obdenix.Common.Helpers;
 using Obdenix.Designer.Controls;

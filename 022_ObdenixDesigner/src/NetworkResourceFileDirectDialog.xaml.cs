@@ -1,3 +1,4 @@
+using NetworkConnection = Obdenix.Runtime.NetworkConnection;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -325,7 +325,7 @@ public partial class MainWindow
         this.TryRunWithDispatcher(() =>
         {
             var dlg = new ManageX509CertificatesDialog(
-                Core.X509Certificates.CertificateType.All,
+                CertificateType.All,
                 null,
                 null,
                 false,

@@ -391,7 +391,7 @@ namespace Obdenix.Designer
                         Resource = new HubResourceInfo()
                         {
                             FullPath = "/",
-                            Name = selectedItem.Header.ToString().ConvertToValidName()
+                            Name = ConvertHelper.ConvertToValidName(selectedItem.Header.ToString())
                         };
 
                         DialogResult = true;
@@ -414,7 +414,7 @@ namespace Obdenix.Designer
                         Resource = new HubResourceInfo()
                         {
                             FullPath = folder + name,
-                            Name = name.ConvertToValidName()
+                            Name = ConvertHelper.ConvertToValidName(name)
                         };
 
                         DialogResult = true;

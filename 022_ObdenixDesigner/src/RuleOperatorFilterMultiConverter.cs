@@ -37,7 +37,7 @@ namespace Obdenix.Designer
                     if (item1.Any(p => p.Name.Equals(columnName)))
                     {
                         var columnInfo = item1[columnName];
-                        var operators  = new EnumerationExtension(typeof(ObdenixTemplateSelectorRuleOperators)).ProvideValue(null).ToList();
+                        var operators  = ((EnumerationMember[])new EnumerationExtension(typeof(ObdenixTemplateSelectorRuleOperators)).ProvideValue(null)).ToList();
 
                         // Yes/no columns only allow equal and not equal; every other type keeps
                         // the full operator set.

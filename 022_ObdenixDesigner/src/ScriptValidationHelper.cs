@@ -30,9 +30,9 @@ namespace Obdenix.Designer
             DataElementInfo dataElementInfo, DataElementInfoTypes? expectedScriptReturnType,
             Dictionary<string, object> functionParameterValues)
         {
-            // Only Browser packages get a current screen, so currentScreenIndex must be in range
+            // Only UI packages get a current screen, so currentScreenIndex must be in range
             // for them; for other package types it is not read.
-            ScreenInfo currentScreen = package.Type == PackageInfoTypes.Browser ? package.Screens[currentScreenIndex] : null;
+            ScreenInfo currentScreen = package.Type == PackageInfoTypes.UI ? package.Screens[currentScreenIndex] : null;
             var executableFunctions = package.FunctionScripts.GetExecutableScripts();
             var scriptInstance = new ScriptValidator(
                 package.Type == PackageInfoTypes.UI, package.Data, package.Flows,
@@ -88,7 +88,7 @@ namespace Obdenix.Designer
                 {
                     if (dataElementInfo is EdgeListElementInfo ele)
                     {
-                        if (ele.EdgeType == Core.Edge.ObdenixEdgeType.Edge1)
+                        if (ele.EdgeType == ObdenixEdgeType.Edge1)
                             scriptInstance.TryValidateEdgeRefreshedScript(scriptText, new RefreshedEdge1ListElementInfoContext(), out message);
                         else
                             scriptInstance.TryValidateEdgeRefreshedScript(scriptText, new RefreshedEdgeAdcListElementInfoContext(), out message);
@@ -97,9 +97,9 @@ namespace Obdenix.Designer
                         scriptInstance.TryValidateMqttRefreshedScript(scriptText, new RefreshedMqttListElementInfoContext(), out message);
                     else if (dataElementInfo is OpcUaListElementInfo opcI)
                     {
-                        // History messages use the simple OPC UA context; every other message type
+                        // Simple (last message) lists use the simple OPC UA context; every other message type
                         // uses the full one.
-                        if (opcI.MessageType is OpcUaMessageType.History)
+                        if (opcI.MessageType is OpcUaMessageType.Simple)
                             scriptInstance.TryValidateOpcUaRefreshedScript(scriptText, new RefreshedSimpleOpcUaListElementInfoContext(), out message);
                         else
                             scriptInstance.TryValidateOpcUaRefreshedScript(scriptText, new RefreshedOpcUaListElementInfoContext(), out message);

@@ -404,7 +404,7 @@ public partial class SelectMicrosoftGraphPathDialog : ObdenixWindow
                     }
                 }
             });
-            tvi.Handle(successfulCallback: null);
+            tvi.Handle();
         });
     }
 
@@ -423,7 +423,7 @@ public partial class SelectMicrosoftGraphPathDialog : ObdenixWindow
                 await FillTreeViewItemChildren(currentItem, cancellationToken);
             });
 
-            tvi.Handle(successfulCallback: () =>
+            tvi.Handle(() =>
             {
             });
         }

@@ -75,7 +75,7 @@ namespace Obdenix.Designer
 
     public static void UpdatePrimaryAxis(this SfChart value, SfChartInfo model)
     {
-      if (model.PrimaryAxisType == SfChartAxisInfoTypes.Datetime)
+      if (model.PrimaryAxisType == SfChartAxisInfoTypes.DateTimeCategory)
       {
         // A datetime axis type only becomes a DateTimeAxis when the info is the date-time kind
         // with TimeAxis set; otherwise it falls back to a category axis if the info is one.
@@ -267,8 +267,8 @@ namespace Obdenix.Designer
               stripLine.Label = stripLineInfo.Label;
             if (stripLineInfo.LabelAngle.HasValue)
               stripLine.LabelAngle = stripLineInfo.LabelAngle.Value;
-            stripLine.LabelVerticalAlignment = stripLineInfo.LabelVerticalAlignment;
-            stripLine.LabelHorizontalAlignment = stripLineInfo.LabelHorizontalAlignment;
+            stripLine.LabelVerticalAlignment = (System.Windows.VerticalAlignment)stripLineInfo.LabelVerticalAlignment;
+            stripLine.LabelHorizontalAlignment = (System.Windows.HorizontalAlignment)stripLineInfo.LabelHorizontalAlignment;
             // The strip line is added before its repeat and border values are set; those values
             // are assigned on the instance already in the collection.
             chartAxis.StripLines.Add(stripLine);

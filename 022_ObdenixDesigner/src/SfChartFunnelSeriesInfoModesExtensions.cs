@@ -6,13 +6,13 @@ namespace Obdenix.Designer
   internal static class SfChartFunnelSeriesInfoModesExtensions
   {
     /// <summary>
-    /// Only Linear maps to ValueIsHeight; every other value, including unknown ones, becomes
+    /// Only ValueIsHeight maps to ValueIsHeight; every other value, including unknown ones, becomes
     /// ValueIsWidth.
     /// </summary>
     public static ChartFunnelMode ToChartFunnelMode(this SfChartFunnelSeriesInfoModes value)
       => value switch
       {
-        SfChartFunnelSeriesInfoModes.Linear => ChartFunnelMode.ValueIsHeight,
+        SfChartFunnelSeriesInfoModes.ValueIsHeight => ChartFunnelMode.ValueIsHeight,
         _ => ChartFunnelMode.ValueIsWidth,
       };
   }

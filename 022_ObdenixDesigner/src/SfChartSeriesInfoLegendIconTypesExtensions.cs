@@ -8,11 +8,11 @@ namespace Obdenix.Designer
     {
         public static ChartLegendIcon ToChartLegendIcon(this SfChartSeriesInfoLegendIconTypes value)
         {
-            // Auto maps to None, the same value the fallback arm returns, so any unlisted or
+            // None maps to None, the same value the fallback arm returns, so any unlisted or
             // future enum member also yields no legend icon.
             return value switch
             {
-                SfChartSeriesInfoLegendIconTypes.Auto => ChartLegendIcon.None,
+                SfChartSeriesInfoLegendIconTypes.None => ChartLegendIcon.None,
                 SfChartSeriesInfoLegendIconTypes.SeriesType => ChartLegendIcon.SeriesType,
                 SfChartSeriesInfoLegendIconTypes.Rectangle => ChartLegendIcon.Rectangle,
                 SfChartSeriesInfoLegendIconTypes.StraightLine => ChartLegendIcon.StraightLine,

@@ -127,7 +127,7 @@ namespace Obdenix.Designer
 
                     var button = new Button
                     {
-                        Content = control.GetDisplayName(addTypeInfo: true, useTitleIfAvailable: false),
+                        Content = control.GetDisplayName(),
                         Margin = new Thickness(5, 0, 0, 0),
                         Tag = new Tuple<ScreenInfo, ControlInfo>(screen, control),
                         Style = buttonStyle
@@ -264,7 +264,7 @@ namespace Obdenix.Designer
 
                 var button = new Button
                 {
-                    Content = control.GetDisplayName(addTypeInfo: true, useTitleIfAvailable: false),
+                    Content = control.GetDisplayName(),
                     Margin = new Thickness(5, 0, 0, 0),
                     Tag = control,
                     Style = buttonStyle

@@ -527,7 +527,7 @@ internal static class TreeViewNodeItemExtensions
     }
 
 
-    public static void AddScriptToNode(TreeViewNodeItem baseNode, string path, string name, TreeViewLeafItemTypes type, TreeViewNodeItemTypes nodeType, (object Parent, ScriptInfo Script) tuple)
+    public static void AddScriptToNode(this TreeViewNodeItem baseNode, string path, string name, TreeViewLeafItemTypes type, TreeViewNodeItemTypes nodeType, (object Parent, ScriptInfo Script) tuple)
     {
         var node = EnsurePathFolders(baseNode, path, nodeType);
 
@@ -550,7 +550,7 @@ internal static class TreeViewNodeItemExtensions
     }
     
 
-    public static void AddScriptToNode(TreeViewNodeItem baseNode, string path, string name, TreeViewLeafItemTypes type, TreeViewNodeItemTypes nodeType, (ScreenInfo Surface, object Parent, ScriptInfo Script) tuple)
+    public static void AddScriptToNode(this TreeViewNodeItem baseNode, string path, string name, TreeViewLeafItemTypes type, TreeViewNodeItemTypes nodeType, (ScreenInfo Surface, object Parent, ScriptInfo Script) tuple)
     {
         var node = EnsurePathFolders(baseNode, path, nodeType);
 
@@ -569,11 +569,23 @@ internal static class TreeViewNodeItemExtensions
     }
 
     /// <summary>
+    /// The drag payload of a group node, "screenIndex|groupID": the index of the screen the group
+    /// is on and the group's ID, as the group drop reads them.
+    /// </summary>
+    public static string GetPathIndices(this TreeViewNodeItem node)
+    {
+        var screen = node?.GetParentScreenNode()?.Object as ScreenInfo;
+        int screenIndex = screen != null ? ObdenixProject.Package.Screens.IndexOf(screen) : -1;
+        int groupID = (node?.Object as ControlGroupInfo)?.ID ?? 0;
+        return $"{screenIndex}|{groupID}";
+    }
+
+    /// <summary>
     /// Names are collected walking upward and inserted at the front, so the result runs from root
     /// to node. The stopAt node itself is excluded, and nodes with empty names are skipped. A null
     /// node gives "/".
     /// </summary>
-    public static string GetFullPathFromNode(TreeViewNodeItem node, TreeViewNodeItem stopAt = null)
+    public static string GetFullPathFromNode(this TreeViewNodeItem node, TreeViewNodeItem stopAt = null)
     {
         var parts = new List<string>();
         var current = node;
@@ -595,7 +607,7 @@ internal static class TreeViewNodeItemExtensions
     /// Because of the else-if chain, a type that matches more than one check takes the first
     /// matching root. Unknown script types give null.
     /// </summary>
-    public static TreeViewNodeItem GetScriptRootForType(ScriptInfo script)
+    public static TreeViewNodeItem GetScriptRootForType(this ScriptInfo script)
     {
         if (script is TimerScriptInfo)
         {

@@ -12,7 +12,7 @@ public static class UIHelpers
     /// Walks upward one parent at a time and returns the nearest ancestor of type T, excluding the
     /// child itself, or null when the root is reached first.
     /// </summary>
-    public static T TryFindParent<T>(DependencyObject child) where T : DependencyObject
+    public static T TryFindParent<T>(this DependencyObject child) where T : DependencyObject
     {
         DependencyObject parentObject = GetParentObject(child);
 

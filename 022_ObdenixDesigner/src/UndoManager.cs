@@ -630,8 +630,11 @@ class UndoManager
             new[] { typeof(int), typeof(string), typeof(bool) },
             new object[] { screenIndex, title, reverse }
         );
-        action.ThrowIfNullWithMessageOnly(
-            $"The composite action of type '{typeof(T).Name}' could not be created.");
+        if (action == null)
+        {
+            throw new Obdenix.Common.Exceptions.MessageException(
+                $"The composite action of type '{typeof(T).Name}' could not be created.") { ShowMessageOnly = true };
+        }
         SetCompositeAction<T>(action);
 
         return new DisposableAction(() => { EndScopeWithCompositeActionOfType<T>(); });

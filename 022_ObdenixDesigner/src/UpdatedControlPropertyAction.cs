@@ -41,11 +41,11 @@ namespace Obdenix.Designer
 		{
 			if (ReferenceEquals(App.UndoManager.Window, MainWindow.Current))
 			{
-				return $"Updated property of {Model.GetDisplayName(withDerivedClassName: true, withIndexForGroupItem: false, withGroupOrIndex: true)} control on screen {ScreenIndex + 1}";
+				return $"Updated property of {Model.GetDisplayName(true, false, true)} control on screen {ScreenIndex + 1}";
 			}
 			else
 			{
-				return $"Updated property of {Model.GetDisplayName(withDerivedClassName: true, withIndexForGroupItem: false, withGroupOrIndex: true)} control";
+				return $"Updated property of {Model.GetDisplayName(true, false, true)} control";
 			}
 		}
 

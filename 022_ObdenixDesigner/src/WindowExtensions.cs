@@ -169,4 +169,16 @@ internal static class WindowExtensions
             Common.Helpers.ProcessHelper.OpenPath(ResourcesHelper.GetValue("_General_Https_help_obdenix_com_en_"));
         });
     }
+
+    /// <summary>
+    /// Runs the action in a try-catch block when the window exists; a null window does nothing.
+    /// An exception goes to <paramref name="actionOnCatchedException"/>, or is dropped without it.
+    /// </summary>
+    private static void TryRunIfNotNull(this Window value, Action action, Action<Exception> actionOnCatchedException = null)
+    {
+        if (value != null)
+        {
+            ObjectExtensions.TryRun(value, action, actionOnCatchedException);
+        }
+    }
 }

@@ -3,7 +3,7 @@ using System.Xml.Linq;
 
 namespace Obdenix.Designer;
 
-internal static class XElementExtensions
+public static class XElementExtensions
 {
     /// <summary>
     /// The name check ignores case and compares only the local name, so the element's namespace is

@@ -35,11 +35,11 @@ namespace Obdenix.Designer
 		{
 			if (ReferenceEquals(App.UndoManager.Window, MainWindow.Current))
 			{
-				return $"Changed order of {Model.GetDisplayName(withDerivedClassName: true, withIndexForGroupItem: false, withGroupOrIndex: true)} control on screen {ScreenIndex + 1}";
+				return $"Changed order of {Model.GetDisplayName(true, false, true)} control on screen {ScreenIndex + 1}";
 			}
 			else
 			{
-				return $"Changed order of  {Model.GetDisplayName(withDerivedClassName: true, withIndexForGroupItem: false, withGroupOrIndex: true)} control";
+				return $"Changed order of  {Model.GetDisplayName(true, false, true)} control";
 			}
 		}
 

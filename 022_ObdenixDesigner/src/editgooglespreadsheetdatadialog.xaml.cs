@@ -365,7 +365,7 @@ namespace Obdenix.Designer
                     return;
                 }
 
-                var dlg = new SelectFileDialog(this._authToken, Obdenix.Designer.DataModels.FileSourceType.GoogleSpreadsheet, null)
+                var dlg = new SelectFileDialog(this._authToken, FileSourceType.GoogleSpreadsheet, null)
                 {
                     Owner = this
                 };
@@ -441,17 +441,17 @@ namespace Obdenix.Designer
 
             if (!string.IsNullOrEmpty(this._authToken))
             {
-                this._authToken = !string.IsNullOrEmpty(this._authToken) ? this._authToken : DataModels.CloudSession.Instance.GetToken(DataModels.FileSourceType.GoogleSpreadsheet);
+                this._authToken = !string.IsNullOrEmpty(this._authToken) ? this._authToken : DataModels.CloudSession.Instance.GetToken(FileSourceType.GoogleSpreadsheet);
 
                 bool result = await this._helper.TestConnectionAsync(this._authToken);
                 this.IsAuthorized = result;
-                if (!this.IsAuthorized && (this._authToken != DataModels.CloudSession.Instance.GetToken(DataModels.FileSourceType.GoogleSpreadsheet)))
+                if (!this.IsAuthorized && (this._authToken != DataModels.CloudSession.Instance.GetToken(FileSourceType.GoogleSpreadsheet)))
                 {
-                    result = await this._helper.TestConnectionAsync(DataModels.CloudSession.Instance.GetToken(DataModels.FileSourceType.GoogleSpreadsheet));
+                    result = await this._helper.TestConnectionAsync(DataModels.CloudSession.Instance.GetToken(FileSourceType.GoogleSpreadsheet));
                     this.IsAuthorized = result;
                     if (this.IsAuthorized)
                     {
-                        this._authToken = DataModels.CloudSession.Instance.GetToken(DataModels.FileSourceType.GoogleSpreadsheet);
+                        this._authToken = DataModels.CloudSession.Instance.GetToken(FileSourceType.GoogleSpreadsheet);
                     }
                 }
             }

@@ -177,7 +177,7 @@ namespace Obdenix.Designer
                         _elementInfoHelper.ClearPreviewData();
                     }
 
-                }, exceptionHandling: true);
+                });
 
 
             }
@@ -439,7 +439,7 @@ namespace Obdenix.Designer
 
                 // Führen Sie die Methode in einem Task aus, um die Benutzeroberfläche nicht zu blockieren.
                 (await TaskRunner.RunAsync(this, ResourcesHelper.GetValue("_General_LoadingData_"),
-                    _elementInfoHelper.GetTeamsMetadata)).Handle(exceptionHandling: true);
+                    _elementInfoHelper.GetTeamsMetadata)).Handle();
 
                
                 // Setze unsere Collection als ItemsSource für die ComboBox.
@@ -490,7 +490,7 @@ namespace Obdenix.Designer
                     _innerElement.SelectedTeamsID = selectedTeam.Id;
                 }
                 (await TaskRunner.RunAsync(this, ResourcesHelper.GetValue("_General_LoadingData_"), _elementInfoHelper.GetTeamsChannels)
-                    .ConfigureAwait(true)).Handle(exceptionHandling: true);
+                    .ConfigureAwait(true)).Handle();
 
                 if (_innerElement.MicrosoftTeamsChannelInfoCollection != null && _innerElement.MicrosoftTeamsChannelInfoCollection.Count > 0)
                 {

@@ -55,7 +55,7 @@ namespace Obdenix.Runtime
 			}
 		}
 
-		public static void EncryptAndSignTextToFile(string text, string path, string password)
+		public static void EncryptAndSignTextToFile(string text, string path, string password = "")
 		{
 			EncryptAndSignTextToFile(text, path, DeriveCryptographicKeyFromPassword(password));
 		}
@@ -281,6 +281,26 @@ namespace Obdenix.Runtime
 		{
 			byte[] barr = Convert.FromBase64String(base64Enc);
 			return Encoding.Unicode.GetString(barr);
+		}
+
+		/// <summary>
+		/// Encrypts the data for the current Windows user (DPAPI) and writes it to the stream.
+		/// </summary>
+		public static bool UserEncryptDataToStream(byte[] data, Stream stream)
+		{
+			byte[] encrypted = ProtectedData.Protect(data, null, DataProtectionScope.CurrentUser);
+			stream.Write(encrypted, 0, encrypted.Length);
+			return true;
+		}
+
+		/// <summary>
+		/// Reads what <see cref="UserEncryptDataToStream"/> wrote and decrypts it for the current user.
+		/// </summary>
+		public static byte[] UserDecryptDataFromStream(Stream stream, int length)
+		{
+			byte[] encrypted = new byte[length];
+			stream.ReadExactly(encrypted, 0, length);
+			return ProtectedData.Unprotect(encrypted, null, DataProtectionScope.CurrentUser);
 		}
 
 		public static string GetObfuscationKey()

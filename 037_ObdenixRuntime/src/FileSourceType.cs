@@ -15,6 +15,10 @@ namespace Obdenix.Runtime
         URL = 6,
         NetworkShareFileDirect = 7,
         Hub = 8,
-        Unknown = 9
+        Unknown = 9,
+        GoogleSpreadsheet = 10,
+        OneDriveFileShared = 11,
+        SharepointFileShared = 12,
+        GoogleDriveFileShared = 13
     }
 }

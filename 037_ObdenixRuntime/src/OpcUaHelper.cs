@@ -124,7 +124,7 @@ namespace Obdenix.Runtime
             return null;
         }
 
-        public static string ToIdentifierString(NodeId nodeId)
+        public static string ToIdentifierString(this NodeId nodeId)
         {
             var id = nodeId.Identifier;
             string result;

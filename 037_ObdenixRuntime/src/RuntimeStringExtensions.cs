@@ -6,7 +6,7 @@ using Newtonsoft.Json.Linq;
 namespace Obdenix.Runtime
 {
     /// <summary>Text conversions used when the runtime reads its XML and script values.</summary>
-    internal static class RuntimeStringExtensions
+    public static class RuntimeStringExtensions
     {
         /// <summary>"true"/"false" (any case) or a number (non-zero is true); other text gives the default.</summary>
         public static bool AsBoolean(this string value, bool defaultValue = false)

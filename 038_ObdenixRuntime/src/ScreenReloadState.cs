@@ -19,6 +19,19 @@ namespace Obdenix.Common.DataReload
         UntilDataLoadingDone,
 
         /// <summary>The screen stays until its duration has elapsed.</summary>
-        UntilDurationElapsed
+        UntilDurationElapsed,
+
+        // The names the Designer's screen settings use.
+        Enabled,
+
+        OnDesignerLoad,
+
+        ReloadOnQueryListReloaded,
+
+        ReloadOnTimer,
+
+        RepeatAt,
+
+        RepeatEvery
     }
 }

@@ -163,7 +163,14 @@ public class CurrentCellManager
     public GridCurrentCell CurrentCell { get; set; }
     public RowColumnIndex CurrentRowColumnIndex { get; set; }
 
-    public bool EndEdit(bool canCommit = true)
+    public bool BeginEdit()
+    {
+        if (CurrentCell == null || CurrentCell.IsEditing) return false;
+        CurrentCell.IsEditing = true;
+        return true;
+    }
+
+    public bool EndEdit(bool commitEdit = true)
     {
         if (CurrentCell == null || !CurrentCell.IsEditing) return false;
         CurrentCell.IsEditing = false;
@@ -247,6 +254,27 @@ public class SfDataGrid : Control
     public event EventHandler<RowValidatingEventArgs> RowValidating;
 
     public GridAddNewRowController GetAddNewRowController() => new(this);
+
+    /// <summary>Sizes columns when drawn; this stand-in draws nothing, so there is nothing to refresh.</summary>
+    public GridColumnSizer GridColumnSizer { get; } = new();
+
+    /// <summary>Selects the records shown in the grid rows from startRowIndex to endRowIndex.</summary>
+    public void SelectRows(int startRowIndex, int endRowIndex)
+    {
+        var records = (ItemsSource as IEnumerable)?.Cast<object>().ToList() ?? [];
+        SelectedItems.Clear();
+        for (var row = startRowIndex; row <= endRowIndex; row++)
+        {
+            var index = GridIndexResolver.ResolveToRecordIndex(this, row);
+            if (index >= 0 && index < records.Count) SelectedItems.Add(records[index]);
+        }
+    }
+
+    public void MoveCurrentCell(RowColumnIndex rowColumnIndex, bool scrollInView = true)
+        => SelectionController.CurrentCellManager.CurrentRowColumnIndex = rowColumnIndex;
+
+    /// <summary>Nothing is drawn, so every cell is in view.</summary>
+    public void ScrollInView(RowColumnIndex rowColumnIndex) { }
 
     private static void OnItemsSourceChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
     {
@@ -335,4 +363,22 @@ public class RowValidatingEventArgs : EventArgs
     public int RowIndex { get; init; }
     public bool IsValid { get; set; } = true;
     public Dictionary<string, string> ErrorMessages { get; } = [];
+}
+
+public class GridColumnSizer
+{
+    public void Refresh() { }
+}
+
+/// <summary>Grid rows count the header row first; grid columns count the row header first when shown.</summary>
+public static class GridIndexResolver
+{
+    public static int ResolveToRecordIndex(SfDataGrid grid, int rowIndex) => rowIndex - 1 - (grid.AddNewRowPosition is AddNewRowPosition.Top or AddNewRowPosition.FixedTop ? 1 : 0);
+
+    public static int ResolveToGridVisibleColumnIndex(SfDataGrid grid, int columnIndex) => columnIndex + (grid.ShowRowHeader ? 1 : 0);
+}
+
+public static class GridHelper
+{
+    public static GridAddNewRowController GetAddNewRowController(SfDataGrid grid) => grid.GetAddNewRowController();
 }

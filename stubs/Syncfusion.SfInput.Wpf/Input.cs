@@ -28,7 +28,7 @@ namespace Syncfusion.Windows.Controls.Input
     {
         public static readonly DependencyProperty AutoCompleteSourceProperty = DependencyProperty.Register(nameof(AutoCompleteSource), typeof(IEnumerable), typeof(SfTextBoxExt));
         public static readonly DependencyProperty SelectedItemProperty = DependencyProperty.Register(nameof(SelectedItem), typeof(object), typeof(SfTextBoxExt),
-            new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
+            new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, (d, e) => ((SfTextBoxExt)d).SelectedItemChanged?.Invoke(d, e)));
         public static readonly DependencyProperty WatermarkTextProperty = DependencyProperty.Register(nameof(WatermarkText), typeof(string), typeof(SfTextBoxExt));
         public static readonly DependencyProperty IsSuggestionOpenProperty = DependencyProperty.Register(nameof(IsSuggestionOpen), typeof(bool), typeof(SfTextBoxExt),
             new PropertyMetadata(false, (d, e) => { if ((bool)e.NewValue) ((SfTextBoxExt)d).SuggestionPopupOpened?.Invoke(d, e); }));
@@ -49,6 +49,9 @@ namespace Syncfusion.Windows.Controls.Input
         public ObservableCollection<object> Suggestions { get; } = [];
 
         public event PropertyChangedCallback SuggestionPopupOpened;
+
+        /// <summary>Raised when <see cref="SelectedItem"/> changes.</summary>
+        public event PropertyChangedCallback SelectedItemChanged;
 
         protected override void OnTextChanged(TextChangedEventArgs e)
         {

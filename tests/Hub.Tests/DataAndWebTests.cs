@@ -6,6 +6,7 @@ using Obdenix.HUB.Data.Common.Enums;
 using Obdenix.HUB.Data.Common.Helpers;
 using Obdenix.HUB.Data.Common.Models;
 using Obdenix.HUB.Data.Common.Models.InstructionModels;
+using Obdenix.Designer.DataModels;
 using Obdenix.HUB.Flows.Common.Helpers;
 using Obdenix.HUB.Flows.Common.Logging;
 using Obdenix.HUB.Web.Common.Hosting;

@@ -28,7 +28,7 @@ public sealed class HubProcesses : IDisposable
         {
             Hub = Start("039_ObdenixHUB", "Obdenix.HUB.dll", "/health");
             // The first account to sign in becomes the HUB's admin.
-            Admin = Client(Hub);
+            Admin = Client(Hub, AdminCookies);
             SignIn(Admin, AdminAccount, Password).EnsureSuccessStatusCode();
             PublicApi = Start("027_ObdenixHUBPublicApi", "Obdenix.HUB.Public.Api.dll", "/.well-known/oauth-authorization-server");
         }
@@ -52,12 +52,15 @@ public sealed class HubProcesses : IDisposable
     /// <summary>Signed in as the first account, the HUB's admin.</summary>
     public HttpClient Admin { get; }
 
+    /// <summary>The admin's sign-in cookies, for a SignalR connection.</summary>
+    public CookieContainer AdminCookies { get; } = new();
+
     public static HttpResponseMessage SignIn(HttpClient client, string userName, string password)
         => client.PostAsync("api/Auth/login", Json(new { userName, userPassword = password })).Result;
 
     public static StringContent Json(object value) => new(System.Text.Json.JsonSerializer.Serialize(value), System.Text.Encoding.UTF8, "application/json");
 
-    public HttpClient Client(Uri baseAddress) => new(new HttpClientHandler { UseCookies = true, CookieContainer = new CookieContainer() }) { BaseAddress = baseAddress };
+    public HttpClient Client(Uri baseAddress, CookieContainer cookies = null) => new(new HttpClientHandler { UseCookies = true, CookieContainer = cookies ?? new CookieContainer() }) { BaseAddress = baseAddress };
 
     public void Execute(string sql, params (string Name, object Value)[] parameters)
     {

@@ -1,5 +1,7 @@
 using System.Net;
 using System.Text.Json;
+using Microsoft.AspNetCore.SignalR.Client;
+using MQTTnet;
 
 namespace HubServer.Tests;
 
@@ -112,11 +114,10 @@ public sealed class HubServerTests(HubProcesses hub)
         Assert.Equal(before.GetProperty("isValid").GetBoolean(), after.GetProperty("isValid").GetBoolean());
     }
 
-    [Fact]
-    public async Task MqttBroker_WhenSwitchedOn_TakesTheGroupKeyAsPassword()
+    /// <summary>A second HUB over a copy of the database with its MQTT broker switched on; its address and broker port.</summary>
+    private (Uri Address, int Port) StartWithBroker()
     {
-        var key = (await ReadAsync(await hub.Admin.PostAsync("api/Security/GetSecurity", null))).GetProperty("data").GetProperty("userGroupKey").GetString();
-        var database = Path.Combine(Path.GetDirectoryName(hub.DatabaseFile), "mqtt.db");
+        var database = Path.Combine(Path.GetDirectoryName(hub.DatabaseFile), $"mqtt-{Guid.NewGuid():N}.db");
         using (var source = new Microsoft.Data.Sqlite.SqliteConnection($"Data Source={hub.DatabaseFile}"))
         using (var copy = new Microsoft.Data.Sqlite.SqliteConnection($"Data Source={database};Pooling=False"))
         {
@@ -124,10 +125,7 @@ public sealed class HubServerTests(HubProcesses hub)
             source.BackupDatabase(copy);
         }
 
-        var listener = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-        listener.Stop();
+        var port = FreePort();
         using (var connection = new Microsoft.Data.Sqlite.SqliteConnection($"Data Source={database};Pooling=False"))
         {
             connection.Open();
@@ -137,7 +135,23 @@ public sealed class HubServerTests(HubProcesses hub)
             command.ExecuteNonQuery();
         }
 
-        hub.Start("039_ObdenixHUB", "Obdenix.HUB.dll", "/health", database);
+        return (hub.Start("039_ObdenixHUB", "Obdenix.HUB.dll", "/health", database), port);
+    }
+
+    private static int FreePort()
+    {
+        var listener = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        return port;
+    }
+
+    [Fact]
+    public async Task MqttBroker_WhenSwitchedOn_TakesTheGroupKeyAsPassword()
+    {
+        var key = (await ReadAsync(await hub.Admin.PostAsync("api/Security/GetSecurity", null))).GetProperty("data").GetProperty("userGroupKey").GetString();
+        var (_, port) = StartWithBroker();
         async Task<MQTTnet.MqttClientConnectResultCode?> ConnectAsync(string password)
         {
             using var client = new MQTTnet.MqttClientFactory().CreateMqttClient();
@@ -407,5 +421,153 @@ public sealed class HubServerTests(HubProcesses hub)
         Assert.Contains("There is already a user group with name: Operators", duplicate.GetProperty("errors")[0].GetString());
         Assert.Contains("\"Operators\"", groups);
         Assert.Contains("\"Viewers\"", groups);
+    }
+    [Fact]
+    public async Task SharedVariableLists_KeepTheirFoldersPerGroup_AndAnInvalidInstructionSetIsRefused()
+    {
+        var key = (await ReadAsync(await hub.Admin.PostAsync("api/Security/GetSecurity", null))).GetProperty("data").GetProperty("userGroupKey").GetString();
+        var group = await GrantAsync("Lists");
+        async Task<JsonElement> FolderAsync(string name)
+            => await ReadAsync(await hub.Admin.PostAsync("api/SharedVariableList/CreateListGroup", HubProcesses.Json(new { userGroupId = group, name })));
+
+        var plant = await FolderAsync(" Plant A ");
+        var lab = await FolderAsync("Lab");
+        var duplicate = await FolderAsync("plant a");
+        var folders = (await ReadAsync(await hub.Admin.PostAsync("api/SharedVariableList/GetVariableLists", HubProcesses.Json(new { userGroupId = group })))).GetProperty("data").GetProperty("listGroups");
+        // The list manager API (Designer, runtimes) checks an instruction set before it writes: an append names no row.
+        using var manager = hub.Client(hub.Hub);
+        manager.DefaultRequestHeaders.Add("UserGroupKey", key);
+        var append = await ReadAsync(await manager.PostAsync("api/VariableListManager/SaveVariableListData", HubProcesses.Json(new { ListInstructions = new[] { new { DataSourceName = "Orders", OpCode = 0, LineNumber = 5 } } })));
+
+        Assert.Equal("Plant A", plant.GetProperty("data").GetProperty("name").GetString());
+        Assert.False(lab.GetProperty("hasErrors").GetBoolean());
+        Assert.Contains("already exists", duplicate.GetProperty("errors")[0].GetString());
+        Assert.Equal(["Lab", "Plant A"], folders.EnumerateArray().Select(f => f.GetProperty("name").GetString()));
+        Assert.Equal("Invalid line number for append instruction.", append.GetProperty("errors")[0].GetString());
+    }
+
+    [Fact]
+    public async Task BackgroundOperations_TellTheirUserHowAQueuedImportEnded()
+    {
+        await GrantAsync("Lists");
+        await using var live = new HubConnectionBuilder()
+            .WithUrl(new Uri(hub.Hub, "LiveUpdatesHub"), options => options.Cookies = hub.AdminCookies).Build();
+        var completed = new TaskCompletionSource<JsonElement>(TaskCreationOptions.RunContinuationsAsynchronously);
+        live.On<string>("OperationCompleted", json => completed.TrySetResult(JsonDocument.Parse(json).RootElement));
+        await live.StartAsync();
+
+        // A file of a type the import does not read: queued, then reported failed.
+        var file = new ByteArrayContent("{}"u8.ToArray()) { Headers = { ContentType = new("application/json") } };
+        var form = new MultipartFormDataContent { { file, "file", "parts.json" }, { new StringContent("Parts"), "name" }, { new StringContent(";"), "delimiter" }, { new StringContent("create"), "mode" } };
+        var queued = await hub.Admin.PostAsync("api/SharedVariableList/ImportSharedVariableListData", form);
+        var operation = (await ReadAsync(queued)).GetProperty("data").GetProperty("operationId").GetString();
+        var done = await completed.Task.WaitAsync(TimeSpan.FromSeconds(30));
+
+        Assert.Equal(HttpStatusCode.Accepted, queued.StatusCode);
+        Assert.Equal(operation, done.GetProperty("operationId").GetString());
+        Assert.Equal("ListImport", done.GetProperty("operationType").GetString());
+        Assert.Equal("Failed", done.GetProperty("status").GetString());
+        Assert.StartsWith("Filetype not supported", done.GetProperty("error").GetString());
+        Assert.Empty((await ReadAsync(await hub.Admin.GetAsync("api/BackgroundOperations/Mine"))).EnumerateArray());
+    }
+
+    [Fact]
+    public async Task MqttVariables_StoreWhatIsPublished_AndTheDataExchangeHandsItOn()
+    {
+        await GrantAsync("AllowNotAssignedUserAccessProcesses");
+        // The data exchange's broker: a peer on this machine that keeps what it is sent.
+        var exchangePort = FreePort();
+        var sent = new TaskCompletionSource<MqttApplicationMessage>(TaskCreationOptions.RunContinuationsAsynchronously);
+        using var peer = new MQTTnet.Server.MqttServerFactory().CreateMqttServer(new MQTTnet.Server.MqttServerOptionsBuilder().WithDefaultEndpoint().WithDefaultEndpointPort(exchangePort).Build());
+        peer.InterceptingPublishAsync += e =>
+        {
+            if (e.ApplicationMessage.Topic == "site/speed")
+            {
+                sent.TrySetResult(e.ApplicationMessage);
+            }
+
+            return Task.CompletedTask;
+        };
+        await peer.StartAsync();
+        var (address, _) = StartWithBroker();
+        using var admin = hub.Client(address, hub.AdminCookies);
+        async Task<JsonElement> PostAsync(string path, object body) => await ReadAsync(await admin.PostAsync(path, HubProcesses.Json(body)));
+        async Task<JsonElement> SpeedAsync() => (await PostAsync("api/MqttVariables/GetMqttVariables", null)).GetProperty("data").GetProperty("mqttVariables").EnumerateArray().Single(v => v.GetProperty("topic").GetString() == "line/speed");
+
+        var noBroker = await PostAsync("api/MqttDataExchange/SaveConfig", new { enabled = true, brokerUrl = "127.0.0.1", port = FreePort(), baseTopic = "site", authType = "None" });
+        var exchange = await PostAsync("api/MqttDataExchange/SaveConfig", new { enabled = true, brokerUrl = "127.0.0.1", port = exchangePort, baseTopic = "site", authType = "None" });
+        var speed = await PostAsync("api/MqttVariables/AddMqttVariable", new { topic = "line/speed", dataType = "number", initialValue = "fast", mqttDataExchangeConfig = new { enabled = true, topic = "speed" } });
+        var state = await PostAsync("api/MqttVariables/AddMqttVariable", new { topic = "line/state", dataType = "string", initialValue = "running" });
+        var duplicate = await PostAsync("api/MqttVariables/AddMqttVariable", new { topic = "line/speed", dataType = "number", initialValue = "1" });
+        var before = await SpeedAsync();
+        var update = await PostAsync("api/MqttVariables/UpdateMqttVariable", new { mqttVariableId = before.GetProperty("mqttVariableId").GetInt32(), value = "42" });
+        var handedOn = await sent.Task.WaitAsync(TimeSpan.FromSeconds(20));
+
+        Assert.True(noBroker.GetProperty("hasErrors").GetBoolean());
+        Assert.False(exchange.GetProperty("hasErrors").GetBoolean(), exchange.ToString());
+        Assert.False(speed.GetProperty("hasErrors").GetBoolean());
+        Assert.False(state.GetProperty("hasErrors").GetBoolean());
+        Assert.Contains("already exists", duplicate.GetProperty("errors")[0].GetString());
+        // An initial value that is no number starts the number variable at 0.
+        Assert.Equal("0", before.GetProperty("lastValue").GetString());
+        Assert.False(update.GetProperty("hasErrors").GetBoolean(), update.ToString());
+        Assert.Equal("42", (await SpeedAsync()).GetProperty("lastValue").GetString());
+        Assert.Equal("42", JsonDocument.Parse(handedOn.ConvertPayloadToString()).RootElement.GetProperty("value").GetString());
+    }
+    [Fact]
+    public async Task WebRuntimes_StartAnInstanceThatPlaysItsProject_AndAnUnknownInstanceIsRefused()
+    {
+        // A project file as the Designer saves it: manifest, definition with one list, thumbnail.
+        var applicationId = "board" + Guid.NewGuid().ToString("N")[..8];
+        using var package = new MemoryStream();
+        using (var archive = new System.IO.Compression.ZipArchive(package, System.IO.Compression.ZipArchiveMode.Create, leaveOpen: true))
+        {
+            foreach (var (name, content) in new[]
+            {
+                ("Manifest.xml", $"<Manifest xmlns=\"http://schemas.wellano-software.com/pbmx/2015/manifest\"><ID>{applicationId}</ID><Title>Line board</Title></Manifest>"),
+                ("Obdenix.xml", "<Obdenix xmlns=\"http://schemas.wellano-software.com/pbmx/2015\"><Data><CsvList Name=\"Readings\" FileSource=\"File\" Source=\"ts-pbmxdata://Resources/readings.csv\" /></Data></Obdenix>"),
+                ("Resources/readings.csv", "Sensor;Value\nT1;21.5\n"),
+                ("Thumb.png", "png")
+            })
+            {
+                using var writer = new StreamWriter(archive.CreateEntry(name).Open());
+                writer.Write(content);
+            }
+        }
+
+        async Task<JsonElement> PostAsync(string path, object body) => await ReadAsync(await hub.Admin.PostAsync(path, HubProcesses.Json(body)));
+        var upload = await ReadAsync(await hub.Admin.PostAsync("api/FileManagement/Upload", new MultipartFormDataContent { { new ByteArrayContent(package.ToArray()), "file", $"{applicationId}.pbmx" }, { new StringContent("/"), "path" } }));
+        var headId = (await PostAsync("api/FileManagement/List", new { location = "/" })).GetProperty("data").GetProperty("files").EnumerateArray().Single(f => f.GetProperty("name").GetString() == $"{applicationId}.pbmx").GetProperty("headId").GetInt64();
+        var created = await PostAsync("api/WebRuntime/CreateFromFile", new { fileManagementBlobHeadId = headId });
+        var again = await PostAsync("api/WebRuntime/CreateFromFile", new { fileManagementBlobHeadId = headId });
+        var instanceId = (await PostAsync("api/WebRuntime/CreateWebRuntimeInstance", new { applicationId })).GetProperty("data").GetString();
+        var started = await PostAsync("api/WebRuntime/StartWebRuntimeInstance", new { instanceId });
+        async Task<JsonElement> InstanceAsync() => (await PostAsync("api/WebRuntime/GetWebRuntimes", null)).GetProperty("data").EnumerateArray().Single(p => p.GetProperty("applicationId").GetString() == applicationId).GetProperty("instances")[0];
+        var running = await InstanceAsync();
+
+        // The web runtime (015) the HUB started listens on the instance's pipe and plays the project it was handed.
+        var socket = Path.Combine(Path.GetTempPath(), $"CoreFxPipe_ObdenixWebRuntime_{instanceId}");
+        using var runtime = new HttpClient(new SocketsHttpHandler
+        {
+            ConnectCallback = async (_, token) =>
+            {
+                var client = new System.Net.Sockets.Socket(System.Net.Sockets.AddressFamily.Unix, System.Net.Sockets.SocketType.Stream, System.Net.Sockets.ProtocolType.Unspecified);
+                await client.ConnectAsync(new System.Net.Sockets.UnixDomainSocketEndPoint(socket), token);
+                return new System.Net.Sockets.NetworkStream(client, ownsSocket: true);
+            }
+        });
+        var board = await ReadAsync(await runtime.GetAsync("http://localhost/api/board"));
+        var stopped = await PostAsync("api/WebRuntime/StopWebRuntimeInstance", new { instanceId });
+        var unknown = await PostAsync("api/WebRuntime/StartWebRuntimeInstance", new { instanceId = new string('0', 32) });
+
+        Assert.True(upload.GetProperty("data").GetBoolean(), upload.ToString());
+        Assert.Equal(applicationId, created.GetProperty("data").GetString());
+        Assert.Equal(409, again.GetProperty("statusCode").GetInt32());
+        Assert.False(started.GetProperty("hasErrors").GetBoolean(), started.ToString());
+        Assert.True(running.GetProperty("isRunning").GetBoolean());
+        Assert.Equal("Line board", board.GetProperty("title").GetString());
+        Assert.False(stopped.GetProperty("hasErrors").GetBoolean());
+        Assert.False((await InstanceAsync()).GetProperty("isRunning").GetBoolean());
+        Assert.Equal(404, unknown.GetProperty("statusCode").GetInt32());
     }
 }

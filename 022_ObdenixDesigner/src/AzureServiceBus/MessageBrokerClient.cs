@@ -1,3 +1,4 @@
+using Obdenix.Common.AzureServiceBus.Exceptions;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -270,6 +271,16 @@ namespace Obdenix.Designer.AzureServiceBus
 
                 timeoutCts?.Dispose();
             }
+        }
+
+        /// <summary>
+        /// Reads the answer from the response session and takes it as the box's response.
+        /// </summary>
+        private async Task<MessageBrokerResponse> HandleResponseAsync(ServiceBusSessionReceiver receiver,
+            CancellationToken cancellationToken)
+        {
+            var body = await HandleAcceptedSessionAsync(receiver, cancellationToken).ConfigureAwait(false);
+            return JsonConvert.DeserializeObject<MessageBrokerResponse>(body);
         }
 
         private async Task<string> HandleAcceptedSessionAsync(ServiceBusSessionReceiver receiver,

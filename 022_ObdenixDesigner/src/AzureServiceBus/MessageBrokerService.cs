@@ -1,3 +1,4 @@
+using Obdenix.Common.AzureServiceBus.Exceptions;
 using Azure.Messaging.ServiceBus;
 using Newtonsoft.Json.Linq;
 using Obdenix.Common.AzureServiceBus;

@@ -73,9 +73,9 @@ namespace Obdenix.Designer.ConnectionManager
                     // throw.
                     var offsetStr = item.Offset.Split('.')[0];
                     int offset = int.Parse(offsetStr);
-                    // The bit part is read only for S7BitD; for any other type it is ignored and
+                    // The bit part is read only for Bit; for any other type it is ignored and
                     // bit stays 0.
-                    int bit = vartype == S7.VarType.S7BitD && item.Offset.Contains(".") ? int.Parse(item.Offset.Split('.')[1]) : 0;
+                    int bit = vartype == S7.VarType.Bit && item.Offset.Contains(".") ? int.Parse(item.Offset.Split('.')[1]) : 0;
 
                     var result = plc.ReadVar(datatype, vartype, dbNum, offset, bit);
                     // ReadVar returns either the value or an ErrorCode; any code other than

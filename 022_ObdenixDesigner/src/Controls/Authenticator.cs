@@ -91,7 +91,7 @@ namespace Obdenix.Designer.Controls
         {
             // Reads only the first added item. When the selection is cleared, for example by a new
             // ItemsSource with no items, AddedItems is empty and this indexing throws.
-            var authType = e.AddedItems[0] as DataModels.Authentication?;
+            var authType = e.AddedItems[0] as Authentication?;
             if (FormLayout)
             {
                 if (authType == Authentication.None)
@@ -187,25 +187,25 @@ namespace Obdenix.Designer.Controls
                 case WebAuthBasicInfo basicInfo:
                     // If the type is not in the current options, IndexOf gives -1 and the
                     // selection is cleared.
-                    AuthenticationTypeComboBox.SelectedIndex = AuthenticationTypeComboBox.Items.IndexOf(DataModels.Authentication.Basic);
+                    AuthenticationTypeComboBox.SelectedIndex = AuthenticationTypeComboBox.Items.IndexOf(Authentication.Basic);
                     var userTextBox = GetTemplateChild("BasicAuthenticationUserTextBox") as TextBox;
                     var basicAuthPasswordTextBox = GetTemplateChild("BasicAuthenticationPasswordTextBox") as ShowHidePasswordBox;
                     userTextBox!.Text = basicInfo.UserName;
                     basicAuthPasswordTextBox!.Password = basicInfo.Password;
                     break;
                 case WebAuthBearerInfo bearerInfo:
-                    AuthenticationTypeComboBox.SelectedIndex = AuthenticationTypeComboBox.Items.IndexOf(DataModels.Authentication.Bearer);
+                    AuthenticationTypeComboBox.SelectedIndex = AuthenticationTypeComboBox.Items.IndexOf(Authentication.Bearer);
                     BearerAuthTextBox.Text = bearerInfo.Token;
                     break;
                 case WebAuthAbasInfo basicInfo:
-                    AuthenticationTypeComboBox.SelectedIndex = AuthenticationTypeComboBox.Items.IndexOf(DataModels.Authentication.abas);
+                    AuthenticationTypeComboBox.SelectedIndex = AuthenticationTypeComboBox.Items.IndexOf(Authentication.abas);
                     var UserTextBox = GetTemplateChild("BasicAuthenticationUserTextBox") as TextBox;
                     var BasicAuthPasswordTextBox = GetTemplateChild("BasicAuthenticationPasswordTextBox") as ShowHidePasswordBox;
                     UserTextBox!.Text = basicInfo.UserName;
                     BasicAuthPasswordTextBox!.Password = basicInfo.Password;
                     break;
                 case WebAuthOAuthInfo oAuthInfo:
-                    AuthenticationTypeComboBox.SelectedIndex = AuthenticationTypeComboBox.Items.IndexOf(DataModels.Authentication.OAuth);
+                    AuthenticationTypeComboBox.SelectedIndex = AuthenticationTypeComboBox.Items.IndexOf(Authentication.OAuth);
                     // A missing button would hide the authorized state that FormToWebAuth relies
                     // on, so it fails loudly here.
                     if (GetTemplateChild("OAuthButton") is not Button oAuthTmpButton)

@@ -41,7 +41,7 @@ namespace Obdenix.Designer.Controls
         {
             this.TryRunWithDispatcher(() =>
             {
-                var selectDataDialog = new SelectDataDialog((string?)this.Value, DataElementInfoTypes.Boolean);
+                var selectDataDialog = new SelectDataDialog((string?)this.Value, DataElementInfoTypes.Boolean, false);
                 selectDataDialog.Owner = MainWindow.Current;
 
                 var dialogResult = selectDataDialog.ShowDialog();

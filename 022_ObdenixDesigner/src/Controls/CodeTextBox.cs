@@ -521,7 +521,7 @@ namespace Obdenix.Designer.Controls
             {
                 ClearButton.IsEnabled = Text.Length > 0;
                 // A password change carries no change details, so an empty change list is raised.
-                RaiseEvent(new TextChangedEventArgs(TextChangedEvent, UndoAction.None, new List<TextChange>()));
+                RaiseEvent(new TextChangedEventArgs(TextChangedEvent, System.Windows.Controls.UndoAction.None, new List<TextChange>()));
             }
         }
 
@@ -537,13 +537,13 @@ namespace Obdenix.Designer.Controls
         /// </summary>
         private void OnCheckBoxChecked(object sender, RoutedEventArgs e)
         {
-            RaiseEvent(new TextChangedEventArgs(TextChangedEvent, UndoAction.None, new List<TextChange>()));
+            RaiseEvent(new TextChangedEventArgs(TextChangedEvent, System.Windows.Controls.UndoAction.None, new List<TextChange>()));
             RaiseEvent(new RoutedEventArgs(InputChangedEvent));
         }
 
         private void OnCheckBoxUnchecked(object sender, RoutedEventArgs e)
         {
-            RaiseEvent(new TextChangedEventArgs(TextChangedEvent, UndoAction.None, new List<TextChange>()));
+            RaiseEvent(new TextChangedEventArgs(TextChangedEvent, System.Windows.Controls.UndoAction.None, new List<TextChange>()));
             RaiseEvent(new RoutedEventArgs(InputChangedEvent));
         }
 
@@ -578,7 +578,7 @@ namespace Obdenix.Designer.Controls
 
             // The host gets both a change event and an input-changed event, as if the user had
             // finished editing.
-            RaiseEvent(new TextChangedEventArgs(TextChangedEvent, UndoAction.None, new List<TextChange>()));
+            RaiseEvent(new TextChangedEventArgs(TextChangedEvent, System.Windows.Controls.UndoAction.None, new List<TextChange>()));
             RaiseEvent(new RoutedEventArgs(InputChangedEvent));
         }
 
@@ -679,7 +679,7 @@ namespace Obdenix.Designer.Controls
                     else if (BoxType == CodeTextBoxTypes.PasswordBox)
                         HidePasswordBox();
 
-                    RaiseEvent(new TextChangedEventArgs(TextChangedEvent, UndoAction.None, new List<TextChange>()));
+                    RaiseEvent(new TextChangedEventArgs(TextChangedEvent, System.Windows.Controls.UndoAction.None, new List<TextChange>()));
                     RaiseEvent(new RoutedEventArgs(InputChangedEvent));
                     return;
                 }

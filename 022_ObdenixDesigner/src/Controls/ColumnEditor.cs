@@ -113,7 +113,7 @@ namespace Obdenix.Designer.Controls
             var project = MainWindow.Current.ViewModel.Package;
             if (project != null && (pValue as string).IsNotNullOrEmpty())
             {
-                var pInfo = new DesignerBinding((pValue as string), false);
+                var pInfo = DesignerBinding.Parse(pValue as string, false);
                 // The binding's element name selects the project element. Anything that is not a
                 // list element gives null.
                 var listElementInfo = project.Data.Elements[pInfo?.ElementName] as ListElementInfo;

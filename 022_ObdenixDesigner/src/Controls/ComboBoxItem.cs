@@ -105,10 +105,8 @@ namespace Obdenix.Designer.Controls
                 case nameof(ComboBoxInfo.CornerRadius):
                     UpdateCornerRadius();
                     break;
-                // These are BorderInfo property names, so they take effect only when the model
-                // raises change notifications under the same names.
-                case nameof(BorderInfo.BorderBrush):
-                case nameof(BorderInfo.BorderThickness):
+                case nameof(ComboBoxInfo.BorderBrush):
+                case nameof(ComboBoxInfo.BorderThickness):
                     UpdateBorder();
                     break;
                 case nameof(ComboBoxInfo.IsEnabled):

@@ -261,7 +261,7 @@ public partial class ConnectionSelectorPopup
             // TogglePopup, and only when both a bound object and a property name were supplied.
             if (updateValues &&
                 _boundedObject != null &&
-                _boundedObjectPropertyName.IsNoneNullOrEmpty() &&
+                _boundedObjectPropertyName.IsNotNullOrEmpty() &&
                 _boundedObject.GetType().GetProperties().Where(prop => prop.Name.Equals(_boundedObjectPropertyName)).FirstOrDefault() is var boundedObjectProperty)
             {
                 boundedObjectProperty.SetValue(_boundedObject, connection.Id);

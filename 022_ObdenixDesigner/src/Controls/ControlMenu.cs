@@ -161,7 +161,7 @@ namespace Obdenix.Designer.Controls
 
         public System.Drawing.Rectangle GetCurrentDisplaySize()
         {
-            return Screen.FromPoint(Cursor.Position).Bounds;
+            return Screen.FromPoint(System.Windows.Forms.Cursor.Position).Bounds;
         }
 
         public System.Drawing.Point GetCurrentCursorPosition()

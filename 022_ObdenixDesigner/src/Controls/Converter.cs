@@ -582,22 +582,22 @@ namespace Obdenix.Designer.Controls
 
             switch (level)
             {
-                case LogLevel.DEBUG:
+                case LogLevel.Debug:
                     color = "#3C96A6";
                     break;
-                case LogLevel.TRACE:
+                case LogLevel.Trace:
                     color = "#54A470";
                     break;
-                case LogLevel.INFO:
+                case LogLevel.Info:
                     color = "#BBB9B9";
                     break;
-                case LogLevel.WARN:
+                case LogLevel.Warn:
                     color = "#FFA500";
                     break;
-                case LogLevel.FATAL:
+                case LogLevel.Fatal:
                     color = "#FF6124";
                     break;
-                case LogLevel.ERROR:
+                case LogLevel.Error:
                     color = "#CD2009";
                     break;
             }

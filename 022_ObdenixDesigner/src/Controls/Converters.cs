@@ -370,6 +370,26 @@ namespace Obdenix.Designer.Controls
         }
     }
 
+    /// <summary>
+    /// Enables what needs a reachable device: true for the states Running and ResponseAwaited,
+    /// false for any other state or value.
+    /// </summary>
+    [ValueConversion(typeof(ObdenixDeviceStates), typeof(bool))]
+    public class ObdenixDeviceStatesToBoolConverter : IValueConverter
+    {
+        public static ObdenixDeviceStatesToBoolConverter Instance = new ObdenixDeviceStatesToBoolConverter();
+
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            return value is ObdenixDeviceStates.Running || value is ObdenixDeviceStates.ResponseAwaited;
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            throw new NotSupportedException();
+        }
+    }
+
     [ValueConversion(typeof(object), typeof(bool))]
     public class ObdenixDeviceStatesAndRoleToBoolConverter : IMultiValueConverter
     {

@@ -101,7 +101,7 @@ namespace Obdenix.Designer.Controls
                 _updating = true;
                 var definitionValue =
                     CustomAnimationConverter.FromStringRepresentation(definition);
-                var items = AnimationTypeComboBox.ItemsSource.ToList<CustomAnimationDefinition>().ToArray();
+                var items = AnimationTypeComboBox.ItemsSource.Cast<CustomAnimationDefinition>().ToArray();
                 var item = items.FirstOrDefault(x => x.Type == definitionValue.Type);
                 // When no item matches the type, the index is -1 and the combo box is left with no
                 // selection.

@@ -78,7 +78,7 @@ namespace Obdenix.Designer.Controls
             // columns; the others keep the free text box and the popup toggle.
             if (_category == DataElementInfoCategories.Tabular && !isColumnsDataType)
             {
-                var binding = DesignerBinding.Parse(Value, throwIfNotSupported: false);
+                var binding = DesignerBinding.Parse(Value);
                 if (binding != null)
                 {
                     if (MainWindow.Current.ViewModel.Package.Data.Elements[binding.ElementName] is QueryListElementInfo qle)
@@ -184,7 +184,7 @@ namespace Obdenix.Designer.Controls
                             var controlProperty = ((ControlInfo)BoundedObject).GetType().GetProperties().Where(p => p.Name == EditorPropertyName).FirstOrDefault();
                             if (controlProperty?.GetValue(BoundedObject) is string value)
                             {
-                                var binding = DesignerBinding.Parse(value, throwIfNotSupported: false);
+                                var binding = DesignerBinding.Parse(value);
                                 if (binding != null)
                                 {
                                     var element = MainWindow.Current.ViewModel.Package.Data.Elements[binding.ElementName];
@@ -335,13 +335,13 @@ namespace Obdenix.Designer.Controls
                 ObjectContext.Set("RefreshingDataSourceValue", true);
 
                 var value = Value;
-                var dsb = DesignerBinding.Parse(value, throwIfNotSupported: false);
+                var dsb = DesignerBinding.Parse(value);
                 if (dsb != null && dsb.ElementName == _queryListName)
                 {
                     // When every parameter still holds its default, a plain binding with only the
                     // element name is written; otherwise the values go in, and "T=0" is added when
                     // the default trigger is turned off.
-                    if (_queryListParameters.AreDefaultValuesDefined(_queryListParameterValues))
+                    if (QueryParameterHelper.AreDefaultValuesDefined(_queryListParameters, _queryListParameterValues))
                     {
                         value = DesignerBinding.CreateFrom(_queryListName).ToDesignerBindingString();
                     }

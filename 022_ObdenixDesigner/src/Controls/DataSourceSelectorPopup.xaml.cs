@@ -846,7 +846,7 @@ namespace Obdenix.Designer.Controls
                 Value = _pendingValue;
                 ValueType = _pendingValueType;
 
-                if (_boundedObject != null && _boundedObjectPropertyName.IsNoneNullOrEmpty())
+                if (_boundedObject != null && _boundedObjectPropertyName.IsNotNullOrEmpty())
                 {
                     // SD-25633: The property is identified with a standard filter
                     // based on the "_boundedObjectPropertyName":

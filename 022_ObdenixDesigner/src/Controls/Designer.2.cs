@@ -253,7 +253,8 @@ namespace Obdenix.Designer.Controls
             var lockedGroups = false;
             var hiddenGroups = false;
 
-            foreach (var selectedControlOrGroup in GetSelectedGroupsAndSingleControls(true, out var allSelectedControlsFromGroups))
+            var selectedGroupsAndSingleControls = GetSelectedGroupsAndSingleControls(true, out var allSelectedControlsFromGroups);
+            foreach (var selectedControlOrGroup in selectedGroupsAndSingleControls)
             {
                 // Items with a parent ID of 0 or less have no parent group to inspect.
                 if (selectedControlOrGroup.ParentID > 0)
@@ -648,7 +649,7 @@ namespace Obdenix.Designer.Controls
                 }
                 else
                 {
-                    BackgroundGrid.Background = Model.Background.StringToGradientBrush(true);
+                    BackgroundGrid.Background = ColorHelper.StringToGradientBrush(Model.Background, true);
                 }
             }
             else
@@ -771,7 +772,7 @@ namespace Obdenix.Designer.Controls
             {
                 if (!string.IsNullOrWhiteSpace(Model.Background))
                 {
-                    BackgroundGrid.Background = Model.Background.StringToGradientBrush(true);
+                    BackgroundGrid.Background = ColorHelper.StringToGradientBrush(Model.Background, true);
                     this.Surface.UpdateEmptyStateVisibility();
                 }
             }
@@ -786,7 +787,7 @@ namespace Obdenix.Designer.Controls
 
             if (Model is TemplateInfo template)
             {
-                DesignerBorder!.ApplyRoundedClip(template.CornerRadius);
+                RoundedClipHelper.ApplyRoundedClip(DesignerBorder!, template.CornerRadius);
             }
             else
             {

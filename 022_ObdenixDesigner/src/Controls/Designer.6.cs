@@ -9,6 +9,7 @@ using Obdenix.Common;
 using Obdenix.Designer.Core;
 using Obdenix.Designer.DataModels;
 using Obdenix.Designer.Helpers;
+using Obdenix.Designer.Operations;
 using Obdenix.Designer.UI.UndoManager.Actions;
 using Clipboard = System.Windows.Clipboard;
 using Point = System.Windows.Point;
@@ -263,11 +264,11 @@ namespace Obdenix.Designer.Controls
                         var compositeAction = new CompositeUndoAction(id,
                             $"Arranged {actions.Count} control{(actions.Count > 1 ? "s" : string.Empty)}");
                         actions.ForEach(a => compositeAction.Add(a));
-                        App.UndoManager.Add(compositeAction, addNotification: false);
+                        App.UndoManager.Add(compositeAction);
                     }
                     else if (actions.Count == 1)
                     {
-                        App.UndoManager.Add(actions[0], addNotification: false);
+                        App.UndoManager.Add(actions[0]);
                     }
                 }
             }
@@ -485,11 +486,11 @@ namespace Obdenix.Designer.Controls
                         var compositeAction = new CompositeUndoAction(id,
                             $"Arranged {actions.Count} control{(actions.Count > 1 ? "s" : string.Empty)}");
                         actions.ForEach(a => compositeAction.Add(a));
-                        App.UndoManager.Add(compositeAction, addNotification: false);
+                        App.UndoManager.Add(compositeAction);
                     }
                     else if (actions.Count == 1)
                     {
-                        App.UndoManager.Add(actions[0], addNotification: false);
+                        App.UndoManager.Add(actions[0]);
                     }
                 }
             }
@@ -619,8 +620,8 @@ namespace Obdenix.Designer.Controls
             if (!ObjectContext.Get<bool>(ObjectContextID.UndoNoActionCreation))
             {
                 //  Undo Action --> Createion
-                var modelInfo = new AddedControlAction(MainWindow.Current.ViewModel.CurrentScreenIndex, model, index, groupId);
-                App.UndoManager.Add(modelInfo, addNotification: false);
+                var modelInfo = new AddedControlAction(MainWindow.Current.ViewModel.CurrentScreenIndex, model, index, groupId, -1);
+                App.UndoManager.Add(modelInfo);
             }
 
             // Create event message
@@ -662,7 +663,7 @@ namespace Obdenix.Designer.Controls
                 {
                     //  Undo Action --> Createion
                     var modelInfo = new AddedControlAction(MainWindow.Current.ViewModel.CurrentScreenIndex, model, index, groupID, groupIndex);
-                    App.UndoManager.Add(modelInfo, addNotification: false);
+                    App.UndoManager.Add(modelInfo);
                 }
             }
 
@@ -771,7 +772,7 @@ namespace Obdenix.Designer.Controls
                 if (!ObjectContext.Get<bool>(ObjectContextID.UndoNoActionCreation))
                 {
                     var modelInfo = new AddedControlGroupAction(MainWindow.Current.ViewModel.CurrentScreenIndex, groupID, groupName, groupConditionalFormatting, parentGroupID, parentGroupIndex, packageExplorerItemInfo);
-                    App.UndoManager.Add(modelInfo, addNotification: false);
+                    App.UndoManager.Add(modelInfo);
                 }
             }
 

@@ -68,7 +68,7 @@ namespace Obdenix.Designer.Controls
 
             // Walks the screen tree rather than the selection, so the copied controls follow tree
             // order.
-            TreeViewBaseItem[] items = screenNode.FlattenControlsForClipboardRepresentation();
+            var items = screenNode.FlattenControlsForClipboardRepresentation();
 
             HierarchyGroupItem top = new HierarchyGroupItem();
 
@@ -304,7 +304,7 @@ namespace Obdenix.Designer.Controls
             {
                 // The selection change runs in a no-undo scope, so undo does not replay it. The
                 // explorer flag marks the source of the selection.
-                using (ObjectContext.BeginScope(noUndo: true))
+                using (ObjectContext.BeginScopeWithNoUndoActionCreation())
                 {
                     ObjectContext.Set(ObjectContextID.ExplorerControlSelection, true);
 
@@ -337,7 +337,7 @@ namespace Obdenix.Designer.Controls
                 // Visibility is changed before the group gets selected.
                 this.SetControlGroupVisiblity(group, !group.Visibility);
 
-                using (ObjectContext.BeginScope(noUndo: true))
+                using (ObjectContext.BeginScopeWithNoUndoActionCreation())
                 {
                     ObjectContext.Set(ObjectContextID.ExplorerGroupSelection, true);
 
@@ -387,7 +387,7 @@ namespace Obdenix.Designer.Controls
 
             if (!newFixedState.HasValue)
             {
-                using (ObjectContext.BeginScope(noUndo: true))
+                using (ObjectContext.BeginScopeWithNoUndoActionCreation())
                 {
                     ObjectContext.Set(ObjectContextID.ExplorerControlSelection, true);
 
@@ -419,7 +419,7 @@ namespace Obdenix.Designer.Controls
 
                 this.SetControlGroupFixed(group, !group.Fixed);
 
-                using (ObjectContext.BeginScope(noUndo: true))
+                using (ObjectContext.BeginScopeWithNoUndoActionCreation())
                 {
                     ObjectContext.Set(ObjectContextID.ExplorerGroupSelection, true);
 

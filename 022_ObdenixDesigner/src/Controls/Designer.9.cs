@@ -199,7 +199,7 @@ namespace Obdenix.Designer.Controls
                                 index = currentScreenNode.CalculateControlIndexInGroupForSurface(parentGroup.ParentID, false);
                             }
 
-                            createdControls.Add(AddControlAtIndex(mc, index, parentGroup.ID, 0, isPasted: true));
+                            createdControls.Add(AddControlAtIndex(mc, index, parentGroup.ID, 0, true));
                         }
 
                         // Scripts of these view controls refer to screens of the package they were
@@ -328,7 +328,7 @@ namespace Obdenix.Designer.Controls
                 {
                     // If a different kind of control already sits at this spot, the copied
                     // position is kept unchanged.
-                    if (!(mc.CheckIfControlsAreTheSame(controlToAdd)))
+                    if (!(ControlInfoExtensions.CheckIfControlsAreTheSame(mc, controlToAdd)))
                     {
                         break;
                     }

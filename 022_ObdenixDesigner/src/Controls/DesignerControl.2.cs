@@ -215,7 +215,7 @@ namespace Obdenix.Designer.Controls
                 {
                     // The appended scope makes the package available to the dialog for preview
                     // values and is removed when the dialog returns.
-                    using (ObjectContext.BeginScope(append: true))
+                    using (ObjectContext.BeginScope(keepData: true))
                     {
                         // Set the ObdenixProject.Package for PreviewValues.
                         ObjectContext.Set(ObdenixProject.Package);

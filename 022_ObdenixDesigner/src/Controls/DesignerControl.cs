@@ -298,7 +298,7 @@ namespace Obdenix.Designer.Controls
 
             if (newTitle != null)
             {
-                var binding = ContainingDesigner.GetBinding(newTitle, scriptsAllowed: false);
+                var binding = ContainingDesigner.GetBinding(newTitle);
                 if (binding != null)
                 {
                     SetBinding(TitleProperty, binding);
@@ -324,7 +324,7 @@ namespace Obdenix.Designer.Controls
 
             if (newSubtitle != null)
             {
-                var binding = ContainingDesigner.GetBinding(newSubtitle, scriptsAllowed: false);
+                var binding = ContainingDesigner.GetBinding(newSubtitle);
                 if (binding != null)
                 {
                     SetBinding(SubtitleProperty, binding);
@@ -522,14 +522,14 @@ namespace Obdenix.Designer.Controls
 
             if (value != null)
             {
-                var binding = ContainingDesigner.GetBinding(value, scriptsAllowed: false);
+                var binding = ContainingDesigner.GetBinding(value);
                 if (binding != null)
                 {
                     SetBinding(dp, binding);
                     return true;
                 }
 
-                if (value.ContainsCode())
+                if (ScriptHelper.ContainsCode(value))
                 {
                     return false;
                 }

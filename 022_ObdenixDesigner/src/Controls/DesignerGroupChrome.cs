@@ -39,7 +39,7 @@ namespace Obdenix.Designer.Controls
         public Designer ContainingDesigner
             => _designer ?? (_designer = this.GetParentOfTypeOrBaseType<DesignerAdorner>()
                 ?.ContainingDesigner
-                .GetOrThrowIfNullWithMessageOnly("No designer instance available."));
+                .GetOrThrowIfNull<Designer, InvalidOperationException>("No designer instance available."));
 
         public DesignerSurface ContainingSurface
             => _surface ?? (_surface = ContainingDesigner?.GetSurface());

@@ -46,6 +46,11 @@ namespace Obdenix.Designer.Controls
 
         public int ControlCount => Controls.Count();
 
+        /// <summary>
+        /// The designer control at the given z-order position, or null when there is none.
+        /// </summary>
+        public DesignerControl this[int index] => Controls.ElementAtOrDefault(index);
+
         public int IndexOf(DesignerControl control)
         {
             return Controls.ToList().IndexOf(control);

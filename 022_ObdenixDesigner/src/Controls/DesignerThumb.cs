@@ -152,7 +152,7 @@ namespace Obdenix.Designer.Controls
         /// <returns></returns>
         protected Designer GetDesigner()
         {
-            return GetDesignerCore().GetOrThrowIfNullWithMessageOnly("No designer instance available.");
+            return GetDesignerCore().GetOrThrowIfNull<Designer, InvalidOperationException>("No designer instance available.");
         }
 
         protected DesignerControl GetDesignerControl()

@@ -70,9 +70,9 @@ namespace Obdenix.Designer.Controls
             foreach (var baseline in BaselinesY)
             {
                 double tempResultY = 0;
-                // Default is handled with the top edge. NorthEast is handled here too, so the
+                // None is handled with the top edge. NorthEast is handled here too, so the
                 // vertical pass moves the top edge for both north corners.
-                if (direction == Direction.Default || direction == Direction.North || direction == Direction.NorthEast)
+                if (direction == Direction.None || direction == Direction.North || direction == Direction.NorthEast)
                 {
                     if (context.Top.IsCloseTo(baseline.ScaledValue, context.Distance, out tempResultY))
                     {
@@ -159,12 +159,12 @@ namespace Obdenix.Designer.Controls
                     AddVisualsBottom(baselineY, ref y, ref height, context);
             }
 
-            RemoveVisual(c => c.ControlLineTop, context.RemoveControlLineA);
-            RemoveVisual(c => c.ControlMarginTop, context.RemoveControlMarginA);
-            RemoveVisual(c => c.SurfaceMarginTop, context.RemoveSurfaceMarginA);
-            RemoveVisual(c => c.ControlLineBottom, context.RemoveControlLineB);
-            RemoveVisual(c => c.ControlMarginBottom, context.RemoveControlMarginB);
-            RemoveVisual(c => c.SurfaceMarginBottom, context.RemoveSurfaceMarginB);
+            RemoveVisual(this, c => c.ControlLineTop, context.RemoveControlLineA);
+            RemoveVisual(this, c => c.ControlMarginTop, context.RemoveControlMarginA);
+            RemoveVisual(this, c => c.SurfaceMarginTop, context.RemoveSurfaceMarginA);
+            RemoveVisual(this, c => c.ControlLineBottom, context.RemoveControlLineB);
+            RemoveVisual(this, c => c.ControlMarginBottom, context.RemoveControlMarginB);
+            RemoveVisual(this, c => c.SurfaceMarginBottom, context.RemoveSurfaceMarginB);
 
             // The horizontal pass reuses the same flags, so they must be reset again after the
             // vertical removals.
@@ -178,12 +178,12 @@ namespace Obdenix.Designer.Controls
                     AddVisualsRight(baselineX, ref x, ref width, context);
             }
 
-            RemoveVisual(c => c.ControlLineLeft, context.RemoveControlLineA);
-            RemoveVisual(c => c.ControlMarginLeft, context.RemoveControlMarginA);
-            RemoveVisual(c => c.SurfaceMarginLeft, context.RemoveSurfaceMarginA);
-            RemoveVisual(c => c.ControlLineRight, context.RemoveControlLineB);
-            RemoveVisual(c => c.ControlMarginRight, context.RemoveControlMarginB);
-            RemoveVisual(c => c.SurfaceMarginRight, context.RemoveSurfaceMarginB);
+            RemoveVisual(this, c => c.ControlLineLeft, context.RemoveControlLineA);
+            RemoveVisual(this, c => c.ControlMarginLeft, context.RemoveControlMarginA);
+            RemoveVisual(this, c => c.SurfaceMarginLeft, context.RemoveSurfaceMarginA);
+            RemoveVisual(this, c => c.ControlLineRight, context.RemoveControlLineB);
+            RemoveVisual(this, c => c.ControlMarginRight, context.RemoveControlMarginB);
+            RemoveVisual(this, c => c.SurfaceMarginRight, context.RemoveSurfaceMarginB);
         }
 
         /// <summary>

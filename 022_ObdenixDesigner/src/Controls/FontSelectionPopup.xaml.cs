@@ -94,7 +94,7 @@ public partial class FontSelectionPopup : INotifyPropertyChanged
                 return "subtitle";
             }
 
-            return this.TryFindParent<StringPropertyEditor>()?.Value;
+            return UIHelpers.TryFindParent<StringPropertyEditor>(this)?.Value;
         }
     }
 
@@ -208,7 +208,7 @@ public partial class FontSelectionPopup : INotifyPropertyChanged
     private void FontSelectionPopup_Opened(object sender, EventArgs e)
     {
         // A clone is edited, so the package style stays unchanged until Update or Create.
-        CurrentStyle = ObdenixProject.Package.Styles.FirstOrDefault(style => style.Name.Equals(Value))?.Clone();
+        CurrentStyle = ObdenixProject.Package.Styles.FirstOrDefault(style => style.Name.Equals(Value))?.Clone() as StyleInfo;
 
         // The font list is built only on the first opening and then reused.
         if (ExistingFonts.Count == 0)
@@ -260,7 +260,7 @@ public partial class FontSelectionPopup : INotifyPropertyChanged
         // switched to the new style.
         if (Name.IsNotNullOrEmpty())
         {
-            var stringPropertyEditor = this.TryFindParent<FontPropertyEditor>();
+            var stringPropertyEditor = UIHelpers.TryFindParent<FontPropertyEditor>(this);
             stringPropertyEditor.Value = Name;
             stringPropertyEditor.UpdateFontSelectionBoxItems();
         }

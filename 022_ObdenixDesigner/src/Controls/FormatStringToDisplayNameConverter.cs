@@ -31,7 +31,7 @@ namespace Obdenix.Designer.Controls
 
                 // Unknown parsed formats are labelled by type, and every non-number type counts as
                 // DateTime.
-                return converter.Type != FormatValueType.Number ? 
+                return converter.Type != FormatConverterTypes.Number ? 
                     "Custom DateTime Format" : 
                     "Custom Number Format";
             }

@@ -58,7 +58,7 @@ internal class FramedCircularPointer : CircularPointer
             {
                 // Cached on first use, so the scale must already be an ancestor when this is first
                 // read.
-                _parentScale = this.FindParentElementOfType<CircularScale>();
+                _parentScale = UIHelpers.TryFindParent<CircularScale>(this);
             }
             return _parentScale;
         }
@@ -88,7 +88,7 @@ internal class FramedCircularPointer : CircularPointer
 
         Unloaded += OnUnloaded;
         SizeChanged += OnSizeChanged;
-        PointerPositionChanged += OnPointerPositionChanged;
+        PointerPositionChanged += (sender, e) => OnPointerPositionChanged(sender, PointerPlacement);
     }
 
     public override void OnApplyTemplate()
@@ -383,7 +383,7 @@ internal class FramedCircularPointer : CircularPointer
         var actualCenter = (Point)_piActualCenter.GetValue(ParentScale);
         double halfWidth = 0;
         double halfHeight = 0;
-        var gauge = this.FindParentElementOfType<Syncfusion.UI.Xaml.Gauges.SfCircularGauge>();
+        var gauge = UIHelpers.TryFindParent<Syncfusion.UI.Xaml.Gauges.SfCircularGauge>(this);
         // Reads from gauge before the null check below, so a pointer outside an SfCircularGauge
         // throws here.
         double diffInRadius = (double)_piDiffInRadius.GetValue(gauge);

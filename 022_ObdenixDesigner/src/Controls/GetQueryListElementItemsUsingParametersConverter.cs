@@ -83,7 +83,7 @@ namespace Obdenix.Designer.Controls
 
                 // The continuation runs on the calling synchronization context, so the bound
                 // collection is only changed there, on the UI thread.
-                Task.Run(() => queryElement.GetOnlyItems(parameterValues))
+                Task.Run(() => Helpers.QueryHelper.GetOnlyItems(queryElement, parameterValues))
                     .ContinueWith(
                         task =>
                         {

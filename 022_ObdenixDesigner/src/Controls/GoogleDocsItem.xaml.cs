@@ -179,7 +179,7 @@ namespace Obdenix.Designer.Controls
                         // load.
                         var accessToken =
                             await _helper.GetAccessTokenFromRefreshToken(CloudSession.Instance
-                                .GoogleDriveToken);
+                                .GoogleDriveToken, System.Threading.CancellationToken.None);
                         // Clear the flag before changing Address so that the navigation request
                         // this triggers is the one that carries the new access token.
                         RequestHandler.IsTokenSet = false;
@@ -193,7 +193,7 @@ namespace Obdenix.Designer.Controls
 
                         var accessToken =
                             await _helper.GetAccessTokenFromRefreshToken(CloudSession.Instance
-                                .GoogleDriveToken);
+                                .GoogleDriveToken, System.Threading.CancellationToken.None);
                         RequestHandler.IsTokenSet = false;
                         RequestHandler.AccessToken = accessToken;
                         BaseControl.Address = embedLink;

@@ -106,7 +106,7 @@ namespace Obdenix.Designer.Controls
             binding.Source = this.DataContext;
             // The Update item is shown only when NewProductVersion is set, as decided by
             // NullToVisibilityConverter.
-            binding.Path = new PropertyPath(nameof(CloudUserInfo.NewProductVersion));
+            binding.Path = new PropertyPath(nameof(ViewModels.MainWindowViewModel.NewProductVersion));
             binding.Converter = NullToVisibilityConverter.Instance;
 
             _updateCategoryItem.SetBinding(CategoryItem.IsItemVisibleProperty, binding);

@@ -9,4 +9,7 @@ namespace Obdenix.Designer.Controls;
 public interface IConditionEditor
 {
     FrameworkElement ResolveEditor(ThenBlockItem thenBlockItem);
+
+    /// <summary>The THEN block's value as the text the rule stores.</summary>
+    string GetStringValueFromEditorValue(ThenBlockItem thenBlockItem);
 }

@@ -26,7 +26,7 @@ internal partial class IconResourceButtonPropertyEditor : PropertyEditor<Resourc
         InitializeComponent();
 
         _allowWebContent = allowWebContent;
-        if (type == ResourceInfoTypes.None)
+        if (type == ResourceInfoTypes.Unknown)
         {
             type = ResourceInfoTypes.Image;
         }

@@ -61,7 +61,7 @@ namespace Obdenix.Designer.Controls
         /// <summary>
         /// A drag uses the default action only for an image item that has no resource yet.
         /// </summary>
-        public override bool UseDefaultActionOnDrag => Model.SourceType == ImageSourceTypes.Image && Model.Resource == null;
+        public override bool UseDefaultActionOnDrag => Model.SourceType == ImageSourceTypes.Resource && Model.Resource == null;
 
         public int ImageOpacity
         {
@@ -285,7 +285,7 @@ namespace Obdenix.Designer.Controls
             {
                 // A filename that GetBinding turns into a binding is bound; otherwise it is used
                 // as a literal name.
-                var b = ContainingDesigner.GetBinding(filename, parametersOnly: false, convertParameters: true, UpdateItemIndexAndParametersForTemplateGeneration);
+                var b = ContainingDesigner.GetBinding(filename, false, true, UpdateItemIndexAndParametersForTemplateGeneration);
                 if (b != null)
                 {
                     SetBinding(FilenameProperty, b);
@@ -299,7 +299,7 @@ namespace Obdenix.Designer.Controls
         {
             // Filename only selects a picture for the Image source type; Base64 items take their
             // picture from Base64Image instead.
-            if (Model == null || Model.SourceType != ImageSourceTypes.Image)
+            if (Model == null || Model.SourceType != ImageSourceTypes.Resource)
             {
                 return;
             }
@@ -398,7 +398,7 @@ namespace Obdenix.Designer.Controls
             }
             if (base64Image != null)
             {
-                var b = ContainingDesigner.GetBinding(base64Image, parametersOnly: false, convertParameters: true, UpdateItemIndexAndParametersForTemplateGeneration);
+                var b = ContainingDesigner.GetBinding(base64Image, false, true, UpdateItemIndexAndParametersForTemplateGeneration);
                 if (b != null)
                 {
                     SetBinding(Base64ImageProperty, b);

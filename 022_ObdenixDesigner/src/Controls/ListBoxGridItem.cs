@@ -35,6 +35,17 @@ namespace Obdenix.Designer.Controls
 
         }
 
+        /// <summary>
+        /// A row for a connection: its icon and name, the connection in <see cref="FrameworkElement.Tag"/>,
+        /// and the menu of its button (none when <paramref name="contextMenu"/> is null).
+        /// </summary>
+        public ListBoxGridItem(ConnectionManager.ConnectionInfo connection, ContextMenu contextMenu)
+            : this(connection?.Name ?? string.Empty, connection?.GetType().GetDisplayIcon() ?? string.Empty)
+        {
+            Tag = connection;
+            ButtonContextMenu = contextMenu;
+        }
+
         private ListBoxGridItem(string text, string path)
         {
             DefaultStyleKey = typeof(ListBoxGridItem);

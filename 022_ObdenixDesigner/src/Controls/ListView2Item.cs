@@ -491,7 +491,7 @@ namespace Obdenix.Designer.Controls
                 {
                     Model.Source = "{" + e.Name + "}";
                     var uMCPropertyAction = ObjectContext.Get<UpdatedMultipleControlPropertyAction>(ObjectContextID.UndoCollectCPActions);
-                    uMCPropertyAction.SetSpecificTitle("Updated " + Model.GetDisplayName(UseFormattedSource: true) + " source");
+                    uMCPropertyAction.SetSpecificTitle("Updated " + Model.GetDisplayName(true, false, true) + " source");
                     App.UndoManager.Add(uMCPropertyAction);
                 }
                 return true;
@@ -595,7 +595,7 @@ namespace Obdenix.Designer.Controls
             {
                 // The text binds to the first column of row 0, for example "{Orders[0]...}"
                 // followed by the column accessor.
-                tb.Text = $"{{{sourceElementInfo.Name}[0]{sourceElementInfo.Columns[0].ElementName.FormatColumnAccessor()}}}";
+                tb.Text = $"{{{sourceElementInfo.Name}[0]{DesignerBinding.FormatColumnAccessor(sourceElementInfo.Columns[0].ElementName)}}}";
                 Model.Template.Controls.Add(tb);
             }
         }

@@ -1098,7 +1098,7 @@ namespace Obdenix.Designer.Controls
                         ssn.IsVisible = this.EditorControl.IsBlocksEditorActivated;
                         continue;
                     }
-                    ssn.IsVisible = ssn.Scope == SnippetScope.Blocks || ssn.Scope == SnippetScope.ScriptBox;
+                    ssn.IsVisible = ssn.Scope == SnippetScope.Both || ssn.Scope == SnippetScope.ScriptBox;
                 }
             }
         }

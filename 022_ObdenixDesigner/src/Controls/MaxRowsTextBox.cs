@@ -197,6 +197,6 @@ internal class MaxRowsTextBox : Obdenix.Controls.TemplateControl
 
     private void OnInputTextBoxTextChanged(object sender, TextChangedEventArgs args)
     {
-        RaiseEvent(new TextChangedEventArgs(TextChangedEvent, UndoAction.None, new List<TextChange>()));
+        RaiseEvent(new TextChangedEventArgs(TextChangedEvent, System.Windows.Controls.UndoAction.None, new List<TextChange>()));
     }
 }

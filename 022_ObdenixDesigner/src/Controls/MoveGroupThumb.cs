@@ -406,7 +406,7 @@ internal class MoveGroupThumb : DesignerGroupThumb
 		_dragControls = controls;
 		// The real controls are hidden during the drag and the cursor image stands in for them.
 		// EndCursorDrag calls EndControlDragCursorIfActive to bring them back.
-		ContainingDesigner.HideControlsForCursorDrag(controls, showScreenshotCanvasPlaceholder: false);
+		ContainingDesigner.HideControlsForCursorDrag(controls, false);
 		ContainingDesigner.SetGroupAdornersVisible(false);
 	}
 

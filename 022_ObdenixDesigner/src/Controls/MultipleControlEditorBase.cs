@@ -78,7 +78,7 @@ public abstract class MultipleControlEditorBase : ControlEditorBase
 
 		// Subscribed after the nulling loop so clearing mixed values does not push nulls to every
 		// control.
-		nullableInfo.PropertyChanged += PropertyChangedOnPropertyChanged;
+		((INotifyPropertyChanged)nullableInfo).PropertyChanged += PropertyChangedOnPropertyChanged;
 	}
 
 	private void PropertyChangedOnPropertyChanged(object sender, PropertyChangedEventArgs e)

@@ -11,6 +11,25 @@ using Obdenix.Designer.ViewModels;
 
 namespace Obdenix.Designer.Controls
 {
+	/// <summary>
+	/// Shows an element only while the bound value is set: null gives Collapsed, anything else
+	/// Visible.
+	/// </summary>
+	internal class NullToVisibilityConverter : IValueConverter
+	{
+		public static readonly NullToVisibilityConverter Instance = new NullToVisibilityConverter();
+
+		public object Convert(object? value, Type targetType, object? parameter, CultureInfo culture)
+		{
+			return value == null ? Visibility.Collapsed : Visibility.Visible;
+		}
+
+		public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+		{
+			throw new NotSupportedException();
+		}
+	}
+
 	internal class TreeViewItemContextMenuNullToVisibilityConverter : IValueConverter
 	{
 		public object? Convert(object? value, Type targetType, object? parameter, CultureInfo culture)

@@ -23,7 +23,7 @@ internal class PBSfLinearGauge : Syncfusion.UI.Xaml.Gauges.SfLinearGauge
 
         // Assumes a parent SfLinearGauge exists; with none, gauge is null and the call throws. The
         // same lookup in OnUnloaded removes this callback.
-        var gauge = this.FindParentElementOfType<SfLinearGauge>();
+        var gauge = UIHelpers.TryFindParent<SfLinearGauge>(this);
         gauge.RegisterPropertyChangedCallback(SfGauge.BarWidthProperty, OnObservedPropertyChanged);
     }
 
@@ -74,7 +74,7 @@ internal class PBSfLinearGauge : Syncfusion.UI.Xaml.Gauges.SfLinearGauge
 
     protected virtual void OnUnloaded(object sender, RoutedEventArgs e)
     {
-        var gauge = this.FindParentElementOfType<SfLinearGauge>();
+        var gauge = UIHelpers.TryFindParent<SfLinearGauge>(this);
         gauge.UnregisterPropertyChangedCallback(SfGauge.BarWidthProperty, OnObservedPropertyChanged);
     }
 

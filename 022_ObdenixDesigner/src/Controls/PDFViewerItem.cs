@@ -462,7 +462,7 @@ internal class PDFViewerItem : DesignerControl<PdfDocumentView, PDFViewerInfo>
         {
             if (this._isUnloadRegistered)
             {
-                this.BaseControl.Unload();
+                this.BaseControl.Unload(cascade: true);
                 _isUnloadRegistered = false;
             }
             else

@@ -294,7 +294,7 @@ namespace Obdenix.Designer.Controls
                 return;
             }
 
-            var headerControl = frameworkElement.TryFindParent<GridHeaderCellControl>();
+            var headerControl = UIHelpers.TryFindParent<GridHeaderCellControl>(frameworkElement);
 
             if(headerControl == null)
             {

@@ -670,7 +670,7 @@ namespace Obdenix.Designer.Controls
         {
             // The text box sits inside a DataGridCell; without a cell, such as before it is
             // attached, no contour is drawn.
-            var cell = textBox.TryFindParent<DataGridCell>();
+            var cell = UIHelpers.TryFindParent<DataGridCell>(textBox);
             if (cell == null)
             {
                 return;
@@ -703,7 +703,7 @@ namespace Obdenix.Designer.Controls
 
         private static void ClearCellErrorContour(FrameworkElement cellContent)
         {
-            if (cellContent?.TryFindParent<DataGridCell>() is DataGridCell cell)
+            if (UIHelpers.TryFindParent<DataGridCell>(cellContent) is DataGridCell cell)
             {
                 cell.ClearValue(Control.BorderBrushProperty);
                 cell.ClearValue(Control.BorderThicknessProperty);
@@ -1230,7 +1230,7 @@ namespace Obdenix.Designer.Controls
                 return;
             }
 
-            var cell = DataGrid.TryFindFromPoint<DataGridCell>(e.GetPosition(DataGrid));
+            var cell = UIHelpers.TryFindFromPoint<DataGridCell>(DataGrid, e.GetPosition(DataGrid));
             // A click on a cell already in edit goes to its editor unchanged.
             if (cell == null || cell.IsEditing)
             {
@@ -1441,7 +1441,7 @@ namespace Obdenix.Designer.Controls
 
         private void OnGridButtonClick(object sender, RoutedEventArgs e)
         {
-            var button = e.OriginalSource as ButtonBase ?? (e.OriginalSource as DependencyObject)?.TryFindParent<ButtonBase>();
+            var button = e.OriginalSource as ButtonBase ?? UIHelpers.TryFindParent<ButtonBase>(e.OriginalSource as DependencyObject);
             // Only buttons tagged "DeleteRow" act; other buttons in cells keep their click.
             if(button?.Tag is not "DeleteRow")
             {

@@ -272,7 +272,7 @@ internal class PbTreeView : TreeView
 
             if (processItem)
             {
-                var screenInfo = TreeViewItemExtensions.GetParentScreenNode(baseItem).Object as ScreenInfo;
+                var screenInfo = Obdenix.Designer.TreeViewItemExtensions.GetParentScreenNode(baseItem).Object as ScreenInfo;
                 // An item from another screen clears the selection but still returns true, so the
                 // caller goes on to select it.
                 if (ObdenixProject.Package.Screens.IndexOf(screenInfo) != MainWindow.Current.ViewModel.CurrentScreenIndex)

@@ -631,7 +631,7 @@ internal class
             FormGradientColorsCollection();
             FormBackgroundGradientColorsCollection();
 
-            var ColorIAmUsing = colorValues.themeColors;
+            var ColorIAmUsing = colorValues.projectColors;
 
             // Each of these keys is read with the indexer, so a theme that lacks one of them
             // throws here.
@@ -659,8 +659,8 @@ internal class
             AvailableColors.Add(new ColorItem(Colors.Transparent, ""));
 
             // Project colors that repeat a theme color are dropped; the comparison ignores case.
-            var customColors = colorValues.customColors.Where(otherColor =>
-                                                                  !colorValues.themeColors.Any(themeColor =>
+            var customColors = colorValues.categoryList.Where(otherColor =>
+                                                                  !colorValues.projectColors.Any(themeColor =>
                                                                                         themeColor.Value.Color.ToLowerInvariant() ==
                                                                                         otherColor.Color.ToLowerInvariant()))
                                           .ToList();
@@ -750,12 +750,12 @@ internal class
 
             // The casts assume the converter returns a SolidColorBrush, as it does for hex
             // strings; other text makes ConvertFrom throw.
-            var startColor = (SolidColorBrush)brushConverter.ConvertFrom(hexColors.Color1);
-            var endColor = (SolidColorBrush)brushConverter.ConvertFrom(hexColors.Color2);
+            var startColor = (SolidColorBrush)brushConverter.ConvertFrom(hexColors.startColor);
+            var endColor = (SolidColorBrush)brushConverter.ConvertFrom(hexColors.endColor);
 
             if (startColor != null && endColor != null)
             {
-                // Gradients run from Color1 at the right to Color2 at the left, which matches the
+                // Gradients run from the start colour at the right to the end colour at the left, which matches the
                 // default 180 degree angle.
                 var gradientBrush = new LinearGradientBrush(startColor.Color ,endColor.Color,new Point(1, 0), new Point(0, 0));
 
@@ -774,8 +774,8 @@ internal class
         {
             var brushConverter = new BrushConverter();
 
-            var startColor = (SolidColorBrush)brushConverter.ConvertFrom(hexColors.Color1);
-            var endColor = (SolidColorBrush)brushConverter.ConvertFrom(hexColors.Color2);
+            var startColor = (SolidColorBrush)brushConverter.ConvertFrom(hexColors.startColor);
+            var endColor = (SolidColorBrush)brushConverter.ConvertFrom(hexColors.endColor);
 
             if (startColor != null && endColor != null)
             {

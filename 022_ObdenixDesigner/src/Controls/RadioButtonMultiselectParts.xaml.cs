@@ -37,10 +37,9 @@ namespace Obdenix.Designer.Controls
                 return;
             }
 
-            if (sender is ComboBox comboBox)
+            // Only a chosen placement (Left or Right) flips the padding.
+            if (sender is ComboBox comboBox && comboBox.SelectedValue is ControlLabelPlacement profileSelected)
             {
-                // A missing or non-placement value is treated as Top.
-                var profileSelected = comboBox.SelectedValue as ControlLabelPlacement? ?? ControlLabelPlacement.Top;
                 // Assumes the data context is a RadioButtonInfo; any other context makes viewModel
                 // null and the next line throws.
                 var viewModel = this.DataContext as RadioButtonInfo;

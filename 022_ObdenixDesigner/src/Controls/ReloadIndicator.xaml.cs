@@ -458,7 +458,7 @@ namespace Obdenix.Designer.Controls
 
         private void OnFlowUsageInfoBoxLinkClicked(object sender, FlowLinkClickedRoutedEventArgs e)
         {
-            this.TryRun(() => OpenManageFlowsDialog(e.FlowID));
+            this.TryRun(() => OpenManageFlowsDialog(e.FlowId));
         }
 
         private void OpenManageFlowsDialog(Guid? flowID = null)

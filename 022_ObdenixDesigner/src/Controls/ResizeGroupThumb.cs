@@ -278,11 +278,11 @@ namespace Obdenix.Designer.Controls
 
             if (firstInstance != null)
             {
-                var instance = firstInstance.GetInstanceForControl();
+                var instance = ComponentHelper.GetInstanceForControl(firstInstance);
 
-                if (instance != null && instance.IsMasterInstance())
+                if (instance != null && ComponentHelper.IsMasterInstance(instance))
                 {
-                    var definition = instance.GetDefinition();
+                    var definition = ComponentHelper.GetDefinition(instance);
 
                     if (definition != null)
                     {
@@ -435,8 +435,8 @@ namespace Obdenix.Designer.Controls
                 var x = newRect.Width * ratio.X + newRect.X;
                 var y = newRect.Height * ratio.Y + newRect.Y;
 
-                // Passes the bounds with the LostFocus trigger.
-                control.UpdateBounds(new Point(x, y), new Size(w, h), UpdateSourceTrigger.LostFocus);
+                // The scaled bounds are rounded to two decimal places.
+                control.UpdateBounds(new Point(x, y), new Size(w, h), 2);
             }
         }
     }

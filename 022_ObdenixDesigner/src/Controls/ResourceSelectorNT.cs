@@ -225,7 +225,7 @@ namespace Obdenix.Designer.Controls
                             // access token, and the session is then overwritten with that access
                             // token. ConfigureAwait(true) keeps the rest of the code on the UI
                             // thread so the dialogs can be shown.
-                            token = await new GoogleHelper().GetAccessTokenFromRefreshToken(CloudSession.Instance.GoogleDriveToken).ConfigureAwait(true);
+                            token = await new GoogleHelper().GetAccessTokenFromRefreshToken(CloudSession.Instance.GoogleDriveToken, System.Threading.CancellationToken.None).ConfigureAwait(true);
                             CloudSession.Instance.GoogleDriveToken = token;
                         }
                     }

@@ -65,7 +65,7 @@ internal class RichTextItem : DesignerControl<RichTextBox, RichTextInfo>
     {
         base.UpdateVisualOnModelChanged(propertyName);
 
-        if (propertyName == nameof(RichTextInfo.Source) || propertyName == nameof(RichTextInfo.Resource))
+        if (propertyName == "Source" || propertyName == nameof(RichTextInfo.Resource))
         {
             this.UpdateSource();
             this.UpdateFilename(true);

@@ -133,7 +133,7 @@ namespace Obdenix.Designer.Controls
                 symbol.StrokeThickness = 0;
                 symbol.Fill = this.BarPointerStroke;
 
-                var scale = this.FindParentElementOfType<LinearScale>();
+                var scale = UIHelpers.TryFindParent<LinearScale>(this);
 
                 if (scale != null)
                 {

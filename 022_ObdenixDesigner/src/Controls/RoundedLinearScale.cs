@@ -102,7 +102,7 @@ namespace Obdenix.Designer.Controls
             DependencyObjectHelper.RegisterPropertyChangedCallback(this, ScaleBarBorderThicknessProperty, OnObservedPropertyChanged);
             // The gauge's EmptyBarBrush sets the frame's fill, so changes to it trigger a refresh.
             // This needs an SfLinearGauge ancestor to exist when the template is applied.
-            DependencyObjectHelper.RegisterPropertyChangedCallback(this.FindParentElementOfType<SfLinearGauge>(), SfGauge.EmptyBarBrushProperty, OnObservedPropertyChanged);
+            DependencyObjectHelper.RegisterPropertyChangedCallback(UIHelpers.TryFindParent<SfLinearGauge>(this), SfGauge.EmptyBarBrushProperty, OnObservedPropertyChanged);
             this.TemplateApplied = true;
         }
 
@@ -110,7 +110,7 @@ namespace Obdenix.Designer.Controls
         {
             // Width and height below are swapped for vertical gauges, so that w always runs along
             // the bar.
-            var isHorizontal = this.FindParentElementOfType<Syncfusion.UI.Xaml.Gauges.SfLinearGauge>().Orientation == System.Windows.Controls.Orientation.Horizontal;
+            var isHorizontal = UIHelpers.TryFindParent<Syncfusion.UI.Xaml.Gauges.SfLinearGauge>(this).Orientation == System.Windows.Controls.Orientation.Horizontal;
 
             if (this.LinearScaleBar != null)
             {
@@ -144,7 +144,7 @@ namespace Obdenix.Designer.Controls
 
             if (this.LinearScaleBarClippingFrame != null)
             {
-                var g = this.FindParentElementOfType<SfLinearGauge>();
+                var g = UIHelpers.TryFindParent<SfLinearGauge>(this);
 
                 // EmptyBarBrush is parsed as a colour string. A value the converter cannot parse
                 // throws here.
@@ -242,7 +242,7 @@ namespace Obdenix.Designer.Controls
             DependencyObjectHelper.UnregisterPropertyChangedCallback(this, ScaleBarBorderThicknessProperty, OnObservedPropertyChanged);
             // Looks up the gauge again at unload time. If the scale is no longer under an
             // SfLinearGauge by then, null is passed.
-            DependencyObjectHelper.UnregisterPropertyChangedCallback(this.FindParentElementOfType<SfLinearGauge>(), SfGauge.EmptyBarBrushProperty, OnObservedPropertyChanged);
+            DependencyObjectHelper.UnregisterPropertyChangedCallback(UIHelpers.TryFindParent<SfLinearGauge>(this), SfGauge.EmptyBarBrushProperty, OnObservedPropertyChanged);
         }
 
         protected virtual void OnSizeChanged(object sender, SizeChangedEventArgs e)

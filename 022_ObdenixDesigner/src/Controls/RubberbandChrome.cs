@@ -28,7 +28,7 @@ namespace Obdenix.Designer.Controls
         /// <summary>
         /// Resolved lazily on first use and cached; throws if the surface is missing.
         /// </summary>
-        protected Designer ContainingDesigner => _designer ?? (_designer = ContainingSurface.GetOrThrowIfNullWithMessageOnly<DesignerSurface>("No designer surface instance available.").Designer);
+        protected Designer ContainingDesigner => _designer ?? (_designer = ContainingSurface.GetOrThrowIfNull<DesignerSurface, InvalidOperationException>("No designer surface instance available.").Designer);
         protected Rectangle Rubberband { get; set; }
 
         static RubberbandChrome()

@@ -161,12 +161,12 @@ namespace Obdenix.Designer.Controls
         }
 
         /// <summary>
-        /// Only solution packages show a screen name and menu; for other types both stay as they
+        /// Only UI packages (those with screens) show a screen name and menu; for other types both stay as they
         /// were.
         /// </summary>
         private void UpdateScreenName()
         {
-            if (_viewModel.Package.Type == PackageType.Solution)
+            if (_viewModel.Package.Type == DataModels.PackageInfoTypes.UI)
             {
                 // CurrentScreenIndex must be within the screen list, otherwise the indexer throws.
                 ScreenName = _viewModel.Package?.Screens?[CurrentScreenIndex].Title;

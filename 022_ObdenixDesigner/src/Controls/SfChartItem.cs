@@ -454,8 +454,8 @@ namespace Obdenix.Designer.Controls
                             chartStripLine.LabelAngle = item.LabelAngle.Value;
                         }
 
-                        chartStripLine.LabelVerticalAlignment = item.LabelVerticalAlignment;
-                        chartStripLine.LabelHorizontalAlignment = item.LabelHorizontalAlignment;
+                        chartStripLine.LabelVerticalAlignment = (VerticalAlignment)item.LabelVerticalAlignment;
+                        chartStripLine.LabelHorizontalAlignment = (HorizontalAlignment)item.LabelHorizontalAlignment;
 
                         chartAxis.StripLines.Add(chartStripLine);
 

@@ -143,7 +143,7 @@ internal abstract class SfChartSeriesAxisListColumnEditor : ComboBoxEditor
             if (package != null)
             {
                 // Parsing without throwing lets a malformed source simply produce no columns.
-                var bindingInfo = DesignerBinding.Parse(chartSeries.Source, throwException: false);
+                var bindingInfo = DesignerBinding.Parse(chartSeries.Source);
                 if (bindingInfo != null)
                 {
                     var listElementInfo = package.Data.Elements[bindingInfo.ElementName] as ListElementInfo;

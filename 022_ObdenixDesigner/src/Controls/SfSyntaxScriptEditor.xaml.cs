@@ -343,7 +343,7 @@ namespace Obdenix.Designer.Controls
         {
             if (IsScript)
             {
-                var dlg = new EditScriptDataDialog(new SimpleScriptInfo(Text), null, null, showVariableButtons: true)
+                var dlg = new EditScriptDataDialog(new SimpleScriptInfo(Text), null, null)
                           {
                               Owner = MainWindow.Current
                           };

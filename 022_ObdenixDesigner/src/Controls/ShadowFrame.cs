@@ -247,7 +247,7 @@ internal class ShadowFrame : TemplateContentControl
         }
         else
         {
-            BorderControl.Effect = shadowDepth.CreateDropShadowEffect();
+            BorderControl.Effect = Obdenix.Controls.Helpers.DropShadowEffectHelper.CreateDropShadowEffect(shadowDepth);
         }
     }
 

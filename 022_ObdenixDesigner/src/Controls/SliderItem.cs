@@ -318,7 +318,7 @@ internal class SliderItem : FontBasedDesignerControl<PBSlider, SliderInfo>
                 BaseControl.ValuePosition = ElementPlacement.Bottom;
                 break;
             default:
-                BaseControl.ValuePosition = ElementPlacement.Off;
+                BaseControl.ValuePosition = ElementPlacement.None;
                 break;
         }
     }
@@ -414,7 +414,7 @@ internal class SliderItem : FontBasedDesignerControl<PBSlider, SliderInfo>
         }
         // The orientation is set after the swap, because the comparison above reads the control's
         // old orientation.
-        BaseControl.Orientation = Model.Orientation;
+        BaseControl.Orientation = (System.Windows.Controls.Orientation)Model.Orientation;
     }
 
     /// <summary>

@@ -141,7 +141,7 @@ namespace Obdenix.Designer.Controls
                             // Finds the data element whose list items are the grid's current
                             // source, to see whether the new Source still points at that same
                             // element.
-                            DataElementInfo listElementInfo = MainWindow.Current.ViewModel.Package.Data.Elements.FirstOrDefault(x => x.GetElementCategory() != DataElementCategories.None && ((x as ListElementInfo)?.Items.Equals(this.BaseControl.Source) ?? false));
+                            DataElementInfo listElementInfo = MainWindow.Current.ViewModel.Package.Data.Elements.FirstOrDefault(x => x.GetElementCategory() != default(DataElementInfoCategories) && ((x as ListElementInfo)?.Items.Equals(this.BaseControl.Source) ?? false));
                             //当选择绑定了datasoruce以外的数据时，清空column内的数据，以便自动重设列数
                             if (("{" + listElementInfo?.Name + "}") != this.Model.Source)
                             {

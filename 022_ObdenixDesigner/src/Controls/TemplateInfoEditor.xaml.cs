@@ -41,7 +41,7 @@ public partial class TemplateInfoEditor : ControlEditorBase
         };
 
         // Check if any of the target items are in the source list
-        if (properties.ToList<string>().Intersect(targetList).Any())
+        if (properties.Cast<string>().Intersect(targetList).Any())
         {
             WidthAndHeightSection.Visibility = System.Windows.Visibility.Visible;
         }

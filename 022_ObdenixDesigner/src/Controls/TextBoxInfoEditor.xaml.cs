@@ -42,7 +42,7 @@ public partial class TextBoxInfoEditor : ControlEditorBase
         if (sender is ComboBox comboBox)
         {
             // selected = numeric -> Pre-fill default pattern when textbox is empty
-            if (comboBox.SelectedValue as PBTextBoxInputType? == PBTextBoxInputType.Number)
+            if (comboBox.SelectedValue as PBTextBoxInputType? == PBTextBoxInputType.Numeric)
             {
                 if (string.IsNullOrEmpty(RegexPatternBox.Text))
                 {

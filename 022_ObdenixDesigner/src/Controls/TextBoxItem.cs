@@ -44,7 +44,7 @@ internal class TextBoxItem : FontBasedDesignerControl<PBUniversalTextBox, TextBo
         nameof(InputType),
         typeof(PBTextBoxInputType),
         typeof(TextBoxItem),
-        new PropertyMetadata(PBTextBoxInputType.Any)
+        new PropertyMetadata(PBTextBoxInputType.Text)
     );
 
     public bool DataValidation
@@ -238,7 +238,7 @@ internal class TextBoxItem : FontBasedDesignerControl<PBUniversalTextBox, TextBo
                 var isBindingTargetPropertyNumber = newBinding.Source is ObjectElementInfo obj
                                                     && (obj.Properties[newBinding.Path.Path] is ObdenixNumberElementInfo
                                                         || obj.Properties[newBinding.Path.Path] is NumberElementInfo);
-                var isInputTypeNumber = Model.InputType == PBTextBoxInputType.Number;
+                var isInputTypeNumber = Model.InputType == PBTextBoxInputType.Numeric;
 
                 if (isBindingTargetNumber || isBindingTargetPropertyNumber || isInputTypeNumber)
                 {

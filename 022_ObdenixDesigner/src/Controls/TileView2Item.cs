@@ -231,14 +231,14 @@ namespace Obdenix.Designer.Controls
             if (StringExtensions.IsNotNullOrEmpty(this.Model.Source))
             {
                 this.ContainingDesigner.RaiseDisplayNameChangedEvent(this);
-                var subItm = Obdenix.Designer.Core.ObjectContext.Get<DataModels.ObjectElementInfo>(Core.ObjectContextID.TemplateDesignerSubItm);
+                var subItm = Core.ObjectContext.Get<DataModels.ObjectElementInfo>(Core.ObjectContextID.TemplateDesignerSubItm);
                 // Inside the template designer, the current sub item supplies parameters for index
                 // 0, set only once.
                 if(subItm is not null && TemplateData == null)
                 {
                     TemplateData = new DesignerTemplateData { ItemIndex = 0, Parameters = subItm.Properties.ToDictionary() };
                 }
-                var binding = this.ContainingDesigner.GetBindingBase(this.Model.Source, false, updateKeywords: UpdateItemIndexAndParametersForTemplateGeneration);
+                var binding = this.ContainingDesigner.GetBindingBase(this.Model.Source, false, false, UpdateItemIndexAndParametersForTemplateGeneration);
                 _binding = binding.Binding;
                 _bindingText = binding.DesignerBinding?.ElementNameWithParameters;
 
@@ -433,7 +433,7 @@ namespace Obdenix.Designer.Controls
                 dragData.Type == Core.DragDataTypes.Variable)
             {
                 // Only list elements can be dropped as a tile source.
-                var data = Designer.Core.ObdenixProject.Package.Data.Elements[dragData.Value1];
+                var data = Core.ObdenixProject.Package.Data.Elements[dragData.Value1];
                 if (data != null && data is DataModels.ListElementInfo)
                 {
                     return true;
@@ -451,14 +451,14 @@ namespace Obdenix.Designer.Controls
                 dragData.Type == Core.DragDataTypes.Variable)
             {
 
-                var data = Designer.Core.ObdenixProject.Package.Data.Elements[dragData.Value1];
+                var data = Core.ObdenixProject.Package.Data.Elements[dragData.Value1];
 
                 // The source change is gathered into one undo action with a readable title.
-                using (Designer.Core.ObjectContext.BeginScopeWithUndoCollectControlPropertyAction(MainWindow.Current.ViewModel.CurrentScreenIndex, true))
+                using (Core.ObjectContext.BeginScopeWithUndoCollectControlPropertyAction(MainWindow.Current.ViewModel.CurrentScreenIndex, true))
                 {
                     this.Model.Source = "{" + data.Name + "}";
 
-                    var action = Designer.Core.ObjectContext.Get<UpdatedMultipleControlPropertyAction>(Designer.Core.ObjectContextID.UndoCollectCPActions);
+                    var action = Core.ObjectContext.Get<UpdatedMultipleControlPropertyAction>(Core.ObjectContextID.UndoCollectCPActions);
                     action.SetSpecificTitle("Updated " + this.Model.GetDisplayName(true, false, true) + " source");
                     App.UndoManager.Add(action, false);
                 }

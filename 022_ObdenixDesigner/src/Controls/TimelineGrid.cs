@@ -861,7 +861,7 @@ namespace Obdenix.Designer.Controls
 						var limitFromSource = BindingHelper.GetBinding(StartLimit);
 						if (limitFromSource != null)
 						{
-							limitStart = DateTime.ParseExact(((ObdenixStringElementInfo) limitFromSource.Source).Value, DataFormat, CultureInfo.InvariantCulture);
+							limitStart = DateTime.ParseExact(((ObdenixStringElementInfo) limitFromSource.Source).ValueOfType, DataFormat, CultureInfo.InvariantCulture);
 						}
 						else
 						{
@@ -871,7 +871,7 @@ namespace Obdenix.Designer.Controls
 						var limitFromSource2 = BindingHelper.GetBinding(EndLimit);
 						if (limitFromSource2 != null)
 						{
-							limitEnd = DateTime.ParseExact(((ObdenixStringElementInfo) limitFromSource2.Source).Value, DataFormat, CultureInfo.InvariantCulture);
+							limitEnd = DateTime.ParseExact(((ObdenixStringElementInfo) limitFromSource2.Source).ValueOfType, DataFormat, CultureInfo.InvariantCulture);
 						}
 						else
 						{

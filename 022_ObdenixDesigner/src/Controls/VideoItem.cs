@@ -369,26 +369,26 @@ internal class VideoItem : DesignerControl<PBMediaElement, VideoInfo>, IResizeAc
         {
             this.BaseControl.SourceType = this.Model.SourceType;
 
-            if (this.Model.SourceType == VideoSourceTypes.Resource && this.Model.Resource == null)
+            if (this.Model.SourceType == VideoSourceTypes.File && this.Model.Resource == null)
             {
                 this.ClearResource();
                 return;
             }
             
-            if (this.Model.SourceType == VideoSourceTypes.Url && this.Model.Url.IsNullOrWhiteSpace())
+            if (this.Model.SourceType == VideoSourceTypes.MediaUri && this.Model.Url.IsNullOrWhiteSpace())
             {
                 this.ClearResource();
                 return;
             }
 
             // A data video is never shown here; it always shows the message panel.
-            if (this.Model.SourceType == VideoSourceTypes.DataVideo)
+            if (this.Model.SourceType == VideoSourceTypes.Stream)
             {
                 this.ClearResource();
                 return;
             }
 
-            if (this.Model.SourceType == VideoSourceTypes.Resource)
+            if (this.Model.SourceType == VideoSourceTypes.File)
             {
                 // Resource and Url are kept apart: choosing one source type clears the other in
                 // the model.
@@ -416,7 +416,7 @@ internal class VideoItem : DesignerControl<PBMediaElement, VideoInfo>, IResizeAc
                     }
 
             }
-            else if (this.Model.SourceType == VideoSourceTypes.Url)
+            else if (this.Model.SourceType == VideoSourceTypes.MediaUri)
             {
                 this.Model.Resource = null;
                 // The bound Url property is read, not Model.Url; UpdateUrlProperty has to run

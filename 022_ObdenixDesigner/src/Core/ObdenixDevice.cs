@@ -1,3 +1,4 @@
+using Obdenix.Common.AzureServiceBus.Exceptions;
 using System;
 using System.Collections.Generic;
 using System.Globalization;

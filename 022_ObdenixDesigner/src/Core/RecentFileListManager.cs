@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using Obdenix.Designer.Helpers;
 using Obdenix.Designer.Properties;
 
 namespace Obdenix.Designer.Core;

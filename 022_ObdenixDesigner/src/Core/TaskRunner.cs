@@ -186,9 +186,9 @@ namespace Obdenix.Designer.Core
         // Runs an asynchronous operation with a progress dialog.
         // Prevents that the GUI is blocked by long-running operations on the current thread.
         // Can be cancelled using a CancellationToken.
-        public static Task<TaskRunnerResult> RunAsync(Window owner, string label, Func<TaskRunnerProgress, CancellationToken, Task> operation)
+        public static Task<TaskRunnerResult> RunAsync(Window parentWindow, string text, Func<TaskRunnerProgress, CancellationToken, Task> action)
         {
-            return RunAsync(owner, new TaskRunnerSettings(label, null), operation);
+            return RunAsync(parentWindow, new TaskRunnerSettings(text, null), action);
         }
 
         public static Task<TaskRunnerResult> RunAsync(Window owner, TaskRunnerSettings settings, Func<TaskRunnerProgress, CancellationToken, Task> operation)

@@ -88,9 +88,13 @@ namespace Obdenix.Designer.Core
         /// <param name="canceledMessage"></param>
         /// <param name="handleErrorsFunc"></param>
         /// <returns></returns>
+        /// <param name="throwExceptions">A fault is thrown on to the caller (the first inner exception of the task's aggregate) instead of shown.</param>
+        /// <param name="logExceptionToFile">A fault is also written to the log.</param>
+        /// <param name="closeParentDialog">After a fault is shown, the window the work ran for is closed.</param>
         public bool Handle(Action action = null, bool showMessageIfNotCompleted = true,
             bool showMessageIfCanceled = true, bool showMessageIfFaulted = true, bool showMessageIfUserCanceled = false,
-            string notCompletedMessage = "", string canceledMessage = "", Func<bool> handleErrorsFunc = null)
+            string notCompletedMessage = "", string canceledMessage = "", Func<bool> handleErrorsFunc = null,
+            bool throwExceptions = false, bool logExceptionToFile = false, bool closeParentDialog = false)
         {
             // A task that is still running yields false without running the action, so callers
             // must await the task before handling the result.
@@ -134,8 +138,19 @@ namespace Obdenix.Designer.Core
                 // handleErrorsFunc runs first and can suppress the message by returning false; it
                 // is not called when showMessageIfFaulted matters only afterwards, so it always
                 // runs for a faulted task.
+                if (logExceptionToFile)
+                    LogHelper.Error(Error);
+
+                if (throwExceptions)
+                    System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(Error.InnerException ?? Error).Throw();
+
                 if (((handleErrorsFunc == null || handleErrorsFunc()) && showMessageIfFaulted))
+                {
                     MessageBoxHelper.ShowErrorForProgressDialog(_window, Error);
+
+                    if (closeParentDialog)
+                        _window?.Close();
+                }
 
                 return false;
             }

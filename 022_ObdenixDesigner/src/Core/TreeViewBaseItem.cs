@@ -215,7 +215,7 @@ namespace Obdenix.Designer.Core
         /// Null when the object is neither a ControlInfo nor a DataElementInfo.
         /// </summary>
         public object Events =>
-            (_object as ControlInfo)?.Events ??
+            (object)(_object as ControlInfo)?.Events ??
             (_object as DataElementInfo)?.Events;
 
         /// <summary>

@@ -12,11 +12,21 @@ namespace Obdenix.Designer.Core
     /// </summary>
     public class TreeViewItemEventArgs : EventArgs
     {
-        public TreeViewItemEventArgs(TreeViewBaseItem item)
+        /// <summary>
+        /// The item is the tree entry the command was raised on, or the command's own parameter
+        /// (a control, a visual, a tuple of entry and connection ...).
+        /// </summary>
+        public TreeViewItemEventArgs(object item)
         {
             Item = item;
         }
 
-        public TreeViewBaseItem Item { get; }
+        public object Item { get; }
+
+        /// <summary>The key of the entry (e.g. the name of the function or screen it stands for).</summary>
+        public string Data => (Item as TreeViewBaseItem)?.Data;
+
+        /// <summary>Whether the entry is a node (a folder of the tree) rather than a leaf.</summary>
+        public bool IsNode => Item is TreeViewNodeItem;
     }
 }

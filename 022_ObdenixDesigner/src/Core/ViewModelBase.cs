@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
@@ -44,6 +45,22 @@ namespace Obdenix.Designer.Core
             field = value;
             RaisePropertyChanged(propertyName);
             return true;
+        }
+
+        /// <summary>Raises an event of the view model (e.g. a command's "executed" event) with this as sender.</summary>
+        public void RaiseEventHandler(EventHandler handler)
+        {
+            handler?.Invoke(this, EventArgs.Empty);
+        }
+
+        public void RaiseEventHandler<T>(EventHandler<T> handler, T args)
+        {
+            handler?.Invoke(this, args);
+        }
+
+        public void RaiseEventHandler(TreeViewItemEventHandler handler, TreeViewItemEventArgs args)
+        {
+            handler?.Invoke(this, args);
         }
     }
 }

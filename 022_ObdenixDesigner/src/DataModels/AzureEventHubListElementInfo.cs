@@ -2,6 +2,7 @@ using System.Runtime.Serialization;
 using Newtonsoft.Json;
 using Obdenix.Designer.Core;
 using System.Xml;
+using License = Obdenix.Runtime.License;
 
 namespace Obdenix.Designer.DataModels {
     [DisplayIcon("pb_datasource_azure_event_hub")]

@@ -2,6 +2,7 @@ using System.Runtime.Serialization;
 using System.Xml;
 using Newtonsoft.Json;
 using Obdenix.Designer.Core;
+using License = Obdenix.Runtime.License;
 
 namespace Obdenix.Designer.DataModels {
     [DisplayIcon("pb_datasource_azure_iot_hub")]

@@ -5,6 +5,7 @@ using Newtonsoft.Json;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using Obdenix.Designer.Core.DataClients.BacNet.TreeViewDemo;
+using License = Obdenix.Runtime.License;
 
 namespace Obdenix.Designer.DataModels {
     [DisplayIcon("pb_datasource_bacnet")]

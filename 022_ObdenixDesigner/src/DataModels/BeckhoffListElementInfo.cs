@@ -6,6 +6,7 @@ using Obdenix.Designer.Core;
 using Obdenix.Common;
 using Obdenix.Common.DataReload;
 using Obdenix.Designer.Properties;
+using License = Obdenix.Runtime.License;
 
 namespace Obdenix.Designer.DataModels {
 

@@ -5,13 +5,43 @@ namespace Obdenix.Designer.DataModels
     /// <summary>
     /// A UI package's browser settings; written as the "Browser" element the runtime reads (booleans as "True"/"False").
     /// </summary>
-    public class BrowserInfo
+    public class BrowserInfo : InfoObject
     {
-        public string UserAgent { get; set; } = "Obdenix";
+        private string _userAgent = "Obdenix";
+        private bool _allowAllCertificates;
+        private bool _allowCrossPlatformUsage;
 
-        public bool AllowAllCertificates { get; set; }
+        public string UserAgent
+        {
+            get => _userAgent;
+            set => SetProperty(value, ref _userAgent, nameof(UserAgent));
+        }
 
-        public bool AllowCrossPlatformUsage { get; set; }
+        public bool AllowAllCertificates
+        {
+            get => _allowAllCertificates;
+            set => SetProperty(value, ref _allowAllCertificates, nameof(AllowAllCertificates));
+        }
+
+        public bool AllowCrossPlatformUsage
+        {
+            get => _allowCrossPlatformUsage;
+            set => SetProperty(value, ref _allowCrossPlatformUsage, nameof(AllowCrossPlatformUsage));
+        }
+
+        protected override object CloneOverride() => new BrowserInfo();
+
+        protected override object CloneProperties(object clone)
+        {
+            if (clone is BrowserInfo browser)
+            {
+                browser._userAgent = _userAgent;
+                browser._allowAllCertificates = _allowAllCertificates;
+                browser._allowCrossPlatformUsage = _allowCrossPlatformUsage;
+            }
+
+            return base.CloneProperties(clone);
+        }
 
         public string GetUserAgent() => UserAgent;
 

@@ -9,6 +9,7 @@ using Obdenix.Localization;
 using System.ComponentModel.DataAnnotations;
 using System.Diagnostics;
 using System.Windows;
+using DesignerTemplates = Obdenix.Designer.UI.DesignerTemplates;
 
 namespace Obdenix.Designer.DataModels;
 

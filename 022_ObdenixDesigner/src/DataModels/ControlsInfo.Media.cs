@@ -102,7 +102,7 @@ namespace Obdenix.Designer.DataModels
 
 		public override bool IsResourceElementUsed(ResourceInfo resource)
 		{
-			return BindingHelper.ContainsResource(Source, resource, ResourceInfoTypes.Image, this, isBindingExpressionOnly: true);
+			return BindingHelper.ContainsResource(Source, resource, ResourceInfoTypes.Image, this);
 		}
 
 		public override void ToXaml(System.Xml.XmlTextWriter writer)

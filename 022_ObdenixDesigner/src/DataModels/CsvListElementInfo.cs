@@ -1,6 +1,7 @@
 using System.Globalization;
 using System.Xml;
 using Obdenix.Designer.Core;
+using License = Obdenix.Runtime.License;
 
 namespace Obdenix.Designer.DataModels
 {

@@ -2,6 +2,7 @@ using Obdenix.Designer.Core;
 using Obdenix.Designer.Helpers;
 using System.Collections.Generic;
 using System.Xml;
+using License = Obdenix.Runtime.License;
 
 namespace Obdenix.Designer.DataModels
 {

@@ -5,9 +5,24 @@ namespace Obdenix.Designer.DataModels
     /// <summary>
     /// Limits the values a scalar data element or a function parameter may take.
     /// </summary>
-    public abstract class DataElementConstraint : ICloneable
+    public abstract class DataElementConstraint : ICloneable, System.ComponentModel.INotifyPropertyChanged
     {
-        public ConstraintType Type { get; set; }
+        private ConstraintType _type;
+
+        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
+
+        public ConstraintType Type
+        {
+            get => _type;
+            set
+            {
+                if (_type != value)
+                {
+                    _type = value;
+                    PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(nameof(Type)));
+                }
+            }
+        }
 
         public abstract object Clone();
     }

@@ -44,6 +44,22 @@ namespace Obdenix.Designer.DataModels
             return false;
         }
 
+        /// <summary>
+        /// Puts <paramref name="newElement"/> in the place of <paramref name="currentElement"/>; does
+        /// nothing when the current element is not in the collection.
+        /// </summary>
+        /// <returns>True when the element was replaced.</returns>
+        public bool UpdateOrIgnore(DataElementInfo currentElement, DataElementInfo newElement)
+        {
+            if (currentElement == null || newElement == null || !Contains(currentElement))
+            {
+                return false;
+            }
+
+            Replace(currentElement, newElement);
+            return true;
+        }
+
         public void Validate(ValidationResultCollection messages)
         {
             foreach (var element in this)

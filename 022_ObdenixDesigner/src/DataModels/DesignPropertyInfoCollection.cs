@@ -35,7 +35,7 @@ namespace Obdenix.Designer.DataModels
         /// This cache is shared by all InfoObject types and filled lazily the first time each type
         /// is inspected.
         /// </summary>
-        private static readonly Dictionary<Type, PropertyInfo[]> _sChangeablePropertiesMap = new Dictionary<Type, PropertyInfo[]>();
+        private static readonly Dictionary<Type, System.Reflection.PropertyInfo[]> _sChangeablePropertiesMap = new Dictionary<Type, System.Reflection.PropertyInfo[]>();
 
         /// <summary>
         /// Indicates whether the Object has changes or not.
@@ -173,6 +173,31 @@ namespace Obdenix.Designer.DataModels
         }
 
         /// <summary>
+        /// Sets a property named by an expression such as <c>() => Name</c>.
+        /// </summary>
+        public bool SetProperty<T>(T value, ref T field, System.Linq.Expressions.Expression<Func<T>> property)
+        {
+            // ReSharper disable once ExplicitCallerInfoArgument
+            return SetProperty(value, ref field, GetPropertyName(property));
+        }
+
+        /// <summary>
+        /// Sets a child object under a property named by an expression; see the overload with the
+        /// property's name.
+        /// </summary>
+        public bool SetProperty<T>(T value, ref T field, System.Linq.Expressions.Expression<Func<T>> property, bool raiseEventForHasChanges)
+            where T : INotifyPropertyChanged
+        {
+            return SetProperty(value, ref field, GetPropertyName(property), raiseEventForHasChanges);
+        }
+
+        private static string GetPropertyName<T>(System.Linq.Expressions.Expression<Func<T>> property)
+        {
+            return (property.Body as System.Linq.Expressions.MemberExpression)?.Member.Name
+                   ?? throw new ArgumentException("The expression must name a property.", nameof(property));
+        }
+
+        /// <summary>
         /// Children are cleared first and then this object's flag, because HasChanges also reads
         /// the children and would otherwise stay true.
         /// </summary>
@@ -239,7 +264,7 @@ namespace Obdenix.Designer.DataModels
         {
         }
 
-        protected PropertyInfo[] GetChangeableProperties()
+        protected System.Reflection.PropertyInfo[] GetChangeableProperties()
         {
             var type = GetType();
             // The check happens outside the lock and the read happens after it. The lock only

@@ -6,6 +6,7 @@ using Obdenix.Designer.DataModels.Data.PBEdge;
 using Obdenix.Designer.Helpers;
 using System.Linq;
 using System.Xml;
+using License = Obdenix.Runtime.License;
 
 namespace Obdenix.Designer.DataModels
 {

@@ -142,7 +142,7 @@ namespace Obdenix.Designer.DataModels
             {
                 // Gradient strings cannot be a plain Fill attribute. They go through the attached
                 // SolidOrGradientSetting as "Fill:<value>", which the control parses.
-                if (this.Fill.IsGradientString())
+                if (ColorHelper.IsGradientString(this.Fill))
                 {
                     writer.WriteAttributeString("controls:ObdenixXaml.SolidOrGradientSetting", $"Fill:{this.Fill}");
                 }

@@ -722,6 +722,8 @@ public enum SfChartAxisInfoTypes
 {
     Category,
     Numerical,
+    // The date-time category axis (SfChartDateTimeCategoryAxisInfo).
+    DateTimeCategory,
 }
 
 enum SfChartCircularSeriesInfoConnectorModes

@@ -3,6 +3,7 @@ using Obdenix.Designer.ConnectionManager;
 using Obdenix.Designer.Core;
 using System.Net.Sockets;
 using System.Xml;
+using License = Obdenix.Runtime.License;
 
 namespace Obdenix.Designer.DataModels
 {

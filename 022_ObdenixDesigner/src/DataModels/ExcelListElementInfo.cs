@@ -1,6 +1,7 @@
 using System.Xml;
 using Obdenix.Designer.ConnectionManager;
 using Obdenix.Designer.Core;
+using License = Obdenix.Runtime.License;
 
 namespace Obdenix.Designer.DataModels
 {

@@ -2,6 +2,7 @@ using Newtonsoft.Json;
 using Obdenix.Designer.ConnectionManager;
 using Obdenix.Designer.Core;
 using System.Xml;
+using License = Obdenix.Runtime.License;
 
 namespace Obdenix.Designer.DataModels
 {

@@ -141,7 +141,7 @@ namespace Obdenix.Designer.DataModels
             {
                 // The scope undoes the context changes made during the search, even on the early
                 // return.
-                using (ObjectContext.BeginScope(executeSet: true))
+                using (ObjectContext.BeginScope(true))
                 {
                     ObjectContext.Set(this);
                     foreach (var f in this)
@@ -165,7 +165,7 @@ namespace Obdenix.Designer.DataModels
         public virtual void UpdateDataElementReferences(string oldName, string newName)
         {
             // Every flow is visited; renaming does not stop at the first match.
-            using (ObjectContext.BeginScope(executeSet: true))
+            using (ObjectContext.BeginScope(true))
             {
                 ObjectContext.Set(this);
                 foreach (var f in this)
@@ -186,7 +186,7 @@ namespace Obdenix.Designer.DataModels
         {
             if (function != null)
             {
-                using (ObjectContext.BeginScope(executeSet: true))
+                using (ObjectContext.BeginScope(true))
                 {
                     ObjectContext.Set(this);
                     foreach (var f in this)
@@ -209,7 +209,7 @@ namespace Obdenix.Designer.DataModels
         /// <param name="newName">The new function script name.</param>
         public virtual void UpdateFunctionScriptReferences(string oldName, string newName)
         {
-            using (ObjectContext.BeginScope(executeSet: true))
+            using (ObjectContext.BeginScope(true))
             {
                 ObjectContext.Set(this);
                 foreach (var f in this)

@@ -61,7 +61,7 @@ namespace Obdenix.Designer.DataModels
             foreach (var parameter in this)
             {
                 // Returns on the first untyped parameter; an empty collection yields false.
-                if (parameter.ParameterType == FunctionScriptParameterType.Untyped)
+                if (parameter.ParameterType == FunctionScriptParameterType.Undefined)
                     return true;
             }
 

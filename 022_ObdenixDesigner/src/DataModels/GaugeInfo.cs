@@ -373,11 +373,11 @@ namespace Obdenix.Designer.DataModels
 
             properties.Add(nameof(ScaleWidth));
             properties.Add(nameof(ScaleBrush));
-            properties.Add(nameof(ScaleBrushOpacity));
+            properties.Add("ScaleBrushOpacity");
             properties.Add(nameof(ScaleTickBrush));
             properties.Add(nameof(TickBrush));
             properties.Add(nameof(TrailBrush));
-            properties.Add(nameof(TrailBrushOpacity));
+            properties.Add("TrailBrushOpacity");
 			properties.Add(nameof(NeedleBrush));
             properties.Add(nameof(Minimum));
 			properties.Add(nameof(Maximum));

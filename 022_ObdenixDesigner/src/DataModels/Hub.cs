@@ -31,6 +31,18 @@ namespace Obdenix.Designer.DataModels
         private string _licenseExpirationDate;
         private int _licenseDaysToExpiration;
 
+        private ObdenixHub _obdenixHub;
+
+        /// <summary>
+        /// Gets or sets the hub file the package was opened from (its origin and manifest values).
+        /// </summary>
+        [JsonIgnore]
+        public ObdenixHub ObdenixHub
+        {
+            get => _obdenixHub;
+            set => SetProperty(value, ref _obdenixHub, nameof(ObdenixHub));
+        }
+
         public HubLicenseType license
         {
             get => _license;
@@ -294,7 +306,7 @@ namespace Obdenix.Designer.DataModels
         public CloudResourceInfo() : base()
         {
             CloudResourceIndentifier = string.Empty;
-            RaisePropertyChanged(nameof(Resource));
+            RaisePropertyChanged("Resource");
         }
 
         protected override object CloneProperties(object clone)

@@ -111,7 +111,7 @@ namespace Obdenix.Designer.DataModels
 
             if (this.LineBrush != null)
             {
-                if (this.LineBrush.IsGradientString())
+                if (ColorHelper.IsGradientString(this.LineBrush))
                 {
                     // A gradient stroke uses the attached setting with the "Stroke:" prefix,
                     // matching how the ellipse handles Fill.

@@ -81,6 +81,23 @@ public class ListElementColumnInfo : InfoObject
     /// Creates a value holder of the column type with a neutral default: 0, false or an empty
     /// string.
     /// </summary>
+    /// <summary>
+    /// Gets the .NET type of the column's values: double for numbers, bool for booleans, string
+    /// for the rest.
+    /// </summary>
+    public Type ToClrType()
+    {
+        switch (DataType)
+        {
+            case DataElementInfoTypes.Number:
+                return typeof(double);
+            case DataElementInfoTypes.Boolean:
+                return typeof(bool);
+            default:
+                return typeof(string);
+        }
+    }
+
     public DataElementInfo CreateProperty()
     {
         switch (DataType)

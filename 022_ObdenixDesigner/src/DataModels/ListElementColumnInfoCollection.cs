@@ -25,6 +25,21 @@ internal class ListElementColumnInfoCollection : InfoObjectCollection<ListElemen
         return collection;
     }
 
+    /// <summary>
+    /// Creates a row for a list with these columns: one property per column, holding the column
+    /// type's neutral default.
+    /// </summary>
+    public ObjectElementInfo CreateObjectElement()
+    {
+        var row = new ObjectElementInfo();
+        foreach (var column in this)
+        {
+            row.Properties.Add(column.CreateProperty());
+        }
+
+        return row;
+    }
+
     public void ToXml(XmlTextWriter writer)
     {
         // An empty collection writes no Columns element at all.

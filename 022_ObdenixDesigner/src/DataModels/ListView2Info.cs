@@ -304,7 +304,7 @@ namespace Obdenix.Designer.DataModels
 
             writer.WriteStartElement(controlType);
 
-            ToXaml(writer, includeBackground: true, includeSize: true);
+            ToXaml(writer, true, true);
 
             if (Padding != null)
             {

@@ -3,6 +3,7 @@ using System.Runtime.Serialization;
 using System.Xml;
 using Newtonsoft.Json;
 using Obdenix.Designer.ConnectionManager;
+using License = Obdenix.Runtime.License;
 
 namespace Obdenix.Designer.DataModels;
 

@@ -9,6 +9,7 @@ using System.Runtime.CompilerServices;
 using System.IO;
 using System.Xml;
 using System.Xml.Linq;
+using Versioning = Obdenix.Designer.Core.Versioning;
 
 namespace Obdenix.Designer.DataModels
 {
@@ -121,6 +122,25 @@ namespace Obdenix.Designer.DataModels
         /// without knowing the clear key.
         /// </summary>
         public string HashedKey { get; set; }
+
+        /// <summary>
+        /// Gets or sets the oldest Designer version that may open the package; a package opened
+        /// from a hub file takes it over from the hub entry.
+        /// </summary>
+        [JsonIgnore]
+        public ProductVersion MinimumDesignerVersion { get; set; }
+
+        /// <summary>
+        /// Gets or sets the hub asset group the package was downloaded from.
+        /// </summary>
+        [JsonIgnore]
+        public string AssetGroup { get; set; }
+
+        /// <summary>
+        /// Gets or sets the hub assets the package is built from.
+        /// </summary>
+        [JsonIgnore]
+        public System.Collections.Generic.List<AssetManifestInfo> Assets { get; set; }
 
         public ManifestInfo()
         {

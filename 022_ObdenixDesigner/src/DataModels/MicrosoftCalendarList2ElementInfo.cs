@@ -6,6 +6,7 @@ using System.Xml;
 using Newtonsoft.Json;
 using Obdenix.Designer.ConnectionManager;
 using System.Runtime.Serialization;
+using License = Obdenix.Runtime.License;
 
 namespace Obdenix.Designer.DataModels;
 

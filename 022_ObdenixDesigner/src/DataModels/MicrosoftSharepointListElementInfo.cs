@@ -4,6 +4,7 @@ using System.Xml;
 using Newtonsoft.Json;
 using Obdenix.Designer.Core;
 using Obdenix.Designer.Helpers;
+using License = Obdenix.Runtime.License;
 
 namespace Obdenix.Designer.DataModels
 {

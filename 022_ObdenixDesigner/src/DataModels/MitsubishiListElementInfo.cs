@@ -7,6 +7,7 @@ using Obdenix.Designer.Controls;
 using Obdenix.Designer.Core;
 using Obdenix.Designer.DataModels.Data;
 using Obdenix.Designer.Utility.JSON;
+using License = Obdenix.Runtime.License;
 
 namespace Obdenix.Designer.DataModels
 {

@@ -4,6 +4,7 @@ using Newtonsoft.Json;
 using Obdenix.Designer;
 using Obdenix.Designer.ConnectionManager;
 using Obdenix.Designer.Core;
+using License = Obdenix.Runtime.License;
 
 namespace Obdenix.Designer.DataModels
 {

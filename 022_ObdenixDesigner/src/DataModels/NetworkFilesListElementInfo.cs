@@ -4,6 +4,7 @@ using System.Xml;
 using Obdenix.Designer.ConnectionManager;
 using Obdenix.Designer.Core;
 using Newtonsoft.Json;
+using License = Obdenix.Runtime.License;
 
 namespace Obdenix.Designer.DataModels
 {

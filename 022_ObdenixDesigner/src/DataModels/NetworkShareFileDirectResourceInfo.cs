@@ -12,6 +12,7 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Xml;
+using NetworkConnection = Obdenix.Runtime.NetworkConnection;
 
 namespace Obdenix.Designer.DataModels
 {
@@ -45,7 +46,7 @@ namespace Obdenix.Designer.DataModels
         /// Scripted paths are evaluated before the name is taken, so FileName can change as script
         /// values change.
         /// </summary>
-        public override string FileName => Path.GetFileName(ScriptHelper.ContainsCode(_filePath) ? ScriptHelper.EvalText(_filePath) : _filePath);
+        public override string FileName => System.IO.Path.GetFileName(ScriptHelper.ContainsCode(_filePath) ? ScriptHelper.EvalText(_filePath) : _filePath);
 
         public string FilePath
         {
@@ -102,7 +103,7 @@ namespace Obdenix.Designer.DataModels
                     // Credentials from connection
                     UserHelper.TryGetUserNameAndDomain(shareDirectConnection.UserName, out var userName, out var domain);
                     // The connection is made to the containing folder, not the file.
-                    var path = Path.GetDirectoryName(filePath);
+                    var path = System.IO.Path.GetDirectoryName(filePath);
 
                     var userNameCredentials = new NetworkCredential(userName, shareDirectConnection.Password, domain);
 

@@ -2,6 +2,7 @@ using System;
 using Obdenix.Designer.Core;
 using Obdenix.Designer.DataModels.Data.OData;
 using System.Xml;
+using License = Obdenix.Runtime.License;
 
 namespace Obdenix.Designer.DataModels
 {

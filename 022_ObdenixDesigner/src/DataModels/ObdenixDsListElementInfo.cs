@@ -3,6 +3,7 @@ using System.Xml;
 using Obdenix.Common;
 using Obdenix.Designer.Controls;
 using Obdenix.Designer.Core;
+using License = Obdenix.Runtime.License;
 
 #nullable enable
 namespace Obdenix.Designer.DataModels

@@ -3,7 +3,7 @@ using System;
 #nullable enable
 namespace Obdenix.Designer.DataModels
 {
-    internal abstract class ObdenixHUBDataInstruction<T>
+    public abstract class ObdenixHUBDataInstruction<T>
     {
         public string DataSourceName { get; set; }
 

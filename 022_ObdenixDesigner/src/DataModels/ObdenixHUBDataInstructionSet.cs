@@ -8,7 +8,7 @@ namespace Obdenix.Designer.DataModels
     /// <summary>
     /// Holds hub list instructions only; there is no scalar list here.
     /// </summary>
-    internal class ObdenixHUBDataInstructionSet
+    public class ObdenixHUBDataInstructionSet
     {
         public List<ObdenixHUBDataListInstruction> ListInstructions { get; } = new List<ObdenixHUBDataListInstruction>();
 

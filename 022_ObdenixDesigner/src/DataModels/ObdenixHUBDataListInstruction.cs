@@ -4,7 +4,7 @@ using System.Collections.Generic;
 #nullable enable
 namespace Obdenix.Designer.DataModels
 {
-    internal class ObdenixHUBDataListInstruction : ObdenixHUBDataInstruction<Dictionary<string, object>>
+    public partial class ObdenixHUBDataListInstruction : ObdenixHUBDataInstruction<Dictionary<string, object>>
     {
         public ObdenixHUBDataListInstructionType OpCode { get; set; }
 

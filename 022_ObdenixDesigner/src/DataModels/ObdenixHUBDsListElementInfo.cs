@@ -1,6 +1,7 @@
 using Obdenix.Designer.Core;
 using Obdenix.Designer.DataModels.Data;
 using System.Xml;
+using License = Obdenix.Runtime.License;
 
 namespace Obdenix.Designer.DataModels
 {

@@ -1,5 +1,6 @@
 using Obdenix.Designer.Core;
 using System.Xml;
+using License = Obdenix.Runtime.License;
 
 namespace Obdenix.Designer.DataModels
 {

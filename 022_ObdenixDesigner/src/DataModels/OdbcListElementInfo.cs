@@ -1,4 +1,5 @@
 using Obdenix.Designer.ConnectionManager;
+using License = Obdenix.Runtime.License;
 namespace Obdenix.Designer.DataModels
 {
   using ConnectionManager;

@@ -5,6 +5,7 @@ using Obdenix.Common.DataReload;
 using Obdenix.Designer.ConnectionManager;
 using Obdenix.Designer.Controls;
 using Obdenix.Designer.Core;
+using License = Obdenix.Runtime.License;
 
 namespace Obdenix.Designer.DataModels;
 
@@ -122,8 +123,8 @@ internal class OpcUaListElementInfo : ReloadableListElementInfo
                 // CommunicationInformation must be set before this call, or it throws.
                 Columns = CommunicationInformation.CreateSimpleListElementColumns();
                 break;
-            case OpcUaMessageType.WithSourceInfo:
-            case OpcUaMessageType.SubscriptionTransfer:
+            case OpcUaMessageType.Dynamic:
+            case OpcUaMessageType.Advanced:
                 {
                     Columns = new ListElementColumnInfoCollection();
                     Columns.Add(new ListElementColumnInfo() { Name = "Timestamp", ElementName = "Timestamp" });

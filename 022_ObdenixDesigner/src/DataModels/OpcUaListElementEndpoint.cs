@@ -271,7 +271,7 @@ namespace Obdenix.Designer.DataModels
                 (!Uri.TryCreate(URL, UriKind.Absolute, out _) &&
                  !ScriptHelper.ContainsCode(URL)))
             {
-                messages.Add(new Core.ValidationResult(Core.ValidationResultTypes.Error, "The server url is not valid."));
+                messages.Add(new global::Obdenix.Designer.Core.ValidationResult(global::Obdenix.Designer.Core.ValidationResultTypes.Error, "The server url is not valid."));
             }
 
             UserTokenPolicy?.Validate(messages);
@@ -347,7 +347,7 @@ namespace Obdenix.Designer.DataModels
                     !string.IsNullOrEmpty(CertificateThumbprint))
                 {
                     _certificate = X509CertificateHelper.GetCertificate(
-                        global::Obdenix.Designer.Core.X509Certificates.CertificateType.OPCUA,
+                        CertificateType.OPCUA,
                         System.Security.Cryptography.X509Certificates.StoreName.My,
                         MainWindow.Current.ViewModel.TempPackageFolderPath,
                            CertificateThumbprint);
@@ -368,7 +368,7 @@ namespace Obdenix.Designer.DataModels
                     // self-contained.
                     var path = MainWindow.Current.ViewModel.TempPackageFolderPath;
                     var cert = X509CertificateHelper.GetCertificate(
-                        global::Obdenix.Designer.Core.X509Certificates.CertificateType.OPCUA,
+                        CertificateType.OPCUA,
                         System.Security.Cryptography.X509Certificates.StoreName.My,
                         path,
                        _certificate.Thumbprint);
@@ -376,7 +376,7 @@ namespace Obdenix.Designer.DataModels
                     if (cert == null)
                     {
                         X509CertificateHelper.AddCertificate(
-                            global::Obdenix.Designer.Core.X509Certificates.CertificateType.OPCUA,
+                            CertificateType.OPCUA,
                             System.Security.Cryptography.X509Certificates.StoreName.My,
                             path,
                             _certificate);

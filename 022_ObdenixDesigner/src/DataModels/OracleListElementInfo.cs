@@ -29,11 +29,11 @@ class OracleListElementInfo : OdbcListElementInfo
     {
         if (credentialSet is OracleConnectionInfo oracleInfo)
         {
-            // Statement script is evaluated with warnings suppressed before it reaches the query.
-            return new OracleDataHelper().GetData(oracleInfo?.ConnectionString ?? string.Empty, ScriptHelper.EvalText(Statement, suppressWarnings: true), -1);
+            // Statement script is evaluated before it reaches the query.
+            return new OracleDataHelper().GetData(oracleInfo?.ConnectionString ?? string.Empty, ScriptHelper.EvalText(Statement), -1);
         }
 
-        return new OracleDataHelper().GetData(this.Connection?.ConnectionString ?? string.Empty, ScriptHelper.EvalText(Statement, suppressWarnings: true), -1);
+        return new OracleDataHelper().GetData(this.Connection?.ConnectionString ?? string.Empty, ScriptHelper.EvalText(Statement), -1);
     }
 
     #region Member

@@ -175,6 +175,16 @@ namespace Obdenix.Designer.DataModels
 
         #region instance methods
 
+        /// <summary>
+        /// Removes the connections no data element, resource, control or script of the package
+        /// refers to. Scripts in script files are read from <paramref name="tempPackageFolderPath"/>
+        /// when given.
+        /// </summary>
+        public void CleanUnreferencedConnections(string tempPackageFolderPath = null)
+        {
+            this.Connections?.CleanUnreferenced(this, tempPackageFolderPath);
+        }
+
         public PackageInfo()
         {
             this.Type = PackageInfoTypes.UI;

@@ -205,9 +205,9 @@ namespace Obdenix.Designer.DataModels
 
         public override void ToXaml(XmlTextWriter writer)
         {
-            // An online source with no resource produces no element at all. Without this return,
+            // A resource source with no resource produces no element at all. Without this return,
             // Resource.ToXml would be called on null.
-            if (SourceType == PdfSourceTypes.Online && Resource == null)
+            if (SourceType == PdfSourceTypes.Resource && Resource == null)
             {
                 return;
             }
@@ -220,7 +220,7 @@ namespace Obdenix.Designer.DataModels
 
             var binder = new ScriptBinder();
 
-            if (SourceType == PdfSourceTypes.Online)
+            if (SourceType == PdfSourceTypes.Resource)
             {
                 Resource.ToXml(writer);
             }

@@ -22,6 +22,21 @@ namespace Obdenix.Designer.DataModels
             return clone;
         }
 
+        /// <summary>
+        /// Gets the name/value pairs handed to an extension's custom list, each value with its
+        /// script placeholders evaluated.
+        /// </summary>
+        public Obdenix.ExtensionKit.KeyValueItemCollection ToEvaluatedPropertyCollection(Obdenix.ExtensionKit.CustomListPropertyDefinitionCollection propertyInputDefaults)
+        {
+            var evaluated = new Obdenix.ExtensionKit.KeyValueItemCollection();
+            foreach (var property in this)
+            {
+                evaluated.Add(property.Name, Obdenix.Designer.Helpers.ScriptHelper.EvalText(property.Value));
+            }
+
+            return evaluated;
+        }
+
         public void ToXml(XmlTextWriter writer)
         {
             // An empty collection writes nothing, not even an empty "Properties" element.

@@ -348,7 +348,7 @@ namespace Obdenix.Designer.DataModels
 				// per row.
 				if (objectUserData == null)
 				{
-					objectUserData = new ObjectElementUserData(item, neighbourContext: false);
+					objectUserData = new ObjectElementUserData(item);
 				}
 				else
 				{
@@ -506,7 +506,7 @@ namespace Obdenix.Designer.DataModels
 						columnTitle = rows[0].Value.ToString();
 						// Non-legacy naming first converts the title to a valid name, using "_" if
 						// that leaves nothing.
-						string newColumnName = columnTitle.ConvertToValidName();
+						string newColumnName = ConvertHelper.ConvertToValidName(columnTitle);
 						if (newColumnName.IsNullOrEmpty())
 						{
 							newColumnName = "_";
@@ -698,7 +698,7 @@ namespace Obdenix.Designer.DataModels
 				{
 					if (objectUserData == null)
 					{
-						objectUserData = new ObjectElementUserData(item, neighbourContext: false);
+						objectUserData = new ObjectElementUserData(item);
 					}
 					else
 					{
@@ -1013,7 +1013,7 @@ namespace Obdenix.Designer.DataModels
 			{
 				if (objectUserData == null)
 				{
-					objectUserData = new ObjectElementUserData(item, neighbourContext: false);
+					objectUserData = new ObjectElementUserData(item);
 				}
 				else
 				{
@@ -1350,7 +1350,7 @@ namespace Obdenix.Designer.DataModels
 			// one item reached the grouping.
 			object firstResult = results.First(); //Get the first item to produce the anonymous type definition later on
 			dynamic tmp = firstResult.GetType(); //due to dynamic type Activator.CreateInstance won't work so use reflection to invoke methods
-			PropertyInfo groupByPropertyInfo = tmp.GetProperty(groupColumn);
+			System.Reflection.PropertyInfo groupByPropertyInfo = tmp.GetProperty(groupColumn);
 			foreach (var missedItem in missedItems)
 			{
 				// Empty rows for missed buckets are built from the runtime type of a real result,
@@ -1384,7 +1384,7 @@ namespace Obdenix.Designer.DataModels
 
 			// Property accessors are resolved once from the first result row. All rows share one
 			// anonymous type.
-			PropertyInfo[] props = new PropertyInfo[columnMap.Keys.Count];
+			System.Reflection.PropertyInfo[] props = new System.Reflection.PropertyInfo[columnMap.Keys.Count];
 			foreach (object item in resultList)
 			{
 				dynamic obj = item.GetType();
@@ -1841,7 +1841,7 @@ namespace Obdenix.Designer.DataModels
 			// Retrieve columns variable from dictionary.
 			try
 			{
-				newColumns = _jsonVariables[newColumnsVarName].DeserializeObject<ListElementColumnInfoCollection>();
+				newColumns = JsonHelper.DeserializeObject<ListElementColumnInfoCollection>(_jsonVariables[newColumnsVarName]);
 			}
 			catch (Exception exc)
 			{
@@ -1881,7 +1881,7 @@ namespace Obdenix.Designer.DataModels
 			ListElementColumnInfoCollection newColumns = new();
 			try
 			{
-				newColumns = _jsonVariables[newColumnsVarName].DeserializeObject<ListElementColumnInfoCollection>();
+				newColumns = JsonHelper.DeserializeObject<ListElementColumnInfoCollection>(_jsonVariables[newColumnsVarName]);
 			}
 			catch (Exception exc)
 			{

@@ -5,6 +5,7 @@ using static Obdenix.Designer.Controls.TextBlockItem;
 using Obdenix.Designer.Core;
 using System.Collections.Generic;
 using System.Xml;
+using License = Obdenix.Runtime.License;
 
 namespace Obdenix.Designer.DataModels
 {

@@ -4,6 +4,7 @@ using Obdenix.Designer.Core;
 using Obdenix.Designer.DataModels.Data;
 using Obdenix.S7;
 using System.Xml;
+using License = Obdenix.Runtime.License;
 
 namespace Obdenix.Designer.DataModels
 {

@@ -4,6 +4,7 @@ using Obdenix.Designer.ConnectionManager;
 using Obdenix.Designer.Helpers;
 using System.Xml;
 using System.Text;
+using License = Obdenix.Runtime.License;
 
 namespace Obdenix.Designer.DataModels
 {

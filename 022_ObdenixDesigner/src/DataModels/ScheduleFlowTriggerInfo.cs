@@ -56,7 +56,7 @@ namespace Obdenix.Designer.DataModels
 			{
 				messages.AddError(ResourcesHelper.GetValue("ScheduleFlowTriggerInfo_NoTimeElementSelectedForFlow_0_", flowInfo?.Name ?? "?"));
 			}
-			if (val.Days == Weekdays.None)
+			if (val.Days == ScheduleDays.None)
 			{
 				messages.AddError(ResourcesHelper.GetValue("ScheduleFlowTriggerInfo_NoDaysSelectedForFlow_0_", flowInfo?.Name ?? "?"));
 			}

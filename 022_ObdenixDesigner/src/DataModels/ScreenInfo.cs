@@ -81,6 +81,17 @@ public class ScreenInfo : RootInfo
         }
     }
 
+    /// <summary>
+    /// Gets the name the screen's node has in the package explorer: its title.
+    /// </summary>
+    public string ToTreeViewNodeName() => Title;
+
+    /// <summary>
+    /// Gets the component instance the group (or one of the groups it lies in) belongs to, or null
+    /// when the group is no part of a component.
+    /// </summary>
+    public ComponentInstanceInfo GetComponentInstanceForGroup(int groupId) => Obdenix.Designer.Helpers.ComponentHelper.GetComponentInstanceForGroup(this, groupId);
+
     [Display(Name = "ScreenInfo_ActivationScript", GroupName = "_General_General", Order = 4, ResourceType = typeof(Resources))]
     [System.ComponentModel.Category("Gen")]
     [System.ComponentModel.Editor(typeof(ActivationScriptPropertyEditor), typeof(ActivationScriptPropertyEditor))]

@@ -1,3 +1,4 @@
+using System;
 using System.Diagnostics;
 using Obdenix.Common;
 
@@ -85,6 +86,63 @@ namespace Obdenix.Designer.DataModels
             // null after construction.
             this.PackageExplorerItemInfo = new PackageExplorerItemInfo();
         }
+        #endregion
+
+        #region Blocks
+
+        /// <summary>
+        /// Tells whether the script was made in the blocks editor, that is, has a blocks definition.
+        /// </summary>
+        public bool ContainsBlocksDefinition() => !string.IsNullOrEmpty(this.Blocks);
+
+        /// <summary>
+        /// Gets the blocks definition: the blocks workspace's XML, Base64-encoded UTF-8.
+        /// </summary>
+        public string ReadBlocksDefinition() => this.Blocks;
+
+        /// <summary>
+        /// Stores an edited blocks definition given as plain XML; the script itself is unchanged.
+        /// </summary>
+        public void SaveBlocksDefinition(string xml)
+        {
+            this.Blocks = Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(xml ?? string.Empty));
+            this.RaisePropertyChanged(nameof(this.Blocks));
+        }
+
+        /// <summary>
+        /// Stores the blocks editor's workspace (Base64-encoded XML) and the script generated from it.
+        /// </summary>
+        public void SaveBlocksDefinition(string xmlBase64, string script)
+        {
+            this.Blocks = xmlBase64;
+            this.Script = script;
+        }
+
+        /// <summary>
+        /// Turns a blocks script into a plain script with the given text.
+        /// </summary>
+        public void ClearBlocksDefinition(string script)
+        {
+            this.Blocks = null;
+            this.Script = script;
+        }
+
+        /// <summary>
+        /// Tells whether the script may be edited in the blocks editor: every script but a script
+        /// file, whose text lives in the package's resources and has no blocks definition.
+        /// </summary>
+        internal virtual bool AllowBlocks(Obdenix.Designer.Scripting.LuaSnippetsAdditionalDataTypes additionalDataType) => this is not FileScriptInfo;
+
+        /// <summary>
+        /// Tells whether the editor shows the script in the blocks editor: a script that allows
+        /// blocks and was made with them, or an empty one while the user starts with blocks.
+        /// </summary>
+        internal bool CanUseBlocks(Obdenix.Designer.Scripting.LuaSnippetsAdditionalDataTypes additionalDataType)
+        {
+            return AllowBlocks(additionalDataType)
+                   && (ContainsBlocksDefinition() || (string.IsNullOrWhiteSpace(this.Script) && Obdenix.Designer.Helpers.SettingsHelper.ReadStartWithBlockMode()));
+        }
+
         #endregion
 
         #region ICloneable Members

@@ -7,6 +7,7 @@ using Obdenix.Designer.Core;
 using Obdenix.Designer.Helpers;
 using Xceed.Wpf.Toolkit.PropertyGrid.Attributes;
 using Resources = Obdenix.Resources;
+using Obdenix.Designer.UI.DesignerTemplates;
 
 namespace Obdenix.Designer.DataModels;
 

@@ -20,7 +20,7 @@ namespace Obdenix.Designer.DataModels
         public SfChartLineSeriesInfo()
         {
             StrokeThickness = 5;
-            this.SetLineColor();
+            SfChartHelper.SetLineColor(this);
             SetUnchanged();
         }
 
@@ -35,7 +35,7 @@ namespace Obdenix.Designer.DataModels
         [OnDeserialized]
         internal void OnDeserializedMethod(StreamingContext context)
         {
-            this.SetLineColor();
+            SfChartHelper.SetLineColor(this);
         }
 
         #endregion

@@ -76,6 +76,14 @@ namespace Obdenix.Designer.DataModels
     {
         bool Save { get; set; }
 
-        DataElementConstraint Constraint { get; }
+        bool CanRead { get; set; }
+
+        bool CanWrite { get; set; }
+
+        bool ShareWithObdenixHubMqtt { get; set; }
+
+        string HubMqttTopic { get; set; }
+
+        DataElementConstraint Constraint { get; set; }
     }
 }

@@ -3,6 +3,7 @@ using Obdenix.Common;
 using Obdenix.Designer.Core;
 using Obdenix.Designer.Json;
 using System.Xml;
+using License = Obdenix.Runtime.License;
 
 namespace Obdenix.Designer.DataModels
 {    

@@ -104,7 +104,7 @@ namespace Obdenix.Designer.DataModels
             propNames.Add(nameof(XAxisFont));
             propNames.Add(nameof(YAxisFont));
             // The legend toggle is taken off the grid for columns.
-            propNames.Remove(nameof(ShowLegend));
+            propNames.Remove("ShowLegend");
             return propNames;
         }
     }

@@ -14,6 +14,7 @@ using System.Xml;
 using Obdenix.Designer.UI.DesignerTemplates;
 using Obdenix.Designer.Helpers;
 using Slider = System.Windows.Controls.Slider;
+using DesignerTemplates = Obdenix.Designer.UI.DesignerTemplates;
 
 namespace Obdenix.Designer.DataModels
 {

@@ -5,6 +5,7 @@ using Obdenix.Designer.Core;
 using Obdenix.Designer.Helpers;
 using Obdenix.Designer.ConnectionManager;
 using System.Xml;
+using License = Obdenix.Runtime.License;
 
 namespace Obdenix.Designer.DataModels
 {

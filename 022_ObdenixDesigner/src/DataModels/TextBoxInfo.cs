@@ -292,7 +292,7 @@ namespace Obdenix.Designer.DataModels
             this.Margin = new ThicknessInfo(10.0, 10.0);
             this.Font = DefaultFonts.Default;
             this.InnerBackground = PackageThemeService.TextBox.InnerBackground;
-            this.InputType = PBTextBoxInputType.SingleLine;
+            this.InputType = PBTextBoxInputType.Text;
             this.Align = TextAlignment.Left;
             this.VAlign = TextBoxInfoVAlign.Center;
             this.DataValidation = false;
@@ -409,9 +409,9 @@ namespace Obdenix.Designer.DataModels
                 writer.WriteAttributeString("InnerBackground", InnerBackground);
             if (!string.IsNullOrEmpty(Font))
                 writer.WriteAttributeString("Font", Font);
-            // Multiline is exported as True only when InputType is SingleLine; any other input
+            // Multiline is exported as True only when InputType is Text; any other input
             // type always writes False, whatever the Multiline flag holds.
-            writer.WriteAttributeString("Multiline", this.Multiline && this.InputType == PBTextBoxInputType.SingleLine ? "True" : "False");
+            writer.WriteAttributeString("Multiline", this.Multiline && this.InputType == PBTextBoxInputType.Text ? "True" : "False");
             writer.WriteAttributeString("Align", this.Align.ToHorizontalAlignment().ToString());
             writer.WriteAttributeString("VAlign", this.VAlign.ToVerticalAlignment().ToString());
             // A Text containing a script is bound through the script binder, so no Text attribute

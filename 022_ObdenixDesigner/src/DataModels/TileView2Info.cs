@@ -452,7 +452,7 @@ namespace Obdenix.Designer.DataModels
                                 {
                                     ObjectContext.Set(ObjectContextID.TemplateDesignerCreate, true);
                                     ObjectContext.Set(ObdenixProject.Package);
-                                    Template.ToXaml(writer, useShadowFrameAttributes: false, isRuleBasedTemplate: false);
+                                    Template.ToXaml(writer, false, false);
                                 }
                             }
                             else
@@ -484,7 +484,7 @@ namespace Obdenix.Designer.DataModels
                                 using (ObjectContext.BeginScope(false))
                                 {
                                     ObjectContext.Set(ObjectContextID.TemplateDesignerCreate, true);
-                                    Template.ToXaml(writer, useShadowFrameAttributes: false, isRuleBasedTemplate: false);
+                                    Template.ToXaml(writer, false, false);
                                 }
                                 writer.WriteEndElement();
                             }
@@ -504,7 +504,7 @@ namespace Obdenix.Designer.DataModels
                                     using (ObjectContext.BeginScope(false))
                                     {
                                         ObjectContext.Set(ObjectContextID.TemplateDesignerCreate, true);
-                                        info.Template.ToXaml(writer, useShadowFrameAttributes: false, isRuleBasedTemplate: false);
+                                        info.Template.ToXaml(writer, false, false);
                                     }
                                     writer.WriteEndElement();
                                     definition.Append(key).Append("#").Append(info.Rules).Append("|");

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Obdenix.Designer.Controls;
 using Obdenix.Designer.Core;
 using Obdenix.Designer.Helpers;
+using License = Obdenix.Runtime.License;
 
 namespace Obdenix.Designer.DataModels
 {

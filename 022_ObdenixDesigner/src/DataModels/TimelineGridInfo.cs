@@ -158,7 +158,7 @@ namespace Obdenix.Designer.DataModels
             props.Add(nameof(BorderRadius));
             props.Add(nameof(CellPadding));
             props.Add(nameof(Font));
-            props.Add(nameof(BodyBackground));
+            props.Add("BodyBackground");
             props.Add(nameof(ColumnNameCaption));
             props.Add(nameof(ColumnNameColor));
             props.Add(nameof(ColumnNameDuration));

@@ -134,8 +134,8 @@ namespace Obdenix.Designer.DataModels
         /// <param name="messages">The message collection add warning and errors to.</param>
         public override void Validate(global::Obdenix.Designer.Core.ValidationResultCollection messages)
         {
-            var packageInfo = Core.ObjectContext.Get<PackageInfo>();
-            var screen = Core.ObjectContext.Get<ScreenInfo>();
+            var packageInfo = ObjectContext.Get<PackageInfo>();
+            var screen = ObjectContext.Get<ScreenInfo>();
 
             if (this.Name != null)
             {

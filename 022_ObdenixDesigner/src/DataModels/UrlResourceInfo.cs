@@ -315,10 +315,10 @@ namespace Obdenix.Designer.DataModels
                         {
                             oAuth.Update(await OAuthHelper.GetAccessToken(oAuth).ConfigureAwait(false));
                         }
-                        // PLAINTEXT grant sends credentials as query parameters instead of an
+                        // An OAuth 1 grant (PLAINTEXT signature) sends credentials as query parameters instead of an
                         // Authorization header; '&' or '?' is picked by whether the URL already
                         // has a query.
-                        if (oAuth.ServerInformation.GrantType == OAuthGrantType.PLAINTEXT)
+                        if (oAuth.ServerInformation.GrantType == (int)OAuthServerInformation.GrantTypes.OAuth1)
                         {
                             url = url.Contains("?") ? url + "&" : url + "?";
                             url = url + $"oauth_consumer_key={oAuth.ServerInformation.ClientId}&oauth_token={oAuth.AccessToken}";
@@ -444,7 +444,7 @@ namespace Obdenix.Designer.DataModels
                         {
                             oAuth.Update(await OAuthHelper.GetAccessToken(oAuth).ConfigureAwait(false));
                         }
-                        if (oAuth.ServerInformation.GrantType == OAuthGrantType.PLAINTEXT)
+                        if (oAuth.ServerInformation.GrantType == (int)OAuthServerInformation.GrantTypes.OAuth1)
                         {
                             // url must be non-null here; a null url throws on Contains, and the
                             // Uri constructors below throw as well.

@@ -139,7 +139,7 @@ namespace Obdenix.Designer.DataModels
             // CameraIndex is a string so it can hold either a number or a data-element name. The
             // default "0" selects the first camera.
             CameraIndex = "0";
-            CameraResolution = Obdenix.Controls.VideoSourceResolution.H720;
+            CameraResolution = Obdenix.Controls.VideoSourceResolution.HD_1280x720;
             Margin = new ThicknessInfo(10, 10);
             Padding = new PaddingInfo();
         }
@@ -177,7 +177,7 @@ namespace Obdenix.Designer.DataModels
             // Only the File and Url source types are checked. A camera source is never reported
             // here. A URL made only of whitespace counts as missing.
             if (((Resource == null) && (SourceType == Obdenix.Controls.VideoSourceTypes.File))
-            || (string.IsNullOrWhiteSpace(Url) && (SourceType == Obdenix.Controls.VideoSourceTypes.Url)))
+            || (string.IsNullOrWhiteSpace(Url) && (SourceType == Obdenix.Controls.VideoSourceTypes.MediaUri)))
             {
                 messages.AddError(ResourcesHelper.GetValue("Videolnfo_SourcePropertyMustBeDefinedForVideo_"));
             }
@@ -222,7 +222,7 @@ namespace Obdenix.Designer.DataModels
 
             // A Url source with a blank URL is likewise left out instead of being written with an
             // empty source.
-            if (SourceType == Obdenix.Controls.VideoSourceTypes.Url && string.IsNullOrWhiteSpace(Url))            
+            if (SourceType == Obdenix.Controls.VideoSourceTypes.MediaUri && string.IsNullOrWhiteSpace(Url))            
                 return;
 
             writer.WriteStartElement("controls:ObdenixVideo");

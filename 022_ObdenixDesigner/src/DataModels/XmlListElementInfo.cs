@@ -4,6 +4,7 @@ using Obdenix.Designer.Core;
 using Obdenix.Designer.Helpers;
 using System.Xml;
 using Obdenix.Designer.DataModels.Core;
+using License = Obdenix.Runtime.License;
 
 namespace Obdenix.Designer.DataModels
 {

@@ -6,6 +6,23 @@ using System.Text.RegularExpressions;
 using Newtonsoft.Json;
 using Obdenix.Common.Helpers;
 using Obdenix.Designer.Controls;
+using Obdenix.Designer.DataModels;
+using PackageModel = Obdenix.Designer.DataModels.PackageInfo;
+using DataProvider = Obdenix.Designer.DataModels.DataInfo;
+using ScreenModel = Obdenix.Designer.DataModels.ScreenInfo;
+using BackingControlModel = Obdenix.Designer.DataModels.ControlInfo;
+using LinearGaugeModel = Obdenix.Designer.DataModels.LinearGaugeInfo;
+using QueryListElementModel = Obdenix.Designer.DataModels.QueryListElementInfo;
+using WebAuthTokenInfo = Obdenix.Designer.DataModels.WebAuthOAuthInfo;
+using DataSourceType = Obdenix.Designer.DataModels;
+using PrimitiveVariableType = Obdenix.Designer.DataModels;
+using WebAuthTypeInfo = Obdenix.Designer.DataModels;
+using InfoType = Obdenix.Designer.ExitPoints.LegacyPackageJson.InfoType;
+using ControlModel = Obdenix.Designer.ExitPoints.LegacyPackageJson.ControlModel;
+using TextBlockModel = Obdenix.Designer.ExitPoints.LegacyPackageJson.TextBlockModel;
+using ListElementInfo = Obdenix.Designer.ExitPoints.LegacyPackageJson.ListElementInfo;
+using WebResourceInfo = Obdenix.Designer.ExitPoints.LegacyPackageJson.WebResourceInfo;
+using WebAuthOAuthInfo = Obdenix.Designer.ExitPoints.LegacyPackageJson.WebAuthOAuthInfo;
 
 namespace Obdenix.Designer.ExitPoints
 {

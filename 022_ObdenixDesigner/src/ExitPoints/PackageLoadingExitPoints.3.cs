@@ -13,6 +13,7 @@ using System.Linq;
 using System.Security.Cryptography.X509Certificates;
 using System.Text.RegularExpressions;
 using System.Xml.Linq;
+using static Obdenix.Runtime.OpcUaHelper;
 
 namespace Obdenix.Designer.ExitPoints;
 

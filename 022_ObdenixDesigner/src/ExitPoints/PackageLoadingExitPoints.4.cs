@@ -520,7 +520,7 @@ namespace Obdenix.Designer.ExitPoints
 
             foreach (var packageElement in jsonObject["Data"]["Elements"]!)
             {
-                var elementTypeNameToken = packageElement[nameof(Obdenix.Designer.DataModels.DataSourceElementInfo.ElementTypeName)];
+                var elementTypeNameToken = packageElement[nameof(Obdenix.Designer.DataModels.DataElementInfo.ElementTypeName)];
                 if (elementTypeNameToken is not null && elementTypeNameToken.Type == JTokenType.String)
                 {
                     if (elementTypeNameToken.Value<string>() == typeof(Obdenix.Designer.DataModels.AzureEventHubListElementInfo).Name)
@@ -537,7 +537,7 @@ namespace Obdenix.Designer.ExitPoints
                             {
                                 // Each IoT Hub direct method has its own script string, which gets
                                 // the same conversion.
-                                addConversionFor(directMethodToken, nameof(AzureIoTHubDirectMethodsInfo.Script));
+                                addConversionFor(directMethodToken, nameof(AzureIoTHubListElementDirectMethodInfo.Script));
                             }
                         }                        
                     }

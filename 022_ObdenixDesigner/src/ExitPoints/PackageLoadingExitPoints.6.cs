@@ -18,6 +18,7 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using Obdenix.Designer.DataModels.Data.PBEdge;
 using Obdenix.Designer.Core;
+using TimelineGridInputType = Obdenix.Designer.DataModels.TimelineType;
 
 namespace Obdenix.Designer.ExitPoints
 {

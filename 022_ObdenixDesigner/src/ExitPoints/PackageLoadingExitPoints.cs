@@ -425,9 +425,9 @@ namespace Obdenix.Designer.ExitPoints
             // runs, just as for the oldest packages.
             bool versionIsKnown = ProductVersion.TryParse(package.Manifest.CreatedDesignerVersion, out ProductVersion version);
 
-            // The collection fixes and the version steps in this block apply only to light
+            // The collection fixes and the version steps in this block apply only to UI
             // packages. The three steps after the block run for every package type.
-            if (package.Type == PackageType.Light)
+            if (package.Type == PackageInfoTypes.UI)
             {
                 // Maintain file migrations ...
                 if (package.Events is null)

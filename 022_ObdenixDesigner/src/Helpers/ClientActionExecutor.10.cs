@@ -9,17 +9,130 @@ using Obdenix.Designer.Core;
 using Obdenix.Designer.Core.DataClients.BacNet;
 using Obdenix.Designer.Core.DataClients.BacNet.TreeViewDemo;
 using Obdenix.Designer.DataModels;
+using Obdenix.Designer.Helpers.ElementInfoHelpers;
 
 namespace Obdenix.Designer.Helpers;
 
 internal static partial class ClientActionExecutor
 {
     /// <summary>
+    /// Sets the topics and message type of an MQTT data source, in place or on a renamed clone,
+    /// listens to the broker for a few seconds to fill the preview, and keeps the change; a
+    /// failure restores the source's previous subscription.
+    /// </summary>
+    private static async Task<ActionExecutionResult> UpdateMqttSubscriptionAsync(AIApiHelper.ClientActionRequest action, CancellationToken ct)
+    {
+        var elementName = TryGetString(action, "elementName");
+        if (string.IsNullOrWhiteSpace(elementName))
+            return Wrap(Error("'elementName' is required."));
+
+        var topics = ParseMqttTopics(action, out var parseErr);
+        if (parseErr != null)
+            return Wrap(Error(parseErr));
+        if (topics == null || topics.Count == 0)
+            return Wrap(Error("'topics' (a non-empty array) is required."));
+
+        var requestedType = TryGetString(action, "messageType")?.Trim().ToLowerInvariant();
+        var messageType = MqttMessageType.Simple;
+        if (requestedType == "dynamic")
+            messageType = MqttMessageType.Dynamic;
+        else if (requestedType == "advanced")
+            messageType = MqttMessageType.Advanced;
+        else if (!string.IsNullOrEmpty(requestedType) && requestedType != "simple")
+            return Wrap(Error("'messageType' must be 'simple' (default — one column per topic), 'dynamic' (one row per topic), or 'advanced' (message history)."));
+
+        var preparation = new MqttSubscriptionPreparation
+        {
+            elementName = elementName,
+            deriveAsName = TryGetString(action, "deriveAsName"),
+            topics = topics,
+            messageType = messageType
+        };
+        RunOnUiThread(preparation.Prepare);
+        if (preparation.prepError != null)
+            return Wrap(Error(preparation.prepError));
+
+        var workElement = preparation.workElement;
+        try
+        {
+            System.Data.DataTable? dt;
+            using (var helper = new MqttListElementInfoHelper(workElement, preparation.connection))
+            {
+                await helper.GetPreviewDataAsync(ct).ConfigureAwait(false);
+                // The subscriber delivers after the preview call returns: listen a while before
+                // keeping what arrived.
+                await Task.Delay(TimeSpan.FromSeconds(4), ct).ConfigureAwait(false);
+                helper.SaveItemsToListElement();
+                await helper.DisconnectAsync().ConfigureAwait(false);
+                dt = helper.LastPreviewData?.DataTable;
+            }
+            TrimPreviewToCap(workElement, dt, 5);
+
+            var install = new MqttSubscriptionInstall { preparation = preparation };
+            RunOnUiThread(install.Install);
+            if (install.installError != null)
+            {
+                RollbackMqtt(workElement, preparation.isClone, preparation.origSubscriptions, preparation.origMessageType, preparation.origColumns);
+                return Wrap(Error(install.installError));
+            }
+
+            var cols = new JsonArray();
+            foreach (var col in workElement.Columns)
+                cols.Add(new JsonObject { ["name"] = col.Name ?? string.Empty, ["type"] = col.DataType.ToString() });
+
+            var rowCount = dt?.Rows.Count ?? 0;
+            var payload = new JsonObject
+            {
+                ["status"] = "ok",
+                ["elementName"] = workElement.Name ?? string.Empty,
+                ["created"] = preparation.isClone,
+                ["messageType"] = messageType.ToString(),
+                ["topicCount"] = topics.Count,
+                ["columns"] = cols,
+                ["rowCount"] = rowCount
+            };
+            if (rowCount == 0)
+                payload["note"] = "The broker is reachable and the subscription is saved, but the topics were quiet during the verification window — columns come from the subscription set.";
+            if (install.elementJson != null)
+                payload["dataElementJson"] = install.elementJson;
+            return new ActionExecutionResult(payload.ToJsonString(), "ok");
+        }
+        catch (OperationCanceledException)
+        {
+            RollbackMqtt(workElement, preparation.isClone, preparation.origSubscriptions, preparation.origMessageType, preparation.origColumns);
+            return new ActionExecutionResult(Cancelled().ToJsonString(), "cancelled");
+        }
+        catch (Exception ex)
+        {
+            RollbackMqtt(workElement, preparation.isClone, preparation.origSubscriptions, preparation.origMessageType, preparation.origColumns);
+            return Wrap(Error($"Failed to update the MQTT subscription: {FlattenExceptionMessage(ex)} {(preparation.isClone ? "Nothing was created." : "The previous subscription was restored.")}"));
+        }
+    }
+
+    /// <summary>
     /// Resolves the MQTT data source an edit targets and applies the requested topics and
     /// message type, either to the element itself or to a renamed clone of it.
     /// </summary>
     private sealed partial class MqttSubscriptionPreparation
     {
+        // What the edit asks for: the data source, an optional name for a clone, the topics and
+        // the message type.
+        public string elementName = null!;
+        public string? deriveAsName;
+        public IEnumerable<MqttListElementSubscriptionTopicInfo> topics = Array.Empty<MqttListElementSubscriptionTopicInfo>();
+        public MqttMessageType messageType;
+
+        // What Prepare found: an error, or the element to change (the source or its clone) and,
+        // for an edit in place, the values to restore.
+        public string? prepError;
+        public ConnectionManager.MqttConnectionInfo? connection;
+        public bool isClone;
+        public MqttListElementInfo workElement = null!;
+        public TreeViewBaseItem? sourceTreeItem;
+        public MqttListElementSubscriptionTopicInfoCollection? origSubscriptions;
+        public MqttMessageType origMessageType;
+        public ListElementColumnInfo[]? origColumns;
+
         internal void Prepare()
         {
             PackageInfo package = ObdenixProject.Package;

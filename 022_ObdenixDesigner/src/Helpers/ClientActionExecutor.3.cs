@@ -530,15 +530,15 @@ internal static partial class ClientActionExecutor
             var fileCount = 0;
             foreach (var e in entries)
             {
-                if (e.IsDir)
-                    folders.Add(new JsonObject { ["name"] = e.Name, ["path"] = e.Path.EndsWith("/", StringComparison.Ordinal) ? e.Path : e.Path + "/" });
+                if (e.isDirectory)
+                    folders.Add(new JsonObject { ["name"] = e.name, ["path"] = e.path.EndsWith("/", StringComparison.Ordinal) ? e.path : e.path + "/" });
                 else
                 {
                     fileCount++;
                     // fileCount counts every file, but only the first 20 are listed. With 57
                     // files, 20 are listed and the note reports 57.
                     if (files.Count < 20)
-                        files.Add(new JsonObject { ["name"] = e.Name, ["type"] = e.FileType, ["size"] = HubFilesHelper.FormatFileSize(e.Size) });
+                        files.Add(new JsonObject { ["name"] = e.name, ["type"] = e.type, ["size"] = HubFilesHelper.FormatFileSize(e.size) });
                 }
             }
             var ok = new JsonObject { ["status"] = "ok", ["path"] = path, ["folders"] = folders, ["fileCount"] = fileCount, ["files"] = files };

@@ -6,6 +6,7 @@ using System.Net.Http;
 using System.Text;
 using System.Text.Json;
 using System.Text.Json.Nodes;
+using System.Xml.Linq;
 using System.Xml.XPath;
 using Obdenix.ExtensionKit;
 using Obdenix.Designer.ConnectionManager;

@@ -38,12 +38,12 @@ namespace Obdenix.Designer.Helpers
         ///
         /// SINGLE-DEVICE mode: caller passes <c>ipAddress</c> +
         /// <c>deviceId</c> (+ optional <c>suggestedName</c>). Subscribes the
-        /// whole device (<see cref="BacNetSubscriptionType.DefaultBacNetSub"/>).
+        /// whole device (<see cref="BacNetSubscriptionType.SingleDevice"/>).
         ///
         /// MULTI-OBJECT mode: caller passes <c>objects</c> (a JSON array
         /// of <c>{address,deviceId,typeName,objectInstance,objectName?}</c>)
         /// and optional <c>suggestedName</c>. Subscribes only those
-        /// objects (<see cref="BacNetSubscriptionType.SelectedBacNetObjects"/>).
+        /// objects (<see cref="BacNetSubscriptionType.MultipleDevices"/>).
         ///
         /// Both modes write the new data source into the project.
         /// </summary>
@@ -81,7 +81,7 @@ namespace Obdenix.Designer.Helpers
 
             try
             {
-                var subscriptionType = singleDevice ? BacNetSubscriptionType.DefaultBacNetSub : BacNetSubscriptionType.SelectedBacNetObjects;
+                var subscriptionType = singleDevice ? BacNetSubscriptionType.SingleDevice : BacNetSubscriptionType.MultipleDevices;
                 string baseName = !string.IsNullOrWhiteSpace(suggestedName)
                     ? suggestedName!
                     : (singleDevice ? $"BacNet_Device{deviceIdReq}" : "BacNet");
@@ -218,7 +218,7 @@ namespace Obdenix.Designer.Helpers
                     list.Add(new BacNetObjectReference(
                         ad.GetString()!,
                         deviceId,
-                        Obdenix.Designer.Core.DataClients.BacNet.TreeViewDemo.BacNetNodeType.Object,
+                        BacNetNodeType.Object,
                         objectInstance,
                         tn.GetString()!,
                         objectName ?? tn.GetString()!));
@@ -353,10 +353,10 @@ namespace Obdenix.Designer.Helpers
                         return await CreateHubFilesDataSourceAsync(action, ct).ConfigureAwait(false);
 
                     case "browse_bacnet_devices":
-                        return await BrowseBacNetDevicesAsync(action, ct).ConfigureAwait(false);
+                        return await DiscoverBacNetDevicesAsync(action, ct).ConfigureAwait(false);
 
                     case "browse_bacnet_objects":
-                        return await BrowseBacNetObjectsAsync(action, ct).ConfigureAwait(false);
+                        return await BrowseBacNetObjectsAsync(action).ConfigureAwait(false);
 
                     case "create_bacnet_datasource":
                         return await CreateBacNetDataSourceAsync(action, ct).ConfigureAwait(false);

@@ -172,7 +172,7 @@ namespace Obdenix.Designer.Helpers
             using (App.UndoManager.BeginScopeWithGeneralCompositeAction(screenIndex, actionName))
             {
                 designer.RemoveControl(model);
-                designer.AddControlAtIndex(converted, originalIndex, originalGroup, originalGroupIndex, withUndoAction: true);
+                designer.AddControlAtIndex(converted, originalIndex, originalGroup, originalGroupIndex, addUndoAction: true);
             }
         }
 

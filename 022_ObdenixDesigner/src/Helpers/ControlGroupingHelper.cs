@@ -94,7 +94,7 @@ internal static class ControlGroupingHelper
                     // ignores controls whose GroupNumber is not above 0.
                     AdjustVisibilityAndLockState(nodeControl, copiedGroup);
 
-                    int controlIndex = screenNode.CalculateControlIndexInGroupForSurface(copiedGroup.ID);
+                    int controlIndex = screenNode.CalculateControlIndexInGroupForSurface(copiedGroup.ID, true);
                     if(controlIndex < 0)
                     {
                         // group has no ordering yet (empty) - derive the index from its siblings or its parent
@@ -443,7 +443,7 @@ internal static class ControlGroupingHelper
 
                 // Walking the flattened tree keeps the selection in on-screen order, whatever
                 // order the items were selected in; the first hit sets the common parent.
-                foreach(var item in screenNode.Flatten(includeGroups: true, includeScreens: true).Where(i => !i.IsScreen()))
+                foreach(var item in screenNode.Flatten(includeGroups: true).Where(i => !i.IsScreen()))
                 {
                     if(item.IsControl(out ControlInfo control) && selectedControls.Contains(control))
                     {

@@ -257,7 +257,7 @@ internal static class DataSourceHelper
         }
     }
 
-    public static void ReplaceColumnNames(DataColumnCollection columns)
+    public static void ReplaceColumnNames(this DataColumnCollection columns)
     {
         var columnIndex = 0;
         foreach (DataColumn column in columns)

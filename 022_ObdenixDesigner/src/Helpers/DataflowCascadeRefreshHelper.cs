@@ -118,7 +118,7 @@ namespace Obdenix.Designer.Helpers
                 var scripts = new List<string>();
                 scripts.AddRange(scriptsTillApplied);
                 scripts.ForEach(s => evaluator.AddScript(s));
-                evaluator.EvalFunction(funcName, script, false, null,
+                evaluator.EvalFunction(script, funcName, false, null,
                     new QueryListElementUserData(query),
                     executionContext);
             }

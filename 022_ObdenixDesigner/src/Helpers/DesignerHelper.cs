@@ -45,7 +45,7 @@ internal static class DesignerHelper
             return;
         }
 
-        var currentVersion = Versioning.CurrentVersion.Version;
+        var currentVersion = Core.Versioning.CurrentVersion.Version;
         if (branch == null && currentVersion.Equals(onlineVersion))
         {
             MessageBoxHelper.Show(owner, ResourcesHelper.GetValue("DesignerHelper_NoUpdateAvailable_"));
@@ -190,7 +190,7 @@ internal static class DesignerHelper
             var updateDesignerUri = Constants.GetUpdateDesignerUri(branch);
 
             var onlineVersion = VersionHelper.ReadDesignerVersion(await RestHelper.ReadFileAsync(versionFileUri).ConfigureAwait(false));
-            var currentVersion = Versioning.CurrentVersion.Version;
+            var currentVersion = Core.Versioning.CurrentVersion.Version;
 
             Console.WriteLine($"Current version: {currentVersion}, Latest version: {onlineVersion}");
             LogHelper.Info($"Silent update: Current version: {currentVersion}, Latest version: {onlineVersion}");

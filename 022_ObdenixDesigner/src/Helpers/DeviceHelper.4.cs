@@ -452,7 +452,7 @@ namespace Obdenix.Designer.Helpers
             }
         }
 
-        public static async Task<TimeserverResponse> CheckTimeserverAsync(ObdenixDevice device, CancellationToken cancellationToken)
+        public static async Task<TimeserverResponse> CheckTimeserverAsync(this ObdenixDevice device, CancellationToken cancellationToken)
         {
             if (device.MainConnectionType != ObdenixDeviceConnectionTypes.AzureServiceBus)
             {
@@ -471,7 +471,7 @@ namespace Obdenix.Designer.Helpers
         }
 
         public static async Task SetTimeserverAsync(
-            ObdenixDevice device, string timeserver, TimeZoneInfo timeZone, CancellationToken cancellationToken)
+            this ObdenixDevice device, string timeserver, TimeZoneInfo timeZone, CancellationToken cancellationToken)
         {
             if (device.MainConnectionType != ObdenixDeviceConnectionTypes.AzureServiceBus)
             {
@@ -499,7 +499,7 @@ namespace Obdenix.Designer.Helpers
         ///     Returns a List of all possible BoxTimeZones of the given Obdenix Device.
         ///     E.g. HKEY_LOCAL_MACHINE\SOFTWARE\Microsoft\Windows NT\CurrentVersion\Time Zones
         /// </summary>
-        public static async Task<List<TimeZoneInfo>> GetBoxTimezonesAsync(ObdenixDevice device,
+        public static async Task<List<TimeZoneInfo>> GetBoxTimezonesAsync(this ObdenixDevice device,
             CancellationToken cancellationToken)
         {
             object res;

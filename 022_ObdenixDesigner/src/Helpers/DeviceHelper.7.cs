@@ -1,4 +1,5 @@
 #nullable enable
+using Obdenix.Common.AzureServiceBus.Exceptions;
 using Microsoft.Win32;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -111,7 +112,7 @@ namespace Obdenix.Designer.Helpers {
             var token = cancellationToken;
             var headerValue = await device.GetAuthorizationHeaderValueAsync(cancellationToken).ConfigureAwait(false);
             var json = await Obdenix.Designer.Core.RestHelper
-                .GetAsync<Devmode>(requestUri, null, null, token, true, headerValue: headerValue)
+                .GetAsync<Devmode>(requestUri, null, null, token, true, authenticationHeaderValue: headerValue)
                 .ConfigureAwait(false);
             return json;
         }
@@ -274,7 +275,7 @@ namespace Obdenix.Designer.Helpers {
                 if (value.Type == JTokenType.String)
                     return value.ToString();
 
-                return ((object)value).ToJsonString(Formatting.Indented);
+                return JsonConvert.SerializeObject((object)value, Formatting.Indented);
             }
 
             return "";

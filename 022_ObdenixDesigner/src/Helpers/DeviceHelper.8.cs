@@ -1,3 +1,4 @@
+using Obdenix.Common.AzureServiceBus.Exceptions;
 using Obdenix.Common;
 using Obdenix.Common.Network.Http;
 using Obdenix.Designer.AzureServiceBus;

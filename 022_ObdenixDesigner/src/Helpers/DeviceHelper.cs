@@ -114,7 +114,7 @@ namespace Obdenix.Designer.Helpers {
                     softErrors.Add(ResourcesHelper
                                        .GetValue("_General__0_IsAlreadyOnTheLatestVersion_",
                                                  i.Name,
-                                                 $"{ver.MajorVersion}.{ver.MinorVersion}.{ver.Revision}"));
+                                                 $"{ver.Major}.{ver.Minor}.{ver.Revision}"));
                 }
             }
 
@@ -192,14 +192,14 @@ namespace Obdenix.Designer.Helpers {
 
                 stringBuilder.Append(ResourcesHelper
                                          .GetValue("_General__0_StillInstallVersion",
-                                                   $"{updateVersion.MajorVersion}.{updateVersion.MinorVersion}.{updateVersion.Revision}"));
+                                                   $"{updateVersion.Major}.{updateVersion.Minor}.{updateVersion.Revision}"));
                 if (devices.Any(d => new ProductVersion(d.RuntimeVersion)
                                          .RuntimeGreaterThan(updateVersion)))
                 {
                     stringBuilder.Append("\n");
                     stringBuilder.Append(ResourcesHelper
                                              .GetValue("_General__0_StillInstallVersion2",
-                                                       $"{updateVersion.MajorVersion}.{updateVersion.MinorVersion}.{updateVersion.Revision}"));
+                                                       $"{updateVersion.Major}.{updateVersion.Minor}.{updateVersion.Revision}"));
                 }
 
                 warning = stringBuilder.ToString();
@@ -614,8 +614,8 @@ namespace Obdenix.Designer.Helpers {
                                               .GetBaseUri()
                                               ?.ToString() + "api/display",
                                           parameters,
-                                          cancellationToken: cancellationToken,
-                                          authorizationHeader:
+                                          null, null, cancellationToken: cancellationToken,
+                                          authenticationHeaderValue:
                                           await device
                                               .GetAuthorizationHeaderValueAsync(cancellationToken)
                                               .ConfigureAwait(false))
@@ -634,15 +634,15 @@ namespace Obdenix.Designer.Helpers {
         /// The HTTP path returns the deserialized result directly. Only the broker path goes
         /// through the JSON parse at the end, which returns null for a null reply.
         /// </summary>
-        public static async Task<object> GetDisplayResolutionAsync(ObdenixDevice device,
+        public static async Task<object> GetDisplayResolutionAsync(this ObdenixDevice device,
                                                                           CancellationToken cancellationToken)
         {
             string json;
             if (device.MainConnectionType != ObdenixDeviceConnectionTypes.AzureServiceBus) {
                 return await RestHelper.GetAsync<object>(device.GetBaseUri() +
                                                                 "api/displayResolution",
-                                                                cancellationToken: cancellationToken,
-                                                                authorizationHeader:
+                                                                null, null, cancellationToken: cancellationToken,
+                                                                authenticationHeaderValue:
                                                                 await
                                                                     device
                                                                         .GetAuthorizationHeaderValueAsync(cancellationToken)
@@ -658,7 +658,7 @@ namespace Obdenix.Designer.Helpers {
             return JsonConvert.DeserializeObject<object>(json);
         }
 
-        internal static async Task SetDisplayResolutionAsync(ObdenixDevice device,
+        internal static async Task SetDisplayResolutionAsync(this ObdenixDevice device,
                                                              CancellationToken cancellationToken,
                                                              uint width,
                                                              uint height,
@@ -675,8 +675,8 @@ namespace Obdenix.Designer.Helpers {
                                               .GetBaseUri()
                                               ?.ToString() + "api/displayResolution",
                                           parameters,
-                                          cancellationToken: cancellationToken,
-                                          authorizationHeader:
+                                          null, null, cancellationToken: cancellationToken,
+                                          authenticationHeaderValue:
                                           await device
                                               .GetAuthorizationHeaderValueAsync(cancellationToken)
                                               .ConfigureAwait(false))
@@ -700,8 +700,8 @@ namespace Obdenix.Designer.Helpers {
             string json;
             if (device.MainConnectionType != ObdenixDeviceConnectionTypes.AzureServiceBus) {
                 return await RestHelper.GetAsync<object>(device.GetBaseUri() + "api/debugmode",
-                                                                cancellationToken: cancellationToken,
-                                                                authorizationHeader:
+                                                                null, null, cancellationToken: cancellationToken,
+                                                                authenticationHeaderValue:
                                                                 await
                                                                     device
                                                                         .GetAuthorizationHeaderValueAsync(cancellationToken)

@@ -1,3 +1,4 @@
+using System.IO;
 using System.IO.Compression;
 using System.Reflection.Metadata;
 using System.Reflection.PortableExecutable;
@@ -475,7 +476,7 @@ internal static class ExtensionPackageHelper
                 Parameters = entryToInstall.Parameters
             };
 
-            await extensionManagerToLoadInto.LoadExtensionAsync(finalizedExtensionEntry, extensionsFolderPath);
+            await extensionManagerToLoadInto.LoadExtensionAsync(finalizedExtensionEntry, extensionsFolderPath, Array.Empty<string>());
 
             if (extensionManagerToLoadInto.GetExtension(entryToInstall.ID) == null)
             {

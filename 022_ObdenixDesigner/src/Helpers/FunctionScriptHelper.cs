@@ -88,12 +88,13 @@ public static class FunctionScriptHelper
         var currentPreFunctionStatement = string.Empty;
         int[] openingTokenTypes =
         {
-            LuaTokenId.KeywordFunction,
-            LuaTokenId.KeywordIf,
-            LuaTokenId.KeywordWhile,
-            LuaTokenId.KeywordRepeat,
-            LuaTokenId.KeywordDo,
-            LuaTokenId.KeywordFor
+            LuaTokenId.Function,
+            LuaTokenId.If,
+            LuaTokenId.While,
+            LuaTokenId.Repeat,
+            LuaTokenId.Do,
+            LuaTokenId.For,
+            LuaTokenId.ForWithIn
         };
         var scopeCount = 0;
 
@@ -102,10 +103,10 @@ public static class FunctionScriptHelper
         {
             if (openingTokenTypes.Contains(reader.Token.Id))
                 scopeCount++;
-            else if (reader.Token.Id == LuaTokenId.KeywordEnd)
+            else if (reader.Token.Id == LuaTokenId.End)
                 scopeCount--;
 
-            if (parserState == 0 && reader.Token.Id == LuaTokenId.KeywordFunction)
+            if (parserState == 0 && reader.Token.Id == LuaTokenId.Function)
             {
                 // before function
                 parserState = 1;
@@ -116,26 +117,26 @@ public static class FunctionScriptHelper
                 // outside of functions, comments are ignored
                 currentPreFunctionStatement += reader.TokenText;
             }
-            else if (parserState == 1 && reader.Token.Id == LuaTokenId.PeriodOperator)
+            else if (parserState == 1 && reader.Token.Id == LuaTokenId.Dot)
             {
                 currentFunction.Name += reader.TokenText + ".";
             }
-            else if (parserState == 1 && reader.Token.Id == LuaTokenId.Identifier)
+            else if (parserState == 1 && LuaTokenId.IsIdentifierClassificationType(reader.Token.Id))
             {
                 currentFunction.Name += reader.TokenText;
             }
-            else if (parserState == 1 && reader.Token.Id == LuaTokenId.PrimaryConstructStart)
+            else if (parserState == 1 && reader.Token.Id == LuaTokenId.OpenBracket)
             {
                 parserState = 2; // function parameters
             }
-            else if (parserState == 2 && reader.Token.Id == LuaTokenId.ParameterIdentifier)
+            else if (parserState == 2 && LuaTokenId.IsIdentifierClassificationType(reader.Token.Id))
             {
                 currentFunction.Parameters.Add(new FunctionScriptParameterInfo
                 {
                     ParameterName = reader.TokenText, ParameterType = FunctionScriptParameterType.Undefined
                 });
             }
-            else if (parserState == 2 && reader.Token.Id == LuaTokenId.PrimaryConstructEnd)
+            else if (parserState == 2 && reader.Token.Id == LuaTokenId.CloseBracket)
             {
                 // parameters ended, other values become script
                 currentFunction.Script += currentFunction.GetParameterComment();
@@ -144,7 +145,7 @@ public static class FunctionScriptHelper
             }
             else if (parserState == 3 || parserState == 4)
             {
-                if (reader.Token.Id == LuaTokenId.KeywordEnd && scopeCount == 0)
+                if (reader.Token.Id == LuaTokenId.End && scopeCount == 0)
                 {
                     currentPreFunctionStatement = currentPreFunctionStatement.Trim('\n');
                     currentFunction.PreFunctionStatement = currentPreFunctionStatement;
@@ -161,7 +162,7 @@ public static class FunctionScriptHelper
                     parserState = 0;
                     // read the next token
                 }
-                else if (parserState == 3 && reader.Token.Id != LuaTokenId.EndOfLineComment)
+                else if (parserState == 3 && !(LuaTokenId.IsCommentClassificationType(reader.Token.Id) || LuaTokenId.IsCommentDelimiterClassificationType(reader.Token.Id)))
                 {
                     // first line, no comments
                     currentFunction.Script += reader.TokenText;

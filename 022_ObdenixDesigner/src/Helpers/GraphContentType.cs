@@ -7,6 +7,7 @@ namespace Obdenix.Designer.Helpers
     {
         Json,
         OctetStream,
-        Text
+        Text,
+        Unknown
     }
 }

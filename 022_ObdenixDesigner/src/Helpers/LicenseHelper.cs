@@ -1,3 +1,4 @@
+using License = Obdenix.Runtime.License;
 using Obdenix.Common;
 using Obdenix.Common.Types;
 using Obdenix.Designer.Core;

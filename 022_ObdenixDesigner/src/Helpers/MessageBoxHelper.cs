@@ -257,7 +257,7 @@ namespace Obdenix.Designer.Helpers
                         }
                     }
                     break;
-                case XQLException :
+                case global::ERPConnect.XQLException :
                     // The query exception's own message is the dialog text, with the exception
                     // passed along for details.
                     ShowError(window, error.Message, error);

@@ -134,7 +134,7 @@ namespace Obdenix.Designer.Helpers
         {
             // Browser-based flows only start navigation and return null; the token is taken later
             // from the redirect. If wb is null they fall through to the exception at the end.
-            switch (serverInfo.GrantType)
+            switch ((OAuthServerInformation.GrantTypes)serverInfo.GrantType)
             {
                 case OAuthServerInformation.GrantTypes.AuthorizationCodeFlow:
                     if (wb != null)
@@ -143,7 +143,7 @@ namespace Obdenix.Designer.Helpers
                         return null;
                     }
                     break;
-                case OAuthServerInformation.GrantTypes.ImplicitGrantFlow:
+                case OAuthServerInformation.GrantTypes.ImplicitGrant:
                     if (wb != null)
                     {
                         wb.Load(CreateImplicitRequestUri(serverInfo));
@@ -234,7 +234,7 @@ namespace Obdenix.Designer.Helpers
         /// <returns>New authorization token.</returns>
         public static async Task<WebAuthOAuthInfo> GetAccessToken(WebAuthOAuthInfo refToken)
         {
-            switch (refToken.ServerInformation.GrantType)
+            switch ((OAuthServerInformation.GrantTypes)refToken.ServerInformation.GrantType)
             {
                 case OAuthServerInformation.GrantTypes.AuthorizationCodeFlow:
                     // "InitAuthorisation" marks a token that still holds the authorisation code in
@@ -251,7 +251,7 @@ namespace Obdenix.Designer.Helpers
                     return await OAuth1GetAccessTokenAsync(refToken).ConfigureAwait(false);
                 case OAuthServerInformation.GrantTypes.ClientCredentialsGrant:
                     return await ClientCredentialsGetAccessToken(refToken).ConfigureAwait(false);
-                case OAuthServerInformation.GrantTypes.ImplicitGrantFlow:
+                case OAuthServerInformation.GrantTypes.ImplicitGrant:
                     // Implicit flow tokens come straight from the browser redirect and cannot be
                     // refreshed here, so the given token is returned unchanged.
                     return refToken;

@@ -147,13 +147,13 @@ namespace Obdenix.Designer.Helpers
             {
                 switch (properties[i].Type)
                 {
-                    case DataModels.ListElementColumnInfoDataType.Boolean:
+                    case ListElementColumnInfoDataType.Boolean:
                         clmns[i] = new DataColumn(properties[i].Name, typeof(bool));
                         break;
-                    case DataModels.ListElementColumnInfoDataType.Number:
+                    case ListElementColumnInfoDataType.Number:
                         clmns[i] = new DataColumn(properties[i].Name, typeof(double));
                         break;
-                    case DataModels.ListElementColumnInfoDataType.String:
+                    case ListElementColumnInfoDataType.String:
                         clmns[i] = new DataColumn(properties[i].Name, typeof(string));
                         break;
                     default:

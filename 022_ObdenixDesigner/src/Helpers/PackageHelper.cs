@@ -1,3 +1,4 @@
+using License = Obdenix.Runtime.License;
 using Obdenix.Designer.Core;
 using Obdenix.Designer.DataModels;
 using Obdenix.Designer.DataModels.Data.PBEdge;
@@ -571,7 +572,7 @@ namespace Obdenix.Designer.Helpers
 
                 // Produces "<new guid>.pbmx" for project design packages and "<new guid>.pbfx" for
                 // every other type, so repeated saves never collide.
-                var zipFilePath = Path.Combine(TempFolderPath, "{0}.{1}".ReplaceWith(Guid.NewGuid().ToString(), package.Type == PackageTypes.ProjectDesignPackage ? "pbmx" : "pbfx"));
+                var zipFilePath = Path.Combine(TempFolderPath, "{0}.{1}".ReplaceWith(Guid.NewGuid().ToString(), package.Type == PackageInfoTypes.UI ? "pbmx" : "pbfx"));
 
                 if (chatSlim)
                 {
@@ -835,14 +836,14 @@ namespace Obdenix.Designer.Helpers
             // Only project design packages get the timer, event, activation, refresh and control
             // folders. Other package types show the functions folder alone. The order of the adds
             // is the display order.
-            if (package.Type == PackageTypes.ProjectDesignPackage)
+            if (package.Type == PackageInfoTypes.UI)
             {
                 scriptsRoot.Children.Add(timerScriptFolder);
             }
 
             scriptsRoot.Children.Add(globalFunctionScriptFolder);
 
-            if (package.Type == PackageTypes.ProjectDesignPackage)
+            if (package.Type == PackageInfoTypes.UI)
             {
                 scriptsRoot.Children.Add(globalEventScriptFolder);
                 scriptsRoot.Children.Add(activationScriptFolder);

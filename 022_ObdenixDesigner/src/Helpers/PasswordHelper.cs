@@ -109,7 +109,7 @@ namespace Obdenix.Designer.Helpers
 
             // Any error code other than the two named ones falls through to the character-class
             // message.
-            var result = Obdenix.Common.Helpers.BoxPasswordValidator.Validate(password, isWebApp: false);
+            var result = Obdenix.HUB.Common.Helpers.PasswordHelper.ValidatePassword(password);
             if (!result.IsValid)
             {
                 var resourceKey = result.ErrorCode switch

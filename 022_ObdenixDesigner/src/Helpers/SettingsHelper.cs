@@ -457,6 +457,14 @@ internal static class SettingsHelper
         return devices;
     }
 
+    /// <summary>
+    /// Writes an exception to the Designer's log, marked with the part it came from (e.g. "ObdenixEdge").
+    /// </summary>
+    public static void LogException(Exception exception, string source)
+    {
+        LogHelper.Error(source, exception);
+    }
+
     public static void SaveLastLogTempPath(string tempPath)
     {
         try

@@ -16,9 +16,9 @@ public static class SoundHelper
     {
         try
         {
-            // Sounds are embedded wav resources in the assembly that holds Crypto, looked up by
+            // Sounds are embedded wav resources in the assembly that holds CryptoBase, looked up by
             // name.
-            using var stream = typeof(Crypto).Assembly.GetManifestResourceStream($"Obdenix.Common.Sounds.{soundName}.wav");
+            using var stream = typeof(CryptoBase).Assembly.GetManifestResourceStream($"Obdenix.Common.Sounds.{soundName}.wav");
             _soundPlayer.Stream = stream ?? throw new ArgumentException($"Sound with name '{soundName}' is not available.");
             _soundPlayer.Load();
             _soundPlayer.Play();

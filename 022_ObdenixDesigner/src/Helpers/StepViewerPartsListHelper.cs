@@ -23,7 +23,7 @@ internal static class StepViewerPartsListHelper
     if (model?.Resource == null)
       return false;
 
-    var binding = DesignerBinding.Parse(model.Source, databaseRequired: false);
+    var binding = DesignerBinding.Parse(model.Source);
     if (binding == null)
       return false;
 
@@ -34,7 +34,7 @@ internal static class StepViewerPartsListHelper
       return false;
 
     var cachePath = StepMeshCacheHelper.GetFilePath(ObdenixProject.TempPackageFolderPath, model.Resource.ID);
-    if (!StepMeshCacheHelper.TryRead(cachePath, expectedHash: null, out var bytes) ||
+    if (!StepMeshCacheHelper.TryRead(cachePath, expectedSourceHash: null, out var bytes) ||
         !StepMeshCacheHelper.TryReadParts(bytes, out var parts))
       return false;
 

@@ -60,7 +60,7 @@ internal sealed class TaskbarInstanceBadge : IDisposable
   {
     try
     {
-      var branch = Versioning.CurrentVersion.BranchName;
+      var branch = Core.Versioning.CurrentVersion.BranchName;
       // Empty branch names and the release branch, in any letter case, get no badge at all.
       if (string.IsNullOrWhiteSpace(branch) ||
           branch.Equals(ReleaseBranch, StringComparison.OrdinalIgnoreCase))

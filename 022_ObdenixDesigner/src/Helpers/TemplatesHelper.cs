@@ -172,7 +172,7 @@ namespace Obdenix.Designer.Helpers
       }
 
       // Raised once after all items are added so the bound view refreshes.
-      MainWindow.Current.ViewModel.RaisePropertyChanged(nameof(MainWindowViewModel.RecentTemplates));
+      MainWindow.Current.ViewModel.RaisePropertyChanged(nameof(ViewModels.MainWindowViewModel.RecentTemplates));
     }
 
     public static async Task<ObdenixTemplateRecentFile?> LoadRecentFile(RecentFile recent)

@@ -159,7 +159,7 @@ internal static class XamlHelper
     /// Copies only the five font and foreground setters; a setter value of another type, such as a
     /// resource reference, throws on the cast.
     /// </summary>
-    public static void UpdateStylePropertiesForControl(Control control, Style style)
+    public static void UpdateStylePropertiesForControl(this Control control, Style style)
     {
         foreach (var setter in style.Setters.OfType<Setter>())
         {
@@ -186,7 +186,7 @@ internal static class XamlHelper
         }
     }
 
-    public static void UpdateStylePropertiesForTextBlock(TextBlock textBlock, Style style)
+    public static void UpdateStylePropertiesForTextBlock(this TextBlock textBlock, Style style)
     {
         if (textBlock == null)
         {

@@ -54,6 +54,16 @@ public class BlockInfo
     }
 
     /// <summary>
+    /// Creates a block of the given type whose data carries a label resource key and the
+    /// declaration of the method it calls, as "label~declaration" (e.g. "pb_runtime_method").
+    /// </summary>
+    public BlockInfo(string declaration, string labelKey, string type)
+    {
+        this.Type = type;
+        this.Data = $"{labelKey}~{declaration}";
+    }
+
+    /// <summary>
     /// Determines whether the current instance is considered valid.
     /// </summary>
     public bool IsValid()

@@ -28,7 +28,7 @@ internal abstract class LocalizableNodeItem : DependencyObject, INotifyPropertyC
         // normalized even when the first call returns true.
         if (LocalizableHelper.IsResourceQueryNeeded(ref name, true) | LocalizableHelper.IsResourceQueryNeeded(ref description, false))
         {
-            this.ResourceType = typeof(Resources.Resources);
+            this.ResourceType = typeof(Resources);
         }
 
         // Name must be non-blank. Description may be null and is stored as empty.

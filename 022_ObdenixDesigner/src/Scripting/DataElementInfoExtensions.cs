@@ -1,4 +1,5 @@
 using MoonSharp.Interpreter;
+using System.Globalization;
 using MoonSharp.Interpreter.Interop.BasicDescriptors;
 using Obdenix.Designer.DataModels;
 using Obdenix.Designer.Scripting.Descriptors;
@@ -33,7 +34,7 @@ internal static class DataElementInfoExtensions
             BooleanElementInfo => DynValue.NewBoolean(Convert.ToBoolean(element.Value, CultureInfo.InvariantCulture)),
             ListElementInfo => UserData.Create(element.ToListUserData()),
             ObjectElementInfo objectElement
-                => UserData.Create(new ObjectElementUserData(objectElement, isReadOnlyContainer: false)),
+                => UserData.Create(new ObjectElementUserData(objectElement, false)),
             _ => throw new NotSupportedException("Data element type '" + element.GetType().FullName + "' not supported."),
         };
     }

@@ -2,6 +2,7 @@ using Obdenix.Designer.DataModels;
 using MoonSharp.Interpreter;
 using MoonSharp.Interpreter.Interop.BasicDescriptors;
 using Obdenix.Designer.Helpers;
+using System.Reflection;
 
 namespace Obdenix.Designer.Scripting;
 

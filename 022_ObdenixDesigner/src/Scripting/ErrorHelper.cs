@@ -1,3 +1,4 @@
+using XQLException = ERPConnect.XQLException;
 using ERPConnect.XtractQL;
 using MoonSharp.Interpreter;
 using MoonSharp.Interpreter.Debugging;

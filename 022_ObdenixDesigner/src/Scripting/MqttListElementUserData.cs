@@ -32,9 +32,9 @@ namespace Obdenix.Designer.Scripting
         [MoonSharpVisible(true)]
         public bool Subscribe(string topicFilter, string title)
         {
-            // Dynamic subscriptions are rejected for JSON message types, even though nothing is
+            // Dynamic subscriptions are rejected for the simple message type, even though nothing is
             // subscribed at design time.
-            if (Value.MessageType == MessageType.JSON)
+            if (Value.MessageType == MqttMessageType.Simple)
                 throw new MessageException(ResourcesHelper.GetValue("_General_DynamicSubscriptionsAreNotPossibleForMessageType_simple_"));
 
             return true;
@@ -44,7 +44,7 @@ namespace Obdenix.Designer.Scripting
         public bool Unsubscribe(string title)
         {
             // Same message type rule as Subscribe.
-            if (Value.MessageType == MessageType.JSON)
+            if (Value.MessageType == MqttMessageType.Simple)
                 throw new MessageException(ResourcesHelper.GetValue("_General_DynamicSubscriptionsAreNotPossibleForMessageType_simple_"));
 
             return true;

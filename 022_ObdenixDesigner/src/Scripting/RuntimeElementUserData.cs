@@ -268,8 +268,8 @@ internal class RuntimeElementUserData : DynamicUserData
     public static DynValue ReadTimeserver()
     {
         var timeServerTable =
-            JsonTableConverter.JsonToTable(
-                "{ 'Timeserver': 'time.windows.com', 'Timezone': 'W. Europe Standard Time', 'State': true}");
+            JsonTableConverter.ParseString(
+                "{ 'Timeserver': 'time.windows.com', 'Timezone': 'W. Europe Standard Time', 'State': true}", null).Table;
         return DynValue.NewTable(timeServerTable);
     }
 

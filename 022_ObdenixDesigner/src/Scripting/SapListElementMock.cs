@@ -35,7 +35,7 @@ namespace Obdenix.Designer.Scripting
         {
             // Uri alone comes from a resource string. All the other properties return an empty
             // string.
-            get => Designer.ResourcesHelper.GetValue("_General_Https_obdenix_com_en_");
+            get => ResourcesHelper.GetValue("_General_Https_obdenix_com_en_");
             set { }
         }
 

@@ -42,30 +42,30 @@ namespace Obdenix.Designer.Scripting
             // the lookup below.
             if (isDirectIndexing)
             {
-                throw new ScriptRuntimeException(Designer.ResourcesHelper.GetValue("ScreenListUserData_DirectIndexingOfScreensIsNotPossible_"));
+                throw new ScriptRuntimeException(ResourcesHelper.GetValue("ScreenListUserData_DirectIndexingOfScreensIsNotPossible_"));
             }
 
             if (index == null || (index.Type != DataType.Number && index.Type != DataType.String))
             {
-                throw new ScriptRuntimeException(Designer.ResourcesHelper.GetValue("ScreenListUserData_IndexValueIsNotValid_"));
+                throw new ScriptRuntimeException(ResourcesHelper.GetValue("ScreenListUserData_IndexValueIsNotValid_"));
             }
 
             if (index.Type == DataType.String)
             {
                 // Title lookup is case-sensitive and an unknown title throws. With screens "A" and
                 // "B", screens["a"] fails.
-                return ScreenUserDataMapTitle.Count > 0 && ScreenUserDataMapTitle.ContainsKey(index.String) ? (ScreenUserDataMapTitle[index.String] ?? DynValue.Nil) : throw new ScriptRuntimeException(Designer.ResourcesHelper.GetValue("ScreenListUserData_ScreenTitleIsNotValid_"));
+                return ScreenUserDataMapTitle.Count > 0 && ScreenUserDataMapTitle.ContainsKey(index.String) ? (ScreenUserDataMapTitle[index.String] ?? DynValue.Nil) : throw new ScriptRuntimeException(ResourcesHelper.GetValue("ScreenListUserData_ScreenTitleIsNotValid_"));
             }
 
             // With 3 screens, 0 to 2 are valid and -1 or 3 raise the out-of-range error.
             return (index.Number < 0 || index.Number >= ScreenUserDataMapIndex.Count)
-                ? throw new ScriptRuntimeException( Designer.ResourcesHelper.GetValue("ScreenListUserData_IndexValueIsOutOfRange_"))
+                ? throw new ScriptRuntimeException( ResourcesHelper.GetValue("ScreenListUserData_IndexValueIsOutOfRange_"))
                 : (ScreenUserDataMapIndex[index.Number] ?? DynValue.Nil);
         }
 
         public override bool SetIndex(Script script, DynValue index, DynValue value, bool isDirectIndexing)
         {
-            throw new ScriptRuntimeException(Designer.ResourcesHelper.GetValue("ScreenListUserData_NewScreensCannotBeDefined_"));
+            throw new ScriptRuntimeException(ResourcesHelper.GetValue("ScreenListUserData_NewScreensCannotBeDefined_"));
         }
     }
 }

@@ -19,7 +19,7 @@ namespace Obdenix.Designer.Scripting
 		/// the empty subgroup. Template children recurse with this control as their parent, so
 		/// their blocks carry its name.
 		/// </summary>
-		public void AddBlockItemsForControl(SnippetNodeItem node, ScreenInfo screen, ControlInfo control, ControlInfo parentControl)
+		public void AddBlockItemsForControl(SnippetNodeItem node, ScreenInfo screen, ControlInfo control, ControlInfo parentControl = null)
 		{
 			// Create new sub group
 			BlockSubGroupSnippetNodeItem subgroup = new BlockSubGroupSnippetNodeItem(control.GetDisplayName(false, false, true));

@@ -208,9 +208,9 @@ namespace Obdenix.Designer.Scripting
 			subGroupNode.Children.Add(new BlockSnippetNodeItem(Language.GetString("_General_WriteToLog")) { ParentNode = subGroupNode, Block = XmlBlocks.LogTextBlock("A problem occurred!") });
 			subGroupNode.Children.Add(new BlockSnippetNodeItem(Language.GetString("SnippetsCollection_SaveBase64ToHub"), Language.GetString("SnippetsCollection_SavesABase64StringAsBytesToTheHubFile_")) { ParentNode = subGroupNode, Block = XmlBlocks.SaveBase64ToHubBlock() });
 
-			// The hub connection options are offered only for the Designer package type. They are
+			// The hub connection options are offered only for UI packages. They are
 			// nested inside the hub category, not added as a separate category.
-			if (ObdenixProject.Package.Type == ObdenixPackageType.Designer)
+			if (ObdenixProject.Package.Type == PackageInfoTypes.UI)
 			{
 				var pbHubOptionGroup = new BlockSubGroupSnippetNodeItem(Language.GetString("_General_Connection")) { ParentNode = subGroupNode, IsExpanded = false };
 				subGroupNode.Children.Add(pbHubOptionGroup);
@@ -223,7 +223,7 @@ namespace Obdenix.Designer.Scripting
 
 			// Same package check as above. This one adds a separate category at the main-group
 			// level, placed after the hub category.
-			if (ObdenixProject.Package.Type == ObdenixPackageType.Designer)
+			if (ObdenixProject.Package.Type == PackageInfoTypes.UI)
 			{
 				subGroupNode = new BlockSubGroupSnippetNodeItem(Language.GetString("_General_ObdenixEdge")) { ParentNode = mainGroupNode, IsExpanded = false };
 				mainGroupNode.Children.Add(subGroupNode);
@@ -232,10 +232,10 @@ namespace Obdenix.Designer.Scripting
 				subGroupNode.Children.Add(new BlockSnippetNodeItem(Language.GetString("_General_PlaySound_1")) { ParentNode = subGroupNode, Block = XmlBlocks.EdgePlaySoundBlock() });
 			}
 
-			// The && short-circuits, so the network-share resource list is only queried for the
-			// Designer package type. The category is shown only if at least one share resource
+			// The && short-circuits, so the network-share resource list is only queried for
+			// UI packages. The category is shown only if at least one share resource
 			// exists. An empty list hides it entirely.
-			if (ObdenixProject.Package.Type == ObdenixPackageType.Designer &&
+			if (ObdenixProject.Package.Type == PackageInfoTypes.UI &&
 				DataHelper.GetNetworkShareResourceNames().Length > 0)
 			{
 				subGroupNode = new BlockSubGroupSnippetNodeItem(Language.GetString("SnippetsCollection_NetworkShare")) { ParentNode = mainGroupNode, IsExpanded = false };
@@ -279,12 +279,12 @@ namespace Obdenix.Designer.Scripting
 		}
 
 		/// <summary>
-		/// Adds the device-control palette group. For any package type other than Designer, the
+		/// Adds the device-control palette group. For any package type other than UI, the
 		/// method adds nothing and leaves the node unchanged.
 		/// </summary>
 		public void AddBlockItemsForObdenixBox(SnippetNodeItem node)
 		{
-			if (ObdenixProject.Package.Type == ObdenixPackageType.Designer)
+			if (ObdenixProject.Package.Type == PackageInfoTypes.UI)
 			{
 				// This group has its own colour pair and starts expanded. Its direct items come
 				// first, followed by the two collapsed subgroups.
@@ -324,6 +324,12 @@ namespace Obdenix.Designer.Scripting
 				proxyGroupNode.Children.Add(new BlockSnippetNodeItem(Language.GetString("SnippetsCollection_GetProxyBypassLocal")) { ParentNode = mainGroupNode, Block = XmlBlocks.ReadProxyByPassLocal(), DataType = typeof(bool) });
 				mainGroupNode.Children.Add(proxyGroupNode);
 			}
+		}
+
+		/// <summary>Looks up the palette texts by resource key in the current language.</summary>
+		private static class Language
+		{
+			public static string GetString(string resourceKey) => ResourcesHelper.GetValue(resourceKey);
 		}
 	}
 }

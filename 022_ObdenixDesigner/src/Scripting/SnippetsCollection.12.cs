@@ -8,19 +8,20 @@ using System.Collections.ObjectModel;
 using System.IO.Compression;
 using System.Text.Json;
 using System.Windows.Media;
+using Strings = Obdenix.Resources;
 
 namespace Obdenix.Designer.Scripting;
 
 internal partial class SnippetsCollection {
     /// <summary>
     /// Adds the screen, window, error and popup blocks under node. Nothing is added when the
-    /// package type is VAD, so this category is then absent from the palette.
+    /// package type is Data, so this category is then absent from the palette.
     /// </summary>
     public void AddBlockItemsForVisualization(SnippetNodeItem node)
     {
-        // VAD packages get no visualization group; the same check guards the color and
+        // Data packages get no visualization group; the same check guards the color and
         // metadata/network groups.
-        if (ObdenixProject.Package.Type == DesignerPackageType.VAD)
+        if (ObdenixProject.Package.Type == PackageInfoTypes.Data)
             return;
 
         // The two hex strings are the group's color pair; several other groups reuse the same
@@ -688,11 +689,11 @@ internal partial class SnippetsCollection {
     }
 
     /// <summary>
-    /// Skipped for VAD packages, like the visualization and metadata/network groups.
+    /// Skipped for Data packages, like the visualization and metadata/network groups.
     /// </summary>
     public void AddBlockItemsForColorVisiblityNode(SnippetNodeItem node)
     {
-        if (ObdenixProject.Package.Type == DesignerPackageType.VAD)
+        if (ObdenixProject.Package.Type == PackageInfoTypes.Data)
             return;
 
         var groupItem = new BlockMainGroupSnippetNodeItem(nameof(Strings.SnippetsCollection_Color_Visibility), "#EAF6ED", "#289E45")
@@ -759,11 +760,11 @@ internal partial class SnippetsCollection {
     }
 
     /// <summary>
-    /// Device, package and network information blocks; not offered for VAD packages.
+    /// Device, package and network information blocks; not offered for Data packages.
     /// </summary>
     public void AddBlockItemsForMetadataNetworkNode(SnippetNodeItem node)
     {
-        if (ObdenixProject.Package.Type == DesignerPackageType.VAD)
+        if (ObdenixProject.Package.Type == PackageInfoTypes.Data)
             return;
 
         var groupItem = new BlockMainGroupSnippetNodeItem(nameof(Strings._General_Metadata_Network), "#EEEAF6", "#4B289E")

@@ -175,7 +175,7 @@ namespace Obdenix.Designer.Scripting
 		public int AddLuaItemsForObdenixBoxVariable(SnippetNodeItem elementItem, DataElementInfo dataElement)
 		{
 			if (dataElement is ObdenixDsListElementInfo listDataElement &&
-				listDataElement.DataSourceType == ObdenixDataSourceType.ObdenixVariable)
+				listDataElement.DataSourceType == ObdenixDataSourceType.Variable)
 			{
 				var groupItem = elementItem.AddGroup("Loc _General_GetValue");
 				foreach (var column in listDataElement.Columns)
@@ -251,7 +251,7 @@ namespace Obdenix.Designer.Scripting
 
 				foreach (var edge in edgeDataElement.Items)
 				{
-					if (edgeDataElement.EdgeType == Edge.ObdenixEdgeType.Edge1)
+					if (edgeDataElement.EdgeType == ObdenixEdgeType.Edge1)
 					{
 						// The box name is read from the name column and used directly as a Lua
 						// field, e.g. data.Edges.Box1.IN0.
@@ -274,7 +274,7 @@ namespace Obdenix.Designer.Scripting
 						rootGroupItem.AddStringProperty("Loc _General_ObdenixEdgeID", "Loc _General_GetMetadata_", $"data.{dataElement.Name}.{edgeName}.id");
 						rootGroupItem.AddStringProperty("Loc _General_ObdenixEdgeConnectionState", "Loc _General_GetMetadata_", $"data.{dataElement.Name}.{edgeName}.connected");
 					}
-					else if (edgeDataElement.EdgeType == Edge.ObdenixEdgeType.EdgeAdc)
+					else if (edgeDataElement.EdgeType == ObdenixEdgeType.EdgeAdc)
 					{
 						var edgeName = edge.Properties[edgeDataElement.NameColIndex].Value as string;
 						var rootGroupItem = collectionGroupItem.AddGroup(edgeName, "Loc _General_TheEdgeWithTheSpecifiedName_");

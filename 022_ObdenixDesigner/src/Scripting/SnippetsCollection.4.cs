@@ -5,6 +5,7 @@ using System.Text;
 using Obdenix.BuildingBlocks;
 using Obdenix.Designer.DataModels;
 using Obdenix.Designer.Extensions;
+using Lang = Obdenix.Resources;
 
 namespace Obdenix.Designer.Scripting;
 

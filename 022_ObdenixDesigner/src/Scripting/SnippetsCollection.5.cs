@@ -207,9 +207,9 @@ internal partial class SnippetsCollection
 
     public void AddLuaItemsForResources(ObservableCollection<SnippetNodeItem> codeSnippets)
     {
-        // Resource and control snippets exist only for Core4 packages; for any other package type
+        // Resource and control snippets exist only for UI packages; for any other package type
         // the tree gets no RESOURCES or CONTROLS node at all.
-        if (ObdenixProject.Package.Type != PackageModelType.Core4)
+        if (ObdenixProject.Package.Type != PackageInfoTypes.UI)
         {
             return;
         }
@@ -225,7 +225,7 @@ internal partial class SnippetsCollection
             r is not FileResourceInfo fr || (!fr.FileName.Equals("_5468696c6fpbfunctions.lua") && !fr.FileName.Equals("_5468696c6rpbfunctions.lua")))
         )
         {
-            folder.CreateFolderSnippetNodeItemsForFolderResourceMap(fn,
+            DataHelper.CreateFolderSnippetNodeItemsForFolderResourceMap(folder, fn,
                     (parentNode, resource) =>
                     {
                         // The resource path is wrapped in single quotes so the inserted text is a
@@ -267,7 +267,7 @@ internal partial class SnippetsCollection
 
     public void AddLuaItemsForControls(ObservableCollection<SnippetNodeItem> codeSnippets)
     {
-        if (ObdenixProject.Package.Type != PackageModelType.Core4)
+        if (ObdenixProject.Package.Type != PackageInfoTypes.UI)
         {
             return;
         }
@@ -522,4 +522,7 @@ internal partial class SnippetsCollection
     }
 
     #endregion
+
+    /// <summary>Text of a resource key in the current language, read from the shared resources.</summary>
+    private static string LocLoad(string resourceKey) => ResourcesHelper.GetValue(resourceKey);
 }

@@ -642,9 +642,9 @@ data.azureeventhubdatasource1.sendevent(message)
 
       group = ps.AddGroup("Loc _General_ObdenixHub");
 
-      // Hub connection management is offered only in Player projects. The alert, log and save
+      // Hub connection management is offered only in UI packages. The alert, log and save
       // entries below it are added for every project type.
-      if (ObdenixProject.Package.Type == ProjectType.Player)
+      if (ObdenixProject.Package.Type == PackageInfoTypes.UI)
       {
         var gr = group.AddGroup("Loc _General_Connection");
         gr.AddMethod("Loc SnippetsCollection_CheckConnection", "Loc SnippetsCollection_CheckConnectionToolTip",
@@ -721,10 +721,10 @@ data.azureeventhubdatasource1.sendevent(message)
       // ---------------------------------------------
       // Box
       // ---------------------------------------------
-      if (ObdenixProject.Package.Type == ProjectType.Player)
+      if (ObdenixProject.Package.Type == PackageInfoTypes.UI)
       {
         // The box group is a main group of its own rather than part of publishing, and exists only
-        // in Player projects.
+        // in UI packages.
         group = @base.AddMainGroup("Loc _General_ObdenixBox", "Loc _General_ObdenixBox",
                       "obdenix", SnippetScope.Both);
 
@@ -803,9 +803,9 @@ data.azureeventhubdatasource1.sendevent(message)
       // ---------------------------------------------
       // Visualization
       // ---------------------------------------------
-      if (ObdenixProject.Package.Type == ProjectType.Player)
+      if (ObdenixProject.Package.Type == PackageInfoTypes.UI)
       {
-        // Visualization is also limited to Player projects.
+        // Visualization is also limited to UI packages.
         group = @base.AddMainGroup("Loc _General_Visualization");
 
         // This entry uses the Intellisense scope only, so it gives completion the "runtime" object

@@ -209,9 +209,9 @@ namespace Obdenix.Designer.Scripting
                 ResourcesHelper.GetValue("SnippetsCollection_CalculateShiftDuration"), ResourcesHelper.GetValue("General_ReturnsTheLengthOfAShiftWithoutPausesInSeconds"),
                 "date.calculateshiftduration('", "', '')", "date.calculateshiftduration('08:00', '16:00', '10:00', '10:15')", ReturnType.Number);
 
-            // Colours and network metadata are offered only for standard packages. Both blocks
+            // Colours and network metadata are offered only for UI packages. Both blocks
             // test the same condition, so changing one without the other splits the groups.
-            if (ObdenixProject.Package.Type == PackageType.Standard)
+            if (ObdenixProject.Package.Type == PackageInfoTypes.UI)
             {
                 var brushMainNode = luaBasicsNode.AddMainGroup(ResourcesHelper.GetValue("_General_Color_1"),
                     ResourcesHelper.GetValue("_General_Color_1"), "brushes", SnippetScope.Both);
@@ -233,7 +233,7 @@ namespace Obdenix.Designer.Scripting
                     brushesNode.AddProperty(property.Name, property.Name, "brushes." + property.Name.ToLower(), typeof(Brush));
             }
 
-            if (ObdenixProject.Package.Type == PackageType.Standard)
+            if (ObdenixProject.Package.Type == PackageInfoTypes.UI)
             {
                 var networkNode = luaBasicsNode.AddMainGroup(ResourcesHelper.GetValue("_General_Metadata_Network"));
                 networkNode.AddProperty(
@@ -401,9 +401,9 @@ namespace Obdenix.Designer.Scripting
 
         public void AddBlockItemsForMainControls(ObservableCollection<SnippetNodeItem> codeSnippets)
         {
-            // Control blocks exist only for standard packages; every other package type gets no
+            // Control blocks exist only for UI packages; every other package type gets no
             // CONTROLS node at all.
-            if (ObdenixProject.Package.Type != PackageType.Standard)
+            if (ObdenixProject.Package.Type != PackageInfoTypes.UI)
                 return;
             BlockFirstLevelSnippetNodeItem ctrlsMainNode = null;
 

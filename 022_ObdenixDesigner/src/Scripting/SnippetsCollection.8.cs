@@ -9,6 +9,7 @@ using System.Linq;
 using System.Reflection;
 using System.Text;
 using PropertyInfo = System.Reflection.PropertyInfo;
+using Loc = Obdenix.Resources;
 
 namespace Obdenix.Designer.Scripting;
 

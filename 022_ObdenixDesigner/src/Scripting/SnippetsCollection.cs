@@ -13,6 +13,7 @@ using System.Xml.Xsl;
 using System.Xml.Serialization;
 using Newtonsoft.Json.Linq;
 using Obdenix.Localization;
+using S = Obdenix.Resources;
 
 namespace Obdenix.Designer.Scripting
 {

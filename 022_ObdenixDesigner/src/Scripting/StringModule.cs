@@ -3,6 +3,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using MoonSharp.Interpreter;
 using MoonSharp.Interpreter.Interop;
+using PlaceholderText = Obdenix.Runtime.Scripting.PlaceholderText;
 
 namespace Obdenix.Designer.Scripting
 {
@@ -33,7 +34,7 @@ namespace Obdenix.Designer.Scripting
             {               
                 // Undefined placeholders are kept in the parsed list so they can be dropped when
                 // the text is rebuilt.
-                var phs = Core.PlaceholderText.Parse(oldString, insertUndefined: true);
+                var phs = PlaceholderText.Parse(oldString, insertUndefined: true);
                 if (phs != null && phs.Count > 0)
                 {
                     foreach (var placeholder in phs)
@@ -56,7 +57,7 @@ namespace Obdenix.Designer.Scripting
                     }
                     // Placeholders with no matching key stay undefined and are omitted from the
                     // result.
-                    oldString = Core.PlaceholderText.Replace(oldString, phs, omitUndefined: true);
+                    oldString = PlaceholderText.Replace(oldString, phs, omitUndefined: true);
                 }
                 
             }

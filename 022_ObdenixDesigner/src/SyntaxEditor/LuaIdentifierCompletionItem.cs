@@ -21,16 +21,16 @@ namespace Obdenix.Designer.SyntaxEditor
 
 
         /// Initializes a new instance of the LuaIdentifierCompletionItem class.
-        public LuaIdentifierCompletionItem(string text, IImageSourceProvider imageSourceProvider, IContentProvider descriptionProvider)
-            : base(text, imageSourceProvider, descriptionProvider)
+        public LuaIdentifierCompletionItem(string text, IImageSourceProvider imageProvider, IContentProvider descriptionProvider)
+            : base(text, imageProvider, descriptionProvider)
         {
         }
 
 
         /// Initializes a new instance of the LuaIdentifierCompletionItem class.
-        public LuaIdentifierCompletionItem(string text, IImageSourceProvider imageSourceProvider, IContentProvider descriptionProvider,
+        public LuaIdentifierCompletionItem(string text, IImageSourceProvider imageProvider, IContentProvider descriptionProvider,
             string autoCompletePreText, string autoCompletePostText)
-            : base(text, imageSourceProvider, descriptionProvider, autoCompletePreText, autoCompletePostText)
+            : base(text, imageProvider, descriptionProvider, autoCompletePreText, autoCompletePostText)
         {
         }
     }

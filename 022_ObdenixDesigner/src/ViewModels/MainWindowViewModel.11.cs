@@ -61,7 +61,7 @@ namespace Obdenix.Designer.ViewModels
                     // An assembly built for an incompatible framework is reported as needing an
                     // update instead of being offered for install, and its extracted folder is
                     // removed right away since nothing else will clean it up.
-                    if (ExtensionPackageHelper.GetExtensionAssemblyPath(extractedExtensionPath, catalogEntry).IsExtensionAssemblyIncompatible(out var targetFramework))
+                    if (ExtensionPackageHelper.IsExtensionAssemblyIncompatible(ExtensionPackageHelper.GetExtensionAssemblyPath(extractedExtensionPath, catalogEntry), out var targetFramework))
                     {
                         LogHelper.Error($"The extension '{id}' in the package targets '{targetFramework}' and cannot be loaded.");
                         updatableExtensionIDs.Add(id);
@@ -119,7 +119,7 @@ namespace Obdenix.Designer.ViewModels
                                 MainWindow.Current.ExtensionManager);
                         // A reported success is not enough; the ID must also appear among loaded
                         // extensions, compared case-insensitively, before it counts as installed.
-                        if (success && (MainWindow.Current.ExtensionManager.LoadedExtensions?.Any(e => e.ID.EqualsWithIgnoreCase(extension.ID)) is true))
+                        if (success && (MainWindow.Current.ExtensionManager.LoadedExtensions?.Any(e => e.Definition.ID.EqualsWithIgnoreCase(extension.ID)) is true))
                         {
                             installedExtensionIDs.Add(extension.ID);
                         }

@@ -3,6 +3,7 @@ using Obdenix.Designer.Helpers;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Globalization;
+using Versioning = Obdenix.Designer.Core.Versioning;
 
 namespace Obdenix.Designer.ViewModels
 {

@@ -578,7 +578,7 @@ internal partial class MainWindowViewModel : ViewModelBase
 
 		if (missingExtensionIDs.Count > 0)
 		{
-			var installedIds = await TryPromptAndInstallMissingExtensionsAsync(missingExtensionIDs, packageZipFilePath);
+			var installedIds = await VerifyPackageExtensions(missingExtensionIDs, packageZipFilePath);
 			if (installedIds.Count > 0)
 			{
 				(_, warningMessages) = CollectMissingExtensionInfo(package);

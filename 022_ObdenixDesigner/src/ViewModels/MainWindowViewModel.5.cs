@@ -418,9 +418,9 @@ namespace Obdenix.Designer.ViewModels
 							addSourceInfoStep.Source = sourceDataElementInfo.Name;
 
 							// If the row count is delivered by a connection at run time the element will be calculated in the add node call so we switch state to 'Calculated'.
-							if (queryListElementInfo.ReloadState == DataReload.ReloadState.NotYetCalculated)
+							if (queryListElementInfo.ReloadState == Common.DataReload.ReloadState.NotYetCalculated)
 								{
-								queryListElementInfo.ReloadState = DataReload.ReloadState.Calculated;
+								queryListElementInfo.ReloadState = Common.DataReload.ReloadState.Calculated;
 								}
 
 							sourceNode = AddQuery(queryListElementInfo, node);
@@ -746,11 +746,11 @@ namespace Obdenix.Designer.ViewModels
 				// reloadable, since the first matching case wins.
 				switch (targetData)
 					{
-					case QueryListElementInfo targetQueryData when targetQueryData.ReloadState == DataReload.ReloadState.NotYetCalculated:
-						targetQueryData.ReloadState = DataReload.ReloadState.Calculated;
+					case QueryListElementInfo targetQueryData when targetQueryData.ReloadState == Common.DataReload.ReloadState.NotYetCalculated:
+						targetQueryData.ReloadState = Common.DataReload.ReloadState.Calculated;
 						break;
-					case ReloadableListElementInfo targetReloadableElement when targetReloadableElement.ReloadState == DataReload.ReloadState.NotYetCalculated:
-						targetReloadableElement.ReloadState = DataReload.ReloadState.NotYetCalculatedBecauseTreeDisabled;
+					case ReloadableListElementInfo targetReloadableElement when targetReloadableElement.ReloadState == Common.DataReload.ReloadState.NotYetCalculated:
+						targetReloadableElement.ReloadState = Common.DataReload.ReloadState.NotYetCalculatedBecauseTreeDisabled;
 						break;
 					}
 

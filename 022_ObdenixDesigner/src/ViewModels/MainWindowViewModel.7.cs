@@ -35,7 +35,7 @@ namespace Obdenix.Designer.ViewModels
 
                 // The duplicate has to be in Package.Screens before slave instances and script
                 // references are reassigned.
-                _ = Package.Screens.Add(duplicatedScreen);
+                Package.Screens.Add(duplicatedScreen);
 
                 ComponentHelper.ReassignSlaveInstancesForDuplicatedScreen(duplicatedScreen);
                 // The source title is passed so script references to the original screen can be
@@ -163,7 +163,7 @@ namespace Obdenix.Designer.ViewModels
         public TreeViewLeafItem AddFunctionScriptAsync(FunctionScriptInfo functionScript, TreeViewNodeItem treeViewNodeItem)
         {
             // Add function script to package
-            _ = Package.FunctionScripts.Add(functionScript);
+            Package.FunctionScripts.Add(functionScript);
 
             // Prepare tree view item
             (object screen, ScriptInfo script) obj = (null, functionScript);
@@ -272,7 +272,7 @@ namespace Obdenix.Designer.ViewModels
                 // and a resource with either name already exists, so only one such resource is
                 // ever registered. The copied file stays in the folder and the resource is
                 // returned either way.
-                _ = Package.Resources.Add(resource);
+                Package.Resources.Add(resource);
             }
 
             return resource;
@@ -473,7 +473,7 @@ namespace Obdenix.Designer.ViewModels
                     // move leaves them untouched. Any error is logged and rethrown as a
                     // MessageException with a localized text.
                     _ = sourceLeafItem.Parent?.Children.Remove(sourceLeafItem);
-                    _ = targetNodeItem.Children.Add(sourceLeafItem);
+                    targetNodeItem.Children.Add(sourceLeafItem);
                     sourceLeafItem.Parent = targetNodeItem;
 
                     resource.Path = newPath;
@@ -537,7 +537,7 @@ namespace Obdenix.Designer.ViewModels
 
                     // The new node must exist before the children are moved into it. The source
                     // node is removed only afterwards.
-                    _ = targetNodeItem.Children.Add(theNewNodeItem);
+                    targetNodeItem.Children.Add(theNewNodeItem);
 
                     MoveResourceFolderChildren(sourceNodeItem, theNewNodeItem);
 
@@ -580,7 +580,7 @@ namespace Obdenix.Designer.ViewModels
                         File.Move(oldFilePath, newFilePath);
 
                         _ = sourceNodeItem.Parent?.Children.Remove(node);
-                        _ = theNewNodeItem.Children.Add(node);
+                        theNewNodeItem.Children.Add(node);
                         node.Parent = theNewNodeItem;
                         resource.Path = newPath;
                     }
@@ -606,7 +606,7 @@ namespace Obdenix.Designer.ViewModels
                             IsSelected = child.IsSelected,
                             IsExpanded = child.IsExpanded
                         };
-                        _ = theNewNodeItem.Children.Add(newResourceFolderNode);
+                        theNewNodeItem.Children.Add(newResourceFolderNode);
 
                         MoveResourceFolderChildren(child, newResourceFolderNode);
                     }

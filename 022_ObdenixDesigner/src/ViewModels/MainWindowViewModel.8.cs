@@ -140,7 +140,7 @@ internal partial class MainWindowViewModel : ViewModelBase
   {
     TreeViewNodeItem packageExplorerItemsChild = this.PackageExplorerItems[0];
     // The data-events folder sits at index 4 under scripts for apps and at index 1 otherwise.
-    int num = this.Package.Type == PackageType.App ? 4 : 1;
+    int num = this.Package.Type == PackageInfoTypes.UI ? 4 : 1;
     TreeViewNodeItem treeViewNodeItem = (TreeViewNodeItem) null;
     TreeViewNodeItem target;
     // Each step checks its bounds and type, so a tree without that folder leaves nothing to
@@ -270,7 +270,7 @@ internal partial class MainWindowViewModel : ViewModelBase
         {
           (this.PackageExplorerItems[0].Children[0] as TreeViewNodeItem).IsExpanded = true;
           (this.PackageExplorerItems[0].Children[1] as TreeViewNodeItem).IsExpanded = true;
-          if (ObdenixProject.Package.Type == PackageType.App)
+          if (ObdenixProject.Package.Type == PackageInfoTypes.UI)
           {
             (this.PackageExplorerItems[0].Children[3] as TreeViewNodeItem).IsExpanded = true;
             (this.PackageExplorerItems[0].Children[4] as TreeViewNodeItem).IsExpanded = true;

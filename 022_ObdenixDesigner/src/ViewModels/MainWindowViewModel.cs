@@ -24,6 +24,7 @@ using System.Net.Http;
 using System.Security.Principal;
 using Color = System.Drawing.Color;
 using ListBoxItem = System.Windows.Controls.ListBoxItem;
+using Versioning = Obdenix.Designer.Core.Versioning;
 
 namespace Obdenix.Designer.ViewModels
 {

@@ -161,9 +161,9 @@ namespace Obdenix.Designer.ViewModels
                 // operators are kept.
                 if(LeftValueType == Obdenix.Designer.DataModels.DataElementInfoTypes.Boolean)
                 {
-                    if (Operator == Obdenix.Designer.Controls.ObdenixRuleChangerDataOperators.LI || Operator == Obdenix.Designer.Controls.ObdenixRuleChangerDataOperators.GT || Operator == Obdenix.Designer.Controls.ObdenixRuleChangerDataOperators.LE || Operator == Obdenix.Designer.Controls.ObdenixRuleChangerDataOperators.GE)
+                    if (Operator == ObdenixRuleChangerDataOperators.LT || Operator == ObdenixRuleChangerDataOperators.GT || Operator == ObdenixRuleChangerDataOperators.LE || Operator == ObdenixRuleChangerDataOperators.GE)
                     {
-                        Operator = Obdenix.Designer.Controls.ObdenixRuleChangerDataOperators.EQ;
+                        Operator = ObdenixRuleChangerDataOperators.EQ;
                     }
                 }
                 // Operator has no notifying setter, so this is the only place the view learns it

@@ -243,7 +243,7 @@ namespace Obdenix.Designer.Views
                 {
                     // Clones keep script edits away from the query's own items; AddOrIgnore drops
                     // duplicate properties.
-                    objectElementInfo.AddOrIgnore(item.Clone());
+                    objectElementInfo.AddOrIgnore((DataElementInfo)item.Clone());
                 }
             }
             else

@@ -1,6 +1,7 @@
 using System.Diagnostics;
 using System.IO.Pipes;
 using System.Net.Http.Json;
+using Obdenix.Runtime.Web.Sidecar;
 using Serilog;
 
 namespace Obdenix.HUB.Flows.Helpers;
@@ -63,52 +64,35 @@ public static class WebRuntimeManagementHelper
     }
 
     /// <summary>
-    /// Starts the web runtime of one instance in the instance's folder, where its project.pbmx
-    /// lies, and waits until it listens on its pipe.
+    /// Starts the web runtime of one instance through the sidecar (008), listening on its pipe and
+    /// logging into the instance's folder, and hands it the instance's project.pbmx to play.
     /// </summary>
     public static async Task<Process> StartWebRuntimeProcessAsync(string instanceId, string runtimesFolder, string pipeName, string boardId)
     {
         var instanceFolder = Path.Combine(runtimesFolder, instanceId);
-        var startInfo = new ProcessStartInfo
+        var runtime = await Task.Run(() => ObdenixWebRuntime.Start(new ObdenixWebRuntimeOptions
         {
-            FileName = WebRuntimeExecutablePath,
-            WorkingDirectory = instanceFolder,
-            UseShellExecute = false,
-            CreateNoWindow = true
-        };
-        startInfo.ArgumentList.Add("--listen-pipe");
-        startInfo.ArgumentList.Add(pipeName);
-        startInfo.ArgumentList.Add("--headless");
-        startInfo.ArgumentList.Add("--context");
-        startInfo.ArgumentList.Add("Hub");
-        startInfo.ArgumentList.Add("-Log");
-        startInfo.ArgumentList.Add(Path.Combine(instanceFolder, "runtime.log"));
-
-        var process = Process.Start(startInfo) ?? throw new InvalidOperationException($"Could not start the web runtime for board {boardId}.");
+            ExecutablePath = WebRuntimeExecutablePath,
+            PipeName = pipeName,
+            LogFilePath = Path.Combine(instanceFolder, "runtime.log"),
+            StartTimeout = StartTimeout
+        })).ConfigureAwait(false);
+        var process = Process.GetProcessById(runtime.ProcessId);
         await File.WriteAllTextAsync(PidFile(pipeName), process.Id.ToString()).ConfigureAwait(false);
 
-        var deadline = DateTime.UtcNow + StartTimeout;
-        while (DateTime.UtcNow < deadline)
+        // The runtime plays the board package posted to it.
+        using var invoker = CreatePipeInvoker(pipeName);
+        using var request = new HttpRequestMessage(HttpMethod.Post, "http://localhost/api/board")
         {
-            if (process.HasExited)
-            {
-                throw new InvalidOperationException($"The web runtime of instance {instanceId} ended with code {process.ExitCode} while starting.");
-            }
-            await using var pipe = new NamedPipeClientStream(".", pipeName, PipeDirection.InOut, PipeOptions.Asynchronous);
-            try
-            {
-                await pipe.ConnectAsync(500).ConfigureAwait(false);
-                return process;
-            }
-            catch (Exception ex) when (ex is TimeoutException or IOException)
-            {
-                await Task.Delay(250).ConfigureAwait(false);
-            }
+            Content = new ByteArrayContent(await File.ReadAllBytesAsync(Path.Combine(instanceFolder, "project.pbmx")).ConfigureAwait(false))
+        };
+        using var response = await invoker.SendAsync(request, CancellationToken.None).ConfigureAwait(false);
+        if (!response.IsSuccessStatusCode)
+        {
+            Log.Warning("The web runtime of instance {InstanceId} refused its board {BoardId}: {StatusCode}", instanceId, boardId, (int)response.StatusCode);
         }
 
-        process.Kill(true);
-        process.Dispose();
-        throw new TimeoutException($"The web runtime of instance {instanceId} did not listen on its pipe within {StartTimeout.TotalSeconds:0} seconds.");
+        return process;
     }
 
     /// <summary>Sends the stored variable values to the board's data endpoint of the running runtime.</summary>

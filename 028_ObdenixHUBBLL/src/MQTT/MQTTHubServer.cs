@@ -1,13 +1,18 @@
 using System.Net;
+using Microsoft.Extensions.DependencyInjection;
+using MQTTnet;
 using MQTTnet.Server;
 using Obdenix.HUB.BLL.Abstractions;
+using Obdenix.HUB.BLL.Abstractions.Services;
+using Obdenix.HUB.Data;
 using Serilog;
 
 namespace Obdenix.HUB.MQTT;
 
 /// <summary>
 /// The hub's MQTT broker. It runs while enabled; a start stops a running broker first, so a new
-/// port takes effect.
+/// port takes effect. A value published to a variable's topic ("key\variable") becomes that
+/// variable's stored value and is handed on to the MQTT data exchange.
 /// </summary>
 public class MQTTHubServer : IMqttHubServer
 {
@@ -22,6 +27,39 @@ public class MQTTHubServer : IMqttHubServer
         _mqttServerOptions = mqttServerOptions;
         _serviceProvider = serviceProvider;
         IsServerEnabled = isServerEnabled;
+        _mqttServer.InterceptingPublishAsync += StoreVariableValueAsync;
+    }
+
+    /// <summary>
+    /// Stores a published value on the variable of that topic when its constraints allow it. A
+    /// topic with no variable stays unstored.
+    /// </summary>
+    private async Task StoreVariableValueAsync(InterceptingPublishEventArgs eventArgs)
+    {
+        var topic = eventArgs.ApplicationMessage.Topic;
+        var value = eventArgs.ApplicationMessage.ConvertPayloadToString();
+        try
+        {
+            using var scope = _serviceProvider.CreateScope();
+            var database = scope.ServiceProvider.GetRequiredService<IObdenixHUBDatabase>();
+            var (_, error) = await database.MqttVariableRepository.AddOrEditVariableAsync(topic.Split('\\')[0], topic, value, null).ConfigureAwait(false);
+            if (error != null)
+            {
+                Log.Warning("MQTT value for {Topic} refused: {Error}", topic, error);
+                return;
+            }
+
+            await database.SaveChangesAsync().ConfigureAwait(false);
+            var variable = await database.MqttVariableRepository.FirstOrDefaultAsync(v => v.Topic == topic).ConfigureAwait(false);
+            if (variable != null)
+            {
+                await scope.ServiceProvider.GetRequiredService<IMqttDataExchangeService>().PublishVariableValueAsync(variable, variable.LastValue).ConfigureAwait(false);
+            }
+        }
+        catch (Exception ex)
+        {
+            Log.Error(ex, "Could not store the MQTT value for {Topic}", topic);
+        }
     }
 
     public bool IsServerEnabled { get; set; }

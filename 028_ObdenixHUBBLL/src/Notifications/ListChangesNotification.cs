@@ -1,5 +1,6 @@
 using MediatR;
 using Obdenix.HUB.Data.Common.Models.InstructionModels;
+using Obdenix.Designer.DataModels;
 using System.Collections.Generic;
 
 namespace Obdenix.HUB.BLL.Notifications;

@@ -11,6 +11,7 @@ using Obdenix.HUB.Data;
 using Obdenix.HUB.Data.Common.Enums;
 using Obdenix.HUB.Data.Common.Models;
 using Obdenix.HUB.Data.Common.Models.InstructionModels;
+using Obdenix.Designer.DataModels;
 using Obdenix.HUB.Data.Models;
 using Obdenix.HUB.Web.Common.DTO;
 using Serilog;

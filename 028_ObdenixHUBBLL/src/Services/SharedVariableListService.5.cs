@@ -19,6 +19,7 @@ using Obdenix.HUB.Common.Resources;
 using Obdenix.HUB.Data;
 using Obdenix.HUB.Data.Common.Models;
 using Obdenix.HUB.Data.Common.Models.InstructionModels;
+using Obdenix.Designer.DataModels;
 using Obdenix.HUB.Data.Common.Models.VariableListFilterOptionModels;
 using Obdenix.HUB.Data.Models;
 using Obdenix.HUB.Web.Common.DTO;

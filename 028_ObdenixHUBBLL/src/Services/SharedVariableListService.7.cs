@@ -10,6 +10,7 @@ using Obdenix.HUB.Data.Common;
 using Obdenix.HUB.Data.Common.Enums;
 using Obdenix.HUB.Data.Common.Models;
 using Obdenix.HUB.Data.Common.Models.InstructionModels;
+using Obdenix.Designer.DataModels;
 using Obdenix.HUB.Data.Common.Models.VariableListFilterOptionModels;
 using Obdenix.HUB.Data.Models;
 using Obdenix.HUB.Data.Repositories;

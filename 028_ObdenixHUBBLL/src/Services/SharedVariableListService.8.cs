@@ -12,6 +12,7 @@ using Obdenix.HUB.Data.Common.Enums;
 using Obdenix.HUB.Data.Common.Helpers;
 using Obdenix.HUB.Data.Common.Models;
 using Obdenix.HUB.Data.Common.Models.InstructionModels;
+using Obdenix.Designer.DataModels;
 using Obdenix.HUB.Data.Models;
 using Obdenix.HUB.Web.Common.DTO;
 using Obdenix.HUB.Flows.Common.Models;

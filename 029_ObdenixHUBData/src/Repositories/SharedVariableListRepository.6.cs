@@ -5,6 +5,7 @@ using Microsoft.EntityFrameworkCore;
 using Obdenix.HUB.Common;
 using Obdenix.HUB.Data.Common.Helpers;
 using Obdenix.HUB.Data.Common.Models.InstructionModels;
+using Obdenix.Designer.DataModels;
 using Obdenix.HUB.Data.Models;
 
 namespace Obdenix.HUB.Data.Repositories;

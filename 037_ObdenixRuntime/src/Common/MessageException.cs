@@ -7,7 +7,22 @@ namespace Obdenix.Common.Exceptions
     [System.Serializable]
     public class MessageException : Obdenix.Runtime.MessageException
     {
+        /// <summary>
+        /// Aborts silently: the message is empty.
+        /// </summary>
+        public MessageException() : base(string.Empty) { }
+
         public MessageException(string message) : base(message) { }
+
+        /// <summary>
+        /// Whether the message box appends the innermost exception's message.
+        /// </summary>
+        public bool ShowInnerExceptionMessage { get; set; } = true;
+
+        /// <summary>
+        /// Whether the message box shows a warning instead of an error.
+        /// </summary>
+        public bool ShowWarningBox { get; set; }
 
         public MessageException(string format, params object[] args) : base(format, args) { }
     }

@@ -31,5 +31,11 @@ namespace Obdenix.Common.DataReload
         OnPackageLoading,
         OnTimer,
         OnTriggerReloadFlow,
+        // The names the Designer's reload indicators, converters, data models and package loading use.
+        Always, AwaitFirstTrigger, Calculated, DISABLE, ENABLE, HandledByClient, HandledByClientAndDisabled,
+        Immediate, Immediately, Invalidation, Manual, NoReload, None, NotYetCalculated,
+        NotYetCalculatedBecauseTreeDisabled, Off, Offline, OnDemand, Periodic, Push, PushOnly, QueryChanged,
+        Ready, ReloadEverything, ReloadOnTimer, ReloadWhenSourceRefreshed, Source, Startup, Stopped,
+        Subscription, Timer, TriggeredByFlow, TriggeredBySource, Unknown,
     }
 }

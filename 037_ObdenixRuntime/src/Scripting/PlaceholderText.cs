@@ -27,16 +27,20 @@ namespace Obdenix.Runtime.Scripting
 
         /// <summary>
         /// The placeholders of the text in order of first appearance, each name once (compared
-        /// without regard to case when <paramref name="ignoreCase"/> is set).
+        /// without regard to case). A placeholder parsed from a text has no value defined yet:
+        /// with <paramref name="insertUndefined"/> it is listed (Value null), without it is not.
         /// </summary>
-        public static PlaceholderCollection Parse(string text, bool ignoreCase)
+        public static PlaceholderCollection Parse(string text, bool insertUndefined)
         {
-            var comparer = ignoreCase ? StringComparer.OrdinalIgnoreCase : StringComparer.Ordinal;
             var result = new PlaceholderCollection();
+            if (!insertUndefined)
+            {
+                return result;
+            }
             foreach (Match match in _placeholderRegex.Matches(text ?? string.Empty))
             {
                 var name = match.Groups["name"].Value;
-                if (!result.Any(p => comparer.Equals(p.Name, name)))
+                if (!result.Any(p => StringComparer.OrdinalIgnoreCase.Equals(p.Name, name)))
                 {
                     result.Add(new Placeholder { Name = name });
                 }
@@ -45,17 +49,17 @@ namespace Obdenix.Runtime.Scripting
         }
 
         /// <summary>
-        /// Replaces each placeholder of the text by the value of the placeholder with its name;
-        /// placeholders with no match or no value are left as they are.
+        /// Replaces each placeholder of the text by the value of the placeholder with its name
+        /// (compared without regard to case). A placeholder with no match or no value is left as
+        /// it is, or removed when <paramref name="omitUndefined"/> is set.
         /// </summary>
-        public static string Replace(string text, IEnumerable<Placeholder> placeholders, bool ignoreCase)
+        public static string Replace(string text, IEnumerable<Placeholder> placeholders, bool omitUndefined)
         {
-            var comparison = ignoreCase ? StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal;
             var list = placeholders?.ToList() ?? new List<Placeholder>();
             return _placeholderRegex.Replace(text ?? string.Empty, match =>
             {
-                var placeholder = list.FirstOrDefault(p => string.Equals(p.Name, match.Groups["name"].Value, comparison));
-                return placeholder?.Value ?? match.Value;
+                var placeholder = list.FirstOrDefault(p => string.Equals(p.Name, match.Groups["name"].Value, StringComparison.OrdinalIgnoreCase));
+                return placeholder?.Value ?? (omitUndefined ? string.Empty : match.Value);
             });
         }
 

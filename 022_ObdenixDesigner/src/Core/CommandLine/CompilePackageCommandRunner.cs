@@ -167,7 +167,7 @@ namespace Obdenix.Designer.Core.CommandLine
                 // using block removes it again on both success and failure.
                 using (ObdenixProject.BeginPackageOverride(package))
                 {
-                    var validation = PackageHelper.ValidatePackage(package, allowReferenceToOldScreens: false);
+                    var validation = PackageHelper.ValidatePackage(package);
                     if (validation.Errors.Count > 0)
                     {
                         errorsJson = SerializeErrors(validation.Errors
@@ -571,7 +571,7 @@ namespace Obdenix.Designer.Core.CommandLine
                 using (ObdenixProject.BeginPackageOverride(package))
                 {
                     WriteProgress("Validating package...");
-                    var validationMessages = PackageHelper.ValidatePackage(package, allowReferenceToOldScreens: false);
+                    var validationMessages = PackageHelper.ValidatePackage(package);
                     var hasErrorMessages = validationMessages.Errors.Count > 0;
                     // With --warnings-as-errors, warnings from ValidatePackage fail the build, and
                     // the report then holds all messages of the validation, not just the warnings.
@@ -1879,12 +1879,12 @@ namespace Obdenix.Designer.Core.CommandLine
                         ? validator.TryValidateEdgeRefreshedScript(script, new RefreshedEdge1ListElementInfoContext(), out errorMessage)
                         : validator.TryValidateEdgeRefreshedScript(script, new RefreshedEdgeAdcListElementInfoContext(), out errorMessage);
 
-                case MqttListElementInfo {MessageType: Obdenix.Designer.Core.Mqtt.ObdenixMqttMessageType.Normal}:
+                case MqttListElementInfo {MessageType: MqttMessageType.Simple}:
                     return validator.TryValidateMqttRefreshedScript(script, new RefreshedMqttListElementInfoContext(), out errorMessage);
 
                 // Simple OPC UA messages need their own context. This case must stay above the
                 // general OpcUaListElementInfo case, which would otherwise match first.
-                case OpcUaListElementInfo {MessageType: Obdenix.Designer.Core.OpcUa.ObdenixOpcUaMessageType.Simple} _:
+                case OpcUaListElementInfo {MessageType: OpcUaMessageType.Simple} _:
                     return validator.TryValidateOpcUaRefreshedScript(script, new RefreshedSimpleOpcUaListElementInfoContext(), out errorMessage);
 
                 case OpcUaListElementInfo _:
@@ -2038,7 +2038,7 @@ namespace Obdenix.Designer.Core.CommandLine
         private static IEnumerable<string> CollectDeserializationErrors(JObject jsonObject, Type targetType)
         {
             var messages = new List<string>();
-            var settings = JsonHelper.CreateSettings(serializationForVersionControl: false, serializationForEvents: false);
+            var settings = JsonHelper.CreateSettings();
             // Every deserialization error is recorded and marked handled, so ToObject carries on
             // and reports all bad properties of the object in one pass instead of stopping at the
             // first.
@@ -2173,7 +2173,7 @@ namespace Obdenix.Designer.Core.CommandLine
                     return messages;
                 }
 
-                var serializer = JsonSerializer.Create(JsonHelper.CreateSettings(serializationForVersionControl: false, serializationForEvents: false));
+                var serializer = JsonSerializer.Create(JsonHelper.CreateSettings());
                 for (var i = 0; i < dataElements.Count; i++)
                 {
                     var element = dataElements[i];
@@ -2340,7 +2340,7 @@ namespace Obdenix.Designer.Core.CommandLine
             var queryElements = package.Data.Elements.OfType<QueryListElementInfo>();
             foreach (var queryElement in queryElements)
             {
-                if (queryElement.AppliedSteps.IsNullOrEmpty())
+                if (queryElement.AppliedSteps == null || queryElement.AppliedSteps.Count == 0)
                 {
                     continue;
                 }
@@ -2372,8 +2372,8 @@ namespace Obdenix.Designer.Core.CommandLine
                     // Any exception while generating or running the flow becomes one error for
                     // this element. Other query elements are still run.
                     evaluator.EvalFunction(
-                        stepName,
                         functionsString,
+                        stepName,
                         false,
                         null,
                         new QueryListElementUserData(queryElement),

@@ -34,7 +34,7 @@ namespace Obdenix.Designer.DataModels.Data
         protected override object CloneProperties(object clone)
         {
             return base.CloneProperties(
-                ((MitsubishiVariableInfo) clone).As(
+                ((MitsubishiVariableInfo) clone).As<MitsubishiVariableInfo>(
                     c =>
                     {
                         c.Name = Name;

@@ -35,8 +35,8 @@ namespace Obdenix.Designer.DataModels.Data
             duplicates = this
                 .Where(v => !v.Equals(variable)
                             && v.DbNum == variable.DbNum
-                            && v.Offset.ParseOffset() <= variable.Offset.ParseOffset()
-                            && Math.Round(v.Offset.ParseOffset() + v.Vartype.GetVartypeOffsetSize(), 1) > variable.Offset.ParseOffset()).ToList();
+                            && S7Helper.ParseOffset(v.Offset) <= S7Helper.ParseOffset(variable.Offset)
+                            && Math.Round(S7Helper.ParseOffset(v.Offset) + S7Helper.GetVartypeOffsetSize(v.Vartype), 1) > S7Helper.ParseOffset(variable.Offset)).ToList();
 
             return duplicates.Any();
         }
@@ -61,12 +61,12 @@ namespace Obdenix.Designer.DataModels.Data
 
                     // Initialize message.
                     string message = "Multiple variables address the same memory section:\r\n" +
-                                     $"{variable.Name} ({variable.Offset} - {variable.Offset.CalculateNextOffset(variable.Vartype)})";
+                                     $"{variable.Name} ({variable.Offset} - {S7Helper.CalculateNextOffset(variable.Offset, variable.Vartype)})";
 
                     // Add all duplicates to message.
                     foreach (S7ListElementPrimitiveVariableInfo duplicate in duplicates)
                     {
-                        message += "\r\n" + $"{duplicate.Name} ({duplicate.Offset} - {duplicate.Offset.CalculateNextOffset(duplicate.Vartype)})";
+                        message += "\r\n" + $"{duplicate.Name} ({duplicate.Offset} - {S7Helper.CalculateNextOffset(duplicate.Offset, duplicate.Vartype)})";
                     }
 
                     // Seperate this message from previous messages.

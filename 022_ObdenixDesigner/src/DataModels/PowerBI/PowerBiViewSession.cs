@@ -30,8 +30,8 @@ namespace Obdenix.Designer.DataModels.PowerBI
         {
             // A public tenant uses the built-in tenant and client ids. Any other tenant type takes
             // both from the connection info.
-            var tenantId = microsoftPowerBIConnectionInfo.TenantType == PowerBITenantType.Public ? "<TENANT_ID>" : microsoftPowerBIConnectionInfo.TenantID;
-            var clientId = microsoftPowerBIConnectionInfo.TenantType == PowerBITenantType.Public ? "<CLIENT_ID>" : microsoftPowerBIConnectionInfo.ClientID;
+            var tenantId = microsoftPowerBIConnectionInfo.TenantType == Obdenix.Designer.Helpers.MicrosoftGraphTenant.Multitenant ? "<TENANT_ID>" : microsoftPowerBIConnectionInfo.TenantID;
+            var clientId = microsoftPowerBIConnectionInfo.TenantType == Obdenix.Designer.Helpers.MicrosoftGraphTenant.Multitenant ? "<CLIENT_ID>" : microsoftPowerBIConnectionInfo.ClientID;
 
             var restClient = new RestClient.RestClient("https://login.windows.net");
             // Form fields of the OAuth2 token request. "resource" names the Power BI API the token
@@ -64,8 +64,8 @@ namespace Obdenix.Designer.DataModels.PowerBI
         /// </summary>
         public async Task<string> ObtainAccessTokenFromRefreshTokenAsync(MicrosoftPowerBIConnectionInfo microsoftPowerBIConnectionInfo)
         {
-            var tenantId = microsoftPowerBIConnectionInfo.TenantType == PowerBITenantType.Public ? "<TENANT_ID>" : microsoftPowerBIConnectionInfo.TenantID;
-            var clientId = microsoftPowerBIConnectionInfo.TenantType == PowerBITenantType.Public ? "<CLIENT_ID>" : microsoftPowerBIConnectionInfo.ClientID;
+            var tenantId = microsoftPowerBIConnectionInfo.TenantType == Obdenix.Designer.Helpers.MicrosoftGraphTenant.Multitenant ? "<TENANT_ID>" : microsoftPowerBIConnectionInfo.TenantID;
+            var clientId = microsoftPowerBIConnectionInfo.TenantType == Obdenix.Designer.Helpers.MicrosoftGraphTenant.Multitenant ? "<CLIENT_ID>" : microsoftPowerBIConnectionInfo.ClientID;
 
             var restClient = new RestClient.RestClient("https://login.windows.net");
             var parameterList = new List<KeyValuePair<string, string>>

@@ -24,7 +24,7 @@ namespace Obdenix.Designer.Editors.ConditionalFormatting
 		{
 			// TryRun wraps every handler, so an exception in the body does not leave the dialog
 			// half-built.
-			TryRun(this, () =>
+			this.TryRun(() =>
 			{
 				InitializeComponent();
 
@@ -121,7 +121,7 @@ namespace Obdenix.Designer.Editors.ConditionalFormatting
 
 		private void OnLoaded(object sender, RoutedEventArgs e)
 		{
-			TryRun(this, () =>
+			this.TryRun(() =>
 			{
 				ControlsBox.ItemsSource = ControlBindings;
 			});
@@ -129,7 +129,7 @@ namespace Obdenix.Designer.Editors.ConditionalFormatting
 
 		private void OnOKButtonClick(object sender, RoutedEventArgs e)
 		{
-			TryRun(this, () =>
+			this.TryRun(() =>
 			{
 				var selectedControls = ControlBindings.Where((b) => b.IsSelected).ToArray();
 				// Nothing is changed unless at least one target is checked. The dialog stays open.
@@ -153,7 +153,7 @@ namespace Obdenix.Designer.Editors.ConditionalFormatting
 
 		private void OnCancelButtonClick(object sender, RoutedEventArgs e)
 		{
-			TryRun(this, () =>
+			this.TryRun(() =>
 			{
 				DialogResult = false;
 			});

@@ -36,7 +36,7 @@ namespace Obdenix.Designer.Helpers.ElementInfoHelpers
 
 			var dataTable = new DataTable();
 
-			if (BacNetSubscriptionType == BacNetSubscriptionType.SinglePropertiesOfADevice)
+			if (BacNetSubscriptionType == BacNetSubscriptionType.SingleDevice)
 			{
 				dataTable = await BacNetDataHelper
 					.GetBacNetSingleSubscriptionDataAsync(dataClient, ElementInfo, CancellationToken.None)

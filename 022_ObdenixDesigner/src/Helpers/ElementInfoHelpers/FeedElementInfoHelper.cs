@@ -112,14 +112,14 @@ internal class FeedElementInfoHelper : ElementInfoHelper<FeedListElementInfo>
                 var responseLocation = resource.LastResponseLocation;
 
                 // A permanent redirect is not followed; the new URI is placed in Data["NewURI"]
-                // with the URIChanged code so the caller can update the stored address.
+                // with the FeedUriPermanentlyChanged code so the caller can update the stored address.
                 if (code == 301 || code == 308)
                 {
                     if (responseLocation != null)
                     {
                         throw new MessageException(ResourcesHelper.GetValue("EditFeedDataDialog_TheURIPermanentlyChangedTo_0", $"'{responseLocation}'"))
                         {
-                            Code = (uint)CommonStatus.URIChanged,
+                            Code = (uint)ErrorCodes.FeedUriPermanentlyChanged,
                             Data = { ["NewURI"] = responseLocation }
                         };
                     }

@@ -100,7 +100,7 @@ namespace Obdenix.Designer.Helpers.ElementInfoHelpers
 			{
 				DataTable = dataTable
 			};
-			UpdatePreviewData(isExplicitlyPreviewed: true);
+			UpdatePreviewData();
 		}
 
 		private bool IsEmptyNumberValue(string[] rowValues, int index)

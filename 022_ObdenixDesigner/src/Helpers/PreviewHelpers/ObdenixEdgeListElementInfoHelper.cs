@@ -226,9 +226,9 @@ namespace Obdenix.Designer.Helpers.PreviewHelpers
 				if (!string.IsNullOrEmpty(mapEntry.Name))
 				{
 					var device = mapEntry.Device;
-					// Devices of the Default edge type still get a row but never get a connection,
+					// Devices of the Unknown edge type still get a row but never get a connection,
 					// so their row is never updated.
-					if (device is { EdgeType: not ObdenixEdgeType.Default })
+					if (device is { EdgeType: not ObdenixEdgeType.Unknown })
 					{
 						_connectionsMapping.Add(new ObdenixEdgeConnection(device), mapEntry);
 					}

@@ -1,3 +1,4 @@
+using static Obdenix.BuildingBlocks.Blockx;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -311,7 +312,7 @@ public class PBMicrosoftSharePointSaveBase64WithConnectionBlock : Block
     protected void HandleMouseDoubleClick(object sender, System.Windows.Input.MouseButtonEventArgs e)
     {
         Designer.SelectMicrosoftGraphPathDialog diag = new Designer.SelectMicrosoftGraphPathDialog((Designer.ConnectionManager.MicrosoftGraphConnectionInfo)ConnectionHelper.GetConnectionById((string)GetFieldValue("CONNECTION")),
-            Designer.Helpers.MicrosoftGraphDatasourceType.MicrosoftSharepointLibrary, showRootFolder: true);
+            Designer.Helpers.MicrosoftGraphDatasourceType.MicrosoftSharepointLibrary, true);
         diag.Owner = Designer.MainWindow.Current;
         if (diag.ShowDialog() == true)
         {
@@ -339,8 +340,8 @@ public class PBMicrosoftSharePointSaveBase64WithConnectionBlock : Block
             data: "M21.75 23.25C22.1478 23.25 22.5287 23.0669 22.81 22.7423C23.0913 22.4177 23.25 21.9783 23.25 21.5192V6C23.25 5.54097 23.0913 5.07458 22.81 4.75C22.5287 4.42542 22.1478 4.25 21.75 4.25H15H8.25V2.48077C8.25 2.02174 8.09196 1.58151 7.81066 1.25693C7.52936 0.932348 7.14782 0.75 6.75 0.75H2.25C1.85218 0.75 1.47064 0.932348 1.18934 1.25693C0.908035 1.58151 0.75 2.02174 0.75 2.48077V11.1346V21.5192C0.75 21.9783 0.908035 22.4177 1.18934 22.7423C1.47064 23.0669 1.85218 23.25 2.25 23.25H21.75Z",
             width: 20.0,
             height: 20.0,
-            viewBoxWidth: 24.0,
-            viewBoxHeight: 24.0);
+            viewboxWidth: 24.0,
+            viewboxHeight: 24.0);
 
         // Hover fades the icon to half opacity and leaving restores it, as the only feedback that
         // the icon is clickable.
@@ -410,7 +411,7 @@ public class PBMicrosoftSharePointSaveScreenshotWithConnectionBlock : Block
     protected void HandleMouseDoubleClick(object sender, System.Windows.Input.MouseButtonEventArgs e)
     {
         Designer.SelectMicrosoftGraphPathDialog diag = new Designer.SelectMicrosoftGraphPathDialog((Designer.ConnectionManager.MicrosoftGraphConnectionInfo)ConnectionHelper.GetConnectionById((string)GetFieldValue("CONNECTION")),
-            Designer.Helpers.MicrosoftGraphDatasourceType.MicrosoftSharepointLibrary, showRootFolder: true);
+            Designer.Helpers.MicrosoftGraphDatasourceType.MicrosoftSharepointLibrary, true);
         diag.Owner = Designer.MainWindow.Current;
         if (diag.ShowDialog() == true)
         {
@@ -432,8 +433,8 @@ public class PBMicrosoftSharePointSaveScreenshotWithConnectionBlock : Block
             data: "M21.75 23.25C22.1478 23.25 22.5287 23.0669 22.81 22.7423C23.0913 22.4177 23.25 21.9783 23.25 21.5192V6C23.25 5.54097 23.0913 5.07458 22.81 4.75C22.5287 4.42542 22.1478 4.25 21.75 4.25H15H8.25V2.48077C8.25 2.02174 8.09196 1.58151 7.81066 1.25693C7.52936 0.932348 7.14782 0.75 6.75 0.75H2.25C1.85218 0.75 1.47064 0.932348 1.18934 1.25693C0.908035 1.58151 0.75 2.02174 0.75 2.48077V11.1346V21.5192C0.75 21.9783 0.908035 22.4177 1.18934 22.7423C1.47064 23.0669 1.85218 23.25 2.25 23.25H21.75Z",
             width: 20.0,
             height: 20.0,
-            viewBoxWidth: 24.0,
-            viewBoxHeight: 24.0);
+            viewboxWidth: 24.0,
+            viewboxHeight: 24.0);
 
         pathField.Control.Cursor = System.Windows.Input.Cursors.Arrow;
         pathField.Control.ToolTip = "Select SharePoint folder";

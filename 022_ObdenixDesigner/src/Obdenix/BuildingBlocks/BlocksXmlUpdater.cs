@@ -4,6 +4,7 @@ using System.Linq;
 using System.Text;
 using System.Xml.Linq;
 using Newtonsoft.Json;
+using Obdenix.Designer;
 using Obdenix.Designer.DataModels;
 
 namespace Obdenix.BuildingBlocks

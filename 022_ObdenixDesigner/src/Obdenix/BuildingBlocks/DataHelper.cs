@@ -22,6 +22,14 @@ namespace Obdenix.BuildingBlocks;
 
 internal static class DataHelper
 {
+    /// <summary>
+    /// Value inputs of the list element blocks are named with this prefix and a column name or
+    /// position, e.g. "_p0".
+    /// </summary>
+    public const string LIST_ELEMENT_INPUT_PREFIX = "_p";
+    public const string DataTypeNumber = DataType.Number;
+    public const string DataTypeBoolean = DataType.Boolean;
+
     public static PackageInfo GetPackage()
     {
         return ObdenixProject.Package;
@@ -372,7 +380,7 @@ internal static class DataHelper
     /// <summary>
     /// A null type throws. Anything other than double or bool, including int, becomes "String".
     /// </summary>
-    public static string ConvertTypeToCheckType(Type type)
+    public static string ConvertTypeToCheckType(this Type type)
     {
         if (ObjectExtensions.GetOrThrowIfNull(type, nameof(type)) == typeof(double))
         {
@@ -1143,7 +1151,7 @@ internal static class DataHelper
     /// Finds the resource by an exact, case-sensitive FileName and reads it fully as UTF-8 text. An
     /// unknown name returns an empty array and does not throw.
     /// </summary>
-    public static async Task<string[]> GetResourceDocumentXmlParametersAsync(string resourceName, CancellationToken cancellationToken)
+    public static async Task<string[]> GetResourceDocumentXmlParametersAsync(string resourceName, CancellationToken cancellationToken = default)
     {
         PackageInfo package = GetPackage();
         if (package != null)
@@ -1490,7 +1498,7 @@ internal static class DataHelper
         return string.Empty;
     }
 
-    public static T SplitData<T>(string data)
+    public static T SplitData<T>(this string data)
     {
         return SplitData<T>(data, default(T));
     }
@@ -1499,7 +1507,7 @@ internal static class DataHelper
     /// Converts the whole string without splitting, so a '~' inside it stays part of the single
     /// value. Only null falls back to the default.
     /// </summary>
-    public static T SplitData<T>(string data, T defaultValue)
+    public static T SplitData<T>(this string data, T defaultValue)
     {
         T value = defaultValue;
         if (data != null)
@@ -1509,7 +1517,7 @@ internal static class DataHelper
         return value;
     }
 
-    public static (T1, T2) SplitData<T1, T2>(string data)
+    public static (T1 part1, T2 part2) SplitData<T1, T2>(this string data)
     {
         return SplitData<T1, T2>(data, default(T1), default(T2));
     }
@@ -1520,7 +1528,7 @@ internal static class DataHelper
     /// and extra parts are ignored. A null string returns all defaults unchanged. An empty string
     /// still gives one empty part, which is converted into T1 and may throw for value types.
     /// </summary>
-    public static (T1, T2) SplitData<T1, T2>(string data, T1 defaultValue1, T2 defaultValue2)
+    public static (T1 part1, T2 part2) SplitData<T1, T2>(this string data, T1 defaultValue1, T2 defaultValue2)
     {
         T1 value1 = defaultValue1;
         T2 value2 = defaultValue2;
@@ -1535,12 +1543,12 @@ internal static class DataHelper
         return (value1, value2);
     }
 
-    public static (T1, T2, T3) SplitData<T1, T2, T3>(string data)
+    public static (T1 part1, T2 part2, T3 part3) SplitData<T1, T2, T3>(this string data)
     {
         return SplitData<T1, T2, T3>(data, default(T1), default(T2), default(T3));
     }
 
-    public static (T1, T2, T3) SplitData<T1, T2, T3>(string data, T1 defaultValue1, T2 defaultValue2, T3 defaultValue3)
+    public static (T1 part1, T2 part2, T3 part3) SplitData<T1, T2, T3>(this string data, T1 defaultValue1, T2 defaultValue2, T3 defaultValue3)
     {
         T1 value1 = defaultValue1;
         T2 value2 = defaultValue2;
@@ -1555,12 +1563,12 @@ internal static class DataHelper
         return (value1, value2, value3);
     }
 
-    public static (T1, T2, T3, T4) SplitData<T1, T2, T3, T4>(string data)
+    public static (T1 part1, T2 part2, T3 part3, T4 part4) SplitData<T1, T2, T3, T4>(this string data)
     {
         return SplitData<T1, T2, T3, T4>(data, default(T1), default(T2), default(T3), default(T4));
     }
 
-    public static (T1, T2, T3, T4) SplitData<T1, T2, T3, T4>(string data, T1 defaultValue1, T2 defaultValue2, T3 defaultValue3, T4 defaultValue4)
+    public static (T1 part1, T2 part2, T3 part3, T4 part4) SplitData<T1, T2, T3, T4>(this string data, T1 defaultValue1, T2 defaultValue2, T3 defaultValue3, T4 defaultValue4)
     {
         T1 value1 = defaultValue1;
         T2 value2 = defaultValue2;
@@ -1577,12 +1585,12 @@ internal static class DataHelper
         return (value1, value2, value3, value4);
     }
 
-    public static (T1, T2, T3, T4, T5) SplitData<T1, T2, T3, T4, T5>(string data)
+    public static (T1 part1, T2 part2, T3 part3, T4 part4, T5 part5) SplitData<T1, T2, T3, T4, T5>(this string data)
     {
         return SplitData<T1, T2, T3, T4, T5>(data, default(T1), default(T2), default(T3), default(T4), default(T5));
     }
 
-    public static (T1, T2, T3, T4, T5) SplitData<T1, T2, T3, T4, T5>(string data, T1 defaultValue1, T2 defaultValue2, T3 defaultValue3, T4 defaultValue4, T5 defaultValue5)
+    public static (T1 part1, T2 part2, T3 part3, T4 part4, T5 part5) SplitData<T1, T2, T3, T4, T5>(this string data, T1 defaultValue1, T2 defaultValue2, T3 defaultValue3, T4 defaultValue4, T5 defaultValue5)
     {
         T1 value1 = defaultValue1;
         T2 value2 = defaultValue2;
@@ -1605,12 +1613,12 @@ internal static class DataHelper
     /// This overload and the six-value one below share the same positional rules as the two-value
     /// version. Their order in the file has no effect.
     /// </summary>
-    public static (T1, T2, T3, T4, T5, T6, T7) SplitData<T1, T2, T3, T4, T5, T6, T7>(string data)
+    public static (T1 part1, T2 part2, T3 part3, T4 part4, T5 part5, T6 part6, T7 part7) SplitData<T1, T2, T3, T4, T5, T6, T7>(this string data)
     {
         return SplitData<T1, T2, T3, T4, T5, T6, T7>(data, default(T1), default(T2), default(T3), default(T4), default(T5), default(T6), default(T7));
     }
 
-    public static (T1, T2, T3, T4, T5, T6, T7) SplitData<T1, T2, T3, T4, T5, T6, T7>(string data, T1 defaultValue1, T2 defaultValue2, T3 defaultValue3, T4 defaultValue4, T5 defaultValue5, T6 defaultValue6, T7 defaultValue7)
+    public static (T1 part1, T2 part2, T3 part3, T4 part4, T5 part5, T6 part6, T7 part7) SplitData<T1, T2, T3, T4, T5, T6, T7>(this string data, T1 defaultValue1, T2 defaultValue2, T3 defaultValue3, T4 defaultValue4, T5 defaultValue5, T6 defaultValue6, T7 defaultValue7)
     {
         T1 value1 = defaultValue1;
         T2 value2 = defaultValue2;
@@ -1633,12 +1641,12 @@ internal static class DataHelper
         return (value1, value2, value3, value4, value5, value6, value7);
     }
 
-    public static (T1, T2, T3, T4, T5, T6) SplitData<T1, T2, T3, T4, T5, T6>(string data)
+    public static (T1 part1, T2 part2, T3 part3, T4 part4, T5 part5, T6 part6) SplitData<T1, T2, T3, T4, T5, T6>(this string data)
     {
         return SplitData<T1, T2, T3, T4, T5, T6>(data, default(T1), default(T2), default(T3), default(T4), default(T5), default(T6));
     }
 
-    public static (T1, T2, T3, T4, T5, T6) SplitData<T1, T2, T3, T4, T5, T6>(string data, T1 defaultValue1, T2 defaultValue2, T3 defaultValue3, T4 defaultValue4, T5 defaultValue5, T6 defaultValue6)
+    public static (T1 part1, T2 part2, T3 part3, T4 part4, T5 part5, T6 part6) SplitData<T1, T2, T3, T4, T5, T6>(this string data, T1 defaultValue1, T2 defaultValue2, T3 defaultValue3, T4 defaultValue4, T5 defaultValue5, T6 defaultValue6)
     {
         T1 value1 = defaultValue1;
         T2 value2 = defaultValue2;
@@ -1659,12 +1667,12 @@ internal static class DataHelper
         return (value1, value2, value3, value4, value5, value6);
     }
 
-    public static (T1, T2, T3, T4, T5, T6, T7, T8) SplitData<T1, T2, T3, T4, T5, T6, T7, T8>(string data)
+    public static (T1 part1, T2 part2, T3 part3, T4 part4, T5 part5, T6 part6, T7 part7, T8 part8) SplitData<T1, T2, T3, T4, T5, T6, T7, T8>(this string data)
     {
         return SplitData<T1, T2, T3, T4, T5, T6, T7, T8>(data, default(T1), default(T2), default(T3), default(T4), default(T5), default(T6), default(T7), default(T8));
     }
 
-    public static (T1, T2, T3, T4, T5, T6, T7, T8) SplitData<T1, T2, T3, T4, T5, T6, T7, T8>(string data, T1 defaultValue1, T2 defaultValue2, T3 defaultValue3, T4 defaultValue4, T5 defaultValue5, T6 defaultValue6, T7 defaultValue7, T8 defaultValue8)
+    public static (T1 part1, T2 part2, T3 part3, T4 part4, T5 part5, T6 part6, T7 part7, T8 part8) SplitData<T1, T2, T3, T4, T5, T6, T7, T8>(this string data, T1 defaultValue1, T2 defaultValue2, T3 defaultValue3, T4 defaultValue4, T5 defaultValue5, T6 defaultValue6, T7 defaultValue7, T8 defaultValue8)
     {
         T1 value1 = defaultValue1;
         T2 value2 = defaultValue2;

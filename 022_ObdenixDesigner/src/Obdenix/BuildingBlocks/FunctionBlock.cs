@@ -157,7 +157,7 @@ namespace Obdenix.BuildingBlocks
 
         public override CodeInfo GenerateCode()
         {
-            string func = GetFieldValue("FUNC");
+            string func = GetFieldValue<string>("FUNC");
 
             // Without a function, output mode still returns a typed default literal (0, false or
             // '') so the surrounding expression stays valid. Statement mode emits a Lua comment
@@ -240,12 +240,12 @@ namespace Obdenix.BuildingBlocks
 
         protected override bool ValidateCore()
         {
-            return ValidationHelper.IsFunctionValid(GetFieldValue("FUNC"), _withReturnValue);
+            return ValidationHelper.IsFunctionValid(GetFieldValue<string>("FUNC"), _withReturnValue);
         }
 
         private void OnFuncFieldSelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            string func = (GetField("FUNC") as FieldDropdown).GetValue();
+            string func = (string)(GetField("FUNC") as FieldDropdown).GetValue();
             UpdateInputs(func);
 
             if (_withReturnValue)
@@ -283,7 +283,7 @@ namespace Obdenix.BuildingBlocks
                 string outputType,
                 string inputParamNames,
                 string inputParamTypes,
-                string isTemplateElement) = DataHelper.SplitData(data);
+                string isTemplateElement) = DataHelper.SplitData<string, string, string, string, string, string, string, string>(data);
 
             _screen = screen;
             _control = control;
@@ -484,8 +484,8 @@ namespace Obdenix.BuildingBlocks
                 return;
             }
 
-            string func = funcField.GetValue();
-            string activeList = GetField("LIST").GetValue();
+            string func = (string)funcField.GetValue();
+            string activeList = (string)GetField("LIST").GetValue();
 
             if (_withReturnValue)
             {
@@ -500,7 +500,7 @@ namespace Obdenix.BuildingBlocks
         private void OnListFieldSelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             var funcField = GetField("FUNC") as FieldDropdown;
-            var listName = GetFieldValue("LIST");
+            var listName = GetFieldValue<string>("LIST");
 
             string activeFunction = null;
             string[] functionNames = DataHelper.GetFunctionsOfExtensionListName(listName, _withReturnValue);

@@ -13,5 +13,6 @@ namespace Obdenix.BuildingBlocks
     /// </summary>
     public interface ISupportsListName
     {
+        string GetSelectedListName();
     }
 }

@@ -101,7 +101,7 @@ namespace Obdenix.BuildingBlocks
         // generation time, so the output follows the current list definition.
         public override CodeInfo GenerateCode()
         {
-            string list = GetFieldValue("LIST");
+            string list = GetFieldValue<string>("LIST");
             if (list == null) return "-- !!! The block lacks the list !!!\n";
 
             ListElementColumnInfo[] columns = DataHelper.GetListColumns(list);
@@ -158,7 +158,7 @@ namespace Obdenix.BuildingBlocks
 
         private void OnListFieldSelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
         {
-            string list = ((FieldDropdown)GetField("LIST"))?.GetValue();
+            string list = (string)((FieldDropdown)GetField("LIST"))?.GetValue();
 
             UpdateInputs(list);
         }

@@ -1,3 +1,4 @@
+using static Obdenix.BuildingBlocks.Blockx;
 using System.Windows;
 using System.Windows.Controls;
 using Obdenix.BuildingBlocks;
@@ -93,7 +94,7 @@ public class PBAnimateControlBlock : Block
             // the default "1" stays.
             if (repeatValueResult == 0)
             {
-                var numberOfRunsCode = Lua.ValueToCode(this, "CUSTOM", Lua.Order.Atomic);
+                var numberOfRunsCode = Lua.ValueToCode(this, "CUSTOM", Order.Atomic);
                 if (numberOfRunsCode != null)
                     repeatValue = numberOfRunsCode;
             }

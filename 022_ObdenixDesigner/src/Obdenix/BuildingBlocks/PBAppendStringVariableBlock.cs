@@ -27,7 +27,7 @@ namespace Obdenix.BuildingBlocks
                 selectedValue = variableNames[0];
                 dropDown = new FieldDropdown(variableNames, selectedValue);
             }
-            AppendValueInput("TEXT").SetCheck(InputTypeString).AppendField(Loc("_General_To2")).AppendField(dropDown, "VAR")
+            AppendValueInput("TEXT").SetCheck(DataType.String).AppendField(Loc("_General_To2")).AppendField(dropDown, "VAR")
                 .AppendField(Loc("_General_AppendText"));
 
             SetColour(Constants.BlocksHueGlobalVariables);

@@ -15,7 +15,7 @@ namespace Obdenix.BuildingBlocks
                 .AppendField(Loc("PBAppointmentTappedEventIndexBlock_RowIndex"));
 
             SetColour(Constants.BlocksHueObdenixRuntime);
-            SetOutput(true, OutputTypeNumber);
+            SetOutput(true, DataType.Number);
             SetToolTip(Loc("PBAppointmentTappedEventIndexBlock_RowIndexToolTip"));
         }
 

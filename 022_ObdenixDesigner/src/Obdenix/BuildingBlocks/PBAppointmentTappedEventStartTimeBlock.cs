@@ -9,12 +9,12 @@ namespace Obdenix.BuildingBlocks
         public PBAppointmentTappedEventStartTimeBlock(Workspace workspace, string typeName, string id, string data) :
             base(workspace, typeName, id, data)
         {
-            AppendValueInput("FORMAT").SetCheck(InputTypeString)
+            AppendValueInput("FORMAT").SetCheck(DataType.String)
                 .AppendField(Loc("PBAppointmentTappedEventStartTimeBlock_StartTime")).AppendField(Loc("_General_WithFormat"))
                 .AppendFieldDropdown(new OptionList() { { "EN", "EN" }, { "DE", "DE" }, { "FR", "FR" }, { "ES", "ES" } }, "LANG");
 
             SetColour(Constants.BlocksHueGetList);
-            SetOutput(true, OutputTypeString);
+            SetOutput(true, DataType.String);
             SetToolTip(Loc("PBAppointmentTappedEventStartTimeBlock_StartTimeToolTip"));
         }
 

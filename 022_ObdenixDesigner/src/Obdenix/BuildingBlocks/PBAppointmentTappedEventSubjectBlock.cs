@@ -12,7 +12,7 @@ namespace Obdenix.BuildingBlocks
                 .AppendField(Loc("PBAppointmentTappedEventSubjectBlock_Subject"));
 
             SetColour(Constants.BlocksHueGetList);
-            SetOutput(true, OutputTypeString);
+            SetOutput(true, DataType.String);
             SetToolTip(Loc("PBAppointmentTappedEventSubjectBlock_SubjectToolTip"));
         }
 

@@ -39,7 +39,7 @@ namespace Obdenix.BuildingBlocks
 
             // Reads the freshly appended dropdown's value, so the type list is filled only if a
             // data source is selected at construction.
-            var selectedList = GetFieldValue("DATASOURCE");
+            var selectedList = GetFieldValue<string>("DATASOURCE");
 
             var dataElements = selectedList != null && !string.IsNullOrEmpty(selectedList) ? DataHelper.GetDataElementOfTypeByName<BacNetListElementInfo>(selectedList) as BacNetListElementInfo : null;
 
@@ -116,7 +116,7 @@ namespace Obdenix.BuildingBlocks
         {
             // Rebuilds the map and the type options for the newly selected data source, so both
             // always describe the same source.
-            var dataElement = DataHelper.GetDataElementOfTypeByName<BacNetListElementInfo>(GetFieldValue("DATASOURCE")) as BacNetListElementInfo;
+            var dataElement = DataHelper.GetDataElementOfTypeByName<BacNetListElementInfo>(GetFieldValue<string>("DATASOURCE")) as BacNetListElementInfo;
             var innerBacnetNames = new List<string>();
             foreach (ObjectElementInfo name in dataElement!.ValueOfType)
             {
@@ -146,9 +146,9 @@ namespace Obdenix.BuildingBlocks
             UpdateAfterContentChange();
 
             //The DataSource name
-            var source = GetFieldValue("DATASOURCE");
+            var source = GetFieldValue<string>("DATASOURCE");
             //The BacNetType
-            var type = GetFieldValue("BACNET_TYPE");
+            var type = GetFieldValue<string>("BACNET_TYPE");
             //The index number of the instance which should get published
             var static_dynamic = Lua.ValueToCode(this, "INSTANCE_OFF_TYPE", Order.None) ?? "''";
 

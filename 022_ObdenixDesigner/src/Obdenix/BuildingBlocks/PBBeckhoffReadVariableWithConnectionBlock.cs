@@ -44,7 +44,7 @@ namespace Obdenix.BuildingBlocks
 
         public override CodeInfo GenerateCode()
         {
-            var connection = GetFieldValue("CONNECTION");
+            var connection = GetFieldValue<string>("CONNECTION");
             var programName = Lua.ValueToCode(this, "PROGRAMNAME", Order.None);
             var variableName = Lua.ValueToCode(this, "VARIABLENAME", Order.None);
 

@@ -46,7 +46,7 @@ namespace Obdenix.BuildingBlocks
 
         public override CodeInfo GenerateCode()
         {
-            string list = GetFieldValue("LIST");
+            string list = GetFieldValue<string>("LIST");
             // Only null is caught here; the list name is otherwise inserted verbatim into
             // "data.<list>.clear()".
             if (list == null) return "-- !!! The block lacks the list !!!\n";

@@ -102,7 +102,7 @@ namespace Obdenix.BuildingBlocks
         /// </summary>
         public override CodeInfo GenerateCode()
         {
-            string list = GetFieldValue("LIST");
+            string list = GetFieldValue<string>("LIST");
             if (list == null) return "-- !!! The block lacks the list !!!\n";
 
             ListElementColumnInfo[] columns = DataHelper.GetListColumns(list);
@@ -146,7 +146,7 @@ namespace Obdenix.BuildingBlocks
 
         private void OnListFieldSelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
         {
-            string list = ((FieldDropdown)GetField("LIST"))?.GetValue();
+            string list = (string)((FieldDropdown)GetField("LIST"))?.GetValue();
 
             UpdateInputs(list);
         }

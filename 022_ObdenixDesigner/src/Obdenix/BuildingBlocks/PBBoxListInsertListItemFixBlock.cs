@@ -98,7 +98,7 @@ namespace Obdenix.BuildingBlocks
 
         public override CodeInfo GenerateCode()
         {
-            string list = GetFieldValue("LIST");
+            string list = GetFieldValue<string>("LIST");
             if (list == null) return "-- !!! The block lacks the list !!!\n";
 
             // An unconnected index defaults to 0.
@@ -149,7 +149,7 @@ namespace Obdenix.BuildingBlocks
 
         private void OnListFieldSelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
         {
-            string list = ((FieldDropdown)GetField("LIST"))?.GetValue();
+            string list = (string)((FieldDropdown)GetField("LIST"))?.GetValue();
 
             UpdateInputs(list);
         }

@@ -45,7 +45,7 @@ namespace Obdenix.BuildingBlocks
         public override CodeInfo GenerateCode()
         {
 
-            string list = GetFieldValue("LIST");
+            string list = GetFieldValue<string>("LIST");
             if (list == null) return "-- !!! The block lacks the list !!!\n";
 
             // An unconnected index defaults to 0 and is passed unchanged to removeentry.

@@ -1,3 +1,4 @@
+using static Obdenix.BuildingBlocks.Blockx;
 using System;
 using System.Linq;
 using System.Windows.Controls;

@@ -4,6 +4,7 @@ using System.Windows;
 using Obdenix.Common;
 using Obdenix.Designer.Core;
 using StringExtensions = Obdenix.StringExtensions;
+using PlaceholderText = Obdenix.Runtime.Scripting.PlaceholderText;
 
 namespace Obdenix.BuildingBlocks;
 

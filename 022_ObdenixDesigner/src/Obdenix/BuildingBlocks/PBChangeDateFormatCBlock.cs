@@ -52,9 +52,9 @@ namespace Obdenix.BuildingBlocks
             string inp = Blockx.Lua.ValueToCode(this, "INPFMT", Order.None) ?? string.Empty;
             // Dropdown values come only from the fixed EN/DE/FR/ES list, so they are quoted
             // straight into the script without escaping.
-            string inpLang = GetFieldValue("LANGINP");
+            string inpLang = GetFieldValue<string>("LANGINP");
             string output = Blockx.Lua.ValueToCode(this, "OUTFMT", Order.None) ?? string.Empty;
-            string outpLang = GetFieldValue("LANGOUT");
+            string outpLang = GetFieldValue<string>("LANGOUT");
 
             // Argument order is value, input format, input language, output format, output
             // language, and the script function depends on it.

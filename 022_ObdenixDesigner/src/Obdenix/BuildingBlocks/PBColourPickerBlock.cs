@@ -12,13 +12,13 @@ namespace Obdenix.BuildingBlocks
         public PBColourPickerBlock(Workspace workspace, string typeName, string id)
             : base(workspace, typeName, id)
         {
-            var fieldColour = new PBFieldColour();
+            var fieldColour = new FieldColour();
 
             AppendDummyInput()
                 .AppendField(fieldColour, "COLOUR");
 
             SetColour(Constants.BlocksHueBrushControl);
-            SetOutput(true, OutputTypeBrush);
+            SetOutput(true, DataType.Brush);
             SetToolTip(Loc("SnippetsCollection_GetColorFromPicker"));
         }
 

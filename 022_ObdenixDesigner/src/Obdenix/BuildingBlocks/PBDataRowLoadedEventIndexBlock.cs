@@ -12,7 +12,7 @@ namespace Obdenix.BuildingBlocks
                 .AppendField(Loc("PBDataRowLoadedEventIndexBlock_RowIndex"));
 
             SetColour(Constants.BlocksHueMath);
-            SetOutput(true, OutputTypeNumber);
+            SetOutput(true, DataType.Number);
             SetToolTip(Loc("PBDataRowLoadedEventIndexBlock_RowIndexToolTip"));
         }
 

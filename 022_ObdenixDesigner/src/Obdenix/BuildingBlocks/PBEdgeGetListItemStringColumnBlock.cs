@@ -20,7 +20,7 @@ public class PBEdgeGetListItemStringColumnBlock : ListBlock
         // offers all edge lists.
         if (!string.IsNullOrEmpty(data) && data.Equals("Text", StringComparison.InvariantCultureIgnoreCase))
         {
-            Lists = DataHelper.GetEdgeListNames(Designer.Core.Edge.ObdenixEdgeType.Edge1);
+            Lists = DataHelper.GetEdgeListNames(ObdenixEdgeType.Edge1);
         }
         else
         {

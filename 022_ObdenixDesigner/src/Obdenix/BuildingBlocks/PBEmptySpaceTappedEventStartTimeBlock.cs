@@ -10,7 +10,7 @@ namespace Obdenix.BuildingBlocks
         public PBEmptySpaceTappedEventStartTimeBlock(Workspace workspace, string typeName, string id, string data) :
             base(workspace, typeName, id, data)
         {
-            AppendValueInput("FORMAT").SetCheck(InputTypeString)
+            AppendValueInput("FORMAT").SetCheck(DataType.String)
                 .AppendField(Loc("PBEmptySpaceTappedEventStartTimeBlock_StartTime")).AppendField(Loc("_General_WithFormat"))
                 .AppendFieldDropdown(new OptionList()
                 {
@@ -21,7 +21,7 @@ namespace Obdenix.BuildingBlocks
                 }, "LANG");
 
             SetColour(Constants.BlocksHueGetList);
-            SetOutput(true, OutputTypeString);
+            SetOutput(true, DataType.String);
             SetToolTip(Loc("PBEmptySpaceTappedEventStartTimeBlock_StartTimeToolTip"));
         }
 

@@ -57,7 +57,7 @@ namespace Obdenix.BuildingBlocks
         {
             // The create-set item appears only in the right-position menu and only while boolean
             // variables exist.
-            if (position == ContextMenuBlockPositions.Right && DataHelper.GetBooleanVariableNames().Any())
+            if (position == ContextMenuBlockPositions.BeforeWrapIn && DataHelper.GetBooleanVariableNames().Any())
             {
                 var createDeltaBlockMenuItem = new MenuItem();
                 createDeltaBlockMenuItem.Header = Loc("_General_Create_setVariable_");

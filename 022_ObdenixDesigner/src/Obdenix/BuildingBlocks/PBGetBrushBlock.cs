@@ -14,7 +14,7 @@ namespace Obdenix.BuildingBlocks
                 .AppendFieldDropdown(ScreenHelper.GetColorNames(), data, "COLOR");
 
             SetColour(Constants.BlocksHueBrushControl);
-            SetOutput(true, OutputTypeBrush);
+            SetOutput(true, DataType.Brush);
             SetToolTip(Loc("_General_CreateBrushFromSelectedColor_"));
         }
 

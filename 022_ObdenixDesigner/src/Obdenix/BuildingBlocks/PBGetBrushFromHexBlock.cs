@@ -21,11 +21,11 @@ namespace Obdenix.BuildingBlocks
             base(workspace, typeName, id, data)
         {
             AppendValueInput("COLOR")
-                .SetCheck(InputTypeString)
+                .SetCheck(DataType.String)
                 .AppendField(Loc("_General_ColorFromHexValue"));
 
             SetColour(Constants.BlocksHueBrushControl);
-            SetOutput(true, OutputTypeBrush);
+            SetOutput(true, DataType.Brush);
             SetToolTip(Loc("_General_CreateBrushFromHexValue_AACCFF_"));
         }
 

@@ -14,7 +14,7 @@ namespace Obdenix.BuildingBlocks
         {
             AppendDummyInput().AppendField(Loc("_General_GetDefaultPrinterBlock"));
 
-            SetColour(Constants.Constants.BlocksHueObdenixRuntime);
+            SetColour(Constants.BlocksHueObdenixRuntime);
             SetOutput(true, "String");
             SetToolTip(Loc("_General_ReturnsTheDefaultPrinter"));
         }

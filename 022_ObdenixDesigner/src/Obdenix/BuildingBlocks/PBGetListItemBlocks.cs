@@ -127,7 +127,7 @@ namespace Obdenix.BuildingBlocks
             // A column name that is a valid identifier uses dot access. Any other name is wrapped
             // in quotes and brackets. For example, column "Net Value" at FIRST in list Sales gives
             // data.Sales.first['Net Value'].
-            if (columnName.IsValidIdentifierName())
+            if (NameHelper.IsValidIdentifierName(columnName))
             {
                 // INDEX holds the option value FIRST or LAST. Lowercasing it yields the member
                 // name, for example data.Sales.last.Amount.
@@ -224,7 +224,7 @@ namespace Obdenix.BuildingBlocks
                 return ("0", Order.Atomic);
             }
 
-            if (columnName.IsValidIdentifierName())
+            if (NameHelper.IsValidIdentifierName(columnName))
             {
                 return ($"data.{listName}[{index}].{columnName}", Order.Atomic);
             }
@@ -318,7 +318,7 @@ namespace Obdenix.BuildingBlocks
                 return ("''", Order.Atomic);
             }
 
-            if (columnName.IsValidIdentifierName())
+            if (NameHelper.IsValidIdentifierName(columnName))
             {
                 return ($"data.{listName}.{index.ToLowerInvariant()}.{columnName}", Order.Atomic);
             }
@@ -410,7 +410,7 @@ namespace Obdenix.BuildingBlocks
 
             // Names that are not identifiers use bracket access with single quotes, for example
             // data.Items[i]['first name'].
-            if (columnName.IsValidIdentifierName())
+            if (NameHelper.IsValidIdentifierName(columnName))
             {
                 return ($"data.{listName}[{index}].{columnName}", Order.Atomic);
             }

@@ -171,7 +171,7 @@ namespace Obdenix.BuildingBlocks
                 return ("''", Order.Atomic);
             }
 
-            if (columnName.IsValidIdentifierName())
+            if (NameHelper.IsValidIdentifierName(columnName))
             {
                 // FIRST or LAST is lowercased into a member name, for example
                 // data.Orders.first.Total.
@@ -346,7 +346,7 @@ namespace Obdenix.BuildingBlocks
                 return ("''", Order.Atomic);
             }
 
-            if (columnName.IsValidIdentifierName())
+            if (NameHelper.IsValidIdentifierName(columnName))
             {
                 // For example, list Kpis, index i and column Actual give data.Kpis[i].Actual.
                 return ($"data.{listName}[{index}].{columnName}", Order.Atomic);

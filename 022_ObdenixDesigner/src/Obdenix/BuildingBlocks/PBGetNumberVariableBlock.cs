@@ -61,7 +61,7 @@ namespace Obdenix.BuildingBlocks
         {
             // The create-set item appears only in the right-position menu and only while number
             // variables exist.
-            if (position == ContextMenuBlockPositions.Right && DataHelper.GetNumberVariableNames().Any())
+            if (position == ContextMenuBlockPositions.BeforeWrapIn && DataHelper.GetNumberVariableNames().Any())
             {
                 var createDeltaBlockMenuItem = new MenuItem();
                 createDeltaBlockMenuItem.Header = Loc("_General_Create_setVariable_");

@@ -29,11 +29,11 @@ namespace Obdenix.BuildingBlocks
             base(workspace, typeName, id, data)
         {
             AppendValueInput("COLOR")
-                .SetCheck(InputTypeBrush)
+                .SetCheck(DataType.Brush)
                 .AppendField(Loc("_General_ConvertToText"));
 
             SetColour(Constants.BlocksHueBrushControl);
-            SetOutput(true, OutputTypeString);
+            SetOutput(true, DataType.String);
             SetToolTip(Loc("_General_ConvertToText"));
         }
 

@@ -62,7 +62,7 @@ namespace Obdenix.BuildingBlocks
         {
             // The create-set item appears only in the right-position menu and only while string
             // variables exist.
-            if (position == ContextMenuBlockPositions.Right && DataHelper.GetStringVariableNames().Any())
+            if (position == ContextMenuBlockPositions.BeforeWrapIn && DataHelper.GetStringVariableNames().Any())
             {
                 var createDeltaBlockMenuItem = new MenuItem();
                 createDeltaBlockMenuItem.Header = Loc("_General_Create_setVariable_");

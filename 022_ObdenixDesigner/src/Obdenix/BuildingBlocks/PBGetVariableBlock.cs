@@ -91,7 +91,7 @@ namespace Obdenix.BuildingBlocks
         protected override void CreateContextMenu(ContextMenu contextMenu, ContextMenuBlockPositions position)
         {
             // WorkbenchContextMenu
-            if (position == ContextMenuBlockPositions.WorkbenchContextMenu &&
+            if (position == ContextMenuBlockPositions.BeforeWrapIn &&
                 DataHelper.GetStringVariableNames().Any())
             {
                 MenuItem createButton = new MenuItem();
@@ -153,7 +153,7 @@ namespace Obdenix.BuildingBlocks
             {
                 // Errors are reported and swallowed so a failed menu action leaves the editor
                 // running.
-                ex.Error();
+                Obdenix.Designer.Helpers.LogHelper.Error(ex);
             }
         }
     }

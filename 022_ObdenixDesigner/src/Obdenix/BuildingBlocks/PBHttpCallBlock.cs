@@ -161,7 +161,7 @@ public class PBHttpCallBlock : Block
             endpointInput.AppendField(Loc("PBHttpCallBlock_ToEndpoint"), "EPTXT");
         }
 
-        string method = GetFieldValue("METHOD");
+        string method = GetFieldValue<string>("METHOD");
 
         // GET and DELETE take no body, so BODY is removed with its attached block. Other methods
         // add BODY once, right after ENDPOINT.
@@ -184,8 +184,8 @@ public class PBHttpCallBlock : Block
 
     public override CodeInfo GenerateCode()
     {
-        string method = GetFieldValue("METHOD") ?? "GET";
-        string connectionUid = GetFieldValue("CONNECTION") ?? "NOCON";
+        string method = GetFieldValue<string>("METHOD") ?? "GET";
+        string connectionUid = GetFieldValue<string>("CONNECTION") ?? "NOCON";
         string endpoint = Blockx.Lua.ValueToCode(this, "ENDPOINT", Order.High) ?? "''";
 
         // Specials for GET/POST
@@ -224,7 +224,7 @@ public class PBHttpCallBlock : Block
 
             for (int i = 0; i < _headers; i++)
             {
-                string hdrname = GetFieldValue("HDRNAME" + i);
+                string hdrname = GetFieldValue<string>("HDRNAME" + i);
                 string hdrvalue = Blockx.Lua.ValueToCode(this, "HDRVAL" + i, Order.High);
 
                 if (hdrname.IsNotNullOrWhiteSpace())

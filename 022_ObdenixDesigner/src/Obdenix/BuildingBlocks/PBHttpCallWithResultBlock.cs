@@ -149,7 +149,7 @@ public class PBHttpCallWithResultBlock : Block
             endpointInput.AppendField(Loc("PBHttpCallBlock_ToEndpoint"), "EPTXT");
         }
 
-        string method = GetFieldValue("METHOD");
+        string method = GetFieldValue<string>("METHOD");
 
         // GET and DELETE lose BODY together with its attached block. Other methods add BODY once,
         // right after ENDPOINT.
@@ -172,8 +172,8 @@ public class PBHttpCallWithResultBlock : Block
 
     public override CodeInfo GenerateCode()
     {
-        string method = GetFieldValue("METHOD") ?? "GET";
-        string connectionUid = GetFieldValue("CONNECTION") ?? "NOCON";
+        string method = GetFieldValue<string>("METHOD") ?? "GET";
+        string connectionUid = GetFieldValue<string>("CONNECTION") ?? "NOCON";
         string endpoint = Blockx.Lua.ValueToCode(this, "ENDPOINT", Order.High) ?? "''";
 
         // Specials for GET/POST
@@ -215,7 +215,7 @@ public class PBHttpCallWithResultBlock : Block
             // is decided by row index, not by the number of rows emitted.
             for (int i = 0; i < _headers; i++)
             {
-                string hdrname = GetFieldValue("HDRNAME" + i);
+                string hdrname = GetFieldValue<string>("HDRNAME" + i);
                 string hdrvalue = Blockx.Lua.ValueToCode(this, "HDRVAL" + i, Order.High);
 
                 if (hdrname.IsNotNullOrWhiteSpace())

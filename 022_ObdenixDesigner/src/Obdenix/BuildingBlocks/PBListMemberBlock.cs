@@ -1,4 +1,5 @@
 using System.Reflection;
+using Obdenix.Designer.Scripting;
 
 namespace Obdenix.BuildingBlocks;
 

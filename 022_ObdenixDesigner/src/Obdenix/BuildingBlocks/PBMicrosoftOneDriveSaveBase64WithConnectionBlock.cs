@@ -1,3 +1,4 @@
+using static Obdenix.BuildingBlocks.Blockx;
 using System;
 using System.Collections.Generic;
 using System.Windows;
@@ -48,7 +49,7 @@ public class PBMicrosoftOneDriveSaveBase64WithConnectionBlock : Block
             .AppendField(Loc("PBStoreScreenControlGroupInHubBlock_WitheFilename").ToLower());
         AppendValueInput("BASE64").SetCheck("String")
             .AppendField(Loc("_General_Base64").ToLower());
-        SetColour(BlocksHueFunctions);
+        SetColour(Constants.BlocksHueFunctions);
         SetPreviousStatement(true);
         SetNextStatement(true);
         SetToolTip(Loc("SnippetsCollection_SavesABase64StringAsBytesToTheOneDriveFile_"));
@@ -60,8 +61,8 @@ public class PBMicrosoftOneDriveSaveBase64WithConnectionBlock : Block
         string folder = (string)GetFieldValue("FOLDER");
         // An unconnected input yields an empty script string instead of leaving a gap in the
         // argument list.
-        string filename = Lua.ValueToCode(this, "FILENAME", EnumOrder.FunctionCall) ?? "''";
-        string base64 = Lua.ValueToCode(this, "BASE64", EnumOrder.FunctionCall) ?? "''";
+        string filename = Lua.ValueToCode(this, "FILENAME", Order.High) ?? "''";
+        string base64 = Lua.ValueToCode(this, "BASE64", Order.High) ?? "''";
 
         // Without a connection id no call can be resolved, so a script comment is emitted instead
         // of code.

@@ -1,3 +1,4 @@
+using static Obdenix.BuildingBlocks.Blockx;
 using System;
 using System.Collections.Generic;
 using System.Windows;
@@ -40,7 +41,7 @@ public class PBMicrosoftOneDriveSaveScreenshotWithConnectionBlock : Block
             .AppendField(State.Get("FOLDER"), "FOLDER");
         AppendValueInput("FILENAME").SetCheck("String")
             .AppendField(Loc("PBStoreScreenControlGroupInHubBlock_WitheFilename").ToLower());
-        SetColour(BlocksHueFunctions);
+        SetColour(Constants.BlocksHueFunctions);
         SetPreviousStatement(true);
         SetNextStatement(true);
         SetToolTip(Loc("SnippetsCollection_Send_Screenshot_To_The_Specified_OneDrive_Folder"));
@@ -52,7 +53,7 @@ public class PBMicrosoftOneDriveSaveScreenshotWithConnectionBlock : Block
         string folder = (string)GetFieldValue("FOLDER");
         // Unlike the base64 block there is no fallback here, so an unconnected filename input
         // gives whatever the generator returns for a missing value.
-        string filename = Lua.ValueToCode(this, "FILENAME", EnumOrder.FunctionCall);
+        string filename = Lua.ValueToCode(this, "FILENAME", Order.High);
 
         // Without a connection id a script comment is emitted instead of a call.
         if (string.IsNullOrEmpty(connectionId))

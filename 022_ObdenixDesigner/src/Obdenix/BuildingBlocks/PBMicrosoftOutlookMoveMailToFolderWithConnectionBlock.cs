@@ -1,3 +1,4 @@
+using static Obdenix.BuildingBlocks.Blockx;
 using System.Collections.Generic;
 
 namespace Obdenix.BuildingBlocks;
@@ -31,7 +32,7 @@ public class PBMicrosoftOutlookMoveMailToFolderWithConnectionBlock : Block
             .AppendField(Loc("SnippetsCollection_Move_Mail").ToLower());
         AppendValueInput("FOLDER").SetCheck("String")
             .AppendField(Loc("SnippetsCollection_To_Folder").ToLower());
-        SetColour(BlocksHueFunctions);
+        SetColour(Constants.BlocksHueFunctions);
         SetPreviousStatement(true);
         SetNextStatement(true);
         SetToolTip(Loc("SnippetsCollection_Move_Mail_Using_Your_Microsoft_Outlook_Account"));
@@ -42,8 +43,8 @@ public class PBMicrosoftOutlookMoveMailToFolderWithConnectionBlock : Block
         string connectionId = (string)GetFieldValue("CONNECTION");
         // Both mail id and folder are script expressions, so a text block must supply quoting;
         // nothing here adds quotes.
-        string mail = Lua.ValueToCode(this, "MAIL", EnumOrder.FunctionCall);
-        string folder = Lua.ValueToCode(this, "FOLDER", EnumOrder.FunctionCall);
+        string mail = Lua.ValueToCode(this, "MAIL", Order.High);
+        string folder = Lua.ValueToCode(this, "FOLDER", Order.High);
 
         // Without a connection id only a script comment is generated.
         if (string.IsNullOrEmpty(connectionId))

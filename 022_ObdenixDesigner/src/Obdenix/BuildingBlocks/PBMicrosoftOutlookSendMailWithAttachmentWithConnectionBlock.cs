@@ -1,3 +1,4 @@
+using static Obdenix.BuildingBlocks.Blockx;
 using System.Collections.Generic;
 
 namespace Obdenix.BuildingBlocks;
@@ -33,7 +34,7 @@ public class PBMicrosoftOutlookSendMailWithAttachmentWithConnectionBlock : Block
             .AppendField(Loc("_General_WithAttachmentBase64"));
         AppendValueInput("FILENAME").SetCheck("String")
             .AppendField(Loc("_General_WithFilename"));
-        SetColour(BlocksHueFunctions);
+        SetColour(Constants.BlocksHueFunctions);
         SetPreviousStatement(true);
         SetNextStatement(true);
         SetToolTip(Loc("SnippetsCollection_Send_Mail_With_Attachment_Using_Your_Microsoft_Outlook_Account"));
@@ -42,11 +43,11 @@ public class PBMicrosoftOutlookSendMailWithAttachmentWithConnectionBlock : Block
     public override CodeInfo GenerateCode()
     {
         string connectionId = (string)GetFieldValue("CONNECTION");      
-        string to = Lua.ValueToCode(this, "TO", EnumOrder.FunctionCall);
-        string subject = Lua.ValueToCode(this, "SUBJECT", EnumOrder.FunctionCall);
-        string content = Lua.ValueToCode(this, "CONTENT", EnumOrder.FunctionCall);
-        string attachment = Lua.ValueToCode(this, "ATTACHMENT", EnumOrder.FunctionCall);
-        string filname = Lua.ValueToCode(this, "FILENAME", EnumOrder.FunctionCall);
+        string to = Lua.ValueToCode(this, "TO", Order.High);
+        string subject = Lua.ValueToCode(this, "SUBJECT", Order.High);
+        string content = Lua.ValueToCode(this, "CONTENT", Order.High);
+        string attachment = Lua.ValueToCode(this, "ATTACHMENT", Order.High);
+        string filname = Lua.ValueToCode(this, "FILENAME", Order.High);
 
         // Without a connection id a script comment replaces the call.
         if (string.IsNullOrEmpty(connectionId))

@@ -1,3 +1,4 @@
+using static Obdenix.BuildingBlocks.Blockx;
 using System.Collections.Generic;
 
 namespace Obdenix.BuildingBlocks;
@@ -30,7 +31,7 @@ public class PBMicrosoftOutlookSendMailWithConnectionBlock : Block
             .AppendField(Loc("_General_WithSubject"));
         AppendValueInput("CONTENT").SetCheck("String")
             .AppendField(Loc("_General_AndContent"));
-        SetColour(BlocksHueFunctions);
+        SetColour(Constants.BlocksHueFunctions);
         SetPreviousStatement(true);
         SetNextStatement(true);
         SetToolTip(Loc("SnippetsCollection_Send_Mail_Using_Your_Microsoft_Outlook_Account"));
@@ -39,9 +40,9 @@ public class PBMicrosoftOutlookSendMailWithConnectionBlock : Block
     public override CodeInfo GenerateCode()
     {
         string connectionId = (string)GetFieldValue("CONNECTION");        
-        string to = Lua.ValueToCode(this, "TO", EnumOrder.FunctionCall);
-        string subject = Lua.ValueToCode(this, "SUBJECT", EnumOrder.FunctionCall);
-        string content = Lua.ValueToCode(this, "CONTENT", EnumOrder.FunctionCall);
+        string to = Lua.ValueToCode(this, "TO", Order.High);
+        string subject = Lua.ValueToCode(this, "SUBJECT", Order.High);
+        string content = Lua.ValueToCode(this, "CONTENT", Order.High);
 
         // Missing connection id yields a script comment instead of a call.
         if (string.IsNullOrEmpty(connectionId))

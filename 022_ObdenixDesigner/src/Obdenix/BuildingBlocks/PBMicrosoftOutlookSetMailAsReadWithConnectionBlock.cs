@@ -1,3 +1,4 @@
+using static Obdenix.BuildingBlocks.Blockx;
 using System.Collections.Generic;
 
 namespace Obdenix.BuildingBlocks;
@@ -30,7 +31,7 @@ public class PBMicrosoftOutlookSetMailAsReadWithConnectionBlock : Block
             .AppendField(Loc("SnippetsCollection_Set_Mail_As_Read").ToLower());
         AppendValueInput("MAIL").SetCheck("String")
             .AppendField(Loc("SnippetsCollection_By_Mail_Id").ToLower());
-        SetColour(BlocksHueFunctions);
+        SetColour(Constants.BlocksHueFunctions);
         SetPreviousStatement(true);
         SetNextStatement(true);
         SetToolTip(Loc("SnippetsCollection_Set_Mail_As_Read_Using_Your_Microsoft_Outlook_Account"));
@@ -39,8 +40,8 @@ public class PBMicrosoftOutlookSetMailAsReadWithConnectionBlock : Block
     public override CodeInfo GenerateCode()
     {
         string connectionId = (string)GetFieldValue("CONNECTION");
-        string mail = Lua.ValueToCode(this, "MAIL", EnumOrder.FunctionCall);
-        string isread = Lua.ValueToCode(this, "ISREAD", EnumOrder.FunctionCall);
+        string mail = Lua.ValueToCode(this, "MAIL", Order.High);
+        string isread = Lua.ValueToCode(this, "ISREAD", Order.High);
 
         // Missing connection id yields a script comment instead of a call.
         if (string.IsNullOrEmpty(connectionId))

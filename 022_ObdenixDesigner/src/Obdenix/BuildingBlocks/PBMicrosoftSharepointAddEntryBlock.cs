@@ -1,3 +1,4 @@
+using static Obdenix.BuildingBlocks.Blockx;
 using System;
 using System.Text;
 using System.Windows.Controls;
@@ -40,7 +41,7 @@ public class PBMicrosoftSharepointAddEntryBlock : ListBlock
         // constructed.
         UpdateInputs(firstListName, false);
 
-        SetColour(BlocksHueFunctions);
+        SetColour(Constants.BlocksHueFunctions);
         SetPreviousStatement(true);
         SetNextStatement(true);
         SetToolTip(Loc("SnippetsCollection_AddRowToSharepointList"));
@@ -69,7 +70,7 @@ public class PBMicrosoftSharepointAddEntryBlock : ListBlock
             sb.Append(column.Name).Append("=");
 
             // value from block at that position
-            string code = Lua.ValueToCode(this, $"_p{i}", EnumOrder.TableConstructor);
+            string code = Lua.ValueToCode(this, $"_p{i}", Order.None);
             // Unconnected inputs get a default by column type: '' for String, 0 for Number, false
             // for Boolean.
             if (code != null)

@@ -1,3 +1,5 @@
+using static Obdenix.BuildingBlocks.Blockx;
+using Obdenix.Designer;
 using Obdenix.Designer.DataModels;
 using System;
 using System.Linq;

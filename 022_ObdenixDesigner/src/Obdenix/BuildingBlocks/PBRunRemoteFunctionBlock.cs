@@ -145,7 +145,7 @@ namespace Obdenix.BuildingBlocks
             {
                 // The index is taken from the dictionary's value order, which matches the
                 // insertion order used to fill the dropdown.
-                boxField.Control.SelectedIndex = deviceNameList.Values.IndexOf(selectedDevice.BoxId);
+                boxField.Control.SelectedIndex = deviceNameList.Values.IndexOf(v => v == selectedDevice.BoxId);
             }
 
 

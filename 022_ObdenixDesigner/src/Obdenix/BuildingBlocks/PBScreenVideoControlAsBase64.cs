@@ -31,14 +31,14 @@ internal class PBScreenVideoControlAsBase64: Block
 
         this.AppendValueInput("WIDTH")
             .SetCheck("Number")
-            .SetAlign(FieldAlignment.Center)
+            .SetAlign(FieldAlignment.Centre)
             .AppendField(Loc("_General_Resolution_Width").ToLower());
         this.AppendValueInput("HEIGHT")
             .SetCheck("Number")
-            .SetAlign(FieldAlignment.Center)
+            .SetAlign(FieldAlignment.Centre)
             .AppendField(Loc("_General_Resolution_Height").ToLower());
         
-        SetColour(ExtensionKit.Constants.BlocksHueFunctions);
+        SetColour(Constants.BlocksHueFunctions);
         SetOutput(true, "String");
         
         SetToolTip(Loc("SnippetsCollection_ScreenshotToBase64Desc"));

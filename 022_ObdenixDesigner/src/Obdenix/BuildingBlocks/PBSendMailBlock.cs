@@ -1,3 +1,4 @@
+using static Obdenix.BuildingBlocks.Blockx;
 using System.Collections.Generic;
 using System.Linq;
 using Obdenix.BuildingBlocks;
@@ -52,7 +53,7 @@ public class PBSendMailBlock : Block
         {
             // The tooltip is computed on each call, so it follows whatever is currently plugged
             // into EMAIL; quotes around a string literal are trimmed for display.
-            var email = Lua.ValueToCode(this, "EMAIL", Lua.Order.Atomic);
+            var email = Lua.ValueToCode(this, "EMAIL", Order.Atomic);
             if (email is not null)
                 return $"Send mail to recipient ({email.Trim('\'')}).";
 
@@ -68,15 +69,15 @@ public class PBSendMailBlock : Block
     public override CodeInfo GenerateCode()
     {
         var key = (string)GetFieldValue("CONNECTIONS");
-        var email = Lua.ValueToCode(this, "EMAIL", Lua.Order.Atomic);
+        var email = Lua.ValueToCode(this, "EMAIL", Order.Atomic);
 
         // Emits a Lua comment instead of a call, so the script still parses while the block is
         // incomplete.
         if (email is null)
             return "-- TODO: Mail inputs needs to be defined!\n";
 
-        var subject = Lua.ValueToCode(this, "SUBJECT", Lua.Order.Atomic);
-        var mailBody = Lua.ValueToCode(this, "MAILBODY", Lua.Order.Atomic);
+        var subject = Lua.ValueToCode(this, "SUBJECT", Order.Atomic);
+        var mailBody = Lua.ValueToCode(this, "MAILBODY", Order.Atomic);
         // The connection key is wrapped in double quotes without escaping, so it is expected to
         // hold no quote characters.
         return $"connections.getfromid(\"{key}\").send({email}, {subject}, {mailBody})\n";

@@ -1,3 +1,4 @@
+using static Obdenix.BuildingBlocks.Blockx;
 using Obdenix.BuildingBlocks;
 
 namespace Obdenix.BuildingBlocks;
@@ -27,7 +28,7 @@ public class PBSendMailViaObdenixServerBlock : Block
         {
             // Recomputed on each call so the tooltip reflects the current EMAIL input, with string
             // quotes trimmed.
-            var email = Lua.ValueToCode(this, "EMAIL", Lua.Order.Atomic);
+            var email = Lua.ValueToCode(this, "EMAIL", Order.Atomic);
             if (email is not null)
                 return $"Send mail to recipient ({email.Trim('\'')}).";
 
@@ -41,15 +42,15 @@ public class PBSendMailViaObdenixServerBlock : Block
     /// </summary>
     public override CodeInfo GenerateCode()
     {
-        var email = Lua.ValueToCode(this, "EMAIL", Lua.Order.Atomic);
+        var email = Lua.ValueToCode(this, "EMAIL", Order.Atomic);
 
         // Emits a Lua comment rather than a call so the generated script stays valid while EMAIL
         // is empty.
         if (email is null)
             return "-- TODO: Mail inputs needs to be defined!\n";
 
-        var subject = Lua.ValueToCode(this, "SUBJECT", Lua.Order.Atomic);
-        var mailBody = Lua.ValueToCode(this, "MAILBODY", Lua.Order.Atomic);
+        var subject = Lua.ValueToCode(this, "SUBJECT", Order.Atomic);
+        var mailBody = Lua.ValueToCode(this, "MAILBODY", Order.Atomic);
         return $"mail.send({email}, {subject}, {mailBody})\n";
     }
 }

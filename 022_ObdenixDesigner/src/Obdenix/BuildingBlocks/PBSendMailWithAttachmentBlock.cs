@@ -1,3 +1,4 @@
+using static Obdenix.BuildingBlocks.Blockx;
 using System.Collections.Generic;
 using System.Linq;
 using Obdenix.BuildingBlocks;
@@ -54,7 +55,7 @@ public class PBSendMailWithAttachmentBlock : Block
         {
             // Evaluated on each call so the tooltip shows the current recipient, with string
             // quotes trimmed.
-            var email = Lua.ValueToCode(this, "EMAIL", Lua.Order.Atomic);
+            var email = Lua.ValueToCode(this, "EMAIL", Order.Atomic);
             if (email is not null)
                 return $"Send mail with attachment to recipient ({email.Trim('\'')}).";
 
@@ -66,16 +67,16 @@ public class PBSendMailWithAttachmentBlock : Block
     public override CodeInfo GenerateCode()
     {
         var key = (string)GetFieldValue("CONNECTIONS");
-        var email = Lua.ValueToCode(this, "EMAIL", Lua.Order.Atomic);
+        var email = Lua.ValueToCode(this, "EMAIL", Order.Atomic);
 
         // Only EMAIL is checked; subject, body, attachment and filename may be unconnected.
         if (email is null)
             return "-- TODO: Mail inputs needs to be defined!\n";
 
-        var subject = Lua.ValueToCode(this, "SUBJECT", Lua.Order.Atomic);
-        var mailBody = Lua.ValueToCode(this, "MAILBODY", Lua.Order.Atomic);
-        var attachment = Lua.ValueToCode(this, "ATTACHMENT", Lua.Order.Atomic);
-        var filename = Lua.ValueToCode(this, "FILENAME", Lua.Order.Atomic);
+        var subject = Lua.ValueToCode(this, "SUBJECT", Order.Atomic);
+        var mailBody = Lua.ValueToCode(this, "MAILBODY", Order.Atomic);
+        var attachment = Lua.ValueToCode(this, "ATTACHMENT", Order.Atomic);
+        var filename = Lua.ValueToCode(this, "FILENAME", Order.Atomic);
         // Argument order must match the Lua sendwithattachment signature: recipient, subject,
         // body, Base64 content, filename.
         return $"connections.getfromid(\"{key}\").sendwithattachment({email}, {subject}, {mailBody}, {attachment}, {filename})\n";

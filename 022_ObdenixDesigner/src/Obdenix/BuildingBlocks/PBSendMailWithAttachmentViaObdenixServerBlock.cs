@@ -1,3 +1,4 @@
+using static Obdenix.BuildingBlocks.Blockx;
 using Obdenix.BuildingBlocks;
 
 namespace Obdenix.BuildingBlocks;
@@ -28,7 +29,7 @@ public class PBSendMailWithAttachmentViaObdenixServerBlock : Block
         SetNextStatement(true);
         SetToolTip(() =>
         {
-            var email = Lua.ValueToCode(this, "EMAIL", Lua.Order.Atomic);
+            var email = Lua.ValueToCode(this, "EMAIL", Order.Atomic);
             if (email is not null)
                 return $"Send mail with attachment to recipient ({email.Trim('\'')}).";
 
@@ -39,16 +40,16 @@ public class PBSendMailWithAttachmentViaObdenixServerBlock : Block
 
     public override CodeInfo GenerateCode()
     {
-        var email = Lua.ValueToCode(this, "EMAIL", Lua.Order.Atomic);
+        var email = Lua.ValueToCode(this, "EMAIL", Order.Atomic);
 
         // A Lua comment keeps the script valid while no recipient is connected.
         if (email is null)
             return "-- TODO: Mail inputs needs to be defined!\n";
 
-        var subject = Lua.ValueToCode(this, "SUBJECT", Lua.Order.Atomic);
-        var mailBody = Lua.ValueToCode(this, "MAILBODY", Lua.Order.Atomic);
-        var attachment = Lua.ValueToCode(this, "ATTACHMENT", Lua.Order.Atomic);
-        var filename = Lua.ValueToCode(this, "FILENAME", Lua.Order.Atomic);
+        var subject = Lua.ValueToCode(this, "SUBJECT", Order.Atomic);
+        var mailBody = Lua.ValueToCode(this, "MAILBODY", Order.Atomic);
+        var attachment = Lua.ValueToCode(this, "ATTACHMENT", Order.Atomic);
+        var filename = Lua.ValueToCode(this, "FILENAME", Order.Atomic);
         // Argument order is recipient, subject, body, Base64 content, filename.
         return $"mail.sendwithattachment({email}, {subject}, {mailBody}, {attachment}, {filename})\n";
     }

@@ -1,3 +1,4 @@
+using static Obdenix.BuildingBlocks.Blockx;
 using System.Collections.Generic;
 using System.Linq;
 using Obdenix.BuildingBlocks;
@@ -50,7 +51,7 @@ public class PBSendMailWithScreenshotBlock : Block
         SetToolTip(() =>
         {
             // Reflects the current EMAIL input on each call, with string quotes trimmed.
-            var email = Lua.ValueToCode(this, "EMAIL", Lua.Order.Atomic);
+            var email = Lua.ValueToCode(this, "EMAIL", Order.Atomic);
             if (email is not null)
                 return $"Send mail with screenshot to recipient ({email.Trim('\'')}).";
 
@@ -62,14 +63,14 @@ public class PBSendMailWithScreenshotBlock : Block
     public override CodeInfo GenerateCode()
     {
         var key = (string)GetFieldValue("CONNECTIONS");
-        var email = Lua.ValueToCode(this, "EMAIL", Lua.Order.Atomic);
+        var email = Lua.ValueToCode(this, "EMAIL", Order.Atomic);
 
         // Only EMAIL is required; a Lua comment is emitted so the script stays parseable.
         if (email is null)
             return "-- TODO: Mail inputs needs to be defined!\n";
 
-        var subject = Lua.ValueToCode(this, "SUBJECT", Lua.Order.Atomic);
-        var mailBody = Lua.ValueToCode(this, "MAILBODY", Lua.Order.Atomic);
+        var subject = Lua.ValueToCode(this, "SUBJECT", Order.Atomic);
+        var mailBody = Lua.ValueToCode(this, "MAILBODY", Order.Atomic);
         // The key is inserted between double quotes unescaped.
         return $"connections.getfromid(\"{key}\").sendwithscreenshot({email}, {subject}, {mailBody})\n";
     }

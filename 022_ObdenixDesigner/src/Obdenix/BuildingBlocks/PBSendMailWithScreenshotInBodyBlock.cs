@@ -1,3 +1,4 @@
+using static Obdenix.BuildingBlocks.Blockx;
 using System.Collections.Generic;
 using System.Linq;
 using Obdenix.BuildingBlocks;
@@ -48,7 +49,7 @@ public class PBSendMailWithScreenshotInBodyBlock : Block
         SetNextStatement(true);
         SetToolTip(() =>
         {
-            var email = Lua.ValueToCode(this, "EMAIL", Lua.Order.Atomic);
+            var email = Lua.ValueToCode(this, "EMAIL", Order.Atomic);
             if (email is not null)
                 return $"Send mail with screenshot in body to recipient ({email.Trim('\'')}).";
 
@@ -60,14 +61,14 @@ public class PBSendMailWithScreenshotInBodyBlock : Block
     public override CodeInfo GenerateCode()
     {
         var key = (string)GetFieldValue("CONNECTIONS");
-        var email = Lua.ValueToCode(this, "EMAIL", Lua.Order.Atomic);
+        var email = Lua.ValueToCode(this, "EMAIL", Order.Atomic);
 
         // Without a recipient a Lua comment is returned instead of a call.
         if (email is null)
             return "-- TODO: Mail inputs needs to be defined!\n";
 
-        var subject = Lua.ValueToCode(this, "SUBJECT", Lua.Order.Atomic);
-        var mailBody = Lua.ValueToCode(this, "MAILBODY", Lua.Order.Atomic);
+        var subject = Lua.ValueToCode(this, "SUBJECT", Order.Atomic);
+        var mailBody = Lua.ValueToCode(this, "MAILBODY", Order.Atomic);
         // The key is inserted between double quotes unescaped; subject and body pass through as
         // generated.
         return

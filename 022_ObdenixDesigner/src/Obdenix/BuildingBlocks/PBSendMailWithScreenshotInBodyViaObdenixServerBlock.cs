@@ -1,3 +1,4 @@
+using static Obdenix.BuildingBlocks.Blockx;
 using Obdenix.BuildingBlocks;
 
 namespace Obdenix.BuildingBlocks;
@@ -24,7 +25,7 @@ public class PBSendMailWithScreenshotInBodyViaObdenixServerBlock : Block
         SetToolTip(() =>
         {
             // Reflects the current EMAIL input on each call, with string quotes trimmed.
-            var email = Lua.ValueToCode(this, "EMAIL", Lua.Order.Atomic);
+            var email = Lua.ValueToCode(this, "EMAIL", Order.Atomic);
             if (email is not null)
                 return $"Send mail with screenshot in body to recipient ({email.Trim('\'')}).";
 
@@ -35,14 +36,14 @@ public class PBSendMailWithScreenshotInBodyViaObdenixServerBlock : Block
 
     public override CodeInfo GenerateCode()
     {
-        var email = Lua.ValueToCode(this, "EMAIL", Lua.Order.Atomic);
+        var email = Lua.ValueToCode(this, "EMAIL", Order.Atomic);
 
         // A Lua comment keeps the script parseable until EMAIL is connected.
         if (email is null)
             return "-- TODO: Mail inputs needs to be defined!\n";
 
-        var subject = Lua.ValueToCode(this, "SUBJECT", Lua.Order.Atomic);
-        var mailBody = Lua.ValueToCode(this, "MAILBODY", Lua.Order.Atomic);
+        var subject = Lua.ValueToCode(this, "SUBJECT", Order.Atomic);
+        var mailBody = Lua.ValueToCode(this, "MAILBODY", Order.Atomic);
         return $"mail.sendwithscreenshotinbody({email}, {subject}, {mailBody})\n";
     }
 }

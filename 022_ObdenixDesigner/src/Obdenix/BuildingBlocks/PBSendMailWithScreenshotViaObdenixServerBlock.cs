@@ -1,3 +1,4 @@
+using static Obdenix.BuildingBlocks.Blockx;
 using Obdenix.BuildingBlocks;
 
 namespace Obdenix.BuildingBlocks;
@@ -25,7 +26,7 @@ public class PBSendMailWithScreenshotViaObdenixServerBlock : Block
         SetToolTip(() =>
         {
             // Recomputed on each call so the tooltip follows the current recipient.
-            var email = Lua.ValueToCode(this, "EMAIL", Lua.Order.Atomic);
+            var email = Lua.ValueToCode(this, "EMAIL", Order.Atomic);
             if (email is not null)
                 return $"Send mail with screenshot to recipient ({email.Trim('\'')}).";
 
@@ -36,14 +37,14 @@ public class PBSendMailWithScreenshotViaObdenixServerBlock : Block
 
     public override CodeInfo GenerateCode()
     {
-        var email = Lua.ValueToCode(this, "EMAIL", Lua.Order.Atomic);
+        var email = Lua.ValueToCode(this, "EMAIL", Order.Atomic);
 
         // Without a recipient a Lua comment is returned instead of a call.
         if (email is null)
             return "-- TODO: Mail inputs needs to be defined!\n";
 
-        var subject = Lua.ValueToCode(this, "SUBJECT", Lua.Order.Atomic);
-        var mailBody = Lua.ValueToCode(this, "MAILBODY", Lua.Order.Atomic);
+        var subject = Lua.ValueToCode(this, "SUBJECT", Order.Atomic);
+        var mailBody = Lua.ValueToCode(this, "MAILBODY", Order.Atomic);
         return $"mail.sendwithscreenshot({email}, {subject}, {mailBody})\n";
     }
 }

@@ -55,17 +55,17 @@ namespace Obdenix.BuildingBlocks
             // The EMAIL, SUBJECT and MAILBODY inputs accept only strings.
             AppendValueInput("EMAIL")
                 .SetCheck("String")
-                .SetAlign(Align.RIGHT)
+                .SetAlign(FieldAlignment.Right)
                 .AppendField(Loc("_General_ToRecipient"));
 
             AppendValueInput("SUBJECT")
                 .SetCheck("String")
-                .SetAlign(Align.RIGHT)
+                .SetAlign(FieldAlignment.Right)
                 .AppendField(Loc("_General_WithSubject"));
 
             AppendValueInput("MAILBODY")
                 .SetCheck("String")
-                .SetAlign(Align.RIGHT)
+                .SetAlign(FieldAlignment.Right)
                 .AppendField(Loc("_General_AndContent"));
 
             #region Initialize UI

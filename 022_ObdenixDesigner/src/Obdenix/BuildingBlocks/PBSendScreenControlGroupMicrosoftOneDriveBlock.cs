@@ -1,6 +1,8 @@
 namespace Obdenix.BuildingBlocks
 {
     using Obdenix.Designer;
+    using Obdenix.Designer.ConnectionManager;
+    using Obdenix.Designer.Helpers;
     using System.Collections.Generic;
     using System.Windows;
     using System.Windows.Input;
@@ -79,7 +81,7 @@ namespace Obdenix.BuildingBlocks
             string connection = GetFieldValue<string>("CONNECTION");
             string path = GetFieldValue<string>("FOLDER");
 
-            string filename = Blockx.Lua.ValueToCode(this, "FILENAME", Orders.Lua.None);
+            string filename = Blockx.Lua.ValueToCode(this, "FILENAME", Order.None);
 
             // Without a connection a Lua comment is emitted instead of a call, so the script still
             // parses and the gap is visible in the output.

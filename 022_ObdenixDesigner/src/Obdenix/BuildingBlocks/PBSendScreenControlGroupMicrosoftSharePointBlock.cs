@@ -1,6 +1,8 @@
 namespace Obdenix.BuildingBlocks
 {
     using Obdenix.Designer;
+    using Obdenix.Designer.ConnectionManager;
+    using Obdenix.Designer.Helpers;
     using System.Collections.Generic;
     using System.Windows;
     using System.Windows.Input;
@@ -78,7 +80,7 @@ namespace Obdenix.BuildingBlocks
             string connection = GetFieldValue<string>("CONNECTION");
             string path = GetFieldValue<string>("FOLDER");
 
-            string filename = Blockx.Lua.ValueToCode(this, "FILENAME", Orders.Lua.None);
+            string filename = Blockx.Lua.ValueToCode(this, "FILENAME", Order.None);
 
             // An empty connection yields a Lua comment line rather than a call with an empty
             // connection id.

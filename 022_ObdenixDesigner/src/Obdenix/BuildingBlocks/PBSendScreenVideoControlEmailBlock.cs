@@ -44,29 +44,29 @@ internal class PBSendScreenVideoControlEmailBlock : Block
         
         this.AppendValueInput("EMAIL")
             .SetCheck("String")
-            .SetAlign(FieldAlignment.Center)
+            .SetAlign(FieldAlignment.Centre)
             .AppendField(Loc("_General_ToRecipient"));
         
         this.AppendValueInput("SUBJECT")
             .SetCheck("String")
-            .SetAlign(FieldAlignment.Center)
+            .SetAlign(FieldAlignment.Centre)
             .AppendField(Loc("_General_WithSubject"));
         
         this.AppendValueInput("MAILBODY")
             .SetCheck("String")
-            .SetAlign(FieldAlignment.Center)
+            .SetAlign(FieldAlignment.Centre)
             .AppendField(Loc("_General_AndContent"));
         
         this.AppendValueInput("WIDTH")
             .SetCheck("Number")
-            .SetAlign(FieldAlignment.Center)
+            .SetAlign(FieldAlignment.Centre)
             .AppendField(Loc("_General_Resolution_Width").ToLower());
         this.AppendValueInput("HEIGHT")
             .SetCheck("Number")
-            .SetAlign(FieldAlignment.Center)
+            .SetAlign(FieldAlignment.Centre)
             .AppendField(Loc("_General_Resolution_Height").ToLower());
             
-        this.SetColour(ExtensionKit.Constants.BlocksHueFunctions);
+        this.SetColour(Constants.BlocksHueFunctions);
         this.SetPreviousStatement(true);
         this.SetNextStatement(true);
     }

@@ -1,3 +1,4 @@
+using static Obdenix.BuildingBlocks.Blockx;
 using Newtonsoft.Json;
 using Obdenix.Designer.ConnectionManager;
 using Obdenix.Designer;
@@ -86,11 +87,11 @@ namespace Obdenix.BuildingBlocks
         {
             string conn = (string)GetFieldValue("CONNECTION");
             string folder = (string)GetFieldValue("FOLDER");
-            string fileName = ValueToCode("FILENAME", Order.None);
+            string fileName = Lua.ValueToCode(this, "FILENAME", Order.None);
             // An empty width or height input becomes the script literal '' rather than being left
             // out of the call.
-            string width = ValueToCode("WIDTH", Order.None) ?? "''";
-            string height = ValueToCode("HEIGHT", Order.None) ?? "''";
+            string width = Lua.ValueToCode(this, "WIDTH", Order.None) ?? "''";
+            string height = Lua.ValueToCode(this, "HEIGHT", Order.None) ?? "''";
 
             // A missing connection produces a script comment instead of a call, so the generated
             // script still runs.
@@ -111,7 +112,7 @@ namespace Obdenix.BuildingBlocks
         /// </summary>
         protected void HandleMouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
-            SelectMicrosoftGraphPathDialog dialog = new SelectMicrosoftGraphPathDialog((MicrosoftGraphConnectionInfo)ConnectionHelper.GetConnectionById((string)GetFieldValue("CONNECTION")), Helpers.MicrosoftGraphDatasourceType.MicrosoftSharepointLibrary, true)
+            SelectMicrosoftGraphPathDialog dialog = new SelectMicrosoftGraphPathDialog((MicrosoftGraphConnectionInfo)ConnectionHelper.GetConnectionById((string)GetFieldValue("CONNECTION")), Designer.Helpers.MicrosoftGraphDatasourceType.MicrosoftSharepointLibrary, true)
             {
                 Owner = MainWindow.Current
             };

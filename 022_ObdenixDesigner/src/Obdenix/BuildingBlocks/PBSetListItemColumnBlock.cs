@@ -78,9 +78,9 @@ public class PBSetListItemColumnBlock : ListBlock
             .SetCheck(DataHelper.ConvertTypeToCheckType(columnType))
             .AppendField(Loc("_General_ToValue"));
 
-        Colour = Constants.BlocksHueSetList;
+        SetColour(Constants.BlocksHueSetList);
         SetPreviousStatement(true);
-        NextStatement = true;
+        SetNextStatement(true);
         SetToolTip(Loc("_General_SetColumnInTheSpecifiedList_"));
     }
 
@@ -90,10 +90,10 @@ public class PBSetListItemColumnBlock : ListBlock
     /// </summary>
     private void OnListFieldSelectionChanged(object sender, SelectionChangedEventArgs e)
     {
-        var listName = (string)(GetField("LIST") as FieldDropdown).Value;
+        var listName = (string)(GetField("LIST") as FieldDropdown).GetValue();
         var columnField = GetField("COLUMN") as FieldDropdown;
 
-        var oldVal = (string)columnField.Value;
+        var oldVal = (string)columnField.GetValue();
 
         _columnTypeMap = DataHelper.GetListColumnTypeMap(listName);
         _columns = _columnTypeMap.Select(kvp => kvp.Key).ToArray();
@@ -102,7 +102,7 @@ public class PBSetListItemColumnBlock : ListBlock
         // then left as it was.
         columnField.SetOptions(_columns, _columns.Contains(oldVal) ? oldVal : null);
 
-        var column = (string)columnField.Value;
+        var column = (string)columnField.GetValue();
         if (column is not null && _columnTypeMap.ContainsKey(column))
         {
             var type = _columnTypeMap[column];

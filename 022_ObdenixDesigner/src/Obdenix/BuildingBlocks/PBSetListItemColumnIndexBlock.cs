@@ -71,9 +71,9 @@ public class PBSetListItemColumnIndexBlock : ListBlock
             .SetCheck(DataHelper.ConvertTypeToCheckType(columnType))
             .AppendField(Loc("_General_ToValue"));
 
-        Colour = Constants.BlocksHueSetList;
+        SetColour(Constants.BlocksHueSetList);
         SetPreviousStatement(true);
-        NextStatement = true;
+        SetNextStatement(true);
         SetToolTip(Loc("_General_SetColumnInTheSpecifiedList_"));
     }
 
@@ -83,17 +83,17 @@ public class PBSetListItemColumnIndexBlock : ListBlock
     /// </summary>
     private void OnListFieldSelectionChanged(object sender, SelectionChangedEventArgs e)
     {
-        var listName = (string)(GetField("LIST") as FieldDropdown).Value;
+        var listName = (string)(GetField("LIST") as FieldDropdown).GetValue();
         var columnField = GetField("COLUMN") as FieldDropdown;
 
-        var oldVal = (string)columnField.Value;
+        var oldVal = (string)columnField.GetValue();
 
         _columnTypeMap = DataHelper.GetListColumnTypeMap(listName);
         _columns = _columnTypeMap.Select(kvp => kvp.Key).ToArray();
 
         columnField.SetOptions(_columns, _columns.Contains(oldVal) ? oldVal : null);
 
-        var column = (string)columnField.Value;
+        var column = (string)columnField.GetValue();
         if (column is not null && _columnTypeMap.ContainsKey(column))
         {
             var type = _columnTypeMap[column];

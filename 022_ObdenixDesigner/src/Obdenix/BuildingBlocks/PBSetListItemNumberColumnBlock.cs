@@ -50,9 +50,9 @@ public class PBSetListItemNumberColumnBlock : ListBlock
             .SetCheck("Number")
             .AppendField(Loc("_General_ToValue"));
 
-        Colour = Constants.BlocksHueSetList;
+        SetColour(Constants.BlocksHueSetList);
         SetPreviousStatement(true);
-        NextStatement = true;
+        SetNextStatement(true);
         SetToolTip(Loc("_General_SetNumberColumnInTheSpecifiedList_"));
     }
 
@@ -79,7 +79,7 @@ public class PBSetListItemNumberColumnBlock : ListBlock
     /// </summary>
     private void OnListFieldSelectionChanged(object sender, SelectionChangedEventArgs e)
     {
-        var listName = (string)(GetField("LIST") as FieldDropdown).Value;
+        var listName = (string)(GetField("LIST") as FieldDropdown).GetValue();
         var options = string.IsNullOrEmpty(listName) ? Array.Empty<string>() : DataHelper.GetListNumberColumnNames(listName);
         (GetField("COLUMN") as FieldDropdown).SetOptions(options);
     }

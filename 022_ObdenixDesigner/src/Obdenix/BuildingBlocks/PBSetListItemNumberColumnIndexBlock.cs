@@ -42,9 +42,9 @@ public class PBSetListItemNumberColumnIndexBlock : ListBlock
             .SetCheck("Number")
             .AppendField(Loc("_General_ToValue"));
 
-        Colour = Constants.BlocksHueSetList;
+        SetColour(Constants.BlocksHueSetList);
         SetPreviousStatement(true);
-        NextStatement = true;
+        SetNextStatement(true);
         SetToolTip(Loc("_General_SetNumberColumnInTheSpecifiedList_"));
     }
 
@@ -72,7 +72,7 @@ public class PBSetListItemNumberColumnIndexBlock : ListBlock
     /// </summary>
     private void OnListFieldSelectionChanged(object sender, SelectionChangedEventArgs e)
     {
-        var listName = (string)(GetField("LIST") as FieldDropdown).Value;
+        var listName = (string)(GetField("LIST") as FieldDropdown).GetValue();
         var options = string.IsNullOrEmpty(listName) ? Array.Empty<string>() : DataHelper.GetListNumberColumnNames(listName);
         (GetField("COLUMN") as FieldDropdown).SetOptions(options);
     }

@@ -42,9 +42,9 @@ public class PBSetListItemStringColumnIndexBlock : ListBlock
             .SetCheck("String")
             .AppendField(Loc("_General_ToValue"));
 
-        Colour = Constants.BlocksHueSetList;
+        SetColour(Constants.BlocksHueSetList);
         SetPreviousStatement(true);
-        NextStatement = true;
+        SetNextStatement(true);
         SetToolTip(Loc("_General_SetStringColumnInTheSpecifiedList_"));
     }
 
@@ -71,7 +71,7 @@ public class PBSetListItemStringColumnIndexBlock : ListBlock
     /// </summary>
     private void OnListFieldSelectionChanged(object sender, SelectionChangedEventArgs e)
     {
-        var listName = (string)(GetField("LIST") as FieldDropdown).Value;
+        var listName = (string)(GetField("LIST") as FieldDropdown).GetValue();
         var options = string.IsNullOrEmpty(listName) ? Array.Empty<string>() : DataHelper.GetListStringColumnNames(listName);
         (GetField("COLUMN") as FieldDropdown).SetOptions(options);
     }

@@ -28,7 +28,7 @@ internal class PBSetListPropertyBlock : ListBlock
             // Only lists whose user-data type has a property named like luaMember, ignoring case,
             // are offered.
             Lists = DataHelper.GetListNames(onlyValid, onlyNotReadOnly,
-                e => e.ToListUserData().GetType().GetProperties().Any(p => p.Name.Equals(luaMember, StringComparison.InvariantCultureIgnoreCase)));
+                additionalSelector: e => e.ToListUserData().GetType().GetProperties().Any(p => p.Name.Equals(luaMember, StringComparison.InvariantCultureIgnoreCase)));
 
             if (Lists == null || Lists.Length == 0)
             {
@@ -48,9 +48,9 @@ internal class PBSetListPropertyBlock : ListBlock
                 .AppendField(Loc("_General_To"));
         }
 
-        Colour = Constants.BlocksHueGetList;
+        SetColour(Constants.BlocksHueGetList);
         SetPreviousStatement(true);
-        NextStatement = true;
+        SetNextStatement(true);
         SetToolTip(Loc("_General_SetColumnInTheSpecifiedList_"));
     }
 

@@ -1,3 +1,4 @@
+using static Obdenix.BuildingBlocks.Blockx;
 using System;
 
 namespace Obdenix.BuildingBlocks

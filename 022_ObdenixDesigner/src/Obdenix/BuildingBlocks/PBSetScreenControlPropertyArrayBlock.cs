@@ -62,7 +62,7 @@ namespace Obdenix.BuildingBlocks
 
         public override CodeInfo GenerateCode()
         {
-            string value = Blockx.Lua.ValueToCode(this, "VALUE", Orders.Lua.None);
+            string value = Blockx.Lua.ValueToCode(this, "VALUE", Order.None);
             // With nothing connected, String, Number and Boolean get a default literal; other
             // types emit only a warning comment.
             if (value == null)
@@ -102,7 +102,7 @@ namespace Obdenix.BuildingBlocks
             // screens['S'].Rows[2].Label.Text = value.
             if (!_templateControl.IsNullOrEmpty())
             {
-                var index = Blockx.Lua.ValueToCode(this, "INDEX", Orders.Lua.None);
+                var index = Blockx.Lua.ValueToCode(this, "INDEX", Order.None);
                 return $"screens['{_screen}'].{_templateControl}[{index}].{_control}.{luaName} = {value}\n";
             }
             else

@@ -92,7 +92,7 @@ namespace Obdenix.BuildingBlocks
 
                 if (!_templateControl.IsNullOrEmpty())
                 {
-                    var index = Blockx.Lua.ValueToCode(this, "INDEX", Orders.Lua.None);
+                    var index = Blockx.Lua.ValueToCode(this, "INDEX", Order.None);
                     return $"screens['{_screen}'].{_templateControl}[{index}].{_control}.{_luaProperty} = '{value}'\n";
                 }
                 else
@@ -103,7 +103,7 @@ namespace Obdenix.BuildingBlocks
             else
             {
 
-                var value = Blockx.Lua.ValueToCode(this, "VALUE", Orders.Lua.None);
+                var value = Blockx.Lua.ValueToCode(this, "VALUE", Order.None);
                 // An unconnected value gets a type default; unknown check types produce a warning
                 // comment instead of invalid Lua.
                 if (value == null)
@@ -130,7 +130,7 @@ namespace Obdenix.BuildingBlocks
                 // screens['S'].List[i].Btn.Visible = true.
                 if (!_templateControl.IsNullOrEmpty())
                 {
-                    var index = Blockx.Lua.ValueToCode(this, "INDEX", Orders.Lua.None);
+                    var index = Blockx.Lua.ValueToCode(this, "INDEX", Order.None);
                     return $"screens['{_screen}'].{_templateControl}[{index}].{_control}.{_luaProperty} = {value}\n";
                 }
                 else

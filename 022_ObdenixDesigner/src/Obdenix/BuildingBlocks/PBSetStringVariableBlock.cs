@@ -1,3 +1,4 @@
+using static Obdenix.BuildingBlocks.Blockx;
 using Obdenix.Designer.Helpers;
 using System;
 using System.Linq;
@@ -78,7 +79,7 @@ namespace Obdenix.BuildingBlocks
         protected override void CreateContextMenu(ContextMenu contextMenu, ContextMenuBlockPositions position)
         {
             // WorkbenchContextMenu
-            if (position == ContextMenuBlockPositions.WorkbenchContextMenu &&
+            if (position == ContextMenuBlockPositions.BeforeWrapIn &&
                 DataHelper.GetStringVariableNames().Any())
             {
                 MenuItem createButton = new MenuItem();
@@ -136,7 +137,7 @@ namespace Obdenix.BuildingBlocks
             catch (Exception ex)
             {
                 // Errors are reported and swallowed so the menu action cannot crash the editor.
-                ex.Error();
+                Obdenix.Designer.Helpers.LogHelper.Error(ex);
             }
         }
     }

@@ -1,3 +1,4 @@
+using static Obdenix.BuildingBlocks.Blockx;
 using Obdenix.Designer.Helpers;
 using System;
 using System.Collections.Generic;
@@ -114,7 +115,7 @@ namespace Obdenix.BuildingBlocks
         protected override void CreateContextMenu(ContextMenu contextMenu, ContextMenuBlockPositions position)
         {
             // WorkbenchContextMenu
-            if (position == ContextMenuBlockPositions.WorkbenchContextMenu &&
+            if (position == ContextMenuBlockPositions.BeforeWrapIn &&
                 DataHelper.GetStringVariableNames().Any())
             {
                 MenuItem createButton = new MenuItem();
@@ -172,7 +173,7 @@ namespace Obdenix.BuildingBlocks
             catch (Exception ex)
             {
                 // Errors are reported and swallowed so the menu action cannot crash the editor.
-                ex.Error();
+                Obdenix.Designer.Helpers.LogHelper.Error(ex);
             }
         }
     }

@@ -21,7 +21,7 @@ namespace Obdenix.BuildingBlocks
         {
             _screen = data;
 
-            string[] screenGroups = Helpers.ScreenHelper.GetScreenGroups(_screen);
+            string[] screenGroups = ScreenHelper.GetScreenGroups(_screen);
             string screenGroup = null;
             FieldDropdown groupFieldDropdown = null;
             // No groups marks the block invalid but keeps an empty "GROUP" field in place.
@@ -36,7 +36,7 @@ namespace Obdenix.BuildingBlocks
                 groupFieldDropdown = new FieldDropdown(screenGroups, screenGroup);
             }
 
-            IDictionary<string, string> connections = Helpers.ConnectionHelper.GetMailConnections();
+            IDictionary<string, string> connections = ConnectionHelper.GetMailConnections();
             // Adds an entry with an empty value to the mail connections; the resulting dropdown is
             // never appended to the block.
             connections.Add("Obdenix", "");
@@ -67,7 +67,7 @@ namespace Obdenix.BuildingBlocks
             // Null folder and filename fall back to empty values so the emitted call always has
             // both arguments.
             string path = GetFieldValue<string>("FOLDER") ?? string.Empty;
-            string filename = Blockx.Lua.ValueToCode(this, "FILENAME", Orders.Lua.None) ?? "''";
+            string filename = Blockx.Lua.ValueToCode(this, "FILENAME", Order.None) ?? "''";
 
             return $"screens['{_screen}'].groups['{screenGroup}'].storeinhub('{path}', {filename})\n";
         }
@@ -75,7 +75,7 @@ namespace Obdenix.BuildingBlocks
         protected override bool ValidateCore()
         {
             string screenGroup = GetFieldValue<string>("GROUP");
-            return Helpers.ValidationHelper.IsScreenGroupValid(_screen, screenGroup);
+            return ValidationHelper.IsScreenGroupValid(_screen, screenGroup);
         }
 
         protected void HandleMouseDoubleClick(object sender, MouseButtonEventArgs e)

@@ -1,3 +1,4 @@
+using static Obdenix.BuildingBlocks.Blockx;
 using System.Windows;
 using Obdenix.Designer;
 using System.Windows.Input;
@@ -64,9 +65,9 @@ namespace Obdenix.BuildingBlocks {
             // A missing folder becomes an empty string, and absent inputs become the literal '',
             // so the call always has four arguments.
             string folder = (string)(GetFieldValue("FOLDER") ?? string.Empty);
-            string fileName = ValueToCode("FILENAME", Order.None) ?? "''";
-            string width = ValueToCode("WIDTH", Order.None) ?? "''";
-            string height = ValueToCode("HEIGHT", Order.None) ?? "''";
+            string fileName = Lua.ValueToCode(this, "FILENAME", Order.None) ?? "''";
+            string width = Lua.ValueToCode(this, "WIDTH", Order.None) ?? "''";
+            string height = Lua.ValueToCode(this, "HEIGHT", Order.None) ?? "''";
             // Values are placed into the script without escaping, so a quote in the folder or
             // screen name alters the output.
             return $"screens['{_screen}'].{_controlName}.storeinhub('{folder}', {fileName}, {width}, {height})\n";

@@ -21,7 +21,7 @@ namespace Obdenix.BuildingBlocks
 
             SetColour(Constants.BlocksHueBrushControl);
             SetInputsInline(false);
-            SetOutput(true, OutputTypeVisibility);
+            SetOutput(true, DataType.Visibility);
             SetToolTip(Loc("_General_GetVisibilityValue_"));
         }
 

@@ -405,7 +405,7 @@ internal static class XmlBlocks
     /// </summary>
     public static BlockInfo ControlsForBlock()
     {
-        var controlsForBlockInfo = BlockInfo.CreateXmlDefinition(@$"
+        BlockInfo controlsForBlockInfo = BlockInfo.CreateXmlDefinition(@$"
                 <block type=""controls_for"" xmlns=""{Constants.XmlNamespace}"">
                     <field name=""VAR"" id=""{BlockInfo.CreateVariableIDParameter(1)}"" variabletype=""Number"">{BlockInfo.CreateVariableNameParameter(1)}</field>
                     <value name=""FROM"">
@@ -433,7 +433,7 @@ internal static class XmlBlocks
     /// </summary>
     public static BlockInfo ControlsForBlock(bool dataLists, bool variableLists)
     {
-        var controlsForBlockInfo = BlockInfo.CreateXmlDefinition(@$"
+        BlockInfo controlsForBlockInfo = BlockInfo.CreateXmlDefinition(@$"
                 <block type=""controls_for"" xmlns=""{Constants.XmlNamespace}"">
                     <field name=""VAR"" id=""{BlockInfo.CreateVariableIDParameter(1)}"" variabletype=""Number"">{BlockInfo.CreateVariableNameParameter(1)}</field>
                     <value name=""FROM"">
@@ -474,7 +474,7 @@ internal static class XmlBlocks
     /// </summary>
     public static BlockInfo ControlsForEdgeBlock()
     {
-        var controlsForBlockInfo = BlockInfo.CreateXmlDefinition(@$"
+        BlockInfo controlsForBlockInfo = BlockInfo.CreateXmlDefinition(@$"
                 <block type=""controls_for"" xmlns=""{Constants.XmlNamespace}"">
                     <field name=""VAR"" id=""{BlockInfo.CreateVariableIDParameter(1)}"" variabletype=""Number"">{BlockInfo.CreateVariableNameParameter(1)}</field>
                     <value name=""FROM"">
@@ -2242,5 +2242,313 @@ VALUES(\'#[text_column]#\', #[number_column]#)</field>
 
         return typeOfBlockForColumnA;
     }
+    #endregion
+
+    #region Snippet blocks placed as they are
+    // These blocks start with no attached inputs; their dropdowns pick their first entry.
+
+    public static BlockInfo SendTeamsMessageConnectionBlock()
+    {
+        return BlockInfo.CreateXmlDefinition(@$"
+              <block type=""pb_microsoft_teams_send_message_con"" xmlns=""{Constants.XmlNamespace}"">
+              </block>");
+    }
+
+    public static BlockInfo SendTeamsMessageWithReturnValueConnectionBlock()
+    {
+        return BlockInfo.CreateXmlDefinition(@$"
+              <block type=""pb_microsoft_teams_send_message_with_return_value_con"" xmlns=""{Constants.XmlNamespace}"">
+              </block>");
+    }
+
+    public static BlockInfo SendTeamsMessageReplyConnectionBlock()
+    {
+        return BlockInfo.CreateXmlDefinition(@$"
+              <block type=""pb_microsoft_teams_send_reply_con"" xmlns=""{Constants.XmlNamespace}"">
+              </block>");
+    }
+
+    public static BlockInfo CreateToDoConnectionBlock()
+    {
+        return BlockInfo.CreateXmlDefinition(@$"
+              <block type=""pb_microsoft_todo_create_task_con"" xmlns=""{Constants.XmlNamespace}"">
+              </block>");
+    }
+
+    public static BlockInfo CreateToDoWithReturnValueConnectionBlock()
+    {
+        return BlockInfo.CreateXmlDefinition(@$"
+              <block type=""pb_microsoft_todo_create_task_with_return_value_con"" xmlns=""{Constants.XmlNamespace}"">
+              </block>");
+    }
+
+    public static BlockInfo SetToDoTaskAsCompletedConnectionBlock()
+    {
+        return BlockInfo.CreateXmlDefinition(@$"
+              <block type=""pb_microsoft_todo_set_task_as_completed_con"" xmlns=""{Constants.XmlNamespace}"">
+              </block>");
+    }
+
+    public static BlockInfo DeleteToDoTaskConnectionBlock()
+    {
+        return BlockInfo.CreateXmlDefinition(@$"
+              <block type=""pb_microsoft_todo_delete_task_con"" xmlns=""{Constants.XmlNamespace}"">
+              </block>");
+    }
+
+    public static BlockInfo SetSharepointListItemConnectionBlock()
+    {
+        return BlockInfo.CreateXmlDefinition(@$"
+              <block type=""pb_microsoft_sharepoint_set_entry"" xmlns=""{Constants.XmlNamespace}"">
+              </block>");
+    }
+
+    public static BlockInfo AddSharepointListItemConnectionBlock()
+    {
+        return BlockInfo.CreateXmlDefinition(@$"
+              <block type=""pb_microsoft_sharepoint_add_entry"" xmlns=""{Constants.XmlNamespace}"">
+              </block>");
+    }
+
+    public static BlockInfo AddSharepointListItemWithReturnValueConnectionBlock()
+    {
+        return BlockInfo.CreateXmlDefinition(@$"
+              <block type=""pb_microsoft_sharepoint_add_entry_with_return_value"" xmlns=""{Constants.XmlNamespace}"">
+              </block>");
+    }
+
+    public static BlockInfo RemoveSharepointListConnectionBlock()
+    {
+        return BlockInfo.CreateXmlDefinition(@$"
+              <block type=""pb_microsoft_sharepoint_remove_entry"" xmlns=""{Constants.XmlNamespace}"">
+              </block>");
+    }
+
+    public static BlockInfo SendScreenshotToOneDriveConnectionBlock()
+    {
+        return BlockInfo.CreateXmlDefinition(@$"
+              <block type=""pb_microsoft_onedrive_save_screenshot_con"" xmlns=""{Constants.XmlNamespace}"">
+              </block>");
+    }
+
+    public static BlockInfo SendScreenshotToSharePointConnectionBlock()
+    {
+        return BlockInfo.CreateXmlDefinition(@$"
+              <block type=""pb_microsoft_sharepoint_save_screenshot_con"" xmlns=""{Constants.XmlNamespace}"">
+              </block>");
+    }
+
+    public static BlockInfo SendOutlookMailBlock()
+    {
+        return BlockInfo.CreateXmlDefinition(@$"
+              <block type=""pb_microsoft_outlook_send_mail_con"" xmlns=""{Constants.XmlNamespace}"">
+              </block>");
+    }
+
+    public static BlockInfo SetOutlookMailAsReadBlock()
+    {
+        return BlockInfo.CreateXmlDefinition(@$"
+              <block type=""pb_microsoft_outlook_set_mail_as_read_con"" xmlns=""{Constants.XmlNamespace}"">
+              </block>");
+    }
+
+    public static BlockInfo PBBoxRemoveListItemBlock()
+    {
+        return BlockInfo.CreateXmlDefinition(@$"
+              <block type=""pb_box_remove_listitem_fix"" xmlns=""{Constants.XmlNamespace}"">
+              </block>");
+    }
+
+    public static BlockInfo PBBoxClearListItemsBlock()
+    {
+        return BlockInfo.CreateXmlDefinition(@$"
+              <block type=""pb_box_clear_listitems"" xmlns=""{Constants.XmlNamespace}"">
+              </block>");
+    }
+
+    public static BlockInfo PBBoxRunRemoteFunctionBlock()
+    {
+        return BlockInfo.CreateXmlDefinition(@$"
+              <block type=""pb_run_remote_func"" xmlns=""{Constants.XmlNamespace}"">
+              </block>");
+    }
+
+    public static BlockInfo PBHubListAddListItemFixBlock()
+    {
+        return BlockInfo.CreateXmlDefinition(@$"
+              <block type=""pb_hublist_add_listitem_fix"" xmlns=""{Constants.XmlNamespace}"">
+              </block>");
+    }
+
+    public static BlockInfo PBHubListAddListItemFixWithReturnBlock()
+    {
+        return BlockInfo.CreateXmlDefinition(@$"
+              <block type=""pb_hublist_add_listitem_fix_with_return"" xmlns=""{Constants.XmlNamespace}"">
+              </block>");
+    }
+
+    public static BlockInfo PBHubListAddVariableListBlock()
+    {
+        return BlockInfo.CreateXmlDefinition(@$"
+              <block type=""pb_hublist_add_variablelist"" xmlns=""{Constants.XmlNamespace}"">
+              </block>");
+    }
+
+    public static BlockInfo PBHubListRemoveListItemFixBlock()
+    {
+        return BlockInfo.CreateXmlDefinition(@$"
+              <block type=""pb_hublist_remove_listitem_fix"" xmlns=""{Constants.XmlNamespace}"">
+              </block>");
+    }
+
+    public static BlockInfo PBHubListClearListBlock()
+    {
+        return BlockInfo.CreateXmlDefinition(@$"
+              <block type=""pb_hublist_clear_list"" xmlns=""{Constants.XmlNamespace}"">
+              </block>");
+    }
+
+    public static BlockInfo PBHubIsConnectedBlock()
+    {
+        return BlockInfo.CreateXmlDefinition(@$"
+              <block type=""pb_check_runtime_hub_connection"" xmlns=""{Constants.XmlNamespace}"">
+              </block>");
+    }
+
+    public static BlockInfo PBHubUrlBlock()
+    {
+        return BlockInfo.CreateXmlDefinition(@$"
+              <block type=""pb_get_runtime_hub_url"" xmlns=""{Constants.XmlNamespace}"">
+              </block>");
+    }
+
+    public static BlockInfo PBHubIdBlock()
+    {
+        return BlockInfo.CreateXmlDefinition(@$"
+              <block type=""pb_get_runtime_boxid"" xmlns=""{Constants.XmlNamespace}"">
+              </block>");
+    }
+
+    public static BlockInfo PBGetHubUserBlock()
+    {
+        return BlockInfo.CreateXmlDefinition(@$"
+              <block type=""pb_get_hub_user"" xmlns=""{Constants.XmlNamespace}"">
+              </block>");
+    }
+
+    public static BlockInfo PBGetCloudConnectionId()
+    {
+        return BlockInfo.CreateXmlDefinition(@$"
+              <block type=""pb_cloud_connection_get_id"" xmlns=""{Constants.XmlNamespace}"">
+              </block>");
+    }
+
+    public static BlockInfo PBRecreateCloudConnectionId()
+    {
+        return BlockInfo.CreateXmlDefinition(@$"
+              <block type=""pb_cloud_connection_recreate_id"" xmlns=""{Constants.XmlNamespace}"">
+              </block>");
+    }
+
+    public static BlockInfo PBGetCloudConnectionStateBlock()
+    {
+        return BlockInfo.CreateXmlDefinition(@$"
+              <block type=""pb_cloud_connection_get_state"" xmlns=""{Constants.XmlNamespace}"">
+              </block>");
+    }
+
+    public static BlockInfo NetworkShareWriteBase64Block()
+    {
+        return BlockInfo.CreateXmlDefinition(@$"
+              <block type=""pb_networkshare_writebase64"" xmlns=""{Constants.XmlNamespace}"">
+              </block>");
+    }
+
+    public static BlockInfo PBSipCallBlock()
+    {
+        return BlockInfo.CreateXmlDefinition(@$"
+              <block type=""pb_sip_call"" xmlns=""{Constants.XmlNamespace}"">
+              </block>");
+    }
+
+    public static BlockInfo PBSipAcceptCallBlock()
+    {
+        return BlockInfo.CreateXmlDefinition(@$"
+              <block type=""pb_sip_acceptcall"" xmlns=""{Constants.XmlNamespace}"">
+              </block>");
+    }
+
+    public static BlockInfo PBSipDeclineCallBlock()
+    {
+        return BlockInfo.CreateXmlDefinition(@$"
+              <block type=""pb_sip_declinecall"" xmlns=""{Constants.XmlNamespace}"">
+              </block>");
+    }
+
+    public static BlockInfo PBSystemClearBrowserCacheBlock()
+    {
+        return BlockInfo.CreateXmlDefinition(@$"
+              <block type=""pb_system_clearbrowsercache"" xmlns=""{Constants.XmlNamespace}"">
+              </block>");
+    }
+
+    public static BlockInfo PBSystemClearBrowserCookiesBlock()
+    {
+        return BlockInfo.CreateXmlDefinition(@$"
+              <block type=""pb_system_clearbrowsercookies"" xmlns=""{Constants.XmlNamespace}"">
+              </block>");
+    }
+
+    public static BlockInfo CheckProxySettings()
+    {
+        return BlockInfo.CreateXmlDefinition(@$"
+              <block type=""pb_proxy_get_state"" xmlns=""{Constants.XmlNamespace}"">
+              </block>");
+    }
+
+    public static BlockInfo ReadProxySettings()
+    {
+        return BlockInfo.CreateXmlDefinition(@$"
+              <block type=""pb_proxy_get_address"" xmlns=""{Constants.XmlNamespace}"">
+              </block>");
+    }
+
+    public static BlockInfo ReadProxyByPassList()
+    {
+        return BlockInfo.CreateXmlDefinition(@$"
+              <block type=""pb_proxy_get_bypass_list"" xmlns=""{Constants.XmlNamespace}"">
+              </block>");
+    }
+
+    public static BlockInfo ReadProxyByPassLocal()
+    {
+        return BlockInfo.CreateXmlDefinition(@$"
+              <block type=""pb_proxy_get_bypass_local"" xmlns=""{Constants.XmlNamespace}"">
+              </block>");
+    }
+
+    public static BlockInfo PrintScreenshotBlock()
+    {
+        return BlockInfo.CreateXmlDefinition(@$"
+              <block type=""pb_print_screenshot"" xmlns=""{Constants.XmlNamespace}"">
+              </block>");
+    }
+
+    public static BlockInfo PBRestartRemoteBoxBlock()
+    {
+        return BlockInfo.CreateXmlDefinition(@$"
+              <block type=""pb_system_restart"" xmlns=""{Constants.XmlNamespace}"">
+                <field name=""SECONDS"">5</field>
+              </block>");
+    }
+
+    public static BlockInfo PBShutdownRemoteBoxBlock()
+    {
+        return BlockInfo.CreateXmlDefinition(@$"
+              <block type=""pb_system_shutdown"" xmlns=""{Constants.XmlNamespace}"">
+                <field name=""SECONDS"">5</field>
+              </block>");
+    }
+
     #endregion
 }

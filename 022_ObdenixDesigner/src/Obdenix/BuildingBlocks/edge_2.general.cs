@@ -24,7 +24,7 @@ namespace Obdenix.BuildingBlocks
         private void OnUpdatePathIconMouseLeftButtonDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
             var soundType = GetFieldValue("SOUND") as string ?? "buzzer";
-            SoundHelper.PlaySound(soundType);
+            Obdenix.Designer.Helpers.SoundHelper.PlaySound(soundType);
         }
 
         /// <summary>
@@ -79,7 +79,7 @@ namespace Obdenix.BuildingBlocks
             .AppendFieldDropdown(options, "SOUND")
             .AppendField(CreatePathIconField(), "PLAYICON");
 
-            SetColour(Obdenix.Designer.Core.Constants.BlocksHueObdenixRuntime);
+            SetColour(Constants.BlocksHueObdenixRuntime);
             // The block is a statement, so it has no output and chains with its previous and next
             // blocks.
             SetOutput(false);
@@ -109,7 +109,7 @@ namespace Obdenix.BuildingBlocks
             AppendDummyInput()
             .AppendField(Loc("SnippetsCollection_GetProxyAddress"), null);
 
-            SetColour(Obdenix.Designer.Core.Constants.BlocksHueText);
+            SetColour(Constants.BlocksHueText);
             SetOutput(true, "String");
             SetToolTip(Loc("SnippetsCollection_GetProxyAddressTip"));
         }
@@ -134,7 +134,7 @@ namespace Obdenix.BuildingBlocks
             AppendDummyInput()
             .AppendField(Loc("SnippetsCollection_GetProxyByPassList"), null);
 
-            SetColour(Obdenix.Designer.Core.Constants.BlocksHueText);
+            SetColour(Constants.BlocksHueText);
             SetOutput(true, "String");
             SetToolTip(Loc("SnippetsCollection_GetProxyByPassListTip"));
         }
@@ -155,7 +155,7 @@ namespace Obdenix.BuildingBlocks
             AppendDummyInput()
             .AppendField(Loc("SnippetsCollection_GetProxyBypassLocal"), null);
 
-            SetColour(Obdenix.Designer.Core.Constants.BlocksHueText);
+            SetColour(Constants.BlocksHueText);
             SetOutput(true, "Boolean");
             SetToolTip(Loc("SnippetsCollection_GetProxyBypassLocalTip"));
         }
@@ -176,7 +176,7 @@ namespace Obdenix.BuildingBlocks
             AppendDummyInput()
             .AppendField(Loc("SnippetsCollection_GetProxyState"), null);
 
-            SetColour(Obdenix.Designer.Core.Constants.BlocksHueText);
+            SetColour(Constants.BlocksHueText);
             SetOutput(true, "Boolean");
             SetToolTip(Loc("SnippetsCollection_GetProxyStateTip"));
         }
@@ -197,7 +197,7 @@ namespace Obdenix.BuildingBlocks
             AppendDummyInput()
             .AppendField(Loc("_General_LastErrorMessage"), null);
 
-            SetColour(Obdenix.Designer.Core.Constants.BlocksHueObdenixRuntime);
+            SetColour(Constants.BlocksHueObdenixRuntime);
             SetOutput(true, "String");
         }
 
@@ -233,7 +233,7 @@ namespace Obdenix.BuildingBlocks
 
             AppendDummyInput().AppendField(Loc(name), null);
 
-            SetColour(Obdenix.Designer.Core.Constants.BlocksHueObdenixRuntime);
+            SetColour(Constants.BlocksHueObdenixRuntime);
             SetPreviousStatement(true);
             SetNextStatement(true);
             SetToolTip(Loc("_General_CallMethod_"));
@@ -275,7 +275,7 @@ namespace Obdenix.BuildingBlocks
             .SetCheck("Boolean")
             .AppendField(Loc("_General_UseProxyServer"), null);
 
-            SetColour(Obdenix.Designer.Core.Constants.BlocksHueObdenixRuntime);
+            SetColour(Constants.BlocksHueObdenixRuntime);
             SetInputsInline(false);
             SetPreviousStatement(true);
             SetNextStatement(true);
@@ -364,7 +364,7 @@ namespace Obdenix.BuildingBlocks
                 .AppendFieldDropdown(functions, "DEFAULTFUNC");
             }
 
-            SetColour(Obdenix.Designer.Core.Constants.BlocksHueObdenixRuntime);
+            SetColour(Constants.BlocksHueObdenixRuntime);
             SetInputsInline(false);
             SetPreviousStatement(true);
             SetNextStatement(true);
@@ -444,7 +444,7 @@ namespace Obdenix.BuildingBlocks
             // DURATIONSELECTOR fields by name.
             SetDurationVisibility();
 
-            SetColour(Obdenix.Designer.Core.Constants.BlocksHueObdenixRuntime);
+            SetColour(Constants.BlocksHueObdenixRuntime);
             SetInputsInline(false);
             SetPreviousStatement(true);
             SetNextStatement(true);
@@ -527,7 +527,7 @@ namespace Obdenix.BuildingBlocks
             AppendDummyInput()
             .AppendField(Loc("SnippetsCollection_ClearBrowserCache"), null);
 
-            SetColour(Obdenix.Designer.Core.Constants.BlocksHueObdenixRuntime);
+            SetColour(Constants.BlocksHueObdenixRuntime);
             SetPreviousStatement(true);
             SetNextStatement(true);
             SetToolTip(Loc("SnippetsCollection_ClearBrowserCacheTip"));
@@ -549,7 +549,7 @@ namespace Obdenix.BuildingBlocks
             AppendDummyInput()
             .AppendField(Loc("SnippetsCollection_ClearBrowserCookies"), null);
 
-            SetColour(Obdenix.Designer.Core.Constants.BlocksHueObdenixRuntime);
+            SetColour(Constants.BlocksHueObdenixRuntime);
             SetPreviousStatement(true);
             SetNextStatement(true);
             SetToolTip(Loc("SnippetsCollection_ClearBrowserCookiesTip"));
@@ -574,7 +574,7 @@ namespace Obdenix.BuildingBlocks
             .AppendFieldNumber(10, 0, null, 1, "SECONDS")
             .AppendField(Loc("_General_Seconds"), null);
 
-            SetColour(Obdenix.Designer.Core.Constants.BlocksHueObdenixRuntime);
+            SetColour(Constants.BlocksHueObdenixRuntime);
             SetPreviousStatement(true);
             SetNextStatement(true);
             SetToolTip(Loc("_General_RestartTheObdenixBox_"));
@@ -586,7 +586,7 @@ namespace Obdenix.BuildingBlocks
         /// </summary>
         public override CodeInfo GenerateCode()
         {
-            double duration = Math.Floor(GetFieldValue("SECONDS"));
+            double duration = Math.Floor(GetFieldValue<double>("SECONDS"));
             return $"obdenix.restart({duration})\n";
         }
     }
@@ -603,7 +603,7 @@ namespace Obdenix.BuildingBlocks
             .AppendFieldNumber(10, 0, null, 1, "SECONDS")
             .AppendField(Loc("_General_Seconds"), null);
 
-            SetColour(Obdenix.Designer.Core.Constants.BlocksHueObdenixRuntime);
+            SetColour(Constants.BlocksHueObdenixRuntime);
             SetPreviousStatement(true);
             SetNextStatement(true);
             SetToolTip(Loc("_General_ShutdownTheObdenixBox_"));
@@ -614,7 +614,7 @@ namespace Obdenix.BuildingBlocks
         /// </summary>
         public override CodeInfo GenerateCode()
         {
-            double duration = Math.Floor(GetFieldValue("SECONDS"));
+            double duration = Math.Floor(GetFieldValue<double>("SECONDS"));
             return $"obdenix.shutdown({duration})\n";
         }
     }
@@ -635,7 +635,7 @@ namespace Obdenix.BuildingBlocks
             .AppendFieldDropdown(new string[] { "In", "Out" }, "INOUT")
             .AppendFieldDropdown(new string[] { "0", "1", "2", "3" }, "PORT");
 
-            SetColour(Obdenix.Designer.Core.Constants.BlocksHueGlobalVariables);
+            SetColour(Constants.BlocksHueGlobalVariables);
             SetOutput(true, "Boolean");
             SetToolTip(Loc("PBEdgePortsBlock_GiveBackBooleanOfCurrentValue"));
         }
@@ -677,7 +677,7 @@ namespace Obdenix.BuildingBlocks
             .AppendField(Loc("PbEdgePortBlock_Of"), null)
             .AppendFieldDropdown(dicportnames, "PORT");
 
-            SetColour(Obdenix.Designer.Core.Constants.BlocksHueGlobalVariables);
+            SetColour(Constants.BlocksHueGlobalVariables);
             SetOutput(true, "Boolean");
             SetToolTip(Loc("_General_ValueOrVoltageOfAPort"));
         }
@@ -711,12 +711,12 @@ namespace Obdenix.BuildingBlocks
             // selects EdgeAdc instead of throwing.
             if (!string.IsNullOrEmpty(data) && data.Equals("Edge1"))
             {
-                _edgeType = Obdenix.Designer.Core.Edge.ObdenixEdgeType.Edge1;
+                _edgeType = ObdenixEdgeType.Edge1;
                 options = new[] { "Connection", "Text", "In0", "In1", "In2", "In3", "Out0", "Out1", "Out2", "Out3" };
             }
             else
             {
-                _edgeType = Obdenix.Designer.Core.Edge.ObdenixEdgeType.EdgeAdc;
+                _edgeType = ObdenixEdgeType.EdgeAdc;
                 options = new[] { "Connection", "Port1", "Port2", "Port3", "Port4" };
             }
 
@@ -725,7 +725,7 @@ namespace Obdenix.BuildingBlocks
             .AppendFieldDropdown(options, "VALUE")
             .AppendField(Loc("PBEdgeRefreshedBlock_Refreshed"), null);
 
-            SetColour(Obdenix.Designer.Core.Constants.BlocksHueGlobalVariables);
+            SetColour(Constants.BlocksHueGlobalVariables);
             SetOutput(true, "Boolean");
             SetToolTip(Loc("PBEdgeRefreshedBlock_GiveBackIfValueWasRefreshed"));
         }
@@ -737,7 +737,7 @@ namespace Obdenix.BuildingBlocks
         public override CodeInfo GenerateCode()
         {
             var valueitem = GetFieldValue("VALUE").ToString();
-            if (this._edgeType == Obdenix.Designer.Core.Edge.ObdenixEdgeType.Edge1)
+            if (this._edgeType == ObdenixEdgeType.Edge1)
             {
                 return new CodeInfo(string.Concat("e." + valueitem.ToLower()), Order.Atomic);
             }

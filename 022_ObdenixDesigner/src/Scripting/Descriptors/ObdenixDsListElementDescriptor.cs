@@ -4,6 +4,7 @@ namespace Obdenix.Designer.Scripting.Descriptors
     using MoonSharp.Interpreter;
     using MoonSharp.Interpreter.Interop;
     using Obdenix.Designer.DataModels;
+    using ObdenixDataListInstructionType = Obdenix.Runtime.ObdenixDataListInstructionType;
     using System.Linq;
     using System.Collections.Generic;
 
@@ -89,7 +90,7 @@ namespace Obdenix.Designer.Scripting.Descriptors
         {
             // Static sources reject row changes; only the value operations below are allowed on
             // them.
-            if (Value.DataSourceType == ObdenixDataSourceType.Static)
+            if (Value.DataSourceType == ObdenixDataSourceType.Variable)
             {
                 throw new InvalidOperationException();
             }
@@ -132,7 +133,7 @@ namespace Obdenix.Designer.Scripting.Descriptors
         [MoonSharpVisible(true)]
         public void InsertEntry(ushort index, object data)
         {
-            if (Value.DataSourceType == ObdenixDataSourceType.Static)
+            if (Value.DataSourceType == ObdenixDataSourceType.Variable)
             {
                 throw new InvalidOperationException();
             }
@@ -192,7 +193,7 @@ namespace Obdenix.Designer.Scripting.Descriptors
         [MoonSharpVisible(true)]
         public void SetEntry(ushort index, object data)
         {
-            if (Value.DataSourceType == ObdenixDataSourceType.Static)
+            if (Value.DataSourceType == ObdenixDataSourceType.Variable)
             {
                 throw new InvalidOperationException();
             }
@@ -234,7 +235,7 @@ namespace Obdenix.Designer.Scripting.Descriptors
         {
             // The value operations are the reverse of the row operations: they apply only to
             // static sources.
-            if (Value.DataSourceType != ObdenixDataSourceType.Static)
+            if (Value.DataSourceType != ObdenixDataSourceType.Variable)
             {
                 throw new InvalidOperationException();
             }
@@ -265,7 +266,7 @@ namespace Obdenix.Designer.Scripting.Descriptors
         [MoonSharpVisible(true)]
         public void AddValue(string column, object obj)
         {
-            if (Value.DataSourceType != ObdenixDataSourceType.Static)
+            if (Value.DataSourceType != ObdenixDataSourceType.Variable)
             {
                 throw new InvalidOperationException();
             }
@@ -294,7 +295,7 @@ namespace Obdenix.Designer.Scripting.Descriptors
         [MoonSharpVisible(true)]
         public void SubstractValue(string column, object obj)
         {
-            if (Value.DataSourceType != ObdenixDataSourceType.Static)
+            if (Value.DataSourceType != ObdenixDataSourceType.Variable)
             {
                 throw new InvalidOperationException();
             }

@@ -40,7 +40,7 @@ namespace Obdenix.Designer.Scripting.Mocks
 
         public AppointmentTappedRoutedEventArgsMock(ObjectElementInfo item)
         {
-            DataRow = new ObjectElementUserData(item, noClone: false);
+            DataRow = new ObjectElementUserData(item, false);
         }
     }
 }

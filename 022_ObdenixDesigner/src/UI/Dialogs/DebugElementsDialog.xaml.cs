@@ -170,7 +170,7 @@ public partial class DebugElementsDialog : ObdenixWindow
 		{
 			case "Error":
 				MessageBoxHelper.ShowError(this, ResourcesHelper.GetValue("_General_CouldNotLoadTheConnection_"),
-					new NotImplementedException(), doOpenLog: false, doDisplayInDetail: false);
+					new NotImplementedException());
 				break;
 			case "Warning":
 				MessageBoxHelper.ShowWarning(this, ResourcesHelper.GetValue("_General_ThisDataSourceCannotBeDeletedAsItIsUsedInAStep_"));

@@ -1,3 +1,4 @@
+using Obdenix.Common.AzureServiceBus.Exceptions;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -44,6 +45,7 @@ using Obdenix.Designer.DataModels.Data.PBEdge;
 using Obdenix.Designer.Views.ViewModels.ManageBox;
 
 using License = Obdenix.Runtime.License;
+using Versioning = Obdenix.Designer.Core.Versioning;
 
 namespace Obdenix.Designer.ViewModels.ManageBox
 {
@@ -803,7 +805,7 @@ namespace Obdenix.Designer.ViewModels.ManageBox
             CancellationToken cancellationToken)
         {
             // VLC Player installation check
-            bool hasVideoPlayers = package.Screens.Any(screen => screen.Controls.OfType<VideoInfo>().Any(p => p.SourceType != VideoSourceTypes.stream || p.FullPower));
+            bool hasVideoPlayers = package.Screens.Any(screen => screen.Controls.OfType<VideoInfo>().Any(p => p.SourceType != VideoSourceTypes.Stream || p.FullPower));
             if (!hasVideoPlayers)
             {
                 return [];
@@ -1092,7 +1094,7 @@ namespace Obdenix.Designer.ViewModels.ManageBox
             var connectionTypePerDefaultToVisibilityConverterBinding = new Binding("MainConnectionType")
             {
                 Converter = ConnectionTypeToCollapsedConverter.Instance,
-                ConverterParameter = ConnectionTypes.AzureServiceBus.ToString(),
+                ConverterParameter = ObdenixDeviceConnectionTypes.AzureServiceBus.ToString(),
             };
             BindingOperations.SetBinding(miUpdateFromFile, UIElement.VisibilityProperty, connectionTypePerDefaultToVisibilityConverterBinding);
 
@@ -1378,7 +1380,7 @@ namespace Obdenix.Designer.ViewModels.ManageBox
                     // ExtractToDirectory does not overwrite existing files, so the clear above
                     // must run before this line.
                     ZipFile.ExtractToDirectory(Constants.UpdatePath + "Obdenix.Runtime_Update.pbux", Constants.UpdatePath);
-                    await DeviceHelper.UpdateDevicesAsync(devices.AsReadOnly(), progress, cancellationToken, branch).ConfigureAwait(false);
+                    await DeviceHelper.UpdateDevicesAsync(devices, progress, cancellationToken, branch).ConfigureAwait(false);
                 });
             });
         }
@@ -1438,7 +1440,7 @@ namespace Obdenix.Designer.ViewModels.ManageBox
                 {
                     (await TaskRunner.RunAsync(_view, ResourcesHelper.GetValue("_General_CheckingBox_"), async (progress, cancellationToken) =>
                     {
-                        await DeviceHelper.UpdateDevicesAsync(devices.AsReadOnly(), progress, cancellationToken).ConfigureAwait(false);
+                        await DeviceHelper.UpdateDevicesAsync(devices, progress, cancellationToken).ConfigureAwait(false);
                     }).ConfigureAwait(true)).Handle();
                 }
             });
@@ -1825,7 +1827,7 @@ namespace Obdenix.Designer.ViewModels.ManageBox
         /// Removes the given view models and rebuilds the group submenu, since groups whose last
         /// member was removed disappear from the view.
         /// </summary>
-        public async void RemoveObdenixDevicesAsync(List<ObdenixDeviceViewModel> devices)
+        public async Task RemoveObdenixDevicesAsync(List<ObdenixDeviceViewModel> devices)
         {
             _view.TryRun(() =>
             {

@@ -30,7 +30,7 @@ public partial class AddUserDialog
     {
         string password = string.Empty;
         var attempt = 0;
-        while (!Helpers.PasswordHelper.ValidateBoxPassword(password, errorParent: null, false, false) && (attempt++ < 50))
+        while (!Helpers.PasswordHelper.ValidateBoxPassword(password, null, false, false) && (attempt++ < 50))
         {
             using (var rng = new System.Security.Cryptography.RNGCryptoServiceProvider())
             {
@@ -70,7 +70,7 @@ public partial class AddUserDialog
 
         // ValidateBoxPassword shows its own error with this window as parent, so a failure here
         // only returns.
-        if (!Helpers.PasswordHelper.ValidateBoxPassword(PasswordTextbox.Password, errorParent: this, boxType: false, userPassword: true))
+        if (!Helpers.PasswordHelper.ValidateBoxPassword(PasswordTextbox.Password, this, false, true))
         {
             return;
         }

@@ -738,7 +738,7 @@ namespace Obdenix.Designer.Views.Administration
             // A copy of the children is iterated because each expander is removed and re-added
             // during the loop. Moving every expander to the end in turn keeps their order the
             // same.
-            foreach (object item in CollectionsInnerStackPanel.Children.ToList<object>())
+            foreach (object item in CollectionsInnerStackPanel.Children.Cast<object>().ToList())
             {
                 if (item is Expander exp)
                 {

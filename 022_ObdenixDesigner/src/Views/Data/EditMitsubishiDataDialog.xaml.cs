@@ -134,7 +134,7 @@ return;
             // preview queries the controller with those settings.
             FormToElement();
 
-            TaskResult result = await TaskRunner.RunAsync(this,
+            TaskRunnerResult result = await TaskRunner.RunAsync(this,
                 ResourcesHelper.GetValue("_General_QueryingData"), async () =>
                 {
                     // The shared token is cancelled in OnClosed, so closing the dialog stops a

@@ -17,6 +17,7 @@ using Obdenix.Designer.DataModels;
 using Obdenix.Designer.DataModels.PreviewDataHelper.PbDataSource;
 using Obdenix.Designer.Helpers;
 using Obdenix.Localization;
+using Versioning = Obdenix.Designer.Core.Versioning;
 
 #endregion
 

@@ -598,7 +598,7 @@ namespace Obdenix.Designer.Views.Data
                 MessageBoxHelper.ShowError(
                         this,
                         "_General_ObdenixHubIsNotReachable".GetValue(),
-                        innerException: result.Error);
+                        error: result.Error);
             }
         }
 
@@ -655,7 +655,7 @@ namespace Obdenix.Designer.Views.Data
                 MessageBoxHelper.ShowError(
                         this,
                         "_General_ObdenixHubIsNotReachable".GetValue(),
-                        innerException: result.Error);
+                        error: result.Error);
             }
             else
             {

@@ -6,6 +6,7 @@ using Obdenix.HUB.BLL.DTO.Request.SharedVariableLists;
 using Obdenix.HUB.BLL.DTO.Response.SharedVariableLists;
 using Obdenix.HUB.BLL.DTO.Response.SharedVariableLists.ExternalWebAPI;
 using Obdenix.HUB.Data.Common.Models.InstructionModels;
+using Obdenix.Designer.DataModels;
 using Obdenix.HUB.Data.Models;
 using Obdenix.HUB.Web.Common.DTO;
 

@@ -3,6 +3,7 @@ using System.Threading.Tasks;
 using Obdenix.HUB.BLL.SignalR.Services.List;
 using Obdenix.HUB.Data.Common.Models;
 using Obdenix.HUB.Data.Common.Models.InstructionModels;
+using Obdenix.Designer.DataModels;
 
 namespace Obdenix.HUB.BLL.Services.FakeServices;
 

@@ -12,6 +12,7 @@ using Obdenix.HUB.Common.PipeCommunication;
 using Obdenix.HUB.Common.PipeCommunication.PipeRequestModels;
 using Obdenix.HUB.Data;
 using Obdenix.HUB.Data.Common.Models.InstructionModels;
+using Obdenix.Designer.DataModels;
 using Obdenix.HUB.Flows.Common.PipeCommunication;
 using Serilog;
 

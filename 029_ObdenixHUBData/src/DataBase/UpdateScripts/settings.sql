@@ -8,6 +8,16 @@ INSERT INTO Settings (SettingName, SettingValue, SettingType) SELECT 'ExternalHu
 INSERT INTO Settings (SettingName, SettingValue, SettingType) SELECT 'MQTTServerEnabled', 'No', 'YesNo' WHERE NOT EXISTS (SELECT 1 FROM Settings WHERE SettingName = 'MQTTServerEnabled');
 INSERT INTO Settings (SettingName, SettingValue, SettingType) SELECT 'MQTTServerPort', '1883', 'Integer' WHERE NOT EXISTS (SELECT 1 FROM Settings WHERE SettingName = 'MQTTServerPort');
 INSERT INTO Settings (SettingName, SettingValue, SettingType) SELECT 'MqttDataExchangeEnabled', 'No', 'YesNo' WHERE NOT EXISTS (SELECT 1 FROM Settings WHERE SettingName = 'MqttDataExchangeEnabled');
+INSERT INTO Settings (SettingName, SettingValue, SettingType) SELECT 'MqttDataExchangeBrokerUrl', '', 'PlainText' WHERE NOT EXISTS (SELECT 1 FROM Settings WHERE SettingName = 'MqttDataExchangeBrokerUrl');
+INSERT INTO Settings (SettingName, SettingValue, SettingType) SELECT 'MqttDataExchangePort', '1883', 'Integer' WHERE NOT EXISTS (SELECT 1 FROM Settings WHERE SettingName = 'MqttDataExchangePort');
+INSERT INTO Settings (SettingName, SettingValue, SettingType) SELECT 'MqttDataExchangeBaseTopic', '', 'PlainText' WHERE NOT EXISTS (SELECT 1 FROM Settings WHERE SettingName = 'MqttDataExchangeBaseTopic');
+INSERT INTO Settings (SettingName, SettingValue, SettingType) SELECT 'MqttDataExchangeAuthType', 'None', 'PlainText' WHERE NOT EXISTS (SELECT 1 FROM Settings WHERE SettingName = 'MqttDataExchangeAuthType');
+INSERT INTO Settings (SettingName, SettingValue, SettingType) SELECT 'MqttDataExchangeUsername', '', 'PlainText' WHERE NOT EXISTS (SELECT 1 FROM Settings WHERE SettingName = 'MqttDataExchangeUsername');
+INSERT INTO Settings (SettingName, SettingValue, SettingType) SELECT 'MqttDataExchangePassword', '', 'PlainText' WHERE NOT EXISTS (SELECT 1 FROM Settings WHERE SettingName = 'MqttDataExchangePassword');
+INSERT INTO Settings (SettingName, SettingValue, SettingType) SELECT 'MqttDataExchangeCertificate', '', 'PlainText' WHERE NOT EXISTS (SELECT 1 FROM Settings WHERE SettingName = 'MqttDataExchangeCertificate');
+INSERT INTO Settings (SettingName, SettingValue, SettingType) SELECT 'MqttDataExchangeCertificatePassword', '', 'PlainText' WHERE NOT EXISTS (SELECT 1 FROM Settings WHERE SettingName = 'MqttDataExchangeCertificatePassword');
+INSERT INTO Settings (SettingName, SettingValue, SettingType) SELECT 'MqttDataExchangeServerCertificate', '', 'PlainText' WHERE NOT EXISTS (SELECT 1 FROM Settings WHERE SettingName = 'MqttDataExchangeServerCertificate');
+INSERT INTO Settings (SettingName, SettingValue, SettingType) SELECT 'MqttDataExchangeUseTls', 'No', 'YesNo' WHERE NOT EXISTS (SELECT 1 FROM Settings WHERE SettingName = 'MqttDataExchangeUseTls');
 INSERT INTO Settings (SettingName, SettingValue, SettingType) SELECT 'IsTestHub', 'No', 'YesNo' WHERE NOT EXISTS (SELECT 1 FROM Settings WHERE SettingName = 'IsTestHub');
 INSERT INTO Settings (SettingName, SettingValue, SettingType) SELECT 'FileStorageLimit', '10', 'Float' WHERE NOT EXISTS (SELECT 1 FROM Settings WHERE SettingName = 'FileStorageLimit');
 INSERT INTO Settings (SettingName, SettingValue, SettingType) SELECT 'FileStorageVersionLimit', '10', 'Integer' WHERE NOT EXISTS (SELECT 1 FROM Settings WHERE SettingName = 'FileStorageVersionLimit');

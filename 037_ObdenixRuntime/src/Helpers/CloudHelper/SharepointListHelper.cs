@@ -22,7 +22,7 @@ namespace Obdenix.Runtime.Helpers.CloudHelper
         /// All four arguments are required; installationType must be exactly "Online" or
         /// "OnPremise" (case-sensitive), anything else throws.
         /// </summary>
-        internal SharepointListHelper(string siteUrl, string emailAddress, string password, string installationType)
+        public SharepointListHelper(string siteUrl, string emailAddress, string password, string installationType)
         {
             _siteUrl = siteUrl ?? throw new ArgumentNullException(nameof(siteUrl));
             _emailAddress = emailAddress ?? throw new ArgumentNullException(nameof(emailAddress));

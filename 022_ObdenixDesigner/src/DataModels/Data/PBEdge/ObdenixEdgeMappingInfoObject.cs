@@ -179,7 +179,7 @@ namespace Obdenix.Designer.DataModels.Data.PBEdge
         protected override object CloneProperties(object clone)
         {
             base.CloneProperties(clone);
-            return ((ObdenixEdgeMappingInfoObject) clone).As(
+            return ((ObdenixEdgeMappingInfoObject) clone).As<ObdenixEdgeMappingInfoObject>(
                 c =>
                 {
                     c.Name = Name;

@@ -49,7 +49,7 @@ namespace Obdenix.Designer.DataModels.Data.PBEdge
             foreach (ObdenixEdgeMappingInfoObject mapping in this)
             {
                 // Devices with an unspecified type are accepted with any EdgeType.
-                if (mapping.Device != null && mapping.Device.EdgeType != ObdenixEdgeType.Unspecified && mapping.Device.EdgeType != EdgeType)
+                if (mapping.Device != null && mapping.Device.EdgeType != ObdenixEdgeType.Unknown && mapping.Device.EdgeType != EdgeType)
                 {
                     string otherEdgeType = ResourcesHelper.GetValue(mapping.Device.EdgeType.GetAttributeOfType<DisplayAttribute>().Name);
                     messages.AddError(

@@ -40,7 +40,7 @@ namespace Obdenix.Designer.Helpers.PreviewHelpers.Mitsubishi
 				{
 					data.Columns.Add(
 						new DataColumn(variableInfo.Name,
-							variableInfo.MemLocation.AsSubCommand() == SubCommand.BitUnits
+							variableInfo.MemLocation.AsSubCommand() == SubCommand.BitWise
 								? typeof(bool)
 								: typeof(double)));
 				}
@@ -65,7 +65,7 @@ namespace Obdenix.Designer.Helpers.PreviewHelpers.Mitsubishi
 
 					// For bit units, any nonzero word counts as true. For other units the raw
 					// ushort is stored in the double column.
-					row[variableInfo.Name] = req.SubCommand == SubCommand.BitUnits ? readResult[0] > 0 : readResult[0];
+					row[variableInfo.Name] = req.SubCommand == SubCommand.BitWise ? readResult[0] > 0 : readResult[0];
 				}
 
 				data.Rows.Add(row);

@@ -1,3 +1,4 @@
+using Obdenix.Common.AzureServiceBus.Exceptions;
 using Obdenix.Common;
 using Obdenix.Common.Core.Versioning;
 using Obdenix.Common.Exceptions;
@@ -35,6 +36,7 @@ using Obdenix.Designer.Views.ViewModels.ManageBox;
 using BitmapImage = System.Windows.Media.Imaging.BitmapImage;
 using ObdenixHubBoxJoinState = Obdenix.Designer.DataModels.ObdenixHUB.ObdenixHubBoxJoinState;
 using TextBox = System.Windows.Controls.TextBox;
+using License = Obdenix.Runtime.License;
 
 namespace Obdenix.Designer.Views.Administration.ManageBoxViews
 {
@@ -674,13 +676,13 @@ namespace Obdenix.Designer.Views.Administration.ManageBoxViews
 
                 // Cloud-connection errors are shown here without file logging; the flag then
                 // disables logging in Handle for that case.
-                var isFaulted = operationResult.HandleError<CloudConnectionResultException>(e => MessageBoxHelper.ShowError(ParentWindow, e.Message, e, logToFile: false));
+                var isFaulted = operationResult.HandleError<CloudConnectionResultException>(e => MessageBoxHelper.ShowError(ParentWindow, e.Message, e));
 
                 operationResult.Handle(async () =>
                 {
 
                     await mainWindow
-                        .CreateNewPackageAsync(packageZipFilePath, obdenixId, scaleToDefaultSize: false).ConfigureAwait(true);
+                        .CreateNewPackageAsync(packageZipFilePath, obdenixId).ConfigureAwait(true);
                     SettingsHelper.SaveLastSelectedDevice(Device);
                     MainWindow.Current.HideBackStage();
                     // Opening a visualization replaces the current package, so all secondary

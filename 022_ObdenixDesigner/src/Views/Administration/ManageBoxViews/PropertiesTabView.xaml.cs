@@ -226,7 +226,7 @@ namespace Obdenix.Designer.Views.Administration.ManageBoxViews
             
             var result = await TaskRunner.RunAsync(this.ParentWindow, ResourcesHelper.GetValue("_General_UpdatingProperties_"), async cancellationToken =>
             {
-                await DeviceHelper.SavePropertiesAsEnvironmentVariableAsync(this.Device, propertiesToSave, cancellationToken, boxRestart: false).ConfigureAwait(continueOnCapturedContext: false);
+                await DeviceHelper.SavePropertiesAsEnvironmentVariableAsync(this.Device, propertiesToSave, cancellationToken, false).ConfigureAwait(continueOnCapturedContext: false);
                 // The baseline is refreshed only after the device write has succeeded, so a failed
                 // save still shows as having unsaved changes.
                 this.ViewModel.OldBoxProperties = this.ViewModel.BoxProperties.Select((Func<PropertyInfo, PropertyInfo>)(c => (PropertyInfo) c.Clone())).Cast<PropertyInfo>().ToList();

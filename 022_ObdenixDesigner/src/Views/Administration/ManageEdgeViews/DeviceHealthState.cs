@@ -10,6 +10,9 @@ namespace Obdenix.Designer.Views.Administration.ManageEdgeViews
         Info,
         Failed,
         CanNotCheck,
-        None
+        None,
+        Warning,
+        ReachableVpn,
+        ReachableLan
     }
 }

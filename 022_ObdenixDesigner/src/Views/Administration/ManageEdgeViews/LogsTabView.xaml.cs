@@ -62,7 +62,7 @@ namespace Obdenix.Designer.Views.Administration.ManageEdgeViews
             Tuple<Exception, Dictionary<EdgeServiceTypes, List<LogEntryViewModel>>, bool> logResult = null;
             // logResult is only set inside the delegate. It stays null if the run is canceled or
             // throws before LoadLogs completes.
-            var taskResult = await TaskRunner.RunAsync(ParentWindow, ResourcesHelper.GetValue(nameof(Resources.ResourceMan._General_ReadingLogData_)), async (cancellationToken) =>
+            var taskResult = await TaskRunner.RunAsync(ParentWindow, ResourcesHelper.GetValue(nameof(global::Obdenix.Resources._General_ReadingLogData_)), async (cancellationToken) =>
             {
                 logResult = await LoadLogs(logPeriod, EdgeServiceTypes.All, cancellationToken);
             }).ConfigureAwait(true);
@@ -74,7 +74,7 @@ namespace Obdenix.Designer.Views.Administration.ManageEdgeViews
                 // Winsock error 10065 means the host is unreachable, so it gets a localized
                 // message. Any other socket error shows its own text.
                 var message = e.ErrorCode == 10065
-                    ? ResourcesHelper.GetValue(nameof(Resources.ResourceMan.ObdenixEdgeManageDialog_ObdenixEdgeIsNotReachable))
+                    ? ResourcesHelper.GetValue(nameof(global::Obdenix.Resources.ObdenixEdgeManageDialog_ObdenixEdgeIsNotReachable))
                     : e.Message;
 
                 Device.State = ObdenixDeviceStates.Failed;
@@ -89,7 +89,7 @@ namespace Obdenix.Designer.Views.Administration.ManageEdgeViews
             var isError = taskResult.Handle();
             if (isError)
             {
-                var logsCantBeLoaded = ResourcesHelper.GetValue(nameof(Resources.ResourceMan.LogsTabView_CanNotLoadLogsFrom_0_), "Obdenix Edge");
+                var logsCantBeLoaded = ResourcesHelper.GetValue(nameof(global::Obdenix.Resources.LogsTabView_CanNotLoadLogsFrom_0_), "Obdenix Edge");
                 if (!taskResult.IsUserCanceled)
                 {
                     // Item3 is false when the box reported an error string. In that case Item1
@@ -182,12 +182,12 @@ namespace Obdenix.Designer.Views.Administration.ManageEdgeViews
 
         private async Task ClearLogsFromAllEndpointsAsync()
         {
-            var taskResult = await TaskRunner.RunAsync(ParentWindow, ResourcesHelper.GetValue(nameof(Resources.ResourceMan.LogsTabView_ClearingLogData_)), async (cancellationToken) =>
+            var taskResult = await TaskRunner.RunAsync(ParentWindow, ResourcesHelper.GetValue(nameof(global::Obdenix.Resources.LogsTabView_ClearingLogData_)), async (cancellationToken) =>
             {
                 await ClearLogs(EdgeServiceTypes.All, cancellationToken);
             }).ConfigureAwait(true);
             var isError = taskResult.Handle();
-            var logsCantBeDeleted = ResourcesHelper.GetValue(nameof(Resources.ResourceMan.LogsTabView_Can_tClearLogsFromThe_0_), "Obdenix Edge");
+            var logsCantBeDeleted = ResourcesHelper.GetValue(nameof(global::Obdenix.Resources.LogsTabView_Can_tClearLogsFromThe_0_), "Obdenix Edge");
 
             if (isError)
             {

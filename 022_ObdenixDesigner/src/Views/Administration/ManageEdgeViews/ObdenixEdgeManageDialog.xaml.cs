@@ -423,5 +423,14 @@ namespace Obdenix.Designer.Views.Administration.ManageEdgeViews
             AppdataHelper.SaveObdenixEdgeDataCertificates(_edgeDataCertificates);
         }
 
+        /// <summary>Asks the user a yes/no question over this dialog; true for yes.</summary>
+        public bool Confirm(string text) => MessageBoxHelper.Confirm(this, text);
+
+        /// <summary>Shows a message over this dialog.</summary>
+        public void Show(string text) => MessageBoxHelper.Show(this, text);
+
+        /// <summary>Shows the error over this dialog.</summary>
+        public void ShowError(Exception error) => MessageBoxHelper.ShowError(this, error);
+
     }
 }

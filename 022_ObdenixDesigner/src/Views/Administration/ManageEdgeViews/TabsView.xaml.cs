@@ -124,7 +124,7 @@ namespace Obdenix.Designer.Views.Administration.ManageEdgeViews
             }
             catch (Exception ex)
             {
-                MessageBoxHelper.ShowError(ObdenixEdgeManageDialog.Current, ex.Message, ex, showEmail: false, showMore: false);
+                MessageBoxHelper.ShowError(ObdenixEdgeManageDialog.Current, ex.Message, ex);
             }
         }
 

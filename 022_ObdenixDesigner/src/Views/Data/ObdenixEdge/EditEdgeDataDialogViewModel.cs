@@ -104,7 +104,7 @@ namespace Obdenix.Designer.Views.Data.ObdenixEdge
             try
             {
                 _ignoreInnerElementChanged = true;
-                if (InnerElement.EdgeType == Obdenix.Designer.Core.Edge.ObdenixEdgeType.EdgeNone)
+                if (InnerElement.EdgeType == ObdenixEdgeType.Unknown)
                 {
                     throw new MessageException(ResourcesHelper.GetValue("EditEdgeDataDialogViewModel_EdgeTypeMustBeSpecifiedToLoadData"));
                 }
@@ -117,7 +117,7 @@ namespace Obdenix.Designer.Views.Data.ObdenixEdge
                 {
                     // Only the ADC edge type has its data-signing certificates refreshed before
                     // connecting; other types go straight to loading preview data.
-                    if (InnerElement.EdgeType == Obdenix.Designer.Core.Edge.ObdenixEdgeType.EdgeAdc)
+                    if (InnerElement.EdgeType == ObdenixEdgeType.EdgeAdc)
                     {
                         // The cached and newly loaded certificates are both disposed in the
                         // finally block, so nothing here may keep a reference to them after this
@@ -268,7 +268,7 @@ namespace Obdenix.Designer.Views.Data.ObdenixEdge
                 EdgeTypeComboBoxEnabled = true;
                 return;
             }
-            if (!InnerElement.DevicesMapping.Any(m => m.Device != null && m.Device.EdgeType != Obdenix.Designer.Core.Edge.ObdenixEdgeType.EdgeNone))
+            if (!InnerElement.DevicesMapping.Any(m => m.Device != null && m.Device.EdgeType != ObdenixEdgeType.Unknown))
             {
                 EdgeTypeComboBoxEnabled = true;
             }

@@ -105,7 +105,7 @@ namespace Obdenix.Designer.Views.ViewModels.ManageEdge
         public async Task ConnectAsync(ObdenixHubInfo hubInfo)
         {
             // Only the EdgeAdc type may connect; any other type throws.
-            if (this.Device.EdgeType != Core.Edge.ObdenixEdgeType.EdgeAdc)
+            if (this.Device.EdgeType != ObdenixEdgeType.EdgeAdc)
             {
                 throw new InvalidOperationException("Connecting is only possible for Obdenix Edge 2.");
             }
@@ -116,7 +116,7 @@ namespace Obdenix.Designer.Views.ViewModels.ManageEdge
                 this.Connection = new ObdenixEdgeConnection(this.Device);
                 // ConfigureAwait(false) lets the following lines run off the UI thread, so the
                 // property change events raised from Run can arrive there too.
-                await this.Connection.ConnectAsync(hubInfo).ConfigureAwait(false);
+                await this.Connection.ConnectAsync(hubInfo, false).ConfigureAwait(false);
                 this.Connection.Run();
             }
         }

@@ -1,32 +1,22 @@
-using System.ComponentModel;
-
 namespace Obdenix.Designer.Views.ViewModels.ManageEdge
 {
     /// <summary>
     /// An edge as the edge management dialog lists it: the edge's settings, plus whether it is
     /// marked in the multi-select mode.
     /// </summary>
-    internal class ObdenixEdgeDeviceViewModel : ObdenixEdgeDevice, INotifyPropertyChanged
+    internal class ObdenixEdgeDeviceViewModel : ObdenixEdgeDevice
     {
         private bool _isSelected;
 
-        public event PropertyChangedEventHandler PropertyChanged;
-
         /// <summary>
-        /// Takes over the settings of the edge.
+        /// Takes over the stored settings of the edge (the ones the user settings keep) and its
+        /// last known state.
         /// </summary>
         public ObdenixEdgeDeviceViewModel(ObdenixEdgeDevice device)
         {
-            EdgeType = device.EdgeType;
-            EdgeId = device.EdgeId;
-            Hostname = device.Hostname;
-            IPAddress = device.IPAddress;
-            Username = device.Username;
-            Password = device.Password;
-            CloudId = device.CloudId;
-            CloudHubUrl = device.CloudHubUrl;
-            UseIpAddress = device.UseIpAddress;
-            Port = device.Port;
+            SetValues(device.GetValues());
+            State = device.State;
+            Message = device.Message;
         }
 
         public bool IsSelected
@@ -36,7 +26,7 @@ namespace Obdenix.Designer.Views.ViewModels.ManageEdge
             {
                 if (_isSelected == value) return;
                 _isSelected = value;
-                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(IsSelected)));
+                RaisePropertyChanged(nameof(IsSelected));
             }
         }
     }

@@ -1128,7 +1128,7 @@ namespace Obdenix.Designer.Views.ViewModels.ManageEdge
                 // A brief pause so the progress dialog shows before the update starts.
                 await Task.Delay(200, cancellationToken).ConfigureAwait(false);
                 progress.Report(ResourcesHelper.GetValue("ObdenixEdgeManageDialog_InitializingUpdate"));
-                await devices.UpdateDevicesAsync(progress, cancellationToken, filePath).ConfigureAwait(false);
+                await EdgeHelper.UpdateDevicesAsync(devices, progress, cancellationToken, filePath).ConfigureAwait(false);
             }).ConfigureAwait(true)).Handle(() =>
             {
                 // The success message depends only on the first device's type, even when types are

@@ -1,5 +1,6 @@
 using Obdenix.HUB.Data.Common.Models;
 using Obdenix.HUB.Data.Common.Models.InstructionModels;
+using Obdenix.Designer.DataModels;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 

@@ -6,6 +6,7 @@ using Obdenix.HUB.Common.SignalR;
 using Obdenix.HUB.Common.SignalR.Abstraction;
 using Obdenix.HUB.Data.Common.Models;
 using Obdenix.HUB.Data.Common.Models.InstructionModels;
+using Obdenix.Designer.DataModels;
 using Serilog;
 
 namespace Obdenix.HUB.BLL.SignalR.Services.List;

@@ -71,7 +71,7 @@ public class TreeViewBacNetObjectNode : INotifyPropertyChanged
 
         // Device objects are labelled by their type name instead of their object name; the first
         // node built is discarded.
-        if (reference.ObjectType == BacNetObjectTypeId.OBJECT_DEVICE)
+        if (reference.ObjectType == BacNetNodeType.Device)
         {
             node = new TreeViewBacNetObjectNode(parent, reference.TypeName, type, reference);
 

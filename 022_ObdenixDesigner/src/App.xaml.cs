@@ -1,5 +1,9 @@
+using System.Threading;
 using System.Windows;
 using Obdenix.Designer.Core;
+using Obdenix.Designer.Core.CommandLine;
+using Obdenix.Designer.Core.SingleInstance;
+using Obdenix.Designer.Themes;
 
 namespace Obdenix.Designer
 {
@@ -25,5 +29,60 @@ namespace Obdenix.Designer
         /// saving the window layout and settings.
         /// </summary>
         public static bool UnhandledExceptionShutdown { get; set; }
+
+        protected override void OnStartup(StartupEventArgs e)
+        {
+            base.OnStartup(e);
+
+            // --compile-package runs without splash or window and ends with the runner's exit code.
+            if (CompilePackageCommandRunner.IsCompilePackageMode(e.Args))
+            {
+                Shutdown(CompilePackageCommandRunner.Run(e.Args));
+                return;
+            }
+
+            // A second Designer hands the package it was started with to the first one and ends.
+            if (!SingleInstanceManager.TryBecomePrimary())
+            {
+                SingleInstanceManager.TryForwardFileToPrimary(SingleInstanceManager.GetPackageFilePathFromArgs());
+                Shutdown();
+                return;
+            }
+
+            // SplashScreenWindow.LoadComplete shuts its own dispatcher down, so the splash runs on
+            // a thread of its own.
+            var splashShown = new ManualResetEventSlim();
+            var splashThread = new Thread(() =>
+            {
+                var splash = new SplashScreenWindow();
+                SplashScreen = splash;
+                splash.Show();
+                splashShown.Set();
+                System.Windows.Threading.Dispatcher.Run();
+            });
+            splashThread.SetApartmentState(ApartmentState.STA);
+            splashThread.IsBackground = true;
+            splashThread.Start();
+            splashShown.Wait();
+
+            DispatcherUnhandledException += (sender, args) =>
+            {
+                Helpers.LogHelper.Error(args.Exception);
+                UnhandledExceptionShutdown = true;
+                args.Handled = true;
+                Shutdown(1);
+            };
+
+            // The theme the user chose last time; an empty or unknown name gives the default theme.
+            this.ApplyTheme(Helpers.SettingsHelper.ReadSelectedTheme());
+
+            new MainWindow().Show();
+        }
+
+        protected override void OnExit(ExitEventArgs e)
+        {
+            SingleInstanceManager.Stop();
+            base.OnExit(e);
+        }
     }
 }

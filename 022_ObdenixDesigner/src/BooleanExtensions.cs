@@ -8,6 +8,11 @@ namespace Obdenix.Designer
     internal static class BooleanExtensions
     {
         /// <summary>
+        /// The negation of the value, for use in a null-conditional chain such as <c>flag?.Not()</c>.
+        /// </summary>
+        public static bool Not(this bool value) => !value;
+
+        /// <summary>
         /// Tests the specified boolean value whether it is equal to <paramref name="throwValue"/> and if so,
         /// an invalid operation exception is thrown with the specified error message.
         /// </summary>

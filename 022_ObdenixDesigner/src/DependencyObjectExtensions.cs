@@ -260,6 +260,30 @@ namespace Obdenix.Designer
         }
 
         /// <summary>
+        /// The first element of type <paramref name="type"/> (or a subclass) below the value in the
+        /// visual tree, depth first; null if there is none.
+        /// </summary>
+        public static DependencyObject FindDescendant(this DependencyObject value, System.Type type)
+        {
+            for (int i = 0; i < VisualTreeHelper.GetChildrenCount(value); i++)
+            {
+                DependencyObject child = VisualTreeHelper.GetChild(value, i);
+                if (type.IsInstanceOfType(child))
+                {
+                    return child;
+                }
+
+                DependencyObject found = FindDescendant(child, type);
+                if (found != null)
+                {
+                    return found;
+                }
+            }
+
+            return null;
+        }
+
+        /// <summary>
         /// Searches for child of specified base type in visual tree.
         /// </summary>
         /// <typeparam name="T">Child type</typeparam>

@@ -15,6 +15,57 @@ namespace Obdenix.Designer
     /// </summary>
     internal class DesignerExtensionManager : ExtensionManager
     {
+        private Task _reloading = Task.CompletedTask;
+
+        /// <summary>The folder the Designer's extensions are installed in.</summary>
+        public string RepositoryBasePath => FolderHelper.GetExtensionsFolderPath();
+
+        /// <summary>
+        /// Reloads the extensions installed in <see cref="RepositoryBasePath"/>. The host objects are
+        /// what other extension hosts hand their extensions; the Designer's needs none of them.
+        /// <see cref="InstallExtension"/> waits for the reload.
+        /// </summary>
+        public void Load(object designer, object buildingBlockManager, object uiExtensionServices)
+        {
+            _reloading = LoadExtensionsFromPackageAsync(RepositoryBasePath);
+        }
+
+        /// <summary>
+        /// Installs the extension whose setup file lies in an extension folder: the folder's
+        /// Extension.xml entry with the setup file's name as ID is registered in the extension list
+        /// and loaded (the files are copied from a temporary copy of the folder).
+        /// </summary>
+        public async Task InstallExtension(string setupFilePath, object uiExtensionServices)
+        {
+            await _reloading.ConfigureAwait(true);
+
+            var extensionFolderPath = System.IO.Path.GetDirectoryName(setupFilePath);
+            var extensionID = System.IO.Path.GetFileNameWithoutExtension(setupFilePath);
+            var catalogFilePath = System.IO.Path.Combine(extensionFolderPath!, "Extension.xml");
+            if (!System.IO.File.Exists(catalogFilePath))
+            {
+                return;
+            }
+
+            var entry = (new ExtensionCatalog(catalogFilePath).ReadExtensionsFromFile() ?? Array.Empty<ExtensionCatalogEntry>())
+                .FirstOrDefault(e => string.Equals(e.ID, extensionID, StringComparison.OrdinalIgnoreCase));
+            if (entry == null)
+            {
+                return;
+            }
+
+            var copyFolderPath = ExtensionPackageHelper.CreateRandomTempFolder();
+            try
+            {
+                FolderHelper.CopyFolder(extensionFolderPath, copyFolderPath, Array.Empty<string>());
+                await ExtensionPackageHelper.InstallExtensionFromFolderAsync(copyFolderPath, entry, this).ConfigureAwait(true);
+            }
+            finally
+            {
+                ExtensionPackageHelper.DeleteFolder(copyFolderPath);
+            }
+        }
+
         /// <summary>The Designer loads extensions for all elements, so no element names are given.</summary>
         public Task<IList<ExtensionCatalogEntry>> LoadExtensionsFromPackageAsync(string extensionsFolderPath) =>
             LoadExtensionsFromPackageAsync(extensionsFolderPath, Array.Empty<string>());

@@ -65,7 +65,7 @@ namespace Obdenix.Designer
             Editing = true;
             // Work on clones so that Cancel leaves the original element and its connection
             // untouched; the edits are copied back only in OK.
-            _innerConnection = (element.Resource as ConnectionResourceInfo)?.Connection?.Clone();
+            _innerConnection = (element.Resource as ConnectionResourceInfo)?.Connection?.Clone() as ConnectionInfo;
             _innerElement = (CsvListElementInfo)element.Clone();
             Element = element;
         }

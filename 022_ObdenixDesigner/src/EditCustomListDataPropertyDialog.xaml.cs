@@ -55,7 +55,7 @@ namespace Obdenix.Designer
                 // returns whatever the box holds by default.
                 if (PropertyDefinition != null)
                 {
-                    ValueBox.Data = new CustomListPropertyData
+                    ValueBox.Data = new Controls.CustomListPropertyData
                     {
                         Property = Property,
                         Definition = propertyDefinition

@@ -25,7 +25,7 @@ namespace Obdenix.Designer
         private string _displayName;
 
         private readonly string _authorizedText = ResourcesHelper.GetValue("_General_EditAuthorization");
-        private readonly string _notAuthorizedText = Obdenix.Designer.ResourcesHelper.GetValue("_General_NotAuthorized");
+        private readonly string _notAuthorizedText = ResourcesHelper.GetValue("_General_NotAuthorized");
 
         #endregion
 

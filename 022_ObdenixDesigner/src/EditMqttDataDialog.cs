@@ -571,7 +571,7 @@ namespace Obdenix.Designer
                     string server = _innerConnection.Server;
                     // The broker text may hold an expression. It is evaluated so the error message
                     // shows the actual host.
-                    server = server.ContainsCode() ? server.EvalText() : server;
+                    server = ScriptHelper.ContainsCode(server) ? ScriptHelper.EvalText(server) : server;
                     throw new MessageException(ResourcesHelper.GetValue("EditMqttDataDialog_CouldNotConnectToBrokerOn_0_1_", server, _innerConnection.Port));
                 }
             }).ConfigureAwait(false);

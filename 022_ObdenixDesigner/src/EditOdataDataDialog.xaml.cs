@@ -81,7 +81,7 @@ namespace Obdenix.Designer {
 				return;
 			}
 
-			LocalizationManager.SetResourceValue(LocalizationManager.Property(this, TitleProperty), nameof(ResourcesHelper.ResourceKey.EditOdataDataDialog_EditODataData));
+			LocalizationManager.SetResourceValue(LocalizationManager.Property(this, TitleProperty), nameof(Obdenix.Resources.EditOdataDataDialog_EditODataData));
 			Editing = true;
 			// The dialog edits a clone. The original is only updated in OnOKButtonClick.
 			_innerElement = (ODataListElementInfo)element.Clone();

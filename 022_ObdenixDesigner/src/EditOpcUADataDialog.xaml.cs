@@ -1022,7 +1022,7 @@ namespace Obdenix.Designer
             catch (OperationCanceledException)
             {
                 var url = this._innerConnection.Endpoint.URL;
-                url = url.ContainsCode() ? url.EvalText() : url;
+                url = ScriptHelper.ContainsCode(url) ? ScriptHelper.EvalText(url) : url;
                 throw new MessageException(ResourcesHelper.GetValue("EditOpcUADataDialog_CouldNotConnectToOPCUAServer_0_", url));
             }
         }
@@ -1053,7 +1053,7 @@ namespace Obdenix.Designer
                 Core.X509Certificates.DirectoryX509Certificate2 serverCert = null;
                 (await TaskRunner.RunAsync(this, ResourcesHelper.GetValue("EditOpcUADataDialog_ConnectingToOPCUAServerToGetEndpoints_"), async cancellationToken =>
                 {
-                    var url = new System.Uri(server.EvalText());
+                    var url = new System.Uri(ScriptHelper.EvalText(server));
                     // The saved endpoint is placed first and selected only when the server text
                     // matches its stored URL exactly, before evaluation. Otherwise the first
                     // discovered endpoint is selected later.
@@ -1167,11 +1167,11 @@ namespace Obdenix.Designer
         private async void OnClientSessionStateChanged(object sender, OpcUaSessionEventArgs args) => await this
             .TryRunWithDispatcherAsync(async () =>
             {
-                if (args.NewSessionState.Equals(OpcUaSessionState.SessionClosed))
+                if (args.State.Equals(Obdenix.Runtime.OpcUaSessionState.SessionClosed))
                 {
                     this.Connected = false;
                 }
-                else if (args.NewSessionState.Equals(OpcUaSessionState.SessionEstablished))
+                else if (args.State.Equals(Obdenix.Runtime.OpcUaSessionState.SessionEstablished))
                 {
                     this.Connected = true;
                 }
@@ -1252,7 +1252,7 @@ namespace Obdenix.Designer
                         var item = new OpcUaListElementCommunicationItemInfo
                         {
                             NodeClass = node.NodeClass,
-                            NodeIdentifier = node.NodeId.ToIdentifierString(),
+                            NodeIdentifier = OpcUaHelper.ToIdentifierString(node.NodeId),
                             NodeIdentifierType = node.NodeId.IdType,
                             DataType = node.DataType,
                             NodeId = node.NodeId,

@@ -162,7 +162,7 @@ public partial class EditOpcUaSubscriptionDataItemDialog
 
                     // The identifier box keeps only the prefixed identifier, e.g. "s=Speed"; the
                     // namespace part lives in the namespace box.
-                    IdentifierTextBox.Text = nodeId.ToPrefixedIdentifier();
+                    IdentifierTextBox.Text = OpcUaHelper.ToPrefixedIdentifier(nodeId);
                 }
             }
         });
@@ -352,7 +352,7 @@ public partial class EditOpcUaSubscriptionDataItemDialog
                 // later; only literal values are replaced by what the server returned.
                 if (!ScriptHelper.ContainsCode(InnerElement.NodeIdentifier))
                 {
-                    InnerElement.NodeIdentifier = node.NodeId.ToIdentifierString();
+                    InnerElement.NodeIdentifier = OpcUaHelper.ToIdentifierString(node.NodeId);
                 }
 
                 if (!ScriptHelper.ContainsCode(InnerElement.NamespaceUri))
@@ -443,7 +443,7 @@ public partial class EditOpcUaSubscriptionDataItemDialog
             // NodeId.Parse throws on text it cannot read; nothing here catches it, so the
             // enclosing TryRun wrapper must handle it.
             var nodeId = NodeId.Parse(identifier);
-            InnerElement.NodeIdentifier = nodeId.ToIdentifierString();
+            InnerElement.NodeIdentifier = OpcUaHelper.ToIdentifierString(nodeId);
             InnerElement.NodeIdentifierType = nodeId.IdType;
         }
 

@@ -104,7 +104,7 @@ namespace Obdenix.Designer
             {
                 _scriptEditorControl.AfterScriptFooterContent = null;
             }
-            _scriptEditorControl = new EditScriptDataUserControl(this, script, LuaSnippetsAdditionalDataTypes.Dataflow, tuple, isSupportingDataScripted: true, canAddDataBindingFromDataLink:true, isOpenCode: true);
+            _scriptEditorControl = new EditScriptDataUserControl(this, script, LuaSnippetsAdditionalDataTypes.Dataflow, tuple);
 
             if (AfterScriptFooterContent != null)
             {

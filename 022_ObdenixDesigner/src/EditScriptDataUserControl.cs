@@ -2603,9 +2603,9 @@ namespace Obdenix.Designer
                 {
                     ScriptName = tab.ScriptInfo?.Name,
                     ScriptTypeName = tab.ScriptInfo?.GetType().Name,
-                    ContextName = (tab.ScriptData.dataInfo as DataElementInfo)?.Name ?? (tab.ScriptData.dataInfo as ControlInfo)?.ID,
-                    ContextId = (tab.ScriptData.dataInfo as ControlInfo)?.ID,
-                    ScreenName = tab.ScriptData.screenInfo?.Title,
+                    ContextName = (tab.ScriptData.Context as DataElementInfo)?.Name ?? (tab.ScriptData.Context as ControlInfo)?.ID,
+                    ContextId = (tab.ScriptData.Context as ControlInfo)?.ID,
+                    ScreenName = tab.ScriptData.ScreenInfo?.Title,
                 }).ToList();
 
                 SettingsHelper.SaveScriptEditorOpenTabs(key, identifiers);
@@ -2635,8 +2635,8 @@ namespace Obdenix.Designer
                 // Determine the initial script (already added in the constructor).
                 // Avoid duplicates by comparing to what the editor currently shows.
                 var currentTab = _tabManager.ActiveTab;
-                var currentScriptName = currentTab?.ScriptData.dataInfo is DataElementInfo cd ? cd.Name : (currentTab?.ScriptData.dataInfo as ControlInfo)?.ID;
-                var currentScreenName = currentTab?.ScriptData.screenInfo?.Title;
+                var currentScriptName = currentTab?.ScriptData.Context is DataElementInfo cd ? cd.Name : (currentTab?.ScriptData.Context as ControlInfo)?.ID;
+                var currentScreenName = currentTab?.ScriptData.ScreenInfo?.Title;
 
                 // A saved entry matching the initial tab, including context and screen, is skipped
                 // so the tab is not opened twice.
@@ -2698,10 +2698,10 @@ namespace Obdenix.Designer
 
             // For control events, match by control ID if available; otherwise by name
             if (!string.IsNullOrEmpty(identifier.ContextId))
-                return (tab.ScriptData.dataInfo as ControlInfo)?.ID == identifier.ContextId;
+                return (tab.ScriptData.Context as ControlInfo)?.ID == identifier.ContextId;
 
             if (!string.IsNullOrEmpty(identifier.ContextName))
-                return (tab.ScriptData.dataInfo as DataElementInfo)?.Name == identifier.ContextName;
+                return (tab.ScriptData.Context as DataElementInfo)?.Name == identifier.ContextName;
 
             return true;
         }

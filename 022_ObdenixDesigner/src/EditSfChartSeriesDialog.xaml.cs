@@ -620,7 +620,7 @@ public partial class EditSfChartSeriesDialog : ObdenixWindow, INotifyPropertyCha
             {
                 // The palette index is Count % 7, so colors cycle after seven series. The eighth
                 // series (Count 7) gets index 0 again.
-                string newColor = DesignerTemplates.PackageThemeService.ChartColors.ColorsList[
+                string newColor = UI.DesignerTemplates.PackageThemeService.ChartColors.ColorsList[
                     GridObjectsList.Count % 7];
                 SfChartHelper.SetLineColor(newSeries, newColor);
             }

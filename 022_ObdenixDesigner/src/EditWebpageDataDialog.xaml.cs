@@ -406,9 +406,7 @@ namespace Obdenix.Designer
                                                           async (cancellationToken) =>
                                                           {
                                                               await _elementInfoHelper.GetPreviewDataAsync(cancellationToken).ConfigureAwait(false);
-                                                          },
-
-                                                          cancellable: false);
+                                                          });
             getHtmlResult.Handle(() =>
             {
                 // A null page still runs the steps below, leaving the combo empty.

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Obdenix.Designer.Core;
 using System.Collections.ObjectModel;
 using System.Windows;
@@ -67,5 +68,38 @@ namespace Obdenix.Designer
             get { return _visibility; }
             set { _visibility = value; RaisePropertyChanged("Visibility"); }
         }
+
+        /// <summary>
+        /// The extension's ID under the name the package loading compares with.
+        /// </summary>
+        public string ID => Id;
+
+        /// <summary>
+        /// Further facts the extension list gives about the extension, e.g. a "ComDependency"
+        /// entry per COM component it needs.
+        /// </summary>
+        public List<ExtensionInformation> Information { get; set; } = new List<ExtensionInformation>();
+
+        /// <summary>
+        /// The downloaded zip of the extension, until it is extracted.
+        /// </summary>
+        public string TemporaryFileName { get; set; }
+
+        /// <summary>
+        /// The SHA-256 hash (hex) the downloaded zip must have.
+        /// </summary>
+        public string Sha256Hash { get; set; }
+    }
+
+    /// <summary>
+    /// One fact of an extension list entry: its kind (ID), its value and the text shown for it.
+    /// </summary>
+    internal class ExtensionInformation
+    {
+        public string ID { get; set; }
+
+        public string Value { get; set; }
+
+        public string DisplayName { get; set; }
     }
 }

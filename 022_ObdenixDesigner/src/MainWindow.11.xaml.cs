@@ -625,7 +625,7 @@ namespace Obdenix.Designer
                 // The names of the existing children are placed in a writable ObjectContext scope,
                 // so ValidateFolderName can reject a duplicate name. The scope has to stay open
                 // while the dialog is shown.
-                using (ObjectContext.BeginScope(isReadOnly: false))
+                using (ObjectContext.BeginScope())
                 {
                     ObjectContext.Set("Names", (from i in treeViewNodeItem.Children.Cast<TreeViewBaseItem>()
                                                 select i.Name).ToArray());

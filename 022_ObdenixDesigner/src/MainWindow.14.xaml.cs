@@ -588,7 +588,10 @@ namespace Obdenix.Designer
                             ControlInfo controlInfo;
                             var canDrag = selectedLeaf.IsControl(out controlInfo);
 
-                            var data = new DataObject("Control", controlInfo?.Type);
+                            // The payload is "Control|screenIndex|controlID", as the control
+                            // drop reads it.
+                            var screenIndex = GetScreenIndex(selectedLeaf.GetParentScreenNode()?.Object as ScreenInfo);
+                            var data = new DataObject("Control", $"{DragDataTypes.Control}|{screenIndex}|{controlInfo?.ID}");
                             // A control leaf that does not resolve to a ControlInfo still begins a
                             // drag, but with no allowed effects, so no target accepts it.
                             DragDrop.DoDragDrop(treeViewItem, data, canDrag ? DragDropEffects.Copy | DragDropEffects.Move : DragDropEffects.None);

@@ -496,7 +496,7 @@ public partial class MainWindow : ObdenixWindow
             var dropPosition = GetDropPosition(treeViewItem, e);
             // For a group node, only a drop on the node or just below it puts the item into the
             // group; a drop above stays outside.
-            targetIsGroupOrChildControl = (dropPosition == Controls.DropPosition.On || dropPosition == Controls.DropPosition.BelowNode);
+            targetIsGroupOrChildControl = (dropPosition == DropPosition.On || dropPosition == DropPosition.BelowNode);
         }
         else if (treeViewItem?.Header is TreeViewLeafItem treeViewLeafItem && treeViewLeafItem.Object is ControlInfo targetControl)
         {

@@ -794,7 +794,7 @@ namespace Obdenix.Designer
 		{
 			// ToArray snapshots the controls first, so reassigning their group numbers does not
 			// disturb the enumeration.
-			Designer.GetControlsForGroupIDs(group.ID).ToArray()
+			Designer.GetControlsForGroupIDs(new[] { group.ID }).ToArray()
 				.ForEach(c => (c.Model as ControlInfo).GroupNumber = newGroupID);
 
 			group.Groups.ForEach(g => g.ParentID = newGroupID);

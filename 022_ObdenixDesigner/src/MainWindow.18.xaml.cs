@@ -609,7 +609,7 @@ namespace Obdenix.Designer
                 {
                     // When fixed controls stop being ignored, the selected tree item is found
                     // again so its selection can be pushed to the designer once more.
-                    var containerItem = this.TreeViewContainerFromItem(PackageExplorerTreeView.ItemContainerGenerator, PackageExplorerTreeView.SelectedItem);
+                    var containerItem = TreeViewContainerFromItem(PackageExplorerTreeView.ItemContainerGenerator, PackageExplorerTreeView.SelectedItem);
 
                     //Unselect a fixed control 
                     var model = (containerItem?.Header as TreeViewLeafItem)?.Object as ControlInfo;
@@ -651,7 +651,7 @@ namespace Obdenix.Designer
                 }
                 else
                 {
-                    SelectTemplate();
+                    OpenTemplate();
                 }
             });
         }
@@ -693,7 +693,7 @@ namespace Obdenix.Designer
         {
             // The file is checked alone, with the user asked to confirm any removal, before the
             // view model stores it under the resource root; a failed check adds nothing.
-            if (IsResourceFileValid(string.Empty, fileName, singleFile: true, confirmRemoval: true))
+            if (IsResourceFileValid(string.Empty, fileName, showErrors: true, checkIfExisting: true))
             {
                 await ViewModel.AddResourceAsync(resource, fileName, bytes, GetResourceRoot());
             }

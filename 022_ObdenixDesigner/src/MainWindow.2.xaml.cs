@@ -552,7 +552,7 @@ namespace Obdenix.Designer
                 // The culture is set on both LocalizationManager and Resources before
                 // UpdateValues, so refreshed strings resolve in the new language.
                 LocalizationManager.CurrentCulture = cultureInfo;
-                Resources.Culture = cultureInfo;
+                Obdenix.Resources.Culture = cultureInfo;
                 LocalizationManager.UpdateValues();
 
                 UpdatePropertyGridObject();

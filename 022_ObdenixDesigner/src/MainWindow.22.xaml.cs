@@ -511,32 +511,14 @@ namespace Obdenix.Designer
                 new TaskRunnerSettings(ResourcesHelper.GetValue("CreateWithAIDialog_Generating"), null, 0),
                 async (progress, cancellationToken) =>
                 {
-                    // Backend "generate" flow: we send the prompt, download the PBMX and open it locally as a new package.
-                    // If backend returned a full theme description (many characters), send it as the body; otherwise send prompt with custom_theme.
-                    string themeLength = theme;
-                    // A theme longer than 80 characters is sent as the body in place of the
-                    // prompt; the theme value is sent in both cases.
-                    bool useThemeAsBody = !string.IsNullOrWhiteSpace(themeLength) && themeLength.Length > 80;
-                    var (bytes, compileErrors) = await GPTHelper.GenerateProjectFromGptWithRestAsync(
-                        generateKey: 0, // 0 -> GPT v1
-                        generateVersion: 9,
-                        body: useThemeAsBody ? theme : prompt,
-                        themeValue: theme,
-                        widthValue: width,
-                        heightValue: height,
-                        attachments: attachments.Any() ? attachments : null,
-                        progress: progress,
-                        ct: cancellationToken).ConfigureAwait(true);
-                    finalCompileErrors = compileErrors;
-
-                    // Save generated project to temp file
-                    tempFilePath = Path.Combine(Path.GetTempPath(), $"AI_Project_{DateTime.Now:yyyyMMdd_HHmmss}.pbmx");
-                    await File.WriteAllBytesAsync(tempFilePath, bytes, cancellationToken).ConfigureAwait(true);
-                    // The current package's System files, then its resource files, are copied into
-                    // the generated file before it is opened, replacing entries with the same
-                    // names.
-                    CopySystemFilesFromCurrentPackageInto(tempFilePath, m => progress?.Invoke(m));
-                    CopyResourceFilesFromCurrentPackageInto(tempFilePath, preExistingResourceFiles, m => progress?.Invoke(m));
+                    // Backend "generate" flow: the job gets the prompt, theme, size, attachments
+                    // and what the current project already holds; the generated PBMX comes back
+                    // merged with the current package's System and resource files and compiled.
+                    FixLoopResult fixResult = await RunAiGenerateJobAsync(prompt, theme, width, height,
+                        preExistingElements, preExistingConnections, preExistingResources, attachments,
+                        dispatcher, preExistingResourceFiles, progress, cancellationToken).ConfigureAwait(true);
+                    finalCompileErrors = fixResult.FinalErrorsJson;
+                    tempFilePath = fixResult.Path;
                     generatedFilePath = tempFilePath;
                 }).ConfigureAwait(true);
             // Runs whether generation succeeded or not.

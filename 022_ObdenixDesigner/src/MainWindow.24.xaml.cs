@@ -100,7 +100,7 @@ namespace Obdenix.Designer
                     // The template is stored before this list box is cleared again below, so the
                     // selection is not lost.
                     SelectedTemplate = listBox.SelectedItem as ObdenixTemplate;
-                    SelectTemplate();
+                    OpenTemplate();
 
                     // .. and now, deselect this listbox, so that selecting the same entry again
                     // raises a SelectionChanged event
@@ -347,7 +347,7 @@ namespace Obdenix.Designer
                     var filename = nameEntry.Name;
                     var fullFilename = newFiles[i].fileName;
 
-                    await AddItemAsync(filename, fullFilename);
+                    await AddNamedResourceAsync(filename, fullFilename, treeViewNode);
                 }
             }
             else if (generatedNewNames.Count == 1)
@@ -376,7 +376,7 @@ namespace Obdenix.Designer
                 if (nameDialog.ShowDialog() != true)
                     return;
 
-                await AddItemAsync(nameDialog.NewValue, newFiles[0].fileName);
+                await AddNamedResourceAsync(nameDialog.NewValue, newFiles[0].fileName, treeViewNode);
             }
 
             return;
@@ -644,24 +644,24 @@ namespace Obdenix.Designer
             }
 
             var data = ObdenixProject.Package.Data;
-            //clear REALOAD_STATE_ENABLE_RELOAD state
+            //clear the Always reload state
             foreach (var name in listsToRemoveReloadState)
             {
-                // Only lists currently on incremental reload are downgraded. A query list falls
-                // back to ENABLE_RELOAD and any other list to DISABLE_RELOAD. Lists in any other
+                // Only lists currently reloading always are downgraded. A query list falls
+                // back to QueryChanged and any other list to OnDemand (as ManageFlowsDialog does). Lists in any other
                 // state are left untouched.
-                if (data.Elements[name] is ReloadableListElementInfo l && l.ReloadState == Obdenix.Common.DataReload.ReloadState.ENABLE_INCREMENTELL_RELOAD)
+                if (data.Elements[name] is ReloadableListElementInfo l && l.ReloadState == Obdenix.Common.DataReload.ReloadState.Always)
                 {
-                    l.ReloadState = l is QueryListElementInfo ? Obdenix.Common.DataReload.ReloadState.ENABLE_RELOAD : Obdenix.Common.DataReload.ReloadState.DISABLE_RELOAD;
+                    l.ReloadState = l is QueryListElementInfo ? Obdenix.Common.DataReload.ReloadState.QueryChanged : Obdenix.Common.DataReload.ReloadState.OnDemand;
                 }
             }
             //add state
             foreach (var name in listsToUpdateReloadState)
             {
-                // Lists already on incremental reload are not assigned again.
-                if (data.Elements[name] is ReloadableListElementInfo l && l.ReloadState != Obdenix.Common.DataReload.ReloadState.ENABLE_INCREMENTELL_RELOAD)
+                // Lists already reloading always are not assigned again.
+                if (data.Elements[name] is ReloadableListElementInfo l && l.ReloadState != Obdenix.Common.DataReload.ReloadState.Always)
                 {
-                    l.ReloadState = Obdenix.Common.DataReload.ReloadState.ENABLE_INCREMENTELL_RELOAD;
+                    l.ReloadState = Obdenix.Common.DataReload.ReloadState.Always;
                 }
             }
         }

@@ -25,7 +25,14 @@ namespace Obdenix.Designer
         /// </summary>
         private async void OnCheckForExtensionUpdates(object sender, RoutedEventArgs e)
         {
+            // The extensions installed in the old folder are compared with those in the current
+            // one, as the start-up migration in MainWindow.30 reads them.
+            var extensionsFolderPath = FolderHelper.GetExtensionsFolderPath();
+            var installedExtensionsOld = new ExtensionCatalog(FolderHelper.GetExtensionsOldFolderPath()).ReadExtensionsFromFile()
+                                         ?? Array.Empty<ExtensionCatalogEntry>();
+            var failed = false;
             await TaskRunner.RunAsync(
+                this,
                 ResourcesHelper.GetValue("MainWindow_CheckingForExtensionUpdates"),
                 async (progress, cancellationToken) =>
                 {
@@ -237,8 +244,7 @@ namespace Obdenix.Designer
                         // short outcome message.
                         await progress.DoneAsync(30000);
                     }
-                },
-                true);
+                });
         }
     }
 }

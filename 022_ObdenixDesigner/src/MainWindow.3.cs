@@ -348,7 +348,7 @@ namespace Obdenix.Designer
                     dialog.ValidateName += (s, args) => args.Valid = queryNode.Parent.Children
                         .Select(child => ((TreeViewBaseItem)child).Name)
                         .Where(name => name != queryNode.Name)
-                        .All(name => name.ToIdentifier() != args.Name.ToIdentifier());
+                        .All(name => ConvertHelper.ConvertToValidName(name) != ConvertHelper.ConvertToValidName(args.Name));
 
                     if (dialog.ShowDialog() == true)
                     {
@@ -359,6 +359,7 @@ namespace Obdenix.Designer
                             // back under the new one, since the collection is indexed by name.
                             // Renaming in place would leave the element under a key that no longer
                             // matches.
+                            string oldName = element.Name;
                             this.ViewModel.Package.Data.Remove(element.Name);
                             element.Name = dialog.Value;
                             this.ViewModel.Package.Data.AddOrUpdate(element);
@@ -366,9 +367,9 @@ namespace Obdenix.Designer
 
                             queryNode.Name = dialog.Value;
 
-                            // Presentations, the flow editor and the script entries all refer to
-                            // queries by name, so each of them is refreshed after a rename.
-                            this.ViewModel.Designer.SelectedPresentation.UpdateVariablesAndQueries();
+                            // The screens' controls, the flow editor and the script entries all
+                            // refer to queries by name, so each of them is updated after a rename.
+                            this.ViewModel.Package.UpdateDataElementInControls(oldName, element.Name);
                             this.UpdateHubflowEditorIfRequired();
                             this.ViewModel.UpdateScriptsInPackageExplorer();
                             this.ViewModel.UpdateRefreshedScriptObjectInPackageExplorer(element.Name);

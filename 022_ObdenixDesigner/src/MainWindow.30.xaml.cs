@@ -163,8 +163,7 @@ namespace Obdenix.Designer
                     //Task.Run do not use the normal global synchronization context, so it is running in threadpool Threads, this is where ConfigueAwait(true) comes into place
                     await Task.Run(() =>
                     {
-                        ExtensionPackageHelper.GetSnapshotFromExtensionPackage(FolderHelper.GetExtensionsBaseFolderPath(),
-                            _extensionsSnapshotFolderPath);
+                        CopyExtensionsFolderToSnapshot(extensionsFolderPath);
                     }).ConfigureAwait(true);
 
                     notLoadedExtensions = await ExtensionManager.LoadExtensionsFromPackageAsync(
@@ -268,7 +267,7 @@ namespace Obdenix.Designer
                             await TaskRunner.RunOnCurrentThreadAsync(this,
                                 ResourcesHelper.GetValue("MainWindow_DeletingExtensions"), () =>
                                 {
-                                    FolderHelper.RemoveDirectory(extensionsFolderPath);
+                                    ExtensionPackageHelper.DeleteFolder(extensionsFolderPath);
                                     Directory.CreateDirectory(extensionsFolderPath);
                                     return Task.CompletedTask;
                                 });
@@ -315,12 +314,11 @@ namespace Obdenix.Designer
                                     if (installedExtensionsOld != null)
                                         foreach (var extension in installedExtensionsOld)
                                         {
-                                            var id = extension.ID;
-                                            var sourceId = extension.SourceFolder;
-
-                                            var file = ExtensionPackage.GetExtensionPackageFilename(sourceId, id);
-
-                                            ExtensionPackage.Copy(extensionsFolderPathOld, extensionsFolderPath, file);
+                                            // Each extension's files stand in a folder named by its
+                                            // ID; installing from there copies them into the
+                                            // current folder and enters them in its catalog.
+                                            ExtensionPackageHelper.InstallExtensionFromFolderAsync(
+                                                Path.Combine(extensionsFolderPathOld, extension.ID), extension).GetAwaiter().GetResult();
                                         }
                                 }
 

@@ -265,7 +265,7 @@ namespace Obdenix.Designer
             ViewModel.SetActiveDocument(document);
             App.UndoManager.SwitchActiveDocumentBlock(document.UndoBlock);
 
-            var ok = await ViewModel.CreateNewPackageAsync(filePath, skipEmptyStateForHubflows: false).ConfigureAwait(true);
+            var ok = await ViewModel.CreateNewPackageAsync(filePath).ConfigureAwait(true);
             if (ok)
             {
                 document.PendingFilePath = null;

@@ -519,7 +519,7 @@ public partial class MainWindow
         // Tag is assumed non-null, because ToString is called on it directly.
         if (button.Tag.ToString() is { } link && link.IsNotNullOrWhiteSpace())
         {
-            link.OpenPath();
+            ProcessHelper.OpenPath(link);
         }
     }
 

@@ -13,5 +13,5 @@ namespace Obdenix.Designer;
 /// </summary>
 public partial class MainWindow : ObdenixWindow
 {
-    internal ScreenDesigner Designer;
+    // The screen designer, Designer, is declared in MainWindow.xaml (inside DesignerControlContainer).
 }

@@ -684,8 +684,8 @@ namespace Obdenix.Designer
 
 					// The designer title follows the rename only when the renamed screen is the
 					// selected one.
-					if (item.IsSelected)
-						Designer.Title = newName;
+					if (item.IsSelected && Designer.Model is ScreenInfo designedScreen)
+						designedScreen.Title = newName;
 
 					PackageExplorerTreeView.Items.Refresh();
 

@@ -167,7 +167,7 @@ namespace Obdenix.Designer
                     {
                         foreach (var control in screen.Controls)
                         {
-                            this.Designer.LockOrUnlockControlIfPossible(control, isLocked: false, isLastActionOfCompositeAction: true);
+                            this.Designer.LockOrUnlockControlIfPossible(control, newFixedState: false, unlockGroup: true);
                         }
                     }
                 }
@@ -237,7 +237,7 @@ namespace Obdenix.Designer
                 if (selectedControls.Length == 0)
                     return;
 
-                var newGroup = CreateNewGroupFromSelection(isSummarizeVisibility: false, out var groupBounds);
+                var newGroup = Helpers.ControlGroupingHelper.CreateNewGroupFromSelection(this.Designer, ViewModel.CurrentScreenIndex, true, out var groupBounds);
                 if (newGroup == null)
                     return;
 
@@ -459,7 +459,7 @@ namespace Obdenix.Designer
                     DesignerControlContainer.RefreshComponentsToolbar();
 
                     // Record for undo
-                    var renameAction = new RenameComponentAction(component.ComponentId, oldName, component.Name);
+                    var renameAction = new UI.UndoManager.Actions.RenameComponentAction(component.ComponentId, oldName, component.Name);
                     App.UndoManager.Add(renameAction, true);
                 }
             });
@@ -537,7 +537,7 @@ namespace Obdenix.Designer
                 using (App.UndoManager.BeginScopeWithGeneralCompositeAction(screenIndex, ResourcesHelper.GetValue("UndoManager_FramedControlGroupInHierarchy_0", "#[ONSCREEN]#"), true))
                 {
                     Rect bounds;
-                    newGroup = this.CreateNewGroupFromSelection(isSummarizeVisibility: false, out bounds);
+                    newGroup = Helpers.ControlGroupingHelper.CreateNewGroupFromSelection(this.Designer, ViewModel.CurrentScreenIndex, true, out bounds);
 
                     var groupControls = this.Designer.GetControlsForGroup(newGroup.ID).ToArray();
 

@@ -452,7 +452,7 @@ public partial class MainWindow
                         this.ViewModel.Package.UpdateDataElementInListElements(oldName, newName);
                         this.ViewModel.Package.UpdateDataElementInQueryListElements(oldName, newName);
                         this.ViewModel.Package.UpdateDataElementInFlows(oldName, newName);
-                        this.ViewModel.Package.UpdateDataElementInScripts(oldName, newName, false);
+                        this.ViewModel.Package.UpdateDataElementInScripts(oldName, newName, false, null);
                         this.ViewModel.Package.UpdateDataElementInControls(oldName, newName);
 
                         UpdateHubflowEditorIfRequired();

@@ -528,7 +528,7 @@ namespace Obdenix.Designer
                 {
                     if (!ClipboardHelper.TryGetDataElementWithSubQueries(out DataElementInfo element,
                         out TupleList<DataElementInfo, int>
-                            subElements) ||
+                            subElements, false) ||
                         element == null)
                     {
                         MessageBoxHelper.ShowWarning(this,

@@ -47,13 +47,13 @@ namespace Obdenix.Designer
 
             var package = ObdenixProject.Package;
             FlowEditor.SetData(
-               package.GetAllOrSpecialListNames(),
-               package.GetAllListNames(),
-               package.GetTimeElementNames(),
-               package.GetReloadableListNames(),
-               package.GetFailureFunctionNames(),
-               package.GetTriggerFunctionNames(),
-               package.GetExecuteFunctionNames());
+               FlowHelper.GetAllOrSpecialListNames(package),
+               FlowHelper.GetAllListNames(package),
+               FlowHelper.GetTimeElementNames(package),
+               FlowHelper.GetReloadableListNames(package),
+               FlowHelper.GetFailureFunctionNames(package),
+               FlowHelper.GetTriggerFunctionNames(package),
+               FlowHelper.GetExecuteFunctionNames(package));
 
             FlowListBox.ItemsSource = _flows;
             if (_flows.Count > 0)
@@ -124,7 +124,7 @@ namespace Obdenix.Designer
                                 // for confirmation.
                                 var isEmptyFlow = flow.Triggers.Count == 0 && flow.Steps.Count == 0;
 
-                                var message = ObdenixProject.Package.GetFlowInScriptsUsageMessage(flow.Name, out _);
+                                var message = ScriptHelper.GetFlowInScriptsUsageMessage(ObdenixProject.Package, flow.Name, out _);
                                 if (isEmptyFlow || MessageBoxHelper.Confirm(this, message + string.Format(ResourcesHelper.GetValue("MainWindow_DoYouReallyWantToDeleteTheFlowWithName_0_"), flow.Name)))
                                 {
                                     // The flow is removed from the rename map so that scripts are
@@ -296,7 +296,7 @@ namespace Obdenix.Designer
                         //Show prompt, if flow is not empty
                         var isEmptyFlow = flow.Triggers.Count == 0 && flow.Steps.Count == 0;
 
-                        string message = ObdenixProject.Package.GetFlowInScriptsUsageMessage(flow.Name, out _);
+                        string message = ScriptHelper.GetFlowInScriptsUsageMessage(ObdenixProject.Package, flow.Name, out _);
                         if (isEmptyFlow || MessageBoxHelper.Confirm(this, message + string.Format(ResourcesHelper.GetValue("MainWindow_DoYouReallyWantToDeleteTheFlowWithName_0_"), flow.Name)))
                         {
                             _flowsToRename.Remove(flow.ID);
@@ -418,7 +418,7 @@ namespace Obdenix.Designer
                     // editor straight away so it can be chosen as the failure handler.
                     _ = mainWindow.ViewModel.AddFunctionScriptAsync(funcScript, globalScriptRoot);
 
-                    FlowEditor.SetData(ObdenixProject.Package.GetFailureFunctionNames(), funcScript.Name);
+                    FlowEditor.SetData(FlowHelper.GetFailureFunctionNames(ObdenixProject.Package), funcScript.Name);
                 }
             });
         }

@@ -163,7 +163,7 @@ namespace Obdenix.Designer
                         string filePath;
                         if (ScriptHelper.ContainsCode(InnerResource.FilePath))
                         {
-                            filePath = ScriptHelper.EvalText(InnerResource.FilePath, oneTimeExecution: false);
+                            filePath = ScriptHelper.EvalText(InnerResource.FilePath);
                         }
                         else
                         {
@@ -241,7 +241,7 @@ namespace Obdenix.Designer
                     // Script paths are evaluated, so the suggestion follows the resolved path
                     // rather than the script text.
                     var filePathAndName = ScriptHelper.ContainsCode(FilePathTextBox.Text) ?
-                        ScriptHelper.EvalText(FilePathTextBox.Text, checkEncemalZone: false) : FilePathTextBox.Text;
+                        ScriptHelper.EvalText(FilePathTextBox.Text) : FilePathTextBox.Text;
 
                     var extension = System.IO.Path.GetExtension(filePathAndName);
                     if (string.IsNullOrEmpty(extension)) { return; }

@@ -48,9 +48,9 @@ public partial class MainWindow
             // before either is written.
             PackageHelper.EnsureTempPackageFolderExists(tempPackageFolderPath, viewModel.PackageFolderPath);
             var targetFilePath = tempPackageFolderPath + "/thumb.png";
-            // Visualization packages get a screenshot of the designer as thumbnail; every other
+            // UI packages get a screenshot of the designer as thumbnail; every other
             // package type gets the fixed flows image.
-            if (package.Type == PackageInfoTypes.Visualization)
+            if (package.Type == PackageInfoTypes.UI)
             {
                 using Stream stream = File.Create(targetFilePath);
                 Designer.TakeScreenshot().Save(stream);
@@ -466,7 +466,7 @@ public partial class MainWindow
                     progress.Report(ResourcesHelper.GetValue("MainWindow_ValidatingHubflowPackage"));
                     // The progress view is hidden while validation may show its own dialogs and
                     // shown again afterwards.
-                    if (!ValidatePackage(false, hideProgressAction: before =>
+                    if (!ValidatePackage(false, action: before =>
                         {
                             if (before)
                             {
@@ -489,7 +489,7 @@ public partial class MainWindow
                     progress.Report(ResourcesHelper.GetValue("MainWindow_CreatingHubflowPackage"));
 
                     var packageFilePath = PackageHelper.CreateZipArchiveFromTempFolder(package,
-                        tempPackageFolderPath, hubPackage: true, false, false);
+                        tempPackageFolderPath, uploading: true, false, false);
                     var packageFileData = File.ReadAllBytes(packageFilePath);
 
                     cancellationToken.ThrowIfCancellationRequested();

@@ -124,14 +124,14 @@ public ProjectColorsDialog()
                                             if (bgIndex < 0)
                                                 continue;
                                             var selectedGradientColors = selectedBackgroundGradiants[bgIndex];
-                                            newGradientBrush = gradient2.GetBrushWithReplacedColors(new string[] { selectedGradientColors.Item1, selectedGradientColors.Item2 });
+                                            newGradientBrush = ColorHelper.GetBrushWithReplacedColors(gradient2, new string[] { selectedGradientColors.Item1, selectedGradientColors.Item2 });
                                         }
                                         else
                                         {
                                             var selectedGradientColors = selectedGradiants[index];
-                                            newGradientBrush = gradient2.GetBrushWithReplacedColors(new string[] { selectedGradientColors.Item1, selectedGradientColors.Item2 });
+                                            newGradientBrush = ColorHelper.GetBrushWithReplacedColors(gradient2, new string[] { selectedGradientColors.Item1, selectedGradientColors.Item2 });
                                         }
-                                        newGradientString = newGradientBrush.GradientBrushToString();
+                                        newGradientString = ColorHelper.GradientBrushToString(newGradientBrush);
                                     }
                                     // The remapped gradient is written over its original string in
                                     // this property.

@@ -21,7 +21,7 @@ namespace Obdenix.Designer
         /// Returns null only when a message box has already warned that validation could not run; a
         /// returned tuple still carries the result in the validator instance.
         /// </summary>
-        internal static (ScriptValidator scriptInstance, object mockInstance, Type mockType)? RunValidation(
+        internal static (ScriptValidator validator, object returnValue, Type returnType)? RunValidation(
             Window ownerWindow,
             ScriptInfo script, string scriptText,
             PackageInfo package, int currentScreenIndex,

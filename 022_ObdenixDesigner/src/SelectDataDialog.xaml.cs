@@ -132,7 +132,7 @@ namespace Obdenix.Designer
 
 				// Restores the earlier choice from the current binding text. Contexts are not
 				// checked, and a name that is no longer in the data leaves the dialog unselected.
-				var binding = DesignerBinding.Parse(_text, checkContexts: false);
+				var binding = DesignerBinding.Parse(_text);
 				if (binding != null)
 				{
 					var selectedDataElement = data.Elements[binding.ElementName];

@@ -383,7 +383,7 @@ namespace Obdenix.Designer
                                     if (MessageBoxHelper.Select(this, ResourcesHelper.GetValue("General_DefaultPasswordShouldBeChanged"), options) == 0)
                                     {
                                         var setDevicePasswordDialog =
-                                            new SetDevicePasswordDialog(obdeNixDevice, showWarning: true)
+                                            new SetDevicePasswordDialog(obdeNixDevice, oldPwNecessary: true)
                                             {
                                                 Owner = this
                                             };
@@ -589,7 +589,7 @@ namespace Obdenix.Designer
                         
                         
                         var setDevicePasswordDialog =
-                            new SetDevicePasswordDialog(obdeNixDevice,showWarning: false)
+                            new SetDevicePasswordDialog(obdeNixDevice,oldPwNecessary: false)
                             {
                                 Owner = this
                             };

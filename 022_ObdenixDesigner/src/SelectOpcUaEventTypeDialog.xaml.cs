@@ -388,7 +388,7 @@ namespace Obdenix.Designer
                 BrowseDirection = BrowseDirection.Forward,
                 ReferenceTypeId = ReferenceTypeIds.HasProperty,
                 IncludeSubtypes = true,
-                NodeClassMask = (uint)NodeClass.Variable,
+                NodeClassMask = (int)NodeClass.Variable,
                 ContinueUntilDone = true
             }.Browse(nodeId);
             foreach (var r in references)

@@ -134,7 +134,7 @@ namespace Obdenix.Designer
 
                         PropertyGrid.PropertyDefinitions.Clear();
                         PropertyGrid.SelectedObjectTypeName = "_General_Loading_".GetValue();
-                        var nodeId = reference.NodeId.ConvertExpandedNodeIdToNodeId(Session?.NamespaceUris);
+                        var nodeId = OpcUaHelper.ConvertExpandedNodeIdToNodeId(reference.NodeId, Session?.NamespaceUris);
                         try
                         {
                             // Waits on the semaphore with the new token, so a load superseded

@@ -39,9 +39,9 @@ namespace Obdenix.Designer
             _initialized = false;
             InitializeComponent();
 
-            // None is treated as Image, so a caller passing no type still gets a filtered tree and
+            // Unknown (no type) is treated as Image, so a caller passing no type still gets a filtered tree and
             // file filter.
-            if (type == ResourceInfoTypes.None) type = ResourceInfoTypes.Image;
+            if (type == ResourceInfoTypes.Unknown) type = ResourceInfoTypes.Image;
             _showAllResources = false;
             // All forces show all resources on and disables the check box, because unchecking it
             // would filter by a flag set that already admits every type.
@@ -68,7 +68,7 @@ namespace Obdenix.Designer
             _initialized = false;
             InitializeComponent();
 
-            if (type == ResourceInfoTypes.None) type = ResourceInfoTypes.Image;
+            if (type == ResourceInfoTypes.Unknown) type = ResourceInfoTypes.Image;
             _showAllResources = false;
             if (type == ResourceInfoTypes.All)
             {
@@ -189,7 +189,7 @@ namespace Obdenix.Designer
                     Title = ResourcesHelper.GetValue("_General_AddLocalResource")!,
                     AddExtension = true,
                     RestoreDirectory = true,
-                    Filter = _types.GetFileDialogFilterFromResourceTypes(_showAllResources)
+                    Filter = FileHelper.GetFileDialogFilterFromResourceTypes(_types, _showAllResources)
                 };
                 
                 // Only a confirmed dialog saves the folder, so the next file dialog opens where

@@ -57,6 +57,19 @@ namespace Obdenix.Designer
     });
 
     /// <summary>
+    /// Applies the project's style named <paramref name="font"/> to the chart's text, as the axes
+    /// apply theirs; a blank name changes nothing.
+    /// </summary>
+    public static void SetFontStyle(this SfChart value, string font)
+    {
+      if (font.IsNotNullOrEmpty())
+      {
+        var style = ObdenixProject.Package?.Styles[font]?.ToStyle();
+        XamlHelper.UpdateStylePropertiesForControl(value, style);
+      }
+    }
+
+    /// <summary>
     /// Does nothing when the chart or model is null; the series themselves are left untouched here.
     /// </summary>
     public static void UpdateFromModel(this SfChart value, SfChartInfo model)

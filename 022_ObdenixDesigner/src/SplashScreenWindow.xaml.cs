@@ -11,6 +11,11 @@ namespace Obdenix.Designer
         /// </summary>
         private bool _loadCompleted;
 
+        /// <summary>
+        /// Set when the package the Designer opens at start could not be opened.
+        /// </summary>
+        public bool PackageError { get; set; }
+
         public SplashScreenWindow()
         {
             this.InitializeComponent();

@@ -123,7 +123,7 @@ namespace Obdenix.Designer
                     // Fetch existing HUB variables only if there are variables to transfer
                     if (connectedVariables.Count > 0)
                     {
-                        existingVariables = await EditSingleVariableDialog.GetObdenixHubVariablesAsync(cancellationToken).ConfigureAwait(false);
+                        existingVariables = await Controls.EditSingleVariableDialog.GetObdenixHubVariablesAsync(cancellationToken).ConfigureAwait(false);
                     }
                 }).ConfigureAwait(true);
 

@@ -241,7 +241,7 @@ namespace Obdenix.Designer
                         ResourcesHelper.GetValue("WifiDialog_Searching_"),
                         async cancellationToken =>
                         {
-                            List<WlanNetwork>? net = await DeviceHelper.GetWifiNetworksAsync(_device, cancellationToken).ConfigureAwait(false);
+                            List<WlanNetwork>? net = await DeviceHelper.GetAvailableWlanNetworksFromRuntime(_device, cancellationToken).ConfigureAwait(false);
                             networks = net!;
                         }).ConfigureAwait(true))
                     .Handle(null, true, true, true, false);

@@ -141,6 +141,33 @@ internal static class WindowExtensions
     }
 
     /// <summary>
+    /// Runs the given function on the UI thread and returns its result once it has finished; an
+    /// error is shown and gives the default value.
+    /// </summary>
+    /// <param name="value">the window object</param>
+    /// <param name="function">the function to executed</param>
+    public static async Task<T> TryRunWithDispatcherAsync<T>(this Window value, Func<Task<T>> function)
+    {
+        if (value?.Dispatcher == null)
+        {
+            return default;
+        }
+
+        return await value.Dispatcher.InvokeAsync(async () =>
+        {
+            try
+            {
+                return await function().ConfigureAwait(true);
+            }
+            catch (Exception e)
+            {
+                Helpers.MessageBoxHelper.ShowError(value, e);
+                return default;
+            }
+        }).Task.Unwrap().ConfigureAwait(true);
+    }
+
+    /// <summary>
     /// Runs the given action in the try-catch block with an invoke on the UI thread
     /// </summary>
     /// <param name="value">the window object</param>

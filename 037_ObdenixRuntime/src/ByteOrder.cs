@@ -9,6 +9,9 @@ namespace Obdenix.Runtime
         LittleEndian,
 
         /// <summary> Big endian byteorder</summary>
-        BigEndian
+        BigEndian,
+
+        // Word-swapped: the low register first, each register big-endian.
+        MiddleEndian
     }
 }

@@ -10,6 +10,7 @@ namespace Obdenix.Runtime
         MQTT,
         OPCUA,
         LocalMachine,
-        VisualizationCertificate
+        VisualizationCertificate,
+        Unknown
     }
 }

@@ -53,6 +53,78 @@ namespace Obdenix.Runtime
             _refreshToken = (string)token["refresh_token"] ?? refreshToken;
         }
 
+        /// <summary>
+        /// Signs a user in with the device code flow: the tenant hands out a user code and the
+        /// address where the user enters it (passed to <paramref name="deviceCodeCallback"/>), then
+        /// the token endpoint is asked at the given interval until the user has signed in; throws
+        /// when the sign-in is refused or the code expires. A refresh token is asked for
+        /// (offline_access), so <see cref="GetRefreshToken"/> holds one afterwards.
+        /// </summary>
+        public async Task InitGraphAsync(Func<string, string, Task> deviceCodeCallback)
+        {
+            var scope = _scope ?? string.Empty;
+            if (!scope.Split(' ', StringSplitOptions.RemoveEmptyEntries).Contains("offline_access"))
+            {
+                scope = (scope + " offline_access").Trim();
+            }
+
+            var codeForm = new FormUrlEncodedContent(new Dictionary<string, string>
+            {
+                ["client_id"] = _clientId,
+                ["scope"] = scope,
+            });
+            using var codeResponse = await _httpClient.PostAsync($"https://login.microsoftonline.com/{_tenantId}/oauth2/v2.0/devicecode", codeForm).ConfigureAwait(false);
+            var codeBody = await codeResponse.Content.ReadAsStringAsync().ConfigureAwait(false);
+            if (!codeResponse.IsSuccessStatusCode)
+            {
+                throw new InvalidOperationException($"No device code was issued: {codeResponse.StatusCode} - {codeBody}");
+            }
+
+            var code = JObject.Parse(codeBody);
+            var deviceCode = (string)code["device_code"];
+            var interval = Math.Max(1, (int?)code["interval"] ?? 5);
+            var expiresAt = DateTime.UtcNow.AddSeconds((int?)code["expires_in"] ?? 900);
+
+            if (deviceCodeCallback != null)
+            {
+                await deviceCodeCallback((string)code["user_code"], (string)code["verification_uri"]).ConfigureAwait(false);
+            }
+
+            while (DateTime.UtcNow < expiresAt)
+            {
+                await Task.Delay(TimeSpan.FromSeconds(interval)).ConfigureAwait(false);
+
+                var tokenForm = new FormUrlEncodedContent(new Dictionary<string, string>
+                {
+                    ["client_id"] = _clientId,
+                    ["grant_type"] = "urn:ietf:params:oauth:grant-type:device_code",
+                    ["device_code"] = deviceCode,
+                });
+                using var tokenResponse = await _httpClient.PostAsync($"https://login.microsoftonline.com/{_tenantId}/oauth2/v2.0/token", tokenForm).ConfigureAwait(false);
+                var tokenBody = await tokenResponse.Content.ReadAsStringAsync().ConfigureAwait(false);
+                var token = JObject.Parse(tokenBody);
+                if (tokenResponse.IsSuccessStatusCode)
+                {
+                    _accessToken = (string)token["access_token"];
+                    _refreshToken = (string)token["refresh_token"];
+                    return;
+                }
+
+                switch ((string)token["error"])
+                {
+                    case "authorization_pending":
+                        continue;
+                    case "slow_down":
+                        interval += 5;
+                        continue;
+                    default:
+                        throw new InvalidOperationException($"The sign-in was refused: {tokenResponse.StatusCode} - {tokenBody}");
+                }
+            }
+
+            throw new TimeoutException("The device code expired before the sign-in was completed.");
+        }
+
         /// <summary>The refresh token to keep for the next sign-in.</summary>
         public string GetRefreshToken() => _refreshToken;
 

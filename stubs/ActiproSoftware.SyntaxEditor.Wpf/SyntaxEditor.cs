@@ -251,6 +251,9 @@ namespace ActiproSoftware.Windows.Controls.SyntaxEditor
         public static readonly DependencyProperty IsReadOnlyProperty = DependencyProperty.Register(nameof(IsReadOnly), typeof(bool), typeof(SyntaxEditor));
         public static readonly DependencyProperty IsLineNumberMarginVisibleProperty = DependencyProperty.Register(nameof(IsLineNumberMarginVisible), typeof(bool), typeof(SyntaxEditor));
         public static readonly DependencyProperty IsIndicatorMarginVisibleProperty = DependencyProperty.Register(nameof(IsIndicatorMarginVisible), typeof(bool), typeof(SyntaxEditor));
+        /// <summary>The editor's zoom, 1 being 100 %; it scales the control's layout.</summary>
+        public static readonly DependencyProperty ZoomLevelProperty = DependencyProperty.Register(nameof(ZoomLevel), typeof(double), typeof(SyntaxEditor),
+            new PropertyMetadata(1.0, (d, e) => ((SyntaxEditor)d).LayoutTransform = new ScaleTransform((double)e.NewValue, (double)e.NewValue)));
 
         private bool _syncingText;
 
@@ -265,6 +268,7 @@ namespace ActiproSoftware.Windows.Controls.SyntaxEditor
         public bool IsReadOnly { get => (bool)GetValue(IsReadOnlyProperty); set => SetValue(IsReadOnlyProperty, value); }
         public bool IsLineNumberMarginVisible { get => (bool)GetValue(IsLineNumberMarginVisibleProperty); set => SetValue(IsLineNumberMarginVisibleProperty, value); }
         public bool IsIndicatorMarginVisible { get => (bool)GetValue(IsIndicatorMarginVisibleProperty); set => SetValue(IsIndicatorMarginVisibleProperty, value); }
+        public double ZoomLevel { get => (double)GetValue(ZoomLevelProperty); set => SetValue(ZoomLevelProperty, value); }
         public IEditorView ActiveView { get; }
         public ObservableCollection<object> InputEventSinks { get; } = [];
 
@@ -327,6 +331,40 @@ namespace ActiproSoftware.Windows.Controls.SyntaxEditor
                 var start = Selection.StartOffset;
                 if (SyntaxEditor.Document.ReplaceText(type, Selection.TextRange, text))
                     Selection.SelectRange(new TextRange(start + (text ?? string.Empty).Length));
+            }
+        }
+    }
+}
+
+namespace ActiproSoftware.Windows.Controls.SyntaxEditor
+{
+    using ActiproSoftware.Text.Implementation;
+    using ActiproSoftware.Windows.Controls.SyntaxEditor.Highlighting;
+    using ActiproSoftware.Windows.Controls.SyntaxEditor.Highlighting.Implementation;
+
+    /// <summary>
+    /// Registers the classification types of the editor's own display items (plain text, line
+    /// numbers, selection) with default styles in the ambient registry.
+    /// </summary>
+    public class DisplayItemClassificationTypeProvider
+    {
+        public const string PlainText = "PlainText";
+        public const string LineNumber = "LineNumber";
+        public const string SelectedText = "SelectedText";
+
+        public void RegisterAll()
+        {
+            Register(PlainText, "Plain Text", new HighlightingStyle(Colors.Black));
+            Register(LineNumber, "Line Number", new HighlightingStyle(Colors.Gray));
+            Register(SelectedText, "Selected Text", new HighlightingStyle { Background = Colors.LightBlue });
+        }
+
+        private static void Register(string key, string description, IHighlightingStyle style)
+        {
+            // A type already registered (by an earlier call or the application) keeps its style.
+            if (AmbientHighlightingStyleRegistry.Instance.GetClassificationType(key) == null)
+            {
+                AmbientHighlightingStyleRegistry.Instance.Register(new ClassificationType(key, description), style);
             }
         }
     }

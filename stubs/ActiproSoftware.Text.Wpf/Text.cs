@@ -104,6 +104,7 @@ namespace ActiproSoftware.Text
         ITextSnapshotReader GetReader(TextPosition position);
         int PositionToOffset(TextPosition position);
         TextPosition OffsetToPosition(int offset);
+        ISearchResultSet FindNext(ISearchOptions options, int startOffset, bool canWrap);
         ISearchResultSet FindNext(ISearchOptions options, int startOffset, bool canWrap, TextRange searchTextRange);
         ISearchResultSet FindAll(ISearchOptions options, params TextRange[] searchTextRanges);
     }
@@ -330,6 +331,10 @@ namespace ActiproSoftware.Text.Implementation
             if (line < 0) line = ~line - 1;
             return new TextPosition(line, offset - _lineStarts[line]);
         }
+
+        /// <summary>The next match over the whole text.</summary>
+        public ISearchResultSet FindNext(ISearchOptions options, int startOffset, bool canWrap) =>
+            FindNext(options, startOffset, canWrap, new TextRange(0, Length));
 
         public ISearchResultSet FindNext(ISearchOptions options, int startOffset, bool canWrap, TextRange searchTextRange)
         {

@@ -66,6 +66,11 @@ namespace System.IO.BACnet
 
     public class BacnetAddress
     {
+        /// <summary>An address on the local network (network number 0).</summary>
+        public BacnetAddress(BacnetAddressTypes type, string address) : this(type, address, 0)
+        {
+        }
+
         public BacnetAddress(BacnetAddressTypes type, string address, ushort network)
         {
             type_ = type;
@@ -176,6 +181,20 @@ namespace System.IO.BACnet
         public int Retries { get; set; }
 
         public event COVNotificationHandler OnCOVNotification;
+
+        /// <summary>Handles the I-Am answer a device sends to a Who-Is.</summary>
+        public delegate void IamHandler(BacnetClient sender, BacnetAddress adr, uint deviceId, uint maxAPDU, BacnetSegmentations segmentation, ushort vendorId);
+
+        /// <summary>Raised for each device that answers a Who-Is; the stand-in reaches no device, so it is never raised.</summary>
+        public event IamHandler OnIam;
+
+        /// <summary>
+        /// Asks the devices with an instance number in the range (all when -1) to announce
+        /// themselves with I-Am. The stand-in has no network, so no device answers.
+        /// </summary>
+        public void WhoIs(int lowLimit = -1, int highLimit = -1)
+        {
+        }
 
         public void Start() => Transport.Start();
 

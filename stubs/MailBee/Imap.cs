@@ -152,6 +152,12 @@ namespace MailBee.ImapMail
             return true;
         }
 
+        public bool Disconnect()
+        {
+            _client.Disconnect(true);
+            return true;
+        }
+
         public async Task<bool> DisconnectAsync()
         {
             await _client.DisconnectAsync(true);

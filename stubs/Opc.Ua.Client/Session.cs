@@ -122,6 +122,22 @@ namespace Opc.Ua.Client
         public void Dispose() => _items.Clear();
     }
 
+    /// <summary>The client-side cache of the server's nodes; Find reads a node not yet cached from the server.</summary>
+    public interface INodeCache
+    {
+        INode Find(ExpandedNodeId nodeId);
+    }
+
+    /// <summary>The node cache of a session that has no server: nothing is cached and nothing can be read.</summary>
+    internal sealed class EmptyNodeCache : INodeCache, ITypeTable
+    {
+        public INode Find(ExpandedNodeId nodeId) => null;
+
+        /// <summary>Without the server's type hierarchy only a type itself counts as its own subtype.</summary>
+        public bool IsTypeOf(ExpandedNodeId subTypeId, NodeId superTypeId) =>
+            subTypeId != null && superTypeId != null && Equals((NodeId)subTypeId, superTypeId);
+    }
+
     public interface ISession : IDisposable
     {
         bool Connected { get; }
@@ -141,6 +157,10 @@ namespace Opc.Ua.Client
         public ISystemContext SystemContext { get; } = new SystemContext();
         public Subscription DefaultSubscription { get; } = new Subscription();
         public IEnumerable<Subscription> Subscriptions => _subscriptions;
+        public INodeCache NodeCache => _cache;
+        public ITypeTable TypeTree => _cache;
+
+        private readonly EmptyNodeCache _cache = new EmptyNodeCache();
 
         public event PublishErrorEventHandler PublishError;
 
@@ -169,6 +189,9 @@ namespace Opc.Ua.Client
             subscription.Session = null;
             return _subscriptions.Remove(subscription);
         }
+
+        /// <summary>Reopens the session's connection; no server answers this stand-in.</summary>
+        public void Reconnect() => throw NotConnected();
 
         public Node ReadNode(NodeId nodeId) => throw NotConnected();
 

@@ -22,6 +22,7 @@ namespace Opc.Ua
     /// <summary>The type tree of a server's address space, as a session knows it.</summary>
     public interface ITypeTable
     {
+        bool IsTypeOf(ExpandedNodeId subTypeId, NodeId superTypeId);
     }
 
     public class DiscoveryClient : IDisposable

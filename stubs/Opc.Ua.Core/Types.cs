@@ -39,7 +39,58 @@ namespace Opc.Ua
 
     public static class Attributes
     {
-        public const uint NodeId = 1, NodeClass = 2, BrowseName = 3, DisplayName = 4, Description = 5, EventNotifier = 12, Value = 13, DataType = 14, ValueRank = 15, ArrayDimensions = 16, AccessLevel = 17;
+        public const uint NodeId = 1, NodeClass = 2, BrowseName = 3, DisplayName = 4, Description = 5, WriteMask = 6, UserWriteMask = 7,
+            IsAbstract = 8, Symmetric = 9, InverseName = 10, ContainsNoLoops = 11, EventNotifier = 12, Value = 13, DataType = 14, ValueRank = 15,
+            ArrayDimensions = 16, AccessLevel = 17, UserAccessLevel = 18, MinimumSamplingInterval = 19, Historizing = 20, Executable = 21,
+            UserExecutable = 22, DataTypeDefinition = 23, RolePermissions = 24, UserRolePermissions = 25, AccessRestrictions = 26, AccessLevelEx = 27;
+
+        private static System.Reflection.FieldInfo[] Constants() =>
+            typeof(Attributes).GetFields(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static).Where(f => f.IsLiteral).ToArray();
+
+        /// <summary>The ids of all attributes, in ascending order.</summary>
+        public static uint[] GetIdentifiers() => Constants().Select(f => (uint)f.GetRawConstantValue()).OrderBy(id => id).ToArray();
+
+        /// <summary>The name of the attribute with the given id (the constant's name), or an empty string for an unknown id.</summary>
+        public static string GetBrowseName(uint identifier) =>
+            Constants().FirstOrDefault(f => (uint)f.GetRawConstantValue() == identifier)?.Name ?? string.Empty;
+    }
+
+    /// <summary>Bits of the EventNotifier attribute (OPC UA part 3).</summary>
+    public static class EventNotifiers
+    {
+        public const byte None = 0, SubscribeToEvents = 1, HistoryRead = 4, HistoryWrite = 8;
+    }
+
+    /// <summary>Bits of the AccessLevel / UserAccessLevel attributes (OPC UA part 3).</summary>
+    public static class AccessLevels
+    {
+        public const byte None = 0, CurrentRead = 1, CurrentWrite = 2, HistoryRead = 4, HistoryWrite = 8, SemanticChange = 16, StatusWrite = 32, TimestampWrite = 64;
+    }
+
+    /// <summary>Bits of the WriteMask / UserWriteMask attributes (OPC UA part 3).</summary>
+    [Flags]
+    public enum AttributeWriteMask : uint
+    {
+        None = 0, AccessLevel = 1, ArrayDimensions = 2, BrowseName = 4, ContainsNoLoops = 8, DataType = 16, Description = 32, DisplayName = 64,
+        EventNotifier = 128, Executable = 256, Historizing = 512, InverseName = 1024, IsAbstract = 2048, MinimumSamplingInterval = 4096,
+        NodeClass = 8192, NodeId = 16384, Symmetric = 32768, UserAccessLevel = 65536, UserExecutable = 131072, UserWriteMask = 262144,
+        ValueRank = 524288, WriteMask = 1048576, ValueForVariableType = 2097152
+    }
+
+    /// <summary>Numeric ids (namespace 0) of the standard data types.</summary>
+    public static class DataTypes
+    {
+        public const uint Boolean = 1, SByte = 2, Byte = 3, Int16 = 4, UInt16 = 5, Int32 = 6, UInt32 = 7, Int64 = 8, UInt64 = 9, Float = 10,
+            Double = 11, String = 12, DateTime = 13, Guid = 14, ByteString = 15, XmlElement = 16, NodeId = 17, ExpandedNodeId = 18,
+            StatusCode = 19, QualifiedName = 20, LocalizedText = 21, Structure = 22, DataValue = 23, BaseDataType = 24, DiagnosticInfo = 25,
+            Number = 26, Integer = 27, UInteger = 28, Enumeration = 29;
+
+        /// <summary>The built-in type of a data type id: the namespace-0 ids 1 to 29 are the built-in type of the same number;
+        /// any other id gives Null (the real stack looks subtypes up on the server).</summary>
+        public static BuiltInType GetBuiltInType(NodeId datatypeId) =>
+            datatypeId != null && datatypeId.NamespaceIndex == 0 && datatypeId.IdType == IdType.Numeric && Convert.ToUInt32(datatypeId.Identifier) <= Enumeration
+                ? (BuiltInType)Convert.ToUInt32(datatypeId.Identifier)
+                : BuiltInType.Null;
     }
 
     public static class ValueRanks
@@ -59,17 +110,23 @@ namespace Opc.Ua
 
     public static class ObjectIds
     {
-        public static readonly NodeId Server = new NodeId(2253u), ObjectsFolder = new NodeId(85u), RootFolder = new NodeId(84u);
+        public static readonly NodeId Server = new NodeId(2253u), ObjectsFolder = new NodeId(85u), RootFolder = new NodeId(84u),
+            ViewsFolder = new NodeId(87u), DataTypesFolder = new NodeId(90u);
     }
 
     public static class ObjectTypeIds
     {
-        public static readonly NodeId BaseEventType = new NodeId(2041u), BaseObjectType = new NodeId(58u);
+        public static readonly NodeId BaseEventType = new NodeId(2041u), BaseObjectType = new NodeId(58u), FolderType = new NodeId(61u);
     }
 
     public static class ReferenceTypeIds
     {
-        public static readonly NodeId HierarchicalReferences = new NodeId(33u), HasSubtype = new NodeId(45u), HasProperty = new NodeId(46u), HasComponent = new NodeId(47u);
+        public static readonly NodeId References = new NodeId(31u), HierarchicalReferences = new NodeId(33u), HasSubtype = new NodeId(45u), HasProperty = new NodeId(46u), HasComponent = new NodeId(47u);
+    }
+
+    public static class VariableTypeIds
+    {
+        public static readonly NodeId BaseDataVariableType = new NodeId(63u), PropertyType = new NodeId(68u);
     }
 
     public static class DataTypeIds
@@ -80,6 +137,9 @@ namespace Opc.Ua
     public static class Utils
     {
         public static string DefaultLocalFolder => Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
+
+        /// <summary>The local computer's host name.</summary>
+        public static string GetHostName() => System.Net.Dns.GetHostName();
     }
 
     /// <summary>The identifier of a node: a namespace index and a numeric, string, GUID or opaque id.</summary>
@@ -90,6 +150,14 @@ namespace Opc.Ua
         public NodeId() : this(0u) { }
         public NodeId(uint value) : this(value, 0) { }
         public NodeId(uint value, ushort namespaceIndex) { Identifier = value; IdType = IdType.Numeric; NamespaceIndex = namespaceIndex; }
+        /// <summary>Parses the text form, as <see cref="Parse(string)"/> does.</summary>
+        public NodeId(string text)
+        {
+            var parsed = Parse(text);
+            Identifier = parsed.Identifier;
+            IdType = parsed.IdType;
+            NamespaceIndex = parsed.NamespaceIndex;
+        }
         public NodeId(string value, ushort namespaceIndex) { Identifier = value; IdType = IdType.String; NamespaceIndex = namespaceIndex; }
         public NodeId(Guid value, ushort namespaceIndex) { Identifier = value; IdType = IdType.Guid; NamespaceIndex = namespaceIndex; }
         public NodeId(byte[] value, ushort namespaceIndex) { Identifier = value; IdType = IdType.Opaque; NamespaceIndex = namespaceIndex; }
@@ -138,7 +206,7 @@ namespace Opc.Ua
             };
         }
 
-        public static explicit operator NodeId(string text) => Parse(text);
+        public static implicit operator NodeId(string text) => text == null ? null : Parse(text);
         public static explicit operator NodeId(Guid value) => new NodeId(value, 0);
 
         /// <summary>Writes the identifier part ("i=", "s=", "g=" or "b=") with an "ns=" prefix for non-zero namespaces.</summary>
@@ -302,6 +370,9 @@ namespace Opc.Ua
         public const uint BadNodeIdUnknown = 0x80340000;
         public const uint BadNotConnected = 0x808A0000;
         public const uint BadServerNotConnected = 0x800D0000;
+        public const uint BadCertificateTimeInvalid = 0x80140000;
+        public const uint BadCertificateUntrusted = 0x801A0000;
+        public const uint BadAttributeIdInvalid = 0x80350000;
 
         public static string GetName(uint code) =>
             typeof(StatusCodes).GetFields().FirstOrDefault(f => f.IsLiteral && (uint)f.GetRawConstantValue() == code)?.Name;
@@ -426,6 +497,59 @@ namespace Opc.Ua
             datatypeId != null && datatypeId.NamespaceIndex == 0 && datatypeId.IdType == IdType.Numeric && Convert.ToUInt32(datatypeId.Identifier) <= 25
                 ? (BuiltInType)Convert.ToUInt32(datatypeId.Identifier)
                 : BuiltInType.Null;
+
+        /// <summary>The .NET type that holds a value of the built-in type with the given value rank (an array type for
+        /// one or more dimensions); null for Null.</summary>
+        public static Type GetSystemType(BuiltInType builtInType, int valueRank)
+        {
+            Type scalar = builtInType switch
+            {
+                BuiltInType.Boolean => typeof(bool), BuiltInType.SByte => typeof(sbyte), BuiltInType.Byte => typeof(byte),
+                BuiltInType.Int16 => typeof(short), BuiltInType.UInt16 => typeof(ushort), BuiltInType.Int32 or BuiltInType.Enumeration => typeof(int),
+                BuiltInType.UInt32 => typeof(uint), BuiltInType.Int64 => typeof(long), BuiltInType.UInt64 => typeof(ulong),
+                BuiltInType.Float => typeof(float), BuiltInType.Double => typeof(double), BuiltInType.String => typeof(string),
+                BuiltInType.DateTime => typeof(DateTime), BuiltInType.Guid => typeof(Uuid), BuiltInType.ByteString => typeof(byte[]),
+                BuiltInType.XmlElement => typeof(XmlElement), BuiltInType.NodeId => typeof(NodeId), BuiltInType.ExpandedNodeId => typeof(ExpandedNodeId),
+                BuiltInType.StatusCode => typeof(StatusCode), BuiltInType.QualifiedName => typeof(QualifiedName),
+                BuiltInType.LocalizedText => typeof(LocalizedText), BuiltInType.ExtensionObject => typeof(ExtensionObject),
+                BuiltInType.DataValue => typeof(DataValue), BuiltInType.DiagnosticInfo => typeof(DiagnosticInfo),
+                BuiltInType.Variant or BuiltInType.Number or BuiltInType.Integer or BuiltInType.UInteger => typeof(Variant),
+                _ => null
+            };
+            if (scalar == null) return null;
+            return valueRank >= ValueRanks.OneOrMoreDimensions ? scalar.MakeArrayType() : scalar;
+        }
+
+        /// <summary>The .NET type of a data type id; the encodeable factory (types of the server's own structures) is empty
+        /// in this stand-in, so only the standard ids give a type.</summary>
+        public static Type GetSystemType(NodeId dataTypeId, EncodeableFactory factory) => GetSystemType(GetBuiltInType(dataTypeId), ValueRanks.Scalar);
+
+        /// <summary>The default value of a data type: 0 / false / empty string / the null id for scalars, an empty array for
+        /// one or more dimensions, null otherwise. The type table is used by the real stack for subtypes only.</summary>
+        public static object GetDefaultValue(NodeId dataType, int valueRank, ITypeTable typeTree)
+        {
+            var builtInType = GetBuiltInType(dataType);
+            if (valueRank >= ValueRanks.OneOrMoreDimensions)
+            {
+                var elementType = GetSystemType(builtInType, ValueRanks.Scalar);
+                return elementType == null ? null : Array.CreateInstance(elementType, 0);
+            }
+            return builtInType switch
+            {
+                BuiltInType.Boolean => false, BuiltInType.SByte => (sbyte)0, BuiltInType.Byte => (byte)0, BuiltInType.Int16 => (short)0,
+                BuiltInType.UInt16 => (ushort)0, BuiltInType.Int32 or BuiltInType.Enumeration => 0, BuiltInType.UInt32 => 0u,
+                BuiltInType.Int64 => 0L, BuiltInType.UInt64 => 0UL, BuiltInType.Float => 0f, BuiltInType.Double => 0d,
+                BuiltInType.String => string.Empty, BuiltInType.DateTime => DateTime.MinValue, BuiltInType.NodeId => NodeId.Null,
+                BuiltInType.StatusCode => new StatusCode(StatusCodes.Good),
+                _ => null
+            };
+        }
+    }
+
+    /// <summary>The factory of the structure types a client knows; the stand-in knows none.</summary>
+    public class EncodeableFactory
+    {
+        public static EncodeableFactory GlobalFactory { get; } = new EncodeableFactory();
     }
 
     public struct Uuid
@@ -480,6 +604,7 @@ namespace Opc.Ua
         public NodeId NodeId { get; set; }
         public uint AttributeId { get; set; } = Attributes.Value;
         public string IndexRange { get; set; }
+        public QualifiedName DataEncoding { get; set; }
     }
 
     public class ReadValueIdCollection : List<ReadValueId>
@@ -500,13 +625,34 @@ namespace Opc.Ua
     {
     }
 
-    public class Node
+    /// <summary>A node of the address space as a node cache returns it.</summary>
+    public interface INode
+    {
+        NodeId NodeId { get; }
+        NodeClass NodeClass { get; }
+        QualifiedName BrowseName { get; }
+        LocalizedText DisplayName { get; }
+    }
+
+    public class Node : INode
     {
         public NodeId NodeId { get; set; }
         public NodeClass NodeClass { get; set; }
         public QualifiedName BrowseName { get; set; }
         public LocalizedText DisplayName { get; set; }
         public LocalizedText Description { get; set; }
+    }
+
+    public class ObjectNode : Node
+    {
+        public byte EventNotifier { get; set; }
+    }
+
+    public class ReferenceTypeNode : Node
+    {
+        public bool IsAbstract { get; set; }
+        public bool Symmetric { get; set; }
+        public LocalizedText InverseName { get; set; }
     }
 
     public class VariableNode : Node
@@ -571,6 +717,7 @@ namespace Opc.Ua
         public NodeId DataType { get; set; }
         public int ValueRank { get; set; }
         public LocalizedText Description { get; set; }
+        public object Value { get; set; }
     }
 
     public enum ExtensionObjectEncoding { None = 0, Binary = 1, Xml = 2, EncodeableObject = 3, Json = 4 }
@@ -785,8 +932,11 @@ namespace Opc.Ua
 
     public class CertificateValidationEventArgs : EventArgs
     {
-        public CertificateValidationEventArgs(X509Certificate2 certificate) { Certificate = certificate; }
+        public CertificateValidationEventArgs(X509Certificate2 certificate) : this(new ServiceResult(StatusCodes.BadCertificateUntrusted), certificate) { }
+        public CertificateValidationEventArgs(ServiceResult error, X509Certificate2 certificate) { Error = error; Certificate = certificate; }
 
+        /// <summary>Why the certificate was not accepted on its own.</summary>
+        public ServiceResult Error { get; }
         public X509Certificate2 Certificate { get; }
         public bool Accept { get; set; }
         public bool AcceptAll { get; set; }

@@ -39,6 +39,34 @@ namespace Syncfusion.Data
             CurrentEditItem = null;
             IsAddingNew = false;
         }
+
+        /// <summary>Reads the values of the records' columns or properties.</summary>
+        public IPropertyAccessProvider GetPropertyAccessProvider() => new PropertyAccessProvider();
+    }
+
+    /// <summary>Reads a named value of a record.</summary>
+    public interface IPropertyAccessProvider
+    {
+        object GetValue(object record, string propertyName);
+    }
+
+    /// <summary>A DataRowView's column, a dictionary's entry or else the record's public property of that name; null when there is none.</summary>
+    internal class PropertyAccessProvider : IPropertyAccessProvider
+    {
+        public object GetValue(object record, string propertyName)
+        {
+            switch (record)
+            {
+                case null:
+                    return null;
+                case System.Data.DataRowView rowView:
+                    return rowView.Row.Table.Columns.Contains(propertyName) ? rowView[propertyName] : null;
+                case IDictionary dictionary:
+                    return dictionary.Contains(propertyName) ? dictionary[propertyName] : null;
+                default:
+                    return record.GetType().GetProperty(propertyName)?.GetValue(record);
+            }
+        }
     }
 }
 

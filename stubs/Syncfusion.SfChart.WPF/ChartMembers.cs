@@ -350,3 +350,16 @@ public partial class DateTimeAxis
     public DateTime? Minimum { get; set; }
     public DateTime? Maximum { get; set; }
 }
+
+/// <summary>Series drawn as column or bar segments, which keep a space (the attached Spacing) between neighbouring segments.</summary>
+public interface ISegmentSpacing
+{
+}
+
+public partial class ColumnSeries : ISegmentSpacing { }
+public partial class BarSeries : ISegmentSpacing { }
+public partial class StackingColumnSeries : ISegmentSpacing { }
+public partial class StackingBarSeries : ISegmentSpacing { }
+public partial class RangeColumnSeries : ISegmentSpacing { }
+public partial class FastColumnBitmapSeries : ISegmentSpacing { }
+public partial class FastBarBitmapSeries : ISegmentSpacing { }

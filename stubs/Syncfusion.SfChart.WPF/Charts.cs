@@ -60,6 +60,8 @@ public class SfChart : Control
     public RangeAxisBase SecondaryAxis { get; set; }
     public ChartColorPalette Palette { get; set; }
     public ChartColorModel ColorModel { get; set; }
+    /// <summary>The border around the plot area.</summary>
+    public Thickness AreaBorderThickness { get; set; } = new Thickness(1);
     public ObservableCollection<Annotation> Annotations { get; } = [];
     public ObservableCollection<ChartSeries> VisibleSeries => Series;
 

@@ -26,6 +26,8 @@ namespace Syncfusion.UI.Xaml.Gauges
     {
         public ObservableCollection<CircularScale> Scales { get; } = [];
         public object GaugeHeader { get; set; }
+        /// <summary>The space around the scales, as a share of the gauge's radius.</summary>
+        public double SpacingMargin { get; set; }
     }
 
     public class CircularScale : Control
@@ -67,8 +69,11 @@ namespace Syncfusion.UI.Xaml.Gauges
 
     public class SfLinearGauge : Control
     {
+        public static readonly DependencyProperty OrientationProperty = DependencyProperty.Register(nameof(Orientation), typeof(Orientation), typeof(SfLinearGauge), new PropertyMetadata(Orientation.Horizontal));
+
         public LinearScale MainScale { get; set; } = new();
         public object GaugeHeader { get; set; }
+        public Orientation Orientation { get => (Orientation)GetValue(OrientationProperty); set => SetValue(OrientationProperty, value); }
     }
 
     public class LinearScale : Control
@@ -76,7 +81,7 @@ namespace Syncfusion.UI.Xaml.Gauges
         public static readonly DependencyProperty MinimumProperty = DependencyProperty.Register(nameof(Minimum), typeof(double), typeof(LinearScale));
         public static readonly DependencyProperty MaximumProperty = DependencyProperty.Register(nameof(Maximum), typeof(double), typeof(LinearScale), new PropertyMetadata(100.0));
         public static readonly DependencyProperty ScaleBarBorderBrushProperty = DependencyProperty.Register(nameof(ScaleBarBorderBrush), typeof(Brush), typeof(LinearScale));
-        public static readonly DependencyProperty ScaleBarBorderThicknessProperty = DependencyProperty.Register(nameof(ScaleBarBorderThickness), typeof(double), typeof(LinearScale));
+        public static readonly DependencyProperty ScaleBarBorderThicknessProperty = DependencyProperty.Register(nameof(ScaleBarBorderThickness), typeof(Thickness), typeof(LinearScale));
         public static readonly DependencyProperty ScaleBarLengthProperty = DependencyProperty.Register(nameof(ScaleBarLength), typeof(double), typeof(LinearScale));
         public static readonly DependencyProperty ScaleBarSizeProperty = DependencyProperty.Register(nameof(ScaleBarSize), typeof(double), typeof(LinearScale));
         public static readonly DependencyProperty ScaleBarStrokeProperty = DependencyProperty.Register(nameof(ScaleBarStroke), typeof(Brush), typeof(LinearScale));
@@ -84,7 +89,7 @@ namespace Syncfusion.UI.Xaml.Gauges
         public double Minimum { get => (double)GetValue(MinimumProperty); set => SetValue(MinimumProperty, value); }
         public double Maximum { get => (double)GetValue(MaximumProperty); set => SetValue(MaximumProperty, value); }
         public Brush ScaleBarBorderBrush { get => (Brush)GetValue(ScaleBarBorderBrushProperty); set => SetValue(ScaleBarBorderBrushProperty, value); }
-        public double ScaleBarBorderThickness { get => (double)GetValue(ScaleBarBorderThicknessProperty); set => SetValue(ScaleBarBorderThicknessProperty, value); }
+        public Thickness ScaleBarBorderThickness { get => (Thickness)GetValue(ScaleBarBorderThicknessProperty); set => SetValue(ScaleBarBorderThicknessProperty, value); }
         public double ScaleBarLength { get => (double)GetValue(ScaleBarLengthProperty); set => SetValue(ScaleBarLengthProperty, value); }
         public double ScaleBarSize { get => (double)GetValue(ScaleBarSizeProperty); set => SetValue(ScaleBarSizeProperty, value); }
         public Brush ScaleBarStroke { get => (Brush)GetValue(ScaleBarStrokeProperty); set => SetValue(ScaleBarStrokeProperty, value); }

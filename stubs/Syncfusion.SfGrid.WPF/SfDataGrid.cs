@@ -156,6 +156,8 @@ public class GridCurrentCell
     public GridColumn Column { get; set; }
     public object Item { get; set; }
     public bool IsEditing { get; set; }
+    /// <summary>The element of the cell (this stand-in draws no cells, so it is a plain element of its own).</summary>
+    public FrameworkElement Element { get; set; } = new ContentControl();
 }
 
 public class CurrentCellManager
@@ -183,6 +185,12 @@ public class GridAddNewRowController(SfDataGrid grid)
 {
     public void CommitAddNew() => grid.View?.CommitEdit();
     public void CancelAddNew() => grid.View?.CommitEdit();
+}
+
+/// <summary>The model behind a grid: here only its add-new row controller.</summary>
+public class GridModel(SfDataGrid grid)
+{
+    public GridAddNewRowController AddNewRowController { get; } = new(grid);
 }
 
 public class GridSelectionController
@@ -254,6 +262,42 @@ public class SfDataGrid : Control
     public event EventHandler<RowValidatingEventArgs> RowValidating;
 
     public GridAddNewRowController GetAddNewRowController() => new(this);
+
+    /// <summary>The template of the header row.</summary>
+    public DataTemplate HeaderTemplate { get; set; }
+
+    /// <summary>The grid's model, through which the add-new row is controlled.</summary>
+    public GridModel GetGridModel() => new(this);
+
+    /// <summary>
+    /// True for the grid row of the add-new row: row 1 (below the header) when it is at the top,
+    /// the row after the last record when it is at the bottom.
+    /// </summary>
+    public bool IsAddNewIndex(int rowIndex)
+    {
+        var recordCount = View?.Records.Count ?? 0;
+        return AddNewRowPosition switch
+        {
+            AddNewRowPosition.Top or AddNewRowPosition.FixedTop => rowIndex == 1,
+            AddNewRowPosition.Bottom => rowIndex == recordCount + 1,
+            _ => false,
+        };
+    }
+
+    /// <summary>Clears the selection; with exceptCurrentRow the current item stays selected.</summary>
+    public void ClearSelections(bool exceptCurrentRow)
+    {
+        var current = SelectedItem;
+        SelectedItems.Clear();
+        if (exceptCurrentRow && current != null)
+        {
+            SelectedItems.Add(current);
+            return;
+        }
+
+        SelectedItem = null;
+        SelectedIndex = -1;
+    }
 
     /// <summary>Sizes columns when drawn; this stand-in draws nothing, so there is nothing to refresh.</summary>
     public GridColumnSizer GridColumnSizer { get; } = new();
@@ -349,7 +393,8 @@ public class GridCopyPasteEventArgs : EventArgs
 public class RecordDeletingEventArgs : EventArgs
 {
     public bool Cancel { get; set; }
-    public ObservableCollection<object> Items { get; init; } = [];
+    /// <summary>The records to delete; a handler may hand back another list to delete only those.</summary>
+    public IList<object> Items { get; set; } = new List<object>();
 }
 
 public class RecordDeletedEventArgs : EventArgs
@@ -376,6 +421,16 @@ public static class GridIndexResolver
     public static int ResolveToRecordIndex(SfDataGrid grid, int rowIndex) => rowIndex - 1 - (grid.AddNewRowPosition is AddNewRowPosition.Top or AddNewRowPosition.FixedTop ? 1 : 0);
 
     public static int ResolveToGridVisibleColumnIndex(SfDataGrid grid, int columnIndex) => columnIndex + (grid.ShowRowHeader ? 1 : 0);
+
+    /// <summary>The grid row of a record (the inverse of ResolveToRecordIndex); -1 when the record is not in the view.</summary>
+    public static int ResolveToRowIndex(SfDataGrid grid, object record)
+    {
+        var index = grid.View?.Records.FindIndex(r => Equals(r.Data, record)) ?? -1;
+        return index < 0 ? -1 : index + 1 + (grid.AddNewRowPosition is AddNewRowPosition.Top or AddNewRowPosition.FixedTop ? 1 : 0);
+    }
+
+    /// <summary>The first grid column after the row header.</summary>
+    public static int ResolveToStartColumnIndex(SfDataGrid grid) => grid.ShowRowHeader ? 1 : 0;
 }
 
 public static class GridHelper

@@ -66,3 +66,8 @@ public class DoubleTextBox : TextBox
         box.Text = e.NewValue is double v ? v.ToString("F" + Math.Max(0, box.NumberDecimalDigits)) : string.Empty;
     }
 }
+
+/// <summary>A button in the title bar of a chromeless window (help, minimise, close ...), found by its name.</summary>
+public class WindowTitleBarButton : Button
+{
+}

@@ -30,4 +30,13 @@ namespace Syncfusion.Windows.Tools.Controls
     {
         public bool CanClose { get; set; }
     }
+
+    /// <summary>A ribbon button that can stay selected (pressed) as a toggle.</summary>
+    public class RibbonButton : Button
+    {
+        public static readonly DependencyProperty IsSelectedProperty = DependencyProperty.Register(nameof(IsSelected), typeof(bool), typeof(RibbonButton),
+            new FrameworkPropertyMetadata(false, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
+
+        public bool IsSelected { get => (bool)GetValue(IsSelectedProperty); set => SetValue(IsSelectedProperty, value); }
+    }
 }

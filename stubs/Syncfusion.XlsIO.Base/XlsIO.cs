@@ -49,9 +49,14 @@ namespace Syncfusion.XlsIO
         IChart this[int index] { get; }
     }
 
-    public interface IWorksheet
+    public interface ITabSheet
     {
         string Name { get; }
+    }
+
+    public interface IWorksheet : ITabSheet
+    {
+        new string Name { get; }
         IRange[] Rows { get; }
         IRange[] Columns { get; }
         IRange UsedRange { get; }

@@ -60,6 +60,10 @@ namespace TwinCAT.Ads
 
         public object ReadValue(ISymbol symbol) => throw NotFound();
 
+        /// <summary>No target answers here: the result carries no symbol and the error code.</summary>
+        public Task<ResultSymbol> ReadSymbolAsync(string symbolPath, CancellationToken cancel) =>
+            Task.FromResult(new ResultSymbol { ErrorCode = AdsErrorCode.TargetMachineNotFound });
+
         public Task<ResultWrite> WriteSymbolAsync(string symbolPath, object value, CancellationToken cancel) => Task.FromException<ResultWrite>(NotFound());
 
         private AdsErrorException NotFound() =>
@@ -71,6 +75,12 @@ namespace TwinCAT.Ads
     public class ResultWrite
     {
         public AdsErrorCode ErrorCode { get; set; }
+    }
+
+    public class ResultSymbol
+    {
+        public AdsErrorCode ErrorCode { get; set; }
+        public ISymbol Value { get; set; }
     }
 }
 

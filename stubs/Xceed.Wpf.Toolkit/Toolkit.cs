@@ -69,11 +69,14 @@ namespace Xceed.Wpf.Toolkit
         public static readonly DependencyProperty AvailableColorsProperty = DependencyProperty.Register(nameof(AvailableColors), typeof(ObservableCollection<ColorItem>), typeof(ColorPicker));
         public static readonly DependencyProperty RecentColorsProperty = DependencyProperty.Register(nameof(RecentColors), typeof(ObservableCollection<ColorItem>), typeof(ColorPicker));
         public static readonly DependencyProperty StandardColorsProperty = DependencyProperty.Register(nameof(StandardColors), typeof(ObservableCollection<ColorItem>), typeof(ColorPicker));
+        public static readonly DependencyProperty DisplayColorAndNameProperty = DependencyProperty.Register(nameof(DisplayColorAndName), typeof(bool), typeof(ColorPicker), new PropertyMetadata(true));
 
         public Color? SelectedColor { get => (Color?)GetValue(SelectedColorProperty); set => SetValue(SelectedColorProperty, value); }
         public ObservableCollection<ColorItem> AvailableColors { get => (ObservableCollection<ColorItem>)GetValue(AvailableColorsProperty); set => SetValue(AvailableColorsProperty, value); }
         public ObservableCollection<ColorItem> RecentColors { get => (ObservableCollection<ColorItem>)GetValue(RecentColorsProperty); set => SetValue(RecentColorsProperty, value); }
         public ObservableCollection<ColorItem> StandardColors { get => (ObservableCollection<ColorItem>)GetValue(StandardColorsProperty); set => SetValue(StandardColorsProperty, value); }
+        /// <summary>Whether the colour's name is shown beside its swatch.</summary>
+        public bool DisplayColorAndName { get => (bool)GetValue(DisplayColorAndNameProperty); set => SetValue(DisplayColorAndNameProperty, value); }
         public string AvailableColorsHeader { get; set; }
         public string StandardColorsHeader { get; set; }
         public string RecentColorsHeader { get; set; }

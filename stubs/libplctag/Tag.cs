@@ -20,7 +20,10 @@ namespace libplctag
         ErrNotImplemented = -20, ErrNoData = -21, ErrNoMatch = -22, ErrNoMem = -23, ErrNoResources = -24,
         ErrNullPtr = -25, ErrOpen = -26, ErrOutOfBounds = -27, ErrRead = -28, ErrRemoteErr = -29,
         ErrThreadCreate = -30, ErrThreadJoin = -31, ErrTimeout = -32, ErrTooLarge = -33, ErrTooSmall = -34,
-        ErrUnsupported = -35, ErrWinsock = -36, ErrWrite = -37, ErrPartial = -38, ErrBusy = -39
+        ErrUnsupported = -35, ErrWinsock = -36, ErrWrite = -37, ErrPartial = -38, ErrBusy = -39,
+        // The names the Designer's EtherNet/IP client uses for the same codes.
+        ErrorNotFound = ErrNotFound, ErrorTimeout = ErrTimeout, ErrorNotAllowed = ErrNotAllowed,
+        ErrorOutOfBounds = ErrOutOfBounds, ErrorBadParam = ErrBadParam
     }
 
     public class LibPlcTagException : Exception

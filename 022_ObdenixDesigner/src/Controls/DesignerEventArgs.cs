@@ -166,6 +166,9 @@ namespace Obdenix.Designer.Controls
 
         public ISelectable Item { get; }
 
+        /// <summary>The selected or deselected designer control; null when the item is a group.</summary>
+        public DesignerControl Control => Item as DesignerControl;
+
         public ControlGroupInfo Group { get; }
 
         public int[] GroupIDs { get; }

@@ -88,7 +88,7 @@ namespace Obdenix.Designer.Controls
             var y = Math.Clamp((mousePositionInCanvas.Y - bounds.Y) * scale, 0, height - 1);
             hotSpot = new Point(x, y);
 
-            return new Cursor(CreateCursorFile(bitmap, (ushort)x, (ushort)y), true);
+            return new Cursor(CreateCursorFile(bitmap, (ushort)x, (ushort)y), false);
         }
 
         /// <summary>

@@ -15,5 +15,14 @@ namespace Obdenix.Designer.Controls
             get => (string)GetValue(TextProperty);
             set => SetValue(TextProperty, value);
         }
+
+        /// <summary>
+        /// A hint on the label, shown as its tool tip (for example where a password is found).
+        /// </summary>
+        public string Tip
+        {
+            get => ToolTip as string;
+            set => ToolTip = string.IsNullOrEmpty(value) ? null : value;
+        }
     }
 }

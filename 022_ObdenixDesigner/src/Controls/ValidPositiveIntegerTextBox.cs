@@ -7,11 +7,14 @@ using Obdenix.Controls;
 namespace Obdenix.Designer.Controls;
 
 /// <summary>
-/// Accepts only text that int.TryParse reads as 0 or more, so a lone "-" and values above
-/// 2147483647 are reverted with a beep.
+/// Accepts only text that int.TryParse reads as 0 or more and at most <see cref="MaxValue"/>, so
+/// a lone "-" and values above the maximum are reverted with a beep.
 /// </summary>
 public class ValidPositiveIntegerTextBox : TextBox
 {
+    /// <summary>The largest number the box accepts (int.MaxValue unless set).</summary>
+    public int MaxValue { get; set; } = int.MaxValue;
+
     public ValidPositiveIntegerTextBox()
         : base()
     {
@@ -30,7 +33,7 @@ public class ValidPositiveIntegerTextBox : TextBox
             {
                 if (!string.IsNullOrEmpty(textBox.Text))
                 {
-                    if (!int.TryParse(textBox.Text, out int value) || value < 0)
+                    if (!int.TryParse(textBox.Text, out int value) || value < 0 || value > MaxValue)
                     {
                         SystemSounds.Exclamation.Play();
 

@@ -153,6 +153,8 @@ namespace Obdenix.Designer.Core
         /// <summary>
         /// Both update paths end with a backslash, so a file name can be appended directly.
         /// </summary>
+        /// <summary>The Google Drive file picker page the Designer's picker dialog shows (it calls back setToken, setMimeTypeFilter, setParentFolder).</summary>
+        public const string GoogleDrivePickerUri = "https://downloads.vendor.example/download/googlepicker/index.html";
         /// <summary>The Designer's folder in the user's local application data; Temp and the auto-saves live in it.</summary>
         public static readonly string AppDataLocalObdenixPath = $"{Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData)}\\Obdenix";
         public static readonly string UpdatePath = $"{Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData)}\\Obdenix\\Temp\\ObdenixRuntime\\";

@@ -1,3 +1,4 @@
+using System.Collections;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -125,6 +126,24 @@ namespace Obdenix.Designer.Core
         public void AddProperty(OpcUANodeProperty property, string category, int order)
         {
             _descriptors.Add(new OpcUANodePropertyDescriptor(property, category, order));
+        }
+
+        /// <summary>Takes over a property of another node object (the dialogs refill one shown object).</summary>
+        public void AddProperty(PropertyDescriptor property)
+        {
+            if (property is OpcUANodePropertyDescriptor descriptor)
+                _descriptors.Add(descriptor);
+        }
+
+        public void ClearProperties()
+        {
+            _descriptors.Clear();
+        }
+
+        /// <summary>The names the property grid shows, in the order of the properties.</summary>
+        public IList GetNodeObjectPropertyNames()
+        {
+            return _descriptors.Select(d => d.DisplayName).ToList();
         }
 
         public PropertyDescriptorCollection GetProperties()

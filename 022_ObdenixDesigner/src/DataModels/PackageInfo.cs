@@ -171,6 +171,13 @@ namespace Obdenix.Designer.DataModels
             set => SetProperty(value, ref _componentInstances, raiseHasChanged: true);
         }
 
+        /// <summary>
+        /// Gets or sets the manifest a newer package keeps in its JSON; null when the package has
+        /// none (its manifest then comes from Manifest.xml).
+        /// </summary>
+        [Browsable(false)]
+        public PackageManifestV3 PackageManifestV3 { get; set; }
+
         #endregion
 
         #region instance methods

@@ -17,7 +17,7 @@ internal static class PackageInfoExtensions
     /// Gets every script of the package, or, with <paramref name="controlInfo"/>, the event scripts
     /// of that control and of the controls in its templates.
     /// </summary>
-    public static IEnumerable<Tuple<ScreenInfo, InfoObject, ScriptInfo, InfoObject>> GetScripts(this PackageInfo package, ControlInfo controlInfo = null)
+    public static List<Tuple<ScreenInfo, InfoObject, ScriptInfo, InfoObject>> GetScripts(this PackageInfo package, ControlInfo controlInfo = null)
     {
         if (controlInfo == null)
         {
@@ -35,7 +35,7 @@ internal static class PackageInfoExtensions
     /// files aside (their text is in the file). With <paramref name="scriptNames"/>, only the
     /// scripts of those names.
     /// </summary>
-    public static IEnumerable<Tuple<ScreenInfo, InfoObject, ScriptInfo, InfoObject>> GetScripts<T>(this PackageInfo package, IList<string> scriptNames = null)
+    public static List<Tuple<ScreenInfo, InfoObject, ScriptInfo, InfoObject>> GetScripts<T>(this PackageInfo package, IList<string> scriptNames = null)
         where T : ScriptInfo
     {
         var scripts = new List<Tuple<ScreenInfo, InfoObject, ScriptInfo, InfoObject>>();
@@ -89,7 +89,7 @@ internal static class PackageInfoExtensions
 
         return scripts.Where(s => s.Item3 is T
                                   && (s.Item3 is FileScriptInfo || !string.IsNullOrWhiteSpace(s.Item3.Script))
-                                  && (scriptNames == null || scriptNames.Contains(s.Item3.Name)));
+                                  && (scriptNames == null || scriptNames.Contains(s.Item3.Name))).ToList();
     }
 
     /// <summary>

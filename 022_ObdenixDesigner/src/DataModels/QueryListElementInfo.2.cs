@@ -100,6 +100,14 @@ namespace Obdenix.Designer.DataModels
 
 		#region Methods
 
+		/// <summary>
+		/// Gets the query's current rows as a table (the editor's preview), every column as text.
+		/// </summary>
+		public System.Data.DataTable ToDataTable()
+		{
+			return QueryHelper.ToDataTable(Columns, Items);
+		}
+
 		protected override object CloneOverride()
 		{
 			return new QueryListElementInfo();

@@ -83,6 +83,50 @@ namespace Obdenix.Designer.DataModels
         }
 
         /// <summary>
+        /// Builds the tree of the groups and controls (root = group 0): each control under its
+        /// group, each group under its parent group, at the place of its first control in surface
+        /// order; groups without controls come last in their parent.
+        /// </summary>
+        public HierarchyGroupItem CreateGroupControlHierarchy()
+        {
+            var root = new HierarchyGroupItem { ID = 0 };
+            var items = new Dictionary<int, HierarchyGroupItem> { [0] = root };
+
+            HierarchyGroupItem GetItem(int groupId)
+            {
+                if (items.TryGetValue(groupId, out var item))
+                {
+                    return item;
+                }
+
+                var group = Groups?.Get(groupId);
+                if (group == null)
+                {
+                    return root;
+                }
+
+                item = new HierarchyGroupItem { ID = groupId, Object = group };
+                items[groupId] = item;
+                item.Parent = group.ParentID == groupId ? root : GetItem(group.ParentID);
+                item.Parent.Children.Add(item);
+                return item;
+            }
+
+            foreach (var control in Controls ?? new ControlInfoCollection())
+            {
+                var parent = GetItem(control.GroupNumber);
+                parent.Children.Add(new HierarchyControlItem { Object = control, Parent = parent });
+            }
+
+            if (Groups != null)
+            {
+                Groups.RunOnEach((level, group) => GetItem(group.ID));
+            }
+
+            return root;
+        }
+
+        /// <summary>
         /// Writes all properties in the pages xml file when saving.
         /// </summary>
         /// <param name="writer"></param>

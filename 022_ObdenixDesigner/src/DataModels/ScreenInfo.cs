@@ -82,11 +82,6 @@ public class ScreenInfo : RootInfo
     }
 
     /// <summary>
-    /// Gets the name the screen's node has in the package explorer: its title.
-    /// </summary>
-    public string ToTreeViewNodeName() => Title;
-
-    /// <summary>
     /// Gets the component instance the group (or one of the groups it lies in) belongs to, or null
     /// when the group is no part of a component.
     /// </summary>

@@ -27,6 +27,17 @@ namespace Obdenix.Designer.DataModels
         PbControlEditor(typeof(VideoInfoEditor), typeof(MultipleVideoInfoEditor))]
     class VideoInfo : ControlInfo
     {
+        /// <summary>
+        /// Source types of older packages that the loading migration rewrites; the numbers are the
+        /// stored ones it compares (WebUrl = MediaUri's 3, YouTubeVideo the first number the
+        /// current VideoSourceTypes no longer has).
+        /// </summary>
+        public enum VideoSourceType
+        {
+            WebUrl = 3,
+            YouTubeVideo = 4
+        }
+
         private bool _loop;
         private bool _mute;
         private bool _startAutomatically;

@@ -1308,6 +1308,43 @@ internal static class ComponentHelper
     /// <summary>
     /// Gets the master instance for a definition.
     /// </summary>
+    /// <summary>
+    /// After a rename, the master group carries the component's name again (a component takes its
+    /// master group's name when it is created); made unique among the screen's other groups.
+    /// </summary>
+    public static void SyncMasterRenameIfMaster(ComponentDefinitionInfo definition)
+    {
+        var masterInstance = GetMasterInstance(definition);
+        if (masterInstance == null) return;
+
+        RenameInstanceGroup(masterInstance, definition.Name);
+    }
+
+    /// <summary>
+    /// After a rename, every other instance's group is named after the component as a new
+    /// instance is ("Name_1", made unique among the screen's other groups).
+    /// </summary>
+    public static void SyncAllInstances(IEnumerable<ComponentInstanceInfo> instances)
+    {
+        foreach (var instance in instances.ToList())
+        {
+            var definition = GetDefinition(instance);
+            if (definition == null || IsMasterInstance(instance)) continue;
+
+            RenameInstanceGroup(instance, definition.Name + "_1");
+        }
+    }
+
+    private static void RenameInstanceGroup(ComponentInstanceInfo instance, string name)
+    {
+        var screen = ObdenixProject.Package?.Screens.TryGetOrDefault(instance.ScreenIndex);
+        var group = screen == null ? null : ControlGroupInfoCollectionExtensions.Get(screen.Groups, instance.ScreenGroupId);
+        if (group == null || string.IsNullOrWhiteSpace(name)) return;
+
+        var otherNames = screen.Groups.GetAll().Where(g => g != group).Select(g => g.Name).ToArray();
+        group.Name = NameHelper.CreateUniqueName(name, otherNames, 0);
+    }
+
     public static ComponentInstanceInfo? GetMasterInstance(ComponentDefinitionInfo? definition)
     {
         var package = ObdenixProject.Package;

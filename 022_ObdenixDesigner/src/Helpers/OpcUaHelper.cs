@@ -94,7 +94,7 @@ namespace Obdenix.Designer.Helpers
         /// DisplayName text wins; the browse name is used only when the display text is missing or
         /// empty.
         /// </summary>
-        public static string GetName(ReferenceDescription reference)
+        public static string GetName(this ReferenceDescription reference)
         {
             if (reference != null)
             {
@@ -465,7 +465,7 @@ namespace Obdenix.Designer.Helpers
 
                         throw new MessageException(ResourcesHelper.GetValue("OpcUAHelper_CouldNotConnect_TheServerCertificateIsNotTrusted_") + "\r\n", srvcRsExc);
                     }
-                }), TaskRunnerFlags.None).ConfigureAwait(true);
+                })).ConfigureAwait(true);
 
                 // The certificate is offered only if it is not already in the TrustedPeople store;
                 // otherwise the result is reported and the loop ends.
@@ -621,7 +621,7 @@ namespace Obdenix.Designer.Helpers
                 ReferenceTypeId = ReferenceTypeIds.HierarchicalReferences,
                 IncludeSubtypes = true,
                 ContinueUntilDone = true,
-                NodeClassMask = (uint)(NodeClass.Object | NodeClass.View)
+                NodeClassMask = (int)(NodeClass.Object | NodeClass.View)
             };
 
             var methodBrowser = new Opc.Ua.Client.Browser(session)
@@ -630,7 +630,7 @@ namespace Obdenix.Designer.Helpers
                 ReferenceTypeId = ReferenceTypeIds.HasComponent,
                 IncludeSubtypes = true,
                 ContinueUntilDone = true,
-                NodeClassMask = (uint)NodeClass.Method
+                NodeClassMask = (int)NodeClass.Method
             };
 
             try
@@ -743,7 +743,7 @@ namespace Obdenix.Designer.Helpers
                 ReferenceTypeId = ReferenceTypeIds.HierarchicalReferences,
                 IncludeSubtypes = true,
                 ContinueUntilDone = true,
-                NodeClassMask = (uint)(NodeClass.Variable | NodeClass.Object)
+                NodeClassMask = (int)(NodeClass.Variable | NodeClass.Object)
             };
 
             // Stack-based approach (like GetObjectsWithMethods)
@@ -853,7 +853,7 @@ namespace Obdenix.Designer.Helpers
                 ReferenceTypeId = ReferenceTypeIds.HasProperty,
                 IncludeSubtypes = true,
                 ContinueUntilDone = true,
-                NodeClassMask = (uint)NodeClass.Variable,
+                NodeClassMask = (int)NodeClass.Variable,
                 ResultMask = (uint)BrowseResultMask.All
             };
             

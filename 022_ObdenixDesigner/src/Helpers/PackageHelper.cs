@@ -50,7 +50,13 @@ namespace Obdenix.Designer.Helpers
             return baseName;
         }
 
-        private static string TempFolderPath => Path.Combine(Constants.AppDataLocalObdenixPath, "Temp");
+        /// <summary>The file extension of a design package (a visualization project).</summary>
+        public const string PackageExtension = "pbmx";
+
+        /// <summary>The folder below <see cref="TempFolderPath"/> for packages of earlier sessions; it is cleared at start.</summary>
+        public const string OldPackagesFolderName = "OldPackages";
+
+        internal static string TempFolderPath => Path.Combine(Constants.AppDataLocalObdenixPath, "Temp");
 
         /// <summary>
         /// The application-scoped folder where the designer stores autosave copies of the package.

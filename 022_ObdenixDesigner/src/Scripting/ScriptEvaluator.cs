@@ -274,7 +274,7 @@ namespace Obdenix.Designer.Scripting
 
         }
 
-        public virtual object EvalFunction(string script, string functionName, bool returnNeeded = false, Type returnType = null, object[] arguments = null)
+        public virtual object EvalFunction(string script, string functionName, bool returnNeeded = false, Type returnType = null, params object[] arguments)
         {
             if (!this.Initialized) throw new ScriptRuntimeException(ResourcesHelper.GetValue("_General_TheEvaluatorIsNotInitialized_BeforeCallingTheMethod_The_Init"));
 

@@ -156,7 +156,7 @@ internal partial class MainWindowViewModel : ViewModelBase
 					entry = (ObdenixTemplateRecentFile) RecentTemplates.Cast<ObdenixTemplate>().ToList().FirstOrDefault(i =>
 						(i as ObdenixTemplateRecentFile)?.Path == filepath + "\\" + name)!;
 					entry.Name = item.Name;
-					entry.Path = item.Path;
+					((ObdenixTemplateRecentFile)entry).Path = item.Path;
 					Array.Sort(RecentTemplates.ToArray(), (x, y) => DateTime.Compare(((ObdenixTemplateRecentFile) y).LastAccessed,
 						((ObdenixTemplateRecentFile) x).LastAccessed));
 
@@ -239,8 +239,8 @@ internal partial class MainWindowViewModel : ViewModelBase
 							IResourceController resourceController = PackageController.Current.GetResourceControllerForVisualElement((dynamic)visualElement);
 							DesignerControl renderedElement = ((dynamic)resourceController).RenderVisualElementDesignerControl((dynamic)visualElement, null) as DesignerControl;
 
-							var elementWidth = renderedElement.Model.Width * useZoom;
-							var elementHeight = renderedElement.Model.Height * useZoom;
+							var elementWidth = ((dynamic)renderedElement.Model).Width * useZoom;
+							var elementHeight = ((dynamic)renderedElement.Model).Height * useZoom;
 
 							renderedElement.Width = elementWidth;
 							renderedElement.Height = elementHeight;
@@ -252,16 +252,16 @@ internal partial class MainWindowViewModel : ViewModelBase
 							if (renderedElement.RenderTransform is RotateTransform rotate)
 								rotatePoint = new Point(rotate.CenterX / elementWidth, rotate.CenterY / elementHeight);
 
-							var rotateTransform = new RotateTransform(renderedElement.Model.Angle, elementWidth * rotatePoint.X, elementHeight * rotatePoint.Y);
+							var rotateTransform = new RotateTransform(((dynamic)renderedElement.Model).Angle, elementWidth * rotatePoint.X, elementHeight * rotatePoint.Y);
 							renderedElement.RenderTransform = rotateTransform;
 
 							// The model position is scaled in place on the freshly rendered
 							// element, so these controls only serve the preview canvas.
-							renderedElement.Model.X *= useZoom;
-							renderedElement.Model.Y *= useZoom;
+							((dynamic)renderedElement.Model).X *= useZoom;
+							((dynamic)renderedElement.Model).Y *= useZoom;
 
-							Canvas.SetLeft(renderedElement, renderedElement.Model.X);
-							Canvas.SetTop(renderedElement, renderedElement.Model.Y);
+							Canvas.SetLeft(renderedElement, ((dynamic)renderedElement.Model).X);
+							Canvas.SetTop(renderedElement, ((dynamic)renderedElement.Model).Y);
 							// Inserting at a running index keeps the children in the same order as
 							// the VisualElements list, which sets their z-order.
 							canvas.Children.Insert(indexInView, renderedElement);

@@ -7,7 +7,8 @@ namespace Obdenix.Common.Core.DataClients
     {
         Disconnected,
         Connecting,
-        Connected
+        Connected,
+        Error
     }
 
     /// <summary>A device connection changed its state.</summary>

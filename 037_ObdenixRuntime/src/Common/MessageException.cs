@@ -24,6 +24,12 @@ namespace Obdenix.Common.Exceptions
         /// </summary>
         public bool ShowWarningBox { get; set; }
 
+        /// <summary>
+        /// A code that lets a handler tell this case from others (the Designer's ErrorCodes, e.g.
+        /// a feed whose address moved permanently); 0 when none is set.
+        /// </summary>
+        public uint Code { get; set; }
+
         public MessageException(string format, params object[] args) : base(format, args) { }
     }
 }

@@ -13,7 +13,16 @@ namespace Obdenix.Common.Core.DataClients.ObdenixEdge
             Changes = changes ?? new List<string>();
         }
 
+        /// <summary>An edge device sent one parsed record (an ADC edge's port values).</summary>
+        public NewEdgeDataEventArgs(ObdenixEdgeData data) : this(null, null)
+        {
+            Data = data;
+        }
+
         public JObject DataJson { get; }
+
+        /// <summary>The parsed record, when the device sent one; null for raw messages.</summary>
+        public ObdenixEdgeData Data { get; }
 
         public List<string> Changes { get; }
     }

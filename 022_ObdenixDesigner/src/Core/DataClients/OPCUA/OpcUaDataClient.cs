@@ -1,3 +1,5 @@
+using OpcUaSessionState = Obdenix.Runtime.OpcUaSessionState;
+using OpcUAFilterDefinition = Obdenix.Runtime.OpcUAFilterDefinition;
 using Opc.Ua;
 using Opc.Ua.Client;
 using Opc.Ua.Configuration;
@@ -424,7 +426,7 @@ public class OpcUaDataClient : IDisposable
     {
         // This is an async void event handler, so TryRunAsync must contain every failure; an
         // exception escaping here would surface on the publishing thread.
-        await ObjectExtensions.TryRunAsync(this, async () =>
+        await global::Obdenix.ObjectExtensions.TryRunAsync(this, async () =>
         {
             try
             {
@@ -922,7 +924,7 @@ public class OpcUaDataClient : IDisposable
             // Values and errors come back in the same order as variableIds. Items with a null
             // NodeId are skipped, so index i matches variablesCollection[i] only when no NodeId in
             // the collection is null.
-            ClientSession.ReadValues(variableIds, expectedTypes, out IList <object> values, out IList<ServiceResult> errors);
+            ClientSession.ReadValues(variableIds, expectedTypes, out List<object> values, out List<ServiceResult> errors);
 
             // Call the Execute method of the calling class for each variable
             for (int i = 0; i < variableIds.Count; i++)

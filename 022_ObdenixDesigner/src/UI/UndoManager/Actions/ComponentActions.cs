@@ -171,6 +171,49 @@ namespace Obdenix.Designer.UI.UndoManager.Actions
     }
 
     /// <summary>
+    /// Renaming a component renames its definition and the groups named after it; undo and redo
+    /// set the old or new name and bring the groups along again.
+    /// </summary>
+    internal class RenameComponentAction : UndoAction
+    {
+        private readonly string _componentId;
+        private readonly string _oldName;
+        private readonly string _newName;
+
+        public RenameComponentAction(string componentId, string oldName, string newName)
+        {
+            _componentId = componentId;
+            _oldName = oldName;
+            _newName = newName;
+        }
+
+        protected override string GetTitle()
+        {
+            return $"Renamed component '{_oldName}' to '{_newName}'";
+        }
+
+        public override void Undo() => Rename(_oldName);
+
+        public override void Redo() => Rename(_newName);
+
+        private void Rename(string name)
+        {
+            if (App.UndoManager.Window != MainWindow.Current) return;
+
+            var package = ObdenixProject.Package;
+            var definition = package?.ComponentDefinitions.GetByComponentId(_componentId);
+            if (definition is null) return;
+
+            definition.Name = name;
+            ComponentHelper.SyncMasterRenameIfMaster(definition);
+            ComponentHelper.SyncAllInstances(ComponentHelper.GetInstances(_componentId));
+
+            MainWindow.Current.ViewModel.CreatePackageExplorerItems(package);
+            MainWindow.Current.DesignerControlContainer.RefreshComponentsToolbar();
+        }
+    }
+
+    /// <summary>
     /// Resetting an instance to its master discards its overrides; undo reapplies the saved
     /// overrides, removed controls and z-order.
     /// </summary>

@@ -64,7 +64,7 @@ namespace Obdenix.Designer.Views.Administration.ManageBoxViews
 		{
 			try
 			{
-				ViewModel.WifiNetworks = await DeviceHelper.GetWifiNetworksAsync(Device, cancellationToken).ConfigureAwait(false);
+				ViewModel.WifiNetworks = await DeviceHelper.GetAvailableWlanNetworksFromRuntime(Device, cancellationToken).ConfigureAwait(false);
 
 				// WifiNetworks is assigned on a worker thread. Only the selection and the controls
 				// are touched on the UI thread.

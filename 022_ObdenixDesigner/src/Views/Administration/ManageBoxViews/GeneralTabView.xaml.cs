@@ -173,7 +173,7 @@ namespace Obdenix.Designer.Views.Administration.ManageBoxViews
                 }).ConfigureAwait(true);
 
             loadDataTask.Handle(
-                successAction: () =>
+                action: () =>
                 {
                     // Reverts the name and license fields to read-only display after a fresh load.
                     boxNameEditToggleBtn.IsChecked = false;

@@ -193,7 +193,7 @@ namespace Obdenix.Designer.Views.Administration.ManageEdgeViews
                 {
                     await EdgeHelper.SaveInterfaceConfigAsync(Device, ParentWindow.UserHubInfo, changedConnections, cancellationToken).ConfigureAwait(false);
                 }
-            }, callbackPollMS: 0).ConfigureAwait(true);
+            }, millisecondsTimeout: 0).ConfigureAwait(true);
 
             // The later steps run only when the save succeeded.
             if (!saveResult.Handle()) return false;
@@ -212,7 +212,7 @@ namespace Obdenix.Designer.Views.Administration.ManageEdgeViews
                     // is not applied to the view model.
                     await EdgeHelper.ReadInterfaceConfigAsync(Device, cancellationToken).ConfigureAwait(false);
                 }
-            }, callbackPollMS: 0).ConfigureAwait(true);
+            }, millisecondsTimeout: 0).ConfigureAwait(true);
 
             return refreshConnectionResult.Handle();
 
@@ -231,7 +231,7 @@ namespace Obdenix.Designer.Views.Administration.ManageEdgeViews
                     result = await TaskRunner.RunAsync(ParentWindow, ResourcesHelper.GetValue("_General_Disconnecting_"), async (cancellationToken) =>
                     {
                         await EdgeHelper.DeleteWifiAsync(Device, cancellationToken).ConfigureAwait(false);
-                    }, callbackPollMS: 0).ConfigureAwait(true);
+                    }, millisecondsTimeout: 0).ConfigureAwait(true);
 
                     result.Handle();
                 }
@@ -247,7 +247,7 @@ namespace Obdenix.Designer.Views.Administration.ManageEdgeViews
                         {
                             await EdgeHelper.ConnectWifiAsync(Device, ssid, password, country, cancellationToken).ConfigureAwait(false);
                         }
-                    }, callbackPollMS: 10000).ConfigureAwait(true);
+                    }, millisecondsTimeout: 10000).ConfigureAwait(true);
 
                     result.Handle();
 
@@ -287,7 +287,7 @@ namespace Obdenix.Designer.Views.Administration.ManageEdgeViews
                 }
 
                 // Never show result as cancelled error
-                bool wasHandled = result.Handle(showCanceledMessage: false);
+                bool wasHandled = result.Handle(showMessageIfCanceled: false);
 
                 // Always return true, when we have cancelled the process (a cancellation is no error) which needs to be acknowledged
                 return result.IsCanceled || wasHandled;

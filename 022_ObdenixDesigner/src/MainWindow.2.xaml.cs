@@ -55,41 +55,6 @@ namespace Obdenix.Designer
                     Directory.Delete(oldPackagesFolder, true);
    
                 await CheckIfAutoSavedFileExists();
-                try
-                {
-                    ExtendedGrid.DefaultGridPanelAlignment =
-                        (HorizontalAlignment)ApplicationSettings.GridPanelAlignment;
-                }
-                catch (Exception e1)
-                {
-                }
-
-                try
-                {
-                    ExtendedGrid.DefaultGridPanelOperator = (ObdeNix.Design.Core.GridOperator)ApplicationSettings.GridPanelOperator;
-                    ExtendedGrid.DefaultGridPanelOperatorColumn = ApplicationSettings.GridPanelOperatorColumn;
-                    ExtendedGrid.DefaultGridPanelOperatorColor = ApplicationSettings.GridPanelOperatorColor;
-                }
-                catch (Exception e2)
-                {
-                }
-
-                try
-                {
-                    if (ApplicationSettings.ShowAutoCreateColumnsDialog == false)
-                    {
-                        ToggleViewColumnCreationButton.IsChecked = false;
-                    }
-
-                    if (ApplicationSettings.GridPanelInSearch == false)
-                    {
-                        ToggleGridPanelSearch.IsChecked = false;
-                    }
-
-                }
-                catch (Exception e3)
-                {
-                }
             }
             catch (Exception exception)
             {

@@ -521,8 +521,6 @@ namespace Obdenix.Designer
                     tempFilePath = fixResult.Path;
                     generatedFilePath = tempFilePath;
                 }).ConfigureAwait(true);
-            // Runs whether generation succeeded or not.
-            await Dispatcher.InvokeAsync(AddPbmxFile);
 
             // Cleared here so the package is opened only if the Handle callback below sets the
             // path again.

@@ -305,4 +305,14 @@ public partial class MainWindow
             LogHelper.Warning("Could not delete the temporary file " + path + ": " + ex.Message);
         }
     }
+
+    /// <summary>
+    /// The "Create with AI" examples (prompt, preview image, project). No example data ships with this
+    /// version (no prompts, images or example projects in the repository), so the list is empty and the
+    /// show-example button does nothing, as it already does for zero examples (lead decision 15:03).
+    /// </summary>
+    private List<CreateWithAIExample> LoadAIExamplesWithImages() => new List<CreateWithAIExample>();
+
+    /// <summary>The example project of the given number; none ships (see LoadAIExamplesWithImages), so null.</summary>
+    private static byte[] TryLoadAIExamplePbmx(int exampleNumber) => null;
 }

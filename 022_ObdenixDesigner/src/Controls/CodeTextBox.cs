@@ -66,6 +66,16 @@ namespace Obdenix.Designer.Controls
         public static readonly DependencyProperty UsePackageDataProperty = DependencyProperty.Register(nameof(UsePackageData), typeof(bool),
             typeof(CodeTextBox), new PropertyMetadata(false));
 
+        /// <summary>How the input box wraps its text.</summary>
+        public static readonly DependencyProperty TextWrappingProperty = DependencyProperty.Register(nameof(TextWrapping), typeof(TextWrapping),
+            typeof(CodeTextBox), new PropertyMetadata(TextWrapping.NoWrap, (d, e) => { if (((CodeTextBox)d).InputBox is TextBox box) box.TextWrapping = (TextWrapping)e.NewValue; }));
+
+        public TextWrapping TextWrapping
+        {
+            get => (TextWrapping)GetValue(TextWrappingProperty);
+            set => SetValue(TextWrappingProperty, value);
+        }
+
         public static readonly DependencyProperty UseMqttMessageDataProperty = DependencyProperty.Register(nameof(UseMqttMessageData), typeof(bool),
             typeof(CodeTextBox), new PropertyMetadata(false));
 
@@ -298,6 +308,7 @@ namespace Obdenix.Designer.Controls
 
             // save template controls
             InputBox = GetTemplateChild("InputBox") as TextBox;
+            if (InputBox != null) InputBox.TextWrapping = TextWrapping;
             PasswordInputBox = GetTemplateChild("PasswordInputBox") as PasswordBox;
             CheckBox = GetTemplateChild("CheckBox") as CheckBox;
             ClearButton = GetTemplateChild("ClearButton") as Button;

@@ -264,6 +264,33 @@ namespace Obdenix.Designer.Controls
 
         #endregion
 
+        /// <summary>Whether the inner grid refuses edits (it then takes no editing).</summary>
+        public static readonly DependencyProperty IsReadOnlyProperty = DependencyProperty.Register(nameof(IsReadOnly), typeof(bool), typeof(PbDataGrid),
+            new PropertyMetadata(false, (d, e) => { if (((PbDataGrid)d).DataGrid is SfDataGrid grid && (bool)e.NewValue) grid.AllowEditing = false; }));
+
+        public bool IsReadOnly
+        {
+            get => (bool)GetValue(IsReadOnlyProperty);
+            set => SetValue(IsReadOnlyProperty, value);
+        }
+
+        /// <summary>The template of the inner grid's header row.</summary>
+        public static readonly DependencyProperty HeaderTemplateProperty = DependencyProperty.Register(nameof(HeaderTemplate), typeof(DataTemplate), typeof(PbDataGrid),
+            new PropertyMetadata(null, (d, e) => { if (((PbDataGrid)d).DataGrid is SfDataGrid grid) grid.HeaderTemplate = (DataTemplate)e.NewValue; }));
+
+        public DataTemplate HeaderTemplate
+        {
+            get => (DataTemplate)GetValue(HeaderTemplateProperty);
+            set => SetValue(HeaderTemplateProperty, value);
+        }
+
+        /// <summary>The inner grid's AutoGeneratingColumn, raised for each column it generates.</summary>
+        public event EventHandler<AutoGeneratingColumnArgs> AutoGeneratingColumn
+        {
+            add => DataGrid.AutoGeneratingColumn += value;
+            remove => DataGrid.AutoGeneratingColumn -= value;
+        }
+
         public PbDataGrid()
         {
             InitializeComponent();

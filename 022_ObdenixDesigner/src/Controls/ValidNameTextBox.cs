@@ -16,6 +16,9 @@ namespace Obdenix.Designer.Controls;
 /// </summary>
 public class ValidNameTextBox : TextBox
 {
+    /// <summary>When set, the name is also held to the characters XML allows (set by the HUB files dialog).</summary>
+    public bool CoerceToXmlValidchar { get; set; }
+
     /// <summary>
     /// Set around programmatic Text assignments so the TextChanged handler skips them.
     /// </summary>

@@ -461,6 +461,16 @@ internal partial class MainWindowViewModel : ViewModelBase
 				if (packageJsonFileFound)
 				{
 					ZipHelper.ExtractResourcesInZipFile(packageZipFilePath, this.TempPackageResourcesFolderPath);
+
+					// The manifest, connections and function scripts are saved beside the package
+					// JSON (which leaves them out), so they are read back from there.
+					if (extractedContents.TryGetValue("Manifest.xml", out var manifestBytes))
+						package.Manifest = ManifestInfo.FromXml(PackageLoadingExitPoints.BeforeDeserializingManifest(Encoding.UTF8.GetString(manifestBytes)));
+					if (extractedContents.TryGetValue(Constants.ConnectionsFileName, out var connectionBytes))
+						package.Connections = JsonHelper.DeserializeConnections(Encoding.UTF8.GetString(connectionBytes)) ?? package.Connections;
+					var functionScriptsFilePath = Path.Combine(this.TempPackageResourcesFolderPath, "ScriptFunctionCollection.json");
+					if (File.Exists(functionScriptsFilePath))
+						package.FunctionScripts = JsonHelper.DeserializeObject<FunctionScriptInfoCollection>(File.ReadAllText(functionScriptsFilePath));
 				}
 				else
 				{

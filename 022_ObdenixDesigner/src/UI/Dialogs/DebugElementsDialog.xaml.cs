@@ -308,7 +308,6 @@ public partial class DebugElementsDialog : ObdenixWindow
 			{
 				var mi = new MenuItem() { Header = header, Tag = tag };
 				mi.Icon = new Image() { Source = imageSource };
-				mi.Click += OnDebugSampleDataSourceClicked;
 				cm.Items.Add(mi);
 			};
 
@@ -328,8 +327,8 @@ public partial class DebugElementsDialog : ObdenixWindow
 			fn("Add 'Nums' (Lua)", "Nums");
 			fn("Add 'Materials' (Lua)", "Materials");
 			// The tag "Products2" tells the Lua 'Products' source apart from the list source
-			// tagged "Products". The Click handler tells items apart by tag, so tags must stay
-			// unique.
+			// tagged "Products", so tags stay unique. The entries have no click handler: the
+			// sample data sets they would add do not ship with this code.
 			fn("Add 'Products' (Lua)", "Products2");
 			fn("Add 'States' (CSV)", "StatesCSV");
 			fn("Add 'States' (JSON)", "StatesJSON");

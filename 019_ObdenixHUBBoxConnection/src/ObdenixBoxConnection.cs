@@ -546,9 +546,14 @@ public class ObdenixBoxConnection
             ? obj.Properties().First().Value
             : token;
 
+    /// <summary>A request the box could not serve is answered as { "error": ... }; that message is thrown.</summary>
     private static T Read<T>(string body)
     {
         var token = Unwrap(ParseJson(body));
+        if (token is JObject { Count: 1 } obj && obj.Properties().First().Name.Equals("error", StringComparison.OrdinalIgnoreCase))
+        {
+            throw new BoxConnectionException(obj.Properties().First().Value.ToString());
+        }
         return token == null || token.Type == JTokenType.Null ? default : token.ToObject<T>();
     }
 

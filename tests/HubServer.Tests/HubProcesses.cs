@@ -126,7 +126,7 @@ public sealed class HubProcesses : IDisposable
 
     /// <summary>
     /// A box: the box web server (040) on the loopback address given, at the ports the HUB's box connection calls,
-    /// over a copy of its example local state (user ObdenixAdmin).
+    /// over a copy of its example local state (user ObdenixAdmin), and its runtime.
     /// </summary>
     public void StartBox(string address)
     {
@@ -160,18 +160,36 @@ public sealed class HubProcesses : IDisposable
         process.BeginErrorReadLine();
         _processes.Add(process);
 
+        // The box's runtime (015, as 039's build ships it) serves the management pipe the web server relays to.
+        var runtime = Path.Combine(root, "039_ObdenixHUB", "bin", configuration, "net10.0", "ObdenixRuntimeWeb", "Obdenix.Runtime.Web");
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        var runtimeUrl = $"--urls=http://127.0.0.1:{((IPEndPoint)listener.LocalEndpoint).Port}";
+        listener.Stop();
+        var box = Process.Start(new ProcessStartInfo("dotnet") { WorkingDirectory = runtime, UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true, ArgumentList = { Path.Combine(runtime, "Obdenix.Runtime.Web.dll"), runtimeUrl, "--headless" } })!;
+        box.OutputDataReceived += (_, _) => { };
+        box.ErrorDataReceived += (_, _) => { };
+        box.BeginOutputReadLine();
+        box.BeginErrorReadLine();
+        _processes.Add(box);
+
         using var client = new HttpClient { BaseAddress = new Uri($"http://{address}:40404") };
+        client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Basic", Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes("ObdenixAdmin:Admin#Passw0rd12")));
         for (var attempt = 0; attempt < 60; attempt++)
         {
             try
             {
-                client.GetAsync("/").Wait();
-                return;
+                // Ready once the web server reaches its runtime's management server.
+                if (!client.GetStringAsync("/api/deviceinfo").Result.Contains("server is not reachable"))
+                {
+                    return;
+                }
             }
             catch (AggregateException)
             {
-                Thread.Sleep(500);
             }
+
+            Thread.Sleep(500);
         }
 
         throw new InvalidOperationException($"The box did not answer at {address}:40404.");

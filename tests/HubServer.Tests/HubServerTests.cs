@@ -299,9 +299,12 @@ public sealed class HubServerTests(HubProcesses hub)
         var invalid = await AddAsync("not a host!");
 
         Assert.Equal(HttpStatusCode.Forbidden, refused.StatusCode);
-        // The box's web server answers, and hands the HUB its own runtime management service's absence (a Windows
-        // service of the box, followed through the code).
-        Assert.Contains("'Runtime Management' server is not reachable", box.GetProperty("errors")[0].GetString());
+        // The box's web server relays to its runtime, whose device info reads the display through user32 (Windows):
+        // the HUB answers with the box's own error.
+        using var web = hub.Client(new Uri("http://127.0.0.1:40404"));
+        web.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Basic", Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes("ObdenixAdmin:Admin#Passw0rd12")));
+        var deviceInfo = JsonDocument.Parse(await web.GetStringAsync("api/deviceinfo")).RootElement;
+        Assert.Equal(deviceInfo.GetProperty("error").GetString(), box.GetProperty("errors")[0].GetString());
         Assert.True(invalid.GetProperty("hasErrors").GetBoolean());
         Assert.NotEqual(box.GetProperty("errors")[0].GetString(), invalid.GetProperty("errors")[0].GetString());
 
@@ -378,8 +381,15 @@ public sealed class HubServerTests(HubProcesses hub)
         }
 
         var unknown = await ReadAsync(await hub.Admin.PostAsync("api/Flow/StartFlowManually", HubProcesses.Json(new { hubFlowId = 999999 })));
+        // The public API starts flows through the HUB's named pipe.
+        using var publicApi = hub.Client(hub.PublicApi);
+        publicApi.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", await PublicApiTests.TokenForAsync(hub, "write:hubflows"));
+        var startedByApi = await publicApi.PostAsync($"v1/hubflows/startflow?hubFlowId={flowId}", HubProcesses.Json(new { }));
+        var unknownByApi = await publicApi.PostAsync("v1/hubflows/startflow?hubFlowId=999999", HubProcesses.Json(new { }));
 
         Assert.False(started.GetProperty("hasErrors").GetBoolean(), started.ToString());
+        Assert.Equal(HttpStatusCode.OK, startedByApi.StatusCode);
+        Assert.Equal(HttpStatusCode.BadRequest, unknownByApi.StatusCode);
         Assert.Contains(details.GetProperty("steps").EnumerateArray(), s => s.GetProperty("data").GetString() == "work" && s.GetProperty("state").GetInt32() == 1);
         Assert.Equal(400, unknown.GetProperty("statusCode").GetInt32());
     }
@@ -403,6 +413,32 @@ public sealed class HubServerTests(HubProcesses hub)
         Assert.Contains("reports", list);
         Assert.Contains("exports", list);
         Assert.Equal(HttpStatusCode.Forbidden, (await user.PostAsync("api/FileManagement/List", HubProcesses.Json(new { location = "/" }))).StatusCode);
+    }
+
+    [Fact]
+    public async Task SharedConnections_AreSavedWithTheirTypes_AndReachTheDesignerByGroupKey_AndOneWithoutATypeIsRefused()
+    {
+        var key = (await ReadAsync(await hub.Admin.PostAsync("api/Security/GetSecurity", null))).GetProperty("data").GetProperty("userGroupKey").GetString();
+        await GrantAsync("Connections");
+        var types = (await ReadAsync(await hub.Admin.PostAsync("api/SharedConnection/GetSharedConnectionTypes", null))).GetProperty("data").EnumerateArray()
+            .ToDictionary(t => t.GetProperty("typeName").GetString(), t => t.GetProperty("sharedConnectionTypeID").GetInt32());
+        async Task<JsonElement> SaveAsync(string name, int? type, string properties)
+            => await ReadAsync(await hub.Admin.PostAsync("api/SharedConnection/SaveSharedConnection", HubProcesses.Json(new { name, sharedConnectionTypeID = type, propertiesJSON = properties })));
+
+        await SaveAsync("Mailbox", types["Mail"], "{\"Server\":\"imap.local\"}");
+        await SaveAsync("Intranet", types["UrlResource"], "{\"Url\":\"http://intranet.local\"}");
+        var untyped = await SaveAsync("Untyped", null, "{}");
+        using var designer = hub.Client(hub.Hub);
+        designer.DefaultRequestHeaders.Add("UserGroupKey", key);
+        var connections = (await ReadAsync(await designer.GetAsync("api/ConnectionManager/GetConnections"))).GetProperty("data").EnumerateArray().ToList();
+
+        Assert.Equal(7, types.Count);
+        var mailbox = Assert.Single(connections, c => c.GetProperty("name").GetString() == "Mailbox");
+        Assert.Equal(types["Mail"], mailbox.GetProperty("sharedConnectionTypeID").GetInt32());
+        Assert.Equal("{\"Server\":\"imap.local\"}", System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(mailbox.GetProperty("propertiesJSONBase64").GetString())));
+        Assert.Contains(connections, c => c.GetProperty("name").GetString() == "Intranet" && c.GetProperty("sharedConnectionTypeName").GetString() == "UrlResource");
+        Assert.True(untyped.GetProperty("hasErrors").GetBoolean());
+        Assert.DoesNotContain(connections, c => c.GetProperty("name").GetString() == "Untyped");
     }
 
     [Fact]

@@ -7,7 +7,10 @@ namespace HubServer.Tests;
 [Collection(nameof(HubProcesses))]
 public sealed class PublicApiTests(HubProcesses hub)
 {
-    private async Task<string> TokenForAsync(string scopes)
+    private Task<string> TokenForAsync(string scopes) => TokenForAsync(hub, scopes);
+
+    /// <summary>A public API token for the admin's group with the scopes given.</summary>
+    internal static async Task<string> TokenForAsync(HubProcesses hub, string scopes)
     {
         // An API key of the admin's group, made by the HUB's API key job once the group holds that right.
         var group = JsonDocument.Parse(await (await hub.Admin.PostAsync("api/Security/GetSecurity", null)).Content.ReadAsStringAsync()).RootElement.GetProperty("data").GetProperty("userGroupID").GetInt32();
@@ -62,6 +65,27 @@ public sealed class PublicApiTests(HubProcesses hub)
 
         Assert.Contains("\"HasErrors\": false", (await CallAsync("list_files")).GetString());
         Assert.Contains("Missing required scopes: read:box", (await CallAsync("get_boxes")).GetString());
+    }
+
+    [Fact]
+    public async Task Alerts_AreStoredForTheTokensGroup_AndOneWithoutADescriptionIsRefused()
+    {
+        using var client = hub.Client(hub.PublicApi);
+        client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", await TokenForAsync("write:alerts"));
+        Task<HttpResponseMessage> SendAsync(string description) => client.PostAsync("v1/alerts", HubProcesses.Json(new { sender = "Line 1", description, priority = 2 }));
+
+        var pressure = await SendAsync("Pressure high " + Guid.NewGuid());
+        var door = await SendAsync("Door open " + Guid.NewGuid());
+        var empty = await SendAsync("");
+
+        Assert.Equal(HttpStatusCode.OK, pressure.StatusCode);
+        Assert.Equal(HttpStatusCode.OK, door.StatusCode);
+        Assert.Equal(HttpStatusCode.BadRequest, empty.StatusCode);
+        using var database = new Microsoft.Data.Sqlite.SqliteConnection($"Data Source={hub.DatabaseFile}");
+        database.Open();
+        using var command = database.CreateCommand();
+        command.CommandText = "SELECT COUNT(*) FROM Notifications WHERE BoxName = 'Line 1' AND BoxRequestUrl LIKE '%/v1/alerts' AND UserGroupID = (SELECT UserGroupID FROM UserGroupUsers WHERE UserID = 1)";
+        Assert.Equal(2L, command.ExecuteScalar());
     }
 
     [Fact]

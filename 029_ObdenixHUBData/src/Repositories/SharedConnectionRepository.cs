@@ -24,10 +24,11 @@ namespace Obdenix.HUB.Data.Repositories
 		}
 
         /// <summary>
-        /// The connections the user may see: those assigned to a user group the user belongs to.
+        /// The connections the user may see: those assigned to a user group the user belongs to, with their type and groups.
         /// </summary>
         private IQueryable<SharedConnection> GetUserSharedConnectionsQuery(int userId)
-            => Context.SharedConnections.Where(c => c.UserGroupSharedConnections.Any(g => g.UserGroup.UserGroupUsers.Any(u => u.UserId == userId)));
+            => Context.SharedConnections.Include(c => c.SharedConnectionType).Include(c => c.UserGroupSharedConnections).ThenInclude(g => g.UserGroup)
+                .Where(c => c.UserGroupSharedConnections.Any(g => g.UserGroup.UserGroupUsers.Any(u => u.UserId == userId)));
 
         public Task<List<SharedConnection>> GetUserSharedConnectionsAsync(int userId)
         {

@@ -87,3 +87,13 @@ INSERT INTO AccessRights (AccessRightId, Name) SELECT 41, 'Read' WHERE NOT EXIST
 INSERT INTO AccessRights (AccessRightId, Name) SELECT 42, 'Update' WHERE NOT EXISTS (SELECT 1 FROM AccessRights WHERE AccessRightId = 42);
 INSERT INTO AccessRights (AccessRightId, Name) SELECT 43, 'WebModuleBoxes' WHERE NOT EXISTS (SELECT 1 FROM AccessRights WHERE AccessRightId = 43);
 GO
+
+-- The shared connection types, with the ids the Designer maps to its connection kinds (ObdenixHUBConnectionInfo.GetConnectionInfo).
+INSERT INTO SharedConnectionTypes (SharedConnectionTypeID, TypeName) SELECT 1, 'Mail' WHERE NOT EXISTS (SELECT 1 FROM SharedConnectionTypes WHERE SharedConnectionTypeID = 1);
+INSERT INTO SharedConnectionTypes (SharedConnectionTypeID, TypeName) SELECT 2, 'GenericOdbc' WHERE NOT EXISTS (SELECT 1 FROM SharedConnectionTypes WHERE SharedConnectionTypeID = 2);
+INSERT INTO SharedConnectionTypes (SharedConnectionTypeID, TypeName) SELECT 3, 'Oracle' WHERE NOT EXISTS (SELECT 1 FROM SharedConnectionTypes WHERE SharedConnectionTypeID = 3);
+INSERT INTO SharedConnectionTypes (SharedConnectionTypeID, TypeName) SELECT 4, 'SqlServer' WHERE NOT EXISTS (SELECT 1 FROM SharedConnectionTypes WHERE SharedConnectionTypeID = 4);
+INSERT INTO SharedConnectionTypes (SharedConnectionTypeID, TypeName) SELECT 5, 'SapDirectRfc' WHERE NOT EXISTS (SELECT 1 FROM SharedConnectionTypes WHERE SharedConnectionTypeID = 5);
+INSERT INTO SharedConnectionTypes (SharedConnectionTypeID, TypeName) SELECT 6, 'UrlResource' WHERE NOT EXISTS (SELECT 1 FROM SharedConnectionTypes WHERE SharedConnectionTypeID = 6);
+INSERT INTO SharedConnectionTypes (SharedConnectionTypeID, TypeName) SELECT 7, 'NetworkShareFileDirectResource' WHERE NOT EXISTS (SELECT 1 FROM SharedConnectionTypes WHERE SharedConnectionTypeID = 7);
+GO

@@ -1,7 +1,7 @@
 using System;
+using System.Collections.Generic;
+using System.Net;
 using System.Net.Http;
-using System.Net.Http.Headers;
-using System.Text;
 using System.Threading.Tasks;
 
 namespace Obdenix.Runtime
@@ -10,18 +10,41 @@ namespace Obdenix.Runtime
     public static class AuthHelper
     {
         /// <summary>
-        /// A client for an abas ERP REST endpoint: it signs every request with the user's
-        /// credentials (HTTP Basic) and asks for JSON.
+        /// Signs in to an abas ERP the way the Designer does: a form POST to
+        /// "&lt;scheme&gt;://&lt;authority&gt;/&lt;first path segment&gt;j_spring_security_check", whose session
+        /// cookie stays in the returned client. Empty credentials throw; any sign-in failure,
+        /// including a non-success status, returns null.
         /// </summary>
-        public static Task<HttpClient> GetAbasAuthenticatedHttpClientAsync(Uri uri, string userName, string password)
+        public static async Task<HttpClient> GetAbasAuthenticatedHttpClientAsync(Uri uri, string userName, string password)
         {
-            uri.ThrowIfNull(nameof(uri));
+            if (string.IsNullOrWhiteSpace(userName) || string.IsNullOrWhiteSpace(password))
+            {
+                throw new Exception("Username and password cannot be empty.");
+            }
 
-            var client = new HttpClient { BaseAddress = new Uri(uri.GetLeftPart(UriPartial.Authority)) };
-            var credentials = Convert.ToBase64String(Encoding.UTF8.GetBytes($"{userName}:{password}"));
-            client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", credentials);
-            client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
-            return Task.FromResult(client);
+            try
+            {
+                var client = new HttpClient(new HttpClientHandler { CookieContainer = new CookieContainer(), UseCookies = true });
+                var request = new HttpRequestMessage(HttpMethod.Post, new Uri($"{uri.Scheme}://{uri.Authority}/{uri.Segments[1]}j_spring_security_check"))
+                {
+                    Content = new FormUrlEncodedContent(new Dictionary<string, string>
+                    {
+                        { "j_username", userName },
+                        { "j_password", password },
+                    }),
+                };
+
+                if (!(await client.SendAsync(request)).IsSuccessStatusCode)
+                {
+                    throw new Exception();
+                }
+
+                return client;
+            }
+            catch
+            {
+                return null;
+            }
         }
     }
 }

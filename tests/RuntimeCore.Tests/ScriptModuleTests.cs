@@ -78,7 +78,7 @@ public class ScriptModuleTests
 
         var result = await app.ScriptEvaluator.EvalFuncAsync("guarded", true, typeof(string));
 
-        Assert.Equal("false|ScriptRuntimeException|true", result);
+        Assert.Equal("false|LUA|true", result);
         Assert.Empty(TestRuntime.ScriptErrors);
     }
 

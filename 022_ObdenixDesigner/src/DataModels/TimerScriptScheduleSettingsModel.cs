@@ -6,7 +6,7 @@ namespace Obdenix.Designer.DataModels
     /// <summary>
     /// JSON form of a timer schedule, with short property keys to keep the stored string small.
     /// </summary>
-    internal class TimerScriptScheduleSettingsModel
+    internal partial class TimerScriptScheduleSettingsModel
     {
         #region Data mapped
         [JsonProperty(PropertyName = "tn")]

@@ -1,12 +1,21 @@
 using System;
-using System.IO;
 
 namespace Obdenix.Common.Helpers
 {
     public static class FileHelper
     {
-        /// <summary>The file name with the extension ".png" (an existing other extension is kept and ".png" added).</summary>
-        public static string EnsurePngExtension(string fileName) =>
-            string.Equals(Path.GetExtension(fileName), ".png", StringComparison.OrdinalIgnoreCase) ? fileName : fileName + ".png";
+        /// <summary>
+        /// The file name ending in ".png" (any case), as the WPF runtime's FileHelper gives it: another
+        /// extension is kept and ".png" added; a blank name gives null.
+        /// </summary>
+        public static string EnsurePngExtension(string fileName)
+        {
+            if (string.IsNullOrWhiteSpace(fileName))
+            {
+                return null;
+            }
+
+            return fileName.EndsWith(".png", StringComparison.InvariantCultureIgnoreCase) ? fileName : fileName + ".png";
+        }
     }
 }

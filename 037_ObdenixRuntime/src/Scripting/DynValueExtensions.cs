@@ -228,8 +228,16 @@ namespace Obdenix.Runtime.Scripting
             return result;
         }
 
+        /// <summary>The value types a script may hand to a function; threads, tuples and requests are not.</summary>
+        private static readonly DataType[] _validArgumentDataTypes =
+        {
+            DataType.Void, DataType.Nil, DataType.Number, DataType.String, DataType.Boolean,
+            DataType.ClrFunction, DataType.Function, DataType.UserData, DataType.Table
+        };
+
         /// <summary>
-        /// Rejects nil and NaN; a function is called and its result checked instead.
+        /// Rejects nil, NaN and values of a type scripts may not hand on; a function is called and
+        /// its result checked instead.
         /// </summary>
         public static DynValue GetOrThrowIfBadArgument(this DynValue value, int argNum, string funcName)
         {
@@ -241,6 +249,11 @@ namespace Obdenix.Runtime.Scripting
             if (value.Type == DataType.Function || value.Type == DataType.ClrFunction)
             {
                 return value.Function.Call().GetOrThrowIfBadArgument(argNum, funcName);
+            }
+
+            if (!_validArgumentDataTypes.Contains(value.Type))
+            {
+                throw ScriptRuntimeException.BadArgument(argNum, funcName, "type not valid");
             }
 
             return value;

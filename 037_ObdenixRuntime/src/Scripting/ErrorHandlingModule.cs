@@ -3,6 +3,7 @@ namespace Obdenix.Runtime.Scripting
     using System;
     using System.Collections.Generic;
     using MoonSharp.Interpreter;
+    using Obdenix.Designer.Scripting;
 
     [MoonSharpModule]
     public class ErrorHandlingModule

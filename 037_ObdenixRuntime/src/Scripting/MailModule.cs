@@ -7,6 +7,7 @@ using Obdenix.Common;
 using Obdenix.Common.Logging;
 using Obdenix.Runtime.ConnectionManager;
 using Obdenix.Runtime.Scripting;
+using Obdenix.Designer.Scripting;
 using System;
 using System.Net.Http;
 using System.Text;

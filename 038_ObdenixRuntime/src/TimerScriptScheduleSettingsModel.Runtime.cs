@@ -1,44 +1,15 @@
 using Newtonsoft.Json;
-using Obdenix.Designer.DataModels;
+using Obdenix.Runtime;
 
-namespace Obdenix.Runtime
+namespace Obdenix.Designer.DataModels
 {
     /// <summary>
-    /// When an OnSchedule timer (or a screen's scheduled reload) fires: at the listed reload times
-    /// on the ticked weekdays, read on the clock of a time data source. The JSON shape is the one
-    /// the Designer writes.
+    /// The runtime's half of the Designer's timer schedule: when an OnSchedule timer (or a screen's
+    /// scheduled reload) fires, at the listed reload times on the ticked weekdays, read on the clock
+    /// of a time data source.
     /// </summary>
-    internal class TimerScriptScheduleSettingsModel
+    internal partial class TimerScriptScheduleSettingsModel
     {
-        #region Data mapped
-        [JsonProperty(PropertyName = "tn")]
-        public string TimeDataSourceName { get; set; }
-
-        [JsonProperty(PropertyName = "rt")]
-        public List<ReloadTime> ReloadTimes { get; set; }
-
-        [JsonProperty(PropertyName = "m")]
-        public bool Monday { get; set; }
-
-        [JsonProperty(PropertyName = "tu")]
-        public bool Tuesday { get; set; }
-
-        [JsonProperty(PropertyName = "w")]
-        public bool Wednesday { get; set; }
-
-        [JsonProperty(PropertyName = "th")]
-        public bool Thursday { get; set; }
-
-        [JsonProperty(PropertyName = "f")]
-        public bool Friday { get; set; }
-
-        [JsonProperty(PropertyName = "sa")]
-        public bool Saturday { get; set; }
-
-        [JsonProperty(PropertyName = "su")]
-        public bool Sunday { get; set; }
-        #endregion
-
         /// <summary>
         /// The time element whose clock (time zone and delta) the reload times are read on; set by
         /// <see cref="InitSchedule"/> from <see cref="TimeDataSourceName"/>.
@@ -62,25 +33,6 @@ namespace Obdenix.Runtime
                 if (Sunday) days.Add(DayOfWeek.Sunday);
                 return days;
             }
-        }
-
-        #region Public methods
-        public static TimerScriptScheduleSettingsModel FromJson(string jsonData)
-        {
-            try
-            {
-                // Malformed JSON yields null; callers check for it.
-                return JsonConvert.DeserializeObject<TimerScriptScheduleSettingsModel>(jsonData, CreateSettings());
-            }
-            catch
-            {
-                return null;
-            }
-        }
-
-        public static string ToJson(TimerScriptScheduleSettingsModel timerScriptScheduleSettingsModel)
-        {
-            return JsonConvert.SerializeObject(timerScriptScheduleSettingsModel, CreateSettings());
         }
 
         /// <summary>
@@ -145,17 +97,5 @@ namespace Obdenix.Runtime
 
             return TimeSpan.TicksPerDay;
         }
-        #endregion
-
-        #region Private methods
-        private static JsonSerializerSettings CreateSettings()
-        {
-            return new JsonSerializerSettings
-            {
-                NullValueHandling = NullValueHandling.Ignore,
-                Formatting = Formatting.None,
-            };
-        }
-        #endregion
     }
 }

@@ -102,8 +102,12 @@ namespace Obdenix.Uninstaller {
                     return;
                 }
 
-                var uninstaller = global::ZalveLix.Tasks.Builders.SetupBuilder
-                    .FromUninstallManifest(uninstallJsonPath);
+                // A manifest with components (the Hub's) runs the ones the component page would
+                // have checked: the required ones and those selected by default.
+                var manifest = global::Obdenix.HUB.Setup.Shared.Services.UninstallManifestCompatibility
+                    .Load(uninstallJsonPath, ProductVersion).Manifest;
+                var uninstaller = manifest is null ? null : global::ZalveLix.Tasks.Builders.SetupBuilder
+                    .FromUninstallManifest(manifest, manifest.Components.FindAll(c => c.DefaultSelected).ConvertAll(c => c.Id));
 
                 if (uninstaller is null) {
                     Shutdown(-1);

@@ -5,6 +5,7 @@ using ZalveLix.Tasks.Builders;
 using ZalveLix.Tasks.Interfaces;
 using ZalveLix.Tasks.Models;
 using ZalveLix.Tasks.Services;
+using ZalveLix.Tasks.Tasks.ControlFlow;
 using ZalveLix.Tasks.Tasks.FileOperations;
 using ZalveLix.Tasks.Tasks.Process;
 using ZalveLix.Tasks.Tasks.Registry;
@@ -57,6 +58,7 @@ public class SetupEngineTests
             .DeleteDirectory("{InstallPath}/system32")
             .WriteConfigEntry("{StateDir}/Setup.config", "InstallPath", "{InstallPath}")
             .WriteConfigEntry("{StateDir}/Setup.config", "InitialVersion", "{FullVersion}", overwrite: false)
+            .WriteTextFile("{StateDir}/persistedVersions.json", @"{ ""RuntimeVersion"": ""{FullVersion}""} ${sub}_backup", overwrite: false)
             .If("RunOnObdenixBox").IsEqualTo("True")
                 .Then(b => b.WriteTextFile("{StateDir}/box.txt", "box"))
                 .Else(b => b.WriteTextFile("{StateDir}/pc.txt", "pc"))
@@ -73,52 +75,113 @@ public class SetupEngineTests
         Assert.Equal("dll", File.ReadAllText(temp["System/new.dll"]));
         Assert.Equal("system copy", File.ReadAllText(temp["System/kept.dll"]));
         Assert.Equal(new[] { "InitialVersion=1.0", "InstallPath=" + temp["Obdenix"] }, File.ReadAllLines(temp["State/Setup.config"]));
+        // Variables are filled into the content as into paths; a name that is none stays.
+        Assert.Equal(@"{ ""RuntimeVersion"": ""3.4.1.7""} ${sub}_backup", File.ReadAllText(temp["State/persistedVersions.json"]));
         Assert.True(File.Exists(temp["State/pc.txt"]));
         Assert.False(File.Exists(temp["State/box.txt"]));
         Assert.Equal(100, reports.Last().OverallPercentComplete);
         Assert.DoesNotContain(reports, r => r.IsFailed);
     }
 
+    /// <summary>
+    /// A runtime update whose payload is missing: built the way the runtime setup builds it, the
+    /// run stops with the old folders moved to *_backup and the recovery script in place, which
+    /// is what the progress page looks for before it runs the rollback pipeline; that pipeline,
+    /// built as CreateRollbackSetup builds it, brings the old install back.
+    /// </summary>
     [Fact]
-    public async Task FailingTask_ReversesTheTasksBeforeIt()
+    public async Task FailedUpdate_LeavesTheBackupsAndTheRollbackPipelineRestoresThem()
     {
         using var temp = new TempFolder();
-        temp.Write("Install/Designer/old.txt", "old");
-        string existing = temp.Write("Target/existing.txt", "before");
-        string source = temp.Write("source.txt", "copied");
-        string zip = temp.Zip("payload.zip", ("a.txt", "a"), ("sub/b.txt", "b"));
-        temp.Write("Extract/kept.txt", "kept");
+        foreach (string part in new[] { "ManagementService", "WebServer", "Runtime" })
+            temp.Write($"Obdenix/{part}/old.txt", "old " + part);
 
-        var setup = new SetupBuilder()
-            .SetVariable("Root", temp.Root)
-            .RenameDirectory("{Root}/Install/Designer", "{Root}/Install/Designer_backup")
-            .CreateDirectory("{Root}/NewDir")
-            .WriteTextFile("{Root}/NewDir/config.txt", "x")
-            .CopyFiles()
-                .File(source, "{Root}/Target/new.txt")
-                .File(source, "{Root}/Target/existing.txt")
-            .End()
-            .ExtractZip(zip, "{Root}/Extract")
-            .CopyFile("{Root}/missing.txt", "{Root}/Target/never.txt");
+        var update = new SetupBuilder()
+            .SetVariable("InstallPath", temp["Obdenix"])
+            .SetVariable("OldInstallPath", "{InstallPath}")
+            .WriteTextFile(temp["ProgramData/recovery.ps1"], "$rtBackup = \"$installPath\\Runtime_backup\"")
+            .RenameDirectory("{OldInstallPath}/ManagementService", "{OldInstallPath}/ManagementService_backup", continueOnFailure: true)
+            .RenameDirectory("{OldInstallPath}/WebServer", "{OldInstallPath}/WebServer_backup", continueOnFailure: true)
+            .RenameDirectory("{OldInstallPath}/Runtime", "{OldInstallPath}/Runtime_backup", continueOnFailure: true)
+            .CreateDirectory(temp["ProgramData/LocalState"])
+            .Extract7zFromStream(() => throw new FileNotFoundException("Archive not found: Runtime.7z"), "{InstallPath}", true, "Runtime.7z");
 
         var reports = Reports(out var progress);
-        await Assert.ThrowsAsync<FileNotFoundException>(() => setup.ExecuteAsync(progress));
+        await Assert.ThrowsAsync<FileNotFoundException>(() => update.ExecuteAsync(progress));
 
-        Assert.True(File.Exists(temp["Install/Designer/old.txt"]));
-        Assert.False(Directory.Exists(temp["Install/Designer_backup"]));
-        Assert.False(Directory.Exists(temp["NewDir"]));
-        Assert.False(File.Exists(temp["Target/new.txt"]));
-        // An overwritten file is not the setup's to delete.
-        Assert.Equal("copied", File.ReadAllText(existing));
-        Assert.False(File.Exists(temp["Extract/a.txt"]));
-        Assert.False(File.Exists(temp["Extract/sub/b.txt"]));
-        Assert.True(File.Exists(temp["Extract/kept.txt"]));
         Assert.Contains(reports, r => r.IsFailed);
+        Assert.True(File.Exists(temp["ProgramData/recovery.ps1"]));
+        Assert.Equal("old Runtime", File.ReadAllText(temp["Obdenix/Runtime_backup/old.txt"]));
+        Assert.False(Directory.Exists(temp["Obdenix/Runtime"]));
+
+        var rollback = new SetupBuilder()
+            .SetVariable("InstallPath", temp["Obdenix"])
+            .SetVariable("OldInstallPath", "{InstallPath}")
+            .DeleteDirectory("{InstallPath}/ManagementService")
+            .DeleteDirectory("{InstallPath}/WebServer")
+            .DeleteDirectory("{InstallPath}/Runtime")
+            .RenameDirectory("{OldInstallPath}/ManagementService_backup", "{OldInstallPath}/ManagementService", continueOnFailure: false)
+            .RenameDirectory("{OldInstallPath}/WebServer_backup", "{OldInstallPath}/WebServer", continueOnFailure: false)
+            .RenameDirectory("{OldInstallPath}/Runtime_backup", "{OldInstallPath}/Runtime", continueOnFailure: false);
+        await rollback.ExecuteAsync();
+
+        foreach (string part in new[] { "ManagementService", "WebServer", "Runtime" })
+        {
+            Assert.Equal("old " + part, File.ReadAllText(temp[$"Obdenix/{part}/old.txt"]));
+            Assert.False(Directory.Exists(temp[$"Obdenix/{part}_backup"]));
+        }
     }
 
-    /// <summary>The setup pages' Cancel button: the run stops, is undone, and reports itself cancelled.</summary>
+    /// <summary>
+    /// The Designer setup's last step removes the backup of the old install; one file there in use
+    /// leaves that file, and the new install stands: the run ends as a success, so the progress
+    /// page never rolls the backup back over it.
+    /// </summary>
     [Fact]
-    public async Task Cancel_StopsTheRunAndReversesIt()
+    public async Task FailingCleanupOfTheBackup_KeepsTheNewInstall()
+    {
+        using var temp = new TempFolder();
+        temp.Write("Designer/old.dll", "old");
+        temp.Write("Designer/locked.dll", "old, in use");
+        string zip = temp.Zip("Designer.zip", ("Obdenix.Designer.exe", "new"));
+
+        var setup = new SetupBuilder()
+            .SetVariable("InstallPath", temp["Designer"])
+            .SetVariable("OldInstallPath", "{InstallPath}")
+            .RenameDirectory("{OldInstallPath}", "{OldInstallPath}_backup", true)
+            .ExtractZip(zip, "{InstallPath}")
+            .SaveUninstallManifest("{InstallPath}/Uninstall/uninstall.json", "Obdenix Designer", "2.1", "{InstallPath}", true)
+            .AddTask(new LockTask(temp, "Designer_backup/locked.dll"))
+            .DeleteDirectory("{OldInstallPath}_backup");
+
+        var reports = Reports(out var progress);
+        await setup.ExecuteAsync(progress);
+
+        Assert.DoesNotContain(reports, r => r.IsFailed);
+        Assert.Equal(100, reports.Last().OverallPercentComplete);
+        Assert.Equal("new", File.ReadAllText(temp["Designer/Obdenix.Designer.exe"]));
+        Assert.True(File.Exists(temp["Designer/Uninstall/uninstall.json"]));
+        Assert.False(File.Exists(temp["Designer_backup/old.dll"]));
+        Assert.True(File.Exists(temp["Designer_backup/locked.dll"]));
+        Assert.Contains(reports, r => r.TaskMessage?.StartsWith("Could not delete 1 item(s)") == true);
+    }
+
+    /// <summary>Puts a file in use once the run has reached this step.</summary>
+    private sealed class LockTask(TempFolder temp, string relative) : ISetupTask
+    {
+        public Task ExecuteAsync(ITaskContext context, IProgress<TaskProgress>? progress = null, CancellationToken cancellationToken = default)
+        {
+            temp.Lock(relative);
+            return Task.CompletedTask;
+        }
+    }
+
+    /// <summary>
+    /// The setup pages' Cancel button: the run stops before the next step and reports itself
+    /// cancelled; what ran stays for the page's own rollback.
+    /// </summary>
+    [Fact]
+    public async Task Cancel_StopsTheRun()
     {
         using var temp = new TempFolder();
         var setup = new SetupBuilder();
@@ -133,7 +196,7 @@ public class SetupEngineTests
         Assert.True(setup.IsCancellationRequested);
         Assert.True(cancelledEvent);
         Assert.False(setup.IsRunning);
-        Assert.False(Directory.Exists(temp["First"]));
+        Assert.True(Directory.Exists(temp["First"]));
         Assert.False(Directory.Exists(temp["Second"]));
     }
 
@@ -149,7 +212,9 @@ public class SetupEngineTests
 
     /// <summary>
     /// The Designer setup's manifest steps: an uninstall task registered first, the manifest saved
-    /// into the install folder, which the uninstaller then removes.
+    /// into the install folder, which the uninstaller then removes. The uninstaller runs from that
+    /// folder, so its file is in use: the uninstall still completes (on to the finished page, whose
+    /// deferred cleanup removes what is left).
     /// </summary>
     [Fact]
     public async Task SavedUninstallManifest_IsReadByUninstallerAndRemovesTheInstallation()
@@ -157,7 +222,7 @@ public class SetupEngineTests
         using var temp = new TempFolder();
         temp.Write("Data/run.log", "log");
         temp.Write("Data/settings.json", "{}");
-        string zip = temp.Zip("Designer.zip", ("Obdenix.Designer.exe", "exe"));
+        string zip = temp.Zip("Designer.zip", ("Obdenix.Designer.exe", "exe"), ("Uninstall/uninstall.exe", "uninstaller"));
         string manifestPath = temp["Designer/Uninstall/uninstall.json"];
 
         var setup = new SetupBuilder()
@@ -177,13 +242,17 @@ public class SetupEngineTests
             Assert.Equal(temp["Designer"], variables.GetProperty("InstallPath").GetString());
             Assert.Equal("{InstallPath}/Uninstall/uninstall.exe", variables.GetProperty("UninstallFilename").GetString());
             Assert.False(variables.TryGetProperty("WinDir", out _));
+            Assert.False(variables.TryGetProperty("CommonStartupDir", out _));
         }
 
         SetupBuilder? uninstaller = SetupBuilder.FromUninstallManifest(manifestPath);
         Assert.NotNull(uninstaller);
-        await uninstaller!.ExecuteAsync();
+        temp.Lock("Designer/Uninstall/uninstall.exe");
+        var reports = Reports(out var progress);
+        await uninstaller!.ExecuteAsync(progress);
 
-        Assert.False(Directory.Exists(temp["Designer"]));
+        Assert.DoesNotContain(reports, r => r.IsFailed);
+        Assert.Equal(new[] { temp["Designer/Uninstall/uninstall.exe"] }, Directory.GetFiles(temp["Designer"], "*", SearchOption.AllDirectories));
         Assert.False(File.Exists(temp["Data/run.log"]));
         Assert.True(File.Exists(temp["Data/settings.json"]));
     }
@@ -208,7 +277,9 @@ public class SetupEngineTests
 
         Assert.Collection(loaded.Tasks,
             t => Assert.Equal(10, Assert.IsType<KillProcessTask>(t).TimeoutSeconds),
-            t => Assert.Equal("Obdenix.WebServer", Assert.IsType<RemoveServiceTask>(t).ServiceName),
+            t => Assert.Collection(Assert.IsType<CompositeTask>(t).Tasks,
+                stop => Assert.Equal("Obdenix.WebServer", Assert.IsType<StopServiceTask>(stop).ServiceName),
+                remove => Assert.Equal("Obdenix.WebServer", Assert.IsType<RemoveServiceTask>(remove).ServiceName)),
             t => Assert.Equal("{ProductName}", Assert.IsType<DeleteShortcutTask>(t).ShortcutName),
             t => Assert.Equal("{ProductUninstallKey}", Assert.IsType<DeleteRegistryKeyTask>(t).Path));
     }

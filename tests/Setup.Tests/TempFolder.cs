@@ -28,8 +28,38 @@ public sealed class TempFolder : IDisposable
         return path;
     }
 
+    private readonly List<Action> _unlock = new();
+
+    /// <summary>
+    /// Makes the file impossible to delete while the test runs, as a file in use is on Windows:
+    /// there it is held open; on Linux, where an open file can be deleted and root (CI) is stopped
+    /// by no permission, it is bind-mounted onto itself, and a mount point cannot be removed (EBUSY).
+    /// </summary>
+    public void Lock(string relative)
+    {
+        string path = this[relative];
+        if (OperatingSystem.IsWindows())
+        {
+            var handle = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.None);
+            _unlock.Add(handle.Dispose);
+            return;
+        }
+        Run("mount", "--bind", path, path);
+        _unlock.Add(() => Run("umount", path));
+    }
+
+    private static void Run(string command, params string[] arguments)
+    {
+        using var process = System.Diagnostics.Process.Start(command, arguments);
+        process.WaitForExit();
+        if (process.ExitCode != 0)
+            throw new InvalidOperationException($"{command} {string.Join(' ', arguments)} failed with exit code {process.ExitCode}.");
+    }
+
     public void Dispose()
     {
+        foreach (Action unlock in _unlock)
+            unlock();
         try { Directory.Delete(Root, recursive: true); } catch (IOException) { }
     }
 }

@@ -4,9 +4,11 @@ using ZalveLix.Tasks.Models;
 namespace ZalveLix.Tasks.Services;
 
 /// <summary>
-/// Runs a list of setup tasks in order against one context. When a task fails or the run is
-/// cancelled, the tasks that completed are undone in reverse order through
-/// <see cref="IReversibleTask.CreateReverseTask"/>, and the error is rethrown.
+/// Runs a list of setup tasks in order against one context. A task that fails, or a cancel,
+/// stops the run: the failure is reported and rethrown, and what the tasks before it did stays
+/// as it is, for the caller to roll back its own way (the setups restore their *_backup folders
+/// through their rollback pipelines). <see cref="IReversibleTask.CreateReverseTask"/> gives the
+/// uninstall steps.
 /// </summary>
 public class SetupTaskRunner
 {
@@ -72,7 +74,6 @@ public class SetupTaskRunner
 
         IsRunning = true;
         _cts = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken);
-        var completed = new List<ISetupTask>();
         int total = _tasks.Count;
         try
         {
@@ -106,11 +107,9 @@ public class SetupTaskRunner
                         Error = ex,
                         OverallPercentComplete = index * 100.0 / total
                     });
-                    await RollbackAsync(completed, progress).ConfigureAwait(false);
                     throw;
                 }
 
-                completed.Add(task);
                 progress?.Report(new SetupProgress
                 {
                     CurrentTaskIndex = index,
@@ -123,32 +122,6 @@ public class SetupTaskRunner
         finally
         {
             IsRunning = false;
-        }
-    }
-
-    /// <summary>
-    /// Undoes the completed tasks, last first. A failing undo step is reported and the rest
-    /// still run, so one stuck file does not leave the others in place.
-    /// </summary>
-    private async Task RollbackAsync(List<ISetupTask> completed, IProgress<SetupProgress>? progress)
-    {
-        for (int i = completed.Count - 1; i >= 0; i--)
-        {
-            if (completed[i] is not IReversibleTask reversible)
-                continue;
-
-            try
-            {
-                ISetupTask? reverse = reversible.CreateReverseTask(Context);
-                if (reverse is null)
-                    continue;
-                var reverseProgress = new InlineProgress<TaskProgress>(p => progress?.Report(new SetupProgress { TaskMessage = p.Message }));
-                await reverse.ExecuteAsync(Context, reverseProgress, CancellationToken.None).ConfigureAwait(false);
-            }
-            catch (Exception ex)
-            {
-                progress?.Report(new SetupProgress { TaskMessage = $"Undoing {completed[i].GetType().Name} failed: {ex.Message}", IsFailed = true, Error = ex });
-            }
         }
     }
 

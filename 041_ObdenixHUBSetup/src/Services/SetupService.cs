@@ -5,6 +5,7 @@ using Obdenix.HUB.Setup.Shared.Tasks;
 using Obdenix.HUB.Setup.Tasks;
 using ZalveLix.Tasks.Builders;
 using ZalveLix.Tasks.Tasks.Archives;
+using ZalveLix.Tasks.Tasks.Commands;
 
 namespace Obdenix.HUB.Setup.Services;
 
@@ -19,6 +20,21 @@ internal static class SetupService
     public const string HubExecutable = "Obdenix.HUB.exe";
     public const string ApiExecutable = "Obdenix.HUB.Public.Api.exe";
     private const string ArpRoot = @"Software\Microsoft\Windows\CurrentVersion\Uninstall";
+
+    /// <summary>
+    /// The runtime installers, shipped beside the setup as HubPayload.7z is (not in the repository):
+    /// the ASP.NET Core 8 Hosting Bundle and the .NET Desktop Runtime 3.1.8 that
+    /// <see cref="DotNetRuntimeService"/> looks for and the uninstall manifest offers to remove.
+    /// </summary>
+    public const string HostingBundleInstaller = "dotnet-hosting-8-win.exe";
+    public const string DesktopRuntimeInstaller = "windowsdesktop-runtime-3.1.8-win-x64.exe";
+
+    /// <summary>The database's name comes in as @db; names cannot be parameters of DDL, so it is quoted into it.</summary>
+    private const string CreateDatabaseSql =
+        "IF DB_ID(@db) IS NULL BEGIN DECLARE @sql nvarchar(max) = N'CREATE DATABASE ' + QUOTENAME(@db); EXEC (@sql); END";
+    private const string DropDatabaseSql =
+        "IF DB_ID(@db) IS NOT NULL BEGIN DECLARE @sql nvarchar(max) = N'ALTER DATABASE ' + QUOTENAME(@db) + " +
+        "N' SET SINGLE_USER WITH ROLLBACK IMMEDIATE; DROP DATABASE ' + QUOTENAME(@db); EXEC (@sql); END";
 
     /// <summary>Points the 7-Zip extraction at the tools embedded in this installer.</summary>
     public static void ConfigureEmbedded7z()
@@ -52,9 +68,19 @@ internal static class SetupService
         bool hub = plan.InstallHub || plan.ConfigureHubService;
         bool api = plan.InstallApi || plan.ConfigureApiService;
 
-        // Prerequisites.
+        // Prerequisites: each runtime that is missing is installed (3010: installed, restart pending).
         if (plan.InstallNetHostingBundle)
+        {
             b.AddTask(new DetectDotNetRuntimeTask());
+            b.If("DoInstallHostingBundle").IsEqualTo("True")
+                .Then(t => t.AddTask(new ExecuteCommandTask(Path.Combine(AppContext.BaseDirectory, HostingBundleInstaller), "/install /quiet /norestart")
+                    { AdditionalSuccessExitCodes = { 3010 } }))
+                .EndIf();
+            b.If("DoInstallDesktopRuntime").IsEqualTo("True")
+                .Then(t => t.AddTask(new ExecuteCommandTask(Path.Combine(AppContext.BaseDirectory, DesktopRuntimeInstaller), "/install /quiet /norestart")
+                    { AdditionalSuccessExitCodes = { 3010 } }))
+                .EndIf();
+        }
         if (plan.InstallSqlExpress)
         {
             b.AddTask(new EnsureSqlInstanceReadyTask { Server = @".\SQLEXPRESS" });
@@ -155,6 +181,11 @@ internal static class SetupService
         // The manifest comes last, so it records the old folder a migration could not remove yet.
         if (plan.InstallHub)
         {
+            // Beside it, the markers of what this run provisioned, which it and the next run read.
+            AddMarker(b, "DoInstallHostingBundle", PrerequisiteMarkers.HostingBundle, PrerequisiteMarkers.Content(".NET Hosting Bundle"));
+            AddMarker(b, "DoInstallDesktopRuntime", PrerequisiteMarkers.DesktopRuntime, PrerequisiteMarkers.Content(".NET Desktop Runtime 3.1"));
+            if (plan.Database != null)
+                AddMarker(b, "DoCreateLogin", PrerequisiteMarkers.DatabaseLogin, PrerequisiteMarkers.DatabaseLoginContent(plan.Database.Username));
             b.AddTask(new WriteHubUninstallManifestTask
             {
                 ManifestPath = @"{InstallPath}\Uninstall\uninstall.json",
@@ -345,7 +376,8 @@ internal static class SetupService
             b.If(p.Key + "ServiceIsNew").IsEqualTo("True")
                 .Then(t => t.InstallService(service, "{" + p.Key + "ServiceDisplayName}", path + @"\" + p.Executable))
                 .EndIf();
-            b.SetServiceFailure(service, 86400, delay1: 60000, delay2: 60000, delay3: 60000);
+            // Restart after a minute on every failure; the count resets after a day.
+            b.SetServiceFailure(service, resetPeriod: 1, delay1: 60, delay2: 60, delay3: 60);
 
             if (plan.ConfigureFirewall)
             {
@@ -404,8 +436,46 @@ internal static class SetupService
             ClearDatabaseFlag = db.ClearDatabase ? "True" : "False",
         });
         b.AddTask(new MarkDatabaseTouchedTask { Reason = "database '" + db.Name + "' on " + db.Server + " is configured" });
+
+        // What DetectDatabaseStateTask found decides the steps: a foreign database confirmed for
+        // clearing is dropped and created anew; a missing, empty or cleared one gets the Hub schema;
+        // a missing login is created; the Hub's login and the services' account become its users.
+        string hubDb = DatabaseService.BuildAdminConnectionString(db.Server, db.Name, db.AdminUseSqlAuth, db.AdminUsername, db.AdminPassword);
+        var name = new Dictionary<string, string> { ["@db"] = db.Name };
+        b.If("DoClearDatabase").IsEqualTo("True")
+            .Then(t => t.AddTask(new ExecuteSqlScriptTask { ConnectionString = admin, Sql = DropDatabaseSql, Parameters = name, Description = "Clearing database " + db.Name }))
+            .EndIf();
+        b.If("DoCreateSchema").IsEqualTo("True")
+            .Then(t => t
+                .AddTask(new ExecuteSqlScriptTask { ConnectionString = admin, Sql = CreateDatabaseSql, Parameters = name, Description = "Creating database " + db.Name })
+                .AddTask(new ExecuteSqlScriptTask { ConnectionString = hubDb, ScriptResource = DatabaseService.SchemaScriptResource, Description = "Creating the Hub schema" }))
+            .EndIf();
+        b.If("DoCreateLogin").IsEqualTo("True")
+            .Then(t => t.AddTask(new ExecuteSqlScriptTask
+            {
+                ConnectionString = admin, ScriptResource = DatabaseService.CreateUserScriptResource,
+                Parameters = { ["@login"] = db.Username, ["@password"] = db.Password }, Description = "Creating SQL login " + db.Username,
+            }))
+            .EndIf();
+        b.If("AddUser").IsEqualTo("True")
+            .Then(t => t
+                .AddTask(new ExecuteSqlScriptTask
+                {
+                    ConnectionString = hubDb, ScriptResource = DatabaseService.AddUserScriptResource,
+                    Parameters = { ["@login"] = db.Username }, Description = "Adding " + db.Username + " to database " + db.Name,
+                })
+                .AddTask(new GrantServiceAccountAccessTask { ConnectionString = hubDb }))
+            .EndIf();
         b.AddTask(new WriteJsonConfigEntryTask(@"{InstallPath}\appsettings.json", DatabaseService.ConnectionStringKey,
             DatabaseService.BuildHubConnectionString(db.Server, db.Name, db.Username, db.Password)));
+    }
+
+    /// <summary>Writes a prerequisite marker into the manifest's folder when the run variable is True.</summary>
+    private static void AddMarker(SetupBuilder b, string variable, string marker, string content)
+    {
+        b.If(variable).IsEqualTo("True")
+            .Then(t => t.AddTask(new WriteTextFileTask(@"{InstallPath}\Uninstall\" + marker, content)))
+            .EndIf();
     }
 
     /// <summary>Lets the product's service start again and starts it.</summary>

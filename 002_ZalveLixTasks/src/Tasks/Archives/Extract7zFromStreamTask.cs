@@ -9,15 +9,13 @@ namespace ZalveLix.Tasks.Tasks.Archives;
 /// Extracts a .7z archive read from a stream: the stream is copied to a temporary file, which
 /// 7-Zip then extracts, and the file is deleted afterwards.
 /// </summary>
-public class Extract7zFromStreamTask : ISetupTask, IReversibleTask
+public class Extract7zFromStreamTask : ISetupTask
 {
     [JsonIgnore]
     public Func<Stream> StreamFactory { get; set; }
     public string DestinationDirectory { get; set; } = string.Empty;
     public bool Overwrite { get; set; } = true;
     public string? DisplayName { get; set; }
-
-    private readonly List<string> _createdFiles = new();
 
     public Extract7zFromStreamTask(Func<Stream> streamFactory, string destinationDirectory, bool overwrite = true)
     {
@@ -40,13 +38,11 @@ public class Extract7zFromStreamTask : ISetupTask, IReversibleTask
             {
                 await source.CopyToAsync(file, cancellationToken).ConfigureAwait(false);
             }
-            await Extract7zTask.ExtractAsync(temp, context.Resolve(DestinationDirectory), Overwrite, _createdFiles, cancellationToken).ConfigureAwait(false);
+            await Extract7zTask.ExtractAsync(temp, context.Resolve(DestinationDirectory), Overwrite, cancellationToken).ConfigureAwait(false);
         }
         finally
         {
             File.Delete(temp);
         }
     }
-
-    public ISetupTask? CreateReverseTask(ITaskContext context) => ExtractZipTask.DeleteCreatedFiles(_createdFiles);
 }

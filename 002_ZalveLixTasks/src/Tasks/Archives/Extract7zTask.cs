@@ -8,10 +8,9 @@ namespace ZalveLix.Tasks.Tasks.Archives;
 /// <summary>
 /// Extracts a .7z archive by running the 7-Zip command line tool: the copy embedded in the
 /// setup program when <see cref="ConfigureEmbedded7z"/> named it, else 7z, 7zz or 7za found on
-/// the PATH. With Overwrite false existing files are kept. Its reverse deletes the files this
-/// run created.
+/// the PATH. With Overwrite false existing files are kept.
 /// </summary>
-public class Extract7zTask : ISetupTask, IReversibleTask
+public class Extract7zTask : ISetupTask
 {
     private static Assembly? _toolAssembly;
     private static string? _exeResourceName;
@@ -22,8 +21,6 @@ public class Extract7zTask : ISetupTask, IReversibleTask
     public string DestinationDirectory { get; set; } = string.Empty;
     public bool Overwrite { get; set; } = true;
     public bool DeleteAfterExtract { get; set; }
-
-    private readonly List<string> _createdFiles = new();
 
     public Extract7zTask() { }
 
@@ -52,16 +49,14 @@ public class Extract7zTask : ISetupTask, IReversibleTask
     {
         string archive = context.Resolve(ArchivePath);
         progress?.Report(new TaskProgress { Message = $"Extracting {archive}" });
-        await ExtractAsync(archive, context.Resolve(DestinationDirectory), Overwrite, _createdFiles, cancellationToken).ConfigureAwait(false);
+        await ExtractAsync(archive, context.Resolve(DestinationDirectory), Overwrite, cancellationToken).ConfigureAwait(false);
         if (DeleteAfterExtract)
             File.Delete(archive);
     }
 
-    internal static async Task ExtractAsync(string archive, string destination, bool overwrite, List<string> createdFiles, CancellationToken cancellationToken)
+    internal static async Task ExtractAsync(string archive, string destination, bool overwrite, CancellationToken cancellationToken)
     {
-        createdFiles.Clear();
         Directory.CreateDirectory(destination);
-        var before = new HashSet<string>(Directory.GetFiles(destination, "*", SearchOption.AllDirectories), StringComparer.OrdinalIgnoreCase);
 
         // The embedded tool is unpacked into a "ZalveLix_7z_" folder for this extraction only;
         // the setups sweep such folders left behind by a run that was killed.
@@ -76,7 +71,6 @@ public class Extract7zTask : ISetupTask, IReversibleTask
             {
                 try { Directory.Delete(toolFolder, recursive: true); } catch (IOException) { } catch (UnauthorizedAccessException) { }
             }
-            createdFiles.AddRange(Directory.GetFiles(destination, "*", SearchOption.AllDirectories).Where(f => !before.Contains(f)));
         }
     }
 
@@ -142,6 +136,4 @@ public class Extract7zTask : ISetupTask, IReversibleTask
         using FileStream file = File.Create(path);
         resource.CopyTo(file);
     }
-
-    public ISetupTask? CreateReverseTask(ITaskContext context) => ExtractZipTask.DeleteCreatedFiles(_createdFiles);
 }

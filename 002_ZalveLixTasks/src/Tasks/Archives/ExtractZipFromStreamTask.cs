@@ -9,15 +9,13 @@ namespace ZalveLix.Tasks.Tasks.Archives;
 /// Extracts a ZIP archive read from a stream, such as an embedded resource. The factory is
 /// called once per run and its stream disposed afterwards.
 /// </summary>
-public class ExtractZipFromStreamTask : ISetupTask, IReversibleTask
+public class ExtractZipFromStreamTask : ISetupTask
 {
     [JsonIgnore]
     public Func<Stream> StreamFactory { get; set; }
     public string DestinationDirectory { get; set; } = string.Empty;
     public bool Overwrite { get; set; } = true;
     public string? DisplayName { get; set; }
-
-    private readonly List<string> _createdFiles = new();
 
     public ExtractZipFromStreamTask(Func<Stream> streamFactory, string destinationDirectory, bool overwrite = true)
     {
@@ -33,9 +31,7 @@ public class ExtractZipFromStreamTask : ISetupTask, IReversibleTask
     {
         progress?.Report(new TaskProgress { Message = $"Extracting {DisplayName ?? "archive"}" });
         using Stream stream = StreamFactory();
-        ExtractZipTask.ExtractFrom(stream, context.Resolve(DestinationDirectory), Overwrite, _createdFiles, progress, cancellationToken);
+        ExtractZipTask.ExtractFrom(stream, context.Resolve(DestinationDirectory), Overwrite, progress, cancellationToken);
         return Task.CompletedTask;
     }
-
-    public ISetupTask? CreateReverseTask(ITaskContext context) => ExtractZipTask.DeleteCreatedFiles(_createdFiles);
 }

@@ -5,17 +5,14 @@ using ZalveLix.Tasks.Models;
 namespace ZalveLix.Tasks.Tasks.Archives;
 
 /// <summary>
-/// Extracts a ZIP file into a directory. With Overwrite false existing files are kept. Its
-/// reverse deletes the files this run created.
+/// Extracts a ZIP file into a directory. With Overwrite false existing files are kept.
 /// </summary>
-public class ExtractZipTask : ISetupTask, IReversibleTask
+public class ExtractZipTask : ISetupTask
 {
     public string ZipFilePath { get; set; } = string.Empty;
     public string DestinationDirectory { get; set; } = string.Empty;
     public bool Overwrite { get; set; } = true;
     public bool DeleteAfterExtract { get; set; }
-
-    private readonly List<string> _createdFiles = new();
 
     public ExtractZipTask() { }
 
@@ -33,7 +30,7 @@ public class ExtractZipTask : ISetupTask, IReversibleTask
 
         using (FileStream stream = File.OpenRead(zipPath))
         {
-            ExtractFrom(stream, context.Resolve(DestinationDirectory), Overwrite, _createdFiles, progress, cancellationToken);
+            ExtractFrom(stream, context.Resolve(DestinationDirectory), Overwrite, progress, cancellationToken);
         }
 
         if (DeleteAfterExtract)
@@ -43,12 +40,11 @@ public class ExtractZipTask : ISetupTask, IReversibleTask
 
     /// <summary>
     /// Extracts every entry of the archive under the destination; an entry whose path leads
-    /// outside it is refused. The files that did not exist before are added to createdFiles.
+    /// outside it is refused.
     /// </summary>
-    internal static void ExtractFrom(Stream stream, string destination, bool overwrite, List<string> createdFiles,
+    internal static void ExtractFrom(Stream stream, string destination, bool overwrite,
         IProgress<TaskProgress>? progress, CancellationToken cancellationToken)
     {
-        createdFiles.Clear();
         string root = Path.GetFullPath(destination);
         string rootWithSeparator = Path.EndsInDirectorySeparator(root) ? root : root + Path.DirectorySeparatorChar;
         Directory.CreateDirectory(root);
@@ -69,13 +65,10 @@ public class ExtractZipTask : ISetupTask, IReversibleTask
             }
             else
             {
-                bool exists = File.Exists(target);
-                if (!exists || overwrite)
+                if (overwrite || !File.Exists(target))
                 {
                     Directory.CreateDirectory(Path.GetDirectoryName(target)!);
                     entry.ExtractToFile(target, overwrite: true);
-                    if (!exists)
-                        createdFiles.Add(target);
                 }
             }
 
@@ -83,16 +76,4 @@ public class ExtractZipTask : ISetupTask, IReversibleTask
             progress?.Report(new TaskProgress { Message = $"Extracting {entry.FullName}", PercentComplete = done * 100 / total });
         }
     }
-
-    internal static ISetupTask? DeleteCreatedFiles(List<string> createdFiles)
-    {
-        if (createdFiles.Count == 0)
-            return null;
-        var composite = new ControlFlow.CompositeTask();
-        foreach (string file in createdFiles)
-            composite.Add(new FileOperations.DeleteFilesTask(Path.GetDirectoryName(file)!, Path.GetFileName(file)));
-        return composite;
-    }
-
-    public ISetupTask? CreateReverseTask(ITaskContext context) => DeleteCreatedFiles(_createdFiles);
 }

@@ -5,16 +5,13 @@ namespace ZalveLix.Tasks.Tasks.FileOperations;
 
 /// <summary>
 /// Copies single files and whole file collections (a directory, a pattern, optionally its
-/// subfolders). With Overwrite false a target that already exists is kept. Its reverse deletes
-/// the files this run created, never those it overwrote.
+/// subfolders). With Overwrite false a target that already exists is kept.
 /// </summary>
-public class CopyFilesTask : ISetupTask, IReversibleTask
+public class CopyFilesTask : ISetupTask
 {
     public bool Overwrite { get; set; } = true;
     public List<FileEntry> Files { get; set; } = new();
     public List<FileCollection> Collections { get; set; } = new();
-
-    private readonly List<string> _createdFiles = new();
 
     public class FileEntry
     {
@@ -44,8 +41,6 @@ public class CopyFilesTask : ISetupTask, IReversibleTask
 
     public Task ExecuteAsync(ITaskContext context, IProgress<TaskProgress>? progress = null, CancellationToken cancellationToken = default)
     {
-        _createdFiles.Clear();
-
         foreach (FileEntry entry in Files)
         {
             cancellationToken.ThrowIfCancellationRequested();
@@ -83,17 +78,5 @@ public class CopyFilesTask : ISetupTask, IReversibleTask
         if (!string.IsNullOrEmpty(directory))
             Directory.CreateDirectory(directory);
         File.Copy(source, target, overwrite: true);
-        if (!exists)
-            _createdFiles.Add(target);
-    }
-
-    public ISetupTask? CreateReverseTask(ITaskContext context)
-    {
-        if (_createdFiles.Count == 0)
-            return null;
-        var composite = new ControlFlow.CompositeTask();
-        foreach (string file in _createdFiles)
-            composite.Add(new DeleteFilesTask(Path.GetDirectoryName(file)!, Path.GetFileName(file)));
-        return composite;
     }
 }

@@ -4,7 +4,10 @@ using ZalveLix.Tasks.Models;
 namespace ZalveLix.Tasks.Tasks.FileOperations;
 
 /// <summary>
-/// Deletes a directory with all its contents. A missing directory is nothing to do.
+/// Deletes a directory with all its contents. A missing directory is nothing to do. A file that
+/// cannot be deleted because it is in use (the running uninstaller, a backup a process still
+/// holds) is left with the folders above it, is reported, and the run goes on: everything else is
+/// gone, and what is left is removed later (the uninstaller's deferred cleanup, the next setup).
 /// </summary>
 public class DeleteDirectoryTask : ISetupTask
 {
@@ -24,7 +27,15 @@ public class DeleteDirectoryTask : ISetupTask
             return Task.CompletedTask;
 
         progress?.Report(new TaskProgress { Message = $"Deleting directory: {directory}" });
-        DeleteTree(directory);
+        try
+        {
+            DeleteTree(directory);
+        }
+        catch (Exception ex) when (ex is IOException or UnauthorizedAccessException)
+        {
+            int left = DeleteWhatCanBeDeleted(directory);
+            progress?.Report(new TaskProgress { Message = $"Could not delete {left} item(s) in {directory}, left for later: {ex.Message}" });
+        }
         return Task.CompletedTask;
     }
 
@@ -36,5 +47,23 @@ public class DeleteDirectoryTask : ISetupTask
             File.SetAttributes(file, FileAttributes.Normal);
         }
         System.IO.Directory.Delete(directory, recursive: true);
+    }
+
+    /// <summary>Deletes every file and then every emptied folder that can go; returns how many entries are left.</summary>
+    private static int DeleteWhatCanBeDeleted(string directory)
+    {
+        foreach (string file in System.IO.Directory.GetFiles(directory, "*", SearchOption.AllDirectories))
+        {
+            try { File.Delete(file); } catch (Exception ex) when (ex is IOException or UnauthorizedAccessException) { }
+        }
+        // Deepest first, so each folder is empty by the time it is reached unless something in it stayed.
+        foreach (string folder in System.IO.Directory.GetDirectories(directory, "*", SearchOption.AllDirectories)
+                     .OrderByDescending(d => d.Length).Append(directory))
+        {
+            try { System.IO.Directory.Delete(folder); } catch (Exception ex) when (ex is IOException or UnauthorizedAccessException) { }
+        }
+        return System.IO.Directory.Exists(directory)
+            ? System.IO.Directory.GetFileSystemEntries(directory, "*", SearchOption.AllDirectories).Length
+            : 0;
     }
 }

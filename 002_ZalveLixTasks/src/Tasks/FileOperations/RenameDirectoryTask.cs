@@ -7,14 +7,11 @@ namespace ZalveLix.Tasks.Tasks.FileOperations;
 /// Renames (moves) a directory. A missing source is nothing to do; an existing target is
 /// deleted first. With ContinueOnFailure a failed rename is reported and the setup goes on.
 /// </summary>
-public class RenameDirectoryTask : ISetupTask, IReversibleTask
+public class RenameDirectoryTask : ISetupTask
 {
     public string SourceDirectory { get; set; } = string.Empty;
     public string TargetDirectory { get; set; } = string.Empty;
     public bool ContinueOnFailure { get; set; }
-
-    private string? _renamedFrom;
-    private string? _renamedTo;
 
     public RenameDirectoryTask() { }
 
@@ -42,8 +39,6 @@ public class RenameDirectoryTask : ISetupTask, IReversibleTask
             if (Directory.Exists(target))
                 DeleteDirectoryTask.DeleteTree(target);
             Directory.Move(source, target);
-            _renamedFrom = source;
-            _renamedTo = target;
         }
         catch (Exception ex) when (ContinueOnFailure && ex is IOException or UnauthorizedAccessException)
         {
@@ -52,8 +47,4 @@ public class RenameDirectoryTask : ISetupTask, IReversibleTask
 
         return Task.CompletedTask;
     }
-
-    /// <summary>Moves the directory back, only after this task has moved it.</summary>
-    public ISetupTask? CreateReverseTask(ITaskContext context)
-        => _renamedFrom is null ? null : new RenameDirectoryTask(_renamedTo!, _renamedFrom, ContinueOnFailure);
 }

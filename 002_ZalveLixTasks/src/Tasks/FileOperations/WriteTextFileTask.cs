@@ -4,18 +4,16 @@ using ZalveLix.Tasks.Models;
 namespace ZalveLix.Tasks.Tasks.FileOperations;
 
 /// <summary>
-/// Writes or appends text to a file, creating its folder. Variables in the content are left
-/// as written. With Overwrite false an existing file is kept. Its reverse deletes the file when
-/// this run created it.
+/// Writes or appends text to a file, creating its folder. The context's variables are filled
+/// into the content as into the path; a placeholder that names no variable stays as written.
+/// With Overwrite false an existing file is kept.
 /// </summary>
-public class WriteTextFileTask : ISetupTask, IReversibleTask
+public class WriteTextFileTask : ISetupTask
 {
     public string FilePath { get; set; } = string.Empty;
     public string Content { get; set; } = string.Empty;
     public bool Overwrite { get; set; } = true;
     public bool Append { get; set; }
-
-    private string? _createdFile;
 
     public WriteTextFileTask() { }
 
@@ -29,10 +27,7 @@ public class WriteTextFileTask : ISetupTask, IReversibleTask
     public Task ExecuteAsync(ITaskContext context, IProgress<TaskProgress>? progress = null, CancellationToken cancellationToken = default)
     {
         string path = context.Resolve(FilePath);
-        bool exists = File.Exists(path);
-        _createdFile = null;
-
-        if (exists && !Overwrite && !Append)
+        if (File.Exists(path) && !Overwrite && !Append)
         {
             progress?.Report(new TaskProgress { Message = $"File already exists, keeping it: {path}" });
             return Task.CompletedTask;
@@ -43,16 +38,11 @@ public class WriteTextFileTask : ISetupTask, IReversibleTask
         if (!string.IsNullOrEmpty(directory))
             Directory.CreateDirectory(directory);
 
+        string content = context.Resolve(Content ?? string.Empty);
         if (Append)
-            File.AppendAllText(path, Content ?? string.Empty);
+            File.AppendAllText(path, content);
         else
-            File.WriteAllText(path, Content ?? string.Empty);
-
-        if (!exists)
-            _createdFile = path;
+            File.WriteAllText(path, content);
         return Task.CompletedTask;
     }
-
-    public ISetupTask? CreateReverseTask(ITaskContext context)
-        => _createdFile is null ? null : new DeleteFilesTask(Path.GetDirectoryName(_createdFile)!, Path.GetFileName(_createdFile));
 }

@@ -23,7 +23,7 @@ public class SaveUninstallManifestTask : ISetupTask
     {
         "WinDir", "ProgramFiles", "ProgramFilesX86", "CommonProgramFiles",
         "AppData", "LocalAppData", "UserProfile", "Desktop",
-        "StartMenuProgramsDir", "CommonStartMenuProgramsDir",
+        "StartMenuProgramsDir", "CommonStartMenuProgramsDir", "CommonStartupDir",
         "HKLM", "HKCU"
     };
 

@@ -5,7 +5,7 @@ namespace ZalveLix.Tasks.Tasks.Services;
 
 /// <summary>
 /// Registers a Windows service through sc.exe. A service that already exists is reconfigured
-/// with the same settings instead. Its reverse removes the service.
+/// with the same settings instead. Its reverse stops the service, then removes it.
 /// </summary>
 public class InstallServiceTask : ISetupTask, IReversibleTask
 {
@@ -61,5 +61,7 @@ public class InstallServiceTask : ISetupTask, IReversibleTask
             throw new InvalidOperationException($"Installing service '{serviceName}' failed (exit code {exitCode}): {output}");
     }
 
-    public ISetupTask CreateReverseTask(ITaskContext context) => new RemoveServiceTask(ServiceName);
+    /// <summary>A service still running at uninstall holds its files, so it is stopped before it is removed.</summary>
+    public ISetupTask CreateReverseTask(ITaskContext context)
+        => new ControlFlow.CompositeTask(new StopServiceTask(ServiceName), new RemoveServiceTask(ServiceName));
 }

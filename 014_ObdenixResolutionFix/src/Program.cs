@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Management.Automation;
+using System.Management.Automation.Runspaces;
 
 namespace Obdenix.ResolutionFix
 {
@@ -22,8 +23,14 @@ namespace Obdenix.ResolutionFix
 
             try
             {
+                // Get-WmiObject is a command of Windows PowerShell 5.1, gone from PowerShell 7 that this
+                // program hosts: the query runs in a Windows PowerShell 5.1 process of its own.
+                using (var windowsPowerShell = new PowerShellProcessInstance(new Version(5, 1), null, null, false))
+                using (Runspace runspace = RunspaceFactory.CreateOutOfProcessRunspace(TypeTable.LoadDefaultTypeFiles(), windowsPowerShell))
                 using (PowerShell ps = PowerShell.Create())
                 {
+                    runspace.Open();
+                    ps.Runspace = runspace;
                     ps.AddScript("(Get-WmiObject -Class Win32_VideoController).VideoModeDescription");
                     var results = ps.Invoke();
                     // The description is read as "WIDTH x HEIGHT…" with spaces removed; for "1920

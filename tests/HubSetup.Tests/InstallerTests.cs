@@ -4,7 +4,9 @@ using Obdenix.HUB.Setup.Shared.Tasks;
 using Obdenix.HUB.Setup.Tasks;
 using ZalveLix.Tasks.Interfaces;
 using ZalveLix.Tasks.Services;
+using ZalveLix.Tasks.Tasks.Commands;
 using ZalveLix.Tasks.Tasks.ControlFlow;
+using ZalveLix.Tasks.Tasks.Services;
 using Xunit;
 
 namespace HubSetup.Tests;
@@ -118,6 +120,52 @@ public class InstallerTests
         Assert.Equal("20588", builder.Context.Resolve(tasks.OfType<OpenFirewallPortsTask>().Single().Ports));
         Assert.DoesNotContain(tasks, t => t is WriteJsonConfigEntryTask w && w.Path.StartsWith("{ApiInstallPath}"));
         Assert.Equal(@"C:\Program Files\Obdenix\ObdenixHub", builder.Context.Resolve("{InstallPath}"));
+    }
+
+    /// <summary>
+    /// The runtime and database steps run under the variables the detection tasks set, after
+    /// them and in the order each needs the one before; the markers go beside the manifest; the
+    /// scripts DatabaseService names ship in the installer; failure actions are in days and seconds.
+    /// </summary>
+    [Fact]
+    public void FreshHubPipelineRunsTheRuntimeAndDatabaseStepsUnderTheDetectedVariables()
+    {
+        var state = FreshHub();
+        state.ApplyImplicitDependencies();
+        var tasks = SetupService.CreateHubSetup(state.ToPlan()).Runner.Tasks.ToList();
+        int IndexOf<T>() => tasks.FindIndex(t => t is T);
+        int First(string variable) => tasks.FindIndex(t => t is ConditionalTask { ExpectedValue: "True" } c && c.Variable == variable);
+        List<ISetupTask> Under(string variable) => tasks.OfType<ConditionalTask>()
+            .Where(c => c.Variable == variable && c.ExpectedValue == "True").SelectMany(c => c.Tasks).ToList();
+        ExecuteSqlScriptTask Script(string variable, string resource) => Assert.Single(Under(variable).OfType<ExecuteSqlScriptTask>(), t => t.ScriptResource == resource);
+
+        Assert.True(IndexOf<DetectDotNetRuntimeTask>() < First("DoInstallHostingBundle"));
+        Assert.EndsWith(SetupService.HostingBundleInstaller, Assert.Single(Under("DoInstallHostingBundle").OfType<ExecuteCommandTask>()).Command);
+        Assert.Contains(3010, Under("DoInstallDesktopRuntime").OfType<ExecuteCommandTask>().Single().AdditionalSuccessExitCodes);
+        Assert.EndsWith(@"\Uninstall\" + PrerequisiteMarkers.HostingBundle, Assert.Single(Under("DoInstallHostingBundle").OfType<WriteTextFileTask>()).Path);
+
+        int detect = IndexOf<DetectDatabaseStateTask>();
+        Assert.True(detect < First("DoClearDatabase") && First("DoClearDatabase") < First("DoCreateSchema")
+            && First("DoCreateSchema") < First("DoCreateLogin") && First("DoCreateLogin") < First("AddUser"));
+        Assert.Contains("Initial Catalog=ObdenixHub", Script("DoCreateSchema", DatabaseService.SchemaScriptResource).ConnectionString);
+        Assert.Equal("hub", Script("DoCreateLogin", DatabaseService.CreateUserScriptResource).Parameters["@login"]);
+        Assert.Equal("secret", Script("DoCreateLogin", DatabaseService.CreateUserScriptResource).Parameters["@password"]);
+        Assert.StartsWith("hub" + Environment.NewLine, Assert.Single(Under("DoCreateLogin").OfType<WriteTextFileTask>()).Content);
+        Script("AddUser", DatabaseService.AddUserScriptResource);
+        Assert.Single(Under("AddUser").OfType<GrantServiceAccountAccessTask>());
+        Assert.True(First("AddUser") < IndexOf<WriteHubUninstallManifestTask>());
+
+        var failure = Assert.Single(tasks.OfType<SetServiceFailureTask>());
+        Assert.Equal((1, 60, 60, 60), (failure.ResetPeriod, failure.Delay1, failure.Delay2, failure.Delay3));
+
+        var installer = typeof(SetupService).Assembly;
+        foreach (var script in new[] { DatabaseService.CreateUserScriptResource, DatabaseService.AddUserScriptResource })
+            Assert.NotNull(installer.GetManifestResourceStream(script));
+        using var schema = new StreamReader(installer.GetManifestResourceStream(DatabaseService.SchemaScriptResource)!);
+        string text = schema.ReadToEnd();
+        // The marker table by which the setup knows a Hub database, and the version the Hub then runs at.
+        Assert.Contains("CREATE TABLE [dbo].[VersionHistory]", text);
+        Assert.Contains("SET [CurrentVersion] = '1.26.0.0'", text);
     }
 
     [Fact]

@@ -300,7 +300,8 @@ namespace Obdenix.Runtime
 
             await ExecuteCommandAsync<object>(obdenixId, async command =>
             {
-                using (var transaction = command.Connection.BeginTransaction())
+                // VACUUM, which the clear and the clean-up below run, cannot run inside a
+                // transaction, so the statements run one by one.
                 {
                     // The mapping table is emptied and rebuilt from the dictionary, so any title
                     // missing from edgeMapping loses its mapping. Clearing first also means the
@@ -329,8 +330,6 @@ namespace Obdenix.Runtime
                     }
 
                     await CleanObdenixEdgeTableAsync(obdenixId, command).ConfigureAwait(false);
-
-                    transaction.Commit();
                 }
 
                 return null;
@@ -347,10 +346,10 @@ namespace Obdenix.Runtime
             if (pbEdge == null)
                 throw new ArgumentNullException(nameof(pbEdge));
 
-            // The same command object is reused across calls, so the parameters added by the
-            // lookup are still on the command when the insert or replace runs. The insert or
-            // replace only needs its own parameter names to be present.
+            // The same command object is reused across calls; the parameters of the lookup are
+            // cleared, as a name bound twice fails the statement.
             long? edgeDbId = await GetObdenixEdgeDbIdAsync(obdenixId, pbEdge, command).ConfigureAwait(false);
+            command.Parameters.Clear();
             if (edgeDbId == null)
             {
                 command.CommandText =
@@ -395,6 +394,7 @@ namespace Obdenix.Runtime
             if (obdenixEdge == null)
                 return null;
 
+            command.Parameters.Clear();
             command.CommandText = "SELECT Rowid FROM ObdenixEdge ";
             if (!string.IsNullOrEmpty(obdenixEdge.EdgeId))
             {
@@ -469,6 +469,7 @@ namespace Obdenix.Runtime
             if (string.IsNullOrEmpty(title))
                 throw new ArgumentNullException(nameof(title));
 
+            command.Parameters.Clear();
             command.CommandText = $@"INSERT INTO ObdenixEdgeMapping VALUES (@DatasourceName, @Title, @EdgeDbId);";
             command.Parameters.AddWithValue("@DatasourceName", datasourceName);
             command.Parameters.AddWithValue("@Title", title);
@@ -915,9 +916,8 @@ namespace Obdenix.Runtime
                     $"Obdenix Project with ID {obdenixID} could not be found on the Obdenix Box.");
             }
 
-            // The path is built without Path.Combine, so it assumes a backslash separator; the
-            // file name matches entry 0 of GetDatabaseFiles.
-            return $@"Filename={currentLocalStateFolder}\{obdenixID}.db";
+            // The file name matches entry 0 of GetDatabaseFiles.
+            return $"Filename={System.IO.Path.Combine(currentLocalStateFolder, obdenixID + ".db")}";
         }
     }
 }

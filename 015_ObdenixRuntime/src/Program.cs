@@ -1,7 +1,9 @@
+using System.Text.Json;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.Logging;
+using Obdenix.Runtime;
 using Obdenix.Runtime.Web;
 using Obdenix.Runtime.Web.Core;
 using Obdenix.Runtime.Web.Management;
@@ -29,11 +31,14 @@ for (var i = 0; i < args.Length; i++)
 }
 
 preview |= string.Equals(context, "Preview", StringComparison.OrdinalIgnoreCase);
-// The log files go into the folder of the given file; without a window nothing is written to the console.
+// The log files go into the folder of the given file, else into Logs beside the program; without a window nothing is written
+// to the console.
 if (logPath != null)
 	Obdenix.Common.Logging.Log.Init(Path.HasExtension(logPath) ? Path.GetDirectoryName(Path.GetFullPath(logPath)) : logPath, logInConsole: !headless);
 else
-	Obdenix.Common.Logging.Log.Init(logInConsole: !headless);
+	Obdenix.Common.Logging.Log.Init(Path.Combine(AppContext.BaseDirectory, "Logs"), logInConsole: !headless);
+// An error entry gets its script details (the script debugger finds its errors by them) before it is kept and written.
+Obdenix.Common.Logging.Log.OnLogChanged += (_, entry) => WebLogEnricher.Enrich(entry);
 
 var builder = WebApplication.CreateBuilder();
 if (headless)
@@ -57,8 +62,26 @@ var boardsFolder = Path.Combine(AppContext.BaseDirectory, "Boards");
 var gate = new SemaphoreSlim(1, 1);
 PbmxPackage package = null;
 BoardRuntime runtime = null;
-// The boards stored in this run, by id; the management server lists, activates and deletes them.
+// The boards stored in this and earlier runs, by id; the management server lists, activates and deletes them.
 var boards = new Dictionary<string, PbmxPackage>();
+foreach (var folder in Directory.Exists(boardsFolder) ? Directory.GetDirectories(boardsFolder) : [])
+{
+	if (Path.GetFileName(folder) == PbmxPackage.StateFolderName)
+		continue;
+	try
+	{
+		var stored = await PbmxPackage.LoadAsync(folder, Path.GetFileName(folder));
+		boards[stored.Id] = stored;
+	}
+	catch (Exception ex) when (ex is IOException or InvalidDataException or System.Xml.XmlException)
+	{
+		logger.LogWarning(ex, "The stored board {Folder} could not be read", folder);
+	}
+}
+
+// The database of a board lies in the board's folder.
+DatabaseHelper.GetObdenixFolderFunc = id => new DirectoryInfo(Path.Combine(boardsFolder, id ?? string.Empty));
+DatabaseHelper.GetActiveObdenixIDFunc = () => package?.Id;
 
 // Stops the running board and plays the given one (or none); callers hold the gate.
 async Task PlayAsync(PbmxPackage next)
@@ -96,7 +119,8 @@ async Task<PbmxPackage> SetCurrentBoardAsync(Stream body, string id)
 	return loaded;
 }
 
-app.MapPost("/api/board", async (HttpRequest request) =>
+// The HUB posts its board with the id it uses for it (?id=); otherwise the board gets a new id.
+app.MapPost("/api/board", async (HttpRequest request, string id) =>
 {
 	// The package is read whole first: the zip reader needs a seekable stream.
 	using var body = new MemoryStream();
@@ -104,7 +128,7 @@ app.MapPost("/api/board", async (HttpRequest request) =>
 	body.Position = 0;
 	try
 	{
-		var loaded = await GatedAsync(() => SetCurrentBoardAsync(body, null));
+		var loaded = await GatedAsync(() => SetCurrentBoardAsync(body, id));
 		return Results.Ok(new { id = loaded.Id, title = loaded.Title });
 	}
 	catch (Exception ex) when (ex is IOException or InvalidDataException or System.Xml.XmlException)
@@ -113,22 +137,38 @@ app.MapPost("/api/board", async (HttpRequest request) =>
 	}
 });
 
-app.MapGet("/api/board", () => package == null ? NoBoard() : Results.Ok(RenderModelBuilder.Build(package, preview)));
-app.MapGet("/api/snapshot", () => runtime == null ? NoBoard() : Results.Ok(new { screens = runtime.ScreenState.CreateSnapshot(), data = runtime.CreateSnapshots() }));
-app.MapGet("/api/data/{name}", (string name) => runtime?.GetSnapshot(name) is { } snapshot ? Results.Ok(snapshot) : Results.NotFound());
-app.MapGet("/api/lists/{name}", async (string name, HttpRequest request) =>
-	runtime == null ? NoBoard()
-	: await runtime.GetParameterizedListAsync(name, request.Query.ToDictionary(q => q.Key, q => q.Value.ToString())) is { } list ? Results.Ok(list)
-	: Results.NotFound());
-app.MapPost("/api/events/control", async (ControlEvent e) =>
-	runtime == null ? NoBoard() : Results.Ok(new { handled = await runtime.ExecuteControlEventAsync(e.ControlName, e.EventName, e.Screen, e.Properties) }));
-app.MapPost("/api/events/global", async (GlobalEvent e) =>
-	runtime == null ? NoBoard() : Results.Ok(new { handled = await runtime.ExecuteGlobalEventAsync(e.EventName, e.Properties) }));
-app.MapPost("/api/bindings", (BindingWrite write) =>
-	runtime == null ? NoBoard() : Results.Ok(new { written = runtime.SetBoundValue(write.Path, write.Value) }));
-app.MapGet("/api/scripts", () => runtime == null ? NoBoard() : Results.Ok(runtime.ListScripts()));
-app.MapPost("/api/scripts", async (ScriptRun run) =>
-	runtime == null ? NoBoard() : Results.Ok(new { ran = await runtime.RunScriptActionAsync(run.Kind, run.Name, run.Args) }));
+// The board's API, page and WebSocket answer under the id of the board that plays; another id answers 404.
+bool Plays(string boardId) => runtime != null && boardId == package?.Id;
+var board = app.MapGroup("/api/boards/{boardId}").AddEndpointFilter((context, next) =>
+	Plays(context.HttpContext.Request.RouteValues["boardId"] as string) ? next(context) : ValueTask.FromResult<object>(NoBoard()));
+board.MapGet("", () => Results.Ok(RenderModelBuilder.Build(package, preview)));
+board.MapGet("/snapshot", () => Results.Ok(new { screens = runtime.ScreenState.CreateSnapshot(), data = runtime.CreateSnapshots() }));
+board.MapGet("/data/{name}", (string name) => runtime.GetSnapshot(name) is { } snapshot ? Results.Ok(snapshot) : Results.NotFound());
+// Values posted for the board's variables are written as a bound value is; the names written are answered.
+board.MapPost("/data", (VariablesWrite write) => Results.Ok(new
+{
+	written = (write.Variables ?? []).Where(v => runtime.SetBoundValue(v.Key, v.Value.ValueKind == JsonValueKind.String ? v.Value.GetString() : v.Value.GetRawText())).Select(v => v.Key).ToList()
+}));
+board.MapGet("/lists/{name}", async (string name, HttpRequest request) =>
+	await runtime.GetParameterizedListAsync(name, request.Query.ToDictionary(q => q.Key, q => q.Value.ToString())) is { } list ? Results.Ok(list) : Results.NotFound());
+board.MapPost("/events/control", async (ControlEvent e) =>
+	Results.Ok(new { handled = await runtime.ExecuteControlEventAsync(e.ControlName, e.EventName, e.Screen, e.Properties) }));
+board.MapPost("/events/global", async (GlobalEvent e) => Results.Ok(new { handled = await runtime.ExecuteGlobalEventAsync(e.EventName, e.Properties) }));
+board.MapPost("/bindings", (BindingWrite write) => Results.Ok(new { written = runtime.SetBoundValue(write.Path, write.Value) }));
+board.MapGet("/scripts", () => Results.Ok(runtime.ListScripts()));
+board.MapPost("/scripts", async (ScriptRun run) => Results.Ok(new { ran = await runtime.RunScriptActionAsync(run.Kind, run.Name, run.Args) }));
+
+app.MapGet("/view/{boardId}", (string boardId) => Plays(boardId) ? Results.Content(BoardPage.Render(package, runtime), "text/html") : NoBoard());
+app.MapGet("/styles.css", () => Results.Content(BoardPage.Styles, "text/css"));
+app.UseWebSockets();
+app.Map("/ws/boards/{boardId}", async (HttpContext context, string boardId) =>
+{
+	if (!Plays(boardId) || !context.WebSockets.IsWebSocketRequest)
+		return NoBoard();
+	using var socket = await context.WebSockets.AcceptWebSocketAsync();
+	await BoardWebSocket.RunAsync(socket, runtime, context.RequestAborted);
+	return Results.Empty;
+});
 
 // The box web server hands the portal's pages and the management calls to this server over its pipe.
 if (!preview)

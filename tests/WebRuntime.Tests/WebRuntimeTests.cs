@@ -2,10 +2,12 @@ using System.IO.Compression;
 using System.IO.Pipes;
 using System.Net;
 using System.Net.Http.Json;
+using System.Net.WebSockets;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Text.Json;
 using Obdenix.HUB.Common.PipeCommunication;
+using Obdenix.HUB.Flows.Helpers;
 using Obdenix.Runtime.Web.Sidecar;
 using Xunit;
 
@@ -30,11 +32,16 @@ public sealed class BoardFixture : IAsyncLifetime
 		}
 	}
 
+	/// <summary>The id the board is posted and played under.</summary>
+	public const string BoardId = "shop";
+
+	public string BaseUrl => _runtime.BaseUrl;
+
 	public async Task InitializeAsync()
 	{
 		_runtime = ObdenixWebRuntime.Start(new ObdenixWebRuntimeOptions { ExecutablePath = ExecutablePath });
-		Client = new HttpClient { BaseAddress = new Uri(_runtime.BaseUrl) };
-		(await Client.PostAsync("/api/board", new ByteArrayContent(BuildPackage()))).EnsureSuccessStatusCode();
+		Client = new HttpClient { BaseAddress = new Uri(_runtime.BaseUrl + "/api/boards/" + BoardId + "/") };
+		(await Client.PostAsync("/api/board?id=" + BoardId, new ByteArrayContent(BuildPackage()))).EnsureSuccessStatusCode();
 	}
 
 	public Task DisposeAsync()
@@ -51,7 +58,7 @@ public sealed class BoardFixture : IAsyncLifetime
 	{
 		for (var i = 0; ; i++)
 		{
-			var snapshot = await GetAsync("/api/data/" + element);
+			var snapshot = await GetAsync("data/" + element);
 			if (condition(snapshot) || i == 100)
 				return snapshot;
 			await Task.Delay(100);
@@ -105,7 +112,7 @@ public sealed class WebRuntimeTests(BoardFixture board) : IClassFixture<BoardFix
 	[Fact]
 	public async Task Loads_the_package_and_runs_its_activation_script_and_csv_source()
 	{
-		Assert.Equal("Hello world", (await board.GetAsync("/api/data/Greeting")).GetProperty("value").GetString());
+		Assert.Equal("Hello world", (await board.GetAsync("data/Greeting")).GetProperty("value").GetString());
 		var products = await board.WaitForAsync("Products", list => list.GetProperty("rows").GetArrayLength() == 3);
 		Assert.Equal(["Apple", "Melon", "Cheese"], BoardFixture.Column(products, "Name"));
 	}
@@ -117,11 +124,11 @@ public sealed class WebRuntimeTests(BoardFixture board) : IClassFixture<BoardFix
 		using var runtime = ObdenixWebRuntime.Start(new ObdenixWebRuntimeOptions { ExecutablePath = BoardFixture.ExecutablePath });
 		using var client = new HttpClient { BaseAddress = new Uri(runtime.BaseUrl) };
 
-		var response = await client.PostAsync("/api/board", new ByteArrayContent(BoardFixture.BuildPackage("Board.xml")));
+		var response = await client.PostAsync("/api/board?id=missing", new ByteArrayContent(BoardFixture.BuildPackage("Board.xml")));
 
 		Assert.Equal(HttpStatusCode.BadRequest, response.StatusCode);
 		Assert.Contains("Board.xml", (await response.Content.ReadFromJsonAsync<JsonElement>()).GetProperty("error").GetString());
-		Assert.Equal(HttpStatusCode.NotFound, (await client.GetAsync("/api/snapshot")).StatusCode);
+		Assert.Equal(HttpStatusCode.NotFound, (await client.GetAsync("/api/boards/missing/snapshot")).StatusCode);
 
 		// A definition named outside the package folder is not read.
 		var outside = await client.PostAsync("/api/board", new ByteArrayContent(BoardFixture.BuildPackage("../Obdenix.xml")));
@@ -136,22 +143,24 @@ public sealed class WebRuntimeTests(BoardFixture board) : IClassFixture<BoardFix
 	}
 
 	[Fact]
-	public async Task Serves_the_board_with_its_screens_controls_and_bindings()
+	public async Task Serves_the_board_under_its_id_with_its_screens_controls_and_bindings()
 	{
-		var model = await board.GetAsync("/api/board");
+		var model = await board.GetAsync("");
 
 		Assert.Equal((1280, 720), (model.GetProperty("width").GetInt32(), model.GetProperty("height").GetInt32()));
 		Assert.Equal(["Main", "Details"], model.GetProperty("screens").EnumerateArray().Select(s => s.GetProperty("title").GetString()));
 		var controls = model.GetProperty("screens")[0].GetProperty("root").GetProperty("children");
 		Assert.Equal("Greeting", controls[1].GetProperty("boundProperty").GetString());
 		Assert.Equal(["KeyInput"], model.GetProperty("globalEvents").EnumerateArray().Select(e => e.GetString()));
+		// Another id is not the board that plays.
+		Assert.Equal(HttpStatusCode.NotFound, (await board.Client.GetAsync("/api/boards/other/data/Greeting")).StatusCode);
 	}
 
 	[Fact]
 	public async Task Snapshot_holds_the_screens_and_the_loaded_data()
 	{
 		await board.WaitForAsync("Products", list => list.GetProperty("rows").GetArrayLength() == 3);
-		var snapshot = await board.GetAsync("/api/snapshot");
+		var snapshot = await board.GetAsync("snapshot");
 
 		Assert.Equal("Main", snapshot.GetProperty("screens").GetProperty("activeScreen").GetString());
 		var products = snapshot.GetProperty("data").EnumerateArray().Single(e => e.GetProperty("name").GetString() == "Products");
@@ -162,37 +171,74 @@ public sealed class WebRuntimeTests(BoardFixture board) : IClassFixture<BoardFix
 	public async Task A_control_event_runs_the_control_script()
 	{
 		await board.WaitForAsync("Products", list => list.GetProperty("rows").GetArrayLength() == 3);
-		var before = double.Parse((await board.GetAsync("/api/data/Clicks")).GetProperty("value").GetString()!);
+		var before = double.Parse((await board.GetAsync("data/Clicks")).GetProperty("value").GetString()!);
 
-		var response = await board.Client.PostAsJsonAsync("/api/events/control", new { controlName = "AddButton", eventName = "Tapped" });
+		var response = await board.Client.PostAsJsonAsync("events/control", new { controlName = "AddButton", eventName = "Tapped" });
 
 		Assert.True((await response.Content.ReadFromJsonAsync<JsonElement>()).GetProperty("handled").GetBoolean());
 		// The script adds the number of CSV rows.
-		Assert.Equal(before + 3, double.Parse((await board.GetAsync("/api/data/Clicks")).GetProperty("value").GetString()!));
+		Assert.Equal(before + 3, double.Parse((await board.GetAsync("data/Clicks")).GetProperty("value").GetString()!));
+	}
+
+	[Fact]
+	public async Task The_board_websocket_sends_the_data_change_of_a_control_event_it_takes()
+	{
+		await board.WaitForAsync("Products", list => list.GetProperty("rows").GetArrayLength() == 3);
+		using var socket = new ClientWebSocket();
+		await socket.ConnectAsync(new Uri(board.BaseUrl.Replace("http://", "ws://") + "/ws/boards/" + BoardFixture.BoardId), CancellationToken.None);
+
+		var message = JsonSerializer.SerializeToUtf8Bytes(new { type = "ControlEvent", data = new { controlName = "AddButton", eventName = "Tapped" } });
+		await socket.SendAsync(message, WebSocketMessageType.Text, true, CancellationToken.None);
+		var buffer = new byte[4096];
+		using var timeout = new CancellationTokenSource(TimeSpan.FromSeconds(10));
+		var received = await socket.ReceiveAsync(buffer, timeout.Token);
+		var answer = JsonDocument.Parse(buffer.AsMemory(0, received.Count)).RootElement;
+
+		Assert.Equal("DataChanged", answer.GetProperty("type").GetString());
+		Assert.Equal("Clicks", answer.GetProperty("data").GetProperty("name").GetString());
+		Assert.Equal((await board.GetAsync("data/Clicks")).GetProperty("value").GetString(), answer.GetProperty("data").GetProperty("value").GetString());
+		await socket.CloseAsync(WebSocketCloseStatus.NormalClosure, null, CancellationToken.None);
+	}
+
+	[Fact]
+	public async Task The_view_is_the_stand_in_page_with_the_board_its_screen_and_values()
+	{
+		using var client = new HttpClient { BaseAddress = new Uri(board.BaseUrl) };
+
+		var page = await client.GetStringAsync("/view/" + BoardFixture.BoardId);
+
+		Assert.Contains("<link rel=\"stylesheet\" href=\"/styles.css\">", page);
+		Assert.Contains("<div id=\"runtimeBar\">Shop: <span id=\"screen\">Main</span></div>", page);
+		Assert.Contains("<tr><td>Greeting</td><td>Hello world</td></tr>", page);
+		Assert.Contains("<div id=\"debugPanel\"></div>", page);
+		Assert.Contains("<div id=\"logPanel\"></div>", page);
+		Assert.Contains("'/ws/boards/'", page);
+		Assert.Equal("text/css", (await client.GetAsync("/styles.css")).Content.Headers.ContentType!.MediaType);
+		Assert.Equal(HttpStatusCode.NotFound, (await client.GetAsync("/view/other")).StatusCode);
 	}
 
 	[Fact]
 	public async Task A_global_event_runs_its_script_with_the_event_values()
 	{
-		var response = await board.Client.PostAsJsonAsync("/api/events/global", new { eventName = "KeyInput", properties = new { text = "ab" } });
-		var unknown = await board.Client.PostAsJsonAsync("/api/events/global", new { eventName = "SwipedUp" });
+		var response = await board.Client.PostAsJsonAsync("events/global", new { eventName = "KeyInput", properties = new { text = "ab" } });
+		var unknown = await board.Client.PostAsJsonAsync("events/global", new { eventName = "SwipedUp" });
 
 		Assert.True((await response.Content.ReadFromJsonAsync<JsonElement>()).GetProperty("handled").GetBoolean());
 		Assert.False((await unknown.Content.ReadFromJsonAsync<JsonElement>()).GetProperty("handled").GetBoolean());
-		Assert.EndsWith("ab", (await board.GetAsync("/api/data/LastKey")).GetProperty("value").GetString());
+		Assert.EndsWith("ab", (await board.GetAsync("data/LastKey")).GetProperty("value").GetString());
 	}
 
 	[Fact]
 	public async Task A_bound_value_is_written_when_it_fits_the_element()
 	{
 		async Task<bool> Write(string path, string value) =>
-			(await (await board.Client.PostAsJsonAsync("/api/bindings", new { path, value })).Content.ReadFromJsonAsync<JsonElement>()).GetProperty("written").GetBoolean();
+			(await (await board.Client.PostAsJsonAsync("bindings", new { path, value })).Content.ReadFromJsonAsync<JsonElement>()).GetProperty("written").GetBoolean();
 
 		Assert.True(await Write("Note", "Hi"));
 		Assert.False(await Write("Clicks", "3,5"));
 		// The CSV list is reloaded from its file, so its cells are not written.
 		Assert.False(await Write("Products[0].Name", "Pear"));
-		Assert.Equal("Hi", (await board.GetAsync("/api/data/Note")).GetProperty("value").GetString());
+		Assert.Equal("Hi", (await board.GetAsync("data/Note")).GetProperty("value").GetString());
 	}
 
 	[Fact]
@@ -200,10 +246,10 @@ public sealed class WebRuntimeTests(BoardFixture board) : IClassFixture<BoardFix
 	{
 		await board.WaitForAsync("Products", list => list.GetProperty("rows").GetArrayLength() == 3);
 
-		var cheap = await board.GetAsync("/api/lists/CheapProducts?MaxPrice=5");
+		var cheap = await board.GetAsync("lists/CheapProducts?MaxPrice=5");
 
 		Assert.Equal(["Apple", "Melon"], BoardFixture.Column(cheap, "Name"));
-		Assert.Equal(HttpStatusCode.NotFound, (await board.Client.GetAsync("/api/lists/Products")).StatusCode);
+		Assert.Equal(HttpStatusCode.NotFound, (await board.Client.GetAsync("lists/Products")).StatusCode);
 	}
 
 	[Fact]
@@ -215,21 +261,51 @@ public sealed class WebRuntimeTests(BoardFixture board) : IClassFixture<BoardFix
 	}
 
 	[Fact]
+	public async Task The_hub_plays_its_board_under_its_board_id_and_its_stored_variables_reach_the_values()
+	{
+		// As the HUB starts an instance: its copy of the project in <runtimes>/<instance>/project.pbmx, the web
+		// runtime in ObdenixRuntimeWeb/Obdenix.Runtime.Web beside the program.
+		var instanceId = Guid.NewGuid().ToString("N");
+		var runtimes = Directory.CreateTempSubdirectory("web-runtimes-").FullName;
+		Directory.CreateDirectory(Path.Combine(runtimes, instanceId));
+		File.WriteAllBytes(Path.Combine(runtimes, instanceId, "project.pbmx"), BoardFixture.BuildPackage());
+		var beside = Path.GetDirectoryName(WebRuntimeManagementHelper.WebRuntimeExecutablePath)!;
+		if (!Directory.Exists(beside))
+		{
+			Directory.CreateDirectory(Path.GetDirectoryName(beside)!);
+			Directory.CreateSymbolicLink(beside, Path.GetDirectoryName(BoardFixture.ExecutablePath)!);
+		}
+
+		var pipeName = "ObdenixWebRuntime_" + instanceId;
+		using var process = await WebRuntimeManagementHelper.StartWebRuntimeProcessAsync(instanceId, runtimes, pipeName, "hub-board");
+		try
+		{
+			await WebRuntimeManagementHelper.SetRuntimeVariablesAsync(pipeName, "hub-board", new Dictionary<string, string> { ["Note"] = "from the hub", ["Clicks"] = "7" });
+
+			using var invoker = WebRuntimeManagementHelper.CreatePipeInvoker(pipeName);
+			async Task<string> ValueAsync(string name)
+			{
+				using var response = await invoker.SendAsync(new HttpRequestMessage(HttpMethod.Get, "http://localhost/api/boards/hub-board/data/" + name), CancellationToken.None);
+				return (await response.Content.ReadFromJsonAsync<JsonElement>()).GetProperty("value").GetString();
+			}
+
+			Assert.Equal("from the hub", await ValueAsync("Note"));
+			Assert.Equal("7", await ValueAsync("Clicks"));
+		}
+		finally
+		{
+			process.Kill(true);
+		}
+	}
+
+	[Fact]
 	public async Task The_management_pipe_answers_the_portal_page_and_the_data_calls_the_box_web_server_relays()
 	{
-		// A runtime of its own: the last one started holds the management pipe.
-		using var runtime = ObdenixWebRuntime.Start(new ObdenixWebRuntimeOptions { ExecutablePath = BoardFixture.ExecutablePath });
-		using var client = new HttpClient { BaseAddress = new Uri(runtime.BaseUrl) };
-		var id = (await (await client.PostAsync("/api/board", new ByteArrayContent(BoardFixture.BuildPackage()))).Content.ReadFromJsonAsync<JsonElement>()).GetProperty("id").GetString();
-		for (var i = 0; i < 100 && (await client.GetFromJsonAsync<JsonElement>("/api/data/Products")).GetProperty("rows").GetArrayLength() < 3; i++)
-			await Task.Delay(100);
-		// As the box web server sends them (RuntimeManagementService).
-		var pipe = new NamedPipeClient("RuntimeManagementServerPipeName", "Runtime Management");
-		Task<PipeServerResponse> Request(string messageType, object content) => pipe.Request(new PipeServerRequest { MessageType = messageType, Content = content });
+		await using var box = await Box.StartAsync();
 
-		var page = await Request("GetOverviewPage", new Dictionary<string, object> { ["username"] = "admin", ["role"] = new { CanManageVisualizations = true, CanWriteData = true } });
-		var data = await Request("ApiGetRuntimeData", new Dictionary<string, object> { ["name"] = "Greeting" });
-		var unknown = await Request("ApiNoSuchCall", null);
+		var page = await box.RequestAsync("GetOverviewPage", new Dictionary<string, object> { ["username"] = "admin", ["role"] = new { CanManageVisualizations = true, CanWriteData = true } });
+		var data = await box.RequestAsync("ApiGetRuntimeData", new Dictionary<string, object> { ["name"] = "Greeting" });
+		var unknown = await box.RequestAsync("ApiNoSuchCall", null);
 
 		var html = (string)page.Content;
 		Assert.Equal("text/html", page.ContentType);
@@ -241,10 +317,94 @@ public sealed class WebRuntimeTests(BoardFixture board) : IClassFixture<BoardFix
 		Assert.Equal(501, unknown.StatusCode);
 
 		// The board switch the portal offers: stopped, then played again.
-		await Request("ApiDeactivate", id);
-		Assert.Equal(HttpStatusCode.NotFound, (await client.GetAsync("/api/snapshot")).StatusCode);
-		await Request("ApiActivate", id);
-		Assert.Equal(HttpStatusCode.OK, (await client.GetAsync("/api/snapshot")).StatusCode);
+		await box.RequestAsync("ApiDeactivate", box.BoardId);
+		Assert.Equal(HttpStatusCode.NotFound, (await box.Client.GetAsync("snapshot")).StatusCode);
+		await box.RequestAsync("ApiActivate", box.BoardId);
+		Assert.Equal(HttpStatusCode.OK, (await box.Client.GetAsync("snapshot")).StatusCode);
+	}
+
+	[Fact]
+	public async Task The_device_info_and_connections_a_hub_reads_to_add_the_box_answer_here()
+	{
+		await using var box = await Box.StartAsync();
+
+		var deviceInfo = JsonDocument.Parse((string)(await box.RequestAsync("ApiGetDeviceInfo", null)).Content).RootElement;
+		var connections = (await box.RequestAsync("ApiGetConnections", null)).Content.ToString();
+
+		// No display mode off Windows; the board is listed.
+		Assert.Equal(0, deviceInfo.GetProperty("displayWidth").GetDouble());
+		Assert.Contains(deviceInfo.GetProperty("obdeNixs").EnumerateArray(), b => b.GetProperty("id").GetString() == box.BoardId);
+		Assert.StartsWith("[", connections.TrimStart());
+	}
+
+	[Fact]
+	public async Task A_stored_edge_written_for_the_board_is_read_back()
+	{
+		await using var box = await Box.StartAsync();
+		var edges = new Dictionary<string, object> { ["Edges"] = new[] { new { Name = "Press", Device = new { EdgeId = "edge-1", Hostname = "press.local", Port = 1234, Username = "", Password = "" } } } };
+
+		var written = await box.RequestAsync("ApiSetStoredEdge", new Dictionary<string, object> { ["ObdenixId"] = box.BoardId, ["EdgeMapping"] = edges });
+		var read = await box.RequestAsync("ApiGetStoredEdge", new Dictionary<string, object> { ["ObdenixId"] = box.BoardId });
+
+		Assert.Contains("OK.", written.Content.ToString());
+		var press = JsonDocument.Parse(read.Content.ToString()!).RootElement.GetProperty("Edges")[0];
+		Assert.Equal(("Press", "press.local", 1234), (press.GetProperty("Name").GetString(), press.GetProperty("Device").GetProperty("Hostname").GetString(), press.GetProperty("Device").GetProperty("Port").GetInt32()));
+	}
+
+	[Fact]
+	public async Task The_script_debugger_reports_the_error_a_script_run_raises()
+	{
+		await using var box = await Box.StartAsync();
+
+		var run = await box.RequestAsync("ApiDataDebuggerRunScript", "error(\"boom\")");
+
+		var error = JsonDocument.Parse(run.Content.ToString()!).RootElement.GetProperty("Errors").EnumerateArray().Single();
+		Assert.Equal("boom", error.GetProperty("ErrorDetails").GetProperty("Message").GetString());
+	}
+
+	[Fact]
+	public async Task The_log_list_reads_the_log_folder_of_a_runtime_started_without_a_log_file()
+	{
+		await using var box = await Box.StartAsync();
+
+		var logs = await box.RequestAsync("ApiGetLogList", new Dictionary<string, object> { ["LogPeriod"] = "0", ["Version"] = "2" });
+
+		Assert.StartsWith("[", logs.Content.ToString()!.TrimStart());
+	}
+
+	[Fact]
+	public async Task A_board_uploaded_before_a_restart_is_listed_and_activated_after_it()
+	{
+		string id;
+		await using (var before = await Box.StartAsync())
+		{
+			var known = await before.BoardIdsAsync();
+			Assert.Contains("ACTIVE", (await before.RequestAsync("ApiUpload", Convert.ToBase64String(BoardFixture.BuildPackage()))).Content.ToString());
+			id = (await before.BoardIdsAsync()).Except(known).Single();
+		}
+
+		await using var after = await Box.StartAsync();
+		try
+		{
+			Assert.Contains(id, await after.BoardIdsAsync());
+			await after.RequestAsync("ApiActivate", id);
+			Assert.Equal(HttpStatusCode.OK, (await after.Client.GetAsync("/api/boards/" + id + "/snapshot")).StatusCode);
+		}
+		finally
+		{
+			await after.RequestAsync("ApiDeleteObdenix", id);
+		}
+	}
+
+	[Fact]
+	public async Task Clearing_the_boards_folder_empties_the_list()
+	{
+		await using var box = await Box.StartAsync();
+
+		await box.RequestAsync("ApiClearObdenixsFolder", null);
+
+		Assert.Empty(await box.BoardIdsAsync());
+		Assert.Equal(HttpStatusCode.NotFound, (await box.Client.GetAsync("snapshot")).StatusCode);
 	}
 
 	[Fact]
@@ -263,9 +423,55 @@ public sealed class WebRuntimeTests(BoardFixture board) : IClassFixture<BoardFix
 		};
 		using var client = new HttpClient(handler) { BaseAddress = new Uri("http://localhost") };
 
-		(await client.PostAsync("/api/board", new ByteArrayContent(BoardFixture.BuildPackage()))).EnsureSuccessStatusCode();
+		var id = (await (await client.PostAsync("/api/board", new ByteArrayContent(BoardFixture.BuildPackage()))).Content.ReadFromJsonAsync<JsonElement>()).GetProperty("id").GetString();
 
 		Assert.Equal("pipe://" + pipeName, runtime.BaseUrl);
-		Assert.Equal("Shop", (await client.GetFromJsonAsync<JsonElement>("/api/board")).GetProperty("title").GetString());
+		Assert.Equal("Shop", (await client.GetFromJsonAsync<JsonElement>("/api/boards/" + id)).GetProperty("title").GetString());
+	}
+}
+
+/// <summary>
+/// A web runtime started as the box starts it beside its web server, playing the test board: the last one started
+/// holds the box's management pipe, which the tests call as the box web server (040) relays to it.
+/// </summary>
+internal sealed class Box : IAsyncDisposable
+{
+	private readonly ObdenixWebRuntime _runtime;
+	private readonly NamedPipeClient _pipe = new("RuntimeManagementServerPipeName", "Runtime Management");
+
+	private Box(ObdenixWebRuntime runtime, string boardId)
+	{
+		_runtime = runtime;
+		BoardId = boardId;
+		Client = new HttpClient { BaseAddress = new Uri(runtime.BaseUrl + "/api/boards/" + boardId + "/") };
+	}
+
+	public string BoardId { get; }
+
+	public HttpClient Client { get; }
+
+	public static async Task<Box> StartAsync()
+	{
+		var runtime = ObdenixWebRuntime.Start(new ObdenixWebRuntimeOptions { ExecutablePath = BoardFixture.ExecutablePath });
+		using var client = new HttpClient { BaseAddress = new Uri(runtime.BaseUrl) };
+		var id = (await (await client.PostAsync("/api/board", new ByteArrayContent(BoardFixture.BuildPackage()))).Content.ReadFromJsonAsync<JsonElement>()).GetProperty("id").GetString();
+		var box = new Box(runtime, id);
+		for (var i = 0; i < 100 && (await box.Client.GetFromJsonAsync<JsonElement>("data/Products")).GetProperty("rows").GetArrayLength() < 3; i++)
+			await Task.Delay(100);
+		return box;
+	}
+
+	public Task<PipeServerResponse> RequestAsync(string messageType, object content) =>
+		_pipe.Request(new PipeServerRequest { MessageType = messageType, Content = content });
+
+	public async Task<string[]> BoardIdsAsync() =>
+		JsonDocument.Parse((await RequestAsync("ApiGetObdenixs", null)).Content.ToString()!).RootElement.GetProperty("obdeNixs").EnumerateArray().Select(b => b.GetProperty("id").GetString()).ToArray();
+
+	public async ValueTask DisposeAsync()
+	{
+		// The board's folder goes with it, so the runtimes' boards folder does not grow with the test runs.
+		await RequestAsync("ApiDeleteObdenix", BoardId);
+		Client.Dispose();
+		_runtime.Dispose();
 	}
 }

@@ -94,7 +94,8 @@ namespace Obdenix.Common.Helpers
         private static DEVMODE GetCurrentMode()
         {
             var mode = NewDevMode();
-            if (!EnumDisplaySettings(null, ENUM_CURRENT_SETTINGS, ref mode))
+            // Off Windows there is no user32: no display mode is reported.
+            if (OperatingSystem.IsWindows() && !EnumDisplaySettings(null, ENUM_CURRENT_SETTINGS, ref mode))
             {
                 throw new InvalidOperationException("The current display settings could not be read.");
             }
@@ -154,7 +155,7 @@ namespace Obdenix.Common.Helpers
         {
             var result = new List<(uint width, uint height, uint refreshRate)>();
             var mode = NewDevMode();
-            for (var i = 0; EnumDisplaySettings(null, i, ref mode); i++)
+            for (var i = 0; OperatingSystem.IsWindows() && EnumDisplaySettings(null, i, ref mode); i++)
             {
                 var entry = ((uint)mode.dmPelsWidth, (uint)mode.dmPelsHeight, (uint)mode.dmDisplayFrequency);
                 if (!result.Contains(entry))

@@ -49,7 +49,8 @@ namespace Obdenix.Common.Helpers
                     Name = adapter.Name,
                     Description = adapter.Description,
                     Type = adapter.NetworkInterfaceType.ToString(),
-                    IsDhcpEnabled = adapterPropertiesV4.IsDhcpEnabled,
+                    // Only Windows gives the DHCP flag.
+                    IsDhcpEnabled = OperatingSystem.IsWindows() && adapterPropertiesV4.IsDhcpEnabled,
                 };
 
                 // Find IPv4 address
@@ -95,10 +96,10 @@ namespace Obdenix.Common.Helpers
                     }
                 }
 
-                // Read static DNS settings from registry
-                string nameServer = Registry.GetValue(
+                // Read static DNS settings from registry (Windows only)
+                string nameServer = OperatingSystem.IsWindows() ? Registry.GetValue(
                     $"HKEY_LOCAL_MACHINE\\SYSTEM\\CurrentControlSet\\Services\\Tcpip\\Parameters\\Interfaces\\{adapter.Id}",
-                    "NameServer", string.Empty) as string;
+                    "NameServer", string.Empty) as string : null;
                 // A non-empty NameServer registry value means DNS was set manually rather than by
                 // DHCP.
                 connection.IsDnsStatic = !string.IsNullOrEmpty(nameServer);

@@ -80,9 +80,9 @@ public static class WebRuntimeManagementHelper
         var process = Process.GetProcessById(runtime.ProcessId);
         await File.WriteAllTextAsync(PidFile(pipeName), process.Id.ToString()).ConfigureAwait(false);
 
-        // The runtime plays the board package posted to it.
+        // The runtime plays the board package posted to it under the board id the hub uses for it.
         using var invoker = CreatePipeInvoker(pipeName);
-        using var request = new HttpRequestMessage(HttpMethod.Post, "http://localhost/api/board")
+        using var request = new HttpRequestMessage(HttpMethod.Post, $"http://localhost/api/board?id={Uri.EscapeDataString(boardId)}")
         {
             Content = new ByteArrayContent(await File.ReadAllBytesAsync(Path.Combine(instanceFolder, "project.pbmx")).ConfigureAwait(false))
         };
@@ -101,7 +101,8 @@ public static class WebRuntimeManagementHelper
         using var invoker = CreatePipeInvoker(pipeName);
         using var request = new HttpRequestMessage(HttpMethod.Post, $"http://localhost/api/boards/{boardId}/data")
         {
-            Content = JsonContent.Create(variables)
+            // The runtime's VariablesWrite: the values by variable name.
+            Content = JsonContent.Create(new { Variables = variables })
         };
         using var response = await invoker.SendAsync(request, CancellationToken.None).ConfigureAwait(false);
         if (!response.IsSuccessStatusCode)

@@ -23,9 +23,11 @@ namespace Obdenix.Runtime.Web.Management
 
         /// <summary>
         /// The path is fixed and absolute, so every instance in the process reads and writes the
-        /// same file.
+        /// same file; off Windows it lies in the machine's common application data, as the WPF
+        /// runtime's LocalState does.
         /// </summary>
-        private static readonly string _configFilePath = Path.Combine("c:\\ProgramData\\Obdenix\\LocalState", RuntimeConfigFileName);
+        private static readonly string _configFilePath = Path.Combine(OperatingSystem.IsWindows() ? "c:\\ProgramData\\Obdenix\\LocalState"
+            : Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Obdenix", "LocalState"), RuntimeConfigFileName);
         /// <summary>
         /// Static so that all instances serialize their writes to the single shared file.
         /// </summary>

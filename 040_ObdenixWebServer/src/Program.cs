@@ -22,6 +22,8 @@ using Swashbuckle.AspNetCore.Filters;
 
 // The box's web API. Settings: "LocalStateDir" (folder of users.json, roles.json and
 // WebServer/WebServer.config; c:\ProgramData\Obdenix\LocalState\ on a box) and the ASP.NET "Urls".
+// A restart (new certificate names, a Wi-Fi or network change) runs it again from here.
+start:
 var builder = WebApplication.CreateBuilder(args);
 builder.Host.UseWindowsService();
 
@@ -102,7 +104,12 @@ app.UseSwaggerUI(options =>
 app.MapControllers();
 
 ControllerModel.Init();
-ControllerModel.Controllers.Environment.RestartRequested += (_, _) => app.Lifetime.StopApplication();
+var restartRequested = false;
+ControllerModel.Controllers.Environment.RestartRequested += (_, _) =>
+{
+    restartRequested = true;
+    app.Lifetime.StopApplication();
+};
 await ObdenixHubPublicKeyService.InitializeObdenixHubKeysAsync();
 
 // The pipe server takes Windows pipe security; where that is missing the web API runs without it.
@@ -123,6 +130,11 @@ await app.RunAsync();
 await webPipeServer.StopAsync();
 await MessageBrokerService.StopServerAsync();
 ControllerModel.Controllers.Dispose();
+
+if (restartRequested)
+{
+    goto start;
+}
 
 /// <summary>
 /// The entry point; public so that tests can host the web server.

@@ -1,9 +1,35 @@
+using System.Runtime.CompilerServices;
 using System.Security.Cryptography;
 using System.Text;
 using System.Text.Json;
 using Microsoft.AspNetCore.Mvc.Testing;
+using Xunit;
+
+// The web server, its runtime and the management service talk over pipes of fixed names, so the
+// tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace WebServer.Tests;
+
+internal static class PipeFolder
+{
+    /// <summary>
+    /// Off Windows a pipe is a socket file in the temp folder: a folder of their own keeps these
+    /// tests' pipes apart from other test runs on this machine.
+    /// </summary>
+    [ModuleInitializer]
+    internal static void Isolate()
+    {
+        if (!OperatingSystem.IsWindows())
+            Environment.SetEnvironmentVariable("TMPDIR", Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "obdenix-web-server-tests")).FullName);
+    }
+}
+
+/// <summary>
+/// The tests that use the one web server.
+/// </summary>
+[CollectionDefinition(nameof(BoxFixture))]
+public sealed class BoxCollection : ICollectionFixture<BoxFixture>;
 
 /// <summary>
 /// One web server for all tests, on a LocalState folder of its own that holds an administrator

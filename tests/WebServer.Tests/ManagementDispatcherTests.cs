@@ -1,5 +1,6 @@
 using Obdenix.HUB.Common.PipeCommunication;
 using Obdenix.ManagementService;
+using Obdenix.ManagementService.Core;
 using Xunit;
 
 namespace WebServer.Tests;
@@ -27,5 +28,51 @@ public class ManagementDispatcherTests
         Assert.True(unknown.HasError);
         Assert.Equal(500, unknown.StatusCode);
         Assert.Equal("The method 'NoSuchCommand' does not exist.", unknown.ErrorMessage);
+    }
+
+    [Fact]
+    public async Task PasswordPrompt_IsAnsweredForTheFlagTheWebServerSends()
+    {
+        var server = new ManagementServer();
+        ManagementServerConfig.PromptForPasswordChange = true;
+        try
+        {
+            // The web server sends whether its user is a Windows administrator, as a bool.
+            var prompt = await server.HandleClientRequestAsync(new PipeServerRequest { MessageType = "PromptForPasswordChange", Content = true });
+            var noPrompt = await server.HandleClientRequestAsync(new PipeServerRequest { MessageType = "PromptForPasswordChange", Content = false });
+
+            Assert.Equal(true, prompt.Content);
+            Assert.Equal(false, noPrompt.Content);
+        }
+        finally
+        {
+            ManagementServerConfig.PromptForPasswordChange = false;
+        }
+    }
+
+    [Fact]
+    public async Task RuntimeVersion_IsReadFromTheDeviceInfoTheRuntimeSends()
+    {
+        // The runtime's management pipe, answering its device info as the web runtime does.
+        var runtime = new NamedPipeServer("RuntimeManagementServerPipeName", "Runtime Management", request => Task.FromResult(new PipeServerResponse
+        {
+            IsSuccessful = request.MessageType == "ApiGetDeviceInfo",
+            Content = "{ \"version\": \"2.6.1.0\", \"runtimeChannel\": \"main\", \"mode\": \"WEB\" }"
+        }));
+        using var cancellation = new CancellationTokenSource();
+        _ = runtime.RunAsync(cancellation.Token);
+        var server = new ManagementServer();
+        server.Start();
+        try
+        {
+            var version = await server.GetRuntimeVersionAsync();
+
+            Assert.Equal("2.6.1.0", version?.ToString());
+        }
+        finally
+        {
+            cancellation.Cancel();
+            await server.StopAsync();
+        }
     }
 }

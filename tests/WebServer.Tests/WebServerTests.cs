@@ -17,7 +17,8 @@ namespace WebServer.Tests;
 /// <summary>
 /// The box web API through its real host; the tests share one box and run in order.
 /// </summary>
-public class WebServerTests(BoxFixture box) : IClassFixture<BoxFixture>
+[Collection(nameof(BoxFixture))]
+public class WebServerTests(BoxFixture box)
 {
     private static async Task<JToken> DataAsync(HttpResponseMessage response)
     {
@@ -251,6 +252,60 @@ public class WebServerTests(BoxFixture box) : IClassFixture<BoxFixture>
         finally
         {
             Assert.True((await admin.PostAsync("/api/webserver/CloudConnection?state=false", null)).IsSuccessStatusCode);
+        }
+    }
+
+    [Fact]
+    public async Task SettingTheCertificateNames_RestartsTheWebServer_WhichAnswersAgainWithThem()
+    {
+        // A web server of its own, started as the README starts it, on the example local state.
+        var localState = Path.Combine(Path.GetTempPath(), "obdenix-box-" + Guid.NewGuid().ToString("N"));
+        foreach (var file in Directory.EnumerateFiles(Path.Combine(AppContext.BaseDirectory, "LocalState"), "*", SearchOption.AllDirectories))
+        {
+            var target = Path.Combine(localState, Path.GetRelativePath(Path.Combine(AppContext.BaseDirectory, "LocalState"), file));
+            Directory.CreateDirectory(Path.GetDirectoryName(target));
+            File.Copy(file, target);
+        }
+
+        using var listener = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        var url = "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        using var server = System.Diagnostics.Process.Start(Path.Combine(AppContext.BaseDirectory, OperatingSystem.IsWindows() ? "Obdenix.WebServer.exe" : "Obdenix.WebServer"), ["--urls", url, "--LocalStateDir", localState]);
+        try
+        {
+            using var client = new HttpClient { BaseAddress = new Uri(url) };
+            client.DefaultRequestHeaders.Authorization = new("Basic", Convert.ToBase64String(Encoding.UTF8.GetBytes("ObdenixAdmin:Admin#Passw0rd12")));
+            // The certificate's names, once the web server answers; it makes the certificate anew when it starts.
+            async Task<string[]> CertificateNamesAsync(Func<string[], bool> awaited)
+            {
+                string[] names = [];
+                for (var tries = 0; tries < 150 && !awaited(names); tries++, await Task.Delay(200))
+                {
+                    try
+                    {
+                        using var certificate = System.Security.Cryptography.X509Certificates.X509CertificateLoader.LoadCertificate(await client.GetByteArrayAsync("/api/webserver/certificate"));
+                        names = certificate.Extensions.OfType<System.Security.Cryptography.X509Certificates.X509SubjectAlternativeNameExtension>().Single().EnumerateDnsNames().ToArray();
+                    }
+                    catch (HttpRequestException)
+                    {
+                    }
+                }
+
+                return names;
+            }
+
+            Assert.DoesNotContain("box.example", await CertificateNamesAsync(names => names.Length > 0));
+            Assert.True((await client.PostAsync("/api/webserver/setcertificatenames?certificateNames=" + Uri.EscapeDataString("DnsName=box.example"), null)).IsSuccessStatusCode);
+
+            Assert.Contains("box.example", await CertificateNamesAsync(names => names.Contains("box.example")));
+            Assert.Equal(HttpStatusCode.OK, (await client.GetAsync("/api/roles")).StatusCode);
+        }
+        finally
+        {
+            server.Kill(true);
+            await server.WaitForExitAsync();
+            Directory.Delete(localState, true);
         }
     }
 

@@ -432,7 +432,7 @@ namespace Obdenix.ManagementService
 
 		private bool GetPromptForPasswordChanged(PipeServerRequest pipeServerRequest)
 		{
-			var continueIfWeakPassword = pipeServerRequest.Content as string;
+			var continueIfWeakPassword = Convert.ToString(pipeServerRequest.Content, CultureInfo.InvariantCulture);
 
 			bool.TryParse(continueIfWeakPassword, out var result);
 
@@ -999,17 +999,17 @@ namespace Obdenix.ManagementService
 		{
 			try
 			{
-				// Read the attribute "RuntimeVersion" from the device info
+				// Read the attribute "version" from the device info
 				var pipeServerRequest = new PipeServerRequest
 				{
 					MessageType = "ApiGetDeviceInfo"
 				};
 
 				var responsePipeMessage = await _pipeRuntimeManagementServerClient.Request(pipeServerRequest).ConfigureAwait(false);
-				if (!responsePipeMessage.IsSuccessful)
+				if (responsePipeMessage.IsSuccessful)
 				{
 					var data = JObject.Parse(responsePipeMessage.Content as string);
-					var versionString = data?.Value<string>("RuntimeVersion");
+					var versionString = data?.Value<string>("version");
 					if (string.IsNullOrEmpty(versionString))
 					{
 						return null;
@@ -1031,7 +1031,7 @@ namespace Obdenix.ManagementService
 				var responsePipeMessage = await _pipeRuntimeManagementServerClient.Request(
 					new PipeServerRequest {MessageType = "GetVisualizationCertificates"}).ConfigureAwait(false);
 				var certificates = new List<CertificateManagement.Certificate>();
-				if (!responsePipeMessage.IsSuccessful)
+				if (responsePipeMessage.IsSuccessful)
 				{
 					var content = responsePipeMessage.Content as string;
 					if (content != null)

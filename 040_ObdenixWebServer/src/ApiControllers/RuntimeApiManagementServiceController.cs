@@ -151,7 +151,7 @@ namespace Obdenix.WebServer.ApiControllers
                 { "Content", content }
             };
 
-            var result = await RuntimeManagementService.RequestAsync("ApiRuntimeData", content, cancellationToken).ConfigureAwait(false);
+            var result = await RuntimeManagementService.RequestAsync("ApiRuntimeData", newInput.ToString(), cancellationToken).ConfigureAwait(false);
             return result;
         }
 
@@ -164,7 +164,7 @@ namespace Obdenix.WebServer.ApiControllers
 
             var bytes = ms.ToArray();
 
-            var parameter = new Dictionary<string, object> { { "datakey", datakey }, { "data", bytes } };
+            var parameter = new Dictionary<string, object> { { "name", datakey }, { "data", bytes } };
             var result = await RuntimeManagementService.RequestAsync("ApiDatapush", parameter, cancellationToken).ConfigureAwait(false);
             return result;
         }

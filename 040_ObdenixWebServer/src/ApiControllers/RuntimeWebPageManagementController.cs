@@ -4,6 +4,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Authentication;
 using Microsoft.AspNetCore.Authorization;
+using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Obdenix.WebServer.Core.Filters;
 using Obdenix.WebServer.Core.ModelBinders;
@@ -20,6 +21,7 @@ namespace Obdenix.WebServer.ApiControllers
     /// </summary>
     [ApiExplorerSettings(IgnoreApi = true)]
     [Authorize(AuthenticationSchemes = "CookieAuthentication,CookieAuthenticationSecure")]
+    [AllowCookieRedirect]
     [ProcessActionResult]
     public class RuntimeWebPageManagementController(IServiceProvider serviceProvider) : BaseApiController(serviceProvider)
     {
@@ -107,6 +109,7 @@ namespace Obdenix.WebServer.ApiControllers
             };
             var userIdentity = new ClaimsIdentity(claim, scheme);
             var userPrincipal = new ClaimsPrincipal(userIdentity);
+            await UserManagementService.AddUserRolesToIdentityAsync(authInfo.user.IsWindowsAdmin, userPrincipal).ConfigureAwait(false);
             // IsPersistent keeps the cookie across browser restarts instead of ending with the
             // browser session.
             await HttpContext.SignInAsync(scheme, userPrincipal, new AuthenticationProperties() { IsPersistent = true }).ConfigureAwait(false);

@@ -18,8 +18,8 @@ public class EnvironmentController : IDisposable
     }
 
     /// <summary>
-    /// Raised when the web server asks to be restarted; Program stops the host, and the service
-    /// manager starts it again.
+    /// Raised when the web server asks to be restarted; Program stops the host and starts it
+    /// again.
     /// </summary>
     public event EventHandler RestartRequested;
 

@@ -456,6 +456,7 @@ internal sealed class RuntimeManagementServer
 
             response.HasError = true;
             response.ErrorMessage = e.ToString();
+            response.StatusCode = 500;
 
             // Just return Internal server error directly to the browser.
             if (!pipeServerRequest.MessageType.StartsWith("Api", StringComparison.InvariantCultureIgnoreCase))
@@ -937,6 +938,8 @@ internal sealed class RuntimeManagementServer
 
             var jObject = JObject.Parse(jsonString);
             var obdenixId = jObject.Value<string>("ObdenixId");
+            // The box web server wraps the posted instructions as "Content" beside the board's id.
+            jsonString = jObject.Value<string>("Content") ?? jsonString;
             var instructions = JsonConvert.DeserializeObject<ObdenixDataInstructionSet>(jsonString);
 
             instructions.Validate();
@@ -969,11 +972,13 @@ internal sealed class RuntimeManagementServer
                         continue;
                     }
 
-                    // Non-string data is stored in its ToString form.
+                    // Non-string data is stored in its ToString form, and the variable keeps its
+                    // accessibility (a write without one would clear it).
                     var value = scalarInstruction.Data as string ?? scalarInstruction.Data.ToString();
 
                     await DatabaseHelper
-                        .SaveVariableValueToDatabaseAsync(obdenixId, scalarInstruction.DataSourceName, value, null, true)
+                        .SaveVariableValueToDatabaseAsync(obdenixId, scalarInstruction.DataSourceName, value,
+                            DatabaseHelper.ReadVariableAccessibility(obdenixId, scalarInstruction.DataSourceName), true)
                         .ConfigureAwait(false);
                 }
             }

@@ -30,10 +30,10 @@ namespace Obdenix.Runtime.Web.Management.WebPortal
 
             // Screenshot and file list are always empty, so their placeholders render as nothing.
             string screenshot = string.Empty;
-            string globalFunctions = new GlobalFunctions(_runtime).Render().Html;
-            string variables = new Variables(_canWriteData).Render().Html;
+            var globalFunctionsInfo = new GlobalFunctions(_runtime).Render();
+            var variablesInfo = new Variables(_canWriteData).Render();
             string files = string.Empty;
-            string variableList = new VariableList(_canWriteData).Render().Html;
+            var variableListInfo = new VariableList(_canWriteData).Render();
 
             // Only the box name is encoded here; the nested component HTML goes in unchanged
             // because it is already markup.
@@ -41,14 +41,15 @@ namespace Obdenix.Runtime.Web.Management.WebPortal
             {
                 { "BOXNAME", WebUtility.HtmlEncode(_boxName) },
                 { "SCREENSHOT", screenshot },
-                { "GLOBAL_FUNCTIONS", globalFunctions },
-                { "VARIABLES", variables },
+                { "GLOBAL_FUNCTIONS", globalFunctionsInfo.Html },
+                { "VARIABLES", variablesInfo.Html },
                 { "FILES", files },
-                { "VARIABLE_LIST", variableList }
+                { "VARIABLE_LIST", variableListInfo.Html }
             };
 
-            var cssList = new List<string>() { componentInfo.Css };
-            var jsList = new List<string>() { componentInfo.Js };
+            // The nested components bring the scripts and styles that their markup uses.
+            var cssList = new List<string>() { componentInfo.Css, globalFunctionsInfo.Css, variablesInfo.Css, variableListInfo.Css };
+            var jsList = new List<string>() { componentInfo.Js, globalFunctionsInfo.Js, variablesInfo.Js, variableListInfo.Js };
 
             // Each asset is passed through CombineAssetFiles, which prefixes it with a newline.
             componentInfo.Html = PageHelper.ReplaceTemplatingStrings(componentInfo.Html, insertionDict);

@@ -2586,6 +2586,12 @@ internal sealed class RuntimeManagementServer
     /// </summary>
     private async Task<string> ProcessApiClearObdenixsFolderAsync()
     {
+        // The boards the context holds go with their folders, so none stays listed or playable.
+        foreach (var boardId in _context.Boards.Keys.ToList())
+        {
+            await _context.DeleteBoardAsync(boardId).ConfigureAwait(false);
+        }
+
         // The folder is cleared first and the configuration is synced afterwards, so the persisted
         // list shows the boards the context still holds.
         var result = ProcessApiClearObdenixsFolder();

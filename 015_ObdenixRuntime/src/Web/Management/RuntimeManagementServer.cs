@@ -3525,6 +3525,12 @@ internal sealed class RuntimeManagementServer
         string resource = args as string ?? string.Empty;
 
         var programDataBasePath = "c:\\ProgramData\\Obdenix\\LocalState";
+        // The boards are stored in the start's boards folder: /obdenixs/{file} reads from there.
+        if (resource.StartsWith("/obdenixs/", StringComparison.OrdinalIgnoreCase))
+        {
+            programDataBasePath = _context.BoardsFolder;
+            resource = resource["/obdenixs".Length..];
+        }
         var fileInfo = new FileInfo(programDataBasePath + resource);
 
         if (!IsInsideFolder(programDataBasePath, fileInfo.FullName) || !fileInfo.Exists)

@@ -18,12 +18,22 @@ namespace Obdenix.Runtime
 
     /// <summary>
     /// Rewrites the package-relative URIs in a XAML text before XamlReader parses it, so that
-    /// images, media and fonts load from the package's local folder.
+    /// images, media and fonts load from the package's local folder, and the Designer's "using:"
+    /// namespace mappings into WPF's form.
     /// </summary>
     public class XamlTextPreprocessor
     {
         private static readonly Regex _pbmxDataUri = new(@"ts-pbmxdata://[^""'<>\s]*", RegexOptions.Compiled);
         private static readonly Regex _customFontUri = new(@"~CF://[^""'<>\s#]*", RegexOptions.Compiled);
+        private static readonly Regex _usingNamespace = new(@"(xmlns:\w+\s*=\s*[""'])using:([\w.]+)", RegexOptions.Compiled);
+
+        // The assemblies of the "using:" namespaces the Designer writes (ScreenInfo, SfChartInfo); WPF's
+        // parser takes only the "clr-namespace:…;assembly=…" form.
+        private static readonly Dictionary<string, string> _usingNamespaceAssemblies = new()
+        {
+            ["Obdenix.Runtime.Controls"] = typeof(XamlTextPreprocessor).Assembly.GetName().Name!,
+            ["Syncfusion.UI.Xaml.Charts"] = "Syncfusion.SfChart.WPF",
+        };
 
         private readonly string _obdenixID;
         private readonly XamlTextPreprocessorConfiguration _configuration;
@@ -50,6 +60,11 @@ namespace Obdenix.Runtime
             {
                 xaml = _customFontUri.Replace(xaml, m => UriSchemeHelper.GettingCustomFontUrlBasedOnSetFontFamily(m.Value, _obdenixID));
             }
+
+            // A namespace of no known assembly stays as written, and the parser reports it.
+            xaml = _usingNamespace.Replace(xaml, m => _usingNamespaceAssemblies.TryGetValue(m.Groups[2].Value, out var assembly)
+                ? $"{m.Groups[1].Value}clr-namespace:{m.Groups[2].Value};assembly={assembly}"
+                : m.Value);
 
             return xaml;
         }

@@ -28,6 +28,10 @@ namespace Syncfusion.UI.Xaml.Gauges
         public object GaugeHeader { get; set; }
         /// <summary>The space around the scales, as a share of the gauge's radius.</summary>
         public double SpacingMargin { get; set; }
+
+        /// <summary>How much the gauge's radius exceeds its first scale's (non-public, read by reflection).</summary>
+        internal double DiffInRadius => Scales.Count == 0 ? 0 :
+            (Math.Min(ActualWidth, ActualHeight) - Math.Min(Scales[0].ActualWidth, Scales[0].ActualHeight)) / 2;
     }
 
     public class CircularScale : Control
@@ -38,6 +42,9 @@ namespace Syncfusion.UI.Xaml.Gauges
         public double SweepAngle { get; set; } = 280;
         public double Interval { get; set; } = 10;
         public ObservableCollection<CircularPointer> Pointers { get; } = [];
+
+        /// <summary>The centre of the scale's laid-out area (non-public, read by reflection).</summary>
+        internal Point ActualCenter => new(ActualWidth / 2, ActualHeight / 2);
     }
 
     public class CircularPointer : Control
@@ -59,6 +66,9 @@ namespace Syncfusion.UI.Xaml.Gauges
         public event EventHandler<PointerPositionChangedEventArgs> PointerPositionChanged;
 
         protected void OnPointerPositionChanged(PointerPositionChangedEventArgs e) => PointerPositionChanged?.Invoke(this, e);
+
+        /// <summary>The laid-out size of the element the pointer sits in; empty before layout (non-public, read by reflection).</summary>
+        internal Size ParentSize => (VisualTreeHelper.GetParent(this) as FrameworkElement)?.RenderSize ?? new Size();
     }
 
     public class PointerPositionChangedEventArgs : EventArgs

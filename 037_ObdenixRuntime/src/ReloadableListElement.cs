@@ -118,7 +118,10 @@ public abstract class ReloadableListElement : ConnectionListElement
 
         switch (ReloadState)
         {
+            // The Designer's Interval and the migrated packages' OnTimer reload on ReloadInterval too.
             case ReloadState.Cyclic:
+            case ReloadState.Interval:
+            case ReloadState.OnTimer:
             {
                 TimeSpan reloadSpan = TimeSpan.Zero;
                 bool valid = false;

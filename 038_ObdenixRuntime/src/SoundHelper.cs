@@ -7,6 +7,11 @@ namespace Obdenix.Runtime
         /// </summary>
         private static System.Media.SoundPlayer _soundPlayer = new System.Media.SoundPlayer();
 
+        /// <summary>
+        /// Likewise one audio player: a new audio file stops the one playing.
+        /// </summary>
+        private static System.Windows.Media.MediaPlayer _mediaPlayer;
+
         public static void PlaySound(string soundName)
         {
             try
@@ -28,5 +33,35 @@ namespace Obdenix.Runtime
                 Obdenix.Common.Logging.Log.Error(ex);
             }
         }
+
+        /// <summary>
+        /// Plays an audio file (mp3, wav) on the dispatcher; with seconds above zero it stops after
+        /// that time. Failures are only logged.
+        /// </summary>
+        public static void PlayAudio(System.Uri source, double seconds) => DispatcherHelper.Run(() =>
+        {
+            try
+            {
+                _mediaPlayer?.Stop();
+                var player = _mediaPlayer = new System.Windows.Media.MediaPlayer();
+                player.Open(source);
+                player.Play();
+
+                if (seconds > 0)
+                {
+                    var timer = new System.Windows.Threading.DispatcherTimer { Interval = System.TimeSpan.FromSeconds(seconds) };
+                    timer.Tick += (_, _) =>
+                    {
+                        timer.Stop();
+                        player.Stop();
+                    };
+                    timer.Start();
+                }
+            }
+            catch (System.Exception ex)
+            {
+                Obdenix.Common.Logging.Log.Error(ex);
+            }
+        });
     }
 }

@@ -50,7 +50,7 @@ public class DataSourceTests
     public async Task Xml_list_reads_the_elements_its_path_selects()
     {
         TestRuntime.Start();
-        var path = TestRuntime.TempFile("orders.xml", """<orders><order name="bolt" amount="12"/><order name="nut" amount="3.5"/></orders>""");
+        var path = TestRuntime.TempFile("orders.xml", """<orders><order><name>bolt</name><amount>12</amount></order><order><name>nut</name><amount>3.5</amount></order></orders>""");
         var element = XmlListElement.FromXml(Definition("XmlList", path, "<ElementName>/orders/order</ElementName>"))!;
 
         Assert.Equal([("bolt", 12d), ("nut", 3.5d)], await LoadAsync(element));

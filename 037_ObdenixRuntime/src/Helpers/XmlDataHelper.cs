@@ -126,7 +126,7 @@ namespace Obdenix.Runtime.Helpers
                                 }
                             }
                         }
-                        else if (result2.Length == 0)
+                        else
                         {
                             if (!element.HasElements)
                             {

@@ -115,6 +115,10 @@ namespace Obdenix.Designer
             // The undo scope is opened for this window before the view model exists, because the
             // active document is handed this same scope on the next lines.
             UndoBlock = App.UndoManager.BeginScope(this);
+            // The undo and redo menus list this window's history; clicking an entry undoes or
+            // redoes up to it.
+            UndoMenu.ItemsSource = UndoBlock.UndoActions;
+            RedoMenu.ItemsSource = UndoBlock.RedoActions;
 
             _viewModel = new MainWindowViewModel();
             // The active document records into the window's scope, so the Undo and Redo bindings

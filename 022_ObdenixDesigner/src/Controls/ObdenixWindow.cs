@@ -73,6 +73,13 @@ namespace Obdenix.Designer.Controls
         private const double SubDialogHorizontalOffset = 40.0;
         private const double SubDialogVerticalOffset = 40.0;
 
+        static ObdenixWindow()
+        {
+            // The title bar, its buttons and WindowBorder that OnApplyTemplate looks up come from
+            // the ObdenixWindow style in Themes/Generic.xaml.
+            DefaultStyleKeyProperty.OverrideMetadata(typeof(ObdenixWindow), new FrameworkPropertyMetadata(typeof(ObdenixWindow)));
+        }
+
         [DllImport("user32", EntryPoint = "MonitorFromWindow")]
         private static extern IntPtr MonitorFromWindow(IntPtr handle, int flags);
 

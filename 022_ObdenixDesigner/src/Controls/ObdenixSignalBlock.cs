@@ -8,7 +8,7 @@ using System.Windows.Media.Animation;
 using System.Windows.Shapes;
 
 namespace Obdenix.Designer.Controls {
-    internal class ObdenixSignalBlock : Obdenix.Controls.TemplateControl {
+    public class ObdenixSignalBlock : Obdenix.Controls.TemplateControl {
 
         #region Static
 

@@ -1085,16 +1085,7 @@ namespace Obdenix.Designer
                     }
                     else if (DataElementInfo is MqttListElementInfo mqttList)
                     {
-                        switch (mqttList.MessageType)
-                        {
-                            case MqttMessageType.Simple:
-                            case MqttMessageType.Dynamic:
-                                _snippets.ScriptEventArgs = new RefreshedMqttListElementInfoTitleContext();
-                                break;
-                            case MqttMessageType.Advanced:
-                                _snippets.ScriptEventArgs = new RefreshedMqttListElementInfoContext();
-                                break;
-                        }
+                        _snippets.ScriptEventArgs = RefreshedMqttListElementInfoContext.For(mqttList.MessageType);
                     }
                     else if (DataElementInfo is OpcUaListElementInfo opcUaList)
                     {

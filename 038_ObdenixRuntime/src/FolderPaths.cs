@@ -2,13 +2,14 @@ using System.IO;
 namespace Obdenix
 {
     /// <summary>
-    /// The runtime's folders below the machine-wide Obdenix folder (C:\ProgramData\Obdenix on a
-    /// box), the same folders the management service and the HUB's runtime wrapper use.
+    /// The runtime's folders below the user's Obdenix folder (%LOCALAPPDATA%\Obdenix), where the
+    /// Designer writes previews, its direct deploy and ObdenixRuntime.config and the HUB's runtime
+    /// wrapper keeps its LocalState; the environments are shared with the management service.
     /// </summary>
     internal static class FolderPaths
     {
         public static readonly string ObdenixPath =
-            Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Obdenix");
+            Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Obdenix");
 
         /// <summary>Packages, previews, logs and settings.</summary>
         public static readonly string ObdenixLocalStatePath = Path.Combine(ObdenixPath, "LocalState");
@@ -21,7 +22,8 @@ namespace Obdenix
         /// <summary>The browser engine's cache; a file named ClearCache in it asks for it to be emptied.</summary>
         public static readonly string CefCachePath = Path.Combine(ObdenixLocalCachePath, "CefCache");
 
-        public static readonly string EnvironmentsPath = Path.Combine(ObdenixPath, "Environments");
+        public static readonly string EnvironmentsPath =
+            Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Obdenix", "Environments");
 
         /// <summary>The environment variables and parameters, shared with the management service.</summary>
         public static readonly string EnvironmentsJsonFilePath = Path.Combine(EnvironmentsPath, "RuntimeWpf.json");

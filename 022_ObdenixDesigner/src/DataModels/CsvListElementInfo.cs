@@ -43,7 +43,7 @@ namespace Obdenix.Designer.DataModels
         public CsvListElementInfo(string name)
             : base(name)
         {
-            Licenses = new[] { License.Basic, License.Professional, License.Enterprise, License.Community };
+            Licenses = new[] { License.Professional, License.Enterprise, License.Community };
         }
 
         protected override object CloneOverride()

@@ -367,7 +367,8 @@ namespace Obdenix.Designer.Helpers
                         Content = new StringContent(newPassword, Encoding.Unicode),
                     };
 
-                    req.Headers.Authorization = await device.GetAuthorizationHeaderValueAsync(cancellationToken).ConfigureAwait(false);
+                    // The box takes the old password from Basic credentials.
+                    req.Headers.Authorization = new AuthenticationHeaderValue("Basic", Convert.ToBase64String(Encoding.ASCII.GetBytes($"{device.Username}:{device.Password}")));
 
                     try
                     {

@@ -321,7 +321,7 @@ namespace Obdenix.Designer.Helpers
                     // legacy style device ID, identifies the box. type: UUID/GUID
                     requestBody = JsonHelper.SerializeObject(new
                     {
-                        deviceId = device.BoxId
+                        BoxId = device.BoxId
                     });
                 }
                 else

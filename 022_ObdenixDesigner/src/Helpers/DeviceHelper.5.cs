@@ -62,15 +62,15 @@ namespace Obdenix.Designer.Helpers
                 result = await MessageBrokerService.SendRequestAsync<string>(device, "ApiGetUsers", cancellationToken, null, "V2.0").ConfigureAwait(false);
             }
 
-            // This template only gives the JSON shape. A non-empty Error wins over any Users in
-            // the same payload.
-            var temp = new {Error = string.Empty, Users = new List<User>()};
+            // This template only gives the JSON shape: the box answers the list under "data". A
+            // non-empty Error wins over any users in the same payload.
+            var temp = new {Error = string.Empty, Data = new List<User>()};
             var arr = JsonConvert.DeserializeAnonymousType(result, temp);
             if (arr.Error.IsNullOrEmpty() == false)
             {
                 throw new MessageException(arr.Error);
             }
-            return arr.Users;
+            return arr.Data;
         }
 
         /// <summary>
@@ -154,21 +154,21 @@ namespace Obdenix.Designer.Helpers
                 result = await MessageBrokerService.SendRequestAsync<string>(device, "ApiGetRoles", cancellationToken).ConfigureAwait(false);
             }
 
-            var temp = new {Error = string.Empty, Roles = new List<Role>()};
+            var temp = new {Error = string.Empty, Data = new List<Role>()};
             var arr = JsonConvert.DeserializeAnonymousType(result, temp);
             
             // DeserializeAnonymousType yields null for an empty body. That case returns the
             // template's empty list instead of throwing.
             if (arr == null)
             {
-                return temp.Roles;
+                return temp.Data;
             }
 
             if (arr.Error.IsNullOrEmpty() == false)
             {
                 throw new MessageException(arr.Error);
             }
-            return arr.Roles;
+            return arr.Data;
         }
 
         /// <summary>
@@ -455,15 +455,15 @@ namespace Obdenix.Designer.Helpers
             // user management, the same as a 404.
             if (!string.IsNullOrEmpty(result))
             {
-                // The template's Role only gives the shape. The returned Role is whatever the
-                // payload holds under "Role".
-                var temp = new { Error = string.Empty, Role = new Role() };
+                // The template's Data only gives the shape. The returned Role is whatever the
+                // payload holds under "data".
+                var temp = new { Error = string.Empty, Data = new Role() };
                 var findRole = JsonConvert.DeserializeAnonymousType(result, temp);
                 if (findRole.Error.IsNullOrEmpty() == false)
                 {
                     throw new MessageException(findRole.Error);
                 }
-                return findRole.Role;
+                return findRole.Data;
             }
 
             throw new MessageException(ResourcesHelper.GetValue("General_ThisRuntimeVersionDoesNotSupportUserManagement_PleaseUpdateT"));//General_ThisRuntimeVersionDoesNotSupportUserManagement_PleaseUpdateT

@@ -255,15 +255,15 @@ namespace Obdenix.Designer.Helpers {
 
         internal static async Task<string> GetVariableValueAsync(ObdenixDevice device, string obdenixId, string varname, CancellationToken ct) {
             // Only varname is escaped; obdenixId goes into the query as given.
-            using var request = new HttpRequestMessage(HttpMethod.Get, ObdenixDeviceExtensions.GetBaseUri(device, false)?.ToString() + "variables/get?obdenixId=" + obdenixId +
-                "&varname=" + Uri.EscapeDataString(varname));
+            using var request = new HttpRequestMessage(HttpMethod.Get, ObdenixDeviceExtensions.GetBaseUri(device, false)?.ToString() + "api/data?obdenixId=" + obdenixId +
+                "&name=" + Uri.EscapeDataString(varname));
             request.Headers.Authorization = await device.GetAuthorizationHeaderValueAsync(ct).ConfigureAwait(false);
             using var response = await HttpClientSingleton.Instance.SendProxyAwareAsync(request, ct).ConfigureAwait(false);
 
             if (response.StatusCode == HttpStatusCode.OK) {
                 var responseString = await response.Content.ReadAsStringAsync();
                 var responseJson = JsonConvert.DeserializeObject<dynamic>(responseString);
-                var value = responseJson.value;
+                var value = responseJson.ScalarData?.First?.Value;
 
                 // A missing or JSON null value yields an empty string, the same result as a non-OK
                 // response, so callers cannot tell the two apart.

@@ -329,7 +329,7 @@ namespace Obdenix.Designer.Helpers
                 request.Headers.Add("UserGroupKey", userGroupKey);
                 var payload = new
                 {
-                    Name = topic,
+                    Topic = topic,
                     DataType = dataType,
                     Folder = (object)null,
                     ListId = (string)null
@@ -1042,7 +1042,7 @@ namespace Obdenix.Designer.Helpers
                 request.Content = new StringContent(JsonConvert.SerializeObject(new
                 {
                     userName = username,
-                    password = password
+                    UserPassword = password
                 }), Encoding.UTF8, "application/json");
 
                 using (var response = await HttpClientSingleton.Instance.SendProxyAwareAsync(request, cancellationToken).ConfigureAwait(false))

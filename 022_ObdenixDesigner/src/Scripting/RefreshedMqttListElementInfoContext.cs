@@ -28,6 +28,15 @@ namespace Obdenix.Designer.Scripting
             Topic = string.Empty;
             Message = string.Empty;
         }
+
+        /// <summary>
+        /// The context of a list's refreshed script: lists whose rows come from titled
+        /// subscriptions (Simple, Dynamic) get the titles too, Advanced lists topic and message.
+        /// </summary>
+        public static RefreshedMqttListElementInfoContext For(MqttMessageType messageType)
+        {
+            return messageType == MqttMessageType.Advanced ? new RefreshedMqttListElementInfoContext() : new RefreshedMqttListElementInfoTitleContext();
+        }
     }
 
     /// <summary>

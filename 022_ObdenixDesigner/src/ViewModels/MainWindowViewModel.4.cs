@@ -435,6 +435,12 @@ internal partial class MainWindowViewModel : ViewModelBase
 			Dictionary<string, byte[]> extractedContents =
 				ZipArchiveExtensions.ExtractNonResourcesInZipFileAsMemory(packageZipArchive);
 
+			// A package saved with a password is opened only with it.
+			if (!PackageFilesReader.TryRead(extractedContents, out var manifest, out var connections))
+			{
+				return false;
+			}
+
 			if (extractedContents != null && extractedContents.TryGetValue(MainPackageFileFilePath, out var packageJsonBytes))
 			{
 				using (StreamReader sr = new StreamReader(new MemoryStream(packageJsonBytes)))
@@ -464,10 +470,8 @@ internal partial class MainWindowViewModel : ViewModelBase
 
 					// The manifest, connections and function scripts are saved beside the package
 					// JSON (which leaves them out), so they are read back from there.
-					if (extractedContents.TryGetValue("Manifest.xml", out var manifestBytes))
-						package.Manifest = ManifestInfo.FromXml(PackageLoadingExitPoints.BeforeDeserializingManifest(Encoding.UTF8.GetString(manifestBytes)));
-					if (extractedContents.TryGetValue(Constants.ConnectionsFileName, out var connectionBytes))
-						package.Connections = JsonHelper.DeserializeConnections(Encoding.UTF8.GetString(connectionBytes)) ?? package.Connections;
+					package.Manifest = manifest ?? package.Manifest;
+					package.Connections = connections ?? package.Connections;
 					var functionScriptsFilePath = Path.Combine(this.TempPackageResourcesFolderPath, "ScriptFunctionCollection.json");
 					if (File.Exists(functionScriptsFilePath))
 						package.FunctionScripts = JsonHelper.DeserializeObject<FunctionScriptInfoCollection>(File.ReadAllText(functionScriptsFilePath));

@@ -6,7 +6,13 @@ using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using Obdenix.Common.Core.Versioning;
+using Obdenix.Designer.ConnectionManager;
+using Obdenix.Designer.Core;
 using Obdenix.Designer.DataModels;
+using Obdenix.Designer.ExitPoints;
+using Obdenix.Designer.Views.Administration;
 
 namespace Obdenix.Designer.Helpers;
 
@@ -90,6 +96,112 @@ internal static class ZipArchiveExtensions
         }
 
         return contents;
+    }
+}
+
+/// <summary>
+/// Reads the package files of a package zip as open needs them. A package saved with a password
+/// keeps the password's hash in its manifest, its package JSON encrypted and signed with the
+/// password and its connections' secrets encrypted with it (PackageHelper.CreateZipArchiveFromTempFolder).
+/// </summary>
+internal static class PackageFilesReader
+{
+    private const string PackageFileName = "Obdenix.json";
+
+    /// <summary>
+    /// Reads the manifest and the connections. For a package saved with a password it asks for the
+    /// password (DecryptPackageDialog, which decrypts the connections and keeps the password as the
+    /// manifest's key) and puts the decrypted package JSON in place of the encrypted one. Then it
+    /// runs the loading migrations that come before the package JSON is deserialized, as the
+    /// command-line compile runs them. False when the password is not given.
+    /// </summary>
+    public static bool TryRead(Dictionary<string, byte[]> files, out ManifestInfo manifest, out ConnectionInfoCollection connections)
+    {
+        return TryRead(files, AskPassword, out manifest, out connections);
+    }
+
+    internal static bool TryRead(Dictionary<string, byte[]> files, Func<ManifestInfo, ConnectionInfoCollection, bool> askPassword,
+        out ManifestInfo manifest, out ConnectionInfoCollection connections)
+    {
+        manifest = null;
+        connections = null;
+        if (files == null || !files.TryGetValue("Manifest.xml", out var manifestBytes))
+        {
+            return true;
+        }
+
+        manifest = ManifestInfo.FromXml(PackageLoadingExitPoints.BeforeDeserializingManifest(Encoding.UTF8.GetString(manifestBytes)));
+        // A version that does not parse counts as older than every migration.
+        if (!ProductVersion.TryParse(manifest.CreatedDesignerVersion, out var version))
+        {
+            version = null;
+        }
+
+        var connectionsJson = files.TryGetValue(Constants.ConnectionsFileName, out var connectionBytes)
+            ? PackageLoadingExitPoints.BeforeDecryptingConnections(Encoding.UTF8.GetString(connectionBytes), version)
+            : null;
+        connections = string.IsNullOrWhiteSpace(connectionsJson) ? null : JsonHelper.DeserializeConnections(connectionsJson);
+
+        // The decryption and the migrations of packages older than 2.11 read the files of the
+        // unpacked package, which this open keeps in memory: they get them in a folder of their own.
+        var packageFolderPath = PackageHelper.CreateTempFolder();
+        try
+        {
+            foreach (var file in files)
+            {
+                var filePath = Path.GetFullPath(Path.Combine(packageFolderPath, file.Key));
+                if (filePath.StartsWith(packageFolderPath, StringComparison.OrdinalIgnoreCase))
+                {
+                    Directory.CreateDirectory(Path.GetDirectoryName(filePath)!);
+                    File.WriteAllBytes(filePath, file.Value);
+                }
+            }
+
+            if (!string.IsNullOrEmpty(manifest.HashedKey))
+            {
+                if (!askPassword(manifest, connections))
+                {
+                    return false;
+                }
+
+                // As the command-line compile does, a file that is not signed with the key is read
+                // as it is.
+                if (files.ContainsKey(PackageFileName) &&
+                    CryptoHelper.DecryptAndValidateFromFile(Path.Combine(packageFolderPath, PackageFileName), manifest.Key, out var decryptedJson))
+                {
+                    files[PackageFileName] = Encoding.UTF8.GetBytes(decryptedJson);
+                }
+            }
+
+            PackageLoadingExitPoints.AfterDecryptingConnections(connections, manifest.Key, packageFolderPath, version);
+            if (!files.TryGetValue(PackageFileName, out var jsonBytes))
+            {
+                return true;
+            }
+
+            // The migrations may add connections to this object; they are read back from it.
+            var connectionsObject = connections != null ? JObject.Parse(JsonHelper.SerializeConnections(connections)) : new JObject();
+            var json = PackageLoadingExitPoints.BeforeDeserializingPackageJson(Encoding.UTF8.GetString(jsonBytes), version, connectionsObject);
+            json = PackageLoadingExitPoints.ExtractConnectionsFromVisualizationData(json, connectionsObject, packageFolderPath, version);
+            if (version == null || version < new ProductVersion(2, 16, 0, 0, 0))
+            {
+                json = PackageLoadingExitPoints.ExtractSiemensS7Connection(json, connectionsObject);
+            }
+
+            files[PackageFileName] = Encoding.UTF8.GetBytes(json);
+            connections = JsonHelper.DeserializeConnections(connectionsObject.ToString());
+            return true;
+        }
+        finally
+        {
+            Directory.Delete(packageFolderPath, true);
+        }
+    }
+
+    private static bool AskPassword(ManifestInfo manifest, ConnectionInfoCollection connections)
+    {
+        return MainWindow.Current.Dispatcher.Invoke(() =>
+            new DecryptPackageDialog(manifest) { Owner = MainWindow.Current, Connections = connections }.ShowDialog() == true);
     }
 }
 

@@ -67,10 +67,10 @@ namespace Obdenix.HUB.Controllers
             { 
                 MQTTServerPort = _mqttHubServer.MQTTServerPort,
                 MQTTServer = mqttDisplayHost,
-                ServerRunning = _mqttHubServer.IsRunning,
-                SecureChannel = _mqttHubServer.IsSecureChannel,
+                IsMQTTRunning = _mqttHubServer.IsRunning,
+                IsMQTTSecureChannel = _mqttHubServer.IsSecureChannel,
                 HubVersion = hubVersion,
-                IsLicenseValid = licenseResult.IsValid,
+                LicenseIsValid = licenseResult.IsValid,
                 LicenseType = licenseResult.LicenseType,
                 LicenseExpirationDate = licenseResult.ExpirationDate,
                 LicenseDaysToExpiration = licenseResult.DaysToExpiration

@@ -1879,8 +1879,8 @@ namespace Obdenix.Designer.Core.CommandLine
                         ? validator.TryValidateEdgeRefreshedScript(script, new RefreshedEdge1ListElementInfoContext(), out errorMessage)
                         : validator.TryValidateEdgeRefreshedScript(script, new RefreshedEdgeAdcListElementInfoContext(), out errorMessage);
 
-                case MqttListElementInfo {MessageType: MqttMessageType.Simple}:
-                    return validator.TryValidateMqttRefreshedScript(script, new RefreshedMqttListElementInfoContext(), out errorMessage);
+                case MqttListElementInfo mqttListElementInfo:
+                    return validator.TryValidateMqttRefreshedScript(script, RefreshedMqttListElementInfoContext.For(mqttListElementInfo.MessageType), out errorMessage);
 
                 // Simple OPC UA messages need their own context. This case must stay above the
                 // general OpcUaListElementInfo case, which would otherwise match first.

@@ -51,12 +51,14 @@ namespace Obdenix.Designer.DataModels
     }
 
     /// <summary>
-    /// Token returned by a user login, together with the time it expires.
+    /// Token returned by a user login, together with the time it expires, as the box answers them.
     /// </summary>
     public class UserTokenResponse
     {
+        [Newtonsoft.Json.JsonProperty("UserAccessToken")]
         public string Token { get; set; }
 
+        [Newtonsoft.Json.JsonProperty("ValidUntil")]
         public System.DateTime Expires { get; set; }
     }
 }

@@ -144,7 +144,7 @@ internal static class PackageFilesReader
 
         // The decryption and the migrations of packages older than 2.11 read the files of the
         // unpacked package, which this open keeps in memory: they get them in a folder of their own.
-        var packageFolderPath = PackageHelper.CreateTempFolder();
+        var packageFolderPath = Directory.CreateTempSubdirectory("Obdenix").FullName;
         try
         {
             foreach (var file in files)
@@ -189,7 +189,10 @@ internal static class PackageFilesReader
             }
 
             files[PackageFileName] = Encoding.UTF8.GetBytes(json);
-            connections = JsonHelper.DeserializeConnections(connectionsObject.ToString());
+            if (connectionsObject.HasValues)
+            {
+                connections = JsonHelper.DeserializeConnections(connectionsObject.ToString());
+            }
             return true;
         }
         finally

@@ -174,7 +174,8 @@ internal static class PackageFilesReader
             }
 
             PackageLoadingExitPoints.AfterDecryptingConnections(connections, manifest.Key, packageFolderPath, version);
-            if (!files.TryGetValue(PackageFileName, out var jsonBytes))
+            // An empty package file is read as an empty package, without migrations.
+            if (!files.TryGetValue(PackageFileName, out var jsonBytes) || jsonBytes.Length == 0)
             {
                 return true;
             }

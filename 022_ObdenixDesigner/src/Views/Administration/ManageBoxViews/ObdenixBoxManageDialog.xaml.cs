@@ -133,6 +133,24 @@ namespace Obdenix.Designer.Views.Administration.ManageBoxViews
             Close();
         }
 
+        /// <summary>
+        /// SelectDeviceDialog connects to the box and hands it back only when the connection
+        /// succeeded; the box then joins the default group.
+        /// </summary>
+        private void OnAddBoxButtonClick(object sender, RoutedEventArgs e)
+        {
+            this.TryRun(() =>
+            {
+                var dialog = new SelectDeviceDialog { Owner = this };
+                if (dialog.ShowDialog() == true && dialog.Device != null)
+                {
+                    ViewModel.AddDevice(dialog.Device);
+                    ViewModel.GroupedDevices.Refresh();
+                    ViewModel.CreateGroupsMenuItems();
+                }
+            });
+        }
+
         private void OnClosing(object sender, CancelEventArgs e)
         {
             this.TryRun(() =>

@@ -338,7 +338,7 @@ return;
                     "EditMitsubishiDataDialog_VariableAddressMustBeAPositiveInteger"));
             }
 
-            var memLocation = (EnumerationMember)MemLocationComboBox.SelectedValue;
+            var memLocation = (EnumerationMember)MemLocationComboBox.SelectedItem;
             // The same address may be used in different memory areas; only the same address in the
             // same area is a duplicate.
             foreach (MitsubishiVariableInfo var in Variables)
@@ -381,7 +381,7 @@ return;
             // give "Speed_" and 11, so consecutive entries can be added quickly.
             VariableNameTextBox.Text = variable.Name + '_';
             AddressTextBox.Text = (variable.Address + 1).ToString(CultureInfo.InvariantCulture);
-            MemLocationComboBox.SelectedItem = variable.MemLocation;
+            MemLocationComboBox.SelectedValue = variable.MemLocation;
         }
         catch (Exception ex)
         {

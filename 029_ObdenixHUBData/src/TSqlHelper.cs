@@ -3,15 +3,18 @@ using Microsoft.SqlServer.TransactSql.ScriptDom;
 namespace Obdenix.HUB.Data;
 
 /// <summary>
-/// Checks the SQL script a user sends to read flow output lists. It must be one SELECT that reads
-/// nothing but the output lists the user may read, named by their list name or by their table
-/// ("flowlist.Name" or "Name"); every such name is then written as the list's table. Anything else
+/// Checks the SQL script a user sends to read flow output lists or shared variable lists. It must be
+/// one SELECT that reads nothing but the lists the user may read, named by their list name or by
+/// their table ("flowlist.Name", "variablelist.Name" or "Name"); every such name is then written as
+/// the list's table. Anything else
 /// (other tables, table functions, remote sources, SELECT INTO, more statements) is refused with
 /// the reasons in <see cref="ValidationResult.Errors"/>.
 /// </summary>
 public static class TSqlHelper
 {
     private const string FlowListSchema = "flowlist";
+
+    private const string VariableListSchema = "variablelist";
 
     public sealed class ValidationResult
     {
@@ -24,6 +27,13 @@ public static class TSqlHelper
     /// <param name="availableTables">The output lists the user may read: the table ("flowlist.Name") and the list name.</param>
     /// <param name="parser">The parser to read the script with; null takes SQL Server 2022's.</param>
     public static ValidationResult ValidateHubFlowOutputListFilterSqlScript(string sqlScript, IReadOnlyCollection<(string DbObject, string DataName)> availableTables, TSqlParser parser)
+        => Validate(sqlScript, availableTables, parser, FlowListSchema);
+
+    /// <param name="availableLists">The shared variable lists the user may read; a list's table is named as the list.</param>
+    public static ValidationResult ValidateHubListFilterSqlScript(string sqlScript, IEnumerable<string> availableLists)
+        => Validate(sqlScript, availableLists.Select(l => (VariableListSchema + "." + l, l)).ToList(), null, VariableListSchema);
+
+    private static ValidationResult Validate(string sqlScript, IReadOnlyCollection<(string DbObject, string DataName)> availableTables, TSqlParser parser, string listSchema)
     {
         var result = new ValidationResult();
         parser ??= new TSql160Parser(true);
@@ -64,7 +74,7 @@ public static class TSqlHelper
                 continue;
             }
 
-            var tableName = dbObject.StartsWith(FlowListSchema + ".", StringComparison.OrdinalIgnoreCase) ? dbObject[(FlowListSchema.Length + 1)..] : dbObject;
+            var tableName = dbObject.StartsWith(listSchema + ".", StringComparison.OrdinalIgnoreCase) ? dbObject[(listSchema.Length + 1)..] : dbObject;
             tables[dbObject] = tableName;
             tables[tableName] = tableName;
             if (!string.IsNullOrEmpty(dataName))
@@ -73,7 +83,7 @@ public static class TSqlHelper
             }
         }
 
-        var visitor = new TableReferenceVisitor(tables, cteNames, result.Errors);
+        var visitor = new TableReferenceVisitor(tables, cteNames, result.Errors, listSchema);
         select.Accept(visitor);
         if (result.Errors.Count > 0)
         {
@@ -90,12 +100,14 @@ public static class TSqlHelper
         private readonly Dictionary<string, string> _tables;
         private readonly HashSet<string> _cteNames;
         private readonly List<string> _errors;
+        private readonly string _listSchema;
 
-        public TableReferenceVisitor(Dictionary<string, string> tables, HashSet<string> cteNames, List<string> errors)
+        public TableReferenceVisitor(Dictionary<string, string> tables, HashSet<string> cteNames, List<string> errors, string listSchema)
         {
             _tables = tables;
             _cteNames = cteNames;
             _errors = errors;
+            _listSchema = listSchema;
         }
 
         public override void ExplicitVisit(NamedTableReference node)
@@ -111,14 +123,14 @@ public static class TSqlHelper
             }
 
             var key = schema == null ? baseName : schema + "." + baseName;
-            if (!isLocal || baseName == null || (schema != null && !schema.Equals(FlowListSchema, StringComparison.OrdinalIgnoreCase)) || !_tables.TryGetValue(key, out var tableName))
+            if (!isLocal || baseName == null || (schema != null && !schema.Equals(_listSchema, StringComparison.OrdinalIgnoreCase)) || !_tables.TryGetValue(key, out var tableName))
             {
                 _errors.Add($"The list '{string.Join(".", name.Identifiers.Select(i => i.Value))}' does not exist or may not be read.");
                 return;
             }
 
             name.Identifiers.Clear();
-            name.Identifiers.Add(new Identifier { Value = FlowListSchema, QuoteType = QuoteType.SquareBracket });
+            name.Identifiers.Add(new Identifier { Value = _listSchema, QuoteType = QuoteType.SquareBracket });
             name.Identifiers.Add(new Identifier { Value = tableName, QuoteType = QuoteType.SquareBracket });
         }
 

@@ -1,4 +1,6 @@
 using Obdenix.HUB.Data;
+using Obdenix.HUB.Data.Common.Models;
+using Obdenix.HUB.Data.Repositories;
 using Xunit;
 
 namespace Hub.Tests;
@@ -33,5 +35,20 @@ public class DataTests
 
         Assert.NotEmpty(result.Errors);
         Assert.Null(result.FormattedSqlScript);
+    }
+
+    [Fact]
+    public void Shared_list_read_takes_the_script_columns_and_sort_column_its_callers_set()
+    {
+        string Statement(FilterOptionModel filter) => SharedVariableListRepository.GetFilterStatement("Orders", new[] { "Orders" }, "WHERE ([Qty] > @flt0)", false, 20, filter, 40);
+
+        // The row a caller added, read back as the list items API reads it.
+        var inserted = Statement(new FilterOptionModel { SqlScript = "select * from Orders where Id =7 " });
+        var sorted = Statement(new FilterOptionModel { Columns = { "Name", "Qty" }, SortColumn = "Qty" });
+
+        Assert.Equal("SELECT *\nFROM   [variablelist].[Orders]\nWHERE  Id = 7", inserted.ReplaceLineEndings("\n").Trim());
+        Assert.Equal("SELECT [Name], [Qty] from variablelist.[Orders] WITH (NOLOCK) WHERE ([Qty] > @flt0) ORDER BY [Qty] DESC  OFFSET 40 ROWS FETCH NEXT 20 ROWS ONLY", sorted);
+        Assert.StartsWith("SELECT * from variablelist.[Orders] WITH (NOLOCK) WHERE ([Qty] > @flt0) ORDER BY ID DESC", Statement(new FilterOptionModel()));
+        Assert.Throws<Exception>(() => Statement(new FilterOptionModel { SqlScript = "SELECT * FROM Users" }));
     }
 }

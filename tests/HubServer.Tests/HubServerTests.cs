@@ -381,17 +381,22 @@ public sealed class HubServerTests(HubProcesses hub)
         }
 
         var unknown = await ReadAsync(await hub.Admin.PostAsync("api/Flow/StartFlowManually", HubProcesses.Json(new { hubFlowId = 999999 })));
+        // A trigger function the project does not hold is refused by the runtime service.
+        var unknownTrigger = await ReadAsync(await hub.Admin.PostAsync("api/Flow/StartFlowManually", HubProcesses.Json(new { hubFlowId = flowId, triggerFunctionName = "missing" })));
         // The public API starts flows through the HUB's named pipe.
         using var publicApi = hub.Client(hub.PublicApi);
         publicApi.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", await PublicApiTests.TokenForAsync(hub, "write:hubflows"));
         var startedByApi = await publicApi.PostAsync($"v1/hubflows/startflow?hubFlowId={flowId}", HubProcesses.Json(new { }));
         var unknownByApi = await publicApi.PostAsync("v1/hubflows/startflow?hubFlowId=999999", HubProcesses.Json(new { }));
+        var unknownTriggerByApi = await publicApi.PostAsync($"v1/hubflows/startflow?hubFlowId={flowId}&triggerFunctionName=missing", HubProcesses.Json(new { }));
 
         Assert.False(started.GetProperty("hasErrors").GetBoolean(), started.ToString());
         Assert.Equal(HttpStatusCode.OK, startedByApi.StatusCode);
         Assert.Equal(HttpStatusCode.BadRequest, unknownByApi.StatusCode);
         Assert.Contains(details.GetProperty("steps").EnumerateArray(), s => s.GetProperty("data").GetString() == "work" && s.GetProperty("state").GetInt32() == 1);
         Assert.Equal(400, unknown.GetProperty("statusCode").GetInt32());
+        Assert.Equal((400, "Function 'missing' not found."), (unknownTrigger.GetProperty("statusCode").GetInt32(), unknownTrigger.GetProperty("errors")[0].GetString()));
+        Assert.Equal(HttpStatusCode.BadRequest, unknownTriggerByApi.StatusCode);
     }
 
     [Fact]
@@ -605,5 +610,93 @@ public sealed class HubServerTests(HubProcesses hub)
         Assert.False(stopped.GetProperty("hasErrors").GetBoolean());
         Assert.False((await InstanceAsync()).GetProperty("isRunning").GetBoolean());
         Assert.Equal(404, unknown.GetProperty("statusCode").GetInt32());
+    }
+
+    [Fact]
+    public async Task PushNotifications_ServeTheKey_AndAnAlertIsPushedToTheGroupsSubscription()
+    {
+        var key = (await ReadAsync(await hub.Admin.GetAsync("api/PushNotification/GetPushNotificationPublicKey"))).GetProperty("data").GetString();
+        // The browser's push service: a peer on this machine that keeps the headers of what it is sent.
+        var port = FreePort();
+        using var pushService = new HttpListener { Prefixes = { $"http://127.0.0.1:{port}/" } };
+        pushService.Start();
+        var pushed = pushService.GetContextAsync().ContinueWith(t =>
+        {
+            var headers = t.Result.Request.Headers.ToString();
+            t.Result.Response.StatusCode = 201;
+            t.Result.Response.Close();
+            return headers;
+        });
+        using var browser = System.Security.Cryptography.ECDiffieHellman.Create(System.Security.Cryptography.ECCurve.NamedCurves.nistP256);
+        var point = browser.ExportParameters(false).Q;
+        static string Base64Url(byte[] bytes) => Convert.ToBase64String(bytes).TrimEnd('=').Replace('+', '-').Replace('/', '_');
+        var subscribed = await hub.Admin.PostAsync("api/PushNotification/SubscribeToPushNotifications", HubProcesses.Json(new { endpoint = $"http://127.0.0.1:{port}/push", key = Base64Url([4, .. point.X, .. point.Y]), auth = Base64Url(System.Security.Cryptography.RandomNumberGenerator.GetBytes(16)) }));
+        using var publicApi = hub.Client(hub.PublicApi);
+        publicApi.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", await PublicApiTests.TokenForAsync(hub, "write:alerts"));
+
+        var alert = await publicApi.PostAsync("v1/alerts", HubProcesses.Json(new { sender = "Line 2", description = "Temperature high", priority = 1 }));
+
+        Assert.False(string.IsNullOrEmpty(key));
+        Assert.Equal(HttpStatusCode.OK, subscribed.StatusCode);
+        Assert.Equal(HttpStatusCode.OK, alert.StatusCode);
+        Assert.Contains(key, await pushed.WaitAsync(TimeSpan.FromSeconds(20)));
+    }
+
+    [Fact]
+    public async Task LiveUpdates_AGroupThatReadsAListJoinsItsUpdates()
+    {
+        var group = await GrantAsync("Lists");
+        // The list as the list manager keeps it; its table is not needed to join, so its computed name stays empty.
+        using var database = new Microsoft.Data.Sqlite.SqliteConnection($"Data Source={hub.DatabaseFile}");
+        database.Open();
+        database.CreateFunction("object_name", (long? objectId) => (string)null, isDeterministic: true);
+        using var command = database.CreateCommand();
+        command.CommandText = "INSERT INTO SharedVariableLists (SharedVariableListDBObjectID, SharedVariableListDBObjectName) VALUES (0, 'variablelist.Live'); "
+            + "INSERT INTO UserGroupSharedVariableLists (UserGroupID, SharedVariableListID) VALUES ($group, last_insert_rowid()); SELECT SharedVariableListID FROM UserGroupSharedVariableLists WHERE rowid = last_insert_rowid()";
+        command.Parameters.AddWithValue("$group", group);
+        var listId = Convert.ToInt32(command.ExecuteScalar());
+        await using var live = new HubConnectionBuilder()
+            .WithUrl(new Uri(hub.Hub, "LiveUpdatesHub"), options => options.Cookies = hub.AdminCookies).Build();
+        var joined = new TaskCompletionSource<string>(TaskCreationOptions.RunContinuationsAsynchronously);
+        live.On<string>("ListGroupJoinConfirmed", groupName => joined.TrySetResult(groupName));
+        await live.StartAsync();
+
+        await live.InvokeAsync("AddToListUpdateGroup", listId, false);
+
+        Assert.Equal($"listGroup-{listId}", await joined.Task.WaitAsync(TimeSpan.FromSeconds(10)));
+    }
+
+    [Fact]
+    public async Task BoxUpdates_APackagePlacedInTheUpdateFolderIsFoundAndExtracted()
+    {
+        // The admin names the update folder with a setting of its own: the schema ships none.
+        var folder = Directory.CreateTempSubdirectory("hub-update-").FullName;
+        async Task<JsonElement> SaveAsync(object setting) => await ReadAsync(await hub.Admin.PostAsync("api/Settings/Save", HubProcesses.Json(setting)));
+        var added = await SaveAsync(new { name = "BoxUpdatePackageFolder", value = folder, isNew = true });
+        string version = null;
+        try
+        {
+            using (var package = System.IO.Compression.ZipFile.Open(Path.Combine(folder, "package.zip"), System.IO.Compression.ZipArchiveMode.Create))
+            using (var writer = new StreamWriter(package.CreateEntry("version.txt").Open()))
+            {
+                writer.Write("4.2.1.0.77");
+            }
+
+            File.Move(Path.Combine(folder, "package.zip"), Path.Combine(folder, "ObdenixRuntime.pbux"));
+            for (var attempt = 0; attempt < 40 && version == null; attempt++)
+            {
+                await Task.Delay(500);
+                version = (await ReadAsync(await hub.Admin.PostAsync("api/Settings/List", null))).GetProperty("data").GetProperty("boxUpdateAvailableVersion").GetString();
+            }
+        }
+        finally
+        {
+            await SaveAsync(new { name = "BoxUpdatePackageFolder", isDeleting = true });
+        }
+
+        Assert.False(added.GetProperty("hasErrors").GetBoolean(), added.ToString());
+        Assert.Equal("4.2.1.0", version);
+        Assert.True(File.Exists(Path.Combine(folder, "Extracted", "version.txt")));
+        Directory.Delete(folder, recursive: true);
     }
 }

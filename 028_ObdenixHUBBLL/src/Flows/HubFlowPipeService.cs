@@ -25,13 +25,13 @@ public class HubFlowPipeService
     public string PipeName { get; }
 
     public Task<PipeServerResponse> StartFlowManuallyAsync(string flowId, CancellationToken cancellationToken) =>
-        RequestAsync(MessageType.StartFlow, flowId, cancellationToken);
+        RequestOrThrowAsync(MessageType.StartFlow, flowId, cancellationToken);
 
     public Task<PipeServerResponse> StartFlowWithTriggerAsync(string flowId, string triggerFunctionName, Dictionary<string, object> parameters, CancellationToken cancellationToken) =>
-        RequestAsync(MessageType.StartFlowWithTrigger, new { FlowId = flowId, TriggerFunctionName = triggerFunctionName, Parameters = parameters }, cancellationToken);
+        RequestOrThrowAsync(MessageType.StartFlowWithTrigger, new { FlowId = flowId, TriggerFunctionName = triggerFunctionName, Parameters = parameters }, cancellationToken);
 
     public Task<PipeServerResponse> DeleteLogFilesAsync(CancellationToken cancellationToken) =>
-        RequestAsync(MessageType.DeleteLogFiles, null, cancellationToken);
+        RequestOrThrowAsync(MessageType.DeleteLogFiles, null, cancellationToken);
 
     /// <summary>The response content holds the executed steps of the flow.</summary>
     public async Task<object> GetFlowStepStatesAsync(string flowId, CancellationToken cancellationToken) =>
@@ -56,6 +56,22 @@ public class HubFlowPipeService
         {
             Log.Warning("Flow runtime service {ApplicationId}: {MessageType} failed: {Error}", ApplicationId, messageType, response?.ErrorMessage);
         }
+        return response;
+    }
+
+    /// <summary>
+    /// For callers that answer from the exception: a request the runtime service refuses (its
+    /// answer has a status code) throws <see cref="ArgumentException"/> with its error, one it does
+    /// not answer <see cref="InvalidOperationException"/>.
+    /// </summary>
+    private async Task<PipeServerResponse> RequestOrThrowAsync(string messageType, object content, CancellationToken cancellationToken)
+    {
+        var response = await RequestAsync(messageType, content, cancellationToken).ConfigureAwait(false);
+        if (response == null || response.HasError)
+        {
+            throw response?.StatusCode == null ? new InvalidOperationException(response?.ErrorMessage ?? $"Flow runtime service {ApplicationId} did not answer.") : new ArgumentException(response.ErrorMessage);
+        }
+
         return response;
     }
 }

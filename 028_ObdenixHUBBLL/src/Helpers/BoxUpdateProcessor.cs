@@ -369,8 +369,8 @@ namespace Obdenix.HUB.BLL.Helpers
                 Stream downStream = await response.Content.ReadAsStreamAsync();
                 try
                 {
-                    string targetFile = fullPath + "\\ObdenixRuntime1.pbux";
-                    string targetFileOld = fullPath + "\\ObdenixRuntime.pbux";
+                    string targetFile = Path.Combine(fullPath, "ObdenixRuntime1.pbux");
+                    string targetFileOld = Path.Combine(fullPath, "ObdenixRuntime.pbux");
                     Stream fileStream = File.Open(targetFile, FileMode.Create);
                     try
                     {
@@ -444,8 +444,8 @@ namespace Obdenix.HUB.BLL.Helpers
                     Directory.CreateDirectory(fullPath);
                 }
 
-                string targetFile = fullPath + "\\ObdenixRuntime1.pbux";
-                string targetFileOld = fullPath + "\\ObdenixRuntime.pbux";
+                string targetFile = Path.Combine(fullPath, "ObdenixRuntime1.pbux");
+                string targetFileOld = Path.Combine(fullPath, "ObdenixRuntime.pbux");
 
                 Stream fileStream = File.Open(targetFile, FileMode.Create);
                 try
@@ -615,17 +615,17 @@ namespace Obdenix.HUB.BLL.Helpers
                 try
                 {
                     string fullPath = GetFullPath();
-                    if (Directory.Exists(fullPath + "\\Extracted"))
+                    if (Directory.Exists(Path.Combine(fullPath, "Extracted")))
                     {
                         // Cleared first because ExtractToDirectory throws on files that already
                         // exist.
-                        Directory.Delete(fullPath + "\\Extracted", true);
+                        Directory.Delete(Path.Combine(fullPath, "Extracted"), true);
                     }
 
-                    Directory.CreateDirectory(fullPath + "\\Extracted");
-                    ZipFile.ExtractToDirectory(fullPath + "\\ObdenixRuntime.pbux", fullPath + "\\Extracted");
+                    Directory.CreateDirectory(Path.Combine(fullPath, "Extracted"));
+                    ZipFile.ExtractToDirectory(Path.Combine(fullPath, "ObdenixRuntime.pbux"), Path.Combine(fullPath, "Extracted"));
 
-                    AvailableBoxVersion = new BoxVersion(File.ReadAllText(fullPath + @"\Extracted\version.txt"));
+                    AvailableBoxVersion = new BoxVersion(File.ReadAllText(Path.Combine(fullPath, "Extracted", "version.txt")));
                     AvailableBoxBranch = ReadBranchMarker(fullPath);
 
                     _ = _signalrBoxOverviewNotificationService.SendToAllBoxOverviewUpdatedNotificationAsync(AvailableBoxVersion, BoxOverviewActionEnum.AvailableBoxVersionUpdate);
@@ -675,7 +675,7 @@ namespace Obdenix.HUB.BLL.Helpers
                 string hash;
                 string signature;
                 string signingCertificate;
-                if (!ReadDataFromUpdateXml(fullPath + "\\Extracted\\updateSignature.xml", out version, out date, out hash, out signature, out signingCertificate))
+                if (!ReadDataFromUpdateXml(Path.Combine(fullPath, "Extracted", "updateSignature.xml"), out version, out date, out hash, out signature, out signingCertificate))
                 {
                     throw new Exception(ResourcesHelper.GetValue("BoxUpdateProcessor_UpdateFailed"));
                 }
@@ -698,25 +698,25 @@ namespace Obdenix.HUB.BLL.Helpers
 
                 // Uses a per-box copy of the setup file so parallel updates of different boxes do
                 // not contend for one file.
-                if (File.Exists($"{fullPath}\\ObdenixRuntimeSetup{boxId}.exe"))
+                if (File.Exists(Path.Combine(fullPath, $"ObdenixRuntimeSetup{boxId}.exe")))
                 {
-                        File.Delete($"{fullPath}\\ObdenixRuntimeSetup{boxId}.exe");
+                        File.Delete(Path.Combine(fullPath, $"ObdenixRuntimeSetup{boxId}.exe"));
                 }
-                File.Copy(fullPath + "\\Extracted\\ObdenixRuntimeSetup.exe", $"{fullPath}\\ObdenixRuntimeSetup{boxId}.exe");
-                string fullSetupPath = $"{fullPath}\\ObdenixRuntimeSetup{boxId}.exe";
+                File.Copy(Path.Combine(fullPath, "Extracted", "ObdenixRuntimeSetup.exe"), Path.Combine(fullPath, $"ObdenixRuntimeSetup{boxId}.exe"));
+                string fullSetupPath = Path.Combine(fullPath, $"ObdenixRuntimeSetup{boxId}.exe");
 
                 //check box version, is it above a restart requisite
                 bool newerThanRestart = boxVersionBefore >= new BoxVersion("2.16.0.0.53");
                 HttpContent httpContent;
                 if (newerThanRestart)
                 {
-                    var restartExecutablePath = fullPath + "\\Extracted\\RestartRuntime.exe";
+                    var restartExecutablePath = Path.Combine(fullPath, "Extracted", "RestartRuntime.exe");
                     httpContent = new MultipartFormDataContent
                     {
                         { new StreamContent(File.OpenRead(fullSetupPath)), "file", $"ObdenixRuntimeSetup{boxId}.exe" },
                         { new StreamContent(new MemoryStream(ConversionHelper.StringToByteArray(signature))), "signature", "runtimeSignature" },
                         { new StreamContent(new MemoryStream(ConversionHelper.StringToByteArray(signingCertificate))), "certificate", "runtimeSigningCertificate.cert" },
-                        { new StreamContent(File.OpenRead(fullPath + "\\Extracted\\certificateUpdate.xml")), "file", "certificateUpdate.xml" },
+                        { new StreamContent(File.OpenRead(Path.Combine(fullPath, "Extracted", "certificateUpdate.xml"))), "file", "certificateUpdate.xml" },
                     };
                     // RestartRuntime.exe is optional in the package and sent only when present.
                     if (File.Exists(restartExecutablePath))
@@ -759,7 +759,7 @@ namespace Obdenix.HUB.BLL.Helpers
 
                 try
                 {
-                    File.Delete($"{fullPath}\\ObdenixRuntimeSetup{boxId}.exe");
+                    File.Delete(Path.Combine(fullPath, $"ObdenixRuntimeSetup{boxId}.exe"));
                 }
                 catch
                 {

@@ -72,21 +72,21 @@ namespace Obdenix.HUB.BLL.Services
 
             if (publicKey == null)
             {
-              publicKey = new Setting { SettingName = "VAPIDPublicKey" };
+              publicKey = new Setting { SettingName = "VAPIDPublicKey", SettingType = "PlainText" };
               await database.Settings.AddAsync(publicKey);
             }
             publicKey.SettingValue = vapidDetails.PublicKey;
 
             if (privateKey == null)
             {
-              privateKey = new Setting { SettingName = "VAPIDPrivateKey" };
+              privateKey = new Setting { SettingName = "VAPIDPrivateKey", SettingType = "PlainText" };
               await database.Settings.AddAsync(privateKey);
             }
             privateKey.SettingValue = vapidDetails.PrivateKey;
 
             if (mailTo == null)
             {
-              mailTo = new Setting { SettingName = "VAPIDMailto" };
+              mailTo = new Setting { SettingName = "VAPIDMailto", SettingType = "PlainText" };
               await database.Settings.AddAsync(mailTo);
             }
             mailTo.SettingValue = endpoint;

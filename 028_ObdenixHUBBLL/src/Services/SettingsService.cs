@@ -261,6 +261,7 @@ namespace Obdenix.HUB.BLL.Services
                 {
                     updatedSetting.SettingName = settingSaveParams.Name;
                     updatedSetting.SettingValue = settingSaveParams.Value;
+                    updatedSetting.SettingType = "PlainText";
 
                     _obdenixDatabase.Settings.Add(updatedSetting);
                 }

@@ -400,11 +400,10 @@ namespace Obdenix.HUB.Data.Repositories
             await using var conn = new SqlConnection(_connectionString);
             await conn.OpenAsync().ConfigureAwait(false);
             var filterParameters = new List<SqlParameter>();
+            var userGroupLists = string.IsNullOrEmpty(filterOptionModel?.SqlScript) ? null
+                : await Context.SharedVariableLists.Where(l => l.UserGroupSharedVariableLists.Any(g => g.UserGroup.Key.ToLower() == userGroupKey.ToLower())).Select(l => l.Name).ToListAsync().ConfigureAwait(false);
 
-            var querySting =
-                $"SELECT * from variablelist.{DataTableHelper.QuoteIdentifier(tableName)} WITH (NOLOCK)" +
-                $" {await GetFilterConditionAsync(conn, tableName, filterOptionModel, filterParameters)} ORDER BY ID {(isAscendingOrder ? "ASC" : "DESC")} " +
-                $"{(skipRows == null && maxRows == null ? string.Empty : $" OFFSET {(skipRows == null ? 0 : skipRows)} ROWS FETCH NEXT {(maxRows == null ? "10000000" : $"{maxRows}")} ROWS ONLY")}";
+            var querySting = GetFilterStatement(tableName, userGroupLists, await GetFilterConditionAsync(conn, tableName, filterOptionModel, filterParameters), isAscendingOrder, maxRows, filterOptionModel, skipRows);
 
             var cmd = new SqlCommand(querySting, conn);
             cmd.Parameters.AddRange(filterParameters.ToArray());
@@ -413,6 +412,27 @@ namespace Obdenix.HUB.Data.Repositories
             var dt = new DataTable();
             dt.Load(reader);
             return dt;
+        }
+
+        /// <summary>
+        /// The statement of a list read as its callers set the filter: its SQL script, checked by
+        /// <see cref="TSqlHelper"/> to read only <paramref name="userGroupLists"/>; else the filter's
+        /// columns (all when none) of the list's rows that meet <paramref name="condition"/>, sorted by
+        /// its sort column (ID when none) and paged.
+        /// </summary>
+        public static string GetFilterStatement(string tableName, IEnumerable<string> userGroupLists, string condition, bool isAscendingOrder, int? maxRows, FilterOptionModel filterOptionModel, int? skipRows)
+        {
+            if (!string.IsNullOrEmpty(filterOptionModel?.SqlScript))
+            {
+                var validation = TSqlHelper.ValidateHubListFilterSqlScript(filterOptionModel.SqlScript, userGroupLists);
+                return validation.Errors.Count > 0 ? throw new Exception(string.Join(System.Environment.NewLine, validation.Errors)) : validation.FormattedSqlScript;
+            }
+
+            var columns = filterOptionModel?.Columns?.Count > 0 ? string.Join(", ", filterOptionModel.Columns.Select(DataTableHelper.QuoteIdentifier)) : "*";
+            var sortColumn = string.IsNullOrEmpty(filterOptionModel?.SortColumn) ? "ID" : DataTableHelper.QuoteIdentifier(filterOptionModel.SortColumn);
+            return $"SELECT {columns} from variablelist.{DataTableHelper.QuoteIdentifier(tableName)} WITH (NOLOCK)" +
+                $" {condition} ORDER BY {sortColumn} {(isAscendingOrder ? "ASC" : "DESC")} " +
+                $"{(skipRows == null && maxRows == null ? string.Empty : $" OFFSET {(skipRows == null ? 0 : skipRows)} ROWS FETCH NEXT {(maxRows == null ? "10000000" : $"{maxRows}")} ROWS ONLY")}";
         }
 
         /// <summary>

@@ -413,7 +413,7 @@ public class LiveUpdatesHub : Hub
         }
     }
 
-    [HUBAuthorize(new[] { AccessRightEnum.Everything, AccessRightEnum.FlowsManageLists }, false)]
+    [HUBAuthorize(new[] { AccessRightEnum.Lists, AccessRightEnum.Users }, false)]
     public async Task AddToListUpdateGroup(int sharedVariableListId, bool provideUsersListInThisGroup)
     {
         var canJoin =
@@ -454,14 +454,13 @@ public class LiveUpdatesHub : Hub
             _connections[Context.ConnectionId].UserData);
     }
 
-    [HUBAuthorize(new[] { AccessRightEnum.Everything, AccessRightEnum.FlowsManageLists }, false)]
+    [HUBAuthorize(new[] { AccessRightEnum.Lists, AccessRightEnum.Users }, false)]
     public async Task RemoveFromListUpdateGroup(int sharedVariableListId)
     {
         var groupName = SignalrHelper.GetGroupNameForEnum(SignalrEntityEnum.List, sharedVariableListId);
         await RemoveFromGroup(groupName);
     }
 
-    [HUBAuthorize(new[] { AccessRightEnum.Everything, AccessRightEnum.FlowsManageVariables }, false)]
     public async Task AddToVariablesUpdateGroup(int userGroupId, bool provideUsersListInThisGroup)
     {
         var canJoin =
@@ -477,7 +476,6 @@ public class LiveUpdatesHub : Hub
         await AddToGroup(groupName);
     }
 
-    [HUBAuthorize(new[] { AccessRightEnum.Everything, AccessRightEnum.FlowsManageVariables }, false)]
     public async Task RemoveFromVariablesUpdateGroup(int userGroupId)
     {
         var groupName = SignalrHelper.GetGroupNameForEnum(SignalrEntityEnum.Variable, userGroupId);

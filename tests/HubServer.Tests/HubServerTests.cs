@@ -646,15 +646,9 @@ public sealed class HubServerTests(HubProcesses hub)
     public async Task LiveUpdates_AGroupThatReadsAListJoinsItsUpdates()
     {
         var group = await GrantAsync("Lists");
-        // The list as the list manager keeps it; its table is not needed to join, so its computed name stays empty.
-        using var database = new Microsoft.Data.Sqlite.SqliteConnection($"Data Source={hub.DatabaseFile}");
-        database.Open();
-        database.CreateFunction("object_name", (long? objectId) => (string)null, isDeterministic: true);
-        using var command = database.CreateCommand();
-        command.CommandText = "INSERT INTO SharedVariableLists (SharedVariableListDBObjectID, SharedVariableListDBObjectName) VALUES (0, 'variablelist.Live'); "
-            + "INSERT INTO UserGroupSharedVariableLists (UserGroupID, SharedVariableListID) VALUES ($group, last_insert_rowid()); SELECT SharedVariableListID FROM UserGroupSharedVariableLists WHERE rowid = last_insert_rowid()";
-        command.Parameters.AddWithValue("$group", group);
-        var listId = Convert.ToInt32(command.ExecuteScalar());
+        await hub.Admin.PostAsync("api/SharedVariableList/SaveVariableListProperties", HubProcesses.Json(new { name = "Live", description = "", userGroupId = group, columns = new[] { new { name = "Reading", type = "Number" } } }));
+        var listId = (await ReadAsync(await hub.Admin.PostAsync("api/SharedVariableList/GetVariableLists", HubProcesses.Json(new { userGroupId = group }))))
+            .GetProperty("data").GetProperty("variableLists").EnumerateArray().Single(l => l.GetProperty("name").GetString() == "Live").GetProperty("sharedVariableListID").GetInt32();
         await using var live = new HubConnectionBuilder()
             .WithUrl(new Uri(hub.Hub, "LiveUpdatesHub"), options => options.Cookies = hub.AdminCookies).Build();
         var joined = new TaskCompletionSource<string>(TaskCreationOptions.RunContinuationsAsynchronously);

@@ -6,9 +6,8 @@ namespace Obdenix.HUB.Data;
 /// Checks the SQL script a user sends to read flow output lists or shared variable lists. It must be
 /// one SELECT that reads nothing but the lists the user may read, named by their list name or by
 /// their table ("flowlist.Name", "variablelist.Name" or "Name"); every such name is then written as
-/// the list's table. Anything else
-/// (other tables, table functions, remote sources, SELECT INTO, more statements) is refused with
-/// the reasons in <see cref="ValidationResult.Errors"/>.
+/// the list's table. Anything else (other tables, table functions, remote sources, SELECT INTO, more
+/// statements) is refused with the reasons in <see cref="ValidationResult.Errors"/>.
 /// </summary>
 public static class TSqlHelper
 {

@@ -61,7 +61,7 @@ namespace Obdenix.Designer
                     var stringConstraint = (StringElementConstraint)constraint;
                     return new
                     {
-                        stringConstraint.Values
+                        AllowedValues = stringConstraint.Values
                     };
                 case "number":
                     var numberConstraint = (NumberElementConstraint)constraint;
@@ -69,8 +69,8 @@ namespace Obdenix.Designer
                     // locale whose decimal separator is a comma.
                     return new
                     {
-                        Min = numberConstraint.Min?.ToString(CultureInfo.InvariantCulture),
-                        Max = numberConstraint.Max?.ToString(CultureInfo.InvariantCulture),
+                        MinValue = numberConstraint.Min?.ToString(CultureInfo.InvariantCulture),
+                        MaxValue = numberConstraint.Max?.ToString(CultureInfo.InvariantCulture),
                         TickSize = numberConstraint.TickSize?.ToString(CultureInfo.InvariantCulture)
                     };
                 default:
@@ -84,7 +84,7 @@ namespace Obdenix.Designer
             {
                 Topic = topic,
                 DataType = dataType,
-                ConstraintData = CreateConstraintPayload(dataType, _constraint),
+                Constraint = CreateConstraintPayload(dataType, _constraint),
                 InitialValue = initialValue
             });
 

@@ -97,7 +97,7 @@ public sealed class HubServerTests(HubProcesses hub)
 
         Assert.Equal(HttpStatusCode.OK, boxes.StatusCode);
         Assert.Equal(1883, info.GetProperty("mqttServerPort").GetInt32());
-        Assert.False(info.GetProperty("serverRunning").GetBoolean());
+        Assert.False(info.GetProperty("isMQTTRunning").GetBoolean());
         Assert.Equal(HttpStatusCode.Unauthorized, (await client.GetAsync("api/BoxManager/GetBoxes")).StatusCode);
     }
 
@@ -299,12 +299,9 @@ public sealed class HubServerTests(HubProcesses hub)
         var invalid = await AddAsync("not a host!");
 
         Assert.Equal(HttpStatusCode.Forbidden, refused.StatusCode);
-        // The box's web server relays to its runtime, whose device info reads the display through user32 (Windows):
-        // the HUB answers with the box's own error.
-        using var web = hub.Client(new Uri("http://127.0.0.1:40404"));
-        web.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Basic", Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes("ObdenixAdmin:Admin#Passw0rd12")));
-        var deviceInfo = JsonDocument.Parse(await web.GetStringAsync("api/deviceinfo")).RootElement;
-        Assert.Equal(deviceInfo.GetProperty("error").GetString(), box.GetProperty("errors")[0].GetString());
+        // The box's web server and runtime answer its device info, connections, roles and properties; the add stops at
+        // the HUB's check of the box id, which the box's management service (a Windows service) keeps.
+        Assert.StartsWith("Box ID is not set for this Box.", box.GetProperty("errors")[0].GetString());
         Assert.True(invalid.GetProperty("hasErrors").GetBoolean());
         Assert.NotEqual(box.GetProperty("errors")[0].GetString(), invalid.GetProperty("errors")[0].GetString());
 
@@ -597,7 +594,7 @@ public sealed class HubServerTests(HubProcesses hub)
                 return new System.Net.Sockets.NetworkStream(client, ownsSocket: true);
             }
         });
-        var board = await ReadAsync(await runtime.GetAsync("http://localhost/api/board"));
+        var board = await ReadAsync(await runtime.GetAsync($"http://localhost/api/boards/{applicationId}"));
         var stopped = await PostAsync("api/WebRuntime/StopWebRuntimeInstance", new { instanceId });
         var unknown = await PostAsync("api/WebRuntime/StartWebRuntimeInstance", new { instanceId = new string('0', 32) });
 

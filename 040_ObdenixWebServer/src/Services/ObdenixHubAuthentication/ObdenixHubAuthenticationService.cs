@@ -250,7 +250,7 @@ namespace Obdenix.WebServer.Services.ObdenixHubAuthentication
             request.Content = new StringContent(JsonConvert.SerializeObject(new
             {
                 username,
-                password,
+                UserPassword = password,
             }), Encoding.UTF8, mediaType: "application/json");
             var httpClient = await ProxyHttpClientManager.Instance.GetClientAsync();
             using var response = await httpClient.SendAsync(request, cancellationToken).ConfigureAwait(false);

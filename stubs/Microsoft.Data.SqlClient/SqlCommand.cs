@@ -1,16 +1,12 @@
-// Stand-in for Microsoft.Data.SqlClient.SqlCommand: runs the command text on the stand-in's SQLite connection as
-// it is given (schema-qualified names resolve, see SqlServerStandIn). T-SQL that SQLite does not take (TOP, NOLOCK,
-// stored procedures, BEGIN TRY, DECLARE, ...) is not rewritten: SQLite refuses it and the caller gets a SqlException.
+// Stand-in for Microsoft.Data.SqlClient.SqlCommand: runs its T-SQL batch, or the stored procedure it names, with its
+// parameters on the stand-in's SQLite connection as SQL Server runs it (see TSqlBatch).
 using System.Data;
 using System.Data.Common;
-using Microsoft.Data.Sqlite;
 
 namespace Microsoft.Data.SqlClient;
 
 public sealed class SqlCommand : DbCommand
 {
-    private readonly SqliteCommand _inner = new();
-
     public SqlCommand()
     {
     }
@@ -62,7 +58,9 @@ public sealed class SqlCommand : DbCommand
 
     protected override DbParameterCollection DbParameterCollection => Parameters;
 
-    public override void Cancel() => _inner.Cancel();
+    public override void Cancel()
+    {
+    }
 
     public override void Prepare()
     {
@@ -70,19 +68,28 @@ public sealed class SqlCommand : DbCommand
 
     protected override DbParameter CreateDbParameter() => new SqlParameter();
 
-    public override int ExecuteNonQuery() => Run(() => Bind().ExecuteNonQuery());
+    public override int ExecuteNonQuery() => Execute().RecordsAffected;
 
-    public override object ExecuteScalar() => Run(() => Bind().ExecuteScalar());
+    /// <summary>The first column of the first row of the first result set; null without one.</summary>
+    public override object ExecuteScalar()
+    {
+        var results = Execute().Results;
+        return results.Count == 0 || results[0].Rows.Count == 0 ? null : results[0].Rows[0][0];
+    }
 
     public new SqlDataReader ExecuteReader() => ExecuteReader(CommandBehavior.Default);
 
-    public new SqlDataReader ExecuteReader(CommandBehavior behavior) => Run(() => new SqlDataReader(Bind().ExecuteReader(behavior)));
+    public new SqlDataReader ExecuteReader(CommandBehavior behavior)
+    {
+        var (results, recordsAffected) = Execute();
+        return new SqlDataReader(results, recordsAffected);
+    }
 
     protected override DbDataReader ExecuteDbDataReader(CommandBehavior behavior) => ExecuteReader(behavior);
 
-    public override Task<int> ExecuteNonQueryAsync(CancellationToken cancellationToken) => RunAsync(() => Bind().ExecuteNonQueryAsync(cancellationToken));
+    public override Task<int> ExecuteNonQueryAsync(CancellationToken cancellationToken) => Task.FromResult(ExecuteNonQuery());
 
-    public override Task<object> ExecuteScalarAsync(CancellationToken cancellationToken) => RunAsync(() => Bind().ExecuteScalarAsync(cancellationToken));
+    public override Task<object> ExecuteScalarAsync(CancellationToken cancellationToken) => Task.FromResult(ExecuteScalar());
 
     public new Task<SqlDataReader> ExecuteReaderAsync() => ExecuteReaderAsync(CommandBehavior.Default, CancellationToken.None);
 
@@ -90,58 +97,20 @@ public sealed class SqlCommand : DbCommand
 
     public new Task<SqlDataReader> ExecuteReaderAsync(CommandBehavior behavior) => ExecuteReaderAsync(behavior, CancellationToken.None);
 
-    public new Task<SqlDataReader> ExecuteReaderAsync(CommandBehavior behavior, CancellationToken cancellationToken)
-        => RunAsync(async () => new SqlDataReader(await Bind().ExecuteReaderAsync(behavior, cancellationToken)));
+    public new Task<SqlDataReader> ExecuteReaderAsync(CommandBehavior behavior, CancellationToken cancellationToken) => Task.FromResult(ExecuteReader(behavior));
 
     protected override async Task<DbDataReader> ExecuteDbDataReaderAsync(CommandBehavior behavior, CancellationToken cancellationToken)
         => await ExecuteReaderAsync(behavior, cancellationToken);
 
-    private SqliteCommand Bind()
-    {
-        _inner.Connection = Connection?.Inner;
-        _inner.Transaction = Transaction?.Inner;
-        _inner.CommandText = CommandText;
-        _inner.CommandTimeout = CommandTimeout;
-        _inner.Parameters.Clear();
-        foreach (SqlParameter parameter in Parameters)
-        {
-            _inner.Parameters.Add(parameter.ToSqlite());
-        }
-
-        return _inner;
-    }
-
-    private static T Run<T>(Func<T> action)
+    private (List<ResultSet> Results, int RecordsAffected) Execute()
     {
         try
         {
-            return action();
+            return TSqlBatch.Execute(Connection, CommandText, CommandType, Parameters, CommandTimeout);
         }
-        catch (SqliteException ex)
+        catch (Microsoft.Data.Sqlite.SqliteException ex)
         {
             throw new SqlException(ex);
         }
-    }
-
-    private static async Task<T> RunAsync<T>(Func<Task<T>> action)
-    {
-        try
-        {
-            return await action();
-        }
-        catch (SqliteException ex)
-        {
-            throw new SqlException(ex);
-        }
-    }
-
-    protected override void Dispose(bool disposing)
-    {
-        if (disposing)
-        {
-            _inner.Dispose();
-        }
-
-        base.Dispose(disposing);
     }
 }

@@ -1,5 +1,6 @@
 // Stand-in for Microsoft.Data.SqlClient.SqlConnection: opens the SQLite file the connection string names through
-// Microsoft.Data.Sqlite (see SqlServerStandIn).
+// Microsoft.Data.Sqlite (see SqlServerStandIn) and keeps the session's @@TRANCOUNT. As SQL Server ends a session, a
+// close rolls back a transaction a batch left open and drops the session's #temp tables.
 using System.Data;
 using System.Data.Common;
 using Microsoft.Data.Sqlite;
@@ -20,6 +21,9 @@ public sealed class SqlConnection : DbConnection
     }
 
     internal SqliteConnection Inner { get; } = new();
+
+    /// <summary>@@TRANCOUNT: the transactions BEGIN TRANSACTION and BeginTransaction opened and not yet ended.</summary>
+    internal int TranCount { get; set; }
 
     public override string ConnectionString
     {
@@ -67,11 +71,41 @@ public sealed class SqlConnection : DbConnection
         }
     }
 
-    public override void Close() => Inner.Close();
+    public override void Close()
+    {
+        if (Inner.State == ConnectionState.Open)
+        {
+            try
+            {
+                if (SQLitePCL.raw.sqlite3_get_autocommit(Inner.Handle) == 0)
+                {
+                    SqliteStatements.Execute(Inner, "ROLLBACK");
+                }
+
+                var temporary = SqliteStatements.Run(Inner, "SELECT name FROM temp.sqlite_master WHERE type = 'table' AND name LIKE '#%'", _ => null).Rows;
+                foreach (var row in temporary.Rows)
+                {
+                    SqliteStatements.Execute(Inner, "DROP TABLE temp." + TSqlTranslator.Quote((string)row[0]));
+                }
+            }
+            catch (SqlException)
+            {
+                // The session ends all the same.
+            }
+        }
+
+        TranCount = 0;
+        Inner.Close();
+    }
 
     public new SqlTransaction BeginTransaction() => BeginTransaction(IsolationLevel.Unspecified);
 
-    public new SqlTransaction BeginTransaction(IsolationLevel isolationLevel) => new(this, Inner.BeginTransaction(isolationLevel));
+    public new SqlTransaction BeginTransaction(IsolationLevel isolationLevel)
+    {
+        var transaction = new SqlTransaction(this, Inner.BeginTransaction(isolationLevel));
+        TranCount++;
+        return transaction;
+    }
 
     protected override DbTransaction BeginDbTransaction(IsolationLevel isolationLevel) => BeginTransaction(isolationLevel);
 
@@ -83,6 +117,7 @@ public sealed class SqlConnection : DbConnection
     {
         if (disposing)
         {
+            Close();
             Inner.Dispose();
         }
 

@@ -1,111 +1,163 @@
-// Stand-in for Microsoft.Data.SqlClient.SqlDataReader: reads the rows of the stand-in's SQLite reader.
+// Stand-in for Microsoft.Data.SqlClient.SqlDataReader: reads the result sets a batch of the stand-in returned, each
+// column with the .NET type SqlClient gives its SQL Server type, and describes them (GetSchemaTable) as SqlClient
+// does for DataTable.Load.
 using System.Collections;
 using System.Data;
 using System.Data.Common;
-using Microsoft.Data.Sqlite;
 
 namespace Microsoft.Data.SqlClient;
 
 public sealed class SqlDataReader : DbDataReader
 {
-    private readonly SqliteDataReader _inner;
+    private readonly List<ResultSet> _results;
+    private int _set;
+    private int _row = -1;
+    private bool _closed;
 
-    internal SqlDataReader(SqliteDataReader inner)
+    internal SqlDataReader(List<ResultSet> results, int recordsAffected)
     {
-        _inner = inner;
+        _results = results;
+        RecordsAffected = recordsAffected;
     }
 
-    public override int Depth => _inner.Depth;
+    private ResultSet Current => _set < _results.Count ? _results[_set] : null;
 
-    public override int FieldCount => _inner.FieldCount;
+    private object[] Row => _row >= 0 && _row < (Current?.Rows.Count ?? 0) ? Current.Rows[_row] : throw new InvalidOperationException("Invalid attempt to read when no data is present.");
 
-    public override bool HasRows => _inner.HasRows;
+    public override int Depth => 0;
 
-    public override bool IsClosed => _inner.IsClosed;
+    public override int FieldCount => Current?.Columns.Length ?? 0;
 
-    public override int RecordsAffected => _inner.RecordsAffected;
+    public override bool HasRows => Current?.Rows.Count > 0;
 
-    public override object this[int ordinal] => _inner[ordinal];
+    public override bool IsClosed => _closed;
 
-    public override object this[string name] => _inner[name];
+    public override int RecordsAffected { get; }
 
-    public override bool GetBoolean(int ordinal) => _inner.GetBoolean(ordinal);
+    public override object this[int ordinal] => GetValue(ordinal);
 
-    public override byte GetByte(int ordinal) => _inner.GetByte(ordinal);
+    public override object this[string name] => GetValue(GetOrdinal(name));
 
-    public override long GetBytes(int ordinal, long dataOffset, byte[] buffer, int bufferOffset, int length) => _inner.GetBytes(ordinal, dataOffset, buffer, bufferOffset, length);
+    public override bool Read() => Current != null && ++_row < Current.Rows.Count;
 
-    public override char GetChar(int ordinal) => _inner.GetChar(ordinal);
-
-    public override long GetChars(int ordinal, long dataOffset, char[] buffer, int bufferOffset, int length) => _inner.GetChars(ordinal, dataOffset, buffer, bufferOffset, length);
-
-    public override string GetDataTypeName(int ordinal) => _inner.GetDataTypeName(ordinal);
-
-    public override DateTime GetDateTime(int ordinal) => _inner.GetDateTime(ordinal);
-
-    public override decimal GetDecimal(int ordinal) => _inner.GetDecimal(ordinal);
-
-    public override double GetDouble(int ordinal) => _inner.GetDouble(ordinal);
-
-    public override IEnumerator GetEnumerator() => _inner.GetEnumerator();
-
-    public override Type GetFieldType(int ordinal) => _inner.GetFieldType(ordinal);
-
-    public override T GetFieldValue<T>(int ordinal) => _inner.GetFieldValue<T>(ordinal);
-
-    public override float GetFloat(int ordinal) => _inner.GetFloat(ordinal);
-
-    public override Guid GetGuid(int ordinal) => _inner.GetGuid(ordinal);
-
-    public override short GetInt16(int ordinal) => _inner.GetInt16(ordinal);
-
-    public override int GetInt32(int ordinal) => _inner.GetInt32(ordinal);
-
-    public override long GetInt64(int ordinal) => _inner.GetInt64(ordinal);
-
-    public override string GetName(int ordinal) => _inner.GetName(ordinal);
-
-    public override int GetOrdinal(string name) => _inner.GetOrdinal(name);
-
-    public override DataTable GetSchemaTable() => _inner.GetSchemaTable();
-
-    public override string GetString(int ordinal) => _inner.GetString(ordinal);
-
-    public override object GetValue(int ordinal) => _inner.GetValue(ordinal);
-
-    public override int GetValues(object[] values) => _inner.GetValues(values);
-
-    public override bool IsDBNull(int ordinal) => _inner.IsDBNull(ordinal);
-
-    public override bool NextResult() => Run(_inner.NextResult);
-
-    public override bool Read() => Run(_inner.Read);
+    public override bool NextResult()
+    {
+        _row = -1;
+        return ++_set < _results.Count;
+    }
 
     public override Task<bool> ReadAsync(CancellationToken cancellationToken) => Task.FromResult(Read());
 
     public override Task<bool> NextResultAsync(CancellationToken cancellationToken) => Task.FromResult(NextResult());
 
-    public override void Close() => _inner.Close();
+    public override object GetValue(int ordinal) => Row[ordinal];
 
-    protected override void Dispose(bool disposing)
+    public override int GetValues(object[] values)
     {
-        if (disposing)
-        {
-            _inner.Dispose();
-        }
-
-        base.Dispose(disposing);
+        var count = Math.Min(values.Length, FieldCount);
+        Array.Copy(Row, values, count);
+        return count;
     }
 
-    private static bool Run(Func<bool> action)
+    public override bool IsDBNull(int ordinal) => GetValue(ordinal) is DBNull;
+
+    public override string GetName(int ordinal) => Current.Columns[ordinal].Name;
+
+    public override int GetOrdinal(string name)
     {
-        try
-        {
-            return action();
-        }
-        catch (SqliteException ex)
-        {
-            throw new SqlException(ex);
-        }
+        var columns = Current?.Columns ?? [];
+        var index = Array.FindIndex(columns, c => c.Name == name);
+        index = index >= 0 ? index : Array.FindIndex(columns, c => string.Equals(c.Name, name, StringComparison.OrdinalIgnoreCase));
+        return index >= 0 ? index : throw new IndexOutOfRangeException(name);
     }
+
+    public override Type GetFieldType(int ordinal) => Current.Columns[ordinal].ClrType;
+
+    public override string GetDataTypeName(int ordinal) => SqlServerTypes.Parse(Current.Columns[ordinal].SqlType).Name ?? GetFieldType(ordinal).Name;
+
+    public override T GetFieldValue<T>(int ordinal)
+    {
+        var value = GetValue(ordinal);
+        return value is DBNull && default(T) == null ? default : (T)SqlServerTypes.ToClr(value, Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T));
+    }
+
+    public override bool GetBoolean(int ordinal) => GetFieldValue<bool>(ordinal);
+
+    public override byte GetByte(int ordinal) => GetFieldValue<byte>(ordinal);
+
+    public override char GetChar(int ordinal) => GetString(ordinal)[0];
+
+    public override DateTime GetDateTime(int ordinal) => GetFieldValue<DateTime>(ordinal);
+
+    public override decimal GetDecimal(int ordinal) => GetFieldValue<decimal>(ordinal);
+
+    public override double GetDouble(int ordinal) => GetFieldValue<double>(ordinal);
+
+    public override float GetFloat(int ordinal) => GetFieldValue<float>(ordinal);
+
+    public override Guid GetGuid(int ordinal) => GetFieldValue<Guid>(ordinal);
+
+    public override short GetInt16(int ordinal) => GetFieldValue<short>(ordinal);
+
+    public override int GetInt32(int ordinal) => GetFieldValue<int>(ordinal);
+
+    public override long GetInt64(int ordinal) => GetFieldValue<long>(ordinal);
+
+    public override string GetString(int ordinal) => GetFieldValue<string>(ordinal);
+
+    public override long GetBytes(int ordinal, long dataOffset, byte[] buffer, int bufferOffset, int length)
+    {
+        var bytes = GetFieldValue<byte[]>(ordinal);
+        if (buffer == null)
+        {
+            return bytes.Length;
+        }
+
+        var count = (int)Math.Max(0, Math.Min(length, bytes.Length - dataOffset));
+        Array.Copy(bytes, dataOffset, buffer, bufferOffset, count);
+        return count;
+    }
+
+    public override long GetChars(int ordinal, long dataOffset, char[] buffer, int bufferOffset, int length)
+    {
+        var text = GetString(ordinal);
+        if (buffer == null)
+        {
+            return text.Length;
+        }
+
+        var count = (int)Math.Max(0, Math.Min(length, text.Length - dataOffset));
+        text.CopyTo((int)dataOffset, buffer, bufferOffset, count);
+        return count;
+    }
+
+    public override IEnumerator GetEnumerator() => new DbEnumerator(this);
+
+    /// <summary>The columns as SqlClient describes them; an identity column is read-only and auto-incremented.</summary>
+    public override DataTable GetSchemaTable()
+    {
+        var table = new DataTable("SchemaTable");
+        foreach (var (name, type) in new[]
+                 {
+                     ("ColumnName", typeof(string)), ("ColumnOrdinal", typeof(int)), ("ColumnSize", typeof(int)), ("DataType", typeof(Type)),
+                     ("DataTypeName", typeof(string)), ("AllowDBNull", typeof(bool)), ("IsKey", typeof(bool)), ("IsUnique", typeof(bool)),
+                     ("IsAutoIncrement", typeof(bool)), ("IsReadOnly", typeof(bool)), ("IsLong", typeof(bool)), ("BaseSchemaName", typeof(string)),
+                     ("BaseTableName", typeof(string)), ("BaseColumnName", typeof(string))
+                 })
+        {
+            table.Columns.Add(name, type);
+        }
+
+        for (var i = 0; i < FieldCount; i++)
+        {
+            var column = Current.Columns[i];
+            var length = SqlServerTypes.Parse(column.SqlType).Length;
+            table.Rows.Add(column.Name, i, length is > 0 ? length : -1, column.ClrType, GetDataTypeName(i), column.AllowDBNull, false, false,
+                column.IsIdentity, column.IsIdentity, length == -1, column.BaseSchema, column.BaseTable, column.BaseColumn);
+        }
+
+        return table;
+    }
+
+    public override void Close() => _closed = true;
 }

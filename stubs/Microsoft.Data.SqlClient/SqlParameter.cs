@@ -1,9 +1,8 @@
-// Stand-in for Microsoft.Data.SqlClient.SqlParameter and SqlParameterCollection: the parameters the HUB adds,
-// handed on to SQLite as SqliteParameter when the command runs.
+// Stand-in for Microsoft.Data.SqlClient.SqlParameter and SqlParameterCollection: the parameters the HUB adds, the
+// first variables of the command's batch (see TSqlBatch).
 using System.Collections;
 using System.Data;
 using System.Data.Common;
-using Microsoft.Data.Sqlite;
 
 namespace Microsoft.Data.SqlClient;
 
@@ -50,8 +49,6 @@ public sealed class SqlParameter : DbParameter
     public override int Size { get; set; }
 
     public override void ResetDbType() => DbType = DbType.String;
-
-    internal SqliteParameter ToSqlite() => new(ParameterName, Value);
 }
 
 public sealed class SqlParameterCollection : DbParameterCollection

@@ -2,9 +2,12 @@
 // Data Source takes its place. It turns a SqlClient connection string into a SQLite one and prepares each opened
 // SQLite connection to resolve names as SQL Server does: the file's own schema is named dbo (SQLite keeps "main" as
 // its other name), the list schemas variablelist and flowlist are files beside it, attached under those names; and
-// it gives the SQL Server built-in functions the HUB model's default and computed values and its SQL call (getdate,
-// getutcdate, newid, and object_id/object_name over SQLite's schema tables).
+// it gives the SQL Server built-in functions the HUB's SQL calls (getdate, getutcdate, sysdatetime, newid, object_id,
+// object_name and object_schema_name over SQLite's schema tables, schema_id, schema_name, quotename, len, charindex,
+// format, ident_current, and CAST/CONVERT as sqlserver_convert). Foreign keys are enforced, as on SQL Server.
 using System.Data.Common;
+using System.Globalization;
+using System.Text;
 using Microsoft.Data.Sqlite;
 using SQLitePCL;
 
@@ -41,11 +44,11 @@ internal static class SqlServerStandIn
     }
 
     /// <summary>The schemas the HUB's SQL names: dbo is the database file itself, the others are attached files.</summary>
-    private static readonly string[] Schemas = ["dbo", "variablelist", "flowlist"];
+    internal static readonly string[] Schemas = ["dbo", "variablelist", "flowlist"];
 
     /// <summary>SQL Server object ids are numbers: here the schema's place in <see cref="Schemas"/> times this, plus
     /// the row id of the object's row in that schema's sqlite_master.</summary>
-    private const long ObjectIdsPerSchema = 100_000_000;
+    internal const long ObjectIdsPerSchema = 100_000_000;
 
     /// <summary>SQLite keeps the pointer it is given as the main schema's name for as long as the connection is open.</summary>
     private static readonly IntPtr MainSchemaName = System.Runtime.InteropServices.Marshal.StringToCoTaskMemUTF8("dbo");
@@ -63,13 +66,164 @@ internal static class SqlServerStandIn
         connection.CreateFunction("object_id", (string name) => ObjectId(connection, name, null), isDeterministic: true);
         connection.CreateFunction("object_id", (string name, string type) => ObjectId(connection, name, type), isDeterministic: true);
         connection.CreateFunction("object_name", (long? objectId) => ObjectName(connection, objectId), isDeterministic: true);
-        // OBJECT_SCHEMA_NAME is not given: the SQL that calls it joins names with '+', which SQLite takes as a sum and
-        // would store as 0; without the function that SQL fails before it writes.
+        connection.CreateFunction("object_schema_name", (long? objectId) => ObjectName(connection, objectId) == null ? null : Schemas[objectId.Value / ObjectIdsPerSchema - 1]);
+        connection.CreateFunction("schema_id", (string name) => Array.FindIndex(Schemas, s => s.Equals(name, StringComparison.OrdinalIgnoreCase)) is var i and >= 0 ? i + 1 : (long?)null);
+        connection.CreateFunction("schema_name", () => "dbo");
+        connection.CreateFunction("schema_name", (long? id) => id is > 0 and <= 3 ? Schemas[id.Value - 1] : null);
+        connection.CreateFunction("quotename", (string name) => Quote(name, "["), isDeterministic: true);
+        connection.CreateFunction("quotename", (string name, string quote) => Quote(name, quote), isDeterministic: true);
+        connection.CreateFunction("len", (object value) => value == null ? null : (long?)Convert.ToString(value, CultureInfo.InvariantCulture).TrimEnd(' ').Length, isDeterministic: true);
+        connection.CreateFunction("charindex", (string find, string text) => CharIndex(find, text, 1), isDeterministic: true);
+        connection.CreateFunction("charindex", (string find, string text, long start) => CharIndex(find, text, start), isDeterministic: true);
+        connection.CreateFunction("format", (object value, string format, string culture) => Format(value, format, culture), isDeterministic: true);
+        connection.CreateFunction("format", (object value, string format) => Format(value, format, null), isDeterministic: true);
+        connection.CreateFunction("sysdatetime", () => DateTime.Now);
+        connection.CreateFunction("ident_current", (string name) => IdentCurrent(connection, name));
+        connection.CreateFunction("sqlserver_convert", (object value, string type, long tryConvert) => ConvertValue(value, type, tryConvert != 0), isDeterministic: true);
+        SqlServerCatalog.RegisterFunctions(connection);
 
         if (connection.State == System.Data.ConnectionState.Open)
         {
             raw.sqlite3_db_config(connection.Handle, DbConfigMainDbName, MainSchemaName, 0, 0);
             AttachSchemas(connection);
+            if (raw.sqlite3_get_autocommit(connection.Handle) != 0)
+            {
+                SqliteStatements.Execute(connection, "PRAGMA foreign_keys = ON");
+            }
+        }
+    }
+
+    /// <summary>'[schema].[name]', 'schema.name', '"name"' or 'name' as its parts, the quotes taken off.</summary>
+    internal static string[] SplitName(string name)
+    {
+        var parts = new List<string>();
+        var part = new StringBuilder();
+        for (var i = 0; i < name.Length; i++)
+        {
+            var c = name[i];
+            if (c is '[' or '"')
+            {
+                var close = c == '[' ? ']' : '"';
+                for (i++; i < name.Length; i++)
+                {
+                    if (name[i] == close && (i + 1 >= name.Length || name[i + 1] != close))
+                    {
+                        break;
+                    }
+
+                    part.Append(name[i]);
+                    if (name[i] == close)
+                    {
+                        i++;
+                    }
+                }
+            }
+            else if (c == '.')
+            {
+                parts.Add(part.ToString().Trim());
+                part.Clear();
+            }
+            else
+            {
+                part.Append(c);
+            }
+        }
+
+        parts.Add(part.ToString().Trim());
+        return parts.ToArray();
+    }
+
+    private static string Quote(string name, string quote)
+    {
+        if (name == null || name.Length > 128)
+        {
+            return null;
+        }
+
+        return quote switch
+        {
+            "[" or "]" => "[" + name.Replace("]", "]]") + "]",
+            "'" => "'" + name.Replace("'", "''") + "'",
+            "\"" => "\"" + name.Replace("\"", "\"\"") + "\"",
+            _ => null
+        };
+    }
+
+    private static long? CharIndex(string find, string text, long start)
+        => find == null || text == null ? null : text.IndexOf(find, (int)Math.Clamp(start - 1, 0, text.Length), StringComparison.OrdinalIgnoreCase) + 1;
+
+    private static string Format(object value, string format, string culture)
+    {
+        var provider = culture == null ? CultureInfo.CurrentCulture : CultureInfo.GetCultureInfo(culture);
+        return value switch
+        {
+            null => null,
+            long l => l.ToString(format, provider),
+            double d => d.ToString(format, provider),
+            _ => DateTime.TryParse(Convert.ToString(value, CultureInfo.InvariantCulture), CultureInfo.InvariantCulture, DateTimeStyles.None, out var date)
+                ? date.ToString(format, provider) : Convert.ToString(value, provider)
+        };
+    }
+
+    /// <summary>
+    /// IDENT_CURRENT: the last identity value the table gave (SQLite's sqlite_sequence), its seed 1 when it gave none
+    /// since it was created or truncated, NULL for a table without identity.
+    /// </summary>
+    private static long? IdentCurrent(SqliteConnection connection, string name)
+    {
+        var parts = SplitName(name ?? string.Empty);
+        var schema = parts.Length > 1 ? parts[^2] : "dbo";
+        var sql = SqliteStatements.TableSql(connection, schema, parts[^1]);
+        if (sql == null || !sql.Contains("AUTOINCREMENT", StringComparison.OrdinalIgnoreCase))
+        {
+            return null;
+        }
+
+        var seq = SqliteStatements.Scalar(connection, $"SELECT seq FROM \"{schema}\".sqlite_sequence WHERE name = @name COLLATE NOCASE", _ => parts[^1]);
+        return seq == null ? 1 : Convert.ToInt64(seq, CultureInfo.InvariantCulture);
+    }
+
+    /// <summary>
+    /// CAST, CONVERT, TRY_CAST and TRY_CONVERT to a SQL Server type, as SQLite stores the result (integer, real,
+    /// text, blob). A value that does not convert fails with error 245, or is NULL for TRY_.
+    /// </summary>
+    internal static object ConvertValue(object value, string type, bool tryConvert)
+    {
+        if (value == null)
+        {
+            return null;
+        }
+
+        var invariant = CultureInfo.InvariantCulture;
+        var (name, length) = SqlServerTypes.Parse(type);
+        var text = value as string;
+        try
+        {
+            switch (name)
+            {
+                case "int" or "bigint" or "smallint" or "tinyint":
+                    return value is double d ? (long)Math.Truncate(d) : Convert.ToInt64(text?.Trim() ?? value, invariant);
+                case "bit":
+                    return text == null ? (Convert.ToDouble(value, invariant) != 0 ? 1L : 0L)
+                        : bool.TryParse(text.Trim(), out var flag) ? (flag ? 1L : 0L) : (Convert.ToDouble(text, invariant) != 0 ? 1L : 0L);
+                case "float" or "real" or "decimal" or "numeric" or "money" or "smallmoney":
+                    return Convert.ToDouble(text?.Trim() ?? value, invariant);
+                case "datetime" or "datetime2" or "smalldatetime":
+                    return DateTime.Parse(Convert.ToString(value, invariant), invariant).ToString("yyyy-MM-dd HH:mm:ss.FFFFFFF", invariant);
+                case "date":
+                    return DateTime.Parse(Convert.ToString(value, invariant), invariant).ToString("yyyy-MM-dd", invariant);
+                case "uniqueidentifier":
+                    return Guid.Parse(Convert.ToString(value, invariant)).ToString().ToUpperInvariant();
+                case var n when SqlServerTypes.IsCharacter(n):
+                    var result = value is double real ? real.ToString("G15", invariant) : Convert.ToString(value, invariant);
+                    return length is > 0 && result.Length > length ? result[..length.Value] : result;
+                default:
+                    return value;
+            }
+        }
+        catch (Exception ex) when (ex is FormatException or InvalidCastException or OverflowException)
+        {
+            return tryConvert ? null : throw new SqlException($"Conversion failed when converting the value '{value}' to data type {name}.", 245, ex);
         }
     }
 
@@ -124,7 +278,7 @@ internal static class SqlServerStandIn
             return null;
         }
 
-        var parts = name.Split('.').Select(p => p.Trim().Trim('[', ']', '"')).ToArray();
+        var parts = SplitName(name);
         var schema = parts.Length > 1 ? parts[^2] : "dbo";
         var index = Array.FindIndex(Schemas, s => s.Equals(schema, StringComparison.OrdinalIgnoreCase));
         var types = type?.Trim().ToUpperInvariant() switch

@@ -28,6 +28,7 @@ public sealed class SqlTransaction : DbTransaction
         try
         {
             Inner.Commit();
+            _connection.TranCount = 0;
         }
         catch (SqliteException ex)
         {
@@ -35,7 +36,11 @@ public sealed class SqlTransaction : DbTransaction
         }
     }
 
-    public override void Rollback() => Inner.Rollback();
+    public override void Rollback()
+    {
+        Inner.Rollback();
+        _connection.TranCount = 0;
+    }
 
     protected override void Dispose(bool disposing)
     {

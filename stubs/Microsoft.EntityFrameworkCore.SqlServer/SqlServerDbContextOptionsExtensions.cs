@@ -1,6 +1,7 @@
 // Stand-in for the EF Core SQL Server provider's UseSqlServer: the context runs on EF Core's SQLite provider over
-// the SQLite file the connection string names (see Microsoft.Data.SqlClient's stand-in for the connection string),
-// whose schema the context's model creates the first time (SqlServerStandInConnectionInterceptor).
+// the SQLite file the connection string names (see Microsoft.Data.SqlClient's stand-in for the connection string);
+// its connections are prepared as the SqlClient stand-in's (SqlServerStandInConnectionInterceptor) and the raw T-SQL
+// it is handed runs as SQLite (SqlServerStandInRawSqlInterceptor).
 using Microsoft.Data.SqlClient;
 using Microsoft.EntityFrameworkCore.Infrastructure;
 
@@ -26,18 +27,7 @@ public static class SqlServerDbContextOptionsExtensions
             optionsBuilder.UseSqlite(connectionString, Configure);
         }
 
-        optionsBuilder.AddInterceptors(SqlServerStandInConnectionInterceptor.Instance);
-
-        // The schema is there before the program's own first connection, as the setup leaves a SQL Server database:
-        // one context of the options' type opens the file once, and the interceptor creates the schema.
-        var contextType = optionsBuilder.Options.ContextType;
-        if (!string.IsNullOrEmpty(connectionString) && contextType != typeof(DbContext)
-            && !SqlServerStandInConnectionInterceptor.IsPrepared(connectionString, contextType))
-        {
-            using var context = (DbContext)Activator.CreateInstance(contextType, optionsBuilder.Options);
-            context.Database.OpenConnection();
-        }
-
+        optionsBuilder.AddInterceptors(SqlServerStandInConnectionInterceptor.Instance, SqlServerStandInRawSqlInterceptor.Instance);
         return optionsBuilder;
     }
 

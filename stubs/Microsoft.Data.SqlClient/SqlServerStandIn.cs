@@ -3,8 +3,8 @@
 // SQLite connection to resolve names as SQL Server does: the file's own schema is named dbo (SQLite keeps "main" as
 // its other name), the list schemas variablelist and flowlist are files beside it, attached under those names; and
 // it gives the SQL Server built-in functions the HUB's SQL calls (getdate, getutcdate, sysdatetime, newid, object_id,
-// object_name and object_schema_name over SQLite's schema tables, schema_id, schema_name, quotename, len, charindex,
-// format, ident_current, and CAST/CONVERT as sqlserver_convert). Foreign keys are enforced, as on SQL Server.
+// object_name and object_schema_name over SQLite's schema tables, schema_id, schema_name, quotename, len, datalength
+// (of nvarchar text, two bytes a character), charindex, format, ident_current, and CAST/CONVERT as sqlserver_convert). Foreign keys are enforced, as on SQL Server.
 using System.Data.Common;
 using System.Globalization;
 using System.Text;
@@ -77,6 +77,13 @@ internal static class SqlServerStandIn
         connection.CreateFunction("charindex", (string find, string text, long start) => CharIndex(find, text, start), isDeterministic: true);
         connection.CreateFunction("format", (object value, string format, string culture) => Format(value, format, culture), isDeterministic: true);
         connection.CreateFunction("format", (object value, string format) => Format(value, format, null), isDeterministic: true);
+        connection.CreateFunction("datalength", (object value) => value switch
+        {
+            null => (long?)null,
+            string text => text.Length * 2L,
+            byte[] bytes => bytes.LongLength,
+            _ => 8L
+        }, isDeterministic: true);
         connection.CreateFunction("sysdatetime", () => DateTime.Now);
         connection.CreateFunction("ident_current", (string name) => IdentCurrent(connection, name));
         connection.CreateFunction("sqlserver_convert", (object value, string type, long tryConvert) => ConvertValue(value, type, tryConvert != 0), isDeterministic: true);

@@ -58,7 +58,7 @@ internal static class SqliteStatements
                 set.Columns[i] = new ResultColumn
                 {
                     Name = raw.sqlite3_column_name(stmt, i).utf8_to_string(),
-                    SqlType = types != null && i < types.Count ? types[i] : raw.sqlite3_column_decltype(stmt, i).utf8_to_string(),
+                    SqlType = (types != null && i < types.Count ? types[i] : null) ?? raw.sqlite3_column_decltype(stmt, i).utf8_to_string(),
                     BaseSchema = raw.sqlite3_column_database_name(stmt, i).utf8_to_string(),
                     BaseTable = raw.sqlite3_column_table_name(stmt, i).utf8_to_string(),
                     BaseColumn = raw.sqlite3_column_origin_name(stmt, i).utf8_to_string(),

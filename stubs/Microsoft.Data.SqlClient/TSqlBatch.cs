@@ -49,7 +49,8 @@ internal sealed class TSqlBatch
             throw new InvalidOperationException("The command requires an open and available Connection.");
         }
 
-        SQLitePCL.raw.sqlite3_busy_timeout(connection.Inner.Handle, Math.Max(timeoutSeconds, 1) * 1000);
+        // A timeout of 0 waits as long as it takes, as SqlClient's does.
+        SQLitePCL.raw.sqlite3_busy_timeout(connection.Inner.Handle, timeoutSeconds <= 0 ? int.MaxValue : timeoutSeconds * 1000);
         if (SQLitePCL.raw.sqlite3_get_autocommit(connection.Inner.Handle) != 0)
         {
             connection.TranCount = 0;

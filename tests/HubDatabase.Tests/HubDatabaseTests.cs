@@ -1,64 +1,65 @@
+using System.Data;
+using System.Reflection;
+using System.Text.RegularExpressions;
+using Microsoft.Data.SqlClient;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.SqlServer.TransactSql.ScriptDom;
+using Newtonsoft.Json.Linq;
+using Obdenix.Designer.DataModels;
 using Obdenix.HUB.Data;
+using Obdenix.HUB.Data.Common.Enums;
+using Obdenix.HUB.Data.Common.Models;
+using Obdenix.HUB.Data.Common.Models.InstructionModels;
 using Obdenix.HUB.Data.Extensions;
 using Obdenix.HUB.Data.Models;
-using Microsoft.SqlServer.TransactSql.ScriptDom;
-using System.Text.RegularExpressions;
+using Obdenix.HUB.DataBase;
+using Obdenix.Runtime;
 using Xunit;
 
 namespace HubDatabase.Tests;
 
 /// <summary>
 /// The HUB's data access as the program registers it (RegisterDataAccess with the settings' connection string),
-/// run on the database stand-in over a SQLite file.
+/// run on the database stand-in over a SQLite file whose schema the HUB's start creates with its update scripts.
 /// </summary>
 public sealed class HubDatabaseTests : IDisposable
 {
     private readonly string _file = Path.Combine(Path.GetTempPath(), $"hub-{Guid.NewGuid():N}.db");
+    private readonly string _connectionString;
     private readonly ServiceProvider _services;
 
     public HubDatabaseTests()
     {
+        _connectionString = $"Data Source={_file};Initial Catalog=ObdenixHub;Pooling=False";
         var configuration = new ConfigurationBuilder()
-            .AddInMemoryCollection(new Dictionary<string, string>
-            {
-                ["ConnectionStrings:ObdenixConnection"] = $"Data Source={_file};Pooling=False",
-            })
+            .AddInMemoryCollection(new Dictionary<string, string> { ["ConnectionStrings:ObdenixConnection"] = _connectionString })
             .Build();
         var services = new ServiceCollection();
         services.RegisterDataAccess(configuration, "ObdenixHub");
         _services = services.BuildServiceProvider();
+
+        // The HUB's start runs the update scripts from DataBase/UpdateScripts/ beside the program.
+        DataBaseUpdateProcessor.Run(_connectionString);
     }
 
     [Fact]
-    public async Task ContextCreatesItsSchemaAndASettingRoundTrips()
+    public async Task StartRunsTheUpdateScripts_WhoseSchemaTheContextReadsAndWrites()
     {
-        using (var scope = _services.CreateScope())
+        await using (var connection = new SqlConnection(_connectionString))
         {
-            var database = scope.ServiceProvider.GetRequiredService<IObdenixHUBDatabase>();
-            database.Settings.Add(new Setting { SettingName = "MQTTServerPort", SettingValue = "1883", SettingType = "Integer" });
-            await database.SaveChangesAsync();
+            await connection.OpenAsync();
+            await using var version = new SqlCommand("SELECT [CurrentVersion] FROM [dbo].[Version]", connection);
+            Assert.Equal("1.26.0.0", await version.ExecuteScalarAsync());
         }
 
-        using (var scope = _services.CreateScope())
-        {
-            var database = scope.ServiceProvider.GetRequiredService<IObdenixHUBDatabase>();
-            var setting = await database.Settings.FirstOrDefaultAsync(s => s.SettingName == "MQTTServerPort");
-            Assert.Equal("1883", setting.SettingValue);
-        }
-    }
-
-    [Fact]
-    public async Task SecondSettingOfTheSameNameIsRefused()
-    {
         using var scope = _services.CreateScope();
         var database = scope.ServiceProvider.GetRequiredService<IObdenixHUBDatabase>();
-        database.Settings.Add(new Setting { SettingName = "ForceHttps", SettingValue = "No", SettingType = "YesNo" });
-        await database.SaveChangesAsync();
+        var port = await database.Settings.FirstOrDefaultAsync(s => s.SettingName == "MQTTServerPort");
+        Assert.Equal("1883", port.SettingValue);
 
-        database.Settings.Add(new Setting { SettingName = "ForceHttps", SettingValue = "Yes", SettingType = "YesNo" });
+        database.Settings.Add(new Setting { SettingName = "MQTTServerPort", SettingValue = "1884", SettingType = "Integer" });
         await Assert.ThrowsAsync<DbUpdateException>(() => database.SaveChangesAsync());
     }
 
@@ -90,6 +91,237 @@ public sealed class HubDatabaseTests : IDisposable
     private sealed class CreateTableNames(HashSet<string> names) : TSqlFragmentVisitor
     {
         public override void Visit(CreateTableStatement node) => names.Add(node.SchemaObjectName.BaseIdentifier.Value);
+    }
+
+    [Fact]
+    public async Task SharedVariableList_IsCreatedFilledEditedCellByCellReadAndListed()
+    {
+        var (userId, groupId, key) = await AddUserInGroupAsync("lists");
+        using var scope = _services.CreateScope();
+        var lists = scope.ServiceProvider.GetRequiredService<IObdenixHUBDatabase>().SharedVariableListRepository;
+
+        var listId = await lists.CreateNewTableAsync("Machines", "The presses", userId,
+        [
+            new SharedVariableListSchemaColumnData { Name = "Name", Type = SharedVariableListColumnTypeEnum.String, MaxLength = 50 },
+            new SharedVariableListSchemaColumnData { Name = "Speed", Type = SharedVariableListColumnTypeEnum.Number },
+            new SharedVariableListSchemaColumnData { Name = "Active", Type = SharedVariableListColumnTypeEnum.Boolean },
+        ], groupId);
+        var instructions = new ObdenixHUBDataInstructionSet();
+        instructions.ListInstructions.Add(new ObdenixHUBDataListInstruction("Machines") { OpCode = ObdenixHUBDataListInstructionType.Insert, Data = new() { ["Name"] = "Press 1", ["Speed"] = 12.5, ["Active"] = true } });
+        instructions.ListInstructions.Add(new ObdenixHUBDataListInstruction("Machines") { OpCode = ObdenixHUBDataListInstructionType.Insert, Data = new() { ["Name"] = "Lathe", ["Speed"] = 3.0, ["Active"] = false } });
+        var (inserted, _) = await lists.SaveUserSharedVariableListDataAsync(instructions, key);
+        await lists.UpdateTableCellDataAsync("Machines", inserted[1].id,
+            new SharedVariableListDataRowItemModel { ColumnName = "Speed", Type = SharedVariableListColumnTypeEnum.Number, Value = new JValue(44.5) }, userId);
+
+        var rows = await lists.GetSharedVariableListDataAsync(key, "Machines", true, null, null);
+        var listed = await lists.GetSharedVariableListsAsync(key);
+
+        Assert.Equal([1, 2], inserted.Select(i => i.id));
+        Assert.Equal([("Press 1", 12.5, true), ("Lathe", 44.5, false)],
+            rows.Rows.Cast<DataRow>().Select(r => ((string)r["Name"], (double)r["Speed"], (bool)r["Active"])));
+        Assert.Equal(typeof(long), rows.Columns["ID"].DataType);
+        var list = Assert.Single(listed);
+        Assert.Equal((listId, "Machines", "variablelist.Machines"), (list.SharedVariableListId, list.Name, list.SharedVariableListDbobjectName));
+    }
+
+    /// <summary>
+    /// A text longer than its column is refused as SQL Server refuses it (2628), and the list's own write widens
+    /// the column first (sys.columns, ALTER COLUMN in a TRY batch) and then stores it.
+    /// </summary>
+    [Fact]
+    public async Task SharedVariableList_TextLongerThanItsColumn_IsRefused_AndTheListsWriteWidensTheColumn()
+    {
+        var (userId, groupId, _) = await AddUserInGroupAsync("widen");
+        using var scope = _services.CreateScope();
+        var lists = scope.ServiceProvider.GetRequiredService<IObdenixHUBDatabase>().SharedVariableListRepository;
+        await lists.CreateNewTableAsync("Notes", null, userId, [new SharedVariableListSchemaColumnData { Name = "Text", Type = SharedVariableListColumnTypeEnum.String, MaxLength = 10 }], groupId);
+        var text = new string('x', 300);
+
+        await using (var connection = new SqlConnection(_connectionString))
+        {
+            await connection.OpenAsync();
+            await using var insert = new SqlCommand("INSERT INTO variablelist.[Notes] ([Text]) VALUES (@text)", connection);
+            insert.Parameters.AddWithValue("@text", text);
+            Assert.Equal(2628, (await Assert.ThrowsAsync<SqlException>(() => insert.ExecuteNonQueryAsync())).Number);
+        }
+
+        var rows = new Dictionary<long, List<SharedVariableListDataRowItemModel>>
+        {
+            [0] = [new SharedVariableListDataRowItemModel { ColumnName = "Text", Type = SharedVariableListColumnTypeEnum.String, Value = new JValue(text) }]
+        };
+        await lists.UpdateTableDataAsync("Notes", rows, [], userId);
+
+        Assert.Equal(text, (await lists.GetFullDataTableAsync("Notes", userId)).Rows[0]["Text"]);
+        Assert.Equal(850, (await lists.GetVariableListSchemaDataAsync((await lists.GetSharedVariableListByNameAsync("Notes")).Value)).Single(c => c.Name == "Text").MaxLength);
+    }
+
+    [Fact]
+    public async Task FlowOutputList_IsCreatedAtUpload_WrittenByItsFlow_AndShown()
+    {
+        var (_, _, key) = await AddUserInGroupAsync("flows");
+        int flowId;
+        using (var scope = _services.CreateScope())
+        {
+            var context = scope.ServiceProvider.GetRequiredService<ObdenixHubDataBaseContext>();
+            var project = new HubFlowProject { ApplicationId = "flows1", DisplayName = "Flows", IsActive = true, LastUpdated = DateTime.Now };
+            var flow = new HubFlow { HubFlowProject = project, Name = "Output flow", ProjectFlowId = "f1" };
+            context.HubFlows.Add(flow);
+            await context.SaveChangesAsync();
+            context.UserGroupHubFlowProjects.Add(new UserGroupHubFlowProject { UserGroupId = context.UserGroups.Single(g => g.Key == key).UserGroupId, HubFlowProjectId = project.HubFlowProjectId });
+            await context.SaveChangesAsync();
+            flowId = flow.HubFlowId;
+        }
+
+        using (var scope = _services.CreateScope())
+        {
+            await scope.ServiceProvider.GetRequiredService<IObdenixHUBDatabase>().HubFlowOutputListRepository.CreateNewTableAsync("Readings", flowId,
+            [
+                new HubFlowOutputListColumnData { Name = "Sensor", Type = SharedVariableListColumnTypeEnum.String },
+                new HubFlowOutputListColumnData { Name = "Value", Type = SharedVariableListColumnTypeEnum.Number },
+            ]);
+        }
+
+        // The flow's OutputToList step, as the runtime service runs it: it finds its table and appends its rows.
+        var helper = typeof(Obdenix.HUB.RuntimeWrapper.RuntimeWorker).Assembly.GetType("Obdenix.HUB.RuntimeWrapper.Helpers.HubDatabaseHelper");
+        var table = await (Task<string>)helper.GetMethod("GetOutputDbTableNameAsync").Invoke(null, [_connectionString, "flows1", "f1", "Readings"]);
+        var readings = new ListElement();
+        readings.Columns.Add(new ListElementColumn { Name = "Sensor", ElementName = "Sensor", DataType = ListElementColumnDataType.String });
+        readings.Columns.Add(new ListElementColumn { Name = "Value", ElementName = "Value", DataType = ListElementColumnDataType.Number });
+        foreach (var (sensor, value) in new[] { ("T1", 21.5), ("T2", 19.0) })
+        {
+            var item = new ObjectElement();
+            item.Add(readings.Columns[0].CreateProperty(sensor));
+            item.Add(readings.Columns[1].CreateProperty(value));
+            readings.Add(item);
+        }
+
+        await (Task)helper.GetMethod("WriteListElementToOutputListAsync").Invoke(null, [_connectionString, table, readings, OutputToListFlowStepAction.Append]);
+
+        using (var scope = _services.CreateScope())
+        {
+            var outputLists = scope.ServiceProvider.GetRequiredService<IObdenixHUBDatabase>().HubFlowOutputListRepository;
+            var listed = (await outputLists.GetHubFlowOutputListsByUserGroupAsync(key)).SelectMany(p => p.HubFlows).SelectMany(f => f.HubFlowOutputLists).Single();
+            var rows = await outputLists.GetHubFlowOutputListDataAsync(key, "Readings", listed.HubFlowOutputListId, true, null, null);
+
+            Assert.Equal(table, listed.DbObjectName);
+            Assert.Equal("flowlist." + table, listed.OutputListDbObjectName);
+            Assert.Equal([("T1", 21.5), ("T2", 19.0)], rows.Rows.Cast<DataRow>().Select(r => ((string)r["Sensor"], (double)r["Value"])));
+        }
+    }
+
+    [Fact]
+    public async Task Notifications_OfAGroupAreListedNewestFirst_APageAtATime()
+    {
+        var (_, groupId, _) = await AddUserInGroupAsync("alerts");
+        using var scope = _services.CreateScope();
+        var database = scope.ServiceProvider.GetRequiredService<IObdenixHUBDatabase>();
+        var context = scope.ServiceProvider.GetRequiredService<ObdenixHubDataBaseContext>();
+        foreach (var text in new[] { "first", "second", "third" })
+        {
+            context.Notifications.Add(new Notification { Description = text, Priority = 1, BoxRequestUrl = "", UserGroupId = groupId, CreateTime = DateTime.Now });
+        }
+
+        context.Notifications.Add(new Notification { Description = "solved", Priority = 1, BoxRequestUrl = "", UserGroupId = groupId, CreateTime = DateTime.Now, Solved = true });
+        await context.SaveChangesAsync();
+
+        var (firstPage, total) = await database.NotificationRepository.GetNotificationsAsync(groupId, 2, 0);
+        var (secondPage, _) = await database.NotificationRepository.GetNotificationsAsync(groupId, 2, 1);
+
+        Assert.Equal(3, total);
+        Assert.Equal(["third", "second"], firstPage.Select(n => n.Description));
+        Assert.Equal(["first"], secondPage.Select(n => n.Description));
+    }
+
+    [Fact]
+    public async Task SharedConnectionUserAndUserGroup_AreDeletedWithWhatHoldsThem()
+    {
+        var (userId, groupId, _) = await AddUserInGroupAsync("deleted");
+        int connectionId;
+        using (var scope = _services.CreateScope())
+        {
+            var context = scope.ServiceProvider.GetRequiredService<ObdenixHubDataBaseContext>();
+            var connection = new SharedConnection { Name = "Mail", SharedConnectionTypeId = 1, OwnerUserId = userId };
+            context.SharedConnections.Add(connection);
+            await context.SaveChangesAsync();
+            context.UserGroupSharedConnections.Add(new UserGroupSharedConnection { UserGroupId = groupId, SharedConnectionId = connection.SharedConnectionId });
+            await context.SaveChangesAsync();
+            connectionId = connection.SharedConnectionId;
+        }
+
+        using (var scope = _services.CreateScope())
+        {
+            var database = scope.ServiceProvider.GetRequiredService<IObdenixHUBDatabase>();
+            Assert.True(await database.SharedConnectionRepository.DeleteConnection(connectionId, userId));
+            Assert.True(await database.UserGroupRepository.DeleteUser(userId));
+            Assert.True(await database.UserGroupRepository.DeleteUserGroup(groupId));
+        }
+
+        using (var scope = _services.CreateScope())
+        {
+            var context = scope.ServiceProvider.GetRequiredService<ObdenixHubDataBaseContext>();
+            Assert.Equal((0, 0, 0, 0), (await context.SharedConnections.CountAsync(), await context.UserGroups.CountAsync(g => g.UserGroupId == groupId),
+                await context.UserGroupUsers.CountAsync(), await context.Users.CountAsync(u => u.UserId == userId)));
+        }
+    }
+
+    /// <summary>A statement of a TRY batch fails: the CATCH rolls back what the batch did and THROW hands on the error.</summary>
+    [Fact]
+    public async Task DeletingAUserStillHeldByATable_RollsBackTheWholeBatch_AndThrowsItsError()
+    {
+        var (userId, groupId, _) = await AddUserInGroupAsync("held");
+        using (var scope = _services.CreateScope())
+        {
+            var context = scope.ServiceProvider.GetRequiredService<ObdenixHubDataBaseContext>();
+            context.RefreshTokens.Add(new RefreshToken { UserId = userId, UserGroupId = groupId, Token = "t", ExpiryDate = DateTime.Now.AddDays(1), CreatedAt = DateTime.Now });
+            await context.SaveChangesAsync();
+        }
+
+        using (var scope = _services.CreateScope())
+        {
+            var error = await Assert.ThrowsAsync<SqlException>(() => scope.ServiceProvider.GetRequiredService<IObdenixHUBDatabase>().UserGroupRepository.DeleteUser(userId));
+            Assert.Equal(547, error.Number);
+        }
+
+        using (var scope = _services.CreateScope())
+        {
+            var context = scope.ServiceProvider.GetRequiredService<ObdenixHubDataBaseContext>();
+            Assert.Equal(1, await context.UserGroupUsers.CountAsync(u => u.UserId == userId));
+        }
+    }
+
+    [Fact]
+    public async Task BoxStatesUpdate_SetsTheStateOfTheBoxesThatExist()
+    {
+        int boxId;
+        using (var scope = _services.CreateScope())
+        {
+            var context = scope.ServiceProvider.GetRequiredService<ObdenixHubDataBaseContext>();
+            var box = new Box { Name = "box", IsHubAuthTrusted = false };
+            context.Boxes.Add(box);
+            await context.SaveChangesAsync();
+            boxId = box.BoxId;
+        }
+
+        var executor = new StoredProcedureExecutor(_connectionString);
+        await executor.UpdateBoxStates(new Dictionary<int, string> { [boxId] = "On", [boxId + 100] = "On" });
+        await executor.UpdateBoxStates(new Dictionary<int, string> { [boxId] = "Off" });
+
+        using (var scope = _services.CreateScope())
+        {
+            var states = await scope.ServiceProvider.GetRequiredService<ObdenixHubDataBaseContext>().BoxStates.ToListAsync();
+            Assert.Equal([(boxId, "Off")], states.Select(s => (s.BoxId, s.State)));
+        }
+    }
+
+    private async Task<(int UserId, int GroupId, string Key)> AddUserInGroupAsync(string name)
+    {
+        using var scope = _services.CreateScope();
+        var context = scope.ServiceProvider.GetRequiredService<ObdenixHubDataBaseContext>();
+        var user = new User { UserName = name };
+        var group = new UserGroup { Name = name, Key = Guid.NewGuid().ToString() };
+        context.UserGroupUsers.Add(new UserGroupUser { User = user, UserGroup = group });
+        await context.SaveChangesAsync();
+        return (user.UserId, group.UserGroupId, group.Key);
     }
 
     public void Dispose()

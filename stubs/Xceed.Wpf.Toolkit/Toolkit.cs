@@ -1,7 +1,8 @@
 // Stand-in for Xceed.Wpf.Toolkit (Xceed's Extended WPF Toolkit, not served): the property grid, its
 // attributes and type editors, the up-down boxes, colour picker/canvas, split button and watermark
 // password box, with the members the code and XAML use. Plain controls deriving from the WPF base
-// that fits; they draw nothing of their own.
+// that fits; they draw nothing of their own, except the property grid, which lists the selected
+// object's properties, each with its editor, and writes an edit to the object.
 using System.Collections;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
@@ -157,17 +158,44 @@ namespace Xceed.Wpf.Toolkit.PropertyGrid
 {
     using Xceed.Wpf.Toolkit.PropertyGrid.Attributes;
 
-    /// <summary>One property of the selected object as the grid shows it.</summary>
+    /// <summary>One property of the selected object as the grid shows it: its name beside its editor.</summary>
     public class PropertyItem : Control
     {
+        static PropertyItem()
+        {
+            var panel = new FrameworkElementFactory(typeof(DockPanel));
+            var name = new FrameworkElementFactory(typeof(TextBlock));
+            name.SetBinding(TextBlock.TextProperty, new System.Windows.Data.Binding(nameof(DisplayName)) { RelativeSource = System.Windows.Data.RelativeSource.TemplatedParent });
+            var editor = new FrameworkElementFactory(typeof(ContentPresenter));
+            editor.SetBinding(ContentPresenter.ContentProperty, new System.Windows.Data.Binding(nameof(Editor)) { RelativeSource = System.Windows.Data.RelativeSource.TemplatedParent });
+            panel.AppendChild(name);
+            panel.AppendChild(editor);
+            TemplateProperty.OverrideMetadata(typeof(PropertyItem), new FrameworkPropertyMetadata(new ControlTemplate(typeof(PropertyItem)) { VisualTree = panel }));
+        }
+
+        internal PropertyGrid Grid { get; init; }
         public object Instance { get; init; }
         public PropertyDescriptor PropertyDescriptor { get; init; }
         public string PropertyName => PropertyDescriptor?.Name;
         public string DisplayName { get; set; }
         public string Category { get; set; }
         public bool IsReadOnly { get; set; }
-        public object Value { get; set; }
         public FrameworkElement Editor { get; set; }
+
+        /// <summary>The property's value on the selected object; a new value is written to the object (text through the
+        /// property's type converter) and reported by the grid's PropertyValueChanged.</summary>
+        public object Value
+        {
+            get => PropertyDescriptor?.GetValue(Instance);
+            set
+            {
+                var oldValue = Value;
+                if (value is string text && PropertyDescriptor.PropertyType != typeof(string) && PropertyDescriptor.PropertyType != typeof(object))
+                    value = PropertyDescriptor.Converter.ConvertFromInvariantString(text);
+                PropertyDescriptor.SetValue(Instance, value);
+                Grid?.OnPropertyValueChanged(this, oldValue, Value);
+            }
+        }
     }
 
     public class PropertyDefinition : DependencyObject
@@ -191,9 +219,21 @@ namespace Xceed.Wpf.Toolkit.PropertyGrid
         public object NewValue { get; } = newValue;
     }
 
+    /// <summary>Lists the browsable properties of the selected object (only those that PropertyDefinitions name when
+    /// AutoGenerateProperties is off), each with the editor that its [Editor] attribute names, else a plain one.</summary>
     public class PropertyGrid : Control
     {
-        public static readonly DependencyProperty SelectedObjectProperty = DependencyProperty.Register(nameof(SelectedObject), typeof(object), typeof(PropertyGrid));
+        public static readonly DependencyProperty SelectedObjectProperty = DependencyProperty.Register(nameof(SelectedObject), typeof(object), typeof(PropertyGrid),
+            new PropertyMetadata(null, (d, e) => ((PropertyGrid)d).Update()));
+
+        static PropertyGrid()
+        {
+            var list = new FrameworkElementFactory(typeof(ItemsControl));
+            list.SetBinding(ItemsControl.ItemsSourceProperty, new System.Windows.Data.Binding(nameof(Properties)) { RelativeSource = System.Windows.Data.RelativeSource.TemplatedParent });
+            TemplateProperty.OverrideMetadata(typeof(PropertyGrid), new FrameworkPropertyMetadata(new ControlTemplate(typeof(PropertyGrid)) { VisualTree = list }));
+        }
+
+        public ObservableCollection<PropertyItem> Properties { get; } = [];
 
         public object SelectedObject { get => GetValue(SelectedObjectProperty); set => SetValue(SelectedObjectProperty, value); }
         public string SelectedObjectTypeName { get; set; }
@@ -210,7 +250,60 @@ namespace Xceed.Wpf.Toolkit.PropertyGrid
 
         public event EventHandler<PropertyValueChangedEventArgs> PropertyValueChanged;
 
-        public void Update() { }
+        public void Update()
+        {
+            Properties.Clear();
+            if (SelectedObject is not { } instance)
+                return;
+            foreach (PropertyDescriptor descriptor in TypeDescriptor.GetProperties(instance, [BrowsableAttribute.Yes]))
+            {
+                if (!AutoGenerateProperties && !PropertyDefinitions.Any(d => d.TargetProperties.Contains(descriptor.Name)))
+                    continue;
+                var item = new PropertyItem
+                {
+                    Grid = this, Instance = instance, PropertyDescriptor = descriptor, DisplayName = descriptor.DisplayName,
+                    Category = descriptor.Category, IsReadOnly = IsReadOnly || descriptor.IsReadOnly
+                };
+                item.Editor = ResolveEditor(item);
+                Properties.Add(item);
+            }
+        }
+
+        internal void OnPropertyValueChanged(PropertyItem item, object oldValue, object newValue) =>
+            PropertyValueChanged?.Invoke(this, new PropertyValueChangedEventArgs(null, item, oldValue, newValue));
+
+        private static FrameworkElement ResolveEditor(PropertyItem item)
+        {
+            var descriptor = item.PropertyDescriptor;
+            var editorType = descriptor.Attributes.OfType<EditorAttribute>().Select(a => Type.GetType(a.EditorTypeName))
+                .FirstOrDefault(t => t != null && typeof(Editors.ITypeEditor).IsAssignableFrom(t));
+            if (editorType != null)
+                return ((Editors.ITypeEditor)Activator.CreateInstance(editorType, true)).ResolveEditor(item);
+
+            var binding = new System.Windows.Data.Binding(nameof(PropertyItem.Value))
+            {
+                Source = item, Mode = item.IsReadOnly ? System.Windows.Data.BindingMode.OneWay : System.Windows.Data.BindingMode.TwoWay
+            };
+            var itemsSource = descriptor.Attributes.OfType<Attributes.ItemsSourceAttribute>().FirstOrDefault();
+            if (itemsSource != null || descriptor.PropertyType.IsEnum)
+            {
+                var comboBox = new ComboBox { DisplayMemberPath = nameof(Attributes.Item.DisplayName), SelectedValuePath = nameof(Attributes.Item.Value) };
+                comboBox.ItemsSource = itemsSource != null
+                    ? ((Attributes.IItemsSource)Activator.CreateInstance(itemsSource.Type, true)).GetValues()
+                    : Enum.GetValues(descriptor.PropertyType).Cast<object>().Select(v => new Attributes.Item { DisplayName = v.ToString(), Value = v });
+                comboBox.SetBinding(Selector.SelectedValueProperty, binding);
+                return comboBox;
+            }
+            if (descriptor.PropertyType == typeof(bool))
+            {
+                var checkBox = new CheckBox();
+                checkBox.SetBinding(ToggleButton.IsCheckedProperty, binding);
+                return checkBox;
+            }
+            var textBox = new TextBox { IsReadOnly = item.IsReadOnly };
+            textBox.SetBinding(TextBox.TextProperty, binding);
+            return textBox;
+        }
     }
 }
 

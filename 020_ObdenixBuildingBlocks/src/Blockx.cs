@@ -15,14 +15,15 @@ namespace Obdenix.BuildingBlocks
 
         /// <summary>
         /// Scans the executing assembly and any extra assemblies, then registers each Field and
-        /// Block subclass under its TypeNameAttribute name. A null name is passed when the
+        /// Block subclass that can be created (no abstract class, such as the open generic
+        /// Field&lt;T&gt;) under its TypeNameAttribute name. A null name is passed when the
         /// attribute is absent.
         /// </summary>
         public static void RegisterAllInExecutingAssembly(params Assembly[] additionalAssemblies)
         {
             var mainAssembly = Assembly.GetExecutingAssembly();
 
-            var allTypes = mainAssembly.GetLoadableTypes<Field, Block>();
+            var allTypes = mainAssembly.GetLoadableTypes<Field, Block>(ignoreAbstract: true);
 
             if (additionalAssemblies != null && additionalAssemblies.Length != 0)
             {
@@ -37,7 +38,7 @@ namespace Obdenix.BuildingBlocks
 
                     // Union drops a type that shows up in more than one assembly, so it is
                     // registered only once.
-                    allTypes = allTypes.Union(additionalAssembly.GetLoadableTypes<Field, Block>());
+                    allTypes = allTypes.Union(additionalAssembly.GetLoadableTypes<Field, Block>(ignoreAbstract: true));
                 }
             }
 

@@ -1,9 +1,13 @@
+using System.Globalization;
+using System.Reflection;
 using System.Threading;
 using System.Windows;
+using Obdenix.BuildingBlocks;
 using Obdenix.Designer.Core;
 using Obdenix.Designer.Core.CommandLine;
 using Obdenix.Designer.Core.SingleInstance;
 using Obdenix.Designer.Themes;
+using Obdenix.Localization;
 
 namespace Obdenix.Designer
 {
@@ -48,6 +52,18 @@ namespace Obdenix.Designer
                 Shutdown();
                 return;
             }
+
+            // The texts show in the language chosen last time; none saved keeps the system's.
+            var language = Helpers.SettingsHelper.ReadSelectedLanguage();
+            if (!string.IsNullOrEmpty(language))
+            {
+                LocalizationManager.CurrentCulture = CultureInfo.GetCultureInfo(language);
+                Obdenix.Resources.Culture = LocalizationManager.CurrentCulture;
+            }
+
+            // The block types, registered once as the compile registers them, so saved block
+            // scripts load.
+            Blockx.RegisterAllInExecutingAssembly(Assembly.GetExecutingAssembly());
 
             // SplashScreenWindow.LoadComplete shuts its own dispatcher down, so the splash runs on
             // a thread of its own.

@@ -504,6 +504,8 @@ namespace Obdenix.Designer
                 else
                 {
                     _pendingBlocksLoadAttempts = 0;
+                    // "Save block" in a block's menu asks for a name and saves the block here.
+                    BlocksEditor.Workspace.HandleSaveBlockDialogCreateFunc = blockXml => new HandleSaveBlockDialog(this, blockXml);
                 }
                 if (Script.ContainsBlocksDefinition())
                 {

@@ -264,7 +264,7 @@ namespace ActiproSoftware.Text.Implementation
         {
             var document = new CodeDocument { Language = this };
             document.SetText(text);
-            return GetService<IParser>()?.Parse(new ParseRequest(document.CurrentSnapshot)) ?? new TextOnlyParseData(document.CurrentSnapshot);
+            return document.ParseData ?? new TextOnlyParseData(document.CurrentSnapshot);
         }
 
         private sealed class TextOnlyParseData(ITextSnapshot snapshot) : IParseData
@@ -477,10 +477,13 @@ namespace ActiproSoftware.Text.Implementation
 
         public void SetText(string text) => SetText(TextChangeTypes.Custom, text);
 
+        /// <summary>As the real document does, a text change runs the language's parser and raises ParseDataChanged with its result.</summary>
         public void SetText(TextChangeTypes type, string text)
         {
             CurrentSnapshot = new TextSnapshot(this, text);
             TextChanged?.Invoke(this, EventArgs.Empty);
+            if (Language?.GetService<IParser>() is { } parser)
+                ParseData = parser.Parse(new ParseRequest(CurrentSnapshot));
         }
 
         public bool ReplaceText(TextChangeTypes type, TextRange range, string text)

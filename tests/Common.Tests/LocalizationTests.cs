@@ -47,10 +47,15 @@ namespace Common.Tests
                 var node = new Node();
                 LocalizationManager.Property(node, typeof(Node).GetProperty(nameof(Node.Name))).SetResourceValue("SetBoxTimeInformationDialog_TimeZone");
                 Assert.Equal("Time zone", node.Name);
+                var formatted = new Node();
+                LocalizationManager.SetResourceFormattedValue(LocalizationManager.Property(formatted, typeof(Node).GetProperty(nameof(Node.Name))), "EditS7DataDialog_DefaultedTo_Int_CouldNotParseTheDataType_0_", new object[] { "DINT" });
+                Assert.Equal("Defaulted to 'Int'. Could not parse the datatype 'DINT'.", formatted.Name);
 
                 LocalizationManager.CurrentCulture = CultureInfo.GetCultureInfo("zh-CN");
                 LocalizationManager.UpdateValues();
                 Assert.Equal("时区", node.Name);
+                // The formatted text is looked up again in the new culture.
+                Assert.Equal("Defaulted to Int - Couldn't parse the data type DINT.", formatted.Name);
             }
             finally
             {

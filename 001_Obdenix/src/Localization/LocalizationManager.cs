@@ -33,11 +33,12 @@ namespace Obdenix.Localization
         }
 
         /// <summary>
-        /// Sets the property to the text of the resource key formatted with the args.
+        /// Sets the property to the text of the resource key formatted with the args; the text is
+        /// looked up again on each <see cref="UpdateValues"/>.
         /// </summary>
         public static void SetResourceFormattedValue(LocalizedProperty property, string resourceKey, object[] args)
         {
-            AddLocalizedValue(new FormattedLocalizedValue(property, ResourcesHelper.GetValue(resourceKey) ?? resourceKey, args));
+            AddLocalizedValue(new MethodLocalizedValue(property, (culture, uiCulture, parameter) => string.Format(culture, ResourcesHelper.GetValue(resourceKey) ?? resourceKey, args)));
         }
 
         /// <summary>

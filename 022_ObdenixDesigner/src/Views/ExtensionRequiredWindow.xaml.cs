@@ -26,7 +26,7 @@ internal partial class ExtensionRequiredWindow : ObdenixWindow
 
         _extensions = extensions;
         Title = ResourcesHelper.GetValue("MainWindowViewModel_DialogTitle_MissingExtension_0_");
-        OkButton.Content = ResourcesHelper.GetValue("_General_Ok");
+        OkButton.Content = ResourcesHelper.GetValue("_General_OK");
         CancelButton.Content = ResourcesHelper.GetValue("_General_Cancel");
 
         // SelectedExtensionFolder holds one extension, so the package is asked for one at most.

@@ -8,7 +8,7 @@ namespace Obdenix.Localization
 {
     /// <summary>
     /// XAML markup extension that shows the text of a resource key and follows
-    /// <see cref="LocalizationManager.UpdateValues"/>: {locale:LocalizationExtension _General_Ok}.
+    /// <see cref="LocalizationManager.UpdateValues"/>: {locale:LocalizationExtension _General_OK}.
     /// </summary>
     [MarkupExtensionReturnType(typeof(object))]
     public class LocalizationExtension : MarkupExtension

@@ -318,7 +318,8 @@ namespace Obdenix.Runtime
         /// Starts the flows which are triggered by the function.
         /// </summary>
         /// <param name="functionName">Name of the function.</param>
-        public void StartFlowsTriggeredByFunction(string functionName)
+        /// <param name="flowID">When given, only this flow starts (a start of one flow with its trigger function).</param>
+        public void StartFlowsTriggeredByFunction(string functionName, System.Guid? flowID = null)
         {
             // Names match exactly (ordinal, case-sensitive), because the map uses the default
             // string comparer.
@@ -329,7 +330,7 @@ namespace Obdenix.Runtime
                     var flow = triggeringFlow.Key;
                     var trigger = triggeringFlow.Value;
 
-                    if (flow.IsEnabled)
+                    if (flow.IsEnabled && (flowID == null || flow.ID == flowID))
                     {
                         StartFlow(flow.ID, trigger, "function '" + functionName + "'");
                     }
@@ -351,7 +352,8 @@ namespace Obdenix.Runtime
             }
 
             var flow = Flows[flowID];
-            if (flow != null)
+            // A disabled flow does not start, whatever its trigger, as on the list and function paths.
+            if (flow != null && flow.IsEnabled)
             {
                 // Before Activate each flow is queued once. Later requests for the same flow are
                 // dropped, so the first trigger is kept.
@@ -405,14 +407,16 @@ namespace Obdenix.Runtime
 
                     // Status is reset before the failure handler is queued, so the flow can be
                     // triggered again straight away. The error goes to the log only when no
-                    // failure handler is named.
+                    // failure handler is named. The handler hears the step that failed, taken
+                    // before the reset.
+                    var failedStep = executionContext.CurrentStepIndex + 1;
                     SetFlowStatusToReadyToRun(flow);
 
                     if (flow.FailureFunctionName.IsNotNullOrEmpty())
                     {
                         RuntimeApplication.Current.CheckAccess(RA.ScriptEvaluator);
                         RuntimeApplication.Current.ScriptEvaluator.EvalFuncAsync(flow.FailureFunctionName,
-                            args: [flow.Name, executionContext.CurrentStepIndex + 1, error.Message]);
+                            args: [flow.Name, failedStep, error.Message]);
                     }
                     else
                     {
@@ -524,13 +528,14 @@ namespace Obdenix.Runtime
                     // Same failure handling as in StartFlow.
                     LogFlowStep(flow, null, error);
 
+                    var failedStep = executionContext.CurrentStepIndex + 1;
                     SetFlowStatusToReadyToRun(flow);
 
                     if (flow.FailureFunctionName.IsNotNullOrEmpty())
                     {
                         RuntimeApplication.Current.CheckAccess(RA.ScriptEvaluator);
                         RuntimeApplication.Current.ScriptEvaluator.EvalFuncAsync(flow.FailureFunctionName,
-                            args: [flow.Name, executionContext.CurrentStepIndex + 1, error.Message]);
+                            args: [flow.Name, failedStep, error.Message]);
                     }
                     else
                     {
@@ -566,6 +571,7 @@ namespace Obdenix.Runtime
 
                     LogFlowStep(flow, null, e);
 
+                    var failedStep = executionContext.CurrentStepIndex + 1;
                     SetFlowStatusToReadyToRun(flow);
 
                     if (flow.FailureFunctionName.IsNotNullOrEmpty())
@@ -575,7 +581,7 @@ namespace Obdenix.Runtime
                         RuntimeApplication.Current.CheckAccess(RA.ScriptEvaluator);
                         // A null exception is reported as "Failed".
                         RuntimeApplication.Current.ScriptEvaluator.EvalFuncAsync(flow.FailureFunctionName,
-                            args: [flow.Name, executionContext.CurrentStepIndex + 1, e?.Message ?? "Failed"]);
+                            args: [flow.Name, failedStep, e?.Message ?? "Failed"]);
                     }
                     else
                     {

@@ -128,12 +128,12 @@ namespace Obdenix.Runtime
             }
 
             // With flow triggers the body is wrapped so the trigger check runs in the finally
-            // callback even if the body fails; in this form the parameter check call is not
-            // inserted.
+            // callback even if the body fails, and the body's result is returned; in this form
+            // the parameter check call is not inserted.
             if (this.CheckFlowTriggersInRuntime)
             {
                 checkFlowTriggersCall = " __internal__.__checkflowtriggers__('" + this.Name + "')";
-                return $"{preDef}{funcStatement}{funcParams} __internal__.__with_finally__(function()\n{this.Script ?? string.Empty}\nend, function(){checkFlowTriggersCall} end)\nend";
+                return $"{preDef}{funcStatement}{funcParams} return __internal__.__with_finally__(function()\n{this.Script ?? string.Empty}\nend, function(){checkFlowTriggersCall} end)\nend";
             }
             return $"{preDef}{funcStatement}{funcParams}{checkFuncParamsCall}{checkFlowTriggersCall}\n{this.Script ?? string.Empty}\nend";
         }

@@ -19,17 +19,8 @@ internal static class FlowPackage
 
     public static byte[] Build(string applicationId)
     {
-        var manifest = new XElement(ManifestNs + "Manifest",
-            new XElement(ManifestNs + "ID", applicationId),
-            new XElement(ManifestNs + "Title", "Test flows"));
-
         var project = new XElement(ProjectNs + "Obdenix",
-            new XElement(ProjectNs + "Data",
-                new XElement(ProjectNs + "CsvList", new XAttribute("Name", "Readings"), new XAttribute("FileSource", "File"), new XAttribute("Source", "ts-pbmxdata://Resources/readings.csv"),
-                    new XElement(ProjectNs + "Columns",
-                        new XElement(ProjectNs + "Column", new XAttribute("Name", "Sensor"), new XAttribute("ElementName", "Sensor"), new XAttribute("DataType", "String")),
-                        new XElement(ProjectNs + "Column", new XAttribute("Name", "Value"), new XAttribute("ElementName", "Value"), new XAttribute("DataType", "Number"))),
-                    new XElement(ProjectNs + "Delimiter", ";"), new XElement(ProjectNs + "FirstRowContainsColumns", "True"))),
+            new XElement(ProjectNs + "Data", ReadingsList()),
             new XElement(ProjectNs + "Flows",
                 new XElement(ProjectNs + "Flow", new XAttribute("ID", FlowId), new XAttribute("Name", "Work flow"),
                     new XElement(ProjectNs + "Triggers", new XElement(ProjectNs + "Function", new XAttribute("Name", "notify"))),
@@ -46,6 +37,21 @@ internal static class FlowPackage
             ]
             """;
 
+        return Build(applicationId, project, functions);
+    }
+
+    /// <summary>The element of the project file (Obdenix.xml) with this name.</summary>
+    public static XElement Element(string name, params object[] content) => new(ProjectNs + name, content);
+
+    /// <summary>
+    /// A package of the project, its function scripts, the CSV list Readings' file and the given files.
+    /// </summary>
+    public static byte[] Build(string applicationId, XElement project, string functions, params (string Name, byte[] Content)[] files)
+    {
+        var manifest = new XElement(ManifestNs + "Manifest",
+            new XElement(ManifestNs + "ID", applicationId),
+            new XElement(ManifestNs + "Title", "Test flows"));
+
         using var stream = new MemoryStream();
         using (var archive = new ZipArchive(stream, ZipArchiveMode.Create))
         {
@@ -54,9 +60,22 @@ internal static class FlowPackage
             Write(archive, "Connections.pbcx", "{}");
             Write(archive, "Resources/ScriptFunctionCollection.json", functions);
             Write(archive, "Resources/readings.csv", "Sensor;Value\nT1;21.5\nT2;19\n");
+            foreach (var file in files)
+            {
+                using var entry = archive.CreateEntry(file.Name).Open();
+                entry.Write(file.Content);
+            }
         }
         return stream.ToArray();
     }
+
+    /// <summary>The CSV list Readings, a file of the package in the Designer's inline form.</summary>
+    public static XElement ReadingsList(string name = "Readings", string file = "readings.csv") =>
+        Element("CsvList", new XAttribute("Name", name), new XAttribute("FileSource", "File"), new XAttribute("Source", "ts-pbmxdata://Resources/" + file),
+            Element("Columns",
+                Element("Column", new XAttribute("Name", "Sensor"), new XAttribute("ElementName", "Sensor"), new XAttribute("DataType", "String")),
+                Element("Column", new XAttribute("Name", "Value"), new XAttribute("ElementName", "Value"), new XAttribute("DataType", "Number"))),
+            Element("Delimiter", ";"), Element("FirstRowContainsColumns", "True"));
 
     private static void Write(ZipArchive archive, string name, string content)
     {

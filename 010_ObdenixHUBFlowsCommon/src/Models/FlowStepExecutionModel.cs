@@ -23,7 +23,8 @@ public class FlowStepExecutionModelCollection : List<FlowStepExecutionModel>
     }
 
     /// <summary>
-    /// Records the step; returns true when the step was not recorded before or its error changed.
+    /// Records the step; returns true when the step was not recorded before or it gets another error.
+    /// A step that failed keeps its error when it is logged again without one.
     /// </summary>
     public bool StepExecuted(int index, Exception error = null)
     {
@@ -34,7 +35,7 @@ public class FlowStepExecutionModelCollection : List<FlowStepExecutionModel>
             return true;
         }
 
-        if (execution.Error?.Message == error?.Message)
+        if (error == null || execution.Error?.Message == error.Message)
         {
             return false;
         }

@@ -1551,7 +1551,7 @@ public class FlowManagementService : IFlowManagementService
 
     private async Task<List<HubFlowLogItemResponse>> GetFlowLogsAsync(string applicationId, LogPeriod period)
     {
-        string logsFolder = Path.Combine(FlowManagementHostedService.FlowsFolder, applicationId, "Logs");
+        string logsFolder = Path.Combine(FlowManagementHostedService.FlowsFolder, applicationId, "logs");
 
         if (!Directory.Exists(logsFolder))
         {

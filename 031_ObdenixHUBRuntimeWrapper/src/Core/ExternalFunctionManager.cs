@@ -18,6 +18,12 @@ public sealed class ExternalFunctionManager
     }
 
     /// <summary>
+    /// The trigger function run for one flow and that flow (StartFlowWithFunctionTriggerAsync): the function's
+    /// flow trigger check starts only that flow.
+    /// </summary>
+    internal static readonly AsyncLocal<(string FunctionName, Guid FlowId)?> TriggeredFlow = new();
+
+    /// <summary>
     /// Fire-and-forget start: every failure, including a missing flow manager or a bad ID, is
     /// logged and swallowed, so callers never see an exception.
     /// </summary>
@@ -97,7 +103,10 @@ public sealed class ExternalFunctionManager
         // Number parameter is checked as text.
         ValidateParameters(functionScript, functionName, parameters);
         var parameterValues = BuildParameterValues(functionScript, parameters);
-        await scripEval.EvalFuncAsync(functionName, false, null, true, flowId, parameterValues).ConfigureAwait(false);
+        // The function's flow trigger check starts the flow, which then runs its steps one after another; the
+        // function's result does not continue it.
+        TriggeredFlow.Value = (functionScript.Name, flowId);
+        await scripEval.EvalFuncAsync(functionName, false, null, true, null, parameterValues).ConfigureAwait(false);
     }
 
     /// <summary>

@@ -10,10 +10,12 @@ internal class FileManager : IFileManager
     public string ConvertToLocalPath(string path)
     {
         var obdenixId = RuntimeApplicationData.ObdenixId;
+        // A flow's package files lie in the flow's folder, which ms-appdata:///Local/ stands for in a flow (UriSchemeHelper).
+        var packageFolder = string.IsNullOrEmpty(RuntimeApplicationData.FlowFolder) ? StringExtensions.ReplaceWith("ms-appdata:///Local/{0}/{1}/", "Obdenixs", obdenixId) : "ms-appdata:///Local/";
         return
             path
                 .GetOrThrowIfNull("path")
-                .ReplaceCaseInsensitive("ts-pbmxdata://", StringExtensions.ReplaceWith("ms-appdata:///Local/{0}/{1}/", "Obdenixs", obdenixId));
+                .ReplaceCaseInsensitive("ts-pbmxdata://", packageFolder);
     }
 
     /// <summary>

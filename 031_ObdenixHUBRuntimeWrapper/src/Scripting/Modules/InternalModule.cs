@@ -70,7 +70,17 @@ internal class InternalModule
         FunctionScript? script = RuntimeApplicationData.FunctionScriptCollection[functionName];
         if (script is not null)
         {
-            RuntimeApplication.Current.FlowManager.StartFlowsTriggeredByFunction(script.Name);
+            // Run for one flow, the function starts only that flow; the mark is taken off first, so the steps the
+            // flow dispatches from here do not carry it.
+            var triggered = ExternalFunctionManager.TriggeredFlow.Value;
+            Guid? flowId = null;
+            if (triggered?.FunctionName == script.Name)
+            {
+                flowId = triggered.Value.FlowId;
+                ExternalFunctionManager.TriggeredFlow.Value = null;
+            }
+
+            RuntimeApplication.Current.FlowManager.StartFlowsTriggeredByFunction(script.Name, flowId);
         }
 
         return DynValue.Nil;

@@ -58,6 +58,55 @@ internal class ObdenixHubModule
     }
 
     /// <summary>
+    /// Scripting API: savebase64(folderName, fileName, base64Content)
+    /// Decodes base64 and saves the bytes to the Hub's file store under the given folder and file name.
+    /// </summary>
+    [MoonSharpModuleMethod(Name = "savebase64")]
+    public static DynValue SaveBase64(ScriptExecutionContext executionContext, CallbackArguments args)
+    {
+        // Exactly three arguments are required; extra arguments raise an error rather than being ignored.
+        if (args.Count != 3)
+        {
+            throw new ScriptRuntimeException("wrong number of arguments to 'savebase64'");
+        }
+
+        string folderName = args.AsType(argNum: 0, funcName: "savebase64", type: DataType.String, allowNil: false).String;
+        string fileName = args.AsType(argNum: 1, funcName: "savebase64", type: DataType.String, allowNil: false).String;
+        string base64Content = args.AsType(argNum: 2, funcName: "savebase64", type: DataType.String, allowNil: false).String;
+
+        if (string.IsNullOrWhiteSpace(fileName)) throw new ScriptRuntimeException("filename must be specified for 'savebase64'");
+        if (string.IsNullOrWhiteSpace(base64Content)) throw new ScriptRuntimeException("base64 content must be specified for 'savebase64'");
+
+        byte[] data;
+        try
+        {
+            data = Convert.FromBase64String(base64Content);
+        }
+        catch (FormatException fe)
+        {
+            var msg = "Invalid base64 string: " + fe.Message;
+            Log.Error(fe, msg);
+            throw new ScriptRuntimeException(msg);
+        }
+
+        try
+        {
+            // The Hub's file manager upload, as the box runtime calls it, with the package's Hub URL and user group key.
+            Obdenix.Runtime.Helpers.ObdenixHubHelper.SaveFile(data, folderName, fileName, string.Empty).GetAwaiter().GetResult();
+        }
+        catch (Exception ex)
+        {
+            var msg = $"Failed to upload '{fileName}' to Hub folder '{folderName}': {ex.Message}";
+            Log.Error(ex, msg);
+            throw new ScriptRuntimeException(msg);
+        }
+
+        Log.Info("Base64 file uploaded to Hub at " + folderName + "/" + fileName);
+
+        return DynValue.Nil;
+    }
+
+    /// <summary>
     /// Returns true only after the notification endpoint accepts the post and reports no errors;
     /// every failure is logged and returns false instead of reaching the script.
     /// </summary>

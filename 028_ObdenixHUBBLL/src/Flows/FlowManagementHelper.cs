@@ -98,9 +98,10 @@ public static class FlowManagementHelper
     }
 
     /// <summary>
-    /// Unpacks the extension kit and the providers the hub ships as ExtensionKit.zip and
-    /// Providers.zip into the runtime service folder, where the flow runtime loads them from.
-    /// Archives that are not there are skipped.
+    /// Unpacks the extension kit and the providers, when placed beside the hub as ExtensionKit.zip and
+    /// Providers.zip, into the runtime service folder, where the flow runtime loads them from. The build
+    /// already puts the extension process there (RuntimeService/Obdenix.ExtensionKit.Process64/, from 030's
+    /// output), so archives that are not there are skipped.
     /// </summary>
     public static void UnzipExtensionKit()
     {

@@ -1,4 +1,10 @@
 using System.Text.RegularExpressions;
+using System.Windows.Markup;
+
+// The screen controls the Designer writes under "using:Obdenix.Runtime.Controls": the runtime's own and the
+// chart and signal block it builds from the Designer (Obdenix.Designer.Controls), under one XML namespace.
+[assembly: XmlnsDefinition(Obdenix.Runtime.XamlTextPreprocessor.RuntimeControlsXmlNamespace, "Obdenix.Runtime.Controls")]
+[assembly: XmlnsDefinition(Obdenix.Runtime.XamlTextPreprocessor.RuntimeControlsXmlNamespace, "Obdenix.Designer.Controls")]
 
 namespace Obdenix.Runtime
 {
@@ -23,6 +29,8 @@ namespace Obdenix.Runtime
     /// </summary>
     public class XamlTextPreprocessor
     {
+        public const string RuntimeControlsXmlNamespace = "http://schemas.obdenix.com/runtime/controls";
+
         private static readonly Regex _pbmxDataUri = new(@"ts-pbmxdata://[^""'<>\s]*", RegexOptions.Compiled);
         private static readonly Regex _customFontUri = new(@"~CF://[^""'<>\s#]*", RegexOptions.Compiled);
         private static readonly Regex _usingNamespace = new(@"(xmlns:\w+\s*=\s*[""'])using:([\w.]+)", RegexOptions.Compiled);
@@ -31,7 +39,6 @@ namespace Obdenix.Runtime
         // parser takes only the "clr-namespace:…;assembly=…" form.
         private static readonly Dictionary<string, string> _usingNamespaceAssemblies = new()
         {
-            ["Obdenix.Runtime.Controls"] = typeof(XamlTextPreprocessor).Assembly.GetName().Name!,
             ["Syncfusion.UI.Xaml.Charts"] = "Syncfusion.SfChart.WPF",
         };
 
@@ -62,9 +69,11 @@ namespace Obdenix.Runtime
             }
 
             // A namespace of no known assembly stays as written, and the parser reports it.
-            xaml = _usingNamespace.Replace(xaml, m => _usingNamespaceAssemblies.TryGetValue(m.Groups[2].Value, out var assembly)
-                ? $"{m.Groups[1].Value}clr-namespace:{m.Groups[2].Value};assembly={assembly}"
-                : m.Value);
+            xaml = _usingNamespace.Replace(xaml, m => m.Groups[2].Value == "Obdenix.Runtime.Controls"
+                ? m.Groups[1].Value + RuntimeControlsXmlNamespace
+                : _usingNamespaceAssemblies.TryGetValue(m.Groups[2].Value, out var assembly)
+                    ? $"{m.Groups[1].Value}clr-namespace:{m.Groups[2].Value};assembly={assembly}"
+                    : m.Value);
 
             return xaml;
         }

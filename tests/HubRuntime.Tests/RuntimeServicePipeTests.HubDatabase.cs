@@ -36,6 +36,16 @@ public sealed partial class RuntimeServicePipeTests
         await using (var connection = new SqlConnection(connectionString))
         {
             await connection.OpenAsync();
+            // The HUB's start creates the schema with its update scripts (DataBase/UpdateScripts beside the program).
+            foreach (var script in new[] { "VersionsUpdate.sql", "1.26.0.0.sql", "settings.sql" })
+            {
+                var text = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "DataBase", "UpdateScripts", script));
+                foreach (var batch in System.Text.RegularExpressions.Regex.Split(text, @"^\s*GO\s*$", System.Text.RegularExpressions.RegexOptions.IgnoreCase | System.Text.RegularExpressions.RegexOptions.Multiline).Where(b => b.Trim() != ""))
+                {
+                    await using var update = new SqlCommand(batch, connection);
+                    await update.ExecuteNonQueryAsync();
+                }
+            }
             await using var create = new SqlCommand("CREATE TABLE [flowlist].[Readings_1] ([PB_ID_] INTEGER PRIMARY KEY, [Sensor] nvarchar(50), [Value] float)", connection);
             await create.ExecuteNonQueryAsync();
         }
@@ -45,9 +55,6 @@ public sealed partial class RuntimeServicePipeTests
         await using (var provider = services.BuildServiceProvider())
         {
             var context = provider.GetRequiredService<ObdenixHubDataBaseContext>();
-            context.Settings.AddRange(
-                new Setting { SettingName = "MQTTServerEnabled", SettingValue = "No", SettingType = "YesNo" },
-                new Setting { SettingName = "MQTTServerPort", SettingValue = "1883", SettingType = "Integer" });
             var project = new HubFlowProject { ApplicationId = applicationId, DisplayName = "Test flows", IsActive = true, LastUpdated = DateTime.Now };
             var flow = new HubFlow { HubFlowProject = project, Name = "Output flow", ProjectFlowId = FlowPackage.OutputFlowId };
             context.HubFlows.Add(flow);
@@ -82,14 +89,23 @@ public sealed partial class RuntimeServicePipeTests
         {
             await Request(MessageType.StartFlow, FlowPackage.OutputFlowId);
             await Task.Delay(300);
-            errorLog = ReadErrorLogs(Path.Combine(_flowsFolder, applicationId, "logs"));
-            return errorLog.Contains("Could not write output for flow Output flow to database.");
+            await using var written = new SqlCommand("SELECT COUNT(*) FROM [flowlist].[Readings_1]", new SqlConnection(connectionString));
+            await written.Connection.OpenAsync();
+            return Convert.ToInt32(await written.ExecuteScalarAsync()) > 0;
         });
+        await using (var started = new SqlCommand("SELECT [LastStarted] FROM [dbo].[HubFlows] WHERE [ProjectFlowID] = @flow", new SqlConnection(connectionString)))
+        {
+            started.Parameters.AddWithValue("@flow", FlowPackage.OutputFlowId);
+            await started.Connection.OpenAsync();
+            // The flow's start is recorded (UPDATE ... FROM).
+            Assert.IsType<DateTime>(await started.ExecuteScalarAsync());
+        }
 
-        // The step found its table through the HUB's records (a list it cannot find fails here); the write itself is
-        // a T-SQL batch (BEGIN TRY ... THROW) that the stand-in refuses, so the flow is cancelled and nothing written.
+        // The step found its table through the HUB's records (a list it cannot find fails here) and wrote the package's
+        // rows to it (a T-SQL batch, BEGIN TRY ... THROW).
+        errorLog = ReadErrorLogs(Path.Combine(_flowsFolder, applicationId, "logs"));
         Assert.DoesNotContain("could not be found in database", errorLog);
-        Assert.DoesNotContain("No data found for data element", errorLog);
+        Assert.DoesNotContain("Could not write output", errorLog);
 
         await Request(MessageType.Shutdown);
         Assert.True(_service.WaitForExit(15000));

@@ -1137,7 +1137,9 @@ public class FlowManagementService : IFlowManagementService
                 foreach (XElement item in columns.Elements())
                 {
                     var type = Enum.Parse<SharedVariableListColumnTypeEnum>(item.Attribute("DataType")?.Value ?? "String");
-                    var columnName = item.Value.ToString();
+                    // The column's name as the runtime reads it, which the flow's writes use: its Name, else its
+                    // element name (an attribute beside a constraint, else the text).
+                    var columnName = item.Attribute("Name")?.Value ?? item.Attribute("ElementName")?.Value ?? item.Value.ToString();
                     columnDataItems.Add(new HubFlowOutputListColumnData { Name = columnName, Type = type });
                 }
 

@@ -26,7 +26,7 @@ namespace Obdenix.HUB.BLL.Services
 				{
 						try
 						{
-								dynamic rowItem = (JArray)JArray.Parse(updateParams.JsonValue);
+								dynamic rowItem = JToken.Parse(updateParams.JsonValue);
 								var vList = await _obdenixDatabase.SharedVariableListRepository.GetUserSharedVariableListAsync(updateParams.SharedVariableListID.Value, _session.UserID);
 								if (vList != null)
 								{
@@ -36,8 +36,8 @@ namespace Obdenix.HUB.BLL.Services
 										{
 												dColumns.Add(column.ColumnName, new SharedVariableListDataColumnResponse(column));
 										}
-										dynamic ColumnName = rowItem.Name,
-										        Value = rowItem.Value;
+										dynamic ColumnName = updateParams.Column,
+										        Value = rowItem;
 										SharedVariableListColumnTypeEnum Type = dColumns[Convert.ToString(ColumnName)].Type;
 										var varValue = new SharedVariableListDataRowItemModel() { ColumnName = Convert.ToString(ColumnName), Value = Value, Type = Type };
 										await _obdenixDatabase.SharedVariableListRepository.UpdateTableCellDataAsync(vList.Name, updateParams.RowId, varValue, _session.UserID);

@@ -136,8 +136,7 @@ namespace Obdenix.HUB.Data.Repositories
                             // compare the columns set and see if they need to be modified
                             var columnsToModify = columns.Where(column => currentColumnNames.Contains(column.Name, StringComparer.OrdinalIgnoreCase));
                             // Current lengths are read before the batch runs, so a retained column
-                            // keeps its existing declared length; a column missing from this map
-                            // makes the indexer throw before any SQL is sent.
+                            // keeps its existing declared length; the map holds text columns only.
                             var currentStringLengths = await ListColumnGrowthHelper.GetStringColumnLengthsAsync(_connectionString, "flowlist", outputList.DbObjectName).ConfigureAwait(false);
                             foreach (var column in columnsToModify)
                             {
@@ -164,7 +163,7 @@ namespace Obdenix.HUB.Data.Repositories
                                 else
                                 {
                                     // current column has the same type will check if there is a need to adjust (extend) the column length
-                                    sb.AppendLine($"ALTER TABLE flowlist.{DataTableHelper.QuoteIdentifier(outputList.DbObjectName)} ALTER COLUMN {DataTableHelper.QuoteIdentifier(column.Name)} {DataTableHelper.GetSqlServerColumnTypeDefinition(column.Type, (int)currentStringLengths[column.Name])} NOT NULL");
+                                    sb.AppendLine($"ALTER TABLE flowlist.{DataTableHelper.QuoteIdentifier(outputList.DbObjectName)} ALTER COLUMN {DataTableHelper.QuoteIdentifier(column.Name)} {DataTableHelper.GetSqlServerColumnTypeDefinition(column.Type, currentStringLengths.GetValueOrDefault(column.Name))} NOT NULL");
                                     sb.AppendLine($"ALTER TABLE flowlist.{DataTableHelper.QuoteIdentifier(outputList.DbObjectName)} ADD DEFAULT {DataTableHelper.GetSqlServerColumnTypeDefinitionDefault(column.Type)} FOR {DataTableHelper.QuoteIdentifier(column.Name)}");
                                 }
                             }

@@ -28,7 +28,7 @@ namespace Obdenix.HUB.Data.Repositories
 
             var listUserSetting = await Context.HubFlowOutputListUserSettings.FirstOrDefaultAsync(s => s.HubFlowOutputListId == dbModel.HubFlowOutputListId && s.UserId == userId);
             // Column names come from the table in the flowlist schema whose name matches the
-            // list's Name. An unknown list id gives an empty list.
+            // list's DbObjectName. An unknown list id gives an empty list.
             var columnsNames = await GetHubFlowOutputListColumnNamesAsync(dbModel.HubFlowOutputListId).ConfigureAwait(false);
 
             if (!string.IsNullOrWhiteSpace(listUserSetting?.FilterJson))
@@ -140,7 +140,7 @@ namespace Obdenix.HUB.Data.Repositories
             sb.AppendLine("FROM INFORMATION_SCHEMA.COLUMNS");
             sb.AppendLine("    WHERE TABLE_SCHEMA = 'flowlist'");
             // The list id is passed as a typed parameter, not concatenated into the SQL.
-            sb.AppendLine("     AND TABLE_NAME = (SELECT Name FROM HubFlowOutputLists WHERE HubFlowOutputListID = @hubFlowOutputListId)");
+            sb.AppendLine("     AND TABLE_NAME = (SELECT DbObjectName FROM HubFlowOutputLists WHERE HubFlowOutputListID = @hubFlowOutputListId)");
             await using SqlCommand cmd = new SqlCommand(sb.ToString(), conn);
             cmd.Parameters.Add("@hubFlowOutputListId", SqlDbType.Int).Value = hubFlowOutputListId;
 

@@ -185,7 +185,11 @@ namespace Obdenix.HUB.Data.Repositories
                 }
 
                 // The list row is removed only after the SQL objects are dropped. The result is
-                // true when SaveChanges wrote at least one change.
+                // true when SaveChanges wrote at least one change. Its links to user groups and the
+                // users' settings of the list go with it: their keys to the list do not cascade.
+                Context.UserGroupSharedVariableLists.RemoveRange(Context.UserGroupSharedVariableLists.Include(p => p.Permissions).Where(p => p.SharedVariableListId == sharedVariableListID));
+                Context.SharedVariableListColumnUserSettings.RemoveRange(Context.SharedVariableListColumnUserSettings.Where(p => p.SharedVariableListId == sharedVariableListID));
+                Context.SharedVariableListUserSettings.RemoveRange(Context.SharedVariableListUserSettings.Where(p => p.SharedVariableListId == sharedVariableListID));
                 Context.SharedVariableLists.Remove(sharedVariableList);
                 ret = (await Context.SaveChangesAsync()) > 0;
             }
@@ -259,8 +263,7 @@ namespace Obdenix.HUB.Data.Repositories
             var whereClause = await this.BuildStrictFilterWhereClauseAsync(conn, tableExpression, filterParams);
 
             // Example: pageIndex 2 and pageSize 50 give OFFSET 100 ROWS FETCH NEXT 50 ROWS ONLY.
-            // OFFSET needs an ORDER BY, so without sorting parameters the query needs pageIndex -1
-            // or a filter clause that supplies one.
+            // OFFSET needs an ORDER BY, so without sorting parameters the rows are paged by ID.
             var pagination = string.Format(" OFFSET {0} ROWS FETCH NEXT {1} ROWS ONLY", pageIndex * pageSize, pageSize);
 
             var sorting = "";
@@ -268,23 +271,22 @@ namespace Obdenix.HUB.Data.Repositories
 
             if (sortingParams?.Any() ?? false)
             {
-                sorting = "ORDER BY " + string.Join(",", sortingParams.Select(p => DataTableHelper.QuoteIdentifier(p.Item1) + (p.Item2 ? " DESC" : " ASC")));
+                sorting = "ORDER BY " + string.Join(",", sortingParams.Select(p => DataTableHelper.QuoteIdentifier(p.Item1) + (p.Item2 ? " ASC" : " DESC")));
             }
 
-            var query = $"SELECT * FROM {tableExpression} subQuery {whereClause} {sorting} {pagination}";
+            var query = $"SELECT * FROM {tableExpression} subQuery {whereClause} {(sorting == "" ? "ORDER BY ID" : sorting)} {pagination}";
             if (!string.IsNullOrEmpty(sorting))
             {
                 // With sorting, the count query also returns the Id and sort-key columns of every
-                // matching row. The substring from index 8 drops the leading "ORDER BY " so the
-                // same column list serves as the select list.
-                cmd = new SqlCommand($"SELECT (SELECT COUNT(1) FROM {tableExpression} subQuery {whereClause}) totalCount, Id, {sorting.Substring(8)} FROM {tableExpression} subQuery {whereClause}", conn);
+                // matching row.
+                cmd = new SqlCommand($"SELECT (SELECT COUNT(1) FROM {tableExpression} subQuery {whereClause}) totalCount, Id, {string.Join(",", sortingParams.Select(p => DataTableHelper.QuoteIdentifier(p.Item1)))} FROM {tableExpression} subQuery {whereClause}", conn);
             }
 
             // ExecuteScalar reads only the first column of the first row, so totalCount works as
             // the count in both query shapes. A filter matching no rows returns null from the
-            // sorted form, and the cast to int then throws.
+            // sorted form, which counts as 0.
             var sqlRowsCount = await cmd.ExecuteScalarAsync();
-            var rowsCount = (int)sqlRowsCount;
+            var rowsCount = Convert.ToInt32(sqlRowsCount);
             var dt = new DataTable();
 
             cmd = new SqlCommand(query, conn);

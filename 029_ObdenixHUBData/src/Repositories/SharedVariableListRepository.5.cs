@@ -288,7 +288,7 @@ public partial class SharedVariableListRepository : Repository<SharedVariableLis
 		stringBuilder.AppendLine("SET");
 		// Computed before the SQL text and bound below as @paramValue; the value itself never goes
 		// into the command text.
-		var sqlValue = DataTableHelper.GetSqlValue(cellData, false);
+		var sqlValue = DataTableHelper.GetSqlValue(cellData, true);
 		stringBuilder.AppendLine($"{DataTableHelper.QuoteIdentifier(cellData.ColumnName)} = @paramValue");
 		// rowKey is a long, so putting it straight into the text can only produce a number.
 		stringBuilder.AppendLine($"WHERE ID = {rowKey}");

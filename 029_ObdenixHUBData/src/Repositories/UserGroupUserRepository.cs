@@ -30,7 +30,7 @@ public class UserGroupUserRepository : Repository<UserGroupUser>
     public async Task<UserGroup> GetUserGroupByUserId(int userId)
     {
         var user = await this.FirstOrDefaultAsync(x => x.UserId == userId, x => x.UserGroup);
-        // A user with no membership row leaves user null, so this line throws.
-        return user.UserGroup;
+        // A user with no membership row has no group.
+        return user?.UserGroup;
     }
 }

@@ -40,6 +40,7 @@ CREATE TABLE [Boxes] (
     [JwtPrivateKey] varbinary(max) NULL,
     [JwtPublicKey] varbinary(max) NULL,
     [IsHubAuthTrusted] bit NOT NULL,
+    [ScreenshotBase64] nvarchar(max) NULL,
     CONSTRAINT [PK_Boxes] PRIMARY KEY ([BoxID])
 );
 GO
@@ -310,8 +311,8 @@ CREATE TABLE [SharedVariableListUserSettings] (
     [RowsPerPage] int NULL,
     [FilterJson] nvarchar(max) NULL,
     CONSTRAINT [PK_SharedVariableListUserSettings] PRIMARY KEY ([SharedVariableListUserSettingsID]),
-    CONSTRAINT [FK_SharedVariableListColumnUserSettings_SharedVariableLists] FOREIGN KEY ([SharedVariableListId]) REFERENCES [SharedVariableLists] ([SharedVariableListID]),
-    CONSTRAINT [FK_SharedVariableListColumnUserSettings_Users] FOREIGN KEY ([UserId]) REFERENCES [Users] ([UserID])
+    CONSTRAINT [FK_SharedVariableListUserSettings_SharedVariableLists] FOREIGN KEY ([SharedVariableListId]) REFERENCES [SharedVariableLists] ([SharedVariableListID]),
+    CONSTRAINT [FK_SharedVariableListUserSettings_Users] FOREIGN KEY ([UserId]) REFERENCES [Users] ([UserID])
 );
 GO
 

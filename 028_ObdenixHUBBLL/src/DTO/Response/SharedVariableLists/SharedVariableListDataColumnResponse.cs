@@ -40,7 +40,7 @@ namespace Obdenix.HUB.BLL.DTO.Response.SharedVariableLists
                 // Only Int64, bool, string and Double are mapped. Any other column type, such as
                 // Int32 or DateTime, keeps the enum's default value for Type.
                 if (column.DataType == typeof(Int64))
-                    this.Type = SharedVariableListColumnTypeEnum.Number;
+                    this.Type = SharedVariableListColumnTypeEnum.Identifier;
                 else if (column.DataType == typeof(bool))
                     this.Type = SharedVariableListColumnTypeEnum.Boolean;
                 else if (column.DataType == typeof(string))

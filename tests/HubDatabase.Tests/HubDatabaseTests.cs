@@ -38,7 +38,10 @@ public sealed class HubDatabaseTests : IDisposable
             .Build();
         var services = new ServiceCollection();
         services.RegisterDataAccess(configuration, "ObdenixHub");
+        // The box screenshots are cached in the memory cache the HUB's start hands to the service locator.
+        services.AddMemoryCache();
         _services = services.BuildServiceProvider();
+        Obdenix.HUB.Common.Services.ServiceLocator.Init(_services);
 
         // The HUB's start runs the update scripts from DataBase/UpdateScripts/ beside the program.
         DataBaseUpdateProcessor.Run(_connectionString);
@@ -156,9 +159,9 @@ public sealed class HubDatabaseTests : IDisposable
     }
 
     [Fact]
-    public async Task FlowOutputList_IsCreatedAtUpload_WrittenByItsFlow_AndShown()
+    public async Task FlowOutputList_IsCreatedAtUpload_WrittenByItsFlow_KeptAtTheNextUpload_AndShown()
     {
-        var (_, _, key) = await AddUserInGroupAsync("flows");
+        var (_, groupId, key) = await AddUserInGroupAsync("flows");
         int flowId;
         using (var scope = _services.CreateScope())
         {
@@ -172,13 +175,14 @@ public sealed class HubDatabaseTests : IDisposable
             flowId = flow.HubFlowId;
         }
 
+        List<HubFlowOutputListColumnData> columns =
+        [
+            new HubFlowOutputListColumnData { Name = "Sensor", Type = SharedVariableListColumnTypeEnum.String },
+            new HubFlowOutputListColumnData { Name = "Value", Type = SharedVariableListColumnTypeEnum.Number },
+        ];
         using (var scope = _services.CreateScope())
         {
-            await scope.ServiceProvider.GetRequiredService<IObdenixHUBDatabase>().HubFlowOutputListRepository.CreateNewTableAsync("Readings", flowId,
-            [
-                new HubFlowOutputListColumnData { Name = "Sensor", Type = SharedVariableListColumnTypeEnum.String },
-                new HubFlowOutputListColumnData { Name = "Value", Type = SharedVariableListColumnTypeEnum.Number },
-            ]);
+            await scope.ServiceProvider.GetRequiredService<IObdenixHUBDatabase>().HubFlowOutputListRepository.CreateNewTableAsync("Readings", flowId, columns);
         }
 
         // The flow's OutputToList step, as the runtime service runs it: it finds its table and appends its rows.
@@ -197,6 +201,12 @@ public sealed class HubDatabaseTests : IDisposable
 
         await (Task)helper.GetMethod("WriteListElementToOutputListAsync").Invoke(null, [_connectionString, table, readings, OutputToListFlowStepAction.Append]);
 
+        // The project uploaded again with the same list: its table is brought to the columns and keeps its rows.
+        using (var scope = _services.CreateScope())
+        {
+            await scope.ServiceProvider.GetRequiredService<IObdenixHUBDatabase>().HubFlowOutputListRepository.UpdateTableAsync("Readings", flowId, groupId, columns);
+        }
+
         using (var scope = _services.CreateScope())
         {
             var outputLists = scope.ServiceProvider.GetRequiredService<IObdenixHUBDatabase>().HubFlowOutputListRepository;
@@ -206,6 +216,63 @@ public sealed class HubDatabaseTests : IDisposable
             Assert.Equal(table, listed.DbObjectName);
             Assert.Equal("flowlist." + table, listed.OutputListDbObjectName);
             Assert.Equal([("T1", 21.5), ("T2", 19.0)], rows.Rows.Cast<DataRow>().Select(r => ((string)r["Sensor"], (double)r["Value"])));
+        }
+    }
+
+    /// <summary>A user's saved filter of an output list keeps the columns the list's table has and drops the others.</summary>
+    [Fact]
+    public async Task FlowOutputListFilter_OfAColumnTheTableNoLongerHas_IsCleaned()
+    {
+        var (userId, _, _) = await AddUserInGroupAsync("filters");
+        HubFlowOutputList list;
+        using (var scope = _services.CreateScope())
+        {
+            var context = scope.ServiceProvider.GetRequiredService<ObdenixHubDataBaseContext>();
+            var flow = new HubFlow { HubFlowProject = new HubFlowProject { ApplicationId = "filters1", DisplayName = "Filters", IsActive = true, LastUpdated = DateTime.Now }, Name = "Flow", ProjectFlowId = "f1" };
+            context.HubFlows.Add(flow);
+            await context.SaveChangesAsync();
+            await scope.ServiceProvider.GetRequiredService<IObdenixHUBDatabase>().HubFlowOutputListRepository.CreateNewTableAsync("Counts", flow.HubFlowId,
+                [new HubFlowOutputListColumnData { Name = "Sensor", Type = SharedVariableListColumnTypeEnum.String }]);
+            list = await context.HubFlowOutputLists.SingleAsync(l => l.HubFlowId == flow.HubFlowId);
+            context.HubFlowOutputListUserSettings.Add(new HubFlowOutputListUserSettings
+            {
+                HubFlowOutputListId = list.HubFlowOutputListId, UserId = userId,
+                FilterJson = """{"Sensor":[{"field":"Sensor","operator":"eq","value":"T1"}],"Gone":[{"field":"Gone","operator":"eq","value":"x"}]}""",
+            });
+            await context.SaveChangesAsync();
+        }
+
+        using (var scope = _services.CreateScope())
+        {
+            await scope.ServiceProvider.GetRequiredService<IObdenixHUBDatabase>().HubFlowOutputListUserSettingRepository.CleanFiltersForUserListAsync(list, userId, null);
+        }
+
+        using (var scope = _services.CreateScope())
+        {
+            var filter = JObject.Parse((await scope.ServiceProvider.GetRequiredService<ObdenixHubDataBaseContext>().HubFlowOutputListUserSettings.SingleAsync(s => s.UserId == userId)).FilterJson);
+            Assert.Equal(["Sensor"], filter.Properties().Select(p => p.Name));
+        }
+    }
+
+    [Fact]
+    public async Task BoxScreenshot_IsSavedAndReadBack()
+    {
+        int boxId;
+        using (var scope = _services.CreateScope())
+        {
+            var context = scope.ServiceProvider.GetRequiredService<ObdenixHubDataBaseContext>();
+            var box = new Box { Name = "screen", IsHubAuthTrusted = false };
+            context.Boxes.Add(box);
+            await context.SaveChangesAsync();
+            boxId = box.BoxId;
+        }
+
+        using (var scope = _services.CreateScope())
+        {
+            var boxes = scope.ServiceProvider.GetRequiredService<IObdenixHUBDatabase>().Boxes;
+            Assert.True(await boxes.SaveBoxScreenshotAsync(boxId, "aGVsbG8="));
+            Assert.Equal("aGVsbG8=", await boxes.GetBoxScreenshotAsync(boxId));
+            Assert.Equal("aGVsbG8=", (await boxes.GetBoxScreenshotsAsync())[boxId]);
         }
     }
 

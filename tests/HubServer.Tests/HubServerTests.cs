@@ -315,7 +315,7 @@ public sealed class HubServerTests(HubProcesses hub)
     }
 
     [Fact]
-    public async Task HubFlows_AreUploadedStartedAndReportTheirStepStates_AndAnUnknownFlowIsRefused()
+    public async Task HubFlows_AreUploadedStartedAndReportTheirStepStates_FillTheirOutputList_AndAnUnknownFlowIsRefused()
     {
         var key = (await ReadAsync(await hub.Admin.PostAsync("api/Security/GetSecurity", null))).GetProperty("data").GetProperty("userGroupKey").GetString();
         await GrantAsync("ManageHubFlows", "FlowUse");
@@ -324,7 +324,9 @@ public sealed class HubServerTests(HubProcesses hub)
         var applicationId = "flows" + Guid.NewGuid().ToString("N")[..8];
 
         // The HUB's own trial licence (made at its first check, with ten flows) lets the Designer's upload in.
-        // Its output-list flow is taken out: the HUB makes that list's table with a T-SQL batch (BEGIN TRY) the stand-in refuses.
+        // The CSV list that the output-list flow writes reads a file on this machine.
+        var readings = Path.GetTempFileName();
+        await File.WriteAllTextAsync(readings, "Sensor;Value\nT1;21.5\nT2;19\n");
         using var package = new MemoryStream();
         package.Write(HubRuntime.Tests.FlowPackage.Build(applicationId));
         using (var archive = new System.IO.Compression.ZipArchive(package, System.IO.Compression.ZipArchiveMode.Update, leaveOpen: true))
@@ -336,7 +338,7 @@ public sealed class HubServerTests(HubProcesses hub)
                 xml = System.Xml.Linq.XDocument.Load(read);
             }
 
-            xml.Descendants().Single(e => (string)e.Attribute("ID") == HubRuntime.Tests.FlowPackage.OutputFlowId).Remove();
+            xml.Descendants().Single(e => e.Name.LocalName == "CsvList").SetAttributeValue("Source", readings);
             entry.Delete();
             using var writer = new StreamWriter(archive.CreateEntry("Obdenix.xml").Open());
             writer.Write(xml.ToString());
@@ -387,6 +389,24 @@ public sealed class HubServerTests(HubProcesses hub)
         var unknownByApi = await publicApi.PostAsync("v1/hubflows/startflow?hubFlowId=999999", HubProcesses.Json(new { }));
         var unknownTriggerByApi = await publicApi.PostAsync($"v1/hubflows/startflow?hubFlowId={flowId}&triggerFunctionName=missing", HubProcesses.Json(new { }));
 
+        // The upload made the output flow's list; the flow, started by hand, writes the CSV list's rows to it.
+        var outputFlowId = project.GetProperty("child").EnumerateArray().Single(f => f.GetProperty("name").GetString() == "Output flow").GetProperty("hubFlowId").GetInt32();
+        var outputList = (await ReadAsync(await hub.Admin.PostAsync("api/Flow/GetFlowLists", null))).GetProperty("data").EnumerateArray().Single(p => p.GetProperty("applicationId").GetString() == applicationId)
+            .GetProperty("child").EnumerateArray().Single(f => f.GetProperty("hubFlowId").GetInt32() == outputFlowId).GetProperty("child")[0];
+        var listId = outputList.GetProperty("hubFlowOutputListId").GetInt32();
+        await hub.Admin.PostAsync("api/Flow/StartFlowManually", HubProcesses.Json(new { hubFlowId = outputFlowId }));
+        List<List<string>> rows = [];
+        for (var attempt = 0; attempt < 30 && rows.Count == 0; attempt++)
+        {
+            await Task.Delay(500);
+            rows = (await ReadAsync(await hub.Admin.PostAsync("api/Flow/GetFlowListData", HubProcesses.Json(new { sharedVariableListID = listId, pageIndex = 0, pageSize = 10 })))).GetProperty("data").GetProperty("rows").EnumerateArray()
+                .Select(r => r.GetProperty("items").EnumerateArray().Skip(1).Select(i => i.GetProperty("value").ToString()).ToList()).ToList();
+        }
+
+        publicApi.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", await PublicApiTests.TokenForAsync(hub, "read:hubflows"));
+        var byApi = await publicApi.GetStringAsync($"v1/hubflows/list?listId={listId}");
+        File.Delete(readings);
+
         Assert.False(started.GetProperty("hasErrors").GetBoolean(), started.ToString());
         Assert.Equal(HttpStatusCode.OK, startedByApi.StatusCode);
         Assert.Equal(HttpStatusCode.BadRequest, unknownByApi.StatusCode);
@@ -394,6 +414,9 @@ public sealed class HubServerTests(HubProcesses hub)
         Assert.Equal(400, unknown.GetProperty("statusCode").GetInt32());
         Assert.Equal((400, "Function 'missing' not found."), (unknownTrigger.GetProperty("statusCode").GetInt32(), unknownTrigger.GetProperty("errors")[0].GetString()));
         Assert.Equal(HttpStatusCode.BadRequest, unknownTriggerByApi.StatusCode);
+        Assert.Equal("Readings", outputList.GetProperty("name").GetString());
+        Assert.Equal([["T1", "21.5"], ["T2", "19"]], rows);
+        Assert.Contains("\"value\":\"T2\"", byApi);
     }
 
     [Fact]
@@ -482,6 +505,77 @@ public sealed class HubServerTests(HubProcesses hub)
         Assert.Contains("already exists", duplicate.GetProperty("errors")[0].GetString());
         Assert.Equal(["Lab", "Plant A"], folders.EnumerateArray().Select(f => f.GetProperty("name").GetString()));
         Assert.Equal("Invalid line number for append instruction.", append.GetProperty("errors")[0].GetString());
+    }
+
+    [Fact]
+    public async Task ListManager_CreatesFillsEditsReadsSavesAndDeletesAHeldList()
+    {
+        var group = await GrantAsync("Lists");
+        async Task<JsonElement> PostAsync(string path, object body) => await ReadAsync(await hub.Admin.PostAsync(path, HubProcesses.Json(body)));
+        async Task<List<List<string>>> PageAsync(int pageSize)
+            => (await PostAsync("api/SharedVariableList/GetVariableListData", new { sharedVariableListID = await ListIdAsync(), pageIndex = 0, pageSize })).GetProperty("data").GetProperty("rows").EnumerateArray()
+                .Select(r => r.GetProperty("items").EnumerateArray().Select(i => i.GetProperty("value").ToString()).ToList()).ToList();
+        async Task<int> ListIdAsync() => (await PostAsync("api/SharedVariableList/GetVariableLists", new { userGroupId = group })).GetProperty("data").GetProperty("variableLists").EnumerateArray()
+            .Single(l => l.GetProperty("name").GetString() == "Presses").GetProperty("sharedVariableListID").GetInt32();
+
+        var created = await PostAsync("api/SharedVariableList/SaveVariableListProperties", new { name = "Presses", description = "", userGroupId = group, columns = new[] { new { name = "Name", type = "String" }, new { name = "Speed", type = "Number" } } });
+        var listId = await ListIdAsync();
+        // The list page sends its rows with their ID; a new row carries one below 1.
+        var filled = await PostAsync("api/SharedVariableList/SaveVariableListData", new { sharedVariableListID = listId, jsonData = "[{\"ID\":-1,\"Name\":\"Press\",\"Speed\":12.5},{\"ID\":-2,\"Name\":\"Lathe\",\"Speed\":3}]", deletedRowIDs = Array.Empty<int>() });
+        var ids = (await PageAsync(10)).Select(r => int.Parse(r[0])).ToList();
+        var speed = await PostAsync("api/SharedVariableList/UpdateVariableListCell", new { sharedVariableListID = listId, rowId = ids[1], column = "Speed", jsonValue = "44.5" });
+        var name = await PostAsync("api/SharedVariableList/UpdateVariableListCell", new { sharedVariableListID = listId, rowId = ids[0], column = "Name", jsonValue = "\"Mill\"" });
+        var unsorted = await PageAsync(10);
+        await hub.Admin.PostAsync("api/SharedVariableList/UpdateSorting", HubProcesses.Json(new { sharedVariableListId = listId, columnParams = new[] { new { sharedVariableListId = listId, sortColumn = "Speed", sortAscending = false, sortOrder = 0 } } }));
+        var sorted = await PageAsync(1);
+        var saved = await PostAsync("api/SharedVariableList/SaveVariableListData", new { sharedVariableListID = listId, jsonData = $"[{{\"ID\":{ids[0]},\"Speed\":7}}]", deletedRowIDs = new[] { ids[1] } });
+        var afterSave = await PageAsync(10);
+        using var publicApi = hub.Client(hub.PublicApi);
+        publicApi.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", await PublicApiTests.TokenForAsync(hub, "read:lists"));
+        var listed = await publicApi.GetStringAsync("v1/lists");
+        var deleted = await PostAsync("api/SharedVariableList/DeleteVariableList", new { lists = new[] { new { sharedVariableListID = listId } } });
+        var remaining = (await PostAsync("api/SharedVariableList/GetVariableLists", new { userGroupId = group })).GetProperty("data").GetProperty("variableLists").ToString();
+
+        Assert.True(created.GetProperty("data").GetBoolean(), created.ToString());
+        Assert.False(filled.GetProperty("hasErrors").GetBoolean(), filled.ToString());
+        Assert.False(speed.GetProperty("hasErrors").GetBoolean(), speed.ToString());
+        Assert.False(name.GetProperty("hasErrors").GetBoolean(), name.ToString());
+        Assert.Equal([[$"{ids[0]}", "Mill", "12.5"], [$"{ids[1]}", "Lathe", "44.5"]], unsorted);
+        Assert.Equal([[$"{ids[1]}", "Lathe", "44.5"]], sorted);
+        Assert.False(saved.GetProperty("hasErrors").GetBoolean(), saved.ToString());
+        Assert.Equal([[$"{ids[0]}", "Mill", "7"]], afterSave);
+        Assert.Contains("\"Presses\"", listed);
+        Assert.True(deleted.GetProperty("data")[0].GetProperty("success").GetBoolean(), deleted.ToString());
+        Assert.DoesNotContain("\"Presses\"", remaining);
+    }
+
+    [Fact]
+    public async Task Users_AUserInNoGroupIsDeleted()
+    {
+        using (var user = hub.Client(hub.Hub))
+        {
+            HubProcesses.SignIn(user, hub.UserAccount, HubProcesses.Password);
+        }
+
+        async Task<long> CountAsync()
+        {
+            using var connection = new Microsoft.Data.Sqlite.SqliteConnection($"Data Source={hub.DatabaseFile}");
+            connection.Open();
+            using var command = connection.CreateCommand();
+            command.CommandText = "SELECT COUNT(*) FROM Users WHERE UserName = $name";
+            command.Parameters.AddWithValue("$name", hub.UserAccount);
+            return (long)command.ExecuteScalar();
+        }
+
+        var data = (await ReadAsync(await hub.Admin.PostAsync("api/UserManagement/GetUserManagementData", null))).GetProperty("data");
+        var userId = data.GetProperty("ungroupedUsers").EnumerateArray().Single(u => u.GetProperty("userName").GetString() == hub.UserAccount).GetProperty("userID").GetInt32();
+        var before = await CountAsync();
+
+        var deleted = await ReadAsync(await hub.Admin.PostAsync("api/UserManagement/DeleteUser", HubProcesses.Json(new { userID = userId })));
+
+        Assert.Equal(1, before);
+        Assert.False(deleted.GetProperty("hasErrors").GetBoolean(), deleted.ToString());
+        Assert.Equal(0, await CountAsync());
     }
 
     [Fact]

@@ -233,12 +233,7 @@ public sealed class HubServerTests(HubProcesses hub)
         }
 
         var unknown = await hub.Admin.PostAsync("api/Notification/DeleteEmailNotificationSetting", HubProcesses.Json(new { emailNotificationSettingId = 999999 }));
-        // The page that lists them reads notifications through T-SQL the stand-in does not take: the rows are read here.
-        using var connection = new Microsoft.Data.Sqlite.SqliteConnection($"Data Source={hub.DatabaseFile}");
-        connection.Open();
-        using var command = connection.CreateCommand();
-        command.CommandText = "SELECT group_concat(EmailAddress) FROM EmailNotificationSettings";
-        var page = (string)command.ExecuteScalar();
+        var page = (await ReadAsync(await hub.Admin.PostAsync("api/Notification/GetNotificationPageData", HubProcesses.Json(new { pageIndex = 0, pageSize = 10 })))).GetProperty("data").GetProperty("emailNotificationSettings").ToString();
 
         Assert.Equal(HttpStatusCode.Forbidden, refused.StatusCode);
         Assert.NotEqual(HttpStatusCode.OK, unknown.StatusCode);

@@ -68,24 +68,24 @@ public sealed class PublicApiTests(HubProcesses hub)
     }
 
     [Fact]
-    public async Task Alerts_AreStoredForTheTokensGroup_AndOneWithoutADescriptionIsRefused()
+    public async Task Alerts_AreListedForTheTokensGroup_AndOneWithoutADescriptionIsRefused()
     {
         using var client = hub.Client(hub.PublicApi);
-        client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", await TokenForAsync("write:alerts"));
+        client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", await TokenForAsync("write:alerts,read:alerts"));
         Task<HttpResponseMessage> SendAsync(string description) => client.PostAsync("v1/alerts", HubProcesses.Json(new { sender = "Line 1", description, priority = 2 }));
+        var pressureText = "Pressure high " + Guid.NewGuid();
+        var doorText = "Door open " + Guid.NewGuid();
 
-        var pressure = await SendAsync("Pressure high " + Guid.NewGuid());
-        var door = await SendAsync("Door open " + Guid.NewGuid());
+        var pressure = await SendAsync(pressureText);
+        var door = await SendAsync(doorText);
         var empty = await SendAsync("");
+        var listed = await client.GetStringAsync("v1/alerts?pageNumber=0&pageSize=100");
 
         Assert.Equal(HttpStatusCode.OK, pressure.StatusCode);
         Assert.Equal(HttpStatusCode.OK, door.StatusCode);
         Assert.Equal(HttpStatusCode.BadRequest, empty.StatusCode);
-        using var database = new Microsoft.Data.Sqlite.SqliteConnection($"Data Source={hub.DatabaseFile}");
-        database.Open();
-        using var command = database.CreateCommand();
-        command.CommandText = "SELECT COUNT(*) FROM Notifications WHERE BoxName = 'Line 1' AND BoxRequestUrl LIKE '%/v1/alerts' AND UserGroupID = (SELECT UserGroupID FROM UserGroupUsers WHERE UserID = 1)";
-        Assert.Equal(2L, command.ExecuteScalar());
+        Assert.Contains(pressureText, listed);
+        Assert.Contains(doorText, listed);
     }
 
     [Fact]

@@ -2,6 +2,7 @@ using System.Diagnostics;
 using System.Net;
 using System.Net.Sockets;
 using Microsoft.Data.Sqlite;
+using Obdenix.HUB.Common.PipeCommunication;
 
 namespace HubServer.Tests;
 
@@ -15,6 +16,7 @@ public sealed class HubProcesses : IDisposable
 
     private readonly List<Process> _processes = [];
     private readonly string _folder = Directory.CreateTempSubdirectory("hub-tests-").FullName;
+    private readonly CancellationTokenSource _stop = new();
 
     public HubProcesses()
     {
@@ -160,6 +162,14 @@ public sealed class HubProcesses : IDisposable
         process.BeginErrorReadLine();
         _processes.Add(process);
 
+        // The box's management service (035, a Windows service that needs the Windows desktop runtime) keeps the box's
+        // environment: its pipe answers here with the box id it holds, and refuses everything else.
+        var environment = Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes($"{{\"BoxId\":\"{BoxId}\"}}"));
+        _ = new NamedPipeServer("ManagementServerPipeName", "Management service", request => Task.FromResult(
+            request.MessageType == "GetEnvironmentVariable" && Convert.ToString(request.Content) == "OBDENIX"
+                ? new PipeServerResponse { IsSuccessful = true, Content = environment }
+                : new PipeServerResponse { HasError = true, ErrorMessage = "The management service does not run here." })).RunAsync(_stop.Token);
+
         // The box's runtime (015, as 039's build ships it) serves the management pipe the web server relays to.
         var runtime = Path.Combine(root, "039_ObdenixHUB", "bin", configuration, "net10.0", "ObdenixRuntimeWeb", "Obdenix.Runtime.Web");
         var listener = new TcpListener(IPAddress.Loopback, 0);
@@ -221,8 +231,12 @@ public sealed class HubProcesses : IDisposable
         process.WaitForExit();
     }
 
+    /// <summary>The id of the box that <see cref="StartBox"/> starts.</summary>
+    public string BoxId { get; } = Guid.NewGuid().ToString();
+
     public void Dispose()
     {
+        _stop.Cancel();
         foreach (var process in _processes)
         {
             process.Kill(entireProcessTree: true);

@@ -294,18 +294,16 @@ public sealed class HubServerTests(HubProcesses hub)
         var invalid = await AddAsync("not a host!");
 
         Assert.Equal(HttpStatusCode.Forbidden, refused.StatusCode);
-        // The box's web server and runtime answer its device info, connections, roles and properties; the add stops at
-        // the HUB's check of the box id, which the box's management service (a Windows service) keeps.
-        Assert.StartsWith("Box ID is not set for this Box.", box.GetProperty("errors")[0].GetString());
+        Assert.False(box.GetProperty("hasErrors").GetBoolean(), box.ToString());
         Assert.True(invalid.GetProperty("hasErrors").GetBoolean());
-        Assert.NotEqual(box.GetProperty("errors")[0].GetString(), invalid.GetProperty("errors")[0].GetString());
 
-        // The list answers for the admin's group; the box that its web server did not let in is not among them,
-        // and details of a box the HUB does not hold are refused.
+        // The list answers for the admin's group with the added box, and details of a box the HUB does not hold
+        // are refused.
         var list = await ReadAsync(await hub.Admin.PostAsync("api/Box/List", null));
         var details = await ReadAsync(await hub.Admin.PostAsync("api/Box/GetDetails", HubProcesses.Json(new { boxID = 999999 })));
         Assert.False(list.GetProperty("hasErrors").GetBoolean(), list.ToString());
-        Assert.DoesNotContain("127.0.0.1", list.GetProperty("data").ToString());
+        Assert.Contains(list.GetProperty("data").GetProperty("groups").EnumerateArray().SelectMany(g => g.GetProperty("items").EnumerateArray()),
+            item => item.GetProperty("boxID").GetInt32() == box.GetProperty("data").GetProperty("boxDbId").GetInt32());
         Assert.True(details.GetProperty("hasErrors").GetBoolean(), details.ToString());
     }
 

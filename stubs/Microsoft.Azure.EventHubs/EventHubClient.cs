@@ -1,14 +1,26 @@
 // Stand-in for the Azure Event Hubs SDK (Microsoft.Azure.EventHubs and its .Processor namespace).
 // The Event Hub and its storage account are cloud services this machine cannot reach and are not
-// rebuilt: sending completes without a hub to receive it, and a registered processor host
-// delivers no events.
+// rebuilt: connection strings are checked, and sending and registering a processor fail as the
+// real clients do when the namespace cannot be reached (EventHubsCommunicationException; the
+// processor host's EventProcessorConfigurationException while it fetches the partition ids).
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net.Sockets;
 using System.Threading.Tasks;
 
 namespace Microsoft.Azure.EventHubs
 {
+    public class EventHubsCommunicationException : Exception
+    {
+        public EventHubsCommunicationException(string message, Exception innerException) : base(message, innerException) { }
+
+        /// <summary>No Event Hubs namespace can be reached from here.</summary>
+        internal static EventHubsCommunicationException Unreachable(string endpoint) =>
+            new EventHubsCommunicationException($"The Event Hubs namespace {endpoint} could not be reached.",
+                new SocketException((int)SocketError.HostUnreachable));
+    }
+
     public class EventData : IDisposable
     {
         public EventData(byte[] array) => Body = new ArraySegment<byte>(array ?? Array.Empty<byte>());
@@ -36,6 +48,8 @@ namespace Microsoft.Azure.EventHubs
             }
         }
 
+        internal string Endpoint => _parts["Endpoint"];
+
         public string EntityPath
         {
             get => _parts.TryGetValue("EntityPath", out var value) ? value : null;
@@ -47,14 +61,14 @@ namespace Microsoft.Azure.EventHubs
 
     public class EventHubClient
     {
-        private EventHubClient(string connectionString) => ConnectionString = connectionString;
+        private readonly string _endpoint;
 
-        public string ConnectionString { get; }
+        private EventHubClient(string endpoint) => _endpoint = endpoint;
 
         public static EventHubClient CreateFromConnectionString(string connectionString) =>
-            new EventHubClient(new EventHubsConnectionStringBuilder(connectionString).ToString());
+            new EventHubClient(new EventHubsConnectionStringBuilder(connectionString).Endpoint);
 
-        public Task SendAsync(EventData eventData) => Task.CompletedTask;
+        public Task SendAsync(EventData eventData) => Task.FromException(EventHubsCommunicationException.Unreachable(_endpoint));
 
         public Task CloseAsync() => Task.CompletedTask;
     }
@@ -94,16 +108,24 @@ namespace Microsoft.Azure.EventHubs.Processor
         public static EventProcessorOptions DefaultOptions => new EventProcessorOptions();
     }
 
+    public class EventProcessorConfigurationException : Exception
+    {
+        public EventProcessorConfigurationException(string message, Exception innerException) : base(message, innerException) { }
+    }
+
     public class EventProcessorHost
     {
+        private readonly string _endpoint;
+
         public EventProcessorHost(string eventHubPath, string consumerGroupName, string eventHubConnectionString, string storageConnectionString, string leaseContainerName)
         {
-            EventHubPath = eventHubPath;
+            _endpoint = new EventHubsConnectionStringBuilder(eventHubConnectionString).Endpoint;
         }
 
-        public string EventHubPath { get; }
-
-        public Task RegisterEventProcessorFactoryAsync(IEventProcessorFactory factory, EventProcessorOptions processorOptions) => Task.CompletedTask;
+        /// <summary>The host first asks the hub for its partitions; no hub answers here.</summary>
+        public Task RegisterEventProcessorFactoryAsync(IEventProcessorFactory factory, EventProcessorOptions processorOptions) =>
+            Task.FromException(new EventProcessorConfigurationException("Encountered error while fetching the list of EventHub PartitionIds",
+                EventHubsCommunicationException.Unreachable(_endpoint)));
 
         public Task UnregisterEventProcessorAsync() => Task.CompletedTask;
     }

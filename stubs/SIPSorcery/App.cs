@@ -1,7 +1,8 @@
 // Stand-in for the SIPSorcery.SIP.App namespace: the user agents that place, take and register
 // calls. No SIP server or phone is reachable here and none is rebuilt: the agents keep their call
-// state as the caller drives it, an outgoing call fails at once with "no SIP peer", and the
-// registration agent records that it was started.
+// state as the caller drives it, an outgoing call fails at once with "no SIP peer", answering an
+// incoming call reaches no caller (it returns false), and the registration agent records that it
+// was started.
 using System;
 using System.Threading;
 using System.Threading.Tasks;
@@ -78,17 +79,11 @@ namespace SIPSorcery.SIP.App
 
         public SIPServerUserAgent AcceptCall(SIPRequest inviteRequest) => new SIPServerUserAgent(inviteRequest);
 
-        /// <summary>Answers a pending incoming call; the dialogue then names its caller.</summary>
-        public Task<bool> Answer(SIPServerUserAgent uas, IMediaSession mediaSession)
-        {
-            if (uas == null || uas.FinalStatus != null)
-            {
-                return Task.FromResult(false);
-            }
-            var from = uas.ClientTransaction.TransactionRequest.Header.From;
-            Dialogue = new SIPDialogue { RemoteUserField = from?.FromUserField, RemoteTarget = from?.FromURI };
-            return Task.FromResult(true);
-        }
+        /// <summary>
+        /// Answers a pending incoming call. The transport sends nothing, so the answer reaches no
+        /// caller and no dialogue is set up.
+        /// </summary>
+        public Task<bool> Answer(SIPServerUserAgent uas, IMediaSession mediaSession) => Task.FromResult(false);
 
         public void Cancel() => IsCalling = false;
 

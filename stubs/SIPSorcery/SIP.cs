@@ -297,15 +297,16 @@ namespace SIPSorcery.SIP
     {
         private readonly List<SIPChannel> _channels = new();
 
-        public event Func<SIPEndPoint, SIPEndPoint, SIPRequest, Task> SIPTransportRequestReceived;
+        /// <summary>The channels receive nothing, so no request is ever handed on.</summary>
+        public event Func<SIPEndPoint, SIPEndPoint, SIPRequest, Task> SIPTransportRequestReceived
+        {
+            add { }
+            remove { }
+        }
 
         public void AddSIPChannel(SIPChannel channel) => _channels.Add(channel);
 
         public List<SIPChannel> GetSIPChannels() => _channels.ToList();
-
-        /// <summary>Hands a received request to the subscribers, as the channels do for the real stack.</summary>
-        public Task RaiseRequestReceived(SIPEndPoint localEndPoint, SIPEndPoint remoteEndPoint, SIPRequest request) =>
-            SIPTransportRequestReceived?.Invoke(localEndPoint, remoteEndPoint, request) ?? Task.CompletedTask;
 
         public void Shutdown()
         {

@@ -1,7 +1,8 @@
 // Stand-in for Beckhoff's TwinCAT ADS client (TwinCAT.Ads, TwinCAT.Ads.TcpRouter,
 // TwinCAT.TypeSystem). The TwinCAT PLC and its AMS router are devices this machine lacks and are
 // not rebuilt: connecting keeps the address, and reading or writing a symbol reports that the
-// target did not answer (AdsErrorException, TargetMachineNotFound).
+// target did not answer (AdsErrorException, TargetMachineNotFound). The in-process AMS TCP/IP
+// router is not rebuilt either: it adds no route and its start fails, as nothing listens.
 using System;
 using System.Collections.Generic;
 using System.Net;
@@ -22,9 +23,9 @@ namespace TwinCAT.Ads
 
     public class AdsErrorException : Exception
     {
-        public AdsErrorException(string message, AdsErrorCode errorCode) : base(message) => ErrorCode = errorCode;
-
-        public AdsErrorCode ErrorCode { get; }
+        public AdsErrorException(string message) : base(message)
+        {
+        }
     }
 
     public sealed class AmsNetId
@@ -67,14 +68,13 @@ namespace TwinCAT.Ads
         public Task<ResultWrite> WriteSymbolAsync(string symbolPath, object value, CancellationToken cancel) => Task.FromException<ResultWrite>(NotFound());
 
         private AdsErrorException NotFound() =>
-            new AdsErrorException($"No TwinCAT target answered at {Address}:{Port}.", AdsErrorCode.TargetMachineNotFound);
+            new AdsErrorException($"No TwinCAT target answered at {Address}:{Port} ({AdsErrorCode.TargetMachineNotFound}).");
 
         public void Dispose() => Address = null;
     }
 
     public class ResultWrite
     {
-        public AdsErrorCode ErrorCode { get; set; }
     }
 
     public class ResultSymbol
@@ -92,39 +92,26 @@ namespace TwinCAT.Ads.TcpRouter
     {
         public Route(string name, AmsNetId netId, IPAddress[] addresses)
         {
-            Name = name;
-            NetId = netId;
-            Addresses = addresses;
         }
-
-        public string Name { get; }
-        public AmsNetId NetId { get; }
-        public IPAddress[] Addresses { get; }
     }
 
+    /// <summary>The in-process AMS router; not rebuilt, so it never listens.</summary>
     public class AmsTcpIpRouter
     {
-        private readonly List<Route> _routes = new List<Route>();
-
-        public AmsTcpIpRouter(AmsNetId localNetId) => LocalNetId = localNetId;
-
-        public AmsNetId LocalNetId { get; }
-        public IReadOnlyList<Route> Routes => _routes;
-        public bool IsRunning { get; private set; }
-
-        public bool AddRoute(Route route)
+        public AmsTcpIpRouter(AmsNetId localNetId)
         {
-            _routes.Add(route);
-            return true;
         }
 
-        public Task StartAsync(CancellationToken cancel)
-        {
-            IsRunning = true;
-            return Task.CompletedTask;
-        }
+        /// <summary>No router runs to carry the route: it is not added.</summary>
+        public bool AddRoute(Route route) => false;
 
-        public void Stop() => IsRunning = false;
+        /// <summary>The router does not listen: the start fails at once.</summary>
+        public Task StartAsync(CancellationToken cancel) =>
+            Task.FromException(new InvalidOperationException("The AMS TCP/IP router is not rebuilt here: it does not listen."));
+
+        public void Stop()
+        {
+        }
     }
 }
 

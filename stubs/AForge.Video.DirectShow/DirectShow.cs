@@ -29,8 +29,6 @@ public class FilterInfoCollection : CollectionBase
     {
         // No DirectShow here: no filters of any category.
     }
-
-    public FilterInfo this[int index] => (FilterInfo)InnerList[index];
 }
 
 public class VideoCapabilities
@@ -43,9 +41,7 @@ public class VideoCaptureDevice
 {
     public VideoCaptureDevice(string deviceMoniker)
     {
-        Source = deviceMoniker;
     }
 
-    public string Source { get; }
     public VideoCapabilities[] VideoCapabilities { get; } = [];
 }

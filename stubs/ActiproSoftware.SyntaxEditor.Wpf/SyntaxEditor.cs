@@ -106,9 +106,11 @@ namespace ActiproSoftware.Text.Tagging.Implementation
     }
 
     /// <summary>Makes one tagger of the given type per text view.</summary>
-    public class TextViewTaggerProvider<TTagger>(Type taggerType)
+    public class TextViewTaggerProvider<TTagger>
     {
-        public Type TaggerType { get; } = taggerType;
+        public TextViewTaggerProvider(Type taggerType)
+        {
+        }
     }
 
     /// <summary>Tagger that marks the other occurrences of the selected word in a view.</summary>
@@ -190,8 +192,6 @@ namespace ActiproSoftware.Windows.Controls.SyntaxEditor
             _caret = Math.Clamp(range.EndOffset, 0, Snapshot.Length);
             (_view.SyntaxEditor as SyntaxEditor)?.RaiseViewSelectionChanged(_view);
         }
-
-        public void SelectAll() => SelectRange(new TextRange(0, Snapshot.Length));
     }
 
     public interface IEditorView
@@ -211,9 +211,8 @@ namespace ActiproSoftware.Windows.Controls.SyntaxEditor
     {
     }
 
-    public class EditorViewSelectionEventArgs(IEditorView view) : EventArgs
+    public class EditorViewSelectionEventArgs : EventArgs
     {
-        public IEditorView View { get; } = view;
     }
 
     public interface IEditorViewPointerInputEventSink
@@ -229,8 +228,6 @@ namespace ActiproSoftware.Windows.Controls.SyntaxEditor
 
     public class InputPointerEventArgs : EventArgs
     {
-        public bool Handled { get; set; }
-        public MouseEventArgs MouseEventArgs { get; init; }
     }
 
     public class InputPointerButtonEventArgs : InputPointerEventArgs
@@ -270,15 +267,13 @@ namespace ActiproSoftware.Windows.Controls.SyntaxEditor
         public bool IsIndicatorMarginVisible { get => (bool)GetValue(IsIndicatorMarginVisibleProperty); set => SetValue(IsIndicatorMarginVisibleProperty, value); }
         public double ZoomLevel { get => (double)GetValue(ZoomLevelProperty); set => SetValue(ZoomLevelProperty, value); }
         public IEditorView ActiveView { get; }
-        public ObservableCollection<object> InputEventSinks { get; } = [];
 
         public event EventHandler<EditorViewSelectionEventArgs> ViewSelectionChanged;
-        public event EventHandler DocumentTextChanged;
         public event EventHandler DocumentParseDataChanged;
 
         public IHitTestResult HitTest(Point location) => null;
 
-        internal void RaiseViewSelectionChanged(IEditorView view) => ViewSelectionChanged?.Invoke(this, new EditorViewSelectionEventArgs(view));
+        internal void RaiseViewSelectionChanged(IEditorView view) => ViewSelectionChanged?.Invoke(this, new EditorViewSelectionEventArgs());
 
         private void OnTextPropertyChanged(string text)
         {
@@ -305,7 +300,6 @@ namespace ActiproSoftware.Windows.Controls.SyntaxEditor
             _syncingText = true;
             try { Text = Document.CurrentSnapshot.Text; }
             finally { _syncingText = false; }
-            DocumentTextChanged?.Invoke(this, e);
         }
 
         private void OnDocumentParseDataChanged(object sender, EventArgs e) => DocumentParseDataChanged?.Invoke(this, e);
@@ -377,7 +371,6 @@ namespace ActiproSoftware.Windows.Controls.SyntaxEditor.Implementation
     {
         public void FillEllipse(Rect bounds, Brush brush) { }
         public void DrawEllipse(Rect bounds, Color color, LineKind kind, double thickness) { }
-        public void FillRectangle(Rect bounds, Brush brush) { }
     }
 }
 
@@ -423,8 +416,6 @@ namespace ActiproSoftware.Windows.Controls.SyntaxEditor.Highlighting.Implementat
 
         public Color? Foreground { get; set; }
         public Color? Background { get; set; }
-        public bool? Bold { get; set; }
-        public bool? Italic { get; set; }
     }
 }
 
@@ -436,7 +427,6 @@ namespace ActiproSoftware.Windows.Controls.SyntaxEditor.IntelliPrompt
 
     public interface IImageSourceProvider
     {
-        ImageSource GetImageSource();
     }
 
     public interface IContentProvider
@@ -492,10 +482,11 @@ namespace ActiproSoftware.Windows.Controls.SyntaxEditor.IntelliPrompt.Implementa
         BlockHighlight, GlobalStaticClass, LanguageElementLocalProperty, LanguageElementMethod, LanguageElementProperty
     }
 
-    public class CommonImageSourceProvider(CommonImageKind imageKind) : IImageSourceProvider
+    public class CommonImageSourceProvider : IImageSourceProvider
     {
-        public CommonImageKind ImageKind { get; } = imageKind;
-        public ImageSource GetImageSource() => null;
+        public CommonImageSourceProvider(CommonImageKind imageKind)
+        {
+        }
     }
 
     /// <summary>Content given as HTML-like markup; the stand-in shows its text with the tags removed.</summary>
@@ -513,8 +504,6 @@ namespace ActiproSoftware.Windows.Controls.SyntaxEditor.IntelliPrompt.Implementa
     public class CompletionItem : ICompletionItem
     {
         public CompletionItem() { }
-
-        public CompletionItem(string text, IImageSourceProvider imageProvider) : this(text, imageProvider, null) { }
 
         public CompletionItem(string text, IImageSourceProvider imageProvider, IContentProvider descriptionProvider)
             : this(text, imageProvider, descriptionProvider, text, null) { }
@@ -538,7 +527,6 @@ namespace ActiproSoftware.Windows.Controls.SyntaxEditor.IntelliPrompt.Implementa
 
     public class CompletionFilter(string id, CompletionFilterDelegate filterDelegate)
     {
-        public string Id { get; } = id;
         public CompletionFilterDelegate FilterDelegate { get; } = filterDelegate;
         public bool IsActive { get; set; }
         public CompletionFilterDisplayMode DisplayMode { get; set; }
@@ -548,7 +536,6 @@ namespace ActiproSoftware.Windows.Controls.SyntaxEditor.IntelliPrompt.Implementa
     {
         public abstract string Key { get; }
         protected abstract Regex GetRegex(string text, bool captureMatches);
-        public bool IsMatch(ICompletionItem item, string text) => GetRegex(text, false).IsMatch(item.Text ?? string.Empty);
     }
 
     /// <summary>A completion list for a view: items, filters and the characters allowed while typing.</summary>
@@ -558,15 +545,12 @@ namespace ActiproSoftware.Windows.Controls.SyntaxEditor.IntelliPrompt.Implementa
         IList<ICompletionItem> ICompletionSession.Items => Items;
         public List<char> AllowedCharacters { get; } = [];
         public List<CompletionFilter> Filters { get; } = [];
-        public List<RegexCompletionItemMatcherBase> Matchers { get; } = [];
         public bool CanCommitWithoutPopup { get; set; }
         public bool CanFilterUnmatchedItems { get; set; }
         public IEditorView View { get; private set; }
         public bool IsOpen { get; private set; }
         public CompletionMatchOptions MatchOptions { get; set; }
         public List<ICompletionItem> FilteredItems { get; } = [];
-
-        public event EventHandler Closed;
 
         /// <summary>Keeps the items that pass every active filter in FilteredItems.</summary>
         public void ApplyFilters()
@@ -586,7 +570,6 @@ namespace ActiproSoftware.Windows.Controls.SyntaxEditor.IntelliPrompt.Implementa
         public virtual void Close(bool cancelled)
         {
             IsOpen = false;
-            Closed?.Invoke(this, EventArgs.Empty);
         }
 
         /// <summary>The items that pass every active filter.</summary>

@@ -73,14 +73,10 @@ namespace System.IO.BACnet
 
         public BacnetAddress(BacnetAddressTypes type, string address, ushort network)
         {
-            type_ = type;
             Address = address;
-            net = network;
         }
 
-        public BacnetAddressTypes type_ { get; }
         public string Address { get; }
-        public ushort net { get; }
 
         public override string ToString() => Address;
     }
@@ -110,12 +106,6 @@ namespace System.IO.BACnet
             Value = value;
         }
 
-        public BacnetValue(object value)
-        {
-            Tag = BacnetApplicationTags.BACNET_APPLICATION_TAG_NULL;
-            Value = value;
-        }
-
         public override string ToString() => Value?.ToString();
     }
 
@@ -135,12 +125,10 @@ namespace System.IO.BACnet
     {
         public BacnetPropertyReference property;
         public IList<BacnetValue> value;
-        public byte priority;
     }
 
     public struct BacnetReadAccessResult
     {
-        public BacnetObjectId objectIdentifier;
         public IList<BacnetPropertyValue> values;
     }
 
@@ -153,10 +141,7 @@ namespace System.IO.BACnet
     {
         public BacnetIpUdpProtocolTransport(int port, bool useExclusivePort = false, bool dontFragment = false, int maxPayload = 1472, string localEndpointIp = "")
         {
-            Port = port;
         }
-
-        public int Port { get; }
 
         public void Start() { }
 

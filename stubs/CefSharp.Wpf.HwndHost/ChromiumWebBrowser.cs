@@ -9,8 +9,6 @@ namespace CefSharp.Wpf.HwndHost
     {
         public ChromiumWebBrowser() { }
 
-        public ChromiumWebBrowser(string initialAddress) => Address = initialAddress;
-
         public string Address { get; set; }
         public bool IsBrowserInitialized => false;
         public bool IsDisposed { get; private set; }

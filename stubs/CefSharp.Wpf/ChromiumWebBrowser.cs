@@ -6,10 +6,8 @@ using System.Windows.Controls;
 
 namespace CefSharp.Wpf
 {
-    public class VirtualKeyboardRequestedEventArgs(IBrowser browser, object typeOfKeyboard) : EventArgs
+    public class VirtualKeyboardRequestedEventArgs : EventArgs
     {
-        public IBrowser Browser { get; } = browser;
-        public object TypeOfKeyboard { get; } = typeOfKeyboard;
     }
 
     public class ChromiumWebBrowser : Control, IWebBrowser

@@ -13,7 +13,6 @@ namespace CefSharp
     public enum CefMenuCommand { NotFound = -1, Back = 100, Forward = 101, Reload = 102, Copy = 111, Paste = 112, SelectAll = 114, UserFirst = 26500 }
     [Flags] public enum CefEventFlags { None = 0, ShiftDown = 2, ControlDown = 4, AltDown = 8, LeftMouseButton = 16 }
     public enum CefErrorCode { None = 0, Aborted = -3, Failed = -2, NameNotResolved = -105, ConnectionRefused = -102 }
-    public enum LogSeverity { Default, Verbose, Info, Warning, Error, Fatal, Disable = 99 }
 
     public interface IFrame : IDisposable
     {
@@ -34,9 +33,7 @@ namespace CefSharp
 
     public interface IBrowserHost
     {
-        void NotifyScreenInfoChanged();
         void WasHidden(bool hidden);
-        void WasResized();
     }
 
     public interface IRequest : IDisposable
@@ -44,8 +41,6 @@ namespace CefSharp
         string Url { get; set; }
         string Method { get; set; }
         NameValueCollection Headers { get; set; }
-        void SetHeaderByName(string name, string value, bool overwrite);
-        string GetHeaderByName(string name);
     }
 
     public interface IResponse
@@ -141,38 +136,26 @@ namespace CefSharp
         bool OnBeforePopup(IWebBrowser chromiumWebBrowser, IBrowser browser, IFrame frame, string targetUrl, string targetFrameName, WindowOpenDisposition targetDisposition, bool userGesture, IPopupFeatures popupFeatures, IWindowInfo windowInfo, IBrowserSettings browserSettings, ref bool noJavascriptAccess, out IWebBrowser newBrowser);
     }
 
-    public class FrameLoadEndEventArgs(IBrowser browser, IFrame frame, int httpStatusCode) : EventArgs
+    public class FrameLoadEndEventArgs(IFrame frame) : EventArgs
     {
-        public IBrowser Browser { get; } = browser;
         public IFrame Frame { get; } = frame;
-        public string Url => Frame?.Url;
-        public int HttpStatusCode { get; } = httpStatusCode;
     }
 
-    public class LoadErrorEventArgs(IBrowser browser, IFrame frame, CefErrorCode errorCode, string errorText, string failedUrl) : EventArgs
+    public class LoadErrorEventArgs(CefErrorCode errorCode, string errorText, string failedUrl) : EventArgs
     {
-        public IBrowser Browser { get; } = browser;
-        public IFrame Frame { get; } = frame;
         public CefErrorCode ErrorCode { get; } = errorCode;
         public string ErrorText { get; } = errorText;
         public string FailedUrl { get; } = failedUrl;
     }
 
-    public class LoadingStateChangedEventArgs(IBrowser browser, bool canGoBack, bool canGoForward, bool isLoading) : EventArgs
+    public class LoadingStateChangedEventArgs(bool isLoading) : EventArgs
     {
-        public IBrowser Browser { get; } = browser;
-        public bool CanGoBack { get; } = canGoBack;
-        public bool CanGoForward { get; } = canGoForward;
         public bool IsLoading { get; } = isLoading;
     }
 
-    public class ConsoleMessageEventArgs(IBrowser browser, LogSeverity level, string message, string source, int line) : EventArgs
+    public class ConsoleMessageEventArgs(string message) : EventArgs
     {
-        public IBrowser Browser { get; } = browser;
-        public LogSeverity Level { get; } = level;
         public string Message { get; } = message;
-        public string Source { get; } = source;
-        public int Line { get; } = line;
     }
 
     public class JavascriptResponse
@@ -203,11 +186,7 @@ namespace CefSharp
     {
         public string CachePath { get; set; }
         public string RootCachePath { get; set; }
-        public string Locale { get; set; }
         public string UserAgent { get; set; }
-        public string BrowserSubprocessPath { get; set; }
-        public LogSeverity LogSeverity { get; set; }
-        public bool PersistSessionCookies { get; set; }
         public IDictionary<string, string> CefCommandLineArgs { get; } = new Dictionary<string, string>();
     }
 
@@ -236,8 +215,6 @@ namespace CefSharp
     {
         private static JavascriptResponse NoEngine() => new() { Success = false, Message = "No browser engine is available." };
 
-        public static Task<JavascriptResponse> EvaluateScriptAsync(this IWebBrowser browser, string script, TimeSpan? timeout = null, bool useImmediatelyInvokedFuncExpression = false) => Task.FromResult(NoEngine());
-
         public static Task<JavascriptResponse> EvaluateScriptAsync(this IWebBrowser browser, string methodName, params object[] args) => Task.FromResult(NoEngine());
 
         public static Task<JavascriptResponse> EvaluateScriptAsPromiseAsync(this IWebBrowser browser, string script, TimeSpan? timeout = null) => Task.FromResult(NoEngine());
@@ -258,8 +235,6 @@ namespace CefSharp.Handler
         protected virtual bool OnOpenUrlFromTab(IWebBrowser chromiumWebBrowser, IBrowser browser, IFrame frame, string targetUrl, WindowOpenDisposition targetDisposition, bool userGesture) => false;
 
         protected virtual bool GetAuthCredentials(IWebBrowser chromiumWebBrowser, IBrowser browser, string originUrl, bool isProxy, string host, int port, string realm, string scheme, IAuthCallback callback) => false;
-
-        protected virtual bool OnBeforeBrowse(IWebBrowser chromiumWebBrowser, IBrowser browser, IFrame frame, IRequest request, bool userGesture, bool isRedirect) => false;
     }
 
     public class ResourceRequestHandler : IResourceRequestHandler
@@ -290,7 +265,6 @@ namespace CefSharp.Web
     public class HtmlString(string html, bool base64Encode = false)
     {
         public string Html { get; } = html;
-        public bool Base64Encode { get; } = base64Encode;
 
         public string ToDataUriString() => "data:text/html;base64," + Convert.ToBase64String(Encoding.UTF8.GetBytes(Html ?? string.Empty));
     }

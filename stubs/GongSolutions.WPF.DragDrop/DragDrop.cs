@@ -13,7 +13,6 @@ namespace GongSolutions.Wpf.DragDrop
     {
         object Data { get; }
         IEnumerable SourceCollection { get; }
-        object SourceItem { get; }
         UIElement VisualSource { get; }
     }
 
@@ -39,10 +38,8 @@ namespace GongSolutions.Wpf.DragDrop
 
     public static class DropTargetAdorners
     {
-        public static Type Highlight { get; } = typeof(HighlightAdorner);
         public static Type Insert { get; } = typeof(InsertAdorner);
 
-        private sealed class HighlightAdorner { }
         private sealed class InsertAdorner { }
     }
 

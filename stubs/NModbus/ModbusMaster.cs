@@ -24,10 +24,7 @@ namespace NModbus
         public SlaveException(byte functionCode, byte exceptionCode)
             : base($"Modbus slave exception {exceptionCode} for function code {functionCode & 0x7F}.")
         {
-            SlaveExceptionCode = exceptionCode;
         }
-
-        public byte SlaveExceptionCode { get; }
     }
 
     public class ModbusFactory

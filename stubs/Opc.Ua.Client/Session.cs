@@ -26,9 +26,7 @@ namespace Opc.Ua.Client
 
     public class MonitoredItem
     {
-        private static uint _nextHandle;
-
-        public MonitoredItem() { ClientHandle = ++_nextHandle; }
+        public MonitoredItem() { }
         public MonitoredItem(MonitoredItem template) : this()
         {
             if (template != null)
@@ -39,7 +37,6 @@ namespace Opc.Ua.Client
             }
         }
 
-        public uint ClientHandle { get; }
         public NodeId StartNodeId { get; set; }
         public string DisplayName { get; set; }
         public NodeClass NodeClass { get; set; }
@@ -58,7 +55,6 @@ namespace Opc.Ua.Client
 
     public class MonitoredItemStatus
     {
-        public bool Created { get; internal set; }
         public ServiceResult Error { get; internal set; }
         public MonitoringFilter Filter { get; internal set; }
     }

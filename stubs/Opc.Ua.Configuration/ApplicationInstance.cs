@@ -3,8 +3,6 @@ namespace Opc.Ua.Configuration
 {
     public class ApplicationInstance
     {
-        public string ApplicationName { get; set; }
-        public ApplicationType ApplicationType { get; set; }
         public ApplicationConfiguration ApplicationConfiguration { get; set; }
     }
 }

@@ -129,11 +129,6 @@ namespace Opc.Ua
         public static readonly NodeId BaseDataVariableType = new NodeId(63u), PropertyType = new NodeId(68u);
     }
 
-    public static class DataTypeIds
-    {
-        public static readonly NodeId Boolean = new NodeId(1u), Double = new NodeId(11u), String = new NodeId(12u);
-    }
-
     public static class Utils
     {
         public static string DefaultLocalFolder => Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
@@ -179,8 +174,6 @@ namespace Opc.Ua
         public ushort NamespaceIndex { get; }
         public bool IsNullNodeId => IdType == IdType.Numeric && Convert.ToUInt32(Identifier) == 0 && NamespaceIndex == 0;
 
-        public static bool IsNull(NodeId nodeId) => nodeId == null || nodeId.IsNullNodeId;
-
         /// <summary>Parses "ns=2;s=Name", "i=85", "g=...", "b=..." (ns= may be left out).</summary>
         public static NodeId Parse(string text)
         {
@@ -214,8 +207,6 @@ namespace Opc.Ua
             buffer.Append(new NodeId(idType == IdType.Numeric ? Convert.ToUInt32(identifier) : identifier, namespaceIndex).ToString());
         public static implicit operator NodeId(uint value) => new NodeId(value);
 
-        public static NodeId ToNodeId(ExpandedNodeId nodeId, NamespaceTable namespaceTable) => nodeId?.ToNodeId(namespaceTable);
-
         public override string ToString()
         {
             var prefix = NamespaceIndex == 0 ? string.Empty : $"ns={NamespaceIndex};";
@@ -243,13 +234,11 @@ namespace Opc.Ua
 
         public ExpandedNodeId(NodeId nodeId) { InnerNodeId = nodeId; }
         public ExpandedNodeId(object identifier, string namespaceUri) { InnerNodeId = new NodeId(identifier, 0); NamespaceUri = namespaceUri; }
-        public ExpandedNodeId(object identifier, ushort namespaceIndex) { InnerNodeId = new NodeId(identifier, namespaceIndex); }
 
         public NodeId InnerNodeId { get; }
         public string NamespaceUri { get; }
         public uint ServerIndex { get; set; }
         public object Identifier => InnerNodeId.Identifier;
-        public IdType IdType => InnerNodeId.IdType;
         public ushort NamespaceIndex => InnerNodeId.NamespaceIndex;
         public bool IsNull => InnerNodeId.IsNullNodeId && NamespaceUri == null;
         public bool IsAbsolute => ServerIndex > 0 || NamespaceUri != null;
@@ -295,13 +284,9 @@ namespace Opc.Ua
         private readonly List<string> _uris = new List<string> { "http://opcfoundation.org/UA/" };
 
         public NamespaceTable() { }
-        public NamespaceTable(IEnumerable<string> uris) { _uris = uris.ToList(); }
 
-        public uint Count => (uint)_uris.Count;
         public int GetIndex(string uri) => _uris.IndexOf(uri);
         public string GetString(uint index) => index < _uris.Count ? _uris[(int)index] : null;
-        public int Append(string uri) { _uris.Add(uri); return _uris.Count - 1; }
-        public string[] ToArray() => _uris.ToArray();
     }
 
     public class QualifiedName
@@ -326,12 +311,10 @@ namespace Opc.Ua
     public class LocalizedText
     {
         public LocalizedText(string text) : this(null, text) { }
-        public LocalizedText(string locale, string text) { Locale = locale; Text = text; }
+        public LocalizedText(string locale, string text) { Text = text; }
 
-        public string Locale { get; }
         public string Text { get; }
 
-        public static implicit operator LocalizedText(string text) => new LocalizedText(text);
         public override string ToString() => Text;
     }
 
@@ -343,7 +326,6 @@ namespace Opc.Ua
 
         public static bool IsGood(StatusCode code) => (code.Code & 0xC0000000) == 0;
         public static bool IsBad(StatusCode code) => (code.Code & 0x80000000) != 0;
-        public static bool IsNotGood(StatusCode code) => !IsGood(code);
 
         public static implicit operator StatusCode(uint code) => new StatusCode(code);
         public static implicit operator uint(StatusCode code) => code.Code;
@@ -391,7 +373,6 @@ namespace Opc.Ua
         public uint Code => StatusCode.Code;
 
         public static bool IsGood(ServiceResult result) => result == null || StatusCode.IsGood(result.StatusCode);
-        public static bool IsBad(ServiceResult result) => result != null && StatusCode.IsBad(result.StatusCode);
         public static string LookupSymbolicId(uint code) => StatusCodes.GetName(code);
 
         public override string ToString() => LocalizedText?.Text ?? StatusCode.ToString();
@@ -419,8 +400,6 @@ namespace Opc.Ua
         public static ServiceResultException Create(StatusCode code, int index, DiagnosticInfoCollection diagnosticInfos, IList<string> stringTable) =>
             new ServiceResultException(code.Code, StatusCodes.GetName(code.Code));
 
-        public static ServiceResultException Create(uint code, string format, params object[] args) =>
-            new ServiceResultException(code, string.Format(CultureInfo.InvariantCulture, format, args));
     }
 
     /// <summary>A value of one of the built-in types (or an array of them).</summary>
@@ -431,11 +410,9 @@ namespace Opc.Ua
         public Variant(object value)
         {
             Value = value;
-            TypeInfo = TypeInfo.Construct(value);
         }
 
         public object Value { get; }
-        public TypeInfo TypeInfo { get; }
 
         public override string ToString() => Value?.ToString();
     }
@@ -443,55 +420,10 @@ namespace Opc.Ua
     public class VariantCollection : List<Variant>
     {
         public VariantCollection() { }
-        public VariantCollection(IEnumerable<Variant> items) : base(items) { }
     }
 
     public class TypeInfo
     {
-        public static readonly TypeInfo Unknown = new TypeInfo(BuiltInType.Null, ValueRanks.Scalar);
-
-        public TypeInfo(BuiltInType builtInType, int valueRank)
-        {
-            BuiltInType = builtInType;
-            ValueRank = valueRank;
-        }
-
-        public BuiltInType BuiltInType { get; }
-        public int ValueRank { get; }
-
-        public static TypeInfo Construct(object value)
-        {
-            if (value == null) return Unknown;
-            var type = value.GetType();
-            var rank = type.IsArray ? ValueRanks.OneOrMoreDimensions : ValueRanks.Scalar;
-            return new TypeInfo(GetBuiltInType(type.IsArray ? type.GetElementType() : type), rank);
-        }
-
-        public static BuiltInType GetBuiltInType(Type type) => Type.GetTypeCode(type) switch
-        {
-            TypeCode.Boolean => BuiltInType.Boolean,
-            TypeCode.SByte => BuiltInType.SByte,
-            TypeCode.Byte => BuiltInType.Byte,
-            TypeCode.Int16 => BuiltInType.Int16,
-            TypeCode.UInt16 => BuiltInType.UInt16,
-            TypeCode.Int32 => BuiltInType.Int32,
-            TypeCode.UInt32 => BuiltInType.UInt32,
-            TypeCode.Int64 => BuiltInType.Int64,
-            TypeCode.UInt64 => BuiltInType.UInt64,
-            TypeCode.Single => BuiltInType.Float,
-            TypeCode.Double => BuiltInType.Double,
-            TypeCode.String => BuiltInType.String,
-            TypeCode.DateTime => BuiltInType.DateTime,
-            _ when type == typeof(Guid) => BuiltInType.Guid,
-            _ when type == typeof(byte[]) => BuiltInType.ByteString,
-            _ when type == typeof(NodeId) => BuiltInType.NodeId,
-            _ when type == typeof(ExpandedNodeId) => BuiltInType.ExpandedNodeId,
-            _ when type == typeof(QualifiedName) => BuiltInType.QualifiedName,
-            _ when type == typeof(LocalizedText) => BuiltInType.LocalizedText,
-            _ when type == typeof(StatusCode) => BuiltInType.StatusCode,
-            _ => BuiltInType.Null
-        };
-
         /// <summary>The built-in type a data type node id stands for (the standard ids 1 to 25).</summary>
         public static BuiltInType GetBuiltInType(NodeId datatypeId) =>
             datatypeId != null && datatypeId.NamespaceIndex == 0 && datatypeId.IdType == IdType.Numeric && Convert.ToUInt32(datatypeId.Identifier) <= 25
@@ -564,16 +496,12 @@ namespace Opc.Ua
     public class DataValue
     {
         public DataValue() { }
-        public DataValue(Variant value) { WrappedValue = value; }
 
         public Variant WrappedValue { get; set; }
         public object Value { get => WrappedValue.Value; set => WrappedValue = new Variant(value); }
         public StatusCode StatusCode { get; set; }
-        public DateTime SourceTimestamp { get; set; }
-        public DateTime ServerTimestamp { get; set; }
 
         public object GetValue(Type expectedType) => Value != null && expectedType.IsInstanceOfType(Value) ? Value : null;
-        public T GetValue<T>(T defaultValue) => Value is T value ? value : defaultValue;
     }
 
     public class DataValueCollection : List<DataValue>
@@ -590,12 +518,10 @@ namespace Opc.Ua
 
     public class RequestHeader
     {
-        public uint TimeoutHint { get; set; }
     }
 
     public class ResponseHeader
     {
-        public StatusCode ServiceResult { get; set; }
         public List<string> StringTable { get; set; } = new List<string>();
     }
 
@@ -617,7 +543,6 @@ namespace Opc.Ua
     {
         public NodeId NodeId { get; set; }
         public uint AttributeId { get; set; } = Attributes.Value;
-        public string IndexRange { get; set; }
         public DataValue Value { get; set; }
     }
 
@@ -640,7 +565,6 @@ namespace Opc.Ua
         public NodeClass NodeClass { get; set; }
         public QualifiedName BrowseName { get; set; }
         public LocalizedText DisplayName { get; set; }
-        public LocalizedText Description { get; set; }
     }
 
     public class ObjectNode : Node
@@ -650,14 +574,10 @@ namespace Opc.Ua
 
     public class ReferenceTypeNode : Node
     {
-        public bool IsAbstract { get; set; }
-        public bool Symmetric { get; set; }
-        public LocalizedText InverseName { get; set; }
     }
 
     public class VariableNode : Node
     {
-        public Variant Value { get; set; }
         public NodeId DataType { get; set; }
         public int ValueRank { get; set; }
     }
@@ -708,7 +628,6 @@ namespace Opc.Ua
 
     public class ViewDescription
     {
-        public NodeId ViewId { get; set; }
     }
 
     public class Argument
@@ -761,10 +680,6 @@ namespace Opc.Ua
     {
     }
 
-    public class ContentFilter
-    {
-    }
-
     public abstract class MonitoringFilter
     {
     }
@@ -772,40 +687,16 @@ namespace Opc.Ua
     public class EventFilter : MonitoringFilter
     {
         public SimpleAttributeOperandCollection SelectClauses { get; set; } = new SimpleAttributeOperandCollection();
-        public ContentFilter WhereClause { get; set; } = new ContentFilter();
     }
 
     public class EventFieldList
     {
-        public uint ClientHandle { get; set; }
         public VariantCollection EventFields { get; set; } = new VariantCollection();
     }
 
     public class MonitoredItemNotification
     {
-        public uint ClientHandle { get; set; }
         public DataValue Value { get; set; }
-    }
-
-    public class CallMethodRequest
-    {
-        public NodeId ObjectId { get; set; }
-        public NodeId MethodId { get; set; }
-        public VariantCollection InputArguments { get; set; } = new VariantCollection();
-    }
-
-    public class CallMethodRequestCollection : List<CallMethodRequest>
-    {
-    }
-
-    public class CallMethodResult
-    {
-        public StatusCode StatusCode { get; set; }
-        public VariantCollection OutputArguments { get; set; } = new VariantCollection();
-    }
-
-    public class CallMethodResultCollection : List<CallMethodResult>
-    {
     }
 
     public interface ISystemContext
@@ -855,11 +746,9 @@ namespace Opc.Ua
         public ConfiguredEndpoint(object collection, EndpointDescription description, EndpointConfiguration configuration)
         {
             Description = description;
-            Configuration = configuration;
         }
 
         public EndpointDescription Description { get; }
-        public EndpointConfiguration Configuration { get; }
         public bool UpdateBeforeConnect { get; set; }
         public Uri EndpointUrl => Description?.EndpointUrl == null ? null : new Uri(Description.EndpointUrl);
     }
@@ -867,14 +756,9 @@ namespace Opc.Ua
     /// <summary>Who the client signs in as: anonymous, user name and password, or a certificate.</summary>
     public class UserIdentity
     {
-        public UserIdentity() { TokenType = UserTokenType.Anonymous; }
-        public UserIdentity(string userName, string password) { TokenType = UserTokenType.UserName; DisplayName = userName; Password = password; }
-        public UserIdentity(X509Certificate2 certificate) { TokenType = UserTokenType.Certificate; DisplayName = certificate?.Subject; Certificate = certificate; }
-
-        public UserTokenType TokenType { get; }
-        public string DisplayName { get; }
-        internal string Password { get; }
-        public X509Certificate2 Certificate { get; }
+        public UserIdentity() { }
+        public UserIdentity(string userName, string password) { }
+        public UserIdentity(X509Certificate2 certificate) { }
     }
 
     public class CertificateIdentifier
@@ -893,7 +777,6 @@ namespace Opc.Ua
 
     public class CertificateStoreIdentifier
     {
-        public string StorePath { get; set; }
     }
 
     public class CertificateTrustList : CertificateStoreIdentifier
@@ -932,7 +815,6 @@ namespace Opc.Ua
 
     public class CertificateValidationEventArgs : EventArgs
     {
-        public CertificateValidationEventArgs(X509Certificate2 certificate) : this(new ServiceResult(StatusCodes.BadCertificateUntrusted), certificate) { }
         public CertificateValidationEventArgs(ServiceResult error, X509Certificate2 certificate) { Error = error; Certificate = certificate; }
 
         /// <summary>Why the certificate was not accepted on its own.</summary>
@@ -947,13 +829,11 @@ namespace Opc.Ua
     /// <summary>Decides whether a server certificate is accepted; handlers of CertificateValidation decide.</summary>
     public class CertificateValidator
     {
-        public event CertificateValidationEventHandler CertificateValidation;
-
-        public bool Validate(X509Certificate2 certificate)
+        /// <summary>No server presents a certificate here, so no validation is ever asked.</summary>
+        public event CertificateValidationEventHandler CertificateValidation
         {
-            var args = new CertificateValidationEventArgs(certificate);
-            CertificateValidation?.Invoke(this, args);
-            return args.Accept || args.AcceptAll;
+            add { }
+            remove { }
         }
     }
 

@@ -115,18 +115,10 @@ namespace SIPSorcery.SIP.App
     {
         public SIPRegistrationUserAgent(SIPTransport sipTransport, string username, string password, string server, int expiry)
         {
-            Username = username;
-            Server = server;
-            Expiry = expiry;
         }
 
-        public string Username { get; }
-        public string Server { get; }
-        public int Expiry { get; }
         public bool IsRegistering { get; private set; }
 
         public void Start() => IsRegistering = true;
-
-        public void Stop() => IsRegistering = false;
     }
 }

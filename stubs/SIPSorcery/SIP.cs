@@ -48,11 +48,6 @@ namespace SIPSorcery.SIP
             }
         }
 
-        public SIPURI(SIPSchemesEnum scheme, SIPEndPoint endPoint) : this(null, endPoint?.GetIPEndPoint().ToString(), null)
-        {
-            Scheme = scheme;
-        }
-
         /// <summary>The user part without any ";" parameters.</summary>
         public string UserWithoutParameters => User?.Split(';')[0];
 
@@ -169,7 +164,6 @@ namespace SIPSorcery.SIP
     public class SIPHeader
     {
         public SIPFromHeader From { get; set; }
-        public string ContentType { get; set; }
     }
 
     public abstract class SIPMessageBase
@@ -183,11 +177,9 @@ namespace SIPSorcery.SIP
         public SIPRequest(SIPMethodsEnum method, SIPURI uri)
         {
             Method = method;
-            URI = uri;
         }
 
         public SIPMethodsEnum Method { get; }
-        public SIPURI URI { get; set; }
     }
 
     public class SIPResponse : SIPMessageBase
@@ -231,7 +223,6 @@ namespace SIPSorcery.SIP
     {
         public SIPUserField RemoteUserField { get; set; }
         public SIPURI RemoteTarget { get; set; }
-        public string CallId { get; set; } = Guid.NewGuid().ToString("N");
     }
 
     public class SIPCallDescriptor
@@ -240,24 +231,10 @@ namespace SIPSorcery.SIP
             string routeSet, List<string> customHeaders, string authUsername, SIPCallDirection callDirection,
             string contentType, string content, IPAddress mangleIPAddress)
         {
-            Username = username;
-            Password = password;
             Uri = uri;
-            From = from;
-            To = to;
-            CallDirection = callDirection;
-            ContentType = contentType;
-            Content = content;
         }
 
-        public string Username { get; }
-        public string Password { get; }
         public string Uri { get; }
-        public string From { get; }
-        public string To { get; }
-        public SIPCallDirection CallDirection { get; }
-        public string ContentType { get; }
-        public string Content { get; }
     }
 
     public abstract class SIPChannel : IDisposable
@@ -279,8 +256,6 @@ namespace SIPSorcery.SIP
     public class SIPUDPChannel : SIPChannel
     {
         private readonly UdpClient _socket;
-
-        public SIPUDPChannel(IPAddress listenAddress, int listenPort) : this(new IPEndPoint(listenAddress, listenPort)) { }
 
         public SIPUDPChannel(IPEndPoint endPoint) : this(new UdpClient(endPoint)) { }
 

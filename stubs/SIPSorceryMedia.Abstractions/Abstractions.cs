@@ -27,7 +27,6 @@ namespace SIPSorceryMedia.Abstractions
 
     public interface IAudioEncoder
     {
-        List<AudioFormat> SupportedFormats { get; }
     }
 
     public interface IAudioSource { }

@@ -15,9 +15,10 @@ namespace Syncfusion.Windows.Edit
     /// <summary>A language definition for the custom language of an edit control.</summary>
     public class ProgrammingLanguage
     {
-        public ProgrammingLanguage(EditControl control) => Control = control;
+        public ProgrammingLanguage(EditControl control)
+        {
+        }
 
-        public EditControl Control { get; }
         public string Name { get; set; }
         public bool CaseSensitive { get; set; }
     }
@@ -25,8 +26,6 @@ namespace Syncfusion.Windows.Edit
     /// <summary>One line of an edit control; setting Text replaces that line in the control.</summary>
     public class EditLine(EditControl owner, int index)
     {
-        public int Index => index;
-
         public string Text
         {
             get => owner.GetLineText(index);

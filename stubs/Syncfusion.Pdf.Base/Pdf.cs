@@ -28,7 +28,6 @@ namespace Syncfusion.Pdf.Parsing
             return buffer.ToArray();
         }
 
-        public void Close(bool completely = true) { }
 
         public void Dispose() { }
     }

@@ -32,8 +32,6 @@ public enum ChartColorPalette
 public class ChartColorModel : DependencyObject
 {
     public ChartColorModel() { }
-    public ChartColorModel(ChartColorPalette palette) => Palette = palette;
-    public ChartColorPalette Palette { get; set; }
     public List<Brush> CustomBrushes { get; set; } = [];
 
     public Brush GetBrush(int index) =>
@@ -58,13 +56,8 @@ public class ChartLegend : ContentControl
     public double IconWidth { get; set; } = 8;
     public double IconHeight { get; set; } = 8;
     public CornerRadius CornerRadius { get; set; }
-    public ChartDock DockPosition { get; set; }
     public Orientation Orientation { get; set; }
-    public bool CheckBoxVisibility { get; set; }
-    public Visibility IconVisibility { get; set; }
 }
-
-public enum ChartDock { Left, Top, Right, Bottom, Floating }
 
 public class ChartLegendCollection : ObservableCollection<ChartLegend>
 {
@@ -94,10 +87,8 @@ public class Trendline : DependencyObject
     public TrendlineType Type { get; set; }
     public Brush Stroke { get; set; }
     public double StrokeThickness { get; set; }
-    public bool ShowOnLegend { get; set; }
     public Visibility VisibilityOnLegend { get; set; }
     public ChartLegendIcon LegendIcon { get; set; }
-    public int PolynomialOrder { get; set; } = 2;
 }
 
 public class ChartStripLine : DependencyObject
@@ -119,8 +110,6 @@ public class Annotation : ContentControl
 {
     public object X1 { get; set; }
     public object Y1 { get; set; }
-    public string XAxisName { get; set; }
-    public string YAxisName { get; set; }
 }
 
 public class LineAnnotation : Annotation
@@ -134,8 +123,6 @@ public class LineAnnotation : Annotation
 
 public class ChartSeriesBoundsEventArgs : EventArgs
 {
-    public Rect NewBounds { get; init; }
-    public Rect OldBounds { get; init; }
 }
 
 public abstract partial class ChartSeriesBase
@@ -157,11 +144,8 @@ public abstract partial class ChartSeriesBase
     public bool ShowEmptyPoints { get; set; }
     public bool EnableAnimation { get; set; }
     public TimeSpan AnimationDuration { get; set; }
-    public bool ShowTooltip { get; set; }
-    public DataTemplate TooltipTemplate { get; set; }
     public SfChart Area { get; internal set; }
     public ObservableCollection<ChartSegment> Segments { get; } = [];
-    public IList<double> YValues { get; } = new List<double>();
 
     public static double GetSpacing(DependencyObject obj) => (double)obj.GetValue(SpacingProperty);
     public static void SetSpacing(DependencyObject obj, double value) => obj.SetValue(SpacingProperty, value);
@@ -274,12 +258,10 @@ public abstract partial class ChartSegment
     public Brush Interior { get; set; }
     public Brush Stroke { get; set; }
     public double StrokeThickness { get; set; }
-    public object Item { get; set; }
     public ChartSeriesBase Series { get; set; }
 
     public virtual UIElement CreateVisual(Size size) => null;
     public virtual void Update(IChartTransformer transformer) { }
-    public virtual UIElement GetRenderedVisual() => null;
 
     /// <summary>Raised when a segment property the visual shows has changed.</summary>
     public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
@@ -298,12 +280,6 @@ public partial class ColumnSegment
     public double YData { get; set; }
 }
 
-public partial class RangeColumnSegment
-{
-    public double High { get; set; }
-    public double Low { get; set; }
-}
-
 public abstract partial class ChartAxis
 {
     public object Header { get; set; }
@@ -315,10 +291,8 @@ public abstract partial class ChartAxis
     public Style AxisLineStyle { get; set; }
     public Style MajorGridLineStyle { get; set; }
     public Style MajorTickLineStyle { get; set; }
-    public bool ShowGridLines { get; set; } = true;
     public bool OpposedPosition { get; set; }
     public double PlotOffset { get; set; }
-    public string LabelFormat { get; set; }
     public DoubleRange VisibleRange { get; protected set; }
     public DoubleRange ActualRange { get; protected set; }
 

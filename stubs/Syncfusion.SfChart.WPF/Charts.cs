@@ -24,7 +24,6 @@ public struct DoubleRange
     public double End { get; }
     public double Delta => End - Start;
     public bool IsEmpty => double.IsNaN(Start) && double.IsNaN(End);
-    public static DoubleRange Empty => new(double.NaN, double.NaN);
 }
 
 public interface IChartTransformer
@@ -58,8 +57,6 @@ public class SfChart : Control
     public object Legend { get; set; }
     public ChartAxis PrimaryAxis { get; set; }
     public RangeAxisBase SecondaryAxis { get; set; }
-    public ChartColorPalette Palette { get; set; }
-    public ChartColorModel ColorModel { get; set; }
     /// <summary>The border around the plot area.</summary>
     public Thickness AreaBorderThickness { get; set; } = new Thickness(1);
     public ObservableCollection<Annotation> Annotations { get; } = [];

@@ -14,7 +14,6 @@ namespace Syncfusion.UI.Xaml.Gauges
     public enum RangeCap { None, Start, End, Both }
     public enum LinearPointerType { BarPointer, SymbolPointer, RangePointer }
     public enum LinearScaleDirection { Forward, Backward }
-    public enum CircularPointerType { NeedlePointer, RangePointer, SymbolPointer }
 
     public class GaugeGradientStop : DependencyObject
     {
@@ -25,7 +24,6 @@ namespace Syncfusion.UI.Xaml.Gauges
     public class SfCircularGauge : Control
     {
         public ObservableCollection<CircularScale> Scales { get; } = [];
-        public object GaugeHeader { get; set; }
         /// <summary>The space around the scales, as a share of the gauge's radius.</summary>
         public double SpacingMargin { get; set; }
 
@@ -60,12 +58,14 @@ namespace Syncfusion.UI.Xaml.Gauges
         public double RangePointerStrokeThickness { get => (double)GetValue(RangePointerStrokeThicknessProperty); set => SetValue(RangePointerStrokeThicknessProperty, value); }
         public Visibility RangePointerVisibility { get; set; }
         public double NeedlePointerStrokeThickness { get; set; }
-        public CircularPointerType PointerType { get; set; }
         public PointerPosition PointerPlacement { get; set; }
 
-        public event EventHandler<PointerPositionChangedEventArgs> PointerPositionChanged;
-
-        protected void OnPointerPositionChanged(PointerPositionChangedEventArgs e) => PointerPositionChanged?.Invoke(this, e);
+        /// <summary>Nothing is drawn or dragged here, so the pointer never moves on its own.</summary>
+        public event EventHandler<PointerPositionChangedEventArgs> PointerPositionChanged
+        {
+            add { }
+            remove { }
+        }
 
         /// <summary>The laid-out size of the element the pointer sits in; empty before layout (non-public, read by reflection).</summary>
         internal Size ParentSize => (VisualTreeHelper.GetParent(this) as FrameworkElement)?.RenderSize ?? new Size();
@@ -73,8 +73,6 @@ namespace Syncfusion.UI.Xaml.Gauges
 
     public class PointerPositionChangedEventArgs : EventArgs
     {
-        public Point PointerPosition { get; init; }
-        public double PointerValue { get; init; }
     }
 
     public class SfLinearGauge : Control
@@ -82,7 +80,6 @@ namespace Syncfusion.UI.Xaml.Gauges
         public static readonly DependencyProperty OrientationProperty = DependencyProperty.Register(nameof(Orientation), typeof(Orientation), typeof(SfLinearGauge), new PropertyMetadata(Orientation.Horizontal));
 
         public LinearScale MainScale { get; set; } = new();
-        public object GaugeHeader { get; set; }
         public Orientation Orientation { get => (Orientation)GetValue(OrientationProperty); set => SetValue(OrientationProperty, value); }
     }
 

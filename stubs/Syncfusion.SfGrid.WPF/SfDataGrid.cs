@@ -60,13 +60,6 @@ public class GridTextColumn : GridColumn
 public class GridRecordContextMenuInfo
 {
     public object Record { get; init; }
-    public SfDataGrid DataGrid { get; init; }
-}
-
-public class GridColumnContextMenuInfo
-{
-    public GridColumn Column { get; init; }
-    public SfDataGrid DataGrid { get; init; }
 }
 
 public class GridCheckBoxColumn : GridColumn
@@ -104,7 +97,6 @@ public class GridCellTappedEventArgs : EventArgs
 {
     public object OriginalSender { get; init; }
     public GridColumn Column { get; init; }
-    public object Record { get; init; }
     public RowColumnIndex RowColumnIndex { get; init; }
     public System.Windows.Input.MouseButton ChangedButton { get; init; }
 }
@@ -113,7 +105,6 @@ public class GridContextMenuEventArgs : EventArgs
 {
     public ContextMenuType ContextMenuType { get; init; }
     public RowColumnIndex RowColumnIndex { get; init; }
-    public object ContextMenuInfo { get; init; }
     public bool Handled { get; set; }
 }
 
@@ -151,10 +142,7 @@ public class AutoGeneratingColumnArgs : EventArgs
 
 public class GridCurrentCell
 {
-    public int RowIndex { get; set; } = -1;
     public int ColumnIndex { get; set; } = -1;
-    public GridColumn Column { get; set; }
-    public object Item { get; set; }
     public bool IsEditing { get; set; }
     /// <summary>The element of the cell (this stand-in draws no cells, so it is a plain element of its own).</summary>
     public FrameworkElement Element { get; set; } = new ContentControl();
@@ -345,22 +333,17 @@ public class SfDataGrid : Control
 
 public class GridSelectionChangedEventArgs : EventArgs
 {
-    public IList<object> AddedItems { get; init; } = [];
-    public IList<object> RemovedItems { get; init; } = [];
 }
 
 public class CurrentCellActivatingEventArgs : EventArgs
 {
     public RowColumnIndex CurrentRowColumnIndex { get; init; }
-    public RowColumnIndex PreviousRowColumnIndex { get; init; }
     public bool Cancel { get; set; }
 }
 
 public class CurrentCellBeginEditEventArgs : EventArgs
 {
     public RowColumnIndex RowColumnIndex { get; init; }
-    public bool Cancel { get; set; }
-    public GridColumn Column { get; init; }
 }
 
 public class CurrentCellEndEditEventArgs : EventArgs
@@ -399,7 +382,6 @@ public class RecordDeletingEventArgs : EventArgs
 
 public class RecordDeletedEventArgs : EventArgs
 {
-    public ObservableCollection<object> Items { get; init; } = [];
 }
 
 public class RowValidatingEventArgs : EventArgs
@@ -407,7 +389,6 @@ public class RowValidatingEventArgs : EventArgs
     public object RowData { get; init; }
     public int RowIndex { get; init; }
     public bool IsValid { get; set; } = true;
-    public Dictionary<string, string> ErrorMessages { get; } = [];
 }
 
 public class GridColumnSizer

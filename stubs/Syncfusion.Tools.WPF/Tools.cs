@@ -9,9 +9,8 @@ using System.Windows.Markup;
 
 namespace Syncfusion.Windows.Tools.Controls
 {
-    public class SelectedItemChangedEventArgs(object oldSelectedItem, object newSelectedItem) : EventArgs
+    public class SelectedItemChangedEventArgs(object newSelectedItem) : EventArgs
     {
-        public object OldSelectedItem { get; } = oldSelectedItem;
         public object NewSelectedItem { get; } = newSelectedItem;
     }
 
@@ -22,7 +21,7 @@ namespace Syncfusion.Windows.Tools.Controls
         protected override void OnSelectionChanged(SelectionChangedEventArgs e)
         {
             base.OnSelectionChanged(e);
-            SelectedItemChangedEvent?.Invoke(this, new SelectedItemChangedEventArgs(e.RemovedItems.Count > 0 ? e.RemovedItems[0] : null, SelectedItem));
+            SelectedItemChangedEvent?.Invoke(this, new SelectedItemChangedEventArgs(SelectedItem));
         }
     }
 

@@ -73,8 +73,6 @@ namespace Syncfusion.XlsIO
         string AddressLocal { get; }
         int Row { get; }
         int Column { get; }
-        int LastRow { get; }
-        int LastColumn { get; }
         IRange this[string name] { get; }
     }
 

@@ -68,10 +68,7 @@ namespace WebPush
         public WebPushException(string message, HttpStatusCode statusCode, Exception innerException)
             : base(message, innerException)
         {
-            StatusCode = statusCode;
         }
-
-        public HttpStatusCode StatusCode { get; }
     }
 
     public class WebPushClient : IDisposable

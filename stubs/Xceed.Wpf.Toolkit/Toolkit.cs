@@ -95,7 +95,6 @@ namespace Xceed.Wpf.Toolkit
             picker.SelectedColorChanged?.Invoke(picker, new RoutedPropertyChangedEventArgs<Color?>((Color?)e.OldValue, (Color?)e.NewValue));
         }
 
-        protected void OnOpened() => Opened?.Invoke(this, new RoutedEventArgs());
         protected void OnClosed() => Closed?.Invoke(this, new RoutedEventArgs());
     }
 
@@ -119,8 +118,6 @@ namespace Xceed.Wpf.Toolkit
         public object DropDownContent { get; set; }
 
         public event RoutedEventHandler Click;
-
-        protected void OnClick() => Click?.Invoke(this, new RoutedEventArgs());
     }
 
     public class SplitButton : DropDownButton

@@ -29,7 +29,6 @@ namespace libplctag
     public class LibPlcTagException : Exception
     {
         public LibPlcTagException(Status status) : base(status.ToString()) { }
-        public LibPlcTagException(string message) : base(message) { }
     }
 
     public interface ITag : IDisposable

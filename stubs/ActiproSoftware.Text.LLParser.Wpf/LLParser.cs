@@ -14,8 +14,6 @@ namespace ActiproSoftware.Text.Parsing.LLParser
     public static class ParserErrorResults
     {
         public static IParserErrorResult Continue { get; } = new Result();
-        public static IParserErrorResult Ignore { get; } = new Result();
-        public static IParserErrorResult Stop { get; } = new Result();
 
         private sealed class Result : IParserErrorResult
         {
@@ -83,14 +81,9 @@ namespace ActiproSoftware.Text.Parsing.LLParser.Implementation
 
     public class Terminal : EbnfTerm
     {
-        public Terminal(int tokenId, string key)
-        {
-            TokenId = tokenId;
-            Key = key;
-        }
+        public Terminal(int tokenId, string key) => TokenId = tokenId;
 
         public int TokenId { get; }
-        public string Key { get; }
         public string ErrorAlias { get; set; }
         internal override IEnumerable<int> FirstIds(HashSet<NonTerminal> seen) => [TokenId];
         internal override bool CanBeEmpty(HashSet<NonTerminal> seen) => false;
@@ -98,9 +91,10 @@ namespace ActiproSoftware.Text.Parsing.LLParser.Implementation
 
     public class NonTerminal : EbnfTerm
     {
-        public NonTerminal(string key) => Key = key;
+        public NonTerminal(string key)
+        {
+        }
 
-        public string Key { get; }
         public EbnfTerm Production { get; set; }
 
         /// <summary>True when the next token can start this non-terminal's production.</summary>
@@ -119,9 +113,10 @@ namespace ActiproSoftware.Text.Parsing.LLParser.Implementation
 
     public class Grammar
     {
-        public Grammar(string key) => Key = key;
+        public Grammar(string key)
+        {
+        }
 
-        public string Key { get; }
         public NonTerminal Root { get; set; }
     }
 
@@ -142,9 +137,9 @@ namespace ActiproSoftware.Text.Parsing.LLParser.Implementation
     /// <summary>Parser for a grammar. The LL(*) engine is not rebuilt: a parse gives no AST and no errors.</summary>
     public abstract class LLParserBase : IParser
     {
-        protected LLParserBase(Grammar grammar) => Grammar = grammar;
-
-        public Grammar Grammar { get; }
+        protected LLParserBase(Grammar grammar)
+        {
+        }
 
         public virtual ITokenReader CreateTokenReader(ITextBufferReader reader) => null;
 

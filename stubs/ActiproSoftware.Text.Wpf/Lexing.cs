@@ -13,7 +13,6 @@ namespace ActiproSoftware.Text.Lexing
 
     public interface IMergableLexer : ILexer
     {
-        IClassificationType DefaultClassificationType { get; }
     }
 
     public interface IToken
@@ -23,43 +22,19 @@ namespace ActiproSoftware.Text.Lexing
         int StartOffset { get; }
         int EndOffset { get; }
         int Length { get; }
-        TextPosition StartPosition { get; }
-        TextPosition EndPosition { get; }
-        TextRange TextRange { get; }
     }
 
     public interface ITextBufferReader
     {
-        int Offset { get; set; }
-        bool IsAtEnd { get; }
-        int Length { get; }
-        char Read();
-        char Peek();
     }
 
     public interface ITokenReader
     {
         bool IsAtEnd { get; }
-        IToken Token { get; }
         IToken LookAheadToken { get; }
         IToken GetLookAheadToken(int count);
         IToken Advance();
         bool AdvanceTo(int tokenId);
-    }
-
-    public interface ILexicalStateIdProvider
-    {
-        int MinId { get; }
-        int MaxId { get; }
-    }
-
-    public interface ITokenIdProvider
-    {
-        int MinId { get; }
-        int MaxId { get; }
-        bool ContainsId(int id);
-        string GetDescription(int id);
-        string GetKey(int id);
     }
 
     /// <summary>Token reader over a mergable lexer. The lexing engine is not rebuilt, so it is at its end at once.</summary>
@@ -67,22 +42,13 @@ namespace ActiproSoftware.Text.Lexing
     {
         public MergableTokenReader(ITextBufferReader reader, IMergableLexer rootLexer)
         {
-            BufferReader = reader;
-            RootLexer = rootLexer;
         }
 
-        public ITextBufferReader BufferReader { get; }
-        public IMergableLexer RootLexer { get; }
         public bool IsAtEnd => true;
-        public IToken Token { get; private set; }
         public IToken LookAheadToken => null;
         public IToken GetLookAheadToken(int count) => null;
 
-        public IToken Advance()
-        {
-            Token = GetNextToken();
-            return Token;
-        }
+        public IToken Advance() => GetNextToken();
 
         public bool AdvanceTo(int tokenId)
         {
@@ -178,7 +144,6 @@ namespace ActiproSoftware.Text.Lexing.Implementation
         }
 
         public string Key => "Dynamic";
-        public IClassificationType DefaultClassificationType => DefaultLexicalState.DefaultClassificationType;
         public DynamicLexicalState DefaultLexicalState { get; }
         public LexicalStateCollection LexicalStates { get; } = [];
 
@@ -314,13 +279,10 @@ namespace ActiproSoftware.Text.Lexing.Implementation
         public int StartOffset { get; }
         public int EndOffset { get; }
         public int Length => EndOffset - StartOffset;
-        public TextPosition StartPosition { get; init; }
-        public TextPosition EndPosition { get; init; }
-        public TextRange TextRange => new(StartOffset, EndOffset);
         public IClassificationType ClassificationType { get; }
     }
 
-    public abstract class TokenIdProviderBase : ITokenIdProvider
+    public abstract class TokenIdProviderBase
     {
         public abstract int MinId { get; }
         public abstract int MaxId { get; }
@@ -329,7 +291,7 @@ namespace ActiproSoftware.Text.Lexing.Implementation
         public abstract string GetKey(int id);
     }
 
-    public abstract class LexicalStateIdProviderBase : ILexicalStateIdProvider
+    public abstract class LexicalStateIdProviderBase
     {
         public abstract int MinId { get; }
         public abstract int MaxId { get; }

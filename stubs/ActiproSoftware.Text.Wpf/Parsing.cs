@@ -6,10 +6,7 @@ namespace ActiproSoftware.Text.Parsing
 {
     public interface IAstNode
     {
-        int Id { get; }
-        string Value { get; set; }
         IAstNode Parent { get; set; }
-        IList<IAstNode> Children { get; }
         int? StartOffset { get; set; }
         int? EndOffset { get; set; }
         IAstNode FindDescendantNode(int offset);
@@ -50,7 +47,6 @@ namespace ActiproSoftware.Text.Parsing.Implementation
     public abstract class AstNodeBase : IAstNode
     {
         public abstract int Id { get; }
-        public string Value { get; set; }
         public IAstNode Parent { get; set; }
         public IList<IAstNode> Children { get; } = [];
         public int? StartOffset { get; set; }

@@ -15,7 +15,6 @@ namespace ActiproSoftware.Text.Tagging
 
     public interface IClassificationTag : ITag
     {
-        IClassificationType ClassificationType { get; }
     }
 
     public interface ISquiggleTag : IClassificationTag
@@ -44,12 +43,7 @@ namespace ActiproSoftware.Text.Tagging
     {
         public TagSnapshotRange(TextSnapshotRange snapshotRange, T tag)
         {
-            SnapshotRange = snapshotRange;
-            Tag = tag;
         }
-
-        public TextSnapshotRange SnapshotRange { get; }
-        public T Tag { get; }
     }
 
     public class TagVersionRange<T> where T : ITag
@@ -75,19 +69,13 @@ namespace ActiproSoftware.Text.Tagging.Implementation
     public class SquiggleTag : ISquiggleTag
     {
         public IClassificationType ClassificationType { get; set; }
-        public object ContentProvider { get; set; }
     }
 
     /// <summary>Base of a tagger bound to one document.</summary>
     public abstract class TaggerBase<T> : ITagger<T> where T : ITag
     {
-        protected TaggerBase(string key, IEnumerable<Ordering> orderings, ICodeDocument document, bool isForLanguage)
-        {
-            Key = key;
-            Document = document;
-        }
+        protected TaggerBase(string key, IEnumerable<Ordering> orderings, ICodeDocument document, bool isForLanguage) => Document = document;
 
-        public string Key { get; }
         public ICodeDocument Document { get; }
 
         public virtual IEnumerable<TagSnapshotRange<T>> GetTags(NormalizedTextSnapshotRangeCollection snapshotRanges, object parameter) => [];

@@ -43,7 +43,7 @@ namespace ActiproSoftware.Text
         public static IClassificationType Warning { get; } = new ClassificationType("Warning", "Warning");
     }
 
-    public readonly struct TextPosition : IEquatable<TextPosition>
+    public readonly struct TextPosition
     {
         public TextPosition(int line, int character)
         {
@@ -53,24 +53,11 @@ namespace ActiproSoftware.Text
 
         public int Line { get; }
         public int Character { get; }
-        public bool Equals(TextPosition other) => Line == other.Line && Character == other.Character;
-        public override bool Equals(object obj) => obj is TextPosition p && Equals(p);
-        public override int GetHashCode() => HashCode.Combine(Line, Character);
-        public static bool operator ==(TextPosition a, TextPosition b) => a.Equals(b);
-        public static bool operator !=(TextPosition a, TextPosition b) => !a.Equals(b);
-        public override string ToString() => $"({Line},{Character})";
     }
 
     public readonly struct TextPositionRange
     {
-        public TextPositionRange(TextPosition start, TextPosition end)
-        {
-            StartPosition = start;
-            EndPosition = end;
-        }
-
         public TextPosition StartPosition { get; }
-        public TextPosition EndPosition { get; }
     }
 
     public readonly struct TextRange
@@ -85,11 +72,7 @@ namespace ActiproSoftware.Text
 
         public int StartOffset { get; }
         public int EndOffset { get; }
-        public int Length => EndOffset - StartOffset;
-        public bool IsZeroLength => Length == 0;
-        public static TextRange Deleted => new(-1, -1);
         public bool IntersectsWith(int offset) => offset >= StartOffset && offset <= EndOffset;
-        public bool Contains(int offset) => offset >= StartOffset && offset < EndOffset;
     }
 
     /// <summary>One immutable version of a document's text.</summary>
@@ -119,7 +102,6 @@ namespace ActiproSoftware.Text
         string Text { get; }
         int StartOffset { get; }
         int EndOffset { get; }
-        int Length { get; }
         ITextSnapshot Snapshot { get; }
         TextSnapshotRange SnapshotRange { get; }
     }
@@ -127,14 +109,10 @@ namespace ActiproSoftware.Text
     /// <summary>Reads a snapshot token by token, at a text offset.</summary>
     public interface ITextSnapshotReader
     {
-        int Offset { get; set; }
         IToken Token { get; }
         string TokenText { get; }
-        ITextSnapshot Snapshot { get; }
-        bool IsAtSnapshotStart { get; }
         bool IsAtSnapshotEnd { get; }
         bool GoToPreviousToken();
-        bool GoToNextToken();
         void GoToSnapshotStart();
         IToken ReadToken();
     }
@@ -150,10 +128,7 @@ namespace ActiproSoftware.Text
         bool IsReadOnly { get; set; }
         PropertyDictionary Properties { get; }
         void SetText(string text);
-        void SetText(TextChangeTypes type, string text);
         bool ReplaceText(TextChangeTypes type, TextRange range, string text);
-        bool InsertText(TextChangeTypes type, int offset, string text);
-        bool DeleteText(TextChangeTypes type, TextRange range);
         ISearchResultSet ReplaceAll(ISearchOptions options, params TextRange[] searchTextRanges);
         event EventHandler TextChanged;
     }
@@ -177,7 +152,6 @@ namespace ActiproSoftware.Text
         public int Offset { get; }
         public bool IsDeleted => Snapshot == null || Offset < 0;
         public static TextSnapshotOffset Deleted => new(null, -1);
-        public TextPosition Position => Snapshot.OffsetToPosition(Offset);
         public ITextSnapshotLine Line => Snapshot.Lines[Snapshot.OffsetToPosition(Offset).Line];
 
         /// <summary>Snapshots here keep no change history: the offset carries over, clamped to the target's length.</summary>
@@ -187,8 +161,6 @@ namespace ActiproSoftware.Text
     public readonly struct TextSnapshotRange : ITextVersionRange
     {
         public TextSnapshotRange(TextSnapshotRange range) : this(range.Snapshot, range.StartOffset, range.EndOffset) { }
-
-        public TextSnapshotRange(ITextSnapshot snapshot, TextRange range) : this(snapshot, range.StartOffset, range.EndOffset) { }
 
         public TextSnapshotRange(ITextSnapshot snapshot, int startOffset, int endOffset)
         {
@@ -202,13 +174,10 @@ namespace ActiproSoftware.Text
         public int EndOffset { get; }
         public int Length => EndOffset - StartOffset;
         public bool IsZeroLength => Length == 0;
-        public bool IsDeleted => Snapshot == null;
         public static TextSnapshotRange Deleted => default;
         public TextRange TextRange => new(StartOffset, EndOffset);
         public string Text => Snapshot?.Text.Substring(StartOffset, Length);
         public TextPosition StartPosition => Snapshot.OffsetToPosition(StartOffset);
-        public TextPosition EndPosition => Snapshot.OffsetToPosition(EndOffset);
-        public TextPositionRange PositionRange => new(StartPosition, EndPosition);
 
         public TextSnapshotRange TranslateTo(ITextSnapshot snapshot, TextRangeTrackingModes mode = TextRangeTrackingModes.Default) => Translate(snapshot);
 
@@ -356,7 +325,7 @@ namespace ActiproSoftware.Text.Implementation
                 var start = Math.Clamp(range.StartOffset, 0, Length);
                 var end = Math.Clamp(range.EndOffset, start, Length);
                 foreach (Match m in regex.Matches(Text.Substring(start, end - start)))
-                    if (m.Length > 0) results.Add(new SearchResult(new TextSnapshotRange(this, start + m.Index, start + m.Index + m.Length), options.ReplaceText));
+                    if (m.Length > 0) results.Add(new SearchResult(new TextSnapshotRange(this, start + m.Index, start + m.Index + m.Length)));
             }
             return new SearchResultSet(results);
         }
@@ -402,7 +371,6 @@ namespace ActiproSoftware.Text.Implementation
 
         public ITextSnapshot Snapshot { get; }
         public int Offset { get; set; }
-        public bool IsAtSnapshotStart => Offset <= 0;
         public bool IsAtSnapshotEnd => Offset >= Snapshot.Length;
         public void GoToSnapshotStart() => Offset = 0;
 
@@ -438,14 +406,6 @@ namespace ActiproSoftware.Text.Implementation
             var index = Index;
             if (index <= 0) return false;
             Offset = _tokens[index - 1].StartOffset;
-            return true;
-        }
-
-        public bool GoToNextToken()
-        {
-            var index = Index;
-            if (index < 0 || index + 1 >= _tokens.Count) return false;
-            Offset = _tokens[index + 1].StartOffset;
             return true;
         }
     }
@@ -496,10 +456,6 @@ namespace ActiproSoftware.Text.Implementation
             return true;
         }
 
-        public bool InsertText(TextChangeTypes type, int offset, string text) => ReplaceText(type, new TextRange(offset), text);
-
-        public bool DeleteText(TextChangeTypes type, TextRange range) => ReplaceText(type, range, string.Empty);
-
         public ISearchResultSet ReplaceAll(ISearchOptions options, params TextRange[] searchTextRanges)
         {
             var found = CurrentSnapshot.FindAll(options, searchTextRanges);
@@ -542,12 +498,8 @@ namespace ActiproSoftware.Text.Searching
 
     public interface ISearchOptions
     {
-        string FindText { get; set; }
         string ReplaceText { get; set; }
-        bool MatchCase { get; set; }
-        bool MatchWholeWord { get; set; }
         bool SearchUp { get; set; }
-        ISearchPatternProvider PatternProvider { get; set; }
         Regex CreateRegex();
     }
 
@@ -579,7 +531,6 @@ namespace ActiproSoftware.Text.Searching
     {
         TextSnapshotRange FindSnapshotRange { get; }
         TextRange TextRange { get; }
-        string ReplaceText { get; }
     }
 
     public interface ISearchResultSet
@@ -587,11 +538,10 @@ namespace ActiproSoftware.Text.Searching
         IReadOnlyList<ISearchResult> Results { get; }
     }
 
-    public class SearchResult(TextSnapshotRange findSnapshotRange, string replaceText) : ISearchResult
+    public class SearchResult(TextSnapshotRange findSnapshotRange) : ISearchResult
     {
         public TextSnapshotRange FindSnapshotRange { get; } = findSnapshotRange;
         public TextRange TextRange => FindSnapshotRange.TextRange;
-        public string ReplaceText { get; } = replaceText;
     }
 
     public class SearchResultSet(IReadOnlyList<ISearchResult> results) : ISearchResultSet

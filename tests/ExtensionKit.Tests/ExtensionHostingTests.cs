@@ -98,6 +98,10 @@ public class ExtensionHostingTests
 
             Assert.Equal("Throwing", Assert.Single(notLoaded).ID);
             Assert.Empty(manager.LoadedExtensions);
+            // The process may end before the host reads the error it sent: that error still reaches the log.
+            bool Reported() { lock (log) return log.Any(m => m.Contains("Throwing") && m.Contains(ThrowingExtension.Failure)); }
+            for (var wait = 0; wait < 50 && !Reported(); wait++)
+                await Task.Delay(100);
             lock (log)
                 Assert.Contains(log, m => m.Contains("Throwing") && m.Contains(ThrowingExtension.Failure));
         }

@@ -1,8 +1,9 @@
 // Stand-in for Xceed.Wpf.Toolkit (Xceed's Extended WPF Toolkit, not served): the property grid, its
 // attributes and type editors, the up-down boxes, colour picker/canvas, split button and watermark
 // password box, with the members the code and XAML use. Plain controls deriving from the WPF base
-// that fits; they draw nothing of their own, except the property grid, which lists the selected
-// object's properties, each with its editor, and writes an edit to the object.
+// that fits. The property grid lists the selected object's properties, each with its editor, and
+// writes an edit to the object; the up-down boxes draw a TextBox on Value and the colour picker and
+// canvas a TextBox on SelectedColor (#AARRGGBB or a colour name; Themes/Generic.xaml).
 using System.Collections;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
@@ -15,6 +16,7 @@ using Xceed.Wpf.Toolkit.PropertyGrid;
 
 [assembly: XmlnsDefinition("http://schemas.xceed.com/wpf/xaml/toolkit", "Xceed.Wpf.Toolkit")]
 [assembly: XmlnsDefinition("http://schemas.xceed.com/wpf/xaml/toolkit", "Xceed.Wpf.Toolkit.PropertyGrid")]
+[assembly: ThemeInfo(ResourceDictionaryLocation.None, ResourceDictionaryLocation.SourceAssembly)]
 
 namespace Xceed.Wpf.Toolkit
 {
@@ -45,10 +47,12 @@ namespace Xceed.Wpf.Toolkit
 
     public class IntegerUpDown : UpDownBase<int?>
     {
+        static IntegerUpDown() => DefaultStyleKeyProperty.OverrideMetadata(typeof(IntegerUpDown), new FrameworkPropertyMetadata(typeof(IntegerUpDown)));
     }
 
     public class DoubleUpDown : UpDownBase<double?>
     {
+        static DoubleUpDown() => DefaultStyleKeyProperty.OverrideMetadata(typeof(DoubleUpDown), new FrameworkPropertyMetadata(typeof(DoubleUpDown)));
     }
 
     public class ColorItem
@@ -71,6 +75,8 @@ namespace Xceed.Wpf.Toolkit
         public static readonly DependencyProperty RecentColorsProperty = DependencyProperty.Register(nameof(RecentColors), typeof(ObservableCollection<ColorItem>), typeof(ColorPicker));
         public static readonly DependencyProperty StandardColorsProperty = DependencyProperty.Register(nameof(StandardColors), typeof(ObservableCollection<ColorItem>), typeof(ColorPicker));
         public static readonly DependencyProperty DisplayColorAndNameProperty = DependencyProperty.Register(nameof(DisplayColorAndName), typeof(bool), typeof(ColorPicker), new PropertyMetadata(true));
+
+        static ColorPicker() => DefaultStyleKeyProperty.OverrideMetadata(typeof(ColorPicker), new FrameworkPropertyMetadata(typeof(ColorPicker)));
 
         public Color? SelectedColor { get => (Color?)GetValue(SelectedColorProperty); set => SetValue(SelectedColorProperty, value); }
         public ObservableCollection<ColorItem> AvailableColors { get => (ObservableCollection<ColorItem>)GetValue(AvailableColorsProperty); set => SetValue(AvailableColorsProperty, value); }
@@ -104,6 +110,8 @@ namespace Xceed.Wpf.Toolkit
         public static readonly DependencyProperty SelectedColorProperty = DependencyProperty.Register(nameof(SelectedColor), typeof(Color?), typeof(ColorCanvas),
             new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault,
                 (d, e) => ((ColorCanvas)d).SelectedColorChanged?.Invoke(d, new RoutedPropertyChangedEventArgs<Color?>((Color?)e.OldValue, (Color?)e.NewValue))));
+
+        static ColorCanvas() => DefaultStyleKeyProperty.OverrideMetadata(typeof(ColorCanvas), new FrameworkPropertyMetadata(typeof(ColorCanvas)));
 
         public Color? SelectedColor { get => (Color?)GetValue(SelectedColorProperty); set => SetValue(SelectedColorProperty, value); }
         public bool UsingAlphaChannel { get; set; } = true;
@@ -180,7 +188,8 @@ namespace Xceed.Wpf.Toolkit.PropertyGrid
         public FrameworkElement Editor { get; set; }
 
         /// <summary>The property's value on the selected object; a new value is written to the object (text through the
-        /// property's type converter) and reported by the grid's PropertyValueChanged.</summary>
+        /// property's type converter, any other value to a text property as its text: a colour as #AARRGGBB) and reported
+        /// by the grid's PropertyValueChanged.</summary>
         public object Value
         {
             get => PropertyDescriptor?.GetValue(Instance);
@@ -189,6 +198,8 @@ namespace Xceed.Wpf.Toolkit.PropertyGrid
                 var oldValue = Value;
                 if (value is string text && PropertyDescriptor.PropertyType != typeof(string) && PropertyDescriptor.PropertyType != typeof(object))
                     value = PropertyDescriptor.Converter.ConvertFromInvariantString(text);
+                else if (value != null && PropertyDescriptor.PropertyType == typeof(string))
+                    value = Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture);
                 PropertyDescriptor.SetValue(Instance, value);
                 Grid?.OnPropertyValueChanged(this, oldValue, Value);
             }

@@ -1,7 +1,8 @@
 // Stand-in for ActiproSoftware.SyntaxEditor.Wpf: the code editor control and what the code uses
 // around it (views, selection, indicators, highlighting styles, IntelliPrompt completion and
-// snippets). A plain control deriving from Control with no rendering of its own; its document is
-// the text model of the ActiproSoftware.Text.Wpf stand-in. No licence logic.
+// snippets). A plain control deriving from Control that draws a TextBox on Text (Themes/Generic.xaml),
+// kept in step with its document, the text model of the ActiproSoftware.Text.Wpf stand-in; no
+// highlighting. No licence logic.
 using System.Collections.ObjectModel;
 using System.IO;
 using System.Text.RegularExpressions;
@@ -21,6 +22,7 @@ using ActiproSoftware.Windows.Controls.SyntaxEditor;
 using ActiproSoftware.Windows.Controls.SyntaxEditor.Implementation;
 
 [assembly: XmlnsDefinition("http://schemas.actiprosoftware.com/winfx/xaml/syntaxeditor", "ActiproSoftware.Windows.Controls.SyntaxEditor")]
+[assembly: ThemeInfo(ResourceDictionaryLocation.None, ResourceDictionaryLocation.SourceAssembly)]
 
 namespace ActiproSoftware.Text
 {
@@ -253,6 +255,8 @@ namespace ActiproSoftware.Windows.Controls.SyntaxEditor
             new PropertyMetadata(1.0, (d, e) => ((SyntaxEditor)d).LayoutTransform = new ScaleTransform((double)e.NewValue, (double)e.NewValue)));
 
         private bool _syncingText;
+
+        static SyntaxEditor() => DefaultStyleKeyProperty.OverrideMetadata(typeof(SyntaxEditor), new FrameworkPropertyMetadata(typeof(SyntaxEditor)));
 
         public SyntaxEditor()
         {

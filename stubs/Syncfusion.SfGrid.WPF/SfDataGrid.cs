@@ -1,8 +1,11 @@
 // Stand-in for Syncfusion.SfGrid.WPF (Syncfusion's data grid; paid licence, not served). A plain
 // control deriving from Control with the properties, columns and events the code and XAML use; it
-// draws nothing of its own. No licence logic.
+// draws WPF's DataGrid (Themes/Generic.xaml) on its items (a DataTable through its view) with its
+// columns (or the DataGrid's own when it has none to generate), selecting one row at a time. No
+// licence logic.
 using System.Collections;
 using System.Collections.ObjectModel;
+using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
@@ -12,6 +15,7 @@ using Syncfusion.Data;
 using Syncfusion.UI.Xaml.ScrollAxis;
 
 [assembly: XmlnsDefinition("http://schemas.syncfusion.com/wpf", "Syncfusion.UI.Xaml.Grid")]
+[assembly: ThemeInfo(ResourceDictionaryLocation.None, ResourceDictionaryLocation.SourceAssembly)]
 
 namespace Syncfusion.UI.Xaml.Grid;
 
@@ -144,7 +148,7 @@ public class GridCurrentCell
 {
     public int ColumnIndex { get; set; } = -1;
     public bool IsEditing { get; set; }
-    /// <summary>The element of the cell (this stand-in draws no cells, so it is a plain element of its own).</summary>
+    /// <summary>The element of the cell (this stand-in hands out no cells of its DataGrid, so it is a plain element of its own).</summary>
     public FrameworkElement Element { get; set; } = new ContentControl();
 }
 
@@ -189,7 +193,8 @@ public class GridSelectionController
 public class SfDataGrid : Control
 {
     public static readonly DependencyProperty ItemsSourceProperty = DependencyProperty.Register(nameof(ItemsSource), typeof(object), typeof(SfDataGrid), new PropertyMetadata(null, OnItemsSourceChanged));
-    public static readonly DependencyProperty SelectedItemProperty = DependencyProperty.Register(nameof(SelectedItem), typeof(object), typeof(SfDataGrid), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
+    public static readonly DependencyProperty SelectedItemProperty = DependencyProperty.Register(nameof(SelectedItem), typeof(object), typeof(SfDataGrid),
+        new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, (d, e) => ((SfDataGrid)d).SelectionChanged?.Invoke(d, new GridSelectionChangedEventArgs())));
     public static readonly DependencyProperty SelectedIndexProperty = DependencyProperty.Register(nameof(SelectedIndex), typeof(int), typeof(SfDataGrid), new PropertyMetadata(-1));
     public static readonly DependencyProperty ColumnSizerProperty = DependencyProperty.Register(nameof(ColumnSizer), typeof(GridLengthUnitType), typeof(SfDataGrid));
     public static readonly DependencyProperty HeaderContextMenuProperty = DependencyProperty.Register(nameof(HeaderContextMenu), typeof(ContextMenu), typeof(SfDataGrid));
@@ -207,6 +212,12 @@ public class SfDataGrid : Control
     public Brush HeaderRowTrackBrush { get => (Brush)GetValue(HeaderRowTrackBrushProperty); set => SetValue(HeaderRowTrackBrushProperty, value); }
     public Brush RowTrackBrush { get => (Brush)GetValue(RowTrackBrushProperty); set => SetValue(RowTrackBrushProperty, value); }
     public bool AllowEditing { get => (bool)GetValue(AllowEditingProperty); set => SetValue(AllowEditingProperty, value); }
+
+    private DataGrid _grid;
+
+    static SfDataGrid() => DefaultStyleKeyProperty.OverrideMetadata(typeof(SfDataGrid), new FrameworkPropertyMetadata(typeof(SfDataGrid)));
+
+    public SfDataGrid() => Columns.CollectionChanged += (_, _) => ShowItems();
 
     public Columns Columns { get; set; } = new();
     public ObservableCollection<object> SelectedItems { get; } = [];
@@ -287,7 +298,7 @@ public class SfDataGrid : Control
         SelectedIndex = -1;
     }
 
-    /// <summary>Sizes columns when drawn; this stand-in draws nothing, so there is nothing to refresh.</summary>
+    /// <summary>Sizes columns when drawn; the DataGrid this stand-in draws sizes its own, so there is nothing to refresh.</summary>
     public GridColumnSizer GridColumnSizer { get; } = new();
 
     /// <summary>Selects the records shown in the grid rows from startRowIndex to endRowIndex.</summary>
@@ -305,18 +316,54 @@ public class SfDataGrid : Control
     public void MoveCurrentCell(RowColumnIndex rowColumnIndex, bool scrollInView = true)
         => SelectionController.CurrentCellManager.CurrentRowColumnIndex = rowColumnIndex;
 
-    /// <summary>Nothing is drawn, so every cell is in view.</summary>
+    /// <summary>The stand-in does not scroll its DataGrid to a cell.</summary>
     public void ScrollInView(RowColumnIndex rowColumnIndex) { }
+
+    public override void OnApplyTemplate()
+    {
+        base.OnApplyTemplate();
+        _grid = GetTemplateChild("PART_DataGrid") as DataGrid;
+        ShowItems();
+    }
+
+    /// <summary>Hands the items and the columns (each bound to its MappingName, headed by its or the grid's header template)
+    /// to the template's DataGrid.</summary>
+    private void ShowItems()
+    {
+        if (_grid == null) return;
+        _grid.AutoGenerateColumns = false;
+        _grid.Columns.Clear();
+        foreach (var column in Columns.Where(c => !c.IsHidden))
+        {
+            DataGridColumn shown = column switch
+            {
+                GridTemplateColumn template => new DataGridTemplateColumn { CellTemplate = template.CellTemplate },
+                GridCheckBoxColumn => new DataGridCheckBoxColumn { Binding = column.DisplayBinding ?? new Binding(column.MappingName) },
+                _ => new DataGridTextColumn { Binding = column.DisplayBinding ?? new Binding(column.MappingName) },
+            };
+            shown.Header = column.HeaderText ?? column.MappingName;
+            shown.HeaderTemplate = column.HeaderTemplate ?? HeaderTemplate;
+            shown.IsReadOnly = column.IsReadOnly || !column.AllowEditing;
+            _grid.Columns.Add(shown);
+        }
+        _grid.IsReadOnly = !AllowEditing;
+        _grid.CanUserAddRows = AddNewRowPosition != AddNewRowPosition.None;
+        _grid.CanUserDeleteRows = AllowDeleting;
+        _grid.ItemsSource = ItemsSource as IEnumerable ?? (ItemsSource as IListSource)?.GetList();
+        _grid.AutoGenerateColumns = AutoGenerateColumns && Columns.Count == 0;
+    }
 
     private static void OnItemsSourceChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
     {
         var grid = (SfDataGrid)d;
         grid.View = e.NewValue is IEnumerable items ? new CollectionViewAdv(items) : null;
         if (grid.AutoGenerateColumns) grid.GenerateColumns();
+        grid.ShowItems();
         grid.ItemsSourceChanged?.Invoke(grid, new GridItemsSourceChangedEventArgs { OldItemsSource = e.OldValue, NewItemsSource = e.NewValue });
     }
 
-    /// <summary>One text column per column of a DataTable/DataView source, offered to AutoGeneratingColumn.</summary>
+    /// <summary>One column per column of a DataTable/DataView source (a check box column for a bool column, else a text
+    /// column), offered to AutoGeneratingColumn.</summary>
     private void GenerateColumns()
     {
         Columns.Clear();
@@ -324,7 +371,9 @@ public class SfDataGrid : Control
         if (table == null) return;
         foreach (System.Data.DataColumn dataColumn in table.Columns)
         {
-            var args = new AutoGeneratingColumnArgs(new GridTextColumn { MappingName = dataColumn.ColumnName, HeaderText = dataColumn.ColumnName });
+            GridColumn column = dataColumn.DataType == typeof(bool) ? new GridCheckBoxColumn() : new GridTextColumn();
+            column.MappingName = column.HeaderText = dataColumn.ColumnName;
+            var args = new AutoGeneratingColumnArgs(column);
             AutoGeneratingColumn?.Invoke(this, args);
             if (!args.Cancel && args.Column != null) Columns.Add(args.Column);
         }

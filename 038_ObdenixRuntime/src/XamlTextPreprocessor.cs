@@ -2,9 +2,11 @@ using System.Text.RegularExpressions;
 using System.Windows.Markup;
 
 // The screen controls the Designer writes under "using:Obdenix.Runtime.Controls": the runtime's own and the
-// chart and signal block it builds from the Designer (Obdenix.Designer.Controls), under one XML namespace.
+// chart, signal block and numerical axis it builds from the Designer (Obdenix.Designer.Controls and its
+// Runtime namespace), under one XML namespace.
 [assembly: XmlnsDefinition(Obdenix.Runtime.XamlTextPreprocessor.RuntimeControlsXmlNamespace, "Obdenix.Runtime.Controls")]
 [assembly: XmlnsDefinition(Obdenix.Runtime.XamlTextPreprocessor.RuntimeControlsXmlNamespace, "Obdenix.Designer.Controls")]
+[assembly: XmlnsDefinition(Obdenix.Runtime.XamlTextPreprocessor.RuntimeControlsXmlNamespace, "Obdenix.Designer.Controls.Runtime")]
 
 namespace Obdenix.Runtime
 {

@@ -30,6 +30,10 @@ namespace Obdenix.Designer.Controls {
         public static readonly DependencyProperty SignalBorderBrushProperty;
         public static readonly DependencyProperty SignalBorderThicknessProperty;
         public static readonly DependencyProperty SignalBorderPaddingProperty;
+        public static readonly DependencyProperty IDProperty;
+        public static readonly DependencyProperty TitleProperty;
+        public static readonly DependencyProperty SubtitleProperty;
+        public static readonly DependencyProperty ShadowDepthProperty;
 
         #endregion // Static
 
@@ -286,6 +290,41 @@ namespace Obdenix.Designer.Controls {
 
         #endregion // SignalBorderPadding
 
+        #region ID, shadow frame and padding
+
+        // Written by the Designer for every control; the block draws no shadow frame, so it only
+        // holds them.
+
+        public string ID {
+            get { return (string)GetValue(IDProperty); }
+            set { SetValue(IDProperty, value); }
+        }
+
+        public string Title {
+            get { return (string)GetValue(TitleProperty); }
+            set { SetValue(TitleProperty, value); }
+        }
+
+        public string Subtitle {
+            get { return (string)GetValue(SubtitleProperty); }
+            set { SetValue(SubtitleProperty, value); }
+        }
+
+        public int ShadowDepth {
+            get { return (int)GetValue(ShadowDepthProperty); }
+            set { SetValue(ShadowDepthProperty, value); }
+        }
+
+        public double PaddingLeft { get; set; }
+
+        public double PaddingTop { get; set; }
+
+        public double PaddingRight { get; set; }
+
+        public double PaddingBottom { get; set; }
+
+        #endregion // ID, shadow frame and padding
+
         #region Internal
 
         protected ObdenixSignalCollection SignalList { get; private set; }
@@ -317,6 +356,10 @@ namespace Obdenix.Designer.Controls {
             SignalBorderBrushProperty = DependencyProperty.Register(nameof(ObdenixSignalBlock.SignalBorderBrush), typeof(Brush), typeof(ObdenixSignalBlock), new PropertyMetadata(null, new PropertyChangedCallback(OnSignalBorderBrushPropertyChanged)));
             SignalBorderThicknessProperty = DependencyProperty.Register(nameof(ObdenixSignalBlock.SignalBorderThickness), typeof(double), typeof(ObdenixSignalBlock), new PropertyMetadata(4.0, new PropertyChangedCallback(OnSignalBorderThicknessPropertyChanged)));
             SignalBorderPaddingProperty = DependencyProperty.Register(nameof(ObdenixSignalBlock.SignalBorderPadding), typeof(double), typeof(ObdenixSignalBlock), new PropertyMetadata(9.0, new PropertyChangedCallback(OnSignalBorderPaddingPropertyChanged)));
+            IDProperty = DependencyProperty.Register(nameof(ObdenixSignalBlock.ID), typeof(string), typeof(ObdenixSignalBlock), new PropertyMetadata(string.Empty));
+            TitleProperty = DependencyProperty.Register(nameof(ObdenixSignalBlock.Title), typeof(string), typeof(ObdenixSignalBlock), new PropertyMetadata(string.Empty));
+            SubtitleProperty = DependencyProperty.Register(nameof(ObdenixSignalBlock.Subtitle), typeof(string), typeof(ObdenixSignalBlock), new PropertyMetadata(string.Empty));
+            ShadowDepthProperty = DependencyProperty.Register(nameof(ObdenixSignalBlock.ShadowDepth), typeof(int), typeof(ObdenixSignalBlock), new PropertyMetadata(0));
 
             FrameworkElement.DefaultStyleKeyProperty.OverrideMetadata(typeof(ObdenixSignalBlock), new FrameworkPropertyMetadata(typeof(ObdenixSignalBlock)));
         }

@@ -22,6 +22,12 @@ namespace Obdenix.Runtime.Controls
             DependencyProperty.Register("Duration", typeof(int), typeof(ObdenixLiveTileBox),
                 new PropertyMetadata((int)3000, OnDurationPropertyChanged));
 
+        /// <summary>
+        /// Identifies the <see cref="ID"/> dependency property.
+        /// </summary>
+        public static readonly DependencyProperty IDProperty =
+            DependencyProperty.Register("ID", typeof(string), typeof(ObdenixLiveTileBox), new PropertyMetadata(string.Empty));
+
 
         /// <summary>
         /// Identifies the TileChanged routed event.
@@ -46,6 +52,16 @@ namespace Obdenix.Runtime.Controls
         /// Gets the current tile index.
         /// </summary>
         public int CurrentTile { get; protected set; }
+
+
+        /// <summary>
+        /// Gets or sets the control's ID, as the Designer writes it for every control.
+        /// </summary>
+        public string ID
+        {
+            get { return (string)GetValue(IDProperty); }
+            set { SetValue(IDProperty, value); }
+        }
 
 
         /// <summary>

@@ -11,6 +11,23 @@ namespace Obdenix.Runtime.Controls
     /// </summary>
     public class ObdenixRichText : ObdenixResourceControl<RichTextBox>
     {
+        /// <summary>
+        /// Identifies the <see cref="RichText"/> dependency property.
+        /// </summary>
+        public static readonly DependencyProperty RichTextProperty = DependencyProperty.Register(
+            nameof(RichText),
+            typeof(string), typeof(ObdenixRichText), new PropertyMetadata(null));
+
+        /// <summary>
+        /// The inline RTF that the Designer writes, UTF-8 in Base64, when no resource is set; the
+        /// control loads a resource's RTF only and holds this one.
+        /// </summary>
+        public string RichText
+        {
+            get => (string)GetValue(RichTextProperty);
+            set => SetValue(RichTextProperty, value);
+        }
+
         /// <inheritdoc/>
         public ObdenixRichText()
         {

@@ -3,7 +3,8 @@
 // password box, with the members the code and XAML use. Plain controls deriving from the WPF base
 // that fits. The property grid lists the selected object's properties, each with its editor, and
 // writes an edit to the object; the up-down boxes draw a TextBox on Value and the colour picker and
-// canvas a TextBox on SelectedColor (#AARRGGBB or a colour name; Themes/Generic.xaml).
+// canvas a TextBox on SelectedColor (#AARRGGBB or a colour name; Themes/Generic.xaml); opening the
+// picker (IsOpen) raises Opened and closing it Closed.
 using System.Collections;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
@@ -75,6 +76,9 @@ namespace Xceed.Wpf.Toolkit
         public static readonly DependencyProperty RecentColorsProperty = DependencyProperty.Register(nameof(RecentColors), typeof(ObservableCollection<ColorItem>), typeof(ColorPicker));
         public static readonly DependencyProperty StandardColorsProperty = DependencyProperty.Register(nameof(StandardColors), typeof(ObservableCollection<ColorItem>), typeof(ColorPicker));
         public static readonly DependencyProperty DisplayColorAndNameProperty = DependencyProperty.Register(nameof(DisplayColorAndName), typeof(bool), typeof(ColorPicker), new PropertyMetadata(true));
+        public static readonly DependencyProperty IsOpenProperty = DependencyProperty.Register(nameof(IsOpen), typeof(bool), typeof(ColorPicker),
+            new FrameworkPropertyMetadata(false, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault,
+                (d, e) => { var picker = (ColorPicker)d; if ((bool)e.NewValue) picker.Opened?.Invoke(picker, new RoutedEventArgs()); else picker.OnClosed(); }));
 
         static ColorPicker() => DefaultStyleKeyProperty.OverrideMetadata(typeof(ColorPicker), new FrameworkPropertyMetadata(typeof(ColorPicker)));
 
@@ -87,7 +91,8 @@ namespace Xceed.Wpf.Toolkit
         public string AvailableColorsHeader { get; set; }
         public string StandardColorsHeader { get; set; }
         public string RecentColorsHeader { get; set; }
-        public bool IsOpen { get; set; }
+        /// <summary>Whether the picker's drop-down is open; opening raises Opened and closing Closed.</summary>
+        public bool IsOpen { get => (bool)GetValue(IsOpenProperty); set => SetValue(IsOpenProperty, value); }
 
         /// <summary>The selected colour as #AARRGGBB, or empty when none is selected.</summary>
         public string SelectedColorText => SelectedColor?.ToString() ?? string.Empty;

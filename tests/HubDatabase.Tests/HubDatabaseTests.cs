@@ -1,6 +1,8 @@
 using System.Data;
+using System.IO.Compression;
 using System.Reflection;
 using System.Text.RegularExpressions;
+using Microsoft.AspNetCore.Http;
 using Microsoft.Data.SqlClient;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Configuration;
@@ -8,6 +10,13 @@ using Microsoft.Extensions.DependencyInjection;
 using Microsoft.SqlServer.TransactSql.ScriptDom;
 using Newtonsoft.Json.Linq;
 using Obdenix.Designer.DataModels;
+using Obdenix.HUB.BLL.DTO.Request.SharedVariableLists;
+using Obdenix.HUB.BLL.DTO.Response;
+using Obdenix.HUB.BLL.DTO.Response.SharedVariableLists;
+using Obdenix.HUB.BLL.Helpers;
+using Obdenix.HUB.BLL.Services;
+using Obdenix.HUB.BLL.SignalR.Services.BoxOverview;
+using Obdenix.HUB.Common.SignalR;
 using Obdenix.HUB.Data;
 using Obdenix.HUB.Data.Common.Enums;
 using Obdenix.HUB.Data.Common.Models;
@@ -15,6 +24,7 @@ using Obdenix.HUB.Data.Common.Models.InstructionModels;
 using Obdenix.HUB.Data.Extensions;
 using Obdenix.HUB.Data.Models;
 using Obdenix.HUB.DataBase;
+using Obdenix.HUB.Web.Common.DTO;
 using Obdenix.Runtime;
 using Xunit;
 
@@ -252,6 +262,90 @@ public sealed class HubDatabaseTests : IDisposable
             var filter = JObject.Parse((await scope.ServiceProvider.GetRequiredService<ObdenixHubDataBaseContext>().HubFlowOutputListUserSettings.SingleAsync(s => s.UserId == userId)).FilterJson);
             Assert.Equal(["Sensor"], filter.Properties().Select(p => p.Name));
         }
+    }
+
+    /// <summary>A list sorted on a column that is then removed reads again: the failed read drops the stale sort and retries.</summary>
+    [Fact]
+    public async Task SharedVariableList_SortedOnARemovedColumn_ReadsAgain_WithoutTheStaleSort()
+    {
+        var (userId, groupId, _) = await AddUserInGroupAsync("sorted");
+        using var scope = _services.CreateScope();
+        var database = scope.ServiceProvider.GetRequiredService<IObdenixHUBDatabase>();
+        var listId = await database.SharedVariableListRepository.CreateNewTableAsync("Parts", null, userId,
+        [
+            new SharedVariableListSchemaColumnData { Name = "Name", Type = SharedVariableListColumnTypeEnum.String, MaxLength = 50 },
+            new SharedVariableListSchemaColumnData { Name = "Weight", Type = SharedVariableListColumnTypeEnum.Number },
+        ], groupId);
+        var session = new AuthSessionService(new HttpContextAccessor(), database);
+        session.SetUserAndOrg(userId, 0);
+        var service = new SharedVariableListService(database, session, null, null, scope.ServiceProvider, null, null);
+        await service.UpdateSortingAsync(new SortRequest { SharedVariableListId = listId, ColumnParams = [new SortColumnRequest { SortColumn = "Weight", SortOrder = 0, SortAscending = true }] });
+        await database.SharedVariableListRepository.UpdateTableAsync(listId, "Parts", null, userId,
+            [new SharedVariableListDataColumnModel { Name = "Name", OriginalName = "Name", Type = SharedVariableListColumnTypeEnum.String, MaxLength = 50 }]);
+
+        var read = await service.GetVariableListDataAsync(new SharedVariableListGetDataRequest { SharedVariableListID = listId, PageSize = 10 });
+
+        Assert.Equal(["ID", "Name"], Assert.IsType<ResponseResult<SharedVariableListDataResponse>>(read).Data.Columns.Select(c => c.Name));
+        Assert.Empty(await database.SharedVariableListColumnUserSettingRepository.GetColumnUserSettingsAsync(listId, userId));
+    }
+
+    /// <summary>The package in the update folder is extracted once, and once more when it is replaced.</summary>
+    [Fact]
+    public async Task BoxUpdatePackage_IsExtractedOnceForEachChange()
+    {
+        var folder = Directory.CreateTempSubdirectory().FullName;
+        using (var scope = _services.CreateScope())
+        {
+            var context = scope.ServiceProvider.GetRequiredService<ObdenixHubDataBaseContext>();
+            context.Settings.Add(new Setting { SettingName = "BoxUpdatePackageFolder", SettingValue = folder, SettingType = "PlainText" });
+            await context.SaveChangesAsync();
+        }
+
+        void PlacePackage(string version)
+        {
+            using (var zip = ZipFile.Open(Path.Combine(folder, "new.pbux"), ZipArchiveMode.Create))
+            using (var writer = new StreamWriter(zip.CreateEntry("version.txt").Open()))
+            {
+                writer.Write(version);
+            }
+
+            File.Move(Path.Combine(folder, "new.pbux"), Path.Combine(folder, "ObdenixRuntime.pbux"), true);
+        }
+
+        PlacePackage("2.20.1.0");
+        var notifications = new BoxOverviewNotifications();
+        var configuration = new ConfigurationBuilder()
+            .AddInMemoryCollection(new Dictionary<string, string> { ["ConnectionStrings:ObdenixConnection"] = _connectionString })
+            .Build();
+        var processor = new BoxUpdateProcessor(configuration, null, new ServiceCollection().AddSingleton<ISignalrBoxOverviewNotificationService>(notifications).BuildServiceProvider());
+        processor.Reset();
+        await Task.Delay(1500);
+        Assert.Equal(["2.20.1.0"], notifications.Versions);
+
+        PlacePackage("2.20.2.0");
+        await Task.Delay(1500);
+        Assert.Equal(["2.20.1.0", "2.20.2.0"], notifications.Versions);
+        Directory.Delete(folder, true);
+    }
+
+    private sealed class BoxOverviewNotifications : ISignalrBoxOverviewNotificationService
+    {
+        public readonly List<string> Versions = [];
+        public Task SendToAllBoxOverviewUpdatedNotificationAsync(object value, BoxOverviewActionEnum action)
+        {
+            if (action == BoxOverviewActionEnum.AvailableBoxVersionUpdate)
+            {
+                Versions.Add(value.ToString());
+            }
+
+            return Task.CompletedTask;
+        }
+
+        public Task SendBoxAddNotificationAsync(BoxListItemResponse box, int userGroupId) => Task.CompletedTask;
+        public Task SendBoxDeleteNotificationAsync(int userGroupId, int boxId) => Task.CompletedTask;
+        public Task SendBoxGroupChangeNotificationAsync(int userGroupId, int boxId, int boxGroupId, string boxGroupName) => Task.CompletedTask;
+        public Task SendBoxGroupNameChangeNotificationAsync(int userGroupId, int boxGroupId, string boxGroupName) => Task.CompletedTask;
+        public Task SendPullBoxesNotificationAsync(int userGroupId) => Task.CompletedTask;
     }
 
     [Fact]

@@ -582,10 +582,10 @@ namespace Obdenix.HUB.BLL.Helpers
 
             _watcher.Path = fullPath;
 
-            // Watch for changes in LastAccess and LastWrite times, and
-            // the renaming of files.
+            // Watch for changes in LastWrite times, and the renaming of files; reading the
+            // package to extract it is no change.
             _watcher.NotifyFilter = NotifyFilters.FileName | NotifyFilters.DirectoryName
-                             | NotifyFilters.LastWrite | NotifyFilters.LastAccess;
+                             | NotifyFilters.LastWrite;
 
             // Only watch the update package
             _watcher.Filter = "ObdenixRuntime.pbux";

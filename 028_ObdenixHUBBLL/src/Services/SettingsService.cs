@@ -149,6 +149,10 @@ namespace Obdenix.HUB.BLL.Services
                         {
                             ExternalHubAddressHelper.ConfiguredValue = null;
                         }
+                        if (setting.SettingName == "BoxUpdatePackageFolder")
+                        {
+                            _boxUpdateProcessor.Reset();
+                        }
                         return new ResponseResult<bool>(null, null, true);
                     }
                     return new ResponseResult(ResourcesHelper.GetValue("SettingsControllerHandler_TheSettingCouldNotBeFound"));

@@ -444,9 +444,9 @@ namespace Obdenix.HUB.BLL.Services
 
                     Tuple<DataTable, int, Dictionary<string, List<object>>> dataTableResult = null;
                     // The loop makes at most two attempts: if the first load throws, stored
-                    // filters are cleaned and the query runs once more; a second failure is
-                    // rethrown to the outer catch, which logs it and returns the generic failure
-                    // message.
+                    // filters and column settings are cleaned and the query runs once more; a
+                    // second failure is rethrown to the outer catch, which logs it and returns the
+                    // generic failure message.
                     for (var i = 0; i < 2; i++)
                     {
                         // Only settings with SortOrder zero or above are sorted on, ascending by
@@ -479,13 +479,15 @@ namespace Obdenix.HUB.BLL.Services
                             var userName = user?.UserName ?? _session.UserID.ToString();
                             try
                             {
-                                // dataTableResult is still null here on the first failed attempt,
-                                // because the assignment above never completed, so reading Item3
-                                // throws; the inner catch only logs that, and the retry runs with
-                                // filters uncleaned.
                                 await _obdenixDatabase.SharedVariableListUserSettingRepository
-                                    .CleanFiltersForUserListAsync(dbModel, _session.UserID, dataTableResult.Item3)
+                                    .CleanFiltersForUserListAsync(dbModel, _session.UserID, null)
                                     .ConfigureAwait(false);
+                                // Settings of columns the list no longer has, a stale sort among
+                                // them, are dropped, and the retry sorts by what is left.
+                                await _obdenixDatabase.SharedVariableListColumnUserSettingRepository
+                                    .CleanRepositoryForUserAsync(_session.UserID, userName).ConfigureAwait(false);
+                                columnSettings = await _obdenixDatabase.SharedVariableListColumnUserSettingRepository
+                                    .GetColumnUserSettingsAsync(dbModel.SharedVariableListId, _session.UserID);
                             }
                             catch (Exception ex2)
                             {

@@ -325,6 +325,10 @@ public sealed class HubDatabaseTests : IDisposable
         PlacePackage("2.20.2.0");
         await Task.Delay(1500);
         Assert.Equal(["2.20.1.0", "2.20.2.0"], notifications.Versions);
+
+        // The watcher clears the extraction of a package that is gone before its folder goes.
+        File.Delete(Path.Combine(folder, "ObdenixRuntime.pbux"));
+        await Task.Delay(1000);
         Directory.Delete(folder, true);
     }
 

@@ -582,10 +582,10 @@ namespace Obdenix.HUB.BLL.Helpers
 
             _watcher.Path = fullPath;
 
-            // Watch for changes in LastWrite times, and the renaming of files; reading the
-            // package to extract it is no change.
+            // Watch for changes in LastAccess and LastWrite times, and
+            // the renaming of files.
             _watcher.NotifyFilter = NotifyFilters.FileName | NotifyFilters.DirectoryName
-                             | NotifyFilters.LastWrite;
+                             | NotifyFilters.LastWrite | NotifyFilters.LastAccess;
 
             // Only watch the update package
             _watcher.Filter = "ObdenixRuntime.pbux";
@@ -598,9 +598,18 @@ namespace Obdenix.HUB.BLL.Helpers
             _watcher.EnableRaisingEvents = true;
         }
 
+        /// <summary>
+        /// Last write time of the package at its last extraction. An event that finds it unchanged,
+        /// such as the access of the extraction's own read, extracts nothing.
+        /// </summary>
+        private DateTime _extractedPackageWriteTime;
+
         private void OnUpdateFileChanged(object sender, FileSystemEventArgs e)
         {
-            ExtractUpdateFile();
+            if (File.GetLastWriteTimeUtc(Path.Combine(GetFullPath(), "ObdenixRuntime.pbux")) != _extractedPackageWriteTime)
+            {
+                ExtractUpdateFile();
+            }
         }
 
         /// <summary>
@@ -615,6 +624,7 @@ namespace Obdenix.HUB.BLL.Helpers
                 try
                 {
                     string fullPath = GetFullPath();
+                    _extractedPackageWriteTime = File.GetLastWriteTimeUtc(Path.Combine(fullPath, "ObdenixRuntime.pbux"));
                     if (Directory.Exists(Path.Combine(fullPath, "Extracted")))
                     {
                         // Cleared first because ExtractToDirectory throws on files that already

@@ -289,7 +289,7 @@ public sealed class HubDatabaseTests : IDisposable
         Assert.Empty(await database.SharedVariableListColumnUserSettingRepository.GetColumnUserSettingsAsync(listId, userId));
     }
 
-    /// <summary>The package in the update folder is extracted once, and once more when it is replaced.</summary>
+    /// <summary>A package copied into the update folder is extracted once, and once more when it is replaced.</summary>
     [Fact]
     public async Task BoxUpdatePackage_IsExtractedOnceForEachChange()
     {
@@ -301,28 +301,30 @@ public sealed class HubDatabaseTests : IDisposable
             await context.SaveChangesAsync();
         }
 
-        void PlacePackage(string version)
+        string Package(string version)
         {
-            using (var zip = ZipFile.Open(Path.Combine(folder, "new.pbux"), ZipArchiveMode.Create))
+            var path = Path.Combine(folder, version + ".zip");
+            using (var zip = ZipFile.Open(path, ZipArchiveMode.Create))
             using (var writer = new StreamWriter(zip.CreateEntry("version.txt").Open()))
             {
                 writer.Write(version);
             }
 
-            File.Move(Path.Combine(folder, "new.pbux"), Path.Combine(folder, "ObdenixRuntime.pbux"), true);
+            return path;
         }
 
-        PlacePackage("2.20.1.0");
         var notifications = new BoxOverviewNotifications();
         var configuration = new ConfigurationBuilder()
             .AddInMemoryCollection(new Dictionary<string, string> { ["ConnectionStrings:ObdenixConnection"] = _connectionString })
             .Build();
         var processor = new BoxUpdateProcessor(configuration, null, new ServiceCollection().AddSingleton<ISignalrBoxOverviewNotificationService>(notifications).BuildServiceProvider());
         processor.Reset();
+        // A package copied in: created, then written.
+        File.Copy(Package("2.20.1.0"), Path.Combine(folder, "ObdenixRuntime.pbux"));
         await Task.Delay(1500);
         Assert.Equal(["2.20.1.0"], notifications.Versions);
 
-        PlacePackage("2.20.2.0");
+        File.Copy(Package("2.20.2.0"), Path.Combine(folder, "ObdenixRuntime.pbux"), true);
         await Task.Delay(1500);
         Assert.Equal(["2.20.1.0", "2.20.2.0"], notifications.Versions);
 

@@ -1259,7 +1259,7 @@ public class FlowManagementService : IFlowManagementService
                         try
                         {
                             await _obdenixDatabase.HubFlowOutputListUserSettingRepository.CleanFiltersForUserListAsync(
-                                dbModel, _session.UserID, dataTableResult.Item3).ConfigureAwait(false);
+                                dbModel, _session.UserID, null).ConfigureAwait(false);
                         }
                         catch (Exception cleanupEx)
                         {

@@ -51,7 +51,12 @@ builder.WebHost.ConfigureKestrel(kestrel =>
 	if (OperatingSystem.IsWindows())
 		kestrel.ListenNamedPipe(pipeName);
 	else
-		kestrel.ListenUnixSocket(Path.Combine(Path.GetTempPath(), "CoreFxPipe_" + pipeName));
+	{
+		// A process that was stopped or killed leaves its socket file behind, on which the listen fails.
+		var socketFile = Path.Combine(Path.GetTempPath(), "CoreFxPipe_" + pipeName);
+		File.Delete(socketFile);
+		kestrel.ListenUnixSocket(socketFile);
+	}
 });
 if (pipeName == null && urls != null)
 	builder.WebHost.UseUrls(urls);

@@ -114,10 +114,9 @@ async Task<T> GatedAsync<T>(Func<Task<T>> action)
 	}
 }
 
-// Stores a package and plays it.
+// Stores a package and plays it; a package that is refused leaves the board that plays.
 async Task<PbmxPackage> SetCurrentBoardAsync(Stream body, string id)
 {
-	await PlayAsync(null);
 	var loaded = await PbmxPackage.ExtractAsync(body, boardsFolder, id);
 	boards[loaded.Id] = loaded;
 	await PlayAsync(loaded);

@@ -20,9 +20,13 @@ public sealed class RuntimeFixture : IDisposable
 
     public string BoardId { get; }
 
+    /// <summary>The folder the runtime keeps its boards in, beside the program.</summary>
+    public string BoardsFolder { get; }
+
     public RuntimeFixture()
     {
         var dll = typeof(RuntimeFixture).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>().Single(a => a.Key == "WebRuntimeDll").Value!;
+        BoardsFolder = Path.Combine(Path.GetDirectoryName(dll)!, "Boards");
         _runtime = ObdenixWebRuntime.Start(new ObdenixWebRuntimeOptions { ExecutablePath = OperatingSystem.IsWindows() ? Path.ChangeExtension(dll, ".exe") : Path.ChangeExtension(dll, null) });
         using var client = new HttpClient { BaseAddress = new Uri(_runtime.BaseUrl) };
         var posted = client.PostAsync("/api/board", new ByteArrayContent(Package())).Result;
@@ -95,6 +99,20 @@ public class RuntimeRelayTests(BoxFixture box, RuntimeFixture runtime) : IClassF
         Assert.Contains("OK.", await written.Content.ReadAsStringAsync());
         Assert.Equal("stored", await ValueAsync(admin, "name=Note&obdenixId=" + other));
         Assert.Equal("-", await ValueAsync(admin, "name=Note"));
+    }
+
+    [Fact]
+    public async Task ARefusedPackage_IsAnswered500_AndLeavesTheBoardThatPlays()
+    {
+        var admin = box.Client(BoxFixture.AdminName, BoxFixture.AdminPassword);
+        Assert.True((await admin.PostAsync("/api/activate?id=" + runtime.BoardId, null)).IsSuccessStatusCode);
+        var folders = Directory.GetDirectories(runtime.BoardsFolder);
+
+        var refused = await admin.PostAsync("/api/upload", new MultipartFormDataContent { { new ByteArrayContent("no zip"u8.ToArray()), "file", "Box.pbmx" } });
+
+        Assert.Equal(HttpStatusCode.InternalServerError, refused.StatusCode);
+        Assert.Equal("Hello", await ValueAsync(admin, "name=Greeting"));
+        Assert.Equal(folders, Directory.GetDirectories(runtime.BoardsFolder));
     }
 
     [Fact]

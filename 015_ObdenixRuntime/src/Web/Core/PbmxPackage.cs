@@ -127,11 +127,12 @@ namespace Obdenix.Runtime.Web.Core
             // The trailing separator keeps a sibling such as "abc2" from passing the prefix check
             // meant for "abc".
             string targetFolderFull = Path.GetFullPath(targetFolder) + Path.DirectorySeparatorChar;
-            Directory.CreateDirectory(targetFolder);
 
+            // The folder is made once the stream has been read as a zip, so a refused file leaves none.
             using (var archive =
                    new ZipArchive(packageStream, ZipArchiveMode.Read, leaveOpen: true))
             {
+                Directory.CreateDirectory(targetFolder);
                 foreach (var entry in archive.Entries)
                 {
                     string relative = entry.FullName.Replace('\\', '/');

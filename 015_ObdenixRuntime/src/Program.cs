@@ -84,8 +84,10 @@ foreach (var folder in Directory.Exists(boardsFolder) ? Directory.GetDirectories
 	}
 }
 
-// The database of a board lies in the board's folder.
-DatabaseHelper.GetObdenixFolderFunc = id => new DirectoryInfo(Path.Combine(boardsFolder, id ?? string.Empty));
+// The database of a board, which holds the values it saves and plays, lies in the board's state folder.
+DatabaseHelper.GetObdenixFolderFunc = id => boards.TryGetValue(id ?? string.Empty, out var stored)
+	? Directory.CreateDirectory(stored.StateFolderPath)
+	: new DirectoryInfo(Path.Combine(boardsFolder, id ?? string.Empty));
 DatabaseHelper.GetActiveObdenixIDFunc = () => package?.Id;
 
 // Stops the running board and plays the given one (or none); callers hold the gate.
@@ -114,11 +116,18 @@ async Task<T> GatedAsync<T>(Func<Task<T>> action)
 	}
 }
 
-// Stores a package and plays it; a package that is refused leaves the board that plays.
-async Task<PbmxPackage> SetCurrentBoardAsync(Stream body, string id)
+// Stores a package; a package that is refused leaves the board that plays.
+async Task<PbmxPackage> StoreBoardAsync(Stream body, string id)
 {
 	var loaded = await PbmxPackage.ExtractAsync(body, boardsFolder, id);
 	boards[loaded.Id] = loaded;
+	return loaded;
+}
+
+// Stores a package and plays it.
+async Task<PbmxPackage> SetCurrentBoardAsync(Stream body, string id)
+{
+	var loaded = await StoreBoardAsync(body, id);
 	await PlayAsync(loaded);
 	return loaded;
 }
@@ -186,7 +195,8 @@ if (!preview)
 		Boards = boards,
 		BoardsFolder = boardsFolder,
 		ActivateBoardAsync = id => GatedAsync(async () => { await PlayAsync(boards[id]); return runtime; }),
-		SetCurrentBoardAsync = (body, id) => GatedAsync(() => SetCurrentBoardAsync(body, id)),
+		// An upload activates its board once the values it brings are written.
+		SetCurrentBoardAsync = (body, id) => GatedAsync(() => StoreBoardAsync(body, id)),
 		StopActiveBoardAsync = () => GatedAsync(async () => { await PlayAsync(null); return true; }),
 		DeleteBoardAsync = id => GatedAsync(async () =>
 		{

@@ -88,10 +88,11 @@ public class RuntimeRelayTests(BoxFixture box, RuntimeFixture runtime) : IClassF
         var upload = new MultipartFormDataContent
         {
             { new ByteArrayContent(RuntimeFixture.Package()), "file", "Box.pbmx" },
-            { new StringContent("{\"Variables\":{\"Note\":\"-\"}}"), "file", "UploadDefinedData.json" }
+            { new StringContent("{\"Variables\":{\"Note\":\"uploaded\"}}"), "file", "UploadDefinedData.json" }
         };
         Assert.True((await admin.PostAsync("/api/upload", upload)).IsSuccessStatusCode);
         var other = (await BoardsAsync()).Except(before).Single();
+        Assert.Equal("uploaded", await ValueAsync(admin, "name=Note"));
         Assert.True((await admin.PostAsync("/api/activate?id=" + runtime.BoardId, null)).IsSuccessStatusCode);
 
         var written = await admin.PostAsync("/api/data?obdenixId=" + other, new StringContent("{\"ScalarInstructions\":[{\"DataSourceName\":\"Note\",\"OpCode\":\"Set\",\"Data\":\"stored\"}]}", Encoding.UTF8, "application/json"));
@@ -99,6 +100,8 @@ public class RuntimeRelayTests(BoxFixture box, RuntimeFixture runtime) : IClassF
         Assert.Contains("OK.", await written.Content.ReadAsStringAsync());
         Assert.Equal("stored", await ValueAsync(admin, "name=Note&obdenixId=" + other));
         Assert.Equal("-", await ValueAsync(admin, "name=Note"));
+        Assert.True((await admin.PostAsync("/api/activate?id=" + other, null)).IsSuccessStatusCode);
+        Assert.Equal("stored", await ValueAsync(admin, "name=Note"));
     }
 
     [Fact]

@@ -120,7 +120,7 @@ public sealed partial class BoardRuntime : IAsyncDisposable
 		runtimeApplication.DispatcherManager = _dispatcher;
 		runtimeApplication.FileManager = new WebFileManager(_package);
 		runtimeApplication.FolderManager = new WebFolderManager(_package);
-		runtimeApplication.DatabaseManager = new WebDatabaseManager(_package);
+		runtimeApplication.DatabaseManager = new DatabaseManager();
 		// the cloud resources are downloaded into the package folder and registered into the map below.
 		runtimeApplication.ResourceManager = new ResourceManager();
 		runtimeApplication.GetFinalErrorMessageFunc = error => error.Message;

@@ -28,8 +28,8 @@ public sealed class RuntimeManagementContext
     public required Func<string, Task<BoardRuntime?>> ActivateBoardAsync { get; init; }
 
     /// <summary>
-    /// Stores a board package and makes it the current board. Resolves to the stored
-    /// package of the board that was asked for.
+    /// Stores a board package; the upload activates it once the values it brings are written.
+    /// Resolves to the stored package of the board that was asked for.
     /// </summary>
     public required Func<Stream, string?, Task<PbmxPackage>> SetCurrentBoardAsync { get; init; }
 

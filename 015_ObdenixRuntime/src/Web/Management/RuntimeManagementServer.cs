@@ -2854,6 +2854,7 @@ internal sealed class RuntimeManagementServer
         // The installed list is synced before the board is shown, so the persisted configuration
         // already lists the new package when it becomes visible.
         await SyncInstalledBoardsAsync().ConfigureAwait(false);
+        await _context.ActivateBoardAsync(package.Id).ConfigureAwait(false);
         _context.ShowBoard(package.Id);
 
         return "{\r\n\t\"message\": \"ACTIVE\"\r\n}";

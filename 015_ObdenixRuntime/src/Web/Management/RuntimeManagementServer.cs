@@ -1367,6 +1367,10 @@ internal sealed class RuntimeManagementServer
             defaultObdenix = RuntimeConfiguration.DefaultObdenix is { Length: > 0 } defaultObdenix ? defaultObdenix : _context.GetActiveBoardId() ?? _context.Boards.Keys.FirstOrDefault() ?? string.Empty,
             obdeNixs = boards,
             mac = physicalAddresses,
+            // The names the WPF runtime (038) reports them under, which the HUB and the Designer read.
+            RuntimeVersion = _context.Version,
+            BranchName = VersionHelper.GetBranchName(),
+            PhysicalAddresses = physicalAddresses,
             architecture = _context.Architecture.ToLowerInvariant(),
             boxId,
             hostname = hostName,

@@ -305,6 +305,12 @@ public sealed class HubServerTests(HubProcesses hub)
         Assert.Contains(list.GetProperty("data").GetProperty("groups").EnumerateArray().SelectMany(g => g.GetProperty("items").EnumerateArray()),
             item => item.GetProperty("boxID").GetInt32() == box.GetProperty("data").GetProperty("boxDbId").GetInt32());
         Assert.True(details.GetProperty("hasErrors").GetBoolean(), details.ToString());
+
+        // The group's manager API lists the box with the runtime version its web runtime (015) reports.
+        using var manager = hub.Client(hub.Hub);
+        manager.DefaultRequestHeaders.Add("UserGroupKey", (await ReadAsync(await hub.Admin.PostAsync("api/Security/GetSecurity", null))).GetProperty("data").GetProperty("userGroupKey").GetString());
+        Assert.Contains((await ReadAsync(await manager.GetAsync("api/BoxManager/GetBoxes"))).GetProperty("data").EnumerateArray(),
+            item => item.GetProperty("boxDbId").GetInt32() == box.GetProperty("data").GetProperty("boxDbId").GetInt32() && !string.IsNullOrEmpty(item.GetProperty("runtimeVersion").GetString()));
     }
 
     [Fact]

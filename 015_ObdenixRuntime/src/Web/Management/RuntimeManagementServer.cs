@@ -1357,6 +1357,7 @@ internal sealed class RuntimeManagementServer
             uploadTime = BoardUploadTime(board.FolderPath)
         }).ToArray();
         
+        var defaultId = RuntimeConfiguration.DefaultObdenix is { Length: > 0 } defaultObdenix ? defaultObdenix : _context.GetActiveBoardId() ?? _context.Boards.Keys.FirstOrDefault() ?? string.Empty;
         var responseObject = new
         {
             version = _context.Version,
@@ -1364,13 +1365,16 @@ internal sealed class RuntimeManagementServer
             runtimeChannel = VersionHelper.GetBranchName(),
             displayHeight = (double)primaryDisplayResolution.height,
             displayWidth = (double)primaryDisplayResolution.width,
-            defaultObdenix = RuntimeConfiguration.DefaultObdenix is { Length: > 0 } defaultObdenix ? defaultObdenix : _context.GetActiveBoardId() ?? _context.Boards.Keys.FirstOrDefault() ?? string.Empty,
+            defaultObdenix = defaultId,
             obdeNixs = boards,
             mac = physicalAddresses,
             // The names the WPF runtime (038) reports them under, which the HUB and the Designer read.
             RuntimeVersion = _context.Version,
             BranchName = VersionHelper.GetBranchName(),
             PhysicalAddresses = physicalAddresses,
+            ScreenWidth = (double)primaryDisplayResolution.width,
+            ScreenHeight = (double)primaryDisplayResolution.height,
+            DefaultID = defaultId,
             architecture = _context.Architecture.ToLowerInvariant(),
             boxId,
             hostname = hostName,

@@ -4,7 +4,8 @@
 // that fits. The property grid lists the selected object's properties, each with its editor, and
 // writes an edit to the object; the up-down boxes draw a TextBox on Value and the colour picker and
 // canvas a TextBox on SelectedColor (#AARRGGBB or a colour name; Themes/Generic.xaml); opening the
-// picker (IsOpen) raises Opened and closing it Closed.
+// picker (IsOpen) raises Opened and closing it Closed. The password box is a TextBox whose text is
+// its Password.
 using System.Collections;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
@@ -138,13 +139,20 @@ namespace Xceed.Wpf.Toolkit
     {
     }
 
+    /// <summary>A TextBox whose text is the password: typing sets Password and a new Password shows as the text.</summary>
     public class WatermarkPasswordBox : TextBox
     {
         public static readonly DependencyProperty PasswordProperty = DependencyProperty.Register(nameof(Password), typeof(string), typeof(WatermarkPasswordBox),
-            new FrameworkPropertyMetadata(string.Empty, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
+            new FrameworkPropertyMetadata(string.Empty, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, (d, e) => ((TextBox)d).Text = (string)e.NewValue));
 
         public string Password { get => (string)GetValue(PasswordProperty); set => SetValue(PasswordProperty, value); }
         public object Watermark { get; set; }
+
+        protected override void OnTextChanged(TextChangedEventArgs e)
+        {
+            base.OnTextChanged(e);
+            if (Text != (Password ?? string.Empty)) SetCurrentValue(PasswordProperty, Text);
+        }
     }
 }
 

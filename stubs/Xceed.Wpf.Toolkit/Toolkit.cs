@@ -2,10 +2,10 @@
 // attributes and type editors, the up-down boxes, colour picker/canvas, split button and watermark
 // password box, with the members the code and XAML use. Plain controls deriving from the WPF base
 // that fits. The property grid lists the selected object's properties, each with its editor, and
-// writes an edit to the object; the up-down boxes draw a TextBox on Value and the colour picker and
-// canvas a TextBox on SelectedColor (#AARRGGBB or a colour name; Themes/Generic.xaml); opening the
-// picker (IsOpen) raises Opened and closing it Closed. The password box is a TextBox whose text is
-// its Password.
+// writes an edit to the object; a change the object reports shows in its editor. The up-down boxes
+// draw a TextBox on Value and the colour picker and canvas a TextBox on SelectedColor (#AARRGGBB or
+// a colour name; Themes/Generic.xaml); opening the picker (IsOpen) raises Opened and closing it
+// Closed. The password box is a TextBox whose text is its Password.
 using System.Collections;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
@@ -177,7 +177,7 @@ namespace Xceed.Wpf.Toolkit.PropertyGrid
     using Xceed.Wpf.Toolkit.PropertyGrid.Attributes;
 
     /// <summary>One property of the selected object as the grid shows it: its name beside its editor.</summary>
-    public class PropertyItem : Control
+    public class PropertyItem : Control, INotifyPropertyChanged
     {
         static PropertyItem()
         {
@@ -200,6 +200,8 @@ namespace Xceed.Wpf.Toolkit.PropertyGrid
         public bool IsReadOnly { get; set; }
         public FrameworkElement Editor { get; set; }
 
+        public event PropertyChangedEventHandler PropertyChanged;
+
         /// <summary>The property's value on the selected object; a new value is written to the object (text through the
         /// property's type converter, any other value to a text property as its text: a colour as #AARRGGBB) and reported
         /// by the grid's PropertyValueChanged.</summary>
@@ -217,6 +219,9 @@ namespace Xceed.Wpf.Toolkit.PropertyGrid
                 Grid?.OnPropertyValueChanged(this, oldValue, Value);
             }
         }
+
+        /// <summary>Tells the editor's binding that the property changed on the object.</summary>
+        internal void OnValueChanged() => PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(Value)));
     }
 
     public class PropertyDefinition : DependencyObject
@@ -241,11 +246,12 @@ namespace Xceed.Wpf.Toolkit.PropertyGrid
     }
 
     /// <summary>Lists the browsable properties of the selected object (only those that PropertyDefinitions name when
-    /// AutoGenerateProperties is off), each with the editor that its [Editor] attribute names, else a plain one.</summary>
+    /// AutoGenerateProperties is off), each with the editor that its [Editor] attribute names, else a plain one; a
+    /// property that the object reports changed (INotifyPropertyChanged, listened to weakly) refreshes its editor.</summary>
     public class PropertyGrid : Control
     {
         public static readonly DependencyProperty SelectedObjectProperty = DependencyProperty.Register(nameof(SelectedObject), typeof(object), typeof(PropertyGrid),
-            new PropertyMetadata(null, (d, e) => ((PropertyGrid)d).Update()));
+            new PropertyMetadata(null, (d, e) => ((PropertyGrid)d).OnSelectedObjectChanged(e.OldValue as INotifyPropertyChanged, e.NewValue as INotifyPropertyChanged)));
 
         static PropertyGrid()
         {
@@ -288,6 +294,19 @@ namespace Xceed.Wpf.Toolkit.PropertyGrid
                 item.Editor = ResolveEditor(item);
                 Properties.Add(item);
             }
+        }
+
+        private void OnSelectedObjectChanged(INotifyPropertyChanged oldObject, INotifyPropertyChanged newObject)
+        {
+            if (oldObject != null) PropertyChangedEventManager.RemoveHandler(oldObject, OnSelectedObjectPropertyChanged, string.Empty);
+            if (newObject != null) PropertyChangedEventManager.AddHandler(newObject, OnSelectedObjectPropertyChanged, string.Empty);
+            Update();
+        }
+
+        private void OnSelectedObjectPropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            foreach (var item in Properties.Where(p => p.PropertyName == e.PropertyName))
+                item.OnValueChanged();
         }
 
         internal void OnPropertyValueChanged(PropertyItem item, object oldValue, object newValue) =>

@@ -1,14 +1,17 @@
 // Stand-in for Syncfusion.SfGrid.WPF (Syncfusion's data grid; paid licence, not served). A plain
 // control deriving from Control with the properties, columns and events the code and XAML use; it
 // draws WPF's DataGrid (Themes/Generic.xaml) on its items (a DataTable through its view) with its
-// columns (or the DataGrid's own when it has none to generate), selecting one row at a time. No
-// licence logic.
+// columns (or the DataGrid's own when it has none to generate), selecting one row at a time; a click on
+// a drawn record cell or row header raises CellTapped (a right click on a cell also opens the record
+// context menu). No licence logic.
 using System.Collections;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
 using System.Windows.Data;
+using System.Windows.Input;
 using System.Windows.Markup;
 using System.Windows.Media;
 using Syncfusion.Data;
@@ -90,7 +93,8 @@ public class GridHeaderCellControl : ContentControl
     public GridColumn Column { get; set; }
 }
 
-public class GridRowHeaderCell : ContentControl
+/// <summary>The row header cell of a row; its DataContext is the row's record.</summary>
+public class GridRowHeaderCell : GridCell
 {
     public int RowIndex { get; set; }
 }
@@ -176,7 +180,7 @@ public class CurrentCellManager
 public class GridAddNewRowController(SfDataGrid grid)
 {
     public void CommitAddNew() => grid.View?.CommitEdit();
-    public void CancelAddNew() => grid.View?.CommitEdit();
+    public void CancelAddNew() => grid.CancelAddNew();
 }
 
 /// <summary>The model behind a grid: here only its add-new row controller.</summary>
@@ -323,7 +327,46 @@ public class SfDataGrid : Control
     {
         base.OnApplyTemplate();
         _grid = GetTemplateChild("PART_DataGrid") as DataGrid;
+        _grid?.AddHandler(MouseUpEvent, new MouseButtonEventHandler(OnGridMouseUp), true);
         ShowItems();
+    }
+
+    /// <summary>
+    /// A left or right click on a drawn record cell or row header raises CellTapped with that cell (a GridCell over its
+    /// record and column, or a GridRowHeaderCell) and the button. A right click on a record cell then raises
+    /// GridContextMenuOpening and, unless that is handled, opens the record context menu on the record.
+    /// </summary>
+    private void OnGridMouseUp(object sender, MouseButtonEventArgs e)
+    {
+        var element = e.OriginalSource as DependencyObject;
+        while (element != null && element is not (DataGridCell or DataGridRowHeader))
+            element = element is Visual ? VisualTreeHelper.GetParent(element) : LogicalTreeHelper.GetParent(element);
+        var record = (element as FrameworkElement)?.DataContext;
+        var rowIndex = GridIndexResolver.ResolveToRowIndex(this, record);
+        // The row header is the column before the first shown one.
+        var shownIndex = element is DataGridCell dataGridCell ? _grid.Columns.IndexOf(dataGridCell.Column) : -1;
+        var column = Columns.Where(c => !c.IsHidden).ElementAtOrDefault(shownIndex);
+        var rowColumnIndex = new RowColumnIndex(rowIndex, shownIndex + GridIndexResolver.ResolveToStartColumnIndex(this));
+        GridCell cell = element is DataGridRowHeader ? new GridRowHeaderCell { RowIndex = rowIndex }
+            : column != null ? new GridCell { Column = column, ColumnBase = new GridColumnBase { RowIndex = rowIndex, ColumnIndex = rowColumnIndex.ColumnIndex, GridColumn = column } }
+            : null;
+        if (rowIndex < 0 || cell == null || e.ChangedButton is not (MouseButton.Left or MouseButton.Right)) return;
+        cell.DataContext = record;
+
+        var opensMenu = e.ChangedButton == MouseButton.Right && cell is not GridRowHeaderCell && RecordContextMenu != null;
+        // The menu gets its record first, so that a CellTapped handler may give it another DataContext.
+        if (opensMenu) RecordContextMenu.DataContext = new GridRecordContextMenuInfo { Record = record };
+        CellTapped?.Invoke(this, new GridCellTappedEventArgs { OriginalSender = cell, Column = column, RowColumnIndex = rowColumnIndex, ChangedButton = e.ChangedButton });
+        if (!opensMenu) return;
+        var args = new GridContextMenuEventArgs { ContextMenuType = ContextMenuType.RecordCell, RowColumnIndex = rowColumnIndex };
+        GridContextMenuOpening?.Invoke(this, args);
+        if (!args.Handled) RecordContextMenu.IsOpen = true;
+    }
+
+    /// <summary>Cancels the drawn grid's pending new row: its edit ends and the new item leaves the source again.</summary>
+    internal void CancelAddNew()
+    {
+        if (_grid?.Items is IEditableCollectionView { IsAddingNew: true }) _grid.CancelEdit(DataGridEditingUnit.Row);
     }
 
     /// <summary>Hands the items and the columns (each bound to its MappingName, headed by its or the grid's header template)
@@ -356,7 +399,7 @@ public class SfDataGrid : Control
     private static void OnItemsSourceChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
     {
         var grid = (SfDataGrid)d;
-        grid.View = e.NewValue is IEnumerable items ? new CollectionViewAdv(items) : null;
+        grid.View = (e.NewValue as IEnumerable ?? (e.NewValue as IListSource)?.GetList()) is { } items ? new CollectionViewAdv(items) : null;
         if (grid.AutoGenerateColumns) grid.GenerateColumns();
         grid.ShowItems();
         grid.ItemsSourceChanged?.Invoke(grid, new GridItemsSourceChangedEventArgs { OldItemsSource = e.OldValue, NewItemsSource = e.NewValue });
@@ -450,7 +493,8 @@ public static class GridIndexResolver
 {
     public static int ResolveToRecordIndex(SfDataGrid grid, int rowIndex) => rowIndex - 1 - (grid.AddNewRowPosition is AddNewRowPosition.Top or AddNewRowPosition.FixedTop ? 1 : 0);
 
-    public static int ResolveToGridVisibleColumnIndex(SfDataGrid grid, int columnIndex) => columnIndex + (grid.ShowRowHeader ? 1 : 0);
+    /// <summary>The place of a grid column among the shown columns (the row header not counted).</summary>
+    public static int ResolveToGridVisibleColumnIndex(SfDataGrid grid, int columnIndex) => columnIndex - ResolveToStartColumnIndex(grid);
 
     /// <summary>The grid row of a record (the inverse of ResolveToRecordIndex); -1 when the record is not in the view.</summary>
     public static int ResolveToRowIndex(SfDataGrid grid, object record)

@@ -40,6 +40,8 @@ public class ChartAdornmentPresenter : Panel
 {
 }
 
+/// <summary>The chart; the series written as its child elements go into <see cref="Series"/>.</summary>
+[ContentProperty(nameof(Series))]
 public class SfChart : Control
 {
     public SfChart()

@@ -37,8 +37,8 @@ public class ScreenXamlTests
                         <controls:ObdenixNumericalAxis.LabelTemplate><DataTemplate><Grid Margin="0,0,0,0"><TextBlock Text="{Binding LabelContent}" /></Grid></DataTemplate></controls:ObdenixNumericalAxis.LabelTemplate>
                       </controls:ObdenixNumericalAxis>
                     </SfChart:SfChart.SecondaryAxis>
-                    <controls:ObdenixThresholdBarSeries ItemsSource="{Binding Sales}" XBindingPath="Month" Foreground="#FF000000" FontSize="12" LegendIcon="Circle" Palette="Custom" YBindingPath="Amount" Source="Sales" ThresholdValues="LE:50:#FFFF0000:0:#FFFF0000:3" CornerRadius="15" RoundedCornersPosition="Right" />
-                    <controls:ObdenixThresholdColumnSeries ItemsSource="{Binding Sales}" XBindingPath="Month" Foreground="#FF000000" FontSize="12" LegendIcon="Circle" Palette="Custom" YBindingPath="Amount" Source="Sales" ThresholdValues="LE:50:#FFFF0000:1:#FFFF0000:3" CornerRadius="5" RoundedCornersPosition="Top" />
+                    <controls:ObdenixThresholdBarSeries ItemsSource="{Binding Sales}" XBindingPath="Month" Foreground="#FF000000" FontSize="12" LegendIcon="Circle" Palette="Custom" IsGradient="True" IsTransposed="True" YBindingPath="Amount" Source="Sales" ThresholdValues="LE:50:#FFFF0000:0:#FFFF0000:3" CornerRadius="15" RoundedCornersPosition="Right" />
+                    <controls:ObdenixThresholdColumnSeries ItemsSource="{Binding Sales}" XBindingPath="Month" Foreground="#FF000000" FontSize="12" LegendIcon="Circle" Palette="Custom" IsGradient="True" IsTransposed="False" YBindingPath="Amount" Source="Sales" ThresholdValues="LE:50:#FFFF0000:1:#FFFF0000:3" CornerRadius="5" RoundedCornersPosition="Top" />
                   </controls:ObdenixChart>
                 </Grid>
               </controls:ObdenixShadowFrame>
@@ -53,6 +53,10 @@ public class ScreenXamlTests
     // WPF's own members (FrameworkElement, Control) that the Designer writes on these elements: WPF's
     // assemblies do not stand beside the tests, so these are the ones not read from metadata.
     private static readonly HashSet<string> WpfMembers = ["Name", "Width", "Height", "Margin", "VerticalAlignment", "HorizontalAlignment", "Background", "Foreground", "FontSize"];
+
+    // WPF's own types that take the screen's child elements (Grid: Children, ContentControl: Content,
+    // Style: Setters, DataTemplate: VisualTree), as elements or as the base types of the runtime's controls.
+    private static readonly HashSet<string> WpfContainers = ["Grid", "ContentControl", "Style", "DataTemplate"];
 
     [Fact]
     public void Designer_screen_names_types_that_stand_in_the_assemblies_it_maps()
@@ -85,6 +89,14 @@ public class ScreenXamlTests
                     : TypeOf(attribute.Name.Namespace, member[0]) is { } owner && Declares(owner, member[1]);
                 Assert.True(declared, $"{element.Name.LocalName} {attribute.Name.LocalName}");
             }
+        }
+        // Each child element that is not a property element goes somewhere: its parent's type (through its
+        // base types) names a content property, is a collection, or is one of WPF's own that take children.
+        foreach (var child in root.Descendants().Where(e => !e.Name.LocalName.Contains('.') && !e.Parent!.Name.LocalName.Contains('.')))
+        {
+            var parent = child.Parent!;
+            var takes = TypeOf(parent.Name.Namespace, parent.Name.LocalName) is { } type ? TakesChildren(type) : WpfContainers.Contains(parent.Name.LocalName);
+            Assert.True(takes, $"{parent.Name.LocalName} {child.Name.LocalName}");
         }
     }
 
@@ -133,15 +145,28 @@ public class ScreenXamlTests
 
     /// <summary>Whether a type or one of its base types declares a property, an event or a dependency
     /// property field of the name, walked through the assemblies beside the tests (a generic base by its definition).</summary>
-    private static bool Declares((string Assembly, string Namespace, string Name) type, string member)
+    private static bool Declares((string Assembly, string Namespace, string Name) type, string member) =>
+        InTypeOrBase(type, (m, t) => t.GetProperties().Any(h => m.GetString(m.GetPropertyDefinition(h).Name) == member)
+            || t.GetEvents().Any(h => m.GetString(m.GetEventDefinition(h).Name) == member)
+            || t.GetFields().Any(h => m.GetString(m.GetFieldDefinition(h).Name) == member + "Property"));
+
+    /// <summary>Whether a type takes child elements: it or a base type names a content property or
+    /// implements IList or IAddChild, or it derives one of WPF's own that take children.</summary>
+    private static bool TakesChildren((string Assembly, string Namespace, string Name) type) =>
+        InTypeOrBase(type, (m, t) => t.GetCustomAttributes().Select(h => m.GetCustomAttribute(h).Constructor).Any(c => c.Kind == HandleKind.MemberReference
+                && m.GetString(m.GetTypeReference((TypeReferenceHandle)m.GetMemberReference((MemberReferenceHandle)c).Parent).Name) == "ContentPropertyAttribute")
+            || t.GetInterfaceImplementations().Select(h => m.GetInterfaceImplementation(h).Interface).Any(i => i.Kind == HandleKind.TypeReference
+                && m.GetString(m.GetTypeReference((TypeReferenceHandle)i).Name) is "IList" or "IAddChild")
+            || t.BaseType.Kind == HandleKind.TypeReference && WpfContainers.Contains(m.GetString(m.GetTypeReference((TypeReferenceHandle)t.BaseType).Name)));
+
+    /// <summary>Whether a test holds for a type or one of its base types, walked through the assemblies beside the tests.</summary>
+    private static bool InTypeOrBase((string Assembly, string Namespace, string Name) type, Func<MetadataReader, TypeDefinition, bool> test)
     {
         var metadata = Metadata(type.Assembly);
         var definition = metadata is null ? null : FindType(metadata, type.Namespace, type.Name);
         while (metadata is { } m && definition is { } t)
         {
-            if (t.GetProperties().Any(h => m.GetString(m.GetPropertyDefinition(h).Name) == member)
-                || t.GetEvents().Any(h => m.GetString(m.GetEventDefinition(h).Name) == member)
-                || t.GetFields().Any(h => m.GetString(m.GetFieldDefinition(h).Name) == member + "Property"))
+            if (test(m, t))
                 return true;
             var baseType = t.BaseType;
             if (baseType.Kind == HandleKind.TypeSpecification)

@@ -55,4 +55,26 @@ public class ScriptModuleTests
         Assert.Null(await evaluator.EvalFuncAsync("badtimer", true, typeof(string)));
         Assert.Contains(ScriptErrors, e => e.Message.Contains("wrong number of arguments to 'create'"));
     }
+
+    [Fact]
+    public async Task With_finally_returns_the_body_result_and_runs_the_second_function_also_when_the_body_fails()
+    {
+        // FunctionScript writes a function that a flow's trigger names in this form.
+        var evaluator = Evaluator();
+        await evaluator.AddScriptAsync("wrapped", """
+            function wrapped(fail)
+              return __internal__.__with_finally__(function()
+                if fail then error('boom') end
+                return 'body'
+              end, function() Finallies = (Finallies or '') .. 'f' end)
+            end
+            """);
+        await evaluator.AddScriptAsync("finallies", "function finallies() return Finallies end");
+
+        Assert.Equal("body", await evaluator.EvalFuncAsync("wrapped", true, typeof(string), false, false));
+        ScriptErrors.Clear();
+        Assert.Null(await evaluator.EvalFuncAsync("wrapped", true, typeof(string), false, true));
+        Assert.Contains(ScriptErrors, e => e.Message.Contains("boom"));
+        Assert.Equal("ff", await evaluator.EvalFuncAsync("finallies", true, typeof(string)));
+    }
 }

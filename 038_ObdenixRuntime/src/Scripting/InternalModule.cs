@@ -76,5 +76,23 @@ namespace Obdenix.Runtime.Scripting
 
 			return DynValue.Nil;
 		}
+
+		// Function scripts with flow triggers wrap their body in this: the body's result is
+		// returned, and the second function runs after the body even when the body fails.
+		[MoonSharpModuleMethod(Name = "__with_finally__")]
+		public static DynValue __WithFinally__(ScriptExecutionContext executionContext, CallbackArguments args)
+		{
+			DynValue body = args.AsType(0, "__with_finally__", DataType.Function);
+			DynValue finallyFunction = args.AsType(1, "__with_finally__", DataType.Function);
+
+			try
+			{
+				return executionContext.Call(body);
+			}
+			finally
+			{
+				executionContext.Call(finallyFunction);
+			}
+		}
 	}
 }

@@ -367,7 +367,7 @@ namespace Obdenix.Designer
 				if (args.Key == Key.Tab)
 				{
 					MappingGrid.MoveCurrentCell(new RowColumnIndex(index.RowIndex,
-						MappingGrid.Columns.Count > index.ColumnIndex ? index.ColumnIndex++ : index.ColumnIndex), true);
+						MappingGrid.Columns.Count > index.ColumnIndex ? ++index.ColumnIndex : index.ColumnIndex), true);
 					MappingGrid.SelectionController.CurrentCellManager.BeginEdit();
 					args.Handled = true;
 				}

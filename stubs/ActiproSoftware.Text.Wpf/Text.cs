@@ -477,20 +477,23 @@ namespace ActiproSoftware.Text.Searching
 {
     public interface ISearchPatternProvider : IKeyedObject
     {
+        /// <summary>The name shown for the provider, such as in a search dialog's list of search types.</summary>
+        string Description { get; }
         string GetFindPattern(string findText);
     }
 
     public static class SearchPatternProviders
     {
-        public static ISearchPatternProvider Normal { get; } = new Provider("Normal", Regex.Escape);
-        public static ISearchPatternProvider RegularExpression { get; } = new Provider("RegularExpression", t => t);
-        public static ISearchPatternProvider Wildcard { get; } = new Provider("Wildcard", t => Regex.Escape(t).Replace(@"\*", ".*").Replace(@"\?", "."));
-        public static ISearchPatternProvider Acronym { get; } = new Provider("Acronym", t => string.Concat(t.Select(c => @"\b" + Regex.Escape(c.ToString()) + @"\w*\W*")));
-        public static ISearchPatternProvider Shorthand { get; } = new Provider("Shorthand", t => string.Join(@"\w*", t.Select(c => Regex.Escape(c.ToString()))));
+        public static ISearchPatternProvider Normal { get; } = new Provider("Normal", "Normal", Regex.Escape);
+        public static ISearchPatternProvider RegularExpression { get; } = new Provider("RegularExpression", "Regular expression", t => t);
+        public static ISearchPatternProvider Wildcard { get; } = new Provider("Wildcard", "Wildcard", t => Regex.Escape(t).Replace(@"\*", ".*").Replace(@"\?", "."));
+        public static ISearchPatternProvider Acronym { get; } = new Provider("Acronym", "Acronym", t => string.Concat(t.Select(c => @"\b" + Regex.Escape(c.ToString()) + @"\w*\W*")));
+        public static ISearchPatternProvider Shorthand { get; } = new Provider("Shorthand", "Shorthand", t => string.Join(@"\w*", t.Select(c => Regex.Escape(c.ToString()))));
 
-        private sealed class Provider(string key, Func<string, string> pattern) : ISearchPatternProvider
+        private sealed class Provider(string key, string description, Func<string, string> pattern) : ISearchPatternProvider
         {
             public string Key => key;
+            public string Description => description;
             public string GetFindPattern(string findText) => pattern(findText);
             public override string ToString() => key;
         }

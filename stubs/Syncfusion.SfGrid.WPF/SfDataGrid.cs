@@ -88,9 +88,23 @@ public class GridColumnBase
     public GridColumn GridColumn { get; set; }
 }
 
+/// <summary>
+/// The header cell of a column: its header text through the column's or the grid's header template. The drawn DataGrid's
+/// column header is a button, which takes the mouse on a left press so that the template never gets the release; the
+/// cell keeps the left press to itself.
+/// </summary>
 public class GridHeaderCellControl : ContentControl
 {
+    internal GridHeaderCellControl(GridColumn column, DataTemplate gridHeaderTemplate)
+    {
+        Column = column;
+        Content = column.HeaderText ?? column.MappingName;
+        ContentTemplate = column.HeaderTemplate ?? gridHeaderTemplate;
+    }
+
     public GridColumn Column { get; set; }
+
+    protected override void OnMouseLeftButtonDown(MouseButtonEventArgs e) => e.Handled = true;
 }
 
 /// <summary>The row header cell of a row; its DataContext is the row's record.</summary>
@@ -384,8 +398,7 @@ public class SfDataGrid : Control
                 GridCheckBoxColumn => new DataGridCheckBoxColumn { Binding = column.DisplayBinding ?? new Binding(column.MappingName) },
                 _ => new DataGridTextColumn { Binding = column.DisplayBinding ?? new Binding(column.MappingName) },
             };
-            shown.Header = column.HeaderText ?? column.MappingName;
-            shown.HeaderTemplate = column.HeaderTemplate ?? HeaderTemplate;
+            shown.Header = new GridHeaderCellControl(column, HeaderTemplate);
             shown.IsReadOnly = column.IsReadOnly || !column.AllowEditing;
             _grid.Columns.Add(shown);
         }

@@ -296,7 +296,7 @@ namespace Obdenix.Designer.Views.Administration.ManageEdgeViews
                 {
                     // Tab moves to the next column and starts editing there; when the index is
                     // already at or beyond the column count, the column is kept.
-                    var newColumnIndex = MappingGrid.Columns.Count <= cellIndex.ColumnIndex ? cellIndex.ColumnIndex : cellIndex.ColumnIndex++;
+                    var newColumnIndex = MappingGrid.Columns.Count <= cellIndex.ColumnIndex ? cellIndex.ColumnIndex : ++cellIndex.ColumnIndex;
                     MappingGrid.MoveCurrentCell(new Syncfusion.UI.Xaml.ScrollAxis.RowColumnIndex(cellIndex.RowIndex, newColumnIndex), scrollInView: true);
                     MappingGrid.SelectionController.CurrentCellManager.BeginEdit();
                     args.Handled = true;

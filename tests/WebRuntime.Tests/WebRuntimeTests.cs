@@ -181,6 +181,26 @@ public sealed class WebRuntimeTests(BoardFixture board) : IClassFixture<BoardFix
 	}
 
 	[Fact]
+	public async Task A_function_a_flow_trigger_names_runs_and_starts_its_flow()
+	{
+		// A runtime of its own, so its flow's log lines are not written into the shared log file at a stale place.
+		var kicked = new BoardFixture();
+		await kicked.InitializeAsync();
+		try
+		{
+			// The Tapped script calls kick, whose flow runs bump; the hub info lets flows start.
+			await kicked.Client.PostAsJsonAsync("events/control", new { controlName = "KickButton", eventName = "Tapped" });
+
+			Assert.Equal("kicked", (await kicked.GetAsync("data/Note")).GetProperty("value").GetString());
+			Assert.Equal("99", (await kicked.WaitForAsync("Clicks", c => c.GetProperty("value").GetString() == "99")).GetProperty("value").GetString());
+		}
+		finally
+		{
+			await kicked.DisposeAsync();
+		}
+	}
+
+	[Fact]
 	public async Task The_board_websocket_sends_the_data_change_of_a_control_event_it_takes()
 	{
 		await board.WaitForAsync("Products", list => list.GetProperty("rows").GetArrayLength() == 3);

@@ -10,7 +10,7 @@ namespace Obdenix.Runtime.Web.Core
 {
     /// <summary>
     /// Internal userdata object exposed to Lua page scripts as the global `__internal`. Provides host helpers
-    /// (function parameter validation, flow triggers, <c>__WithFinally__</c>) and arbitrary named values.
+    /// (function parameter validation, flow triggers, <c>__with_finally__</c>) and arbitrary named values.
     /// Unknown members are stored per-Script, so values assigned in one Script are not visible in another.
     /// </summary>
     /// <remarks>
@@ -67,7 +67,7 @@ namespace Obdenix.Runtime.Web.Core
         /// completes normally or raises an error. Errors propagate.
         /// </summary>
         [MoonSharpVisible(true)]
-        public DynValue __WithFinally__(Closure body, Closure finalizer)
+        public DynValue __With_Finally__(Closure body, Closure finalizer)
         {
             // With no body the finalizer is not run at all.
             if (body == null) return DynValue.Nil;

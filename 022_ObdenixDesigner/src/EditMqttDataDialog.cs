@@ -291,12 +291,12 @@ namespace Obdenix.Designer
         {
             this.TryRun(() =>
             {
-                // Grid row and column indexes include the header row and a leading column, so both
-                // are shifted down by one to index Subscriptions and Columns. For example, the
-                // first data row in the Title column arrives as (1, 2) and maps to
+                // Grid row indexes include the header row, so the row is shifted down by one to
+                // index Subscriptions; grid column indexes start after the row header, if shown.
+                // For example, the first data row in the Title column arrives as (1, 1) and maps to
                 // Subscriptions[0] and Columns[1].
                 int rowIndex = args.RowColumnIndex.RowIndex - 1;
-                int columIndex = args.RowColumnIndex.ColumnIndex - 1;
+                int columIndex = args.RowColumnIndex.ColumnIndex - GridIndexResolver.ResolveToStartColumnIndex(SubscriptionsGrid);
 
                 if (SubscriptionsGrid.Columns[columIndex].Equals(SubscriptionsTitleColumn))
                 {
@@ -319,7 +319,7 @@ namespace Obdenix.Designer
             this.TryRun(() =>
             {
                 int rowIndex = e.RowColumnIndex.RowIndex - 1;
-                int columIndex = e.RowColumnIndex.ColumnIndex - 1;
+                int columIndex = e.RowColumnIndex.ColumnIndex - GridIndexResolver.ResolveToStartColumnIndex(SubscriptionsGrid);
 
                 if (SubscriptionsGrid.Columns[columIndex].Equals(SubscriptionsTitleColumn))
                 {
@@ -500,9 +500,9 @@ namespace Obdenix.Designer
                         break;
                 }
 
-                // Grid column indexes are one higher than positions in Columns; see the offset in
+                // Grid column indexes start after the row header, if shown; see
                 // OnSubscriptionCellBeginEdit.
-                int columnIndex = columnOffset + 1;
+                int columnIndex = columnOffset + GridIndexResolver.ResolveToStartColumnIndex(SubscriptionsGrid);
 
                 if (columnIndex == -1)
                 {

@@ -3,7 +3,9 @@
 // draws WPF's DataGrid (Themes/Generic.xaml) on its items (a DataTable through its view) with its
 // columns (or the DataGrid's own when it has none to generate), selecting one row at a time; a click on
 // a drawn record cell or row header raises CellTapped (a right click on a cell also opens the record
-// context menu). No licence logic.
+// context menu). The drawn grid's cell and row edits, deletes, copies and current cell raise the grid's
+// edit, validation, delete and copy events, and its current cell manager follows and drives them. No
+// licence logic.
 using System.Collections;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
@@ -151,29 +153,20 @@ public class AutoGeneratingColumnArgs : EventArgs
 public class GridCurrentCell
 {
     public int ColumnIndex { get; set; } = -1;
-    public bool IsEditing { get; set; }
-    /// <summary>The element of the cell (this stand-in hands out no cells of its DataGrid, so it is a plain element of its own).</summary>
+    public bool IsEditing => Element is DataGridCell { IsEditing: true };
+    /// <summary>The drawn DataGrid's cell (a plain element of its own while that cell is not drawn).</summary>
     public FrameworkElement Element { get; set; } = new ContentControl();
 }
 
-public class CurrentCellManager
+/// <summary>The grid's current cell, following the drawn grid's; BeginEdit and EndEdit edit that cell in the drawn grid.</summary>
+public class CurrentCellManager(SfDataGrid grid)
 {
     public GridCurrentCell CurrentCell { get; set; }
-    public RowColumnIndex CurrentRowColumnIndex { get; set; }
+    public RowColumnIndex CurrentRowColumnIndex { get; set; } = new(-1, -1);
 
-    public bool BeginEdit()
-    {
-        if (CurrentCell == null || CurrentCell.IsEditing) return false;
-        CurrentCell.IsEditing = true;
-        return true;
-    }
+    public bool BeginEdit() => grid.BeginEditCurrentCell();
 
-    public bool EndEdit(bool commitEdit = true)
-    {
-        if (CurrentCell == null || !CurrentCell.IsEditing) return false;
-        CurrentCell.IsEditing = false;
-        return true;
-    }
+    public bool EndEdit(bool commitEdit = true) => grid.EndEditCurrentCell(commitEdit);
 }
 
 /// <summary>Commits or cancels the row being added through the add-new row.</summary>
@@ -189,9 +182,9 @@ public class GridModel(SfDataGrid grid)
     public GridAddNewRowController AddNewRowController { get; } = new(grid);
 }
 
-public class GridSelectionController
+public class GridSelectionController(SfDataGrid grid)
 {
-    public CurrentCellManager CurrentCellManager { get; } = new();
+    public CurrentCellManager CurrentCellManager { get; } = new(grid);
 }
 
 public class SfDataGrid : Control
@@ -221,12 +214,16 @@ public class SfDataGrid : Control
 
     static SfDataGrid() => DefaultStyleKeyProperty.OverrideMetadata(typeof(SfDataGrid), new FrameworkPropertyMetadata(typeof(SfDataGrid)));
 
-    public SfDataGrid() => Columns.CollectionChanged += (_, _) => ShowItems();
+    public SfDataGrid()
+    {
+        Columns.CollectionChanged += (_, _) => ShowItems();
+        SelectionController = new(this);
+    }
 
     public Columns Columns { get; set; } = new();
     public ObservableCollection<object> SelectedItems { get; } = [];
     public CollectionViewAdv View { get; private set; }
-    public GridSelectionController SelectionController { get; } = new();
+    public GridSelectionController SelectionController { get; }
 
     public bool AutoGenerateColumns { get; set; } = true;
     public bool AllowDeleting { get; set; }
@@ -317,8 +314,26 @@ public class SfDataGrid : Control
         }
     }
 
+    /// <summary>Makes the drawn cell at rowColumnIndex (a record row, or the add-new row) the current cell.</summary>
     public void MoveCurrentCell(RowColumnIndex rowColumnIndex, bool scrollInView = true)
-        => SelectionController.CurrentCellManager.CurrentRowColumnIndex = rowColumnIndex;
+    {
+        SelectionController.CurrentCellManager.CurrentRowColumnIndex = rowColumnIndex;
+        var recordIndex = GridIndexResolver.ResolveToRecordIndex(this, rowColumnIndex.RowIndex);
+        var record = recordIndex >= 0 && recordIndex < _grid?.Items.Count ? _grid.Items[recordIndex] : null;
+        var column = _grid?.Columns.ElementAtOrDefault(GridIndexResolver.ResolveToGridVisibleColumnIndex(this, rowColumnIndex.ColumnIndex));
+        if (record == null || column == null) return;
+        _grid.CurrentCell = new DataGridCellInfo(record, column);
+        if (scrollInView) _grid.ScrollIntoView(record, column);
+    }
+
+    internal bool BeginEditCurrentCell()
+    {
+        _grid?.UpdateLayout();
+        return _grid?.BeginEdit() == true;
+    }
+
+    internal bool EndEditCurrentCell(bool commit)
+        => _grid != null && (commit ? _grid.CommitEdit(DataGridEditingUnit.Cell, true) : _grid.CancelEdit(DataGridEditingUnit.Cell));
 
     /// <summary>The stand-in does not scroll its DataGrid to a cell.</summary>
     public void ScrollInView(RowColumnIndex rowColumnIndex) { }
@@ -328,6 +343,17 @@ public class SfDataGrid : Control
         base.OnApplyTemplate();
         _grid = GetTemplateChild("PART_DataGrid") as DataGrid;
         _grid?.AddHandler(MouseUpEvent, new MouseButtonEventHandler(OnGridMouseUp), true);
+        if (_grid != null)
+        {
+            _grid.CurrentCellChanged += (_, _) => FollowCurrentCell();
+            _grid.BeginningEdit += OnDrawnBeginningEdit;
+            _grid.CellEditEnding += OnDrawnCellEditEnding;
+            _grid.RowEditEnding += OnDrawnRowEditEnding;
+            _grid.AddHandler(ToggleButton.CheckedEvent, new RoutedEventHandler(OnDrawnCheckBoxToggled));
+            _grid.AddHandler(ToggleButton.UncheckedEvent, new RoutedEventHandler(OnDrawnCheckBoxToggled));
+            CommandManager.AddPreviewExecutedHandler(_grid, OnDrawnCommand);
+        }
+
         ShowItems();
     }
 
@@ -352,6 +378,8 @@ public class SfDataGrid : Control
             : null;
         if (rowIndex < 0 || cell == null || e.ChangedButton is not (MouseButton.Left or MouseButton.Right)) return;
         cell.DataContext = record;
+        // A right click, too, makes the clicked cell the current one.
+        if (element is DataGridCell clicked) _grid.CurrentCell = new DataGridCellInfo(clicked);
 
         var opensMenu = e.ChangedButton == MouseButton.Right && cell is not GridRowHeaderCell && RecordContextMenu != null;
         // The menu gets its record first, so that a CellTapped handler may give it another DataContext.
@@ -361,6 +389,144 @@ public class SfDataGrid : Control
         var args = new GridContextMenuEventArgs { ContextMenuType = ContextMenuType.RecordCell, RowColumnIndex = rowColumnIndex };
         GridContextMenuOpening?.Invoke(this, args);
         if (!args.Handled) RecordContextMenu.IsOpen = true;
+    }
+
+    /// <summary>The view's records follow the drawn grid's items: the committed ones, without a new row still being added.</summary>
+    private void SyncView()
+    {
+        if (View == null) return;
+        View.Refresh();
+        if ((_grid?.Items as IEditableCollectionView)?.CurrentAddItem is { } adding) View.Records.RemoveAll(r => r.Data == adding);
+    }
+
+    /// <summary>The grid row of a drawn item: a record's row, or the add-new row for the new item placeholder and a new row being added.</summary>
+    private int RowIndexOf(object item)
+        => item == CollectionView.NewItemPlaceholder || (item != null && item == (_grid?.Items as IEditableCollectionView)?.CurrentAddItem)
+            ? AddNewRowPosition is AddNewRowPosition.Top or AddNewRowPosition.FixedTop ? 1 : (View?.Records.Count ?? 0) + 1
+            : GridIndexResolver.ResolveToRowIndex(this, item);
+
+    private RowColumnIndex IndexOf(object item, DataGridColumn column)
+        => new(RowIndexOf(item), _grid.Columns.IndexOf(column) + GridIndexResolver.ResolveToStartColumnIndex(this));
+
+    private GridColumn ColumnOf(DataGridColumn column) => Columns.Where(c => !c.IsHidden).ElementAtOrDefault(_grid.Columns.IndexOf(column));
+
+    private static DataGridCell CellOf(DependencyObject element)
+    {
+        while (element != null && element is not DataGridCell) element = VisualTreeHelper.GetParent(element);
+        return element as DataGridCell;
+    }
+
+    /// <summary>The current cell manager follows the drawn grid's current cell.</summary>
+    private void FollowCurrentCell()
+    {
+        SyncView();
+        var manager = SelectionController.CurrentCellManager;
+        var current = _grid.CurrentCell;
+        manager.CurrentRowColumnIndex = current.IsValid ? IndexOf(current.Item, current.Column) : new RowColumnIndex(-1, -1);
+        manager.CurrentCell = current.IsValid
+            ? new GridCurrentCell { ColumnIndex = manager.CurrentRowColumnIndex.ColumnIndex, Element = CellOf(current.Column.GetCellContent(current.Item)) ?? new ContentControl() }
+            : null;
+    }
+
+    /// <summary>A drawn cell is about to be edited: CurrentCellActivating (cancelled, the cell is not edited), then CurrentCellBeginEdit.</summary>
+    private void OnDrawnBeginningEdit(object sender, DataGridBeginningEditEventArgs e)
+    {
+        SyncView();
+        var index = IndexOf(e.Row.Item, e.Column);
+        var activating = new CurrentCellActivatingEventArgs { CurrentRowColumnIndex = index };
+        CurrentCellActivating?.Invoke(this, activating);
+        e.Cancel = activating.Cancel;
+        if (!e.Cancel) CurrentCellBeginEdit?.Invoke(this, new CurrentCellBeginEditEventArgs { RowColumnIndex = index });
+    }
+
+    /// <summary>
+    /// A drawn cell's edit ends. A commit raises CurrentCellValidating with the typed and the record's value; not valid, the
+    /// cell takes its old value back and the message shows, else the cell's bindings write the value to the record at once
+    /// (the drawn grid would keep it until the row's edit ends). Once the drawn grid is done, CurrentCellValueChanged (when
+    /// the record's value changed) and CurrentCellEndEdit follow.
+    /// </summary>
+    private void OnDrawnCellEditEnding(object sender, DataGridCellEditEndingEventArgs e)
+    {
+        SyncView();
+        var record = e.Row.Item;
+        var index = IndexOf(record, e.Column);
+        var column = ColumnOf(e.Column);
+        var changed = false;
+        if (e.EditAction == DataGridEditAction.Commit)
+        {
+            var oldValue = View?.GetPropertyAccessProvider().GetValue(record, column?.MappingName ?? "");
+            var validating = new CurrentCellValidatingEventArgs
+            {
+                Column = column, RowData = record, OldValue = oldValue,
+                NewValue = e.EditingElement switch { TextBox text => text.Text, CheckBox check => check.IsChecked, _ => oldValue },
+            };
+            CurrentCellValidating?.Invoke(this, validating);
+            if (!validating.IsValid)
+            {
+                e.Cancel = true;
+                _grid.CancelEdit(DataGridEditingUnit.Cell);
+                if (!string.IsNullOrEmpty(validating.ErrorMessage)) MessageBox.Show(validating.ErrorMessage);
+                return;
+            }
+
+            foreach (var expression in e.Row.BindingGroup?.BindingExpressions.ToList() ?? [])
+            {
+                if (expression.Target is Visual target && target.IsDescendantOf(e.EditingElement)) expression.UpdateSource();
+            }
+
+            changed = Convert.ToString(oldValue) != Convert.ToString(View?.GetPropertyAccessProvider().GetValue(record, column?.MappingName ?? ""));
+        }
+
+        Dispatcher.BeginInvoke(() =>
+        {
+            if (changed) CurrentCellValueChanged?.Invoke(this, new CurrentCellValueChangedEventArgs { RowColumnIndex = index, Column = column, Record = record });
+            CurrentCellEndEdit?.Invoke(this, new CurrentCellEndEditEventArgs { RowColumnIndex = index });
+        });
+    }
+
+    /// <summary>A tick in an edited check box cell is committed at once, as the grid's check box cells do.</summary>
+    private void OnDrawnCheckBoxToggled(object sender, RoutedEventArgs e)
+    {
+        if (e.OriginalSource is CheckBox check && CellOf(check) is { IsEditing: true, Column: DataGridCheckBoxColumn })
+            Dispatcher.BeginInvoke(() => _grid.CommitEdit(DataGridEditingUnit.Row, true));
+    }
+
+    /// <summary>
+    /// A drawn row's edit is committed: RowValidating; not valid, the row stays in edit. A handler that ended the row's edit
+    /// itself (cancelling a new row) leaves nothing to commit.
+    /// </summary>
+    private void OnDrawnRowEditEnding(object sender, DataGridRowEditEndingEventArgs e)
+    {
+        if (e.EditAction != DataGridEditAction.Commit) return;
+        SyncView();
+        var args = new RowValidatingEventArgs { RowData = e.Row.Item, RowIndex = RowIndexOf(e.Row.Item) };
+        RowValidating?.Invoke(this, args);
+        e.Cancel = !args.IsValid || _grid.Items is IEditableCollectionView { IsAddingNew: false, IsEditingItem: false };
+    }
+
+    /// <summary>
+    /// Ctrl+C on the drawn grid raises GridCopyContent (handled, the drawn grid copies nothing). Delete raises RecordDeleting
+    /// with the selected records; unless cancelled, the records it hands back leave the source and RecordDeleted follows.
+    /// </summary>
+    private void OnDrawnCommand(object sender, ExecutedRoutedEventArgs e)
+    {
+        if (e.OriginalSource is TextBoxBase) return;
+        if (e.Command == ApplicationCommands.Copy)
+        {
+            var copy = new GridCopyPasteEventArgs();
+            GridCopyContent?.Invoke(this, copy);
+            e.Handled = copy.Handled;
+        }
+
+        if (e.Command != DataGrid.DeleteCommand) return;
+        e.Handled = true;
+        var deleting = new RecordDeletingEventArgs { Items = _grid.SelectedItems.Cast<object>().Where(item => item != CollectionView.NewItemPlaceholder).ToList() };
+        RecordDeleting?.Invoke(this, deleting);
+        if (deleting.Cancel) return;
+        var items = (IEditableCollectionView)_grid.Items;
+        if (items.IsAddingNew || items.IsEditingItem) _grid.CancelEdit(DataGridEditingUnit.Row);
+        foreach (var item in deleting.Items.Where(_grid.Items.Contains).ToList()) items.Remove(item);
+        RecordDeleted?.Invoke(this, new RecordDeletedEventArgs());
     }
 
     /// <summary>Cancels the drawn grid's pending new row: its edit ends and the new item leaves the source again.</summary>
@@ -380,7 +546,7 @@ public class SfDataGrid : Control
         {
             DataGridColumn shown = column switch
             {
-                GridTemplateColumn template => new DataGridTemplateColumn { CellTemplate = template.CellTemplate },
+                GridTemplateColumn template => new DataGridTemplateColumn { CellTemplate = template.CellTemplate, CellEditingTemplate = template.EditTemplate },
                 GridCheckBoxColumn => new DataGridCheckBoxColumn { Binding = column.DisplayBinding ?? new Binding(column.MappingName) },
                 _ => new DataGridTextColumn { Binding = column.DisplayBinding ?? new Binding(column.MappingName) },
             };
@@ -388,8 +554,9 @@ public class SfDataGrid : Control
             shown.HeaderTemplate = column.HeaderTemplate ?? HeaderTemplate;
             shown.IsReadOnly = column.IsReadOnly || !column.AllowEditing;
             _grid.Columns.Add(shown);
+            // A column's own AllowEditing, where set, outweighs the grid's.
+            if (column.ReadLocalValue(GridColumn.AllowEditingProperty) == DependencyProperty.UnsetValue) shown.IsReadOnly |= !AllowEditing;
         }
-        _grid.IsReadOnly = !AllowEditing;
         _grid.CanUserAddRows = AddNewRowPosition != AddNewRowPosition.None;
         _grid.CanUserDeleteRows = AllowDeleting;
         _grid.ItemsSource = ItemsSource as IEnumerable ?? (ItemsSource as IListSource)?.GetList();

@@ -412,7 +412,8 @@ public class SfDataGrid : Control
 
     private static DataGridCell CellOf(DependencyObject element)
     {
-        while (element != null && element is not DataGridCell) element = VisualTreeHelper.GetParent(element);
+        // A cell's content not yet laid out has only its logical parent.
+        while (element != null && element is not DataGridCell) element = (element is Visual ? VisualTreeHelper.GetParent(element) : null) ?? LogicalTreeHelper.GetParent(element);
         return element as DataGridCell;
     }
 

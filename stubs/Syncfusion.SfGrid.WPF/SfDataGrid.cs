@@ -575,6 +575,8 @@ public class SfDataGrid : Control
         _grid.CanUserDeleteRows = AllowDeleting;
         _grid.ItemsSource = ItemsSource as IEnumerable ?? (ItemsSource as IListSource)?.GetList();
         _grid.AutoGenerateColumns = AutoGenerateColumns && Columns.Count == 0;
+        // The drawn grid's own columns follow the grid's AllowEditing.
+        _grid.IsReadOnly = !AllowEditing && _grid.AutoGenerateColumns;
     }
 
     private static void OnItemsSourceChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)

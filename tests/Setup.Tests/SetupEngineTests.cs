@@ -281,7 +281,7 @@ public class SetupEngineTests
                 stop => Assert.Equal("Obdenix.WebServer", Assert.IsType<StopServiceTask>(stop).ServiceName),
                 remove => Assert.Equal("Obdenix.WebServer", Assert.IsType<RemoveServiceTask>(remove).ServiceName)),
             t => Assert.Equal("{ProductName}", Assert.IsType<DeleteShortcutTask>(t).ShortcutName),
-            t => Assert.Equal("{ProductUninstallKey}", Assert.IsType<DeleteRegistryKeyTask>(t).Path));
+            t => Assert.Equivalent(new DeleteRegistryValueTask("{ProductUninstallKey}", "DisplayName"), Assert.IsType<DeleteRegistryValueTask>(t)));
     }
 
     /// <summary>The HUB uninstaller strips unknown steps by the type name this message carries.</summary>

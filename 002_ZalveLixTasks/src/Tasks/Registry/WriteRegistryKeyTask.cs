@@ -68,7 +68,7 @@ public class WriteRegistryKeyTask : ISetupTask, IReversibleTask
         };
     }
 
-    private static (RegistryKey RootKey, string SubPath) ParseRegistryPath(string path)
+    internal static (RegistryKey RootKey, string SubPath) ParseRegistryPath(string path)
     {
         string[] parts = path.Split('\\', 2);
         string rootName = parts[0].ToUpperInvariant();
@@ -88,9 +88,8 @@ public class WriteRegistryKeyTask : ISetupTask, IReversibleTask
 
     public ISetupTask CreateReverseTask(ITaskContext context)
     {
-        // The reverse step deletes the whole key tree at Path, together with any other values
-        // under it, not just the one value written. It passes the unresolved Path, which is
-        // resolved again later.
-        return new DeleteRegistryKeyTask(Path);
+        // The reverse step deletes only the one value written under Path, and the key once it is
+        // left empty. It passes the unresolved Path and Key, which are resolved again later.
+        return new DeleteRegistryValueTask(Path, Key);
     }
 }

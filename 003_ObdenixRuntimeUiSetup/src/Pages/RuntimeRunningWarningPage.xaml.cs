@@ -12,6 +12,11 @@ public partial class RuntimeRunningWarningPage : Page
     {
         InitializeComponent();
         this.VersionLabel.Content = "Version " + App.SetupInfo.Version;
+        this.Loaded += (s, e) =>
+        {
+            this.NextButton.IsEnabled = true;
+            this.BackButton.IsEnabled = true;
+        };
     }
 
     private void CloseButton_Click(object sender, RoutedEventArgs e)
@@ -30,7 +35,7 @@ public partial class RuntimeRunningWarningPage : Page
     private async void NextButton_Click(object sender, RoutedEventArgs e)
     {
         // Both buttons are disabled so the close-and-wait sequence cannot start twice or be left
-        // halfway. They are never re-enabled, because this page always navigates away.
+        // halfway. They are re-enabled when this page is loaded again after navigating back.
         this.NextButton.IsEnabled = false;
         this.BackButton.IsEnabled = false;
 

@@ -251,8 +251,8 @@ namespace Obdenix.Common.Helpers
                 }
 
                 // Also reached after a failing WMI call, since break leaves the loop; returnValue
-                // is then overwritten and the failure detail is lost.
-                returnValue = "SettingsID:2";
+                // then keeps the failure detail, otherwise no adapter matched.
+                returnValue = returnValue ?? "SettingsID:2";
                 return false;
             }
         }

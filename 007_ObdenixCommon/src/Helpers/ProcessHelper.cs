@@ -96,10 +96,12 @@ namespace Obdenix.Common.Helpers
 
                 p.StartInfo = startinfo;
                 p.Start();
-                // Stdout is read to the end before stderr, so a process writing a lot to stderr
-                // can block while stdout is awaited.
-                var output = await p.StandardOutput.ReadToEndAsync();
-                var error = await p.StandardError.ReadToEndAsync();
+                // Stdout and stderr are read concurrently, so neither pipe can fill and block the
+                // process.
+                var outputTask = p.StandardOutput.ReadToEndAsync();
+                var errorTask = p.StandardError.ReadToEndAsync();
+                var output = await outputTask;
+                var error = await errorTask;
                 await Task.Run(() => p.WaitForExit());
 
                 return new ProcessResult

@@ -446,11 +446,11 @@ namespace Obdenix.Common.Logging
                         var created = DateTime.Now;
                         created = DateTime.ParseExact(entryListTemp[i + 2], "MM/dd/yyyy HH:mm:ss.fffff", null);
 
-                        // Files are read newest first, so the first out-of-range entry after
-                        // matches ends this file.
+                        // Files are read newest first, so the first entry older than the range
+                        // ends this file.
                         if (dayStart != null && (created < dayStart || created > dayEnd))
                         {
-                            if (entryList.Count > 0)
+                            if (created < dayStart)
                             {
                                 break;
                             }

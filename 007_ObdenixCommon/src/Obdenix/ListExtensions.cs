@@ -53,13 +53,16 @@ namespace Obdenix
                 return list;
 
             // Bring list into an order
-            SortedList<string, T> sortedMethods = new SortedList<string, T>();
+            SortedList<string, List<T>> sortedMethods = new SortedList<string, List<T>>();
 
             foreach (T item in list)
             {
-                // SortedList.Add throws ArgumentException on a duplicate key and
-                // ArgumentNullException on a null key. Keys must be unique and non-null.
-                sortedMethods.Add(keySelector(item), item);
+                // Items with the same key are grouped in their input order. A null key throws
+                // ArgumentNullException, so keys must be non-null.
+                string key = keySelector(item);
+                if (!sortedMethods.TryGetValue(key, out List<T> items))
+                    sortedMethods.Add(key, items = new List<T>());
+                items.Add(item);
             }
 
             var sortedItems = new List<T>();
@@ -67,7 +70,7 @@ namespace Obdenix
             // Enumeration follows the default string comparer of SortedList, which is
             // culture-sensitive.
             foreach (var item in sortedMethods)
-                sortedItems.Add(item.Value);
+                sortedItems.AddRange(item.Value);
 
             return sortedItems;
         }
@@ -207,6 +210,8 @@ namespace Obdenix
                 if (actions == null || actions.Count == 0)
                     return;
 
+                var scheduler = TaskScheduler.FromCurrentSynchronizationContext();
+
                 // An unstarted task acts as the head of the chain, so the continuations are
                 // attached before anything runs.
                 var emptyTask = new Task(() => { });
@@ -219,15 +224,15 @@ namespace Obdenix
                     // rather than the loop variable.
                     Action action = actions[i];
 
-                    // Each step runs on the default scheduler in order, whether the previous one
-                    // faulted or not. An exception in one action does not stop the rest.
-                    task = task.ContinueWith((t) => { action(); });
+                    // Each step runs on the caller's synchronisation context in order, whether the
+                    // previous one faulted or not. An exception in one action does not stop the rest.
+                    task = task.ContinueWith((t) => { action(); }, scheduler);
                 }
 
-                // Only the completion action is marshalled to the caller's synchronisation
+                // The completion action is also marshalled to the caller's synchronisation
                 // context. FromCurrentSynchronizationContext throws when there is no current
                 // context.
-                task = task.ContinueWith((t) => { completedAction?.Invoke(); }, TaskScheduler.FromCurrentSynchronizationContext());
+                task = task.ContinueWith((t) => { completedAction?.Invoke(); }, scheduler);
 
                 // Kick Off
                 emptyTask.Start();

@@ -9,6 +9,11 @@ namespace Obdenix.Common.Utility.JsonConverters
 	{
 		public override byte[] ReadJson(JsonReader reader, Type objectType, byte[] existingValue, bool hasExistingValue, JsonSerializer serializer)
 		{
+			if (reader.TokenType == JsonToken.Null)
+			{
+				return null;
+			}
+
 			JArray jarr = JArray.Load(reader);
 
 			byte[] arr = new byte[jarr.Children().Count()];

@@ -20,25 +20,41 @@ namespace Obdenix.Slmp
         public async Task<List<ushort>> SendRequestAsync(Request request, CancellationToken cancellationToken)
         {
             // The buffer holds the reply header plus two bytes per requested point. A reply longer
-            // than this is truncated by the single read below.
+            // than this is rejected when it is parsed.
             var buffer = new byte[32 + (request.Count * 2)];
             var requestBytes = request.AsReadOnlyMemory();
 
             // The header is 9 bytes and Length counts everything after it, so this sends only the
             // encoded part of the array.
             await GetStream().WriteAsync(requestBytes, 0, 9 + request.Length, cancellationToken).ConfigureAwait(false);
-            // The short pause gives the controller time to answer before DataAvailable is checked.
+            // The short pause gives the controller time to answer.
             await Task.Delay(50, cancellationToken).ConfigureAwait(false);
-            // A write with no pending reply returns null instead of a value list, so callers must
-            // allow for null.
-            if (request.Command == RequestType.Write && !GetStream().DataAvailable)
-                return null;
 
-            var parsedResponse = await GetStream().ReadAsync(buffer, 0, buffer.Length, cancellationToken).ConfigureAwait(false) != 0 ?
-                ParseResponse(buffer) :
+            if (await ReadExactlyAsync(buffer, 0, 9, cancellationToken).ConfigureAwait(false) == 0)
                 throw new NetworkCommunicationException("The remote host did not respond with any data.");
 
-            return parsedResponse;
+            var dataLength = buffer[7] + (buffer[8] << 8);
+            if (dataLength <= buffer.Length - 9)
+                await ReadExactlyAsync(buffer, 9, dataLength, cancellationToken).ConfigureAwait(false);
+
+            var parsedResponse = ParseResponse(buffer);
+
+            // A write returns null instead of a value list, so callers must allow for null.
+            return request.Command == RequestType.Write ? null : parsedResponse;
+        }
+
+        private async Task<int> ReadExactlyAsync(byte[] buffer, int offset, int count, CancellationToken cancellationToken)
+        {
+            var total = 0;
+            while (total < count)
+            {
+                var read = await GetStream().ReadAsync(buffer, offset + total, count - total, cancellationToken).ConfigureAwait(false);
+                if (read == 0)
+                    break;
+                total += read;
+            }
+
+            return total;
         }
 
         private static List<ushort> ParseResponse(IReadOnlyList<byte> buffer)

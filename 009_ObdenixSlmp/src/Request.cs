@@ -125,14 +125,14 @@ namespace Obdenix.Slmp
                 throw new InvalidOperationException();
 
             var j = 21;
+            var i = 0;
             foreach (var value in _values)
             {
                 if (SubCommand == SubCommand.BitWise)
                 {
-                    // In bit mode each value takes one byte here, so the array keeps unused room
-                    // at its end.
-                    WriteBitValue(_data, j, Address, value);
-                    j++;
+                    // In bit mode two values share one byte, the first in the high nibble.
+                    WriteBitValue(_data, j + i / 2, (uint)i, value);
+                    i++;
                 }
                 else
                 {
@@ -142,12 +142,15 @@ namespace Obdenix.Slmp
                 }
             }
 
+            if (SubCommand == SubCommand.BitWise)
+                Array.Resize(ref _data, 9 + Length);
+
             return _data;
         }
 
         private void WriteBitValue(byte[] data, int offset, uint pos, ushort value)
         {
-            // An odd address ORs the value into the low nibble, and an even address ORs it into
+            // An odd position ORs the value into the low nibble, and an even position ORs it into
             // the high nibble.
             data[offset] = pos % 2 != 0 ?
                 (byte)(data[offset] | value) :

@@ -46,9 +46,9 @@ public static class CustomListExecuteParameterContextExtensions
                     else
                     {
                         returnContext = CreateReturnContext(context);
-                        // Strings are IEnumerable too, so a TResult of string is added character
-                        // by character.
-                        if (typeof(TResult).IsArray || typeof(IEnumerable).IsAssignableFrom(typeof(TResult)))
+                        // Strings are IEnumerable too, so a TResult of string is kept out of this
+                        // path and added as a single value.
+                        if (typeof(TResult) != typeof(string) && (typeof(TResult).IsArray || typeof(IEnumerable).IsAssignableFrom(typeof(TResult))))
                         {
                             foreach (var value in (IEnumerable)result)
                                 AddValueToReturnContext(returnContext, value);

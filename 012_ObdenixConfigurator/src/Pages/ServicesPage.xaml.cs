@@ -357,7 +357,18 @@ namespace Obdenix.Configurator.Pages
             }
 
             // Start refuses a Disabled service.
-            ServiceStatusSnapshot st = await Task.Run(() => ServiceStatusMonitor.Query(side.ServiceName));
+            SetSideBusy(isHub, busy: true);
+            ServiceStatusSnapshot st;
+            try
+            {
+                st = await Task.Run(() => ServiceStatusMonitor.Query(side.ServiceName));
+            }
+            catch
+            {
+                SetSideBusy(isHub, busy: false);
+                _ = RefreshSideAsync(side, isHub);
+                throw;
+            }
             // Only a pure start is blocked. A restart of a Disabled service is left to the stop
             // and start tasks.
             if (start && !stop && st.IsDisabled)
@@ -371,6 +382,8 @@ namespace Obdenix.Configurator.Pages
                           + "Set its startup type to Automatic (Delayed Start) in the Windows "
                           + "Services app first.",
                     MessageSeverity.Info);
+                SetSideBusy(isHub, busy: false);
+                _ = RefreshSideAsync(side, isHub);
                 return;
             }
 
@@ -383,6 +396,8 @@ namespace Obdenix.Configurator.Pages
                     MessageDialog.Notify(_shell, "Another change is in progress",
                         "A configuration change is currently being applied, possibly from another "
                         + "session. Try again in a moment.", MessageSeverity.Info);
+                    SetSideBusy(isHub, busy: false);
+                    _ = RefreshSideAsync(side, isHub);
                     return;
                 }
             }

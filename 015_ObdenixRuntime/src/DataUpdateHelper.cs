@@ -8,6 +8,7 @@ using System.Linq;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Obdenix.Common.Csv;
 using Obdenix.Common.Data;
@@ -69,8 +70,8 @@ internal static class DataUpdateHelper
 	}
 
 	/// <summary>
-	/// Builds the JSON by hand, so text values and names are written without escaping; a quote or
-	/// backslash in a value produces invalid JSON.
+	/// Builds the JSON by hand, so names and list text values are written without escaping; a quote
+	/// or backslash in them produces invalid JSON.
 	/// </summary>
 	public static string ReadAsJson(Data data, string name)
 	{
@@ -96,12 +97,12 @@ internal static class DataUpdateHelper
 		switch (dataElement)
 		{
 		case StringElement stringElement:
-			stringBuilder.Append("\t\"value\": \"").Append((object)stringElement.Value ?? string.Empty).Append("\"");
+			stringBuilder.Append("\t\"value\": ").Append(JsonConvert.ToString(Convert.ToString((object)stringElement.Value)));
 			break;
 		case NumberElement numberElement:
-			// A null number is written as 0; a non-null double is appended with the current
-			// culture, so a comma decimal separator can appear in the output.
-			stringBuilder.Append("\t\"value\": ").Append((object)numberElement.Value ?? 0);
+			// A null number is written as 0; a non-null double is appended with the invariant
+			// culture, so the decimal separator is always a point.
+			stringBuilder.Append("\t\"value\": ").Append(Convert.ToString((object)numberElement.Value ?? 0, CultureInfo.InvariantCulture));
 			break;
 		case BooleanElement booleanElement:
 			// Booleans are lower-cased to match JSON's true and false literals.

@@ -105,8 +105,8 @@ namespace Obdenix.Runtime
         {
             var property = this[name.GetOrThrowIfNullOrWhiteSpace(nameof(name))];
 
-            // A missing property returns 0 whatever defaultValue is given.
-            if (property == null) return 0;
+            // A missing property returns defaultValue.
+            if (property == null) return defaultValue;
 
             return property.Value.AsDouble(defaultValue);
         }
@@ -120,8 +120,8 @@ namespace Obdenix.Runtime
         {
             var property = this[name.GetOrThrowIfNullOrWhiteSpace(nameof(name))];
 
-            // A missing property returns 0 whatever defaultValue is given.
-            if (property == null) return 0;
+            // A missing property returns defaultValue.
+            if (property == null) return defaultValue;
 
             return property.Value.AsInteger(defaultValue);
         }

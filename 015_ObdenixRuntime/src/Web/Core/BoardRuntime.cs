@@ -526,11 +526,12 @@ public sealed partial class BoardRuntime : IAsyncDisposable
 		sourceList.Items.RemoveAt(sourceIndex);
 
 		// The insert position is clamped to 0..Count of the target list after the source row is
-		// gone. Within one list, a drop below the old position shifts down by one: moving row 1 to
-		// index 4 of a 6-row list removes it (5 rows left), clamps to 4, then inserts at 3.
-		var insertIndex = Math.Max(0, Math.Min(targetIndex, targetList.Items.Count));
+		// gone. Within one list, a drop below the old position shifts down by one before the clamp:
+		// moving row 1 to index 4 of a 6-row list removes it (5 rows left), shifts to 3, then inserts at 3.
+		var insertIndex = targetIndex;
 		if (sourceList == targetList && sourceIndex < insertIndex)
 			insertIndex--;
+		insertIndex = Math.Max(0, Math.Min(insertIndex, targetList.Items.Count));
 
 		targetList.Items.Insert(insertIndex, row);
 

@@ -642,8 +642,9 @@ internal static class PackageLoadingExitPoints
                                 // one LoadList step per hop. Each element name maps to at most one
                                 // target per flow (the first one seen wins, see the ContainsKey
                                 // check), so the chain is linear; a cycle such as A -> B -> A
-                                // would never end this loop.
-                                while (reloadFlowTargetCollection.TryGetValue(dataElementName, out var nextTargetKey))
+                                // ends the walk before an element would be visited again.
+                                var visitedDataElements = new HashSet<string> { dataElementName };
+                                while (reloadFlowTargetCollection.TryGetValue(dataElementName, out var nextTargetKey) && visitedDataElements.Add(nextTargetKey))
                                 {
                                     dataElementName = nextTargetKey;
 

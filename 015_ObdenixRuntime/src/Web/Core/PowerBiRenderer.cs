@@ -151,7 +151,7 @@ public static partial class PowerBiRenderer
 
     private static string BuildErrorHtml(Exception exception)
     {
-        var message = StackFileInfoRegex().Replace(exception.ToString(), string.Empty);
+        var message = System.Net.WebUtility.HtmlEncode(StackFileInfoRegex().Replace(exception.ToString(), string.Empty));
         return "<!DOCTYPE html><html lang=\"en\"><head><meta charset=\"utf-8\"/><title></title></head><body>\r\n\r\n"
                + message
                + "\r\n\r\n</body></html>";

@@ -3392,7 +3392,7 @@ internal sealed class RuntimeManagementServer
                 ? new DirectoryInfo(resourceDirectory).EnumerateFiles(resourceId + ".*").FirstOrDefault()
                 : null;
 
-            if (existingFile == null)
+            if (existingFile == null || !IsInsideFolder(resourceDirectory, existingFile.FullName))
             {
                 return ProcessInternalServerError(result, "Obdenix resource not available.");
             }
@@ -3455,7 +3455,7 @@ internal sealed class RuntimeManagementServer
                 ? new DirectoryInfo(resourceDirectory).EnumerateFiles(resourceId + ".*").FirstOrDefault()
                 : null;
 
-            if (existingFile == null)
+            if (existingFile == null || !IsInsideFolder(resourceDirectory, existingFile.FullName))
             {
                 result.StatusCode = 404;
                 result.Content = "Specified file could not be found.";

@@ -37,9 +37,8 @@ namespace Obdenix.Runtime.Web.Management
         public async Task<bool> CallGetCloudStateAsync()
         {
             var getCloudStateResponse = await ClientRequestAsync("GetCloudConnectionState").ConfigureAwait(false);
-            // ClientRequestAsync returns null on pipe failure, so this unboxing cast throws in
-            // that case instead of returning false.
-            return (bool)getCloudStateResponse;
+            // ClientRequestAsync returns null on pipe failure, which is reported as false.
+            return getCloudStateResponse is bool cloudState && cloudState;
         }
 
         /// <summary>

@@ -241,7 +241,13 @@ namespace Obdenix.ExtensionKit.Hosting
                     Log?.Error("Remote process for " + _startupInfo.ID + " did not exit within timeout period and will be terminated.");
                     _process.Kill();
                 }
+
+                _process.Dispose();
             }
+
+            _appHost?.Stop();
+            (_pipe as IDisposable)?.Dispose();
+            _readyEvent?.Dispose();
         }
 
         public object GetService(Type serviceType)

@@ -21,7 +21,7 @@ namespace Obdenix.ExtensionKit.Hosting
         {
             // A path ending in ".xml" is the catalog file itself; any other path is a directory
             // holding "Extensions.xml".
-            var isCatalogPath = CatalogPath.EndsWith(".xml", StringComparison.OrdinalIgnoreCase);
+            var isCatalogPath = CatalogPath?.EndsWith(".xml", StringComparison.OrdinalIgnoreCase) == true;
 
             // A blank, missing file or missing directory path yields an empty catalog instead of
             // an error.

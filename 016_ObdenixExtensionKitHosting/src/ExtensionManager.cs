@@ -318,15 +318,16 @@ namespace Obdenix.ExtensionKit.Hosting
 
 							try
 							{
-								// Unloading by ID finds the first loaded extension with that ID,
-								// which is the one already registered, not the duplicate just
-								// loaded.
-								await UnloadExtensionAsync(definition.ID, 0);
+								// Only the duplicate just loaded is unloaded; the extension
+								// already registered with that ID stays in place.
+								await extension.UnloadAsync();
 							}
 							catch (Exception exc)
 							{
 								Log?.Error($"Error unloading duplicate extension '{definition.ID}'.", exc);
 							}
+
+							this.LoadedExtensions.Remove(extension);
 						}
 					}
 				}

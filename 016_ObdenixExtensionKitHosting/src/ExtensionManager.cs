@@ -212,8 +212,6 @@ namespace Obdenix.ExtensionKit.Hosting
 					}
 
 					this.Definitions = definitions.ToArray();
-					// The name sort keys a SortedList, so two definitions with the same Name make
-					// Add throw here, after the new lists were already assigned.
 					this.SortedDefinitions = definitions.Sort((d) => d.Name).ToArray();
 
 					return new List<ExtensionCatalogEntry>(notLoadedExtensions);

@@ -60,11 +60,12 @@ namespace Obdenix.ExtensionKit.Hosting
 			if(list == null || list.Count < 2 || keySelector == null)
 				return list;
 
-			// SortedList uses the current culture to compare strings and throws on a duplicate or
-			// null key, so keys must be unique and not null.
-			var sortList = new SortedList<string, T>();
+			// Keys are compared using the current culture; duplicate keys keep their original
+			// order and null keys sort first.
+			var sortList = new List<KeyValuePair<string, T>>();
 			foreach (var item in list)
-				sortList.Add(keySelector(item), item);
+				sortList.Add(new KeyValuePair<string, T>(keySelector(item), item));
+			sortList = sortList.OrderBy(kvp => kvp.Key, StringComparer.CurrentCulture).ToList();
 
 			var results = new List<T>();
 			foreach(var kvp in sortList)

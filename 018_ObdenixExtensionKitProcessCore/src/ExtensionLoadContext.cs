@@ -24,7 +24,7 @@ public class ExtensionLoadContext : AssemblyLoadContext
         if (assemblyPath != null)
         {
             /* always use the extension kit assembly from the default context */
-            if (assemblyName.Name == _extensionKitAssembly.GetName().Name && assemblyPath != _extensionKitAssembly.Location)
+            if (assemblyName.Name == _extensionKitAssembly.GetName().Name)
                 return _extensionKitAssembly;
 
             return LoadFromAssemblyPath(assemblyPath);

@@ -144,11 +144,12 @@ public static class StringExtensions
             while (true)
             {
                 var i = value.LastIndexOf(separator, start);
-                // No separator left before start: the whole value is kept, even if longer than
-                // maxLength.
+                // No separator left before start: the whole value is kept if it fits or no tail
+                // fitted, even if longer than maxLength.
                 if (i < 0)
                 {
-                    result = value;
+                    if (result.Length == 0 || value.Length <= maxLength)
+                        result = value;
                     break;
                 }
 

@@ -405,13 +405,13 @@ public class BoxRuntime
                     {
                         if (last.EthernetUsages[i].Description.ToLower().Contains("wireless"))
                         {
-                            wiFiSend = (last.EthernetUsages[i].BytesSent - beforeLast.EthernetUsages[i].BytesSent) * 0.008;
-                            wiFiReceive = (last.EthernetUsages[i].BytesReceived - beforeLast.EthernetUsages[i].BytesReceived) * 0.008;
+                            wiFiSend += (last.EthernetUsages[i].BytesSent - beforeLast.EthernetUsages[i].BytesSent) * 0.008;
+                            wiFiReceive += (last.EthernetUsages[i].BytesReceived - beforeLast.EthernetUsages[i].BytesReceived) * 0.008;
                         }
                         else
                         {
-                            internetSend = (last.EthernetUsages[i].BytesSent - beforeLast.EthernetUsages[i].BytesSent) * 0.008;
-                            internetReceive = (last.EthernetUsages[i].BytesReceived - beforeLast.EthernetUsages[i].BytesReceived) * 0.008;
+                            internetSend += (last.EthernetUsages[i].BytesSent - beforeLast.EthernetUsages[i].BytesSent) * 0.008;
+                            internetReceive += (last.EthernetUsages[i].BytesReceived - beforeLast.EthernetUsages[i].BytesReceived) * 0.008;
                         }
                     }
                 }

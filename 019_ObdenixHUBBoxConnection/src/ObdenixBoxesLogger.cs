@@ -20,6 +20,7 @@ public class ObdenixBoxesLogger
     private static readonly Queue<BoxAvailability> _queueBoxAvailability = new Queue<BoxAvailability>();
     private static readonly Queue<BoxAvailabilityEmail> _queueBoxAvailabilityEmail = new Queue<BoxAvailabilityEmail>();
     private static readonly Dictionary<int, EObdenixBoxState> _boxesStates= new Dictionary<int, EObdenixBoxState>();
+    private static readonly object _queueLock = new object();
 
     private static ObdenixHubDataBaseContext DBContext
     {
@@ -68,11 +69,23 @@ public class ObdenixBoxesLogger
             }
 
             // Timers start only after seeding, so no flush runs before the remembered states are
-            // loaded. If seeding throws, the catch below means neither timer is enabled.
+            // loaded. If seeding throws, the catch below still enables both timers.
             _boxStateLoggerTimer.Enabled = true;
             _boxStateLogEmailerTimer.Enabled = true;
         }
-        catch(Exception e){}
+        catch(Exception e)
+        {
+            _boxStateLoggerTimer.Enabled = true;
+            _boxStateLogEmailerTimer.Enabled = true;
+        }
+    }
+
+    private static T? DequeueOrDefault<T>(Queue<T> queue) where T : class
+    {
+        lock (_queueLock)
+        {
+            return queue.Count > 0 ? queue.Dequeue() : null;
+        }
     }
 
 
@@ -83,33 +96,36 @@ public class ObdenixBoxesLogger
         if (state == EObdenixBoxState.Locked)
             return;
 
-        // A box with no entry yet gives null, which differs from every state, so its first report
-        // is always queued for the database but never e-mailed.
-        EObdenixBoxState? lastState = _boxesStates.TryGetValue(boxID, out var value) ? value : null;
+        lock (_queueLock)
+        {
+            // A box with no entry yet gives null, which differs from every state, so its first report
+            // is always queued for the database but never e-mailed.
+            EObdenixBoxState? lastState = _boxesStates.TryGetValue(boxID, out var value) ? value : null;
 
-        if (lastState != state)
-        {
-            _queueBoxAvailability.Enqueue(new BoxAvailability(boxID, state));
-        }
-        //log state change email
-        if (lastState != null)
-        {
-            // Transitions into or out of New are logged but never e-mailed, and no e-mail goes out
-            // without an earlier known state.
-            if (lastState != state && lastState != EObdenixBoxState.New && state != EObdenixBoxState.New)
+            if (lastState != state)
             {
-                _queueBoxAvailabilityEmail.Enqueue(new BoxAvailabilityEmail(boxID, (EObdenixBoxState)lastState, state));
+                _queueBoxAvailability.Enqueue(new BoxAvailability(boxID, state));
             }
-        }
+            //log state change email
+            if (lastState != null)
+            {
+                // Transitions into or out of New are logged but never e-mailed, and no e-mail goes out
+                // without an earlier known state.
+                if (lastState != state && lastState != EObdenixBoxState.New && state != EObdenixBoxState.New)
+                {
+                    _queueBoxAvailabilityEmail.Enqueue(new BoxAvailabilityEmail(boxID, (EObdenixBoxState)lastState, state));
+                }
+            }
 
-        // The remembered state is updated on every call, including repeats, so the next call
-        // compares against the latest report rather than the last logged one.
-        if (!_boxesStates.ContainsKey(boxID))
-        {
-            _boxesStates.Add(boxID, state);
+            // The remembered state is updated on every call, including repeats, so the next call
+            // compares against the latest report rather than the last logged one.
+            if (!_boxesStates.ContainsKey(boxID))
+            {
+                _boxesStates.Add(boxID, state);
+            }
+            else
+                _boxesStates[boxID] = state;
         }
-        else
-            _boxesStates[boxID] = state;
     }
 
 
@@ -136,7 +152,7 @@ public class ObdenixBoxesLogger
 
                     while (_queueBoxAvailability.Count > 0)
                     {
-                        BoxAvailability? boxAvailability = _queueBoxAvailability.Dequeue();
+                        BoxAvailability? boxAvailability = DequeueOrDefault(_queueBoxAvailability);
 
                         if (boxAvailability != null)
                         {
@@ -195,7 +211,10 @@ public class ObdenixBoxesLogger
                     // resend older changes.
                     if (setting == null || setting.SettingValue == "No")
                     {
-                        _queueBoxAvailabilityEmail.Clear();
+                        lock (_queueLock)
+                        {
+                            _queueBoxAvailabilityEmail.Clear();
+                        }
                         _boxStateLogEmailerTimer.Enabled = true;
                         return;
                         
@@ -203,7 +222,7 @@ public class ObdenixBoxesLogger
                     
                     while (_queueBoxAvailabilityEmail.Count > 0)
                     {
-                        BoxAvailabilityEmail? boxAvailabilityEmail = _queueBoxAvailabilityEmail.Dequeue();
+                        BoxAvailabilityEmail? boxAvailabilityEmail = DequeueOrDefault(_queueBoxAvailabilityEmail);
                      
                         // Each e-mail has its own try, so one failure drops only that message and
                         // the loop continues with the rest of the queue.

@@ -45,10 +45,11 @@ namespace Obdenix.BuildingBlocks
 
         public override CodeInfo GenerateCode()
         {
-            // Unconnected inputs are inserted as they come back from ValueToCode, without a
-            // default.
+            // Unconnected inputs fall back to a default so the call keeps both arguments.
             string valLuaDate = Blockx.Lua.ValueToCode(this, "LUADATE", Order.None);
+            if (string.IsNullOrEmpty(valLuaDate)) valLuaDate = "nil";
             string valAdd = Blockx.Lua.ValueToCode(this, "ADD", Order.None);            
+            if (string.IsNullOrEmpty(valAdd)) valAdd = "0";
             string fieldTimeType = (string)GetFieldValue("TIMETYPE");
             // With unit "month" and amount 1 this gives date.addmonth(d, 1).
             string code = $"date.add{fieldTimeType}({valLuaDate}, {valAdd})";

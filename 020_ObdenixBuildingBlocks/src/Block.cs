@@ -621,7 +621,7 @@ namespace Obdenix.BuildingBlocks
 
         /// <summary>
         /// Returns the single connected value input. It returns null when none are connected or
-        /// when two or more are. Every input is expected to carry a non-null Connection here.
+        /// when two or more are. Inputs without a Connection, such as dummy inputs, are skipped.
         /// </summary>
         public Connection GetOnlyInputValueConnection()
         {
@@ -631,7 +631,7 @@ namespace Obdenix.BuildingBlocks
             {
                 var current = input.Connection;
 
-                if (current.IsInputValue() && current.TargetConnection != null)
+                if (current != null && current.IsInputValue() && current.TargetConnection != null)
                 {
                     if (connection != null)
                     {
@@ -1946,11 +1946,11 @@ namespace Obdenix.BuildingBlocks
 
             var collapsedText = ToCollapsedText();
 
-            // An existing label only has its text updated. The append below then runs anyway, on
-            // the same input.
+            // An existing label only has its text updated, and nothing new is appended.
             if (GetField(fieldName) is FieldLabel fieldLabel)
             {
                 fieldLabel.Text = collapsedText;
+                return;
             }
 
             var collapsed = GetInput(inputName) ?? AppendDummyInput(inputName);
@@ -1988,10 +1988,10 @@ namespace Obdenix.BuildingBlocks
                             tokens.RemoveAt(i);       // Paren: ")"
                             tokens.RemoveAt(i - 1);   // Paren: "("
                             // Stepping back by two, together with the loop's own increment,
-                            // resumes at i - 1. This lets nested single-token groups collapse
+                            // resumes at i - 1, but never below 2. This lets nested single-token groups collapse
                             // repeatedly. Example: ["(", "(", "x", ")", ")"] first becomes ["(",
                             // "x", ")"] and then ["x"].
-                            i -= 2;                   // Start again at previous index!
+                            i = Math.Max(i - 2, 1);   // Start again at previous index!
                         }
                     }
                 }

@@ -81,7 +81,7 @@ namespace Obdenix.BuildingBlocks
             // script. This strips its leading blank lines and trailing whitespace.
             var result = Regex.Replace(code.ToString(), @"^\s+\n", string.Empty);
             result = Regex.Replace(result, @"\n\s+$", string.Empty);
-            result = Regex.Replace(result, @"[ \t]+\n", string.Empty);
+            result = Regex.Replace(result, @"[ \t]+\n", "\n");
 
             return result;
         }
@@ -276,11 +276,11 @@ namespace Obdenix.BuildingBlocks
         /// </summary>
         public string Quote(string text)
         {
-            // Escape already escaped quotes.
-            text = Regex.Replace(text ?? string.Empty, @"\\'", @"\\\'");
+            // Escape backslashes and line breaks.
+            text = (text ?? string.Empty).Replace("\\", "\\\\").Replace("\n", "\\n").Replace("\r", "\\r");
 
             // Escape with backslashes.
-            text = Regex.Replace(text, @"(?<!\\)'", @"\'");
+            text = text.Replace("'", "\\'");
 
             return $"'{text}'";
         }

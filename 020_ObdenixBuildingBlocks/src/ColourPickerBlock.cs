@@ -54,7 +54,7 @@ namespace Obdenix.BuildingBlocks
                 // A non-hex value is used as a lowercase member name, for example "Red" gives
                 // brushes.red.
                 ColourPicker = "brushes." +
-                       ColourPicker.ToLowerInvariant();
+                       ColourPicker?.ToLowerInvariant();
                 return (ColourPicker, Order.Atomic);
             }                           
         }

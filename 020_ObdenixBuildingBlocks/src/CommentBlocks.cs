@@ -52,11 +52,14 @@ namespace Obdenix.BuildingBlocks
 
         protected override void UpdateAfterCollapsedChanged()
         {
-            // The inputs are only resynced and shown again when the block is expanded. While
+            // The inputs are only shown again when the block is expanded. While
             // collapsed they stay as they are.
             if (Collapsed == false)
             {
-                UpdateTextInput();
+                bool isMultilineTextInput = IsMultilineTextInput();
+
+                GetInput("MLINP")?.SetVisible(isMultilineTextInput);
+                GetInput("SLINP")?.SetVisible(!isMultilineTextInput);
             }
         }
 
@@ -75,8 +78,10 @@ namespace Obdenix.BuildingBlocks
                 // The stored text may hold literal "\n" sequences, for example when it was last
                 // edited as a single line. It is converted to real line breaks before it is placed
                 // in the block comment.
+                string level = GetLongBracketLevel(multilineCommentContent);
+
                 string result = (multilineCommentContent.IsNullOrEmpty() ? string.Empty
-                                                                         : "--[[\n" + multilineCommentContent + "\n--]]\n");
+                                                                         : "--[" + level + "[\n" + multilineCommentContent + "\n--]" + level + "]\n");
 
                 return result;
             }
@@ -375,6 +380,18 @@ namespace Obdenix.BuildingBlocks
         {
             // The literal line breaks need to be converted back to actual ones, so they can be displayed as multiple lines...
             return text.Trim().Replace("\\r", string.Empty).Replace("\\n", "\n").TrimEnd('\n');
+        }
+
+        private static string GetLongBracketLevel(string text)
+        {
+            string level = string.Empty;
+
+            while (text.Contains("]" + level + "]"))
+            {
+                level += "=";
+            }
+
+            return level;
         }
     }
 

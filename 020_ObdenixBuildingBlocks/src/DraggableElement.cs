@@ -277,7 +277,14 @@ public class DraggableElement : FrameworkElement
             // This undoes the 0.7 opacity set at drag start. A resize drag never lowered it, so
             // setting 1.0 changes nothing there.
             Opacity = 1.0;
+            bool raiseCompleted = _dragStarted;
             ResetDragData();
+            if (raiseCompleted)
+                RaiseDragCompleted(
+                    _previousScreenPosition.X - _startScreenPosition.X,
+                    _previousScreenPosition.Y - _startScreenPosition.Y,
+                    true,
+                    e);
         }
     }
 
@@ -401,8 +408,8 @@ public class DraggableElement : FrameworkElement
                     // in the lostmousecacpture event)
                     if (e.MouseDevice.LeftButton != MouseButtonState.Pressed)
                     {
-                        // This path stops the drag without raising DragCompleted, so listeners
-                        // must cope with a drag that never completes.
+                        // Releasing the capture here ends the drag through OnLostMouseCapture,
+                        // which raises DragCompleted as canceled.
                         if (e.MouseDevice.Captured == this)
                             ReleaseMouseCapture();
                         IsDragging = false;

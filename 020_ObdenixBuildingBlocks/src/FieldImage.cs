@@ -71,7 +71,8 @@ namespace Obdenix.BuildingBlocks
             {
                 // The rest of the path is appended to the resource namespace, so "~ER#:a.png"
                 // looks up "Obdenix.BuildingBlocks.Resources.Media.a.png".
-                imageFile = imageFile.Substring(FieldImage.EmbeddedResourcePrefix.Length);
+                // Folder separators become dots, matching how manifest resource names are formed.
+                imageFile = imageFile.Substring(FieldImage.EmbeddedResourcePrefix.Length).Replace('/', '.').Replace('\\', '.');
             }
 
             BitmapImage image = new BitmapImage();

@@ -138,10 +138,11 @@ namespace Obdenix.BuildingBlocks
             else
             {
                 Date = CreateDateFormat(DateTime.Now);
+                return;
             }
             
-            // Listeners get the raw text that was set, even when it failed to parse and was then
-            // replaced by today's date.
+            // Listeners get the text that was set; text that failed to parse was replaced by
+            // today's date, and that reset has already notified them.
             RaiseDateChanged(_oldDate, date);
             
             _oldDate = date;
@@ -366,7 +367,7 @@ namespace Obdenix.BuildingBlocks
         /// </summary>
         public static string CreateDateFormat(DateTime dt)
         {
-            return dt.ToString("yyyy-MM-dd");
+            return dt.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
         }
         
         #endregion

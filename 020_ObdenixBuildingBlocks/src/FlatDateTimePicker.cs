@@ -622,9 +622,9 @@ namespace Obdenix.BuildingBlocks
 
         public static string CreateDateFormat(DateTime date)
         {
-            // This uses the current culture's calendar and separators. The text must still parse
+            // This uses the invariant culture's calendar and separators. The text must still parse
             // with the invariant culture in UpdateDate.
-            return date.ToString(OutputFormat);
+            return date.ToString(OutputFormat, CultureInfo.InvariantCulture);
         }
     }
 }

@@ -151,8 +151,9 @@ namespace Obdenix.BuildingBlocks
                 Circle.Fill = SelectedBrush;
                 Circle.Visibility = Visibility.Visible;
 
-                // Selecting while hovered stores the hover foreground as the one to restore.
-                _oldForeground = Foreground;
+                // While hovered, _oldForeground already holds the foreground to restore.
+                if (!LayoutRoot.IsMouseOver)
+                    _oldForeground = Foreground;
                 Foreground = ColorHelper.CreateSecondaryBrush(SelectedBrush);
             }
             else

@@ -36,7 +36,7 @@ namespace Obdenix.BuildingBlocks
                 {
                     // "x and 1 or 0" relies on Lua's and/or short-circuit; it is tagged with Or
                     // precedence so callers wrap it when needed.
-                    return ($"{input} and 1 or 0", Order.Or);
+                    return ($"({input}) and 1 or 0", Order.Or);
                 }
             }
             return ($"tonumber({input})", Order.Atomic);

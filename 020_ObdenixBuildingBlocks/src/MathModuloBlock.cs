@@ -59,10 +59,10 @@ namespace Obdenix.BuildingBlocks
         /// </summary>
         public override CodeInfo GenerateCode()
         {
-            // Operands are requested with Order.None while the result claims Multiplicative, so
-            // compound operands are not wrapped in parentheses here.
-            var divident = Blockx.Lua.ValueToCode(this, "DIVIDEND", Order.None) ?? "0";
-            var divisor = Blockx.Lua.ValueToCode(this, "DIVISOR", Order.None) ?? "0";
+            // Operands are requested with Order.Multiplicative, matching the result, so
+            // compound operands are wrapped in parentheses here.
+            var divident = Blockx.Lua.ValueToCode(this, "DIVIDEND", Order.Multiplicative) ?? "0";
+            var divisor = Blockx.Lua.ValueToCode(this, "DIVISOR", Order.Multiplicative) ?? "0";
             // 3 % 10 gives 3, the value logged in the description example.
             return (divident + " % " + divisor, Order.Multiplicative);
         }

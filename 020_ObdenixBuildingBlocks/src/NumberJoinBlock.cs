@@ -115,20 +115,20 @@ namespace Obdenix.BuildingBlocks
 
             if (_items == 2)
             {
-                // Both operands are requested at Concatenation precedence, not the operator's own,
-                // so a child binding looser than that gets parenthesised. The whole expression
+                // Both operands are requested at the operator's own precedence, so a child binding
+                // as loose or looser gets parenthesised. The whole expression
                 // reports the operator's precedence.
-                var firstParameter = Blockx.Lua.ValueToCode(this, "ADD0", Order.Concatenation) ?? "0";
-                var secondParameter = Blockx.Lua.ValueToCode(this, "ADD1", Order.Concatenation) ?? "0";
+                var firstParameter = Blockx.Lua.ValueToCode(this, "ADD0", strongest) ?? "0";
+                var secondParameter = Blockx.Lua.ValueToCode(this, "ADD1", strongest) ?? "0";
                 return ($"{firstParameter} {operation} {secondParameter}", strongest);
             }
 
             string[] parameters = new string[_items];
             for (int i = 0; i < _items; i++)
             {
-                // With three or more inputs the operands are requested at Order.None and joined
-                // flat, e.g. "a - b - c". An empty input becomes "0".
-                parameters[i] = Blockx.Lua.ValueToCode(this, $"ADD{i}", Order.None) ?? "0";
+                // With three or more inputs the operands are requested at the operator's precedence
+                // and joined, e.g. "a - b - c". An empty input becomes "0".
+                parameters[i] = Blockx.Lua.ValueToCode(this, $"ADD{i}", strongest) ?? "0";
             }
 
             var expr = string.Join($" {operation} ", parameters);

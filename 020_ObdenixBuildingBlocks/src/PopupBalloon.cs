@@ -185,7 +185,8 @@ namespace Obdenix.BuildingBlocks
                 pathBuilder.Append(_cornerPathInfo.PathBottomRight);
                 pathBuilder.HorizontalLineToR(-width + cornerRadius);
                 pathBuilder.Append(_cornerPathInfo.PathBottomLeft);
-                pathBuilder.VerticalLineToR(-height + TailHeight + strokeThickness);
+                pathBuilder.VerticalLineToR(-height + TailHeight + cornerRadius -
+                                            (strokeThickness < 1 ? offset : strokeThickness));
             }
             else
             {
@@ -201,9 +202,10 @@ namespace Obdenix.BuildingBlocks
                 pathBuilder.LineToR(-(TailWidth / 2), -TailHeight);
                 pathBuilder.HorizontalLineToR(-((width - TailWidth - cornerRadius) / 2));
                 pathBuilder.Append(_cornerPathInfo.PathBottomLeft);
-                // Both branches end on the left edge at the same height before Close, so the
+                // Both branches end on the left edge at the subpath start before Close, so the
                 // outline closes without a visible seam.
-                pathBuilder.VerticalLineToR(-height + TailHeight + strokeThickness);
+                pathBuilder.VerticalLineToR(-height + TailHeight + cornerRadius +
+                                            (strokeThickness < 1 ? offset : strokeThickness));
             }
 
             pathBuilder.Close();

@@ -154,9 +154,8 @@ namespace Obdenix.BuildingBlocks
             {
                 if (Target != null)
                 {
-                    // Reads Target.Width, so a Target with auto (NaN) size never satisfies the
-                    // range test and stays unchanged.
-                    var width = Target.Width + e.HorizontalChange;
+                    // Reads Target.Width, or the rendered size when the Target is auto (NaN) sized.
+                    var width = (double.IsNaN(Target.Width) ? Target.ActualWidth : Target.Width) + e.HorizontalChange;
 
                     // Each axis is checked on its own; a step that would leave the range is
                     // dropped entirely, not clamped to the limit.
@@ -165,7 +164,7 @@ namespace Obdenix.BuildingBlocks
                         Target.Width = width;
                     }
 
-                    var height = Target.Height + e.VerticalChange;
+                    var height = (double.IsNaN(Target.Height) ? Target.ActualHeight : Target.Height) + e.VerticalChange;
 
                     if (MinHeight <= height && height <= MaxHeight)
                     {

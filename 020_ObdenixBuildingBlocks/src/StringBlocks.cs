@@ -29,7 +29,7 @@ namespace Obdenix.BuildingBlocks
 
         public override CodeInfo GenerateCode()
         {
-            var valueInputCode = Blockx.Lua.ValueToCode(this, "VALUE", Order.None);
+            var valueInputCode = Blockx.Lua.ValueToCode(this, "VALUE", Order.Concatenation);
             string text = (string)GetFieldValue("TEXT");
             // multi-line, i.e. using [[]]
             int numberOfEqualsigns; for (numberOfEqualsigns = 0; (text + "]").Contains("]" + new string('=', numberOfEqualsigns) + "]"); numberOfEqualsigns++) { };
@@ -41,7 +41,7 @@ namespace Obdenix.BuildingBlocks
             {
                 // A connected VALUE input is concatenated after the literal, so the block reads as
                 // the text followed by that value.
-                return ($"{quoteLeft}{text}{quoteRight} .. {valueInputCode}", Order.Atomic);
+                return ($"{quoteLeft}{text}{quoteRight} .. {valueInputCode}", Order.Concatenation);
             }
             return (quoteLeft + text + quoteRight, Order.Atomic);
         }
@@ -86,14 +86,14 @@ namespace Obdenix.BuildingBlocks
 
         public override CodeInfo GenerateCode()
         {
-            var valueInputCode = Blockx.Lua.ValueToCode(this, "VALUE", Order.None);
+            var valueInputCode = Blockx.Lua.ValueToCode(this, "VALUE", Order.Concatenation);
             string text = Blockx.Lua.Quote((string) GetFieldValue("TEXT"));
 
             if (valueInputCode != null)
             {
                 // The field text is always quoted first; an attached value is only appended with
                 // "..", never put inside the quotes.
-                text = text + " .. " + valueInputCode;
+                return (text + " .. " + valueInputCode, Order.Concatenation);
             }
 
 
@@ -472,11 +472,10 @@ namespace Obdenix.BuildingBlocks
         public override CodeInfo GenerateCode()
         {
             string text = Blockx.Lua.ValueToCode(this, "TEXT", Order.None) ?? "''";
-            // The pattern is put inside a [[ ]] long bracket. Any single quotes around the
-            // generated pattern code are stripped first, so a quoted literal becomes the raw
-            // pattern text. The pattern itself must not contain "]]".
-            string pattern = Blockx.Lua.ValueToCode(this, "PATTERN", Order.None)?.Trim('\'') ?? string.Empty;
-            return ($"string.containspattern({text}, [[{pattern}]])", Order.Relational);
+            // The pattern input is passed as an expression, so its runtime value is used as the
+            // pattern.
+            string pattern = Blockx.Lua.ValueToCode(this, "PATTERN", Order.None) ?? "''";
+            return ($"string.containspattern({text}, {pattern})", Order.Relational);
         }
     }
 

@@ -154,6 +154,8 @@ namespace Obdenix.BuildingBlocks
 			}
 			else
 			{
+				ResetDragData();
+
 				// Restoration on click happens only when the block outline was hit, not the empty
 				// margin of the cell.
 				if (IsBlockClicked(e, out Block block))

@@ -114,13 +114,13 @@ namespace Obdenix.BuildingBlocks
         }
 
         /// <summary>
-        /// Unregisters the passed in type identified by its <see cref="Type.Name"/> with the associated type name.
+        /// Unregisters the passed in type identified by its default type name, as derived on registration.
         /// </summary>
         /// <typeparam name="T">The type whose name will be unregistered.</typeparam>
         public void Unregister<T>()
             where T : TBase
         {
-            Unregister(typeof(T).Name);
+            Unregister(GetTypeName(typeof(T), null));
         }
 
         /// <summary>
@@ -244,16 +244,16 @@ namespace Obdenix.BuildingBlocks
         }
 
         /// <summary>
-        /// Alias keys are stored lower-case and matched against the name exactly as given. After
+        /// Alias keys are stored lower-case and matched against the lower-cased name. After
         /// that, the primary lookup through the indexer lower-cases the name.
         /// </summary>
         private Type GetDataType(ref string typeName)
         {
             if (typeName.IsNotNullOrEmpty())
             {
-                if (_alternativeTypeNameMap.ContainsKey(typeName))
+                if (_alternativeTypeNameMap.ContainsKey(typeName.ToLowerInvariant()))
                 {
-                    var newName = _alternativeTypeNameMap[typeName];
+                    var newName = _alternativeTypeNameMap[typeName.ToLowerInvariant()];
                     if (newName.IsNotNullOrEmpty())
                     {
                         typeName = newName;

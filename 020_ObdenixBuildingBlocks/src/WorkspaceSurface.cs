@@ -139,8 +139,8 @@ public class WorkspaceSurface : TemplatedControl
 	}
 
 	/// <summary>
-	/// Only the first layout child that is not a Block gets checked; the loop returns on its first
-	/// pass, so later children are never searched.
+	/// Each layout child that is not a Block is checked in turn, with its descendants, and the
+	/// first match is returned.
 	/// </summary>
 	public T GetControl<T>() where T : Control
 	{
@@ -152,7 +152,11 @@ public class WorkspaceSurface : TemplatedControl
 				{
 					return val ?? default(T);
 				}
-				return child.GetDescendantsBasedOn<T>().FirstOrDefault();
+				T found = child.GetDescendantsBasedOn<T>().FirstOrDefault();
+				if (found != null)
+				{
+					return found;
+				}
 			}
 		}
 		return null;
@@ -456,8 +460,8 @@ public class WorkspaceSurface : TemplatedControl
 				WorkspaceSurface.MigrateHubFolderValueInputToState(element);
 			}
 			// Joins separate DATE and TIME fields into a single DATETIME field. The parsed TIME
-			// text, which may hold a full date, gives the result, and the DATE field is renamed to
-			// keep it.
+			// text gives the result, taking its date from the DATE field when it holds only a time
+			// of day, and the DATE field is renamed to keep it.
 			if (element.TryGetAttributeValueIfNotEmptyOrWhiteSpace("type", out var value2) && value2 == "date_createlua")
 			{
 				XElement xElement = null;
@@ -475,9 +479,10 @@ public class WorkspaceSurface : TemplatedControl
 				}
 				// If the TIME text does not parse with the invariant culture, both fields are left
 				// as they are.
-				if (xElement != null && xElement2 != null && DateTime.TryParse(xElement2.Value, CultureInfo.InvariantCulture, DateTimeStyles.None, out var result))
+				DateTime date = DateTime.MinValue;
+				if (xElement != null && xElement2 != null && DateTime.TryParse(xElement2.Value, CultureInfo.InvariantCulture, DateTimeStyles.NoCurrentDateDefault, out var result) && (result.Date != DateTime.MinValue.Date || DateTime.TryParse(xElement.Value, CultureInfo.InvariantCulture, DateTimeStyles.None, out date)))
 				{
-					xElement.Value = result.ToString("yyyy-MM-dd HH:mm:ss");
+					xElement.Value = ((result.Date == DateTime.MinValue.Date) ? (date.Date + result.TimeOfDay) : result).ToString("yyyy-MM-dd HH:mm:ss");
 					xElement.Attribute("name").Value = "DATETIME";
 					xElement2.Remove();
 				}

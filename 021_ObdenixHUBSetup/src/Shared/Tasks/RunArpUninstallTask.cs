@@ -73,8 +73,9 @@ namespace Obdenix.HUB.Setup.Shared.Tasks
             progress?.Report(new TaskProgress { Message = $"Uninstalling '{pattern}'..." });
             try
             {
-                // Hand the registered uninstall string to cmd untouched: it carries its own quotes.
-                var psi = new ProcessStartInfo { FileName = "cmd.exe", Arguments = "/c " + command, UseShellExecute = false, CreateNoWindow = true };
+                // Hand the registered uninstall string to cmd inside one outer pair of quotes, which
+                // /s strips: the string itself carries its own quotes.
+                var psi = new ProcessStartInfo { FileName = "cmd.exe", Arguments = "/s /c \"" + command + "\"", UseShellExecute = false, CreateNoWindow = true };
                 using var process = Process.Start(psi);
                 // The timeout starts only once the process has started. If the caller cancels, the
                 // process is killed too, without a message.

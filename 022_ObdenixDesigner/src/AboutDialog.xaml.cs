@@ -34,7 +34,7 @@ namespace Obdenix.Designer
             DebugFunctions.IsChecked = SettingsHelper.ReadShowDebugFunctions();
             RuntimeDebugMode.IsChecked = SettingsHelper.ReadEnableRuntimeDebugMode();
             TouchpadOptimizedCheckBox.IsChecked = SettingsHelper.ReadTouchpadOptmized();
-            if (Versioning.CurrentVersion.IsCurrentDebug.Value)
+            if (Versioning.CurrentVersion.IsCurrentDebug.GetValueOrDefault())
             {
                 DebugFunctions.Visibility = Visibility.Visible;
                 AllowEmptyPasswordsCheckBox.Visibility = Visibility.Visible;

@@ -347,6 +347,7 @@ namespace Obdenix.Designer
                         OriginalTable.Columns.Remove(dataColumn);
                         OriginalTable.Columns.Add(newDataColumn);
                         newDataColumn.SetOrdinal(ordinal);
+                        dataColumn = newDataColumn;
 
                         for (int row = 0; row < OriginalTable.Rows.Count; ++row)
                         {

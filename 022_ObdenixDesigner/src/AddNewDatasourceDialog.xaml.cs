@@ -537,8 +537,8 @@ namespace Obdenix.Designer
 
                 object selectedItem = this.ExtensionsListView.SelectedItem;
 
-                if (selectedItem is ExtensionDefinition definition == false ||
-                    definition.ID.IsNullOrWhiteSpace())
+                if (selectedItem is ExtensionItemViewModel extensionViewModel == false ||
+                    extensionViewModel.Id.IsNullOrWhiteSpace())
                 {
                     return;
                 }
@@ -552,8 +552,8 @@ namespace Obdenix.Designer
                          {
                              try
                              {
-                                 extensionFolderPath = Path.Combine(extensionsFolderPath, definition.ID);
-                                 destinationFilePath = Path.Combine(extensionsFolderPath, definition.ID + ".zip");
+                                 extensionFolderPath = Path.Combine(extensionsFolderPath, extensionViewModel.Id);
+                                 destinationFilePath = Path.Combine(extensionsFolderPath, extensionViewModel.Id + ".zip");
 
                                  this.DeleteFileAndIgnoreIfFails(destinationFilePath);
 

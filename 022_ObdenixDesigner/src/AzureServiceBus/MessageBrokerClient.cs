@@ -338,7 +338,7 @@ namespace Obdenix.Designer.AzureServiceBus
                      i < messagesCount;
                      i++)
                 {
-                    receivedMessage = await receiver.ReceiveMessageAsync(TimeSpan.MaxValue, _cancellationTokenSource.Token)
+                    receivedMessage = await receiver.ReceiveMessageAsync(TimeSpan.MaxValue, cts.Token)
                         .ConfigureAwait(false);
 
                     if (receivedMessage == null)

@@ -117,9 +117,11 @@ namespace Obdenix.Designer.AzureServiceBus
             try
             {
                 var client = GetOrCreateTopicClientForDevice(device, hubInfo);
-                // Handlers are added on every call, also when an existing client is reused, so
-                // calling this twice with the same handlers makes them fire twice per message.
+                // Handlers are removed before being added, so reusing an existing client with the
+                // same handlers does not make them fire twice per message.
+                client.MessageReceived -= messageReceivedHandler;
                 client.MessageReceived += messageReceivedHandler;
+                client.ExceptionEncountered -= exceptionEncounteredHandler;
                 client.ExceptionEncountered += exceptionEncounteredHandler;
 
                 await client.ConnectAsync(reconnect).ConfigureAwait(false);
@@ -485,41 +487,45 @@ namespace Obdenix.Designer.AzureServiceBus
                 using (var cts = CancellationTokenSource.CreateLinkedTokenSource(ctsToken))
                 {
                     // If the device has no registered client, a temporary one is created. It is
-                    // stopped after the check so it does not leak; it is not stopped if the
-                    // request throws.
+                    // stopped after the check so it does not leak, also if the request throws.
                     var client = _serviceBusCommunicationClientMap.ContainsKey(device.CloudId) 
                         ? _serviceBusCommunicationClientMap[device.CloudId] 
                         : new MessageBrokerClient(device.CloudId, () => GetCloudHubUrl(hubInfo));
 
-                    await client.ConnectAsync().ConfigureAwait(false);
-
-                    // The timeout starts only after connecting, so the 10 seconds cover the
-                    // request alone, not the connection setup.
-                    cts.CancelAfter(TimeSpan.FromSeconds(10));
-
-                    MessageBrokerResponse response;
-
-                    // Edge devices and other devices are probed with "default"; ObdenixDevice is
-                    // probed with "GetHealthInfo".
-                    if (device is ObdenixEdgeDevice)
+                    try
                     {
-                        response = await client.SendRequestMessageAsync("default", string.Empty, username, password, accessToken, deviceUserAccessToken, cts.Token).ConfigureAwait(false);
-                    }
-                    else if (device is ObdenixDevice)
-                    {
-                        response = await client.SendRequestMessageAsync("GetHealthInfo", string.Empty, username, password, accessToken, deviceUserAccessToken, cts.Token).ConfigureAwait(false);
-                    }
-                    else
-                    {
-                        response = await client.SendRequestMessageAsync("default", string.Empty, username, password, accessToken, deviceUserAccessToken, cts.Token).ConfigureAwait(false);
-                    }
+                        await client.ConnectAsync().ConfigureAwait(false);
 
-                    if (!_serviceBusCommunicationClientMap.ContainsKey(device.CloudId))
-                    {
-                        await client.StopAsync().ConfigureAwait(false);
-                    }
+                        // The timeout starts only after connecting, so the 10 seconds cover the
+                        // request alone, not the connection setup.
+                        cts.CancelAfter(TimeSpan.FromSeconds(10));
 
-                    return response.IsSuccessful;
+                        MessageBrokerResponse response;
+
+                        // Edge devices and other devices are probed with "default"; ObdenixDevice is
+                        // probed with "GetHealthInfo".
+                        if (device is ObdenixEdgeDevice)
+                        {
+                            response = await client.SendRequestMessageAsync("default", string.Empty, username, password, accessToken, deviceUserAccessToken, cts.Token).ConfigureAwait(false);
+                        }
+                        else if (device is ObdenixDevice)
+                        {
+                            response = await client.SendRequestMessageAsync("GetHealthInfo", string.Empty, username, password, accessToken, deviceUserAccessToken, cts.Token).ConfigureAwait(false);
+                        }
+                        else
+                        {
+                            response = await client.SendRequestMessageAsync("default", string.Empty, username, password, accessToken, deviceUserAccessToken, cts.Token).ConfigureAwait(false);
+                        }
+
+                        return response.IsSuccessful;
+                    }
+                    finally
+                    {
+                        if (!_serviceBusCommunicationClientMap.ContainsKey(device.CloudId))
+                        {
+                            await client.StopAsync().ConfigureAwait(false);
+                        }
+                    }
                 }
             }
             catch

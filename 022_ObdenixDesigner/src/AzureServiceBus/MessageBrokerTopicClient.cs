@@ -87,7 +87,13 @@ namespace Obdenix.Designer.AzureServiceBus
                     return; //Already connected.
                 }
 
+                var messageReceived = MessageReceived;
+                var exceptionEncountered = ExceptionEncountered;
+
                 await StopAsync();
+
+                MessageReceived = messageReceived;
+                ExceptionEncountered = exceptionEncountered;
             }
 
             _cancellationTokenSource = new CancellationTokenSource();
@@ -144,7 +150,8 @@ namespace Obdenix.Designer.AzureServiceBus
         /// </summary>
         private async Task HandleSubscriptionsAsync(ServiceBusReceiver receiver, string topicName)
         {
-            while (!_cancellationTokenSource.IsCancellationRequested)
+            var cancellationToken = _cancellationTokenSource.Token;
+            while (!cancellationToken.IsCancellationRequested)
             {
                 try
                 {
@@ -162,9 +169,16 @@ namespace Obdenix.Designer.AzureServiceBus
                     // concurrently and out of order, off the UI thread.
                     _handleAcceptedTopicMessageTasks.Add(Task.Run(async () =>
                     {
-						var jObject = JToken.Parse(Encoding.UTF8.GetString(serviceBusMessage.Body.ToArray()));
-						MessageReceived?.Invoke(this, new TopicMessageReceivedEventArgs(jObject));
-                    }, _cancellationTokenSource.Token));
+                        try
+                        {
+							var jObject = JToken.Parse(Encoding.UTF8.GetString(serviceBusMessage.Body.ToArray()));
+							MessageReceived?.Invoke(this, new TopicMessageReceivedEventArgs(jObject));
+                        }
+                        catch (Exception handlerException)
+                        {
+                            ExceptionEncountered?.Invoke(this, new ExceptionEventArgs(handlerException));
+                        }
+                    }, cancellationToken));
 				}
 				catch (ServiceBusException ex) when (ex.Reason == ServiceBusFailureReason.MessagingEntityNotFound)
                 {
@@ -247,7 +261,7 @@ namespace Obdenix.Designer.AzureServiceBus
             await Task.WhenAny(Task.WhenAll(new[] { _backgroundListenerTask }), Task.Delay(2000));
 
             // Clearing the events detaches every subscriber, so a later ConnectAsync on this
-            // instance raises events to no one until handlers are added again.
+            // instance, other than a reconnect, raises events to no one until handlers are added again.
             MessageReceived = null;
             ExceptionEncountered = null;
 
@@ -309,9 +323,9 @@ namespace Obdenix.Designer.AzureServiceBus
                 _cancellationTokenSource?.Dispose();
                 _cancellationTokenSource = null;
 
-                // This dereferences _backgroundListenerTask without a null check, so it throws if
-                // the client never connected or was already disposed asynchronously.
-                _backgroundListenerTask.Dispose();
+                // _backgroundListenerTask is null if the client never connected or was already
+                // disposed asynchronously.
+                _backgroundListenerTask?.Dispose();
                 _backgroundListenerTask = null;
 
                 if (_handleAcceptedTopicMessageTasks?.Any() == true)
@@ -382,9 +396,9 @@ namespace Obdenix.Designer.AzureServiceBus
             {
                 await backgroundListenerTask.DisposeAsync().ConfigureAwait(false);
             }
-            else
+            else if (_backgroundListenerTask?.IsCompleted == true)
             {
-                _backgroundListenerTask?.Dispose();
+                _backgroundListenerTask.Dispose();
             }
 
             if (_handleAcceptedTopicMessageTasks?.Any() == true)
@@ -395,9 +409,9 @@ namespace Obdenix.Designer.AzureServiceBus
                     {
                         await handleAcceptedTopicMessageTaskAsync.DisposeAsync().ConfigureAwait(false);
                     }
-                    else
+                    else if (handleAcceptedTopicMessageTask?.IsCompleted == true)
                     {
-                        handleAcceptedTopicMessageTask?.Dispose();
+                        handleAcceptedTopicMessageTask.Dispose();
                     }
                 }
 

@@ -38,7 +38,7 @@ namespace Obdenix.Designer
         {
             this.TryRun(() =>
             {
-                DialogResult = true;
+                DialogResult = false;
             });
         }        
     }

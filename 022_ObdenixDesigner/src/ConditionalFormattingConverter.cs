@@ -136,10 +136,10 @@ internal static class ConditionalFormattingConverter
                 if (designerBinding != null)
                 {
                     returnedConditionBlockValueDataModel.RowIndex = designerBinding.Index;
-                    // This branch stores ElementName as the column and Path as the source, the
-                    // reverse of the other branches.
-                    returnedConditionBlockValueDataModel.DataSourceColumnName = designerBinding.ElementName;
-                    returnedConditionBlockValueDataModel.DataSourceName = designerBinding.Path;
+                    // This branch stores Path as the column and ElementName as the source, like
+                    // the other branches.
+                    returnedConditionBlockValueDataModel.DataSourceColumnName = designerBinding.Path;
+                    returnedConditionBlockValueDataModel.DataSourceName = designerBinding.ElementName;
                 }
             }
         }

@@ -30,12 +30,11 @@ namespace Obdenix.Designer.ConnectionManager
         }
 
         /// <summary>
-        /// Token is dereferenced directly, so calling this with a null Token throws instead of
-        /// adding an error.
+        /// Adds an error when no token or an empty access token is present.
         /// </summary>
         public void Validate(ValidationResultCollection messages)
         {
-            if (String.IsNullOrEmpty(Token.AccessToken))
+            if (String.IsNullOrEmpty(Token?.AccessToken))
                 messages.AddError("AccessToken must not be empty.");
         }
 

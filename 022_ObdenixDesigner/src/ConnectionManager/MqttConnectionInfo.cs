@@ -192,9 +192,9 @@ namespace Obdenix.Designer.ConnectionManager
             clientId += "Designer";
             builder.WithClientId(clientId);
             builder.WithCleanSession(CleanSession);
-            // Casting -1 to uint gives 4294967295, the largest interval, so a clean session gets
-            // the maximum expiry and a persistent one gets 0.
-            builder.WithSessionExpiryInterval((uint)(CleanSession ? -1 : 0));
+            // Casting -1 to uint gives 4294967295, the largest interval, so a persistent session gets
+            // the maximum expiry and a clean one gets 0.
+            builder.WithSessionExpiryInterval((uint)(CleanSession ? 0 : -1));
             return builder.Build();
         }
 

@@ -351,7 +351,7 @@ namespace Obdenix.Designer
                 // gives no group.
                 int gid = id < 0 ? CreateNewID(value) : id;
 
-                // A null result is possible here, and callers add that result without checking it.
+                // A null result is possible here, so callers check it before adding.
                 if (gid > 0)
                 {
                     // Create new group
@@ -377,6 +377,8 @@ namespace Obdenix.Designer
             if (value != null && (id == -1 || value.Get(id) == null))
             {
                 var group = CreateNewGroup(value, name, parentID, id);
+                if (group == null)
+                    return null;
 
                 if (parentID == 0)
                 {

@@ -282,11 +282,11 @@ internal partial class AddConstraintDialog : ObservableWindow
                 case DataElementInfoTypes.Number:
                     // Text that fails to parse becomes 0. An empty step therefore gives 0, and
                     // IsMultipleOfStep then rejects it.
-                    double.TryParse(NumberMin.Text, NumberStyles.Any, CultureInfo.InvariantCulture,
+                    double.TryParse(NumberMin.Text, NumberStyles.Any, CultureInfo.CurrentCulture,
                         out double min);
-                    double.TryParse(NumberMax.Text, NumberStyles.Any, CultureInfo.InvariantCulture,
+                    double.TryParse(NumberMax.Text, NumberStyles.Any, CultureInfo.CurrentCulture,
                         out double max);
-                    double.TryParse(NumberTick.Text, NumberStyles.Any, CultureInfo.InvariantCulture,
+                    double.TryParse(NumberTick.Text, NumberStyles.Any, CultureInfo.CurrentCulture,
                         out double tick);
 
                     if (min > max)

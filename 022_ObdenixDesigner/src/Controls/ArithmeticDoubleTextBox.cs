@@ -188,10 +188,11 @@ namespace Obdenix.Designer.Controls
                 var groupSeparator = info.NumberGroupSeparator;
 
                 // In integer mode separators are blocked, but an arithmetic character below still
-                // inserts the text itself and marks it handled.
+                // inserts the text itself and marks it handled when no separator is present.
                 if (newText.Contains(decimalSeparator) || newText.Contains(groupSeparator))
                 {
                     e.Handled = true;
+                    return;
                 }
             }
 
@@ -229,6 +230,7 @@ namespace Obdenix.Designer.Controls
                 string expression = Text;
 
                 // Remove characters other than digits and operators
+                expression = expression.Replace(CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator, ".");
                 expression = Regex.Replace(expression, @"[^0-9+\-*/().]", "");
 
                 if (!string.IsNullOrWhiteSpace(expression))
@@ -250,7 +252,7 @@ namespace Obdenix.Designer.Controls
                         result = MaxValue;
                     }
 
-                    int numberDecimalDigits = NumberDecimalDigits;
+                    int numberDecimalDigits = Integer ? 0 : NumberDecimalDigits;
                     result = Math.Round(result, numberDecimalDigits);
 
                     Value = result;

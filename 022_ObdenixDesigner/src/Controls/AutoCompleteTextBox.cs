@@ -41,7 +41,7 @@ internal class AutoCompleteTextBox : SfTextBoxExt
     private bool _firstOpen;
     /// <summary>
     /// Environment.TickCount deadline. While TickCount is below it, any popup opening is closed
-    /// again at once. Zero (never set) suppresses nothing once TickCount is positive.
+    /// again at once. Zero (never set) suppresses nothing.
     /// </summary>
     private int _suppressSuggestionReopenUntil;
 
@@ -235,11 +235,12 @@ internal class AutoCompleteTextBox : SfTextBoxExt
 
     private void OnSuggestionPopupOpened(DependencyObject d, DependencyPropertyChangedEventArgs e)
     {
-        if (Environment.TickCount < _suppressSuggestionReopenUntil)
+        if (_suppressSuggestionReopenUntil != 0 && unchecked(Environment.TickCount - _suppressSuggestionReopenUntil) < 0)
         {
             IsSuggestionOpen = false;
             return;
         }
+        _suppressSuggestionReopenUntil = 0;
 
         if (PARTSuggestionBox == null || AutoCompleteSource == null)
             return;

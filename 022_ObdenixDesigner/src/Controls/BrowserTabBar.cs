@@ -517,15 +517,15 @@ internal class BrowserTabBar : Control
         }
 
         // The walk stops at the bar itself, so a presenter from a nested tab bar inside a template
-        // is never mistaken for one of this bar's tabs; only a presenter whose logical parent is
+        // is never mistaken for one of this bar's tabs; only a presenter whose visual parent is
         // this grid counts.
         for (var current = source; current != null && current != this; current = VisualTreeHelper.GetParent(current))
         {
-            // A ContentPresenter added directly to Children has the grid as its logical parent,
+            // A ContentPresenter added directly to Children has the grid as its visual parent,
             // while presenters inside the item template do not, so nested presenters are skipped
             // and the walk continues upward.
-            if (current is ContentPresenter { Parent: Grid grid } presenter &&
-                grid == _tabsGrid)
+            if (current is ContentPresenter presenter &&
+                VisualTreeHelper.GetParent(presenter) == _tabsGrid)
             {
                 return presenter.Content;
             }

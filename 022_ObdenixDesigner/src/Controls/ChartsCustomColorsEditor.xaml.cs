@@ -107,9 +107,8 @@ namespace Obdenix.Designer.Controls
             var colorBindingList = new BindingList<CustomColorBinding>();
             var colorList = SfChartHelper.ParseAndConvertCustomColorsToColorStringMap(Value);
 
-            // SeriesInfo must be set before load whenever Value is not empty, as this dereference
-            // assumes it.
-            if (sfChartSeries!.Palette != SfChartSeriesInfoColorPaletteTypes.Custom)
+            // Without SeriesInfo the stored colours are used as they are.
+            if (sfChartSeries != null && sfChartSeries.Palette != SfChartSeriesInfoColorPaletteTypes.Custom)
             {
                 var paletteColorsAsStringValues = SfChartHelper.GetPaletteColorsAsStringValues(sfChartSeries.Palette);
                 // A preset palette replaces the stored colours with that palette's own colours, so

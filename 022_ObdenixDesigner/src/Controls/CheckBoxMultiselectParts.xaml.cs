@@ -50,5 +50,15 @@ public partial class CheckBoxMultiselectParts : UserControl
     private void LabelPositionDropDownOpened(object sender, System.EventArgs e)
     {
         _userInitiated = true;
+        if (sender is ComboBox comboBox)
+        {
+            comboBox.DropDownClosed -= LabelPositionDropDownClosedClearFlag;
+            comboBox.DropDownClosed += LabelPositionDropDownClosedClearFlag;
+        }
+    }
+
+    private void LabelPositionDropDownClosedClearFlag(object sender, System.EventArgs e)
+    {
+        _userInitiated = false;
     }
 }

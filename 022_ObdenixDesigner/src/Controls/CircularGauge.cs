@@ -121,6 +121,11 @@ namespace Obdenix.Designer.Controls
 			// Ten intervals give eleven ticks; floating-point accumulation can drop the last one
 			// at Maximum.
 			double tickSpacing = (Maximum - Minimum) / 10;
+			if (tickSpacing <= 0)
+			{
+				yield break;
+			}
+
 			double tick = Minimum;
 
 			while (tick <= Maximum)

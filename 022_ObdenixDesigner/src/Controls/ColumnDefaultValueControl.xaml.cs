@@ -76,17 +76,30 @@ public partial class ColumnDefaultValueControl : UserControl
     {
         InitializeComponent();
 
+        var initialMin = NumberDefaultValue.MinValue;
+        var initialMax = NumberDefaultValue.MaxValue;
+        var initialStep = NumberDefaultValue.ScrollInterval;
+        _resetNumberBounds = () =>
+        {
+            NumberDefaultValue.MinValue = initialMin;
+            NumberDefaultValue.MaxValue = initialMax;
+            NumberDefaultValue.ScrollInterval = initialStep;
+        };
+
         StringConstraintsTextBox.PreviewKeyDown += (s, e) => ValuePreviewKeyDown?.Invoke(s, e);
         NumberDefaultValue.PreviewKeyDown += (s, e) => ValuePreviewKeyDown?.Invoke(s, e);
     }
+
+    private readonly System.Action _resetNumberBounds;
 
     private void UpdateConstraintDependencies()
     {
         switch (Constraint)
         {
             case NumberElementConstraint numberConstraint:
-                // Bounds and step are applied only when present, so values from an earlier
-                // constraint stay on the number box when a new constraint leaves them unset.
+                // Bounds and step return to the number box's initial values first, and are then
+                // applied only when present in the new constraint.
+                _resetNumberBounds();
                 if (numberConstraint.Min.HasValue) NumberDefaultValue.MinValue = (double)numberConstraint.Min.Value;
                 if (numberConstraint.Max.HasValue) NumberDefaultValue.MaxValue = (double)numberConstraint.Max.Value;
                 if (numberConstraint.TickSize.HasValue) NumberDefaultValue.ScrollInterval = (double)numberConstraint.TickSize.Value;

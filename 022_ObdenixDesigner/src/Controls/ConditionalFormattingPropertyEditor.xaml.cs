@@ -15,7 +15,14 @@ public partial class ConditionalFormattingPropertyEditor: StringPropertyEditor
     {
         InitializeComponent();
         Unloaded += OnUnloaded;
+        Loaded += OnLoaded;
 
+        ValueChanged += ConditionalFormattingPropertyEditor_ValueChanged;
+    }
+
+    private void OnLoaded(object sender, RoutedEventArgs e)
+    {
+        ValueChanged -= ConditionalFormattingPropertyEditor_ValueChanged;
         ValueChanged += ConditionalFormattingPropertyEditor_ValueChanged;
     }
 
@@ -26,8 +33,8 @@ public partial class ConditionalFormattingPropertyEditor: StringPropertyEditor
 
     private void OnUnloaded(object sender, RoutedEventArgs e)
     {
-        // Removing the handler on unload means a reloaded editor no longer refreshes its model on
-        // value changes.
+        // The handler is removed on unload and added again when the editor is loaded, so a
+        // reloaded editor still refreshes its model on value changes.
         ValueChanged -= ConditionalFormattingPropertyEditor_ValueChanged;
     }
 

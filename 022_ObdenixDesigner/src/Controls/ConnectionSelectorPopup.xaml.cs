@@ -262,7 +262,7 @@ public partial class ConnectionSelectorPopup
             if (updateValues &&
                 _boundedObject != null &&
                 _boundedObjectPropertyName.IsNotNullOrEmpty() &&
-                _boundedObject.GetType().GetProperties().Where(prop => prop.Name.Equals(_boundedObjectPropertyName)).FirstOrDefault() is var boundedObjectProperty)
+                _boundedObject.GetType().GetProperties().Where(prop => prop.Name.Equals(_boundedObjectPropertyName)).FirstOrDefault() is { } boundedObjectProperty)
             {
                 boundedObjectProperty.SetValue(_boundedObject, connection.Id);
             }

@@ -366,6 +366,8 @@ namespace Obdenix.Designer.Controls
             var column = (value[0] as ListElementColumnInfoCollection)?[value[1].ToString()];
 
             // Text gives 0 and Number gives 1. Any other data type gives null.
+            if (column == null)
+                return null;
             if (column.DataType == DataElementInfoTypes.Text)
                 return 0;
             if (column.DataType == DataElementInfoTypes.Number)

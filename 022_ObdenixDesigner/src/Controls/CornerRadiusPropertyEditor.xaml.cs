@@ -12,6 +12,8 @@ namespace Obdenix.Designer.Controls
 
         public bool AllowSingleValues { get => (bool)GetValue(AllowSingleValuesProperty); set => SetValue(AllowSingleValuesProperty, value); }
 
+        private bool isUpdatingSingleTextBox;
+
         private static void OnAllowSingleValuesPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             ((CornerRadiusPropertyEditor)d).OnAllowSingleValuesPropertyChanged((bool)e.NewValue);
@@ -83,27 +85,34 @@ namespace Obdenix.Designer.Controls
 
                 // In single mode only TopLeft is shown; editing it sets all four corners to that
                 // value.
+                this.isUpdatingSingleTextBox = true;
                 this.SingleTextBox.Text = cornerRadius.TopLeft.ToString(System.Globalization.CultureInfo.InvariantCulture);
+                this.isUpdatingSingleTextBox = false;
             }
         }
 
         private void TextBox_TextChanged(object sender, System.Windows.Controls.TextChangedEventArgs e)
         {
+            if (this.isUpdatingSingleTextBox)
+            {
+                return;
+            }
+
             if (this.ToggleButton.IsChecked.GetValueOrDefault())
             {
                 // Value is updated only when all four boxes parse. While any box is blank or
                 // mid-edit, the last valid radius is kept.
-                if (double.TryParse(this.TopLeftTextBox.Text, System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out var topLeft)
-                    && double.TryParse(this.TopRightTextBox.Text, System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out var topRight)
-                    && double.TryParse(this.BottomRightTextBox.Text, System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out var bottomRight)
-                    && double.TryParse(this.BottomLeftTextBox.Text, System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out var bottomLeft))
+                if (double.TryParse(this.TopLeftTextBox.Text, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var topLeft)
+                    && double.TryParse(this.TopRightTextBox.Text, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var topRight)
+                    && double.TryParse(this.BottomRightTextBox.Text, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var bottomRight)
+                    && double.TryParse(this.BottomLeftTextBox.Text, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var bottomLeft))
                 {
                     this.Value = new CornerRadius(topLeft, topRight, bottomRight, bottomLeft);
                 }
             }
             else
             {
-                if (double.TryParse(this.SingleTextBox.Text, System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out var radius))
+                if (double.TryParse(this.SingleTextBox.Text, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var radius))
                 {
                     this.Value = new CornerRadius(radius);
                 }

@@ -93,10 +93,10 @@ namespace Obdenix.Designer.Controls
 
             Action<object> updateValueAction = sender =>
             {
-                if (_loaded)
+                if (_loaded && !IsReadOnly)
                 {
-                    // Any change in any part control writes the value of the control that is
-                    // currently visible, as chosen by GetValue.
+                    // While editable, any change in any part control writes the value of the
+                    // control that is currently visible, as chosen by GetValue.
                     this.Data.Property.Value = GetValue();
                 }
             };
@@ -197,11 +197,11 @@ namespace Obdenix.Designer.Controls
                         ValueListBox.Visibility = Visibility.Visible;
                         ValueListBox.ItemsSource = selectiveValues;
 
-                        // The match ignores case, but SelectedItem is then given the raw value;
+                        // The match ignores case, and SelectedItem is given the matching choice;
                         // when no entry matches, the first choice is selected.
                         if (selectiveValues.Contains(value, StringComparison.CurrentCultureIgnoreCase))
                         {
-                            ValueListBox.SelectedItem = value;
+                            ValueListBox.SelectedItem = Array.Find(selectiveValues, v => string.Equals(v, value?.ToString(), StringComparison.CurrentCultureIgnoreCase));
                         }
                         else
                         {
@@ -244,6 +244,7 @@ namespace Obdenix.Designer.Controls
             if (type is CustomListPropertyNumberTypeDefinition ntype)
             {
                 TextBox.Visibility = Visibility.Collapsed;
+                PasswordBox.Visibility = Visibility.Collapsed;
                 BooleanBox.Visibility = Visibility.Collapsed;
 
                 // Text that does not parse becomes 0, which is then clamped. Example: "abc" with
@@ -310,6 +311,8 @@ namespace Obdenix.Designer.Controls
             if (type is CustomListPropertyBooleanTypeDefinition)
             {
                 TextBox.Visibility = Visibility.Collapsed;
+                PasswordBox.Visibility = Visibility.Collapsed;
+                ValueListBox.Visibility = Visibility.Collapsed;
                 NumberBox.Visibility = Visibility.Collapsed;
                 BooleanBox.Visibility = Visibility.Visible;
 

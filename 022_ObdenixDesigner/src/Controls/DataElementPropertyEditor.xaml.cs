@@ -176,6 +176,9 @@ namespace Obdenix.Designer.Controls
                         {
                             // Cached query list state is cleared first, so a binding that no
                             // longer points to a query list leaves nothing stale for the dialog.
+                            var previousQueryListName = _queryListName;
+                            var previousParameterValues = _queryListParameterValues;
+                            var previousDefaultTrigger = _queryListOptions.DefaultTrigger;
                             _queryListName = null;
                             _queryListParameters = null;
                             _queryListParameterValues = null;
@@ -200,12 +203,19 @@ namespace Obdenix.Designer.Controls
                                                 // Parameter values are only reset to defaults when
                                                 // the bound list changes; re-binding the same list
                                                 // keeps the values already edited.
-                                                if (qle.Name != _queryListName)
+                                                if (qle.Name != previousQueryListName)
                                                 {
                                                     _queryListName = qle.Name;
                                                     _queryListParameters = qle.Parameters;
                                                     _queryListParameterValues = qle.Parameters.GetFinalValues(null, false);
                                                     _queryListOptions.DefaultTrigger = binding.IsDefaultTriggerDefined();
+                                                }
+                                                else
+                                                {
+                                                    _queryListName = qle.Name;
+                                                    _queryListParameters = qle.Parameters;
+                                                    _queryListParameterValues = qle.Parameters.GetFinalValues(previousParameterValues, false);
+                                                    _queryListOptions.DefaultTrigger = previousDefaultTrigger;
                                                 }
 
                                                 visible = true;

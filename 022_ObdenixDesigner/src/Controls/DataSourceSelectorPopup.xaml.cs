@@ -308,13 +308,13 @@ namespace Obdenix.Designer.Controls
                         
                         value = "{" + TemplateListElementInfo?.Name + "[0]." + value + "}";
                         
-                        // Element name and path are read swapped relative to the non-template
-                        // branch below, so the source name comes from Path and the column from
-                        // ElementName.
+                        // Element name and path are read as in the non-template branch below,
+                        // so the source name comes from ElementName and the column from
+                        // Path.
                         isDesignerBindingValue = DesignerBinding.Parse(value, true);
                         rowIndex = isDesignerBindingValue.Index;
-                        bindingDataSourceColumnName = isDesignerBindingValue.ElementName;
-                        bindingDataSourceName = isDesignerBindingValue.Path;
+                        bindingDataSourceColumnName = isDesignerBindingValue.Path;
+                        bindingDataSourceName = isDesignerBindingValue.ElementName;
                         isTemplateValue = true;
                     }
                 }

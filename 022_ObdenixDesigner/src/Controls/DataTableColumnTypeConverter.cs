@@ -21,7 +21,11 @@ namespace Obdenix.Designer.Controls
                 return null;
             }
 
-            var column = (value[0] as DataTable).Columns[value[1].ToString()];
+            var column = (value[0] as DataTable)?.Columns[value[1].ToString()];
+            if (column == null)
+            {
+                return null;
+            }
 
             var type = column.DataType;
             // Integer columns are treated as numbers, and any type other than bool, double or

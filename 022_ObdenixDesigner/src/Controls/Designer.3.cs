@@ -70,7 +70,7 @@ namespace Obdenix.Designer.Controls
                                 }
                                 else if (Keyboard.Modifiers == ModifierKeys.Shift)
                                 {
-                                    newPosition = new Point(Math.Min(Surface.ActualWidth, control.Margin.Left + 20), control.Margin.Top);
+                                    newPosition = new Point(Math.Min(Math.Max(control.Margin.Left, Surface.ActualWidth - control.Width), control.Margin.Left + 20), control.Margin.Top);
                                     control.UpdateBounds(newPosition, new Size(control.Width, control.Height));
                                 }
 
@@ -108,7 +108,7 @@ namespace Obdenix.Designer.Controls
                                 }
                                 else if (Keyboard.Modifiers == ModifierKeys.Shift)
                                 {
-                                    newPosition = new Point(control.Margin.Left, Math.Min(Surface.ActualHeight, control.Margin.Top + 20));
+                                    newPosition = new Point(control.Margin.Left, Math.Min(Math.Max(control.Margin.Top, Surface.ActualHeight - control.Height), control.Margin.Top + 20));
                                     control.UpdateBounds(newPosition, new Size(control.Width, control.Height));
                                 }
 

@@ -687,8 +687,11 @@ namespace Obdenix.Designer.Controls
 
                 if (layer != null)
                 {
-                    // A new source adorner is created on every call, and the field keeps only the
-                    // latest one.
+                    // A new source adorner is created on every call; the previous one is removed
+                    // from the layer first, so the field and the layer hold only the latest one.
+                    if (SourceHighlightAdorner != null)
+                        layer.Remove(SourceHighlightAdorner);
+
                     SourceHighlightAdorner = new HighlightSourceAdorner(this, Surface, controls);
                     layer.Add(SourceHighlightAdorner);
                 }

@@ -192,10 +192,10 @@ namespace Obdenix.Designer.Controls
                     // ones.
                     ObjectContext.Set(undoAction);
 
-                    // Removal runs in ascending surface index order so that each recorded
+                    // Removal runs in descending surface index order so that each recorded
                     // IndexBeforeDelete refers to the surface as it was when that control left,
                     // and undo reinserts them back in reverse correctly.
-                    var tempList = new SortedList<int, DesignerControl>();
+                    var tempList = new SortedList<int, DesignerControl>(Comparer<int>.Create((a, b) => b.CompareTo(a)));
                     selectedControls.ForEach(c =>
                     {
                         tempList.Add(Surface.IndexOf(c), c);

@@ -91,9 +91,9 @@ namespace Obdenix.Designer.Controls
                             foreach (var sc in mc.GetSubControls(true))
                             {
                                 sc.ResetID();
-                                sc.Name = null;
+                                sc.Name = sc.Name.IsNotNullOrWhiteSpace() ? NameHelper.CreateUniqueName(sc.Name, names.ToArray()) : null;
 
-                                if (!names.Contains(sc.Name))
+                                if (sc.Name != null && !names.Contains(sc.Name))
                                 {
                                     names.Add(sc.Name);
                                 }

@@ -594,9 +594,8 @@ internal class DesignerBinding
                     DataElementInfo itemElementInfo = null;
 
                     var count = listElementInfo.Items.Count;
-                    // The last item can never be reached: with 3 items, only indexes 0 and 1 are
-                    // resolved.
-                    if (count > 0 && Index < count - 1)
+                    // Only indexes within the item list are resolved: with 3 items, indexes 0 to 2.
+                    if (count > 0 && Index < count)
                         itemElementInfo = listElementInfo.Items[Index];
 
                     if (Path.IsNullOrEmpty())

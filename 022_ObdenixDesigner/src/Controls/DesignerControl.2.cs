@@ -391,7 +391,8 @@ namespace Obdenix.Designer.Controls
                         HideDropFeedback();
 
                         // Let the derived control do whatever it wants todo.
-                        if (!DoDrop(dragData) && dragData.Type == DragDataTypes.Control)
+                        var dropHandled = DoDrop(dragData);
+                        if (!dropHandled && dragData.Type == DragDataTypes.Control)
                         {
                             // The position is taken relative to the surface, not this control,
                             // because AddControl places the new control in surface coordinates.
@@ -405,7 +406,7 @@ namespace Obdenix.Designer.Controls
                         {
                             var menuShown = false;
 
-                            if (!DoDrop(dragData))
+                            if (!dropHandled)
                             {
                                 // Check for special tags in case we dropped data or a query to the surface.
                                 if (dragData.Type == DragDataTypes.Data || dragData.Type == DragDataTypes.Query ||

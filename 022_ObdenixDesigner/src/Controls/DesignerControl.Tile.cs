@@ -327,12 +327,12 @@ namespace Obdenix.Designer.Controls
             // Source is stored as "{name}", so the braces are stripped to look the list up by
             // name; if it is not a list, no text block is added and the template keeps only its
             // background.
-            ListElementInfo listElement = MainWindow.Current?.ViewModel?.Package?.Data?.Elements[Model.Source.TrimStart('{').TrimEnd('}')] as ListElementInfo;
-            if (listElement is not null)
+            ListElementInfo listElement = Model.Source.IsNullOrEmpty() ? null : MainWindow.Current?.ViewModel?.Package?.Data?.Elements[Model.Source.TrimStart('{').TrimEnd('}')] as ListElementInfo;
+            if (listElement is not null && listElement.Columns.Any())
             {
                 // Builds a binding expression to the first column of the entry at SourceIndex,
                 // e.g. list "Orders", index 2 gives "{Orders[2]" plus the column accessor and "}".
-                // Throws if the list has no columns.
+                // A list with no columns gets no text block.
                 textBlid.Text = $"{{{listElement.Name}[{Model.SourceIndex}]{DesignerBinding.FormatColumnAccessor(listElement.Columns[0].ElementName)}}}";
                 Model.Template.Controls.Add(textBlid);
             }

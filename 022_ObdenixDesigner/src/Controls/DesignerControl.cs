@@ -78,7 +78,7 @@ namespace Obdenix.Designer.Controls
 
         protected virtual void OnTitleChanged(string oldValue, string newValue)
         {
-            if (TemplateApplied)
+            if (TemplateApplied && ShadowFrame != null)
             {
                 ShadowFrame.Title = Title;
             }
@@ -103,7 +103,7 @@ namespace Obdenix.Designer.Controls
 
         protected virtual void OnSubtitleChanged(string oldValue, string newValue)
         {
-            if (TemplateApplied)
+            if (TemplateApplied && ShadowFrame != null)
             {
                 ShadowFrame.Subtitle = Subtitle;
             }

@@ -82,8 +82,7 @@ namespace Obdenix.Designer.Controls
         }
 
         /// <summary>
-        /// The image and icon are only ever made visible, never collapsed again, so changing the
-        /// source type can leave both shown.
+        /// Shows either the image or the icon for the given source and collapses the other one.
         /// </summary>
         private void UpdateSource(object source)
         {
@@ -93,6 +92,7 @@ namespace Obdenix.Designer.Controls
                 case BitmapImage img:
                     Image.Source = img;
                     Image.Visibility = Visibility.Visible;
+                    Icon.Visibility = Visibility.Collapsed;
                     return;
                 // Only exact lowercase .png and .jpeg endings load as bitmaps. Other extensions,
                 // such as .jpg, fall through to the icon path.
@@ -115,6 +115,7 @@ namespace Obdenix.Designer.Controls
                         
                         Image.Source = new BitmapImage(sourceUri);
                         Image.Visibility = Visibility.Visible;
+                        Icon.Visibility = Visibility.Collapsed;
                     }
                     else if (data is { } && data.StartsWith("#:"))
                     {
@@ -123,6 +124,7 @@ namespace Obdenix.Designer.Controls
                         var bitmapImage = ImageHelper.LoadFromString(data[2..]);
                         Image.Source = bitmapImage;
                         Image.Visibility = Visibility.Visible;
+                        Icon.Visibility = Visibility.Collapsed;
                     }
                     else 
                     {
@@ -134,6 +136,7 @@ namespace Obdenix.Designer.Controls
                         
                         Icon.Icon = data;
                         Icon.Visibility = Visibility.Visible;
+                        Image.Visibility = Visibility.Collapsed;
                     }
                     break;
             }

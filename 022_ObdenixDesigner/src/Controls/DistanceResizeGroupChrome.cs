@@ -67,7 +67,7 @@ internal class DistanceResizeGroupChrome : DistanceGroupChrome
 			double distance = 0.0;
 			// Direction.None is handled like a north handle, so a resize with no direction still
 			// tests the top edge.
-			if (direction == Direction.None || direction == Direction.North || direction == Direction.NorthEast)
+			if (direction == Direction.None || direction == Direction.NorthWest || direction == Direction.North || direction == Direction.NorthEast)
 			{
 				if (context.Top.IsCloseTo(baseline.ScaledValue, context.Distance, out distance))
 				{

@@ -190,12 +190,17 @@ namespace Obdenix.Designer.Controls
         {
             if (IsDragging)
             {
-                // Opacity goes back from the 0.7 set when the drag began. No DragCompleted is
-                // raised here.
+                // Opacity goes back from the 0.7 set when the drag began. DragCompleted is
+                // raised here as canceled when a drag had started.
+                bool raiseCompleted = _dragStarted;
+                ResetDragData();
                 if (IsMouseCaptured) ReleaseMouseCapture();
                 IsDragging = false;
                 Opacity = 1;
-                ResetDragData();
+                if (raiseCompleted)
+                {
+                    RaiseDragCompleted(_previousScreenPosition.X - _startScreenPosition.X, _previousScreenPosition.Y - _startScreenPosition.Y, true, e);
+                }
             }
         }
 
@@ -299,8 +304,8 @@ namespace Obdenix.Designer.Controls
 
                 if (IsDragging && _dragStarted)
                 {
-                    // The button was released without this control getting the up event. The drag
-                    // ends quietly, with no DragCompleted.
+                    // The button was released without this control getting the up event. Releasing
+                    // the capture cancels the drag, which raises DragCompleted as canceled.
                     if (e.MouseDevice.LeftButton != MouseButtonState.Pressed)
                     {
                         if (Equals(e.MouseDevice.Captured, this))

@@ -232,6 +232,7 @@ namespace Obdenix.Designer.Controls
         {
             base.OnApplyTemplate();
             DataSourceSelectorPopup.SetAllowedType(AllowedType, IgnoreDatasources);
+            loadInputTypeInit = false;
             LoadInputType();
         }
 
@@ -261,9 +262,9 @@ namespace Obdenix.Designer.Controls
         }
 
         /// <summary>
-        /// This flag is false until LoadInputType has run once. On that first run an existing value
-        /// is kept, except that a Boolean parameter with an empty value is set to "False". Every
-        /// later run resets the value.
+        /// This flag is false until LoadInputType has run once, and again each time the template is
+        /// applied. On that first run an existing value is kept, except that a Boolean parameter
+        /// with an empty value is set to "False". Every later run resets the value.
         /// </summary>
         private bool loadInputTypeInit = false;
         private void LoadInputType()

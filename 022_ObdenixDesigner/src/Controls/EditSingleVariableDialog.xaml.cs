@@ -610,15 +610,6 @@ namespace Obdenix.Designer.Controls
                 case DataElementInfoTypes.String:
                     var strValue = GetStringValue();
 
-                    if (Editing)
-                    {
-                        Element.Value = strValue;
-                    }
-                    else
-                    {
-                        Element = new ObdenixStringElementInfo(NameTextBox.Text, strValue);
-                    }
-
                     var newConstraint = new StringElementConstraint();
 
                     if (SelectedConstraintType == ConstraintSingleVariableType.Values)
@@ -652,6 +643,15 @@ namespace Obdenix.Designer.Controls
                         }
 
                         newConstraint.Values = RegexPatternBox.Text;
+                    }
+
+                    if (Editing)
+                    {
+                        Element.Value = strValue;
+                    }
+                    else
+                    {
+                        Element = new ObdenixStringElementInfo(NameTextBox.Text, strValue);
                     }
                     ((IPersistableElement)Element).Constraint = newConstraint;
                     break;
@@ -1022,7 +1022,7 @@ namespace Obdenix.Designer.Controls
                 _accessibilityComboBoxValue = cb.SelectedIndex;
             }
           
-            if (Element == null)
+            if (Element == null || Editing)
             {
                 return;
             }

@@ -57,8 +57,11 @@ namespace Obdenix.Designer.Controls
 
       // For a Nullable enum, one extra leading slot is added for "no value"; the enum values start
       // at index 1, so three values give an array of length 4.
-      var tempArray = Array.CreateInstance(enumType, enumValues.Length + 1);
-      enumValues.CopyTo(tempArray, 1);
+      var tempArray = Array.CreateInstance(_enumType, enumValues.Length + 1);
+      for (var i = 0; i < enumValues.Length; i++)
+      {
+        tempArray.SetValue(enumValues.GetValue(i), i + 1);
+      }
       return tempArray;
     }
 

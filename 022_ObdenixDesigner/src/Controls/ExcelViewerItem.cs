@@ -137,20 +137,20 @@ namespace Obdenix.Designer.Controls
         {
             Stream stream = null;
             IWorkbook? workBook = null;
+            ExcelEngine excelEngine = null;
             try
             {
                 if (Model.Resource != null)
                 {
-                    // The stream is opened outside the using block so that the finally block can
-                    // dispose it on every path, including the early returns.
+                    // The stream and the engine are not in using blocks, so that the finally block
+                    // can dispose them on every path, including the early returns.
                     stream = await Model.Resource.GetStream(CancellationToken.None, null);
-                    using (ExcelEngine excelEngine = new ExcelEngine())
+                    excelEngine = new ExcelEngine();
                     {
                         //Instantiate the excel application object.
                         IApplication application = excelEngine.Excel;
                         // The workbook must be closed before the ExcelEngine is disposed; the
-                        // finally block runs after the engine's using block has ended, so
-                        // workBook.Close relies on the workbook still being closable then.
+                        // finally block closes the workbook first and then disposes the engine.
                         workBook = application.Workbooks.Open(stream);
                         int index = -1;
                         for (int i = 0; i < workBook.Worksheets.Count; i++)
@@ -219,6 +219,10 @@ namespace Obdenix.Designer.Controls
                 if(workBook != null)
                 {
                     workBook.Close();
+                }
+                if (excelEngine != null)
+                {
+                    excelEngine.Dispose();
                 }
                 if (stream != null)
                 {
@@ -432,10 +436,11 @@ namespace Obdenix.Designer.Controls
 
         /// <summary>
         /// Parses the generated XAML into a DataTemplate and sets it as the axis label template; a
-        /// null axis here throws.
+        /// null axis here is ignored.
         /// </summary>
         private void UpdateStylePropertiesForLabelStyle(ChartAxis chartAxis, string labelFont)
         {
+            if (chartAxis == null) return;
             DataTemplate template = null;
             using (StringReader sreader = new StringReader(CreateLabelTemplate(labelFont)))
             {

@@ -50,9 +50,10 @@ namespace Obdenix.Designer.Controls
         {
             if (DataContext is FilterStepConditionBlockItem filterConditionBlockItem)
             {
-                // Depends on the most recently created FilterStepConditionalControl and on its
-                // DataContext already being a view model.
-                filterConditionBlockItem.LeftValueType = FilterStepConditionalControl.Current.ViewModel.Columns
+                // Uses the FilterStepConditionalControl that contains this selector, falling back to
+                // the most recently created one; the type stays null while it has no view model.
+                var owner = this.GetParentIncludingLogicalTree<FilterStepConditionalControl>() ?? FilterStepConditionalControl.Current;
+                filterConditionBlockItem.LeftValueType = owner?.ViewModel?.Columns
                     ?.FirstOrDefault(column => column.Name == filterConditionBlockItem.LeftValue)?.DataType;
             }
         }

@@ -62,6 +62,9 @@ public partial class FontPropertyEditor : StringPropertyEditor
     {
         ApplyDerivedAutomationIds();
 
+        FontManageDialog.FontItemsChanged -= FontManageDialog_FontItemsChanged;
+        FontManageDialog.FontItemsChanged += FontManageDialog_FontItemsChanged;
+
         // Re-selecting the current Value on load must not count as a user edit, so the switch
         // suppresses the write-back.
         using var _ = DisposableSwitch.Set(value => Initializing = value);

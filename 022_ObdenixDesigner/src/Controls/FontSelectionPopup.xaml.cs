@@ -314,7 +314,7 @@ public partial class FontSelectionPopup : INotifyPropertyChanged
             var styles = ObdenixProject.Package.Styles;
             // The suggested name comes from the current style's name, made unique among the
             // existing style names.
-            var defaultName = NameHelper.CreateUniqueName(_currentStyle.Name, styles.Select(f => f.Name).ToArray());
+            var defaultName = NameHelper.CreateUniqueName(_currentStyle?.Name ?? Value ?? string.Empty, styles.Select(f => f.Name).ToArray());
 
             var dialog = new GeneralTextInputDialog(ResourcesHelper.GetValue("FontManageDialog_CreateFont"), defaultName, ResourcesHelper.GetValue("FontSelectionPopup_FontName"), ValidateFontName, true) { Owner = MainWindow.Current };
 
@@ -420,11 +420,14 @@ public partial class FontSelectionPopup : INotifyPropertyChanged
                     break;
 
                 case "TextDecorations":
-                    // Only "Underline" is applied; any other stored decoration keeps the previous
-                    // field value.
+                    // Only "Underline" is applied; any other stored decoration is shown as "None".
                     if (setter.Value == "Underline")
                     {
                         StyleTextDecorations = "Underline";
+                    }
+                    else
+                    {
+                        StyleTextDecorations = "None";
                     }
                     break;
             }
@@ -436,7 +439,7 @@ public partial class FontSelectionPopup : INotifyPropertyChanged
     private void UpdateSelectedStyleProperty(string property, string value)
     {
         // A property with no setter in the style is not added; only the change check runs.
-        var setter = CurrentStyle.Setters.FirstOrDefault(x => x.Property == property);
+        var setter = CurrentStyle?.Setters.FirstOrDefault(x => x.Property == property);
 
         if (setter != null)
         {

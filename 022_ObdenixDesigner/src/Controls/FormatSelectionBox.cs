@@ -178,6 +178,7 @@ namespace Obdenix.Designer.Controls
 
                         converter.Name = "CUSTOMDEF";
                         converter.DisplayName = "Custom Format";
+                        this.RemoveCustomRows();
                         this.UsableConverters.Add(converter);
 
                         // Writing Format here raises OnFormatChanged again. The converter is now
@@ -286,9 +287,16 @@ namespace Obdenix.Designer.Controls
 
             if (removeCustom)
             {
-                // This removes "CUSTOMDEF" from the shared _converters list, not from
-                // UsableConverters.
-                new FormatConverterCollection(_converters).Remove("CUSTOMDEF", true);
+                // This removes "CUSTOMDEF" from UsableConverters.
+                this.RemoveCustomRows();
+            }
+        }
+
+        private void RemoveCustomRows()
+        {
+            foreach (var custom in this.UsableConverters.Where(c => c.Name == "CUSTOMDEF").ToList())
+            {
+                this.UsableConverters.Remove(custom);
             }
         }
 

@@ -87,6 +87,7 @@ internal class FramedCircularPointer : CircularPointer
         DefaultStyleKey = typeof(FramedCircularPointer);
 
         Unloaded += OnUnloaded;
+        Loaded += OnLoaded;
         SizeChanged += OnSizeChanged;
         PointerPositionChanged += (sender, e) => OnPointerPositionChanged(sender, PointerPlacement);
     }
@@ -105,6 +106,7 @@ internal class FramedCircularPointer : CircularPointer
         UpdateGradientRange();
 
         // register to the visual changes of these properties
+        _callbacksRemoved = false;
         this.RegisterPropertyChangedCallback(CircularPointer.ValueProperty, OnObservedPropertyChanged);
         // These callbacks are removed again in OnUnloaded.
         this.RegisterPropertyChangedCallback(CircularPointer.RangeCapProperty, OnObservedPropertyChanged);
@@ -148,9 +150,13 @@ internal class FramedCircularPointer : CircularPointer
 
         if (range > 0)
         {
-            // Assumes a LinearGradientBrush with at least two stops; any other GradientBrush
-            // leaves brush null and the StartPoint read throws.
+            // Needs a LinearGradientBrush with at least two stops; any other GradientBrush
+            // draws no sectors.
             var brush = RangePointerStroke as LinearGradientBrush;
+            if (brush == null || brush.GradientStops.Count < 2)
+            {
+                return;
+            }
             var color1 = new System.Windows.Media.Color();
             var color2 = new System.Windows.Media.Color();
 
@@ -474,6 +480,23 @@ internal class FramedCircularPointer : CircularPointer
         this.UnregisterPropertyChangedCallback(CircularPointer.RangeCapProperty, OnObservedPropertyChanged);
         this.UnregisterPropertyChangedCallback(CircularPointer.RangePointerStrokeProperty, OnObservedPropertyChanged);
         this.UnregisterPropertyChangedCallback(CircularPointer.RangePointerStrokeThicknessProperty, OnObservedPropertyChanged);
+        _callbacksRemoved = true;
+    }
+
+    private bool _callbacksRemoved;
+
+    private void OnLoaded(object sender, RoutedEventArgs e)
+    {
+        if (!_callbacksRemoved)
+        {
+            return;
+        }
+        _callbacksRemoved = false;
+        this.RegisterPropertyChangedCallback(CircularPointer.ValueProperty, OnObservedPropertyChanged);
+        this.RegisterPropertyChangedCallback(CircularPointer.RangeCapProperty, OnObservedPropertyChanged);
+        this.RegisterPropertyChangedCallback(CircularPointer.RangePointerStrokeProperty, OnObservedPropertyChanged);
+        this.RegisterPropertyChangedCallback(CircularPointer.RangePointerStrokeThicknessProperty, OnObservedPropertyChanged);
+        UpdateGradientRange();
     }
 
     protected virtual void OnSizeChanged(object sender, SizeChangedEventArgs e)

@@ -64,6 +64,7 @@ namespace Obdenix.Designer.Controls
                         else
                         {
                             i++;
+                            continue;
                         }
                     }
                     else

@@ -312,10 +312,9 @@ namespace Obdenix.Designer.Controls
                     // unchanged until LoadHtml clears the flag again.
                     if (IsTokenSet) return CefReturnValue.Continue;
 
-                    // The value has the form "Bearer <token>" followed by CRLF, written into the
+                    // The value has the form "Bearer <token>", written into the
                     // request's header collection.
-                    string header = "Bearer " + AccessToken +
-                                    "\r\n";
+                    string header = "Bearer " + AccessToken;
                
                     NameValueCollection headers = request.Headers;
                     headers["Authorization"] = header;

@@ -44,8 +44,8 @@ public class IconExtension : MarkupExtension
     {
         var decoder = BitmapDecoder.Create(new Uri(this.Source), BitmapCreateOptions.DelayCreation, BitmapCacheOption.Default);
 
-        // SingleOrDefault throws if two frames share the requested width.
-        var frame = decoder.Frames.SingleOrDefault(f => f.Width == this.Size);
+        // Several frames may share the requested width; the first one is taken.
+        var frame = decoder.Frames.FirstOrDefault(f => f.Width == this.Size);
         if (frame == null)
             frame = decoder.Frames.OrderBy(f => f.Width).First();
 

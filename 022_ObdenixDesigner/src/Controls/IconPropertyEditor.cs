@@ -48,9 +48,9 @@ public partial class IconPropertyEditor : StringPropertyEditor
 
                 foreach (XmlNode node in nodes)
                 {
-                    // Every Path must carry Fill, otherwise GetNamedItem returns null and this
-                    // throws.
-                    colorList.Add(node.Attributes.GetNamedItem("Fill").Value);
+                    // Paths without Fill are skipped and keep their markup as is.
+                    var fill = node.Attributes.GetNamedItem("Fill");
+                    if (fill != null) colorList.Add(fill.Value);
                 }
 
                 // Colors become placeholders {0} and {1}, so the dialog can recolor; e.g. Fills
@@ -63,11 +63,11 @@ public partial class IconPropertyEditor : StringPropertyEditor
                 {
                     foreach (XmlNode node in nodes)
                     {
-                        if (node.Attributes.GetNamedItem("Fill").Value == distinctColorList[0])
+                        if (node.Attributes.GetNamedItem("Fill")?.Value == distinctColorList[0])
                         {
                             node.Attributes.GetNamedItem("Fill").Value = "{0}";
                         }
-                        else if (node.Attributes.GetNamedItem("Fill").Value == distinctColorList[1])
+                        else if (node.Attributes.GetNamedItem("Fill")?.Value == distinctColorList[1])
                         {
                             node.Attributes.GetNamedItem("Fill").Value = "{1}";
                         }
@@ -79,7 +79,7 @@ public partial class IconPropertyEditor : StringPropertyEditor
                 {
                     foreach (XmlNode node in nodes)
                     {
-                        if (node.Attributes.GetNamedItem("Fill").Value == distinctColorList[0])
+                        if (node.Attributes.GetNamedItem("Fill")?.Value == distinctColorList[0])
                         {
                             node.Attributes.GetNamedItem("Fill").Value = "{0}";
                         }
@@ -99,10 +99,12 @@ public partial class IconPropertyEditor : StringPropertyEditor
                 valueIcon.MainIcon = xamlString;
             }
 
-            // The dialog result is ignored; MainIcon is written back even after cancel.
+            // MainIcon is written back only when the dialog is confirmed.
             var dlg = new SelectIconDialog(valueIcon) { Owner = MainWindow.Current };
-            dlg.ShowDialog();
-            Value = valueIcon.MainIcon;
+            if (dlg.ShowDialog().GetValueOrDefault())
+            {
+                Value = valueIcon.MainIcon;
+            }
         }
     }
 

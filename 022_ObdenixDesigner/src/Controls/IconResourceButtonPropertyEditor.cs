@@ -44,9 +44,9 @@ internal partial class IconResourceButtonPropertyEditor : PropertyEditor<Resourc
     private void OnLoaded(object sender, RoutedEventArgs e)
     {
         var infoObject = BoundedObject as InfoObject;
-        if (Value != null)
+        if (Value != null && infoObject != null)
         {
-            // Throws when Value is set but the bound object is not an InfoObject.
+            // Applies only when Value is set and the bound object is an InfoObject.
             using (infoObject.BeginScopeToSuppressChangeEvents())
             {
             }

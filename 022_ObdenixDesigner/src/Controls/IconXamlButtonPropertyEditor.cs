@@ -30,7 +30,10 @@ public partial class IconXamlButtonPropertyEditor : StringPropertyEditor
         var tempIconPath = valueIcon.MainIcon;
 
         var dlg = new SelectIconDialog(valueIcon) { Owner = MainWindow.Current };
-        dlg.ShowDialog();
+        if (dlg.ShowDialog() != true)
+        {
+            return;
+        }
 
         // Unchanged icon is stored bare; a changed one gets ";" and the icon name appended, e.g.
         // "<Viewbox…>;information".
@@ -59,12 +62,12 @@ public partial class IconXamlButtonPropertyEditor : StringPropertyEditor
     /// </summary>
     private void FormatXaml(IconViewInfo icon)
     {
-        string xaml = Value.Replace("xmlns=\"http://schemas.microsoft.com/winfx/2006/xaml/presentation\"", "");
+        string xaml = Value.Substring(0, Value.LastIndexOf('>') + 1).Replace("xmlns=\"http://schemas.microsoft.com/winfx/2006/xaml/presentation\"", "");
         var doc = new XmlDocument();
         doc.LoadXml(xaml);
 
-        // Requires a Viewbox root and Fill on every Path; a ";name" suffix in Value makes LoadXml
-        // throw.
+        // Requires a Viewbox root and Fill on every Path; a ";name" suffix in Value is dropped
+        // before parsing.
         XmlNodeList nodes = doc.SelectNodes("/Viewbox/Canvas//Path");
         var colorList = new List<string>();
 

@@ -20,7 +20,7 @@ namespace Obdenix.Designer.Controls
     {
         #region Dependency Properties 
 
-        public const string DefaultImage = "pack://application:,,/Resources/Images/DefaultImage.png";
+        public const string DefaultImage = "pack://application:,,,/Resources/Images/DefaultImage.png";
 
         public static readonly DependencyProperty ImageOpacityProperty = DependencyProperty.Register(
             "ImageOpacity",

@@ -208,6 +208,7 @@ namespace Obdenix.Designer.Controls
                 _menuButton = new ValriMexButton();
 
                 _menuButton.Icon = "pb_icon_menu";
+                _menuButton.Visibility = Visibility.Collapsed;
                 _menuButton.Click += OnMenuButtonClick;
 
                 Children.Add(_menuButton);

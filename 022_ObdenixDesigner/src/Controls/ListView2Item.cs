@@ -238,6 +238,7 @@ namespace Obdenix.Designer.Controls
                                     // the first '?'; a parameter without '?' is used whole.
                                     var dataName = (mb.ConverterParameter as string).Split('?')[0];
                                     ObdenixProject.Package.Data.AddOrUpdateHiddenListElement(dataName, _bindingText, items);
+                                    BaseControl.Items.Clear();
                                     UpdateItemsSource(items);
                                 });
                             }

@@ -82,7 +82,7 @@ namespace Obdenix.Designer.Controls
 			{
 				// Any failure, including a null resource or path, falls back to the default
 				// picture, so a tile never stays without an image for a bad resource.
-				source = new BitmapImage(new Uri("pack://application:,,/Resources/Images/DefaultImage.png", UriKind.Absolute));
+				source = new BitmapImage(new Uri("pack://application:,,,/Resources/Images/DefaultImage.png", UriKind.Absolute));
 			}
 
 			try

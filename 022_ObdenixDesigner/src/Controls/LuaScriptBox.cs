@@ -596,8 +596,8 @@ namespace Obdenix.Designer.Controls
 
 
                                 // Screen coordinates can be negative on a secondary monitor to the
-                                // left or above; each corner is clamped at zero.
-                                _dragWorkspaceScreenRect = new Rect(new Point(Math.Max(0.0, topLeft.X), Math.Max(0.0, topLeft.Y)), new Point(Math.Max(0.0, bottumRight.X), Math.Max(0.0, bottumRight.Y)));
+                                // left or above; the corners are used as they are.
+                                _dragWorkspaceScreenRect = new Rect(topLeft, bottumRight);
 
                                 SetDraggedTreeViewItemStyle(_dragTreeViewItem, true);
                                 SetDragAdorner(true, e, _dragBlockInfo);
@@ -744,6 +744,7 @@ namespace Obdenix.Designer.Controls
         /// </summary>
         private void ResetBlockDrag(MouseEventArgs e)
         {
+            bool wasDragging = _dragInProgress;
             _dragStartPoint = null;
             _dragInProgress = false;
             _dragBlockTriggerStartedEvent = false;
@@ -765,6 +766,10 @@ namespace Obdenix.Designer.Controls
                 Blockx.Events.RaiseBlockAddedEvent(_dragBlock);
 
                 _dragBlock = null;
+            }
+            else if (wasDragging)
+            {
+                Blockx.Events.Enable();
             }
 
             if (_dragBlockOutside is not null)

@@ -181,6 +181,11 @@ internal class MaxRowsTextBox : Obdenix.Controls.TemplateControl
     {
         base.UpdateVisual();
 
+        if (this.InputBox == null || this.UnlimitedCheckBox == null)
+        {
+            return;
+        }
+
         // Disabling the whole control disables both parts whatever IsUnlimited holds. Otherwise
         // the box is editable only when not unlimited.
         if (IsEnabled)

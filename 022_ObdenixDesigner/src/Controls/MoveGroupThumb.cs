@@ -164,11 +164,11 @@ internal class MoveGroupThumb : DesignerGroupThumb
 		}
 
 		// One fixed control locks the whole group. A model that is not a ControlInfo gives null
-		// here and throws on the Fixed check.
+		// here and is skipped.
 		IEnumerable<ControlInfo> enumerable = this.Controls.Select(c => c.Model as ControlInfo);
 		foreach (ControlInfo controlInfo in enumerable)
 		{
-			if (controlInfo.Fixed)
+			if (controlInfo != null && controlInfo.Fixed)
 			{
 				return false;
 			}

@@ -208,9 +208,9 @@ namespace Obdenix.Designer.Controls
 
             if(text.IsNotNullOrWhiteSpace())
                 {
-                // Empty pieces are removed, so text that begins with '~' puts the defaults in
-                // parts[0], where they are read as blocks.
-                var parts = text.Split(new[] { '~' }, StringSplitOptions.RemoveEmptyEntries);
+                // Empty pieces are kept, so text that begins with '~' has no blocks in parts[0]
+                // and the defaults in parts[1].
+                var parts = text.Split(new[] { '~' }, StringSplitOptions.None);
 
                 if(parts.Length >= 1)
                     {
@@ -270,7 +270,7 @@ namespace Obdenix.Designer.Controls
                     }
 
                 // Any text after a third '~' is ignored.
-                if(parts.Length > 1)
+                if(parts.Length > 1 && parts[1].IsNotNullOrWhiteSpace())
                     {
                     try
                         {

@@ -693,11 +693,9 @@ namespace Obdenix.Designer.Controls {
                             }
 
                             SignalControls[i].Item2.Opacity = 0;
-                            // The cast assumes SignalBackground is a SolidColorBrush; any other
-                            // brush makes the cast yield null, and the resulting exception is
-                            // caught and logged by the surrounding try block, leaving the
-                            // remaining lights unchanged.
-                            SignalControls[i].Item2.Fill = new SolidColorBrush((signalColor as SolidColorBrush).Color);
+                            // A SolidColorBrush background is copied; any other brush is used
+                            // as it is.
+                            SignalControls[i].Item2.Fill = signalColor is SolidColorBrush solidSignalColor ? new SolidColorBrush(solidSignalColor.Color) : signalColor;
                         }
                         // Blink
                         else if (type == ObdenixSignalTypes.Blink) {

@@ -38,9 +38,8 @@ public class ObdenixSignalRuleCollection : ObservableCollection<ObdenixSignalRul
             var rules = text.Split(['~'], StringSplitOptions.RemoveEmptyEntries);
             foreach (var rule in rules)
             {
-                // Empty fields are dropped, so an empty encoded value makes three fields and the
-                // whole rule is skipped.
-                var items = rule.Split([';'], StringSplitOptions.RemoveEmptyEntries);
+                // Empty fields are kept, so an empty encoded value still makes four fields.
+                var items = rule.Split([';'], StringSplitOptions.None);
                 if (items.Length != 4)
                 {
                     LogHelper.Warning($"Signal rule '{rule}' is not valid.");

@@ -37,8 +37,8 @@ internal class ObdenixTemplateSelectorBlockCollection : ObservableCollection<Obd
                         {
                             // Strings are compared ordinally and case-sensitively. Only EQ and NE
                             // can match; any other operator fails.
-                            if (!((rule.Operator == ObdenixTemplateSelectorRuleOperators.EQ && v1.Equals(v2)) ||
-                                  (rule.Operator == ObdenixTemplateSelectorRuleOperators.NE && !v1.Equals(v2))))
+                            if (!((rule.Operator == ObdenixTemplateSelectorRuleOperators.EQ && string.Equals(v1, v2)) ||
+                                  (rule.Operator == ObdenixTemplateSelectorRuleOperators.NE && !string.Equals(v1, v2))))
                             {
                                 result = false;
                             }

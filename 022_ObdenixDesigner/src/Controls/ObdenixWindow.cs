@@ -439,9 +439,10 @@ namespace Obdenix.Designer.Controls
             var childWidth = Width;
             var childHeight = Height;
 
-            // Auto-sized windows have a NaN Width, and a zero parent width would make the ratio
-            // undefined, so both leave the window centred.
+            // Auto-sized windows have a NaN Width or Height, and a zero parent width would make the
+            // ratio undefined, so all of these leave the window centred.
             if (double.IsNaN(parentWidth) || double.IsNaN(childWidth) || parentWidth == 0) return;
+            if (double.IsNaN(parentHeight) || double.IsNaN(childHeight)) return;
             // Narrower children stay centred. Only a child at least 80 % as wide as its parent is
             // moved, since it would otherwise hide the parent almost exactly: a 900 wide child
             // over a 1000 wide parent at Left 100 is centred at 150 and placed at 190.
@@ -470,6 +471,8 @@ namespace Obdenix.Designer.Controls
             // Maximised windows get square corners; any other state brings back the CornerRadius
             // property value.
             UpdateCornerRadius();
+            UpdateMaximizeRestoreVisibility(GetTemplateChild("PART_MaximizeButton") as Button,
+                GetTemplateChild("PART_RestoreButton") as Button);
 
             if (WindowState == WindowState.Normal)
             {
@@ -595,8 +598,8 @@ namespace Obdenix.Designer.Controls
                     // device-independent units that Left and Top use.
                     var logicalScreenPoint = new Point(absolutePoint.X / dpi.DpiScaleX, absolutePoint.Y / dpi.DpiScaleY);
                     var workingArea = WindowsScreen.FromPoint(new(
-                        (int)logicalScreenPoint.X,
-                        (int)logicalScreenPoint.Y)).WorkingArea;
+                        (int)absolutePoint.X,
+                        (int)absolutePoint.Y)).WorkingArea;
                     // The state has to be Normal before Left and Top are set, otherwise they would
                     // move the restore position instead of the visible window.
                     WindowState = WindowState.Normal;
@@ -604,13 +607,13 @@ namespace Obdenix.Designer.Controls
                     // left to 1 at the right. With the pointer at 960 on a 1920 wide work area and
                     // a restored width of 800, the restored window is placed at Left 560, so the
                     // pointer keeps the same relative spot on the title bar.
-                    var factor = (logicalScreenPoint.X - workingArea.Left) / workingArea.Width;
+                    var factor = (absolutePoint.X - workingArea.Left) / workingArea.Width;
                     var centerLeft = logicalScreenPoint.X - RestoreBounds.Width * factor;
                     // The pointer is kept at half the title bar height below the restored window's
                     // top edge, so the drag continues from inside the title bar.
                     var centerTop = logicalScreenPoint.Y - TitleBarHeight / 2;
-                    Left = Math.Max(workingArea.Left, centerLeft);
-                    Top = Math.Max(workingArea.Top, centerTop);
+                    Left = Math.Max(workingArea.Left / dpi.DpiScaleX, centerLeft);
+                    Top = Math.Max(workingArea.Top / dpi.DpiScaleY, centerTop);
                 }
 
                 // DragMove must be called while the left button is still down, which is why the

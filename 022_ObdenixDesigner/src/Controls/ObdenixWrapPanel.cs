@@ -92,7 +92,7 @@ public class ObdenixWrapPanel : Panel
             foreach (UIElement child in this.Children)
             {
                 child.Arrange(new Rect(currentPoint, new Point(currentPoint.X + child.DesiredSize.Width, currentPoint.Y + child.DesiredSize.Height)));
-                totalHigh = currentPoint.Y + child.DesiredSize.Height;
+                totalHigh = System.Math.Max(totalHigh, currentPoint.Y + child.DesiredSize.Height);
                 if (child.DesiredSize.Height > rowHigh)
                     rowHigh = child.DesiredSize.Height;
 

@@ -213,7 +213,7 @@ internal class PDFViewerItem : DesignerControl<PdfDocumentView, PDFViewerInfo>
                 Stream stream = await GetRenderResource().GetStream();
                 pdfDocument = new PdfLoadedDocument(stream);
             } 
-            else { return; }
+            else { pdfDocument = null; }
             
 
             if (this.BaseControl != null)

@@ -19,6 +19,10 @@ public partial class PaddingPropertyEditor : ObjectPropertyEditor
     /// or four-box mode.
     /// </summary>
     private bool _toggleUserSet;
+    /// <summary>
+    /// Set while a typed value is written back, so the boxes being typed in are not refilled.
+    /// </summary>
+    private bool _valueFromText;
 
     public PaddingPropertyEditor()
     {
@@ -35,6 +39,9 @@ public partial class PaddingPropertyEditor : ObjectPropertyEditor
 
     private void OnValueChanged(object sender, EventArgs e)
     {
+        if (_valueFromText)
+            return;
+
         if (!_toggleUserSet)
         {
             // Four-box mode opens by itself only when the sides differ.
@@ -162,7 +169,15 @@ public partial class PaddingPropertyEditor : ObjectPropertyEditor
                 double.TryParse(RightTextBox.Text, NumberStyles.Float, CultureInfo.InvariantCulture, out double right) &&
                 double.TryParse(BottomTextBox.Text, NumberStyles.Float, CultureInfo.InvariantCulture, out double bottom))
             {
-                Value = new Thickness(left, top, right, bottom);
+                _valueFromText = true;
+                try
+                {
+                    Value = new Thickness(left, top, right, bottom);
+                }
+                finally
+                {
+                    _valueFromText = false;
+                }
             }
         }
         else
@@ -170,7 +185,15 @@ public partial class PaddingPropertyEditor : ObjectPropertyEditor
             if (double.TryParse(SingleTextBox.Text, NumberStyles.Float, CultureInfo.InvariantCulture, out double value))
             {
                 // One number sets all four sides, e.g. 5 becomes 5,5,5,5.
-                Value = new Thickness(value);
+                _valueFromText = true;
+                try
+                {
+                    Value = new Thickness(value);
+                }
+                finally
+                {
+                    _valueFromText = false;
+                }
             }
         }
     }

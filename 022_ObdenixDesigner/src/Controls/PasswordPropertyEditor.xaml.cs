@@ -27,7 +27,16 @@ public partial class PasswordPropertyEditor : StringPropertyEditor
         }
         set
         {
-            // Typing in the box replaces the whole value with what the box now holds.
+            // Masked characters in the box stand for the stored text; only typed characters are new.
+            string mask = Password;
+            if (mask.Length > 0 && value != null && value.StartsWith(mask, System.StringComparison.Ordinal))
+            {
+                value = Value + value.Substring(mask.Length);
+            }
+            else if (value != null && value.Length > 0 && value.Length < mask.Length && mask.StartsWith(value, System.StringComparison.Ordinal))
+            {
+                value = Value.Substring(0, value.Length);
+            }
             Value = value;
             OnPropertyChanged(nameof(PasswordPropertyEditor.Value));
             SetValue(PasswordPropertyEditor.ValueProperty, value);

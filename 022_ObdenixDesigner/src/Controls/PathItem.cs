@@ -80,7 +80,7 @@ internal abstract class PathItem<TModel>
         {
             this.BaseControl.StrokeThickness = this.Model.StrokeThickness;
         }
-        else if (propertyName == "Stroke" && this.Model.Stroke != null)
+        else if (propertyName == "Stroke" && !string.IsNullOrEmpty(this.Model.Stroke))
         {
             this.BaseControl.Stroke = new SolidColorBrush((Color)ColorConverter.ConvertFromString(this.Model.Stroke));
         }

@@ -191,6 +191,9 @@ namespace Obdenix.Designer.Controls
         {
             if (infoObject is not MultipleSelectionInfo)
             {
+                IsMultipleSelection = false;
+                IsMultipleSelectionSameType = false;
+                IsMultipleSelectionEnough = false;
                 return;
             }
 

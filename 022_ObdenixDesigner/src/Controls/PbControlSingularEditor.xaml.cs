@@ -103,9 +103,8 @@ namespace Obdenix.Designer.Controls
             }
 
             var newScriptName = sender?.GetType().GetProperty("Name")?.GetValue(sender)?.ToString();
-            // ScriptName is only refreshed when it was already non-null, so an object that started
-            // without a name is never updated here.
-            if (ScriptName != null && !ScriptName.Equals(newScriptName))
+            // ScriptName is refreshed whenever the name differs, including to or from null.
+            if (!string.Equals(ScriptName, newScriptName))
             {
                 ScriptName = newScriptName;
             }

@@ -122,7 +122,7 @@ namespace Obdenix.Designer.Controls
 
         public static readonly DependencyProperty ColumnSizerProperty =
             DependencyProperty.Register("ColumnSizer", typeof(GridLengthUnitType), typeof(PbDataGrid),
-                new PropertyMetadata(null));
+                new PropertyMetadata(GridLengthUnitType.None));
 
         public GridLengthUnitType ColumnSizer
         {
@@ -438,6 +438,11 @@ namespace Obdenix.Designer.Controls
 
         private void DataGridOnCellTapped(object sender, GridCellTappedEventArgs e)
         {
+            if (DataGrid.RecordContextMenu == null)
+            {
+                return;
+            }
+
             DataGrid.RecordContextMenu.DataContext = new GridColumnContextMenuInfoExt { GridCell = e.OriginalSender as GridCell, Column = e.Column as GridColumn, RowColumnIndex = e.RowColumnIndex };
             AddRecordContextmenuItems(DataGrid.RecordContextMenu);
 
@@ -873,7 +878,7 @@ namespace Obdenix.Designer.Controls
                         parentAddAppliedStepDialog.AddAppliedStep(newAppliedStep);
                     }
                 }
-                else
+                else if (newAppliedStep != null)
                 {
                     var childAddAppliedStepDialog = stepUpdateNeeded
                         ? new EditQueryDialog(this.InfoHelper.DataSourceName) { Owner = MainWindow.Current }

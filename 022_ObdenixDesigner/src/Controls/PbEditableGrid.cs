@@ -61,6 +61,9 @@ namespace Obdenix.Designer.Controls
         // value is then toggled manually once the edit state is entered
         private bool _toggleCheckBoxOnEditStart;
 
+        // true when the preview handler has already finished the input for the current Enter key
+        private bool _enterHandledInPreview;
+
         // the window hosting the control, used to clear the selection and the keyboard focus
         // once anything outside of the control is clicked
         private Window _hostWindow;
@@ -469,6 +472,14 @@ namespace Obdenix.Designer.Controls
             // Enter finishes the input - also when the event was already handled by the grid
             if (e.Key != Key.Enter)
             {
+                return;
+            }
+
+            // the preview handler has already finished the input for this key press
+            if (_enterHandledInPreview)
+            {
+                _enterHandledInPreview = false;
+                e.Handled = true;
                 return;
             }
 
@@ -1304,6 +1315,8 @@ namespace Obdenix.Designer.Controls
                 return;
             }
 
+            _enterHandledInPreview = false;
+
             // Tab is handled in the preview phase, ahead of the grid's own Tab handling, which
             // would also stop on the icon columns.
             if (e.Key == Key.Tab)
@@ -1321,6 +1334,7 @@ namespace Obdenix.Designer.Controls
                     return;
                 }
 
+                _enterHandledInPreview = true;
                 FinishInput();
                 e.Handled = true;
                 return;

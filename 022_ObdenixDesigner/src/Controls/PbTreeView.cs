@@ -376,7 +376,7 @@ internal class PbTreeView : TreeView
 
         // Start index 5 and end index 2 give index 2 and count 4. With only end missing, index is
         // start; with only start missing, it is end.
-        var index = startIndex > endIndex || startIndex == -1 ? endIndex : startIndex;
+        var index = (startIndex > endIndex && endIndex != -1) || startIndex == -1 ? endIndex : startIndex;
         var count = (startIndex > endIndex ? startIndex - endIndex : endIndex - startIndex) + 1;
 
         if (startIndex == -1 && endIndex == -1)

@@ -26,7 +26,7 @@ namespace Obdenix.Designer.Controls
         /// Shown as the only image when no id in Source resolves to a project resource. Also used
         /// for each resource that fails to load.
         /// </summary>
-        public const string DefaultImage = "pack://application:,,/Resources/Images/DefaultImage.png";
+        public const string DefaultImage = "pack://application:,,,/Resources/Images/DefaultImage.png";
 
         public static readonly DependencyProperty SourceProperty =
             DependencyProperty.Register(
@@ -58,8 +58,8 @@ namespace Obdenix.Designer.Controls
         private DispatcherTimer _imageSwitchTimer;
 
         /// <summary>
-        /// Index into _images of the image the next switch will show. ShowFirstImage sets it to 1
-        /// because image 0 is already displayed.
+        /// Index into _images of the image the next switch will show. ShowFirstImage sets it to the
+        /// image after 0 (wrapping to 0 for a single image) because image 0 is already displayed.
         /// </summary>
         private int _currentImageIndex;
         /// <summary>
@@ -344,9 +344,9 @@ namespace Obdenix.Designer.Controls
             Image2.Source = null;
             Image2.Opacity = 0;
 
-            // With a single image, SwitchToNextImage reads index 1 from a list of one, so the list
-            // must hold at least two entries before the first tick.
-            _currentImageIndex = 1;
+            // With a single image the index wraps to 0, so SwitchToNextImage shows the same image
+            // again.
+            _currentImageIndex = 1 % _images.Count;
             _currentControlIndex = 0;
 
             AnimationHelper.FadeIn(Image1, 1000);
@@ -455,6 +455,12 @@ namespace Obdenix.Designer.Controls
 
         public void Dispose()
         {
+            if (_imageSwitchTimer != null)
+            {
+                _imageSwitchTimer.Stop();
+                _imageSwitchTimer.Tick -= OnImageSwitchTimerTick;
+            }
+
             _semaphoreSlim?.Dispose();
         }
     }

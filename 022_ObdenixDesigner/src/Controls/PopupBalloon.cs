@@ -153,7 +153,7 @@ namespace Obdenix.Designer.Controls
                 builder.Append(_cornerPathInfo.PathTopLeft);
                 builder.HorizontalLineToR(width - cornerRadius);
                 builder.Append(_cornerPathInfo.PathTopRight);
-                builder.VerticalLineToR(height - TailHeight - cornerRadius - (strokeThickness < 1.0 ? strokeOffset : strokeThickness));
+                builder.VerticalLineToR(height - TailHeight - cornerRadius + (strokeThickness < 1.0 ? strokeOffset : strokeThickness));
                 builder.Append(_cornerPathInfo.PathBottomRight);
                 // The bottom edge is drawn right to left, so the tail segments use negated offsets
                 // and the tail points down.

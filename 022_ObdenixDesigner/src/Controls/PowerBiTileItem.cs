@@ -22,7 +22,8 @@ namespace Obdenix.Designer.Controls
     {
         /// <summary>
         /// Number of loads queued or in flight; ChangeTileAsync refuses a third, and each load is
-        /// released by a console message or, for tiles, the timer.
+        /// released by a console message or, for tiles, the timer, or by ChangeTileAsync when it
+        /// loads nothing.
         /// </summary>
         private int waitCount;
         private System.Windows.Threading.DispatcherTimer _timer;
@@ -41,8 +42,8 @@ namespace Obdenix.Designer.Controls
         }
 
         /// <summary>
-        /// Allows one load at a time; released by Timer_Tick or BaseControl_ConsoleMessage, never
-        /// by ChangeTileAsync itself, so a load that never reports leaves the next one waiting.
+        /// Allows one load at a time; released by Timer_Tick or BaseControl_ConsoleMessage, or by
+        /// ChangeTileAsync when nothing is loaded, so a load that never reports leaves the next one waiting.
         /// </summary>
         SemaphoreSlim semaphore = new SemaphoreSlim(1,1);
 
@@ -144,6 +145,7 @@ namespace Obdenix.Designer.Controls
             if(Model.ReportId.IsNotNullOrEmpty())
             {
                 _timer?.Stop();
+                BaseControl.ConsoleMessage -= BaseControl_ConsoleMessage;
                 BaseControl.ConsoleMessage += BaseControl_ConsoleMessage;
             }
             else if(Model.TileId.IsNotNullOrEmpty())
@@ -164,15 +166,15 @@ namespace Obdenix.Designer.Controls
                InitReload(); 
             }
             
-            if (Model.TileId.IsNotNullOrEmpty() || Model.ReportId.IsNotNullOrEmpty())
-            {
-                // Any model change reloads the page while a report or tile is set; a page change
-                // alone only switches pages when neither id is set.
-                this.Dispatcher.Invoke(() => ChangeTileAsync().ConfigureAwait(true));
-            }
-            else if( propertyName == "ReportPage")
+            if (propertyName == "ReportPage")
             { 
                 this.Dispatcher.Invoke(async () => await ChangePageAsync(Model.ReportPage).ConfigureAwait(true));
+            }
+            else if (Model.TileId.IsNotNullOrEmpty() || Model.ReportId.IsNotNullOrEmpty())
+            {
+                // Any other model change reloads the page while a report or tile is set; a page
+                // change only switches pages.
+                this.Dispatcher.Invoke(() => ChangeTileAsync().ConfigureAwait(true));
             }
         }
 
@@ -250,13 +252,28 @@ namespace Obdenix.Designer.Controls
                         }
                     }
                 }
+                else
+                {
+                    ReleaseLoad();
+                }
             }
             catch (Exception e)
             {
+                ReleaseLoad();
                 MessageBoxHelper.ShowError(MainWindow.Current, e);
             }
             
 
+        }
+
+        private void ReleaseLoad()
+        {
+            _timer?.Stop();
+            if (waitCount > 0)
+            {
+                waitCount--;
+                semaphore.Release();
+            }
         }
 
 
@@ -281,6 +298,7 @@ namespace Obdenix.Designer.Controls
             if (BaseControl != null)
             {
                 BaseControl.IsBrowserInitializedChanged -= BaseControl_IsBrowserInitializedChanged;
+                BaseControl.ConsoleMessage -= BaseControl_ConsoleMessage;
                 // The browser is disposed on unload; ChangeTileAsync checks IsDisposed before
                 // loading again.
                 BaseControl.Dispose();

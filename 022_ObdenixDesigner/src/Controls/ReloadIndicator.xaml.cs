@@ -200,11 +200,19 @@ namespace Obdenix.Designer.Controls
                     }
                     else
                     {
-                        reloadStates.AddRange([ReloadState.Invalidation, ReloadState.Interval, ReloadState.Stopped]);
+                        var isDataPackage = ObdenixProject.Package.Type == PackageInfoTypes.Data;
+                        if (isDataPackage)
+                        {
+                            reloadStates.Add(ReloadState.Stopped);
+                        }
+                        else
+                        {
+                            reloadStates.AddRange([ReloadState.Invalidation, ReloadState.Interval, ReloadState.Stopped]);
+                        }
 
-                        // Only query lists offer Source reloading, because the sources text is
-                        // built from a query's referenced and extra sources.
-                        if (_element is QueryListElementInfo)
+                        // Only query lists outside Data packages offer Source reloading, because the
+                        // sources text is built from a query's referenced and extra sources.
+                        if (!isDataPackage && _element is QueryListElementInfo)
                         {
                             reloadStates.Add(ReloadState.Source);
 

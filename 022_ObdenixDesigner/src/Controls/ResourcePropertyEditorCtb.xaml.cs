@@ -89,12 +89,13 @@ internal partial class ResourcePropertyEditorCtb : PropertyEditor<ResourceInfo>
         Window.GetWindow(this).TryRunWithDispatcher(() =>
         {
             Value = null;
+            CodeTextBox.Text = string.Empty;
         });
     }
 
     /// <summary>
     /// Unlike ResourcePropertyEditor, this assigns the dialog result without a null check, and the
-    /// Path line dereferences it.
+    /// Path line tolerates a null result.
     /// </summary>
     private void OnOpenDialogButtonClick(object sender, RoutedEventArgs e)
     {
@@ -104,7 +105,7 @@ internal partial class ResourcePropertyEditorCtb : PropertyEditor<ResourceInfo>
             if (dialog.ShowDialog().GetValueOrDefault())
             {
                 Value = dialog.Resource;
-                CodeTextBox.Text = Value.Path ?? string.Empty;
+                CodeTextBox.Text = Value?.Path ?? string.Empty;
             }
         });
     }

@@ -171,6 +171,7 @@ namespace Obdenix.Designer.Controls
             {
                 // The stored state is selected first, before the choices are added, and is set
                 // again at the end once Invalidation and Interval are present in the list.
+                var reloadInterval = resourceWithReloadState.ReloadInterval;
                 this.ReloadStateComboBox.SelectedItem = resourceWithReloadState.ReloadState;
 
                 if (!this.ReloadStateComboBox.Items.Contains(ReloadState.Invalidation))
@@ -180,7 +181,7 @@ namespace Obdenix.Designer.Controls
 
                 // Setting ReloadInterval here writes back to the resource through
                 // SetReloadInterval, using whatever state is selected at that moment.
-                this.ReloadInterval = resourceWithReloadState.ReloadInterval;
+                this.ReloadInterval = reloadInterval;
                 if (!this.ReloadStateComboBox.Items.Contains(ReloadState.Interval))
                 {
                     this.ReloadStateComboBox.Items.Add(ReloadState.Interval);
@@ -189,7 +190,7 @@ namespace Obdenix.Designer.Controls
                 // A None state is derived from the interval: 0 means Invalidation and any other
                 // value means Interval. For example, None with 60 selects Interval.
                 this.ReloadStateComboBox.SelectedItem = resourceWithReloadState.ReloadState == ReloadState.None
-                    ? (resourceWithReloadState.ReloadInterval == 0 ? ReloadState.Invalidation : ReloadState.Interval)
+                    ? (reloadInterval == 0 ? ReloadState.Invalidation : ReloadState.Interval)
                     : resourceWithReloadState.ReloadState;
             }
             else

@@ -574,6 +574,10 @@ namespace Obdenix.Designer.Controls
                             _authenticated = false;
                         }
                     }
+                    else
+                    {
+                        _authenticated = true;
+                    }
 
                     this.BasePath = targetPath;
                     // This runs the URL rule for every type, so a network share only becomes
@@ -989,7 +993,7 @@ namespace Obdenix.Designer.Controls
                             // The remaining rows are skipped after the error is shown.
                             if (!string.IsNullOrWhiteSpace((string)row.ItemArray[0]))
                             {
-                                headersDict.Add((string)row.ItemArray[0], new Tuple<string, UserEditableHeader>((string)row.ItemArray[1], (UserEditableHeader)row.ItemArray[2]));
+                                headersDict.Add((string)row.ItemArray[0], new Tuple<string, UserEditableHeader>(row.ItemArray[1] as string ?? string.Empty, (UserEditableHeader)row.ItemArray[2]));
                             }
                         }
                         catch (Exception ex)

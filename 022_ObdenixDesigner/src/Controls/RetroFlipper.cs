@@ -38,12 +38,11 @@ namespace Obdenix.Designer.Controls
                 new PropertyMetadata(string.Empty, TextPropertyChanged));
 
         /// <summary>
-        /// A null default is not a CornerRadius; this relies on WPF's default metadata handling for
-        /// the value type.
+        /// A null default is not a CornerRadius; the default is the value type's own default.
         /// </summary>
         public static readonly DependencyProperty EdgeCornerRadiusProperty =
             DependencyProperty.Register("EdgeCornerRadius", typeof(CornerRadius), typeof(RetroFlipper),
-                new PropertyMetadata(null));
+                new PropertyMetadata(default(CornerRadius)));
 
         public event EventHandler Flipped;
 

@@ -19,7 +19,7 @@ namespace Obdenix.Designer.Controls
         /// <summary>
         /// Stores the Text property.
         /// </summary>
-        public static readonly DependencyProperty TextProperty = DependencyProperty.Register("Text", typeof(string), typeof(RetroFlipperBlockItem), new PropertyMetadata());
+        public static readonly DependencyProperty TextProperty = DependencyProperty.Register("Text", typeof(string), typeof(RetroFlipperBlockItem), new PropertyMetadata(OnTextChanged));
 
         /// <summary>
         /// Gets or sets the text to display.
@@ -28,6 +28,20 @@ namespace Obdenix.Designer.Controls
         {
             get { return (string)this.GetValue(TextProperty); }
             set { this.SetValue(TextProperty, value); }
+        }
+
+        /// <summary>
+        /// Refreshes the flippers when the text value changes.
+        /// </summary>
+        /// <param name="d">The changed object.</param>
+        /// <param name="e">The event parameters.</param>
+        private static void OnTextChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            var item = d as RetroFlipperBlockItem;
+            if (item != null && item.Flippers != null)
+            {
+                item.UpdateFlippers();
+            }
         }
 
         /// <summary>

@@ -44,7 +44,7 @@ namespace Obdenix.Designer.Controls
 				{
 					retType = ReturnType.Boolean;
 				}
-				else if (valueType == typeof(DateTime) || valueType == typeof(int))
+				else if (valueType == typeof(DateTime))
 				{
 					retType = ReturnType.LuaDate;
 				}

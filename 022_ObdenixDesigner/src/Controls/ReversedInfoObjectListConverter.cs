@@ -23,15 +23,16 @@ namespace Obdenix.Designer.Controls
 		private ObservableCollection<InfoObject> _reversedList;
 		public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
 		{
-			// Each Convert replaces this field, so change events refill only the latest list. A
+			// Each change event points this field back at the list made for its own source. A
 			// value that is not this collection type throws on the cast below.
-			_reversedList = new ObservableCollection<InfoObject>();
+			var reversedList = new ObservableCollection<InfoObject>();
+			_reversedList = reversedList;
 
 			var data = (ObservableCollection<InfoObject>) value ;
 
 			CreateReversedList(data);
 
-			data.CollectionChanged += OnDataCollectionChanged;
+			data.CollectionChanged += (s, e) => { _reversedList = reversedList; OnDataCollectionChanged(s, e); };
 
 			return _reversedList;
 		}

@@ -21,6 +21,7 @@ namespace Obdenix.Designer.Controls
         private static PropertyInfo _piPointerMargin;
         private static PropertyInfo _piScaleBarWidth;
         private static PropertyInfo _piBarPointerWidth;
+        private bool _callbacksRemoved;
 
         public static readonly DependencyProperty CornerRadiusProperty =
             DependencyProperty.Register("CornerRadius", typeof(double), typeof(RoundedLinearPointer),
@@ -94,6 +95,7 @@ namespace Obdenix.Designer.Controls
 
         public RoundedLinearPointer() : base()
         {
+            this.Loaded += OnLoaded;
             this.Unloaded += OnUnloaded;
             this.SizeChanged += OnSizeChanged;
         }
@@ -105,7 +107,8 @@ namespace Obdenix.Designer.Controls
             // already-sized pointer shows correctly right away.
             UpdateParts(this.CornerRadius, this.BarBorderThickness);
             // These callbacks are removed again in OnUnloaded. A pointer that is unloaded and then
-            // reloaded gets them back only if the template is applied again.
+            // reloaded gets them back in OnLoaded.
+            _callbacksRemoved = false;
             DependencyObjectHelper.RegisterPropertyChangedCallback(this, PointerPositionFactorProperty, OnObservedPropertyChanged);
             DependencyObjectHelper.RegisterPropertyChangedCallback(this, ValueProperty, OnObservedPropertyChanged);
             DependencyObjectHelper.RegisterPropertyChangedCallback(this, BarPointerStrokeProperty, OnObservedPropertyChanged);
@@ -243,6 +246,20 @@ namespace Obdenix.Designer.Controls
             DependencyObjectHelper.UnregisterPropertyChangedCallback(this, ValueProperty, OnObservedPropertyChanged);
             DependencyObjectHelper.UnregisterPropertyChangedCallback(this, BarPointerStrokeProperty, OnObservedPropertyChanged);
             DependencyObjectHelper.UnregisterPropertyChangedCallback(this, BarPointerStrokeThicknessProperty, OnObservedPropertyChanged);
+            _callbacksRemoved = true;
+        }
+
+        private void OnLoaded(object sender, RoutedEventArgs e)
+        {
+            if (_callbacksRemoved)
+            {
+                DependencyObjectHelper.RegisterPropertyChangedCallback(this, PointerPositionFactorProperty, OnObservedPropertyChanged);
+                DependencyObjectHelper.RegisterPropertyChangedCallback(this, ValueProperty, OnObservedPropertyChanged);
+                DependencyObjectHelper.RegisterPropertyChangedCallback(this, BarPointerStrokeProperty, OnObservedPropertyChanged);
+                DependencyObjectHelper.RegisterPropertyChangedCallback(this, BarPointerStrokeThicknessProperty, OnObservedPropertyChanged);
+                _callbacksRemoved = false;
+                this.Refresh();
+            }
         }
 
         protected virtual void OnSizeChanged(object sender, SizeChangedEventArgs e)

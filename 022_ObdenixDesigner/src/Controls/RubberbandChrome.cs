@@ -100,7 +100,7 @@ namespace Obdenix.Designer.Controls
 
                 // The frame's top-left corner comes from the smaller coordinate on each axis, so
                 // dragging up or left works too.
-                var corner = new Point(Math.Min(DragStartPosition.X, dragPos.X), Math.Min(DragStartPosition.Y, dragPos.Y));
+                var corner = new Point(Math.Max(0, Math.Min(DragStartPosition.X, dragPos.X)), Math.Max(0, Math.Min(DragStartPosition.Y, dragPos.Y)));
 
                 Rubberband.Width = width * scale;
                 Rubberband.Height = height * scale;
@@ -129,9 +129,9 @@ namespace Obdenix.Designer.Controls
                     // Alle bisher selektierten Controls, welche nicht in den neu selektierten Items sind und deren GroupNumber nicht in den aktuell selektierten Items ist, deselektieren
                     _previousSelectedItems.Where(i => !selectedItems.Contains(i) && !groupNumbers.Contains((i.Model as ControlInfo).GroupNumber)).ToList().ForEach(i => ContainingDesigner.Deselect(i));
                 }
-                // The next delta is compared against this hit list, not against the designer's
-                // whole selection.
-                _previousSelectedItems = selectedItems;
+                // The next delta is compared against this hit list plus the group members kept
+                // selected, not against the designer's whole selection.
+                _previousSelectedItems = selectedItems.Concat(_previousSelectedItems.Where(i => !selectedItems.Contains(i) && groupNumbers.Contains((i.Model as ControlInfo).GroupNumber))).ToList();
             }
             catch (Exception) { }
         }

@@ -88,7 +88,7 @@ namespace Obdenix.Designer.Controls
                 else
                     height = Math.Abs(DragStartPosition.Y - dragPos.Y);
 
-                var corner = new Point(Math.Min(DragStartPosition.X, dragPos.X), Math.Min(DragStartPosition.Y, dragPos.Y));
+                var corner = new Point(Math.Max(0, Math.Min(DragStartPosition.X, dragPos.X)), Math.Max(0, Math.Min(DragStartPosition.Y, dragPos.Y)));
 
                 Rubberband.Width = width * scale;
                 Rubberband.Height = height * scale;

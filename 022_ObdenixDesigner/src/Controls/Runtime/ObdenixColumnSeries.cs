@@ -102,12 +102,14 @@ namespace Obdenix.Designer.Controls.Runtime
         }
 
         /// <summary>
-        /// A null or empty string keeps the previously parsed thresholds rather than clearing them.
+        /// A null or empty string clears the previously parsed thresholds.
         /// </summary>
         protected virtual void UpdateThresholdValues(string value)
         {
             if (!value.IsNullOrEmpty()) {
                 this._thresholdValues = ThresholdValueDefinitionCollection.FromStringRepresentation(value);
+            } else {
+                this._thresholdValues = null;
             }
         }
 

@@ -190,9 +190,9 @@ namespace Obdenix.Runtime
                     return true;
                 }
 
-                // This is reached both when no adapter matches and after any break, so a failure
-                // text set inside the loop is overwritten with "SettingsID:2".
-                returnValue = "SettingsID:2";
+                // This is reached both when no adapter matches and after any break; a failure
+                // text set inside the loop is kept, otherwise no adapter matched.
+                returnValue = returnValue ?? "SettingsID:2";
                 return false;
             }
         }

@@ -148,15 +148,14 @@ namespace Obdenix.Slmp
             }
 
             var offset = 21;
+            var index = 0;
             foreach (var value in _values)
             {
-                // In bit mode each value gets its own byte here and is OR-ed into a zeroed byte;
-                // WriteBitValue picks the nibble from the start address, not from the value's
-                // index.
+                // In bit mode two values share one byte, the first in the high nibble.
                 if (SubCommand == SubCommand.BitWise)
                 {
-                    WriteBitValue(_data, offset, Address, value);
-                    offset++;
+                    WriteBitValue(_data, offset + index / 2, (uint) index, value);
+                    index++;
                 }
                 else
                 {

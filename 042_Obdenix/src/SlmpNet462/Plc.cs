@@ -21,9 +21,8 @@ namespace Obdenix.SlmpNet462
 
         public async Task<List<ushort>> SendRequestAsync(Request request, CancellationToken cancellationToken = default)
         {
-            // Sized for 32 bytes plus two per requested item, so 10 words need 52 bytes. A single
-            // ReadAsync fills at most this much, and a reply split across TCP segments is read
-            // only in part.
+            // Sized for 32 bytes plus two per requested item, so 10 words need 52 bytes. A longer
+            // reply is rejected when it is parsed.
             var buffer = new byte[32 + request.Count * 2];
 
             var message = request.AsReadOnlyMemory();
@@ -34,26 +33,45 @@ namespace Obdenix.SlmpNet462
                 .WriteAsync(message, 0, 9 + request.Length, cancellationToken)
                 .ConfigureAwait(false);
 
-            // A fixed 50 ms wait gives the controller time to answer before DataAvailable is
-            // checked.
+            // A fixed 50 ms wait gives the controller time to answer.
             await Task.Delay(50, cancellationToken).ConfigureAwait(false);
 
-            // A write with no reply pending after the wait returns null instead of a list.
-            if (request.Command == RequestType.Write && !stream.DataAvailable)
-            {
-                return null;
-            }
-
-            var dataLength = await stream
-                .ReadAsync(buffer, 0, buffer.Length, cancellationToken)
-                .ConfigureAwait(false);
+            // The 9-byte header ends with the length of the rest, which is read in full, for a
+            // write too, so no part of a reply is left for the next request.
+            var dataLength = await ReadExactlyAsync(stream, buffer, 0, 9, cancellationToken).ConfigureAwait(false);
 
             if (dataLength == 0)
             {
                 throw new NetworkCommunicationException("The remote host did not respond with any data.");
             }
 
-            return ParseResponse(new ArraySegment<byte>(buffer, 0, dataLength));
+            var rest = buffer[7] + (buffer[8] << 8);
+            if (dataLength == 9 && rest <= buffer.Length - 9)
+            {
+                dataLength += await ReadExactlyAsync(stream, buffer, 9, rest, cancellationToken).ConfigureAwait(false);
+            }
+
+            var result = ParseResponse(new ArraySegment<byte>(buffer, 0, dataLength));
+
+            // A write returns null instead of a list.
+            return request.Command == RequestType.Write ? null : result;
+        }
+
+        private static async Task<int> ReadExactlyAsync(NetworkStream stream, byte[] buffer, int offset, int count, CancellationToken cancellationToken)
+        {
+            var total = 0;
+            while (total < count)
+            {
+                var read = await stream.ReadAsync(buffer, offset + total, count - total, cancellationToken).ConfigureAwait(false);
+                if (read == 0)
+                {
+                    break;
+                }
+
+                total += read;
+            }
+
+            return total;
         }
 
         private static List<ushort> ParseResponse(IReadOnlyList<byte> buffer)

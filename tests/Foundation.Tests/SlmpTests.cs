@@ -42,6 +42,18 @@ namespace Foundation.Tests
         }
 
         [Fact]
+        public async Task SeveralBitsFromAnOddAddressAreEachWritten()
+        {
+            using var simulator = new PlcSimulator().Start();
+            using var plc = new Plc();
+            await plc.InitAsync(IPAddress.Loopback, simulator.Port);
+
+            await plc.SendRequestAsync(Request.CreateWriteRequest(MemLocation.Out, 11, 3, [1, 0, 1]));
+
+            Assert.Equal(new ushort[] { 1, 0, 1 }, new uint[] { 11, 12, 13 }.Select(a => simulator[(byte)MemLocation.Out, a]));
+        }
+
+        [Fact]
         public async Task AnEndCodeFromThePlcBecomesAnSlmpException()
         {
             using var simulator = new PlcSimulator { Capacity = 50 }.Start();

@@ -33,6 +33,25 @@ namespace Common.Tests
             Directory.Delete(directory, true);
         }
 
+        [Fact]
+        public async Task YesterdayIsReadFromEveryFileThatAlsoHoldsNewerEntries()
+        {
+            var directory = Path.Combine(Path.GetTempPath(), "obdenix-log-" + Guid.NewGuid());
+            Log.Init(directory);
+            foreach (var name in new[] { "a", "b" })
+            {
+                var yesterday = new LogEntry { Created = DateTime.Today.AddDays(-1).AddHours(12), Level = LogLevel.Info, Message = name };
+                var today = new LogEntry { Created = DateTime.Today.AddHours(1), Level = LogLevel.Info, Message = "today" };
+                File.WriteAllText(Path.Combine(directory, name + ".log"), yesterday + Environment.NewLine + today + Environment.NewLine);
+            }
+
+            var entries = await Log.GetLogEntriesAsync(LogPeriod.Yesterday);
+
+            Assert.Equal(new[] { "a", "b" }, entries.Select(e => e.Message).OrderBy(m => m));
+
+            Directory.Delete(directory, true);
+        }
+
         private static async Task<System.Collections.Generic.List<LogEntry>> WaitForEntriesAsync(int count)
         {
             for (var i = 0; ; i++)

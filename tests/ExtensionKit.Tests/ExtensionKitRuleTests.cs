@@ -38,6 +38,16 @@ public class ExtensionKitRuleTests
     }
 
     [Fact]
+    public void A_function_returning_text_replies_with_one_value()
+    {
+        var context = new CustomListExecuteParameterContext { FunctionName = "Greet" };
+
+        Assert.True(context.TryExecute("Greet", new CustomListData(), (_, _) => "hello", out var reply));
+
+        Assert.Equal("hello", Assert.Single(reply.Values).StringValue);
+    }
+
+    [Fact]
     public void A_catalog_in_the_old_namespace_is_read()
     {
         var folder = Directory.CreateTempSubdirectory().FullName;

@@ -70,9 +70,9 @@ namespace Obdenix.Designer.Controls
             foreach (var baseline in BaselinesY)
             {
                 double tempResultY = 0;
-                // None is handled with the top edge. NorthEast is handled here too, so the
-                // vertical pass moves the top edge for both north corners.
-                if (direction == Direction.None || direction == Direction.North || direction == Direction.NorthEast)
+                // None is handled with the top edge. Both north corners are handled here too, so
+                // the vertical pass moves the top edge for them.
+                if (direction == Direction.None || direction == Direction.NorthWest || direction == Direction.North || direction == Direction.NorthEast)
                 {
                     if (context.Top.IsCloseTo(baseline.ScaledValue, context.Distance, out tempResultY))
                     {

@@ -372,8 +372,8 @@ internal partial class FontManageDialog : ObdenixWindow, INotifyPropertyChanged
                     break;
                 case "TextDecorations":
                     // Only "Underline" is applied from the setter here. Any other TextDecorations
-                    // value leaves StyleTextDecorations as it already is.
-                    if (setter.Value == "Underline") StyleTextDecorations = "Underline";
+                    // value is shown as "None".
+                    StyleTextDecorations = setter.Value == "Underline" ? "Underline" : "None";
                     break;
                 case "FontFamily":
                     // For "ts-pbmxdata:" values, the family name is looked up again by resource

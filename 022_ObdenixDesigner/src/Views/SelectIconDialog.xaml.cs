@@ -180,15 +180,15 @@ namespace Obdenix.Designer.Views
 
                 XmlDocument doc = new XmlDocument();
                 doc.LoadXml(mystring);
-                // Every Path under the Canvas must carry a Fill attribute, otherwise GetNamedItem
-                // returns null and the load fails.
+                // Paths without a Fill attribute are skipped and keep their markup as is.
                 XmlNodeList pathmod = doc.SelectNodes("/Viewbox/Canvas//Path");
                 var alllist = new List<string>();
 
                 foreach (XmlNode childNodex in pathmod)
                 {
 
-                    alllist.Add(childNodex.Attributes.GetNamedItem("Fill").Value);
+                    var fill = childNodex.Attributes.GetNamedItem("Fill");
+                    if (fill != null) alllist.Add(fill.Value);
                 }
 
                 // Distinct fill values decide the template: with two, paths with the first become
@@ -201,12 +201,12 @@ namespace Obdenix.Designer.Views
 
                     foreach (XmlNode childNode in pathmod)
                     {
-                        if (childNode.Attributes.GetNamedItem("Fill").Value == uniqueList[0])
+                        if (childNode.Attributes.GetNamedItem("Fill")?.Value == uniqueList[0])
                         {
                             childNode.Attributes.GetNamedItem("Fill").Value = "{0}";
                         }
 
-                        else if (childNode.Attributes.GetNamedItem("Fill").Value == uniqueList[1])
+                        else if (childNode.Attributes.GetNamedItem("Fill")?.Value == uniqueList[1])
                         {
                             childNode.Attributes.GetNamedItem("Fill").Value = "{1}";
                         }
@@ -217,7 +217,7 @@ namespace Obdenix.Designer.Views
                 {
                     foreach (XmlNode childNode in pathmod)
                     {
-                        if (childNode.Attributes.GetNamedItem("Fill").Value == uniqueList[0])
+                        if (childNode.Attributes.GetNamedItem("Fill")?.Value == uniqueList[0])
                         {
                             childNode.Attributes.GetNamedItem("Fill").Value = "{0}";
                         }

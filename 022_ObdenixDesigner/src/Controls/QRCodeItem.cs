@@ -137,7 +137,7 @@ namespace Obdenix.Designer.Controls
                 // Any encode or colour error, such as a value Code 128 cannot encode or an invalid
                 // colour string, shows a default image instead.
                 bitmapImage =
-                    (ImageSource)new ImageSourceConverter().ConvertFromString("pack://application:,,/Resources/Images/DefaultImage.png");
+                    (ImageSource)new ImageSourceConverter().ConvertFromString("pack://application:,,,/Resources/Images/DefaultImage.png");
             }
 
             BaseControl.Source = bitmapImage;

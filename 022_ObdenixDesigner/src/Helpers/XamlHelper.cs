@@ -82,7 +82,7 @@ internal static class XamlHelper
             {
                 if (item.Value.Contains("Source="))
                 {
-                    xaml = xaml.Replace(item.Groups[2].Value, "pack://application:,,/Resources/Images/DefaultImage.png");
+                    xaml = xaml.Replace(item.Groups[2].Value, "pack://application:,,,/Resources/Images/DefaultImage.png");
                 }
                 else
                 {

@@ -301,7 +301,7 @@ public partial class DebugElementsDialog : ObdenixWindow
 		{
 			var imageConverter = new ImageSourceConverter();
 			// One image source is created and shared as the icon of every sample menu item.
-			var imageSource = (ImageSource)imageConverter.ConvertFromString("pack://application:,,/Resources/Images/Icon_Update.png")!;
+			var imageSource = (ImageSource)imageConverter.ConvertFromString("pack://application:,,,/Resources/Images/Icon_Update.png")!;
 			var cm = new ContextMenu();
 
 			Action<string, string> fn = (string header, string tag) =>

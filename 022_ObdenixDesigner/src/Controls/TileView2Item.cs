@@ -310,6 +310,7 @@ namespace Obdenix.Designer.Controls
                                         // before the first '?'.
                                         var id = (mb.ConverterParameter as string).Split('?')[0];
                                         Core.ObdenixProject.Package.Data.AddOrUpdateHiddenListElement(id, _bindingText, items);
+                                        this.BaseControl.Items.Clear();
                                         this.UpdateItemsSource(items);
                                     });
                                 }

@@ -190,9 +190,8 @@ namespace Obdenix.Designer.Controls
         }
 
         /// <summary>
-        /// If any control in the group is fixed, all thumbs are hidden in the main designer. Each
-        /// control's model must be a ControlInfo, because a non-ControlInfo model becomes null and
-        /// throws.
+        /// If any control in the group is fixed, all thumbs are hidden in the main designer. A model
+        /// that is not a ControlInfo becomes null and is skipped.
         /// </summary>
         protected virtual bool UpdateThumbs()
         {
@@ -201,7 +200,7 @@ namespace Obdenix.Designer.Controls
                 bool isFixed = false;
                 foreach (ControlInfo control in from c in Controls select c.Model as ControlInfo)
                 {
-                    if (control.Fixed) { isFixed = true; break; }
+                    if (control != null && control.Fixed) { isFixed = true; break; }
                 }
                 if (isFixed)
                 {

@@ -323,7 +323,7 @@ namespace Obdenix.Designer.Controls
 
             var headerControl = UIHelpers.TryFindParent<GridHeaderCellControl>(frameworkElement);
 
-            if(headerControl == null)
+            if(headerControl == null || DataGrid.HeaderContextMenu == null)
             {
                 return;
             }

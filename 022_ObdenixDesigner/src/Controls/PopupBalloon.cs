@@ -145,7 +145,7 @@ namespace Obdenix.Designer.Controls
                 // Runs right to left across the width less both corners, back to the left side.
                 builder.HorizontalLineToR(-width + cornerRadius);
                 builder.Append(_cornerPathInfo.PathBottomLeft);
-                builder.VerticalLineToR(-height + TailHeight + strokeThickness);
+                builder.VerticalLineToR(-height + TailHeight + cornerRadius - (strokeThickness < 1.0 ? strokeOffset : strokeThickness));
             }
             else
             {
@@ -162,7 +162,7 @@ namespace Obdenix.Designer.Controls
                 builder.LineToR(-(TailWidth / 2.0), -TailHeight);
                 builder.HorizontalLineToR(-((width - TailWidth - cornerRadius) / 2.0));
                 builder.Append(_cornerPathInfo.PathBottomLeft);
-                builder.VerticalLineToR(-height + TailHeight + strokeThickness);
+                builder.VerticalLineToR(-height + TailHeight + cornerRadius - (strokeThickness < 1.0 ? strokeOffset : strokeThickness));
             }
 
             builder.Close();

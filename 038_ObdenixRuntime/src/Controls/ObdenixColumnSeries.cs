@@ -191,11 +191,14 @@ public class ObdenixColumnSeries : ColumnSeries, IObdenixChartSeries, IObdenixSe
 
     protected virtual void UpdateThresholdValues(string value)
     {
-        // A null or empty string leaves the previous parsed thresholds in place rather than
-        // clearing them.
+        // A null or empty string clears the previous parsed thresholds.
         if (!value.IsNullOrEmpty())
         {
             _thresholdValues = ThresholdValueDefinitionCollection.FromStringRepresentation(value);
+        }
+        else
+        {
+            _thresholdValues = null;
         }
     }
 

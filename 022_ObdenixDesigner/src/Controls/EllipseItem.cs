@@ -58,7 +58,7 @@ internal class EllipseItem : DesignerControl<System.Windows.Shapes.Ellipse, Elli
             this.BaseControl.StrokeThickness = this.Model.BorderSize;
         }
 
-        if (this.Model.BorderBrush != null)
+        if (!string.IsNullOrEmpty(this.Model.BorderBrush))
         {
             // The border color string must be in a form ColorConverter can read; any other string
             // throws.
@@ -82,7 +82,7 @@ internal class EllipseItem : DesignerControl<System.Windows.Shapes.Ellipse, Elli
         {
             this.BaseControl.StrokeThickness = this.Model.BorderSize;
         }
-        else if (propertyName == "BorderBrush" && this.Model.BorderBrush != null)
+        else if (propertyName == "BorderBrush" && !string.IsNullOrEmpty(this.Model.BorderBrush))
         {
             this.BaseControl.Stroke = new SolidColorBrush((Color)ColorConverter.ConvertFromString(this.Model.BorderBrush));
         }

@@ -183,11 +183,14 @@ public class ObdenixBarSeries : BarSeries, IObdenixChartSeries, IObdenixSegmentH
 
     protected virtual void UpdateThresholdValues(string value)
     {
-        // A null or empty string leaves the previous parsed thresholds in place rather than
-        // clearing them.
+        // A null or empty string clears the previous parsed thresholds.
         if (!value.IsNullOrEmpty())
         {
             _thresholdValues = ThresholdValueDefinitionCollection.FromStringRepresentation(value);
+        }
+        else
+        {
+            _thresholdValues = null;
         }
     }
 

@@ -102,13 +102,14 @@ namespace Obdenix.Designer.Controls.Runtime
         }
 
         /// <summary>
-        /// A null or empty string leaves the previously parsed thresholds in place, so clearing the
-        /// property does not remove existing threshold definitions.
+        /// A null or empty string clears the previously parsed thresholds.
         /// </summary>
         protected virtual void UpdateThresholdValues(string value)
         {
             if (!value.IsNullOrEmpty()) {
                 this._thresholdValues = ThresholdValueDefinitionCollection.FromStringRepresentation(value);
+            } else {
+                this._thresholdValues = null;
             }
         }
 

@@ -482,7 +482,7 @@ public class WorkspaceSurface : TemplatedControl
 				DateTime date = DateTime.MinValue;
 				if (xElement != null && xElement2 != null && DateTime.TryParse(xElement2.Value, CultureInfo.InvariantCulture, DateTimeStyles.NoCurrentDateDefault, out var result) && (result.Date != DateTime.MinValue.Date || DateTime.TryParse(xElement.Value, CultureInfo.InvariantCulture, DateTimeStyles.None, out date)))
 				{
-					xElement.Value = ((result.Date == DateTime.MinValue.Date) ? (date.Date + result.TimeOfDay) : result).ToString("yyyy-MM-dd HH:mm:ss");
+					xElement.Value = ((result.Date == DateTime.MinValue.Date) ? (date.Date + result.TimeOfDay) : result).ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
 					xElement.Attribute("name").Value = "DATETIME";
 					xElement2.Remove();
 				}

@@ -63,20 +63,19 @@ namespace Obdenix.BuildingBlocks
             // COUNT is the target total length. With text "AB", CHAR "0", COUNT 5 and START, the
             // result is "000AB".
             double count = GetFieldValue<double>("COUNT");
-            // CHAR is placed between single quotes exactly as typed, so it becomes a Lua string
-            // literal.
-            var symbol = GetFieldValue("CHAR");
+            // CHAR is quoted as a Lua string literal, so quotes and backslashes in it stay text.
+            var symbol = Blockx.Lua.Quote((string)GetFieldValue("CHAR"));
 
             // Any METHOD other than START, including END, produces the trailing-fill call.
             if (GetFieldValue("METHOD").Equals("START"))
             {
                 // Order.High marks a function call, so callers never need to wrap it in
                 // parentheses.
-                return ($"string.addleadingcharacters({text}, '{symbol}', {count})", Order.High);
+                return ($"string.addleadingcharacters({text}, {symbol}, {count})", Order.High);
             }
             else
             {
-                return ($"string.addendingcharacters({text}, '{symbol}', {count})", Order.High);
+                return ($"string.addendingcharacters({text}, {symbol}, {count})", Order.High);
             }
         }
     }

@@ -43,6 +43,7 @@ public class LuaGenerationTests
     [InlineData("it's", @"'it\'s'")]
     [InlineData(@"it\'s", @"'it\\\'s'")]
     [InlineData(null, "''")]
+    [InlineData("C:\\temp\\\r\n", @"'C:\\temp\\\r\n'")]
     public void Quote_escapes_single_quotes_and_keeps_escaped_ones_literal(string text, string expected)
     {
         Assert.Equal(expected, _lua.Quote(text));

@@ -301,8 +301,8 @@ namespace Obdenix.BuildingBlocks
 					}
 					else
 					{
-						// The button was released without an up event reaching here, so the drag
-						// is ended quietly without completing it.
+						// The button was released without an up event reaching here; releasing
+						// the capture ends the drag through OnLostMouseCapture, as canceled.
 						if (e.MouseDevice.Captured == this)
 						{
 							ReleaseMouseCapture();
@@ -349,7 +349,16 @@ namespace Obdenix.BuildingBlocks
 					_restoredBlock.Opacity = 1.0;
 				}
 				
+				bool raiseCompleted = _dragStarted && _restoredBlockInitialized;
 				ResetDragData();
+				if (raiseCompleted)
+				{
+					_restoredBlock.RaiseDragCompleted(
+						_previousScreenPosition.X - _startScreenPosition.X,
+						_previousScreenPosition.Y - _startScreenPosition.Y,
+						true,
+						e);
+				}
 			}
 		}
 

@@ -235,7 +235,7 @@ namespace Obdenix.Runtime.ConnectionManager
 
             // Verbindungsaufbau steuern
             clientOptionsBuilder.WithCleanSession(CleanSession);
-            clientOptionsBuilder.WithSessionExpiryInterval((uint) (CleanSession ? uint.MaxValue : 0));
+            clientOptionsBuilder.WithSessionExpiryInterval((uint) (CleanSession ? 0 : uint.MaxValue));
             return clientOptionsBuilder.Build();
         }
         protected override async Task SetupOverrideAsync()

@@ -281,7 +281,7 @@ namespace Obdenix.Designer
                     var currentLanguage = new System.Globalization.CultureInfo(SettingsHelper.ReadSelectedLanguage());
                     try
                     {
-                        await Common.Helpers.GPTHelper.AskOpenAiAsync(prompt + "\n\n" + CreatePromptSuffix(), currentLanguage.EnglishName, Core.Versioning.CurrentVersion.IsCurrentDebug.Value);
+                        await Common.Helpers.GPTHelper.AskOpenAiAsync(prompt + "\n\n" + CreatePromptSuffix(), currentLanguage.EnglishName, Core.Versioning.CurrentVersion.IsCurrentDebug.GetValueOrDefault());
                     }
                     finally
                     {
@@ -1363,7 +1363,7 @@ namespace Obdenix.Designer
             this.ShowScriptButton.Visibility = Visibility.Visible;
             this.ShowScriptButton.Content = ResourcesHelper.GetValue(nameof(EditScriptDataUserControl_ShowScript));
             this.ErrorAndButtonsSection.Visibility = Visibility.Collapsed;
-            if (Core.Versioning.CurrentVersion.IsCurrentDebug.Value)
+            if (Core.Versioning.CurrentVersion.IsCurrentDebug.GetValueOrDefault())
             {
                 this.DebugOptionsButton.Visibility = Visibility.Visible;
                 this.ChatImage.Visibility = Visibility.Visible;

@@ -68,7 +68,7 @@ namespace Obdenix.Designer
 
                 // The debug ribbon group, menu items and theme picker need both a debug build and
                 // the user setting to be on.
-                if (Versioning.CurrentVersion.IsCurrentDebug.Value && SettingsHelper.ReadShowDebugFunctions())
+                if (Versioning.CurrentVersion.IsCurrentDebug.GetValueOrDefault() && SettingsHelper.ReadShowDebugFunctions())
                 {
                     DebugGroup.Visibility = Visibility.Visible;
                     DebugMenuItems.Visibility = Visibility.Visible;

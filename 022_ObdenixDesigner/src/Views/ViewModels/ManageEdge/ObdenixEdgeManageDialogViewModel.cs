@@ -376,7 +376,7 @@ namespace Obdenix.Designer.Views.ViewModels.ManageEdge
 
                 if (type == ObdenixEdgeType.Edge1)
                 {
-                    uri = CurrentVersion.IsCurrentDebug.Value ? @"https://downloads.example/download/debug/edge/EdgeRuntime_Update.pbux" :
+                    uri = CurrentVersion.IsCurrentDebug.GetValueOrDefault() ? @"https://downloads.example/download/debug/edge/EdgeRuntime_Update.pbux" :
                             "https://downloads.example/download/edge/EdgeRuntime_Update.pbux";
                 }
                 else

@@ -70,8 +70,8 @@ internal static class DataUpdateHelper
 	}
 
 	/// <summary>
-	/// Builds the JSON by hand, so names and list text values are written without escaping; a quote
-	/// or backslash in them produces invalid JSON.
+	/// Builds the JSON by hand, so names are written without escaping; a quote or backslash in a
+	/// name produces invalid JSON.
 	/// </summary>
 	public static string ReadAsJson(Data data, string name)
 	{
@@ -133,11 +133,11 @@ internal static class DataUpdateHelper
 					stringBuilder.Append("\t\t\t{ \"name\": \"").Append(property.Name).Append("\", \"value\": ");
 					if (property is StringElement)
 					{
-						stringBuilder.Append("\"").Append((object)property.Value ?? string.Empty).Append("\"");
+						stringBuilder.Append(JsonConvert.ToString(Convert.ToString((object)property.Value)));
 					}
 					else if (property is NumberElement)
 					{
-						stringBuilder.Append((object)property.Value ?? 0);
+						stringBuilder.Append(Convert.ToString((object)property.Value ?? 0, CultureInfo.InvariantCulture));
 					}
 					else if (property is BooleanElement)
 					{

@@ -82,6 +82,29 @@ public class ExtensionHostingTests
     }
 
     [Fact]
+    public async Task A_second_load_of_a_registered_extension_leaves_the_first_one_loaded()
+    {
+        UseLog();
+        var manager = new TestExtensionManager();
+
+        try
+        {
+            await manager.LoadExtensionsFromPackageAsync(AppContext.BaseDirectory, ["Element1"]);
+            var first = manager.GetExtension("Example");
+            var entry = new ExtensionCatalog(AppContext.BaseDirectory).ReadExtensionsFromFile().Single();
+
+            Assert.Null(await manager.LoadExtensionAsync(entry, AppContext.BaseDirectory, ["Element1"]));
+            Assert.Same(first, Assert.Single(manager.LoadedExtensions));
+            var data = new CustomListData { ListName = "Squares1", Properties = { { "Count", "3" } } };
+            Assert.Equal(3, (await first.GetCustomList("Example.Squares").GetItemsAsync(data)).Count);
+        }
+        finally
+        {
+            await manager.UnloadExtensionsAsync();
+        }
+    }
+
+    [Fact]
     public async Task Extension_that_throws_on_load_reaches_the_host_as_an_error()
     {
         var log = UseLog();

@@ -181,6 +181,26 @@ public sealed class WebRuntimeTests(BoardFixture board) : IClassFixture<BoardFix
 	}
 
 	[Fact]
+	public async Task A_row_dropped_below_the_last_row_of_its_list_lands_at_the_end()
+	{
+		// A runtime of its own, so the moved row does not change the list the other tests read.
+		var moved = new BoardFixture();
+		await moved.InitializeAsync();
+		try
+		{
+			await moved.WaitForAsync("Products", list => list.GetProperty("rows").GetArrayLength() == 3);
+
+			await moved.Client.PostAsJsonAsync("events/control", new { controlName = "ProductList", eventName = "ElementDropped", properties = new { sourceList = "Products", sourceIndex = 0, targetIndex = 3 } });
+
+			Assert.Equal(["Melon", "Cheese", "Apple"], BoardFixture.Column(await moved.GetAsync("data/Products"), "Name"));
+		}
+		finally
+		{
+			await moved.DisposeAsync();
+		}
+	}
+
+	[Fact]
 	public async Task A_function_a_flow_trigger_names_runs_and_starts_its_flow()
 	{
 		// A runtime of its own, so its flow's log lines are not written into the shared log file at a stale place.

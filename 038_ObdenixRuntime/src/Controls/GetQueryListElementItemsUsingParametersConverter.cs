@@ -137,8 +137,9 @@ namespace Obdenix.Runtime.Controls
 							{
 								// A non-string where a name is expected makes the loop skip one
 								// extra slot, so both the non-string and the next value are passed
-								// over.
+								// over and a name is expected again.
 								i++;
+								continue;
 							}
 						}
 						else

@@ -329,8 +329,9 @@ public class ObdenixRuleChangerDataBlockCollection : ObservableCollection<Obdeni
         var list = new ObdenixRuleChangerDataBlockCollection();
         if (text.IsNotNullOrWhiteSpace())
         {
-            // Only the first two '~' parts are used; anything after a second '~' is ignored.
-            var parts = text.Split(new[] { '~' }, StringSplitOptions.RemoveEmptyEntries);
+            // Only the first two '~' parts are used; anything after a second '~' is ignored. Empty
+            // parts are kept, so text that begins with '~' holds only default actions.
+            var parts = text.Split(new[] { '~' }, StringSplitOptions.None);
             if (parts.Length > 0)
             { 
                 foreach (var pair in parts[0].Split(new[] { '|' }, StringSplitOptions.RemoveEmptyEntries))

@@ -43,9 +43,8 @@ public class ObdenixSignalRuleCollection : ObservableCollection<ObdenixSignalRul
             var rs = text.Split(new[] { '~' }, StringSplitOptions.RemoveEmptyEntries);
             foreach (var rp in rs)
             {
-                // Empty fields are removed before counting. An encoded value that is empty leaves
-                // three parts, so the rule is rejected here.
-                var rps = rp.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
+                // Empty fields are kept, so an encoded value that is empty still makes four parts.
+                var rps = rp.Split(new[] { ';' }, StringSplitOptions.None);
                 if (rps.Length != 4)
                 {
                     Log.Warning($"Signal rule '{rp}' is not valid.");

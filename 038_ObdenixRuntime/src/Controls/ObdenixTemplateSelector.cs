@@ -173,13 +173,11 @@ namespace Obdenix.Runtime.Controls
                             string actualValue = element.Value as string;
                             string conditionValue = rule.Value;
                             // Text only supports EQ and NE, and the comparison is ordinal and
-                            // case-sensitive. Any other operator fails the rule. A null actual
-                            // value with a non-null condition throws, and the exception is caught
-                            // in SelectTemplate.
+                            // case-sensitive. Any other operator fails the rule.
                             if (conditionValue != null)
                             {
-                                if (!(((rule.Operator == ObdenixTemplateSelectorRuleOperators.EQ) && actualValue.Equals(conditionValue)) ||
-                                    ((rule.Operator == ObdenixTemplateSelectorRuleOperators.NE) && !actualValue.Equals(conditionValue))))
+                                if (!(((rule.Operator == ObdenixTemplateSelectorRuleOperators.EQ) && string.Equals(actualValue, conditionValue)) ||
+                                    ((rule.Operator == ObdenixTemplateSelectorRuleOperators.NE) && !string.Equals(actualValue, conditionValue))))
                                 {
                                     ruleMatches = false;
                                 }

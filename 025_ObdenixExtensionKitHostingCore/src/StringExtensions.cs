@@ -242,8 +242,9 @@ internal static class StringExtensions
                 var indexOfSeparator = value.LastIndexOf(separator, index);
                 if (indexOfSeparator < 0)
                 {
-                    // No more separators, keep the whole value.
-                    result = value;
+                    // No more separators, keep the whole value if it fits or no part fitted.
+                    if (result.Length == 0 || value.Length <= maxLength)
+                        result = value;
                     break;
                 }
 

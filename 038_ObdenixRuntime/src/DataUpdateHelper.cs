@@ -127,11 +127,11 @@ namespace Obdenix.Runtime
 			switch (element)
 			{
 				case StringElement:
-					sb.Append("\t\"value\": \"").Append(element.Value ?? string.Empty).Append("\"");
+					sb.Append("\t\"value\": ").Append(JsonConvert.ToString(Convert.ToString(element.Value)));
 					break;
 
 				case NumberElement:
-					sb.Append("\t\"value\": ").Append(element.Value ?? 0);
+					sb.Append("\t\"value\": ").Append(Convert.ToString(element.Value ?? 0, CultureInfo.InvariantCulture));
 					break;
 
 				case BooleanElement:
@@ -169,11 +169,11 @@ namespace Obdenix.Runtime
 
 							if (item is StringElement)
 							{
-								sb.Append("\"").Append(item.Value ?? string.Empty).Append("\"");
+								sb.Append(JsonConvert.ToString(Convert.ToString(item.Value)));
 							}
 							else if (item is NumberElement)
 							{
-								sb.Append(item.Value ?? 0);
+								sb.Append(Convert.ToString(item.Value ?? 0, CultureInfo.InvariantCulture));
 							}
 							else if (item is BooleanElement)
 							{

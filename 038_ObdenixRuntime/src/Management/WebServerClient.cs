@@ -34,9 +34,9 @@ internal class WebServerClient
     /// <returns>True - if cloud connection is activated otherwise false.</returns>
     public async Task<bool> CallGetCloudStateAsync()
     {
-        // The cast throws if the request fails, since failures return null, or if the server
-        // replies with something other than a boolean.
-        return (bool)await ClientRequestAsync("GetCloudConnectionState").ConfigureAwait(false);
+        // A failed request returns null, which, like any reply other than a boolean, is reported
+        // as false.
+        return await ClientRequestAsync("GetCloudConnectionState").ConfigureAwait(false) is bool cloudState && cloudState;
     }
     
     /// <summary>

@@ -71,9 +71,9 @@ namespace Obdenix.Runtime
         public double GetDouble(string name, double defaultValue)
         {
             var item = this[name.GetOrThrowIfNullOrWhiteSpace(nameof(name))];
-            // A missing property yields 0.0, not defaultValue. For example, a missing
-            // LoggingPanelWidth reads as 0 rather than -1.
-            return item == null ? 0.0 : item.Value.AsDouble(defaultValue);
+            // A missing property yields defaultValue. For example, a missing LoggingPanelWidth
+            // reads as -1.
+            return item == null ? defaultValue : item.Value.AsDouble(defaultValue);
         }
 
         public int GetInteger(string name)
@@ -84,9 +84,8 @@ namespace Obdenix.Runtime
         public int GetInteger(string name, int defaultValue)
         {
             var item = this[name.GetOrThrowIfNullOrWhiteSpace(nameof(name))];
-            // A missing property yields 0, not defaultValue. defaultValue only applies when the
-            // stored text does not convert.
-            return item == null ? 0 : item.Value.AsInteger(defaultValue);
+            // A missing property yields defaultValue, as does stored text that does not convert.
+            return item == null ? defaultValue : item.Value.AsInteger(defaultValue);
         }
 
         public TEnum GetEnum<TEnum>(string name, TEnum defaultValue)

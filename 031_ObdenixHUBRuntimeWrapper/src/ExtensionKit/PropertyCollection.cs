@@ -94,8 +94,8 @@ internal class PropertyCollection : DataCollection<Property>
         var prop = this[name.GetOrThrowIfNullOrWhiteSpace(nameof(name))];
         if (prop is null)
         {
-            // A missing property returns 0 regardless of defaultValue.
-            return 0;
+            // A missing property returns defaultValue.
+            return defaultValue;
         }
 
         return prop.Value.AsDouble(defaultValue);
@@ -111,8 +111,8 @@ internal class PropertyCollection : DataCollection<Property>
         var prop = this[name.GetOrThrowIfNullOrWhiteSpace(nameof(name))];
         if (prop is null)
         {
-            // A missing property returns 0 regardless of defaultValue.
-            return 0;
+            // A missing property returns defaultValue.
+            return defaultValue;
         }
 
         return prop.Value.AsInteger(defaultValue);

@@ -203,14 +203,17 @@ public class ObdenixThresholdBarSeries : BarSeries, IObdenixChartSeries
     #region Methods
 
     /// <summary>
-    /// An empty or null value keeps the previous map, so clearing the text does not clear the
-    /// colours.
+    /// An empty or null value clears the map, so clearing the text clears the colours.
     /// </summary>
     protected virtual void UpdateThresholdValues(string value)
     {
         if (!StringExtensions.IsNullOrEmpty(value))
         {
             _thresholdValuesMap = SfChartHelper.ParseAndConvertThresholdValuesToColorBrushMap(value);
+        }
+        else
+        {
+            _thresholdValuesMap = null;
         }
     }
 

@@ -141,14 +141,17 @@ public class ObdenixThresholdColumnSeries : ColumnSeries, IObdenixChartSeries
     }
 
     /// <summary>
-    /// An empty or null string leaves the previous map in place, so clearing the text does not
-    /// remove existing colouring.
+    /// An empty or null string clears the map, so clearing the text removes the colouring.
     /// </summary>
     protected virtual void UpdateThresholdValues(string value)
     {
         if(!value.IsNullOrEmpty())
         {
             _thresholdValuesMap = SfChartHelper.ParseAndConvertThresholdValuesToColorBrushMap(value);
+        }
+        else
+        {
+            _thresholdValuesMap = null;
         }
     }
 

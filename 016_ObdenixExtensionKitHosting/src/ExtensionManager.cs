@@ -212,8 +212,6 @@ namespace Obdenix.ExtensionKit.Hosting
 					}
 
 					this.Definitions = definitions.ToArray();
-					// The name sort keys a SortedList, so two definitions with the same Name make
-					// Add throw here, after the new lists were already assigned.
 					this.SortedDefinitions = definitions.Sort((d) => d.Name).ToArray();
 
 					return new List<ExtensionCatalogEntry>(notLoadedExtensions);
@@ -318,15 +316,16 @@ namespace Obdenix.ExtensionKit.Hosting
 
 							try
 							{
-								// Unloading by ID finds the first loaded extension with that ID,
-								// which is the one already registered, not the duplicate just
-								// loaded.
-								await UnloadExtensionAsync(definition.ID, 0);
+								// Only the duplicate just loaded is unloaded; the extension
+								// already registered with that ID stays in place.
+								await extension.UnloadAsync();
 							}
 							catch (Exception exc)
 							{
 								Log?.Error($"Error unloading duplicate extension '{definition.ID}'.", exc);
 							}
+
+							this.LoadedExtensions.Remove(extension);
 						}
 					}
 				}

@@ -62,12 +62,13 @@ namespace Obdenix.Designer.Controls
                 _controlInfo = screenInfo;
                 // Stretch values other than None or Fill leave the toggle as it was and are not
                 // overwritten.
-                IsBackgroundStretched = _controlInfo.BackgroundImageStretch switch
+                _isBackgroundStretched = _controlInfo.BackgroundImageStretch switch
                 {
                     BackgroundImageStretches.None => false,
                     BackgroundImageStretches.Fill => true,
-                    _ => IsBackgroundStretched
+                    _ => _isBackgroundStretched
                 };
+                OnPropertyChanged(nameof(IsBackgroundStretched));
             }
         }
 

@@ -131,6 +131,7 @@ namespace Obdenix.Designer.Controls
         /// </summary>
         public void ReloadItems()
         {
+            var selectedScript = CurrentScript;
             _scriptNameBox.Items.Clear();
 
             var package = ObdenixProject.Package;
@@ -212,11 +213,11 @@ namespace Obdenix.Designer.Controls
                 }
             }
 
-            if (CurrentScript != null)
+            if (selectedScript != null)
             {
                 // IndexOf gives -1 when the current script is no longer listed, which clears the
                 // selection and sets CurrentScript to null.
-                _scriptNameBox.SelectedIndex = _currentScripts.IndexOf(CurrentScript);
+                _scriptNameBox.SelectedIndex = _currentScripts.IndexOf(selectedScript);
             }
         }
     }

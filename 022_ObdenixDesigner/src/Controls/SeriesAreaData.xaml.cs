@@ -35,11 +35,11 @@ namespace Obdenix.Designer.Controls
         /// not per instance.
         /// </summary>
         public static readonly DependencyProperty LowAxisTitleProperty =
-            DependencyProperty.Register("LowAxisTitle", typeof(string), typeof(SeriesData),
+            DependencyProperty.Register("LowAxisTitle", typeof(string), typeof(SeriesAreaData),
                 new FrameworkPropertyMetadata(ResourcesHelper.GetValue("_General_LowBindingColumn")));
 
         public static readonly DependencyProperty HighAxisTitleProperty =
-            DependencyProperty.Register("HighAxisTitle", typeof(string), typeof(SeriesData),
+            DependencyProperty.Register("HighAxisTitle", typeof(string), typeof(SeriesAreaData),
                 new FrameworkPropertyMetadata(ResourcesHelper.GetValue("_General_HighBindingColumn")));
 
         public string LowAxisTitle

@@ -31,9 +31,9 @@ internal abstract class SfChartSeriesAxisListColumnEditor : ComboBoxEditor
         if (chart != null)
         {
             _chart = chart;
-            // When the edited instance is a chart, its first series drives the column list, so a
-            // chart with no series throws here.
-            _chartSeries = chart.Series.First();
+            // When the edited instance is a chart, its first series drives the column list; a
+            // chart with no series has none.
+            _chartSeries = chart.Series.FirstOrDefault();
         }
         else
         {

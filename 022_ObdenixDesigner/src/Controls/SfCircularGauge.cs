@@ -118,6 +118,7 @@ internal class SfCircularGauge : SfGauge
         ValuePointer = GetTemplateChild(PART_ValuePointerName) as CircularPointer;
         BorderPointer = GetTemplateChild(PART_BorderPointerName) as CircularPointer;
         NeedlePointer = GetTemplateChild(PART_NeedlePointerName) as CircularPointer;
+        UpdateNeedleSize(NeedleSize);
     }
 
     /// <summary>

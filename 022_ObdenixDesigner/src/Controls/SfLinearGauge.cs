@@ -41,6 +41,7 @@ namespace Obdenix.Designer.Controls
         {
             if (this.TemplateApplied)
             {
+                this.UpdateGaugePosition();
                 UpdateGaugeOrientation();
             }
         }

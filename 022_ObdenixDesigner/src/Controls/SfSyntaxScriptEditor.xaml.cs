@@ -145,7 +145,13 @@ namespace Obdenix.Designer.Controls
 
         public static readonly DependencyProperty LabelProperty =
             DependencyProperty.Register(nameof(Label), typeof(string), typeof(SfSyntaxScriptEditor),
-                                        new FrameworkPropertyMetadata(string.Empty, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
+                                        new FrameworkPropertyMetadata(string.Empty, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnLabelChanged));
+
+        private static void OnLabelChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            if (((SfSyntaxScriptEditor)d).LabelField != null)
+                ((SfSyntaxScriptEditor)d).LabelField.Visibility = string.IsNullOrEmpty((string)e.NewValue) ? Visibility.Collapsed : Visibility.Visible;
+        }
 
         public string Label
         {
@@ -191,7 +197,7 @@ namespace Obdenix.Designer.Controls
 
         /// <summary>
         /// Registered as int with default 100, while the wrapper property below reads and writes
-        /// string.
+        /// string and converts to and from the stored int.
         /// </summary>
         public static readonly DependencyProperty MinHeightProperty =
             DependencyProperty.Register(nameof(MinHeight), typeof(int), typeof(SfSyntaxScriptEditor),
@@ -199,8 +205,8 @@ namespace Obdenix.Designer.Controls
 
         public string MinHeight
         {
-            get => (string)GetValue(MinHeightProperty);
-            set => SetValue(MinHeightProperty, value);
+            get => GetValue(MinHeightProperty).ToString();
+            set => SetValue(MinHeightProperty, int.Parse(value));
         }
 
         internal List<MenuItem> Variables { get; set; }
@@ -259,7 +265,7 @@ namespace Obdenix.Designer.Controls
             Editor.EnterKeyBehavior = EnterKeyBehavior.MaintainIndent;
 
             // Runs in the constructor, so only the default Label is seen here; a Label set later
-            // by a binding does not un-collapse the field.
+            // is handled by OnLabelChanged.
             if (Label.IsNullOrEmpty())
                 LabelField.Visibility = Visibility.Collapsed;
 

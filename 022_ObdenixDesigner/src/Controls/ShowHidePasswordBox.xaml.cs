@@ -66,8 +66,7 @@ namespace Obdenix.Designer.Controls
         public event EventHandler PasswordChanged;
 
         /// <summary>
-        /// The hard cast means the null check never fails. Only the visible TextBox is synced here;
-        /// the PasswordBox is filled once, in the constructor.
+        /// The hard cast means the null check never fails. Both the TextBox and the PasswordBox are synced here.
         /// </summary>
         private static void PasswordPropertyChangedCallback(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -75,6 +74,8 @@ namespace Obdenix.Designer.Controls
             if (control != null)
             {
                 control.TextField.Text = control.Password;
+                if (control.PasswordField.Password != (control.Password ?? string.Empty))
+                    control.PasswordField.Password = control.Password ?? string.Empty;
                 control.PasswordChanged?.Invoke(control, EventArgs.Empty);
             }
         }

@@ -18,7 +18,7 @@ internal partial class SpecifyXmlControl : UserControl
         _parentWindow = DependencyObjectExtensions.GetParentOfBaseType<Window>(this);
     }
 
-    public static readonly DependencyProperty XmlDataObjectProperty = DependencyProperty.Register(nameof(XmlDataObjectProperty), typeof(ISpecifyXml), typeof(SpecifyXmlControl));
+    public static readonly DependencyProperty XmlDataObjectProperty = DependencyProperty.Register(nameof(XmlDataObject), typeof(ISpecifyXml), typeof(SpecifyXmlControl));
 
     public ISpecifyXml XmlDataObject
     {

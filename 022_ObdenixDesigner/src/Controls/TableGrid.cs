@@ -608,7 +608,7 @@ namespace Obdenix.Designer.Controls
 						}
 						if (string.IsNullOrWhiteSpace(columnDef.Format))
 						{
-							textBlock.Text = element.Properties[columnDef.DataElementName].Value?.ToString();
+							textBlock.Text = element.Properties[columnDef.DataElementName]?.Value?.ToString();
 						}
 						else
 						{

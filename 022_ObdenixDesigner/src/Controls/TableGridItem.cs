@@ -260,7 +260,7 @@ namespace Obdenix.Designer.Controls
             JArray jarray = JsonConvert.DeserializeObject<JArray>(this.Model.Columns);
 
             int index = 0;
-            foreach (JToken item in jarray)
+            foreach (JToken item in jarray ?? new JArray())
             {
                 if (((JObject)item).TryGetValue("Font", out var value))
                 {

@@ -292,9 +292,12 @@ namespace Obdenix.Designer.Controls
         {
             if (this.Model != null && !this.Model.Format.IsNullOrEmpty())
             {
-                // Writes the formatted value into Text, which replaces the binding's local value.
+                // Writes the formatted value into the displayed text only, so the binding on Text stays.
                 // The formatting is applied to whatever the binding delivered.
-                this.Text = FormatEngine.Convert(this.Text ?? string.Empty, this.Model.Format);
+                if (this.TemplateApplied)
+                {
+                    this.UpdateText(FormatEngine.Convert(this.Text ?? string.Empty, this.Model.Format));
+                }
             }
         }
 

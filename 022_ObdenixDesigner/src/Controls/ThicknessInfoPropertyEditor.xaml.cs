@@ -27,6 +27,7 @@ public partial class ThicknessInfoPropertyEditor
 
     private void OnValueChanged(object sender, EventArgs e)
     {
+        _isUserTyping = false;
         // Four-side mode is checked only when the sides differ; equal sides or a null value go
         // back to the single box.
         this.ToggleButton.IsChecked = Value is ThicknessInfo thicknessInfo &&
@@ -38,10 +39,11 @@ public partial class ThicknessInfoPropertyEditor
 
     private void ToggleButtonClicked(object sender, RoutedEventArgs e)
     {
-        // Refilling the boxes here counts as user input, so the rewritten text is parsed back into
-        // Value and the single value becomes four equal sides.
-        _isUserTyping = true;
+        // The refilled boxes are parsed back into Value once all are filled, as user input, so the
+        // single value becomes four equal sides.
         UpdateTextBoxesVisibility();
+        _isUserTyping = true;
+        TextBox_TextChanged(sender, null);
         _isUserTyping = false;
     }
 
@@ -108,7 +110,7 @@ public partial class ThicknessInfoPropertyEditor
 
     private void TextBox_PreviewKeyDown(object sender, KeyEventArgs e)
     {
-        // The flag is never reset after typing, so later changes made by code are also parsed.
+        // The flag is reset whenever Value changes, so later changes made by code are not parsed.
         _isUserTyping = true;
     }
 }

@@ -45,9 +45,9 @@ namespace Obdenix.Designer.Controls
                     // less-or-equal rule and is used only when no full entry is found.
                     if (fragments.Length == 2)
                     {
-                        // The fallback list is created again for every legacy entry, so only the
-                        // last such entry survives.
-                        fallbacks = new SortedList<double, ThresholdValueDefinition>();
+                        // The fallback list is created on the first legacy entry and shared by
+                        // all later ones.
+                        fallbacks = fallbacks ?? new SortedList<double, ThresholdValueDefinition>();
 
                         if (double.TryParse(fragments[0], NumberStyles.Any, CultureInfo.InvariantCulture, out var fValue))
                         {

@@ -32,7 +32,7 @@ namespace Obdenix.Designer.Controls
             {
                 // The dialog edits the bound object's tiles directly; a non-LiveTileBoxInfo object
                 // is passed as null.
-                new EditLiveTileBoxDialog(this.BoundedObject as LiveTileBoxInfo)
+                new EditLiveTileBoxDialog((this.BoundedObject ?? (object)this.DataContext) as LiveTileBoxInfo)
                 {
                     Owner = (Window)MainWindow.Current
                 }.ShowDialog();

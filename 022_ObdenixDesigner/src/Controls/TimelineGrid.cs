@@ -361,49 +361,48 @@ namespace Obdenix.Designer.Controls
 			{
 				var row = new ObjectElementInfo();
 				row.AddOrIgnore(new StringElementInfo("Color", "Red"));
-				row.AddOrIgnore(new NumberElementInfo("Duration", 10));
+				row.AddOrIgnore(new NumberElementInfo(ColumnNameDuration, 10));
 				row.AddOrIgnore(new StringElementInfo("Caption", "6:00"));
 				simulation.Add(row);
 
 				row = new ObjectElementInfo();
 				row.AddOrIgnore(new StringElementInfo("Color", "Green"));
-				row.AddOrIgnore(new NumberElementInfo("Duration", 30));
+				row.AddOrIgnore(new NumberElementInfo(ColumnNameDuration, 30));
 				row.AddOrIgnore(new StringElementInfo("Caption", "8:00"));
 				simulation.Add(row);
 
 				row = new ObjectElementInfo();
 				row.AddOrIgnore(new StringElementInfo("Color", "Red"));
-				row.AddOrIgnore(new NumberElementInfo("Duration", 2));
+				row.AddOrIgnore(new NumberElementInfo(ColumnNameDuration, 2));
 				row.AddOrIgnore(new StringElementInfo("Caption", "8:15"));
 				simulation.Add(row);
 
 				row = new ObjectElementInfo();
 				row.AddOrIgnore(new StringElementInfo("Color", "Green"));
-				row.AddOrIgnore(new NumberElementInfo("Duration", 5));
+				row.AddOrIgnore(new NumberElementInfo(ColumnNameDuration, 5));
 				row.AddOrIgnore(new StringElementInfo("Caption", "12:00"));
 				simulation.Add(row);
 
 				row = new ObjectElementInfo();
 				row.AddOrIgnore(new StringElementInfo("Color", "DarkGray"));
-				row.AddOrIgnore(new NumberElementInfo("Duration", 30));
+				row.AddOrIgnore(new NumberElementInfo(ColumnNameDuration, 30));
 				row.AddOrIgnore(new StringElementInfo("Caption", "14:00"));
 				simulation.Add(row);
 
 				row = new ObjectElementInfo();
 				row.AddOrIgnore(new StringElementInfo("Color", "Green"));
-				row.AddOrIgnore(new NumberElementInfo("Duration", 80));
+				row.AddOrIgnore(new NumberElementInfo(ColumnNameDuration, 80));
 				row.AddOrIgnore(new StringElementInfo("Caption", "16:00"));
 				simulation.Add(row);
 
 				row = new ObjectElementInfo();
 				row.AddOrIgnore(new StringElementInfo("Color", "Red"));
-				row.AddOrIgnore(new NumberElementInfo("Duration", 5));
+				row.AddOrIgnore(new NumberElementInfo(ColumnNameDuration, 5));
 				row.AddOrIgnore(new StringElementInfo("Caption", "18:00"));
 				simulation.Add(row);
 
-				// The demo rows use fixed column names, so ColumnNameDuration is overwritten to
-				// match them. This change persists on the control.
-				ColumnNameDuration = "Duration";
+				// The demo rows use ColumnNameDuration for their duration column, so the name
+				// set on the control is kept.
 			}
 			else
 			{
@@ -413,39 +412,38 @@ namespace Obdenix.Designer.Controls
 				row.AddOrIgnore(new StringElementInfo("Color", "Red"));
 				// Demo timestamps are formatted with DataFormat so they round-trip through the
 				// ParseExact calls when the timeline is built.
-				row.AddOrIgnore(new StringElementInfo("Timestamp", new DateTime(datetwo.Year, datetwo.Month, datetwo.Day, 10, 0, 0).ToString(DataFormat)));
+				row.AddOrIgnore(new StringElementInfo(ColumnNameDuration, new DateTime(datetwo.Year, datetwo.Month, datetwo.Day, 10, 0, 0).ToString(DataFormat)));
 				simulation.Add(row);
 
 				row = new ObjectElementInfo();
 				row.AddOrIgnore(new StringElementInfo("Color", "Green"));
-				row.AddOrIgnore(new StringElementInfo("Timestamp", new DateTime(datetwo.Year, datetwo.Month, datetwo.Day, 11, 30, 0).ToString(DataFormat)));
+				row.AddOrIgnore(new StringElementInfo(ColumnNameDuration, new DateTime(datetwo.Year, datetwo.Month, datetwo.Day, 11, 30, 0).ToString(DataFormat)));
 				simulation.Add(row);
 
 				row = new ObjectElementInfo();
 				row.AddOrIgnore(new StringElementInfo("Color", "Red"));
-				row.AddOrIgnore(new StringElementInfo("Timestamp", new DateTime(datetwo.Year, datetwo.Month, datetwo.Day, 12, 30, 0).ToString(DataFormat)));
+				row.AddOrIgnore(new StringElementInfo(ColumnNameDuration, new DateTime(datetwo.Year, datetwo.Month, datetwo.Day, 12, 30, 0).ToString(DataFormat)));
 				simulation.Add(row);
 
 				row = new ObjectElementInfo();
 				row.AddOrIgnore(new StringElementInfo("Color", "Green"));
-				row.AddOrIgnore(new StringElementInfo("Timestamp", new DateTime(datetwo.Year, datetwo.Month, datetwo.Day, 13, 0, 0).ToString(DataFormat)));
+				row.AddOrIgnore(new StringElementInfo(ColumnNameDuration, new DateTime(datetwo.Year, datetwo.Month, datetwo.Day, 13, 0, 0).ToString(DataFormat)));
 				simulation.Add(row);
 
 				row = new ObjectElementInfo();
 				row.AddOrIgnore(new StringElementInfo("Color", "DarkGray"));
-				row.AddOrIgnore(new StringElementInfo("Timestamp", new DateTime(datetwo.Year, datetwo.Month, datetwo.Day, 14, 0, 0).ToString(DataFormat)));
+				row.AddOrIgnore(new StringElementInfo(ColumnNameDuration, new DateTime(datetwo.Year, datetwo.Month, datetwo.Day, 14, 0, 0).ToString(DataFormat)));
 				simulation.Add(row);
 
 				row = new ObjectElementInfo();
 				row.AddOrIgnore(new StringElementInfo("Color", "Green"));
-				row.AddOrIgnore(new StringElementInfo("Timestamp", new DateTime(datetwo.Year, datetwo.Month, datetwo.Day, 14, 45, 0).ToString(DataFormat)));
+				row.AddOrIgnore(new StringElementInfo(ColumnNameDuration, new DateTime(datetwo.Year, datetwo.Month, datetwo.Day, 14, 45, 0).ToString(DataFormat)));
 				simulation.Add(row);
 
 				row = new ObjectElementInfo();
 				row.AddOrIgnore(new StringElementInfo("Color", "Red"));
-				row.AddOrIgnore(new StringElementInfo("Timestamp", new DateTime(datetwo.Year, datetwo.Month, datetwo.Day, 15, 30, 0).ToString(DataFormat)));
+				row.AddOrIgnore(new StringElementInfo(ColumnNameDuration, new DateTime(datetwo.Year, datetwo.Month, datetwo.Day, 15, 30, 0).ToString(DataFormat)));
 				simulation.Add(row);
-				ColumnNameDuration = "Timestamp";
 			}
 
 			return simulation;
@@ -1177,15 +1175,15 @@ namespace Obdenix.Designer.Controls
 					}
 
 					// With limits there is one more column than there are kept points. The last
-					// point's column runs to the end limit and takes its colour from the first
-					// entry after the end limit, or is transparent when there is no such entry.
+					// point's column runs to the end limit and takes that point's colour when an
+					// entry follows the end limit, or is transparent when there is no such entry.
 					if (LimitTimeline && i == objectsWTimelineBorder.Count - 1 && objectsATimelineBorder.Count < 1)
 					{
 						AddBorderToGrid(timelineGrid, columnIndex, Brushes.Transparent.Color.ToString());
 					}
 					else if (LimitTimeline && i == objectsWTimelineBorder.Count - 1 && objectsATimelineBorder.Count > 0)
 					{
-						propertyValueColor = objectsATimelineBorder.First().Properties[ColumnNameColor].Value.ToString();
+						propertyValueColor = duration.Properties[ColumnNameColor].Value.ToString();
 						foreach (var c in valueToColorMapping)
 						{
 							if (c.DataValue.Equals(propertyValueColor, StringComparison.OrdinalIgnoreCase))

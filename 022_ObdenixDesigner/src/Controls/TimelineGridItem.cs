@@ -203,9 +203,10 @@ internal class TimelineGridItem : FontBasedDesignerControl<TimelineGrid, Timelin
                 // The binding object itself is also passed to the control, in addition to being
                 // applied through SetBinding.
                 BaseControl.Source = binding;
-                // The duration column name is overwritten with the bound path, so a user-set
-                // ColumnNameDuration is replaced whenever a source binds.
-                BaseControl.ColumnNameDuration = binding.Path.Path; // Set ColumnNameDuration to source path
+                // A path written in Source takes precedence over ColumnNameDuration, as in the
+                // exported XAML; without one the model's column name stays.
+                var sourcePath = DesignerBinding.Parse(Model.Source)?.Path;
+                BaseControl.ColumnNameDuration = string.IsNullOrEmpty(sourcePath) ? Model.ColumnNameDuration : sourcePath;
             }
         }
     }

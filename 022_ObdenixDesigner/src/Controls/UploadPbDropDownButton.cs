@@ -76,6 +76,7 @@ namespace Obdenix.Designer.Controls
             else
             {
                 _updateDevicesStateCts?.Cancel();
+                _updateDevicesStateCts = new CancellationTokenSource();
             }
         }
 

@@ -100,6 +100,7 @@ public class ValidNumberTextBox : TextBox
             {
                 // This assignment re-enters the callback with the rounded value.
                 this.Minimum = Math.Round(newValue);
+                newValue = Math.Round(newValue);
             }
 
             // current value < Minimum ?
@@ -146,6 +147,7 @@ public class ValidNumberTextBox : TextBox
             if (this.Integer && !int.TryParse(newValue.ToString(), out _))
             {
                 this.Maximum = Math.Round(newValue);
+                newValue = Math.Round(newValue);
             }
 
             // current value > Maximum ?

@@ -114,9 +114,9 @@ namespace Obdenix.Designer.Controls
                 using (var httpClient = new GetOnlyHeadsClient())
                 {
                     string url = "https://www.youtube.com/";
-                    // Runs synchronously despite the async signature; GetOnlyHeadsClient turns the
+                    // Runs on a worker thread; GetOnlyHeadsClient turns the
                     // GET into a HEAD, so no page body is downloaded.
-                    httpClient.DownloadData(url);
+                    await Task.Run(() => httpClient.DownloadData(url));
                 }
 
                 return true;

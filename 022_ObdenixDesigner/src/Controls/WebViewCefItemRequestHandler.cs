@@ -150,12 +150,16 @@ namespace Obdenix.Designer.Controls
         protected override bool GetAuthCredentials(IWebBrowser chromiumWebBrowser, IBrowser browser,
             string originUrl, bool isProxy, string host, int port, string realm, string scheme, IAuthCallback callback)
         {
-            // For other authentication types the callback is never continued, while true is still
+            // For other authentication types the callback is cancelled, while true is still
             // returned.
             if (this.Authentication.Type == WebViewAuthenticationType.BasicAuth ||
                 this.Authentication.Type == WebViewAuthenticationType.WindowsAuth)
             {
                 callback.Continue(this.Authentication.Username, this.Authentication.Password);
+            }
+            else
+            {
+                callback.Cancel();
             }
 
             // Returning true means the request keeps waiting for the callback.

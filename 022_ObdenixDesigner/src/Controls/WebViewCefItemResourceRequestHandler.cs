@@ -74,11 +74,11 @@ namespace Obdenix.Designer.Controls
         /// <param name="browser">The browser.</param>
         /// <param name="frame">The current frame.</param>
         /// <param name="request">The request.</param>
-        /// <returns>Allow the operation to continue.</returns>
+        /// <returns>Whether to allow the operation to continue.</returns>
         public bool OnProtocolExecution(IWebBrowser chromiumWebBrowser, IBrowser browser, IFrame frame, IRequest request)
         {
-            // True allows the external protocol to be executed.
-            return true;
+            // False keeps external protocols from being executed.
+            return false;
         }
 
         /// <summary>

@@ -17,7 +17,7 @@ namespace Obdenix.Designer.Controls
 			// replaced by 100 so the range stays non-empty.
 			if (values[0] is double currentValue && currentValue >= 0 && values[1] is double maxValue && maxValue == 0)
 			{
-				return 100;
+				return 100.0;
 			}
 
 			if (values[0] is double newRangeStart && values[1] is double newRangeEnd && newRangeStart >= newRangeEnd)

@@ -57,6 +57,7 @@ namespace Obdenix.Designer.Controls
                     {
                         // Clearing the icon source also clears its display name.
                         buttonInfo.IconName = null;
+                        this.IconImageSource.Source = null;
                     }
                 }
 
@@ -70,6 +71,8 @@ namespace Obdenix.Designer.Controls
                     else
                     {
                         buttonInfo.IconName = null;
+                        if (buttonInfo.IconResource == null)
+                            this.IconImageSource.Source = null;
                     }
                 }
 

@@ -104,6 +104,12 @@ namespace Obdenix.Designer.Core.CommandLine
                     return false;
                 }
 
+                if (string.Equals(Path.GetFullPath(inputPath), Path.GetFullPath(outputPath), StringComparison.OrdinalIgnoreCase))
+                {
+                    errorsJson = SerializeErrors("Input and output paths must be different.", "INVALID_ARGUMENTS");
+                    return false;
+                }
+
                 // Any existing output is removed before work starts. The in-process path has no
                 // overwrite flag, and a failed run leaves no stale output.
                 if (File.Exists(outputPath))

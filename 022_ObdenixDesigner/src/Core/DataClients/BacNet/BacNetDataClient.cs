@@ -1,5 +1,6 @@
 using Obdenix.Common.Exceptions;
 using System.IO.BACnet;
+using System.Collections.Concurrent;
 using System.Timers;
 using Obdenix.Designer.Helpers;
 using Obdenix.Designer.DataModels;
@@ -17,6 +18,7 @@ namespace Obdenix.Designer.Core.DataClients.BacNet
         /// Keyed by CovKey, so each device and object pair has at most one renewal timer at a time.
         /// </summary>
         private readonly Dictionary<string, System.Timers.Timer> _covTimers = new Dictionary<string, System.Timers.Timer>(); 
+        private readonly ConcurrentDictionary<string, uint> _covProcessIds = new ConcurrentDictionary<string, uint>();
         private uint _subscriptionIdCounter;
 
         public event Action<BacnetAddress, BacnetObjectId, ICollection<BacnetPropertyValue>>? CovNotificationReceived;
@@ -56,16 +58,17 @@ namespace Obdenix.Designer.Core.DataClients.BacNet
 
         public void SubscribeCov(BacnetAddress address, BacnetObjectId objectId, uint lifetimeSeconds)
         {
-            // Each request gets a new process identifier. The counter is shared with the renewal
-            // timers, which run on thread-pool threads, and it wraps around after uint.MaxValue.
+            // Each request gets a new process identifier. Renewals reuse the identifier of the
+            // subscription they renew. The counter wraps around after uint.MaxValue.
             _subscriptionIdCounter++;
+            uint processId = _subscriptionIdCounter;
 
             bool confirmed = true;
 
             bool ok = _client.SubscribeCOVRequest(
                 address,
                 objectId,
-                _subscriptionIdCounter,
+                processId,
                 false,
                 confirmed,
                 lifetimeSeconds,
@@ -90,6 +93,8 @@ namespace Obdenix.Designer.Core.DataClients.BacNet
                 _covTimers.Remove(key);
             }
 
+            _covProcessIds[key] = processId;
+
             var timer = new System.Timers.Timer(halfMs);
             timer.AutoReset = true;
             timer.Elapsed += (s, e) => RenewCov(address, objectId, lifetimeSeconds);
@@ -105,11 +110,12 @@ namespace Obdenix.Designer.Core.DataClients.BacNet
         {
             try
             {
-                _subscriptionIdCounter++;
+                if (!_covProcessIds.TryGetValue(CovKey(address, objectId), out uint processId))
+                    return;
                 _client.SubscribeCOVRequest(
                     address,
                     objectId,
-                    _subscriptionIdCounter,
+                    processId,
                     false,
                     true,
                     lifetimeSeconds,
@@ -215,14 +221,14 @@ namespace Obdenix.Designer.Core.DataClients.BacNet
                     if (!success)
                     {
                         LogHelper.Warning(ResourcesHelper.GetValue("BacNetDataClient_FailedToRetrieveProperties") ?? "");
-                        return propertyValue;
+                        return propertyValue ?? new List<BacnetReadAccessResult>();
                     }
                     return propertyValue;
                 }
                 catch (Exception ex)
                 {
                     LogHelper.Warning(ResourcesHelper.GetValue("BacNetDataClient_GotExceptionFrom") + " 'Property List': " + ex.ToString());
-                    return propertyValue;
+                    return propertyValue ?? new List<BacnetReadAccessResult>();
                 }
             }
 

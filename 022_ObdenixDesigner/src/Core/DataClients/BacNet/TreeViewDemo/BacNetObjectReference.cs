@@ -27,13 +27,18 @@ public class BacNetObjectReference
     public string ObjectName { get; set; }
 
     /// <summary>
-    /// Equality uses only device and object instance, so references differing in type, address or
+    /// Equality uses only device instance, object type and object instance, so references differing in address or
     /// names still compare equal.
     /// </summary>
     public override bool Equals(object? obj)
     {
         var other = obj as BacNetObjectReference;
-        return other is not null && other.DeviceInstance == DeviceInstance && other.ObjectInstance == ObjectInstance;
+        return other is not null && other.DeviceInstance == DeviceInstance && other.ObjectType == ObjectType && other.ObjectInstance == ObjectInstance;
+    }
+
+    public override int GetHashCode()
+    {
+        return HashCode.Combine(DeviceInstance, ObjectType, ObjectInstance);
     }
 
 

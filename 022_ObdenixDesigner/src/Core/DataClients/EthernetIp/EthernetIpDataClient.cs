@@ -109,7 +109,7 @@ namespace Obdenix.Designer.Core.DataClients.EthernetIp
                 if (!string.IsNullOrEmpty(programName))
                     tagKey = "PROGRAM:" + programName + "." + tagKey;
 
-                Tag<TagInfoPlcMapper, TagInfo[]> tag = new Tag<TagInfoPlcMapper, TagInfo[]>()
+                using Tag<TagInfoPlcMapper, TagInfo[]> tag = new Tag<TagInfoPlcMapper, TagInfo[]>()
                 {
                     Name = tagKey,
                     Gateway = ip,
@@ -139,7 +139,7 @@ namespace Obdenix.Designer.Core.DataClients.EthernetIp
         {
             try
             {
-                var tag = await CreateTagAsync(ip, path, plcType, programName, tagName, arrayDimension).ConfigureAwait(false);
+                using var tag = await CreateTagAsync(ip, path, plcType, programName, tagName, arrayDimension).ConfigureAwait(false);
                 await tag.ReadAsync().ConfigureAwait(false);
                 return EthernetIpHelper.GetOriginalValueFromTag(tag);
             }
@@ -189,7 +189,7 @@ namespace Obdenix.Designer.Core.DataClients.EthernetIp
                 if (value is Table)
                     throw new NotSupportedException("Writing arrays to Rockwell PLCs is not supported.");
 
-                var tag = await CreateTagAsync(ip, path, plcType, programName, tagName).ConfigureAwait(false);
+                using var tag = await CreateTagAsync(ip, path, plcType, programName, tagName).ConfigureAwait(false);
                 EthernetIpHelper.SetTagValue(tag, value);
                 await tag.WriteAsync().ConfigureAwait(false);
             }

@@ -78,6 +78,10 @@ namespace Obdenix.Designer.Core.DataClients.MQTT
             // Clears the broker side first, so the following SubscribeAllAsync sends every topic
             // the tree holds, including the new element's.
             await UnsubscribeAllAsync().ConfigureAwait(false);
+            if (connected)
+            {
+                _topics.Clear();
+            }
             _subscriptionMappingTree.Add(listElement);
             if (connected)
             {
@@ -163,6 +167,7 @@ namespace Obdenix.Designer.Core.DataClients.MQTT
             {
                 await _connectionSemaphore.WaitAsync().ConfigureAwait(false);
                 var options = new MqttClientSubscribeOptionsBuilder();
+                bool subscribe = false;
                 if (_subscriptionMappingTree.GetCurrentSubscriptions().Any())
                 {
                     foreach (var subscription in _subscriptionMappingTree.GetCurrentSubscriptions())
@@ -173,6 +178,7 @@ namespace Obdenix.Designer.Core.DataClients.MQTT
                         if (!_topics.ContainsKey(subscription.Key))
                         {
                             options.WithTopicFilter(subscription.Key, subscription.Value);
+                            subscribe = true;
                             _topics.Add(subscription.Key, subscription.Value);
                         }
                         else
@@ -185,6 +191,7 @@ namespace Obdenix.Designer.Core.DataClients.MQTT
                                 continue;
                             }
                             options.WithTopicFilter(subscription.Key, subscription.Value);
+                            subscribe = true;
                             _topics[subscription.Key] = subscription.Value;
 
                             // When offline, the raised QoS is still recorded in _topics, so the
@@ -206,7 +213,7 @@ namespace Obdenix.Designer.Core.DataClients.MQTT
 
                 // Subscribing needs a connection. When offline, the topics gathered above stay
                 // only in _topics.
-                if (_client?.IsConnected ?? false)
+                if (subscribe && (_client?.IsConnected ?? false))
                 {
                     var mqttSubscribeResult = await _client.SubscribeAsync(options.Build(), cancellationToken).ConfigureAwait(false);
                     // Every result in this batch carries the same timestamp: an 8-digit date, a

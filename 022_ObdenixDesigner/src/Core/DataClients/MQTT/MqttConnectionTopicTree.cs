@@ -218,12 +218,12 @@ namespace Obdenix.Designer.Core.DataClients.MQTT
 				}
 				if (conditionArray[i].Equals(knownArray[i], StringComparison.InvariantCulture) || conditionArray[i].Equals("+", StringComparison.InvariantCulture))
 				{
-					// Each level matched, up to and including the last one: "a/+" covers "a/b" and
-					// "a/b/c" alike, because the loop only walks as many levels as this filter
-					// has.
+					// Each level matched, up to and including the last one: "a/+" covers "a/b" but
+					// not "a/b/c", because the candidate must have exactly as many levels as this
+					// filter has.
 					if (i == conditionArray.Length - 1)
 					{
-						return 1;
+						return knownArray.Length == conditionArray.Length ? 1 : -1;
 					}
 				}
 				else

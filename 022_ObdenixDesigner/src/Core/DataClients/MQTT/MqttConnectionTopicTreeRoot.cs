@@ -145,19 +145,18 @@ namespace Obdenix.Designer.Core.DataClients.MQTT
 
 				if (result == null)
 				{
-					MqttConnectionTopicTree potentionalChild = null;
+					var potentionalChildren = new List<MqttConnectionTopicTree>();
 					foreach (var child in FirstNodes)
 					{
 						// There is no covering node, so the new node becomes top-level and takes
-						// in at most one existing top-level node that it covers.
+						// in every existing top-level node that it covers.
 						if (node.Compare(child) == 1)
 						{
-							potentionalChild = child;
-							break;
+							potentionalChildren.Add(child);
 						}
 					}
 
-					if (potentionalChild != null)
+					foreach (var potentionalChild in potentionalChildren)
 					{
 						FirstNodes.Remove(potentionalChild);
 						node.ChildNodes.Add(potentionalChild);

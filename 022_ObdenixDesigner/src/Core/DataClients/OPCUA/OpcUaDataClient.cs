@@ -207,7 +207,15 @@ public class OpcUaDataClient : IDisposable
 
         if (ClientSession != null)
         {
-            UnsubscribeAllAsync();
+            try
+            {
+                await UnsubscribeAllAsync().ConfigureAwait(false);
+            }
+            catch (Exception ex)
+            {
+                LogHelper.Error(ex);
+            }
+
             ClientSession.Close();
         }
 
@@ -574,20 +582,11 @@ public class OpcUaDataClient : IDisposable
                     ClientSession.Cancel(null, 0, out uint _);
                 });
 
-            var nodesToRead = new ReadValueIdCollection();
-            var itemNodeToRead = new ReadValueId();
-            itemNodeToRead.NodeId = fullNodeId;
-
-            nodesToRead.Add(itemNodeToRead);
-
-            var readResult = await ReadAsync(null, 0, TimestampsToReturn.Neither, nodesToRead).ConfigureAwait(false);
-            DataValueCollection results = readResult?.Item1;
+            var node = ClientSession.ReadNode(fullNodeId);
 
             cancellationTokenRegistration?.Dispose();
 
-            // The Value attribute is read and then cast to Node, so the result is null unless the
-            // value itself is a Node.
-            return results?.First().GetValue(typeof(Node)) as Node;
+            return node;
         }
 
         return null;
@@ -634,7 +633,7 @@ public class OpcUaDataClient : IDisposable
                }
                catch (ServiceResultException ex)
                {
-                   throw new MessageException(ResourcesHelper.GetValue("OpcUaDataClient_CouldNotFetchOPCUANode_rError_0_", ex.InnerResult.LocalizedText.Text));
+                   throw new MessageException(ResourcesHelper.GetValue("OpcUaDataClient_CouldNotFetchOPCUANode_rError_0_", ex.InnerResult?.LocalizedText?.Text ?? ex.Message));
                }
            },
            TaskCreationOptions.DenyChildAttach);
@@ -891,6 +890,8 @@ public class OpcUaDataClient : IDisposable
         var updateItemsDynamic = _updateItemsDynamic;
         var updateItemsAdvanced = _updateItemsAdvanced;
 
+        await _updateVariablesLock.WaitAsync().ConfigureAwait(false);
+
         try
         {
             if (ClientSession == null || !ClientSession.Connected || ClientSession.KeepAliveStopped)
@@ -906,11 +907,6 @@ public class OpcUaDataClient : IDisposable
 
             var variableIds = new List<NodeId>();
             var expectedTypes = new List<Type>();
-
-            // The semaphore is only entered here, yet the finally block always releases it. An
-            // exception thrown before this point would therefore release a lock that was never
-            // taken.
-            await _updateVariablesLock.WaitAsync().ConfigureAwait(false);
 
             foreach (var item in variablesCollection)
             {
@@ -970,7 +966,7 @@ public class OpcUaDataClient : IDisposable
         }
         catch (Exception)
         {
-            throw new MessageException(ResourcesHelper.GetValue("OpcUaDataClient_UnableToUpdateVariablesForOPCUADataSource_0_", listElement.Name));
+            LogHelper.Error(new MessageException(ResourcesHelper.GetValue("OpcUaDataClient_UnableToUpdateVariablesForOPCUADataSource_0_", listElement.Name)));
         }
         finally
         {

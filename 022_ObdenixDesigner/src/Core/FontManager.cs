@@ -70,7 +70,7 @@ namespace Obdenix.Designer.Core
 
                 foreach (System.Windows.Setter setter in style.Setters)
                 {
-                    var info = new StyleSetterInfo { Property = setter.Property.Name, Value = setter.Value.ToString() };
+                    var info = new StyleSetterInfo { Property = setter.Property.Name, Value = setter.Value?.ToString() };
                     model.Setters.Add(info);
                 }
 

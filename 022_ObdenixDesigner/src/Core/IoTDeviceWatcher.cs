@@ -178,7 +178,11 @@ namespace Obdenix.Designer.Core
             var networkInterfaces = NetworkInterface.GetAllNetworkInterfaces().Where(i => i.Supports(NetworkInterfaceComponent.IPv4) && i.OperationalStatus == OperationalStatus.Up).ToList();
             foreach (var networkInterface in networkInterfaces)
             {
-                ipAddresses.Add(networkInterface.GetIPProperties().UnicastAddresses.FirstOrDefault(i => i.Address.AddressFamily == AddressFamily.InterNetwork).Address);
+                var unicastAddress = networkInterface.GetIPProperties().UnicastAddresses.FirstOrDefault(i => i.Address.AddressFamily == AddressFamily.InterNetwork);
+                if (unicastAddress != null)
+                {
+                    ipAddresses.Add(unicastAddress.Address);
+                }
             }
 
             return new ReadOnlyCollection<IPAddress>(ipAddresses);

@@ -708,8 +708,11 @@ namespace Obdenix.Designer.Core
                     }
                     else
                     {
-                        await httpTask.ConfigureAwait(false);
-                        if (httpTask.IsCompleted && httpConnectionResult.IsSuccess)
+                        if (httpTask != null)
+                        {
+                            await httpTask.ConfigureAwait(false);
+                        }
+                        if (httpTask != null && httpTask.IsCompleted && httpConnectionResult.IsSuccess)
                         {
                             cloudLinkedToken.Cancel();
                         }
@@ -971,7 +974,7 @@ namespace Obdenix.Designer.Core
                             {
                                 // When the box does not send the admin header, the user name alone
                                 // decides the flag.
-                                if (Username.Equals("pbadmin", StringComparison.InvariantCultureIgnoreCase))
+                                if (string.Equals(Username, "pbadmin", StringComparison.InvariantCultureIgnoreCase))
                                     description.IsWindowsAdminUser = "true";
                             }
                             else

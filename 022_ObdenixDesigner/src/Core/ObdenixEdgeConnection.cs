@@ -128,6 +128,12 @@ namespace Obdenix.Designer.Core
                     // above and never reach the fallback.
                     if (!connected)
                     {
+                        if (nullableCt?.IsCancellationRequested == true)
+                        {
+                            OnConnectionStateChanged(new ConnectionStateChangedEventArgs { NewConnectionState = ConnectionState.Disconnected, EdgeId = _device.EdgeId, Port = _device.Port });
+                            ((CancellationToken)nullableCt).ThrowIfCancellationRequested();
+                        }
+
                         // if no connection could be made via TCP, we try to connect via Cloud
                         connected = await ConnectCloudAsync(hubInfo, throwInvalidCert).ConfigureAwait(false);
                     }
@@ -184,8 +190,9 @@ namespace Obdenix.Designer.Core
                     }
                     else
                     {
-                        // Close() also disposes this object, so it cannot be used after a timeout.
-                        Close();
+                        // The client is closed and dropped, so the next attempt creates a new one.
+                        _client.Close();
+                        _client = null;
                         throw new MessageException(ResourcesHelper.GetValue("ObdenixEdgeConnection_ObdenixEdge_0_DidNotRespondInRequiredTime", $"{Address}:{Port}"));
                     }
                 }
@@ -309,13 +316,18 @@ namespace Obdenix.Designer.Core
                 }
                 else if (content is JArray contentArray)
                 {
-                    // Each array element must be a JValue. It holds either a JSON string, which is
-                    // parsed, or an object. A null value gives a null JObject.
-                    foreach (JValue element in contentArray.Children())
+                    // Each array element is either a JSON object or a JValue. A JValue holds either
+                    // a JSON string, which is parsed, or an object. A null value gives a null JObject.
+                    foreach (JToken token in contentArray.Children())
                     {
                         JObject o;
+                        JValue element = token as JValue;
 
-                        if (element.Value is string str)
+                        if (token is JObject tokenObject)
+                        {
+                            o = tokenObject;
+                        }
+                        else if (element.Value is string str)
                         {
                             o = JObject.Parse(str);
                         }
@@ -466,7 +478,7 @@ namespace Obdenix.Designer.Core
 
             try
             {
-                _client.ReceiveTimeout = TimeSpan.FromSeconds(15).Milliseconds;
+                _client.ReceiveTimeout = (int)TimeSpan.FromSeconds(15).TotalMilliseconds;
 
                 string line = string.Empty;
 
@@ -477,7 +489,12 @@ namespace Obdenix.Designer.Core
                     try
                     {
                         // Get the line from the stream
-                        line = _reader.ReadLine().TrimEnd('\n');
+                        line = _reader.ReadLine()?.TrimEnd('\n');
+
+                        if (line == null)
+                        {
+                            break;
+                        }
 
                         if (string.IsNullOrEmpty(line) && _client.Connected)
                         {
@@ -603,7 +620,7 @@ namespace Obdenix.Designer.Core
 
             try
             {
-                _client.ReceiveTimeout = TimeSpan.FromSeconds(5).Milliseconds;
+                _client.ReceiveTimeout = (int)TimeSpan.FromSeconds(5).TotalMilliseconds;
                 // While there are no cancellation tokens
                 string line = string.Empty;
 
@@ -613,6 +630,11 @@ namespace Obdenix.Designer.Core
                     {
                         // Get the line from the stream
                         line = _reader.ReadLine();
+
+                        if (line == null)
+                        {
+                            break;
+                        }
 
                         if (string.IsNullOrEmpty(line) && _client.Connected)
                         {
@@ -701,7 +723,7 @@ namespace Obdenix.Designer.Core
                 if (_device.MainConnectionType == ObdenixDeviceConnectionTypes.AzureServiceBus)
                 {
                     // when connection is via service bus, we publish to the topic
-                    MessageBrokerService.SendToTopicAsync(this._device, data, _cts.Token);
+                    await MessageBrokerService.SendToTopicAsync(this._device, data, _cts.Token).ConfigureAwait(false);
                 }
                 else
                 {
@@ -756,6 +778,10 @@ namespace Obdenix.Designer.Core
             if (args.NewConnectionState == ConnectionState.Disconnected)
             {
                 this.Close(false);
+                if (!_disposed)
+                {
+                    _cts = new CancellationTokenSource();
+                }
                 _client = null;
                 _reader = null;
                 _writer = null;

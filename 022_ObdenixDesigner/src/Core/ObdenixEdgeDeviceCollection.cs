@@ -31,8 +31,8 @@ namespace Obdenix.Designer.Core
 
             if (item.Name != null)
             {
-                // An existing entry with a null Name or IPAddress makes this comparison throw.
-                var idx = this.IndexOf(device => device.Name.Equals(item.Name) && device.IPAddress.Equals(item.IPAddress));
+                // Existing entries with a null Name or IPAddress are compared without being dereferenced.
+                var idx = this.IndexOf(device => Equals(device.Name, item.Name) && Equals(device.IPAddress, item.IPAddress));
                 if (idx > -1)
                 {
                     if (updateAction != null)

@@ -32,7 +32,7 @@ namespace Obdenix.Designer.Core.SingleInstance
                 // The key depends on the executable path, so copies in different folders run side
                 // by side as separate primaries.
                 var key = ComputeInstallKey();
-                _pipeName = $"Obdenix.Designer.SingleInstance.{key}";
+                _pipeName = $"Obdenix.Designer.SingleInstance.{key}.{Process.GetCurrentProcess().SessionId}";
 
                 // The Local prefix limits the mutex to the current session, so other users'
                 // sessions each get their own primary.

@@ -55,11 +55,14 @@ internal class SortableObservableCollection<T> : ObservableCollection<T>
         // Materialized once so the target order stays fixed while items are moved.
         var sortedItemsList = sortedItems.ToList();
 
-        foreach (var item in sortedItemsList)
+        for (int i = 0; i < sortedItemsList.Count; i++)
         {
-            // Placing items in target order from the front keeps each earlier slot final. IndexOf
-            // finds the first equal item, so duplicates may end up misplaced.
-            Move(IndexOf(item), sortedItemsList.IndexOf(item));
+            // Placing items in target order from the front keeps each earlier slot final. The
+            // search starts at the current slot, so duplicates are taken from the unplaced items.
+            var item = sortedItemsList[i];
+            int oldIndex = i;
+            while (!EqualityComparer<T>.Default.Equals(this[oldIndex], item)) oldIndex++;
+            Move(oldIndex, i);
         }
     }
     #endregion

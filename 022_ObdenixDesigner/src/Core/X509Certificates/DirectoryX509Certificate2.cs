@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.IO;
+using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using Obdenix.Designer.Helpers;
 
@@ -25,10 +26,11 @@ namespace Obdenix.Designer.Core.X509Certificates
             get => _savedStore;
             set
             {
-                // The event is raised before the field is assigned, so handlers that read
-                // SavedStore during the event still see the old value.
+                // The field is assigned before the event is raised, so handlers that read
+                // SavedStore during the event see the new value.
                 if (PropertyChanged != null && _savedStore != value)
                 {
+                    _savedStore = value;
                     PropertyChanged(this, new PropertyChangedEventArgs(nameof(this.SavedStore)));
                 }
 
@@ -142,7 +144,7 @@ namespace Obdenix.Designer.Core.X509Certificates
             // throws; only backslash separators are recognised.
             var dirInfo = Directory.CreateDirectory(fileName.Substring(0, fileName.LastIndexOf('\\')));
 
-            FileName = fileName;
+            FileName = fileName.EndsWith(".pfx", StringComparison.InvariantCultureIgnoreCase) ? fileName : fileName + ".pfx";
 
             // An explicit old password wins; otherwise the package key is used when a hashed key
             // exists, else the fallback key, so exports and loads must resolve the same password.
@@ -154,11 +156,21 @@ namespace Obdenix.Designer.Core.X509Certificates
                     : CryptoHelper.GetObfuscationKey();
             }
 
-            // Every file in the folder is opened with this password, not only .pfx files, so any
-            // unreadable or differently protected file there throws and stops the export.
+            // Every file in the folder is opened with this password, not only .pfx files; any
+            // unreadable or differently protected file there is skipped.
             foreach (var file in dirInfo.GetFiles())
             {
-                using (var cert = new X509Certificate2(file.FullName, pw))
+                X509Certificate2 loaded;
+                try
+                {
+                    loaded = new X509Certificate2(file.FullName, pw);
+                }
+                catch (CryptographicException)
+                {
+                    continue;
+                }
+
+                using (var cert = loaded)
                 {
                     if (cert != null && Thumbprint.Equals(cert.Thumbprint, StringComparison.InvariantCulture))
                     {

@@ -145,14 +145,14 @@ namespace Obdenix.Designer
                         if (source != null && source.Source.IsNotNullOrWhiteSpace())
                         {
                             // The source is looked up by name. If it is missing or is not a
-                            // ListElementInfo, nodeCollection is null and TryGetValue throws
-                            // ArgumentNullException.
+                            // ListElementInfo, nodeCollection is null and the query is not
+                            // linked to any source.
                             DataModels.ListElementInfo nodeCollection = dataElements[source.Source] as DataModels.ListElementInfo;
-                            if (listToQueryMap.TryGetValue(nodeCollection, out List<DataModels.ListElementInfo> queryNodes))
+                            if (nodeCollection != null && listToQueryMap.TryGetValue(nodeCollection, out List<DataModels.ListElementInfo> queryNodes))
                             {
                                 queryNodes.Add(element as DataModels.ListElementInfo);
                             }
-                            else
+                            else if (nodeCollection != null)
                             {
                                 listToQueryMap.Add(nodeCollection, new List<DataModels.ListElementInfo> { element as DataModels.ListElementInfo });
                             }
@@ -277,14 +277,13 @@ namespace Obdenix.Designer
                         if (source != null && source.Source.IsNotNullOrWhiteSpace())
                         {
                             // The same null-source rule applies here: a query whose source name
-                            // does not resolve to a list throws when it is used as a dictionary
-                            // key.
+                            // does not resolve to a list is not linked to any source.
                             DataModels.ListElementInfo nodeCollection = dataElements[source.Source] as DataModels.ListElementInfo;
-                            if (listToQueryMap.TryGetValue(nodeCollection, out List<DataModels.ListElementInfo> queryNodes))
+                            if (nodeCollection != null && listToQueryMap.TryGetValue(nodeCollection, out List<DataModels.ListElementInfo> queryNodes))
                             {
                                 queryNodes.Add(element as DataModels.ListElementInfo);
                             }
-                            else
+                            else if (nodeCollection != null)
                             {
                                 listToQueryMap.Add(nodeCollection, new List<DataModels.ListElementInfo> { element as DataModels.ListElementInfo });
                             }

@@ -366,8 +366,8 @@ internal class ButtonInfo : ControlInfo, IFontBasedControl
 
     public override bool IsStyleElementUsed(StyleInfo style)
     {
-        // Unlike the toggle, this uses a plain Equals, and it throws if Font is null.
-        return this.Font.Equals(style.Name)
+        // Unlike the toggle, this uses a plain Equals, and a null Font never matches.
+        return (this.Font != null && this.Font.Equals(style.Name))
                || BindingHelper.ContainsStyleInConditionalFormatting(style, this.ConditionalFormatting);
     }
 

@@ -400,8 +400,8 @@ namespace Obdenix.Designer.DataModels
         [JsonIgnore]
         public ControlEventScriptInfo DateChangedEvent
         {
-            get => Events?.FirstOrDefault(d => d.Name == "DataChanged");
-            set => Events?.AddOrUpdate(value ?? SetEmptyEventInfo("DataChanged"));
+            get => Events?.FirstOrDefault(d => d.Name == "DateChanged");
+            set => Events?.AddOrUpdate(value ?? SetEmptyEventInfo("DateChanged"));
         }
 
         /// <summary>

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Xml;
 using Newtonsoft.Json;
 
@@ -68,10 +69,10 @@ namespace Obdenix.Designer.DataModels.Core.Edge
         public void ToXml(XmlTextWriter writer)
         {
             writer.WriteStartElement("MappingEntry");
-            // Interpolation renders a null as an empty string and formats numbers with the current
+            // A null is written as an empty string and numbers are formatted with the invariant
             // culture.
-            writer.WriteAttributeString("Voltage", $"{Voltage}" ?? string.Empty);
-            writer.WriteString($"{Value}" ?? string.Empty);      
+            writer.WriteAttributeString("Voltage", Voltage?.ToString(CultureInfo.InvariantCulture) ?? string.Empty);
+            writer.WriteString(Value?.ToString(CultureInfo.InvariantCulture) ?? string.Empty);      
             writer.WriteEndElement();
         }
         private double? _voltage;

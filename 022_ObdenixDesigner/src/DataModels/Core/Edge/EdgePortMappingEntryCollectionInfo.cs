@@ -19,9 +19,9 @@ namespace Obdenix.Designer.DataModels.Core.Edge
 
         public EdgePortMappingEntry? GetEntryByVoltage(double voltage)
         {
-            // First throws InvalidOperationException when no entry matches. The voltage must be
+            // Returns null when no entry matches. The voltage must be
             // exactly equal as a double.
-            return this.First(m => m.Voltage == voltage);
+            return this.FirstOrDefault(m => m.Voltage == voltage);
         }
 
         /// <summary>

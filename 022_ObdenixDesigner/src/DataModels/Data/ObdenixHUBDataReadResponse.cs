@@ -22,7 +22,7 @@ namespace Obdenix.Designer.DataModels.Data
         {
             DataTable table = new DataTable();
 
-            foreach (ObdenixHUBListDataSource source in resp.ListData)
+            foreach (ObdenixHUBListDataSource source in resp.ListData ?? Enumerable.Empty<ObdenixHUBListDataSource>())
             {
                 foreach (ObdenixHUBDataSourceColumn c in source.Columns)
                 {

@@ -170,6 +170,7 @@ namespace Obdenix.Designer.DataModels
                 c.EdgeType = EdgeType;
                 c.NameColIndex = NameColIndex;
                 c.EdgeColIndex = EdgeColIndex;
+                c.IgnoreInvalidDataCert = IgnoreInvalidDataCert;
                 foreach (ObdenixEdgeMappingInfoObject kvp in DevicesMapping)
                 {
                     // Each device is deep-cloned; a null device stays null.

@@ -111,6 +111,7 @@ namespace Obdenix.Designer.DataModels
                         redListIds.Add(t.Name);
                 }
 
+                if (flow.Steps == null) continue;
                 foreach (var s in flow.Steps.OfType<LoadListFlowStepInfo>())
                 {
                     if (!greenListIds.Contains(s.Name))

@@ -398,11 +398,11 @@ namespace Obdenix.Designer.DataModels
 
 
 		/// <summary>
-		/// Only Value is searched for data element names; Minimum and Maximum are not included.
+		/// Value, Minimum and Maximum are searched for data element names.
 		/// </summary>
 		public override bool IsDataElementUsed(DataElementInfo element)
 		{
-			return BindingHelper.ContainsElementName(Value, element?.Name, this, true);
+			return BindingHelper.ContainsElementName([Value, Minimum, Maximum], element?.Name, this, true);
 		}
 
 
@@ -424,12 +424,12 @@ namespace Obdenix.Designer.DataModels
 		}
 
 
-		public override IList<string> GetDataElementReferences() => BindingHelper.GetDataElementReferences(Value, this, true);
+		public override IList<string> GetDataElementReferences() => BindingHelper.GetDataElementReferences([Value, Minimum, Maximum], this, true);
 
 
         public override void UpdateDataElementReferences(string oldName, string newName)
         {
-            BindingHelper.UpdateElementName(nameof(Value), oldName, newName, this, true);
+            BindingHelper.UpdateElementName([nameof(Value), nameof(Minimum), nameof(Maximum)], oldName, newName, this, true);
 		}
 
 

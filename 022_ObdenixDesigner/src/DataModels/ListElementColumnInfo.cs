@@ -216,11 +216,11 @@ public class ListElementColumnInfo : InfoObject
                     break;
                 case ConstraintType.NumberConstraint:
                     var c = (NumberElementConstraint)Constraint;
-                    // Number bounds are written with the current culture, so decimal separators
-                    // depend on the machine.
-                    writer.WriteAttributeString("Min", c.Min.ToString());
-                    writer.WriteAttributeString("Max", c.Max.ToString());
-                    writer.WriteAttributeString("TickSize", c.TickSize.ToString());
+                    // Number bounds are written with the invariant culture, so decimal separators
+                    // do not depend on the machine.
+                    writer.WriteAttributeString("Min", Convert.ToString(c.Min, CultureInfo.InvariantCulture));
+                    writer.WriteAttributeString("Max", Convert.ToString(c.Max, CultureInfo.InvariantCulture));
+                    writer.WriteAttributeString("TickSize", Convert.ToString(c.TickSize, CultureInfo.InvariantCulture));
                     break;
             }
 

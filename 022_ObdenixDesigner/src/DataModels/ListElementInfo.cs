@@ -129,9 +129,9 @@ internal class ListElementInfo : DataElementInfo<ObjectElementInfoCollection>, I
     {
         WriteXmlElementsForColumns(writer);
 
-        // Rows are serialized only for this exact type; the reloadable sources fetch their rows
-        // again and write columns only.
-        if (GetType() == typeof(ObdenixListElementInfo))
+        // Rows are serialized only for the static lists, this exact type and the variable list; the
+        // reloadable sources fetch their rows again and write columns only.
+        if (GetType() == typeof(ListElementInfo) || GetType() == typeof(ObdenixListElementInfo))
         {
             Items.ToXml(writer);
         }

@@ -404,7 +404,7 @@ namespace Obdenix.Designer.DataModels
                     {
                         writer.WriteAttributeString("Background", this.Background);
                     }
-                    writer.WriteAttributeString("CellGap", CellGap.ToString());
+                    writer.WriteAttributeString("CellGap", CellGap.ToString(System.Globalization.CultureInfo.InvariantCulture));
 
                     writer.WriteEndElement(); //UniversalStackPanel
                     writer.WriteEndElement(); //ItemsPanelTemplate

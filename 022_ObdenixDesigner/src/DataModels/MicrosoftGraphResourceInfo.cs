@@ -137,6 +137,7 @@ namespace Obdenix.Designer.DataModels
             // An identifier of exactly one colon, e.g. "item:drive", is treated as item and drive
             // id.
             var pathSplit = CloudResourceIndentifier.Split(':');
+            var graphConnection = connection as MicrosoftGraphConnectionInfo ?? Connection;
 
             Stream stream = null;
 
@@ -146,16 +147,16 @@ namespace Obdenix.Designer.DataModels
             // file path and is passed with no drive prefix; this test runs before the colon test.
             if (infoPathSplitLast.Length >= 2 && infoPathSplitLast[0].Length > 0 && infoPathSplitLast[1].Length > 0)
             {
-                stream = await new MicrosoftGraphHelper().GetResourceContentStream(Connection, CloudResourceIndentifier, String.Empty, cancellationToken).ConfigureAwait(false);
+                stream = await new MicrosoftGraphHelper().GetResourceContentStream(graphConnection, CloudResourceIndentifier, String.Empty, cancellationToken).ConfigureAwait(false);
             }
             else if (pathSplit.Length == 2)
             {
-                stream = await new MicrosoftGraphHelper().GetResourceContentStream(Connection, pathSplit[0], $"drives/{pathSplit[1]}", cancellationToken).ConfigureAwait(false);
+                stream = await new MicrosoftGraphHelper().GetResourceContentStream(graphConnection, pathSplit[0], $"drives/{pathSplit[1]}", cancellationToken).ConfigureAwait(false);
             }
             else
             {
                 // Anything else resolves against the signed-in user's own drive.
-                stream = await new MicrosoftGraphHelper().GetResourceContentStream(Connection, CloudResourceIndentifier, "me/drive", cancellationToken).ConfigureAwait(false);
+                stream = await new MicrosoftGraphHelper().GetResourceContentStream(graphConnection, CloudResourceIndentifier, "me/drive", cancellationToken).ConfigureAwait(false);
             }
             return stream;
         }

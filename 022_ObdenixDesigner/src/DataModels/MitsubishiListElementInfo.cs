@@ -79,8 +79,11 @@ namespace Obdenix.Designer.DataModels
         protected override void WriteXmlElements(XmlTextWriter writer)
         {
             base.WriteXmlElements(writer);
-            // IpAddress must be set before writing, or this call fails on null.
-            writer.WriteElementString("IpAddress", IpAddress.ToString());
+            // An unset IpAddress is left out, as the runtime cannot parse an empty address.
+            if (IpAddress != null)
+            {
+                writer.WriteElementString("IpAddress", IpAddress.ToString());
+            }
             // The invariant culture keeps the port digits the same on every locale.
             writer.WriteElementString("Port", Port.ToString(CultureInfo.InvariantCulture));
             Variables.ToXml(writer);

@@ -37,8 +37,8 @@ namespace Obdenix.Designer.DataModels
           return true;
 
         // nun noch die Schrittweite einhalten.
-        var step = (value - this.Min) % this.TickSize;
-        if (step == 0)
+        var step = (value - this.Min) / this.TickSize;
+        if (step.HasValue && Math.Abs(step.Value - Math.Round(step.Value)) < 1e-9)
           return true;
       }
 

@@ -30,9 +30,9 @@ internal class ObdenixBooleanElementInfo : ObdenixScalarElementInfo<Boolean>, IC
 
     public int CompareTo(object obj)
     {
-        // Only a BooleanElementInfo is compared; any other object, null included, counts as equal
-        // and gives 0.
-        var boolElement = obj as BooleanElementInfo;
+        // Only an ObdenixBooleanElementInfo is compared; any other object, null included, counts as
+        // equal and gives 0.
+        var boolElement = obj as ObdenixBooleanElementInfo;
         return boolElement != null ? ValueOfType.CompareTo(boolElement.ValueOfType) : 0;
     }
 

@@ -140,13 +140,13 @@ namespace Obdenix.Designer.DataModels
 
                     foreach (var andItem in filter.AndBlockConditionItems)
                     {
-                        // Only one side per condition is collected: when the left value names a
-                        // source, the right value is not checked.
+                        // Both sides of each condition are collected: the right value is checked
+                        // even when the left value names a source.
                         if (andItem.LeftValue.DataSourceName != null)
                         {
                             add(andItem.LeftValue.DataSourceName);
                         }
-                        else if (andItem.RightValue.DataSourceName != null)
+                        if (andItem.RightValue.DataSourceName != null)
                         {
                             add(andItem.RightValue.DataSourceName);
                         }
@@ -159,7 +159,7 @@ namespace Obdenix.Designer.DataModels
                             {
                                 add(andItem.LeftValue.DataSourceName);
                             }
-                            else if (andItem.RightValue.DataSourceName != null)
+                            if (andItem.RightValue.DataSourceName != null)
                             {
                                 add(andItem.RightValue.DataSourceName);
                             }

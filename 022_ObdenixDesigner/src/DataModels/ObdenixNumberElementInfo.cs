@@ -22,12 +22,12 @@ namespace Obdenix.Designer.DataModels
         }
 
         /// <summary>
-        /// Anything that is not a NumberElementInfo, null included, compares as equal (0).
+        /// Anything that is not an ObdenixNumberElementInfo, null included, compares as equal (0).
         /// Otherwise ordering follows the double comparison of ValueOfType.
         /// </summary>
         public int CompareTo(object obj)
         {
-            NumberElementInfo numberElementInfo = obj as NumberElementInfo;
+            ObdenixNumberElementInfo? numberElementInfo = obj as ObdenixNumberElementInfo;
             if (numberElementInfo == null)
             {
                 return 0;

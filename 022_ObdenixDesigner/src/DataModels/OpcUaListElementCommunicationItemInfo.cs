@@ -254,7 +254,7 @@ namespace Obdenix.Designer.DataModels
         // is kept, so the script is not lost.
         if (!ScriptHelper.ContainsCode(NamespaceUri))
         {
-          NamespaceUri = namespaceTable != null ? namespaceTable.GetString(nameSpaceInt) : NamespaceUri;
+          NamespaceUri = namespaceTable?.GetString(nameSpaceInt) ?? NamespaceUri;
         }
       }
       else if (!string.IsNullOrEmpty(nameSpace) && namespaceTable != null)

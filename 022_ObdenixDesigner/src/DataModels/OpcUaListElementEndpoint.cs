@@ -228,7 +228,9 @@ namespace Obdenix.Designer.DataModels
 
             policies.Add(new UserTokenPolicy
             {
-                TokenType = (UserTokenType)Enum.Parse(typeof(UserTokenType), UserTokenPolicy.TokenType),
+                TokenType = UserTokenPolicy.TokenType.IsNullOrEmpty()
+                    ? default(UserTokenType)
+                    : (UserTokenType)Enum.Parse(typeof(UserTokenType), UserTokenPolicy.TokenType),
                 PolicyId = UserTokenPolicy.PolicyID.ToNullIfEmpty(),
                 IssuedTokenType = UserTokenPolicy.IssuedTokenType.ToNullIfEmpty(),
                 IssuerEndpointUrl = UserTokenPolicy.IssuerEndpointURL.ToNullIfEmpty(),

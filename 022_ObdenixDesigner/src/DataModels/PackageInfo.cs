@@ -1347,12 +1347,9 @@ namespace Obdenix.Designer.DataModels
                 {
                     isScript = true;
 
-                    // For file scripts the path is the Resources subfolder of the temporary
-                    // folder. That differs from the finder methods above, which read straight from
-                    // the temporary resources folder.
-                    scriptFileName = packager != null
-                        ? Path.Combine(packager, "Resources", script.Name)
-                        : Path.Combine(packager, script.Name);
+                    // For file scripts the path is the temporary resources folder, the same folder
+                    // the finder methods above read from.
+                    scriptFileName = Path.Combine(packager, script.Name);
                     scriptData = File.ReadAllText(scriptFileName);
                 }
                 else

@@ -20,7 +20,7 @@ namespace Obdenix.Designer.DataModels.PreviewDataHelper.PbDataSource
 
         public override async Task GetPreviewDataAsync(CancellationToken cancellationToken)
         {
-            base.GetPreviewDataAsync(cancellationToken);
+            await base.GetPreviewDataAsync(cancellationToken).ConfigureAwait(true);
 
             // A MaxItems of zero means no element limit, so only the preview setting applies;
             // otherwise the smaller of the two wins, e.g. MaxItems 50 with a setting of 20 gives

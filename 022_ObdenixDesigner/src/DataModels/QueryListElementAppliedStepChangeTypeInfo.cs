@@ -74,8 +74,8 @@ class QueryListElementAppliedStepChangeTypeInfo : QueryListElementAppliedStepInf
                 {
                     c.ColumnDataTypes = this.ColumnDataTypes;
                     // ToArray gives the clone its own array so editing defaults on one step does
-                    // not alter the other; it throws if the defaults are null.
-                    c.ColumnDefaultValues = this.ColumnDefaultValues.ToArray();
+                    // not alter the other; null defaults stay null.
+                    c.ColumnDefaultValues = this.ColumnDefaultValues?.ToArray();
                     c.ColumnNames = this.ColumnNames;
                 }));
     }

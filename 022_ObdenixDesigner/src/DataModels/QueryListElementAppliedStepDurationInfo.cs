@@ -93,12 +93,17 @@ class QueryListElementAppliedStepDurationInfo : QueryListElementAppliedStepInfo
     {
         // The optional arguments become the script's nil when the option is off or the name is
         // empty, so a stale name left behind while the checkbox is cleared is ignored.
-        var referenceColumnName = this.UseReferenceColumn && !this.ReferenceColumnName.IsNullOrEmpty() ? $"'{this.ReferenceColumnName}'" : "nil";
+        var referenceColumnName = this.UseReferenceColumn && !this.ReferenceColumnName.IsNullOrEmpty() ? $"'{EscapeLiteral(this.ReferenceColumnName)}'" : "nil";
         // The end-time source is passed with a "data." prefix, unlike the reference column, which
         // is passed as the bare column name.
-        var endTimeSource = this.UseEndTimeSource && !this.EndTimeSourceName.IsNullOrEmpty() ? $"'data.{this.EndTimeSourceName}'" : "nil";
-        // Values are placed inside single quotes without escaping, so a name containing a quote
-        // changes the emitted line.
-        code.AppendLine($"query.duration('{this.TimestampColumnName}', '{this.InputFormat}', '{this.NewColumnName}', {referenceColumnName}, {endTimeSource})");
+        var endTimeSource = this.UseEndTimeSource && !this.EndTimeSourceName.IsNullOrEmpty() ? $"'data.{EscapeLiteral(this.EndTimeSourceName)}'" : "nil";
+        // Values are placed inside single quotes with backslashes and quotes escaped, so a name
+        // containing a quote stays inside its literal.
+        code.AppendLine($"query.duration('{EscapeLiteral(this.TimestampColumnName)}', '{EscapeLiteral(this.InputFormat)}', '{EscapeLiteral(this.NewColumnName)}', {referenceColumnName}, {endTimeSource})");
+    }
+
+    private static string EscapeLiteral(string value)
+    {
+        return value?.Replace("\\", "\\\\").Replace("'", "\\'");
     }
 }

@@ -52,8 +52,13 @@ class QueryListElementAppliedStepFormatDateTimeInfo : QueryListElementAppliedSte
 
     public override void ToScriptCode(QueryListElementVariableInfoCollection variables, StringBuilder code)
     {
-        // Format is inserted unescaped, so a quote in it ends the script string early; the number
+        // Format has its backslashes and quotes escaped so it stays inside the script string; the number
         // step escapes quotes for this reason.
-        code.AppendLine($"query.formatDateTime('{this.ColumnName}', '{this.Format}')");
+        code.AppendLine($"query.formatDateTime('{this.ColumnName}', '{EscapeScriptString(this.Format)}')");
+    }
+
+    private static string EscapeScriptString(string value)
+    {
+        return value?.Replace("\\", "\\\\").Replace("'", "\\'");
     }
 }

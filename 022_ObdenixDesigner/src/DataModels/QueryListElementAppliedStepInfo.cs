@@ -101,7 +101,7 @@ namespace Obdenix.Designer.DataModels
 
         [JsonIgnore]
         [Browsable(false)]
-        protected string PreviewImageBaseUrl => "pack://application:,,/Resources/Images/Dataflows/";
+        protected string PreviewImageBaseUrl => "pack://application:,,,/Resources/Images/Dataflows/";
 
         [Browsable(false)]
         public string AppliedStepTypeName => GetType().Name;

@@ -71,7 +71,8 @@ namespace Obdenix.Designer.DataModels
 
             // Split already drops empty entries, so this check only catches what IsNullOrEmpty
             // rejects beyond those.
-            if (newColumnNames.Any(c => c.IsNullOrEmpty()))
+            if (newColumnNames.Any(c => c.IsNullOrEmpty()) ||
+                (ColumnNames?.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Length ?? 0) != newColumnNames.Length)
             {
                 messages.AddError(ResourcesHelper.GetValue("QueryListElementAppliedStepRenameColumnsInfo_AtLeastOneNewColumnNameIsEmptyForStep_0_OfDataflow_1_", GetDisplayName(addExtraText: false), GetParentQueryName()));
                 return;
@@ -92,7 +93,7 @@ namespace Obdenix.Designer.DataModels
 
         /// <summary>
         /// No line is written when either list is null or the two lists differ in length. Validate
-        /// never compares the lengths, so a mismatch is silently skipped.
+        /// reports a length mismatch as an error.
         /// </summary>
         public override void ToScriptCode(QueryListElementVariableInfoCollection variables, StringBuilder code)
         {

@@ -65,8 +65,13 @@ namespace Obdenix.Designer.DataModels
 
             if (columns != null)
             {
-                code.AppendLine($"query.reorderColumns({{ '{string.Join("', '", columns)}' }})");
+                code.AppendLine($"query.reorderColumns({{ '{string.Join("', '", Array.ConvertAll(columns, EscapeLiteral))}' }})");
             }
+        }
+
+        private static string EscapeLiteral(string value)
+        {
+            return value.Replace("\\", "\\\\").Replace("'", "\\'");
         }
     }
 }

@@ -265,7 +265,7 @@ namespace Obdenix.Designer.DataModels
 
 		public static QueryListElementInfo Create(string name)
 		{
-			QueryListElementInfo element = new QueryListElementInfo();
+			QueryListElementInfo element = new QueryListElementInfo(name);
 
 			return element;
 		}
@@ -730,7 +730,7 @@ namespace Obdenix.Designer.DataModels
 					}
 
 					// Null is turned into the column default. For a Number column that default is
-					// an int 0, which no branch below stores, so the cell keeps its old value.
+					// 0.0.
 					if (value is null)
 					{
 						if (column.DataType == DataElementInfoTypes.String)
@@ -739,7 +739,7 @@ namespace Obdenix.Designer.DataModels
 						}
 						else if (column.DataType == DataElementInfoTypes.Number)
 						{
-							value = 0;
+							value = 0.0;
 						}
 						else if (column.DataType == DataElementInfoTypes.Boolean)
 						{
@@ -2073,28 +2073,28 @@ namespace Obdenix.Designer.DataModels
 				{
 					if (step is QueryListElementAppliedStepAddSourceInfo addStep)
 					{
-						if (addStep.Source.Equals(oldSource, StringComparison.OrdinalIgnoreCase))
+						if (string.Equals(addStep.Source, oldSource, StringComparison.OrdinalIgnoreCase))
 						{
 							addStep.Source = newSource;
 						}
 					}
 					else if (step is QueryListElementAppliedStepAddLookupColumnInfo addLookupStep)
 					{
-						if (addLookupStep.LookupDataSourceName.Equals(oldSource, StringComparison.OrdinalIgnoreCase))
+						if (string.Equals(addLookupStep.LookupDataSourceName, oldSource, StringComparison.OrdinalIgnoreCase))
 						{
 							addLookupStep.LookupDataSourceName = newSource;
 						}
 					}
 					else if (step is QueryListElementAppliedStepJoinInfo joinStep)
 					{
-						if (joinStep.RightSource.Equals(oldSource, StringComparison.OrdinalIgnoreCase))
+						if (string.Equals(joinStep.RightSource, oldSource, StringComparison.OrdinalIgnoreCase))
 						{
 							joinStep.RightSource = newSource;
 						}
 					}
 					else if (step is QueryListElementAppliedStepUnionInfo unionStep)
 					{
-						if (unionStep.UnionSource.Equals(oldSource, StringComparison.OrdinalIgnoreCase))
+						if (string.Equals(unionStep.UnionSource, oldSource, StringComparison.OrdinalIgnoreCase))
 						{
 							unionStep.UnionSource = newSource;
 						}

@@ -329,9 +329,16 @@ namespace Obdenix.Designer.DataModels
 
         public async override Task<Stream> GetStream(CancellationToken cancellationToken, ConnectionInfo connection = null)
         {
-            await GoogleHelper.EnsureValidTokenAsync(Connection.Token);
+            if (Connection == null && !(connection is GoogleDriveConnectionInfo))
+            {
+                throw new ConnectionNotFoundException(typeof(GoogleDriveResource2Info));
+            }
 
-            var credential = GoogleCredential.FromAccessToken(Connection.Token.AccessToken);
+            var conn = (connection as GoogleDriveConnectionInfo) ?? Connection;
+
+            await GoogleHelper.EnsureValidTokenAsync(conn.Token);
+
+            var credential = GoogleCredential.FromAccessToken(conn.Token.AccessToken);
 
             var drive = new DriveService(new BaseClientService.Initializer()
             {

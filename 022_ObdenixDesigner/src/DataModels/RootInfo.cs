@@ -45,7 +45,7 @@ namespace Obdenix.Designer.DataModels
         }
 
         [Newtonsoft.Json.JsonIgnore]
-        public string BackgroundImage { get => BackgroundImageResource?.Path; set => BackgroundImageResource.Path = value; }
+        public string BackgroundImage { get => BackgroundImageResource?.Path; set { if (BackgroundImageResource != null) BackgroundImageResource.Path = value; } }
 
         double _backgroundImageOpacity;
 

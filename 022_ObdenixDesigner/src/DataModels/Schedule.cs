@@ -136,9 +136,9 @@ namespace Obdenix.Designer.DataModels
 
             if (!string.IsNullOrWhiteSpace(format))
             {
-                // RemoveEmptyEntries shifts the fields, so "|5|0800" makes "5" the element name
-                // and treats "0800" as the day part.
-                var parts = format.Split(new[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
+                // Empty entries are kept, so the element name, days and times stay in their fixed
+                // positions, e.g. "|5|0800" has an empty element name.
+                var parts = format.Split(new[] { '|' }, StringSplitOptions.None);
                 if (parts.Length > 0)
                 {
                     schedule.TimeElementName = parts[0].Trim();

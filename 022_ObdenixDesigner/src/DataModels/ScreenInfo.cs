@@ -216,6 +216,8 @@ public class ScreenInfo : RootInfo
 
         var screenToControlsMap = ObjectContext.Get<Dictionary<ScreenInfo, List<ControlInfo>>>(ObjectContextID.ScreenToControlsMap, null);
 
+        bool used = false;
+
         if (ConditionalFormatting != null)
         {
             if (BindingHelper.ContainsElementNameInConditionalFormatting(element?.Name, ConditionalFormatting))
@@ -231,10 +233,12 @@ public class ScreenInfo : RootInfo
                 // marked controls as active for this pass.
                 if (formattedScreens != null && isControlsActive)
                     formattedScreens.Add(this);
+
+                used = true;
             }
         }
 
-        return base.IsDataElementUsed(element);
+        return base.IsDataElementUsed(element) || used;
     }
 
     /// <summary>

@@ -385,8 +385,8 @@ internal abstract class SfChartAxisInfo : InfoObject
             writer.WriteStartElement("Setter");
             writer.WriteAttributeString("Property", "StrokeThickness");
             // A negative thickness is written as 1. This value and the axis line thickness use
-            // current-culture ToString, unlike the invariant numbers elsewhere.
-            writer.WriteAttributeString("Value", (GridlinesStrokeThickness < 0 ? 1 : GridlinesStrokeThickness).ToString());
+            // the invariant culture, like the numbers elsewhere.
+            writer.WriteAttributeString("Value", (GridlinesStrokeThickness < 0 ? 1 : GridlinesStrokeThickness).ToString(CultureInfo.InvariantCulture));
             writer.WriteEndElement();
 
             writer.WriteEndElement();
@@ -438,7 +438,7 @@ internal abstract class SfChartAxisInfo : InfoObject
             {
                 writer.WriteStartElement("Setter");
                 writer.WriteAttributeString("Property", "StrokeThickness");
-                writer.WriteAttributeString("Value", LineStrokeThickness.ToString());
+                writer.WriteAttributeString("Value", LineStrokeThickness.ToString(CultureInfo.InvariantCulture));
                 writer.WriteEndElement();
             }
 
@@ -462,7 +462,7 @@ internal abstract class SfChartAxisInfo : InfoObject
             {
                 writer.WriteStartElement("Setter");
                 writer.WriteAttributeString("Property", "StrokeThickness");
-                writer.WriteAttributeString("Value", LineStrokeThickness.ToString());
+                writer.WriteAttributeString("Value", LineStrokeThickness.ToString(CultureInfo.InvariantCulture));
                 writer.WriteEndElement();
             }
 
@@ -508,24 +508,23 @@ internal abstract class SfChartAxisInfo : InfoObject
         {
             if (primaryAxis)
             {
-                // labelExtend is formatted with the current culture, while labelMargin uses the
-                // invariant culture.
-                writer.WriteAttributeString("Margin", $"0,{labelMargin.ToString(CultureInfo.InvariantCulture)},0,{labelExtend}");
+                // labelExtend and labelMargin are both formatted with the invariant culture.
+                writer.WriteAttributeString("Margin", $"0,{labelMargin.ToString(CultureInfo.InvariantCulture)},0,{labelExtend.ToString(CultureInfo.InvariantCulture)}");
             }
             else
             {
-                writer.WriteAttributeString("Margin", $"{labelExtend},0,{labelMargin.ToString(CultureInfo.InvariantCulture)},0");
+                writer.WriteAttributeString("Margin", $"{labelExtend.ToString(CultureInfo.InvariantCulture)},0,{labelMargin.ToString(CultureInfo.InvariantCulture)},0");
             }
         }
         else
         {
             if (primaryAxis)
             {
-                writer.WriteAttributeString("Margin", $"0,{labelExtend},0,{labelMargin.ToString(CultureInfo.InvariantCulture)}");
+                writer.WriteAttributeString("Margin", $"0,{labelExtend.ToString(CultureInfo.InvariantCulture)},0,{labelMargin.ToString(CultureInfo.InvariantCulture)}");
             }
             else
             {
-                writer.WriteAttributeString("Margin", $"{labelMargin.ToString(CultureInfo.InvariantCulture)},0,{labelExtend},0");
+                writer.WriteAttributeString("Margin", $"{labelMargin.ToString(CultureInfo.InvariantCulture)},0,{labelExtend.ToString(CultureInfo.InvariantCulture)},0");
             }
         }
 

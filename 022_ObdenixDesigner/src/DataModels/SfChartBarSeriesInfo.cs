@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.ComponentModel;
 using System.ComponentModel.DataAnnotations;
+using System.Globalization;
 using System.Xml;
 using Obdenix.Common;
 using Obdenix.Designer.Controls;
@@ -183,16 +184,16 @@ internal class SfChartBarSeriesInfo : SfChartXyDataSeriesInfo, ISfChartInitialTr
         // A zero radius writes neither attribute, so the position setting is ignored unless
         // corners are actually rounded.
         if (CornerRadius > 0) {
-            // Formatted with the current culture, unlike the invariant formatting used for bubble
+            // Formatted with the invariant culture, like the formatting used for bubble
             // radii.
-            writer.WriteAttributeString("CornerRadius", CornerRadius.ToString());
+            writer.WriteAttributeString("CornerRadius", CornerRadius.ToString(CultureInfo.InvariantCulture));
             writer.WriteAttributeString("RoundedCornersPosition", RoundedCornersPosition.ToString());
         }
 
         // Default spacing writes nothing, leaving the chart's own spacing in effect; any other
         // unit is written as its numeric value.
         if (SegmentSpacing != SfChartSeriesInfoSegmentSpacingUnits.Default) {
-            writer.WriteAttributeString("SfChart:ChartSeriesBase.Spacing", SegmentSpacing.ToDoubleValue().ToString());
+            writer.WriteAttributeString("SfChart:ChartSeriesBase.Spacing", SegmentSpacing.ToDoubleValue().ToString(CultureInfo.InvariantCulture));
         }
     }
 

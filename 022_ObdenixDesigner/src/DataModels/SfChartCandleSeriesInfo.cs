@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.ComponentModel;
 using System.ComponentModel.DataAnnotations;
+using System.Globalization;
 using System.Xml;
 using Obdenix.Common;
 using Obdenix.Designer.Controls;
@@ -60,7 +61,7 @@ internal class SfChartCandleSeriesInfo : SfChartFinancialSeriesInfo, ISfChartSer
 
         // Same rule as the bar and column series: default spacing leaves the attribute out.
         if (SegmentSpacing != SfChartSeriesInfoSegmentSpacingUnits.Default) {
-            writer.WriteAttributeString("SfChart:ChartSeriesBase.Spacing", SegmentSpacing.ToDoubleValue().ToString());
+            writer.WriteAttributeString("SfChart:ChartSeriesBase.Spacing", SegmentSpacing.ToDoubleValue().ToString(CultureInfo.InvariantCulture));
         }
     }
 }

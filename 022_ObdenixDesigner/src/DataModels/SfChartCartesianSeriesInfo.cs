@@ -51,8 +51,9 @@ public abstract class SfChartCartesianSeriesInfo : SfChartSeriesInfo
     protected override object CloneProperties(object clone) =>
         base.CloneProperties(clone.As<SfChartCartesianSeriesInfo>(c =>
         {
-            // IsTransposed is not copied here, so a clone made through this method keeps the
-            // default of false.
+            // IsTransposed is copied here, so a clone made through this method keeps the
+            // flip setting of the original.
+            c.IsTransposed = IsTransposed;
             c.TrendLines = TrendLines.Clone() as SfChartTrendLineInfoCollection;
         }));
 

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.ComponentModel;
 using System.ComponentModel.DataAnnotations;
+using System.Globalization;
 using System.Xml;
 using Obdenix.Common;
 using Obdenix.Designer.Controls;
@@ -175,12 +176,12 @@ internal class SfChartColumnSeriesInfo : SfChartXyDataSeriesInfo, ISfChartSeries
         }
 
         if (CornerRadius > 0) {
-            writer.WriteAttributeString("CornerRadius", CornerRadius.ToString());
+            writer.WriteAttributeString("CornerRadius", CornerRadius.ToString(CultureInfo.InvariantCulture));
             writer.WriteAttributeString("RoundedCornersPosition", RoundedCornersPosition.ToString());
         }
 
         if (SegmentSpacing != SfChartSeriesInfoSegmentSpacingUnits.Default) {
-            writer.WriteAttributeString("SfChart:ChartSeriesBase.Spacing", SegmentSpacing.ToDoubleValue().ToString());
+            writer.WriteAttributeString("SfChart:ChartSeriesBase.Spacing", SegmentSpacing.ToDoubleValue().ToString(CultureInfo.InvariantCulture));
         }
     }
 

@@ -106,11 +106,11 @@ namespace Obdenix.Designer.DataModels
             // effect.
             if (SegmentSpacing != SfChartSeriesInfoSegmentSpacingUnits.Default)
             {
-                // Formatted with the current culture, unlike the invariant formatting used by
+                // Formatted with the invariant culture, like the formatting used by
                 // other series here.
                 writer.WriteAttributeString(
                     "SfChart:ChartSeriesBase.Spacing",
-                    SegmentSpacing.ToDoubleValue().ToString());
+                    SegmentSpacing.ToDoubleValue().ToString(System.Globalization.CultureInfo.InvariantCulture));
             }
         }
 

@@ -243,6 +243,7 @@ namespace Obdenix.Designer.DataModels
         {
             return base.CloneProperties(clone.As<SfChartInfo>(c =>
             {
+                c.Font = this.Font;
                 c.PrimaryAxisType = this.PrimaryAxisType;
                 // Axes, legend and series are cloned instead of shared, so editing the copy leaves
                 // the source chart untouched; a null axis here throws, because the call is not

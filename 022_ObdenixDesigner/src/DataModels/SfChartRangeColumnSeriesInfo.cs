@@ -1,6 +1,7 @@
 using Obdenix.Designer.Controls;
 using Obdenix.Designer.Core;
 using System.Collections;
+using System.Globalization;
 using System.Xml;
 using System.ComponentModel.DataAnnotations;
 using System.ComponentModel;
@@ -155,8 +156,8 @@ namespace Obdenix.Designer.DataModels
             // a radius is never written.
             if (CornerRadius > 0)
             {
-                // The radius is formatted with the current culture, unlike the scatter sizes.
-                writer.WriteAttributeString("CornerRadius", CornerRadius.ToString());
+                // The radius is formatted with the invariant culture.
+                writer.WriteAttributeString("CornerRadius", CornerRadius.ToString(CultureInfo.InvariantCulture));
                 writer.WriteAttributeString("RoundedCornersPosition", RoundedCornersPosition.ToString());
             }
 
@@ -165,7 +166,7 @@ namespace Obdenix.Designer.DataModels
             {
                 writer.WriteAttributeString(
                     "SfChart:ChartSeriesBase.Spacing",
-                    SegmentSpacing.ToDoubleValue().ToString());
+                    SegmentSpacing.ToDoubleValue().ToString(CultureInfo.InvariantCulture));
             }
         }
 

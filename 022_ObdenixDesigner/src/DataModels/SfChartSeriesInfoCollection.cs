@@ -34,7 +34,11 @@ namespace Obdenix.Designer.DataModels
                 // A series of the initial-transposed kind counts as transposed when its
                 // IsTransposed is false, so its flag is read inverted. Other XY series use
                 // IsTransposed as it stands, and any remaining series counts as not transposed.
-                var isFirstSeriesInitialTransposed = this[0] is ISfChartInitialTransposedType;
+                var isFirstSeriesInitialTransposed = this[0] is ISfChartInitialTransposedType
+                    ? !(this[0] as ISfChartInitialTransposedType).IsTransposed
+                    : this[0] is SfChartXyDataSeriesInfo
+                        ? (this[0] as SfChartXyDataSeriesInfo).IsTransposed
+                        : false;
                 var areIncompatible = false;
                 foreach (var item in this)
                 {
@@ -44,7 +48,7 @@ namespace Obdenix.Designer.DataModels
                             ? (item as SfChartXyDataSeriesInfo).IsTransposed
                             : false;
                     // The first series is compared against itself as well, so it must come out
-                    // equal to its own marker for a mismatch to mean a later series.
+                    // equal to its own orientation for a mismatch to mean a later series.
                     if (isFirstSeriesInitialTransposed != isTransposed)
                     {
                         areIncompatible = true;

@@ -1,6 +1,7 @@
 using System.Collections;
 using System.ComponentModel;
 using System.ComponentModel.DataAnnotations;
+using System.Globalization;
 using System.Xml;
 using Obdenix.Designer.Controls;
 using Obdenix.Designer.Core;
@@ -125,7 +126,7 @@ namespace Obdenix.Designer.DataModels
 			// has no effect without one.
 			if (CornerRadius > 0.0)
 			{
-				writer.WriteAttributeString("CornerRadius", CornerRadius.ToString());
+				writer.WriteAttributeString("CornerRadius", CornerRadius.ToString(CultureInfo.InvariantCulture));
 				writer.WriteAttributeString("RoundedCornersPosition", RoundedCornersPosition.ToString());
 			}
 
@@ -133,7 +134,7 @@ namespace Obdenix.Designer.DataModels
 			// values are written as their double equivalent.
 			if (SegmentSpacing != SfChartSeriesInfoSegmentSpacingUnits.Default)
 			{
-				writer.WriteAttributeString("SfChart:ChartSeriesBase.Spacing", SegmentSpacing.ToDoubleValue().ToString());
+				writer.WriteAttributeString("SfChart:ChartSeriesBase.Spacing", SegmentSpacing.ToDoubleValue().ToString(CultureInfo.InvariantCulture));
 			}
 		}
 		#endregion

@@ -1,6 +1,7 @@
 using System.Collections;
 using System.ComponentModel;
 using System.ComponentModel.DataAnnotations;
+using System.Globalization;
 using System.Xml;
 using Obdenix.Designer.Controls;
 using Obdenix.Designer.Core;
@@ -122,14 +123,14 @@ namespace Obdenix.Designer.DataModels
 			// Corner attributes are left out of the markup at radius zero or below.
 			if (CornerRadius > 0.0)
 			{
-				writer.WriteAttributeString("CornerRadius", CornerRadius.ToString());
+				writer.WriteAttributeString("CornerRadius", CornerRadius.ToString(CultureInfo.InvariantCulture));
 				writer.WriteAttributeString("RoundedCornersPosition", RoundedCornersPosition.ToString());
 			}
 
 			// Spacing is written only when it differs from Default.
 			if (SegmentSpacing != SfChartSeriesInfoSegmentSpacingUnits.Default)
 			{
-				writer.WriteAttributeString("SfChart:ChartSeriesBase.Spacing", SegmentSpacing.ToDoubleValue().ToString());
+				writer.WriteAttributeString("SfChart:ChartSeriesBase.Spacing", SegmentSpacing.ToDoubleValue().ToString(CultureInfo.InvariantCulture));
 			}
 		}
 		#endregion

@@ -177,7 +177,7 @@ namespace Obdenix.Designer.DataModels
             // comparison with NaN is false.
             if (NeedleSize <= 0)
                 messages.AddError(ResourcesHelper.GetValue(nameof(Resources.SfCircularGaugeInfo_NeedleSizeMustNotBeNegative_)));
-            if (StartGaugeAngle <= 0)
+            if (StartGaugeAngle < 0)
                 messages.AddError(ResourcesHelper.GetValue(nameof(Resources.SfCircularGaugeInfo_StartAngleMustNotBeNegative_)));
             if (SweepGaugeAngle <= 0)
                 messages.AddError(ResourcesHelper.GetValue(nameof(Resources.SfCircularGaugeInfo_SweepAngleMustNotBeNegative_)));

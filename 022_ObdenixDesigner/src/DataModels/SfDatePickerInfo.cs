@@ -383,7 +383,7 @@ namespace Obdenix.Designer.DataModels
                 writer.WriteAttributeString(nameof(BorderBrush), BorderBrush);
             // Zero is still written, so a border of size 0 is emitted explicitly.
             if (BorderThickness >= 0)
-                writer.WriteAttributeString(nameof(BorderThickness), BorderThickness.ToString());
+                writer.WriteAttributeString(nameof(BorderThickness), BorderThickness.ToString(System.Globalization.CultureInfo.InvariantCulture));
             // Both formats are always written, even when empty, unlike the colour and language
             // attributes above and below.
             writer.WriteAttributeString(nameof(InputFormat), InputFormat);

@@ -231,8 +231,9 @@ namespace Obdenix.Designer.DataModels
                         break;
                     }
                 }
+                return false;
             }
-            return false;
+            return true;
         }
             
         protected override object? CloneProperties(object? clone)

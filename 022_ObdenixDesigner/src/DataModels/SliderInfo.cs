@@ -462,9 +462,9 @@ namespace Obdenix.Designer.DataModels
 
             writer.WriteAttributeString(nameof(ValuePosition), ValuePosition.ToString());
             writer.WriteAttributeString(nameof(TickPlacement), TickPlacement.ToString());
-            // The tick frequency is formatted with the current culture, so 0.5 may come out as
-            // "0,5" on some systems.
-            writer.WriteAttributeString(nameof(TickFrequency), TickFrequency.ToString());
+            // The tick frequency is formatted with the invariant culture, so 0.5 always comes out
+            // as "0.5".
+            writer.WriteAttributeString(nameof(TickFrequency), TickFrequency.ToString(System.Globalization.CultureInfo.InvariantCulture));
             writer.WriteAttributeString(nameof(IsSnapToTickEnabled), IsSnapToTickEnabled.ToString());
             writer.WriteAttributeString(nameof(TicksColor), TicksColor);
             writer.WriteAttributeString(nameof(KnobColor), KnobColor);

@@ -543,7 +543,7 @@ namespace Obdenix.Designer.DataModels
                 // grid falls back to its own default.
                 if (BorderSize >= 0)
                 {
-                    writer.WriteAttributeString("BorderSize", BorderSize.ToString());
+                    writer.WriteAttributeString("BorderSize", BorderSize.ToString(System.Globalization.CultureInfo.InvariantCulture));
                 }
 
                 writer.WriteAttributeString("CornerRadius", CornerRadius.ToString());

@@ -151,7 +151,7 @@ internal class TemplateInfo : RootInfo
 
     /// <summary>
     /// The clone copies size, formatting, visibility and corner radius before the base class copies
-    /// the shared settings. Background image and opacity are not in this list.
+    /// the shared settings. Background image and opacity are also in this list.
     /// </summary>
     protected override object CloneProperties(object clone)
     {
@@ -162,6 +162,8 @@ internal class TemplateInfo : RootInfo
             c.ConditionalFormatting = ConditionalFormatting;
             c.Visibility = Visibility;
             c.CornerRadius = CornerRadius;
+            c.BackgroundImageResource = BackgroundImageResource;
+            c.BackgroundImageOpacity = BackgroundImageOpacity;
         }));
     }
 
@@ -192,14 +194,14 @@ internal class TemplateInfo : RootInfo
         if (!ignoreSize)
         {
             // Zero or NaN gives no attribute, so the grid sizes to its content. The number is
-            // written with the current culture's formatting.
+            // written with the invariant culture's formatting.
             if (Width > 0.0)
             {
-                writer.WriteAttributeString("Width", Width.ToString());
+                writer.WriteAttributeString("Width", Width.ToString(CultureInfo.InvariantCulture));
             }
             if (Height > 0.0)
             {
-                writer.WriteAttributeString("Height", Height.ToString());
+                writer.WriteAttributeString("Height", Height.ToString(CultureInfo.InvariantCulture));
             }
         }
         ScriptBinder scriptBinder = new ScriptBinder();

@@ -102,8 +102,8 @@ namespace Obdenix.Designer.DataModels
             }
             set
             {
-                // Null is kept as it is here, unlike Text and Format. IsStyleElementUsed calls
-                // Font.Equals, so a null Font would throw there.
+                // Null is kept as it is here, unlike Text and Format. IsStyleElementUsed compares
+                // Font with string.Equals, so a null Font is accepted there.
                 SetProperty(value, ref _font, "Font");
             }
         }
@@ -221,7 +221,7 @@ namespace Obdenix.Designer.DataModels
         {
             // A style is in use when it is named as the font or when it appears in a
             // conditional-formatting rule.
-            return Font.Equals(style.Name) || BindingHelper.ContainsStyleInConditionalFormatting(style, ConditionalFormatting);
+            return string.Equals(Font, style.Name) || BindingHelper.ContainsStyleInConditionalFormatting(style, ConditionalFormatting);
         }
 
         public override IList<string> GetDataElementReferences()

@@ -316,8 +316,8 @@ namespace Obdenix.Designer.DataModels
 
         protected override object CloneProperties(object clone)
         {
-            // InvalidColor and Scrollable are copied like the rest, but InvalidColor is absent
-            // from this list, so a clone gets null and reads the theme colour again.
+            // InvalidColor and Scrollable are copied like the rest; InvalidColor is copied through
+            // its backing field, so a clone without an explicit colour still follows the theme.
             return base.CloneProperties(clone.As<TextBoxInfo>(c =>
             {
                 c.Text = this.Text;
@@ -335,6 +335,7 @@ namespace Obdenix.Designer.DataModels
                 c.InputType = InputType;
                 c.IsEnabled = this.IsEnabled;
                 c.Scrollable = this.Scrollable;
+                c._invalidColor = this._invalidColor;
             }));
         }
 

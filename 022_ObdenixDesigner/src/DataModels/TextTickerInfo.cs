@@ -217,9 +217,9 @@ namespace Obdenix.Designer.DataModels
                 }
             }
             
-            // Uses the current culture's number format, so the decimal separator follows the
-            // machine's settings.
-            writer.WriteAttributeString("Rate", this.Rate.ToString());
+            // Uses the invariant culture's number format, so the decimal separator does not
+            // follow the machine's settings.
+            writer.WriteAttributeString("Rate", this.Rate.ToString(System.Globalization.CultureInfo.InvariantCulture));
             writer.WriteAttributeString("Direction", this.Direction.ToString());
             ToXaml(writer, scriptBinder);
             WriteEndElement(writer);

@@ -129,13 +129,13 @@ namespace Obdenix.Designer.DataModels
             // without recursing back into Equals.
             if (other == (ThicknessInfo)null)
                 return false;
-            // NaN never compares equal to NaN, so two all-NaN thicknesses are unequal here even
-            // though their hash codes match.
+            // double.Equals treats NaN as equal to NaN, so two all-NaN thicknesses are equal here,
+            // matching their hash codes.
             return
-                this.Left == other.Left &&
-                this.Top == other.Top &&
-                this.Right == other.Right &&
-                this.Bottom == other.Bottom;
+                this.Left.Equals(other.Left) &&
+                this.Top.Equals(other.Top) &&
+                this.Right.Equals(other.Right) &&
+                this.Bottom.Equals(other.Bottom);
         }
 
         public override bool Equals(object obj)

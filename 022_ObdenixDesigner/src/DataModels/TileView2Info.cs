@@ -430,10 +430,10 @@ namespace Obdenix.Designer.DataModels
                         writer.WriteStartElement("controls:UniversalWrapPanel");
                         writer.WriteAttributeString("Orientation", "Vertical");
 
-                        // The gaps are written using the current culture's ToString, so a value of
-                        // 2.5 may appear as "2,5" under some locales.
-                        writer.WriteAttributeString("ColumnGap", ColumnGap.ToString());
-                        writer.WriteAttributeString("RowGap", RowGap.ToString());
+                        // The gaps are written using the invariant culture, so a value of
+                        // 2.5 always appears as "2.5" whatever the locale.
+                        writer.WriteAttributeString("ColumnGap", ColumnGap.ToString(System.Globalization.CultureInfo.InvariantCulture));
+                        writer.WriteAttributeString("RowGap", RowGap.ToString(System.Globalization.CultureInfo.InvariantCulture));
 
                         writer.WriteEndElement();
                         writer.WriteEndElement();

@@ -336,7 +336,10 @@ namespace Obdenix.Designer.DataModels
                     var timeSource = DesignerBinding.Parse(TimeSource, false);
                     // Only the element name of the time source binding is exported, not a binding
                     // expression.
-                    writer.WriteAttributeString(nameof(TimeSource), timeSource.ElementName);
+                    if (timeSource != null)
+                    {
+                        writer.WriteAttributeString(nameof(TimeSource), timeSource.ElementName);
+                    }
                 }
                 
             

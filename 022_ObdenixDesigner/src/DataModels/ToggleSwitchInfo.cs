@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.ComponentModel.DataAnnotations;
 using System.Diagnostics;
+using System.Globalization;
 using System.Xml;
 using System.Windows;
 using Obdenix.Controls;
@@ -281,15 +282,15 @@ namespace Obdenix.Designer.DataModels
         }
 
         /// <summary>
-        /// Only IsOn and Header are searched for data-field names; the label Text is left out, so a
-        /// field used only in Text is not reported as used and is not renamed.
+        /// IsOn, Header and the label Text are searched for data-field names.
         /// </summary>
         public override bool IsDataElementUsed(DataElementInfo element)
         {
             return BindingHelper.ContainsElementName(new[]
             {
                 IsOn,
-                Header
+                Header,
+                Text
             }, element?.Name, this, true);
         }
 
@@ -302,7 +303,8 @@ namespace Obdenix.Designer.DataModels
             return BindingHelper.GetDataElementReferences(new[]
             {
                 IsOn,
-                Header
+                Header,
+                Text
             }, this, true);
         }
 
@@ -310,7 +312,7 @@ namespace Obdenix.Designer.DataModels
         {
             // Properties are passed by name here rather than by value, because the helper has to
             // write the renamed value back onto this instance.
-            BindingHelper.UpdateElementName(new[] { nameof(IsOn), nameof(Header) }, oldName, newName, this, true);
+            BindingHelper.UpdateElementName(new[] { nameof(IsOn), nameof(Header), nameof(Text) }, oldName, newName, this, true);
         }
 
         public override void ToXaml(XmlTextWriter writer)
@@ -377,9 +379,9 @@ namespace Obdenix.Designer.DataModels
             // place.
             if (Radius >= 0)
             {
-                // The value is formatted with the current culture, so a fractional radius such as
-                // 9.5 may be written with a comma on some systems.
-                writer.WriteAttributeString("Radius", Radius.ToString());
+                // The value is formatted with the invariant culture, so a fractional radius such as
+                // 9.5 is always written with a point.
+                writer.WriteAttributeString("Radius", Radius.ToString(CultureInfo.InvariantCulture));
 
             }
             if (DotColor.IsNotNullOrWhiteSpace())
@@ -395,7 +397,7 @@ namespace Obdenix.Designer.DataModels
             }
             if (BorderThickness >= 0)
             {
-                writer.WriteAttributeString("BorderThickness", BorderThickness.ToString());
+                writer.WriteAttributeString("BorderThickness", BorderThickness.ToString(CultureInfo.InvariantCulture));
             }
             if (OnBackgroundBrush.IsNotNullOrWhiteSpace())
             {

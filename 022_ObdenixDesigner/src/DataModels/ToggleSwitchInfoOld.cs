@@ -14,6 +14,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.ComponentModel.DataAnnotations;
 using System.Diagnostics;
+using System.Globalization;
 using System.Text.Json.Serialization;
 using System.Xml;
 using Xceed.Wpf.Toolkit.PropertyGrid.Attributes;
@@ -274,7 +275,7 @@ namespace Obdenix.Designer.DataModels
             if (!IsEnabled)
                 writer.WriteAttributeString("IsEnabled", "False");
             if (Radius >= 0)
-                writer.WriteAttributeString("Radius", Radius.ToString());
+                writer.WriteAttributeString("Radius", Radius.ToString(CultureInfo.InvariantCulture));
             // The single DotColor setting fills both the On and Off dot attributes, so the dot
             // looks the same in both states. A blank color writes neither attribute.
             if (DotColor.IsNotNullOrWhiteSpace())

@@ -189,8 +189,10 @@ namespace Obdenix.Designer.DataModels
             {
                 c.Source = Source;
                 // A new authentication object is made so the clone never shares credentials with
-                // the source. WebMode and InjectionScript are not copied here.
+                // the source.
                 c._authentication = new WebViewAuthentication(_authentication);
+                c.WebMode = WebMode;
+                c.InjectionScript = InjectionScript;
                 c.Zoom = Zoom;
                 c.HScroll = HScroll;
                 c.VScroll = VScroll;

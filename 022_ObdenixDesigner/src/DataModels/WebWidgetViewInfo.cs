@@ -141,6 +141,7 @@ namespace Obdenix.Designer.DataModels
                 // separately.
                 c._authentication = new WebViewAuthentication(_authentication);
                 c.FullPower = FullPower;
+                c.InjectionScript = InjectionScript;
             }));
         }
 

@@ -26,8 +26,8 @@ namespace ERPConnect.XtractQL
         };
 
         /// <summary>
-        /// Removes the columns of other types from the passed RFCTable itself before converting, so
-        /// the caller's table loses those columns.
+        /// When ignoreColumnsWithSpecialType is true, removes the columns of other types from the passed
+        /// RFCTable itself before converting, so the caller's table loses those columns.
         /// </summary>
         public static DataTable ToADOTable(this RFCTable value, bool ignoreColumnsWithSpecialType)
         {
@@ -37,7 +37,7 @@ namespace ERPConnect.XtractQL
             // columns whose type is not listed in _validTypesForDataTableConversion are removed
             List<RFCTableColumn> columnsToRemove = new List<RFCTableColumn>();
             foreach (RFCTableColumn column in value.Columns)
-                if (!_validTypesForDataTableConversion.Contains(column.Type))
+                if (ignoreColumnsWithSpecialType && !_validTypesForDataTableConversion.Contains(column.Type))
                     columnsToRemove.Add(column);
 
 

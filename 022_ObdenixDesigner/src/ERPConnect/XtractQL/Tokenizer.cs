@@ -166,8 +166,8 @@ namespace ERPConnect.XtractQL
 					case '*':
 					case ',':
 					case ';':
-						// Only characters that are keys in _mappings may reach this cast; '.' is
-						// mapped but not listed here, so it falls to the default branch.
+					case '.':
+						// Only characters that are keys in _mappings may reach this cast.
 						return new Token((TokenKind)_mappings[_text[_i++]]);
 					case '=':
 						// '=' carries the EQ option text as its value so comparison tokens all
@@ -320,11 +320,18 @@ namespace ERPConnect.XtractQL
 		{
 			if (char.IsDigit(_text[_i]))
 			{
+				int start = _i;
 				var val = new StringBuilder(_text[_i].ToString());
 				_i++;
 
 				while (_i < _text.Length && char.IsDigit(_text[_i]))
 					val.Append(_text[_i++]);
+
+				if (_i < _text.Length && _text[_i] == '.')
+				{
+					_i = start;
+					return null;
+				}
 
 				return new Token(TokenKind.Integer, val.ToString());
 			}

@@ -97,8 +97,9 @@ namespace ERPConnect.XtractQL {
                     }
                 }
                 // Commands run in order and share Data, so a later command can read an earlier
-                // command's INTO key as an "@" variable. The first failure stops the run and
-                // leaves the connection open.
+                // command's INTO key as an "@" variable. The first failure stops the run, and a
+                // connection opened by this run is still closed.
+                try {
                 foreach (object command in result.Commands) {
                     MDX mdx = command as MDX;
                     Function function = command as Function;
@@ -125,8 +126,10 @@ namespace ERPConnect.XtractQL {
                         }
                     }
                 }
-                if (handleConnection && connection.Ping()) {
-                    connection.Close();
+                } finally {
+                    if (handleConnection && connection.Ping()) {
+                        connection.Close();
+                    }
                 }
             } catch (ERPException x) {
                 throw new XQLException(x.Message, x);
@@ -488,23 +491,24 @@ namespace ERPConnect.XtractQL {
             reader.RowSkip = select.Skip;
 
             if (!string.IsNullOrEmpty(select.WhereClause)) {
+                string whereClause = select.WhereClause;
                 if (select.WhereClauseVariables.Count > 0) {
                     foreach (string variableName in select.WhereClauseVariables) {
                         if (!this.Data.ContainsKey(variableName)) {
                             this.Abort("Defined variable '{0}' not found in passed parameter collection for SELECT-TABLE '{1}'.", variableName, select.Name);
                         }
                         // Each "@name" in the WHERE text is replaced with the variable's text,
-                        // with single quotes doubled for the literal. This rewrites
-                        // select.WhereClause itself, so running the same parsed command again sees
-                        // the substituted text. Replace is a plain text replace, so "@A" also
+                        // with single quotes doubled for the literal. The substitution works on a
+                        // local copy, so the parsed command keeps its placeholders for later runs.
+                        // Replace is a plain text replace, so "@A" also
                         // changes the start of "@AB".
-                        select.WhereClause = select.WhereClause.Replace("@" + variableName, (this.Data[variableName] ?? string.Empty).ToString().Replace("'", "''"));
+                        whereClause = whereClause.Replace("@" + variableName, (this.Data[variableName] ?? string.Empty).ToString().Replace("'", "''"));
                     }
                 }
 
 
 
-                reader.WhereClause = select.WhereClause;
+                reader.WhereClause = whereClause;
             }
             if (select.Fields.Count > 0) {
                 foreach (string column in select.Fields) {

@@ -184,6 +184,8 @@ namespace Obdenix.Designer
                 // On edit the values are copied into the caller's existing Element object rather
                 // than swapping the reference.
                 _innerElement.CopyTo(Element, selectedState);
+                // CopyTo leaves the selection out, so the chosen subscriptions are copied here.
+                Element.SelectedProperties = _innerElement.SelectedProperties;
                 DialogResult = true;
                 return; // success
             });
@@ -237,13 +239,9 @@ namespace Obdenix.Designer
                         _bacNetTreeCache = _selectBacNetSubscriptionDialog._treeCache;
                         _innerElement.BacNetTreeCache = _bacNetTreeCache;
 
-                        // The caller's Element selection list is updated in place right away,
-                        // before OK is pressed.
-                        if (Element != null && Element.SelectedProperties != null)
-                        {
-                            Element.SelectedProperties.Clear();
-                            Element.SelectedProperties.AddRange(_selectedBacNetReferences);
-                        }
+                        // The inner element's selection list is updated right away; the caller's
+                        // Element only changes when OK is pressed.
+                        _innerElement.SelectedProperties = _selectedBacNetReferences;
                     }
                 }
             }, DispatcherPriority.Background).ConfigureAwait(false);

@@ -388,6 +388,10 @@ namespace Obdenix.Designer
                     return;
                 }
 
+                // A new element gets its name before the connection update, which derives the
+                // connection name from it.
+                if (!Editing) _innerElement.Name = cleanName;
+
                 //Hier können wir den Connection updaten
                 if (!UpdateConnection(_innerElement, _innerConnection))
                 {

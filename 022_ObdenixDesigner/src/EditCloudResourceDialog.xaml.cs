@@ -248,8 +248,16 @@ namespace Obdenix.Designer
                     var googleConnection = new GoogleHelper();
                     // The Google dialog stores a refresh token in the session; it is swapped for
                     // an access token before the connection is tested again.
-                    var newAccessToken = await googleConnection.GetAccessTokenFromRefreshToken(CloudSession.Instance.GoogleDriveToken, CancellationToken.None);
-                    CloudSession.Instance.GoogleDriveToken = newAccessToken;
+                    try
+                    {
+                        var newAccessToken = await googleConnection.GetAccessTokenFromRefreshToken(CloudSession.Instance.GoogleDriveToken, CancellationToken.None);
+                        CloudSession.Instance.GoogleDriveToken = newAccessToken;
+                    }
+                    catch (Exception ex)
+                    {
+                        MessageBoxHelper.ShowError(this, ex);
+                        return;
+                    }
                     _ = AuthorizeAsync();
                 }
             }

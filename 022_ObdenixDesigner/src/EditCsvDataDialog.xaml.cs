@@ -265,6 +265,7 @@ namespace Obdenix.Designer
                 Element.Items.AddRange(_innerElement.Items);
                 Element.Value = _innerElement.Value;
                 Element.Resource = _innerElement.Resource;
+                Element.Connection = _innerElement.Connection;
                 DialogResult = true;
             });
         }

@@ -143,8 +143,8 @@ public partial class EditCustomListDataDialog : ObdenixWindow, INotifyPropertyCh
             this.PropertiesGridDeleteCommand = new RelayCommand(this.OnPropertiesGridDeleteCommandExecuted);
 
             var extension = MainWindow.Current.ExtensionManager?.GetExtension(this.ExtensionID);
-            this.Definition = extension.Definition;
-            this.CustomListDefinition = extension.CustomListDefinitions[this.CustomListID];
+            this.Definition = extension?.Definition;
+            this.CustomListDefinition = extension?.CustomListDefinitions[this.CustomListID];
 
             if (this.Definition is null || this.CustomListDefinition is null)
             {

@@ -353,6 +353,7 @@ namespace Obdenix.Designer
 
                 Element.Value = _innerElement.Value;
                 Element.Resource = _innerElement.Resource;
+                Element.Connection = _innerElement.Connection;
 
                 Element.Range = _innerElement.Range;
                 Element.SwitchRowCol = _innerElement.SwitchRowCol;

@@ -85,7 +85,7 @@ namespace Obdenix.Designer
                 // The connection is always a clone, so edits made in the dialog never reach the
                 // stored connection until OK. If the element has none, or it is not a URL
                 // connection, a fresh one is used.
-                this._innerConnection = (this._innerElement?.Connection?.Clone() as UrlResourceConnectionInfo) ?? new UrlResourceConnectionInfo();
+                this._innerConnection ??= (this._innerElement?.Connection?.Clone() as UrlResourceConnectionInfo) ?? new UrlResourceConnectionInfo();
 
                 if (this._elementInfoHelper == null)
                 {
@@ -277,6 +277,8 @@ namespace Obdenix.Designer
                     return;
                 }
 
+                this.UpdateInnerElementValues();
+
                 List<string> references = ConnectionManagerHelper.GetDatasourceReferences(this.InnerConnection.Id);
 
                 ConnectionInfo oldConnection = MainWindow.Current?.ViewModel?.Package?.Connections?[this.InnerConnection.Id];
@@ -285,7 +287,7 @@ namespace Obdenix.Designer
                 // not empty, or it holds more than one name. With no other users, the edit simply
                 // applies to the one connection.
                 if (oldConnection is not null && !oldConnection.Equals(this.InnerConnection)
-                    && ((!references.Contains(this.Element.Name) && references.Count > 0) || references.Count > 1))
+                    && ((!references.Contains(this.Element?.Name) && references.Count > 0) || references.Count > 1))
                 {
                     // There are other (external) references to this connection, ASK user what to do:
                     var objects = "";
@@ -369,6 +371,7 @@ namespace Obdenix.Designer
             this.FeedListUriTextBox.Text = this._innerConnection.Host;
             if (this._elementInfoHelper == null)
             {
+                this._innerElement ??= new FeedListElementInfo();
                 this._elementInfoHelper = new FeedElementInfoHelper(this._innerElement, this._innerConnection);
             }
             else

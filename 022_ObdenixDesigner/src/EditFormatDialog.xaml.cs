@@ -238,13 +238,14 @@ namespace Obdenix.Designer
                             this.NumberErrorHandlingBox.SelectedIndex = 0;
                         }
 
-                        // The invariant culture is used here only to test for a fraction. A whole
-                        // multiplier gets one decimal place, so 100 is shown as "100.0" in the
-                        // current culture's notation. A multiplier such as 0.01 is shown as it is.
+                        // The invariant culture is used here only to test for a fraction or an
+                        // exponent. A whole multiplier gets one decimal place, so 100 is shown as
+                        // "100.0" in the current culture's notation. A multiplier such as 0.01 is
+                        // shown as it is, also in the current culture's notation.
                         var multiplierString = tmpParams.Multiplier.ToString(CultureInfo.InvariantCulture);
-                        if (multiplierString.Contains("."))
+                        if (multiplierString.Contains(".") || multiplierString.Contains("E"))
                         {
-                            this.NumberMultiplierBox.Text = multiplierString;
+                            this.NumberMultiplierBox.Text = tmpParams.Multiplier.ToString();
                         }
                         else
                         {

@@ -98,10 +98,9 @@ namespace Obdenix.Designer
                                 if ((double)tickSize > 0)
                                 {
                                     var original = dtbNumberInput.Value ?? (double)min;
-                                    // Snaps to the nearest multiple of the step counted from zero,
-                                    // not from min: step 5 and value 12 give 10. With min 3, that
-                                    // result can fall below min.
-                                    var nearest = Math.Round(original / (double)tickSize) * (double)tickSize;
+                                    // Snaps to the nearest multiple of the step counted from min:
+                                    // step 5, min 3 and value 12 give 13.
+                                    var nearest = (double)min + Math.Round((original - (double)min) / (double)tickSize) * (double)tickSize;
                                     // Writes only when the value changes, so an aligned value
                                     // fires no extra change.
                                     if (original != nearest)
@@ -179,9 +178,15 @@ namespace Obdenix.Designer
 
             if (ParameterInputs.Count > 0)
             {
-                // Looks up the first declared parameter. If that parameter is of type None it has
-                // no input, and this throws KeyNotFoundException.
-                ParameterInputs[functionScript.Parameters[0].ParameterName].Focus();
+                // Focuses the input of the first declared parameter that has one.
+                foreach (var parameter in functionScript.Parameters)
+                {
+                    if (ParameterInputs.TryGetValue(parameter.ParameterName, out var firstInput))
+                    {
+                        firstInput.Focus();
+                        break;
+                    }
+                }
             }
         }
 
@@ -191,8 +196,10 @@ namespace Obdenix.Designer
             {
                 foreach (var parameter in FunctionScript.Parameters)
                 {
-                    // Throws KeyNotFoundException for a parameter of type None, because no input
-                    // was stored for it.
+                    // Parameters of type None have no input and are skipped.
+                    if (parameter.ParameterType == FunctionScriptParameterType.None)
+                        continue;
+
                     var control = ParameterInputs[parameter.ParameterName];
 
                     if (parameter.ParameterType == FunctionScriptParameterType.String)

@@ -195,6 +195,7 @@ namespace Obdenix.Designer
                 Element.MaxItems = _innerElement.MaxItems;
                 Element.JPath = _innerElement.JPath;
                 Element.Resource = _innerElement.Resource;
+                Element.Connection = _innerElement.Connection;
                 Element.SkipRows = _innerElement.SkipRows;
 
                 DialogResult = true;

@@ -267,8 +267,9 @@ namespace Obdenix.Designer
         {
             // Matches columns by position. An old column whose name is gone is taken as renamed to
             // the table column at the same index, for example old [A,B] and new [A,C] update B to
-            // C across the package. If columns were removed or reordered, a different column can
-            // get the name, and names past the new column count are not updated.
+            // C across the package, unless the column at that index is an existing one. If columns
+            // were reordered, a different column can get the name, and names past the new column
+            // count are not updated.
             var columnSource = (Element.Columns.Clone() as ListElementColumnInfoCollection).Cast<ListElementColumnInfo>().ToList();
             var columnTarget = _dataTable.Columns.Cast<DataColumn>().ToList();
 
@@ -279,6 +280,10 @@ namespace Obdenix.Designer
                 var oldName = columnSource[i].ElementName;
 
                 if (columnTarget.Any(nc => string.Equals(nc.ColumnName, oldName, StringComparison.Ordinal)))
+                    continue;
+
+                // A table column at this index that already existed is not a rename target.
+                if (i < columnTarget.Count && columnSource.Any(oc => string.Equals(oc.ElementName, columnTarget[i].ColumnName, StringComparison.Ordinal)))
                     continue;
 
                 newNameIndexTuples.Add((i, oldName));
@@ -735,8 +740,13 @@ namespace Obdenix.Designer
                             continue;
                         }
 
-                        // Replace leading tab and split
-                        var cellValues = lines[i].TrimStart('\t').Split('\t');
+                        // Split into cells; a leading tab stands for an empty first cell, unless
+                        // the line has a cell more than the table, as a copy with row headers gives
+                        var cellValues = lines[i].Split('\t');
+                        if (cellValues.Length > _dataTable.Columns.Count && cellValues[0].Length == 0)
+                        {
+                            cellValues = cellValues.Skip(1).ToArray();
+                        }
 
                         // Bail if cell values are unuseful
                         if (cellValues == null || cellValues.Length == 0)
@@ -770,8 +780,13 @@ namespace Obdenix.Designer
                             continue;
                         }
 
-                        // Replace leading tab and split
-                        var cellValues = lines[i].TrimStart('\t').Split('\t');
+                        // Split into cells; a leading tab stands for an empty first cell, unless
+                        // the line has a cell more than the table, as a copy with row headers gives
+                        var cellValues = lines[i].Split('\t');
+                        if (cellValues.Length > _dataTable.Columns.Count && cellValues[0].Length == 0)
+                        {
+                            cellValues = cellValues.Skip(1).ToArray();
+                        }
 
                         // Bail if cell values are unuseful
                         if (cellValues == null || cellValues.Length == 0)

@@ -112,8 +112,12 @@ namespace Obdenix.Designer
           return;
         }
 
-        // An empty column list leaves Element.Columns as it was, but FormToElement then rejects
-        // the dialog because no column is defined.
+        // The name, script and reload interval are written into Element only after the name checks
+        // pass. Columns are copied over only after the form is valid.
+        if (!FormToElement())
+          return;
+
+        // FormToElement has already rejected an empty column list, so the columns are copied here.
         if (_columns.Count > 0)
         {
           Element.Columns.Clear();
@@ -122,11 +126,6 @@ namespace Obdenix.Designer
             Element.Columns.Add(info);
           }
         }
-
-        // The name, script and reload interval are written into Element only after the name checks
-        // pass. Columns, however, have already been copied over by this point.
-        if (!FormToElement())
-          return;
 
         // Existing items are kept only when the column list still matches the original exactly,
         // with the same count and the same name and data type at each position. Any rename,
@@ -262,11 +261,26 @@ namespace Obdenix.Designer
       this.TryRun(async () =>
       {
         // The script is written into Element before the preview runs, because GetPreviewData
-        // evaluates Element.Script.
+        // evaluates Element.Script. The previous values are put back once the preview has run.
+        var previousName = Element.Name;
+        var previousScript = Element.Script;
+        var previousReloadInterval = Element.ReloadInterval;
         if (!FormToElement())
           return;
 
-        var (data, queryText) = await GetPreviewData();
+        (DataTable Table, string QueryText) preview;
+        try
+        {
+          preview = await GetPreviewData();
+        }
+        finally
+        {
+          Element.Name = previousName;
+          Element.Script = previousScript;
+          Element.ReloadInterval = previousReloadInterval;
+        }
+
+        var (data, queryText) = preview;
         if (data != null && data.Rows.Count > 0)
         {
           var previewDialog = new PreviewDialog(data, queryText) { Owner = this };

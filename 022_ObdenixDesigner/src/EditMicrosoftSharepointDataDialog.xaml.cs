@@ -230,6 +230,7 @@ namespace Obdenix.Designer
 				this.Element.ReloadState = this._innerElement.ReloadState;
 				this.Element.IsEnabled = this._innerElement.IsEnabled;
 				this.Element.Name = this._innerElement.Name;
+				this.Element.Connection = this._innerElement.Connection;
 
 				this.Element.TranslateLookup = this._innerElement.TranslateLookup;
 

@@ -440,9 +440,10 @@ namespace Obdenix.Designer
                     comboBox.Items.Add(MqttQualityOfServiceLevel.AtLeastOnce);
                     comboBox.Items.Add(MqttQualityOfServiceLevel.ExactlyOnce);
 
-                    // Every QoS combo starts at index 0 when it loads. Because SelectedItem is
-                    // bound TwoWay, this can write AtMostOnce back to the subscription.
-                    comboBox.SelectedIndex = 0;
+                    // The bound QoS is read again now that the items exist. Index 0 is used only
+                    // when nothing could be selected from the binding.
+                    comboBox.GetBindingExpression(ComboBox.SelectedItemProperty)?.UpdateTarget();
+                    if (comboBox.SelectedIndex < 0) comboBox.SelectedIndex = 0;
                 }
 
             });

@@ -76,9 +76,9 @@ namespace Obdenix.Designer {
             this.GrantTypeComboBox.Items.Add(GrantTypes.OAuth1);
             this.GrantTypeComboBox.SelectedIndex = 0;
 
-            if (!string.IsNullOrEmpty(this.OAuthToken.ServerInformation.Name)) {
-                // The indexer throws KeyNotFoundException when the stored name is not a preset
-                // key. For a known preset, the preset's URIs replace whatever URIs were stored.
+            if (!string.IsNullOrEmpty(this.OAuthToken.ServerInformation.Name) && this._currentPresets.ContainsKey(this.OAuthToken.ServerInformation.Name)) {
+                // A stored name that is not a preset key is shown as Custom. For a known preset,
+                // the preset's URIs replace whatever URIs were stored.
                 this.OAuthToken.ServerInformation.AuthUriString = this._currentPresets[this.OAuthToken.ServerInformation.Name].AuthUriString;
                 this.OAuthToken.ServerInformation.AccessTokenUriString = this._currentPresets[this.OAuthToken.ServerInformation.Name].AccessTokenUriString;
                 // The position in _presetList is the dictionary key position plus one, because
@@ -103,6 +103,9 @@ namespace Obdenix.Designer {
             // ServerInformationToForm sets the grant type combo last. With the grant handler
             // already attached, a stored grant type other than the first entry raises
             // OnGrantTypeChanged here.
+            if (this.GrantTypeComboBox.SelectedIndex != this.OAuthToken.ServerInformation.GrantType) {
+                this._isPresetChanged = true;
+            }
             this.ServerInformationToForm(this.OAuthToken.ServerInformation);
         }
 
@@ -140,6 +143,7 @@ namespace Obdenix.Designer {
 
                 // Grant type is not captured here. The custom entry keeps the grant type recorded
                 // at its last key press or grant change.
+                this._currentCustomInputs.InitUriString = this.InitRequestUriTextBox.Text;
                 this._currentCustomInputs.AuthUriString = this.AuthenticationUriTextBox.Text;
                 this._currentCustomInputs.AccessTokenUriString = this.AccessUriTextBox.Text;
                 this._currentCustomInputs.Scope = this.ScopeTextBox.Text;
@@ -200,6 +204,7 @@ namespace Obdenix.Designer {
             // the form is captured and the preset combo snaps to Custom.
             if (!this._isPresetChanged) {
 
+                this._currentCustomInputs.InitUriString = this.InitRequestUriTextBox.Text;
                 this._currentCustomInputs.AuthUriString = this.AuthenticationUriTextBox.Text;
                 this._currentCustomInputs.GrantType = this.GrantTypeComboBox.SelectedIndex;
                 this._currentCustomInputs.AccessTokenUriString = this.AccessUriTextBox.Text;
@@ -207,6 +212,8 @@ namespace Obdenix.Designer {
                 this._currentCustomInputs.ClientId = this.ClientIdTextBox.Text;
                 this._currentCustomInputs.ClientSecret = this.ClientSecretPasswordBox.Password;
                 this._currentCustomInputs.AccessType = this.AccessTypeTextBox.Text;
+                this._currentCustomInputs.UserName = this.UserNameTextBox.Text;
+                this._currentCustomInputs.Password = this.PasswordPasswordBox.Password;
 
                 // Setting index 0 raises OnPresetComboBoxSelectionChanged synchronously while
                 // _previousSelection still holds the old value. The edited fields are therefore

@@ -646,7 +646,7 @@ namespace Obdenix.Designer
 
             // A failed or cancelled load leaves devices null, and this call still runs before the
             // error checks below.
-            var syncChangedDevices = await ObdenixHUBHelper.SynchronizeDevices(devices, savedDevices, overwriteDevices).ConfigureAwait(false);
+            var syncChangedDevices = await ObdenixHUBHelper.SynchronizeDevices(devices, savedDevices, overwriteDevices).ConfigureAwait(true);
 
             if (syncChangedDevices)
             {

@@ -278,6 +278,10 @@ namespace Obdenix.Designer {
 					MessageBoxHelper.Show(this, ResourcesHelper.GetValue("_General_ColumnsMustNotBeEmpty_HaveYouLoadedDataFromTheSource_"));
 					return;
 				}
+				if (!ResourceSelector.Validate(out var validationMessage)) {
+					MessageBoxHelper.ShowError(this, validationMessage);
+					return;
+				}
 				FormToElement();
 
 				var data = ObdenixProject.Package.Data;
@@ -339,10 +343,11 @@ namespace Obdenix.Designer {
 			}
 		}
 		private void FormToElement() {
-			// A failed validation only shows the message and does not stop the method. The early
-			// exit depends on FormToResource returning null.
+			// A failed validation shows the message and stops the method. The method also exits
+			// early when FormToResource returns null.
 			if (!ResourceSelector.Validate(out string validationMessage)) {
 				MessageBoxHelper.ShowError(this, validationMessage);
+				return;
 			}
 			var resource = ResourceSelector.FormToResource();
 			if (resource == null) {

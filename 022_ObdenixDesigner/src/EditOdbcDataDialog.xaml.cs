@@ -251,7 +251,8 @@ namespace Obdenix.Designer
             catch (Exception ex)
             {
                 MessageBoxHelper.ShowError(this, ex);
-                // Take the error handling as done, in order to allow the dialog to be closed
+                // Keep the dialog open so the input can be corrected
+                return;
             }
             this.DialogResult = true;
         }

@@ -595,6 +595,7 @@ namespace Obdenix.Designer
                 }
 
                 this.Element.Name = formattedText;
+                this._innerElement.Name = formattedText;
             }
 
             // Checking for a duplicate name applies only to new elements. In edit mode the name
@@ -1031,7 +1032,7 @@ namespace Obdenix.Designer
         {
             if (this._innerConnection != null && this.ListenerEnabled)
             {
-                var result = await this._innerConnection.StopListeningAsync().ConfigureAwait(false);
+                var result = await this._innerConnection.StopListeningAsync().ConfigureAwait(true);
                 // The listener counts as off only when the stop succeeds. A failed stop leaves the
                 // button showing "Disable".
                 this.ListenerEnabled = !result;

@@ -398,10 +398,9 @@ public partial class EditOpcUaSubscriptionDataItemDialog
                 //-------------------------------
                 if (node is ObjectNode objECtNode)
                 {
-                    // Only an EventNotifier of exactly 1 enables events; any other value,
-                    // including other bit combinations, leaves them off, and the add-event button
-                    // then shows an error.
-                    _eventsEnabled = objECtNode.EventNotifier == 1;
+                    // Events are enabled when the EventNotifier has the subscribe bit set; otherwise
+                    // they stay off, and the add-event button then shows an error.
+                    _eventsEnabled = (objECtNode.EventNotifier & EventNotifiers.SubscribeToEvents) != 0;
                 }
 
                 if (node is VariableNode varNode)

@@ -363,7 +363,13 @@ namespace Obdenix.Designer
             }
             _innerElement.Name = NameTextBox.Text;
             _innerElement.Statement = ListStatementTextBox.GetText();
-            _innerConnection.ConnectionString = BuildOracleConnectionString();
+            string connectionString = BuildOracleConnectionString();
+            if (string.IsNullOrEmpty(connectionString))
+            {
+                throw new MessageException(ResourcesHelper.GetValue("_General_TheConnectionDataAreInvalid"));
+            }
+
+            _innerConnection.ConnectionString = connectionString;
         }
 
         /// <summary>

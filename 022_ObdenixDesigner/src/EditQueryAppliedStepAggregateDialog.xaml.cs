@@ -330,6 +330,7 @@ namespace Obdenix.Designer
             WindowExtensions.TryRun(this, () =>
             {
                 string timeAggregationRenamedColumn = string.Empty; //needed for time based aggregation kind
+                var groupBindings = GroupBindings;
 
                 if (ChkTimeBasedAggregation.IsChecked == true) //StartTime and Interval might be code
                 {
@@ -377,7 +378,7 @@ namespace Obdenix.Designer
 
                     // Time-based mode replaces all group bindings with this single selected
                     // binding. Model.Groups below therefore holds only the renamed time column.
-                    GroupBindings = new GroupBindingCollection(){
+                    groupBindings = new GroupBindingCollection(){
                         new GroupBinding()
                         {
                             IsSelected = true,
@@ -389,7 +390,7 @@ namespace Obdenix.Designer
 
                 }
 
-                var columnGroups = GroupBindings.Where(c => c.IsSelected).Select(c => c.Name ).ToList();
+                var columnGroups = groupBindings.Where(c => c.IsSelected).Select(c => c.Name ).ToList();
 
                 if (columnGroups.Count == 0 && FunctionBindings.Count == 0)
                 {
@@ -404,7 +405,10 @@ namespace Obdenix.Designer
                     return;
                 }
 
+                var shownGroupBindings = GroupBindings;
+                GroupBindings = groupBindings;
                 var names = GetNames().ToList();
+                GroupBindings = shownGroupBindings;
 
                 foreach (var name in names)
                 {
@@ -433,7 +437,7 @@ namespace Obdenix.Designer
 
                 // Format: selected group names joined with ",", e.g. "Region,Year". OnLoaded
                 // splits on ',' again, so names with a comma would not round-trip.
-                Model.Groups = GroupBindings.Count == 0 ? string.Empty : string.Join(",", columnGroups);
+                Model.Groups = groupBindings.Count == 0 ? string.Empty : string.Join(",", columnGroups);
 
                 // Format: entries joined with "#", each "Type|Alias" for Count or
                 // "Type|Alias|Column" otherwise, e.g. "Count|Count1#Sum|PriceSum1|Price". OnLoaded
@@ -443,7 +447,7 @@ namespace Obdenix.Designer
                                   ? string.Empty
                                   : string.Join("#", FunctionBindings.ForEach(f => f.Type == AggregateFunctions.Count ? $"{f.Type}|{f.AliasName}" : $"{f.Type}|{f.AliasName}|{f.Name}"));
 
-                // TimeBasedAggData is written only in time-based mode. Leaving that mode keeps any
+                // TimeBasedAggData is written only in time-based mode. Leaving that mode clears any
                 // earlier value on the model.
                 if (ChkTimeBasedAggregation.IsChecked == true)
                 {
@@ -457,7 +461,12 @@ namespace Obdenix.Designer
                             StartTime = TxtStartTime.Text
                         });
                 }
+                else
+                {
+                    Model.TimeBasedAggData = null;
+                }
 
+                GroupBindings = groupBindings;
                 DialogResult = true;
             });
         }

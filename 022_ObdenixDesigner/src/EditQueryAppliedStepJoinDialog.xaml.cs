@@ -430,6 +430,14 @@ namespace Obdenix.Designer
                 this.Model.RightSource = this.DataSourceNamesComboBox.SelectedItem as string;
                 this.Model.RightKeyColumnNames = string.Join(",", this.JoinColumnBindings.Select(c => c.RightKeyColumnName));
                 this.Model.ChangeJoinedColumnsVisibility = this.ChangeJoinedColumnsVisibility;
+                if (!this.ChangeJoinedColumnsVisibility)
+                {
+                    this.JoinSources();
+                    foreach (var c in this.JoinedColumns)
+                    {
+                        c.IsSelected = true;
+                    }
+                }
 
                 // The saved selection is every input column followed by the ticked joined columns.
                 // For input A,B with joined C ticked, the result is "A,B,C".

@@ -447,7 +447,7 @@ namespace Obdenix.Designer
                 // does not alter the project's data sources.
                 var dataSource = package.Data.Clone() as DataInfo;
 
-                var dataflow = new QueryListElementExecutionContext(Name, InnerQuery.Parameters.GetFinalValues());
+                var dataflow = new QueryListElementExecutionContext(InnerQuery.Name, InnerQuery.Parameters.GetFinalValues());
 
                 var defaultNamespaces = new List<string>();
 
@@ -597,8 +597,9 @@ namespace Obdenix.Designer
 
             var index = QueryAppliedSteps.IndexOf(step);
 
-            // The last step cannot move further down.
-            if (index + 1 >= QueryAppliedSteps.Count)
+            // The last step cannot move further down, and the source step at index 0 must stay
+            // first.
+            if (index < 1 || index + 1 >= QueryAppliedSteps.Count)
             {
                 return;
             }
@@ -932,7 +933,7 @@ namespace Obdenix.Designer
             {
                 // A new flow may not reuse the name of an existing data source. When editing, the
                 // name box is disabled, so this check is skipped.
-                var existingDataSource = dataSource.Elements[NameTextBox.Text];
+                var existingDataSource = dataSource.Elements[cleanedName];
 
                 if (existingDataSource != null)
                 {

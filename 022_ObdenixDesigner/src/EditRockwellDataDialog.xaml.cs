@@ -280,7 +280,7 @@ namespace Obdenix.Designer
 								// TextBox name, so the names ArrayDimension1..3 must keep a single
 								// trailing digit.
 								int dimensionIndex = int.Parse(tb.Name.Substring(tb.Name.Length - 1, 1)) - 1;
-								if (tag.ArrayDimensions[dimensionIndex - 1] == 0)
+								if (tag.ArrayDimensions[dimensionIndex] == 0)
 								{
 									tb.Text = "0";
 								}

@@ -650,18 +650,19 @@ namespace Obdenix.Designer
         private bool FormToInnerConnection()
         {
             this._innerConnection.Ip = this.IpTextBox.Text;
-            // A rack or slot that cannot be parsed or is negative shows an error but does not stop
-            // the method. The value stored is what TryParse produced, which is 0 on parse failure,
-            // and only the connection's own Validate can reject it.
+            // A rack or slot that cannot be parsed or is negative shows an error and the method
+            // returns false without storing that value.
             if (!short.TryParse(this.RackTextBox.Text, out var rack) || rack < 0)
             {
                 MessageBoxHelper.ShowError(this, ResourcesHelper.GetValue("EditS7DataDialog_RackMustBeANumberBetween0And32767_"));
+                return false;
             }
 
             this._innerConnection.Rack = rack;
             if (!short.TryParse(this.SlotTextBox.Text, out var slot) || slot < 0)
             {
                 MessageBoxHelper.ShowError(this, ResourcesHelper.GetValue("EditS7DataDialog_SlotMustBeANumberBetween0And32767_"));
+                return false;
             }
 
             this._innerConnection.Slot = slot;

@@ -127,9 +127,13 @@ public partial class EditSapDataDialog : ObdenixWindow, ISharedConnectionDialog
         this.TryRun(() =>
             {
                 var results = new ValidationResultCollection();
-                // The element is validated before the form is copied into it. On a repeated OK
-                // click it holds the values from the last successful FormToElement call or preview
-                // load.
+                // The form is copied into the element first, so the values shown are the ones
+                // validated.
+                if (!FormToElement())
+                {
+                    return;
+                }
+
                 _innerElement!.Validate(results);
 
                 if (results.Errors.Count > 0)

@@ -1949,7 +1949,7 @@ namespace Obdenix.Designer
             // (editor text differs from saved script). This happens on tab switching.
             var newTab = _tabManager.FindTab(CurrentScriptData.Value.scriptInfo);
             // FindTab returns null for a script without a tab.
-            if (newTab.IsModified && newTab.EditorText != null)
+            if (newTab != null && newTab.IsModified && newTab.EditorText != null)
             {
                 if (IsBlocksEditorActivated && newTab.BlocksXmlBase64 != null)
                 {
@@ -2326,7 +2326,7 @@ namespace Obdenix.Designer
                 {
                     if (tab == _tabManager.ActiveTab)
                     {
-                        Save();
+                        if (!Save()) return;
                     }
                     else
                     {
@@ -2337,7 +2337,7 @@ namespace Obdenix.Designer
                         // Switch to the tab to save it
                         _tabManager.SetActiveTabDirect(tab);
                         RestoreTabState(tab);
-                        Save();
+                        if (!Save()) return;
                     }
                 }
             }
@@ -2485,7 +2485,16 @@ namespace Obdenix.Designer
                                 var result = MessageBoxHelper.ConfirmOrClose(OwnerWindow,
                                     ResourcesHelper.GetValue(nameof(_General_DoYouWantToSaveYourChanges_)));
                                 if (result == null) continue;
-                                if (result == true && tab == _tabManager.ActiveTab) Save();
+                                if (result == true)
+                                {
+                                    if (tab != _tabManager.ActiveTab)
+                                    {
+                                        SaveCurrentTabState(false);
+                                        _tabManager.SetActiveTabDirect(tab);
+                                        RestoreTabState(tab);
+                                    }
+                                    if (!Save()) continue;
+                                }
                             }
                             _tabManager.CloseTab(tab);
                         }

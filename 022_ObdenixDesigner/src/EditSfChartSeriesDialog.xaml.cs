@@ -108,7 +108,7 @@ public partial class EditSfChartSeriesDialog : ObdenixWindow, INotifyPropertyCha
         this.BackgroundToggle = SettingsHelper.ReadBackgroundToggle();
         // A chart without a series collection gets an empty one, so later code can rely on
         // ChartSeries not being null.
-        this.ChartSeries = this.ChartObject.Series ?? new SfChartSeriesInfoCollection();
+        this.ChartSeries = this.ChartObject.Series ??= new SfChartSeriesInfoCollection();
 
         foreach (SfChartSeriesInfo theChartSeries in this.ChartSeries)
         {
@@ -309,6 +309,11 @@ public partial class EditSfChartSeriesDialog : ObdenixWindow, INotifyPropertyCha
                 chartModel.PrimaryAxis = seriesPrimaryAxisType == SfChartAxisInfoTypes.Numerical
                     ? new SfChartNumericalAxisInfo()
                     : new SfChartDateTimeCategoryAxisInfo();
+                ChartSettingItem axisItem = this._generalSettingsListCopy.FirstOrDefault(i => i.ItemProperty.Name == nameof(SfChartInfo.PrimaryAxis));
+                if (axisItem != null)
+                {
+                    axisItem.ItemObject = chartModel.PrimaryAxis;
+                }
             }
         }
     }
@@ -328,7 +333,7 @@ public partial class EditSfChartSeriesDialog : ObdenixWindow, INotifyPropertyCha
                 case DataElementInfoTypes.Text:
                     return SfChartAxisInfoTypes.Category;
                 case DataElementInfoTypes.Number:
-                    return SfChartAxisInfoTypes.Category;
+                    return SfChartAxisInfoTypes.Numerical;
                 default:
                     break;
             }

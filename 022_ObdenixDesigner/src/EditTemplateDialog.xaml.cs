@@ -1056,9 +1056,8 @@ namespace Obdenix.Designer
             // find the correct leaf and rename it
             object controlModel = e.Control.Model;
 
-            // Only direct children of the root are searched, so controls inside groups are not
-            // renamed here.
-            TreeViewLeafItem? leaf = this.GetTemplateRoot()!.Children.OfType<TreeViewLeafItem>().FirstOrDefault(c => c.Object == controlModel);
+            // The whole tree is searched, so controls inside groups are renamed too.
+            TreeViewLeafItem? leaf = this.GetTemplateRoot()!.GetLeafDescendants().FirstOrDefault(c => c.Object == controlModel);
             if (leaf != null)
             {
                 leaf.Name = (controlModel as ControlInfo)?.GetDisplayName(true, false, true);

@@ -51,6 +51,7 @@ namespace Obdenix.Designer
 
         private string _html;
         private bool _isInternalChange;
+        private bool _tablesLoaded;
 
         public ConnectionInfo InnerConnection
         {
@@ -331,7 +332,10 @@ namespace Obdenix.Designer
                                        : UriHelper.SplitIntoPathAndName(UriTextBox.Text).path;
                 _innerElement.Name = NameTextBox.Text;
                 _innerElement.Uri = UriTextBox.Text;
-                _innerElement.TableNumber = TableNumberCombo.SelectedIndex;
+                if (!Editing || _tablesLoaded)
+                {
+                    _innerElement.TableNumber = TableNumberCombo.SelectedIndex;
+                }
                 // Value assumes the check box is two-state, so IsChecked is never null.
                 _innerElement.FirstRowAsHeader = FirstRowAsHeader.IsChecked.Value;
                 _innerElement.MaxItems = MaxRowsTextBox.MaxRows.ToString();
@@ -376,7 +380,10 @@ namespace Obdenix.Designer
 
             _innerElement.Name = NameTextBox.Text;
             _innerElement.Uri = UriTextBox.Text;
-            _innerElement.TableNumber = TableNumberCombo.SelectedIndex;
+            if (!Editing || _tablesLoaded)
+            {
+                _innerElement.TableNumber = TableNumberCombo.SelectedIndex;
+            }
             _innerElement.FirstRowAsHeader = FirstRowAsHeader.IsChecked.Value;
             _innerElement.MaxItems = MaxRowsTextBox.MaxRows.ToString();
 
@@ -390,7 +397,10 @@ namespace Obdenix.Designer
         {
             // Keeps the element's table index in step with the combo, as the helper reads it from
             // the element.
-            _innerElement.TableNumber = TableNumberCombo.SelectedIndex;
+            if (!Editing || _tablesLoaded)
+            {
+                _innerElement.TableNumber = TableNumberCombo.SelectedIndex;
+            }
         }
 
         private async void LoadTablesButtonAsync(object sender, RoutedEventArgs e)
@@ -424,6 +434,7 @@ namespace Obdenix.Designer
                 }
 
                 TableNumberCombo.Items.Clear();
+                _tablesLoaded = true;
                 for (int i = 0; i < numberOfTables; i++)
                 {
                     TableNumberCombo.Items.Add("Table " + i);

@@ -301,6 +301,7 @@ namespace Obdenix.Designer
 					this.Element.Value = this._innerElement.Value;
 					this.Element.ElementName = this._innerElement.ElementName;
 					this.Element.Resource = this._innerElement.Resource;
+					this.Element.Connection = this._innerElement.Connection;
 
 					this.DialogResult = true;
 				}

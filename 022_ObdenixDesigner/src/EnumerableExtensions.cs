@@ -9,7 +9,7 @@ namespace Obdenix.Designer
         /// <summary>
         /// Each path segment is matched first against the top-level items, then against the current
         /// node's children. A top-level miss on the first segment leaves currentItem null and
-        /// throws. A leaf matching early is returned even if more segments remain.
+        /// returns null. A leaf matching early is returned even if more segments remain.
         /// </summary>
         public static TreeViewBaseItem FindByPath(this IEnumerable<TreeViewNodeItem> item, string path)
         {
@@ -24,6 +24,11 @@ namespace Obdenix.Designer
                         currentItem = current;
                         break;
                     }
+                }
+
+                if (currentItem == null)
+                {
+                    return null;
                 }
 
                 foreach (TreeViewBaseItem current in currentItem.Children)

@@ -189,7 +189,7 @@ namespace Obdenix.Designer.ExitPoints
                                         connectionInfo = new SapGatewayConnectionInfo
                                         {
                                             Uri = element.Value<string>("Uri") ?? string.Empty,
-                                            Authentication = element.Value<WebAuthInfo>("Authentication") ?? new WebAuthBasicInfo(),
+                                            Authentication = (element.Value<JObject>("Authentication") is JObject sapAuthJson ? JsonHelper.DeserializeModel<WebAuthInfo>(sapAuthJson.ToString()) : null) ?? new WebAuthBasicInfo(),
                                         };
                                     }
                                     else if (accessType.Equals("Direct", StringComparison.InvariantCulture))
@@ -518,11 +518,11 @@ namespace Obdenix.Designer.ExitPoints
                                 // Resource object, not onto the element itself.
                                 if(resource != null)
                                 {
-                                    resource.Add("ConnectionId", connectionInfo.Id);
+                                    resource["ConnectionId"] = connectionInfo.Id;
                                 }
-                                else if(!element.ContainsKey("ConnectionId"))
+                                else if(string.IsNullOrEmpty(element.Value<string>("ConnectionId")))
                                 {
-                                    element.Add("ConnectionId", connectionInfo.Id);
+                                    element["ConnectionId"] = connectionInfo.Id;
                                 }
                                 else if(!element.Value<string>("ConnectionId").Equals(connectionInfo.Id, StringComparison.InvariantCulture)) 
                                 {
@@ -623,9 +623,9 @@ namespace Obdenix.Designer.ExitPoints
                                     connectionsObject.Add(connectionInfo.Id, connectionInfoObject);
                                 }
 
-                                if (!resourceObject.ContainsKey("ConnectionId"))
+                                if (string.IsNullOrEmpty(resourceObject.Value<string>("ConnectionId")))
                                 {
-                                    resourceObject.Add("ConnectionId", connectionInfo.Id);
+                                    resourceObject["ConnectionId"] = connectionInfo.Id;
                                 }
 
                                 // Controls that reference this resource by ID are also pointed at

@@ -99,10 +99,10 @@ namespace Obdenix.Designer.ExitPoints
                             // set new connection id
                             datasource.Value<string>("ElementTypeName");
                             // A data source that has the key but an empty value also reaches this
-                            // branch, so its empty value fails the comparison and throws.
-                            if (!datasource.ContainsKey("ConnectionId"))
+                            // branch, so its empty value is replaced with the new id.
+                            if (string.IsNullOrEmpty(datasource.Value<string>("ConnectionId")))
                             {
-                                datasource.Add("ConnectionId", connectionInfo.Id);
+                                datasource["ConnectionId"] = connectionInfo.Id;
                             }
                             else
                             {

@@ -146,13 +146,13 @@ namespace Obdenix.Designer.ExitPoints
 
         private static MatchCollection SaveQuotes(ref string script)
         {
-            // Only literals that contain "screen" or "Screen" are saved; other literals are left
-            // in place because ReplaceScreen cannot match inside them.
-            MatchCollection quotes = Regex.Matches(script, @"((')(.*?)([sS]creen)(.*?)('))|((\"")(.*?)([sS]creen)(.*?)(\""))");
+            // Every literal is saved, so a match cannot start at the closing quote of one literal
+            // and run to the next one across a bare screen reference.
+            MatchCollection quotes = Regex.Matches(script, @"('[^'\n]*')|(\""[^\""\n]*\"")");
             // This pattern must find the same literals as the Matches call above, otherwise the
             // count of placeholders and saved matches would differ and text would be restored in
             // the wrong places.
-            script = Regex.Replace(script, @"(')(.*?)([sS]creen)(.*?)(')|((\"")(.*?)([sS]creen)(.*?)(\""))", "&Quote&3278287&");
+            script = Regex.Replace(script, @"('[^'\n]*')|(\""[^\""\n]*\"")", "&Quote&3278287&");
             return quotes;
         }
 
@@ -161,7 +161,8 @@ namespace Obdenix.Designer.ExitPoints
             Regex regex = new Regex("&Quote&3278287&");
             foreach (Match quote in quotes)
             {
-                script = regex.Replace(script, quote.Value, 1);
+                // The evaluator puts the literal back as it is, even where it holds a "$".
+                script = regex.Replace(script, _ => quote.Value, 1);
             }
 
             return script;
@@ -206,7 +207,7 @@ namespace Obdenix.Designer.ExitPoints
                         string uri = token.Value<string>("Uri");
                         // The old "Uri" is wrapped into a URL resource object; the resource keeps
                         // any authentication that sat on the element.
-                        var jResource = JObject.Parse("{\"VisibleName\": \" (URL)\",\"Url\": \"" + uri + "\",\"ResourceTypeName\": \"UrlResourceInfo\",\"Path\": \"\"}");
+                        var jResource = new JObject { { "VisibleName", " (URL)" }, { "Url", uri ?? string.Empty }, { "ResourceTypeName", "UrlResourceInfo" }, { "Path", string.Empty } };
                         if (token.SelectToken("Authentication") != null)
                         {
                             var jAuth = new JProperty("Authentication", token.SelectToken("Authentication"));

@@ -285,12 +285,10 @@ namespace Obdenix.Designer.ExitPoints
                         // ConnectionId, so the pass does not repeat.
                         if (element.Value<JObject>("Resource") == null && element.Value<string>("ConnectionId") != null)
                         {
-                            // Converted Excel elements get MaxItems reset to 0.
-                            element["MaxItems"] = 0;
-
                             string? connectionId = element.Value<string>("ConnectionId");
                             // The "as" cast leaves null when the connection is not an Excel
-                            // connection. That case falls to case null in the switch below.
+                            // connection. That case falls to case null in the switch below, which
+                            // leaves the element unconverted.
                             var excelConnectionInfo = (connectionsCollection[connectionId] as ExcelConnectionInfo);
 
                             switch (excelConnectionInfo)
@@ -373,7 +371,7 @@ namespace Obdenix.Designer.ExitPoints
                                     }
                                     break;
                                 case null:
-                                    break;
+                                    continue;
                                 default:
                                     // A plain ExcelConnectionInfo is only dropped from the
                                     // connections, because the FileResourceInfo created below
@@ -387,6 +385,9 @@ namespace Obdenix.Designer.ExitPoints
                                     }
                                     break;
                             }
+
+                            // Converted Excel elements get MaxItems reset to 0.
+                            element["MaxItems"] = 0;
 
                             ResourceInfo? resourceInfo = null;
 
@@ -568,9 +569,8 @@ namespace Obdenix.Designer.ExitPoints
                     string elementTypeName = element.Value<string>("ElementTypeName");
                     if (!string.IsNullOrEmpty(elementTypeName) && elementTypeName.Equals("S7ListElementInfo", StringComparison.InvariantCulture))
                     {
-                        // A missing Primitives array gives a fresh JArray. That array is not
-                        // attached to the element, so primitives gathered from structs are only
-                        // kept when Primitives already exists.
+                        // A missing Primitives array gives a fresh JArray. That array is
+                        // attached to the element when primitives are gathered from structs.
                         var primitiveToken = element.Value<JArray>("Primitives") ?? new JArray();
 
                         if (element.TryGetValue("Structs", out var structToken))
@@ -593,6 +593,10 @@ namespace Obdenix.Designer.ExitPoints
                                     }
                                 }
                             }
+                        }
+                        if (primitiveToken.Parent == null && primitiveToken.Count > 0)
+                        {
+                            element["Primitives"] = primitiveToken;
                         }
                         // Structs are removed even when they held no primitives.
                         element.Remove("Structs");

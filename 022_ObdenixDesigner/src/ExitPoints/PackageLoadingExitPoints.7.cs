@@ -55,8 +55,8 @@ namespace Obdenix.Designer.ExitPoints
                     // taken, the invalid name is left unchanged.
                     for (int i = 1; i <= 1000; i++)
                     {
-                        if (ri.Name.Equals(tempName, StringComparison.InvariantCultureIgnoreCase) ||
-                            !packageInfo.Resources.Any(r => r.Name.Equals(tempName, StringComparison.InvariantCultureIgnoreCase)))
+                        if (string.Equals(ri.Name, tempName, StringComparison.InvariantCultureIgnoreCase) ||
+                            !packageInfo.Resources.Any(r => string.Equals(r.Name, tempName, StringComparison.InvariantCultureIgnoreCase)))
                         {
                             ri.Name = tempName;
                             break;
@@ -518,9 +518,9 @@ namespace Obdenix.Designer.ExitPoints
                     // pos counts the steps already visited, so appliedSteps[pos - 1] is the step
                     // just before this join. Joins whose preceding step is an AddSource take their
                     // base columns from the source element, not this element.
-                    var prevAppliedStep = appliedSteps[pos - 1];
+                    var prevAppliedStep = pos > 0 ? appliedSteps[pos - 1] : null;
 
-                    if ((string)prevAppliedStep["AppliedStepTypeName"] == "QueryListElementAppliedStepAddSourceInfo")
+                    if ((string)prevAppliedStep?["AppliedStepTypeName"] == "QueryListElementAppliedStepAddSourceInfo")
                     {
                         var appliedSource = prevAppliedStep["Source"];
                         if (appliedSource != null)

@@ -44,7 +44,7 @@ public static partial class PackageLoadingExitPoints
                                             // write, so a former Center value never matches the
                                             // Left or Right checks below.
                                             if (iconPosition.ToString() == "Center") templateControl["IconPosition"] = "TextLeft";
-                                            if (align == null) templateControl["Align"] = 2;
+                                            if (align == null) { templateControl["Align"] = 2; align = templateControl.SelectToken("Align"); }
                                             // Buttons inside templates follow the same rules as
                                             // buttons placed directly on a screen.
                                             if (text == null || string.IsNullOrEmpty(text.ToString()))
@@ -72,7 +72,7 @@ public static partial class PackageLoadingExitPoints
                                                 if (iconPosition != null)
                                                 {
                                                     if (iconPosition.ToString() == "Center") templateControl["IconPosition"] = "TextLeft";
-                                                    if (align == null) templateControl["Align"] = 2;
+                                                    if (align == null) { templateControl["Align"] = 2; align = templateControl.SelectToken("Align"); }
                                                     if (text == null || string.IsNullOrEmpty(text.ToString()))
                                                         templateControl["IconPosition"] = "TextLeft";
                                                     else if (align != null && align.Value<int>() == 2)
@@ -98,8 +98,8 @@ public static partial class PackageLoadingExitPoints
                                     control["Align"] = 2;
                                     // Align is read again after the default is written, so a root
                                     // button that had no Align still gets its Left/Right mapping.
-                                    // In the template branches align stays null, so such a button
-                                    // gets Align 2 but keeps Left or Right.
+                                    // The template branches read Align again in the same way, so
+                                    // their buttons get the same mapping.
                                     align = control.SelectToken("Align");
                                 }
 

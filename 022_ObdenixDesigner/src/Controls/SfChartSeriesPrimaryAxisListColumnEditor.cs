@@ -14,7 +14,7 @@ internal class SfChartSeriesPrimaryAxisListColumnEditor : SfChartSeriesAxisListC
     {
         // The axis is read with a null-conditional, but the chart is dereferenced first for its
         // series, so the chart must not be null.
-        return GetColumnNamesForAxisType(chart.Series.First(), chart?.PrimaryAxis);
+        return GetColumnNamesForAxisType(chart.Series.FirstOrDefault(), chart?.PrimaryAxis);
     }
 
     protected override IList<string> GetColumnNamesForAxisType(SfChartSeriesInfo chartSeries)

@@ -28,6 +28,6 @@ internal class SfChartSeriesSecondaryAxisListColumnEditor : SfChartSeriesAxisLis
 
     protected override IList<string> GetColumnNamesForAxisType(SfChartInfo chart)
     {
-        return GetColumnNamesForAxisType(chart.Series.First(), chart?.SecondaryAxis);
+        return GetColumnNamesForAxisType(chart.Series.FirstOrDefault(), chart?.SecondaryAxis);
     }
 }

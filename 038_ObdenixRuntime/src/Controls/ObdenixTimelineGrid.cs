@@ -836,17 +836,16 @@ namespace Obdenix.Runtime.Controls
                         AddBorderToGrid(timelineGrid, columnIndex, color);
                     }
 
-                    // With limits, the last entry's column runs up to the end limit. It takes the
-                    // color of the earliest element after the limit, so the segment continues
-                    // whatever follows. If nothing lies past the limit, it stays transparent and
-                    // the background shows.
+                    // With limits, the last entry's column runs up to the end limit. It takes that
+                    // entry's color when an element follows the limit. If nothing lies past the
+                    // limit, it stays transparent and the background shows.
                     if (LimitTimeline && index == entries.Count - 1 && afterLimit.Count < 1)
                     {
                         AddBorderToGrid(timelineGrid, columnIndex, Brushes.Transparent.Color.ToString());
                     }
                     else if (LimitTimeline && index == entries.Count - 1 && afterLimit.Count > 0)
                     {
-                        color = afterLimit.First().Properties[ColumnNameColor].Value.ToString();
+                        color = element.Properties[ColumnNameColor].Value.ToString();
                         foreach (TimelineGridValueToColorMapping mapping in valueToColorMapping)
                         {
                             if (mapping.DataValue.Equals(color, StringComparison.OrdinalIgnoreCase))

@@ -98,6 +98,10 @@ namespace Obdenix.Runtime.Controls
             {
                 callback.Continue(this.Authentication.Username, this.Authentication.Password);
             }
+            else
+            {
+                callback.Cancel();
+            }
             
             return true;
         }

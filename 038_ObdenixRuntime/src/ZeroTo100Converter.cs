@@ -14,7 +14,7 @@ namespace Obdenix.Runtime
             // A zero second value with a non-negative first value always yields 100.
             if (values[0] is double && (double)values[0] >= 0 && values[1] is double && (double)values[1] == 0)
             {
-                return 100;
+                return 100.0;
             }
             else if (values[0] is double v1 && values[1] is double v2 && v1 >= v2)
             {

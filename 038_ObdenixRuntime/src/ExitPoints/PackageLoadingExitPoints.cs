@@ -1792,15 +1792,15 @@ namespace Obdenix.Runtime.ExitPoints
         }
 
         /// <summary>
-        /// Only string literals in single or double quotes that contain "screen" or "Screen" are
-        /// protected. Other literals stay in place and are not touched by ReplaceScreen anyway.
+        /// Every string literal in single or double quotes is protected, so a match cannot start
+        /// at the closing quote of one literal and run to the next one across a bare "screen".
         /// </summary>
         private static MatchCollection SaveQuotes(ref string script)
         {
-            MatchCollection quotes = Regex.Matches(script, "((\')(.*?)([sS]creen)(.*?)(\'))|((\")(.*?)([sS]creen)(.*?)(\"))");
+            MatchCollection quotes = Regex.Matches(script, "(\'[^\'\n]*\')|(\"[^\"\n]*\")");
             // The replace pattern must match exactly the same spans as the Matches call above, or
             // RevertQuotes would get a different count or order.
-            script = Regex.Replace(script, "(\')(.*?)([sS]creen)(.*?)(\')|((\")(.*?)([sS]creen)(.*?)(\"))", "&Quote&3278287&");
+            script = Regex.Replace(script, "(\'[^\'\n]*\')|(\"[^\"\n]*\")", "&Quote&3278287&");
             return quotes;
         }
         private static string RevertQuotes(string script, MatchCollection quotes)
@@ -1809,8 +1809,8 @@ namespace Obdenix.Runtime.ExitPoints
             foreach (Match quote in quotes)
             {
                 // Each placeholder is replaced once per saved match, so the literals come back in
-                // their original order.
-                script = rx.Replace(script, quote.Value, 1);
+                // their original order, as they are, even where they hold a "$".
+                script = rx.Replace(script, _ => quote.Value, 1);
             }
             return script;
         }

@@ -168,7 +168,7 @@ namespace Obdenix.Designer.ExitPoints
                         // The ConnectionId is added before Authentication is removed. An element
                         // without Authentication still gets a connection, with null
                         // authentication.
-                        element.Add("ConnectionId", connection.Id);
+                        element["ConnectionId"] = connection.Id;
                         element.Remove("Authentication");
                     }
                 }
@@ -216,7 +216,7 @@ namespace Obdenix.Designer.ExitPoints
                         connection.Authentication = webAuthInfo;
                         JObject connectionObj = JObject.FromObject(connection);
                         connectionsObject.Add(connection.Id, connectionObj);
-                        element.Add("ConnectionId", connection.Id);
+                        element["ConnectionId"] = connection.Id;
                         element.Remove("Authentication");
                     }
                 }
@@ -251,7 +251,7 @@ namespace Obdenix.Designer.ExitPoints
                         connection.AuthToken = authToken;
                         JObject connectionObj = JObject.FromObject(connection);
                         connectionsObject.Add(connection.Id, connectionObj);
-                        element.Add("ConnectionId", connection.Id);
+                        element["ConnectionId"] = connection.Id;
                         element.Remove("AuthToken");
                     }
                 }

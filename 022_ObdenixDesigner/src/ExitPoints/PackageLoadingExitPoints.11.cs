@@ -184,7 +184,7 @@ namespace Obdenix.Designer.ExitPoints
 
         /// <summary>
         /// Adds the connection id only when the resource's ID matches exactly, ordinal and
-        /// case-sensitive, and never overwrites an existing ConnectionId.
+        /// case-sensitive, and never overwrites a ConnectionId that is set.
         /// </summary>
         private static void UpdateResourceElementConnectionIds(JObject resourceElement, string resourceId, string connectionId)
         {
@@ -192,9 +192,9 @@ namespace Obdenix.Designer.ExitPoints
             var id = resourceElement.Value<string>("ID");
             if (!string.IsNullOrEmpty(id) && id.Equals(resourceId, StringComparison.InvariantCulture))
             {
-                if (!resourceElement.ContainsKey("ConnectionId"))
+                if (string.IsNullOrEmpty(resourceElement.Value<string>("ConnectionId")))
                 {
-                    resourceElement.Add("ConnectionId", connectionId);
+                    resourceElement["ConnectionId"] = connectionId;
                 }
             }
         }

@@ -336,9 +336,9 @@ namespace Obdenix.Designer
             AddResourceButton.Menu = contextMenu;
         }
         
-        private void OnAddResourceItemButtonClick(object sender, RoutedEventArgs e)
+        private async void OnAddResourceItemButtonClick(object sender, RoutedEventArgs e)
         {
-            this.TryRun(async () =>
+            await this.TryRunAsync(async () =>
             {
                 // Reads the Tag set in CreateMenuItems; a Tag with no matching branch does
                 // nothing.

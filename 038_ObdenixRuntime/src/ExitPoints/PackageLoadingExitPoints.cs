@@ -1263,6 +1263,11 @@ namespace Obdenix.Runtime.ExitPoints
                                 plc?.Remove();
 
                                 var prim = el.Element(ns + "Primitives");
+                                if (prim == null && el.Element(ns + "Structs") != null)
+                                {
+                                    prim = new XElement(ns + "Primitives");
+                                    el.Add(prim);
+                                }
 
                                 // Structs will be converted into Primitives:
                                 var structs = el.Element(ns + "Structs");

@@ -333,14 +333,19 @@ internal static class PackageLoadingExitPoints
             if (structElement != null)
             {
                 var primitivesElement = element.Element(ns + "Primitives");
+                if (primitivesElement == null)
+                {
+                    primitivesElement = new XElement(ns + "Primitives");
+                    element.Add(primitivesElement);
+                }
 
                 foreach (var structNode in structElement.Elements())
                 {
-                    // Struct primitives are appended to the existing Primitives element; when
-                    // there is none they are dropped along with Structs.
+                    // Struct primitives are appended to the Primitives element, which is created
+                    // above when the list has none.
                     foreach (var primitive in structNode.Element(ns + "Primitives")?.Elements() ?? [])
                     {
-                        primitivesElement?.Add(primitive);
+                        primitivesElement.Add(primitive);
                     }
                 }
 

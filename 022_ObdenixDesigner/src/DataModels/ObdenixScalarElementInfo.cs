@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel.DataAnnotations;
+using System.Globalization;
 using System.Linq;
 using System.Xml;
 
@@ -205,11 +206,11 @@ namespace Obdenix.Designer.DataModels
                         break;
                     case ConstraintType.NumberConstraint:
                         var c2 = (NumberElementConstraint)Constraint;
-                        // Numbers use the current culture's ToString, so the decimal separator
-                        // depends on the machine.
-                        writer.WriteAttributeString("Min", c2.Min.ToString());
-                        writer.WriteAttributeString("Max", c2.Max.ToString());
-                        writer.WriteAttributeString("TickSize", c2.TickSize.ToString());
+                        // Numbers use the invariant culture, so the decimal separator does not
+                        // depend on the machine.
+                        writer.WriteAttributeString("Min", Convert.ToString(c2.Min, CultureInfo.InvariantCulture));
+                        writer.WriteAttributeString("Max", Convert.ToString(c2.Max, CultureInfo.InvariantCulture));
+                        writer.WriteAttributeString("TickSize", Convert.ToString(c2.TickSize, CultureInfo.InvariantCulture));
                         break;
                 }
                 writer.WriteEndElement();

@@ -22,13 +22,13 @@ namespace Obdenix.Designer.DataModels
         }
 
         /// <summary>
-        /// Anything that is not a StringElementInfo, null included, compares as equal (0).
+        /// Anything that is not an ObdenixStringElementInfo, null included, compares as equal (0).
         /// Otherwise string.CompareTo is used, which compares by the current culture, not
         /// ordinally.
         /// </summary>
         public int CompareTo(object? obj)
         {
-            StringElementInfo stringElementInfo = obj as StringElementInfo;
+            ObdenixStringElementInfo? stringElementInfo = obj as ObdenixStringElementInfo;
             if (stringElementInfo == null)
             {
                 return 0;

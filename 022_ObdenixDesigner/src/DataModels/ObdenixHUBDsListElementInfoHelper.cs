@@ -17,9 +17,7 @@ namespace Obdenix.Designer.DataModels
 
         public override async Task GetPreviewDataAsync(CancellationToken cancellationToken)
         {
-            // The base call is neither awaited nor observed, so anything it starts runs on
-            // alongside this method.
-            base.GetPreviewDataAsync(cancellationToken);
+            await base.GetPreviewDataAsync(cancellationToken);
 
             var maxReadRows = SettingsHelper.ReadPreviewDataCount();
             // A MaxItems of 0 means no element limit, so the preview setting alone decides;

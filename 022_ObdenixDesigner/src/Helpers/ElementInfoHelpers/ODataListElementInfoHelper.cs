@@ -28,8 +28,7 @@ namespace Obdenix.Designer.Helpers.ElementInfoHelpers
 
         public override async Task GetPreviewDataAsync(CancellationToken cancellationToken)
         {
-            // Not awaited, so this runs on without waiting for the base call.
-            base.GetPreviewDataAsync(cancellationToken);
+            await base.GetPreviewDataAsync(cancellationToken);
 
             var elementInfoPreviewData = new ElementInfoPreviewData();
             var queryResult = new DataTable("RESULT");

@@ -20,7 +20,7 @@ namespace Obdenix.Designer.Helpers.ElementInfoHelpers
 
 		public override async Task GetPreviewDataAsync(ConnectionInfo connectionInfo, CancellationToken cancellationToken)
 		{
-			base.GetPreviewDataAsync(cancellationToken);
+			await base.GetPreviewDataAsync(cancellationToken);
 			var result = new ElementInfoPreviewData();
 			if (connectionInfo is SapDirectRfcConnectionInfo dbConnectionInfo)
 			{

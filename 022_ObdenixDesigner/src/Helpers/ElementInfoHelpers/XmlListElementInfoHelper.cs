@@ -50,9 +50,7 @@ namespace Obdenix.Designer.Helpers.ElementInfoHelpers
         public override async Task GetPreviewDataAsync(
             CancellationToken cancellationToken)
         {
-            // Runs the base step synchronously; its task is not awaited, so nothing after this
-            // line waits for it.
-            base.GetPreviewDataAsync(cancellationToken);
+            await base.GetPreviewDataAsync(cancellationToken);
 
             var elementInfoPreviewData = new ElementInfoPreviewData();
             var queryResult = new DataTable("RESULT");

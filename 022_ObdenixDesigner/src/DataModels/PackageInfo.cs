@@ -1436,9 +1436,7 @@ namespace Obdenix.Designer.DataModels
                 {
                     isScript = true;
 
-                    scriptFileName = packager != null
-                        ? Path.Combine(packager, "Resources", script.Name)
-                        : Path.Combine(packager, script.Name);
+                    scriptFileName = Path.Combine(packager, script.Name);
                     scriptData = File.ReadAllText(scriptFileName);
                 }
                 else
@@ -1507,9 +1505,7 @@ namespace Obdenix.Designer.DataModels
                 {
                     isScript = true;
 
-                    scriptFileName = packager != null
-                        ? Path.Combine(packager, "Resources", script.Name)
-                        : Path.Combine(packager, script.Name);
+                    scriptFileName = Path.Combine(packager, script.Name);
                     scriptData = File.ReadAllText(scriptFileName);
                 }
                 else
@@ -1579,9 +1575,7 @@ namespace Obdenix.Designer.DataModels
                 {
                     isScript = true;
 
-                    scriptFileName = packager != null
-                        ? Path.Combine(packager, "Resources", script.Name)
-                        : Path.Combine(packager, script.Name);
+                    scriptFileName = Path.Combine(packager, script.Name);
                     scriptData = File.ReadAllText(scriptFileName);
                 }
                 else
@@ -1992,9 +1986,7 @@ namespace Obdenix.Designer.DataModels
                 {
                     isScript = true;
 
-                    scriptFileName = packager != null
-                        ? Path.Combine(packager, "Resources", script.Name)
-                        : Path.Combine(packager, script.Name);
+                    scriptFileName = Path.Combine(packager, script.Name);
                     scriptData = File.ReadAllText(scriptFileName);
                 }
                 else

@@ -61,8 +61,8 @@ namespace Obdenix.Designer.DataModels
         public string Font
         {
             get { return _font; }
-            // Font is not null-guarded like Text; IsStyleElementUsed calls Font.Equals and throws
-            // if it is null.
+            // Font is not null-guarded like Text; IsStyleElementUsed compares it with
+            // string.Equals, so a null Font never matches a style.
             set { SetProperty(value, ref _font); }
         }
 
@@ -130,7 +130,7 @@ namespace Obdenix.Designer.DataModels
         {
             // The style counts as used when it is the font or when conditional formatting refers
             // to it.
-            return Font.Equals(style.Name)
+            return string.Equals(Font, style.Name)
                 || BindingHelper.ContainsStyleInConditionalFormatting(style, ConditionalFormatting);
         }
 

@@ -165,9 +165,9 @@ namespace Obdenix.Designer.DataModels
 
         public override bool IsStyleElementUsed(StyleInfo style)
         {
-            // Unlike ButtonFlatInfo, this comparison uses the invariant culture. It still throws
-            // if Font is null.
-            return Font.Equals(style.Name, System.StringComparison.InvariantCulture)
+            // Unlike ButtonFlatInfo, this comparison uses the invariant culture. A null Font never
+            // matches.
+            return string.Equals(Font, style.Name, System.StringComparison.InvariantCulture)
                 || BindingHelper.ContainsStyleInConditionalFormatting(style, ConditionalFormatting);
         }
 

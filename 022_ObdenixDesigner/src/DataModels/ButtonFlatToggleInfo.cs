@@ -159,8 +159,8 @@ internal class ButtonFlatToggleInfo : ControlInfo, IFontBasedControl
 
     public override bool IsStyleElementUsed(StyleInfo style)
     {
-        // Assumes Font is non-null. A null Font would throw here rather than return false.
-        return this.Font.Equals(style.Name, StringComparison.InvariantCulture) ||
+        // A null Font never matches.
+        return string.Equals(this.Font, style.Name, StringComparison.InvariantCulture) ||
                BindingHelper.ContainsStyleInConditionalFormatting(style, this.ConditionalFormatting);
     }
 

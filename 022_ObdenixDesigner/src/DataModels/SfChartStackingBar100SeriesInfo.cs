@@ -157,7 +157,7 @@ namespace Obdenix.Designer.DataModels
             // never written.
             if (CornerRadius > 0)
             {
-                writer.WriteAttributeString("CornerRadius", CornerRadius.ToString());
+                writer.WriteAttributeString("CornerRadius", CornerRadius.ToString(System.Globalization.CultureInfo.InvariantCulture));
                 writer.WriteAttributeString("RoundedCornersPosition", RoundedCornersPosition.ToString());
             }
 
@@ -166,7 +166,7 @@ namespace Obdenix.Designer.DataModels
             {
                 writer.WriteAttributeString(
                     "SfChart:ChartSeriesBase.Spacing",
-                    SegmentSpacing.ToDoubleValue().ToString());
+                    SegmentSpacing.ToDoubleValue().ToString(System.Globalization.CultureInfo.InvariantCulture));
             }
         }
 

@@ -155,7 +155,7 @@ namespace Obdenix.Designer.DataModels
             // written.
             if (CornerRadius > 0)
             {
-                writer.WriteAttributeString("CornerRadius", CornerRadius.ToString());
+                writer.WriteAttributeString("CornerRadius", CornerRadius.ToString(System.Globalization.CultureInfo.InvariantCulture));
                 writer.WriteAttributeString("RoundedCornersPosition", RoundedCornersPosition.ToString());
             }
             // Default spacing is left out so that the chart's own spacing applies.
@@ -163,7 +163,7 @@ namespace Obdenix.Designer.DataModels
             {
                 writer.WriteAttributeString(
                     "SfChart:ChartSeriesBase.Spacing",
-                    SegmentSpacing.ToDoubleValue().ToString());
+                    SegmentSpacing.ToDoubleValue().ToString(System.Globalization.CultureInfo.InvariantCulture));
             }
         }
 

@@ -84,9 +84,9 @@ public class Schedule
         var schedule = new Schedule();
         if (format.IsNotNullOrWhiteSpace())
         {
-            // RemoveEmptyEntries shifts fields left, so a definition with an empty name reads the
-            // days field as the name.
-            var parts = format.Split(new[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
+            // Empty entries are kept, so a definition with an empty name keeps the days and times
+            // in their own fields.
+            var parts = format.Split(new[] { '|' }, StringSplitOptions.None);
             if (parts.Length > 0)
             {
                 schedule.TimeElementName = parts[0].Trim();

@@ -96,11 +96,12 @@ namespace Obdenix.Runtime
         /// <param name="lifetimeSeconds"></param>
         public void SubscribeCov(BacnetAddress address, BacnetObjectId objectId, uint lifetimeSeconds)
         {
-            // The counter moves for every attempt, so each request carries a fresh subscriber
-            // process id. Renewals also increment it from timer threads without any locking.
+            // The counter moves for every subscribe, so each request carries a fresh subscriber
+            // process id. Its renewals reuse that id.
             this._subscriptionIdCounter++;
+            var processId = this._subscriptionIdCounter;
 
-            if (!_client.SubscribeCOVRequest(address, objectId, this._subscriptionIdCounter, false, true, lifetimeSeconds, 0))
+            if (!_client.SubscribeCOVRequest(address, objectId, processId, false, true, lifetimeSeconds, 0))
             {
                 // When the initial request fails, no renewal timer is created and any existing
                 // timer for this object is left running.
@@ -122,21 +123,20 @@ namespace Obdenix.Runtime
 
             var timer = new System.Timers.Timer(renewInterval);
             timer.AutoReset = true;
-            // This runs on a thread-pool thread. The captured lifetime is reused for every
-            // renewal.
-            timer.Elapsed += (s, e) => RenewCov(address, objectId, lifetimeSeconds);
+            // This runs on a thread-pool thread. The captured process id and lifetime are reused
+            // for every renewal.
+            timer.Elapsed += (s, e) => RenewCov(address, objectId, processId, lifetimeSeconds);
             timer.Start();
             _covTimers[key] = timer;
         }
 
-        private void RenewCov(BacnetAddress address, BacnetObjectId objectId, uint lifetimeSeconds)
+        private void RenewCov(BacnetAddress address, BacnetObjectId objectId, uint processId, uint lifetimeSeconds)
         {
             // A renewal failure is swallowed so that an exception cannot escape the timer
             // callback; the timer keeps firing and retries on the next interval.
             try
             {
-                this._subscriptionIdCounter++;
-                _client.SubscribeCOVRequest(address, objectId, this._subscriptionIdCounter, false, true, lifetimeSeconds, 0);
+                _client.SubscribeCOVRequest(address, objectId, processId, false, true, lifetimeSeconds, 0);
             }
             catch
             {

@@ -141,7 +141,7 @@ public class EthernetIpDataClient : IAsyncDisposable
                 tagName = $"PROGRAM:{programName}.{tagName}";
             }
 
-            Tag<TagInfoPlcMapper, TagInfo[]> tagsTag = new()
+            using Tag<TagInfoPlcMapper, TagInfo[]> tagsTag = new()
             {
                 Name = tagName,
                 Gateway = ip,
@@ -180,7 +180,7 @@ public class EthernetIpDataClient : IAsyncDisposable
         {
             // Every read lists the PLC's tags first to find the data type, so each call makes at
             // least two round trips to the PLC.
-            ITag tag = await CreateTagAsync(ip, path, plcType, programName, tagName, arrayDimension).ConfigureAwait(false);
+            using ITag tag = await CreateTagAsync(ip, path, plcType, programName, tagName, arrayDimension).ConfigureAwait(false);
             await tag.ReadAsync().ConfigureAwait(false);
             return EthernetIpHelper.GetOriginalValueFromTag(tag);
         }
@@ -237,7 +237,7 @@ public class EthernetIpDataClient : IAsyncDisposable
             if (value is Table)
                 throw new NotSupportedException("Writing arrays to Rockwell PLCs is not supported.");
 
-            ITag tag = await CreateTagAsync(ip, path, plcType, programName, tagName).ConfigureAwait(false);
+            using ITag tag = await CreateTagAsync(ip, path, plcType, programName, tagName).ConfigureAwait(false);
             EthernetIpHelper.SetTagValue(tag, value);
             await tag.WriteAsync().ConfigureAwait(false);
         }

@@ -178,6 +178,7 @@ namespace Obdenix.Runtime.Core.DataClients.MQTT
                 await _connectionSemaphore.WaitAsync().ConfigureAwait(false);
 
                 MqttClientSubscribeOptionsBuilder subscribeOptionsBuilder = new MqttClientSubscribeOptionsBuilder();
+                bool subscribe = false;
 
                 // With no mapped subscriptions there is nothing to send, and the early return
                 // still releases the semaphore through finally.
@@ -194,6 +195,7 @@ namespace Obdenix.Runtime.Core.DataClients.MQTT
                         // Topics are stored in _topics even while disconnected, so
                         // ResubscribeAsync subscribes to them after the connection is made.
                         subscribeOptionsBuilder.WithTopicFilter(subscription.Key, subscription.Value);
+                        subscribe = true;
 
                         _topics.Add(subscription.Key, subscription.Value);
                     }
@@ -205,6 +207,7 @@ namespace Obdenix.Runtime.Core.DataClients.MQTT
                         if (_topics[subscription.Key] < subscription.Value)
                         {
                             subscribeOptionsBuilder.WithTopicFilter(subscription.Key, subscription.Value);
+                            subscribe = true;
                             _topics[subscription.Key] = subscription.Value;
 
                             if (_client?.IsConnected == true)
@@ -219,7 +222,7 @@ namespace Obdenix.Runtime.Core.DataClients.MQTT
                     }
                 }
 
-                if (_client?.IsConnected == true)
+                if (subscribe && _client?.IsConnected == true)
                 {
                     MqttClientSubscribeResult subscribeResult = await _client.SubscribeAsync(subscribeOptionsBuilder.Build()).ConfigureAwait(false);
 

@@ -110,9 +110,8 @@ namespace Obdenix.Designer.Core.DataClients.MQTT
 
 				if (potenzialContainer == null)
 				{
-					// Only the first covered child moves below the new node; any further children
-					// the new node would also cover stay at this level.
-					MqttConnectionTopicTree potentionalChild = null;
+					// Every covered child moves below the new node.
+					var potentionalChildren = new List<MqttConnectionTopicTree>();
 					foreach (var child in ChildNodes)
 					{
 						var resultOtherChild = node.Compare(child);
@@ -122,12 +121,11 @@ namespace Obdenix.Designer.Core.DataClients.MQTT
 						}
 						else if (resultOtherChild == 1)
 						{
-							potentionalChild = child;
-							break;
+							potentionalChildren.Add(child);
 						}
 					}
 
-					if (potentionalChild != null)
+					foreach (var potentionalChild in potentionalChildren)
 					{
 						ChildNodes.Remove(potentionalChild);
 						node.ChildNodes.Add(potentionalChild);

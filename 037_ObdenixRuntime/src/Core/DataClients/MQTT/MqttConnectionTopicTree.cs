@@ -155,10 +155,10 @@ namespace Obdenix.Runtime.Core.DataClients.MQTT
 
                     if(tempTree == null)
                     {
-                        MqttConnectionTopicTree conflictWithNode = null;
+                        var conflictWithNodes = new List<MqttConnectionTopicTree>();
 
-                        // When no child covers the new node, the node may instead cover one of the
-                        // existing children; only the first such child is moved below it.
+                        // When no child covers the new node, the node may instead cover some of the
+                        // existing children; every such child is moved below it.
                         foreach(MqttConnectionTopicTree childNode in ChildNodes)
                         {
                             int nodeResult = node.Compare(childNode);
@@ -166,13 +166,10 @@ namespace Obdenix.Runtime.Core.DataClients.MQTT
                                 throw new ArgumentException("Mqtt topic filter " + node.TopicFilter + " is already part of the connection topic tree.");
 
                             if(nodeResult == 1)
-                            {
-                                conflictWithNode = childNode;
-                                break;
-                            }
+                                conflictWithNodes.Add(childNode);
                         }
 
-                        if(conflictWithNode != null)
+                        foreach(MqttConnectionTopicTree conflictWithNode in conflictWithNodes)
                         {
                             ChildNodes.Remove(conflictWithNode);
                             node.ChildNodes.Add(conflictWithNode);
@@ -251,9 +248,9 @@ namespace Obdenix.Runtime.Core.DataClients.MQTT
 
                 if(thisParts[i].Equals(nodeParts[i], StringComparison.InvariantCulture) || thisParts[i].Equals("+", StringComparison.InvariantCulture))
                 {
-                    // Reaching the last level with all levels matched means covered, even when the
-                    // other filter has more levels: "a/+" returns 1 for "a/b/c".
-                    if(i == thisParts.Length - 1) return 1;
+                    // Reaching the last level with all levels matched means covered when the other
+                    // filter has no more levels: "a/+" returns 1 for "a/b" but not for "a/b/c".
+                    if(i == thisParts.Length - 1) return nodeParts.Length == thisParts.Length ? 1 : -1;
                 }
                 else
                     return -1;

@@ -197,22 +197,19 @@ namespace Obdenix.Runtime.Core.DataClients.MQTT
                 }
 
 
-                // No top-level node covers the new node, so it becomes a top-level node and may
-                // adopt the first top-level node it covers.
+                // No top-level node covers the new node, so it becomes a top-level node and
+                // adopts every top-level node it covers.
                 if(resultNode == null)
                 {
-                    MqttConnectionTopicTree resolveNode = null;
+                    var resolveNodes = new List<MqttConnectionTopicTree>();
                     
                     foreach(MqttConnectionTopicTree child in FirstNodes)
                     {
                         if(insertNode.Compare(child) == 1)
-                        {
-                            resolveNode = child;
-                            break;
-                        }
+                            resolveNodes.Add(child);
                     }
 
-                    if(resolveNode != null)
+                    foreach(MqttConnectionTopicTree resolveNode in resolveNodes)
                     {
                         FirstNodes.Remove(resolveNode);
                         insertNode.ChildNodes.Add(resolveNode);

@@ -123,9 +123,15 @@ namespace Obdenix.Runtime
             _connect = reconnect;
             if (ClientSession != null)
             {
-                // Not awaited, so Close can start before the subscriptions are removed and before
-                // the maps are cleared.
-                UnsubscribeAllAsync();
+                try
+                {
+                    await UnsubscribeAllAsync().ConfigureAwait(false);
+                }
+                catch (Exception ex)
+                {
+                    Log.Error(ex);
+                }
+
                 ClientSession.Close();
             }
 
@@ -502,19 +508,14 @@ namespace Obdenix.Runtime
                     });
                 }
 
-                var readValueId = new Opc.Ua.ReadValueId { NodeId = nodeId };
-                var tuple = await ReadAsync(null, 0, Opc.Ua.TimestampsToReturn.Neither,
-                    new Opc.Ua.ReadValueIdCollection(new[] { readValueId })).ConfigureAwait(false);
-                Opc.Ua.DataValueCollection results = tuple?.Item1;
+                var node = ClientSession.ReadNode(nodeId);
 
                 if (nullableCancellationTask.HasValue)
                 {
                     nullableCancellationTask.Value.Dispose();
                 }
 
-                // Returns null when the read was cut short by disposal, because ReadAsync yields
-                // null in that case.
-                return results?.First().GetValue(typeof(Opc.Ua.Node)) as Opc.Ua.Node;
+                return node;
             }
 
             return null;
@@ -550,8 +551,7 @@ namespace Obdenix.Runtime
                     catch (Opc.Ua.ServiceResultException serviceResultException)
                     {
                         throw new MessageException(
-                            "Could not fetch OPC UA node.\r\nError: " + serviceResultException.InnerResult.LocalizedText
-                                .Text);
+                            "Could not fetch OPC UA node.\r\nError: " + (serviceResultException.InnerResult?.LocalizedText?.Text ?? serviceResultException.Message));
                     }
                 }, TaskCreationOptions.DenyChildAttach);
         }

@@ -43,8 +43,8 @@ namespace Obdenix.Designer.Core
 
             if (item.Name != null)
             {
-                // Existing entries with a null Name or IPAddress throw here.
-                var idx = this.IndexOf(device => device.Name.Equals(item.Name) && device.IPAddress.Equals(item.IPAddress));
+                // Existing entries with a null Name or IPAddress simply do not match.
+                var idx = this.IndexOf(device => string.Equals(device.Name, item.Name) && string.Equals(device.IPAddress, item.IPAddress));
                 if (idx > -1)
                 {
                     if (updateAction != null)

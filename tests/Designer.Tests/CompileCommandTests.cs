@@ -61,4 +61,14 @@ public class CompileCommandTests
         Assert.Contains("Use '--overwrite' to replace it.", ErrorOf(report));
         Assert.Equal("earlier build", File.ReadAllText(output));
     }
+
+    [Fact]
+    public void In_process_compile_onto_its_own_input_keeps_the_package()
+    {
+        var input = Path.Combine(_folder, "in.pbmx");
+        File.WriteAllText(input, "package");
+
+        Assert.False(CompilePackageCommandRunner.TryCompilePackageInProcess(input, input, out _));
+        Assert.Equal("package", File.ReadAllText(input));
+    }
 }

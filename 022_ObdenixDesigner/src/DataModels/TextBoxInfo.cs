@@ -384,9 +384,9 @@ namespace Obdenix.Designer.DataModels
 
         public override bool IsStyleElementUsed(StyleInfo style)
         {
-            // Font must be non-null here; a null Font would make Equals throw before the
+            // A null Font is compared with string.Equals, so it does not throw before the
             // conditional-formatting check runs.
-            return this.Font.Equals(style.Name) || BindingHelper.ContainsStyleInConditionalFormatting(style, this.ConditionalFormatting);
+            return string.Equals(this.Font, style.Name) || BindingHelper.ContainsStyleInConditionalFormatting(style, this.ConditionalFormatting);
         }
 
         public override IList<string> GetDataElementReferences()

@@ -170,7 +170,7 @@ namespace Obdenix.Designer.DataModels
 
         public override bool IsStyleElementUsed(StyleInfo style)
         {
-            return this.Font.Equals(style.Name) || BindingHelper.ContainsStyleInConditionalFormatting(style, this.ConditionalFormatting);
+            return string.Equals(this.Font, style.Name) || BindingHelper.ContainsStyleInConditionalFormatting(style, this.ConditionalFormatting);
         }
 
         public override IList<string> GetDataElementReferences()

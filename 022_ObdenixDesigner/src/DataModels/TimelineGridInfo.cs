@@ -190,7 +190,7 @@ namespace Obdenix.Designer.DataModels
             // Font holds a style name, so a style counts as used when it is that name or when
             // conditional formatting refers to it.
             return
-                Font.Equals(style.Name) ||
+                string.Equals(Font, style.Name) ||
                 BindingHelper.ContainsStyleInConditionalFormatting(style, ConditionalFormatting);
         }
 

@@ -447,7 +447,7 @@ namespace Obdenix.Designer.DataModels
             // leaves the attribute out.
             if (BorderThickness >= 0)
             {
-                writer.WriteAttributeString("BorderThickness", this.BorderThickness.ToString());
+                writer.WriteAttributeString("BorderThickness", this.BorderThickness.ToString(System.Globalization.CultureInfo.InvariantCulture));
             }
             writer.WriteAttributeString("Scrollable", Scrollable ? "True" : "False");
             // Script bindings gathered above are emitted here, after all plain attributes and

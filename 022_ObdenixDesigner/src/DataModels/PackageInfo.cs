@@ -1347,12 +1347,9 @@ namespace Obdenix.Designer.DataModels
                 {
                     isScript = true;
 
-                    // For file scripts the path is the Resources subfolder of the temporary
-                    // folder. That differs from the finder methods above, which read straight from
-                    // the temporary resources folder.
-                    scriptFileName = packager != null
-                        ? Path.Combine(packager, "Resources", script.Name)
-                        : Path.Combine(packager, script.Name);
+                    // For file scripts the path is the temporary resources folder, the same folder
+                    // the finder methods above read from.
+                    scriptFileName = Path.Combine(packager, script.Name);
                     scriptData = File.ReadAllText(scriptFileName);
                 }
                 else
@@ -1439,9 +1436,7 @@ namespace Obdenix.Designer.DataModels
                 {
                     isScript = true;
 
-                    scriptFileName = packager != null
-                        ? Path.Combine(packager, "Resources", script.Name)
-                        : Path.Combine(packager, script.Name);
+                    scriptFileName = Path.Combine(packager, script.Name);
                     scriptData = File.ReadAllText(scriptFileName);
                 }
                 else
@@ -1510,9 +1505,7 @@ namespace Obdenix.Designer.DataModels
                 {
                     isScript = true;
 
-                    scriptFileName = packager != null
-                        ? Path.Combine(packager, "Resources", script.Name)
-                        : Path.Combine(packager, script.Name);
+                    scriptFileName = Path.Combine(packager, script.Name);
                     scriptData = File.ReadAllText(scriptFileName);
                 }
                 else
@@ -1582,9 +1575,7 @@ namespace Obdenix.Designer.DataModels
                 {
                     isScript = true;
 
-                    scriptFileName = packager != null
-                        ? Path.Combine(packager, "Resources", script.Name)
-                        : Path.Combine(packager, script.Name);
+                    scriptFileName = Path.Combine(packager, script.Name);
                     scriptData = File.ReadAllText(scriptFileName);
                 }
                 else
@@ -1995,9 +1986,7 @@ namespace Obdenix.Designer.DataModels
                 {
                     isScript = true;
 
-                    scriptFileName = packager != null
-                        ? Path.Combine(packager, "Resources", script.Name)
-                        : Path.Combine(packager, script.Name);
+                    scriptFileName = Path.Combine(packager, script.Name);
                     scriptData = File.ReadAllText(scriptFileName);
                 }
                 else

@@ -316,8 +316,8 @@ namespace Obdenix.Designer.DataModels
 
         protected override object CloneProperties(object clone)
         {
-            // InvalidColor and Scrollable are copied like the rest, but InvalidColor is absent
-            // from this list, so a clone gets null and reads the theme colour again.
+            // InvalidColor and Scrollable are copied like the rest; InvalidColor is copied through
+            // its backing field, so a clone without an explicit colour still follows the theme.
             return base.CloneProperties(clone.As<TextBoxInfo>(c =>
             {
                 c.Text = this.Text;
@@ -335,6 +335,7 @@ namespace Obdenix.Designer.DataModels
                 c.InputType = InputType;
                 c.IsEnabled = this.IsEnabled;
                 c.Scrollable = this.Scrollable;
+                c._invalidColor = this._invalidColor;
             }));
         }
 
@@ -383,9 +384,9 @@ namespace Obdenix.Designer.DataModels
 
         public override bool IsStyleElementUsed(StyleInfo style)
         {
-            // Font must be non-null here; a null Font would make Equals throw before the
+            // A null Font is compared with string.Equals, so it does not throw before the
             // conditional-formatting check runs.
-            return this.Font.Equals(style.Name) || BindingHelper.ContainsStyleInConditionalFormatting(style, this.ConditionalFormatting);
+            return string.Equals(this.Font, style.Name) || BindingHelper.ContainsStyleInConditionalFormatting(style, this.ConditionalFormatting);
         }
 
         public override IList<string> GetDataElementReferences()
@@ -446,7 +447,7 @@ namespace Obdenix.Designer.DataModels
             // leaves the attribute out.
             if (BorderThickness >= 0)
             {
-                writer.WriteAttributeString("BorderThickness", this.BorderThickness.ToString());
+                writer.WriteAttributeString("BorderThickness", this.BorderThickness.ToString(System.Globalization.CultureInfo.InvariantCulture));
             }
             writer.WriteAttributeString("Scrollable", Scrollable ? "True" : "False");
             // Script bindings gathered above are emitted here, after all plain attributes and

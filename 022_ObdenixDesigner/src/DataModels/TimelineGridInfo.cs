@@ -190,7 +190,7 @@ namespace Obdenix.Designer.DataModels
             // Font holds a style name, so a style counts as used when it is that name or when
             // conditional formatting refers to it.
             return
-                Font.Equals(style.Name) ||
+                string.Equals(Font, style.Name) ||
                 BindingHelper.ContainsStyleInConditionalFormatting(style, ConditionalFormatting);
         }
 
@@ -336,7 +336,10 @@ namespace Obdenix.Designer.DataModels
                     var timeSource = DesignerBinding.Parse(TimeSource, false);
                     // Only the element name of the time source binding is exported, not a binding
                     // expression.
-                    writer.WriteAttributeString(nameof(TimeSource), timeSource.ElementName);
+                    if (timeSource != null)
+                    {
+                        writer.WriteAttributeString(nameof(TimeSource), timeSource.ElementName);
+                    }
                 }
                 
             

@@ -99,10 +99,10 @@ namespace Obdenix.Designer.ExitPoints
                             // set new connection id
                             datasource.Value<string>("ElementTypeName");
                             // A data source that has the key but an empty value also reaches this
-                            // branch, so its empty value fails the comparison and throws.
-                            if (!datasource.ContainsKey("ConnectionId"))
+                            // branch, so its empty value is replaced with the new id.
+                            if (string.IsNullOrEmpty(datasource.Value<string>("ConnectionId")))
                             {
-                                datasource.Add("ConnectionId", connectionInfo.Id);
+                                datasource["ConnectionId"] = connectionInfo.Id;
                             }
                             else
                             {
@@ -184,7 +184,7 @@ namespace Obdenix.Designer.ExitPoints
 
         /// <summary>
         /// Adds the connection id only when the resource's ID matches exactly, ordinal and
-        /// case-sensitive, and never overwrites an existing ConnectionId.
+        /// case-sensitive, and never overwrites a ConnectionId that is set.
         /// </summary>
         private static void UpdateResourceElementConnectionIds(JObject resourceElement, string resourceId, string connectionId)
         {
@@ -192,9 +192,9 @@ namespace Obdenix.Designer.ExitPoints
             var id = resourceElement.Value<string>("ID");
             if (!string.IsNullOrEmpty(id) && id.Equals(resourceId, StringComparison.InvariantCulture))
             {
-                if (!resourceElement.ContainsKey("ConnectionId"))
+                if (string.IsNullOrEmpty(resourceElement.Value<string>("ConnectionId")))
                 {
-                    resourceElement.Add("ConnectionId", connectionId);
+                    resourceElement["ConnectionId"] = connectionId;
                 }
             }
         }

@@ -110,9 +110,8 @@ namespace Obdenix.Designer.Core.DataClients.MQTT
 
 				if (potenzialContainer == null)
 				{
-					// Only the first covered child moves below the new node; any further children
-					// the new node would also cover stay at this level.
-					MqttConnectionTopicTree potentionalChild = null;
+					// Every covered child moves below the new node.
+					var potentionalChildren = new List<MqttConnectionTopicTree>();
 					foreach (var child in ChildNodes)
 					{
 						var resultOtherChild = node.Compare(child);
@@ -122,12 +121,11 @@ namespace Obdenix.Designer.Core.DataClients.MQTT
 						}
 						else if (resultOtherChild == 1)
 						{
-							potentionalChild = child;
-							break;
+							potentionalChildren.Add(child);
 						}
 					}
 
-					if (potentionalChild != null)
+					foreach (var potentionalChild in potentionalChildren)
 					{
 						ChildNodes.Remove(potentionalChild);
 						node.ChildNodes.Add(potentionalChild);
@@ -218,12 +216,12 @@ namespace Obdenix.Designer.Core.DataClients.MQTT
 				}
 				if (conditionArray[i].Equals(knownArray[i], StringComparison.InvariantCulture) || conditionArray[i].Equals("+", StringComparison.InvariantCulture))
 				{
-					// Each level matched, up to and including the last one: "a/+" covers "a/b" and
-					// "a/b/c" alike, because the loop only walks as many levels as this filter
-					// has.
+					// Each level matched, up to and including the last one: "a/+" covers "a/b" but
+					// not "a/b/c", because the candidate must have exactly as many levels as this
+					// filter has.
 					if (i == conditionArray.Length - 1)
 					{
-						return 1;
+						return knownArray.Length == conditionArray.Length ? 1 : -1;
 					}
 				}
 				else

@@ -217,7 +217,7 @@ internal class ComboBoxInfo : ControlInfo, IFontBasedControl
     {
         // Font holds a style name, so a style is in use when it matches Font or appears in
         // conditional formatting.
-        return Font.Equals(style.Name)
+        return string.Equals(Font, style.Name)
             || BindingHelper.ContainsStyleInConditionalFormatting(style, ConditionalFormatting);
     }
 

@@ -408,9 +408,9 @@ namespace Obdenix.Designer.DataModels
 
         public override bool IsStyleElementUsed(StyleInfo style)
         {
-            // Throws if ValueFont or UnitFont is null, and when style is null.
-            return ValueFont.Equals(style.Name) ||
-                   UnitFont.Equals(style.Name) ||
+            // A null ValueFont or UnitFont matches no style; a null style still throws.
+            return string.Equals(ValueFont, style.Name) ||
+                   string.Equals(UnitFont, style.Name) ||
                    BindingHelper.ContainsStyleInConditionalFormatting(style, ConditionalFormatting);
 		}
 

@@ -169,7 +169,7 @@ namespace Obdenix.Designer.DataModels
         /// </summary>
         public override bool IsStyleElementUsed(StyleInfo style)
         {
-            return Font.Equals(style.Name) ||
+            return string.Equals(Font, style.Name) ||
                     BindingHelper.ContainsStyleInConditionalFormatting(style, ConditionalFormatting);
         }
 

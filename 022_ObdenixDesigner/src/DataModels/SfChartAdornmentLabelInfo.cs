@@ -218,9 +218,8 @@ namespace Obdenix.Designer.DataModels
 
 		public virtual bool IsStyleElementUsed(StyleInfo style)
 		{
-			// Throws if Font is null; the constructor sets it, but a null assigned later is not
-			// guarded here.
-			if (Font.Equals(style.Name))
+			// A null Font, assigned after the constructor set it, matches no style.
+			if (string.Equals(Font, style.Name))
 				return true;
 			return false;
 		}

@@ -283,10 +283,9 @@ internal abstract class SfChartAxisInfo : InfoObject
 
     public virtual bool IsStyleElementUsed(StyleInfo style)
     {
-        // Throws if Font or LabelFont is null; the constructor sets both, so this holds while they
-        // are never cleared.
-        if (Font.Equals(style.Name) ||
-            LabelFont.Equals(style.Name))
+        // A cleared Font or LabelFont matches no style.
+        if (string.Equals(Font, style.Name) ||
+            string.Equals(LabelFont, style.Name))
         {
             return true;
         }

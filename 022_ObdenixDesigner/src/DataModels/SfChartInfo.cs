@@ -314,8 +314,8 @@ namespace Obdenix.Designer.DataModels
 
         public override bool IsStyleElementUsed(StyleInfo style)
         {
-            // Font is compared directly, so a null font throws here rather than returning false.
-            if (Font.Equals(style.Name))
+            // A null font matches no style.
+            if (string.Equals(Font, style.Name))
                 return true;
 
             // Axes and legend are checked null-conditionally because the axes are nullable and are

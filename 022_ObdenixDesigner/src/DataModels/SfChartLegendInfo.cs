@@ -295,7 +295,7 @@ namespace Obdenix.Designer.DataModels
         /// </returns>
         public virtual bool IsStyleElementUsed(StyleInfo style)
         {
-            if (Font.Equals(style.Name))
+            if (string.Equals(Font, style.Name))
                 return true;
 
             return false;

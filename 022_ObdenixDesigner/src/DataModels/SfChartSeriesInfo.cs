@@ -450,8 +450,8 @@ public abstract class SfChartSeriesInfo : InfoObject, IPropertyGridBrowsable
 
     public virtual bool IsStyleElementUsed(StyleInfo style)
     {
-        // Font is compared directly, so this expects Font to be non-null.
-        return (Font.Equals(style.Name)
+        // A null Font matches no style.
+        return (string.Equals(Font, style.Name)
                     || LabelOptions.IsStyleElementUsed(style));
     }
 

@@ -345,9 +345,8 @@ internal abstract class SfGaugeInfo : ControlInfo
 
     public override bool IsStyleElementUsed(StyleInfo style)
     {
-        // This compares ValueFont directly, so it throws if ValueFont is null. Validate only
-        // reports that case; it does not prevent it.
-        return ValueFont.Equals(style.Name) ||
+        // A null ValueFont, which Validate reports, matches no style.
+        return string.Equals(ValueFont, style.Name) ||
                BindingHelper.ContainsStyleInConditionalFormatting(style, ConditionalFormatting);
     }
 

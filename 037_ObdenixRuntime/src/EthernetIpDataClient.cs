@@ -91,7 +91,7 @@ public class EthernetIpDataClient : IAsyncDisposable
         List<string> programNames = [];
         try
         {
-            Tag<TagInfoPlcMapper, TagInfo[]> tagsTag = new()
+            using Tag<TagInfoPlcMapper, TagInfo[]> tagsTag = new()
             {
                 Name = "@tags",
                 Gateway = ip,

@@ -61,7 +61,7 @@ namespace Obdenix.Designer.Core.DataClients.EthernetIp
             List<string> programs = new List<string>();
             try
             {
-                Tag<TagInfoPlcMapper, TagInfo[]> tag = new Tag<TagInfoPlcMapper, TagInfo[]>()
+                using Tag<TagInfoPlcMapper, TagInfo[]> tag = new Tag<TagInfoPlcMapper, TagInfo[]>()
                 {
                     Name = "@tags",
                     Gateway = ip,

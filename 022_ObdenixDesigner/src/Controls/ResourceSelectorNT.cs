@@ -96,9 +96,9 @@ namespace Obdenix.Designer.Controls
         /// Shared click handler for all drop-down items; the item's Tag chooses the source. An
         /// unknown or missing tag does nothing.
         /// </summary>
-        private void OnAddResourceItemButtonClick(object sender, RoutedEventArgs e)
+        private async void OnAddResourceItemButtonClick(object sender, RoutedEventArgs e)
         {
-            this.TryRun(async () =>
+            await this.TryRunAsync(async () =>
             {
 
                 var menuItem = sender as MenuItem;

@@ -1136,6 +1136,9 @@ namespace Obdenix.Designer
                                 }
                                 else
                                 {
+                                    FormatConverter preset = newNumConv;
+                                    newNumConv = new FormatConverter(preset.Type) { OutputFormat = preset.OutputFormat, ErrorText = preset.ErrorText, ShowDecimalDigitsForInteger = preset.ShowDecimalDigitsForInteger };
+                                    foreach (FormatDefinition inF in preset.InputFormats) { newNumConv.InputFormats.Add(inF); }
                                     newNumConv.Name = CustomDefFormatName;
                                     newNumConv.DisplayName = CustomDefFormatDisplayName;
                                 }

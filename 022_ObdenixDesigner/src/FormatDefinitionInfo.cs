@@ -141,7 +141,7 @@ namespace Obdenix.Designer
 
 			if (parameters != null)
 			{
-				if ((parameters.Length > 0) && (parameters[0].Length > 0)) if (!double.TryParse(parameters[0], out multiplier)) multiplier = 1;
+				if ((parameters.Length > 0) && (parameters[0].Length > 0)) if (!double.TryParse(parameters[0], System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out multiplier)) multiplier = 1;
 				if ((parameters.Length > 1) && (parameters[1].Length > 0)) decimalSeparator = parameters[1];
 				// Unlike the other slots, an empty group separator is kept, so "" turns grouping
 				// off, e.g. 1234.5 stays 1234.50 rather than 1,234.50.

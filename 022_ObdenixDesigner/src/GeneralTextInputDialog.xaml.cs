@@ -105,7 +105,7 @@ namespace Obdenix.Designer
 
         /// <summary>
         /// Chains to the non-validating constructor first, so _inputTextBox is set before it is
-        /// changed here. The window height is set to textBoxHeight, the same value as the box
+        /// changed here. The window height is sized to its content, so it grows with the box
         /// height.
         /// </summary>
         public GeneralTextInputDialog(string title, string valueDefault, string text, bool useValidTextBox, bool isMultiline, double textBoxHeight, double dialogWidth)
@@ -117,7 +117,7 @@ namespace Obdenix.Designer
             _inputTextBox.AcceptsReturn = true;
             _inputTextBox.TextWrapping = TextWrapping.Wrap;
             _inputTextBox.Height = textBoxHeight;
-            this.Height = textBoxHeight;
+            this.SizeToContent = SizeToContent.Height;
             this.Width = dialogWidth;
         }
 

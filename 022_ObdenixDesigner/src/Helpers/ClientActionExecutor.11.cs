@@ -162,7 +162,11 @@ internal static partial class ClientActionExecutor
                                 prepError = $"An element named '{deriveAsName}' already exists. Pick a different 'deriveAsName'.";
                             }
                             // The search stops at the first clash, whether or not it was reusable.
-                            return;
+                            if (prepError != null)
+                            {
+                                return;
+                            }
+                            break;
                         }
                     }
                 }
@@ -299,7 +303,7 @@ internal static partial class ClientActionExecutor
                             {
                                 multi.Columns.Add(col.Name);
                             }
-                            foreach (var row in dt.Rows.OfType<object[]>())
+                            foreach (var row in dt.Rows.Cast<DataRow>().Select(dr => dr.ItemArray))
                             {
                                 // Source rows with eight or fewer entries are skipped. row[0] is
                                 // copied into the first column, row[7] is matched against a
@@ -348,7 +352,7 @@ internal static partial class ClientActionExecutor
                     }.ToJsonString();
                 }
 
-                if (workElement.TreeElement != null)
+                if (elementJson == null && workElement.TreeElement != null)
                 {
                     elementJson = new JsonObject
                     {

@@ -99,12 +99,13 @@ internal static partial class ClientActionExecutor
                 isClone = true;
                 var clone = excel.Clone() as ExcelListElementInfo;
                 if (clone == null) { prepError = "Failed to clone the Excel data source."; return; }
-                // Names are compared with an ordinal, case-sensitive match, so "Sales" and "sales"
-                // count as different names. Null names become empty strings, so the set never
-                // holds a null.
+                // Every element name in the project counts as taken, whatever the element's kind,
+                // and names compare without case, as the Elements lookup does, so the clone never
+                // reuses the name of an existing element. Null names become empty strings, so the
+                // set never holds a null.
                 var taken = new HashSet<string>(
-                    package.Data.Elements.OfType<ListElementInfo>().Select(e => e.Name ?? string.Empty),
-                    StringComparer.Ordinal);
+                    package.Data.Elements.Select(e => e.Name ?? string.Empty),
+                    StringComparer.OrdinalIgnoreCase);
                 var baseName = string.IsNullOrWhiteSpace(suggestedName) ? worksheetName : suggestedName;
                 clone.Name = MakeUniqueElementName(baseName, taken);
                 // The clone's events still carry the source's element name. They are pointed at

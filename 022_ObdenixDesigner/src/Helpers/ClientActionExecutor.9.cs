@@ -80,7 +80,8 @@ internal static partial class ClientActionExecutor
             }
             connection = carrierConn;
             var carrierHost = carrierConn.Host ?? string.Empty;
-            if (carrierHost.Length > 0 && url.StartsWith(carrierHost, StringComparison.OrdinalIgnoreCase))
+            if (carrierHost.Length > 0 && url.StartsWith(carrierHost, StringComparison.OrdinalIgnoreCase)
+                && (url.Length == carrierHost.Length || carrierHost.EndsWith("/") || "/?#".IndexOf(url[carrierHost.Length]) >= 0))
             {
                 urlPath = url.Substring(carrierHost.Length);
             }

@@ -282,7 +282,7 @@ namespace Obdenix.Designer.Helpers
                         text.AppendLine(screenName);
                         text.AppendLine("*");
                     }
-                    if (node != null && node.Children.Count > 0)
+                    if (node != null && node.Children.Count > 0 && node.Children.Any(c => c.IsGroup(out _)))
                     {
                         text.AppendLine("#+:");
                         foreach (var child in node.Children)
@@ -341,15 +341,13 @@ namespace Obdenix.Designer.Helpers
                 {
                     if (child.IsGroup(out var childGroup))
                     {
-                        // hierarchyLine grows with every nested result and is not reset between
-                        // them. A sibling path is therefore appended after the previous one. On
-                        // paste, the parent chain then continues from the last group of the
-                        // earlier path.
+                        // hierarchyLine is rebuilt from line for every nested result, so each
+                        // sibling path starts from the same parent prefix.
                         var hierarchyLine = line;
                         var lineToAdd = $"{childGroup.ID}~\"{EncodeSpecialChars(childGroup.Object.Name)}\"";
                         foreach (var hierarchy in CreateGroupHierarchyStringRepresentation(lineToAdd, childGroup.Children))
                         {
-                            hierarchyLine = $"{hierarchyLine},{hierarchy}";
+                            hierarchyLine = $"{line},{hierarchy}";
                             yield return hierarchyLine;
                         }
                     }

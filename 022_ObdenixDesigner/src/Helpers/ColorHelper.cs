@@ -101,18 +101,17 @@ namespace Obdenix.Designer.Helpers
 
         /// <summary>
         /// The format is "startX,startY|endX,endY|offset,color|...|o:opacity". For example,
-        /// "0,0|1,1|0,#FFFF0000|1,#FF0000FF|o:0.5". The points and offsets use the current culture,
-        /// matching the Double.Parse calls in StringToGradientBrush. Only the opacity is written
-        /// invariantly.
+        /// "0,0|1,1|0,#FFFF0000|1,#FF0000FF|o:0.5". The points, offsets and opacity are written
+        /// invariantly, matching the Double.Parse calls in StringToGradientBrush.
         /// </summary>
         public static string GradientBrushToString(LinearGradientBrush brush, double opacity = 1)
         {
             var  builder = new StringBuilder();
-            builder.Append(brush.StartPoint.X.ToString() + ',' + brush.StartPoint.Y.ToString());
-            builder.Append('|' + brush.EndPoint.X.ToString() + ',' + brush.EndPoint.Y.ToString());
+            builder.Append(brush.StartPoint.X.ToString(System.Globalization.CultureInfo.InvariantCulture) + ',' + brush.StartPoint.Y.ToString(System.Globalization.CultureInfo.InvariantCulture));
+            builder.Append('|' + brush.EndPoint.X.ToString(System.Globalization.CultureInfo.InvariantCulture) + ',' + brush.EndPoint.Y.ToString(System.Globalization.CultureInfo.InvariantCulture));
             foreach (var stop in brush.GradientStops)
             {
-                builder.Append('|' + stop.Offset.ToString() + ',' + stop.Color.ToString());
+                builder.Append('|' + stop.Offset.ToString(System.Globalization.CultureInfo.InvariantCulture) + ',' + stop.Color.ToString());
             }
             builder.Append("|o:" + opacity.ToString(System.Globalization.CultureInfo.InvariantCulture));
             return builder.ToString();
@@ -192,13 +191,13 @@ namespace Obdenix.Designer.Helpers
             // set start and end point
             brush.StartPoint = new System.Windows.Point
             {
-                X = Double.Parse(startPointString[0]),
-                Y = Double.Parse(startPointString[1])
+                X = Double.Parse(startPointString[0], System.Globalization.CultureInfo.InvariantCulture),
+                Y = Double.Parse(startPointString[1], System.Globalization.CultureInfo.InvariantCulture)
             };
             brush.EndPoint = new System.Windows.Point
             {
-                X = Double.Parse(endPointString[0]),
-                Y = Double.Parse(endPointString[1])
+                X = Double.Parse(endPointString[0], System.Globalization.CultureInfo.InvariantCulture),
+                Y = Double.Parse(endPointString[1], System.Globalization.CultureInfo.InvariantCulture)
             };
 
             // parse gradient stops
@@ -214,7 +213,7 @@ namespace Obdenix.Designer.Helpers
                     var stopColorString = stopProperties[1];
                     brush.GradientStops.Add(new GradientStop
                     {
-                        Offset = Double.Parse(stopOffsetString),
+                        Offset = Double.Parse(stopOffsetString, System.Globalization.CultureInfo.InvariantCulture),
                         Color = (Color)ColorConverter.ConvertFromString(stopColorString)
                     });
                 }

@@ -2112,13 +2112,16 @@ internal static class ComponentHelper
     }
 
     /// <summary>
-    /// Points the definition's master to the given instance and detaches that instance.
+    /// Points the definition's master to the given instance and detaches the previous master instance.
     /// </summary>
     private static void PromoteInstanceToMaster(ComponentDefinitionInfo definition, ComponentInstanceInfo promoteInstance)
     {
+        var previousMaster = GetMasterInstance(definition);
+
         // Update the definition's master instance ID
         definition.MasterInstanceId = promoteInstance.InstanceId;
 
-        DetachInstance(promoteInstance);
+        if (previousMaster != null && previousMaster != promoteInstance)
+            DetachInstance(previousMaster);
     }
 }

@@ -254,7 +254,9 @@ internal static class ControlGroupingHelper
         if(targetSlot < currentSlot)
         {
             // slot is before the group's current slot - insert at that index
-            return CopyGroupNodeAtIndex(designer, screenNode, node, oldParentID, targetSlot);
+            ControlGroupInfo movedGroup = CopyGroupNodeAtIndex(designer, screenNode, node, oldParentID, targetSlot);
+            designer.RemoveGroupIfEmpty(sourceGroup.ID);
+            return movedGroup;
         }
 
         // slot is after - move the group after its target occupant in FlatList
@@ -365,9 +367,9 @@ internal static class ControlGroupingHelper
         var screenInfo = designer.Model as ScreenInfo;
         ControlGroupInfo newGroup = null;
         var designerControls = designer.SelectedItems.Cast<DesignerControl>().ToArray();
-        // Computed before any checks. With an empty selection, the Min call in GetControlsRect
-        // throws.
-        controlsRect = ControlHelper.GetControlsRect(designerControls);
+        // Computed before any checks. An empty selection gives Rect.Empty, because the Min call in
+        // GetControlsRect would throw.
+        controlsRect = designerControls.Length > 0 ? ControlHelper.GetControlsRect(designerControls) : Rect.Empty;
 
         if(screenNode == null)
         {

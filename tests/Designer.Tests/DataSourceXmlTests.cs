@@ -1,11 +1,14 @@
+using System.Data;
 using System.Xml;
 using Obdenix.Designer.DataModels;
+using Obdenix.Designer.Helpers;
 using Xunit;
 
 namespace Obdenix.Designer.Tests;
 
 /// <summary>
-/// A data source as the package's save writes it for the runtime (DataElementInfo.ToXml).
+/// A data source as the package's save writes it for the runtime (DataElementInfo.ToXml), the
+/// rows the Designer reads into it and their column names, and the renaming of a data source in a script.
 /// </summary>
 public class DataSourceXmlTests
 {
@@ -22,5 +25,17 @@ public class DataSourceXmlTests
 
             Assert.Contains("<Items>", text.ToString());
         }
+    }
+
+    [Fact]
+    public void A_column_name_made_valid_does_not_clash_with_a_later_column()
+    {
+        var table = new DataTable();
+        table.Columns.Add("a b");
+        table.Columns.Add("a_b");
+
+        table.Columns.ReplaceColumnNames();
+
+        Assert.Equal(["a_b_", "a_b"], table.Columns.Cast<DataColumn>().Select(c => c.ColumnName));
     }
 }

@@ -281,12 +281,15 @@ internal static class DataSourceHelper
         var currentColIndex = 0;
         foreach (DataColumn column in columns)
         {
-            if (currentColIndex >= colIndex)
+            if (currentColIndex == colIndex)
             {
-                return false;
+                currentColIndex++;
+                continue;
             }
 
-            if (column.ColumnName.Equals(colName, StringComparison.InvariantCultureIgnoreCase))
+            // Earlier columns count without case; a later, not yet processed column counts only
+            // with its exact name, the one clash that makes setting the name throw.
+            if (column.ColumnName.Equals(colName, currentColIndex < colIndex ? StringComparison.InvariantCultureIgnoreCase : StringComparison.Ordinal))
             {
                 return true;
             }

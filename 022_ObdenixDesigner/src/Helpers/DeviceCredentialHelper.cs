@@ -21,7 +21,7 @@ internal static class DeviceCredentialHelper
         if (credentialString.IsNotNullOrEmpty())
         {
             credentialString = Encoding.ASCII.GetString(Convert.FromBase64String(credentialString));
-            var parts = credentialString.Split(new[] { ':' }, StringSplitOptions.RemoveEmptyEntries);
+            var parts = credentialString.Split(new[] { ':' }, 2, StringSplitOptions.RemoveEmptyEntries);
 
             if (parts.Length == 1)
             {

@@ -131,7 +131,7 @@ namespace Obdenix.Designer.Helpers
             }
             else
             {
-                Dictionary<string, object> data = new();
+                Dictionary<string, object> data = new() { { "lanKey", KeyboardLayoutHelper.GetLayoutKey(layout) } };
                 await MessageBrokerService.SendRequestAsync(device, "SetKeyboardLayout", cancellationToken, data).ConfigureAwait(false);
             }
         }
@@ -415,8 +415,8 @@ namespace Obdenix.Designer.Helpers
                 content.Add(new StreamContent(new MemoryStream(Encoding.UTF8.GetBytes("{\"DeleteDatabase\":" + deleteDatabase.ToString().ToLower() + "}"))), "DeleteDatabase", "DeleteDatabase.json");
                 request.Content = content;
 
-                // Only HttpRequestException is caught around the send. Execution then falls
-                // through to the final return, so that case reports (true, true, null).
+                // Only HttpRequestException is caught around the send. That case reports
+                // (false, false, exception).
                 try
                 {
                     using HttpResponseMessage response = await HttpClientSingleton.Instance.SendProxyAwareAsync(request, cancellationToken).ConfigureAwait(false);
@@ -478,11 +478,10 @@ namespace Obdenix.Designer.Helpers
                     // at true, and an exception describing the failure.
                     return (success, activated, error);
                 }
-                catch (HttpRequestException)
+                catch (HttpRequestException ex)
                 {
+                    return (false, false, ex);
                 }
-
-                return (true, true, null);
             }
             else
             {

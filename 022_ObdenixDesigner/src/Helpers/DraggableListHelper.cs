@@ -74,12 +74,18 @@ namespace Obdenix.Designer.Helpers
                 if (sourceCollection == targetCollection)
                 {
                     // Within one list, removing items ahead of the insert point shifts it down.
-                    // For example, moving index 1 to insert index 4 lands at 3. Only one shift is
-                    // applied, even for several dragged items.
-                    if (sourceIndex < targetIndex)
+                    // For example, moving index 1 to insert index 4 lands at 3. One shift is
+                    // applied for each dragged item ahead of the insert point.
+                    var shift = 0;
+                    foreach (var dragged in sourceItems)
                     {
-                        targetIndex = targetIndex - 1;
+                        var draggedIndex = sourceCollection.IndexOf(dragged);
+                        if (draggedIndex >= 0 && draggedIndex < targetIndex)
+                        {
+                            shift++;
+                        }
                     }
+                    targetIndex = targetIndex - shift;
                 }
 
                 // Items are removed before inserting, so the adjusted index refers to the list

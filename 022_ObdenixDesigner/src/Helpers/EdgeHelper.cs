@@ -340,6 +340,8 @@ namespace Obdenix.Designer.Helpers
 
                 var edgeInfo = await GetEdge1NetworkIdentifiersAsync(address, device.Username, device.Password, cancellationToken, throwUnauthorized)
                     .ConfigureAwait(false);
+                if (edgeInfo == null)
+                    return null;
 
                 var version = await RetrieveEdge1VersionAsync(address, device.Username, device.Password, cancellationToken, throwUnauthorized)
                     .ConfigureAwait(false);
@@ -976,7 +978,7 @@ namespace Obdenix.Designer.Helpers
                     if (device.MainConnectionType == ObdenixDeviceConnectionTypes.Http)
                     {
                         await
-                            RestHelper.PutAsync($"https://{device.IPAddress}:{40404}/control/shutdown", null,
+                            RestHelper.PutAsync($"http://{device.IPAddress}:{40404}/control/shutdown", null,
                                 device.Username, device.Password,
                                 cancellationToken).ConfigureAwait(false);
                     }

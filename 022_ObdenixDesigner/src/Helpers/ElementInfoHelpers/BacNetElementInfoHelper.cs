@@ -33,6 +33,8 @@ namespace Obdenix.Designer.Helpers.ElementInfoHelpers
 			client.Start();
 
 			var dataClient = new Core.DataClients.BacNet.BacNetDataClient(client);
+			try
+			{
 
 			var dataTable = new DataTable();
 
@@ -98,6 +100,13 @@ namespace Obdenix.Designer.Helpers.ElementInfoHelpers
 			
 			client.Dispose();
 			dataClient.Dispose();
+			}
+			catch
+			{
+				client.Dispose();
+				dataClient.Dispose();
+				throw;
+			}
 		}
 	}
 }

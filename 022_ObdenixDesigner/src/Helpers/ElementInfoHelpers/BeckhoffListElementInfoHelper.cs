@@ -119,7 +119,7 @@ namespace Obdenix.Designer.Helpers.ElementInfoHelpers
                 StringBuilder err = new StringBuilder();
                 err.AppendLine(ResourcesHelper.GetValue("EthernetIpDataClient_PlcCouldNotBeReached"));
                 err.AppendLine();
-                err.AppendLine(ex.InnerException.Message);
+                err.AppendLine((ex.InnerException ?? ex).Message);
 
                 throw new MessageException(err.ToString());
             }
@@ -164,7 +164,7 @@ namespace Obdenix.Designer.Helpers.ElementInfoHelpers
                 StringBuilder err = new StringBuilder();
                 err.AppendLine(ResourcesHelper.GetValue("EthernetIpDataClient_PlcCouldNotBeReached"));
                 err.AppendLine();
-                err.AppendLine(ex.InnerException.Message);
+                err.AppendLine((ex.InnerException ?? ex).Message);
 
                 throw new MessageException(err.ToString());
             }

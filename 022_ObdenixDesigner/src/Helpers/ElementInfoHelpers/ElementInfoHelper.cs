@@ -88,8 +88,8 @@ namespace Obdenix.Designer.Helpers.ElementInfoHelpers
                 foreach (var columnInfo in ElementInfo.Columns)
                 {
                     object value = row[columnInfo.ElementName];
-                    // Empty cells get a typed default, e.g. 0 or false; there is no default for
-                    // the Time type, so an empty Time cell throws.
+                    // Empty cells get a typed default, e.g. 0 or false; an empty Time cell gets
+                    // an empty string, as Time values are kept as strings.
                     if (value == null || value.Equals(DBNull.Value))
                     {
                         objectElementInfo.AddOrIgnore(GetDefaultValue(columnInfo.DataType, columnInfo));
@@ -157,6 +157,10 @@ namespace Obdenix.Designer.Helpers.ElementInfoHelpers
 
                 case DataElementInfoTypes.Boolean:
                     returnValue = new BooleanElementInfo(column.Name, default(bool));
+                    break;
+
+                case DataElementInfoTypes.Time:
+                    returnValue = new StringElementInfo(column.Name);
                     break;
 
                 default:

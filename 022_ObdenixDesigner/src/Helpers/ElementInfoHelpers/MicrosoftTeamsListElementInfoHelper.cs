@@ -92,11 +92,13 @@ namespace Obdenix.Designer.Helpers.ElementInfoHelpers
             foreach (var value in searchresults["value"].Children())
             {
                 var strDateTime = String.Empty;
+                var messageUtc = DateTime.MinValue;
                 
                 // A message with a missing or unparseable creation time gets an empty date string
                 // and is skipped further down, so it never becomes a row.
                 if (value["createdDateTime"] != null && DateTime.TryParse(value["createdDateTime"].ToString(), out DateTime dtUtc))
                 {
+                    messageUtc = dtUtc.AddTicks(-(dtUtc.Ticks % TimeSpan.TicksPerSecond));
                     try
                     {
                         // An unknown or invalid time zone id throws here, and the catch keeps the
@@ -116,9 +118,8 @@ namespace Obdenix.Designer.Helpers.ElementInfoHelpers
                     continue;
                 }
 
-                // The text formatted just above is parsed back, so the comparison runs at
-                // whole-second precision on the local time. The bounds were converted to UTC, so
-                // the two sides can be in different zones.
+                // The text formatted just above is parsed back as a format check. The comparison
+                // runs at whole-second precision on the UTC time, the same zone as the bounds.
                 if (!DateTime.TryParseExact(strDateTime, "HH:mm:ss dd.MM.yyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime value_DateTime))
                 {
                     continue;
@@ -128,7 +129,7 @@ namespace Obdenix.Designer.Helpers.ElementInfoHelpers
                 {
                     // Both bounds are inclusive. For example, a message at exactly the From
                     // instant is kept.
-                    if (Timeframe_From.HasValue && Timeframe_To.HasValue && (value_DateTime < Timeframe_From.Value || value_DateTime > Timeframe_To.Value))
+                    if (Timeframe_From.HasValue && Timeframe_To.HasValue && (messageUtc < Timeframe_From.Value || messageUtc > Timeframe_To.Value))
                     {
                         continue;
                     }
@@ -224,9 +225,11 @@ namespace Obdenix.Designer.Helpers.ElementInfoHelpers
                     foreach (var reply in ((JArray)value["replies"]).OrderBy(r => DateTime.TryParse(r["createdDateTime"]?.ToString(), out var dt) ? dt : DateTime.MinValue))
                     {
                         var replyDateTime = String.Empty;
+                        var replyUtc = DateTime.MinValue;
 
                         if (reply["createdDateTime"] != null && DateTime.TryParse(reply["createdDateTime"].ToString(), out DateTime rdtUtc))
                         {
+                            replyUtc = rdtUtc.AddTicks(-(rdtUtc.Ticks % TimeSpan.TicksPerSecond));
                             try
                             {
                                 var tz = TimeZoneInfo.FindSystemTimeZoneById(ElementInfo.Timezone);
@@ -251,7 +254,7 @@ namespace Obdenix.Designer.Helpers.ElementInfoHelpers
 
                         if (ElementInfo.SelectTimeframe)
                         {
-                            if (Timeframe_From.HasValue && Timeframe_To.HasValue && (replyValue_DateTime < Timeframe_From.Value || replyValue_DateTime > Timeframe_To.Value))
+                            if (Timeframe_From.HasValue && Timeframe_To.HasValue && (replyUtc < Timeframe_From.Value || replyUtc > Timeframe_To.Value))
                             {
                                 continue;
                             }

@@ -126,12 +126,11 @@ namespace Obdenix.Designer.Helpers.ElementInfoHelpers
                     categories = value["categories"].ToString();
                 }
 
-                var hasAttachments = string.Empty;
+                object hasAttachments = DBNull.Value;
 
-                if (value["hasAttachments"] != null)
+                if (value["hasAttachments"] != null && value["hasAttachments"].Type != JTokenType.Null)
                 {
-                    // If the key is missing, the empty string goes into the bool column. DataTable
-                    // conversion can reject this when the row is assigned.
+                    // If the key is missing or null, the bool column keeps DBNull for this row.
                     hasAttachments = value["hasAttachments"].ToString();
                 }
 

@@ -71,9 +71,12 @@ namespace Obdenix.Designer.Helpers.ElementInfoHelpers
             finally
             {
                 str?.Dispose();
-                // queryResult now refers to the table just stored in LastPreviewData, so disposing
-                // it here also disposes the preview table.
-                queryResult?.Dispose();
+                // The table stored in LastPreviewData is kept for the preview; any other table
+                // is disposed here.
+                if (!ReferenceEquals(LastPreviewData?.DataTable, queryResult))
+                {
+                    queryResult?.Dispose();
+                }
             }
         }
 

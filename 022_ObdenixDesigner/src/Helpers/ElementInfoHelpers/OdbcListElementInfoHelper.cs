@@ -18,8 +18,8 @@ namespace Obdenix.Designer.Helpers.ElementInfoHelpers
 
         public override async Task GetPreviewDataAsync(ConnectionInfo connectionInfo, CancellationToken cancellationToken)
         {
-            // Not awaited, so this runs on without waiting for the base call.
-            base.GetPreviewDataAsync(cancellationToken);
+            // Awaited, so the base call completes before the new preview data is set.
+            await base.GetPreviewDataAsync(cancellationToken);
 
             // Any connection other than an ODBC one is rejected before a query is attempted.
             if (!(connectionInfo is OdbcConnectionInfo conn))

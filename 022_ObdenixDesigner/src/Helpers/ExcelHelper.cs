@@ -98,7 +98,7 @@ internal static class ExcelHelper
                 for (int i = 0; i < rows.Columns.Length; i++)
                 {
                     // The stop test checks the whole column, not just the header cell. A column
-                    // with data but a blank header is kept, and its name becomes "_".
+                    // with data but a blank header is kept, and its name is based on "_".
                     if ((string.IsNullOrEmpty(range) && IsColumnEmpty(ws.UsedRange.Columns[i])) ||
                         (!string.IsNullOrEmpty(range) && IsColumnEmpty(ws.UsedRange[range].Columns[i])))
                     {
@@ -129,8 +129,8 @@ internal static class ExcelHelper
             }
         }
 
-        // Blank names become "_", so two blank headers give duplicate keys, and the later
-        // Dictionary.Add throws ArgumentException.
+        // Blank names become "_", followed by a number when "_" is already taken, so blank
+        // headers do not give duplicate keys.
         return ValidateColumnNames(list);
     }
 
@@ -156,8 +156,8 @@ internal static class ExcelHelper
                 throw new MessageException(ResourcesHelper.GetValue("EditExcelDataDialog_WorksheetIsEmptyOrNotSelected"));
             }
 
-            // The thread keeps the en-US culture after this method returns.
-            Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
+            // The thread uses the en-US culture until this method returns.
+            using var cultureScope = new CultureScope(new CultureInfo("en-US"));
 
             if (workSheet.Rows.Length == 0 || workSheet.Columns.Length == 0)
             {
@@ -216,10 +216,10 @@ internal static class ExcelHelper
 
                     dict.Add(d);
 
-                    // cindrow counts from the start index. With a header row, maxrows 5 returns
-                    // sheet rows 1 to 5, which is 5 rows. Without one it returns rows 0 to 5,
-                    // which is 6 rows. Zero, or a negative value other than -1, means no limit.
-                    if (maxrows != -1 && maxrows > 0 && (cindrow >= maxrows))
+                    // The number of returned rows is compared, so maxrows 5 returns at most 5
+                    // rows, with or without a header. Zero, or a negative value other than -1,
+                    // means no limit.
+                    if (maxrows != -1 && maxrows > 0 && (dict.Count >= maxrows))
                     {
                         break;
                     }
@@ -265,7 +265,7 @@ internal static class ExcelHelper
 
                     dict.Add(d);
 
-                    if (maxrows != -1 && maxrows > 0 && (cindrow >= maxrows))
+                    if (maxrows != -1 && maxrows > 0 && (dict.Count >= maxrows))
                     {
                         break;
                     }
@@ -391,6 +391,11 @@ internal static class ExcelHelper
             if (string.IsNullOrWhiteSpace(name))
             {
                 name = "_";
+                var suffix = 1;
+                while (validated.Contains(name))
+                {
+                    name = "_" + suffix++;
+                }
             }
 
             validated.Add(name);
@@ -414,6 +419,15 @@ internal static class ExcelHelper
         }
 
         return input;
+    }
+
+    private sealed class CultureScope : IDisposable
+    {
+        private readonly CultureInfo _previous = Thread.CurrentThread.CurrentCulture;
+
+        public CultureScope(CultureInfo culture) => Thread.CurrentThread.CurrentCulture = culture;
+
+        public void Dispose() => Thread.CurrentThread.CurrentCulture = _previous;
     }
 
     #endregion //helper

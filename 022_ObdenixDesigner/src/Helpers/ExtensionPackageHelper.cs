@@ -300,7 +300,8 @@ internal static class ExtensionPackageHelper
 
                 // E.g. ".NETCoreApp,Version=v6.0" gives major 6 and counts as incompatible;
                 // ".NETFramework,Version=v4.8" counts too.
-                return targetFramework.Version != null && targetFramework.Version.Major < 8;
+                return !string.Equals(targetFramework.Identifier, ".NETStandard", StringComparison.OrdinalIgnoreCase)
+                    && targetFramework.Version != null && targetFramework.Version.Major < 8;
             }
         }
         catch (Exception error)

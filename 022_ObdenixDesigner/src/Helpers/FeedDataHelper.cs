@@ -99,6 +99,7 @@ internal static class FeedDataHelper
             using XmlTextReader reader = new XmlTextReader(stringReader);
             // No resolver means external entities and DTD references in the feed are not fetched.
             reader.XmlResolver = null;
+            reader.DtdProcessing = DtdProcessing.Ignore;
 
             // The parsed feed is discarded; Load is called only so an invalid feed throws.
             SyndicationFeed.Load(reader);

@@ -119,7 +119,7 @@ public static class FunctionScriptHelper
             }
             else if (parserState == 1 && reader.Token.Id == LuaTokenId.Dot)
             {
-                currentFunction.Name += reader.TokenText + ".";
+                currentFunction.Name += reader.TokenText;
             }
             else if (parserState == 1 && LuaTokenId.IsIdentifierClassificationType(reader.Token.Id))
             {

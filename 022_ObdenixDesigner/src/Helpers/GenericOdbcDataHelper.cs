@@ -89,8 +89,9 @@ namespace Obdenix.Designer.Helpers
                 // the filled table itself.
                 if (dataCount.Any())
                 {
-                    // The row cap comes from the preview setting.
-                    return dataCount.Take(SettingsHelper.ReadPreviewDataCount()).CopyToDataTable();
+                    // A negative maxItems returns all rows; otherwise at most maxItems rows are returned.
+                    var rows = maxItems < 0 ? dataCount : dataCount.Take(maxItems);
+                    return rows.Any() ? rows.CopyToDataTable() : dt.Clone();
                 }
                 else
                 {

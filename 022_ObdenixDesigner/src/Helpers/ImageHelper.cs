@@ -15,6 +15,7 @@ internal static class ImageHelper
         using var sourceStream = new MemoryStream();
         var image = new BitmapImage();
         ms.CopyTo(sourceStream);
+        ms.Position = 0;
 
         image.BeginInit();
         image.CacheOption = BitmapCacheOption.OnLoad;

@@ -35,8 +35,8 @@ internal class ItemTemplateHelper
         result.AppendLine("      <RowDefinition Height=\"*\" />");
         result.AppendLine("      <RowDefinition Height=\"*\" />");
         result.AppendLine("   </Grid.RowDefinitions>");
-        result.AppendLine("   <TextBlock Grid.Row=\"0\" Text=\"{Binding __REPLACE__}\" Style=\"{{StaticResource default}}\" />");
-        result.AppendLine("   <TextBlock Grid.Row=\"1\" Text=\"{Binding __REPLACE__}\" Style=\"{{StaticResource default}}\" />");
+        result.AppendLine("   <TextBlock Grid.Row=\"0\" Text=\"{Binding __REPLACE__}\" Style=\"{StaticResource default}\" />");
+        result.AppendLine("   <TextBlock Grid.Row=\"1\" Text=\"{Binding __REPLACE__}\" Style=\"{StaticResource default}\" />");
         result.AppendLine("</Grid>");
 
         return result.ToString();

@@ -28,6 +28,16 @@ public class DataSourceXmlTests
     }
 
     [Fact]
+    public void Json_rows_whose_keys_hold_numbered_parts_keep_their_values()
+    {
+        var columns = new ListElementColumnInfoCollection { new ListElementColumnInfo { Name = "items_0_name", ElementName = "items_0_name" } };
+
+        var rows = Helpers.JsonDataHelper.ParseTableFromJson(columns, "[{\"items_0_name\":\"Bolt\"}]", "$", 0, 0, false);
+
+        Assert.Equal("Bolt", Assert.Single(rows).Properties["items_0_name"].Value);
+    }
+
+    [Fact]
     public void A_column_name_made_valid_does_not_clash_with_a_later_column()
     {
         var table = new DataTable();

@@ -465,9 +465,9 @@ namespace Obdenix.Designer.Helpers
                         else if (mapping != null && jsonColValues.Keys.Any(k => RemoveSpecialCharacters(k).Equals(col.ElementName)))
                         {
                             var key = jsonColValues.Keys.FirstOrDefault(k => RemoveSpecialCharacters(k).Equals(col.ElementName));
-                            // The mapping is indexed with the raw key here, and its values are
+                            // The mapping is indexed with the normalized key here, and its values are
                             // used again as row keys.
-                            newObject.Add(col.CreateProperty(jsonColValues[mapping[key]], false));
+                            newObject.Add(col.CreateProperty(jsonColValues[mapping[NormalizeColumnName(key)]], false));
                         }
                         else
                             newObject.Add(col.CreateProperty(string.Empty, false));

@@ -234,7 +234,13 @@ namespace Obdenix.Designer.Helpers {
         public static string GetStringValueForJsonPath(String json, String path, String errorText = null) {
             try {
                 if (!String.IsNullOrWhiteSpace(json) && !String.IsNullOrWhiteSpace(path)) {
-                    JObject jObject = JObject.Parse(json);
+                    JObject jObject;
+                    using (Newtonsoft.Json.JsonTextReader reader = new Newtonsoft.Json.JsonTextReader(new StringReader(json)) { DateParseHandling = Newtonsoft.Json.DateParseHandling.None }) {
+                        jObject = JObject.Load(reader);
+                        while (reader.Read()) {
+                            // Content after the object other than a comment throws in the reader
+                        }
+                    }
                     JToken token = jObject.SelectToken(path);
                     // Objects and arrays are rejected so only a single scalar value is turned into
                     // a string.

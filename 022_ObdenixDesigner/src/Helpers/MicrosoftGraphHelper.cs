@@ -185,7 +185,7 @@ namespace Obdenix.Designer.Helpers
                 var accessToken = await GetAccessTokenFromRefreshToken(refreshToken, CancellationToken.None).ConfigureAwait(false);
 
                 // Construct the URL to call based on the id and drive parameters.
-                var url = string.IsNullOrEmpty(drive) ? $"https://graph.microsoft.com/v1.0/me/{id}" : $"https://graph.microsoft.com/v1.0/me/{drive}/items/{id}";
+                var url = string.IsNullOrEmpty(drive) ? $"https://graph.microsoft.com/v1.0/me/{id}" : $"https://graph.microsoft.com/v1.0/{drive}/items/{id}";
 
                 // Create a new HttpRequestMessage with the url and Get method.
                 request = new HttpRequestMessage(HttpMethod.Get, url);
@@ -286,7 +286,7 @@ namespace Obdenix.Designer.Helpers
 
                 var accessToken = await GetAccessTokenFromRefreshToken(refreshToken, CancellationToken.None).ConfigureAwait(false);
 
-                var url = string.IsNullOrEmpty(drive) ? $"https://graph.microsoft.com/v1.0/me/{id}" : $"https://graph.microsoft.com/v1.0/me/{drive}/items/{id}";
+                var url = string.IsNullOrEmpty(drive) ? $"https://graph.microsoft.com/v1.0/me/{id}" : $"https://graph.microsoft.com/v1.0/{drive}/items/{id}";
                 request = new HttpRequestMessage(HttpMethod.Get, url);
                 request.Headers.Add("Authorization", "Bearer " + accessToken);
                 response = await httpClient.SendAsync(request).ConfigureAwait(false);

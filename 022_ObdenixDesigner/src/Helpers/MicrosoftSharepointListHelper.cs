@@ -92,7 +92,7 @@ namespace Obdenix.Designer.Helpers
             if (fileRef == null)
             {
                 // Fall back to the drive item's webUrl (decoded) and finally to FileDirRef + FileLeafRef.
-                fileRef = GetServerRelativePath(item?["driveItem"]?["webUrl"]?.ToString())
+                fileRef = GetServerRelativePath((item?["driveItem"] as JObject)?["webUrl"]?.ToString())
                           ?? Combine(fields?[FileDirRefColumn]?.ToString(), fields?[FileLeafRefColumn]?.ToString());
             }
 
@@ -106,7 +106,7 @@ namespace Obdenix.Designer.Helpers
 
                 case FileLeafRefColumn:
                     return NullIfEmpty(fields?[FileLeafRefColumn]?.ToString())
-                           ?? GetLeafPart(fileRef) ?? NullIfEmpty(item?["driveItem"]?["name"]?.ToString())
+                           ?? GetLeafPart(fileRef) ?? NullIfEmpty((item?["driveItem"] as JObject)?["name"]?.ToString())
                            ?? string.Empty;
 
                 case FileRefColumn:

@@ -16,8 +16,8 @@ namespace Obdenix.Designer.Helpers
     public class NullableObjectConverter
     {
         /// <summary>
-        /// Maps each generated type back to its source; it is static and grows with every
-        /// conversion.
+        /// Maps each generated type back to its source; it is static and holds one entry per
+        /// converted type.
         /// </summary>
         private static readonly Dictionary<Type, Type> _typeMapping = new Dictionary<Type, Type>();
 
@@ -26,14 +26,14 @@ namespace Obdenix.Designer.Helpers
             if (input == null) return null;
 
             var originalType = input.GetType();
-            // A new dynamic type and assembly are emitted for every call, even for a type already
-            // converted.
-            var nullableType = CreateNullableType(originalType);
+            // A dynamic type and assembly are emitted only the first time a type is converted.
+            var nullableType = _typeMapping.FirstOrDefault(p => p.Value == originalType).Key ?? CreateNullableType(originalType);
             _typeMapping[nullableType] = originalType;
             var nullableInstance = Activator.CreateInstance(nullableType);
 
             foreach (var property in originalType.GetProperties(BindingFlags.Instance | BindingFlags.Public))
             {
+                if (property.GetIndexParameters().Length > 0) continue;
                 var value = property.GetValue(input);
                 var nullableProperty = nullableType.GetProperty(property.Name);
                 if (nullableProperty != null && nullableProperty.CanWrite)
@@ -84,6 +84,7 @@ namespace Obdenix.Designer.Helpers
         {
             // Ensure there are no duplicate properties before processing
             var properties = inputType.GetProperties(BindingFlags.Instance | BindingFlags.Public)
+                .Where(p => p.GetIndexParameters().Length == 0)
                 .GroupBy(p => p.Name)
                 .Select(g => g.First())
                 .ToArray();

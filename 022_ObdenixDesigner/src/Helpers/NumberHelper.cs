@@ -10,9 +10,8 @@ namespace Obdenix.Designer.Helpers
         {
             value = Math.Abs(value);
 
-            // Casting to int keeps only the fractional part, which assumes the magnitude fits in
-            // an int.
-            value -= (int)value;
+            // Subtracting the truncated value keeps only the fractional part, for any magnitude.
+            value -= Math.Truncate(value);
 
             var digits = 0;
             // Binary doubles rarely hold decimal fractions exactly, so 0.1 can report many digits

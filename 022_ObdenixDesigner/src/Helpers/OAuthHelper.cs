@@ -385,13 +385,19 @@ namespace Obdenix.Designer.Helpers
                 request.Content = new FormUrlEncodedContent(content);
 
                 response = await httpClient.SendAsync(request).ConfigureAwait(false);
-                // Unlike the other flows, the body is parsed even for a failed status code, so an
-                // error reply yields a token object filled from the error JSON rather than an
-                // exception.
-                if (response != null)
+                // As in the other flows, a failed status code raises an exception carrying the
+                // server's reply.
+                if (response != null && response.IsSuccessStatusCode)
                 {
                     tokenReply = JsonConvert.DeserializeObject<OAuthJsonToken>(
                         await response.Content.ReadAsStringAsync().ConfigureAwait(false));
+                }
+                else if (response != null)
+                {
+                    string response1 = ResourcesHelper.GetValue("_General_AnErrorOccurredWhenRequestingTheToken_TheServerRespondedWith");
+                    string response2 = $"code: {response.StatusCode}\r\n";
+                    string response3 = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
+                    throw new Exception(response1 + response2 + response3);
                 }
                 else
                 {
@@ -411,8 +417,8 @@ namespace Obdenix.Designer.Helpers
                 tok.ServerInformation = serverInfo;
                 tok.FromJsonToken(tokenReply);
                 // Servers may omit a new refresh token on refresh; the old one is kept so the next
-                // refresh still works. This overwrites any new refresh token the server did send.
-                if (!string.IsNullOrEmpty(refreshToken))
+                // refresh still works. A new refresh token sent by the server is kept.
+                if (string.IsNullOrEmpty(tok.RefreshToken) && !string.IsNullOrEmpty(refreshToken))
                 {
                     tok.RefreshToken = refreshToken;
                 }
@@ -688,9 +694,12 @@ namespace Obdenix.Designer.Helpers
                 response?.Dispose();
             }
 
-            // A null deserialisation result yields an empty token; ServerInformation is never set
-            // on this token, unlike the other flows.
-            WebAuthOAuthInfo token = new WebAuthOAuthInfo();
+            // A null deserialisation result yields an empty token; ServerInformation is set so the
+            // token can be renewed later.
+            WebAuthOAuthInfo token = new WebAuthOAuthInfo
+            {
+                ServerInformation = oAuthInfo.ServerInformation
+            };
 
             if (tokenReply != null)
             {

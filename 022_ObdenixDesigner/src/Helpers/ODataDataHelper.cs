@@ -100,18 +100,22 @@ namespace Obdenix.Designer.Helpers
                     return null;
                 }
 
+                if (data is JObject)
+                {
+                    data = data["results"] as JArray ?? new JArray(data);
+                }
+
                 foreach (JToken token in data)
                 {
                     var row = dt.NewRow();
 
                     foreach (var prop in token.Children())
                     {
-                        var strProp = prop.ToString();
-                        // This tests the property's whole serialized text, name and value
-                        // together. Any property containing "odata" anywhere is therefore skipped.
-                        if (!strProp.Contains("@odata") &&
-                            !strProp.Contains("odata") &&
-                            prop.Type == JTokenType.Property)
+                        // This tests the property's name only. Any property whose name contains
+                        // "odata" is therefore skipped.
+                        if (prop.Type == JTokenType.Property &&
+                            !((JProperty)prop).Name.Contains("@odata") &&
+                            !((JProperty)prop).Name.Contains("odata"))
                         {
                             var property = prop as JProperty;
                             if (selectedProperties.Any(x => x.Name == property.Name) &&

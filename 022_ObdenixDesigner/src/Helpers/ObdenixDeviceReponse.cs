@@ -13,7 +13,7 @@ namespace Obdenix.Designer.Helpers
         {
             // Returns before touching reader.Value, so a non-string token never reaches the cast
             // below.
-            if (reader.TokenType != JsonToken.String) return null;
+            if (reader.TokenType != JsonToken.String) { reader.Skip(); return null; }
             return reader.Value as string;
         }
         public override void WriteJson(JsonWriter writer, string value, JsonSerializer serializer)

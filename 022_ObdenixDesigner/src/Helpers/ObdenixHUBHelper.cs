@@ -866,7 +866,13 @@ namespace Obdenix.Designer.Helpers
                 return refreshedInfo;
             }
 
-            return null;
+            return new ObdenixHubBaseAuthenticationInfo()
+            {
+                AccessToken = device.AccessToken,
+                ValidUntil = device.ValidUntil,
+                RefreshToken = device.RefreshToken,
+                RefreshTokenValidUntil = device.RefreshTokenValidUntil
+            };
         }
 
         /// <summary>

@@ -123,13 +123,13 @@ namespace Obdenix.Designer.Helpers
             }
         }
 
-        public override Task<int> ExecuteNonQueryAsync(string connectionString, string statement)
+        public override async Task<int> ExecuteNonQueryAsync(string connectionString, string statement)
         {
             using (var conn = new Oracle.ManagedDataAccess.Client.OracleConnection(connectionString))
             using (var cmd = new Oracle.ManagedDataAccess.Client.OracleCommand(statement, conn))
             {
                 conn.Open();
-                return cmd.ExecuteNonQueryAsync();
+                return await cmd.ExecuteNonQueryAsync();
             }
         }
 

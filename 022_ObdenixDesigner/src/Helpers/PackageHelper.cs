@@ -621,8 +621,6 @@ namespace Obdenix.Designer.Helpers
                             archive.CreateEntryFromFile(absoluteFilePath, relativeFilePath, CompressionLevel.Optimal);
                         }
                     }
-
-                    ZipFileHelper.CreateFromDirectory(tempPackageFolderPath, zipFilePath, CompressionLevel.Optimal);
                 }
 
                 if (!string.IsNullOrEmpty(currentCertPw) && uploading)

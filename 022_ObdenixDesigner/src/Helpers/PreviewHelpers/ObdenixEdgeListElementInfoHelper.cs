@@ -79,6 +79,9 @@ namespace Obdenix.Designer.Helpers.PreviewHelpers
 					Running = true;
 					var errorList = new List<string>();
 					var taskList = new List<Task>();
+					await _edgeEventSemaphore.WaitAsync().ConfigureAwait(false);
+					try
+					{
 					foreach (var conMapEntry in _connectionsMapping)
 					{
 						var connection = conMapEntry.Key;
@@ -103,17 +106,28 @@ namespace Obdenix.Designer.Helpers.PreviewHelpers
 										// checked after Run.
 										if (connection.ConnectionState == ConnectionState.Error)
 										{
-											errorList.Add(ResourcesHelper.GetValue("_General_ConnectionTo_0_HasFailed", device.Name));	
+											lock (errorList)
+											{
+												errorList.Add(ResourcesHelper.GetValue("_General_ConnectionTo_0_HasFailed", device.Name));
+											}
 										}
 									}
 									catch (OperationCanceledException) { }
 									catch (Exception ex)
 									{
-										errorList.Add($"{conMapEntry.Value.Name}: {ex.Message}");
+										lock (errorList)
+										{
+											errorList.Add($"{conMapEntry.Value.Name}: {ex.Message}");
+										}
 									}
 								}, cancellationToken));
 							}
 						}
+					}
+					}
+					finally
+					{
+						_edgeEventSemaphore.Release();
 					}
 					await Task.WhenAll(taskList).ConfigureAwait(false);
 					
@@ -145,6 +159,9 @@ namespace Obdenix.Designer.Helpers.PreviewHelpers
 
 		public void CloseConnections()
 		{
+			_edgeEventSemaphore.Wait();
+			try
+			{
 			foreach (var convectionEntry in _connectionsMapping)
 			{
 				var connection = convectionEntry.Key;
@@ -167,6 +184,11 @@ namespace Obdenix.Designer.Helpers.PreviewHelpers
 			}
 			
 			_connectionsMapping.Clear();
+			}
+			finally
+			{
+				_edgeEventSemaphore.Release();
+			}
 			Running = false;
 		}
 
@@ -254,9 +276,12 @@ namespace Obdenix.Designer.Helpers.PreviewHelpers
 
 				if (sender is ObdenixEdgeConnection con)
 				{
-					// The indexer throws if the connection was removed from the mapping by
-					// CloseConnections while this event was queued.
-					var mapEntry = _connectionsMapping[con];
+					// The connection is missing if it was removed from the mapping by
+					// CloseConnections while this event was queued; the event is then ignored.
+					if (!_connectionsMapping.TryGetValue(con, out var mapEntry))
+					{
+						return;
+					}
 					var nameColumn = dataTable.Columns["Name"];
 					foreach (DataRow row in dataTable.Rows)
 					{
@@ -319,7 +344,10 @@ namespace Obdenix.Designer.Helpers.PreviewHelpers
 				
 				if (sender is ObdenixEdgeConnection con)
 				{
-					var mapEntry = _connectionsMapping[con];
+					if (!_connectionsMapping.TryGetValue(con, out var mapEntry))
+					{
+						return;
+					}
 					var nameColumn = dataTable.Columns["Name"];
 					foreach (DataRow dataTableRow in dataTable.Rows)
 					{

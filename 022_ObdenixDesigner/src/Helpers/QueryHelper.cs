@@ -20,7 +20,12 @@ namespace Obdenix.Designer.Helpers
         /// </summary>
         public static Boolean ContainsCircularReferences(QueryListElementInfo query, Boolean startNextLevel = false, String querySourceToFind = null)
         {
-            if (query != null)
+            return ContainsCircularReferences(query, startNextLevel, querySourceToFind, new HashSet<String>());
+        }
+
+        private static Boolean ContainsCircularReferences(QueryListElementInfo query, Boolean startNextLevel, String querySourceToFind, HashSet<String> visited)
+        {
+            if (query != null && visited.Add(query.Name))
             {
                 DataElementInfoCollection allElements = ObdenixProject.Package.Data.Elements;
 
@@ -33,7 +38,7 @@ namespace Obdenix.Designer.Helpers
                 {
                     // Missing names, or elements that are not query lists, become null through the
                     // "as" cast and so return false on the next call.
-                    if (ContainsCircularReferences(allElements[referencedQuerySource] as QueryListElementInfo, false, querySourceToFind ?? query.Name))
+                    if (ContainsCircularReferences(allElements[referencedQuerySource] as QueryListElementInfo, false, querySourceToFind ?? query.Name, visited))
                         return true;
                 }
             }
@@ -52,7 +57,7 @@ namespace Obdenix.Designer.Helpers
                 query.ThrowIfNull(nameof(query));
                 query.AddParameters();
 
-                var scripts = query.CreateScriptsUntilAppliedStep(null, false);
+                var scripts = query.CreateScriptsUntilAppliedStep(untilAppliedStep, excludeUntilAppliedStep);
                 String functionName = scripts.Item1;
                 String functionBody = scripts.Item2;
                 List<String> includedScripts = scripts.Item3;
@@ -126,7 +131,7 @@ namespace Obdenix.Designer.Helpers
                         DataRow row = dataTable.NewRow();
 
                         foreach (ListElementColumnInfo column in columns)
-                            row[column.Name] = item.Properties[column.Name]?.Value ?? null;
+                            row[column.Name] = item.Properties[column.Name]?.Value ?? DBNull.Value;
 
                         dataTable.Rows.Add(row);
                     }

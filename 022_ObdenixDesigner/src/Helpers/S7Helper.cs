@@ -22,9 +22,8 @@ namespace Obdenix.Designer.Helpers
             String[] bmk = offsetString.Split('.');
             if (!Int32.TryParse(bmk[0], out _))
                 return false;
-            // A bit part is required. Note that 8 passes the check even though bits run from 0 to
-            // 7.
-            if (bmk.Length < 2 || !Int32.TryParse(bmk[1], out Int32 bit) || bit > 8)
+            // A bit part is required. Bits run from 0 to 7.
+            if (bmk.Length < 2 || !Int32.TryParse(bmk[1], out Int32 bit) || bit > 7)
                 return false;
             return true;
         }

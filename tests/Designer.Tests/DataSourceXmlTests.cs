@@ -38,6 +38,14 @@ public class DataSourceXmlTests
     }
 
     [Fact]
+    public void Renaming_a_data_source_passes_a_bare_data_and_a_longer_name()
+    {
+        Assert.True(Helpers.ScriptHelper.TryReplaceReferencedSource("local d = data\nreturn data.orders.id + data.orders2.id", null, "orders", "customers", out var script));
+
+        Assert.Equal("local d = data\nreturn data.customers.id + data.orders2.id", script);
+    }
+
+    [Fact]
     public void A_column_name_made_valid_does_not_clash_with_a_later_column()
     {
         var table = new DataTable();

@@ -44,6 +44,7 @@ namespace Obdenix.Designer.Helpers
         /// </summary>
         public static string EvalText(string text, ScriptEvaluator evaluator = null, bool evalParameter = true, bool throwOnException = false, bool writeTableFormatIfList = false)
         {
+            bool evalFailed = false;
             try
             {
                 // Parameters are expanded before code is parsed, so a placeholder becomes a
@@ -154,6 +155,7 @@ namespace Obdenix.Designer.Helpers
                         {
                             if (throwOnException)
                             {
+                                evalFailed = true;
                                 throw;
                             }
                             LogHelper.Error(ex);
@@ -173,9 +175,14 @@ namespace Obdenix.Designer.Helpers
                     }
                 }
 
+                if (isCode)
+                {
+                    throw new InvalidOperationException("Code blocks not defined correctly.");
+                }
+
                 return completeText.ToString();
             }
-            catch (Exception ex)
+            catch (Exception ex) when (!evalFailed)
             {
                 LogHelper.Error(ex);
                 // On any parse error the caller gets the original text, before parameter
@@ -596,12 +603,17 @@ namespace Obdenix.Designer.Helpers
             var matches = regex.Matches(script);
 
             bool replaced = false;
+            var scriptBuilder = new StringBuilder();
+            int offset = 0;
 
             foreach (Match match in matches)
             {
                 string fullMatch = match.Value;
-                // A bare "data" match has length 4, so Substring(5) here would throw for a match
-                // that is not followed by a member or indexer.
+                // A match without a member after "data", such as a bare "data", is skipped.
+                if (!fullMatch.StartsWith("data.", StringComparison.OrdinalIgnoreCase))
+                {
+                    continue;
+                }
                 string[] parts = fullMatch.Substring("data.".Length)
                                           .Split('.');
 
@@ -625,9 +637,9 @@ namespace Obdenix.Designer.Helpers
                     if (changed)
                     {
                         string replacement = "data." + string.Join(".", parts);
-                        // String.Replace changes every occurrence of the matched chain text,
-                        // including occurrences that were matched again later in the loop.
-                        script = script.Replace(fullMatch, replacement);
+                        // Only this occurrence of the chain is rewritten, at its match offset.
+                        scriptBuilder.Append(script, offset, match.Index - offset).Append(replacement);
+                        offset = match.Index + match.Length;
                         replaced = true;
                     }
                 }
@@ -635,7 +647,8 @@ namespace Obdenix.Designer.Helpers
 
             if (replaced)
             {
-                newScript = script;
+                scriptBuilder.Append(script[offset..]);
+                newScript = scriptBuilder.ToString();
                 return true;
             }
 
@@ -670,7 +683,8 @@ namespace Obdenix.Designer.Helpers
                             match.Value.Substring(0, match.Value.Length - oldSource.Length)
                             + newSource;
 
-                        bindingContent = bindingContent.Replace(match.Value, replacement);
+                        bindingContent = bindingContent.Substring(0, match.Index) + replacement
+                            + bindingContent.Substring(match.Index + match.Length);
 
                         newScript = "{" + bindingContent + "}";
                         return true;
@@ -706,6 +720,8 @@ namespace Obdenix.Designer.Helpers
             var matches = regex.Matches(script);
 
             bool replaced = false;
+            var scriptBuilder = new StringBuilder();
+            int offset = 0;
 
             foreach (Match match in matches)
             {
@@ -731,7 +747,8 @@ namespace Obdenix.Designer.Helpers
                     if (changed)
                     {
                         string replacement = "data." + string.Join(".", parts);
-                        script = script.Replace(fullMatch, replacement);
+                        scriptBuilder.Append(script, offset, match.Index - offset).Append(replacement);
+                        offset = match.Index + match.Length;
                         replaced = true;
                     }
                 }
@@ -739,7 +756,8 @@ namespace Obdenix.Designer.Helpers
 
             if (replaced)
             {
-                newScript = script;
+                scriptBuilder.Append(script[offset..]);
+                newScript = scriptBuilder.ToString();
                 return true;
             }
 
@@ -771,7 +789,7 @@ namespace Obdenix.Designer.Helpers
                         !foundFlow.Equals(excludeFlow, StringComparison.OrdinalIgnoreCase) &&
                         foundFlow.Equals(oldFlow, StringComparison.OrdinalIgnoreCase))
                     {
-                        script = script.Replace(match.Value, $"flows.{newFlow}");
+                        script = Regex.Replace(script, Regex.Escape(match.Value) + @"(?!\w)", _ => $"flows.{newFlow}");
                         replacedFlows.Add(foundFlow);
                     }
                 }
@@ -815,7 +833,7 @@ namespace Obdenix.Designer.Helpers
                             if (!replacedFunctions.Contains(match.Value)
                                 && name.Equals(oldFunction, StringComparison.OrdinalIgnoreCase))
                             {
-                                script = script.Replace(match.Value, replace);
+                                script = Regex.Replace(script, @"(?<![A-Za-z0-9_])" + Regex.Escape(match.Value), _ => replace);
                                 replacedFunctions.Add(match.Value);
                             }
                         }

@@ -440,9 +440,9 @@ internal static class SettingsHelper
         {
             try
             {
-                foreach (string combined in ConvertHelper.Split("|", "&ts", settings))
+                foreach (string combined in ConvertHelper.Split("|", "&ts;", settings))
                 {
-                    var values = ConvertHelper.Split("#", "&hs", combined);
+                    var values = ConvertHelper.Split("#", "&hs;", combined);
                     var device = new ObdenixEdgeDevice();
                     device.SetValues(values);
                     devices.AddOrIgnore(device);

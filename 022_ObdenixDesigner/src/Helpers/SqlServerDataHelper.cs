@@ -272,15 +272,12 @@ internal static class SqlServerDataHelper
 
       // Load may already have closed the reader; only when it hasn't, further result sets are
       // consumed and discarded so output parameters become readable.
-      if (!reader.IsClosed)
+      while (!reader.IsClosed)
       {
-        while (reader.NextResult())
-        {
-          // load all data sets into temporary tables, because we don't know
-          // how to handle multiple tables...
-          var dc = new DataTable();
-          dc.Load(reader);
-        }
+        // load all data sets into temporary tables, because we don't know
+        // how to handle multiple tables...
+        var dc = new DataTable();
+        dc.Load(reader);
       }
 
       // Output parameters must be set, since they are not in our parameter collection

@@ -220,6 +220,8 @@ namespace Obdenix.Designer.Helpers
                     stream.CopyTo(ms);
                   }
 
+                  ms.Position = 0;
+
                   thumbImg = new BitmapImage();
                   thumbImg.BeginInit();
                   thumbImg.CacheOption = BitmapCacheOption.OnLoad;

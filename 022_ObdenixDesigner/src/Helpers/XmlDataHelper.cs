@@ -156,7 +156,7 @@ namespace Obdenix.Designer.Helpers
                                 result = attr.Value;
                         }
                         // This is not an else-if. A one-part path also enters the else branch
-                        // below, so an element's text can overwrite a matching attribute value.
+                        // below, so a child element's text can overwrite a matching attribute value.
                         if (split.Length == 2)
                         {
                             if (element.Name.LocalName.Equals(split[0], StringComparison.Ordinal))
@@ -175,8 +175,8 @@ namespace Obdenix.Designer.Helpers
                         else
                         {
                             // A leaf row yields its own text for every such column, whatever the
-                            // column name.
-                            if (!element.HasElements)
+                            // column name, unless a one-part name matched one of its attributes.
+                            if (!element.HasElements && (split.Length != 1 || element.Attribute(split[0]) == null))
                                 result = element.Value;
                             else
                             {

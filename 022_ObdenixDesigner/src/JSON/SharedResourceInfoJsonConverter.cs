@@ -41,7 +41,7 @@ internal class SharedResourceInfoJsonConverter : JsonConverter<ResourceInfo>
 
             return new DummyResourceInfo(jObject.Value<string>("ID"));
         }
-        else if (value is JValue jValue)
+        else if (value is JValue jValue && jValue.Type != JTokenType.Null)
         {
             // A bare string is taken to be the ID that the write path produces for shared
             // resources.

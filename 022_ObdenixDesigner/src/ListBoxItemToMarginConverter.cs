@@ -39,6 +39,11 @@ namespace Obdenix.Designer
             // must keep a "FlowStepsLabel" there.
             Controls.Label flowStepLabel = (parentItemsControl?.GetParentOfBaseType<Grid>())?.FindName("FlowStepsLabel") as Controls.Label;
 
+            if (flowStepLabel is null)
+            {
+                return "0";
+            }
+
             // Only the label's own height counts here, so its top and bottom margins are taken out
             // of its desired size.
             var labelHeight =
@@ -47,8 +52,8 @@ namespace Obdenix.Designer
             int flowStepsLabelMargin = 10;
             int referenceLineMargin = 5;
 
-            // A null index, from an item with no ListBox parent, falls to the default and gets no
-            // extra margin.
+            // An item with no ListBox parent has no label either, so it already got a zero margin
+            // above; any index other than 0 falls to the default and gets no extra margin.
             switch (index)
             {
                 case 0:

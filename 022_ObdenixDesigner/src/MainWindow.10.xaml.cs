@@ -234,12 +234,12 @@ namespace Obdenix.Designer
                                             // The group copy goes just after the neighbour, in the
                                             // neighbour's own parent group.
                                             var desiredIndex = screenNode.CalculateGroupIndexForControl(otherControl) + 1;
-                                            this.CopyGroupNodeAtIndex(screenNode, currGroupNode, otherControl.GroupNumber, desiredIndex);
+                                            selectedControls[i] = this.CopyGroupNodeAtIndex(screenNode, currGroupNode, otherControl.GroupNumber, desiredIndex);
                                         }
                                         else if (otherGroup != null)
                                         {
                                             var desiredIndex = screenNode.CalculateGroupIndexForGroup(otherGroup.ID) + 1;
-                                            this.CopyGroupNodeAtIndex(screenNode, currGroupNode, otherGroup.ParentID, desiredIndex);
+                                            selectedControls[i] = this.CopyGroupNodeAtIndex(screenNode, currGroupNode, otherGroup.ParentID, desiredIndex);
                                         }
 
                                         // Drops the source group if it is left with no children

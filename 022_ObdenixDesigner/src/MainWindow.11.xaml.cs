@@ -382,7 +382,7 @@ namespace Obdenix.Designer
             {
                 Owner = this
             };
-            if (selectFileDialog.ShowDialog().GetValueOrDefault() && IsResourceFileValid(null, selectFileDialog.DisplayName))
+            if (selectFileDialog.ShowDialog().GetValueOrDefault() && IsResourceFileValid(treeViewNodeItem.Data, selectFileDialog.DisplayName))
             {
                 EditCloudResourceDialog editCloudResourceDialog = new EditCloudResourceDialog(selectFileDialog.FileIdentifier, cloudConnection)
                 {

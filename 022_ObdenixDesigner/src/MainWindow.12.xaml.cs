@@ -153,7 +153,7 @@ public partial class MainWindow : ObdenixWindow
 
           // Group names are compared in lower case. The group's own name is dropped from the list
           // so keeping the current name is not reported as a duplicate.
-          var originalGroupName = group.Name.ToLowerInvariant();
+          var originalGroupName = group.Name?.ToLowerInvariant();
 
           if (originalGroupName.IsNotNullOrEmpty())
             groupNames.Remove(originalGroupName);

@@ -138,21 +138,21 @@ namespace Obdenix.Designer
                 {
                     // Only items with a Source receive the template, and each one gets its own
                     // clone so pasted items do not share one template instance.
-                    foreach (var tileItem in this.Designer.SelectedItems.Cast<TileItem>().Where((TileItem a) => a.Model.Source != null).ToList())
+                    foreach (var tileItem in this.Designer.SelectedItems.OfType<TileItem>().Where((TileItem a) => a.Model.Source != null).ToList())
                     {
                         tileItem.Model.Template = template.Clone() as TemplateInfo;
                     }
                 }
                 else if (type == typeof(ListView2Item))
                 {
-                    foreach (var listView2Item in this.Designer.SelectedItems.Cast<ListView2Item>().Where((ListView2Item a) => a.Model.Source != null).ToList())
+                    foreach (var listView2Item in this.Designer.SelectedItems.OfType<ListView2Item>().Where((ListView2Item a) => a.Model.Source != null).ToList())
                     {
                         listView2Item.Model.Template = template.Clone() as TemplateInfo;
                     }
                 }
                 else if (type == typeof(TileView2Item))
                 {
-                    foreach (var tileView2Item in this.Designer.SelectedItems.Cast<TileView2Item>().Where((TileView2Item a) => a.Model.Source != null).ToList())
+                    foreach (var tileView2Item in this.Designer.SelectedItems.OfType<TileView2Item>().Where((TileView2Item a) => a.Model.Source != null).ToList())
                     {
                         tileView2Item.Model.Template = template.Clone() as TemplateInfo;
                     }
@@ -323,11 +323,13 @@ namespace Obdenix.Designer
                 // enabled. Otherwise the state stays as CheckHubConnectionAsync left it.
                 if (hubInfo?.AutoSynchronize ?? false)
                 {
-                    await SyncBoxesFromHubAsync(hubInfo.HubUrl, hubInfo.UserGroupKey, ct, true).ConfigureAwait(true);
-                    await SyncGlobalConnectionsFromHubAsync(hubInfo.HubUrl, hubInfo.UserGroupKey, ct, true).ConfigureAwait(true);
-                    // Synchronized is set only after both steps have finished. An exception in
+                    var boxesSynced = await SyncBoxesFromHubAsync(hubInfo.HubUrl, hubInfo.UserGroupKey, ct, true).ConfigureAwait(true);
+                    var connectionsSynced = await SyncGlobalConnectionsFromHubAsync(hubInfo.HubUrl, hubInfo.UserGroupKey, ct, true).ConfigureAwait(true);
+                    // Synchronized is set only after both steps have succeeded. A failure in
                     // either step leaves the state Unsynchronized instead.
-                    Current.ViewModel.IsHubConnectionActive = EditObdenixHubInfoDialogViewModel.ConnectionActiveState.Synchronized;
+                    Current.ViewModel.IsHubConnectionActive = boxesSynced && connectionsSynced
+                        ? EditObdenixHubInfoDialogViewModel.ConnectionActiveState.Synchronized
+                        : EditObdenixHubInfoDialogViewModel.ConnectionActiveState.Unsynchronized;
                 }
             }
             catch

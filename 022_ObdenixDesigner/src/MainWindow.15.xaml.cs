@@ -261,9 +261,9 @@ public partial class MainWindow : ObdenixWindow
         }
 
         // A target whose path starts with the dragged folder's path is the folder itself or lies
-        // inside it; moving there would make the folder its own ancestor. This is a plain prefix
-        // test on the path text.
-        if ((packageExplorerNode?.Data?.StartsWith(dragData.Value1)) ?? false)
+        // inside it; moving there would make the folder its own ancestor. The prefix must end at
+        // a path separator.
+        if (packageExplorerNode?.Data != null && (packageExplorerNode.Data == dragData.Value1 || packageExplorerNode.Data.StartsWith(dragData.Value1 + "/") || packageExplorerNode.Data.StartsWith(dragData.Value1 + "\\")))
         {
             return false;
         }
@@ -320,13 +320,14 @@ public partial class MainWindow : ObdenixWindow
                 {
                     return false;
                 }
-                // The target name is checked against the dragged folder's own subfolders, which
-                // catches some drops into its own children, because script folders do not use path
-                // prefixes.
-                if (sourceDataItem.Children.OfType<TreeViewNodeItem>().Any(child =>
-                        string.Equals(child.Name, packageExplorerNode.Name, StringComparison.OrdinalIgnoreCase)))
+                // The target's ancestors are checked for the dragged folder, which catches drops
+                // into its own descendants, because script folders do not use path prefixes.
+                for (var ancestor = packageExplorerNode.Parent; ancestor != null; ancestor = ancestor.Parent)
                 {
-                    return false;
+                    if (ancestor == sourceDataItem)
+                    {
+                        return false;
+                    }
                 }
                 if (dragData.Type == DragDataTypes.ControlScript)
                 {
@@ -484,14 +485,14 @@ public partial class MainWindow : ObdenixWindow
     }
 
     /// <summary>
-    /// Returns true when the target is a component group, or a control inside one, and the dragged
-    /// group on the current screen is itself a component instance; nesting one component instance
-    /// inside another is not allowed.
+    /// Returns true when the target is a group or a control inside a component instance, and the
+    /// dragged group on the current screen is itself a component instance; nesting one component
+    /// instance inside another is not allowed.
     /// </summary>
     private bool IsComponentInstanceDropOnGroupBlocked(TreeViewItem treeViewItem, DragEventArgs e, string data)
     {
         bool targetIsGroupOrChildControl = false;
-        if (treeViewItem?.Header is TreeViewNodeItem treeViewNodeItem && treeViewNodeItem.Object is ControlGroupInfo)
+        if (treeViewItem?.Header is TreeViewNodeItem treeViewNodeItem && treeViewNodeItem.Object is ControlGroupInfo targetGroup && (Designer?.Model as ScreenInfo)?.GetComponentInstanceForGroup(targetGroup.ID) != null)
         {
             var dropPosition = GetDropPosition(treeViewItem, e);
             // For a group node, only a drop on the node or just below it puts the item into the

@@ -105,12 +105,11 @@ namespace Obdenix.Designer
         private bool ValidateFunctionName(string name)
         {
             var originalName = ObjectContext.Get<string>("OriginalFunctionName");
-            // An invalid name is not rejected here. The checks below run on the corrected name
-            // offered by FunctionScriptHelper instead, and that corrected name is never passed
-            // back to the caller.
+            // A name that breaks the function naming rules is rejected before the other checks.
             if (!FunctionScriptHelper.ValidateFunctionOrParameterName(name, out var validName))
             {
-                name = validName;
+                MessageBoxHelper.ShowError(this, ResourcesHelper.GetValue("_General_TheNameIsInvalid_PleaseStartWithALetter_AvoidSpace"));
+                return false;
             }
 
             if (name.IsNullOrEmpty())

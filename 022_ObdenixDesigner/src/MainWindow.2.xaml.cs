@@ -324,7 +324,7 @@ namespace Obdenix.Designer
             {
                 case 1: // Save
                     await SaveDocumentWithoutActivatingAsync(document).ConfigureAwait(true);
-                    return true;
+                    return !document.Package.HasChanges;
                 case 2: // Don't Save
                     return true;
                 default: // Cancel
@@ -363,7 +363,7 @@ namespace Obdenix.Designer
                 return;
 
             // Validation problems let the user choose to save anyway. Dismissing that dialog
-            // abandons this save but still returns normally, so closing continues.
+            // abandons this save and leaves the package changed, so closing stops.
             var results = PackageHelper.ValidatePackage(package, false);
             if (results.Count > 0)
             {
@@ -407,21 +407,21 @@ namespace Obdenix.Designer
         }
 
         /// <summary>
-        /// This is an async void handler, so e.Cancel must be set before the first real await that
-        /// yields. If the prompt awaits asynchronously, WPF has already decided on closing by the
-        /// time e.Cancel is set.
+        /// This is an async void handler, so closing is cancelled before the first await and the
+        /// window is closed again once the prompts and cleanup have finished.
         /// </summary>
         private async void OnClosing(object sender, CancelEventArgs e)
         {
-            // Check all dirty tabs, not just the active one.
-            if (!await ConfirmCloseAllDocumentsAsync())
-            {
-                e.Cancel = true;
-            }
+            if (IsClosing)
+                return;
+            e.Cancel = true;
 
-            // Cleanup runs only when closing was not cancelled. Each step catches and logs its own
+            // Check all dirty tabs, not just the active one.
+            var confirmed = await ConfirmCloseAllDocumentsAsync();
+
+            // Cleanup runs only when closing was confirmed. Each step catches and logs its own
             // failures so one failure does not block the next.
-            if (!e.Cancel)
+            if (confirmed)
             {
                 try
                 {
@@ -456,6 +456,7 @@ namespace Obdenix.Designer
 
                 // IsClosing is set only after all cleanup awaits have finished.
                 IsClosing = true;
+                Dispatcher.BeginInvoke(new Action(Close));
             }
         }
 

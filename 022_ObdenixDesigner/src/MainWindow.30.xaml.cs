@@ -56,7 +56,7 @@ namespace Obdenix.Designer
 
                     var allowAllCertificates = ViewModel?.Package?.Browser?.AllowAllCertificates == true;
                     var userAgent = ViewModel?.Package?.Browser?.UserAgent;
-                    var allowCrossPlatformUsage = ViewModel?.Package?.Browser?.AllowCrossPlatformUsage == false;
+                    var allowCrossPlatformUsage = ViewModel?.Package?.Browser?.AllowCrossPlatformUsage == true;
                     CefSharpHelper.Initialize(new ObdenixCefSharpSettings(allowAllCertificates , userAgent,allowCrossPlatformUsage));
                 }
                 catch (Exception exception)
@@ -95,9 +95,9 @@ namespace Obdenix.Designer
                     if(retry == true)
                     {
                         closeWindowAfterLoaded = true;
-                        // Returning skips the rest of setup. The auto-save steps after the outer
+                        // Jumping ahead skips the rest of setup. The auto-save steps after the outer
                         // try still run, and then the window closes.
-                        return;
+                        goto AfterSetup;
                     }
                 }
 
@@ -373,6 +373,7 @@ namespace Obdenix.Designer
             }
 
             // This runs even after a failed startup or a retry request.
+            AfterSetup:
             await CheckIfAutoSavedFileExists();
             InitializeAutoSave();
 

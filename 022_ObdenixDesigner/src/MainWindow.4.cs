@@ -65,7 +65,7 @@ namespace Obdenix.Designer
                     var resource = await AddOrUpdateResourceAsync(string.Empty, file, resourceRoot).ConfigureAwait(true);
                     // Only the first file whose type maps to a control gets a control; later files
                     // are still added as resources.
-                    if (!addTheControl)
+                    if (!addTheControl || (resource == null && StringExtensions.IsNullOrEmpty(desiredControlTypeName)))
                     {
                         continue;
                     }

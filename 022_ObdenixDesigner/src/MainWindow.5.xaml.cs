@@ -400,7 +400,7 @@ public partial class MainWindow
         //if not then we abort the opening process
         if (!await ConfirmIfCurrentPackageHasChangedAsync().ConfigureAwait(true)) return;
 
-        this.TryRunWithDispatcher(() =>
+        this.TryRunWithDispatcher(async () =>
         {
             try
             {
@@ -446,9 +446,9 @@ public partial class MainWindow
                         if (dialog.ShowDialog() == true)
                         {
                             _ = SaveTempFilesToHub();
-                            // The returned task is not awaited, so errors thrown while opening are
-                            // not caught by the surrounding catch.
-                            OpenFromHub(dialog.Resource);
+                            // The returned task is awaited, so errors thrown while opening are
+                            // caught by the surrounding catch.
+                            await OpenFromHub(dialog.Resource);
                         }
                         
                     }
@@ -696,7 +696,7 @@ public partial class MainWindow
             var savePath = Path.Combine(Constants.ObdenixHubTempFilePath, path.Replace("/", "♠")).ToString();
 
             // The local temp file has to be written before ObdenixHUBHelper.SaveFile reads
-            // savePath. The upload call itself is not awaited here.
+            // savePath.
             await this.SaveFileAsync(savePath);
             ViewModel.PackageFolderPath = savePath;
             
@@ -705,7 +705,7 @@ public partial class MainWindow
             // Designer".
             hubUserName = hubUserName.IsNullOrEmpty() ? "Obdenix Designer" : hubUserName;
 
-            ObdenixHUBHelper.SaveFile(
+            await ObdenixHUBHelper.SaveFile(
                             ViewModel.ObdenixHubInfo.HubUrl,
                             ViewModel.ObdenixHubInfo.UserGroupKey,
                             savePath,
@@ -714,7 +714,7 @@ public partial class MainWindow
                             hubUserName,
                             CancellationToken.None
                             );
-        }).ConfigureAwait(true);
+        }).ConfigureAwait(true).Handle();
     }
 
     private async Task SyncToHub(string filePath, string hubFolder,string hubFileName)

@@ -171,8 +171,8 @@ namespace Obdenix.Designer
 							Name = nameof(DataElementInfoEventScriptNames.Refreshed),
 							Path = (e.Item as TreeViewNodeItem).GetFullPathFromNode(GetRefreshedScriptRoot())
 						});
-						// A newly created Refreshed event is addressed at index 0 from here on.
-						index = 0;
+						// A newly created Refreshed event is addressed at its appended position from here on.
+						index = data.Events.Count - 1;
 					}
 
 					var dialog1 = new EditScriptDataDialog(data.Events[index])

@@ -203,7 +203,6 @@ namespace Obdenix.Designer
             ViewModel.EditGlobalEventSwipedDownCommandExecuted += OnEditGlobalEventSwipedDownCommandExecuted;
             ViewModel.EditGlobalEventSwipedLeftCommandExecuted += OnEditGlobalEventSwipedLeftCommandExecuted;
             ViewModel.EditGlobalEventSwipedRightCommandExecuted += OnEditGlobalEventSwipedRightCommandExecuted;
-            ViewModel.EditGlobalEventSwipedRightCommandExecuted += OnEditGlobalEventSwipedRightCommandExecuted;
             ViewModel.EditGlobalEventKeyPressedCommandExecuted += OnEditGlobalEventKeyPressedCommandExecuted;
             ViewModel.EditGlobalEventKeyInputCommandExecuted += OnEditGlobalEventKeyInputCommandExecuted;
             ViewModel.EditGlobalEventScreenClickedCommandExecuted += OnEditGlobalEventScreenClickedCommandExecuted;

@@ -715,8 +715,8 @@ namespace Obdenix.Designer
                 foreach (var dataElement in package.Data.Elements)
                 {
                     // Sources are every element that is not one of the four variable types;
-                    // variables are listed by their own command. Flow usage is only checked here,
-                    // not for variables.
+                    // variables are listed by their own command. Flow usage is checked here and
+                    // for variables.
                     if (!(dataElement is ObdenixListElementInfo || dataElement is ObdenixStringElementInfo || dataElement is ObdenixNumberElementInfo || dataElement is ObdenixBooleanElementInfo)
                         && !package.IsDataElementUsedByControl(dataElement)
                         && !package.IsDataElementUsedByQuery(dataElement)
@@ -781,6 +781,7 @@ namespace Obdenix.Designer
                         && !package.IsDataElementUsedByControl(dataElement)
                         && !package.IsDataElementUsedByQuery(dataElement)
                         && !package.IsDataElementUsedByListElement(dataElement)
+                        && !package.IsDataElementUsedByFlows(dataElement)
                         && package.GetElementUsedInScriptFileNames(dataElement.Name).Count == 0)
                     {
                         string refreshedScript = dataElement.Events["Refreshed"]?.Script == null ? string.Empty : "✓";

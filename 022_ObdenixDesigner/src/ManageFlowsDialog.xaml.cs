@@ -301,7 +301,10 @@ namespace Obdenix.Designer
                         {
                             _flowsToRename.Remove(flow.ID);
                             _flows.Remove(flow);
-                            _selectedFlow = null;
+                            if (flow == _selectedFlow)
+                            {
+                                _selectedFlow = null;
+                            }
                             OkButton.IsEnabled = true;
 
                             if (_flows.Count == 0)

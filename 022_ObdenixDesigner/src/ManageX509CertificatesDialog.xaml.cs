@@ -252,9 +252,12 @@ namespace Obdenix.Designer
                     // With a prior selection, Select stays enabled even with no row, so the user
                     // can clear the choice.
                     var isSelected = CertificatesGrid.SelectedIndex >= 0;
-                    // change text from select to select nothing
-                    SelectButton.Content = isSelected ? ResourcesHelper.GetValue("_General_Select") : ResourcesHelper.GetValue("ManageX509CertificatesDialog_SelectNothing");
-                    SelectButton.IsEnabled = true;
+                    if (SelectButton != null)
+                    {
+                        // change text from select to select nothing
+                        SelectButton.Content = isSelected ? ResourcesHelper.GetValue("_General_Select") : ResourcesHelper.GetValue("ManageX509CertificatesDialog_SelectNothing");
+                        SelectButton.IsEnabled = true;
+                    }
                 }
             });
         }

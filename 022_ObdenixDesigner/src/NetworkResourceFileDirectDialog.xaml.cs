@@ -367,8 +367,8 @@ namespace Obdenix.Designer
                             break;
                         case 2:
                             // Create new: a null Id makes the connection be stored as a separate
-                            // one, and it is named from this window's Name.
-                            innerConnection.Name = ConnectionManagerHelper.CreateNameFromString(this.Name);
+                            // one, and it is named after the resource.
+                            innerConnection.Name = ConnectionManagerHelper.CreateNameFromString(InnerResource.Name);
                             innerConnection.Id = null;
                             break;
                         default:
@@ -379,8 +379,8 @@ namespace Obdenix.Designer
             }
 
             // Shared connections the user chose to update keep their name. All other paths rename
-            // the connection after this window.
-            _innerConnection.Name = ConnectionManagerHelper.CreateNameFromString(this.Name);
+            // the connection after the resource.
+            _innerConnection.Name = ConnectionManagerHelper.CreateNameFromString(InnerResource.Name);
 
             return true;
         }

@@ -20,6 +20,8 @@ namespace Obdenix.Designer;
 
 public partial class MainWindow
 {
+    private DateTime _savedFileWriteTime;
+
     private async Task<bool> SaveFileAsync(string fileName, Action? action = null)
     {
         var saved = false;
@@ -94,6 +96,7 @@ public partial class MainWindow
                         // The target is deleted before the move because File.Move without
                         // overwrite throws when the destination exists.
                         File.Move(packageFilePath, fileName);
+                        _savedFileWriteTime = File.GetLastWriteTimeUtc(fileName);
                     }
                     finally
                     {
@@ -160,6 +163,7 @@ public partial class MainWindow
                                 File.Delete(fileName);
                             }
                             File.Move(packageFilePath, fileName);
+                            _savedFileWriteTime = File.GetLastWriteTimeUtc(fileName);
                         }
                         finally
                         {
@@ -246,7 +250,7 @@ public partial class MainWindow
     /// </summary>
     private void OnExternalFileChanged(object sender, FileSystemEventArgs e)
     {
-        if (_suppressFileWatcher)
+        if (_suppressFileWatcher || File.GetLastWriteTimeUtc(e.FullPath) == _savedFileWriteTime)
         {
             return;
         }

@@ -112,14 +112,17 @@ public class PBMicrosoftSharepointAddEntryWithReturnValueBlock : ListBlock
                 else
                 {
                     // An unconnected input still gets a default so every non-ID column appears in
-                    // the call: '' for Text, 0 for Number, false for Boolean, and nothing after
-                    // "=" for any other data type.
+                    // the call: '' for Text, 0 for Number, false for Boolean, and nil for any
+                    // other data type.
                     if (column.DataType == Designer.DataModels.DataElementInfoTypes.Text)
                     {
                         sb.Append("'");
                     }
                     if (column.DataType == Designer.DataModels.DataElementInfoTypes.Number) sb.Append("0");
                     if (column.DataType == Designer.DataModels.DataElementInfoTypes.Boolean) sb.Append("false");
+                    if (column.DataType != Designer.DataModels.DataElementInfoTypes.Text
+                        && column.DataType != Designer.DataModels.DataElementInfoTypes.Number
+                        && column.DataType != Designer.DataModels.DataElementInfoTypes.Boolean) sb.Append("nil");
                     if (column.DataType == Designer.DataModels.DataElementInfoTypes.Text)
                     {
                         sb.Append("'");

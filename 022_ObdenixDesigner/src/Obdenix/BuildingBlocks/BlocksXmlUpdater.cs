@@ -461,7 +461,7 @@ namespace Obdenix.BuildingBlocks
                         var newBlockId = Guid.NewGuid().ToString("N");
                         var xflowstart = new XElement(ns + "block", new XAttribute("type", "pb_flow_start"), new XAttribute("id", newBlockId));
                         xfield = new XElement(ns + "field", new XAttribute("name", "FLOW"));
-                        xfield.Value = flowName;
+                        xfield.Value = flowName ?? string.Empty;
                         xflowstart.Add(xfield);
                         // The existing next is moved under the new block rather than copied, so
                         // the chain stays a single path and the old block never has two "next"

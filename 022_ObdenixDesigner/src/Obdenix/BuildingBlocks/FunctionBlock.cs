@@ -345,7 +345,7 @@ namespace Obdenix.BuildingBlocks
                 var value = Blockx.Lua.ValueToCode(this, $"_p{i}", Order.High);
 
                 // An empty socket falls back to a typed default. A type other than number, string
-                // or boolean adds nothing, so later arguments move one position left.
+                // or boolean gets nil, so later arguments keep their positions.
                 if (value != null)
                 {
                     argumentParamters.Append(value).Append(", ");
@@ -361,6 +361,10 @@ namespace Obdenix.BuildingBlocks
                 else if (paramType == DataType.Boolean)
                 {
                     argumentParamters.Append("false, ");
+                }
+                else
+                {
+                    argumentParamters.Append("nil, ");
                 }
             }
 
@@ -510,6 +514,11 @@ namespace Obdenix.BuildingBlocks
             {
                 activeFunction = functionNames.First();
                 funcField.SetOptions(functionNames, activeFunction);
+
+                if (_withReturnValue)
+                {
+                    SetOutputToReturnType(listName, activeFunction);
+                }
             }
 
             UpdateInputs(listName, activeFunction, false);
@@ -634,7 +643,7 @@ namespace Obdenix.BuildingBlocks
                     }
                     else
                     {
-                        // A parsed type other than String, Number or Boolean adds no argument.
+                        // A parsed type other than String, Number or Boolean passes nil.
                         switch (extensionDataType)
                         {
                             case DataType.String:
@@ -645,6 +654,9 @@ namespace Obdenix.BuildingBlocks
                                 break;
                             case DataType.Boolean:
                                 argumentParamters.Append("false, ");
+                                break;
+                            default:
+                                argumentParamters.Append("nil, ");
                                 break;
                         }
                     }

@@ -47,12 +47,14 @@ namespace Obdenix.BuildingBlocks
             var connection = GetFieldValue<string>("CONNECTION");
             var programName = Lua.ValueToCode(this, "PROGRAMNAME", Order.None);
             var variableName = Lua.ValueToCode(this, "VARIABLENAME", Order.None);
+            if (programName.IsNullOrEmpty()) programName = "''";
+            if (variableName.IsNullOrEmpty()) variableName = "''";
 
             if (connection.IsNullOrEmpty()) return "-- !!! The block lacks the connection !!!\n";
 
             // Returned as an expression with Order.None so the calling block decides on
-            // parentheses. Unconnected program or variable inputs are inserted as returned by
-            // ValueToCode.
+            // parentheses. Unconnected program or variable inputs are inserted as empty Lua
+            // strings.
             return ($"connections.getfromid('{connection}').readvariable({programName}, {variableName})", Order.None);
         }
     }

@@ -47,8 +47,11 @@ namespace Obdenix.BuildingBlocks
         {
             var connection = GetFieldValue<string>("CONNECTION");
             var programName = Lua.ValueToCode(this, "PROGRAMNAME", Order.None);
+            if (string.IsNullOrEmpty(programName)) programName = "nil";
             var variableName = Lua.ValueToCode(this, "VARIABLENAME", Order.None);
+            if (string.IsNullOrEmpty(variableName)) variableName = "nil";
             var variableValue = Lua.ValueToCode(this, "VALUE", Order.None);
+            if (string.IsNullOrEmpty(variableValue)) variableValue = "nil";
 
             if (connection.IsNullOrEmpty()) return "-- !!! The block lacks the connection !!!\n";
 

@@ -158,8 +158,23 @@ public class PBBuildStringBlock : Block
             }
         }
 
-        // The text goes inside a [[ ]] long bracket, so quotes in it need no escaping.
-        return ($"string.gsubph([[{textFormat}]], {{ {string.Join(", ", paramDefinitions)} }})", Order.Atomic);
+        // The text goes inside a Lua long bracket, so quotes in it need no escaping.
+        string level = LongBracketLevel(textFormat);
+        return ($"string.gsubph([{level}[{textFormat}]{level}], {{ {string.Join(", ", paramDefinitions)} }})", Order.Atomic);
+    }
+
+    /// <summary>
+    /// Returns the shortest run of '=' whose closing long bracket does not occur in the text.
+    /// </summary>
+    private static string LongBracketLevel(string? text)
+    {
+        string content = (text ?? string.Empty) + "]";
+        string level = string.Empty;
+        while (content.Contains("]" + level + "]"))
+        {
+            level += "=";
+        }
+        return level;
     }
 
     public override bool HasDefaultQuickAddBlock(Connection connection)

@@ -7,7 +7,7 @@ namespace Obdenix.BuildingBlocks
     /// Statement block that emits data.VAR = data.VAR + VALUE, adding the value to a global number
     /// variable.
     /// </summary>
-    [BlockDescription("Changes the variable by the specified value.", "Statement", "VALUE:dynamic; VAR:Enum", "<block type=\"pb_change_number_variable\"><field name=\"VAR\">TimerSeconds</field><value name=\"VALUE\"><block type=\"math_number\"><field name=\"NUM\">-1</field></block>"), TypeName("pb_change_number_variable", "pb_change_number_variable_2")]
+    [BlockDescription("Changes the variable by the specified value.", "Statement", "VALUE:dynamic; VAR:Enum", "<block type=\"pb_change_number_variable\"><field name=\"VAR\">TimerSeconds</field><value name=\"VALUE\"><block type=\"math_number\"><field name=\"NUM\">-1</field></block></value></block>"), TypeName("pb_change_number_variable", "pb_change_number_variable_2")]
     public class PBChangeNumberVariableBlock : Block
     {
         public PBChangeNumberVariableBlock(Workspace workspace, string typeName, string id)

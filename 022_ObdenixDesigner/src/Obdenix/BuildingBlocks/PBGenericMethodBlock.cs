@@ -85,6 +85,12 @@ namespace Obdenix.BuildingBlocks
                 {
                     var paramName = parameter.Split(':')[0];
                     var paramType = parameter.Split(':')[1];
+                    // A type that got no input passes nil, so later arguments keep their positions.
+                    if (paramType != "Number" && paramType != "String" && paramType != "Boolean")
+                    {
+                        expressionBuilder.Append("nil, ");
+                        continue;
+                    }
                     // This counter must advance exactly as in UpdateInputs, or the arguments would
                     // read from the wrong sockets.
                     var value = Blockx.Lua.ValueToCode(this, $"_p{varCount}", Order.Unary);

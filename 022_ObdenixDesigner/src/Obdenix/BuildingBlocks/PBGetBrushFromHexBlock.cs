@@ -12,8 +12,6 @@ namespace Obdenix.BuildingBlocks
                     "<field name=\"TEXT\" xml:space=\"preserve\">#FFFFFF</field>" +
                 "</block>" +
             "</value>" +
-        "</block>" +
-        "</value>" +
         "</block>")]
     public class PBGetBrushFromHexBlock : Block
     {

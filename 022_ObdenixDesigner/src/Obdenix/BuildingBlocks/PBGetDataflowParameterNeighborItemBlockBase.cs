@@ -287,11 +287,17 @@ namespace Obdenix.BuildingBlocks
             return columns;
         }
 
+        internal static readonly HashSet<string> LuaReservedWords = new HashSet<string>(StringComparer.Ordinal)
+        {
+            "and", "break", "do", "else", "elseif", "end", "false", "for", "function", "goto", "if",
+            "in", "local", "nil", "not", "or", "repeat", "return", "then", "true", "until", "while",
+        };
+
         private static bool IsLuaIdentifier(string value)
         {
             // Matches names usable as plain Lua table keys: a letter or underscore, then letters,
-            // digits or underscores.
-            return Regex.IsMatch(value, "^[A-Za-z_][A-Za-z0-9_]*$");
+            // digits or underscores, and not a reserved Lua word.
+            return Regex.IsMatch(value, "^[A-Za-z_][A-Za-z0-9_]*$") && !LuaReservedWords.Contains(value);
         }
     }
 

@@ -36,10 +36,10 @@ namespace Obdenix.BuildingBlocks
             {
                 if (screens != null && screens.Length > 0)
                 {
-                    // This takes the first screen's controls even when scr names another screen,
-                    // and indexes [0] without checking that the list is non-empty.
-                    controls = ScreenHelper.GetScreenControls(screens[0]);
-                    ctrl = controls[0];
+                    // This keeps the stored screen when it still exists, else takes the first
+                    // screen, and selects its first control if it has any.
+                    controls = ScreenHelper.GetScreenControls(screens.Contains(scr) ? scr : screens[0]) ?? Array.Empty<string>();
+                    ctrl = controls.FirstOrDefault();
                 }
                 else
                 {

@@ -84,6 +84,8 @@ namespace Obdenix.BuildingBlocks
             // Order.Atomic asks each input for code that can stand alone as one call argument.
             string valueContent = Blockx.Lua.ValueToCode(this, "CONTENT", Order.Atomic);
             string valueDueDate = Blockx.Lua.ValueToCode(this, "DUE_DATE", Order.Atomic);
+            if (string.IsNullOrEmpty(valueDueDate))
+                valueDueDate = "nil";
 
             // With no data source selected, a Lua comment line is emitted instead of a call, so
             // the script still parses.

@@ -103,6 +103,10 @@ namespace Obdenix.BuildingBlocks
             }
 
             var method = methodsCached?.FirstOrDefault(m => m?.MethodId != null && string.Equals(m.MethodId.ToString(), methodNodeIdStr, StringComparison.Ordinal));
+            if (method == null)
+            {
+                return "-- !!! Method metadata not found. Please reset connection and reselect. !!!\n";
+            }
 
             if (inputArgumentsCount > 0)
             {
@@ -323,6 +327,10 @@ namespace Obdenix.BuildingBlocks
                 var eventInfo = new PBOpcUACallMethodWithConnectionEventInfo();
                 Blockx.Events.RaiseBlockChangedCustomEvent(this, eventInfo);
 
+            }
+            catch (Exception ex)
+            {
+                Workspace.ShowErrorMessageBox(ex.Message);
             }
             finally
             {

@@ -128,7 +128,7 @@ namespace Obdenix.BuildingBlocks
                 m?.MethodId != null && 
                 string.Equals(m.MethodId.ToString(), methodNodeIdStr, StringComparison.Ordinal));
 
-            if (parametersCount > 0 && selectedMethod?.InputArguments == null)
+            if (selectedMethod == null || (parametersCount > 0 && selectedMethod.InputArguments == null))
             {
                 return "-- !!! Method metadata (InputArguments) not found. Please reset connection and reselect. !!!\n";
             }
@@ -328,6 +328,10 @@ namespace Obdenix.BuildingBlocks
 
                     Events.RaiseBlockChangedCustomEvent(this, new PBOpcUACallMethodWithConnectionEventInfo());
                 }
+            }
+            catch (Exception ex)
+            {
+                Workspace.ShowErrorMessageBox(ex.Message);
             }
             finally
             {

@@ -368,6 +368,10 @@ namespace Obdenix.BuildingBlocks
                     updatePathIconField.StopRotate();
                 }
             }
+            catch (Exception ex)
+            {
+                Workspace.ShowErrorMessageBox(ex.Message);
+            }
             finally
             {
                 e.Handled = true;

@@ -124,9 +124,9 @@ internal class PBQueryReloadWithParamsMethodBlock : Block
                         || pInfo.Type == QueryListElementParameterInfoTypes.Number
                         || pInfo.Type == QueryListElementParameterInfoTypes.Boolean)
                     {
-                        // Uses index, which counts every parameter, while the inputs were numbered
-                        // only over supported types.
-                        var code = Blockx.Lua.ValueToCode(this, $"_p{index}", Order.Atomic);
+                        // index counts only supported types, matching how the inputs were
+                        // numbered.
+                        var code = Blockx.Lua.ValueToCode(this, $"_p{index++}", Order.Atomic);
                         if (code is not null)
                         {
                             _ = paramCode.Append(code)
@@ -152,8 +152,6 @@ internal class PBQueryReloadWithParamsMethodBlock : Block
                     {
                         _ = paramCode.Append("nil, ");
                     }
-
-                    index++;
                 }
 
                 // Trim then TrimEnd(',') drops the trailing ", ": "'a', 0, " becomes "'a', 0".

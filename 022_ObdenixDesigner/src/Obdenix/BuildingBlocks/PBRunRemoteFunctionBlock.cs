@@ -552,7 +552,7 @@ namespace Obdenix.BuildingBlocks
 
             // Builds a Lua string literal containing JSON. Each value is spliced in with "..", and
             // every value ends up quoted as a JSON string, numbers included. For example, with
-            // parameters a and b the result is '{"a": "' .. x .. '", "b": "' .. y .. '"}'.
+            // parameters a and b the result is '{"a": "' .. tostring(x) .. '", "b": "' .. tostring(y) .. '"}'.
             string jsonArg = "'{";
             foreach (var p in selectedFunction.Parameters)
             {
@@ -570,7 +570,7 @@ namespace Obdenix.BuildingBlocks
                     };
                 }
 
-                jsonArg += $"\"{p.ParameterName}\": \"' .. {arg} .. '\", ";
+                jsonArg += $"\"{p.ParameterName}\": \"' .. tostring({arg}) .. '\", ";
             }
 
             // Removes the trailing ", " after the last pair. With no parameters the result is

@@ -81,9 +81,8 @@ public class PBSendScreenVideoControlMicrosoftOneDriveBlock : Block
     {
         var connectionName = (string?) this.GetFieldValue("CONNECTION");
         var folder = (string?) this.GetFieldValue("FOLDER");
-        // FILENAME has no fallback, so an empty socket leaves that argument blank in the emitted
-        // call.
-        var fileName = Blockx.Lua.ValueToCode(this, "FILENAME", Order.None); 
+        // FILENAME falls back to an empty string, so an empty socket still yields a valid call.
+        var fileName = Blockx.Lua.ValueToCode(this, "FILENAME", Order.None) ?? "''";
         var width = Blockx.Lua.ValueToCode(this, "WIDTH", Order.None) ?? "''";
         var height = Blockx.Lua.ValueToCode(this, "HEIGHT", Order.None) ?? "''";
         

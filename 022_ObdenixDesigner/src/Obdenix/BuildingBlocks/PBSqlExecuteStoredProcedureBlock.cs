@@ -134,7 +134,7 @@ namespace Obdenix.BuildingBlocks
 
             string connectionId = GetFieldValue("CONNECTION") as string;
             string storedProcedure = GetFieldValue("SP") as string;
-            if (connectionId.IsNullOrEmpty() || storedProcedure.IsNullOrEmpty())
+            if (connectionId.IsNullOrEmpty() || storedProcedure.IsNullOrEmpty() || storedProcedure == "<select>")
             {
                 return "-- !!! The block lacks the connection or stored procedure !!!\n";
             }

@@ -829,11 +829,10 @@ internal static class XmlBlocks
 
         if (checkType == "String")
         {
-            // Only the String case passes propertyInfo.Name as it stands. Number, Boolean,
-            // Visibility and Brush lower-case it with ToLowerInvariant, so data for a string
-            // property keeps the original casing.
+            // The String case lower-cases propertyInfo.Name with ToLowerInvariant, as Number,
+            // Boolean, Visibility and Brush do, so data for a string property matches the getter.
             return BlockInfo.CreateXmlDefinition(@$"
-                    <block type=""pb_set_screen_control_property"" data=""{screen}~{control}~{propertyName}~{propertyInfo.Name}~{checkType}~{templateControl}"" xmlns=""{Constants.XmlNamespace}"">
+                    <block type=""pb_set_screen_control_property"" data=""{screen}~{control}~{propertyName}~{propertyInfo.Name.ToLowerInvariant()}~{checkType}~{templateControl}"" xmlns=""{Constants.XmlNamespace}"">
                         <value name=""VALUE"">
                             <block type=""text_2"">
                                 <field name=""TEXT""></field>

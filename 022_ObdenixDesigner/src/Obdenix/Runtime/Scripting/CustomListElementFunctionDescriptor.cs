@@ -97,12 +97,19 @@ namespace Obdenix.Runtime.Scripting
         /// <returns>Method results in Lua format.</returns>
         protected override object? Invoke(Script script, object? obj, object?[] pars, int argscount)
         {
-            // i walks pars in step with InputParameters and is also advanced for optional
-            // parameters.
+            // i walks pars in step with the input parameters that got a descriptor and is also
+            // advanced for optional parameters.
             int i = 0;
 
+            if (Function.InputParameters is not null)
             foreach (var p in Function.InputParameters)
             {
+                // Parameters without a resolvable type have no descriptor and no entry in pars.
+                if (!p.TryGetDotNetType(out _))
+                {
+                    continue;
+                }
+
                 // Optional parameters are never type checked.
                 if (!p.Optional)
                 {

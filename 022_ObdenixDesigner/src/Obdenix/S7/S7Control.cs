@@ -259,6 +259,14 @@ namespace Obdenix.S7
             int varTypeLengthBytes = ReadVarTypeLength(vt, dbnumber, offset);
             // The length written comes from the PLC's declared size, not from the buffer's length.
             byte[] buffer = DataToByteArray(vt, value, pos);
+            if (vt == VarType.String)
+            {
+                if (buffer.Length < varTypeLengthBytes)
+                {
+                    Array.Resize(ref buffer, varTypeLengthBytes);
+                }
+                buffer[0] = (byte)(varTypeLengthBytes - 2);
+            }
 
             // do not write with DBWrite for bit variables since this results in using bits instead of bytes
             if (!vt.Equals(VarType.Bit))
@@ -302,7 +310,7 @@ namespace Obdenix.S7
                     }
                     else
                     {
-                        ret = WriteArea(131, 0, offset + pos, varTypeLengthBytes, 1, buffer);
+                        ret = WriteArea(131, 0, offset * 8 + pos, varTypeLengthBytes, 1, buffer);
                     }
                     break;
                 case DataType.Input:
@@ -313,7 +321,7 @@ namespace Obdenix.S7
                     else
                     {
                         // write bit
-                        ret = WriteArea(129, 0, offset + pos, varTypeLengthBytes, 1, buffer);
+                        ret = WriteArea(129, 0, offset * 8 + pos, varTypeLengthBytes, 1, buffer);
                     }
                     break;
                 case DataType.Output:
@@ -323,7 +331,7 @@ namespace Obdenix.S7
                     }
                     else
                     {
-                        ret = WriteArea(130, 0, offset + pos, varTypeLengthBytes, 1, buffer);
+                        ret = WriteArea(130, 0, offset * 8 + pos, varTypeLengthBytes, 1, buffer);
                     }
                     break;
             }

@@ -252,7 +252,7 @@ namespace Obdenix
 			}
 
 			//stop if end char is out of the value bounds
-			if (start + length >= value.Length)
+			if (start + length > value.Length)
 			{
 				return value;
 			}

@@ -153,18 +153,27 @@ namespace Obdenix.Designer
 
             foreach (TreeViewItem item in items)
             {
-                if (item.Header.Equals(splittedPath[0]))
+                if (splittedPath[0].Equals(item.Header))
                 {
-                    item.IsExpanded = true;
                     // The Expanded handler is detached while the folder is loaded here, so setting
                     // IsExpanded does not also start the placeholder reload and load the same
                     // folder twice.
                     item.Expanded -= TreeViewItem_Expanded;
+                    item.IsExpanded = true;
                     var remaining = string.Join("/", splittedPath.Skip(1));
                     if (remaining.Length == 0)
                     {
                         // Last segment: Folder itself is the path of this node.
-                        await CreateTreeViewItems(Folder, item);
+                        var children = await CreateTreeViewItems(Folder, item);
+                        item.Items.Clear();
+                        foreach (var child in children)
+                        {
+                            item.Items.Add(child);
+                        }
+                        if (children.Count == 0)
+                        {
+                            item.Items.Add(new TreeViewItem { Header = null, IsEnabled = false, Visibility = Visibility.Hidden });
+                        }
                     }
                     else
                     {
@@ -177,7 +186,16 @@ namespace Obdenix.Designer
                             ? Folder[..^remainingWithTrailingSlash.Length]
                             : Folder;
 
-                        await CreateTreeViewItems(pathToLoad, item);
+                        var children = await CreateTreeViewItems(pathToLoad, item);
+                        item.Items.Clear();
+                        foreach (var child in children)
+                        {
+                            item.Items.Add(child);
+                        }
+                        if (children.Count == 0)
+                        {
+                            item.Items.Add(new TreeViewItem { Header = null, IsEnabled = false, Visibility = Visibility.Hidden });
+                        }
                         // Recursion uses the remaining relative path, but the paths loaded from
                         // the hub are still derived from the full Folder property.
                         await CreateTreeViewItemsFromAbsolutePath(remaining, item.Items);
@@ -250,7 +268,18 @@ namespace Obdenix.Designer
                 // Beginn des Pfads = RootFolder de 
                 var path = BuildFullPath(item);
 
-                var children = await CreateTreeViewItems(path, item);
+                List<TreeViewItem> children;
+                try
+                {
+                    children = await CreateTreeViewItems(path, item);
+                }
+                catch
+                {
+                    item.Items.Add(new TreeViewItem { Header = null });
+                    item.IsExpanded = false;
+                    MessageBoxHelper.ShowError(this, ResourcesHelper.GetValue("_General_ObdenixHubIsNotReachable"));
+                    return;
+                }
 
                 if (children.Count == 0)
                 {

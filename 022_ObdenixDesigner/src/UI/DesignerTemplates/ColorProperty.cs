@@ -19,6 +19,7 @@ namespace Obdenix.Designer.UI.DesignerTemplates
         private readonly IProjectColorPropertyConvertor _colorConvertor;
 
         private string _colorsRawValue;
+        private readonly Dictionary<string, string> _newColors = new Dictionary<string, string>();
         public Dictionary<string, string> Colors { get; }
 
         /// <summary>
@@ -61,10 +62,18 @@ namespace Obdenix.Designer.UI.DesignerTemplates
             //Call converters only if property value contains more items(applicable for styles)
             if (_colorConvertor != null)
             {
-                // The rewritten text is kept, so a later replacement edits this result rather than
-                // the value passed to the constructor.
-                _colorsRawValue = _colorConvertor.SetColors(_colorsRawValue, oldColor, newColor);
-                Property.SetValue(_propertyInstance, _colorsRawValue);
+                // All replacements so far are applied to the value passed to the constructor,
+                // first to placeholders and then to the new colors, so a new color that equals
+                // another original color is not replaced a second time.
+                _newColors[oldColor] = newColor;
+                var colorsRawValue = _colorsRawValue;
+                var index = 0;
+                foreach (var color in _newColors.Keys)
+                    colorsRawValue = _colorConvertor.SetColors(colorsRawValue, color, $"\u0001{index++}\u0001");
+                index = 0;
+                foreach (var color in _newColors.Values)
+                    colorsRawValue = _colorConvertor.SetColors(colorsRawValue, $"\u0001{index++}\u0001", color);
+                Property.SetValue(_propertyInstance, colorsRawValue);
                 return true;
             }
 

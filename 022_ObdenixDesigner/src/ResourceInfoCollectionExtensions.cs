@@ -175,10 +175,9 @@ namespace Obdenix.Designer
                                 if (index > -1 && index < fontPath.Length - 1)
                                 {
                                     FontData font = new FontData(fontPath.Substring(index + 1), resource.Path);
-                                    // installedFontNames is never filled, so this check passes
-                                    // every time; SortedList.Add throws if two fonts share a
-                                    // display name.
-                                    if (!installedFontNames.Contains(font.DisplayName)) fonts.Add(font.DisplayName, font);
+                                    // installedFontNames records each display name added, so a
+                                    // later font with the same display name is skipped.
+                                    if (!installedFontNames.Contains(font.DisplayName)) { fonts.Add(font.DisplayName, font); installedFontNames.Add(font.DisplayName); }
                                 }
                             }
                         }

@@ -470,7 +470,7 @@ namespace Obdenix.Designer.RestClient
             request.Method = "POST";
             request.KeepAlive = true;
             // HttpWebRequest.Timeout is in milliseconds.
-            request.Timeout = 180;
+            request.Timeout = 180 * 1000;
             request.Credentials = CredentialCache.DefaultCredentials;
 
             if (!username.IsNullOrWhiteSpace() && !password.IsNullOrWhiteSpace())
@@ -619,7 +619,7 @@ namespace Obdenix.Designer.RestClient
 
             // The boundary is "-----PCK" followed by a new GUID, so it is unique per upload.
             using var content = new MultipartFormDataContent("-----PCK" + boundary);
-            using (var dataContent = new ByteArrayContent(fContents))
+            var dataContent = new ByteArrayContent(fContents);
             {
                 dataContent.Headers.ContentType = new MediaTypeHeaderValue("application/octet-stream");
                 dataContent.Headers.ContentDisposition = new ContentDispositionHeaderValue("form-data")
@@ -627,8 +627,8 @@ namespace Obdenix.Designer.RestClient
                     Name = $"\"{packageName}\"",
                     FileName = $"\"{packageName}\""
                 };
-                // The part is disposed after the using block ends but before the post; the post
-                // relies on the part still being readable then.
+                // The part is disposed together with the multipart content after the post, so it
+                // is still readable when the post serializes it.
                 content.Add(dataContent);
             }
 

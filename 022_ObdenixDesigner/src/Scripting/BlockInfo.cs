@@ -14,8 +14,8 @@ public class BlockInfo
 {
     public const string XmlNone = "---";
     public const string XmlPrefix = "~XML#:";
-    public const string VariableIDParameterFormat = "___~VAR%1ID~___";
-    public const string VariableNameParameterFormat = "___~VAR%1NAME~___";
+    public const string VariableIDParameterFormat = "___~VAR{0}ID~___";
+    public const string VariableNameParameterFormat = "___~VAR{0}NAME~___";
 
     /// <summary>
     /// Gets the xml string defining the block.

@@ -45,7 +45,7 @@ internal static class CallbackArgumentsExtensions
                         // Function arguments are called with no arguments and their result is
                         // flattened one more level; a function that returns a function triggers
                         // another call.
-                        result.AddRange(MakeList(new[] { item.Function.Call() }));
+                        result.AddRange(MakeList(new[] { item.Type == DataType.ClrFunction ? item.Callback.Invoke(null, new DynValue[0]) : item.Function.Call() }));
                         break;
                     default:
                         result.Add(item);

@@ -19,8 +19,8 @@ internal static class DataElementInfoExtensions
     }
 
     /// <summary>
-    /// Strings are not matched here and end in NotSupportedException, while ToMemberDescriptor does
-    /// map StringElementInfo.
+    /// Strings are matched here as string values, just as ToMemberDescriptor maps
+    /// StringElementInfo.
     /// </summary>
     public static DynValue ToDynValue(this DataElementInfo element, IListElementUserData? listElementUserData)
     {
@@ -29,6 +29,7 @@ internal static class DataElementInfoExtensions
         // on the machine's culture.
         return element switch
         {
+            StringElementInfo => DynValue.NewString(Convert.ToString(element.Value, CultureInfo.InvariantCulture)),
             TimeElementInfo => DynValue.NewString(Convert.ToString(element.Value, CultureInfo.InvariantCulture)),
             NumberElementInfo => DynValue.NewNumber(Convert.ToDouble(element.Value, CultureInfo.InvariantCulture)),
             BooleanElementInfo => DynValue.NewBoolean(Convert.ToBoolean(element.Value, CultureInfo.InvariantCulture)),

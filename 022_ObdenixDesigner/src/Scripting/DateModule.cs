@@ -68,10 +68,19 @@ public class DateModule
         string newDateFormat = args.AsType(3, "changedateformatc", DataType.String, false).String;
         string newCultureString = args.AsType(4, "changedateformatc", DataType.String, false).String;
 
-        // An unknown culture name throws CultureNotFoundException here, outside the try block, so
-        // it is not mapped to a localized script error.
-        CultureInfo oldCulture = new CultureInfo(oldCultureString);
-        CultureInfo newCulture = new CultureInfo(newCultureString);
+        // An unknown culture name throws CultureNotFoundException here, which is mapped to a
+        // localized script error.
+        CultureInfo oldCulture;
+        CultureInfo newCulture;
+        try
+        {
+            oldCulture = new CultureInfo(oldCultureString);
+            newCulture = new CultureInfo(newCultureString);
+        }
+        catch (CultureNotFoundException)
+        {
+            throw new ScriptRuntimeException(ResourcesHelper.GetValue("DateModule_UnableToConvertDate"));
+        }
 
         if (!DateTime.TryParseExact(dateToChange, oldDateFormat, oldCulture, DateTimeStyles.None, out DateTime dateResult))
         {
@@ -176,7 +185,14 @@ public class DateModule
         string newFormat = args.AsType(1, "tostring", DataType.String, false).String;
 
         // FromUnixTime yields UTC, so the text shows UTC wall-clock time.
-        return DynValue.NewString(FromUnixTime(dateToConvert).ToString(newFormat));
+        try
+        {
+            return DynValue.NewString(FromUnixTime(dateToConvert).ToString(newFormat));
+        }
+        catch (Exception)
+        {
+            throw new ScriptRuntimeException(ResourcesHelper.GetValue("DateModule_UnableToConvertDate"));
+        }
     }
 
     [MoonSharpModuleMethod(Name = "totimetable")]
@@ -304,12 +320,20 @@ public class DateModule
                 pauseEnd = pauseEnd.AddDays(1);
             }
 
+            // In a shift that crosses midnight, a pause ending before the shift start belongs to
+            // the next day.
+            if (end.Day > start.Day && pauseEnd <= start)
+            {
+                pauseStart = pauseStart.AddDays(1);
+                pauseEnd = pauseEnd.AddDays(1);
+            }
+
             // Only the overlap is subtracted. For a shift of 08:00 to 16:00 and a pause of 15:30
             // to 17:00, 1800 seconds are removed.
             if (pauseEnd > start && pauseStart < end)
             {
-                // A pause at 01:00 during a 22:00 to 06:00 shift lies on day one, before start, so
-                // it does not overlap and is not subtracted.
+                // A pause at 01:00 during a 22:00 to 06:00 shift was moved to day two above, so
+                // it overlaps and is subtracted.
                 var latestStart = pauseStart > start ? pauseStart : start;
                 var earliestEnd = pauseEnd < end ? pauseEnd : end;
                 var duration = (int)earliestEnd.Subtract(latestStart).TotalSeconds;
@@ -320,7 +344,7 @@ public class DateModule
             // the loop at the first pair that pushes the total below zero.
             if (spanSeconds < 0)
             {
-                throw new Exception(ResourcesHelper.GetValue("DateModule_DurationCannotBeLessThanZero"));
+                throw new ScriptRuntimeException(ResourcesHelper.GetValue("DateModule_DurationCannotBeLessThanZero"));
             }
         }
 

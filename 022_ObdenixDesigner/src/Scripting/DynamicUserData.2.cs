@@ -267,6 +267,10 @@ namespace Obdenix.Designer.Scripting
             {
                 trySetIndexValue = TrySetIndex(script, this, DescriptorHelpers.UpperFirstLetter(DescriptorHelpers.Camelify(index.String)), value);
             }
+            if (!trySetIndexValue)
+            {
+                trySetIndexValue = TrySetIndexUnknown(script, this, index.String, value);
+            }
             return trySetIndexValue;
         }
 

@@ -399,7 +399,7 @@ namespace Obdenix.Designer.Scripting
         [MoonSharpVisible(true)]
         public double Max(int index)
         {
-            if (!Value.Items.ValidateIndex(index))
+            if (!Value.Columns.ValidateIndex(index))
             {
                 throw new ArgumentOutOfRangeException(nameof(index));
             }
@@ -422,7 +422,7 @@ namespace Obdenix.Designer.Scripting
         [MoonSharpVisible(true)]
         public double Min(int index)
         {
-            if (!Value.Items.ValidateIndex(index))
+            if (!Value.Columns.ValidateIndex(index))
             {
                 throw new ArgumentOutOfRangeException(nameof(index));
             }
@@ -444,7 +444,7 @@ namespace Obdenix.Designer.Scripting
         [MoonSharpVisible(true)]
         public double Sum(int index)
         {
-            if (!Value.Items.ValidateIndex(index))
+            if (!Value.Columns.ValidateIndex(index))
             {
                 throw new ArgumentOutOfRangeException(nameof(index));
             }
@@ -511,7 +511,7 @@ namespace Obdenix.Designer.Scripting
                 // A missing value compares as 0. The stored value is unboxed as double, which
                 // matches what Add(Table) writes for Number columns.
                 match = this.Value.Items.OfType<ObjectElementInfo>()
-                    .FirstOrDefault(item => doubleValue.Value == (double)(item.Properties[valueColumnIndex]?.Value ?? 0));
+                    .FirstOrDefault(item => doubleValue.Value == (double)(item.Properties[valueColumnIndex]?.Value ?? 0d));
             }
             else if (valueColumn.DataType == DataElementInfoTypes.Boolean)
             {

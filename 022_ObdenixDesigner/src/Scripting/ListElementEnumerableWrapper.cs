@@ -36,7 +36,11 @@ namespace Obdenix.Designer.Scripting
                     case "MoveNext":
                     case "moveNext":
                     case "move_next":
-                        return DynValue.NewCallback((c, a) => DynValue.NewBoolean(_enumerator.MoveNext()));
+                        return DynValue.NewCallback((c, a) =>
+                        {
+                            _hasTurnOnce = true;
+                            return DynValue.NewBoolean(_enumerator.MoveNext());
+                        });
                     case "Reset":
                     case "reset":
                         return DynValue.NewCallback((c, a) =>

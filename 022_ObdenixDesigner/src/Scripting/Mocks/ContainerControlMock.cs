@@ -77,8 +77,8 @@ internal class ContainerControlMock : FrameworkElementMock
             childControls = listView.Template.Controls;
         else if (control is LiveTileBoxInfo liveTileBox)
         {
-            // Live tile boxes have several tiles, so their controls are merged into one list; two
-            // tiles with the same child name make Add throw.
+            // Live tile boxes have several tiles, so their controls are merged into one list; when two
+            // tiles share a child name, the first one is kept.
             childControls = [];
             foreach (var liveTile in liveTileBox.Tiles)
                 childControls.AddRange(liveTile.Controls);
@@ -95,7 +95,7 @@ internal class ContainerControlMock : FrameworkElementMock
 
                     //  only elements with component name can be accessed by script
                     if (mock is not null && childControl.Name.IsNotNullOrEmpty())
-                        _controls.Add(childControl.Name, mock);
+                        _controls.TryAdd(childControl.Name, mock);
                 }
             }
     }

@@ -291,6 +291,7 @@ namespace Obdenix.Designer.Scripting
                 if (returnNeeded)
                 {
                     // Removed a check for "void" because some functions might not return any value. So we need to handle this and return NULL instead.
+                    if (result.Type == DataType.Void) return null;
                     if (result.Type != DataType.String && result.Type != DataType.Number && result.Type != DataType.Boolean && result.Type != DataType.UserData) throw new ScriptRuntimeException(ResourcesHelper.GetValue("_General_NothingReturnedOrReturnTypeIsNotValid_"));
                     return returnType == null
                         ? result.ToObject()

@@ -345,18 +345,18 @@ namespace Obdenix.Designer.Scripting
                         {
                             refreshedDataGroup = new LuaGroupSnippetNodeItem("Loc _General_Data_1_2", "Loc SnippetsCollection_TheNewDatavaluesAssociatedWithThisRefreshedEvent_") { ParentNode = mainGroup };
                             refreshedDataGroup.IsExpanded = false;
-                            // These paths keep ArgName's original casing, unlike the lowercased
-                            // paths elsewhere in this method.
-                            refreshedDataGroup.AddBooleanProperty("Loc _General_Connected", "Loc SnippetsCollection_TrueIfConnected_FalseOtherwise_CanBeNilIfDataAndNotTheConnec", $"{ScriptEventArgs.ArgName}.data.connected");
-                            refreshedDataGroup.AddBooleanProperty("Loc SnippetsCollection_IN0", "Loc SnippetsCollection_TheNewValueOfIN0_CanBeNilIfTheConnectionStatusChanged_", $"{ScriptEventArgs.ArgName}.data.in0");
-                            refreshedDataGroup.AddBooleanProperty("Loc SnippetsCollection_IN1_1", "Loc SnippetsCollection_TheNewValueOfIN1_CanBeNilIfTheConnectionStatusChanged_", $"{ScriptEventArgs.ArgName}.data.in1");
-                            refreshedDataGroup.AddBooleanProperty("Loc SnippetsCollection_IN2_1_2", "Loc SnippetsCollection_TheNewValueOfIN2_CanBeNilIfTheConnectionStatusChanged_", $"{ScriptEventArgs.ArgName}.data.in2");
-                            refreshedDataGroup.AddBooleanProperty("Loc SnippetsCollection_IN3_1_2_3", "Loc SnippetsCollection_TheNewValueOfIN3_CanBeNilIfTheConnectionStatusChanged_", $"{ScriptEventArgs.ArgName}.data.in3");
-                            refreshedDataGroup.AddBooleanProperty("Loc SnippetsCollection_OUT0", "Loc SnippetsCollection_TheNewValueOfOUT0_CanBeNilIfTheConnectionStatusChanged_", $"{ScriptEventArgs.ArgName}.data.out0");
-                            refreshedDataGroup.AddBooleanProperty("Loc SnippetsCollection_OUT1_1", "Loc SnippetsCollection_TheNewValueOfOUT1_CanBeNilIfTheConnectionStatusChanged_", $"{ScriptEventArgs.ArgName}.data.out1");
-                            refreshedDataGroup.AddBooleanProperty("Loc SnippetsCollection_OUT2_1_2", "Loc SnippetsCollection_TheNewValueOfOUT2_CanBeNilIfTheConnectionStatusChanged_", $"{ScriptEventArgs.ArgName}.data.out2");
-                            refreshedDataGroup.AddBooleanProperty("Loc SnippetsCollection_OUT3_1_2_3", "Loc SnippetsCollection_TheNewValueOfOUT3_CanBeNilIfTheConnectionStatusChanged_", $"{ScriptEventArgs.ArgName}.data.out3");
-                            refreshedDataGroup.AddStringProperty("Loc _General_Text_1", "Loc SnippetsCollection_TheNewValueOfText_CanBeNilIfTheConnectionStatusChanged_", $"{ScriptEventArgs.ArgName}.data.text");
+                            // These paths use the lowercased ArgName, like the other paths in
+                            // this method.
+                            refreshedDataGroup.AddBooleanProperty("Loc _General_Connected", "Loc SnippetsCollection_TrueIfConnected_FalseOtherwise_CanBeNilIfDataAndNotTheConnec", $"{ScriptEventArgs.ArgName.ToLowerInvariant()}.data.connected");
+                            refreshedDataGroup.AddBooleanProperty("Loc SnippetsCollection_IN0", "Loc SnippetsCollection_TheNewValueOfIN0_CanBeNilIfTheConnectionStatusChanged_", $"{ScriptEventArgs.ArgName.ToLowerInvariant()}.data.in0");
+                            refreshedDataGroup.AddBooleanProperty("Loc SnippetsCollection_IN1_1", "Loc SnippetsCollection_TheNewValueOfIN1_CanBeNilIfTheConnectionStatusChanged_", $"{ScriptEventArgs.ArgName.ToLowerInvariant()}.data.in1");
+                            refreshedDataGroup.AddBooleanProperty("Loc SnippetsCollection_IN2_1_2", "Loc SnippetsCollection_TheNewValueOfIN2_CanBeNilIfTheConnectionStatusChanged_", $"{ScriptEventArgs.ArgName.ToLowerInvariant()}.data.in2");
+                            refreshedDataGroup.AddBooleanProperty("Loc SnippetsCollection_IN3_1_2_3", "Loc SnippetsCollection_TheNewValueOfIN3_CanBeNilIfTheConnectionStatusChanged_", $"{ScriptEventArgs.ArgName.ToLowerInvariant()}.data.in3");
+                            refreshedDataGroup.AddBooleanProperty("Loc SnippetsCollection_OUT0", "Loc SnippetsCollection_TheNewValueOfOUT0_CanBeNilIfTheConnectionStatusChanged_", $"{ScriptEventArgs.ArgName.ToLowerInvariant()}.data.out0");
+                            refreshedDataGroup.AddBooleanProperty("Loc SnippetsCollection_OUT1_1", "Loc SnippetsCollection_TheNewValueOfOUT1_CanBeNilIfTheConnectionStatusChanged_", $"{ScriptEventArgs.ArgName.ToLowerInvariant()}.data.out1");
+                            refreshedDataGroup.AddBooleanProperty("Loc SnippetsCollection_OUT2_1_2", "Loc SnippetsCollection_TheNewValueOfOUT2_CanBeNilIfTheConnectionStatusChanged_", $"{ScriptEventArgs.ArgName.ToLowerInvariant()}.data.out2");
+                            refreshedDataGroup.AddBooleanProperty("Loc SnippetsCollection_OUT3_1_2_3", "Loc SnippetsCollection_TheNewValueOfOUT3_CanBeNilIfTheConnectionStatusChanged_", $"{ScriptEventArgs.ArgName.ToLowerInvariant()}.data.out3");
+                            refreshedDataGroup.AddStringProperty("Loc _General_Text_1", "Loc SnippetsCollection_TheNewValueOfText_CanBeNilIfTheConnectionStatusChanged_", $"{ScriptEventArgs.ArgName.ToLowerInvariant()}.data.text");
                         }
 
                         if (refreshedDataGroup != null)

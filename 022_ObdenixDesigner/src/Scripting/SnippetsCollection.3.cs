@@ -115,7 +115,7 @@ namespace Obdenix.Designer.Scripting
 
 						if (parameter.ParameterType == FunctionScriptParameterType.Boolean)
 						{
-							group.AddMethod("Loc _General_ConvertToText", "Loc SnippetsCollection_ChangesTheValueToAString_", $"string.tostring({parameter.ParameterName})", ReturnType.String);
+							group.AddMethod("Loc _General_ConvertToText", "Loc SnippetsCollection_ChangesTheValueToAString_", $"tostring({parameter.ParameterName})", ReturnType.String);
 						}
 					}
 					else

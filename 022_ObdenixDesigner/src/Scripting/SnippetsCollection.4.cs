@@ -44,15 +44,15 @@ internal partial class SnippetsCollection
             // Find values
             mainGroup = new LuaGroupSnippetNodeItem(Lang._General_FindValue) { ParentNode = elementItem, IsExpanded = false };
             elementItem.Children.Add(mainGroup);
-            // The insert prefix opens a quote before the column name but the lastindexof and
-            // contains prefixes below do not, so their inserted text differs in form from this
-            // one.
+            // The insert prefix opens a quote before the column name, and the lastindexof and
+            // contains prefixes below do the same, so their inserted text matches this one in
+            // form.
             mainGroup.AddMethod(Lang._General_IndexOf, Lang._General_GetTheRowIndexOfAnValueInTheList_,
                 "data." + listElement.Name + ".indexof('", "', )", "data." + listElement.Name + ".indexof('columnName', 'value')", ReturnType.Number);
             mainGroup.AddMethod(Lang._General_LastIndexOf, Lang._General_GetTheRowIndexOfAnValueInTheList_,
-                "data." + listElement.Name + ".lastindexof(", "', )", "data." + listElement.Name + ".lastindexof('columnName', 'value')", ReturnType.Number);
+                "data." + listElement.Name + ".lastindexof('", "', )", "data." + listElement.Name + ".lastindexof('columnName', 'value')", ReturnType.Number);
             mainGroup.AddMethod(Lang._General_Contains, Lang._General_DetermineIfTheListContainsAValue_,
-                "data." + listElement.Name + ".contains(", "', )", "data." + listElement.Name + ".contains('columnName', 'value')", ReturnType.Boolean);
+                "data." + listElement.Name + ".contains('", "', )", "data." + listElement.Name + ".contains('columnName', 'value')", ReturnType.Boolean);
 
             // Data aggregation
             mainGroup = new LuaGroupSnippetNodeItem(Lang._General_DataAggregation) { ParentNode = elementItem, IsExpanded = false };
@@ -214,6 +214,10 @@ internal partial class SnippetsCollection
                 var counter = 0;
                 foreach (var column in listElement.Columns)
                 {
+                    // Only the first four columns are written; ", ..." marks that more exist. A list
+                    // with columns a,b,c,d,e gives "{a=.., b=.., c=.., d=.., ...}" and the result
+                    // is not valid Lua table syntax.
+                    if (counter >= 4) { rowSB.Append(", ..."); break; }
                     // Length 1 means only the opening brace has been written, so a separator goes
                     // before every column except the first.
                     if (rowSB.Length > 1) rowSB.Append(", ");
@@ -235,10 +239,6 @@ internal partial class SnippetsCollection
                             throw new ArgumentOutOfRangeException();
                     }
                     counter++;
-                    // Only the first four columns are written; "..." marks that more exist. A list
-                    // with columns a,b,c,d,e gives "{a=.., b=.., c=.., d=..., ...}" and the result
-                    // is not valid Lua table syntax.
-                    if (counter >= 4) { rowSB.Append("..."); break; }
                 }
                 rowSB.Append('}');
                 var row = rowSB.ToString();
@@ -395,9 +395,9 @@ internal partial class SnippetsCollection
             DataHelper.CreateFolderSnippetNodeItemsForFolderElementMapQueries(keyValuePair, parentNode, false, usedIds,
                 (parentNode, elementItem, dataElement) =>
                 {
-                    // Plain assignment, not +=: only the last list visited decides the count, so
-                    // the Dataflows group is added only if that last element was a list.
-                    items = AddLuaItemsForList(elementItem, dataElement);
+                    // Accumulates with +=, so the Dataflows group is added as soon as any element
+                    // is a list.
+                    items += AddLuaItemsForList(elementItem, dataElement);
                 });
         }
 

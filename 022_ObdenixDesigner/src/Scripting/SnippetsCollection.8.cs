@@ -138,6 +138,7 @@ internal partial class SnippetsCollection
                 }
 
                 // dataflow fields
+                if (dataflowFields is not null)
                 foreach (DataElementInfo dataflowField in customData.Item1.Value.Properties)
                 {
                     // Dataflow fields are added straight to the main group, not to a group of
@@ -197,7 +198,7 @@ internal partial class SnippetsCollection
             DataElementInfo obdenixData = MainWindow.Current.ViewModel.Package.Data.Elements.FirstOrDefault(e => e.Name == scriptInfo.DataElementInfoName);
             // This is a second main group, titled with the data element's name. It is attached
             // directly to the node, next to the "this event" group rather than inside it.
-            BlockMainGroupSnippetNodeItem blockMainGroupSnippetNodeItemRefreshed = new(obdenixData.Name, "#F5EDE9", "#99451F")
+            BlockMainGroupSnippetNodeItem blockMainGroupSnippetNodeItemRefreshed = new(obdenixData?.Name ?? scriptInfo.DataElementInfoName, "#F5EDE9", "#99451F")
             {
                 ParentNode = node,
                 IsExpanded = true,

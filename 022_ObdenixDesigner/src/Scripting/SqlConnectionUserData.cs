@@ -87,9 +87,9 @@ namespace Obdenix.Designer.Scripting
 
             // Positions 1 and 2 are type-checked even when the call has fewer arguments; the
             // results are unused.
-            var tableListParameter = args.AsType(1, "executeStoredProcedure", DataType.Table, false);
+            var tableListParameter = args.AsType(1, "executeStoredProcedure", DataType.Table, true);
 
-            var returnValueIsESTable = args.AsType(2, "executeStoredProcedure", DataType.Boolean, false);
+            var returnValueIsESTable = args.AsType(2, "executeStoredProcedure", DataType.Boolean, true);
 
             // The pass-through object answers any index, so code reading the result of the stored
             // procedure still runs.

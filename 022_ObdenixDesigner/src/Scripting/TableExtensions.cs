@@ -1,4 +1,5 @@
 using MoonSharp.Interpreter;
+using System;
 using System.Collections.Generic;
 using System.Data;
 using Strings = Obdenix.StringExtensions;
@@ -84,7 +85,7 @@ namespace Obdenix.Designer.Scripting
                                 {
                                     // The column type is the CLR type of the first row's value, so
                                     // later rows must hold values convertible to it or the
-                                    // assignment throws.
+                                    // cell is left empty.
                                     dataTable.Columns.Add(new DataColumn(columnPair.Key.String, primitiveValue!.GetType()));
                                 }
                             }
@@ -113,11 +114,19 @@ namespace Obdenix.Designer.Scripting
                                 {
                                     if (columnPair.Key.Type == DataType.String &&
                                         columnPair.Key.String.IsNotNullOrWhiteSpace() &&
+                                        dataTable.Columns.Contains(columnPair.Key.String) &&
                                         columnPair.Value.TryConvertToPrimitiveValue(out object? primitiveValue))
                                     {
-                                        // Every key here must already be a column; a key missing
-                                        // from the first row makes the indexer throw.
-                                        newRow[columnPair.Key.String] = primitiveValue;
+                                        // Keys missing from the first row have no column and are
+                                        // skipped; values not convertible to the column type leave
+                                        // the cell empty.
+                                        try
+                                        {
+                                            newRow[columnPair.Key.String] = primitiveValue;
+                                        }
+                                        catch (ArgumentException)
+                                        {
+                                        }
                                     }
                                 }
 

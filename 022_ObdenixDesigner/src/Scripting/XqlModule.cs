@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Text;
 using MoonSharp.Interpreter;
 using Obdenix.Designer.DataModels;
@@ -81,9 +82,9 @@ public class XqlModule
 							}
 							else if (column.DataType == DataElementInfoTypes.Number)
 							{
-								// The number is appended with the current culture's formatting, so
-								// a decimal separator may come out as ','.
-								sb.Append(value ?? 0);
+								// The number is appended with invariant culture formatting, so
+								// the decimal separator is always '.'.
+								sb.Append(Convert.ToString(value ?? 0, CultureInfo.InvariantCulture));
 							}
 							else if (column.DataType == DataElementInfoTypes.Boolean)
 							{

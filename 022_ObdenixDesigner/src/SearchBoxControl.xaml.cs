@@ -901,6 +901,12 @@ public partial class SearchBoxControl : INotifyPropertyChanged
     {
         var point = e.GetPosition(sender as UIElement);
         var hitTestResult = VisualTreeHelper.HitTest(this, point);
+        if (hitTestResult is null)
+        {
+            Close();
+            return;
+        }
+
         var originalSource = hitTestResult.VisualHit;
         var textBox = originalSource.TryFindParent<TextBox>();
         var listbox = originalSource.TryFindParent<ListBox>();

@@ -311,26 +311,23 @@ public partial class SelectBacNetSubscriptionDialog : Window
                 rawProps = new Dictionary<string, object> { ["Error"] = ex.ToString() };
             }
 
-            await Task.Run(() =>
-            {
-                // _propertyObject is shared by all selections, so rebuilding it is locked against
-                // a second selection running at the same time.
-                lock (_propertyObject)
-                {
-                    _propertyObject.ClearProperties();
-                    foreach (var prop in rawProps)
-                    {
-                        _propertyObject.AddProperty(prop.Key, prop.Value);
-                    }
-                }
-            }).ConfigureAwait(false);
-
             await this.TryRunWithDispatcherAsync(async () =>
             {
                 // Results are shown only if the node is still selected, so a slow reply for an
                 // earlier click does not overwrite the current one.
                 if (NodesTreeView.SelectedItem == node)
                 {
+                    // _propertyObject is shared by all selections, so rebuilding it is locked against
+                    // a second selection running at the same time.
+                    lock (_propertyObject)
+                    {
+                        _propertyObject.ClearProperties();
+                        foreach (var prop in rawProps)
+                        {
+                            _propertyObject.AddProperty(prop.Key, prop.Value);
+                        }
+                    }
+
                     PropertyGrid.PropertyDefinitions.Clear();
                     PropertyGrid.PropertyDefinitions.Add(new()
                     {
@@ -438,6 +435,7 @@ public partial class SelectBacNetSubscriptionDialog : Window
             // browse.
             if (node.IsEnabled)
                 return;
+            var previous = node.Children.Where(c => c.Type == BacNetNodeType.Object && c.Reference != null).ToList();
             if (node.Type == BacNetNodeType.Device)
             {
                 // A placeholder row is shown while browsing; it stays in place if the browse
@@ -494,6 +492,14 @@ public partial class SelectBacNetSubscriptionDialog : Window
                         foreach (var child in childNodes!)
                         {
                             RestoreSelectedItems(child);
+                            var old = previous.FirstOrDefault(p =>
+                                child.Reference != null &&
+                                p.Reference!.DeviceInstance == child.Reference.DeviceInstance &&
+                                p.Reference.ObjectInstance == child.Reference.ObjectInstance &&
+                                p.Reference.TypeName == child.Reference.TypeName &&
+                                p.Reference.Address == child.Reference.Address);
+                            if (old != null && child.IsEnabled)
+                                child.IsMarked = old.IsMarked;
                         }
                     }).ConfigureAwait(false);
                 }

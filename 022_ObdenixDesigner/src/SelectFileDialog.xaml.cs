@@ -678,6 +678,50 @@ namespace Obdenix.Designer
                     }
                 }
             }
+            else if (_fileSourceType == FileSourceType.OneDrive || _fileSourceType == FileSourceType.SharePoint)
+            {
+                JObject entries = JObject.Parse(await this.GetFolderAndFileListAsync(token, identifier, cancellationToken));
+
+                // The synthetic SharePoint levels are token-to-name maps; each key becomes a string Tag.
+                if (_fileSourceType == FileSourceType.SharePoint &&
+                    (identifier == "root" || identifier == "SUBROOT" || identifier == "GROUPS" || identifier == "FOLLOWEDSITES"))
+                {
+                    foreach (JProperty property in entries.Properties())
+                    {
+                        TreeViewItem item = new TreeViewItem() { Header = property.Value.ToString(), Tag = property.Name };
+                        items.Add(item);
+                        item.Expanded += Item_Expanded;
+                        item.Items.Add(new TreeViewItem());
+                    }
+                    return items;
+                }
+
+                if (entries["value"] is not JArray values)
+                {
+                    throw new MessageException(ResourcesHelper.GetValue("_General_NoEntriesFound"));
+                }
+
+                foreach (JToken value in values)
+                {
+                    if (value is not JObject entry) continue;
+                    string name = entry.Value<string>("name") ?? entry.Value<string>("displayName") ?? string.Empty;
+
+                    if (entry["file"] == null && entry["remoteItem"]?["file"] == null)
+                    {
+                        // Folders, drives and sites load their children when expanded. Subsites merged
+                        // into a site's drive list are tagged "sites/{id}" so they are listed as sites.
+                        object tag = identifier.StartsWith("sites/") && entry["driveType"] == null ? "sites/" + entry.Value<string>("id") : entry;
+                        TreeViewItem item = new TreeViewItem() { Header = name, Tag = tag };
+                        items.Add(item);
+                        item.Expanded += Item_Expanded;
+                        item.Items.Add(new TreeViewItem());
+                    }
+                    else if (CheckDataType(name))
+                    {
+                        items.Add(new TreeViewItem() { Header = name, Tag = entry });
+                    }
+                }
+            }
             else
             {
                 throw new MessageException(ResourcesHelper.GetValue("_General_UnknownFileSourceType") + _fileSourceType.ToString());

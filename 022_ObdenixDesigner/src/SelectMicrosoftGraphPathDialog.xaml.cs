@@ -138,11 +138,12 @@ public partial class SelectMicrosoftGraphPathDialog : ObdenixWindow
 
             var resultingUrl = await new MicrosoftGraphHelper().GetAllGraphData(_microsoftGraphConnectionInfo, url, cancellationToken);
             // Subsites are appended to the drives' "value" array so both appear as children of the
-            // site; subsites then show as expandable through their "driveType"-less JObject tags.
+            // site; subsites are marked so they show as expandable site nodes.
             if (subsitesJson != null)
             {
                 foreach (var item in JObject.Parse(subsitesJson)["value"])
                 {
+                    item["_subsite"] = true;
                     ((JArray)resultingUrl["value"]).Add(item);
                 }
                 return resultingUrl.ToString();
@@ -348,6 +349,13 @@ public partial class SelectMicrosoftGraphPathDialog : ObdenixWindow
                     {
                         items.Add(new TreeViewItem { Header = ((JToken)entry).SelectToken("name"), Tag = entry });
                     }
+                    else if (entry["_subsite"] != null)
+                    {
+                        var treeViewItem = new TreeViewItem { Header = entry.Value<string>("displayName"), Tag = "sites/" + entry.Value<string>("id") };
+                        items.Add(treeViewItem);
+                        treeViewItem.Expanded += Item_Expanded;
+                        treeViewItem.Items.Add(new TreeViewItem());
+                    }
                     else if (entry["folder"] != null || entry["driveType"] != null)
                     {
                         var treeViewItem = new TreeViewItem { Header = ((JToken)entry).SelectToken("name"), Tag = entry };
@@ -526,8 +534,8 @@ public partial class SelectMicrosoftGraphPathDialog : ObdenixWindow
                 return;
             }
 
-            var entry = (JObject)selectedItem.Tag;
-            if (IsFile(entry, out var displayName, out var fileIdentifier1))
+            var entry = selectedItem.Tag as JObject;
+            if (entry != null && IsFile(entry, out var displayName, out var fileIdentifier1))
             {
                 DisplayName = displayName;
                 if (_fileSourceType == MicrosoftGraphDatasourceType.MicrosoftSharepointLibrary)

@@ -141,7 +141,7 @@ namespace Obdenix.Designer
         var result = await (new MicrosoftGraphHelper()).GetAllGraphData(_microsoftGraphConnectionInfo, uri, cancellationToken);
 
         // Subsites are appended to the drives array so one listing shows both; they lack driveType
-        // and folder, so CreateTreeViewItem shows them only if they carry those properties.
+        // and folder, so CreateTreeViewItem shows them as site nodes when listing a site path.
         if (subsitesJson != null)
         {
           var subsitesValue = JObject.Parse(subsitesJson)["value"];
@@ -448,6 +448,16 @@ namespace Obdenix.Designer
 
               // Drives (entries with driveType) are expandable like folders, so they also get the
               // placeholder.
+              newItem.Items.Add(new TreeViewItem());
+            }
+            else if (identifier.StartsWith("sites/") && entry["file"] == null && entry["id"] != null)
+            {
+              // Subsites are tagged with a "sites/{id}" key so expanding them uses the site branch.
+              var newItem = new TreeViewItem { Header = entry.Value<string>("displayName") ?? entry.Value<string>("name"), Tag = "sites/" + entry.Value<string>("id") };
+              items.Add(newItem);
+
+              newItem.Expanded += Item_Expanded;
+
               newItem.Items.Add(new TreeViewItem());
             }
           }

@@ -90,6 +90,7 @@ namespace Obdenix.Designer
             if (failed)
             {
                 Close();
+                return;
             }
 
             // A non-empty preselection counts as a valid choice, so Select is enabled without a
@@ -155,9 +156,12 @@ namespace Obdenix.Designer
                                     // The shared property object is refilled off the UI thread;
                                     // the semaphore keeps two refills from mixing.
                                     _propertyObject.ClearProperties();
-                                    foreach (System.ComponentModel.PropertyDescriptor property in nodeObject.GetProperties())
+                                    if (nodeObject != null)
                                     {
-                                        _propertyObject.AddProperty(property);
+                                        foreach (System.ComponentModel.PropertyDescriptor property in nodeObject.GetProperties())
+                                        {
+                                            _propertyObject.AddProperty(property);
+                                        }
                                     }
                                 }, cancellationToken).ConfigureAwait(false);
 

@@ -238,6 +238,46 @@ namespace Obdenix.Designer
                         return;
                     }
 
+                }
+
+                if (ThisDnsRadioButton.IsChecked == true)
+                {
+                    if (PreferredDnsTextBox.Text.IsNullOrWhiteSpace())
+                    {
+                        MessageBoxHelper.ShowError(this, ResourcesHelper.GetValue("SetIPv4AddressDialog_ThePreferredDNSMustBeDefined_"));
+                        PreferredDnsTextBox.Focus();
+                        return;
+                    }
+
+                    if (!IPAddress.TryParse(PreferredDnsTextBox.Text, out IPAddress _))
+                    {
+                        MessageBoxHelper.ShowError(this, ResourcesHelper.GetValue("SetIPv4AddressDialog_ThePreferredDNSIsNotValid_"));
+                        PreferredDnsTextBox.Focus();
+                        return;
+                    }
+
+                    // The alternate server is optional. Empty text skips validation and clears the
+                    // stored alternate value.
+                    if (AlternateDnsTextBox.Text.Length > 0)
+                    {
+                        if (AlternateDnsTextBox.Text.IsNullOrWhiteSpace())
+                        {
+                            MessageBoxHelper.ShowError(this, ResourcesHelper.GetValue("SetIPv4AddressDialog_TheAlternateDNSMustBeDefined_"));
+                            AlternateDnsTextBox.Focus();
+                            return;
+                        }
+
+                        if ((AlternateDnsTextBox.Text.Length > 0) && (!IPAddress.TryParse(AlternateDnsTextBox.Text, out IPAddress _)))
+                        {
+                            MessageBoxHelper.ShowError(this, ResourcesHelper.GetValue("SetIPv4AddressDialog_TheAlternateDNSIsNotValid_"));
+                            AlternateDnsTextBox.Focus();
+                            return;
+                        }
+                    }
+                }
+
+                if (ThisIpAddressRadioButton.IsChecked == true)
+                {
                     if (_ipv4Connection != null)
                     {
                         _ipv4Connection.IpAddress = IpAddressTextBox.Text;
@@ -276,48 +316,15 @@ namespace Obdenix.Designer
 
                 if (ThisDnsRadioButton.IsChecked == true)
                 {
-                    if (PreferredDnsTextBox.Text.IsNullOrWhiteSpace())
-                    {
-                        MessageBoxHelper.ShowError(this, ResourcesHelper.GetValue("SetIPv4AddressDialog_ThePreferredDNSMustBeDefined_"));
-                        PreferredDnsTextBox.Focus();
-                        return;
-                    }
-
-                    if (!IPAddress.TryParse(PreferredDnsTextBox.Text, out IPAddress _))
-                    {
-                        MessageBoxHelper.ShowError(this, ResourcesHelper.GetValue("SetIPv4AddressDialog_ThePreferredDNSIsNotValid_"));
-                        PreferredDnsTextBox.Focus();
-                        return;
-                    }
-
                     if (_ipv4Connection != null) 
                         _ipv4Connection.PreferredDnsAddress = PreferredDnsTextBox.Text;
                     else if (_interfaceConfiguration != null)
                         _interfaceConfiguration.DnsServer = PreferredDnsTextBox.Text;
 
-                    // The alternate server is optional. Empty text skips validation and leaves the
-                    // stored alternate value unchanged.
-                    if (AlternateDnsTextBox.Text.Length > 0)
-                    {
-                        if (AlternateDnsTextBox.Text.IsNullOrWhiteSpace())
-                        {
-                            MessageBoxHelper.ShowError(this, ResourcesHelper.GetValue("SetIPv4AddressDialog_TheAlternateDNSMustBeDefined_"));
-                            AlternateDnsTextBox.Focus();
-                            return;
-                        }
-
-                        if ((AlternateDnsTextBox.Text.Length > 0) && (!IPAddress.TryParse(AlternateDnsTextBox.Text, out IPAddress _)))
-                        {
-                            MessageBoxHelper.ShowError(this, ResourcesHelper.GetValue("SetIPv4AddressDialog_TheAlternateDNSIsNotValid_"));
-                            AlternateDnsTextBox.Focus();
-                            return;
-                        }
-
-                        if (_ipv4Connection != null)
-                            _ipv4Connection.AlternateDnsAddress = AlternateDnsTextBox.Text;
-                        else if (_interfaceConfiguration != null)
-                            _interfaceConfiguration.AlternateDnsServer = AlternateDnsTextBox.Text;
-                    }
+                    if (_ipv4Connection != null)
+                        _ipv4Connection.AlternateDnsAddress = AlternateDnsTextBox.Text;
+                    else if (_interfaceConfiguration != null)
+                        _interfaceConfiguration.AlternateDnsServer = AlternateDnsTextBox.Text;
 
                     // Only the box connection has a static-DNS flag. The edge configuration's DNS
                     // mode follows its Protocol.

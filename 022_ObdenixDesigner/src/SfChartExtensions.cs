@@ -176,7 +176,10 @@ namespace Obdenix.Designer
       // A blank label font removes the label style; otherwise a label template is generated, which
       // needs to know whether the axis is primary.
       if (chartAxisInfo.LabelFont.IsNullOrWhiteSpace())
+      {
         chartAxis.LabelStyle = null;
+        chartAxis.LabelTemplate = null;
+      }
       else chartAxis.UpdateAxisLabelTemplate(chartAxisInfo, primary);
       chartAxis.Header = chartAxisInfo.Header.IsNullOrEmpty() ? null : chartAxisInfo.Header;
       // A missing rotation angle resets to 0 rather than keeping the previous value.

@@ -392,7 +392,7 @@ public partial class ShowResourceReferencesDialog : ObdenixWindow
     {
         if (sender is FrameworkElement fe)
         {
-            if (fe.Tag is ListElementInfo element)
+            if (fe.Tag is DataElementInfo element)
             {
                 var hasShiftModifier = Keyboard.Modifiers == ModifierKeys.Shift;
                 var mainWindow = MainWindow.Current;

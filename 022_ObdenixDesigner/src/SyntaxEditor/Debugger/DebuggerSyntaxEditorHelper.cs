@@ -74,11 +74,9 @@ internal static class DebuggerSyntaxEditorHelper
 			return false;
 		}
 		var document = snapshotOffset.Snapshot.Document as ActiproSoftware.Text.IEditorDocument;
-		var parseData = document!.ParseData as ILLParseData;
-		// Line bounds are read from the current snapshot but the range is tied to the parse
-		// snapshot when one exists, so the bounds can differ if the text changed since the last
-		// parse.
-		var range = new TextSnapshotRange(parseData!.Snapshot ?? snapshotOffset.Snapshot, document!.CurrentSnapshot.Lines[snapshotOffset.Line.Index].StartOffset, document!.CurrentSnapshot.Lines[snapshotOffset.Line.Index].EndOffset);
+		// Line bounds are read from the current snapshot and the range is tied to that same
+		// snapshot, so the bounds match the text they describe.
+		var range = new TextSnapshotRange(document!.CurrentSnapshot, document!.CurrentSnapshot.Lines[snapshotOffset.Line.Index].StartOffset, document!.CurrentSnapshot.Lines[snapshotOffset.Line.Index].EndOffset);
 		var breakpointTagState = new CustomBreakpointIndicatorTag();
 		var tagVersionRange = document!.IndicatorManager.Breakpoints.Toggle(range, breakpointTagState);
 		if (tagVersionRange != null)

@@ -156,7 +156,7 @@ namespace Obdenix.Designer.SyntaxEditor
                                     |
                                     ( tFunction + nFuncName1 + nFuncBody )
                                     |
-                                    ( tFunctionLocal + nFunction + nFuncName1 + nFuncBody )
+                                    ( tFunctionLocal + tFunction + nFuncName1 + nFuncBody )
                                     |
                                     ( tLocal + nNameListWithAssign )
                                     |

@@ -316,8 +316,8 @@ namespace Obdenix.Designer
                 foreach (var item in package.GetScripts<ScriptInfo>())
                 {
                     // Only entries whose Item4 is null are processed, which matches the filter in
-                    // FindInOtherScripts.
-                    if (item.Item4 == null)
+                    // FindInOtherScripts. The script open in the editor was already handled above.
+                    if (item.Item4 == null && (this.EditScriptDataDialog.ScriptEditorControl.Script == null || (!(item.Item3 is FileScriptInfo && this.EditScriptDataDialog.ScriptEditorControl.Script is FileScriptInfo && item.Item3.Name == this.EditScriptDataDialog.ScriptEditorControl.Script.Name)) && !this.EditScriptDataDialog.ScriptEditorControl.Script.Equals(item.Item3)))
                     {
                         string script;
                         string tempPath = null;

@@ -26,10 +26,14 @@ internal static class TabControlExtensions
 				tabControl.Opacity = 1;
 			};
 			// The chain starts at index 1. Index 0 is reselected at the end, and it is taken to be
-			// loaded already. If item 1 is not a TabItem, nothing clears the zero opacity.
+			// loaded already. If item 1 is not a TabItem, the control is shown straight away.
 			if (tabControl.Items[1] is TabItem tabItemToPreload)
 			{
 				tabControl.PreloadTab(tabItemToPreload, onComplete);
+			}
+			else
+			{
+				onComplete();
 			}
 		}
 	}

@@ -305,7 +305,8 @@ internal static class PackageThemeService
 		// and its first colour. Two theme colour properties with the same name would make
 		// ToDictionary throw. First() is safe because GetProperties never records a property with
 		// no colours.
-		GetProperties(packageInfo.Manifest.Theme, colorProps);
+		if (packageInfo.Manifest.Theme != null)
+			GetProperties(packageInfo.Manifest.Theme, colorProps);
 
 		// Step 2: Create dictionary for color item lookups
 		Dictionary<string, ProjectColorItem> projColors = colorProps.Select(cp => new KeyValuePair<string, ProjectColorItem>(cp.Property.Name,

@@ -144,8 +144,8 @@ namespace Obdenix.Designer
 				table.Rows.Add(row);
 			}
 
-			// The offset is raised to 1 only once, on the first rebuild after the grid already has
-			// a source; Refresh then turns the row header on, and grid column indexes shift by
+			// The offset is raised to 1 once the grid already has a source, and Refresh also raises
+			// it whenever it turns the row header on, since grid column indexes then shift by
 			// one.
 			if (UserRolesGrid.ItemsSource != null && _columnsIndexOffset == 0)
 			{
@@ -165,6 +165,11 @@ namespace Obdenix.Designer
 
 			// With no columns there is nothing to show in a row header, so it is hidden.
 			UserRolesGrid.ShowRowHeader = UserRolesGrid.Columns.Count > 0;
+			if (UserRolesGrid.ShowRowHeader)
+			{
+				_columnsIndexOffset = 1;
+				UserRolesGrid.Tag = 1;
+			}
 
 			//Set csize type
 			ResetColumnsSize();

@@ -25,7 +25,9 @@ public class IpAddressJsonConverter : JsonConverter
         
     public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
     {
-        // Expects a string token; a null or malformed value makes the parse throw.
+        // Expects a string token or null; a malformed value makes the parse throw.
+        if (reader.TokenType == JsonToken.Null)
+            return null;
         return IPAddress.Parse((string)reader.Value);
     }
 }

@@ -266,9 +266,8 @@ internal class ConditionalFormattingDialogViewModel : ViewModelBase
                     foreach (var block in item.AndBlockConditionItems)
                         SelectedRule.AndBlockConditionItems.Add(block);
 
-                    // The promoted block's siblings are added to OrBlockItems again without
-                    // clearing it first, so they end up listed twice, and the promoted block
-                    // itself is still kept.
+                    // OrBlockItems is cleared and refilled with the promoted block's siblings.
+                    SelectedRule.OrBlockItems.Clear();
                     foreach (var blocks in OrBlockItems)
                         SelectedRule.OrBlockItems.Add(blocks);
                 }
@@ -417,8 +416,8 @@ internal class ConditionalFormattingDialogViewModel : ViewModelBase
         if (Convert.ToString(parameter) == "andBlock")
         {
             // Deleting the main AND block replaces it with the first OR block, when one exists,
-            // and clears it otherwise. The remaining OR blocks are added again on top of the
-            // existing ones, as in the single-condition delete above.
+            // and clears it otherwise. The remaining OR blocks replace the existing ones, as in
+            // the single-condition delete above.
             if (SelectedRule.OrBlockItems.Count > 0)
             {
                 ObservableCollection<OrBlockItem> orBlockItems = new ObservableCollection<OrBlockItem>();
@@ -432,6 +431,7 @@ internal class ConditionalFormattingDialogViewModel : ViewModelBase
                 foreach (var item in orBlockItem.AndBlockConditionItems)
                     SelectedRule.AndBlockConditionItems.Add(item);
 
+                SelectedRule.OrBlockItems.Clear();
                 foreach (var blocks in orBlockItems)
                     SelectedRule.OrBlockItems.Add(blocks);
             }

@@ -434,12 +434,16 @@ namespace Obdenix.Designer.ViewModels
 					}
 				else
 					{
-					// With no sourceNode a deeper entry is neither consumed nor broken out of, so
-					// the loop does not advance.
+					// With no sourceNode a deeper entry has no parent to attach to, so it is
+					// consumed and skipped.
 					if (sourceNode is not null)
 						{
 						// Add sub queries from next level.
 						AddSubQueries(sourceNode, subElementInfos, level + 1, ref index);
+						}
+					else
+						{
+						index++;
 						}
 					}
 				}

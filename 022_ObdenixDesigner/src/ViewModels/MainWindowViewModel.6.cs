@@ -274,6 +274,12 @@ namespace Obdenix.Designer.ViewModels
             if (targetNodeItem.Name?.StartsWith(sourceNodeItem.Name) == true)
                 return;
 
+            for (var ancestor = targetNodeItem; ancestor != null; ancestor = ancestor.Parent)
+            {
+                if (ancestor == sourceNodeItem)
+                    return;
+            }
+
             sourceNodeItem.Parent?.Children.Remove(sourceNodeItem);
             targetNodeItem.Children.Add(sourceNodeItem);
             sourceNodeItem.Parent = targetNodeItem;
@@ -294,19 +300,30 @@ namespace Obdenix.Designer.ViewModels
 
             foreach (var child in children)
             {
-                if (child is TreeViewLeafItem)
+                if (child is TreeViewLeafItem leaf)
                 {
+                    // As in MoveScript, a leaf's attached script is matched by reference; its name
+                    // is only used when none is attached.
+                    ScriptInfo leafScript = leaf.Object switch
+                    {
+                        ValueTuple<object, ScriptInfo> scriptTuple => scriptTuple.Item2,
+                        ValueTuple<ScreenInfo, object, ScriptInfo> scriptTuple => scriptTuple.Item3,
+                        _ => null
+                    };
                     var scriptLocation = Package
                 .GetScripts<ScriptInfo>().FirstOrDefault(x =>
                 {
+                    if (leafScript != null)
+                        return x.Item3 == leafScript;
+
                     if (x.Item3 is DataEventScriptInfo)
                     {
                         return x.Item2 is DataElementInfo datainfo
-                            && string.Equals(datainfo.Name, sourceNodeItem.Name, StringComparison.OrdinalIgnoreCase);
+                            && string.Equals(datainfo.Name, leaf.Name, StringComparison.OrdinalIgnoreCase);
                     }
 
                     //Screen >Event/>Controlevent / or package global event 
-                    return string.Equals(x.Item3.Name, sourceNodeItem.Name, StringComparison.OrdinalIgnoreCase);
+                    return string.Equals(x.Item3.Name, leaf.Name, StringComparison.OrdinalIgnoreCase);
                 });
                         
                     //Update script paths of TreeViewLeafItems

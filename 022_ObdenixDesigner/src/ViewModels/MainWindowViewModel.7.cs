@@ -148,6 +148,16 @@ namespace Obdenix.Designer.ViewModels
                     CurrentScreenIndex = targetItemPositon;
                     MainWindow.Current.SetDesignerScreen(CurrentScreenIndex);
                 }
+                else if (sourceItemPositon < CurrentScreenIndex && targetItemPositon > CurrentScreenIndex)
+                {
+                    CurrentScreenIndex--;
+                    MainWindow.Current.SetDesignerScreen(CurrentScreenIndex);
+                }
+                else if (sourceItemPositon > CurrentScreenIndex && targetItemPositon < CurrentScreenIndex && targetItemPositon != -1)
+                {
+                    CurrentScreenIndex++;
+                    MainWindow.Current.SetDesignerScreen(CurrentScreenIndex);
+                }
             }
 
             MainWindow.Current.ScreensQuickAccessControl.Reload();
@@ -397,7 +407,7 @@ namespace Obdenix.Designer.ViewModels
                 File.Delete(targetFilePath);
             }
             
-            using (FileStream sourceFile = new FileStream(sourceFilePath, FileMode.Open))
+            using (FileStream sourceFile = new FileStream(sourceFilePath, FileMode.Open, FileAccess.Read, FileShare.Read))
             {
                 using (FileStream targetFile = new FileStream(targetFilePath, FileMode.Create))
                 {
@@ -565,8 +575,8 @@ namespace Obdenix.Designer.ViewModels
                     try
                     {
                         ResourceInfo resource = Package.Resources.GetByIdOrPathOrSourceValue(node.Data);
-                        // The leaf's Name is used as the file name in the new folder.
-                        string newPath = (theNewNodeItem.Data + "\\" + node.Name).Replace("\\", "/").TrimStart('/');
+                        // The resource's file name is kept in the new folder.
+                        string newPath = (theNewNodeItem.Data + "\\" + resource.FileName).Replace("\\", "/").TrimStart('/');
                         string oldFilePath = Path.Combine(TempPackageResourcesFolderPath, resource.Path);
                         string newFilePath = Path.Combine(TempPackageResourcesFolderPath, newPath);
                         string directory = Path.GetDirectoryName(newFilePath);

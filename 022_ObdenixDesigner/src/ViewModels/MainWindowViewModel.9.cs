@@ -60,7 +60,7 @@ internal partial class MainWindowViewModel : ViewModelBase
             return false;
         }
 
-        var connectionsFilePath = Path.Combine(packageZipFilePath, "ConnectionSettings.json");
+        var connectionsFilePath = Path.Combine(Path.GetDirectoryName(manifestFilePath), "ConnectionSettings.json");
         string connectionsJson = null;
 
         await Task.Run(async () =>

@@ -60,14 +60,15 @@ namespace Obdenix.Designer.ViewModels
         /// </summary>
         public Rule Clone()
         {
-            // The initializer replaces the constructor's collections, so the new AND and OR lists
-            // carry no CollectionChanged handlers; ThenBlockItems keeps its handler.
+            // The initializer replaces the constructor's collections, so the new AND list gets its
+            // CollectionChanged handler attached again below; ThenBlockItems keeps its handler.
             var rule = new Rule()
             {
                 AndBlockConditionItems = new ObservableCollection<ContitionBlockItem>(),
                 OrBlockItems = new ObservableCollection<OrBlockItem>(),
                 Title = Title
             };
+            rule.AndBlockConditionItems.CollectionChanged += rule.AndBlockConditions_CollectionChanged;
 
             foreach (var c in AndBlockConditionItems)
             {

@@ -102,7 +102,8 @@ namespace Obdenix.Designer.Views.Administration
 
                 // The original package collection is reordered in place as well, so the order
                 // changes even if the dialog is cancelled.
-                OrderConnections(CurrentPackageConnections);
+                if (CurrentPackageConnections != null)
+                    OrderConnections(CurrentPackageConnections);
                 OrderConnections(InnerPackageConnections);
 
                 ShowConnectionCollection(ResourcesHelper.GetValue("ConnectionManagerDialog_UsedInCurrentVisualization"), InnerPackageConnections,
@@ -179,6 +180,13 @@ namespace Obdenix.Designer.Views.Administration
                     MessageBoxHelper.ShowError(this,
                         ResourcesHelper.GetValue(
                             "ConnectionManagerDialog_ToUsePersonalAndHubConnectionsAPasswordMustBeDefined_"));
+                    return;
+                }
+
+                // Without a key the stored personal and hub files are left as they are.
+                if (InnerDesignerPassword == null)
+                {
+                    DialogResult = true;
                     return;
                 }
 
@@ -602,6 +610,8 @@ namespace Obdenix.Designer.Views.Administration
                             else
                             {
                                 MainWindow.Current.ViewModel.GlobalCredentialKey = key;
+                                InnerDesignerPassword = key;
+                                InnerSaveDesignerPassword = true;
                             }
                         }
                     }
@@ -619,7 +629,7 @@ namespace Obdenix.Designer.Views.Administration
                             MessageBoxHelper.ShowError(this, ResourcesHelper.GetValue("ConnectionManagerDialog_TheStoredConnectionInformationCouldNotBeRead_BecauseTheCorre"));
                             // With no password both collections stay empty.
                             // CurrentDesignerConnections is non-null here, so OK later skips the
-                            // init prompt and saves them with a null password.
+                            // init prompt, and with no password it does not save them.
                             CurrentDesignerConnections = new ConnectionInfoCollection();
                             HUBConnections = new ConnectionInfoCollection();
                             return;

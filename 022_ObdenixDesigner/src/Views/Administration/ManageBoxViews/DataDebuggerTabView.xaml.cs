@@ -336,7 +336,7 @@ namespace Obdenix.Designer.Views.Administration.ManageBoxViews
                     return;
                 }
 
-                if (updatePreview)
+                if (updatePreview && ReferenceEquals(node, this._previewViewModel.SelectedDataExplorerItem))
                 {
                     var capture = JsonSerializer.Deserialize<DataDebuggerPreviewCapture>(json, new JsonSerializerOptions
                     {
@@ -356,7 +356,8 @@ namespace Obdenix.Designer.Views.Administration.ManageBoxViews
             }
             finally
             {
-                if (updatePreview && !token.IsCancellationRequested)
+                if (updatePreview && !token.IsCancellationRequested
+                    && ReferenceEquals(node, this._previewViewModel.SelectedDataExplorerItem))
                 {
                     this._previewViewModel.IsInAction = false;
                 }

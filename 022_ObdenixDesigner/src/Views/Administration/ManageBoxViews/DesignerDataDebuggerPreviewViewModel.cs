@@ -142,9 +142,10 @@ namespace Obdenix.Designer.Views.Administration.ManageBoxViews
                 // name falls back to string instead of throwing.
                 var type = string.IsNullOrEmpty(col.TypeName) ? null : Type.GetType(col.TypeName);
                 if (type == null) type = typeof(string);
-                // Duplicate column names make DataTable throw here, since column names must be
-                // unique.
-                table.Columns.Add(col.Name, type);
+                // Column names must be unique, so a repeated name gets a numeric suffix.
+                var name = col.Name;
+                for (var n = 2; !string.IsNullOrEmpty(name) && table.Columns.Contains(name); n++) name = col.Name + "_" + n;
+                table.Columns.Add(name, type);
             }
 
             foreach (var row in grid.Rows)

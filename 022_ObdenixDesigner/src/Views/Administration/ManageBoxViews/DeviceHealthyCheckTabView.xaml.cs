@@ -312,6 +312,8 @@ public partial class DeviceHealthyCheckTabView
             }
             catch (TaskCanceledException)
             {
+                ViewModel.CloudConnectionState = DeviceHealthState.CanNotCheck;
+                ViewModel.CloudConnectionStateText = _cantCheckText;
                 return;
             }
             catch

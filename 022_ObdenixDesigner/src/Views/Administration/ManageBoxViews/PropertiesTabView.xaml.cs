@@ -5,6 +5,7 @@ using Obdenix.Designer.DataModels;
 using Obdenix.Designer.Helpers;
 using Obdenix.Designer.Views.ViewModels.ManageBox;
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
@@ -92,7 +93,7 @@ namespace Obdenix.Designer.Views.Administration.ManageBoxViews
                     properties.Add(new PropertyInfo
                     {
                         Name = key,
-                        Value = jValue.Value as string ?? string.Empty
+                        Value = Convert.ToString(jValue.Value, CultureInfo.InvariantCulture) ?? string.Empty
                     });
                 }
             }

@@ -89,6 +89,7 @@ namespace Obdenix.Designer.Views.Administration.ManageBoxViews
                             ResourcesHelper.GetValue(
                                 "TabsView_ThereAreSomeChangesOnTheCurrentTab_DoYouWantToSave_")))
                     {
+                        e.Handled = true;
                         var result = await currentControl.SaveDataAsync();
 
                         if (!result)

@@ -370,9 +370,10 @@ public abstract class PBListFindValueGrowableBlockBase : ListBlock
     }
 
     /// <summary>
-    /// Matches names such as my_col1; names starting with a digit or holding spaces do not match.
+    /// Matches names such as my_col1; names starting with a digit or holding spaces, and reserved
+    /// Lua words, do not match.
     /// </summary>
-    static bool IsLuaIdentifier(string value) => Regex.IsMatch(value, "^[A-Za-z_][A-Za-z0-9_]*$");
+    static bool IsLuaIdentifier(string value) => Regex.IsMatch(value, "^[A-Za-z_][A-Za-z0-9_]*$") && !PBGetDataflowParameterNeighborItemBlockBase.LuaReservedWords.Contains(value);
 
     #endregion
 }

@@ -401,9 +401,8 @@ public class PBMicrosoftSharePointSaveScreenshotWithConnectionBlock : Block
     {
         string connection = (string)GetFieldValue("CONNECTION");
         string path = (string)GetFieldValue("FOLDER");
-        // Unlike the base64 block there is no '' fallback here, so an unconnected filename leaves
-        // the second argument empty.
-        string filename = Lua.ValueToCode(this, "FILENAME", Order.High);
+        // As in the base64 block, an unconnected filename becomes ''.
+        string filename = Lua.ValueToCode(this, "FILENAME", Order.High) ?? "''";
         if (connection.IsNullOrEmpty())
         {
             return "-- !!! The block lacks the connection !!!\n";

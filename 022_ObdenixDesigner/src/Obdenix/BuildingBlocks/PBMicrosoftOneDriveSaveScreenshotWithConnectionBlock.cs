@@ -51,9 +51,8 @@ public class PBMicrosoftOneDriveSaveScreenshotWithConnectionBlock : Block
     {
         string connectionId = (string)GetFieldValue("CONNECTION");
         string folder = (string)GetFieldValue("FOLDER");
-        // Unlike the base64 block there is no fallback here, so an unconnected filename input
-        // gives whatever the generator returns for a missing value.
-        string filename = Lua.ValueToCode(this, "FILENAME", Order.High);
+        // As in the base64 block, an unconnected filename input becomes an empty string.
+        string filename = Lua.ValueToCode(this, "FILENAME", Order.High) ?? "''";
 
         // Without a connection id a script comment is emitted instead of a call.
         if (string.IsNullOrEmpty(connectionId))

@@ -81,7 +81,7 @@ namespace Obdenix.BuildingBlocks
             string connection = GetFieldValue<string>("CONNECTION");
             string path = GetFieldValue<string>("FOLDER");
 
-            string filename = Blockx.Lua.ValueToCode(this, "FILENAME", Order.None);
+            string filename = Blockx.Lua.ValueToCode(this, "FILENAME", Order.None) ?? "''";
 
             // Without a connection a Lua comment is emitted instead of a call, so the script still
             // parses and the gap is visible in the output.

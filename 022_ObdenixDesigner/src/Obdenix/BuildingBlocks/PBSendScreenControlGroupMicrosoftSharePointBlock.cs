@@ -80,7 +80,7 @@ namespace Obdenix.BuildingBlocks
             string connection = GetFieldValue<string>("CONNECTION");
             string path = GetFieldValue<string>("FOLDER");
 
-            string filename = Blockx.Lua.ValueToCode(this, "FILENAME", Order.None);
+            string filename = Blockx.Lua.ValueToCode(this, "FILENAME", Order.None) ?? "''";
 
             // An empty connection yields a Lua comment line rather than a call with an empty
             // connection id.

@@ -87,7 +87,7 @@ namespace Obdenix.BuildingBlocks
         {
             string conn = (string)GetFieldValue("CONNECTION");
             string folder = (string)GetFieldValue("FOLDER");
-            string fileName = Lua.ValueToCode(this, "FILENAME", Order.None);
+            string fileName = Lua.ValueToCode(this, "FILENAME", Order.None) ?? "''";
             // An empty width or height input becomes the script literal '' rather than being left
             // out of the call.
             string width = Lua.ValueToCode(this, "WIDTH", Order.None) ?? "''";

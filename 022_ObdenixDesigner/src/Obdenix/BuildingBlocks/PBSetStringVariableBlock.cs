@@ -51,8 +51,8 @@ namespace Obdenix.BuildingBlocks
 
         public override CodeInfo GenerateCode()
         {
-            // An empty value socket assigns 0, not an empty string.
-            string value = Lua.ValueToCode(this, "VALUE", Order.None) ?? "0";
+            // An empty value socket assigns an empty string.
+            string value = Lua.ValueToCode(this, "VALUE", Order.None) ?? "''";
             string varName = (string) this.GetFieldValue("VAR");
             // Without a variable no assignment is emitted, only a Lua comment, so the script still
             // parses.

@@ -775,7 +775,7 @@ internal static class XmlBlocks
                     // caller passed. Those two data segments stay empty unless they were set
                     // earlier.
                     return BlockInfo.CreateXmlDefinition(@$"
-                    <block type=""pb_set_screen_control_property"" data=""{screen}~{control}~{propertyName}~{propertyInfo.Name}~{checkType}~{templateControl}:valueListMock{valueListMockParameter}"" xmlns=""{Constants.XmlNamespace}"">
+                    <block type=""pb_set_screen_control_property"" data=""{screen}~{control}~{propertyName}~{propertyInfo.Name.ToLowerInvariant()}~{checkType}~{templateControl}:valueListMock{valueListMockParameter}"" xmlns=""{Constants.XmlNamespace}"">
                         
                     </block>");
                 }

@@ -67,6 +67,7 @@ namespace Obdenix.BuildingBlocks
                     if (columnInfo.DataType == DataElementInfoTypes.Text) sb.Append("'");
                     if (columnInfo.DataType == DataElementInfoTypes.Number) sb.Append("0");
                     else if (columnInfo.DataType == DataElementInfoTypes.Boolean) sb.Append("false");
+                    else if (columnInfo.DataType != DataElementInfoTypes.Text) sb.Append("nil");
                     if (columnInfo.DataType == DataElementInfoTypes.Text) sb.Append("'");
                 }
 

@@ -11,7 +11,7 @@ namespace Obdenix.BuildingBlocks
         description: "Executes code protected and intercepts errors. Returns `true` if successful, otherwise `false`.",
         output: "Boolean",
         fields: "ERRMSGVAR:VariableRef; ERRTYPEVAR:VariableRef; ERRCODEVAR:VariableRef",
-        examples: "<block type=\"controls_trycatchfn\"><statement name=\"RUN\"><block type=\"pb_list_method\" data=\"BS_reloadandawait_list_LIST~reloadandawait~True~False~True\"><field name=\"LIST\">Hub_Calendar_Values</field></block>"
+        examples: "<block type=\"controls_trycatchfn\"><statement name=\"RUN\"><block type=\"pb_list_method\" data=\"BS_reloadandawait_list_LIST~reloadandawait~True~False~True\"><field name=\"LIST\">Hub_Calendar_Values</field></block></statement></block>"
     )]
     public class ControlsTryCatchFnBlock : Block
     {

@@ -12,7 +12,7 @@ namespace Obdenix.BuildingBlocks
     [BlockDescription("Sets a temporary variable `VAR` to `VALUE`.", 
                       "Statement",
                       "VALUE:Any; VAR:VariableRef",
-                      "<block type=\"variables_set\" data=\"index~Number\"><field name=\"VAR\" variabletype=\"Number\">index</field><value name=\"VALUE\"><block type=\"pb_list_indexof\"><field name=\"LIST\">Orders</field><field name=\"COLUMN\">Ordernumber</field><value name=\"VALUE\"><block type=\"pb_get_listitem_string_column_index\" data=\"False~True\"><field name=\"LIST\">CurrentAssembly</field><field name=\"COLUMN\">OrderNumber</field><value name=\"INDEX\"><block type=\"math_number\"><field name=\"NUM\">0</field></block>")]
+                      "<block type=\"variables_set\" data=\"index~Number\"><field name=\"VAR\" variabletype=\"Number\">index</field><value name=\"VALUE\"><block type=\"pb_list_indexof\"><field name=\"LIST\">Orders</field><field name=\"COLUMN\">Ordernumber</field><value name=\"VALUE\"><block type=\"pb_get_listitem_string_column_index\" data=\"False~True\"><field name=\"LIST\">CurrentAssembly</field><field name=\"COLUMN\">OrderNumber</field><value name=\"INDEX\"><block type=\"math_number\"><field name=\"NUM\">0</field></block></value></block></value></block></value></block>")]
     public class VariablesSetBlock : Block
     {
         /// <summary>

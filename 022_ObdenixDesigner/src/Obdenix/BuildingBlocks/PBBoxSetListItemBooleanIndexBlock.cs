@@ -11,7 +11,7 @@ namespace Obdenix.BuildingBlocks;
 /// line of script.
 /// </summary>
 [TypeName("pb_box_set_boolean_index")]
-[BlockDescription("Sets the value in the specified line.", "Statement", "VALUE:dynamic; LIST:Enum; COLUMN:Enum", "<block type=\"pb_box_set_boolean_index\"><field name=\"LIST\">BoxSingleVariableData</field><field name=\"COLUMN\">BoxSingleVariable</field><value name=\"VALUE\"><block type=\"logic_boolean\"><field name=\"BOOL\">TRUE</field></block>")]
+[BlockDescription("Sets the value in the specified line.", "Statement", "VALUE:dynamic; LIST:Enum; COLUMN:Enum", "<block type=\"pb_box_set_boolean_index\"><field name=\"LIST\">BoxSingleVariableData</field><field name=\"COLUMN\">BoxSingleVariable</field><value name=\"VALUE\"><block type=\"logic_boolean\"><field name=\"BOOL\">TRUE</field></block></value></block>")]
 public class PBBoxSetListItemBooleanIndexBlock : ListBlock
 {
     public PBBoxSetListItemBooleanIndexBlock(Workspace workspace, string typeName, string id) : base(workspace, typeName,

@@ -14,7 +14,7 @@ namespace Obdenix.BuildingBlocks;
 /// of the selected list.
 /// </summary>
 [TypeName("pb_box_set_listitem_fix", "pb_box_set_listitem_fix_2")]
-[BlockDescription("Sets the values in the specified line.", "Statement", "INDEX:dynamic; LIST:Enum", "<block type=\"pb_box_set_listitem_fix\"><field name=\"LIST\">BoxListVariableData</field><value name=\"INDEX\"><block type=\"math_convert\"><value name=\"VALUE\"><block type=\"pb_get_screen_control_property\" data=\"Screen1~RowIndex_Textbox~_General_Text_1~text~String~TONUMBER~LENGTHOF#TONUMBER\" /></value></block>")]
+[BlockDescription("Sets the values in the specified line.", "Statement", "INDEX:dynamic; LIST:Enum", "<block type=\"pb_box_set_listitem_fix\"><field name=\"LIST\">BoxListVariableData</field><value name=\"INDEX\"><block type=\"math_convert\"><value name=\"VALUE\"><block type=\"pb_get_screen_control_property\" data=\"Screen1~RowIndex_Textbox~_General_Text_1~text~String~TONUMBER~LENGTHOF#TONUMBER\" /></value></block></value></block>")]
 public class PBBoxSetListItemFixBlock : ListBlock
 {
     public PBBoxSetListItemFixBlock(Workspace workspace, string typeName, string id) : base(workspace, typeName,

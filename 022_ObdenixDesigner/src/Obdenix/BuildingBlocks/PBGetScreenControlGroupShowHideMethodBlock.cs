@@ -23,7 +23,7 @@ namespace Obdenix.BuildingBlocks
                               "<value name=\"INDEX\">" +
                                 "<block type=\"math_number\">" +
                                   "<field name=\"NUM\">0</field>" +
-                                "</block>")]
+                                "</block></value></block></next></block>")]
     class PBGetScreenControlGroupShowHideMethodBlock : Block
     {
         private string _screen;

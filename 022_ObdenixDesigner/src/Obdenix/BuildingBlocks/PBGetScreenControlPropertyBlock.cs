@@ -11,12 +11,7 @@ namespace Obdenix.BuildingBlocks
         Description = "Gets the property value of the specified control on the specified screen.",
         Outputs = "Unknown", 
         Block_I = "INDEX:dynamic",
-        Xml ="<block type=\"pb_get_screen_control_property\" data=\"ContentENTRY01~txtEntry~_General_Text_1~text~String~TONUMBER~LENGTHOF#TONUMBER~\" />" +
-            "</value>" +
-            "<value name=\"_p7\">" +
-              "<block type=\"text_2\">" +
-                "<field name=\"TEXT\">D</field>" +
-              "</block>")]
+        Xml ="<block type=\"pb_get_screen_control_property\" data=\"ContentENTRY01~txtEntry~_General_Text_1~text~String~TONUMBER~LENGTHOF#TONUMBER~\" />")]
     class PBGetScreenControlPropertyBlock : Block
     {
         #region - Member -

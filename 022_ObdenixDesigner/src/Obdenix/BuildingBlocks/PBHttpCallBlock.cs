@@ -15,7 +15,7 @@ namespace Obdenix.BuildingBlocks;
 /// </summary>
 [TypeName("pb_http_call")]
 [BlockDescription("Executes a request of the selected type.", "String", "ENDPOINT:dynamic; ICOADD:Enum",
-    "<block type=\"pb_http_call\" data=\"True\" HEADERS=\"0\"><field name=\"METHOD\">GET</field><field name=\"CONNECTION\">NOCON</field><value name=\"ENDPOINT\"><block type=\"text_join\" ITEMS=\"3\"><value name=\"ADD0\"><block type=\"text_2\"><field name=\"TEXT\">https://digidates.de/api/v1/germanpublicholidays?</field></block>")]
+    "<block type=\"pb_http_call\" data=\"True\" HEADERS=\"0\"><field name=\"METHOD\">GET</field><field name=\"CONNECTION\">NOCON</field><value name=\"ENDPOINT\"><block type=\"text_join\" ITEMS=\"3\"><value name=\"ADD0\"><block type=\"text_2\"><field name=\"TEXT\">https://digidates.de/api/v1/germanpublicholidays?</field></block></value></block></value></block>")]
 public class PBHttpCallBlock : Block
 {
     private const string AddPathIcon = "M75.429,34.286H61.715v27.429H34.286v13.714h27.429v27.43h13.714v-27.43h27.429V61.715H75.429V34.286z M109.715,0H27.429    C12.28,0,0,12.281,0,27.429v82.286c0,15.149,12.28,27.429,27.429,27.429h82.286c15.149,0,27.429-12.28,27.429-27.429V27.429    C137.144,12.281,124.864,0,109.715,0z M123.43,102.858c0,11.361-9.21,20.572-20.571,20.572H34.286    c-11.361,0-20.571-9.21-20.571-20.572V34.286c0-11.361,9.21-20.572,20.571-20.572h68.573c11.361,0,20.571,9.21,20.571,20.572    V102.858z";

@@ -11,7 +11,7 @@ namespace Obdenix.BuildingBlocks;
 /// </summary>
 [BlockDescription("EMAIL", Block.Category.Statement,
     @"CONNECTIONS:Enum; EMAIL:dynamic; MAILBODY:dynamic; SUBJECT:dynamic",
-    @"<block type=""pb_send_mail_with_screenshot""><field name=""CONNECTIONS"">Tci4nTWudc9C4OGePNAsPOEZEfQ=</field><value name=""EMAIL""><block type=""pb_get_variable""><field name=""VAR"">EmailAddress</field></block>")]
+    @"<block type=""pb_send_mail_with_screenshot""><field name=""CONNECTIONS"">Tci4nTWudc9C4OGePNAsPOEZEfQ=</field><value name=""EMAIL""><block type=""pb_get_variable""><field name=""VAR"">EmailAddress</field></block></value></block>")]
 [TypeName("pb_send_mail_with_screenshot")]
 public class PBSendMailWithScreenshotBlock : Block
 {

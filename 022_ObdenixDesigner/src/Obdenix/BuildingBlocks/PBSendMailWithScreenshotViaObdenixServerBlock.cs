@@ -8,7 +8,7 @@ namespace Obdenix.BuildingBlocks;
 /// </summary>
 [BlockDescription("EMAIL", Block.Category.Statement,
     @"EMAIL:dynamic; MAILBODY:dynamic; SUBJECT:dynamic",
-    @"<block type=""pb_send_mail_with_screenshot_via_obdenix_server""><value name=""EMAIL""><block type=""pb_get_variable""><field name=""VAR"">EmailAddress</field></block>")]
+    @"<block type=""pb_send_mail_with_screenshot_via_obdenix_server""><value name=""EMAIL""><block type=""pb_get_variable""><field name=""VAR"">EmailAddress</field></block></value></block>")]
 [TypeName("pb_send_mail_with_screenshot_via_obdenix_server")]
 public class PBSendMailWithScreenshotViaObdenixServerBlock : Block
 {

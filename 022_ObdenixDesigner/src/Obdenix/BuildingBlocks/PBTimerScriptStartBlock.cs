@@ -6,7 +6,7 @@ namespace Obdenix.BuildingBlocks;
 [TypeName("pb_timer_start", typeof(Constants), nameof(Constants.TypeKeyPbTimerStart))]
 [BlockDescription("—", "Statement", "NAME:Enum",
     "<block type=\"pb_timer_start\"><field name=\"NAME\">ScreenChangeDelay</field><next>" +
-    "<block type=\"pb_timer_stop\"><field name=\"NAME\">AssemblyTime</field></block>")]
+    "<block type=\"pb_timer_stop\"><field name=\"NAME\">AssemblyTime</field></block></next></block>")]
 public class PBTimerScriptStartBlock : Block
 {
     public PBTimerScriptStartBlock(Workspace workspace, string typeName, string id, string? data)

@@ -7,7 +7,7 @@ namespace Obdenix.BuildingBlocks;
 [BlockDescription("—", "Statement", "NAME:Enum", 
     "<block type=\"pb_timer_stop\"><field name=\"NAME\">Countdown</field><next>" +
     "<block type=\"pb_set_variable\"><field name=\"VAR\">TimerRunning</field><value name=\"VALUE\">" +
-    "<block type=\"logic_boolean\"><field name=\"BOOL\">FALSE</field></block>")]
+    "<block type=\"logic_boolean\"><field name=\"BOOL\">FALSE</field></block></value></block></next></block>")]
 public class PBTimerScriptStopBlock : Block
 {
     public PBTimerScriptStopBlock(Workspace workspace, string typeName, string id, string? data)

@@ -10,7 +10,7 @@ namespace Obdenix.BuildingBlocks;
 /// </summary>
 [TypeName("pb_s7_set_variable_con", "pb_s7_set_variable_con_2")]
 [BlockDescription("Set the variable value on the S7.", "Statement", "VALUE:dynamic; CONNECTION:Enum; OFFSET:dynamic; VARTYPE:Enum",
-    "<block type=\"pb_s7_set_variable_con\"><field name=\"CONNECTION\">2VKFsRbfIekIx4aDjevjWDMN8Sw=</field><field name=\"VARCAT\">Datablock</field><value name=\"DBNUM\"><block type=\"math_number\"><field name=\"NUM\">1</field></block>")]
+    "<block type=\"pb_s7_set_variable_con\"><field name=\"CONNECTION\">2VKFsRbfIekIx4aDjevjWDMN8Sw=</field><field name=\"VARCAT\">Datablock</field><value name=\"DBNUM\"><block type=\"math_number\"><field name=\"NUM\">1</field></block></value></block>")]
 public class VELVATIX7SetVariableWithConnectionBlock : ListBlock
 {
     public VELVATIX7SetVariableWithConnectionBlock(Workspace workspace, string typeName, string id) : base(workspace, typeName, id)

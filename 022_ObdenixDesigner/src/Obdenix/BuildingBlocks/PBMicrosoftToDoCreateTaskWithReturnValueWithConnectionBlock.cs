@@ -83,6 +83,8 @@ namespace Obdenix.BuildingBlocks
             string valueTitle = Blockx.Lua.ValueToCode(this, "TITLE", Order.Atomic);
             string valueContent = Blockx.Lua.ValueToCode(this, "CONTENT", Order.Atomic);
             string valueDueDate = Blockx.Lua.ValueToCode(this, "DUE_DATE", Order.Atomic);
+            if (string.IsNullOrEmpty(valueDueDate))
+                valueDueDate = "nil";
 
             // With no data source, this returns a Lua comment line rather than an expression.
             if (selectedDataSource == null)

@@ -306,12 +306,12 @@ namespace Obdenix.BuildingBlocks
         public override CodeInfo GenerateCode()
         {
             string connName = (string)GetFieldValue("CONNECTION");
-            string programName = Lua.ValueToCode(this, "PROGRAMNAME", Order.None);
-            string tagName = Lua.ValueToCode(this, "TAGNAME", Order.None);
-            string value = Lua.ValueToCode(this, "VALUE", Order.None);
+            string programName = Lua.ValueToCode(this, "PROGRAMNAME", Order.None) ?? "nil";
+            string tagName = Lua.ValueToCode(this, "TAGNAME", Order.None) ?? "nil";
+            string value = Lua.ValueToCode(this, "VALUE", Order.None) ?? "nil";
             
-            // The inputs are converted before this check, but only the connection is required; the
-            // other inputs are inserted into the call exactly as returned by Lua.ValueToCode.
+            // The inputs are converted before this check, but only the connection is required; an
+            // unconnected input is passed as nil.
             if (connName.IsNullOrEmpty())
                 return "-- !!! The block lacks the connection !!!\n";
             

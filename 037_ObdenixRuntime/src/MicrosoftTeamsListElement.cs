@@ -139,19 +139,20 @@ namespace Obdenix.Runtime
             foreach (var message in data["value"].Children())
             {
                 var createdDateTime = string.Empty;
+                var messageUtc = DateTime.MinValue;
                 if (message["createdDateTime"] != null)
                 {
                     if (DateTime.TryParse(message["createdDateTime"].ToString(), out var outDateTime))
                     {
+                        messageUtc = outDateTime.AddTicks(-(outDateTime.Ticks % TimeSpan.TicksPerSecond));
                         // Get the time data of the message
                         try
                         {
                             var timeZoneInfo = TimeZoneInfo.FindSystemTimeZoneById(Timezone);
                             var convertedTime = TimeZoneInfo.ConvertTimeFromUtc(outDateTime, timeZoneInfo);
 
-                            // The time is formatted in the target zone, then parsed back below and
-                            // compared with the UTC bounds. This means the filter compares local
-                            // time with UTC, so a timeframe is shifted by the zone offset.
+                            // The time is formatted in the target zone for display; the filter
+                            // compares the UTC time with the UTC bounds.
                             createdDateTime = convertedTime.ToString("HH:mm:ss dd.MM.yyyy", System.Globalization.CultureInfo.InvariantCulture);
                         }
                         catch
@@ -169,7 +170,7 @@ namespace Obdenix.Runtime
                     {
                         // Both bounds are inclusive. For example, with From "2024-03-01 00:00:00"
                         // and To "2024-03-01 23:59:59", a message at exactly 23:59:59 is kept.
-                        if (!SelectTimeframe || (utcFrom.HasValue && utcTo.HasValue && parsedCreatedDateTime >= utcFrom.Value && parsedCreatedDateTime <= utcTo.Value))
+                        if (!SelectTimeframe || (utcFrom.HasValue && utcTo.HasValue && messageUtc >= utcFrom.Value && messageUtc <= utcTo.Value))
                         {
                             var item = new ObjectElement();
 
@@ -271,10 +272,12 @@ namespace Obdenix.Runtime
                                 foreach (var reply in sortedReplies)
                                 {
                                     var replyDateTime = string.Empty;
+                                    var replyUtc = DateTime.MinValue;
                                     if (reply["createdDateTime"] != null)
                                     {
                                         if (DateTime.TryParse(reply["createdDateTime"].ToString(), out var outReplyDateTime))
                                         {
+                                            replyUtc = outReplyDateTime.AddTicks(-(outReplyDateTime.Ticks % TimeSpan.TicksPerSecond));
                                             // Get the time data of the reply
                                             try
                                             {
@@ -294,7 +297,7 @@ namespace Obdenix.Runtime
                                         DateTime.TryParseExact(replyDateTime, "HH:mm:ss dd.MM.yyyy", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out var parsedReplyDateTime))
                                     {
                                         // Check the timeframe for the reply message
-                                        if (!SelectTimeframe || (utcFrom.HasValue && utcTo.HasValue && parsedReplyDateTime >= utcFrom.Value && parsedReplyDateTime <= utcTo.Value))
+                                        if (!SelectTimeframe || (utcFrom.HasValue && utcTo.HasValue && replyUtc >= utcFrom.Value && replyUtc <= utcTo.Value))
                                         {
                                             var replyItem = new ObjectElement();
 

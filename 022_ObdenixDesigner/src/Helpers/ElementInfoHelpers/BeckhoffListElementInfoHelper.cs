@@ -71,9 +71,12 @@ namespace Obdenix.Designer.Helpers.ElementInfoHelpers
             }
             finally
             {
-                // The fetched table is disposed even on success, after its rows have already been
-                // copied into the element items by UpdatePreviewData.
-                queryResult?.Dispose();
+                // The table stored in LastPreviewData is kept for the preview; any other table
+                // is disposed here.
+                if (!ReferenceEquals(LastPreviewData?.DataTable, queryResult))
+                {
+                    queryResult?.Dispose();
+                }
             }
 
             return;

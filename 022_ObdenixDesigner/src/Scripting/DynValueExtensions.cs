@@ -134,7 +134,7 @@ internal static class DynValueExtensions
         if (value.Type == DataType.Function || value.Type == DataType.ClrFunction)
         {
             // resolve the function and proceed with the return value
-            return value.Function.Call().GetOrThrowIfBadArgument(argNum, funcName);
+            return (value.Type == DataType.ClrFunction ? value.Callback.Invoke(null, new DynValue[0]) : value.Function.Call()).GetOrThrowIfBadArgument(argNum, funcName);
         }
 
         if (!_validArgumentDataTypes.Contains(value.Type))

@@ -248,7 +248,7 @@ namespace Obdenix.Runtime.Scripting
 
             if (value.Type == DataType.Function || value.Type == DataType.ClrFunction)
             {
-                return value.Function.Call().GetOrThrowIfBadArgument(argNum, funcName);
+                return (value.Type == DataType.ClrFunction ? value.Callback.Invoke(null, new DynValue[0]) : value.Function.Call()).GetOrThrowIfBadArgument(argNum, funcName);
             }
 
             if (!_validArgumentDataTypes.Contains(value.Type))

@@ -82,6 +82,22 @@ public class ScriptModuleTests
         Assert.Empty(TestRuntime.ScriptErrors);
     }
 
+    [Fact]
+    public async Task Shift_duration_subtracts_a_pause_after_midnight()
+    {
+        var app = TestRuntime.Start();
+
+        await app.ScriptEvaluator.AddScriptAsync("nightshift", """
+            function nightshift()
+              return date.calculateshiftduration("22:00", "06:00", "01:00", "01:30")
+            end
+            """);
+
+        var result = await app.ScriptEvaluator.EvalFuncAsync("nightshift", true, typeof(double));
+
+        Assert.Equal(27000d, result);
+    }
+
     internal static int FreePort()
     {
         var socket = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);

@@ -66,9 +66,18 @@ namespace Obdenix.Runtime.Scripting
 
             // The third argument is the culture of the input and the fifth that of the output,
             // whatever the variable names suggest.
-            var currentCultureInfo = new CultureInfo(newCulturParam);
+            CultureInfo currentCultureInfo;
+            CultureInfo currentCultureDateInfo;
+            try
+            {
+                currentCultureInfo = new CultureInfo(newCulturParam);
 
-            var currentCultureDateInfo = new CultureInfo(currentCulture);
+                currentCultureDateInfo = new CultureInfo(currentCulture);
+            }
+            catch (CultureNotFoundException)
+            {
+                throw new ScriptRuntimeException("Unable to convert date");
+            }
 
             // Try parse existing given String - first standard pattern, then day names
             if (!DateTime.TryParseExact(dateString, oldFormatString, currentCultureInfo, DateTimeStyles.None, out var value))
@@ -167,7 +176,14 @@ namespace Obdenix.Runtime.Scripting
             var pattern = args.AsType(1, "tostring", DataType.String).String;
 
             // The timestamp is turned into UTC, with no shift to local time.
-            return DynValue.NewString(FromUnixTime(timestamp).ToString(pattern));
+            try
+            {
+                return DynValue.NewString(FromUnixTime(timestamp).ToString(pattern));
+            }
+            catch (Exception)
+            {
+                throw new ScriptRuntimeException("Unable to convert date");
+            }
         }
 
         /// <summary>
@@ -295,6 +311,14 @@ namespace Obdenix.Runtime.Scripting
                     pauseEnd = pauseEnd.AddDays(1);
                 }
 
+                // In a shift that crosses midnight, a pause ending before the shift start belongs
+                // to the next day.
+                if (to.Day > from.Day && pauseEnd <= from)
+                {
+                    pauseStart = pauseStart.AddDays(1);
+                    pauseEnd = pauseEnd.AddDays(1);
+                }
+
                 // Only the part of a pause inside the shift is taken off, e.g. a pause from 11:30
                 // to 13:00 on a shift from 08:00 to 12:00 takes off 1800 seconds.
                 if (pauseEnd > from && pauseStart < to)
@@ -308,7 +332,7 @@ namespace Obdenix.Runtime.Scripting
                 // Shouldn't be less than 0
                 if (secondsBetweenShift < 0)
                 {
-                    throw new Exception("Duration cannot be less than zero. Please check the given time values.");
+                    throw new ScriptRuntimeException("Duration cannot be less than zero. Please check the given time values.");
                 }
             }
 

@@ -733,7 +733,7 @@ namespace Obdenix.Runtime.Scripting
                 return 0;
 
             // Null cells count as 0. For example, the values 2, null and 5 sum to 7.
-            return Value.Items.OfType<ObjectElement>().Sum(item => (double) (item.Properties[index]?.Value ?? 0));
+            return Value.Items.OfType<ObjectElement>().Sum(item => (double) (item.Properties[index]?.Value ?? 0d));
         }
 
         [MoonSharpVisible(true)]
@@ -792,7 +792,7 @@ namespace Obdenix.Runtime.Scripting
                     // In the Number case a null cell is read as 0, so looking up 0 can match a row
                     // whose cell is empty.
                     lookupData = Value.Items.OfType<ObjectElement>().FirstOrDefault(item =>
-                        doubleValue == (double) (item.Properties[valueColumnIndex]?.Value ?? 0));
+                        doubleValue == (double) (item.Properties[valueColumnIndex]?.Value ?? 0d));
                     break;
 
                 case ListElementColumnDataType.Boolean:

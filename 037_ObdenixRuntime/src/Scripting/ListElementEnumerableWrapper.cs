@@ -40,7 +40,11 @@ namespace Obdenix.Runtime.Scripting
 				case "MoveNext":
 				case "moveNext":
 				case "move_next":
-					return DynValue.NewCallback((ScriptExecutionContext c, CallbackArguments a) => DynValue.NewBoolean(_enumerator.MoveNext()));
+					return DynValue.NewCallback(delegate
+					{
+						_hasTurnOnce = true;
+						return DynValue.NewBoolean(_enumerator.MoveNext());
+					});
 				case "Reset":
 				case "reset":
 					return DynValue.NewCallback(delegate

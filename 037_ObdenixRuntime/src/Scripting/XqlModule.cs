@@ -1,5 +1,7 @@
 namespace Obdenix.Runtime.Scripting
 {
+    using System;
+    using System.Globalization;
     using System.Text;
     using MoonSharp.Interpreter;
 
@@ -88,9 +90,9 @@ namespace Obdenix.Runtime.Scripting
                                 }
                                 else if (currentItem.DataType == ListElementColumnDataType.Number)
                                 {
-                                    // Numbers are appended with the current culture, so a decimal
-                                    // separator may be a comma.
-                                    sb.Append(value ?? 0);
+                                    // Numbers are appended with invariant culture formatting, so
+                                    // the decimal separator is always '.'.
+                                    sb.Append(Convert.ToString(value ?? 0, CultureInfo.InvariantCulture));
                                 }
                                 else if (currentItem.DataType == ListElementColumnDataType.Boolean)
                                 {

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Data;
 using MoonSharp.Interpreter;
@@ -68,8 +69,8 @@ public static class TableExtensions
 							    && !dt.Columns.Contains(colPair.Key.String))
 							{
 								// The column type comes from the first row's value, so a later row
-								// with an incompatible value for that column can throw on
-								// assignment.
+								// with an incompatible value for that column leaves the cell
+								// empty.
 								dt.Columns.Add(new DataColumn(colPair.Key.String, obj.GetType()));
 							}
 						}
@@ -98,10 +99,18 @@ public static class TableExtensions
 							{
 								if (colPair.Key.Type == DataType.String
 								    && StringExtensions.IsNotNullOrWhiteSpace(colPair.Key.String)
+								    && dt.Columns.Contains(colPair.Key.String)
 								    && colPair.Value.TryConvertToPrimitiveValue(out var obj))
 								{
-									// Keys missing from the schema make this indexer throw.
-									row[colPair.Key.String] = obj;
+									// Keys missing from the schema are skipped; values not
+									// convertible to the column type leave the cell empty.
+									try
+									{
+										row[colPair.Key.String] = obj;
+									}
+									catch (ArgumentException)
+									{
+									}
 								}
 							}
 

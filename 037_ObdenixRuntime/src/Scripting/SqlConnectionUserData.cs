@@ -171,8 +171,8 @@ namespace Obdenix.Runtime.Scripting
 
             var cmd = args.AsType(0, "executeStoredProcedure", DataType.String).String;
             // Parameters may be given as a table; passing nil leaves the parameter list empty.
-            var parameterTable = args.AsType(1, "executeStoredProcedure", DataType.Table).Table;
-            var returnAsTable = args.AsType(2, "executeStoredProcedure", DataType.Boolean).Boolean;
+            var parameterTable = args.AsType(1, "executeStoredProcedure", DataType.Table, true).Table;
+            var returnAsTable = args.AsType(2, "executeStoredProcedure", DataType.Boolean, true).Boolean;
             var parameterList = parameterTable?.ToDictionary(false, false) ?? new Dictionary<string, object>();
 
 
@@ -180,7 +180,7 @@ namespace Obdenix.Runtime.Scripting
 
             // Writes each parameter's "Value" back into its script subtable so that output
             // parameters become visible to the script.
-            if (parameterList is not null)
+            if (parameterTable is not null)
             {
                 foreach (var parameter in parameterTable.Pairs)
                 {

@@ -89,7 +89,7 @@ namespace Obdenix.Designer.Scripting
             // ToString
             textMainNode.AddMethod(
                 ResourcesHelper.GetValue("_General_ConvertToString"), ResourcesHelper.GetValue("SnippetsCollection_ChangesANumberOrBooleanToAString_"),
-                "string.tostring(", ")", "string.tostring(123)", ReturnType.String);
+                "tostring(", ")", "tostring(123)", ReturnType.String);
             // Replace
             textMainNode.AddMethod(
                 ResourcesHelper.GetValue("_General_Replace"), ResourcesHelper.GetValue("SnippetsCollection_ReplacesTextpartsWithOthers_"),

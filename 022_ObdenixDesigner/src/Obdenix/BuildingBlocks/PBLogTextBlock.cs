@@ -46,10 +46,10 @@ public class PBLogTextBlock : Block
         Block inputBlock = GetInputTargetBlock("VALUE");
 
         // This goes by the connected block's declared output types, not the value. Only Boolean
-        // outputs get wrapped in string.tostring; strings and numbers are passed as they are.
+        // outputs get wrapped in tostring; strings and numbers are passed as they are.
         if (inputBlock is not null && inputBlock.HasOutput && inputBlock.OutputValueConnection.Check?.Contains("Boolean") is true)
         {
-            value = "string.tostring(" + value + ")";
+            value = "tostring(" + value + ")";
         }
 
         return "obdenix.log(" + value + ")\n";

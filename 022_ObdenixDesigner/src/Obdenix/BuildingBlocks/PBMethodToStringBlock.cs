@@ -38,9 +38,9 @@ class PBMethodToStringBlock : Block
     /// <returns>The generated code.</returns>
     public override CodeInfo GenerateCode()
     {
-        // An unconnected input becomes string.tostring('').
+        // An unconnected input becomes tostring('').
         string text = Blockx.Lua.ValueToCode(this, "VALUE", Order.Atomic) ?? "''";
         // Reported as Order.None, so callers may wrap the call in parentheses when embedding it.
-        return ("string.tostring(" + text + ")\n", Order.None);
+        return ("tostring(" + text + ")\n", Order.None);
     }
 }

@@ -500,7 +500,7 @@ namespace Obdenix.BuildingBlocks
         {
             var valueInputCode = Blockx.Lua.ValueToCode(this, "VALUE", Order.None) ?? "0";
 
-            var code = "string.tostring(" + valueInputCode + ")";
+            var code = "tostring(" + valueInputCode + ")";
             return (code, Order.Atomic);
         }
 

@@ -948,8 +948,8 @@ namespace Obdenix.Designer.Helpers
         public async Task<Stream> GetResourceContentStream(MicrosoftGraphConnectionInfo connection, string id, string drive, CancellationToken cancellationToken)
         {
             // An empty drive addresses "me/{id}" directly, so id is then a path. Otherwise id is
-            // an item id under "me/{drive}/items/".
-            var url = string.IsNullOrEmpty(drive) ? $"https://graph.microsoft.com/v1.0/me/{id}" : $"https://graph.microsoft.com/v1.0/me/{drive}/items/{id}";
+            // an item id under "{drive}/items/".
+            var url = string.IsNullOrEmpty(drive) ? $"https://graph.microsoft.com/v1.0/me/{id}" : $"https://graph.microsoft.com/v1.0/{drive}/items/{id}";
             var additionalHeaders = new List<KeyValuePair<string, string>>();
 
             JObject response;

@@ -197,7 +197,7 @@ namespace Obdenix.Runtime
                 // "drive/root:/a.txt". Otherwise id is an item id inside the given drive.
                 string requestUri = string.IsNullOrEmpty(drive) ?
                   "https://graph.microsoft.com/v1.0/me/" + id :
-                  "https://graph.microsoft.com/v1.0/me/" + drive + "/items/" + id;
+                  "https://graph.microsoft.com/v1.0/" + drive + "/items/" + id;
 
                 request = new HttpRequestMessage(HttpMethod.Get, requestUri);
                 request.Headers.Add("Authorization", "Bearer " + accesstoken);
@@ -292,7 +292,7 @@ namespace Obdenix.Runtime
 
                 string requestUri = string.IsNullOrEmpty(drive) ?
                   "https://graph.microsoft.com/v1.0/me/" + id :
-                  "https://graph.microsoft.com/v1.0/me/" + drive + "/items/" + id;
+                  "https://graph.microsoft.com/v1.0/" + drive + "/items/" + id;
 
                 request = new HttpRequestMessage(HttpMethod.Get, requestUri);
                 request.Headers.Add("Authorization", "Bearer " + accesstoken);
@@ -1672,7 +1672,7 @@ namespace Obdenix.Runtime
             // under /me/.
             string requestUri = string.IsNullOrEmpty(drive) ?
                "https://graph.microsoft.com/v1.0/me/" + id :
-               "https://graph.microsoft.com/v1.0/me/" + drive + "/items/" + id;
+               "https://graph.microsoft.com/v1.0/" + drive + "/items/" + id;
 
             var additionalHeaders = new List<KeyValuePair<string, string>>(); // No additional headers required
 

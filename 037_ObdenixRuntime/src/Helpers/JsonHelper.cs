@@ -92,7 +92,16 @@ namespace Obdenix.Runtime.Helpers
             {
                 if (!string.IsNullOrWhiteSpace(json) && !string.IsNullOrWhiteSpace(path))
                 {
-                    var value = JToken.Parse(json).SelectToken(path);
+                    JToken token;
+                    using (var reader = new JsonTextReader(new System.IO.StringReader(json)) { DateParseHandling = DateParseHandling.None })
+                    {
+                        token = JToken.Load(reader);
+                        while (reader.Read())
+                        {
+                            // Content after the token other than a comment throws in the reader
+                        }
+                    }
+                    var value = token.SelectToken(path);
                     if (value != null && _validTokenTypes.Contains(value.Type))
                     {
                         return value.Value<string>();

@@ -97,7 +97,7 @@ namespace Obdenix.Runtime
             // Derive server-relative path of the item. Prefer the FileRef column if it's present,
             // otherwise fall back to driveItem.webUrl (Graph API item webUrl is the full absolute URL).
             string fileRef = NullIfEmpty(fields?["FileRef"]?.ToString())
-                          ?? GetServerRelativePath(item?["driveItem"]?["webUrl"]?.ToString())
+                          ?? GetServerRelativePath((item?["driveItem"] as JObject)?["webUrl"]?.ToString())
                           ?? Combine(fields?["FileDirRef"]?.ToString(), fields?["FileLeafRef"]?.ToString());
 
             // FileDirRef and FileLeafRef prefer their own field and only fall back to parts of the
@@ -114,7 +114,7 @@ namespace Obdenix.Runtime
                     // gives a leaf.
                     return NullIfEmpty(fields?["FileLeafRef"]?.ToString())
                            ?? GetLeafPart(fileRef)
-                           ?? NullIfEmpty(item?["driveItem"]?["name"]?.ToString())
+                           ?? NullIfEmpty((item?["driveItem"] as JObject)?["name"]?.ToString())
                            ?? string.Empty;
 
                 case FileRefColumn:

@@ -79,6 +79,12 @@ namespace Obdenix.Runtime
 
                     response = await client.SendAsync(request);
                     responseContent = await response.Content.ReadAsStringAsync();
+                    if (!response.IsSuccessStatusCode)
+                    {
+                        // An error reply is logged and gives null, like a network failure.
+                        Obdenix.Common.Logging.Log.Error(new Exception($"code: {response.StatusCode}\r\n{responseContent}"));
+                        responseContent = null;
+                    }
                 }
                 catch (Exception ex)
                 {
@@ -92,16 +98,14 @@ namespace Obdenix.Runtime
                     response?.Dispose();
                 }
 
-                // An error body from the server is still parsed as a token, because the HTTP
-                // status is never checked here.
                 if (responseContent != null)
                 {
                     OAuthJsonToken token = Newtonsoft.Json.JsonConvert.DeserializeObject<OAuthJsonToken>(responseContent);
                     WebAuthOAuth loginOAuth = new WebAuthOAuth();
                     loginOAuth.FromJsonToken(token);
-                    // The token that was sent is kept when the server's reply may omit a new
+                    // The token that was sent is kept when the server's reply omits a new
                     // refresh token.
-                    if (!StringExtensions.IsNullOrEmpty(refreshToken))
+                    if (StringExtensions.IsNullOrEmpty(loginOAuth.RefreshToken) && !StringExtensions.IsNullOrEmpty(refreshToken))
                     {
                         loginOAuth.RefreshToken = refreshToken;
                     }

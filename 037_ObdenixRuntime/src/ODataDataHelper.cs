@@ -80,16 +80,17 @@ public static class ODataDataHelper
             var items = responseJson.SelectToken("value") ?? responseJson.SelectToken("d");
             if (items is null)
                 return null;
+            if (items is JObject)
+                items = items["results"] as JArray ?? new JArray(items);
 
             foreach (JToken item in items)
             {
                 var element = new ObjectElement();
                 foreach (JToken prop in item.Children())
                 {
-                    // Any child whose text contains "odata" is skipped, which also drops ordinary
-                    // properties whose name or value contains that text.
-                    if (prop.ToString().Contains("@odata") || prop.ToString().Contains("odata") ||
-                        prop.Type != JTokenType.Property)
+                    // Any property whose name contains "odata" is skipped.
+                    if (prop.Type != JTokenType.Property || ((JProperty)prop).Name.Contains("@odata") ||
+                        ((JProperty)prop).Name.Contains("odata"))
                         continue;
                     var property = prop as JProperty;
                     if (columns.Any(x => x.Name == property!.Name))

@@ -128,7 +128,7 @@ namespace Obdenix.Runtime.Helpers
                         }
                         else
                         {
-                            if (!element.HasElements)
+                            if (!element.HasElements && (colName.Length != 1 || element.Attribute(colName[0]) == null))
                             {
                                 result2 = element.Value;
                             }

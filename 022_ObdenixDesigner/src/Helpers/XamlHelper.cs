@@ -75,7 +75,7 @@ internal static class XamlHelper
         {
             template = (DataTemplate)XamlReader.Parse($"<DataTemplate {GetXamlNamespaces()}>{xamlText ?? string.Empty}</DataTemplate>");
 
-            string xaml = "<Page xmlns=\"http://schemas.microsoft.com/winfx/2006/xaml/presentation\" xmlns:x=\"http://schemas.microsoft.com/winfx/2006/xaml\"><Page.Resources>" + ObdenixProject.Package.Styles.ToXaml() + "</Page.Resources>\n" + xamlText + "\n</Page>";
+            string xaml = "<Page " + GetXamlNamespaces() + "><Page.Resources>" + ObdenixProject.Package.Styles.ToXaml() + "</Page.Resources>\n" + xamlText + "\n</Page>";
 
             // Exchange binding values
             foreach (Match item in Regex.Matches(xamlText, @"(Source)?=""({Binding (\w+)})"""))

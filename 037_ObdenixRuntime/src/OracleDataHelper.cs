@@ -142,17 +142,13 @@ namespace Obdenix.Runtime
         /// <param name="connectionString">The Oracle data source connection string.</param>
         /// <param name="statement">The SQL statement.</param>
         /// <returns>Returns a task with a integer as return value. See also remarks for method ExecuteNonQuery.</returns>
-        public override Task<int> ExecuteNonQueryAsync(string connectionString, string statement)
+        public override async Task<int> ExecuteNonQueryAsync(string connectionString, string statement)
         {
             using (OracleConnection conn = new OracleConnection(connectionString))
             using (OracleCommand cmd = new OracleCommand(statement, conn))
             {
                 conn.Open();
-
-                // The task is returned without being awaited, so both using blocks dispose the
-                // command and connection as soon as the task is handed back, possibly while it is
-                // still running.
-                return cmd.ExecuteNonQueryAsync();
+                return await cmd.ExecuteNonQueryAsync();
             }
         }
 

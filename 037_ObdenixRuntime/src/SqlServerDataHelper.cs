@@ -272,15 +272,12 @@ namespace Obdenix.Runtime
                 // results are consumed.
                 resultTable.Load(reader);
 
-                if (reader.IsClosed == false)
+                // The remaining result sets are read and thrown away. Output and return values
+                // are available only after every result set has been consumed.
+                while (reader.IsClosed == false)
                 {
-                    // The remaining result sets are read and thrown away. Output and return values
-                    // are available only after every result set has been consumed.
-                    while (reader.NextResult())
-                    {
-                        var resultTable2 = new DataTable();
-                        resultTable2.Load(reader);
-                    }
+                    var resultTable2 = new DataTable();
+                    resultTable2.Load(reader);
                 }
 
                 if (parameters != null && parameters.Count > 0)

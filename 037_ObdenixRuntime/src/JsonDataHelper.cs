@@ -428,7 +428,7 @@ namespace Obdenix.Runtime
                         if (normalizedRawDataKey != null && rawData.Keys.Any(k => RemoveSpecialCharacters(k).Equals(col.ElementName)))
                         {
                             string key = rawData.Keys.FirstOrDefault(k => RemoveSpecialCharacters(k).Equals(col.ElementName));
-                            row.Add(col.CreateProperty(rawData[normalizedRawDataKey[key]]));
+                            row.Add(col.CreateProperty(rawData[normalizedRawDataKey[NormalizeColumnName(key)]]));
                             continue;
                         }
 

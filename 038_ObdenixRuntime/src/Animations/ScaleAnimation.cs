@@ -143,10 +143,10 @@ namespace Obdenix.Runtime
 
         public override string ToStringRepresentation()
         {
-            // Only zero is written as an empty field. On reading, an empty field keeps the
-            // property default of 1, so a scale of 0 comes back as 1.
-            var scaleX  = this.ScaleX == 0 ? string.Empty : this.ScaleX.ToString();
-            var scaleY  = this.ScaleY == 0 ? string.Empty : this.ScaleY.ToString();
+            // Only a zero center is written as an empty field. On reading, an empty field keeps
+            // the property default; scales are always written so a scale of 0 comes back as 0.
+            var scaleX  = this.ScaleX.ToString();
+            var scaleY  = this.ScaleY.ToString();
             var centerX = this.CenterX == 0 ? string.Empty : this.CenterX.ToString();
             var centerY = this.CenterY == 0 ? string.Empty : this.CenterY.ToString();
             return $"{base.ToStringRepresentation()};{scaleX};{scaleY};{centerX};{centerY}";

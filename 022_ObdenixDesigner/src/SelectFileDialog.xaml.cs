@@ -869,8 +869,8 @@ namespace Obdenix.Designer
                     return;
                 }
 
-                JObject entry = ((JObject)item.Tag);
-                if (this.IsFile(entry, out string displayName, out string fileIdentifier))
+                JObject entry = item.Tag as JObject;
+                if (entry != null && this.IsFile(entry, out string displayName, out string fileIdentifier))
                 {
                     this.DisplayName = displayName;
                     if (_fileSourceType == FileSourceType.SharePoint)

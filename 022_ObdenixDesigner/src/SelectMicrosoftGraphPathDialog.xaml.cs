@@ -508,7 +508,17 @@ public partial class SelectMicrosoftGraphPathDialog : ObdenixWindow
 
             if (_selectFolder)
             {
-                var tag = (JToken)selectedItem.Tag;
+                // Group and site nodes carry a string Tag and are no folder; a double-click on
+                // them only expands them.
+                if (selectedItem.Tag is not JToken tag)
+                {
+                    if (e.GetType() != typeof(System.Windows.Input.MouseButtonEventArgs))
+                    {
+                        MessageBoxHelper.ShowError(this, ResourcesHelper.GetValue("SelectFileDialog_PleaseFirstSelectAFileElementForFurtherProcessing_"));
+                    }
+
+                    return;
+                }
 
                 string fileIdentifier;
                 if (tag["parentReference"]?["path"] != null)

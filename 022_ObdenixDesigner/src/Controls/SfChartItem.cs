@@ -300,7 +300,8 @@ namespace Obdenix.Designer.Controls
         protected virtual void UpdateAxis(ChartAxis chartAxis, SfChartAxisInfo chartAxisInfo, bool primary, bool containsBarSeries, string axisFontId, string axisLabelFontId)
         {
             // An empty font name unregisters the font id, so a later style change no longer
-            // touches this axis. The same applies to the label font, which also resets LabelStyle.
+            // touches this axis. The same applies to the label font, which also resets LabelStyle
+            // and the label template built for it.
             if (chartAxisInfo.Font.IsNullOrEmpty())
             {
                 UnregisterControlWithFontChanges(axisFontId);
@@ -315,6 +316,7 @@ namespace Obdenix.Designer.Controls
                 UnregisterControlWithFontChanges(axisLabelFontId);
 
                 chartAxis.LabelStyle = null;
+                chartAxis.LabelTemplate = null;
             }
             else
             {

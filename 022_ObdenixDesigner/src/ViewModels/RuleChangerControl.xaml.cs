@@ -211,12 +211,13 @@ namespace Obdenix.Designer.ViewModels
 
         public OrBlockItem Clone()
         {
-            // As in Rule.Clone, the initializer replaces the watched list with one that has no
-            // CollectionChanged handler.
+            // As in Rule.Clone, the initializer replaces the watched list, so its
+            // CollectionChanged handler is attached again below.
             var orBlockItem = new OrBlockItem()
             {
                 AndBlockConditionItems = new ObservableCollection<ContitionBlockItem>()
             };
+            orBlockItem.AndBlockConditionItems.CollectionChanged += orBlockItem.AndBlockConditions_CollectionChanged;
             foreach (var c in AndBlockConditionItems)
             {
                 ContitionBlockItem item = c.Clone();

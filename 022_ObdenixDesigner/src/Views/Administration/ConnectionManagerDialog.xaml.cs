@@ -647,7 +647,8 @@ namespace Obdenix.Designer.Views.Administration
                 // collection is later replaced by an empty one.
                 CurrentDesignerConnections = ConnectionManagerHelper.ReadDesignerGlobalConnections(InnerDesignerPassword, "LocalCon.pbcx");
                 HUBConnections = ConnectionManagerHelper.ReadDesignerGlobalConnections(InnerDesignerPassword, "HUBLocalCon.pbcx");
-                OrderConnections(HUBConnections);
+                if (HUBConnections != null)
+                    OrderConnections(HUBConnections);
                 MainWindow.Current.ViewModel.GlobalCredentialKey = InnerDesignerPassword;
             }
         }

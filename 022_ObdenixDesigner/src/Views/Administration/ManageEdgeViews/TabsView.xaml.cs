@@ -101,8 +101,9 @@ namespace Obdenix.Designer.Views.Administration.ManageEdgeViews
                     {
                         if (MessageBoxHelper.Confirm(ObdenixEdgeManageDialog.Current, ResourcesHelper.GetValue("TabsView_ThereAreSomeChangesOnTheCurrentTab_DoYouWantToSave_")))
                         {
-                            // A failed save marks the click as handled, so the user stays on the
-                            // current tab.
+                            // The click is marked handled before the save is awaited, so after a
+                            // failed save the user stays on the current tab.
+                            e.Handled = true;
                             if (!await ((TabControl.SelectedItem as TabItemExt).Content as EdgeSettingsTabView).SaveDataAsync())
                             {
                                 e.Handled = true;

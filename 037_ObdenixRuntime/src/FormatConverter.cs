@@ -2155,8 +2155,8 @@ namespace Obdenix.Runtime
                             FormatConverter.OldDefaultConverters[converter.Name] != null)
                         {
                             // New defaults are looked up by the old name first, then among the
-                            // non-default ones. The returned instance is the shared one from those
-                            // collections, and renaming it changes that entry.
+                            // non-default ones. A non-default preset is copied before it is
+                            // renamed, so its shared entry keeps its name.
                             var newConverter = FormatConverter.DefaultConverters[converter.Name];
                             if (newConverter == null)
                             {
@@ -2180,6 +2180,9 @@ namespace Obdenix.Runtime
                                 }
                                 else
                                 {
+                                    var preset = newConverter;
+                                    newConverter = new FormatConverter(preset.Type) { OutputFormat = preset.OutputFormat, ErrorText = preset.ErrorText, ShowDecimalDigitsForInteger = preset.ShowDecimalDigitsForInteger };
+                                    foreach (var inF in preset.InputFormats) { newConverter.InputFormats.Add(inF); }
                                     newConverter.Name = FormatConverter.CustomDefFormatName;
                                     newConverter.DisplayName = FormatConverter.CustomDefFormatDisplayName;
                                 }

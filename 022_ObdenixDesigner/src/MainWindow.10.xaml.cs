@@ -150,7 +150,7 @@ namespace Obdenix.Designer
                                 if (currentIndexInGroup >= 1)
                                 {
                                     currentIndexInGroup--;
-                                    this.CopyGroupNodeAtIndex(screenNode, currentGroupNode, currentGroupNumber, currentIndexInGroup);
+                                    selectedControls[i] = this.CopyGroupNodeAtIndex(screenNode, currentGroupNode, currentGroupNumber, currentIndexInGroup);
                                 }
                             }
                         }

@@ -346,9 +346,9 @@ namespace Obdenix.Designer
                         {
                             return SaveAs(false);
                         }
-                        // The caller may proceed once this awaited save returns.
+                        // The caller may proceed only when the save left no changes behind.
                         await SaveFile(ViewModel.PackageFolderPath, null);
-                        return true;
+                        return !ViewModel.HasChanges;
                     case CloseApplicationDialog.State.DontSave:
                         return true;
                     case CloseApplicationDialog.State.Cancel:

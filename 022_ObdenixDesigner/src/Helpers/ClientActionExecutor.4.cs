@@ -233,11 +233,11 @@ namespace Obdenix.Designer.Helpers
                     err = "No project is currently loaded.";
                     return;
                 }
-                // Names compare by ordinal, so names differing only in case count as distinct.
-                // Only ListElementInfo entries take part, and null names count as empty.
+                // Names compare without case, as the Elements lookup does, and every element takes
+                // part whatever its kind. Null names count as empty.
                 names = new HashSet<string>(
-                    package!.Data!.Elements!.OfType<ListElementInfo>().Select(e => e.Name ?? string.Empty),
-                    StringComparer.Ordinal);
+                    package!.Data!.Elements!.Select(e => e.Name ?? string.Empty),
+                    StringComparer.OrdinalIgnoreCase);
             });
             error = err;
             return names;

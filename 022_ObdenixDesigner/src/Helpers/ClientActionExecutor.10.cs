@@ -186,10 +186,10 @@ internal static partial class ClientActionExecutor
                 }
 
                 HashSet<string> existingNames = new HashSet<string>(
-                    package.Data.Elements.OfType<ListElementInfo>().Select(element => element.Name ?? string.Empty),
-                    StringComparer.Ordinal);
-                // Names are compared ordinally, so a name that differs only in case counts as
-                // free.
+                    package.Data.Elements.Select(element => element.Name ?? string.Empty),
+                    StringComparer.OrdinalIgnoreCase);
+                // Names of every element kind are compared without case, as the Elements lookup
+                // does, so an existing element is not overwritten by name.
                 clone.Name = MakeUniqueElementName(deriveAsName, existingNames);
                 // The events copied by the clone still point to the source element's name, so each
                 // one is re-pointed to the clone.

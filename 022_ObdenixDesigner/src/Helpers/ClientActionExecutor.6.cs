@@ -382,10 +382,11 @@ internal static partial class ClientActionExecutor
                 if (clone == null) { prepError = "Failed to clone the OPC UA data source."; return; }
 
                 var existingNames = new HashSet<string>(
-                    pkg.Data.Elements.OfType<ListElementInfo>().Select(e => e.Name ?? string.Empty),
-                    StringComparer.Ordinal);
-                // The requested name is made unique against existing list element names using
-                // ordinal comparison, so an existing source is not overwritten by name.
+                    pkg.Data.Elements.Select(e => e.Name ?? string.Empty),
+                    StringComparer.OrdinalIgnoreCase);
+                // The requested name is made unique against all existing element names, compared
+                // without case as the Elements lookup does, so an existing element is not
+                // overwritten by name.
                 clone.Name = MakeUniqueElementName(deriveAsName!, existingNames);
 
                 // The clone's events still point at the source element's name. They are repointed

@@ -200,9 +200,9 @@ internal static partial class ClientActionExecutor
 
             // Mint a unique name on the clone.
             var existingNames = new HashSet<string>(
-                pkg.Data.Elements.OfType<ListElementInfo>().Select(e => e.Name ?? string.Empty),
-                StringComparer.Ordinal);
-            // Names are compared case-sensitively and only against ListElementInfo elements. A
+                pkg.Data.Elements.Select(e => e.Name ?? string.Empty),
+                StringComparer.OrdinalIgnoreCase);
+            // Names are compared without case against every element, as the Elements lookup does. A
             // blank suggestedName falls back to the first chosen source's name, e.g. sources [A,
             // B] give the base name "A".
             string baseName = string.IsNullOrWhiteSpace(suggestedName) ? chosen[0].Name : suggestedName;

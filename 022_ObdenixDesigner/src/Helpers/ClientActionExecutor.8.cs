@@ -98,12 +98,11 @@ namespace Obdenix.Designer.Helpers
                         return;
                     }
 
-                    // Only list elements are collected for the uniqueness check, and the
-                    // comparison is case-sensitive. Names of other element kinds in the same
-                    // collection are not considered here.
+                    // Every element name counts for the uniqueness check, compared without case
+                    // as the Elements lookup does.
                     var existingNames = new HashSet<string>(
-                        package.Data.Elements.OfType<ListElementInfo>().Select(e => e.Name ?? string.Empty),
-                        StringComparer.Ordinal);
+                        package.Data.Elements.Select(e => e.Name ?? string.Empty),
+                        StringComparer.OrdinalIgnoreCase);
                     cloned.Name = MakeUniqueElementName(deriveAsName, existingNames);
                     // Named events reference DataElementInfoName explicitly.
                     foreach (DataEventScriptInfo ev in cloned.Events)

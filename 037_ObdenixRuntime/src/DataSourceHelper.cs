@@ -93,10 +93,9 @@ namespace Obdenix.Runtime
 			int i = 0;
 			foreach (DataColumn column in columns)
 			{
-				if (i >= colIndex)
-					return false;
-
-				if (column.ColumnName.Equals(colName, StringComparison.InvariantCultureIgnoreCase))
+				// Earlier columns count without case; a later column counts only with its exact
+				// name, the one clash that makes setting the name throw.
+				if (i != colIndex && column.ColumnName.Equals(colName, i < colIndex ? StringComparison.InvariantCultureIgnoreCase : StringComparison.Ordinal))
 					return true;
 
 				i++;

@@ -67,6 +67,18 @@ public class DataSourceTests
         Assert.Equal([("bolt", 12d), ("nut", 3.5d)], await LoadAsync(element));
     }
 
+    [Fact]
+    public void A_column_name_made_valid_does_not_clash_with_a_later_column()
+    {
+        var table = new System.Data.DataTable();
+        table.Columns.Add("a b");
+        table.Columns.Add("a_b");
+
+        DataSourceHelper.ReplaceColumnNames(table.Columns);
+
+        Assert.Equal(["a_b_", "a_b"], table.Columns.Cast<System.Data.DataColumn>().Select(c => c.ColumnName));
+    }
+
     /// <summary>A minimal .xlsx package: text cells as inline strings, numbers as numbers.</summary>
     private static void WriteWorkbook(string path, params (string Name, string[][] Rows)[] sheets)
     {

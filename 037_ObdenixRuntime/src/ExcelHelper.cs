@@ -100,7 +100,7 @@ namespace Obdenix.Runtime
                 if (ws == null)
                     throw new MessageException("Worksheet is empty or not selected");
 
-                Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
+                using var cultureScope = new CultureScope(new CultureInfo("en-US"));
 
                 if (ws.Rows.Length == 0 || ws.Columns.Length == 0)
                     throw new MessageException("Worksheet is empty or not selected");
@@ -269,7 +269,12 @@ namespace Obdenix.Runtime
                 var validatedValue = ReplaceUnbalancedParentheses(column);
 
                 if (string.IsNullOrWhiteSpace(validatedValue))
+                {
                     validatedValue = "_";
+                    var suffix = 1;
+                    while (result.Contains(validatedValue))
+                        validatedValue = "_" + suffix++;
+                }
 
                 result.Add(validatedValue);
             }
@@ -282,6 +287,15 @@ namespace Obdenix.Runtime
             if (input.Count(c => c == '(') != input.Count(c => c == ')'))
                 input = input.Replace("(", "_").Replace(")", "_");
             return input;
+        }
+
+        private sealed class CultureScope : IDisposable
+        {
+            private readonly CultureInfo _previous = Thread.CurrentThread.CurrentCulture;
+
+            public CultureScope(CultureInfo culture) => Thread.CurrentThread.CurrentCulture = culture;
+
+            public void Dispose() => Thread.CurrentThread.CurrentCulture = _previous;
         }
 
     }

@@ -71,9 +71,12 @@ namespace Obdenix.Designer.Helpers.ElementInfoHelpers
             }
             finally
             {
-                // The fetched table is disposed even on success, after its rows have already been
-                // copied into the element items by UpdatePreviewData.
-                queryResult?.Dispose();
+                // The table stored in LastPreviewData is kept for the preview; any other table
+                // is disposed here.
+                if (!ReferenceEquals(LastPreviewData?.DataTable, queryResult))
+                {
+                    queryResult?.Dispose();
+                }
             }
 
             return;
@@ -119,7 +122,7 @@ namespace Obdenix.Designer.Helpers.ElementInfoHelpers
                 StringBuilder err = new StringBuilder();
                 err.AppendLine(ResourcesHelper.GetValue("EthernetIpDataClient_PlcCouldNotBeReached"));
                 err.AppendLine();
-                err.AppendLine(ex.InnerException.Message);
+                err.AppendLine((ex.InnerException ?? ex).Message);
 
                 throw new MessageException(err.ToString());
             }
@@ -164,7 +167,7 @@ namespace Obdenix.Designer.Helpers.ElementInfoHelpers
                 StringBuilder err = new StringBuilder();
                 err.AppendLine(ResourcesHelper.GetValue("EthernetIpDataClient_PlcCouldNotBeReached"));
                 err.AppendLine();
-                err.AppendLine(ex.InnerException.Message);
+                err.AppendLine((ex.InnerException ?? ex).Message);
 
                 throw new MessageException(err.ToString());
             }

@@ -100,16 +100,16 @@ namespace Obdenix.Designer.Views.Administration.ManageBoxViews
 
         public override async Task LoadDataAsync()
         {
-            (await TaskRunner.RunAsync(ParentWindow, ResourcesHelper.GetValue("_General_FetchingUsersFromBox_"), async cancellationToken =>
+            (await TaskRunner.RunOnCurrentThreadAsync(ParentWindow, ResourcesHelper.GetValue("_General_FetchingUsersFromBox_"), async cancellationToken =>
             {
                 await LoadDeviceUserRoleAsync(cancellationToken);
 
                 if (_currentBoxUserRole.CanManageUsers)
                 {
                     ViewModel.Users = new ObservableCollection<UserViewModel>(ConvertUsersToViewModel(
-                        await DeviceHelper.GetUsersAsync(Device, cancellationToken).ConfigureAwait(false))); 
+                        await DeviceHelper.GetUsersAsync(Device, cancellationToken).ConfigureAwait(true))); 
                     ViewModel.Roles =
-                        new ObservableCollection<Role>(await DeviceHelper.GetRolesAsync(Device, cancellationToken).ConfigureAwait(false));
+                        new ObservableCollection<Role>(await DeviceHelper.GetRolesAsync(Device, cancellationToken).ConfigureAwait(true));
 
                     _defaultRoleNames = new List<string>();
                     ViewModel.Roles.ForEach(r =>
@@ -186,7 +186,7 @@ namespace Obdenix.Designer.Views.Administration.ManageBoxViews
                 }
             }).ConfigureAwait(true)).Handle(() =>
             {
-                // Runs after the background task, where the roles table and the button visibility
+                // Runs after the load, where the roles table and the button visibility
                 // can be set.
                 if (_currentBoxUserRole.CanManageUsers)
                 {
@@ -895,7 +895,7 @@ namespace Obdenix.Designer.Views.Administration.ManageBoxViews
             {
                 var user = (e.OriginalSource as FrameworkElement).DataContext as UserViewModel;
 
-                if (user.ID.Equals(Guid.Empty.ToString(), StringComparison.InvariantCultureIgnoreCase))
+                if (string.Equals(user.ID, Guid.Empty.ToString(), StringComparison.InvariantCultureIgnoreCase))
                 {
                     MessageBoxHelper.ShowWarning(ParentWindow,
                         ResourcesHelper.GetValue("UsersAndRolesTabView_TheDefaultUserCannotBeDeleted"));

@@ -65,17 +65,21 @@ namespace Obdenix.Designer.Views.Administration.ManageBoxViews
                 VoipProvider = ViewModel.VoipProvider
             };
 
-            // The view model is saved before the device write finishes, so HasChanges reports
-            // false even when the device write then fails or is cancelled.
-            ViewModel.Save();
+            var saved = false;
 
             (await TaskRunner.RunAsync(ParentWindow, ResourcesHelper.GetValue("_General_LoadingData_"), async (progress, cancellationToken) =>
             {
                 await DeviceHelper.SaveVoipSettingsAsync(Device, voip, _cts.Token);
+                saved = true;
             })).Handle();
 
-            // Always returns true, whatever the device write's outcome.
-            return true;
+            // The view model is saved only once the device write has completed.
+            if (saved)
+            {
+                ViewModel.Save();
+            }
+
+            return saved;
         }
 
         public override bool HasChanges()

@@ -121,8 +121,16 @@ namespace Obdenix.Designer.Views.Administration.ManageEdgeViews
                 _connection.ConnectionStateChanged += OnConnectionStateChanged;
 
                               
-                await _connection.ConnectAsync(this.ParentWindow.UserHubInfo, false)
-                                 .ConfigureAwait(false);
+                try
+                {
+                    await _connection.ConnectAsync(this.ParentWindow.UserHubInfo, false)
+                                     .ConfigureAwait(false);
+                }
+                catch
+                {
+                    Disconnect();
+                    throw;
+                }
                 // Run starts only after ConnectAsync has finished.
                 _connection.Run();
             }

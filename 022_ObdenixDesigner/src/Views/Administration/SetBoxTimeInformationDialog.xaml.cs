@@ -55,7 +55,7 @@ public partial class SetBoxTimeInformationDialog
             this.TimeServerTextBox.Text = this._initialTimeserver;
             // If there is still no zone id after loading, the zone list is not shown, and the
             // label is greyed and the combo box disabled.
-            if (this._initialTimezoneId != null)
+            if (this._initialTimezoneId != null && timezones != null)
             {
                 this.TimeZoneComboBox.ItemsSource = timezones;
                 // If the id is not in the device's list, the first zone with a zero base UTC

@@ -180,9 +180,9 @@ namespace Obdenix.Designer.Views
         {
             if (Model is QueryListElementAppliedStepColumnBasedInfo qlei)
             {
-                var columnName = columnsComboBox.SelectedItem as string;
-                // Checking the index rather than the name also catches pickers bound to column
-                // objects, where the cast yields null.
+                var columnName = columnsComboBox.SelectedItem is ListElementColumnInfo column ? column.Name : columnsComboBox.SelectedItem as string;
+                // Checking the index rather than the name works for pickers bound to names and
+                // for those bound to column objects.
                 if (columnsComboBox.SelectedIndex < 0)
                 {
                     MessageBoxHelper.ShowError(this, ResourcesHelper.GetValue("AppliedStepDialog_SelectAColumnFromTheColumnList_"));

@@ -105,7 +105,7 @@ public partial class EditOracleConnectionInfo
     private Window GetWindow()
     {
         DependencyObject ancestor = VisualTreeHelper.GetParent(this);
-        while (!(ancestor is Window) || VisualTreeHelper.GetParent(ancestor) != null)
+        while (ancestor != null && (!(ancestor is Window) || VisualTreeHelper.GetParent(ancestor) != null))
         {
             ancestor = VisualTreeHelper.GetParent(ancestor);
         }

@@ -50,6 +50,11 @@ public partial class EditWebAuthentication
 
         // Each case fills the fields of its scheme and collapses the label and box of every field
         // that does not apply.
+        UserNameLabel.Visibility = UserNameTextBox.Visibility = Visibility.Visible;
+        PasswordLabel.Visibility = PasswordPasswordBox.Visibility = Visibility.Visible;
+        TokenLabel.Visibility = TokenPasswordBox.Visibility = Visibility.Visible;
+        RefreshTokenLabel.Visibility = RefreshTokenPasswordBox.Visibility = Visibility.Visible;
+        AccessTokenLabel.Visibility = AccessTokenPasswordBox.Visibility = Visibility.Visible;
         switch (_authentication)
         {
             case WebAuthBasicInfo auth:

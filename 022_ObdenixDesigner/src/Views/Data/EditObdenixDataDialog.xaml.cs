@@ -546,14 +546,19 @@ namespace Obdenix.Designer.Views.Data
             }
         }
 
-        private async Task CancelRunningTasks()
+        private Task CancelRunningTasks()
         {
-            // Cancel runs on a worker thread and the continuation is not tied to the UI thread;
-            // the old source is disposed and replaced only after cancellation callbacks have run,
-            // and later awaits in this method must not touch UI.
-            await Task.Run(_cts.Cancel).ConfigureAwait(false);
-            _cts.Dispose();
+            // The source is replaced on the calling thread before the caller continues, so each
+            // handler reads its own live token; the old source is cancelled and then disposed on
+            // a worker thread.
+            var previous = _cts;
             _cts = new CancellationTokenSource();
+            _ = Task.Run(() =>
+            {
+                previous.Cancel();
+                previous.Dispose();
+            });
+            return Task.CompletedTask;
         }
 
         private void Hyperlink_RequestNavigate(object sender, RequestNavigateEventArgs e)

@@ -173,12 +173,15 @@ namespace Obdenix.Designer.Views.Data
                     if (Element.SelectedColumns?.Count > 0)
                     {
                         // Each saved column is matched by exact name against the loaded columns; a
-                        // saved name missing from LoadedColumns adds a null entry.
+                        // saved name missing from LoadedColumns is skipped.
                         foreach (var col in Element.SelectedColumns)
                         {
-                            SelectedDataSourceColumns.Add(
-                                    AvailableDataSourceColumns.FirstOrDefault(
-                                            p => p.Name.Equals(col.Name, StringComparison.InvariantCulture)));
+                            var match = AvailableDataSourceColumns.FirstOrDefault(
+                                            p => p.Name.Equals(col.Name, StringComparison.InvariantCulture));
+                            if (match != null)
+                            {
+                                SelectedDataSourceColumns.Add(match);
+                            }
                         }
                         filterControl.ViewModel.Columns = new ObservableCollection<ObdenixHUBDataSourceColumn>(SelectedDataSourceColumns);
                     }

@@ -50,11 +50,13 @@ namespace Obdenix.Designer.Views.Data.ObdenixEdge
             else
             {
                 string[] tokens = address.Split(':');
-                // Always true since Split returns at least one token; with a single token such as
-                // "host", Take(0) leaves Aggregate an empty sequence, which throws.
+                // Always true since Split returns at least one token; a single token such as
+                // "host" is taken whole as the address.
                 if (tokens.Length >= 1)
                 {
-                    string tempAddress = tokens.Take(tokens.Length - 1).Aggregate((a, b) => a + ":" + b);
+                    string tempAddress = tokens.Length > 1
+                        ? tokens.Take(tokens.Length - 1).Aggregate((a, b) => a + ":" + b)
+                        : tokens[0];
                     Address = tempAddress;
                 }
 

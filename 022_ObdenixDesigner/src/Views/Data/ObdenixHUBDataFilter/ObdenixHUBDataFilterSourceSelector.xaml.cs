@@ -230,6 +230,12 @@ namespace Obdenix.Designer.Views.Data.ObdenixHUBDataFilter
             {
                 db.Columns = new List<DataSourceColumnBinding>();
                 var li = MainWindow.Current.ViewModel.Package.Data.Elements.FirstOrDefault(a => a.Name.Equals(db.Name, StringComparison.InvariantCultureIgnoreCase) && a is ListElementInfo) as ListElementInfo;
+                if (li == null)
+                {
+                    db.Columns = null;
+                    CmbDataSourceColumnSelector.ItemsSource = null;
+                    return;
+                }
 
                 foreach (var item in li.Columns)
                 {

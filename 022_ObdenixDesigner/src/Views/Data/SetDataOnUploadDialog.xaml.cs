@@ -182,16 +182,14 @@ public partial class SetDataOnUploadDialog : ObdenixWindow
     {
         this.TryRun(() =>
         {
-            // If the form entries of the box being left are invalid, the event is marked handled
-            // and the new box is not loaded. The selection itself still changes, and the partially
-            // saved values remain in the old box's mapping.
+            // If the form entries of the box being left are invalid, the event is marked handled.
+            // The selection still changes and the new box is loaded, while the entered values
+            // remain in the old box's mapping, where OK validates them.
             if (args.RemovedItems.Count > 0
                     && args.RemovedItems[0] is BoxSpecificDataMapping removed
                     && !SaveFormEntries(removed.Box))
             {
                 args.Handled = true;
-
-                return;
             }
 
             if (args.AddedItems.Count > 0 && args.AddedItems[0] is BoxSpecificDataMapping added)
@@ -348,6 +346,11 @@ public partial class SetDataOnUploadDialog : ObdenixWindow
 
                     cb.ItemsSource = fedEdge;
                     cb.SelectedIndex = 0;
+                }
+                else
+                {
+                    cb.ItemsSource = null;
+                    cb.SelectedIndex = -1;
                 }
             }
         }

@@ -202,10 +202,10 @@ namespace Obdenix.Designer.Views
                         // Ask user if he is sure!
                         if (MessageBoxHelper.Confirm(Window.GetWindow(this), ResourcesHelper.GetValue("_General_AreYouSureYouWantToDeleteThisConstraint_"), MessageBoxButton.YesNo))
                         {
-                            // Unlike the other delete handler, this one does not call
-                            // FormToConstraint, so the stored values keep the removed entry until
-                            // the next rebuild.
+                            // Like the other delete handler, the constraint is rebuilt so the
+                            // stored values drop the removed entry.
                             this.StringTable.Rows.Remove(cs.Row);
+                            this.FormToConstraint();
                         }
                     }
                 }

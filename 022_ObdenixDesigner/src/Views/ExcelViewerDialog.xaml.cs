@@ -198,9 +198,11 @@ namespace Obdenix.Designer.Views
                      {
                          //get latest resource from the temp folder
                          var filePath = Path.Combine(MainWindow.Current.ViewModel.TempPackageResourcesFolderPath, fileResourceInfo.FileName);
+                         stream?.Dispose();
                          stream = File.OpenRead(filePath);
                      }
 
+                     using (stream)
                      using (ExcelEngine excelEngine = new ExcelEngine())
                      {
                          var workbook = excelEngine.Excel.Workbooks.Open(stream);

@@ -188,7 +188,7 @@ namespace Obdenix.Designer.Views
                 // and Authorize retests it.
                 if (!string.IsNullOrEmpty(CloudSession.Instance.GoogleDriveToken))
                 {
-                    _authToken = await new GoogleHelper().GetAccessTokenFromRefreshToken(CloudSession.Instance.GoogleDriveToken, CancellationToken.None);
+                    _authToken = CloudSession.Instance.GoogleDriveToken;
                 }
 
                 Authorize();

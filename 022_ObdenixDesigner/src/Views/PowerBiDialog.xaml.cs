@@ -264,8 +264,8 @@ public partial class PowerBiDialog : ObdenixWindow, ISharedConnectionDialog
     }
 
     /// <summary>
-    /// Only records the chosen group id; the lists are not reloaded here but when a radio button is
-    /// checked next.
+    /// Records the chosen group id and reloads the lists of the option that is checked; with no
+    /// option checked the lists are loaded when a radio button is checked next.
     /// </summary>
     private async void GroupCombobox_SelectionChanged(object sender, SelectionChangedEventArgs e)
     {
@@ -274,6 +274,18 @@ public partial class PowerBiDialog : ObdenixWindow, ISharedConnectionDialog
             if (GroupCombobox.SelectedItem is Group group)
             {
                 _groupId = group.Id;
+
+                if (ReportRadioButton.IsChecked == true)
+                {
+                    ReportCombobox.ItemsSource = null;
+                    ReportRadioButtonChecked(sender, e);
+                }
+                else if (TileRadioButton.IsChecked == true)
+                {
+                    TileCombobox.ItemsSource = null;
+                    DashboardCombobox.ItemsSource = null;
+                    TileRadioButtonChecked(sender, e);
+                }
             }
         }
         catch (Exception exception)

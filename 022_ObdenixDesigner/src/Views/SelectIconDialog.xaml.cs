@@ -406,11 +406,11 @@ namespace Obdenix.Designer.Views
                     {
                         foreach (var icon in Icons)
                         {
-                            if (icon.Name != null)
+                            if (icon.Name != null && icon.CatEN != null && icon.CatEN.ToUpper().Equals(SelectedIconCategory.Tag.ToUpper()))
                             {
 
-                                // SCADA icons are matched by name only, and this branch applies to
-                                // every named icon, not just SCADA ones.
+                                // SCADA icons are matched by name only, and this branch applies
+                                // only to icons of the SCADA category.
                                 icon.Visibility = (icon.Name?.ToUpper().Contains(_filter.ToUpper()) ?? false) ? Visibility.Visible : Visibility.Collapsed;
                             }
                         }

@@ -58,8 +58,8 @@ namespace Obdenix.Designer.Views
             }
             else
             {
-                // A source that is not a list element gives null here, and the Columns access
-                // below then throws.
+                // A source that is not a list element gives null here, and the column picker
+                // below is then left empty.
                 var datasource = model.Source.GetBinding().Source as ListElementInfo;
                 var allowedTypes = new List<DataElementInfoTypes> { 
                     DataElementInfoTypes.String, 
@@ -69,12 +69,12 @@ namespace Obdenix.Designer.Views
 
                 // Only string, number, boolean and time columns can be picked as the column whose
                 // values map to colours.
-                this.SourceColumnList.ItemsSource = datasource.Columns.Where(i => allowedTypes.IndexOf(i.DataType) >= 0).ToArray();
+                this.SourceColumnList.ItemsSource = datasource?.Columns.Where(i => allowedTypes.IndexOf(i.DataType) >= 0).ToArray();
 
                 if (!Model.ColumnNameColor.IsNullOrEmpty())
                 {
                     // No match leaves the selection empty rather than throwing.
-                    this.SourceColumnList.SelectedItem = datasource.Columns.Where(i => i.Name == Model.ColumnNameColor).FirstOrDefault();
+                    this.SourceColumnList.SelectedItem = datasource?.Columns.Where(i => i.Name == Model.ColumnNameColor).FirstOrDefault();
                 }
             }
 

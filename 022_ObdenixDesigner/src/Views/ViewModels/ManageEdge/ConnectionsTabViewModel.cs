@@ -57,6 +57,7 @@ namespace Obdenix.Designer.Views.ViewModels.ManageEdge
             {
                 _selectedWifiNetwork = value;
                 RaisePropertyChanged(nameof(SelectedWifiNetwork));
+                RaisePropertyChanged(nameof(IsSelectedWifiNetworkEnterprise));
 
                 if (_selectedWifiNetwork != null)
                 {

@@ -10,14 +10,14 @@ internal class ObdenixEdgeDeviceGroupComparer : IComparer
 {
     /// <summary>
     /// Compares two ObdenixEdgeDevice items by their GroupOrder, parsed as a whole number. When
-    /// the first item has no GroupOrder, the pair counts as equal. For example, "2" against "10"
+    /// either item has no GroupOrder, the pair counts as equal. For example, "2" against "10"
     /// gives -1.
     /// </summary>
     int IComparer.Compare(object a, object b)
     {
         ObdenixEdgeDevice c = (ObdenixEdgeDevice)a;
         ObdenixEdgeDevice d = (ObdenixEdgeDevice)b;
-        if (string.IsNullOrEmpty(c.GroupOrder))
+        if (string.IsNullOrEmpty(c.GroupOrder) || string.IsNullOrEmpty(d.GroupOrder))
         { return 0; }
         if (Convert.ToInt32(c.GroupOrder) > Convert.ToInt32(d.GroupOrder))
         { return 1; }

@@ -151,7 +151,8 @@ namespace Obdenix.Designer
                     ResourcesHelper.GetValue("WifiDialog_SomethingFailed_PleaseCheckAWIFIAdapterIsConnectedAndYourBox"),
                     ex);
 
-                // A failed first scan closes the dialog, since there is nothing to show.
+                // An error while filling the list closes the dialog; a failed scan has already
+                // been reported and leaves the list empty.
                 DialogResult = false;
             }
         }
@@ -232,9 +233,9 @@ namespace Obdenix.Designer
         {
             try
             {
-                // The task may end without running the body, so the result can be null; callers
-                // pass it to AddRange.
-                List<WlanNetwork> networks = null!;
+                // The task may end without running the body, so the result starts as an empty
+                // list; callers pass it to AddRange.
+                List<WlanNetwork> networks = new List<WlanNetwork>();
 
                 (await TaskRunner.RunAsync(
                         this,
@@ -242,7 +243,7 @@ namespace Obdenix.Designer
                         async cancellationToken =>
                         {
                             List<WlanNetwork>? net = await DeviceHelper.GetAvailableWlanNetworksFromRuntime(_device, cancellationToken).ConfigureAwait(false);
-                            networks = net!;
+                            networks = net ?? new List<WlanNetwork>();
                         }).ConfigureAwait(true))
                     .Handle(null, true, true, true, false);
 
@@ -252,9 +253,8 @@ namespace Obdenix.Designer
             {
                 MessageBoxHelper.ShowError(
                     this, ResourcesHelper.GetValue("_General_ErrorWhileGettingTheWIFINetworks_"), ex);
-                // Returns null after showing the error; AddRange in the callers then throws, and
-                // their catch blocks handle it.
-                return null!;
+                // Returns an empty list after showing the error, so the callers show no networks.
+                return new List<WlanNetwork>();
             }
         }
 

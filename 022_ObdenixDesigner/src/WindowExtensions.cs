@@ -124,7 +124,7 @@ internal static class WindowExtensions
     {
         // Returns null when the window or dispatcher is null, so callers awaiting this must check
         // for null first.
-        return value?.Dispatcher?.InvokeAsync(() => value.TryRunAsync(function, e => Helpers.MessageBoxHelper.ShowError(value, e)), priority).Task;
+        return value?.Dispatcher?.InvokeAsync(() => value.TryRunAsync(function, e => Helpers.MessageBoxHelper.ShowError(value, e)), priority).Task.Unwrap();
     }
 
     /// <summary>
@@ -134,10 +134,10 @@ internal static class WindowExtensions
     /// <param name="function">the function to executed</param>
     public static Task TryRunWithDispatcherAsync(this Window value, Func<Task> function)
     {
-        // The outer Task completes once the inner function's Task has been produced and wrapped;
+        // The returned Task completes once the inner function's Task has finished;
         // it is null when the window or dispatcher is null.
         return value?.Dispatcher?.InvokeAsync(() =>
-            value.TryRunAsync(function, e => Helpers.MessageBoxHelper.ShowError(value, e))).Task;
+            value.TryRunAsync(function, e => Helpers.MessageBoxHelper.ShowError(value, e))).Task.Unwrap();
     }
 
     /// <summary>

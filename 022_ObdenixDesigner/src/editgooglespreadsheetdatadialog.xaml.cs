@@ -377,7 +377,7 @@ namespace Obdenix.Designer
                     // While this flag is set, selection changes in the worksheet list do not clear
                     // the column grid.
                     this._internalChange = true;
-                    this.LoadWorksheetsAsync();
+                    this.LoadWorksheetsAsync().ContinueWith(t => this._internalChange = false, TaskScheduler.FromCurrentSynchronizationContext());
                 }
             }
             catch (Exception ex)

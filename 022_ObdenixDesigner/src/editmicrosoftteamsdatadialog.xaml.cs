@@ -244,6 +244,8 @@ namespace Obdenix.Designer
                 if (!Editing)
                 {
 
+                    _innerElement.MessageRetrievalMode = Element.MessageRetrievalMode;
+                    _innerElement.MessageID = Element.MessageID;
                     Element = _innerElement;
                     DialogResult = true;
 

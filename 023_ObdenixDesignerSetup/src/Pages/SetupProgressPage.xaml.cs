@@ -12,6 +12,7 @@ namespace Obdenix.Designer.Setup.Pages
     public partial class SetupProgressPage : Page
     {
         private ZalveLix.Tasks.Builders.SetupBuilder setup;
+        private bool busy;
 
         public SetupProgressPage()
         {
@@ -24,6 +25,7 @@ namespace Obdenix.Designer.Setup.Pages
         {
             try
             {
+                busy = true;
                 LogService.Log("Starting Designer installation...");
                 await InstallAsync();
 
@@ -56,6 +58,12 @@ namespace Obdenix.Designer.Setup.Pages
 
         private void CloseButton_Click(object sender, RoutedEventArgs e)
         {
+            // While setup or rollback runs, close acts as cancel so the rollback can finish first.
+            if (busy)
+            {
+                CancelButton_Click(sender, e);
+                return;
+            }
             // Cancel is requested before shutdown so a running setup is signalled to stop.
             setup?.Cancel();
             Application.Current.Shutdown();
@@ -99,6 +107,8 @@ namespace Obdenix.Designer.Setup.Pages
                 // With no backup folder, nothing was moved aside, so there is nothing to restore.
                 LogService.Log("No backup found — original installation is intact, skipping rollback.");
             }
+
+            busy = false;
 
             // With no earlier page to return to, the window stays up for five seconds and then the
             // application exits.

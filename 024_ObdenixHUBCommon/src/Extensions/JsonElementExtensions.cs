@@ -14,7 +14,7 @@ public static class JsonElementExtensions
         {
             JsonValueKind.False => element.GetBoolean(),
             JsonValueKind.True => element.GetBoolean(),
-            JsonValueKind.Number => element.TryGetInt32(out var integer) ? integer : element.GetDouble(),
+            JsonValueKind.Number => element.TryGetInt32(out var integer) ? (object)integer : element.GetDouble(),
             JsonValueKind.String => element.GetString(),
             _ => element.ToString()
         };

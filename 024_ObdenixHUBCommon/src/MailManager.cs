@@ -35,6 +35,7 @@ namespace Obdenix.HUB.Common
             }
             catch (Exception)
             {
+                throw;
             }
 
         }

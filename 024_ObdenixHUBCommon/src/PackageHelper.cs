@@ -152,7 +152,7 @@ namespace Obdenix.HUB.Common
                         && jObject.ContainsKey("Constraint"))
                     {
                         JObject jCostraintObject = jObject["Constraint"] as JObject;
-                        if (uploadDefinedVariable.Type == ObdenixDatatypeEnum.Number)
+                        if (uploadDefinedVariable.Type == ObdenixDatatypeEnum.Number && jCostraintObject != null)
                         {
                             uploadDefinedVariable.Constraint = jCostraintObject.ToObject(typeof(NumberConstraint));
                         }

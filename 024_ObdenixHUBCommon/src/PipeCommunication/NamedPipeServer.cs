@@ -39,13 +39,16 @@ namespace Obdenix.HUB.Common.PipeCommunication
             // The account names are resolved from well-known SIDs, so the rules keep working on
             // systems with localized account names.
             var authenticatedUsersAccount = (NTAccount)new SecurityIdentifier(WellKnownSidType.AuthenticatedUserSid, null).Translate(typeof(NTAccount));
-            var networkAccount = (NTAccount)new SecurityIdentifier(WellKnownSidType.NetworkServiceSid, null).Translate(typeof(NTAccount));
+            var networkAccount = (NTAccount)new SecurityIdentifier(WellKnownSidType.NetworkSid, null).Translate(typeof(NTAccount));
+            var networkServiceAccount = (NTAccount)new SecurityIdentifier(WellKnownSidType.NetworkServiceSid, null).Translate(typeof(NTAccount));
 
             PipeSecurity pipeSecurity = new PipeSecurity();
-            pipeSecurity.AddAccessRule(new PipeAccessRule(authenticatedUsersAccount, PipeAccessRights.FullControl, AccessControlType.Allow));
-            // The Deny rule for the network service account takes effect even though that account
-            // is also authenticated, because Windows checks deny entries before allow entries.
+            pipeSecurity.AddAccessRule(new PipeAccessRule(authenticatedUsersAccount, PipeAccessRights.ReadWrite | PipeAccessRights.Synchronize, AccessControlType.Allow));
+            pipeSecurity.AddAccessRule(new PipeAccessRule(WindowsIdentity.GetCurrent().User, PipeAccessRights.FullControl, AccessControlType.Allow));
+            // The Deny rules for the network logon group and the network service account take effect
+            // even though they are also authenticated, because Windows checks deny entries before allow entries.
             pipeSecurity.AddAccessRule(new PipeAccessRule(networkAccount, PipeAccessRights.FullControl, AccessControlType.Deny));
+            pipeSecurity.AddAccessRule(new PipeAccessRule(networkServiceAccount, PipeAccessRights.FullControl, AccessControlType.Deny));
             _pipeSecurity = pipeSecurity;
         }
 

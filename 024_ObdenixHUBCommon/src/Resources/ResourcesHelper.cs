@@ -113,9 +113,9 @@ public static class ResourcesHelper
             return true;
         }
 
-        // Loads the resource set without creating it or falling back to parent cultures, so only
-        // resources for exactly this culture are searched.
-        var resourceSet = Resource.Resources.ResourceManager.GetResourceSet(CurrentCulture, false, false);
+        // Loads the resource set, creating it if needed and falling back to parent cultures when
+        // this culture has no resources of its own.
+        var resourceSet = Resource.Resources.ResourceManager.GetResourceSet(CurrentCulture, true, true);
 
         if (string.IsNullOrEmpty(value))
         {

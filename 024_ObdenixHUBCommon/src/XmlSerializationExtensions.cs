@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Concurrent;
 using System.IO;
 using System.Text;
 using System.Xml.Linq;
@@ -7,6 +9,14 @@ namespace Obdenix.HUB.Common
 {
     public static class XmlSerializationExtensions
     {
+        private static readonly ConcurrentDictionary<Tuple<Type, string, string>, XmlSerializer> Serializers =
+            new ConcurrentDictionary<Tuple<Type, string, string>, XmlSerializer>();
+
+        private static XmlSerializer GetSerializer(Type type, string rootAttribute, string ns)
+        {
+            return Serializers.GetOrAdd(Tuple.Create(type, rootAttribute, ns),
+                key => new XmlSerializer(key.Item1, null, null, new XmlRootAttribute(key.Item2), key.Item3));
+        }
 
         /// <summary>
         /// The writer is not flushed explicitly before ToArray, so the bytes read depend on
@@ -18,9 +28,9 @@ namespace Obdenix.HUB.Common
             using (var memoryStream = new MemoryStream())
             using (TextWriter streamWriter = new StreamWriter(memoryStream))
             {
-                // A new serializer is built on every call with a custom root, so root name and
+                // A serializer is reused per type, root and namespace with a custom root, so root name and
                 // namespace override whatever attributes T declares.
-                var xmlSerializer = new XmlSerializer(typeof(T), null, null, new XmlRootAttribute(rootAttribute), ns);
+                var xmlSerializer = GetSerializer(typeof(T), rootAttribute, ns);
                 xmlSerializer.Serialize(streamWriter, obj);
                 return XElement.Parse(Encoding.UTF8.GetString(memoryStream.ToArray()));
             }
@@ -32,7 +42,7 @@ namespace Obdenix.HUB.Common
         /// </summary>
         public static T Deserialize<T>(this XElement xElement, string rootAttribute, string ns)
         {
-            var xmlSerializer = new XmlSerializer(typeof(T), null, null, new XmlRootAttribute(rootAttribute), ns);
+            var xmlSerializer = GetSerializer(typeof(T), rootAttribute, ns);
             return (T)xmlSerializer.Deserialize(xElement.CreateReader());
         }
     }

@@ -63,7 +63,10 @@ internal class CustomListObjectElementCollectionFormatter : FormatterBase<Custom
 
                 foreach (var column in first)
                 {
-                    switch (column.Value)
+                    // A null in the first row takes the type of the first value below it in that
+                    // column; a column that is null in every row is declared as a string column.
+                    var sample = column.Value ?? value.Select(e => e.TryGetValue(column.Key, out var v) ? v : null).FirstOrDefault(v => v != null) ?? string.Empty;
+                    switch (sample)
                     {
                         case string:
                             writer.Write("S" + column.Key);
@@ -77,7 +80,7 @@ internal class CustomListObjectElementCollectionFormatter : FormatterBase<Custom
                             writer.Write("B" + column.Key);
                             break;
                         default:
-                            throw new MessagePackSerializationException("Unsupported type: " + column.Value.GetType().Name + ". Only String, Double and Boolean are supported.");
+                            throw new MessagePackSerializationException("Unsupported type: " + sample.GetType().Name + ". Only String, Double and Boolean are supported.");
                     }
                 }
 
@@ -111,6 +114,9 @@ internal class CustomListObjectElementCollectionFormatter : FormatterBase<Custom
                                 // Converted with the invariant culture; decimal and 64-bit values
                                 // can lose precision as a double.
                                 writer.Write((double)Convert.ChangeType(numeric, typeof(double), CultureInfo.InvariantCulture));
+                                break;
+                            case null:
+                                writer.WriteNil();
                                 break;
                             default:
                                 throw new MessagePackSerializationException("Unsupported type: " + kvp.GetType().Name + ". Only String, Double and Boolean are supported.");
@@ -201,12 +207,12 @@ internal class CustomListObjectElementCollectionFormatter : FormatterBase<Custom
                             break;
 
                         case "D":
-                            element.Add(name, reader.ReadDouble());
+                            element.Add(name, reader.TryReadNil() ? null : reader.ReadDouble());
 
                             break;
 
                         case "B":
-                            element.Add(name, reader.ReadBoolean());
+                            element.Add(name, reader.TryReadNil() ? null : reader.ReadBoolean());
 
                             break;
                     }

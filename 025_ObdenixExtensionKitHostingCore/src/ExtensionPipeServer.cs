@@ -38,12 +38,26 @@ namespace Obdenix.ExtensionKit.Hosting.Core
         }
 
         /// <summary>
-        /// Raised on a pool thread when a client connects; EndWaitForConnection throws if the wait
-        /// failed or the pipe was closed.
+        /// Raised on a pool thread when a client connects. If the wait failed or the pipe was
+        /// closed first, it returns without raising Connected.
         /// </summary>
         protected virtual void OnConnected(IAsyncResult ar)
         {
-            PipeStream.EndWaitForConnection(ar);
+            // Dispose clears PipeStream, so a wait ended by Dispose can find it null here.
+            var stream = PipeStream;
+            if (stream == null)
+                return;
+
+            try
+            {
+                stream.EndWaitForConnection(ar);
+            }
+            catch (Exception)
+            {
+                // No client connected (disposed, closed or cancelled; off Windows a SocketException),
+                // and an exception here would end the host.
+                return;
+            }
 
             // Handlers run before the reader starts, so they can prepare state before any incoming
             // message is handled.

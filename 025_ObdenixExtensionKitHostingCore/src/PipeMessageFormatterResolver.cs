@@ -88,6 +88,14 @@ public class PipeMessageFormatterResolver : IFormatterResolver
 
         internal static object GetFormatter(Type type)
         {
+            lock (_formatterMap)
+            {
+                return GetFormatterLocked(type);
+            }
+        }
+
+        private static object GetFormatterLocked(Type type)
+        {
             if (_formatterMap.TryGetValue(type, out var formatter))
                 return formatter;
 
@@ -97,9 +105,8 @@ public class PipeMessageFormatterResolver : IFormatterResolver
             if (method != null)
             {
                 var result = method.Invoke(StandardResolver.Instance, Array.Empty<object>());
-                // Add throws if the same type is added twice; the FormatterCache static
-                // constructor normally reaches this path only once per type, but the non-generic
-                // overload does not have that guard.
+                // GetFormatter holds the lock from the lookup above to this Add, so concurrent
+                // first uses never add the same type twice.
                 _formatterMap.Add(type, result);
 
                 return result;

@@ -60,8 +60,8 @@ public class HubFlowController : BaseController
         catch (Exception ex)
         {
             Serilog.Log.Error(ex, "An error occurred while retrieving hub flow projects");
-            // The response body holds the full exception text, stack trace included.
-            return StatusCode(500, $"Failed to get hub flow projects.\r\n{ex}");
+            // The response body holds a short message; the exception details go to the log only.
+            return StatusCode(500, "Failed to get hub flow projects.");
         }
     }
 
@@ -114,7 +114,7 @@ public class HubFlowController : BaseController
         catch (Exception ex)
         {
             Serilog.Log.Error(ex, "An error occurred while starting hub flow");
-            return StatusCode(500, $"Failed to start hub flow.\r\n{ex}");
+            return StatusCode(500, "Failed to start hub flow.");
         }
     }
 
@@ -140,7 +140,7 @@ public class HubFlowController : BaseController
         catch (Exception ex)
         {
             Serilog.Log.Error(ex, "An error occurred while retrieving hub flow list data");
-            return StatusCode(500, $"Failed to get hub flow list data.\r\n{ex}");
+            return StatusCode(500, "Failed to get hub flow list data.");
         }
     }
 

@@ -111,6 +111,13 @@ public class McpController : ControllerBase
             session.UserGroupId = userGroupId.Value;
             session.Scopes = scopes;
             Response.Headers["Mcp-Session-Id"] = sessionId;
+            var requestSession = new McpSession
+            {
+                Id = sessionId,
+                CreatedAt = session.CreatedAt,
+                UserGroupId = userGroupId.Value,
+                Scopes = scopes
+            };
 
             var hasId = request.TryGetProperty("id", out var idElement);
             var method = request.TryGetProperty("method", out var methodElement) ? methodElement.GetString() : null;
@@ -139,8 +146,8 @@ public class McpController : ControllerBase
                 object response = method switch
                 {
                     "initialize" => HandleInitialize(id, request, session),
-                    "tools/list" => await HandleListTools(id, session),
-                    "tools/call" => await HandleToolCall(id, request.GetProperty("params"), session),
+                    "tools/list" => await HandleListTools(id, requestSession),
+                    "tools/call" => await HandleToolCall(id, request.GetProperty("params"), requestSession),
                     "ping" => HandlePing(id),
                     _ => new { jsonrpc = "2.0", id, error = new { code = -32601, message = "Method not found" } }
                 };

@@ -1,5 +1,6 @@
 using System.Reflection;
 using Microsoft.AspNetCore.Mvc;
+using Microsoft.AspNetCore.Mvc.Controllers;
 using Microsoft.AspNetCore.Mvc.Filters;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
@@ -22,9 +23,9 @@ public class JsonCustomResolverFilter : IActionFilter
                 return;
             }
 
-            // Lookup is by action name only, so an overloaded action name makes GetMethod throw an
-            // ambiguous-match exception.
-            var method = controllerBase.GetType().GetMethod(context.ActionDescriptor.RouteValues["action"]!);
+            // Lookup uses the method bound to the action descriptor, so overloaded or renamed
+            // actions resolve to the exact method that ran.
+            var method = (context.ActionDescriptor as ControllerActionDescriptor)?.MethodInfo;
             var resolverAttribute = method?.GetCustomAttribute<CustomSerializerSettingsAttribute>();
 
             if (resolverAttribute == null)

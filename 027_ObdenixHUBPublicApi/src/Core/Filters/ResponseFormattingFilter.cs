@@ -1,5 +1,6 @@
 using System.Reflection;
 using Microsoft.AspNetCore.Mvc;
+using Microsoft.AspNetCore.Mvc.Controllers;
 using Microsoft.AspNetCore.Mvc.Filters;
 using Obdenix.HUB.Public.Api.Core.Attributes;
 using Obdenix.HUB.Web.Common.DTO;
@@ -66,10 +67,8 @@ public class ResponseFormattingFilter : IActionFilter
                         if (context.Result is OkObjectResult { StatusCode: >= 200 and < 300 } okResult
                             && context.Controller is ControllerBase controllerBase)
                         {
-                            // Lookup is by action name only, so overloaded action names make
-                            // GetMethod throw.
-                            var methodInfo = controllerBase.GetType().GetMethod(
-                                context.ActionDescriptor.RouteValues["action"]!);
+                            // The method is taken from the action descriptor of the executed action.
+                            var methodInfo = (context.ActionDescriptor as ControllerActionDescriptor)?.MethodInfo;
                             var mutatorAttribute = methodInfo?.GetCustomAttribute<SuccessPostResultAttribute>();
 
                             if (mutatorAttribute != null)

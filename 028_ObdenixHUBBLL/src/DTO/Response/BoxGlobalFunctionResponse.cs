@@ -31,7 +31,7 @@ public class GlobalFunctionConstraintResponse
         {
             // A Regex array wins over Values and only its first entry is kept; an empty array
             // throws.
-            if (jObject["Regex"] != null)
+            if (jObject["Regex"] != null && jObject["Regex"].Type != JTokenType.Null)
                 Regex = jObject["Regex"].ToObject<List<string>>()[0];
             else
                 Values = jObject["Values"].ToObject<List<string>>();

@@ -18,7 +18,7 @@ namespace Obdenix.HUB.BLL.DTO.Response.HubFlows
 
         public HubFlowOutputListFlowDesignerResponse(HubFlow dbModel)
         {
-            this.HubFlowId = dbModel.HubFlowProjectId;
+            this.HubFlowId = dbModel.HubFlowId;
             this.Name = dbModel.Name;
 
             // The list is always created, so a flow without output lists gives an empty list

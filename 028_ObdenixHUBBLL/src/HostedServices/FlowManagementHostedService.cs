@@ -54,8 +54,8 @@ public class FlowManagementHostedService : BackgroundService
     public readonly FlowManagementCollection RunningFlowProjects = new FlowManagementCollection();
 
     /// <summary>
-    /// StartAsync is overridden without calling the base, so ExecuteAsync and its daily cleanup
-    /// loop are never started by this override.
+    /// StartAsync initializes the flows first and then calls the base, which starts ExecuteAsync
+    /// and its daily cleanup loop.
     /// </summary>
     public override async Task StartAsync(CancellationToken cancellationToken)
     {
@@ -68,6 +68,8 @@ public class FlowManagementHostedService : BackgroundService
             var dbContext = serviceScope.ServiceProvider.GetService<IObdenixHUBDatabase>();
             await this.InitializeAsync(dbContext);
         }
+
+        await base.StartAsync(cancellationToken);
     }
 
     /// <summary>

@@ -60,7 +60,18 @@ namespace Obdenix.HUB.BLL.HostedServices
 
                         foreach (var schedule in schedules)
                         {
-                            if (!IsScheduleDue(schedule, nowUtc))
+                            bool isDue;
+                            try
+                            {
+                                isDue = IsScheduleDue(schedule, nowUtc);
+                            }
+                            catch (InvalidOperationException ex)
+                            {
+                                Log.Error(ex, "Skipping test sync schedule {ScheduleId}", schedule.TestSyncScheduleID);
+                                continue;
+                            }
+
+                            if (!isDue)
                             {
                                 continue;
                             }
@@ -103,7 +114,7 @@ namespace Obdenix.HUB.BLL.HostedServices
 
         /// <summary>
         /// Parsing ignores case, so "monday" matches DayOfWeek.Monday. Any other value throws,
-        /// which aborts the whole pass through the schedules.
+        /// and that schedule is skipped for the pass.
         /// </summary>
         private static DayOfWeek ParseDayOfWeek(string value)
         {

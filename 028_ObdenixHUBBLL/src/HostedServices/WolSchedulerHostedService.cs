@@ -47,8 +47,15 @@ public class WolSchedulerHostedService : BackgroundService
         await Task.Delay(60000, stoppingToken);
         Log.Verbose("Checking uptime schedules");
 
-        await ExecuteStartUpSchedules();
-        await ExecuteShutdownSchedules();
+        try
+        {
+          await ExecuteStartUpSchedules();
+          await ExecuteShutdownSchedules();
+        }
+        catch (Exception e)
+        {
+          Log.Error(e, e.Message);
+        }
       }
 
       Log.Information("WOL Up-/Downtime scheduler stopped.");
@@ -162,8 +169,8 @@ public class WolSchedulerHostedService : BackgroundService
   {
     var today = DateTime.Today.DayOfWeek;
     // The string must hold at least seven entries separated by ';', Monday first. Fewer entries,
-    // or a null string, make the lookup below throw. That exception reaches ExecuteAsync and ends
-    // the loop.
+    // or a null string, make the lookup below throw. That exception is logged in ExecuteAsync and
+    // ends the current pass.
     var times = schedule.Split(';');
 
     // Sunday falls to the default arm and reads index 6.
@@ -251,7 +258,14 @@ public class WolSchedulerHostedService : BackgroundService
         Log.Verbose($"Box {userGroupBox.Box.Name} is running executing shutdown...");
         var boxRequest = GetShutDownRequest(userGroupBox);
         // Requests are awaited one at a time, so boxes are shut down in sequence.
-        await _httpClient.SendAsync(boxRequest);
+        try
+        {
+          await _httpClient.SendAsync(boxRequest);
+        }
+        catch (Exception e)
+        {
+          Log.Warning(e, $"Shutdown request for box {userGroupBox.Box.Name} failed");
+        }
       }
       else
       {

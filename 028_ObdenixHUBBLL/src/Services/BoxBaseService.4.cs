@@ -80,7 +80,7 @@ namespace Obdenix.HUB.BLL.Services
                     // the row holds.
                     if (box.IsHubAuthTrusted)
                     {
-                        var userGroupPermission = await ObdenixDatabase.BoxPermissionRepository.FirstOrDefaultAsync(p => p.UserGroupBox.BoxId == box.BoxId);
+                        var userGroupPermission = await ObdenixDatabase.BoxPermissionRepository.FirstOrDefaultAsync(p => p.UserGroupBox.BoxId == box.BoxId && p.UserGroupBoxId == userBoxPair.UserGroupBoxId);
                         boxDetailsResponse.Role = new BoxRoleResponse(new Obdenix.HUB.BoxConnection.Shared.Models.BoxRole
                         {
                             CanManageUsers = false,
@@ -376,9 +376,15 @@ namespace Obdenix.HUB.BLL.Services
                             boxDetailsResponse.Visualization.Obdenixs.Add(obdenix);
                         }
 
-                        // Only the IP address is masked here. The broader sensitive-info check
-                        // used by GetDetails is not applied to this response.
-                        if (!await CanCurrentUserSeeBoxIpAddressAsync())
+                        // The same sensitive-info check used by GetDetails is applied here, and
+                        // the IP address additionally has its own, narrower right.
+                        if (!await CanCurrentUserSeeSensitiveBoxInfoAsync())
+                        {
+                            boxDetailsResponse.IPAddress = null;
+                            boxDetailsResponse.RuntimeVersion = null;
+                            boxDetailsResponse.Username = null;
+                        }
+                        else if (!await CanCurrentUserSeeBoxIpAddressAsync())
                         {
                             boxDetailsResponse.IPAddress = null;
                         }

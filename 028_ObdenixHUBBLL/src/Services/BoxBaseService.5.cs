@@ -57,7 +57,7 @@ namespace Obdenix.HUB.BLL.Services
                     }
                 }
 
-                Task.WaitAll(updateTaskDict.Keys.ToArray());
+                await Task.WhenAll(updateTaskDict.Keys.ToArray()).ContinueWith(_ => { });
                 foreach (var updateTask in updateTaskDict)
                 {
                     if (updateTask.Key.IsFaulted)
@@ -162,7 +162,10 @@ namespace Obdenix.HUB.BLL.Services
 
                     var box = await ObdenixDatabase.Boxes.FirstOrDefaultAsync(p => p.BoxId == boxSetPasswordParams.BoxID);
                     var response = await ObdenixBoxConnection.SetPasswordAsync(new BoxConnectionInfo(box, userGroupBox) { Password = boxSetPasswordParams.Password }, boxSetPasswordParams.NewPassword);
-                    _ = response.Data;
+                    if (!response.Data)
+                    {
+                        return new ResponseResult(errors: new List<string>() { "Unable to set the password of the Obdenix Box." });
+                    }
 
                     userGroupBox.Password = boxSetPasswordParams.NewPassword;
 
@@ -245,7 +248,10 @@ namespace Obdenix.HUB.BLL.Services
 
                     var userGroupBox = await ObdenixDatabase.UserGroupRepository.GetUserGroupBoxAsync(boxSetProxyParams.BoxID, Session.UserID);
                     var response = await ObdenixBoxConnection.SetProxyAsync(new BoxConnectionInfo(box, userGroupBox), proxy.Enabled, proxy.Address, proxy.BypassProxyOnLocal, proxy.BypassList);
-                    _ = response.Data;
+                    if (response.Data == null)
+                    {
+                        return new ResponseResult(errors: new List<string>() { "Unable to set the proxy of the Obdenix Box." });
+                    }
 
                     return new ResponseResult<bool>(data: true);
                 }
@@ -284,7 +290,10 @@ namespace Obdenix.HUB.BLL.Services
 
                     var userGroupBox = await ObdenixDatabase.UserGroupRepository.GetUserGroupBoxAsync(boxSetHostnameParams.BoxID, Session.UserID);
                     var response = await ObdenixBoxConnection.SetHostnameAsync(new BoxConnectionInfo(box, userGroupBox), boxSetHostnameParams.Hostname);
-                    _ = response.Data;
+                    if (!response.Data)
+                    {
+                        return new ResponseResult(errors: new List<string>() { "Unable to set the hostname of the Obdenix Box." });
+                    }
 
                     if (ObdenixBoxesPool.Boxes.ContainsKey(box.BoxId))
                     {

@@ -118,13 +118,12 @@ namespace Obdenix.HUB.BLL.Services
                         var userGroupBoxBoxData = await ObdenixDatabase.UserGroupRepository.GetUserGroupBoxAsync(int.Parse(boxId), Session.UserID);
 
                         // The loop stops at the first box whose upload returns null. Boxes later
-                        // in the list are skipped, and the method still falls through to an empty
-                        // success result.
+                        // in the list are skipped, and an error naming that box is returned.
                         if (await ObdenixBoxConnection.UploadCertificateAsync(new BoxConnectionInfo(box, userGroupBoxBoxData),
                                 (int)Enum.Parse(typeof(EStoreName), strstore.ToString()),
                                 boxularCertBundle.CertBundle) == null)
                         {
-                            break;
+                            return new ResponseResult(errors: new List<string> { $"The certificate could not be uploaded to box {boxId}" });
                         }
                     }
                 }

@@ -566,7 +566,7 @@ namespace Obdenix.HUB.BLL.Services
                 {
                     FileManagementBlobHead srcHead = await _obdenixDatabase.FileManagementBlobHeadRepository.GetByIdAsync(id);
 
-                    if (destination.StartsWith(srcHead.Path + srcHead.Filename))
+                    if (destination.StartsWith(srcHead.Path + srcHead.Filename + "/"))
                     {
                         return new ResponseResult("Destination cant be subdirectory of source (" + srcHead.Filename + ").", statusCode: 400);
                     }
@@ -827,6 +827,11 @@ namespace Obdenix.HUB.BLL.Services
                 }
 
                 FileManagementBlob currentActiveVersion = await _obdenixDatabase.FileManagementBlobRepository.GetByBlobHeadIdAsync(newActiveVersion.FileManagementBlobHeadId);
+
+                if (currentActiveVersion != null && currentActiveVersion.FileManagementBlobId == newActiveVersion.FileManagementBlobId)
+                {
+                    return new ResponseResult<bool>(data: true);
+                }
 
                 newActiveVersion.IsActive = true;
                 currentActiveVersion.IsActive = false;

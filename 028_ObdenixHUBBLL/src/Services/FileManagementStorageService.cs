@@ -298,8 +298,8 @@ namespace Obdenix.HUB.BLL.Services
                     }
                 }
                 // The old folder is deleted only when the new folder is not inside it, since
-                // deleting it would also remove the destination.
-                if (!IsSubdirectory(oldFilePath, newFilePath)) oldFilePath.Delete();
+                // deleting it would also remove the destination, and when no skipped files remain in it.
+                if (!IsSubdirectory(oldFilePath, newFilePath) && !Directory.EnumerateFiles(oldFilePath.FullName, "*", SearchOption.AllDirectories).Any()) oldFilePath.Delete(true);
             }
         }
 

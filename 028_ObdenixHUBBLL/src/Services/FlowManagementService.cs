@@ -393,6 +393,12 @@ public class FlowManagementService : IFlowManagementService
                 throw new ArgumentException("No Hub flow project found for the given flow ID");
             }
 
+            if (group == null || await _obdenixDatabase.HubFlowProjectRepository.GetFlowProjectByAppIdAsync(
+                    group.Key, dbFlow.HubFlowProject.ApplicationId, false).ConfigureAwait(false) == null)
+            {
+                throw new UnauthorizedAccessException("The hub flow does not belong to the user group.");
+            }
+
             var flowProject = FlowManagementHostedService.RunningFlowProjects[dbFlow.HubFlowProject.ApplicationId];
             if (flowProject?.PipeClientService == null)
             {
@@ -492,6 +498,13 @@ public class FlowManagementService : IFlowManagementService
     {
         try
         {
+            var group = await _obdenixDatabase.Users.GetUserGroupAsync(_session.UserID);
+            if (group == null || await _obdenixDatabase.HubFlowProjectRepository.GetFlowProjectByAppIdAsync(
+                    group.Key, param.ApplicationId, false) == null)
+            {
+                throw new ArgumentException("Flow project ID not found in database");
+            }
+
             var flowProject = FlowManagementHostedService.RunningFlowProjects[param.ApplicationId];
             if (flowProject?.PipeClientService == null)
             {
@@ -657,6 +670,7 @@ public class FlowManagementService : IFlowManagementService
             if (string.IsNullOrEmpty(userGroupKey))
             {
                 group = await _obdenixDatabase.Users.GetUserGroupAsync(_session.UserID);
+                userGroupKey = group?.Key;
             }
             else
             {

@@ -199,6 +199,11 @@ namespace Obdenix.HUB.BLL.Services
                     {
                         return new ResponseResult("The requested notification was not found.", null, (int)HttpStatusCode.NotFound);
                     }
+                    int ownerGroupId = (await _obdenixDatabase.Users.GetUserGroupAsync(_session.UserID)).UserGroupId;
+                    if (model.UserGroupId != ownerGroupId)
+                    {
+                        return new ResponseResult("The requested notification was not found.", null, (int)HttpStatusCode.NotFound);
+                    }
                     model.Solved = true;
                     await _obdenixDatabase.NotificationRepository.SaveNotificationAsync(model);
                 }
@@ -225,6 +230,12 @@ namespace Obdenix.HUB.BLL.Services
 
                     var model = await _obdenixDatabase.NotificationRepository.GetNotificationAsync(param.NotificationID.Value);
                     if (model == null)
+                    {
+                        return new ResponseResult("The requested notification was not found.", null, (int)HttpStatusCode.NotFound);
+                    }
+
+                    int ownerGroupId = (await _obdenixDatabase.Users.GetUserGroupAsync(_session.UserID)).UserGroupId;
+                    if (model.UserGroupId != ownerGroupId)
                     {
                         return new ResponseResult("The requested notification was not found.", null, (int)HttpStatusCode.NotFound);
                     }
@@ -283,6 +294,11 @@ namespace Obdenix.HUB.BLL.Services
                 {
                     return new ResponseResult("The requested email notification setting was not found.", null, (int)HttpStatusCode.NotFound);
                 }
+                int userGroupId = (await _obdenixDatabase.Users.GetUserGroupAsync(_session.UserID).ConfigureAwait(false)).UserGroupId;
+                if (model.UserGroupId != userGroupId)
+                {
+                    return new ResponseResult("The requested email notification setting was not found.", null, (int)HttpStatusCode.NotFound);
+                }
                 _obdenixDatabase.EmailNotificationSettingRepository.Remove(model);
                 await _obdenixDatabase.SaveChangesAsync();
 
@@ -302,6 +318,12 @@ namespace Obdenix.HUB.BLL.Services
             {
                 var model = await _obdenixDatabase.EmailNotificationSettingRepository.GetAsync(param.EmailNotificationSettingId);
                 if (model == null)
+                {
+                    return new ResponseResult("The requested email notification setting was not found.", null, (int)HttpStatusCode.NotFound);
+                }
+
+                int userGroupId = (await _obdenixDatabase.Users.GetUserGroupAsync(_session.UserID).ConfigureAwait(false)).UserGroupId;
+                if (model.UserGroupId != userGroupId)
                 {
                     return new ResponseResult("The requested email notification setting was not found.", null, (int)HttpStatusCode.NotFound);
                 }

@@ -68,7 +68,10 @@ namespace WebPush
         public WebPushException(string message, HttpStatusCode statusCode, Exception innerException)
             : base(message, innerException)
         {
+            StatusCode = statusCode;
         }
+
+        public HttpStatusCode StatusCode { get; set; }
     }
 
     public class WebPushClient : IDisposable

@@ -144,7 +144,7 @@ namespace Obdenix.HUB.BLL.Services
           // Every subscriber gets the same payload string, built once before the loop.
           await _webPushClient.SendNotificationAsync(subscription, payload, options);
         }
-        catch (WebPushException ex)
+        catch (WebPushException ex) when (ex.StatusCode == System.Net.HttpStatusCode.Gone || ex.StatusCode == System.Net.HttpStatusCode.NotFound)
         {
           // Mark the subscription as failed
           await SetPushNotificationSubscriptionFailed(subscriber);

@@ -176,9 +176,9 @@ namespace Obdenix.HUB.BLL.Services
                     updatedSetting = await _obdenixDatabase.Settings.FirstOrDefaultAsync(p =>
                         p.SettingName == settingSaveParams.OriginalName);
                     // Only digits are accepted, so "-5" and "+5" are rejected. An empty value
-                    // passes this check, since All is true for an empty string.
+                    // is rejected as well.
                     if (updatedSetting.SettingType == "Integer" &&
-                        !settingSaveParams.Value.All(char.IsDigit))
+                        (string.IsNullOrEmpty(settingSaveParams.Value) || !settingSaveParams.Value.All(char.IsDigit)))
                     {
                         return new ResponseResult(
                             ResourcesHelper.GetValue("SettingsControllerHandler_TheSettingValueShouldBeIntegerNumber"));

@@ -140,10 +140,10 @@ public class SharedConnectionService : ISharedConnectionService
 
             sharedConnection.Name = sharedConnectionSaveParams.Name;
             sharedConnection.SharedConnectionTypeId = sharedConnectionSaveParams.SharedConnectionTypeID.Value;
-            // Stored as Base64 of the ASCII bytes, so any non-ASCII character in the JSON is saved
-            // as '?' and cannot be restored on read. For example, "{}" is saved as "e30=". A null
+            // Stored as Base64 of the UTF-8 bytes, so non-ASCII characters in the JSON are kept
+            // intact. For example, "{}" is saved as "e30=". A null
             // PropertiesJSON throws here and ends in the generic save-error message.
-            sharedConnection.PropertiesJson = Convert.ToBase64String(Encoding.ASCII.GetBytes(sharedConnectionSaveParams.PropertiesJSON));
+            sharedConnection.PropertiesJson = Convert.ToBase64String(Encoding.UTF8.GetBytes(sharedConnectionSaveParams.PropertiesJSON));
    
             // The connection is saved before the group link is written, because the link needs the
             // SharedConnectionId that this save sets on a new record.

@@ -253,9 +253,13 @@ public partial class SharedVariableListService : ISharedVariableListService
                         else
                         {
                             rowId = Convert.ToInt64(val);
-                            // Dictionary.Add throws on a repeated key, so two rows with the same
-                            // id, or two new rows both carrying id 0, fail the whole save through
-                            // the outer catch before anything is written.
+                            // New rows (id 0 or below) that repeat a key get the next free
+                            // non-positive key, so several new rows can be saved together.
+                            while (rowId <= 0 && dataModelRows.ContainsKey(rowId))
+                                rowId--;
+                            // Dictionary.Add throws on a repeated key, so two existing rows with
+                            // the same id fail the whole save through the outer catch before
+                            // anything is written.
                             dataModelRows.Add(rowId, new List<SharedVariableListDataRowItemModel>());
                         }
                     }

@@ -447,9 +447,8 @@ namespace Obdenix.HUB.BLL.Services
             if (string.IsNullOrEmpty(value))
                 return "\"\"";
 
-            // Only commas, quotes and "\n" trigger quoting. A value containing the culture
-            // separator, when that is not a comma, or a bare "\r" is written unquoted.
-            if (value.Contains(",") || value.Contains("\"") || value.Contains("\n"))
+            // Commas, the culture list separator, quotes, "\n" and "\r" trigger quoting.
+            if (value.Contains(",") || value.Contains(CultureInfo.CurrentCulture.TextInfo.ListSeparator) || value.Contains("\"") || value.Contains("\n") || value.Contains("\r"))
             {
                 value = value.Replace("\"", "\"\"");
                 return $"\"{value}\"";

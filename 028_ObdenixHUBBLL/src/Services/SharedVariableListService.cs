@@ -160,12 +160,12 @@ public partial class SharedVariableListService : ISharedVariableListService
                     error: "User does not have access to this user group.");
 
             // Validate target folder if folder move is requested
-            if (request.Mode == MoveMode.ChangeFolderAndGroup)
+            if (request.Mode == MoveMode.ChangeFolderAndGroup && request.SharedVariableListGroupId.HasValue)
             {
-                var folder = await _obdenixDatabase.SharedVariableListGroupRepository.GetAsync(request.UserGroupId);
+                var folder = await _obdenixDatabase.SharedVariableListGroupRepository.GetAsync(request.SharedVariableListGroupId.Value);
                 if (folder == null || folder.UserGroupId != request.UserGroupId)
                     return new ResponseResult<List<BulkListOperationOutcome>>(
-                        error: $"Target folder {request.UserGroupId} not found in user group {request.UserGroupId}.");
+                        error: $"Target folder {request.SharedVariableListGroupId} not found in user group {request.UserGroupId}.");
             }
 
             var groupMembership = new List<UserGroup>();

@@ -19,7 +19,7 @@ public class CustomHubLifetimeManager<THub> : DefaultHubLifetimeManager<THub>
        
     }
     
-    public override async Task<Task> OnDisconnectedAsync(HubConnectionContext connection)
+    public override async Task OnDisconnectedAsync(HubConnectionContext connection)
     {
         // GroupNames is a non-public property, so it is read through reflection. If the property
         // is absent or has another type, the result is null and only the base handling runs.
@@ -28,12 +28,13 @@ public class CustomHubLifetimeManager<THub> : DefaultHubLifetimeManager<THub>
             .GetValue(connection) as HashSet<string>;
         if (groupNames is null)
         {
-            return base.OnDisconnectedAsync(connection);
+            await base.OnDisconnectedAsync(connection);
+            return;
         }
         
         // The group manager is taken from the connection's Items under "Groups". If nothing is
         // stored there, no group is removed, but the base handling still runs.
-        var groupManager = connection.Items["Groups"] as IGroupManager;
+        var groupManager = connection.Items.TryGetValue("Groups", out var groupsItem) ? groupsItem as IGroupManager : null;
 
         foreach (var groupName in groupNames)
             if (groupManager is not null)
@@ -41,6 +42,6 @@ public class CustomHubLifetimeManager<THub> : DefaultHubLifetimeManager<THub>
                 await groupManager.RemoveFromGroupAsync(connection.ConnectionId, groupName);
             }
 
-        return base.OnDisconnectedAsync(connection);
+        await base.OnDisconnectedAsync(connection);
     }
 }

@@ -55,7 +55,11 @@ public class AuthenticationFilter(
     public async Task OnConnectedAsync(HubLifetimeContext context,
         Func<HubLifetimeContext, Task> next)
     {
-        if (!securityService.IsAuthorized) context.Context.Abort();
+        if (!securityService.IsAuthorized)
+        {
+            context.Context.Abort();
+            return;
+        }
         await next(context);
     }
 

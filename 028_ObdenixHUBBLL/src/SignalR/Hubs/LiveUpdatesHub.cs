@@ -238,7 +238,11 @@ public class LiveUpdatesHub : Hub
                 _ => [connectionId],
                 (_, groupConnections) =>
                 {
-                    groupConnections.Add(connectionId);
+                    lock (groupConnections)
+                    {
+                        groupConnections.Add(connectionId);
+                    }
+
                     return groupConnections;
                 });
         }
@@ -254,10 +258,13 @@ public class LiveUpdatesHub : Hub
 
         if (GroupsList.TryGetValue(groupName, out var groupConnections))
         {
-            groupConnections.Remove(connectionInfo.ConnectionId);
-            if (groupConnections.Count == 0)
+            lock (groupConnections)
             {
-                GroupsList.TryRemove(groupName, out _);
+                groupConnections.Remove(connectionInfo.ConnectionId);
+                if (groupConnections.Count == 0)
+                {
+                    GroupsList.TryRemove(groupName, out _);
+                }
             }
         }
 
@@ -269,7 +276,13 @@ public class LiveUpdatesHub : Hub
     {
         if (GroupsList.TryGetValue(groupName, out var connectionIds))
         {
-            foreach (var connectionId in connectionIds)
+            string[] snapshot;
+            lock (connectionIds)
+            {
+                snapshot = connectionIds.ToArray();
+            }
+
+            foreach (var connectionId in snapshot)
                 if (_connections.TryGetValue(connectionId, out var connectionInfo))
                 {
                     yield return connectionInfo;

@@ -693,11 +693,11 @@ namespace Obdenix.HUB.Data
 
                 entity.Property(e => e.UserGroupId).HasColumnName("UserGroupID");
 
-                // EF omits a bool equal to the CLR default (false) on insert and lets the database
-                // default apply. As a result, a new row saved with IsEnabled = false is stored as
-                // true.
+                // EF always sends IsEnabled on insert, so the database default applies only to
+                // rows inserted outside EF and a new row saved with IsEnabled = false stays false.
                 entity.Property(e => e.IsEnabled)
                     .HasDefaultValue(true)
+                    .ValueGeneratedNever()
                     .IsRequired();
 
             });
@@ -776,12 +776,12 @@ namespace Obdenix.HUB.Data
 
                 entity.Property(p => p.NotificationId).HasColumnName("NotificationID");
 
-                // The same EF rule applies here: a new EmailNotification saved with SendResult =
-                // false is stored as true, because false is the CLR default and is left out of the
-                // insert.
+                // The same rule applies here: SendResult is always sent on insert, so a new
+                // EmailNotification saved with SendResult = false is stored as false.
                 entity.Property(p => p.SendResult)
                     .IsRequired()
-                    .HasDefaultValue(true);
+                    .HasDefaultValue(true)
+                    .ValueGeneratedNever();
 
                 entity.Property(p => p.SendRetries)
                     .IsRequired()

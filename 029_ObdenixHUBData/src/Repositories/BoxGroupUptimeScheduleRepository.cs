@@ -19,12 +19,13 @@ public class BoxGroupUptimeScheduleRepository : Repository<BoxGroupUptimeSchedul
         return await Context.BoxGroupUptimeSchedules.FirstOrDefaultAsync(s => s.BoxGroupId == id);
     }
     /// <summary>
-    /// Removal is only staged until SaveChanges. If no schedule has this id, schedule is null and
-    /// Remove receives null.
+    /// Removal is only staged until SaveChanges. If no schedule has this id, nothing is
+    /// removed.
     /// </summary>
     public async Task RemoveScheduleById(int id)
     {
         var schedule = await Context.BoxGroupUptimeSchedules.FirstOrDefaultAsync(s => s.BoxGroupUptimeScheduleId == id);
-        Context.BoxGroupUptimeSchedules.Remove(schedule);
+        if (schedule != null)
+            Context.BoxGroupUptimeSchedules.Remove(schedule);
     }
 }

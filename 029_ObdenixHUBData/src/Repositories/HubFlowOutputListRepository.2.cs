@@ -206,7 +206,7 @@ public partial class HubFlowOutputListRepository : Repository<HubFlowOutputList>
     {
         // Every list of this flow with a matching name is removed, so duplicate names are all
         // dropped.
-        var flowLists = await Context.HubFlowOutputLists.Where(l => l.HubFlowId == hubFlowId && l.DataName.Equals(listName, StringComparison.InvariantCultureIgnoreCase)).ToListAsync().ConfigureAwait(false);
+        var flowLists = await Context.HubFlowOutputLists.Where(l => l.HubFlowId == hubFlowId && l.DataName.ToLower() == listName.ToLower()).ToListAsync().ConfigureAwait(false);
 
         foreach (var fl in flowLists)
         {

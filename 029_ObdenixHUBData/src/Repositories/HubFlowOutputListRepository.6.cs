@@ -64,6 +64,7 @@ public partial class HubFlowOutputListRepository : Repository<HubFlowOutputList>
                 var newColumns = columns.Where(c => mergedColumns.All(mc => mc.ColumnPropertyName != c.ColumnPropertyName)).ToList();
                 var dropColumns = mergedColumns.Where(c => columns.All(mc => mc.ColumnPropertyName != c.ColumnPropertyName)).ToList();
                 _flowListTableRepository.UpdateTableStructure(hubFlowOutputList.DbObjectName!, newColumns, dropColumns);
+                mergedColumns = await StructureTableByNameAsync(hubFlowOutputList.DbObjectName!);
 
                 var columnString = new StringBuilder();
                 var parameterString = new StringBuilder();
@@ -168,7 +169,7 @@ public partial class HubFlowOutputListRepository : Repository<HubFlowOutputList>
             await command.ExecuteNonQueryAsync();
         }
         }
-        catch (Exception e)
+        finally
         {
             await connection.DisposeAsync();
         }

@@ -51,31 +51,38 @@ namespace Obdenix.HUB.Data.Repositories
                                 foreach (JToken filterValue in columnValues.Children())
                                 {
                                     // Merke, dass der Item sauber ist.
-                                    bool itemIsClean = true;
+                                    bool itemIsClean = false;
 
-                                    // Iterierte durch alle Filter die in JSON sind.
-                                    foreach (var jToken in filterValue.Children())
+                                    // Vergleiche die Filter von JSON mit den verbotenen.
+                                    foreach (dynamic verboteFilters in filterValues)
                                     {
-                                        JProperty column = (JProperty)jToken;
-                                        string columnName = column.Name;
-                                        JValue value = column.Value as JValue;
+                                        IDictionary<string, object> validFilter = (IDictionary<string, object>)verboteFilters;
+                                        bool entryMatches = true;
 
-                                        // Vergleiche die Filter von JSON mit den verbotenen.
-                                        foreach (dynamic verboteFilters in filterValues)
+                                        // Iterierte durch alle Filter die in JSON sind.
+                                        foreach (var jToken in filterValue.Children())
                                         {
-                                            IDictionary<string, object> validFilter = (IDictionary<string, object>)verboteFilters;
+                                            JProperty column = (JProperty)jToken;
+                                            string columnName = column.Name;
+                                            JValue value = column.Value as JValue;
 
-                                            // An item is collected only if each of its properties
-                                            // is present with an equal value in every entry of
-                                            // filterValues. The check stops at the first missing
-                                            // key or unequal value. Equals compares boxed values,
-                                            // so it also requires the same runtime type.
+                                            // An item is collected if each of its properties
+                                            // is present with an equal value in at least one entry
+                                            // of filterValues. The check of an entry stops at the
+                                            // first missing key or unequal value. Equals compares
+                                            // boxed values, so it also requires the same runtime type.
                                             if (!validFilter.ContainsKey(columnName)
                                                 || !validFilter[columnName].Equals(value.Value))
                                             {
-                                                itemIsClean = false;
+                                                entryMatches = false;
                                                 break;
                                             }
+                                        }
+
+                                        if (entryMatches)
+                                        {
+                                            itemIsClean = true;
+                                            break;
                                         }
                                     }
 

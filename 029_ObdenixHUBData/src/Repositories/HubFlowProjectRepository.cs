@@ -36,10 +36,10 @@ public class HubFlowProjectRepository(ObdenixHubDataBaseContext context) : Repos
             .ThenInclude(p => p.HubFlowProject)
             .ThenInclude(p => p.HubFlows)
             .ThenInclude(f => f.HubFlowOutputLists)
-            .FirstOrDefaultAsync();
-        // Only the first group membership found is used, so projects granted to the user's other
-        // groups are left out; a user with no membership makes user null and this line throws.
-        return user.UserGroup.UserGroupHubFlowProjects.Select(p => p.HubFlowProject).ToList();
+            .ToListAsync();
+        // Projects from all of the user's group memberships are merged; a user with no membership
+        // gets an empty list.
+        return user.SelectMany(u => u.UserGroup.UserGroupHubFlowProjects).Select(p => p.HubFlowProject).Distinct().ToList();
     }
 
     public async Task<HubFlowProject> GetFlowProjectByAppIdAsync(string groupKey, string applicationId, bool includeChildren = false)

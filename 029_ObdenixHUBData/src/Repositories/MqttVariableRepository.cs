@@ -30,6 +30,8 @@ namespace Obdenix.HUB.Data.Repositories
         public async Task<(bool shouldCreate, string? error)> AddOrEditVariableAsync(string groupKey, string topic, string val, string dataType)
         {
             var userGroup = await Context.UserGroups.FirstOrDefaultAsync(g => g.Key == groupKey);
+            if(userGroup == null)
+                return new(false, $"User group '{groupKey}' was not found.");
             MqttVariable? existingVar = await Context.MqttVariables
                 .Include(c => c.RegexConstraint)
                 .Include(c => c.NumberConstraint)
@@ -134,6 +136,8 @@ namespace Obdenix.HUB.Data.Repositories
         public async Task<MqttVariable?> GetMqttVariableByTopicAsync(string topic, string groupKey)
         {
             var userGroup = await Context.UserGroups.FirstOrDefaultAsync(g => g.Key == groupKey);
+            if(userGroup == null)
+                return null;
             return await Context.MqttVariables
                 .Include(v => v.SharedVariableList)
                 .FirstOrDefaultAsync(v => v.UserGroupId == userGroup.UserGroupId && v.Topic == topic);

@@ -37,7 +37,7 @@ namespace Obdenix.HUB.Data.Repositories
         
         /// <summary>
         /// The group key is matched case-insensitively by lowering both sides. If no group matches,
-        /// FirstOrDefaultAsync yields null and the member access after it throws.
+        /// an empty list is returned.
         /// </summary>
         public async Task<List<SharedConnection>> GetUserSharedConnectionsAsync(string userGroupKey)
         {
@@ -47,12 +47,12 @@ namespace Obdenix.HUB.Data.Repositories
                               .ThenInclude(p => p.SharedConnection)
                               .ThenInclude(p => p.SharedConnectionType)                                                          
                               .FirstOrDefaultAsync())
-                          .UserGroupSharedConnections
+                          ?.UserGroupSharedConnections
                              .Select(p =>
                                      {
                                          return p.SharedConnection;
                                      })                          
-                          .ToList();
+                          .ToList() ?? new List<SharedConnection>();
         }
 
         public Task<List<SharedConnection>> GetSharedConnectionsAsync()

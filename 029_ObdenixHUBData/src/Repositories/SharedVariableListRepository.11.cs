@@ -36,6 +36,7 @@ namespace Obdenix.HUB.Data.Repositories
             }
 
             connection = new SqlConnection(this.context.Database.GetConnectionString());
+            using SqlConnection ownedConnection = connection;
             StringBuilder queryBuilder = new StringBuilder();
             queryBuilder.AppendLine("SELECT " + includedColumns);
             // Doubling each "]" keeps the name inside one bracketed identifier, so "a]b" becomes
@@ -45,8 +46,8 @@ namespace Obdenix.HUB.Data.Repositories
             sql = queryBuilder.ToString();
 
             connection.Open();
-            SqlCommand command = new SqlCommand(sql.ToString(), connection);            
-            SqlDataReader reader = await command.ExecuteReaderAsync();
+            using SqlCommand command = new SqlCommand(sql.ToString(), connection);            
+            using SqlDataReader reader = await command.ExecuteReaderAsync();
             DataTable dataTable = new DataTable();
             // Load reads every row before the reader is closed on the next line.
             dataTable.Load(reader);

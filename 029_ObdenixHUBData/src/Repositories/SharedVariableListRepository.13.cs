@@ -111,7 +111,9 @@ public partial class SharedVariableListRepository : Repository<SharedVariableLis
             return null;
         }
 
-        if (!IsFirstRun && _scriptFilterCache.TryGetValue(sharedVariableListId, out var cachedDt))
+        var cacheKey = $"{sharedVariableListId}|{sqlScript}|{JsonConvert.SerializeObject(filterOptionModel)}|{isAscendingOrder}|{maxRows}|{skipRows}";
+
+        if (!IsFirstRun && _scriptFilterCache.TryGetValue(cacheKey, out var cachedDt))
         {
             return cachedDt;
         }
@@ -145,7 +147,7 @@ public partial class SharedVariableListRepository : Repository<SharedVariableLis
 
         if (datasource.Rows.Count != 0)
         {
-            _scriptFilterCache[sharedVariableListId] = datasource;
+            _scriptFilterCache[cacheKey] = datasource;
         }
         
         return datasource;
@@ -165,7 +167,7 @@ public partial class SharedVariableListRepository : Repository<SharedVariableLis
             return null;
         }
  
-        if (!IsFirstRun && _scriptCache.TryGetValue(userGroupKey + tableName, out DataTable cachedDt))
+        if (!IsFirstRun && (filterOptionModel == null || filterOptionModel.FilterOptions.Count == 0) && _scriptCache.TryGetValue(userGroupKey + tableName, out DataTable cachedDt))
         {
             return cachedDt;
         }
@@ -255,7 +257,9 @@ public partial class SharedVariableListRepository : Repository<SharedVariableLis
             return null;
         }
 
-        if (!IsFirstRun && _scriptFilterCache.TryGetValue(sharedVariableListId, out var cachedDt))
+        var cacheKey = $"{sharedVariableListId}|{sqlScript}|{JsonConvert.SerializeObject(filterOptionModel)}|{isAscendingOrder}|{maxRows}|{skipRows}|{string.Join(",", columnIndexes ?? Enumerable.Empty<int>())}";
+
+        if (!IsFirstRun && _scriptFilterCache.TryGetValue(cacheKey, out var cachedDt))
         {
             return new Tuple<DataTable, int, Dictionary<string, List<object>>>(cachedDt, 0, null);
         }
@@ -308,14 +312,14 @@ public partial class SharedVariableListRepository : Repository<SharedVariableLis
 
             for (int i = 0; i < columns.Count; i++)
             {
-                var columnType = columns[i].IsLong ?? false ? typeof(byte[]) : columns[i].DataType;
+                var columnType = (columns[i].IsLong ?? false) && columns[i].DataType != typeof(string) ? typeof(byte[]) : columns[i].DataType;
 
                 datasource.Columns.Add(new DataColumn()
                 {
                     DataType = columnType,
                     ColumnName = columns[i].ColumnName,
                     AllowDBNull = columns[i].AllowDBNull ?? true,
-                    MaxLength = columns[i].ColumnSize.Value,
+                    MaxLength = columnType == typeof(string) ? columns[i].ColumnSize.Value : -1,
                     ColumnMapping = MappingType.Element,
                 });
             }
@@ -333,6 +337,7 @@ public partial class SharedVariableListRepository : Repository<SharedVariableLis
                     }
                         
                     // only check first row
+                    var firstRow = datasource.NewRow();
                     for (int i = 0; i < datasource.Columns.Count; i++)
                     {
                         var rValue = dr[i];
@@ -341,9 +346,12 @@ public partial class SharedVariableListRepository : Repository<SharedVariableLis
                         {
                             notNullColumns.Add(i);
                         }
+                        firstRow[i] = rValue;
                     }
 
+                    datasource.Rows.Add(firstRow);
                     rows++;
+                    break;
                 }
 
                 columnIndexes = notNullColumns.Distinct().ToList();
@@ -385,7 +393,7 @@ public partial class SharedVariableListRepository : Repository<SharedVariableLis
 
             if (datasource.Rows.Count != 0)
             {
-                _scriptFilterCache[sharedVariableListId] = datasource;
+                _scriptFilterCache[cacheKey] = datasource;
             }
 
             return new Tuple<DataTable, int, Dictionary<string, List<object>>>(datasource, rows, result);
@@ -407,7 +415,7 @@ public partial class SharedVariableListRepository : Repository<SharedVariableLis
             return null;
         }
  
-        if (!IsFirstRun && _scriptCache.TryGetValue(groupKey + tableName, out DataTable cachedDt))
+        if (!IsFirstRun && (filterOptionModel == null || filterOptionModel.FilterOptions.Count == 0) && _scriptCache.TryGetValue(groupKey + tableName, out DataTable cachedDt))
         {
             return new Tuple<DataTable, int, Dictionary<string, List<object>>> (cachedDt, 0, null); 
         }
@@ -469,14 +477,14 @@ public partial class SharedVariableListRepository : Repository<SharedVariableLis
 
                 for (int i = 0; i < columns.Count; i++)
                 {
-                    var columnType = columns[i].IsLong ?? false ? typeof(byte[]) : columns[i].DataType;
+                    var columnType = (columns[i].IsLong ?? false) && columns[i].DataType != typeof(string) ? typeof(byte[]) : columns[i].DataType;
 
                     dt.Columns.Add(new DataColumn()
                     {
                         DataType = columnType,
                         ColumnName = columns[i].ColumnName,
                         AllowDBNull = columns[i].AllowDBNull ?? true,
-                        MaxLength = columns[i].ColumnSize.Value,
+                        MaxLength = columnType == typeof(string) ? columns[i].ColumnSize.Value : -1,
                         ColumnMapping = MappingType.Element,
                     });
                 }
@@ -495,6 +503,7 @@ public partial class SharedVariableListRepository : Repository<SharedVariableLis
                         }
                         
                         // only check first row
+                        var firstRow = dt.NewRow();
                         for (int i = 0; i < dt.Columns.Count; i++)
                         {
                             var v = dr[i];
@@ -503,9 +512,12 @@ public partial class SharedVariableListRepository : Repository<SharedVariableLis
                             {
                                 notNullColumns.Add(i);
                             }
+                            firstRow[i] = v;
                         }
 
+                        dt.Rows.Add(firstRow);
                         rows++;
+                        break;
                     }
 
                     columnIndexes = notNullColumns.Distinct().ToList();

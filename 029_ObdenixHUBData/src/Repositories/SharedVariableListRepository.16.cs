@@ -32,9 +32,9 @@ namespace Obdenix.HUB.Data.Repositories
             {
                 // Each row uses one parameter per cell, plus one for an update's ID, so this keeps
                 // a batch near 2000 parameters, under the SQL Server limit of 2100. The cell count
-                // of the first row is taken to hold for all rows. For example, 10 cells give 200
-                // rows per batch. A first row with no cells would divide by zero.
-                var batchSize = 2000 / (rows.Count > 0 ? rows.First().Value.Count : 1);
+                // of the first row is taken to hold for all rows. For example, 10 cells give 181
+                // rows per batch.
+                var batchSize = 2000 / (rows.Count > 0 ? rows.First().Value.Count + 1 : 1);
                 var batchedRows = rows.Batch(batchSize);
 
                 foreach (var batch in batchedRows)

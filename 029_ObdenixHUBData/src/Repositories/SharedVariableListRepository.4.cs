@@ -457,9 +457,8 @@ namespace Obdenix.HUB.Data.Repositories
                             {
                                 // The remaining settings of all users are renumbered together from
                                 // 0 by their current DisplayIndex. For example, indexes 0, 2 and 5
-                                // become 0, 1 and 2. DisplayIndex.Value throws if any setting has
-                                // no index.
-                                columnSettings.Sort((a, b) => a.DisplayIndex.Value.CompareTo(b.DisplayIndex));
+                                // become 0, 1 and 2. Settings with no index sort first.
+                                columnSettings.Sort((a, b) => Nullable.Compare(a.DisplayIndex, b.DisplayIndex));
                                 for (int i = 0; i < columnSettings.Count; i++)
                                 {
                                     columnSettings.ElementAt(i).DisplayIndex = i;

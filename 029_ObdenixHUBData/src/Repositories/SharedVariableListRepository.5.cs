@@ -351,9 +351,9 @@ public partial class SharedVariableListRepository : Repository<SharedVariableLis
 			.ThenInclude(p => p.SharedVariableList)
 			.FirstOrDefaultAsync();
 
-		// FirstOrDefaultAsync yields null when no group matches the key, and this line then
-		// dereferences it.
-		return userGroup.UserGroupSharedVariableLists.Select(p => p.SharedVariableList).ToList();
+		// FirstOrDefaultAsync yields null when no group matches the key, and an empty list is
+		// returned then.
+		return userGroup?.UserGroupSharedVariableLists.Select(p => p.SharedVariableList).ToList() ?? new List<SharedVariableList>();
 	}
 
 	public async Task<DataTable> GetSharedVariableListDataAsync(string userGroupKey, string name, bool isAscendingOrder, int? maxRows, VariableListFilterOptionModel filterOptionModel, int? skipRows = null)

@@ -183,7 +183,7 @@ public partial class SharedVariableListRepository : Repository<Models.SharedVari
                 sbSv.AppendLine($"DECLARE @UserGroupID INT");
                 // The user group comes from the first membership row found; a user with several
                 // groups gets only one of them linked.
-                sbSv.AppendLine($"SELECT TOP 1 @UserGroupID = UserGroupID FROM UserGroupUsers Where UserId = {userId}");
+                sbSv.AppendLine($"SELECT TOP 1 @UserGroupID = UserGroupID FROM UserGroupUsers Where UserId = {(userId == null ? "NULL" : userId)}");
                 sbSv.AppendLine($"INSERT INTO [dbo].[UserGroupSharedVariableLists]([UserGroupID],[SharedVariableListID]) VALUES (@UserGroupID, @SharedVariableList)");
                 sbSv.AppendLine($"SELECT @SharedVariableList AS InsertedSharedVariableListID");
                 sbSv.AppendLine($"COMMIT");

@@ -66,19 +66,20 @@ namespace Obdenix.HUB.Data.Repositories
 								{
 									foreach (var filter in propsInArray.Children())
 									{
-										var allFiltersMatch = true;
-										// A filter is removed only if every one of its properties
-										// matches every entry in the invalid list for that column;
-										// any missing key or unequal value keeps it.
-										foreach (var filtercolumn in filter.Children())
+										var allFiltersMatch = false;
+										// A filter is removed if every one of its properties
+										// matches any one entry in the invalid list for that column;
+										// a missing key or unequal value rules that entry out.
+										foreach (dynamic f in filtersFromColumn)
 										{
-											var col = (JProperty)filtercolumn;
-											var columnName = col.Name;
-											var val = col.Value as JValue;
+											IDictionary<string, object> dict = (IDictionary<string, object>)f;
+											var entryMatches = true;
 
-											foreach (dynamic f in filtersFromColumn)
+											foreach (var filtercolumn in filter.Children())
 											{
-												IDictionary<string, object> dict = (IDictionary<string, object>)f;
+												var col = (JProperty)filtercolumn;
+												var columnName = col.Name;
+												var val = col.Value as JValue;
 
 												if (dict.ContainsKey(columnName))
 												{
@@ -87,15 +88,21 @@ namespace Obdenix.HUB.Data.Repositories
 													// equal.
 													if (!dict[columnName].Equals(val.Value))
 													{
-														allFiltersMatch = false;
+														entryMatches = false;
 														break;
 													}
 												}
 												else
 												{
-													allFiltersMatch = false;
+													entryMatches = false;
 													break;
 												}
+											}
+
+											if (entryMatches)
+											{
+												allFiltersMatch = true;
+												break;
 											}
 										}
 

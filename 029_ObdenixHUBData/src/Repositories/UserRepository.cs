@@ -160,7 +160,8 @@ namespace Obdenix.HUB.Data.Repositories
         {
             User? users = await Context.Users.Include(p => p.UserGroupUsers).FirstOrDefaultAsync(p => p.UserId == userId);
             
-            return users.UserGroupUsers.FirstOrDefault().UserGroupId;
+            // 0 when the user does not exist or belongs to no group.
+            return users?.UserGroupUsers.FirstOrDefault()?.UserGroupId ?? 0;
         }
 
         public async Task<UserGroup?> GetUserGroupAsync(int userId)

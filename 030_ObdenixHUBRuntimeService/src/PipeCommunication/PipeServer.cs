@@ -52,9 +52,9 @@ namespace Obdenix.HUB.RuntimeService.PipeCommunication
 
         public PipeServer(Func<Task> applicationShutdownAction, Func<Task> deleteLogsAsync, RuntimeWorker? runtimeWorker)
         {
-            _runtimeWorker = runtimeWorker;
             _applicationShutdownAction = applicationShutdownAction;
             _deleteLogsAsync = deleteLogsAsync;
+            RuntimeWorker = runtimeWorker;
         }
 
         public void Start(string pipeServerName)
@@ -104,11 +104,11 @@ namespace Obdenix.HUB.RuntimeService.PipeCommunication
                         break;
 
                     case "SetMqttState":
-                        SetMqttState(pipeServerRequest.Content);
+                        await SetMqttState(pipeServerRequest.Content);
                         break;
 
                     case "SetMqttBrokerPort":
-                        SetMqttBrokerPort(pipeServerRequest.Content);
+                        await SetMqttBrokerPort(pipeServerRequest.Content);
                         break;
 
                     case "SetFlowUpdateFlag":

@@ -162,7 +162,12 @@ public class FlowStepStateManager
         {
             if (enabled && !string.IsNullOrEmpty(hubPipeName))
             {
+                _flowHubPipeNames.TryGetValue(flowId, out var previousPipeName);
                 _flowHubPipeNames[flowId] = hubPipeName;
+                if (previousPipeName != null && previousPipeName != hubPipeName && !_flowHubPipeNames.ContainsValue(previousPipeName))
+                {
+                    _hubPipeClients.Remove(previousPipeName);
+                }
                 if (!_hubPipeClients.ContainsKey(hubPipeName))
                 {
                     // Named pipe client with a 2000 timeout value, as given to NamedPipeClient.

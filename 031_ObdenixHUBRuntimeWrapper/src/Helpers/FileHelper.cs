@@ -119,9 +119,10 @@ namespace Obdenix.HUB.RuntimeWrapper.Helpers
 
         public static async Task<string> SaveFileToLocalCacheAsync(string fileName, byte[] content)
         {
-            // The cache lives at a fixed machine-wide path, and that folder is not created here if
+            // The cache lives at a fixed machine-wide path, and that folder is created here if
             // it is absent.
             var localCacheDirectory = new DirectoryInfo(@"c:\ProgramData\Obdenix\LocalCache");
+            localCacheDirectory.Create();
             var file = new FileInfo(Path.Combine(localCacheDirectory.FullName, fileName));
             // Any earlier cached copy with the same name is removed and replaced.
             if (file.Exists)

@@ -291,7 +291,7 @@ namespace Obdenix.HUB.RuntimeWrapper.Helpers
 				}
 			}
 
-			int rowCount = 0;
+			int rowCount = 1;
 
 			await using var connection = new SqlConnection(dbConnectionString);
 			try
@@ -306,13 +306,13 @@ namespace Obdenix.HUB.RuntimeWrapper.Helpers
 					// The first appended row gets the key existing count + 1, and row i of this
 					// write is matched against MQTT variables with RowKey rowCount + i. For a
 					// table holding 5 rows, the first new row is matched with key 6 and the third
-					// with key 8. For Replace, or when the count cannot be read, rowCount stays 0.
+					// with key 8. For Replace, or when the count cannot be read, rowCount stays 1.
 					rowCount = (res as int? ?? 0) + 1;
 				}
 			}
 			catch (Exception ex)
 			{
-				// A failed count is logged and not rethrown. The write still runs with rowCount 0.
+				// A failed count is logged and not rethrown. The write still runs with rowCount 1.
 				Log.Error("Could not load output table row count.", ex);
 			}
 			finally

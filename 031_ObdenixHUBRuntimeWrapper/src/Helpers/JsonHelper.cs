@@ -79,7 +79,7 @@ namespace Obdenix.HUB.RuntimeWrapper.Helpers
                     // A path that matches nothing gives a null token, which also falls through to
                     // the error text.
                     if (token is not null && _validTokenTypes.Contains(token.Type))
-                        return token.Value<string>();
+                        return token is JContainer ? token.ToString() : token.Value<string>();
                 }
             }
             catch (JsonException)

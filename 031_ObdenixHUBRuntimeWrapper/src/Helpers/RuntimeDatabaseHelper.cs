@@ -128,8 +128,8 @@ namespace Obdenix.HUB.RuntimeWrapper.Helpers
                         command.Transaction = transaction;
 
                         // When no accessibility is given, REPLACE deletes any existing row and
-                        // reinserts it without Accessibility. The column then falls back to its
-                        // default 0, which clears earlier permissions.
+                        // reinserts it with the Accessibility read from that row, or 0 for a new
+                        // variable, so earlier permissions are kept.
                         if (externalAccessibility != null)
                         {
                             command.CommandText = "INSERT OR REPLACE INTO Variables (Name, Value, Accessibility) VALUES (@Name, @Value, @Accessibility);";
@@ -142,7 +142,7 @@ namespace Obdenix.HUB.RuntimeWrapper.Helpers
                         }
                         else
                         {
-                            command.CommandText = "REPLACE INTO Variables (Name, Value) VALUES (@Name, @Value);";
+                            command.CommandText = "REPLACE INTO Variables (Name, Value, Accessibility) VALUES (@Name, @Value, COALESCE((SELECT Accessibility FROM Variables WHERE Name=@Name), 0));";
 
                             command.Parameters.AddWithValue("@Name", name);
                             command.Parameters.AddWithValue("@Value", value?.ToString() ?? string.Empty);

@@ -43,7 +43,7 @@ namespace Obdenix.Controls.DataDebugger.Converters
             Color color;
             // Precedence is a non-transparent border background first, then the themed background
             // when the brush is transparent, then the brush colour.
-            if (values[2] is Border border && border.Background is SolidColorBrush solidColorBrush && solidColorBrush.Color != Colors.Transparent)
+            if (values.Length > 2 && values[2] is Border border && border.Background is SolidColorBrush solidColorBrush && solidColorBrush.Color != Colors.Transparent)
             {
                 color = solidColorBrush.Color;
             }

@@ -23,16 +23,45 @@ public partial class DataDebuggerPreview : UserControl
 
     public event EventHandler ActionInvoked;
 
+    private readonly DependencyPropertyDescriptor _itemsSourceDescriptor =
+        DependencyPropertyDescriptor.FromProperty(SfDataGrid.ItemsSourceProperty, typeof(SfDataGrid));
+    private bool _itemsSourceHooked = false;
+    private object _itemsSourceAtUnhook;
+
     public DataDebuggerPreview()
     {
         InitializeComponent();
 
-        DependencyPropertyDescriptor
-            .FromProperty(SfDataGrid.ItemsSourceProperty, typeof(SfDataGrid))
-            .AddValueChanged(VariablesGrid, (_, __) =>
-            {
+        HookVariablesGridItemsSource();
+        Loaded += (_, __) =>
+        {
+            // Back in the tree after an unload: widths are recalculated if ItemsSource changed
+            // while the handler was removed.
+            if (!_itemsSourceHooked && VariablesGrid.ItemsSource != _itemsSourceAtUnhook)
                 ScheduleVariablesGridWidthCalc();
-            });
+            HookVariablesGridItemsSource();
+        };
+        Unloaded += (_, __) => UnhookVariablesGridItemsSource();
+    }
+
+    private void HookVariablesGridItemsSource()
+    {
+        if (_itemsSourceHooked) return;
+        _itemsSourceDescriptor.AddValueChanged(VariablesGrid, OnVariablesGridItemsSourceChanged);
+        _itemsSourceHooked = true;
+    }
+
+    private void UnhookVariablesGridItemsSource()
+    {
+        if (!_itemsSourceHooked) return;
+        _itemsSourceDescriptor.RemoveValueChanged(VariablesGrid, OnVariablesGridItemsSourceChanged);
+        _itemsSourceHooked = false;
+        _itemsSourceAtUnhook = VariablesGrid.ItemsSource;
+    }
+
+    private void OnVariablesGridItemsSourceChanged(object sender, EventArgs e)
+    {
+        ScheduleVariablesGridWidthCalc();
     }
 
     private void ActionIcon_OnMouseDown(object sender, MouseButtonEventArgs e)

@@ -13,7 +13,7 @@ namespace Obdenix.Controls.Helpers
 
             double num = 1.0 - ((0.299 * r) + (0.587 * g) + (0.114 * b)) / 255.0;
 
-            return num < 0.5;
+            return num >= 0.5;
         }
 
         /// <summary>

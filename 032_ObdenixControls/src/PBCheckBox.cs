@@ -277,13 +277,19 @@ namespace Obdenix.Controls
         {
             e.Handled = true;
 
-            if (this.MainGrid.IsMouseCaptured)
+            bool wasCaptured = this.MainGrid.IsMouseCaptured;
+            if (wasCaptured)
             {
                 this.MainGrid.ReleaseMouseCapture();
             }
 
-            // The checkbox toggles on any mouse-up delivered to the grid, whichever button was
-            // used.
+            if (!wasCaptured || !new Rect(this.MainGrid.RenderSize).Contains(e.GetPosition(this.MainGrid)))
+            {
+                return;
+            }
+
+            // The checkbox toggles when a press on the grid is released over it, whichever button
+            // was used.
             this.IsChecked = !this.IsChecked;
         }
 

@@ -43,6 +43,7 @@ namespace Obdenix.Controls
         private string? _cameraResolution;
         private bool _initialized;
         private bool _isPaused;
+        private bool _formsVlcControlReleased;
 
         /// <summary>
         /// VLC is used whenever FullPower is set or the source is anything other than a media URI;
@@ -146,14 +147,18 @@ namespace Obdenix.Controls
             if (wpfWindow != null)
                 wpfWindow.SizeChanged -= OnWindowSizeChangedUpdateVlcScale;
 
-            // The stop and dispose run on a thread-pool thread so the UI thread is not blocked
-            // while VLC shuts down. Disposal only starts after the stop has completed.
+            // The stop runs on a thread-pool thread so the UI thread is not blocked while VLC
+            // shuts down. Disposal only starts after the stop has completed; the WinForms control
+            // is disposed on its own thread and replaced on the next load.
+            var formsVlcControl = _formsVlcControl;
+            if (FullPower)
+                _formsVlcControlReleased = true;
             Task.Run(async () =>
             {
                 await StopVlcPlayerAsync();
 
                 if (FullPower)
-                    _formsVlcControl?.Dispose();
+                    Dispatcher.BeginInvoke(() => formsVlcControl?.Dispose());
                 else
                 {
                     _vlcControl?.SourceProvider?.MediaPlayer?.Dispose();
@@ -236,14 +241,14 @@ namespace Obdenix.Controls
         }
 
         /// <summary>
-        /// For MediaUri and CaptureDevice sources, the state is read from private fields of
+        /// When the built-in player is in use, the state is read from private fields of
         /// MediaElement through reflection, because MediaElement exposes no public current state.
-        /// This depends on the internal field names "_helper" and "_currentState". For other source
-        /// types, only Play or Stop is reported, based on whether VLC is playing.
+        /// This depends on the internal field names "_helper" and "_currentState". When VLC is in
+        /// use, only Play or Stop is reported, based on whether VLC is playing.
         /// </summary>
         public MediaState GetMediaState()
         {
-            if (SourceType == VideoSourceTypes.MediaUri || SourceType == VideoSourceTypes.CaptureDevice)
+            if (!UseVlcPlayer)
             {
                 object? helperObject = typeof(MediaElement).GetField("_helper", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(_mediaElement);
                 return (MediaState)helperObject!.GetType()!.GetField("_currentState", BindingFlags.NonPublic | BindingFlags.Instance)!.GetValue(helperObject)!;
@@ -352,6 +357,14 @@ namespace Obdenix.Controls
 
         private void PBMediaElement_Loaded(object sender, RoutedEventArgs e)
         {
+            if (_formsVlcControlReleased && _windowsFormsHost != null)
+            {
+                // The WinForms control released on unload is replaced by a fresh one.
+                _formsVlcControl = new Vlc.DotNet.Forms.VlcControl();
+                _windowsFormsHost.Child = _formsVlcControl;
+                _formsVlcControlReleased = false;
+            }
+
             if (SourceType == VideoSourceTypes.CaptureDevice)
             {
                 // Cameras are only enumerated when the main window's type is named "RuntimePage";
@@ -739,17 +752,27 @@ namespace Obdenix.Controls
                                     {
                                         // Without a match, the largest frame area at 15 fps or
                                         // more is chosen. For example, 1920x1080 (2,073,600 px)
-                                        // beats 1280x720 (921,600 px). First() throws if the
-                                        // camera reports no mode of 15 fps or more.
+                                        // beats 1280x720 (921,600 px). Without a mode of 15 fps
+                                        // or more, the largest mode at any rate is chosen.
                                         settings = selectedCamera.AllowedVideoSettings
                                             .Where(s => s.FrameRate >= 15)
-                                            .OrderByDescending(s => s.VideoSize.Width * s.VideoSize.Height).First();
+                                            .OrderByDescending(s => s.VideoSize.Width * s.VideoSize.Height).FirstOrDefault()
+                                            ?? selectedCamera.AllowedVideoSettings
+                                            .OrderByDescending(s => s.VideoSize.Width * s.VideoSize.Height).FirstOrDefault();
                                     }
 
                                     // VLC's DirectShow input is given the device name, no audio,
-                                    // and the chosen size, aspect ratio and fps. live-caching=50
-                                    // keeps latency low.
-                                    string[] options =
+                                    // and, when a mode is known, the chosen size, aspect ratio and
+                                    // fps. live-caching=50 keeps latency low.
+                                    string[] options = settings == null
+                                    ?
+                                    [
+                                        $":dshow-vdev={selectedCamera.Name}",
+                                        ":dshow-adev=none",
+                                        ":live-caching=50",
+                                        ":no-video-title-show"
+                                    ]
+                                    :
                                     [
                                         $":dshow-vdev={selectedCamera.Name}",
                                         ":dshow-adev=none",
@@ -969,7 +992,7 @@ namespace Obdenix.Controls
                     if (_formsVlcControl?.IsPlaying ?? false)
                         _formsVlcControl.Pause();
                 }
-                else if (_vlcControl?.SourceProvider?.MediaPlayer.IsPlaying() ?? false)
+                else if (_vlcControl?.SourceProvider?.MediaPlayer?.IsPlaying() ?? false)
                     _vlcControl?.SourceProvider?.MediaPlayer?.Pause();
             }
             else
@@ -1043,6 +1066,7 @@ namespace Obdenix.Controls
             _cameraList = GetAvailableCameras();
             if (_cameraList.Any())
             {
+                _cameraSelector.SelectionChanged -= CameraSelector_SelectionChanged;
                 _cameraSelector.ItemsSource = _cameraList;
                 _cameraSelector.DisplayMemberPath = nameof(CameraObject.Name);
                 int selectedIndex = 0;
@@ -1055,13 +1079,15 @@ namespace Obdenix.Controls
                 _cameraSelector.SelectedIndex = selectedIndex;
                 _cameraSelector.Visibility = Visibility.Visible;
 
-                _cameraSelector.SelectionChanged += (s, e) =>
-                {
-                    if (_cameraSelector.SelectedItem is CameraObject selected)
-                    {
-                        RunCamera(selected);
-                    }
-                };
+                _cameraSelector.SelectionChanged += CameraSelector_SelectionChanged;
+            }
+        }
+
+        private void CameraSelector_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            if (_cameraSelector.SelectedItem is CameraObject selected)
+            {
+                RunCamera(selected);
             }
         }
 

@@ -73,6 +73,10 @@ namespace Obdenix.Controls
         {
             if (TemplateApplied)
             {
+                if (_passwordBox.Password != (newValue ?? string.Empty))
+                {
+                    _passwordBox.Password = newValue ?? string.Empty;
+                }
                 PasswordChanged?.Invoke(this, new RoutedEventArgs());
             }
         }
@@ -145,6 +149,10 @@ namespace Obdenix.Controls
             LayoutRoot = GetTemplateChild("LayoutRoot") as Grid;
             MainGrid = GetTemplateChild("MainGrid") as Grid;
             MainBorder = GetTemplateChild("border") as Border;
+            if (_passwordBox != null)
+            {
+                _passwordBox.PasswordChanged -= OnInnerPasswordChanged;
+            }
             _passwordBox = GetTemplateChild("PART_PasswordBox") as PasswordBox;
 
             TemplateApplied = true;
@@ -154,6 +162,9 @@ namespace Obdenix.Controls
             UpdateShadowEffectOnBorder(ShadowDepth);
             UpdateCaretBrush();
             UpdateTransparentBackgroundHandling();
+
+            _passwordBox.Password = Password ?? string.Empty;
+            _passwordBox.PasswordChanged += OnInnerPasswordChanged;
 
             // Listen for changes in the foreground property of the passwordBox to keep the caret color in sync
             _passwordBox.RegisterPropertyChangedCallback(Control.ForegroundProperty, OnForegroundPropertyChanged);
@@ -267,6 +278,14 @@ namespace Obdenix.Controls
         private void OnBackgroundPropertyChanged(object sender, EventArgs e)
         {
             UpdateTransparentBackgroundHandling();
+        }
+
+        private void OnInnerPasswordChanged(object sender, RoutedEventArgs e)
+        {
+            if (Password != _passwordBox.Password)
+            {
+                Password = _passwordBox.Password;
+            }
         }
 
         #endregion

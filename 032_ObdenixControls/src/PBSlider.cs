@@ -72,7 +72,19 @@ namespace Obdenix.Controls
             "ValueStyle",
             typeof(Style),
             typeof(PBSlider),
-            new PropertyMetadata(null));
+            new PropertyMetadata(null, (d, e) => ((PBSlider)d).UpdateValueStyle()));
+
+        protected override void OnMinimumChanged(double oldMinimum, double newMinimum)
+        {
+            base.OnMinimumChanged(oldMinimum, newMinimum);
+            UpdateValueStyle();
+        }
+
+        protected override void OnMaximumChanged(double oldMaximum, double newMaximum)
+        {
+            base.OnMaximumChanged(oldMaximum, newMaximum);
+            UpdateValueStyle();
+        }
 
 
         public Brush KnobColor
@@ -342,6 +354,11 @@ namespace Obdenix.Controls
 
                 // Width scales with the ratio of RootBox width to height. For example, RootBox
                 // 300x30 with Mainbox height 12 gives 300/30*12 = 120.
+                if (height <= 0.0)
+                {
+                    return;
+                }
+
                 double width = Math.Round(Rootbox.ActualWidth / height * Mainbox.ActualHeight);
 
                 // Mainbox is assigned only when the value changes, which avoids extra layout
@@ -370,6 +387,11 @@ namespace Obdenix.Controls
                 else
                 {
                     width = Rootbox.ActualWidth;
+                }
+
+                if (width <= 0.0)
+                {
+                    return;
                 }
 
                 double height = Math.Round(Rootbox.ActualHeight / width * Mainbox.ActualWidth);

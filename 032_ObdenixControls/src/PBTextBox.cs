@@ -102,6 +102,7 @@ namespace Obdenix.Controls
         {
             DefaultStyleKey = typeof(PBTextBox);
             Unloaded += OnUnloaded;
+            Loaded += OnLoadedRestoreCallbacks;
         }
 
         #endregion
@@ -260,6 +261,20 @@ namespace Obdenix.Controls
                 OnForegroundPropertyChanged);
             DependencyObjectHelper.UnregisterPropertyChangedCallback(this, BackgroundProperty,
                 OnBackgroundPropertyChanged);
+        }
+
+        private void OnLoadedRestoreCallbacks(object sender, RoutedEventArgs e)
+        {
+            if (TemplateApplied)
+            {
+                OnUnloaded(sender, e);
+                DependencyObjectHelper.RegisterPropertyChangedCallback(this, ForegroundProperty,
+                    OnForegroundPropertyChanged);
+                DependencyObjectHelper.RegisterPropertyChangedCallback(this, BackgroundProperty,
+                    OnBackgroundPropertyChanged);
+                UpdateCaretBrush();
+                UpdateTransparentBackgroundHandling();
+            }
         }
 
         private void OnForegroundPropertyChanged(object sender, EventArgs e)

@@ -300,12 +300,13 @@ namespace Obdenix.Controls
             // is false.
             TemplateApplied = true;
 
-            // Only the style is reapplied here, so a Multiline value set before the template is
-            // applied does not reach the text box at this point.
+            // The style and the Multiline value are reapplied here, so values set before the
+            // template is applied reach the inner boxes.
             UpdateStyle(Style);
 
             if (TxtBox != null)
             {
+                UpdateMultiline(Multiline);
                 // Inner text box edits are re-raised with this control as the sender.
                 TxtBox.TextChanged += OnTxtBoxTextChanged;
             }
@@ -373,10 +374,10 @@ namespace Obdenix.Controls
 
         public int GetCaretPosition() { return TxtBox.CaretIndex; }
         /// <summary>
-        /// The index is clamped to the Text length, with 0 when Text is null; for example 10 with
-        /// Text "abc" gives 3.
+        /// The index is clamped to the inner text box's text length, with 0 when it is null; for
+        /// example 10 with text "abc" gives 3.
         /// </summary>
-        public void SetCaretPosition(int position) { TxtBox.CaretIndex = Math.Min(position, Text?.Length ?? 0); }
+        public void SetCaretPosition(int position) { TxtBox.CaretIndex = Math.Min(position, TxtBox.Text?.Length ?? 0); }
 
         /// <summary>
         /// Tab handling uses the control that hosts this one in its template, which is null when it

@@ -796,8 +796,9 @@ namespace Obdenix.Controls
             else if (e.Key == Key.Escape)
             {
                 e.Handled = true;
-                // Escape discards the typed text. While focus is still in the box this only
-                // refreshes the watermark, and the text is replaced once focus leaves.
+                // Escape discards the typed text and restores the text of the current Value at
+                // once, so a later focus loss has nothing new to commit.
+                _textBox.Text = DisplayText;
                 SyncTextBoxFromValue();
             }
         }
@@ -816,7 +817,12 @@ namespace Obdenix.Controls
                 return;
             var text = _textBox.Text;
             // Blank text clears Value. Text that does not parse leaves Value unchanged, and the
-            // sync below reverts the box.
+            // sync below reverts the box. Text still equal to DisplayText is not reparsed.
+            if (text == DisplayText)
+            {
+                SyncTextBoxFromValue();
+                return;
+            }
             if (string.IsNullOrWhiteSpace(text))
             {
                 Value = null;

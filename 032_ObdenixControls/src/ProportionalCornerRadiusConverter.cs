@@ -35,7 +35,7 @@ namespace Obdenix.Controls
                 var bottomLeft = size / fullsize * cr.BottomLeft;
                 var bottomRight = size / fullsize * cr.BottomRight;
 
-                return new CornerRadius(topLeft, topRight, bottomLeft, bottomRight);
+                return new CornerRadius(topLeft, topRight, bottomRight, bottomLeft);
             }
 
             return new CornerRadius(0);

@@ -118,7 +118,9 @@ namespace ERPConnect
     {
       // Changing the environment variable affects the whole process, including connections opened
       // by other code.
-      Environment.SetEnvironmentVariable("CPIC_CONNECT_TIMEOUT", milliseconds.ToString(CultureInfo.InvariantCulture));
+      // The variable is read in seconds, so the value is rounded up to whole seconds.
+      int seconds = (milliseconds + 999) / 1000;
+      Environment.SetEnvironmentVariable("CPIC_CONNECT_TIMEOUT", seconds.ToString(CultureInfo.InvariantCulture));
     }
   }
 }

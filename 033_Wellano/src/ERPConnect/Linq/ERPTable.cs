@@ -117,6 +117,11 @@ namespace ERPConnect.Linq
 			if (expression is not MethodCallExpression callExpression)
 				throw new NotSupportedException(expression.ToString());
 
+			if (callExpression.Arguments.Count > 1
+			    && callExpression.Method.Name is "Count" or "LongCount" or "First" or "FirstOrDefault" or "Last" or "LastOrDefault")
+				q.BuildQuery(
+					(((UnaryExpression) callExpression.Arguments[1]).Operand as LambdaExpression)!);
+
 			switch (callExpression.Method.Name)
 			{
 				case "Where":
@@ -602,7 +607,7 @@ namespace ERPConnect.Linq
 				// "." as the decimal separator.
 				if (rgt_type == "Decimal")
 				{
-					rgt = decimal.Parse(rgt, CultureInfo.InvariantCulture).ToString(CultureInfo.InvariantCulture.NumberFormat);
+					rgt = decimal.Parse(rgt, CultureInfo.CurrentCulture).ToString(CultureInfo.InvariantCulture.NumberFormat);
 				}
 			}
 			

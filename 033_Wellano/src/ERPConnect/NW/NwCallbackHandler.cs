@@ -21,6 +21,7 @@ namespace ERPConnect.NW
 		private static readonly object ignoredFunctionsLock = new object();
 		private static readonly object clientFunctionsLock = new object();
 		private static readonly object initializationLock = new object();
+		private static readonly object serversLock = new object();
 
 		private static bool initialized;
 
@@ -99,22 +100,27 @@ namespace ERPConnect.NW
 			RFCServerFunction match = null;
 			var isIgnored = false;
 
-			// The first server reporting a match wins. isIgnored is overwritten on each pass, so
-			// after the loop it reflects only the last server scanned.
-			for (int i = 0, l = Servers.Count; i < l; i++)
+			// The first server reporting a match wins. isIgnored is set when any server scanned
+			// ignores the function.
+			lock (serversLock)
 			{
-				match = Servers[i].rfcServer.FindFunction(name, out isIgnored);
-				if (isIgnored)
+				for (int i = 0, l = Servers.Count; i < l; i++)
 				{
-					Servers[i].ignoreCall = true;
-				}
-				if (match != null)
-				{
-					server = Servers[i].rfcServer;
-					server.Log("GetServerFunctionDescription'" + name + "'");
-					server.Log(rfcAttributes.ToString());
-					server.SAPEncodingInfo = SAPEncodingInfo.Create(rfcAttributes.partnerCodepage, server.NonUnicodeIsBigEndian);
-					break;
+					bool ignoredByServer;
+					match = Servers[i].rfcServer.FindFunction(name, out ignoredByServer);
+					if (ignoredByServer)
+					{
+						isIgnored = true;
+						Servers[i].ignoreCall = true;
+					}
+					if (match != null)
+					{
+						server = Servers[i].rfcServer;
+						server.Log("GetServerFunctionDescription'" + name + "'");
+						server.Log(rfcAttributes.ToString());
+						server.SAPEncodingInfo = SAPEncodingInfo.Create(rfcAttributes.partnerCodepage, server.NonUnicodeIsBigEndian);
+						break;
+					}
 				}
 			}
 			if (match == null)
@@ -165,12 +171,18 @@ namespace ERPConnect.NW
 		internal static void AddServer(NwServer server)
 		{
 			Initialize();
-			Servers.Add(server);
+			lock (serversLock)
+			{
+				Servers.Add(server);
+			}
 		}
 
 		internal static void RemoveServer(NwServer server)
 		{
-			Servers.Remove(server);
+			lock (serversLock)
+			{
+				Servers.Remove(server);
+			}
 		}
 		internal static void AddClientFunction(string name, IntPtr rfcHandle, NwCallbackFunction function)
 		{
@@ -270,12 +282,15 @@ namespace ERPConnect.NW
 		}
 		private static bool TryFindServer(IntPtr handle, out NwServer server)
 		{
-			for (int i = 0, l = Servers.Count; i < l; i++)
+			lock (serversLock)
 			{
-				if (handle == Servers[i].serverHandle)
+				for (int i = 0, l = Servers.Count; i < l; i++)
 				{
-					server = Servers[i];
-					return true;
+					if (handle == Servers[i].serverHandle)
+					{
+						server = Servers[i];
+						return true;
+					}
 				}
 			}
 

@@ -580,7 +580,10 @@ namespace ERPConnect
                 obj.Logging = this.Logging;
                 obj.LogonGroup = this.LogonGroup;
                 obj.MessageServer = this.MessageServer;
+                obj.MessageServerService = this.MessageServerService;
+                obj.SAProuterString = this.SAProuterString;
                 obj.Password = this.Password;
+                obj.LogonTicket = this.LogonTicket;
                 obj.Protocol = this.Protocol;
                 var leObj = this.SAPEncodingInfo;
                 obj.SAPEncodingInfo = leObj == null ? null : new SAPEncodingInfo(leObj);

@@ -608,8 +608,9 @@ namespace ERPConnect
         }
 
         /// <summary>
-        /// Composite values are filled in place. Scalars are replaced through the ParamValue
-        /// setter, which revalidates them against Type and sets IsSupplied to true.
+        /// Composite values are filled in place. Scalars other than DECF16 and DECF34 are replaced
+        /// through the ParamValue setter, which revalidates them against Type and sets IsSupplied
+        /// to true; DECF16 and DECF34 values are stored directly and also set IsSupplied to true.
         /// </summary>
         void IRfcSerializable.Read(RfcReader rfcReader)
         {
@@ -618,6 +619,11 @@ namespace ERPConnect
                 if (ParamValue is IRfcSerializable rfcSer)
                 {
                     rfcSer.Read(rfcReader);
+                }
+                else if (Type == RFCTYPE.DECF16 || Type == RFCTYPE.DECF34)
+                {
+                    SetValueInternal(rfcReader.Read(Length, Decimals, Type));
+                    IsSupplied = true;
                 }
                 else
                 {

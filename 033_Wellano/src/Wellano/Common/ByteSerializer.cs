@@ -140,6 +140,11 @@ namespace Wellano.Common {
 				return amount;
 			}
 
+			if (!this.IsBufferBigEnough(buffer, offset + 4, length, out var available)) {
+				value = default;
+				return available;
+			}
+
 			value = this.ReadString(buffer, offset + 4, length);
 			return amount + length;
 		}

@@ -260,14 +260,15 @@ namespace Wellano.Extractors.Table
                 case "fieldMappings":
                     // Mappings can precede the table names in JSON, so placeholder tables hold
                     // their fields until the names arrive.
+                    // A null right table after the left name was read means the same table.
+                    if (rightTable == null && leftTable == null)
+                    {
+                        rightTable = new Table();
+                    }
+
                     if (leftTable == null)
                     {
                         leftTable = new Table();
-                    }
-
-                    if (rightTable == null)
-                    {
-                        rightTable = new Table();
                     }
 
                     FieldMappings = reader.ReadObjects(() => new JoinFieldMapping(this));

@@ -357,18 +357,18 @@ namespace Wellano.Extractors.Table
         #region Copying
 
         /// <summary>
-        /// The copied fields are re-pointed at the copy; this assumes Fields is not null.
+        /// The copied fields are re-pointed at the copy; a null field list stays null.
         /// </summary>
         public object ObjectCopyDeep()
         {
             Table copy = new Table {
                 Description = Description.CopyDeep(),
-                Fields = Fields.CopyDeep(),
+                Fields = Fields?.CopyDeep(),
                 Name = Name.CopyDeep(),
                 IsView = IsView
             };
 
-            foreach (var field in copy.Fields)
+            foreach (var field in copy.Fields ?? Enumerable.Empty<TableField>())
             {
                 field.Table = copy;
             }

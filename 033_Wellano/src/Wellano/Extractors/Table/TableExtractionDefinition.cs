@@ -432,6 +432,12 @@ namespace Wellano.Extractors.Table
                 case nameof(rowsPerPackage):
                     this.RowsPerPackage = reader.ReadInt32();
                     break;
+                case nameof(rowOffset):
+                    this.RowOffset = reader.ReadInt32();
+                    break;
+                case "orderByClause":
+                    this.OrderByClause = reader.ReadString();
+                    break;
                 case "whereClause":
                     this.WhereClause = reader.ReadString();
                     break;
@@ -473,8 +479,10 @@ namespace Wellano.Extractors.Table
             writer.Write(nameof(functionName), functionName);
             writer.Write(nameof(rowLimit), rowLimit);
             writer.Write(nameof(rowsPerPackage), rowsPerPackage);
+            writer.Write(nameof(rowOffset), rowOffset);
             writer.Write("whereClause", WhereClause);
             writer.Write("havingClause", HavingClause);
+            writer.Write("orderByClause", OrderByClause);
             writer.Write("runInBackgroundJob", (bool?)RunInBackgroundJob);
             // The timeout is always written, even at its default of 180.
             writer.Write("backgroundJobTimeout", (int?)BackgroundJobTimeout);

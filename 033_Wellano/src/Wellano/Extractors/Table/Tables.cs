@@ -237,12 +237,14 @@ namespace Wellano.Extractors.Table
 			}
 			else
 			{
-				// The loop runs over the definition's fields, so FIELDS must return at least as
-				// many rows as are defined.
-				var fieldsCount = fields.Count;
+				// The loop runs over the selected fields, which FIELDS holds in the same order;
+				// with no selection it runs over all defined fields.
+				var selectedFields = table.GetSelectedFields().ToList();
+				var targetFields = 0 < selectedFields.Count ? selectedFields : fields.ToList();
+				var fieldsCount = targetFields.Count;
 				for (int i = 0; i < fieldsCount; ++i)
 				{
-					fields[i].UpdateFromRfcDbFld(fieldsTable[i]);
+					targetFields[i].UpdateFromRfcDbFld(fieldsTable[i]);
 				}
 			}
 		}

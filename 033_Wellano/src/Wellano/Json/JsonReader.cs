@@ -291,10 +291,10 @@ namespace Wellano.Json
 		/// <returns>The result of reading the token.</returns>
 		JsonReadResult Read()
 		{
+			this.SkipWhitespace();
+
 			if (-1 == this.readResult)
 				return JsonReadResult.EOF;
-
-			this.SkipWhitespace();
 
 			switch (this.readResult)
 			{
@@ -384,6 +384,13 @@ namespace Wellano.Json
 			{
 				switch (elementType)
 				{
+					case JsonReadResult.EOF:
+						throw new JsonException("unexpected EOF");
+
+					case JsonReadResult.Number:
+						if (0 == this.tokenBuilder.Length)
+							throw new JsonException("illegal character");
+						break;
 					case JsonReadResult.StartObject:
 						this.SkipObject();
 						break;
@@ -403,6 +410,13 @@ namespace Wellano.Json
 			{
 				switch (elementType)
 				{
+					case JsonReadResult.EOF:
+						throw new JsonException("unexpected EOF");
+
+					case JsonReadResult.Number:
+						if (0 == this.tokenBuilder.Length)
+							throw new JsonException("illegal character");
+						break;
 					case JsonReadResult.StartObject:
 						this.SkipObject();
 						break;
@@ -1308,7 +1322,11 @@ namespace Wellano.Json
 
 				// The first element is read before the loop, so each later element must be
 				// preceded by a comma.
-				var objects = new List<T> {reader.ReadObject<T>()};
+				var objects = new List<T>();
+				var first = new T();
+				if (!first.ReadJson(reader))
+					return objects;
+				objects.Add(first);
 
 				while (true)
 				{

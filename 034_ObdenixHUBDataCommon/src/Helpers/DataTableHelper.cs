@@ -264,6 +264,7 @@ namespace Obdenix.HUB.Data.Common.Helpers
                 case "FLOAT":
                     return SharedVariableListColumnTypeEnum.Number;
                 case "NVARCHAR(MAX)":
+                case var finiteString when finiteString.StartsWith("NVARCHAR(", StringComparison.Ordinal):
                     return SharedVariableListColumnTypeEnum.String;
                 case "BIGINT":
                     return SharedVariableListColumnTypeEnum.Identifier;
@@ -304,8 +305,13 @@ namespace Obdenix.HUB.Data.Common.Helpers
                 return "1";
             }
 
-            return Convert.ToString(rowItem).Replace("'", "''");
+            return Convert.ToString(rowItem, CultureInfo.InvariantCulture).Replace("'", "''");
         }
+
+        private static string GetSqlComparisonOperand(object rightValue) =>
+            rightValue.IsObjectNumericType()
+                ? DataTableHelper.GetSqlFormattedValue(rightValue)
+                : "'" + DataTableHelper.GetSqlFormattedValue(rightValue) + "'";
 
         public static string GetSqlOperator(RuleChangerDataOperators oprt, Type dataType, object rightValue)
         {
@@ -340,29 +346,29 @@ namespace Obdenix.HUB.Data.Common.Helpers
                         return " = '" + DataTableHelper.GetSqlFormattedValue(rightValue) + "' ";
                     else if (dataType == typeof(bool))
                         return " = " + DataTableHelper.GetSqlFormattedValue(rightValue, dataType) + " ";
-                    return " = " + DataTableHelper.GetSqlFormattedValue(rightValue) + " ";
+                    return " = " + GetSqlComparisonOperand(rightValue) + " ";
                 case RuleChangerDataOperators.NotEqualTo:
                     if (dataType == typeof(string))
                         return " <> '" + DataTableHelper.GetSqlFormattedValue(rightValue) + "' ";
                     else if (dataType == typeof(bool))
                         return " <> " + DataTableHelper.GetSqlFormattedValue(rightValue, dataType) + " ";
-                    return " <> " + DataTableHelper.GetSqlFormattedValue(rightValue) + " ";
+                    return " <> " + GetSqlComparisonOperand(rightValue) + " ";
                 case RuleChangerDataOperators.GreaterThan:
                     if (dataType == typeof(string))
                         return " > '" + DataTableHelper.GetSqlFormattedValue(rightValue) + "' ";
-                    return " > " + DataTableHelper.GetSqlFormattedValue(rightValue) + " ";
+                    return " > " + GetSqlComparisonOperand(rightValue) + " ";
                 case RuleChangerDataOperators.LessThan:
                     if (dataType == typeof(string))
                         return " < '" + DataTableHelper.GetSqlFormattedValue(rightValue) + "' ";
-                    return " < " + DataTableHelper.GetSqlFormattedValue(rightValue) + " ";
+                    return " < " + GetSqlComparisonOperand(rightValue) + " ";
                 case RuleChangerDataOperators.GreaterThanOrEqualTo:
                     if (dataType == typeof(string))
                         return " >= '" + DataTableHelper.GetSqlFormattedValue(rightValue) + "' ";
-                    return " >= " + DataTableHelper.GetSqlFormattedValue(rightValue) + " ";
+                    return " >= " + GetSqlComparisonOperand(rightValue) + " ";
                 case RuleChangerDataOperators.LessThanOrEqualTo:
                     if (dataType == typeof(string))
                         return " <= '" + DataTableHelper.GetSqlFormattedValue(rightValue) + "' ";
-                    return " <= " + DataTableHelper.GetSqlFormattedValue(rightValue) + " ";
+                    return " <= " + GetSqlComparisonOperand(rightValue) + " ";
                 case RuleChangerDataOperators.IsEmpty:
                     if (dataType != typeof(string))
                         throw new Exception(ResourcesHelper.GetValue("_General_InvalidOperator"));
@@ -499,7 +505,7 @@ namespace Obdenix.HUB.Data.Common.Helpers
             }
             if (type == SharedVariableListColumnTypeEnum.Number)
             {
-                if (val is string numStrVal && double.TryParse(numStrVal, out var parsed))
+                if (val is string numStrVal && double.TryParse(numStrVal, NumberStyles.Float, CultureInfo.InvariantCulture, out var parsed))
                     return parsed.ToString(CultureInfo.InvariantCulture);
             }
             if (type == SharedVariableListColumnTypeEnum.Number && val is double numVal)

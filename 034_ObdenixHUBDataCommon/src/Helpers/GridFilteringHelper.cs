@@ -14,7 +14,7 @@ namespace Obdenix.HUB.Data.Common.Helpers
         /// operator isn't supported (callers should treat null as "skip this filter").
         ///
         /// Multi-value filters (serialized with ';') are expanded into an OR across
-        /// every value, wrapped in one set of parens.
+        /// every value (an AND for notequal), wrapped in one set of parens.
         ///
         /// When the column is numeric and any value is not numeric, "1 &lt;&gt; 1" is
         /// returned, so the filter matches no rows.
@@ -65,21 +65,22 @@ namespace Obdenix.HUB.Data.Common.Helpers
                 case "notequal":
                     bool negate = oprt.ToLower() == "notequal";
                     string op = negate ? "<>" : "=";
+                    string joiner = negate ? " AND " : " OR ";
                     if (dataType == typeof(string))
                     {
                         return !isMulti
                             ? $"{field} {op} '{GetSqlFormattedValue(value)}' "
-                            : $"({string.Join(" OR ", values.Select(v => $"{field} {op} '{GetSqlFormattedValue(v)}' "))})";
+                            : $"({string.Join(joiner, values.Select(v => $"{field} {op} '{GetSqlFormattedValue(v)}' "))})";
                     }
                     if (dataType == typeof(bool))
                     {
                         return !isMulti
                             ? $"{field} {op} {GetSqlFormattedValue(value, dataType)} "
-                            : $"({string.Join(" OR ", values.Select(v => $"{field} {op} {GetSqlFormattedValue(v, dataType)} "))})";
+                            : $"({string.Join(joiner, values.Select(v => $"{field} {op} {GetSqlFormattedValue(v, dataType)} "))})";
                     }
                     return !isMulti
                         ? $"{field} {op} {GetSqlLiteral(value, dataType)} "
-                        : $"({string.Join(" OR ", values.Select(v => $"{field} {op} {GetSqlLiteral(v, dataType)} "))})";
+                        : $"({string.Join(joiner, values.Select(v => $"{field} {op} {GetSqlLiteral(v, dataType)} "))})";
 
                 case "greaterthan":
                     if (dataType == typeof(string))

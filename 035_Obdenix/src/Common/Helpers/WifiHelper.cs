@@ -188,7 +188,7 @@ namespace Obdenix.Common.Helpers
 			await GetWifiAdapterAsync().ConfigureAwait(false);
 
 			// Push-button setup passes no credential and an empty SSID.
-			var conenctRes = await _sWifiAdapter.ConnectAsync(network, WiFiReconnectionKind.Manual, null, string.Empty);
+			var conenctRes = await _sWifiAdapter.ConnectAsync(network, WiFiReconnectionKind.Manual, null, string.Empty, WiFiConnectionMethod.WpsPushButton);
 
 			return conenctRes.ConnectionStatus;
 		}

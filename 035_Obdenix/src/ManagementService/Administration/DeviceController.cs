@@ -506,7 +506,8 @@ namespace Obdenix.ManagementService.Administration
         {
             try
             {
-                await ProcessHelper.RunPowerShellCommandAsync($"Rename-Computer -NewName '{newName.Replace("'", "''")}' -Force").ConfigureAwait(false);
+                string escapedName = Regex.Replace(newName, "['\u2018\u2019\u201A\u201B]", "$0$0");
+                await ProcessHelper.RunPowerShellCommandAsync($"Rename-Computer -NewName '{escapedName}' -Force").ConfigureAwait(false);
             }
             catch (Exception e)
             {

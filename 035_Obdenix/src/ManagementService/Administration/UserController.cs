@@ -31,9 +31,9 @@ namespace Obdenix.ManagementService.Administration
             // The prompt flag is set before the change and stays set even if the change fails.
             ManagementServerConfig.PromptForPasswordChange = changePasswordFlag;
 
-            // The bool result is discarded, so a failed change still completes normally for the
-            // caller.
-            await ChangePasswordAsync(userName, oldPassword, newPassword).ConfigureAwait(false);
+            // A failed change is reported to the caller as an exception.
+            if (!await ChangePasswordAsync(userName, oldPassword, newPassword).ConfigureAwait(false))
+                throw new InvalidOperationException("The password could not be changed.");
         }
 
         /// <summary>

@@ -74,17 +74,7 @@ public sealed class NetworkController : IDisposable {
             var addressesBefore = GetAddresses();
             RefreshActiveAddresses();
 
-            var addressesChanged = false;
-            foreach (var addressAfter in Addresses) {
-                foreach (var addressBefore in addressesBefore) {
-                    if (Equals(addressBefore, addressAfter)) {
-                        continue;
-                    }
-
-                    addressesChanged = true;
-                    break;
-                }
-            }
+            var addressesChanged = !addressesBefore.ToHashSet().SetEquals(Addresses);
 
             // An empty snapshot means no addresses were known before, so the event is raised even
             // when addressesChanged is false.
@@ -320,8 +310,9 @@ public sealed class NetworkController : IDisposable {
     }
 
     public void Dispose() {
-        // This does not unsubscribe from NetworkAddressChanged, so later events still reach
+        // This unsubscribes from NetworkAddressChanged, so later events no longer reach
         // OnNetworkAddressChangedAsync after dispose.
+        NetworkChange.NetworkAddressChanged -= OnNetworkAddressChangedAsync;
         _cts?.Dispose();
         _semaphore.Dispose();
     }

@@ -603,7 +603,14 @@ namespace Obdenix.ManagementService.Network
             // alongside another tick.
             _timerUpdateNtworkInterfaces.Change(Timeout.Infinite, Timeout.Infinite);
 
-            SetNetworkInterfaces();
+            try
+            {
+                SetNetworkInterfaces();
+            }
+            catch (Exception exc)
+            {
+                _ = Log.Error(exc.ToString());
+            }
 
             // The timer is not re-armed after cancellation, so the refresh chain ends with
             // Dispose.
@@ -638,8 +645,16 @@ namespace Obdenix.ManagementService.Network
                 return;
 
             // Connections are disposed before cancellation so blocked reads in the handlers end
-            // promptly. The lists are iterated without their locks.
-            foreach (Connection connection in _usagesConnections.Union(_logsConnections))
+            // promptly. The lists are copied under their locks before iterating.
+            List<Connection> connections;
+            lock (_usagesConnections)
+            {
+                lock (_logsConnections)
+                {
+                    connections = _usagesConnections.Union(_logsConnections).ToList();
+                }
+            }
+            foreach (Connection connection in connections)
             {
                 try
                 {

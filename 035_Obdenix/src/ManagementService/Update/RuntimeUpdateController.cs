@@ -99,6 +99,10 @@ public sealed class RuntimeUpdateController
         // The signature covers the Installer element that FormToXml rebuilt from the plain values,
         // not a document that was received.
         using var validationCertificate = new X509Certificate2(validationCertBytes);
+        // The installer stays open with read-only sharing until it has been started, so it cannot
+        // be written, renamed or deleted between the check and the launch.
+        using var installerLock = new FileStream(@"C:\temp\ObdenixRuntimeSetup.exe", FileMode.Open,
+            FileAccess.Read, FileShare.Read);
         if (!IsValidUpdateFile(@"C:\temp\ObdenixRuntimeSetup.exe", xmlData, Conversion.StringToByteArray(hash),
                     validationCertificate, out var validationError))
         {

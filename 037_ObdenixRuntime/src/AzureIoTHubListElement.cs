@@ -88,7 +88,16 @@ namespace Obdenix.Runtime
 
 				this._client = DeviceClient.CreateFromConnectionString(this.ConnectionString, TransportType.Mqtt);
 				this._client.OperationTimeoutInMilliseconds = 4000;
-				this._client.OpenAsync();
+				// An open failure is logged and setup goes on, as the receive loop keeps trying until
+				// the hub answers.
+				try
+				{
+					await this._client.OpenAsync();
+				}
+				catch (Exception openException)
+				{
+					Common.Logging.Log.Error(openException);
+				}
 
 				#region Register Direct Methods
 
@@ -213,8 +222,8 @@ namespace Obdenix.Runtime
 							#region Receive event
 
 							Message messageData = null;
-							// Retries without limit every 200 ms until the receive call returns; a
-							// null result (timeout) just starts the next pass.
+							// Retries without limit every 200 ms until the receive call returns or
+							// cancellation is requested; a null result (timeout) just starts the next pass.
 							while (true)
 							{
 								try
@@ -225,6 +234,10 @@ namespace Obdenix.Runtime
 								catch (Exception e1)
 								{
 									_ = e1;
+									if (cancellationToken.IsCancellationRequested)
+									{
+										break;
+									}
 									await Task.Delay(200);
 									continue;
 								}
@@ -243,14 +256,13 @@ namespace Obdenix.Runtime
 							}
 
 							var timestamp = DateTime.Now.ToString("yyyyMMdd-HHmmss.fff");
-							// The payload is decoded as ASCII, so bytes above 127 do not keep
-							// their characters.
-							var message = Encoding.ASCII.GetString(messageData.GetBytes());
+							// The payload is decoded as UTF-8.
+							var message = Encoding.UTF8.GetString(messageData.GetBytes());
 
 							#region Complete Message
 
-							// Completion is retried every 400 ms until it succeeds; the message is
-							// acknowledged before it is stored or scripted.
+							// Completion uses the retry policy; an error it does not retry is logged
+							// and ends the attempt. The message is acknowledged before it is stored or scripted.
 							while (true)
 							{
 								try
@@ -260,9 +272,8 @@ namespace Obdenix.Runtime
 								}
 								catch (Exception e2)
 								{
-									_ = e2;
-									await Task.Delay(400);
-									continue;
+									Common.Logging.Log.Error(e2);
+									break;
 								}
 							}
 

@@ -55,14 +55,14 @@ public partial class BeckhoffListElement : ReloadableListElement
 
         try
         {
-            // A failed read is only logged: Items is then replaced with an empty collection and
-            // the method still returns true.
+            // A failed read is logged and returns false, so the previous items stay.
             newItems = await Task.Run(()=>BeckhoffDataHelper.GetDataAsync(Connection,SelectedProgram,Columns)).ConfigureAwait(false);
             
         }
         catch (Exception e)
         {
             Log.Error($"{Name} : {(e.InnerException ?? e).Message}");
+            return false;
         }
 
         Items = newItems;

@@ -131,18 +131,30 @@ namespace Obdenix.Runtime.ConnectionManager
         {
             // Blocks on the connect task instead of awaiting it.
             var client = this.ConnectToPlc().Result;
-            var value = GetValueOfVariable(client, programName + "." + variableName);
-            client.Dispose();
-            StopRouter();
-            return value;
+            try
+            {
+                var value = GetValueOfVariable(client, programName + "." + variableName);
+                return value;
+            }
+            finally
+            {
+                client.Dispose();
+                StopRouter();
+            }
         }
 
         public async Task WriteVariableAsync(string programName, string variableName, object value)
         {
             var client = this.ConnectToPlc().Result;
-            await SetValueOfVariableAsync(client, programName + "." + variableName, value);
-            client.Dispose();
-            StopRouter();
+            try
+            {
+                await SetValueOfVariableAsync(client, programName + "." + variableName, value);
+            }
+            finally
+            {
+                client.Dispose();
+                StopRouter();
+            }
         }
 
         public async Task<object> GetValueOfVariableAsync(AdsClient client, BeckhoffVariable variable)

@@ -240,7 +240,7 @@ namespace Obdenix.Runtime.ConnectionManager
         }
         protected override async Task SetupOverrideAsync()
         {
-            StartListeningAsync();
+            await StartListeningAsync().ConfigureAwait(false);
         }
         protected override async Task CleanupOverrideAsync()
         {

@@ -104,6 +104,7 @@ namespace Obdenix.Runtime.ConnectionManager
             catch (Exception e)
             {
                 Log.Error(e, "OPC UA InitializeConnectionAsync failed (endpoint: {0})", Endpoint?.URL ?? "(null)");
+                Client = null;
                 throw new MessageException("Could not connect.", e);
             }
         }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Globalization;
 using Common = Obdenix.Common;
 using System.Threading.Tasks;
 using Obdenix.S7;
@@ -124,7 +125,7 @@ namespace Obdenix.Runtime.ConnectionManager
                     {
                         // Sorted by numeric offset so neighbouring addresses follow each other,
                         // e.g. "4", "2.1", "2.0" become 2.0, 2.1, 4.
-                        dict[dbNumber].Sort((t1, t2) => double.Parse(t1.Offset).CompareTo(double.Parse(t2.Offset)));
+                        dict[dbNumber].Sort((t1, t2) => double.Parse(t1.Offset, CultureInfo.InvariantCulture).CompareTo(double.Parse(t2.Offset, CultureInfo.InvariantCulture)));
                         foreach (var toQuery in dict[dbNumber]) // iterate over all variables that belong to the same db number
                         {
                             // lastOffset of -1 marks the start of a group. The first entry counts
@@ -359,7 +360,7 @@ namespace Obdenix.Runtime.ConnectionManager
             // end from the last.
             try
             {
-                int length = 0; // how many bytes (!) are needed in total for reading all variables
+                int length = 0; // end byte (exclusive) of the block, which ReadVarBlock takes as its end
                 int offset = 0;
 
                 // For a last variable at "10" with a type length of 4, this gives 14.
@@ -387,7 +388,7 @@ namespace Obdenix.Runtime.ConnectionManager
                     // - 2 = 1.5 is cast to byte 1, and the bit position is 5.
                     if (vars.IndexOf(toRead) != 0)
                     {
-                        arrayOffset = double.Parse(toRead.Offset) - offset;
+                        arrayOffset = double.Parse(toRead.Offset, CultureInfo.InvariantCulture) - offset;
                     }
                     if (toRead.Vartype == VarType.Bit)
                     {
@@ -620,15 +621,15 @@ namespace Obdenix.Runtime.ConnectionManager
                     towrite = value;
                     break;
                 case VarType.Time:
-                    // The TimeSpan form is tried first and written as total milliseconds in a
-                    // double, e.g. "00:00:01.5" becomes 1500.
-                    if (TimeSpan.TryParse(value, out TimeSpan ts))
-                    {
-                        towrite = ts.TotalMilliseconds;
-                    }
-                    else if (int.TryParse(value, out int resultMillis))
+                    // A plain integer is taken as milliseconds. Otherwise the TimeSpan form is
+                    // written as total milliseconds in a double, e.g. "00:00:01.5" becomes 1500.
+                    if (int.TryParse(value, out int resultMillis))
                     {
                         towrite = resultMillis;
+                    }
+                    else if (TimeSpan.TryParse(value, out TimeSpan ts))
+                    {
+                        towrite = ts.TotalMilliseconds;
                     }
                     else
                     {

@@ -42,10 +42,14 @@ namespace Obdenix.Runtime.Core.DataClients.MQTT
         /// dictionary.
         /// </summary>
         private readonly Dictionary<string, MqttQualityOfServiceLevel> _topics;
+        /// <summary>
+        /// Topics added by SubscribeListElementIndependedAsync, which UpdateSubscriptionsAsync keeps.
+        /// </summary>
+        private readonly HashSet<string> _independentTopics = new HashSet<string>();
         private IMqttClient _client;
         /// <summary>
-        /// Set to true when a client is created and set to false by DisconnectAsync. The
-        /// disconnected handler retries only while it is true.
+        /// Set to true when ConnectAsync creates or reconnects a client and set to false by
+        /// DisconnectAsync. The disconnected handler retries only while it is true.
         /// </summary>
         private bool _reconnect;
         private readonly TimeSpan _retryDelay;
@@ -131,6 +135,7 @@ namespace Obdenix.Runtime.Core.DataClients.MQTT
                 // Reached only when an existing client is kept. The connection state after
                 // ReconnectAsync is turned into a result because ReconnectAsync itself returns no
                 // result.
+                _reconnect = true;
                 await _client.ReconnectAsync().ConfigureAwait(false);
 
                 return _client.IsConnected
@@ -295,6 +300,7 @@ namespace Obdenix.Runtime.Core.DataClients.MQTT
             try
             {
                 await _connectionSemaphore.WaitAsync().ConfigureAwait(false);
+                _independentTopics.Add(topic);
                 if (!_topics.ContainsKey(topic))
                 {
                     _topics.Add(topic, MqttQualityOfServiceLevel.ExactlyOnce);
@@ -353,6 +359,7 @@ namespace Obdenix.Runtime.Core.DataClients.MQTT
                 // UnsubscribeAllAsync builds its request from _topics.
                 _subscriptionMappingTree.Clear();
                 _topics.Clear();
+                _independentTopics.Clear();
 
                 await DisconnectAsync().ConfigureAwait(false);
             }).ConfigureAwait(false);
@@ -382,16 +389,16 @@ namespace Obdenix.Runtime.Core.DataClients.MQTT
 
         /// <summary>
         /// Makes the broker subscriptions match the mapping tree: it unsubscribes filters that are
-        /// gone or have a different QoS, then subscribes filters that are new or changed. It does
-        /// nothing while disconnected, so _topics keeps its previous contents until the next
-        /// update.
+        /// gone or have a different QoS, then subscribes filters that are new or changed. While
+        /// disconnected it only updates _topics, which ResubscribeAsync uses after the next
+        /// connect.
         /// </summary>
         public async Task UpdateSubscriptionsAsync()
         {
             try
             {
                 await _connectionSemaphore.WaitAsync().ConfigureAwait(false);
-                if (_client != null && _client.IsConnected)
+                bool connected = _client != null && _client.IsConnected;
                 {
                     Dictionary<string, MqttQualityOfServiceLevel> subscriptions =
                         _subscriptionMappingTree.GetCurrentSubscriptions();
@@ -402,6 +409,11 @@ namespace Obdenix.Runtime.Core.DataClients.MQTT
                     List<string> toRemove = new List<string>();
                     foreach (KeyValuePair<string, MqttQualityOfServiceLevel> subScription in _topics)
                     {
+                        if (_independentTopics.Contains(subScription.Key))
+                        {
+                            continue;
+                        }
+
                         if (!subscriptions.ContainsKey(subScription.Key) ||
                             subscriptions[subScription.Key] != subScription.Value)
                         {
@@ -447,12 +459,12 @@ namespace Obdenix.Runtime.Core.DataClients.MQTT
 
                     // Unsubscribe runs before subscribe, so a filter with a changed QoS is removed
                     // and then added at its new level, and not the other way round.
-                    if (unsubscribe)
+                    if (unsubscribe && connected)
                     {
                         await _client.UnsubscribeAsync(unsubscribeOptionsBuilder.Build()).ConfigureAwait(false);
                     }
 
-                    if (subscribe)
+                    if (subscribe && connected)
                     {
                         MqttClientSubscribeResult subscribeResult = await _client.SubscribeAsync(subscribeOptionsBuilder.Build()).ConfigureAwait(false);
 
@@ -812,6 +824,16 @@ namespace Obdenix.Runtime.Core.DataClients.MQTT
                     catch (XmlException e)
                     {
                         // On an XML parse error the trimmed raw message is returned.
+                        Log.Error(e);
+                    }
+                    catch (XPathException e)
+                    {
+                        retVal = string.Empty;
+                        Log.Error(e);
+                    }
+                    catch (InvalidOperationException e)
+                    {
+                        retVal = string.Empty;
                         Log.Error(e);
                     }
 

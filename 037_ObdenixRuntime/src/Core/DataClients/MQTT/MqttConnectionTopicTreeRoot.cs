@@ -119,10 +119,12 @@ namespace Obdenix.Runtime.Core.DataClients.MQTT
             var result = new Dictionary<string, MQTTnet.Protocol.MqttQualityOfServiceLevel>();
 
             // Only top-level filters are returned, since the nested filters are covered by them. A
-            // filter at the top level under two QoS levels throws on the duplicate key.
+            // filter at the top level under two QoS levels is returned once with the highest level.
             foreach(MqttConnectionTopicTree node in FirstNodes)
             {
-                result.Add(node.TopicFilter, node.QoSLevel);
+                MQTTnet.Protocol.MqttQualityOfServiceLevel existingQos;
+                if(!result.TryGetValue(node.TopicFilter, out existingQos) || node.QoSLevel > existingQos)
+                    result[node.TopicFilter] = node.QoSLevel;
             }
 
             return result;

@@ -155,7 +155,12 @@ namespace Obdenix.Runtime
 
 			if (valid)
 			{
-				decrypted = DecryptText(encrpyted, Convert.ToBase64String(password));
+				var decryptedText = DecryptText(encrpyted, Convert.ToBase64String(password));
+				if (decryptedText == null)
+				{
+					return false;
+				}
+				decrypted = decryptedText;
 				return true;
 			}
 

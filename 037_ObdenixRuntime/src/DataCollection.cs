@@ -103,6 +103,8 @@ namespace Obdenix.Runtime
 
                 if (_disableNotificationsCalls == 0 && raiseCollectionChangedEvent)
                 {
+                    this.OnPropertyChanged(EventArgsCache.CountPropertyChanged);
+                    this.OnPropertyChanged(EventArgsCache.IndexerPropertyChanged);
                     this.OnCollectionChanged(EventArgsCache.ResetCollectionChanged);
                     this.HandleChange();
                 }

@@ -43,7 +43,7 @@ namespace Obdenix.Runtime
             item.ThrowIfNull("item");
 
             // CanBeAdded
-            if (ignoreEmptyName || (!item.Name.IsNullOrWhiteSpace() && !this.Any(e => e.Name.Equals(item.Name, StringComparison.OrdinalIgnoreCase))))
+            if (ignoreEmptyName || (!item.Name.IsNullOrWhiteSpace() && !this.Any(e => string.Equals(e.Name, item.Name, StringComparison.OrdinalIgnoreCase))))
             {
                 this.Add(item);
                 return true;
@@ -60,7 +60,7 @@ namespace Obdenix.Runtime
             {
                 // Matches here are case-sensitive, unlike AddOrIgnore, so "a" and "A" can both be
                 // added this way.
-                var existing = this.FirstOrDefault(e => e.Name.Equals(item.Name, StringComparison.InvariantCulture));
+                var existing = this.FirstOrDefault(e => string.Equals(e.Name, item.Name, StringComparison.InvariantCulture));
 
                 if (existing == null)
                 {
@@ -94,7 +94,7 @@ namespace Obdenix.Runtime
 
             if (!oldItem.Name.IsNullOrWhiteSpace())
             {
-                var index = this.IndexOf(e => e.Name.Equals(oldItem.Name, StringComparison.OrdinalIgnoreCase));
+                var index = this.IndexOf(e => string.Equals(e.Name, oldItem.Name, StringComparison.OrdinalIgnoreCase));
 
                 if (index > -1)
                 {

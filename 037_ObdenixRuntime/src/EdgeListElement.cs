@@ -501,8 +501,8 @@ namespace Obdenix.Runtime
                 return null;
             }
 
-            // Throws if a mapped device has no data connection yet.
-            return this.FirstOrDefault(m => m.Device != null && m.Device.DataConnection.Equals(connection));
+            // A mapped device without a data connection yet never matches.
+            return this.FirstOrDefault(m => m.Device != null && m.Device.DataConnection != null && m.Device.DataConnection.Equals(connection));
         }
 
         public ObdenixEdgeMappingObject GetMapping(string name)

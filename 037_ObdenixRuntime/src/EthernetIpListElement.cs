@@ -77,8 +77,20 @@ namespace Obdenix.Runtime
             this._reloadableTags = tags;
         }
 
+        private void DisposeTags()
+        {
+            var tags = this._reloadableTags;
+            this._reloadableTags = null;
+            if (tags == null)
+                return;
+
+            foreach (var tag in tags)
+                (tag as IDisposable)?.Dispose();
+        }
+
         protected override async Task CleanupOverrideAsync()
         {
+            this.DisposeTags();
             await base.CleanupOverrideAsync().ConfigureAwait(false);
             
         }
@@ -131,7 +143,7 @@ namespace Obdenix.Runtime
             {
                 // The tags are cleared so the next reload sets them up again against the
                 // controller.
-                this._reloadableTags = null;
+                this.DisposeTags();
                 throw new MessageException($"Unable to read tags for '{this.Name}': {ex.Message}", ex) { ShowMessageOnly = true };
             }
 

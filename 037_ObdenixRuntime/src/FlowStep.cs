@@ -34,7 +34,7 @@ namespace Obdenix.Runtime
             // Strips the type suffix so the expected element name matches the XML:
             // "LoadListFlowStep" becomes "LoadList". A name that is only "FlowStep" becomes empty
             // and skips the element check.
-            name = name.Trim().Replace("FlowStep", string.Empty);
+            name = (name ?? string.Empty).Trim().Replace("FlowStep", string.Empty);
             if (!name.IsNullOrEmpty())
             {
                 element.ThrowIfNameAndTypeIsNotValid(name);

@@ -214,7 +214,7 @@ namespace Obdenix.Runtime
                         if (constraint is StringConstraintRegex regexConstraint)
                         {
                             // Regex type constraint, use regex for matching.
-                            if (!Regex.IsMatch(paramValue?.ToString(), regexConstraint.Regex))
+                            if (!Regex.IsMatch(paramValue?.ToString() ?? "", regexConstraint.Regex))
                             {
                                 errorMessage = $"The value '{paramValue}' does not match the regex constraint.";
                                 return false;

@@ -27,7 +27,7 @@ public static class HttpClientExtensions
 			Content = content
 		};
 
-		// On cancellation or timeout an empty response with its default status is returned instead
+		// On cancellation or timeout an empty response with a request-timeout status is returned instead
 		// of throwing; other exceptions still propagate.
 		var response = new HttpResponseMessage();
 		try
@@ -37,6 +37,7 @@ public static class HttpClientExtensions
 		catch (TaskCanceledException ex)
 		{
 			Log.Error(ex);
+			response.StatusCode = System.Net.HttpStatusCode.RequestTimeout;
 		}
 
 		return response;

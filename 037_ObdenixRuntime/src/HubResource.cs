@@ -1,3 +1,4 @@
+using System;
 using System.Net.Http;
 using System.Threading.Tasks;
 using System.Xml.Linq;
@@ -65,9 +66,9 @@ namespace Obdenix.Runtime
             RuntimeApplication.Current.CheckAccess(RA.ObdenixHubData);
 
             var httpClient = new HttpClient();
-            // Source is appended to the query as it stands. A trailing slash on the hub URL is
+            // Source is escaped and appended to the query. A trailing slash on the hub URL is
             // trimmed, so the path never holds a double slash.
-            var downloadUri = RuntimeApplication.Current.ObdenixHubUrl.TrimEnd('/') + "/api/FileManager/Download?path=" + this.Source;
+            var downloadUri = RuntimeApplication.Current.ObdenixHubUrl.TrimEnd('/') + "/api/FileManager/Download?path=" + Uri.EscapeDataString(this.Source ?? string.Empty);
             httpClient.DefaultRequestHeaders.Add("UserGroupKey", RuntimeApplication.Current.ObdenixHubUserGroupKey);
             var response = await httpClient.GetAsync(downloadUri);
             // Any status outside the success range throws HttpRequestException instead of

@@ -47,6 +47,10 @@ namespace Obdenix.Runtime.Json
                     {
                         result.Value = new StringConstraintRegex() { Regex = jValue1.Value?.ToString() ?? string.Empty };
                     }
+                    if ((jObject.GetValue("Regex") is JArray jRegex) && (jRegex.Count > 0))
+                    {
+                        result.Value = new StringConstraintRegex() { Regex = (string)jRegex[0] ?? string.Empty };
+                    }
                     break;
                 case ConstraintType.NumberConstraint:
                     var min = jObject.Value<double>("Min");

@@ -16,10 +16,10 @@ public class JsonListElement : ResourceBasedReloadableListElement
 
   protected override async Task SetupOverrideAsync()
   {
-    // A JPath written as "#{...}" is treated as script code; the braces and hash are trimmed off
+    // A JPath written as "#{...}#" is treated as script code; the "#{" and "}#" wrapper is cut off
     // and the code is registered once here, so reloads only evaluate it.
     if (JPath.IsNotNullOrEmpty() && JPath.StartsWith("#{")) {
-      var cSharpCode = JPath.Trim('#', '{', '}');
+      var cSharpCode = JPath.EndsWith("}#") ? JPath[2..^2] : JPath.Trim('#', '{', '}');
       _jPathScriptFuncName = await ScriptHelper.AddScriptForDataElement(GetType().Name, Name, cSharpCode);
     }
 

@@ -90,7 +90,7 @@ public class ListElement : DataElement<ObjectElementCollection>, IListElement
 
       for (var j = 0; j < columnCount; j++) {
         var col = Columns[j];
-        object? val = item[col.Name].Value;
+        object? val = EscapeCsvValue(item[col.Name].Value);
 
         if (j != columnCount - 1) {
           val = val + ",";
@@ -105,6 +105,15 @@ public class ListElement : DataElement<ObjectElementCollection>, IListElement
     }
 
     return builder.ToString();
+  }
+
+  private static string EscapeCsvValue(object? value)
+  {
+    var text = value?.ToString() ?? string.Empty;
+    if (text.IndexOfAny(new[] { ',', '"', '\r', '\n' }) < 0) {
+      return text;
+    }
+    return "\"" + text.Replace("\"", "\"\"") + "\"";
   }
 
   public ListElement()

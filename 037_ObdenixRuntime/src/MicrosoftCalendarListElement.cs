@@ -160,19 +160,33 @@ namespace Obdenix.Runtime
                 // UTC whatever Timezone is set to.
                 var url = $"https://graph.microsoft.com/v1.0/me/calendarView/delta?startdatetime={startDate.Replace(' ', 'T')}Z&enddatetime={endDate.Replace(' ', 'T')}Z";
 
-                using (var request = new HttpRequestMessage(HttpMethod.Get, url))
+                JObject result = null;
+                while (url != null)
                 {
-                    request.Headers.Add("Authorization", "Bearer " + accessToken);
-                    // The Prefer header only sets the time zone of the returned event times, not
-                    // of the query bounds.
-                    request.Headers.Add("Prefer", "outlook.timezone =\"" + timezone + "\"");
-                    using (var response = await httpClient.SendAsync(request).ConfigureAwait(false))
+                    using (var request = new HttpRequestMessage(HttpMethod.Get, url))
                     {
-                        // The status code is not checked, so an error body fails later where
-                        // "value" is read.
-                        return JObject.Parse(await response.Content.ReadAsStringAsync().ConfigureAwait(false));
+                        request.Headers.Add("Authorization", "Bearer " + accessToken);
+                        // The Prefer header only sets the time zone of the returned event times, not
+                        // of the query bounds.
+                        request.Headers.Add("Prefer", "outlook.timezone =\"" + timezone + "\"");
+                        using (var response = await httpClient.SendAsync(request).ConfigureAwait(false))
+                        {
+                            // The status code is not checked, so an error body fails later where
+                            // "value" is read.
+                            var page = JObject.Parse(await response.Content.ReadAsStringAsync().ConfigureAwait(false));
+                            if (result == null)
+                            {
+                                result = page;
+                            }
+                            else
+                            {
+                                (result["value"] as JArray)?.Merge(page["value"]);
+                            }
+                            url = page["@odata.nextLink"]?.ToString();
+                        }
                     }
                 }
+                return result;
             }
         }
 

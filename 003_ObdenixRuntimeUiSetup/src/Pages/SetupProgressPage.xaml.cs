@@ -17,6 +17,7 @@ public partial class SetupProgressPage : Page
     /// clicked before that.
     /// </summary>
     private SetupBuilder? setup;
+    private bool busy;
 
     public SetupProgressPage()
     {
@@ -31,6 +32,7 @@ public partial class SetupProgressPage : Page
     {
         try
         {
+            busy = true;
             LogService.Log($"Installation started. Path: {App.InstallPath}");
             await InstallAsync();
 
@@ -72,6 +74,12 @@ public partial class SetupProgressPage : Page
 
     private void CloseButton_Click(object sender, RoutedEventArgs e)
     {
+        // While setup or rollback runs, close acts as cancel so the rollback can finish first.
+        if (busy)
+        {
+            CancelButton_Click(sender, e);
+            return;
+        }
         setup?.Cancel();
         Application.Current.Shutdown();
     }
@@ -114,6 +122,8 @@ public partial class SetupProgressPage : Page
         {
             LogService.Log("No backup found — original installation is intact, skipping rollback.");
         }
+
+        busy = false;
 
         // After rollback the wizard returns to the previous page, so the user can retry or close.
         if (this.NavigationService.CanGoBack)

@@ -213,10 +213,19 @@ public class LiveUpdatesHub : Hub
         {
             if (FlowWatchersList.TryGetValue(flowKey, out var watchers))
             {
-                watchers.Remove(connectionId);
-                if (watchers.Count == 0)
+                bool lastWatcher;
+                lock (watchers)
                 {
-                    FlowWatchersList.TryRemove(flowKey, out _);
+                    watchers.Remove(connectionId);
+                    lastWatcher = watchers.Count == 0;
+                    if (lastWatcher)
+                    {
+                        FlowWatchersList.TryRemove(flowKey, out _);
+                    }
+                }
+
+                if (lastWatcher)
+                {
                     var parts = flowKey.Split(':', 2);
                     if (parts.Length == 2)
                     {
@@ -363,8 +372,12 @@ public class LiveUpdatesHub : Hub
             },
             (_, watchers) =>
             {
-                if (watchers.Count == 0) isFirst = true;
-                watchers.Add(connectionId);
+                lock (watchers)
+                {
+                    if (watchers.Count == 0) isFirst = true;
+                    watchers.Add(connectionId);
+                }
+
                 return watchers;
             });
 
@@ -387,11 +400,14 @@ public class LiveUpdatesHub : Hub
         var lastWatcher = false;
         if (FlowWatchersList.TryGetValue(flowKey, out var watchers))
         {
-            watchers.Remove(connectionId);
-            if (watchers.Count == 0)
+            lock (watchers)
             {
-                FlowWatchersList.TryRemove(flowKey, out _);
-                lastWatcher = true;
+                watchers.Remove(connectionId);
+                if (watchers.Count == 0)
+                {
+                    FlowWatchersList.TryRemove(flowKey, out _);
+                    lastWatcher = true;
+                }
             }
         }
 

@@ -65,7 +65,7 @@ public class BoxVariableConstraintResponse
             {
                 // Regex takes precedence: when both Regex and Values are present, Values is
                 // ignored.
-                if (jObject["Regex"] != null)
+                if (jObject["Regex"] != null && jObject["Regex"].Type != JTokenType.Null)
                 {
                     Regex = jObject["Regex"].Value<string>();
                 }

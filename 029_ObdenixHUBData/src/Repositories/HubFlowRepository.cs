@@ -57,8 +57,9 @@ namespace Obdenix.HUB.Data.Repositories
             // entities.
             var recordToDelete = await Context.HubFlows.Where(f => f.HubFlowId == hubFlowId)
                 .Include(f => f.HubFlowOutputLists).FirstOrDefaultAsync().ConfigureAwait(false);
-            // An unknown id yields null here, and Remove is then given null.
-            Context.HubFlows.Remove(recordToDelete);
+            // An unknown id yields null here, and nothing is removed then.
+            if (recordToDelete != null)
+                Context.HubFlows.Remove(recordToDelete);
             // Unlike add or update, removal saves immediately.
             await Context.SaveChangesAsync().ConfigureAwait(false);
         }

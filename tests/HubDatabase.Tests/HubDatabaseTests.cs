@@ -480,6 +480,36 @@ public sealed class HubDatabaseTests : IDisposable
         }
     }
 
+    /// <summary>A flow's output list is removed by its name, whatever the name's case.</summary>
+    [Fact]
+    public async Task FlowOutputList_IsRemovedByItsName()
+    {
+        var (_, groupId, _) = await AddUserInGroupAsync("removed");
+        int flowId;
+        using (var scope = _services.CreateScope())
+        {
+            var context = scope.ServiceProvider.GetRequiredService<ObdenixHubDataBaseContext>();
+            var flow = new HubFlow { HubFlowProject = new HubFlowProject { ApplicationId = "removed1", DisplayName = "Removed", IsActive = true, LastUpdated = DateTime.Now }, Name = "Flow", ProjectFlowId = "f1" };
+            context.HubFlows.Add(flow);
+            await context.SaveChangesAsync();
+            context.UserGroupHubFlowProjects.Add(new UserGroupHubFlowProject { UserGroupId = groupId, HubFlowProjectId = flow.HubFlowProjectId });
+            await context.SaveChangesAsync();
+            flowId = flow.HubFlowId;
+            await scope.ServiceProvider.GetRequiredService<IObdenixHUBDatabase>().HubFlowOutputListRepository.CreateNewTableAsync("Counts", flowId,
+                [new HubFlowOutputListColumnData { Name = "Sensor", Type = SharedVariableListColumnTypeEnum.String }]);
+        }
+
+        using (var scope = _services.CreateScope())
+        {
+            await scope.ServiceProvider.GetRequiredService<IObdenixHUBDatabase>().HubFlowOutputListRepository.RemoveHubFlowOutputListAsync("counts", flowId, groupId);
+        }
+
+        using (var scope = _services.CreateScope())
+        {
+            Assert.Equal(0, await scope.ServiceProvider.GetRequiredService<ObdenixHubDataBaseContext>().HubFlowOutputLists.CountAsync(l => l.HubFlowId == flowId));
+        }
+    }
+
     private async Task<(int UserId, int GroupId, string Key)> AddUserInGroupAsync(string name)
     {
         using var scope = _services.CreateScope();

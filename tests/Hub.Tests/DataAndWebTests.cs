@@ -32,6 +32,33 @@ public class DataAndWebTests
     }
 
     [Fact]
+    public void Multi_value_notequal_filter_excludes_every_value()
+    {
+        Assert.Equal("(C <> 'a'  AND C <> 'b' )", GridFilteringHelper.GetSqlCondition("C", "notequal", "a;b", typeof(string)));
+    }
+
+    [Fact]
+    public void Finite_nvarchar_column_is_a_string_column()
+    {
+        Assert.Equal(SharedVariableListColumnTypeEnum.String, DataTableHelper.GetVariableListColumnType("nvarchar(100)"));
+    }
+
+    [Fact]
+    public void Number_default_text_with_a_dot_is_read_the_same_under_a_comma_culture()
+    {
+        var culture = System.Globalization.CultureInfo.CurrentCulture;
+        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+        try
+        {
+            Assert.Equal("2.5", DataTableHelper.GetSqlValueFromString("2.5", SharedVariableListColumnTypeEnum.Number));
+        }
+        finally
+        {
+            System.Globalization.CultureInfo.CurrentCulture = culture;
+        }
+    }
+
+    [Fact]
     public void List_instructions_follow_their_operation_rules()
     {
         static ObdenixHUBDataInstructionSet Set(ObdenixHUBDataListInstructionType opCode, long lineNumber, bool withData)

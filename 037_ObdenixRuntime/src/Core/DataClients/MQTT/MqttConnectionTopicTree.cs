@@ -234,9 +234,9 @@ namespace Obdenix.Runtime.Core.DataClients.MQTT
             var thisParts = thisTopicFilter.Split('/');
 
             // This filter cannot cover a topic with fewer levels; for example "a/+/c" never covers
-            // "a/b". A trailing "#" still needs at least as many levels, so "a/#" does not cover
-            // "a".
-            if(nodeParts.Length < thisParts.Length)
+            // "a/b". A trailing "#" also matches its parent level, so "a/#" covers "a".
+            if(nodeParts.Length < thisParts.Length &&
+               !(nodeParts.Length == thisParts.Length - 1 && thisParts[thisParts.Length - 1].Equals("#", StringComparison.InvariantCulture)))
                 return -1;
 
 

@@ -200,8 +200,9 @@ namespace Obdenix.Designer.Core.DataClients.MQTT
 			var conditionArray = condition.Split('/');
 
 			// The candidate has fewer levels than this filter, so it cannot match: "a/+/c" does
-			// not cover "a/b".
-			if (knownArray.Length < conditionArray.Length)
+			// not cover "a/b". A trailing "#" also matches its parent level: "a/#" covers "a".
+			if (knownArray.Length < conditionArray.Length &&
+				!(knownArray.Length == conditionArray.Length - 1 && conditionArray[conditionArray.Length - 1].Equals("#", StringComparison.InvariantCulture)))
 			{
 				return -1;
 			}

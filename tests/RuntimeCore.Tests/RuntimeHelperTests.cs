@@ -1,0 +1,82 @@
+using System.ComponentModel;
+using MQTTnet.Protocol;
+using Obdenix.Runtime;
+using Obdenix.Runtime.Core.DataClients.MQTT;
+using Xunit;
+
+namespace RuntimeCore.Tests;
+
+public class RuntimeHelperTests
+{
+    private static MqttListElement MqttList(string topicFilter, MqttQualityOfServiceLevel qos)
+    {
+        var element = new MqttListElement { Name = "list" + topicFilter + qos, Subscriptions = new MqttListElementSubscriptionTopicCollection() };
+        element.Subscriptions.Add(new MqttListElementSubscriptionTopic { Title = "value", TopicFilter = topicFilter, QosLevel = qos });
+        return element;
+    }
+
+    [Fact]
+    public void Mqtt_multi_level_wildcard_also_receives_its_parent_level()
+    {
+        var tree = new MqttConnectionTopicTreeRoot();
+        var element = MqttList("plant/line1/#", MqttQualityOfServiceLevel.AtLeastOnce);
+        tree.Add(element);
+
+        Assert.Contains(element, tree.GetAffectedListElements("plant/line1").Keys);
+    }
+
+    [Fact]
+    public void Mqtt_same_filter_under_two_qos_levels_is_one_subscription_at_the_higher_level()
+    {
+        var tree = new MqttConnectionTopicTreeRoot();
+        tree.Add(MqttList("plant/temperature", MqttQualityOfServiceLevel.AtMostOnce));
+        tree.Add(MqttList("plant/temperature", MqttQualityOfServiceLevel.AtLeastOnce));
+
+        var subscriptions = tree.GetCurrentSubscriptions();
+
+        Assert.Equal(MqttQualityOfServiceLevel.AtLeastOnce, Assert.Single(subscriptions).Value);
+    }
+
+    [Fact]
+    public void Mqtt_datapath_selecting_an_attribute_gives_an_empty_value()
+    {
+        Assert.Equal(string.Empty, MqttClientConnection.CleanAndApplyDatapathToMessage("/reading/@unit", "<reading unit=\"C\">21.5</reading>"));
+    }
+
+    [Fact]
+    public void Encrypted_file_with_a_damaged_body_does_not_decrypt()
+    {
+        var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".enc");
+        CryptoHelper.EncryptAndSignTextToFile("{\"setting\":1}", path, "secret");
+        var bytes = File.ReadAllBytes(path);
+        File.WriteAllBytes(path, bytes.Take(36).Concat(new byte[] { 1, 2, 3 }).ToArray());
+
+        Assert.False(CryptoHelper.DecryptAndValidateFromFile(path, "secret", out _));
+        File.Delete(path);
+    }
+
+    [Fact]
+    public void Collection_reports_its_count_after_notifications_are_enabled_again()
+    {
+        var items = new DataElementCollection();
+        var changed = new List<string?>();
+        ((INotifyPropertyChanged)items).PropertyChanged += (_, e) => changed.Add(e.PropertyName);
+
+        using (items.BeginDisableNotifications())
+        {
+            items.Add(new StringElement { Name = "a" });
+        }
+
+        Assert.Contains("Count", changed);
+    }
+
+    [Fact]
+    public void Collection_with_an_unnamed_element_still_takes_named_ones()
+    {
+        var items = new DataElementCollection();
+        items.AddOrIgnore(new StringElement(), true);
+
+        Assert.True(items.AddOrIgnore(new StringElement { Name = "a" }));
+        Assert.True(items.AddOrUpdate(new StringElement { Name = "b" }));
+    }
+}

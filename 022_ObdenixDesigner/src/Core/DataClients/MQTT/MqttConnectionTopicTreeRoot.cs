@@ -85,7 +85,11 @@ namespace Obdenix.Designer.Core.DataClients.MQTT
 			var subscriptions = new Dictionary<string, MqttQualityOfServiceLevel>();
 			foreach (var child in FirstNodes)
 			{
-				subscriptions.Add(child.TopicFilter, child.QoSLevel);
+				// The same filter at two QoS levels is one subscription at the higher level.
+				if (!subscriptions.TryGetValue(child.TopicFilter, out var existingQos) || child.QoSLevel > existingQos)
+				{
+					subscriptions[child.TopicFilter] = child.QoSLevel;
+				}
 			}
 			return subscriptions;
 		}

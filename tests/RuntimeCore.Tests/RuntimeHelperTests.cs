@@ -1,6 +1,8 @@
 using System.ComponentModel;
+using System.Xml.Linq;
 using MQTTnet.Protocol;
 using Obdenix.Runtime;
+using Obdenix.Runtime.ConnectionManager;
 using Obdenix.Runtime.Core.DataClients.MQTT;
 using Xunit;
 
@@ -78,5 +80,36 @@ public class RuntimeHelperTests
 
         Assert.True(items.AddOrIgnore(new StringElement { Name = "a" }));
         Assert.True(items.AddOrUpdate(new StringElement { Name = "b" }));
+    }
+    [Fact]
+    public async Task Beckhoff_list_keeps_its_rows_when_the_plc_read_fails()
+    {
+        var app = TestRuntime.Start();
+        var previous = app.ConnectionCollection;
+        app.ConnectionCollection = new ConnectionCollection { new BeckhoffConnection { Id = "plc", AMSNetID = "5.1.2.3.1.1", ADSPort = 851 } };
+        try
+        {
+            var element = BeckhoffListElement.FromXml(XElement.Parse("""
+                <BeckhoffList Name="Line">
+                  <ConnectionId>plc</ConnectionId>
+                  <Columns>
+                    <Column Name="speed" ElementName="speed" DataType="Number" />
+                  </Columns>
+                </BeckhoffList>
+                """))!;
+            element.SelectedProgram = new BeckhoffProgram { Name = "MAIN" };
+            element.SelectedProgram.BeckhoffVariableCollection!.Add(new BeckhoffVariable { Name = "speed", Path = "MAIN.speed", IsSelected = true });
+            var row = new ObjectElement();
+            row.Add(element.Columns["speed"].CreateProperty(1500));
+            element.Items.Add(row);
+
+            await element.ReloadAsync();
+
+            Assert.Equal(1500d, Convert.ToDouble(Assert.Single(element.Items)["speed"].Value));
+        }
+        finally
+        {
+            app.ConnectionCollection = previous;
+        }
     }
 }

@@ -33,7 +33,7 @@ namespace Obdenix.Runtime
 
             // "ListFlowTrigger" becomes "List", matching the names in FlowTriggerCollection. A
             // name that is only "FlowTrigger" becomes empty and skips the element check.
-            name = name.Trim().Replace("FlowTrigger", string.Empty);
+            name = (name ?? string.Empty).Trim().Replace("FlowTrigger", string.Empty);
             if (!name.IsNullOrEmpty())
             {
                 element.ThrowIfNameAndTypeIsNotValid(name);

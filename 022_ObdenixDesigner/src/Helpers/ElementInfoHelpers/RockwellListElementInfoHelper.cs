@@ -104,26 +104,35 @@ namespace Obdenix.Designer.Helpers.ElementInfoHelpers
 				.ConfigureAwait(false);
 
 			var row = queryResult.NewRow();
-			// Tags are read in one batch before the loop, so every cell below comes from the same
-			// read.
-			await InnerConnection.ReadTagsAsync(tags).ConfigureAwait(false);
-
-			foreach (DataColumn column in queryResult.Columns)
+			// The tag handles are native; they are disposed once the row is read.
+			try
 			{
-				string name = ElementInfo.Tags.GetByColumnName(column.ColumnName)?.Name;
-				if (string.IsNullOrEmpty(name))
-				{
-					throw new MessageException($"For column {column.ColumnName} no matching tag could be found.");
-				}
+				// Tags are read in one batch before the loop, so every cell below comes from the same
+				// read.
+				await InnerConnection.ReadTagsAsync(tags).ConfigureAwait(false);
 
-				var value = EthernetIpHelper.GetListValueFromTag(EthernetIpHelper.GetTagFromName(name, tags));
-				var colName = column.ColumnName;
-
-				// A null tag value leaves the cell as DBNull instead of failing the typed column.
-				if (!string.IsNullOrEmpty(colName) && value != null)
+				foreach (DataColumn column in queryResult.Columns)
 				{
-					row[colName] = value;
+					string name = ElementInfo.Tags.GetByColumnName(column.ColumnName)?.Name;
+					if (string.IsNullOrEmpty(name))
+					{
+						throw new MessageException($"For column {column.ColumnName} no matching tag could be found.");
+					}
+
+					var value = EthernetIpHelper.GetListValueFromTag(EthernetIpHelper.GetTagFromName(name, tags));
+					var colName = column.ColumnName;
+
+					// A null tag value leaves the cell as DBNull instead of failing the typed column.
+					if (!string.IsNullOrEmpty(colName) && value != null)
+					{
+						row[colName] = value;
+					}
 				}
+			}
+			finally
+			{
+				foreach (var tag in tags)
+					tag.Dispose();
 			}
 
 			queryResult.Rows.Add(row);

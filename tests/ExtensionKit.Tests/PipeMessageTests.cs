@@ -89,6 +89,23 @@ public class PipeMessageTests
     }
 
     [Fact]
+    public void Rows_with_empty_cells_survive_the_pipe_encoding()
+    {
+        var serializer = new MessagePackSerializer();
+        CustomListObjectElementCollection items =
+        [
+            new CustomListObjectElement { ["Name"] = null, ["Value"] = 1.5, ["On"] = true },
+            new CustomListObjectElement { ["Name"] = "b", ["Value"] = null, ["On"] = null },
+        ];
+
+        var copy = (CustomListItemsResponseMessage)serializer.Deserialize(serializer.Serialize(new CustomListItemsResponseMessage(8, Result.FromValue(items))));
+
+        Assert.Equal([null, "b"], copy.Result.Value.Select(r => r["Name"]));
+        Assert.Equal([1.5, null], copy.Result.Value.Select(r => r["Value"]));
+        Assert.Equal([true, null], copy.Result.Value.Select(r => r["On"]));
+    }
+
+    [Fact]
     public void A_message_with_an_unknown_kind_is_refused()
     {
         var serializer = new MessagePackSerializer();

@@ -133,6 +133,20 @@ public class ExtensionHostingTests
             File.Delete(catalogPath);
         }
     }
+
+    [Fact]
+    public async Task A_pipe_server_closed_before_its_extension_connects_leaves_the_host_running()
+    {
+        var server = new ExtensionPipeServer(new ExtensionLog(), "ObdenixTest" + Guid.NewGuid().ToString("N"));
+        var connected = false;
+        server.Connected += (_, _) => connected = true;
+
+        // As when the extension process fails to start: the wait for it ends on a pool thread.
+        server.Dispose();
+        await Task.Delay(500);
+
+        Assert.False(connected);
+    }
 }
 
 /// <summary>

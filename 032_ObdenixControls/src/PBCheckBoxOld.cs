@@ -258,13 +258,18 @@ public class PBCheckBoxOld : TemplateControl, IIsTabable
 	{
 		e.Handled = true;
 
-		if (MainGrid!.IsMouseCaptured)
+		var wasCaptured = MainGrid!.IsMouseCaptured;
+		if (wasCaptured)
 		{
 			MainGrid!.ReleaseMouseCapture();
 		}
 
-		// Toggles on any MouseUp the grid receives, with no check that a press started here or
-		// that the pointer is still over it.
+		// Toggles only when a press on the grid is released over it.
+		if (!wasCaptured || !new Rect(MainGrid.RenderSize).Contains(e.GetPosition(MainGrid)))
+		{
+			return;
+		}
+
 		IsChecked = (IsChecked == false);
 	}
 

@@ -525,9 +525,16 @@ namespace Obdenix.Controls
         {
             e.Handled = true;
 
-            if (OnOffGrid.IsMouseCaptured)
+            bool wasCaptured = OnOffGrid.IsMouseCaptured;
+            if (wasCaptured)
             {
                 OnOffGrid.ReleaseMouseCapture();
+            }
+
+            // Toggles only when a press on the grid is released over it.
+            if (!wasCaptured || !new Rect(OnOffGrid.RenderSize).Contains(e.GetPosition(OnOffGrid)))
+            {
+                return;
             }
 
             IsOn = !IsOn;

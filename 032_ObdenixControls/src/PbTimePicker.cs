@@ -693,9 +693,9 @@ namespace Obdenix.Controls
             else if (e.Key == Key.Escape)
             {
                 e.Handled = true;
-                // Escape leaves the value unchanged. Because the box still has focus,
-                // SyncTextBoxFromValue does not replace the text here; only the watermark is
-                // updated.
+                // Escape leaves the value unchanged and restores the text of the current Value at
+                // once, so a later focus loss has nothing new to commit.
+                _textBox.Text = DisplayText;
                 SyncTextBoxFromValue();
             }
         }
@@ -714,6 +714,12 @@ namespace Obdenix.Controls
                 return;
             }
             string text = _textBox.Text;
+            // Text still equal to DisplayText is not reparsed, so an unedited box keeps Value.
+            if (text == DisplayText)
+            {
+                SyncTextBoxFromValue();
+                return;
+            }
             if (string.IsNullOrWhiteSpace(text))
             {
                 // Blank or whitespace-only input clears the value instead of being parsed.

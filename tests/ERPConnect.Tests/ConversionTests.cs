@@ -116,6 +116,20 @@ namespace ERPConnect.Tests
         }
 
         [Fact]
+        public unsafe void Decf16ParameterIsReadBack()
+        {
+            var bytes = new byte[] { 1, 2, 3, 4, 5, 6, 7, 8 };
+            var parameter = new RFCParameter("EV_AMOUNT", RFCTYPE.DECF16, 8);
+
+            fixed (byte* buffer = bytes)
+            {
+                ((IRfcSerializable)parameter).Read(RfcReader.Create(buffer, SAPEncodingInfo.DefaultLittleEndian));
+            }
+
+            Assert.Equal(bytes, parameter.ParamValue);
+        }
+
+        [Fact]
         public unsafe void NumericTextLongerThanItsFieldIsRejected()
         {
             var buffer = stackalloc byte[12];

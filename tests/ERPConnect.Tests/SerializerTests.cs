@@ -37,6 +37,42 @@ namespace ERPConnect.Tests
         }
 
         [Fact]
+        public void ExtractionDefinitionKeepsOffsetAndOrderThroughJson()
+        {
+            var table = new Table("MARA") { Fields = new Wellano.Common.NamedList<TableField>() };
+            var definition = new TableExtractionDefinition(table) { RowOffset = 100, OrderByClause = "MATNR" };
+
+            var loaded = JsonReader.FromJson<TableExtractionDefinition>(JsonWriter.ToJson(definition));
+
+            Assert.Equal(100, loaded.RowOffset);
+            Assert.Equal("MATNR", loaded.OrderByClause);
+        }
+
+        [Fact]
+        public void SelfJoinSurvivesJson()
+        {
+            var table = new Table("T001") { Fields = new Wellano.Common.NamedList<TableField>() };
+            var field = new TableField(table, "BUKRS", "Company code", AbapType.CharacterString, 4, 0, true, 4) { IsSelected = true };
+            table.Fields.Add(field);
+            var definition = new TableExtractionDefinition(table);
+            var join = new Join(definition, table, table, JoinOperator.Inner);
+            join.FieldMappings.Add(new JoinFieldMapping(join, field, field));
+            definition.Joins = new System.Collections.Generic.List<Join> { join };
+
+            var loaded = JsonReader.FromJson<TableExtractionDefinition>(JsonWriter.ToJson(definition));
+
+            var loadedJoin = Assert.Single(loaded.Joins);
+            Assert.Same(loaded.Tables["T001"], loadedJoin.RightTable);
+            Assert.Same(loaded.Tables["T001"].Fields["BUKRS"], Assert.Single(loadedJoin.FieldMappings).RightField);
+        }
+
+        [Fact]
+        public void EmptyJsonArrayReadsAsEmptyList()
+        {
+            Assert.Empty(JsonReader.FromJsonArray<Table>("[]"));
+        }
+
+        [Fact]
         public void MalformedJsonIsRejected()
         {
             Assert.Throws<JsonException>(() => JsonReader.FromJson<TableExtractionDefinition>("{\"rowLimit\": tru}"));

@@ -194,7 +194,7 @@ namespace Obdenix.Runtime
             _wifiAdapter = await GetWifiAdapterAsync().ConfigureAwait(false);
             // No credential and an empty SSID are passed; the connect call is not awaited, so this
             // method returns before the WPS attempt finishes and its status is not reported.
-            _wifiAdapter.ConnectAsync(network, WiFiReconnectionKind.Automatic, null, string.Empty);
+            _wifiAdapter.ConnectAsync(network, WiFiReconnectionKind.Automatic, null, string.Empty, WiFiConnectionMethod.WpsPushButton);
         }
 
         public static async Task Disconnect()

@@ -191,7 +191,7 @@ namespace Obdenix.Common.Helpers
             _sWifiAdapter = await GetWifiAdapterAsync().ConfigureAwait(false);
 
             // No credential is passed, and the SSID is empty.
-            var result = await _sWifiAdapter.ConnectAsync(network, WiFiReconnectionKind.Automatic, null, string.Empty);
+            var result = await _sWifiAdapter.ConnectAsync(network, WiFiReconnectionKind.Automatic, null, string.Empty, WiFiConnectionMethod.WpsPushButton);
 
             return result.ConnectionStatus;
         }

@@ -45,6 +45,41 @@ namespace ERPConnect.Tests
         }
 
         [Fact]
+        public void CloneKeepsLogonTicketAndRouting()
+        {
+            using var connection = new R3Connection
+            {
+                MessageServer = "m",
+                MessageServerService = "3600",
+                SAProuterString = "/H/router/S/3299",
+                LogonTicket = "ticket",
+                UsesLoadBalancing = true,
+            };
+
+            using var clone = connection.Clone();
+
+            Assert.Equal("3600", clone.MessageServerService);
+            Assert.Equal("/H/router/S/3299", clone.SAProuterString);
+            Assert.Equal("ticket", clone.LogonTicket);
+        }
+
+        [Fact]
+        public void CpicConnectTimeoutIsGivenInSeconds()
+        {
+            var before = Environment.GetEnvironmentVariable("CPIC_CONNECT_TIMEOUT");
+            try
+            {
+                Global.SetCpicConnectTimeout(5000);
+
+                Assert.Equal("5", Environment.GetEnvironmentVariable("CPIC_CONNECT_TIMEOUT"));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("CPIC_CONNECT_TIMEOUT", before);
+            }
+        }
+
+        [Fact]
         public void LastHostKindWins()
         {
             using var connection = R3Connection.FromConnectionString("ASHOST=a SYSNR=00 MSHOST=m R3NAME=PRD GROUP=SPACE");

@@ -67,6 +67,15 @@ namespace ERPConnect.Tests
         }
 
         [Fact]
+        public void TableWithoutFieldsCanBeCopied()
+        {
+            var copy = (Table)new Table("MARA").ObjectCopyDeep();
+
+            Assert.Equal("MARA", copy.Name);
+            Assert.Null(copy.Fields);
+        }
+
+        [Fact]
         public void EmptyJsonArrayReadsAsEmptyList()
         {
             Assert.Empty(JsonReader.FromJsonArray<Table>("[]"));

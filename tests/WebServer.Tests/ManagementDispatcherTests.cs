@@ -51,6 +51,15 @@ public class ManagementDispatcherTests
     }
 
     [Fact]
+    public async Task PasswordChange_ThatFails_IsNotReportedAsDone()
+    {
+        // The web server restarts the box when the change answers as done.
+        var users = new Obdenix.ManagementService.Administration.UserController(null);
+
+        await Assert.ThrowsAsync<InvalidOperationException>(() => users.ProcessPasswordChangeRequestAsync("New-Pass-1", "wrong", "NoSuchUser", false));
+    }
+
+    [Fact]
     public async Task RuntimeVersion_IsReadFromTheDeviceInfoTheRuntimeSends()
     {
         // The runtime's management pipe, answering its device info as the web runtime does.

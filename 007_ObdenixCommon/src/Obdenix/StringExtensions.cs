@@ -298,7 +298,7 @@ namespace Obdenix
         public static bool IsOneOf(this string value, params string[] values)
         {
             return value != null
-                   && values.Any(v => v.Equals(value, StringComparison.Ordinal));
+                   && values.Any(v => string.Equals(v, value, StringComparison.Ordinal));
         }
 
         public static bool StartsWithLetterOrUnderscore(this string value)

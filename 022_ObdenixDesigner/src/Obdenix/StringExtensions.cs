@@ -281,7 +281,7 @@ namespace Obdenix
 		{
 			// A null entry in values throws when its Equals is called; a null value returns false
 			// before values is read.
-			return value != null && values.Any(v => v.Equals(value, StringComparison.Ordinal));
+			return value != null && values.Any(v => string.Equals(v, value, StringComparison.Ordinal));
 		}
 
 

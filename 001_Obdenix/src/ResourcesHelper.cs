@@ -169,9 +169,9 @@ namespace Obdenix
 				return true;
 			}
 
-			// With createIfNotExists false, this is null unless the set for this exact culture is
-			// already loaded, and parent cultures are not searched.
-			ResourceSet resourceSet = Resources.ResourceManager.GetResourceSet(LocalizationManager.CurrentCulture, false, false);
+			// The set is loaded if needed, and a culture without texts of its own falls back to its
+			// parent cultures.
+			ResourceSet resourceSet = Resources.ResourceManager.GetResourceSet(LocalizationManager.CurrentCulture, true, true);
 			// Empty input yields an empty string, never null, and false.
 			if (string.IsNullOrEmpty(value))
 			{

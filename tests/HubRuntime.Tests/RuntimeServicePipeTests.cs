@@ -75,6 +75,8 @@ public sealed partial class RuntimeServicePipeTests : IDisposable
         var malformed = await Request(MessageType.StartFlowWithTrigger, new { FlowId = "flow-1", TriggerFunctionName = "notify" });
         Assert.Equal((true, 400, "Flow ID could not be parsed."), (malformed.HasError, malformed.StatusCode, malformed.ErrorMessage));
         Assert.Equal("The method 'StopFlow' does not exist.", (await Request("StopFlow")).ErrorMessage);
+        var badPort = await Request(MessageType.SetMqttBrokerPort, "none");
+        Assert.Equal((true, 500), (badPort.HasError, badPort.StatusCode));
 
         // Those errors went to the flow's error log, which DeleteLogFiles removes with the others.
         var logsFolder = Path.Combine(_flowsFolder, applicationId, "logs");

@@ -103,4 +103,22 @@ public class CommonTests
         Assert.Equal("User does not have table with name \"T1\"", ResourcesHelper.GetValue("_General_UserDoesNotHaveTableWithName_0", "T1"));
         Assert.Null(ResourcesHelper.GetValue("NoSuchKey"));
     }
+
+    [Fact]
+    public void Whole_json_number_becomes_an_int_parameter()
+    {
+        Assert.Equal(3, Assert.IsType<int>(System.Text.Json.JsonDocument.Parse("3").RootElement.ConvertToParameterValue()));
+        Assert.Equal(3.5, Assert.IsType<double>(System.Text.Json.JsonDocument.Parse("3.5").RootElement.ConvertToParameterValue()));
+    }
+
+    [Fact]
+    public void Upload_defined_number_without_a_constraint_is_read()
+    {
+        var obdenixJson = Newtonsoft.Json.JsonConvert.DeserializeObject<Obdenix.HUB.Common.Models.ObdenixJson>(
+            "{\"Data\":{\"Elements\":[{\"Name\":\"Count\",\"SetValueOnUpload\":true,\"Value\":3,\"Constraint\":null}]}}");
+
+        var variable = Assert.Single(PackageHelper.GetUploadDefinedVariables(obdenixJson));
+        Assert.Equal(("Count", 3d), (variable.Name, (double)variable.DesignerValue));
+        Assert.Null(variable.Constraint);
+    }
 }

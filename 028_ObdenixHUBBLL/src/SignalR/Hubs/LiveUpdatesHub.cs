@@ -213,10 +213,19 @@ public class LiveUpdatesHub : Hub
         {
             if (FlowWatchersList.TryGetValue(flowKey, out var watchers))
             {
-                watchers.Remove(connectionId);
-                if (watchers.Count == 0)
+                bool lastWatcher;
+                lock (watchers)
                 {
-                    FlowWatchersList.TryRemove(flowKey, out _);
+                    watchers.Remove(connectionId);
+                    lastWatcher = watchers.Count == 0;
+                    if (lastWatcher)
+                    {
+                        FlowWatchersList.TryRemove(flowKey, out _);
+                    }
+                }
+
+                if (lastWatcher)
+                {
                     var parts = flowKey.Split(':', 2);
                     if (parts.Length == 2)
                     {
@@ -238,7 +247,11 @@ public class LiveUpdatesHub : Hub
                 _ => [connectionId],
                 (_, groupConnections) =>
                 {
-                    groupConnections.Add(connectionId);
+                    lock (groupConnections)
+                    {
+                        groupConnections.Add(connectionId);
+                    }
+
                     return groupConnections;
                 });
         }
@@ -254,10 +267,13 @@ public class LiveUpdatesHub : Hub
 
         if (GroupsList.TryGetValue(groupName, out var groupConnections))
         {
-            groupConnections.Remove(connectionInfo.ConnectionId);
-            if (groupConnections.Count == 0)
+            lock (groupConnections)
             {
-                GroupsList.TryRemove(groupName, out _);
+                groupConnections.Remove(connectionInfo.ConnectionId);
+                if (groupConnections.Count == 0)
+                {
+                    GroupsList.TryRemove(groupName, out _);
+                }
             }
         }
 
@@ -269,7 +285,13 @@ public class LiveUpdatesHub : Hub
     {
         if (GroupsList.TryGetValue(groupName, out var connectionIds))
         {
-            foreach (var connectionId in connectionIds)
+            string[] snapshot;
+            lock (connectionIds)
+            {
+                snapshot = connectionIds.ToArray();
+            }
+
+            foreach (var connectionId in snapshot)
                 if (_connections.TryGetValue(connectionId, out var connectionInfo))
                 {
                     yield return connectionInfo;
@@ -350,8 +372,12 @@ public class LiveUpdatesHub : Hub
             },
             (_, watchers) =>
             {
-                if (watchers.Count == 0) isFirst = true;
-                watchers.Add(connectionId);
+                lock (watchers)
+                {
+                    if (watchers.Count == 0) isFirst = true;
+                    watchers.Add(connectionId);
+                }
+
                 return watchers;
             });
 
@@ -374,11 +400,14 @@ public class LiveUpdatesHub : Hub
         var lastWatcher = false;
         if (FlowWatchersList.TryGetValue(flowKey, out var watchers))
         {
-            watchers.Remove(connectionId);
-            if (watchers.Count == 0)
+            lock (watchers)
             {
-                FlowWatchersList.TryRemove(flowKey, out _);
-                lastWatcher = true;
+                watchers.Remove(connectionId);
+                if (watchers.Count == 0)
+                {
+                    FlowWatchersList.TryRemove(flowKey, out _);
+                    lastWatcher = true;
+                }
             }
         }
 

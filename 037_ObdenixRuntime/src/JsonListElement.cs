@@ -54,7 +54,7 @@ public class JsonListElement : ResourceBasedReloadableListElement
     if (_jPathScriptFuncName != null) {
       // The script is re-evaluated on every reload, so the path can change between reloads; a
       // non-string result becomes null.
-      jPath = await ScriptHelper.EvalFuncAsync(_jPathScriptFuncName, true, typeof(string)) as string;
+      jPath = await ScriptHelper.EvalFuncAsync(_jPathScriptFuncName, true, typeof(string), false) as string;
     }
 
     Items = JsonDataHelper.ParseTableFromJson(Columns, s, jPath, SkipRows, MaxItems, UseFullPathForColumnNaming);

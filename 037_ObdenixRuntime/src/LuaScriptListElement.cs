@@ -41,7 +41,7 @@ public class LuaScriptListElement : ReloadableListElement
       return false;
     }
 
-    var funcResult = await ScriptHelper.EvalFuncAsync(_scriptFuncName, true, typeof(string));
+    var funcResult = await ScriptHelper.EvalFuncAsync(_scriptFuncName, true, typeof(string), false);
     if (funcResult == null) {
       throw new MessageException("The defined JSON string is not valid.");
     }

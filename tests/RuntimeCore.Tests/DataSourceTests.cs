@@ -47,6 +47,34 @@ public class DataSourceTests
     }
 
     [Fact]
+    public async Task Json_list_takes_its_path_from_a_script()
+    {
+        TestRuntime.Start();
+        var path = TestRuntime.TempFile("orders.json", """{"orders":[{"name":"bolt","amount":12}],"other":[]}""");
+        var element = JsonListElement.FromXml(Definition("JsonList", path, "<JPath>#{ return 'orders' }#</JPath>"))!;
+
+        Assert.Equal([("bolt", 12d)], await LoadAsync(element));
+    }
+
+    [Fact]
+    public async Task LuaScript_list_reads_the_rows_its_script_returns()
+    {
+        TestRuntime.Start();
+        var element = LuaScriptListElement.FromXml(XElement.Parse("""
+            <LuaScriptList Name="LuaSource" Script="return '[{&quot;name&quot;:&quot;bolt&quot;,&quot;amount&quot;:12}]'">
+              <Columns>
+                <Column Name="name" ElementName="name" DataType="String" />
+                <Column Name="amount" ElementName="amount" DataType="Number" />
+              </Columns>
+            </LuaScriptList>
+            """))!;
+        await element.Setup();
+        await element.ReloadAsync();
+
+        Assert.Equal("bolt", element.Items.Single()["name"].Value);
+    }
+
+    [Fact]
     public async Task Xml_list_reads_the_elements_its_path_selects()
     {
         TestRuntime.Start();

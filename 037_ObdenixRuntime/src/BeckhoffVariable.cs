@@ -66,7 +66,7 @@ public class BeckhoffVariable : DataElement
             DataTypeName = element.AttributeValueOrDefault("DataTypeName", string.Empty),
             DataTypeCategory = element.AttributeValueOrDefault("DataTypeCategory", DataTypeCategory.Unknown),
             Dimensions = element.AttributeValueOrDefault("Dimensions", string.Empty),
-            IsSelected = element.AttributeValueOrDefault<bool>("IsSelected", false),
+            IsSelected = element.AttributeValueOrDefault("IsSelected", false),
         };
 
         return item;

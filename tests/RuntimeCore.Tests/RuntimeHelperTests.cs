@@ -82,6 +82,23 @@ public class RuntimeHelperTests
         Assert.True(items.AddOrUpdate(new StringElement { Name = "b" }));
     }
     [Fact]
+    public void Beckhoff_list_loads_stored_variables_with_their_selection()
+    {
+        var element = BeckhoffListElement.FromXml(XElement.Parse("""
+            <BeckhoffList Name="Line">
+              <Program Name="MAIN">
+                <Variables>
+                  <Variable Name="speed" Path="MAIN.speed" IsSelected="True" />
+                  <Variable Name="temp" Path="MAIN.temp" IsSelected="False" />
+                </Variables>
+              </Program>
+            </BeckhoffList>
+            """))!;
+
+        Assert.Equal([true, false], element.SelectedProgram!.BeckhoffVariableCollection!.Select(v => v.IsSelected));
+    }
+
+    [Fact]
     public async Task Beckhoff_list_keeps_its_rows_when_the_plc_read_fails()
     {
         var app = TestRuntime.Start();

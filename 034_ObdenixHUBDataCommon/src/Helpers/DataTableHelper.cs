@@ -316,7 +316,7 @@ namespace Obdenix.HUB.Data.Common.Helpers
         public static string GetSqlOperator(RuleChangerDataOperators oprt, Type dataType, object rightValue)
         {
             if ((new[] { RuleChangerDataOperators.IsEmpty, RuleChangerDataOperators.NotIsEmpty, RuleChangerDataOperators.IsNull, RuleChangerDataOperators.NotIsNull }.Contains(oprt) == false)
-                && dataType != null && dataType.IsNumericType() && rightValue.IsObjectNumericType() == false)
+                && dataType != null && TypeExtensions.IsNumericType(dataType) && rightValue.IsObjectNumericType() == false)
                 throw new Exception(ResourcesHelper.GetValue("_General_InvalidOperator"));
 
             switch (oprt)
@@ -412,7 +412,7 @@ namespace Obdenix.HUB.Data.Common.Helpers
                      bool.TryParse(Convert.ToString(rightValue), out var b);
                      return b;
                  }
-                 if (dataType != null && dataType.IsNumericType())
+                 if (dataType != null && TypeExtensions.IsNumericType(dataType))
                  {
                      double.TryParse(Convert.ToString(rightValue), out var d);
                      return d;
@@ -436,7 +436,7 @@ namespace Obdenix.HUB.Data.Common.Helpers
                     return " IS NOT NULL ";
             }
 
-            if (dataType != null && dataType.IsNumericType() && rightValue.IsObjectNumericType() == false)
+            if (dataType != null && TypeExtensions.IsNumericType(dataType) && rightValue.IsObjectNumericType() == false)
                 throw new Exception(ResourcesHelper.GetValue("_General_InvalidOperator"));
 
             var rhs = Convert.ToString(rightValue);

@@ -33,7 +33,7 @@ namespace Obdenix.HUB.Data.Common.Helpers
                 values = new[] {value};
             }
 
-            if (dataType.IsNumericType())
+            if (TypeExtensions.IsNumericType(dataType))
             {
                 foreach (var candidate in values)
                 {
@@ -147,7 +147,7 @@ namespace Obdenix.HUB.Data.Common.Helpers
         private static string GetSqlLiteral(object rowItem, Type dataType)
         {
             string formatted = GetSqlFormattedValue(rowItem);
-            return dataType.IsNumericType() ? formatted : $"'{formatted}'";
+            return TypeExtensions.IsNumericType(dataType) ? formatted : $"'{formatted}'";
         }
 
         private static string EscapeSqlValues(string value) => value.Replace("'", "''");

@@ -32,6 +32,15 @@ public class DataAndWebTests
     }
 
     [Fact]
+    public void Numeric_column_filter_compares_numbers()
+    {
+        Assert.Equal("Qty > 12 ", GridFilteringHelper.GetSqlCondition("Qty", "greaterthan", "12", typeof(int)));
+        var parameters = new List<Microsoft.Data.SqlClient.SqlParameter>();
+        Assert.Equal(" > @flt0 ", DataTableHelper.GetSqlOperator(Obdenix.HUB.Data.Common.Models.VariableListFilterOptionModels.RuleChangerDataOperators.GreaterThan, typeof(int), "12", parameters));
+        Assert.Equal(12d, Assert.Single(parameters).Value);
+    }
+
+    [Fact]
     public void Multi_value_notequal_filter_excludes_every_value()
     {
         Assert.Equal("(C <> 'a'  AND C <> 'b' )", GridFilteringHelper.GetSqlCondition("C", "notequal", "a;b", typeof(string)));

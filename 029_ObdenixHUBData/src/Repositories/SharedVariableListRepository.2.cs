@@ -71,7 +71,7 @@ namespace Obdenix.HUB.Data.Repositories
                         // Step 4: Verify the column's data type for filtering support
                         if (matchingColumn.DataType != typeof(string) &&
                             matchingColumn.DataType != typeof(bool) &&
-                            !matchingColumn.DataType.IsNumericType())
+                            !TypeExtensions.IsNumericType(matchingColumn.DataType))
                         {
                             throw new System.Exception($"The filter column '{strictFilterColumn}' has an unsupported data type for filtering.");
                         }

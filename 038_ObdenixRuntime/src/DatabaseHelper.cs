@@ -126,7 +126,7 @@ namespace Obdenix.Runtime
                         }
                         else
                         {
-                            command.CommandText = @"REPLACE INTO Variables (Name, Value, Accessibility) VALUES (@Name, @Value, COALESCE((SELECT Accessibility FROM Variables WHERE Name=@Name), 0));";
+                            command.CommandText = @"REPLACE INTO Variables (Name, Value) VALUES (@Name, @Value);";
                             command.Parameters.AddWithValue("@Name", name);
                             command.Parameters.AddWithValue("@Value", value?.ToString() ?? string.Empty);
                         }

@@ -1207,7 +1207,8 @@ namespace Obdenix.Runtime
                         // Values that are not strings are stored in their ToString form. A null
                         // Data throws here and the outer catch reports it.
                         var value = scalarInstruction.Data as string ?? scalarInstruction.Data.ToString();
-                        await DatabaseHelper.SaveVariableValueToDatabaseAsync(obdenixId, scalarInstruction.DataSourceName, value, null, true);
+                        await DatabaseHelper.SaveVariableValueToDatabaseAsync(obdenixId, scalarInstruction.DataSourceName, value,
+                            DatabaseHelper.ReadVariableAccessibility(obdenixId, scalarInstruction.DataSourceName), true);
                     }
 
                     return "{\r\n\t\"message\": \"OK.\"\r\n}";

@@ -83,11 +83,11 @@ namespace Obdenix.Runtime
             var parsedFrom = DateTime.MinValue;
             var parsedTo = DateTime.MinValue;
 
-            // Both bounds must parse as "yyyy-MM-dd HH:mm:ss" in the invariant culture even when
-            // SelectTimeframe is false; if either fails, nothing is fetched and the existing Items
+            // When SelectTimeframe is true, both bounds must parse as "yyyy-MM-dd HH:mm:ss" in the
+            // invariant culture; if either fails, nothing is fetched and the existing Items
             // are kept.
-            if (!DateTime.TryParseExact(from, "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out parsedFrom) ||
-                !DateTime.TryParseExact(to, "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out parsedTo))
+            if (SelectTimeframe && (!DateTime.TryParseExact(from, "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out parsedFrom) ||
+                !DateTime.TryParseExact(to, "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out parsedTo)))
             {
                 return false;
             }

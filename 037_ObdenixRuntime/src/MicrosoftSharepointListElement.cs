@@ -157,9 +157,9 @@ namespace Obdenix.Runtime
                                             else
                                             {
                                                 // With translation off, a matched user is written as
-                                                // the JSON text of its "fields" object, not as the
-                                                // id.
-                                                item.Add(column.CreateProperty(resultUser != null ? resultUser["fields"].ToString() : idVal));
+                                                // the JSON text of its "fields" object, or as the id
+                                                // when it has none.
+                                                item.Add(column.CreateProperty(resultUser["fields"]?.ToString() ?? idVal));
                                             }
                                         }
                                         else

@@ -48,9 +48,9 @@ namespace Obdenix.Runtime
                 return constraintValues;
             }
 
-            for (double i = Min; i <= Max; i += TickSize)
+            for (decimal i = (decimal)Min; i <= (decimal)Max; i += (decimal)TickSize)
             {
-                constraintValues.Add(i.ToString());
+                constraintValues.Add(((double)i).ToString());
             }
 
             return constraintValues;

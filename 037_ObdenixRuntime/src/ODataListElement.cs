@@ -90,14 +90,14 @@ namespace Obdenix.Runtime
             catch (Exception exception)
             {
                 Log.Error(exception);
+                return false;
             }
             finally
             {
                 str?.Dispose();
             }
 
-            // Also returns true after an exception, so callers cannot tell a failed reload from a
-            // successful one. Only a null stream returns false.
+            // A null stream or an exception returns false.
             return true;
         }
 

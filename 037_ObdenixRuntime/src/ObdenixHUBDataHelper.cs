@@ -68,7 +68,9 @@ namespace Obdenix.Runtime
 				{
 					foreach (var listData in resp.ListData)
 					{
-						dataRow[column.Caption] = GetEntryFromRow(row, column);
+						if (!listData.Columns.Any(c => c.Name == column.Caption)) continue;
+						var sourceRow = listData.Items != null && index < listData.Items.Length ? listData.Items[index] : new ObdenixHUBDataSourceRow();
+						dataRow[column.Caption] = GetEntryFromRow(sourceRow, column);
 					}
 				}
 				table.Rows.Add(dataRow);

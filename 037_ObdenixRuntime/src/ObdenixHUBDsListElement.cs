@@ -132,20 +132,21 @@ namespace Obdenix.Runtime
                         {
                             //check if column exists
                             bool found = false;
+                            DataColumn matchedColumn = null;
                             foreach (DataColumn dc in dt.Columns)
                             {
                                 if (dc.Caption.Equals(col.Name, StringComparison.InvariantCultureIgnoreCase))
                                 {
                                     found = true;
+                                    matchedColumn = dc;
                                 }
                             }
 
                             if (found)
                             {
-                                // The column is matched by Caption against col.Name but read by
-                                // col.ElementName; if these two differ, the indexer throws and the
-                                // whole row is dropped by the catch below.
-                                objElement.Add(CreateObdenixDsProperty(col, row[col.ElementName]));
+                                // The column is matched by Caption against col.Name and read from
+                                // the matched column.
+                                objElement.Add(CreateObdenixDsProperty(col, row[matchedColumn]));
                             }
                             else
                             {

@@ -478,10 +478,11 @@ public class ObdenixListElement : ListElement, IDisposable
                         {
                             // The value must sit a whole number of ticks above Min. For example,
                             // with Min 1 and TickSize 0.5, 2.5 gives 3 and passes, while 2.2 gives
-                            // 2.4 and fails. Floating-point rounding can make a value that looks
-                            // aligned produce a fraction.
+                            // 2.4 and fails. The quotient is rounded to 9 decimals first, so a
+                            // value on the grid such as 0.3 with TickSize 0.1 is not rejected by
+                            // floating-point error.
                             double fitTS = (checkValue - min) / ts;
-                            if (!IsInteger(fitTS))
+                            if (!IsInteger(Math.Round(fitTS, 9)))
                             {
                                 Log.Error($"Validation failed for '{Name}': " +
                                           $"Value '{checkValue}' does not align with TickSize {ts}. " +

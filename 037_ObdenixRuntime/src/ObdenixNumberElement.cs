@@ -193,12 +193,12 @@ public class ObdenixNumberElement : NumberElement, IDisposable, IObdenixApiWrite
             double min;
             double max;
             double ticksSize;
-            // Hub limits are used only if all three strings parse, with the current culture. If
+            // Hub limits are used only if all three strings parse, with the invariant culture. If
             // one fails to parse, the design-time constraint is used instead.
             if (constraintFromHub?.NumberConstraint != null &&
-                double.TryParse(constraintFromHub.NumberConstraint.MinValue, out var valMinHub) &&
-                double.TryParse(constraintFromHub.NumberConstraint.MaxValue, out var valMaxHub) &&
-                double.TryParse(constraintFromHub.NumberConstraint.TickSize, out var valTikHub))
+                double.TryParse(constraintFromHub.NumberConstraint.MinValue, NumberStyles.Float, CultureInfo.InvariantCulture, out var valMinHub) &&
+                double.TryParse(constraintFromHub.NumberConstraint.MaxValue, NumberStyles.Float, CultureInfo.InvariantCulture, out var valMaxHub) &&
+                double.TryParse(constraintFromHub.NumberConstraint.TickSize, NumberStyles.Float, CultureInfo.InvariantCulture, out var valTikHub))
             {
                 // Use values  from HUB
                 min = valMinHub;
@@ -232,8 +232,7 @@ public class ObdenixNumberElement : NumberElement, IDisposable, IObdenixApiWrite
             {
                 if (ticksSize != 0) //TickSize and value should match, allways start with min value og the constraints. This method also filters 0/0 = NAN
                 {
-                    var fitTs = (checkValue - min) / (double)ticksSize;
-                    if (IsInteger(fitTs))
+                    if (FitsTickGrid(checkValue, min, ticksSize))
                     {
                         return true;
                     }
@@ -284,8 +283,7 @@ public class ObdenixNumberElement : NumberElement, IDisposable, IObdenixApiWrite
                     return;
                 }
                 //TickSize and value should match, allways start with min value from the constraints
-                var fitTickSize = (value - constraint.Min) / (double)constraint.TickSize;
-                if (IsInteger(fitTickSize))
+                if (FitsTickGrid(value, constraint.Min, (double)constraint.TickSize))
                 {
                     SetValue(value);
                     return;
@@ -302,6 +300,18 @@ public class ObdenixNumberElement : NumberElement, IDisposable, IObdenixApiWrite
     private bool IsInteger(double num)
     {
         return Math.Ceiling(num) == Math.Floor(num);
+    }
+
+    private bool FitsTickGrid(double value, double min, double tickSize)
+    {
+        try
+        {
+            return ((decimal)value - (decimal)min) % (decimal)tickSize == 0m;
+        }
+        catch (ArithmeticException)
+        {
+            return IsInteger((value - min) / tickSize);
+        }
     }
    
 

@@ -148,7 +148,7 @@ public class ObdenixStringElement : StringElement, IDisposable, IObdenixApiWrite
                         allowedValues = col.Select(x => x.Value);
                         isAllowedValueValidationDefined = true;
                     }
-                    else if (Constraint!.Value != null)
+                    else if (Constraint!.Value != null && regexConstraint == null && col == null)
                     {
                         Log.Error("Validation failed for '" + Name + "': " +
                                   $"Unexpected constraint value type for StringConstraint."

@@ -116,6 +116,7 @@ namespace Obdenix.Runtime
             catch (Exception e)
             {
                 Log.Error(e);
+                return false;
             }
             finally
             {

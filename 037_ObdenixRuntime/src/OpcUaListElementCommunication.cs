@@ -1,5 +1,6 @@
 using Opc.Ua;
 using System;
+using System.Threading.Tasks;
 using System.Xml.Linq;
 
 namespace Obdenix.Runtime
@@ -21,8 +22,9 @@ namespace Obdenix.Runtime
         public abstract OpcUaListElementCommunicationItemCollection ItemCollection { get; set; }
 
         /// <summary>
-        /// ParseNodeId is async but is not awaited here, so NodeIds may not be set yet when this
-        /// returns.
+        /// ParseNodeId is async; each call is waited for here, so NodeIds are set when this
+        /// returns. An item whose parse fails is logged and left without a NodeId, so the others
+        /// are still used.
         /// </summary>
         public void ParseNodeIds(NamespaceTable namespaceTable)
         {
@@ -30,7 +32,15 @@ namespace Obdenix.Runtime
             {
                 foreach (OpcUaListElementCommunicationItem collectionItem in ItemCollection)
                 {
-                    collectionItem.ParseNodeId(namespaceTable);
+                    try
+                    {
+                        Task.Run(() => collectionItem.ParseNodeId(namespaceTable)).GetAwaiter().GetResult();
+                    }
+                    catch (Exception ex)
+                    {
+                        Obdenix.Common.Logging.Log.Error(ex);
+                        collectionItem.NodeId = null;
+                    }
                 }
             }
         }

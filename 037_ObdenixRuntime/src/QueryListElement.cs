@@ -226,7 +226,7 @@ namespace Obdenix.Runtime
                             _silentReloadFailure = ex;
 
                         Log.Error(ex, $"Unable to process creation script for dataflow element '{Name}' for Obdenix with ID '{RuntimeApplication.Current.ProjectID}'.");
-                        if (flowID != null && flowID.Value != Guid.Empty)
+                        if ((flowID != null && flowID.Value != Guid.Empty) || context?.GetOnlyItems == true)
                             throw;
                     }
                 }
@@ -238,9 +238,8 @@ namespace Obdenix.Runtime
 
         public override async Task<ObjectElementCollection> WaitForInitialLoadAndGetItemsAsync(int timeoutInMilliseconds)
         {
-            // Waits until every used source has loaded once. This task never completes while any
-            // source stays unloaded, and the timeout only applies to the base wait.
-            await _usedSourcesLoadedTCS.Task;
+            // Waits until every used source has loaded once, or until the timeout has passed.
+            await Task.WhenAny(_usedSourcesLoadedTCS.Task, Task.Delay(timeoutInMilliseconds));
             return await base.WaitForInitialLoadAndGetItemsAsync(timeoutInMilliseconds);
         }
 
@@ -1248,10 +1247,9 @@ namespace Obdenix.Runtime
                 // Iterate over elements and add to interval if it fits in
                 for (int i = currentElement; i < parsedObjects.Count; i++)
                 {
-                    // Both borders are inclusive, so a timestamp exactly on a border lands in the
-                    // earlier interval, because elements are consumed in sorted order and
-                    // currentElement has already moved past it.
-                    if (parsedObjects[i].Item1 >= earliestInterval && parsedObjects[i].Item1 <= latestInterval)
+                    // The lower border is inclusive and the upper border exclusive, so a timestamp
+                    // exactly on a border lands in the interval that starts there.
+                    if (parsedObjects[i].Item1 >= earliestInterval && parsedObjects[i].Item1 < latestInterval)
                     {
                         // Update value
                         parsedObjects[i].Item2.Properties[groupColumn].Value = intervalStrings[interval].ToString(outputFormat);
@@ -1748,11 +1746,10 @@ namespace Obdenix.Runtime
 
         #region Parse Json and Xml
         /// <summary>
-        /// async void: the caller cannot await this, and any exception after the script await is
-        /// not seen by the caller. When jPath is scripted, the columns and items are set after
-        /// control has already returned, which can be after EndEdit.
+        /// A scripted jPath is evaluated synchronously, so the columns and items are set before
+        /// the method returns.
         /// </summary>
-        public async void ParseTableFromJson(QueryListElementExecutionContext context, string columnName, int rowIndex, string newColumnsVarName, string jPath, int skipRows, int maxItems = 50, bool useFullPath = false)
+        public void ParseTableFromJson(QueryListElementExecutionContext context, string columnName, int rowIndex, string newColumnsVarName, string jPath, int skipRows, int maxItems = 50, bool useFullPath = false)
         {
             context.CheckEditMode();
 
@@ -1770,7 +1767,7 @@ namespace Obdenix.Runtime
             {
                 var type = GetType();
                 var pathBase = $"{type.Name}/{Name}/ParseTableFromJson";
-                jPath = await ScriptHelper.EvalTextAsync(pathBase, jPath, jPath.Contains("#["));
+                jPath = ScriptHelper.EvalText(pathBase, jPath, jPath.Contains("#["));
             }
 
             var items = JsonDataHelper.ParseTableFromJson(tableProps, cellContent, jPath, skipRows, maxItems, useFullPath);

@@ -164,8 +164,13 @@ namespace Obdenix.Runtime
                     itemsMap = new Dictionary<IResourceItem, ResourceCallbackOptions>();
                     // The first registered item for a resource triggers its Setup, which starts
                     // loading.
-                    _itemMap.AddOrUpdate(resourceID, itemsMap, (k, v) => v);
-                    resourceSetup = true;
+                    var storedMap = _itemMap.GetOrAdd(resourceID, itemsMap);
+                    resourceSetup = ReferenceEquals(storedMap, itemsMap);
+                    itemsMap = storedMap;
+                    if (!resourceSetup && itemsMap.ContainsKey(item))
+                    {
+                        return resx;
+                    }
                 }
 
                 itemsMap.Add(item, options ?? ResourceCallbackOptions.Default);

@@ -128,6 +128,7 @@ public class S7ListElementPrimitiveVariable : S7ListElementVariable
         catch (Exception exception)
         {
             Log.Error(exception);
+            throw;
         }
 
         return result;

@@ -26,7 +26,7 @@ public class LuaScriptListElement : ReloadableListElement
   protected override async Task SetupOverrideAsync()
   {
     if (Script.IsNotNullOrEmpty()) {
-      var cSharpCode = ScriptHelper.ContainsCode(Script) ? Script![2..^2] : Script!;
+      var cSharpCode = Script!.Length >= 4 && Script.StartsWith("#{") && Script.EndsWith("}#") ? Script[2..^2] : Script!;
       _scriptFuncName = await ScriptHelper.AddScriptForDataElement(GetType().Name, Name, cSharpCode);
     }
 

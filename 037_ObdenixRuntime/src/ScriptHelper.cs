@@ -61,10 +61,10 @@ namespace Obdenix.Runtime
                 return false;
             }
 
-            // Only a text that both starts with "#{" and ends with "}#" counts as code; a block in
-            // the middle of other text is not detected here. The length check of 4 makes "#{}#"
-            // the shortest match and keeps the two Substring calls in range.
-            return text.Length >= 4 && text.Substring(0, 2) == "#{" && text.Substring(text.Length - 2) == "}#";
+            // A text counts as code when it has a "#{" followed later by a "}#", anywhere in the
+            // text, so "#{}#" is the shortest match.
+            var start = text.IndexOf("#{", StringComparison.Ordinal);
+            return start >= 0 && text.IndexOf("}#", start + 2, StringComparison.Ordinal) >= 0;
         }
 
         /// <summary>

@@ -70,6 +70,10 @@ namespace Obdenix.Runtime.Scripting
             {
                 throw ScriptRuntimeException.BadArgument(0, nameof(SetValue), $"BACnet object with name {typeName} not found. Please check the input");
             }
+            if (!_bacnetTypeNameToTypeMap.ContainsKey(typeName))
+            {
+                type = (BacnetObjectTypes)uint.Parse(typeName);
+            }
 
             // An int converts to uint only when it is not negative, so -1 is rejected here.
             if (!uint.TryParse(instanceOffType.ToString(), out uint instanceOffProperty))
@@ -82,16 +86,19 @@ namespace Obdenix.Runtime.Scripting
                 throw ScriptRuntimeException.BadArgument(3, nameof(SetValue), "Value must be specified."); ;
             }
 
-            // Reuses the element's client when it has one; otherwise a new client is created and
-            // started on the element's port on each call.
+            // Reuses the element's client when it has one; otherwise a client is created and
+            // started on the element's port for this call and disposed when the call ends.
+            using BacnetClient ownedClient = _bacnetListElement.RawClient == null
+                ? new BacnetClient(new BacnetIpUdpProtocolTransport(_bacnetListElement.Port, false, false, 1472, ""), 1000, 3)
+                : null;
             if (_bacnetListElement.RawClient != null)
             {
                 _client = _bacnetListElement.RawClient;
             }
             else
             {
-                _client = new BacnetClient(new BacnetIpUdpProtocolTransport(_bacnetListElement.Port, false, false, 1472, ""), 1000, 3);
-                _client.Start();
+                ownedClient.Start();
+                _client = ownedClient;
             }
 
             // Recreated on every call so it always uses the client chosen just above.

@@ -25,19 +25,13 @@ namespace Obdenix.Runtime.Scripting
         {
             if (obj is IDataElementProvider provider && provider.GetElement(Name) is TElement element)
             {
-                // One user data object is created per descriptor and then rebound to each new
-                // element, so a value read earlier changes when the member is read again.
-                if (UserData == null)
-                {
-                    UserData = (TUserData)Activator.CreateInstance(typeof(TUserData), element)!;
-                }
-                else
-                {
-                    UserData.SetValue(element);
-                }
-                UserData.Parent = obj as DynamicUserData;
+                // A new user data object is created for each read, so a value read earlier
+                // keeps pointing to its own element.
+                TUserData userData = (TUserData)Activator.CreateInstance(typeof(TUserData), element)!;
+                userData.Parent = obj as DynamicUserData;
+                UserData = userData;
 
-                return UserData;
+                return userData;
             }
 
             // Returns nil to the script when the object has no element of this name and type.

@@ -94,7 +94,7 @@ namespace Obdenix.Runtime.Scripting
                             {
                                 Parent = this
                             })
-                        );
+                        ) ?? DynValue.Nil;
                     }
                     catch (OverflowException)
                     {
@@ -110,7 +110,7 @@ namespace Obdenix.Runtime.Scripting
                     {
                         // Numeric keys on an object return the field at that position as a plain
                         // script value.
-                        return objectElement.Properties.TryGetOrDefault(Convert.ToInt32(index.Number)).RunIfNotNull(property => property.ToDynValue());
+                        return objectElement.Properties.TryGetOrDefault(Convert.ToInt32(index.Number)).RunIfNotNull(property => property.ToDynValue()) ?? DynValue.Nil;
                     }
                     catch (OverflowException)
                     {
@@ -204,14 +204,17 @@ namespace Obdenix.Runtime.Scripting
                 try
                 {
                     var indexNumber = Convert.ToInt32(index.Number);
-                    if (list1.Items.ValidateIndex(indexNumber))
+                    DispatcherHelper.Run(new Action(() =>
                     {
-                        var objElem = value.UserData.Object as ObjectElementUserData;
-                        if (objElem != null && objElem.Value != null)
+                        if (list1.Items.ValidateIndex(indexNumber))
                         {
-                            list1.Items[indexNumber] = objElem.Value;
+                            var objElem = value.UserData.Object as ObjectElementUserData;
+                            if (objElem != null && objElem.Value != null)
+                            {
+                                list1.Items[indexNumber] = objElem.Value;
+                            }
                         }
-                    }
+                    }));
                 }
                 catch (OverflowException)
                 {
@@ -234,22 +237,25 @@ namespace Obdenix.Runtime.Scripting
                 try
                 {
                     var indexNumber = Convert.ToInt32(index.Number);
-                    if (objElement.Properties.ValidateIndex(indexNumber))
+                    DispatcherHelper.Run(new Action(() =>
                     {
-                        var prop = objElement.Properties[indexNumber];
-                        if (value.Type == DataType.String && prop is StringElement)
+                        if (objElement.Properties.ValidateIndex(indexNumber))
                         {
-                            objElement.Properties[indexNumber].Value = value.CastToString();
+                            var prop = objElement.Properties[indexNumber];
+                            if (value.Type == DataType.String && prop is StringElement)
+                            {
+                                objElement.Properties[indexNumber].Value = value.CastToString();
+                            }
+                            else if (value.Type == DataType.Number && prop is NumberElement)
+                            {
+                                objElement.Properties[indexNumber].Value = value.CastToNumber();
+                            }
+                            else if (value.Type == DataType.Boolean && prop is BooleanElement)
+                            {
+                                objElement.Properties[indexNumber].Value = value.CastToBool();
+                            }
                         }
-                        else if (value.Type == DataType.Number && prop is NumberElement)
-                        {
-                            objElement.Properties[indexNumber].Value = value.CastToNumber();
-                        }
-                        else if (value.Type == DataType.Boolean && prop is BooleanElement)
-                        {
-                            objElement.Properties[indexNumber].Value = value.CastToBool();
-                        }
-                    }
+                    }));
                 }
                 catch (OverflowException)
                 {

@@ -134,6 +134,7 @@ namespace Obdenix.Runtime.Scripting
         // The shared GetClientWithAuthenticationAsync can return null when an OAuth refresh fails;
         // the resulting exception on first use is caught below and reported as the error message.
         var client = connection == null ? new HttpClient(new HttpClientHandler() { AutomaticDecompression = DecompressionMethods.GZip | DecompressionMethods.Deflate}) : GetClientWithAuthenticationAsync(connection, url).ConfigureAwait(false).GetAwaiter().GetResult();
+        url = AddCustomOAuthQuery(connection, url);
         if (table != null)
         {
           // Headers are a list of tables with "name" and "value" keys, matched case-insensitively;
@@ -295,6 +296,7 @@ namespace Obdenix.Runtime.Scripting
           url = connection.Host + url;
         }
         var client = connection == null ? new HttpClient(new HttpClientHandler() { AutomaticDecompression = DecompressionMethods.GZip | DecompressionMethods.Deflate }) : GetClientWithAuthenticationAsync(connection, url).ConfigureAwait(false).GetAwaiter().GetResult();
+        url = AddCustomOAuthQuery(connection, url);
         // A missing body is sent as empty content rather than no content.
         StringContent contentToSend = new StringContent(content ?? string.Empty);
         if (table != null)
@@ -320,11 +322,11 @@ namespace Obdenix.Runtime.Scripting
               if (name != null && value != null)
               {
                 // Content-Type belongs to the content headers, not the client's request headers,
-                // so it is set on the body; the value must be a bare media type, since parameters
-                // such as charset make the MediaTypeHeaderValue constructor throw.
+                // so it is set on the body; the value is parsed, so parameters such as charset
+                // are kept.
                 if (name.Equals("Content-Type", StringComparison.OrdinalIgnoreCase))
                 {
-                  contentToSend.Headers.ContentType = new MediaTypeHeaderValue(value);
+                  contentToSend.Headers.ContentType = MediaTypeHeaderValue.Parse(value);
                 }
                 else
                 {
@@ -380,11 +382,11 @@ namespace Obdenix.Runtime.Scripting
     }
 
     /// <summary>
-    /// path is combined with the host again here, so callers pass the path, not the full url.
+    /// path is the full url, already combined with the connection host by the caller.
     /// </summary>
     static async Task<HttpClient> GetClientWithAuthenticationAsync(UrlResourceConnection connection, string path)
     {
-      string url = connection.Host + path;
+      string url = path;
 
       HttpClient client = null;
       WebAuthAbas abas = connection.Authentication as WebAuthAbas;
@@ -416,20 +418,9 @@ namespace Obdenix.Runtime.Scripting
           // Only the OAuth and header-based branches apply the connection's certificate policy.
           connection.ApplyCertificatePolicy(handler);
           client = new HttpClient(handler);
-          // For the custom grant type the token travels in the query string. The url built here is
-          // only local, though, so these parameters never reach the request that the caller sends.
-          if (oAuth.ServerInformation.GrantType == (int)OAuthServerInformation.GrantTypes.OAuth1)
-          {
-            if(url.Contains("?"))
-            {
-              url = url + "&oauth_consumer_key=" + oAuth.ServerInformation.ClientId + "&oauth_token=" + oAuth.AccessToken; 
-            }
-            else
-            {
-              url = url + "?oauth_consumer_key=" + oAuth.ServerInformation.ClientId + "&oauth_token=" + oAuth.AccessToken;
-            }
-          }
-          else
+          // For the custom grant type the token travels in the query string, which the callers
+          // append to the url they send (AddCustomOAuthQuery).
+          if (oAuth.ServerInformation.GrantType != (int)OAuthServerInformation.GrantTypes.OAuth1)
           {
             // Other grant types send the token as an Authorization header using the stored token
             // type as scheme.
@@ -451,6 +442,16 @@ namespace Obdenix.Runtime.Scripting
         }
       }
       return client;
+    }
+
+    private static string AddCustomOAuthQuery(UrlResourceConnection connection, string url)
+    {
+      WebAuthOAuth oAuth = connection?.Authentication as WebAuthOAuth;
+      if (oAuth == null || oAuth.ServerInformation.GrantType != (int)OAuthServerInformation.GrantTypes.OAuth1)
+      {
+        return url;
+      }
+      return url + (url.Contains("?") ? "&" : "?") + "oauth_consumer_key=" + oAuth.ServerInformation.ClientId + "&oauth_token=" + oAuth.AccessToken;
     }
 
     static UrlResourceConnection GetUrlResourceConnectionFromString(UrlResourceConnection connection, string conID)

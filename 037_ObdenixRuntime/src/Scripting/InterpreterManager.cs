@@ -267,6 +267,9 @@ namespace Obdenix.Runtime.Scripting
             lock (_locker)
             {
                 _scriptHolders.Remove(id);
+                _functions.Remove(id);
+                _scripts.Remove(id);
+                _scriptsAsync.Remove(id);
             }
 
             _interpreters.ForEach(a => a.RemoveScript(id));
@@ -277,10 +280,7 @@ namespace Obdenix.Runtime.Scripting
         {
             AddScriptHolder(id, scriptCode, additionallyAddedScriptlinesCount);
 
-            if (!_functions.ContainsKey(id))
-            {
-                _functions.Add(id, scriptCode);
-            }
+            _functions[id] = scriptCode;
 
             _interpreters.ForEach(a => a.LoadFunction(id, scriptCode));
             MainInterpreter.LoadFunction(id, scriptCode);
@@ -290,10 +290,7 @@ namespace Obdenix.Runtime.Scripting
         {
             AddScriptHolder(id, scriptCode, additionallyAddedScriptlinesCount);
 
-            if (!_scripts.ContainsKey(id))
-            {
-                _scripts.Add(id, scriptCode);
-            }
+            _scripts[id] = scriptCode;
 
             _interpreters.ForEach(a => a.AddScript(id, scriptCode));
             MainInterpreter.AddScript(id, scriptCode);
@@ -303,10 +300,7 @@ namespace Obdenix.Runtime.Scripting
         {
             AddScriptHolder(id, scriptCode, additionallyAddedScriptlinesCount);
 
-            if (!_scriptsAsync.ContainsKey(id))
-            {
-                _scriptsAsync.Add(id, scriptCode);
-            }
+            _scriptsAsync[id] = scriptCode;
 
             // Only the first engine logs a load error, so one bad script is not logged once per
             // engine.

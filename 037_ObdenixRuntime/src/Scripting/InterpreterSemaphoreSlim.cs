@@ -24,13 +24,22 @@ public class InterpreterSemaphoreSlim : SemaphoreSlim
     }
 
     /// <summary>
-    /// The count is decreased here only on timeout; after a successful wait Release decreases it.
+    /// The count is decreased here on timeout or when the wait throws; after a successful wait Release decreases it.
     /// </summary>
     public async Task<bool> WaitAsync(int millisecondsTimeout, CancellationToken cancellationToken = default)
     {
         Interlocked.Increment(ref _waitingCount);
 
-        var result = await base.WaitAsync(millisecondsTimeout, cancellationToken).ConfigureAwait(false);
+        bool result;
+        try
+        {
+            result = await base.WaitAsync(millisecondsTimeout, cancellationToken).ConfigureAwait(false);
+        }
+        catch
+        {
+            Interlocked.Decrement(ref _waitingCount);
+            throw;
+        }
 
         if (!result)
         {

@@ -28,8 +28,11 @@ namespace Obdenix.Runtime.Scripting
 
       string json = args.AsType(0, "json", DataType.String, true).String;
       Regex regex1 = new Regex(@"\\[uU]([0-9a-f]{4})");
-      string json1 = regex1.Replace(json, match 
-        => ((char)int.Parse(match.Value.Substring(2), System.Globalization.NumberStyles.HexNumber)).ToString());
+      string json1 = regex1.Replace(json, match =>
+      {
+        char c = (char)int.Parse(match.Value.Substring(2), System.Globalization.NumberStyles.HexNumber);
+        return (c == '"' || c == '\\' || c < ' ') ? "\\u{" + match.Value.Substring(2) + "}" : c.ToString();
+      });
 
       // An escaped slash "\/" becomes a plain "/".
       Regex regex2 = new Regex(@"([\\]\/)");

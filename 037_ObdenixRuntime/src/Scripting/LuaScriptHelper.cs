@@ -149,12 +149,12 @@ namespace Obdenix.Runtime.Scripting
 
 
         /// <summary>
-        /// The input is cut at every space, so "query.addSource(data.x)" must hold no space inside
-        /// to be matched.
+        /// The input is cut at every space, so "query.addSource(data.x)" must hold no space inside,
+        /// apart from one right after "(", to be matched.
         /// </summary>
         private static List<Variable> GetDataFlowVariables(string scriptStringWithoutString)
         {
-            string[] lines = scriptStringWithoutString.Split(' ');
+            string[] lines = scriptStringWithoutString.Replace("( ", "(").Split(' ');
             var variables = new List<Variable>();
 
             foreach (var line in lines)
@@ -264,6 +264,7 @@ namespace Obdenix.Runtime.Scripting
         private static List<string> GetVariablePaths(string line)
         {
             List<int> symbolIndexes = line.AllNonAdjacentIndexesOf(_dataSpliter[0]);
+            symbolIndexes.RemoveAll(idx => idx > 0 && (char.IsLetterOrDigit(line[idx - 1]) || line[idx - 1] == '_'));
             var variablesPaths = new List<string>();
 
             for (int i = 0; i < symbolIndexes.Count; i++)

@@ -87,7 +87,7 @@ namespace Obdenix.Runtime.Scripting
             {
                 var jsonResponse = Value.SendInstructionSetWithReturnAsync(appendInstruction.AsInstructionSet()).ConfigureAwait(false).GetAwaiter().GetResult();
                 // A null response is treated as an empty object, so nothing is logged and the
-                // method falls through to the queue step below.
+                // method returns -1.
                 var response = JObject.Parse(jsonResponse ?? "{}");
                 try
                 {
@@ -120,6 +120,8 @@ namespace Obdenix.Runtime.Scripting
                     Log.Error(ex);
                     return -1;
                 }
+
+                return -1;
             }
 
             CurrentInstructionSet.ListInstructions.Add(appendInstruction);

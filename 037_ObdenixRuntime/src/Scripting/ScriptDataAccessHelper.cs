@@ -45,7 +45,8 @@ public class ScriptDataAccessHelper
 
             // Substring allocates a new string at each unquoted position, which makes the scan
             // quadratic in the line length.
-            if (codeLine.Substring(currentIndex).StartsWith("data."))
+            if (codeLine.Substring(currentIndex).StartsWith("data.")
+                && (currentIndex == 0 || !(char.IsLetterOrDigit(codeLine[currentIndex - 1]) || codeLine[currentIndex - 1] == '_')))
             {
                 // A nested access adds itself to the list before the outer one, so in
                 // data.a[data.b] the entry for b comes first.

@@ -22,6 +22,7 @@ namespace Obdenix.Runtime.Scripting
         internal Interpreter DebuggerInterpreter { get; private set; }
         public SemaphoreSlim SemaphoreAddInterpreter { get; } = new SemaphoreSlim(1,1);
         public SemaphoreSlim SemaphoreGetInterpreter { get; } = new SemaphoreSlim(1, 1);
+        private readonly SemaphoreSlim _semaphoreWaitScriptSemaphores = new SemaphoreSlim(1, 1);
 
         private readonly BlockingCollection<Interpreter> _interpreters;
         private readonly int _interpretersMinCount = Environment.ProcessorCount;
@@ -183,6 +184,23 @@ namespace Obdenix.Runtime.Scripting
             }
 
             return null;
+        }
+
+        /// <summary>
+        /// Takes the semaphores one after another while holding one gate, so two callers never
+        /// each hold one of them and wait for the other.
+        /// </summary>
+        public async Task WaitScriptSemaphoresAsync(List<SemaphoreSlim> semaphores)
+        {
+            await _semaphoreWaitScriptSemaphores.WaitAsync().ConfigureAwait(false);
+            try
+            {
+                foreach (var semaphore in semaphores) await semaphore.WaitAsync().ConfigureAwait(false);
+            }
+            finally
+            {
+                _semaphoreWaitScriptSemaphores.Release();
+            }
         }
 
         public async Task<Interpreter> GetAvailableInterpreterAsync()

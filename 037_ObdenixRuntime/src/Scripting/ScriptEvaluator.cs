@@ -316,7 +316,7 @@ namespace Obdenix.Runtime.Scripting
                 sharedVariablesSemaphores = InterpreterManager.GetScriptSemaphores(funcName);
                 if (sharedVariablesSemaphores != null)
                 {
-                    await Task.WhenAll(sharedVariablesSemaphores.Select(a => a.WaitAsync())).ConfigureAwait(false);
+                    await InterpreterManager.WaitScriptSemaphoresAsync(sharedVariablesSemaphores).ConfigureAwait(false);
                 }
 
                 interpreter = await InterpreterManager.GetAvailableInterpreterAsync().ConfigureAwait(false);
@@ -338,13 +338,14 @@ namespace Obdenix.Runtime.Scripting
                 var func = interpreter.Globals.Get(funcName);
                 if (func == null || func == DynValue.Nil) throw new ScriptRuntimeException(message: $"Function '{funcName}' is not available.");
 
-                // A non-empty flow id means the result continues that flow right after the call on
+                // A non-empty flow id means a valid result continues that flow right after the call on
                 // the same worker; a null or empty Guid means a plain call with no flow handling.
                 var result = flowID != null && flowID != Guid.Empty ?
                     await Task.Run(async () =>
                     {
                         var res = func.Function.Call(args);
-                        FlowManager.Current.ContinueFlow((Guid)flowID, res);
+                        if (!returnNeeded || (res.Type == DataType.Void && allowVoidResult) || res.Type == DataType.String || res.Type == DataType.Number || res.Type == DataType.Boolean || res.Type == DataType.UserData)
+                            FlowManager.Current.ContinueFlow((Guid)flowID, res);
                         return res;
                     }).ConfigureAwait(false) :
                     await Task.Run(async () =>

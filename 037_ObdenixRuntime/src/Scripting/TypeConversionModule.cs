@@ -244,7 +244,7 @@ namespace Obdenix.Runtime.Scripting
                     // Only these exact invariant layouts are accepted; for example "20240131"
                     // becomes midnight of that day, while "2024-01-31" falls through to the cast
                     // error.
-                    if (DateTime.TryParseExact(value.String, new[] { "yyyyMMdd", "yyyyMMddHHmm", "yyyyMMddHHss", "HHmm", "HHmmss" }, 
+                    if (DateTime.TryParseExact(value.String, new[] { "yyyyMMdd", "yyyyMMddHHmm", "yyyyMMddHHmmss", "HHmm", "HHmmss" }, 
                         System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out var result))
                     {
                         return result;

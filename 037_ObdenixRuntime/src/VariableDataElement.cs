@@ -56,7 +56,7 @@ public abstract class VariableDataElement<T> : DataElement<T>, IUploadDefinedVar
         await base.CleanupOverrideAsync().ConfigureAwait(false);
         // The topic is cleared on cleanup, so publishing stops until the next setup.
         HubMqttTopic = string.Empty;
-        _mqttClient?.Dispose();
+        DisposeClientConnection();
     }
 
     public override void LoadDataFromXml(XElement element)
@@ -142,7 +142,7 @@ public abstract class VariableDataElement<T> : DataElement<T>, IUploadDefinedVar
                 {
                     object typedValue = null;
                     // Received text is converted to the element's own type; for any other type it
-                    // stays null, and the Equals call below throws.
+                    // stays null and is not applied below.
                     if (this is BooleanElement)
                     {
                         typedValue = message?.ToString().AsBoolean();
@@ -172,7 +172,7 @@ public abstract class VariableDataElement<T> : DataElement<T>, IUploadDefinedVar
 
                     // The value is applied only when it differs, which avoids a set-and-publish
                     // loop on our own echoed message.
-                    if (!typedValue.Equals(this.Value))
+                    if (typedValue != null && !typedValue.Equals(this.Value))
                     {
                         SetValue(typedValue);
                     }

@@ -20,6 +20,8 @@ namespace Obdenix.Runtime
 
         private readonly SemaphoreSlim _semaphore;
 
+        private readonly object _sync = new object();
+
         public WaitQueueLock(int maxWaiters)
         {
             if (maxWaiters < 0)
@@ -39,10 +41,16 @@ namespace Obdenix.Runtime
             if (BlockQueue)
                 throw new WaitQueueBlockedException();
 
-            // Check and increment are not atomic, so concurrent callers can overshoot the limit.
-            if (CurrentWaiting < WaitQueueLength)
+            // Check and increment run under one lock, so concurrent callers cannot overshoot the limit.
+            bool admitted;
+            lock (_sync)
             {
-                CurrentWaiting++;
+                admitted = CurrentWaiting < WaitQueueLength;
+                if (admitted)
+                    CurrentWaiting++;
+            }
+            if (admitted)
+            {
                 await _semaphore.WaitAsync().ConfigureAwait(false);
             }
 
@@ -57,9 +65,12 @@ namespace Obdenix.Runtime
         {
 
             // Clamped at -1 so extra releases cannot open room beyond the limit.
-            CurrentWaiting--;
-            if (CurrentWaiting < -1)
-                CurrentWaiting = -1;
+            lock (_sync)
+            {
+                CurrentWaiting--;
+                if (CurrentWaiting < -1)
+                    CurrentWaiting = -1;
+            }
             try
             {
                 // A release with no holder hits the max count of 1 and throws; that is swallowed.

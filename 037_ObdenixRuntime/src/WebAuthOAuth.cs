@@ -112,6 +112,7 @@ namespace Obdenix.Runtime
 		{
 			AccessToken = !string.IsNullOrEmpty(newValues.AccessToken) ? newValues.AccessToken : AccessToken;
 			TokenType = !string.IsNullOrEmpty(newValues.TokenType) ? newValues.TokenType : string.Empty;
+			ExpiresIn = newValues.ExpiresIn;
 			Expires = newValues.Expires;
 			RefreshToken = !string.IsNullOrEmpty(newValues.RefreshToken) ? newValues.RefreshToken : RefreshToken;
 		}
@@ -125,7 +126,7 @@ namespace Obdenix.Runtime
 			AccessToken = !string.IsNullOrEmpty(jsonTok.AccessToken) ? jsonTok.AccessToken : string.Empty;
 			RefreshToken = !string.IsNullOrEmpty(jsonTok.RefreshToken) ? jsonTok.RefreshToken : string.Empty;
 			TokenType = !string.IsNullOrEmpty(jsonTok.TokenType) ? jsonTok.TokenType : string.Empty;
-			_ = jsonTok.Expires;
+			ExpiresIn = jsonTok.ExpiresIn;
 			Expires = jsonTok.Expires;
 		}
 

@@ -59,7 +59,16 @@ namespace Obdenix.Runtime
             // four columns: A, Column1, Column2, B.
             foreach (var cell in rows[0].SelectNodes(".//td|th"))
             {
-                result.Columns.Add(new DataColumn(takeFirstAsHeader ? NormalizeCellText(cell.InnerText) : $"Column{result.Columns.Count}", typeof(string)));
+                var columnName = takeFirstAsHeader ? NormalizeCellText(cell.InnerText) : $"Column{result.Columns.Count}";
+                var baseColumnName = columnName;
+                var suffix = 1;
+                while (result.Columns.Contains(columnName))
+                {
+                    columnName = $"{baseColumnName}_{suffix}";
+                    suffix++;
+                }
+
+                result.Columns.Add(new DataColumn(columnName, typeof(string)));
                 var colSpanAttr = cell.Attributes["colspan"];
                 if (colSpanAttr != null)
                 {
@@ -137,11 +146,11 @@ namespace Obdenix.Runtime
 
             if (tableBody == null)
             {
-                data = GetTableData(table, takeFirstAsHeader, maxItems);
+                data = GetTableData(table, takeFirstAsHeader && tableHead == null, maxItems);
             }
             else
             {
-                data = GetTableData(tableBody, takeFirstAsHeader, maxItems);
+                data = GetTableData(tableBody, takeFirstAsHeader && tableHead == null, maxItems);
             }
 
             if (data.Count == 0)

@@ -88,11 +88,17 @@ namespace Obdenix.Runtime
 
         private readonly List<string> _previewIDs = new();
 
+        private bool _handedOver;
+
         protected override void OnStartup(StartupEventArgs e)
         {
             // Has to run first, so a second instance hands over its package and quits before it
             // opens any UI or writes a log.
             CloseIfAlreadyRunning(e.Args);
+            if (_handedOver)
+            {
+                return;
+            }
 
             try
             {
@@ -310,7 +316,10 @@ namespace Obdenix.Runtime
                 Log.Error(exc);
             }
 
-            CleanTempFolder(_previewIDs);
+            if (!_handedOver)
+            {
+                CleanTempFolder(_previewIDs);
+            }
         }
 
         private static void CleanTempFolder(List<string> previewIDs)
@@ -513,6 +522,7 @@ namespace Obdenix.Runtime
                 SetForegroundWindow(process.MainWindowHandle);
                 
                 // Exit code 1 signals that this instance handed over to the one already running.
+                _handedOver = true;
                 Shutdown(1);
             }
         }

@@ -30,8 +30,10 @@ namespace Obdenix.Runtime.AzureServiceBus
             try
             {
                 var topicClient = GetOrCreateTopicClientForDevice(device);
-                // Handlers are added every time this is called. Calling it again with the same
-                // client and handler subscribes the handler twice.
+                // Handlers are removed before they are added, so calling this again with the same
+                // client and handler keeps a single subscription.
+                topicClient.MessageReceived -= messageReceivedHandler;
+                topicClient.ExceptionEncountered -= exceptionEncounteredHandler;
                 topicClient.MessageReceived += messageReceivedHandler;
                 topicClient.ExceptionEncountered += exceptionEncounteredHandler;
                 // Without reconnect, ConnectAsync returns at once on a client that is already

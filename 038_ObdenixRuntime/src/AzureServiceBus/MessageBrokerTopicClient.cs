@@ -120,7 +120,7 @@ namespace Obdenix.Runtime.AzureServiceBus
                     var args = new ExceptionEventArgs(new Exception("Handling the message in the cloud failed. Topic '" + topicName + "' not found."));
                     ExceptionEncountered?.Invoke(this, args);
                     // StopAsync cancels the token source, so the while condition ends the loop.
-                    await StopAsync().ConfigureAwait(false);
+                    _ = StopAsync();
                 }
                 catch (ServiceBusException ex) when (ex.Reason == ServiceBusFailureReason.ServiceTimeout)
                 {
@@ -132,7 +132,7 @@ namespace Obdenix.Runtime.AzureServiceBus
                 {
                     var args = new ExceptionEventArgs(new Exception("Cloud access denied. If this problem persists, try restarting the Obdenix Designer."));
                     ExceptionEncountered?.Invoke(this, args);
-                    await StopAsync().ConfigureAwait(false);
+                    _ = StopAsync();
                 }
                 catch (ServiceBusException ex) when (ex.Reason == ServiceBusFailureReason.GeneralError && ex.Message.ToLowerInvariant().Contains("the connection was inactive for more than the allowed"))
                 {
@@ -145,7 +145,7 @@ namespace Obdenix.Runtime.AzureServiceBus
                 {
                     var args = new ExceptionEventArgs(new Exception("An unknown error occured when handling the response."));
                     ExceptionEncountered?.Invoke(this, args);
-                    await StopAsync().ConfigureAwait(false);
+                    _ = StopAsync();
                 }
             }
         }
@@ -189,7 +189,7 @@ namespace Obdenix.Runtime.AzureServiceBus
             // Running handlers and the listener each get up to two seconds. After that, resources
             // are disposed even if they are still running.
             await Task.WhenAny(Task.WhenAll(_handleAcceptedTopicMessageTasks), Task.Delay(2000));
-            await Task.WhenAny(Task.WhenAll(_backgroundListenerTask!), Task.Delay(2000));
+            await Task.WhenAny(Task.WhenAll(_backgroundListenerTask ?? Task.CompletedTask), Task.Delay(2000));
 
             MessageReceived = null;
             ExceptionEncountered = null;
@@ -237,7 +237,7 @@ namespace Obdenix.Runtime.AzureServiceBus
                 _cancellationTokenSource?.Dispose();
                 _cancellationTokenSource = null;
 
-                _backgroundListenerTask!.Dispose();
+                _backgroundListenerTask?.Dispose();
                 _backgroundListenerTask = null;
 
                 if (_handleAcceptedTopicMessageTasks?.Any() == true)
@@ -302,9 +302,9 @@ namespace Obdenix.Runtime.AzureServiceBus
                     {
                         await asyncTask.DisposeAsync().ConfigureAwait(false);
                     }
-                    else
+                    else if (task?.IsCompleted == true)
                     {
-                        task?.Dispose();
+                        task.Dispose();
                     }
                 }
                 _handleAcceptedTopicMessageTasks.Clear();

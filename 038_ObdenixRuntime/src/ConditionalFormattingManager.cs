@@ -293,9 +293,9 @@ namespace Obdenix.Runtime
         private void SetControlDefaultValues(ControlHolder controlHolder, RuleModel rule)
         {
             var control = controlHolder.Control;
-            // Any running animation is stopped whenever a rule does not match, even when the rule
-            // has nothing to restore.
-            control.StopAnimation();
+            // A running animation is stopped when a rule that defines animation does not match.
+            if (rule.ThenBlockItems.Any(tb => tb.PropertyName == "Animation" || tb.PropertyName == "AnimationLoopType"))
+                control.StopAnimation();
             // Nothing has been changed on this control yet, so there is no original value to put
             // back.
             if (controlHolder.ControlTrackingProperties.Count == 0)
@@ -479,6 +479,10 @@ namespace Obdenix.Runtime
             }
 
             var listElement = dataElement.Value as ObjectElementCollection;
+            if (listElement is null)
+            {
+                return false;
+            }
 
             //during control user controll controlHolder.Control.DataContext is null so we need to get index of row for datasource
             if (outOfDataTemplateDataSourceBidingEnabled && contitionBlock.RawValue.Contains("[index]"))
@@ -491,7 +495,7 @@ namespace Obdenix.Runtime
                 if(index == -1)
                 {
                     //if entire control is part of header, footer or group header it is outside Listelement in this case we need to find index of row from Listelemnets
-                    index = _elements.Select(el => el.Value as ObjectElementCollection).Select(list => list?.IndexOf(controlHolder.Control.DataContext as ObjectElement) ?? -1).Where(i => i != -1).FirstOrDefault();
+                    index = _elements.Select(el => el.Value as ObjectElementCollection).Select(list => list?.IndexOf(controlHolder.Control.DataContext as ObjectElement) ?? -1).Where(i => i != -1).DefaultIfEmpty(-1).First();
                 }
                 // RowIndex lives on the shared condition model, so the last control that was
                 // evaluated decides the stored index.
@@ -727,9 +731,9 @@ namespace Obdenix.Runtime
                         {
                             var templateSourceElement = _elements.FirstOrDefault(el => el.Name.Equals(thenBlockItemModel.DataSourceName, StringComparison.OrdinalIgnoreCase));
 
-                            // This assumes that the named data source exists. If it is missing,
-                            // templateSourceElement is null and its .Value throws.
-                            var index = (templateSourceElement.Value as ObjectElementCollection)?.IndexOf(controlHolder.Control.DataContext as ObjectElement) ?? -1;
+                            // If the named data source is missing, the row is searched for in
+                            // all lists.
+                            var index = (templateSourceElement?.Value as ObjectElementCollection)?.IndexOf(controlHolder.Control.DataContext as ObjectElement) ?? -1;
                             if (index == -1)
                             {
                                 //if entire control is part of header, footer or group header it is outside Listelement in this case we need to find index of row from Listelemnets
@@ -771,13 +775,12 @@ namespace Obdenix.Runtime
                     }
                     else
                     {
-                        // Values that contain script code are evaluated first. Because of
-                        // ConfigureAwait(false) the code may continue off the UI thread, so the
-                        // property is set through the dispatcher.
+                        // Values that contain script code are evaluated first, and the property is
+                        // set through the dispatcher.
                         if (ScriptHelper.ContainsCode(valueToApply.ToString()))
                         {
                             var evaluated = await ScriptHelper.EvalPreparedTextAsync(new PreparedText(valueToApply.ToString()));
-                            var evalResult = await ScriptHelper.EvalTextAsync(Guid.NewGuid().ToString().Replace("-", string.Empty), evaluated, false).ConfigureAwait(false);
+                            var evalResult = await ScriptHelper.EvalTextAsync(Guid.NewGuid().ToString().Replace("-", string.Empty), evaluated, false);
 
                             var scriptableText = evalResult;
                             Application.Current.Dispatcher.Invoke(() => controlTypeProperty.SetValue(control, scriptableText));
@@ -821,7 +824,7 @@ namespace Obdenix.Runtime
                             {
                                 var templateSourceElement = _elements.FirstOrDefault(el => el.Name.Equals(thenBlockItemModel.DataSourceName, StringComparison.OrdinalIgnoreCase));
 
-                                var index = (templateSourceElement.Value as ObjectElementCollection)?.IndexOf(controlHolder.Control.DataContext as ObjectElement) ?? -1;
+                                var index = (templateSourceElement?.Value as ObjectElementCollection)?.IndexOf(controlHolder.Control.DataContext as ObjectElement) ?? -1;
                                 if (index == -1)
                                 {
                                     //if entire control is part of header, footer or group header it is outside Listelement in this case we need to find index of row from Listelemnets

@@ -58,7 +58,7 @@ namespace Obdenix.Runtime.Controls
 				// empty format, fall through to ToString.
 				if (converterParameterInfo.Format.IsNotNullOrEmpty())
 				{
-					if (dataElement is NumberElement numberElement)
+					if (dataElement is NumberElement numberElement && numberElement.Value != null)
 					{
 						return FormatEngine.Convert((double)numberElement.Value, converterParameterInfo.Format);
 					}

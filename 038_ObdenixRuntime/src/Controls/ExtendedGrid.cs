@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Globalization;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -210,9 +211,9 @@ namespace Obdenix.Runtime.Controls
 			{
 				List<ExtendedGridLength> lengths = new List<ExtendedGridLength>();
 
-				// Commas and spaces both separate entries, and an empty token becomes Auto, so
-				// "Auto, *" yields three entries.
-				string[] tokens = value.Split(new char[] { ',', ' '});
+				// Commas and spaces both separate entries, and spaces around a comma are part of
+				// that one separator, so "Auto, *" yields two entries and "," two Auto entries.
+				string[] tokens = Regex.Split(value.Trim(' '), " *, *| +");
 
 				if (tokens != null && tokens.Length > 0)
 				{

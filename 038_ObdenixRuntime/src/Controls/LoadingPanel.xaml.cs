@@ -25,8 +25,8 @@ public partial class LoadingPanel : UserControl
     
     private void OnVersionChanged(DependencyPropertyChangedEventArgs e)
     {
-        // Setting Version to null would throw here because NewValue is dereferenced.
-        VersionBlock.Text = e.NewValue.ToString();
+        // Setting Version to null leaves VersionBlock empty.
+        VersionBlock.Text = e.NewValue?.ToString() ?? "";
     }
     
     public LoadingPanel()

@@ -360,6 +360,7 @@ namespace Obdenix.Runtime.Controls
         {
             if (!string.IsNullOrWhiteSpace(base64))
             {
+                _base64Active = true;
                 BaseControl.Source = CreateBitmapFromBase64(base64);
             }
         }

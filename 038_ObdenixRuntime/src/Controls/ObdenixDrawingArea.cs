@@ -426,16 +426,17 @@ public class ObdenixDrawingArea : ObdenixControl<System.Windows.Controls.InkCanv
         private void ObdenixDrawingArea_Loaded(object sender, RoutedEventArgs e)
         {
             // If the two panels plus a 5 px gap do not fit in Width, the size panel wraps below
-            // the colour panel. Otherwise it is right-aligned. Width must be set explicitly,
-            // because NaN makes both comparisons false.
-            if (_sizeButtonsPanel.ActualWidth + _colorButtonsPanel.ActualWidth + 5 > Width)
+            // the colour panel. Otherwise it is right-aligned. When Width is not set, the
+            // laid-out ActualWidth is used instead.
+            var width = double.IsNaN(Width) ? ActualWidth : Width;
+            if (_sizeButtonsPanel.ActualWidth + _colorButtonsPanel.ActualWidth + 5 > width)
             {
                 _sizeButtonsPanel.Margin = new Thickness(0,_colorButtonsPanel.ActualHeight,0,0);
                 _sizeButtonsPanel.HorizontalAlignment = HorizontalAlignment.Left;
             }
             else
             {
-                _sizeButtonsPanel.Margin = new Thickness(Width - _sizeButtonsPanel.ActualWidth, 0, 0, 0);
+                _sizeButtonsPanel.Margin = new Thickness(width - _sizeButtonsPanel.ActualWidth, 0, 0, 0);
             }
             
         }

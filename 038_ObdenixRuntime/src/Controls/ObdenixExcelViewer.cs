@@ -304,6 +304,11 @@ namespace Obdenix.Runtime.Controls
 
         private void UpdateStylePropertiesForLabelStyle(ChartAxis chartAxis, string labelFont)
         {
+            if (chartAxis == null)
+            {
+                return;
+            }
+
             // Render the label texts with the same style as all other texts in the chart.
             var tempatePreset = XamlReader.Parse(CreateLabelTemplate(labelFont)) as DataTemplate;
             chartAxis.LabelTemplate = tempatePreset;
@@ -350,9 +355,9 @@ namespace Obdenix.Runtime.Controls
                         }
                         else if (setter.Property == TextBlock.FontWeightProperty)
                         {
-                            // Unlike the control path, the weight here is cast straight to
-                            // FontWeight with no numeric branch.
-                            builder.AppendFormat("FontWeight=\"{0}\" ", ((FontWeight)setter.Value).ToString());
+                            // A numeric weight is read as an OpenType weight, as in the control path.
+                            var fontWeight = setter.Value.IsNumericType() ? FontWeight.FromOpenTypeWeight(Convert.ToInt32(setter.Value)) : (FontWeight)setter.Value;
+                            builder.AppendFormat("FontWeight=\"{0}\" ", fontWeight.ToString());
                         }
                     }
                 }

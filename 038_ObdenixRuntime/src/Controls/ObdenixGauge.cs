@@ -192,7 +192,7 @@ namespace Obdenix.Runtime.Controls
 
         #region TrailBrush
 
-        public static readonly DependencyProperty TrailBrushProperty = DependencyProperty.Register(nameof(TrailBrush), typeof(Brush), typeof(ObdenixGauge), new PropertyMetadata(new SolidColorBrush(Colors.Orange)));
+        public static readonly DependencyProperty TrailBrushProperty = DependencyProperty.Register(nameof(TrailBrush), typeof(Brush), typeof(ObdenixGauge), new PropertyMetadata(new SolidColorBrush(Colors.Orange), OnTrailBrushPropertyChanged));
 
         public Brush TrailBrush
         {
@@ -201,7 +201,7 @@ namespace Obdenix.Runtime.Controls
         }
 
         /// <summary>
-        /// Metadata for TrailBrush registers no callback, so this handler is not reached by
+        /// Registered as the change callback in the TrailBrush metadata, so it is reached by
         /// property changes.
         /// </summary>
         private static void OnTrailBrushPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)

@@ -132,7 +132,7 @@ namespace Obdenix.Runtime.Controls
                     string liveLink = googleDriveFile.embedLink;
                     string accessToken = await googleHelper.GetAccessTokenFromRefreshToken(RefreshToken, CancellationToken.None);
                     liveLink += "?widget=false&chrome=false";
-                    _webview.RequestHandler = new BearerAuthorizationRequestHandler(accessToken);
+                    _webview.RequestHandler = new BearerAuthorizationRequestHandler(accessToken, new Uri(liveLink).Host);
                     _webview.Address = liveLink;
                     return;
                 }
@@ -144,7 +144,7 @@ namespace Obdenix.Runtime.Controls
                     string accessToken = await googleHelper.GetAccessTokenFromRefreshToken(RefreshToken, CancellationToken.None);
                     liveLink = liveLink.Replace("preview", "embed");
                     liveLink += "?start=false&loop=false&delayms=3000";
-                    _webview.RequestHandler = new BearerAuthorizationRequestHandler(accessToken);
+                    _webview.RequestHandler = new BearerAuthorizationRequestHandler(accessToken, new Uri(liveLink).Host);
                     _webview.Address = liveLink;
                     return;
                 }
@@ -163,17 +163,30 @@ namespace Obdenix.Runtime.Controls
         private class BearerAuthorizationRequestHandler : RequestHandler
         {
             private readonly BearerAuthorizationResourceRequestHandler _resourceRequestHandler;
+            private readonly string _allowedHost;
 
             public BearerAuthorizationRequestHandler(string accessToken)
             {
                 _resourceRequestHandler = new BearerAuthorizationResourceRequestHandler(accessToken);
             }
 
+            public BearerAuthorizationRequestHandler(string accessToken, string allowedHost) : this(accessToken)
+            {
+                _allowedHost = allowedHost;
+            }
+
             protected override IResourceRequestHandler GetResourceRequestHandler(IWebBrowser chromiumWebBrowser,
                 IBrowser browser, IFrame frame, IRequest request, bool iNavigation, bool isDownload,
                 string requestInitiator, ref bool disableDefaultHandling)
             {
-                return _resourceRequestHandler;
+                Uri uri;
+                if (_allowedHost != null && Uri.TryCreate(request.Url, UriKind.Absolute, out uri)
+                    && string.Equals(uri.Host, _allowedHost, StringComparison.OrdinalIgnoreCase))
+                {
+                    return _resourceRequestHandler;
+                }
+
+                return null;
             }
         }
 

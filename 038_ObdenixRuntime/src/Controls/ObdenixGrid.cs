@@ -130,7 +130,7 @@ namespace Obdenix.Runtime.Controls
 
         protected virtual void GradientBackgroundChanged(string oldValue, string newValue)
         {
-            if (oldValue.Equals(newValue))
+            if (string.Equals(oldValue, newValue))
             {
                 return;
             }

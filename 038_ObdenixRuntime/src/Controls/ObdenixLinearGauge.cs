@@ -358,29 +358,27 @@ namespace Obdenix.Runtime.Controls
         /// <param name="background">The <see cref="ObdenixControl.Background"/> value.</param>
         protected virtual void UpdateBackground(Brush background)
         {
-            // This cast assumes the background is a SolidColorBrush; any other brush type throws
-            // InvalidCastException. A fully transparent color is handled the same as no background
-            // at all.
-            if (background != null && ((SolidColorBrush)background).Color.A != 0)
+            // Any brush other than a SolidColorBrush counts as a visible background. A fully
+            // transparent color is handled the same as no background at all.
+            if (background != null && !(background is SolidColorBrush && ((SolidColorBrush)background).Color.A == 0))
             {
                 if (this.Orientation == ObdenixLinearGaugeOrientation.Horizontal)
                 {
                     // When there is a visible background, the horizontal layouts are inset 10 on
-                    // each side and 20 at the bottom. The vertical layout grids are never given a
-                    // margin here.
+                    // each side and 20 at the bottom.
                     this.LegacyLayoutPart.Margin = this.NewLayoutPart.Margin = new Thickness(10.0D, 0.0D, 10.0D, 20.0D);
                 }
                 else
                 {
-                    // In the vertical orientation the horizontal layout grids still get the
-                    // margin, with 20 on the left and 10 at the top and bottom, even though they
-                    // are collapsed.
-                    this.LegacyLayoutPart.Margin = this.NewLayoutPart.Margin = new Thickness(20.0D, 10.0D, 0.0D, 10.0D);
+                    // In the vertical orientation the vertical layout grids get the margin, with
+                    // 20 on the left and 10 at the top and bottom.
+                    this.LegacyVerticalLayoutPart.Margin = this.VerticalLayoutPart.Margin = new Thickness(20.0D, 10.0D, 0.0D, 10.0D);
                 }
             }
             else
             {
                 this.LegacyLayoutPart.Margin = this.NewLayoutPart.Margin = new Thickness(0.0D, 0.0D, 0.0D, 0.0D);
+                this.LegacyVerticalLayoutPart.Margin = this.VerticalLayoutPart.Margin = new Thickness(0.0D, 0.0D, 0.0D, 0.0D);
             }
         }
 

@@ -41,10 +41,12 @@ namespace Obdenix.Runtime.Controls
         /// </summary>
         public ObdenixLiveTileBox() : base()
         {
-            // The tile list is created here so that it can be filled in InitializeTemplate. Tiles
-            // are only ever added to it, never cleared.
+            // The tile list is created here so that it can be filled in InitializeTemplate. It is
+            // cleared and refilled each time the template is applied.
             this.DefaultStyleKey = typeof(ObdenixLiveTileBox);
             this.Tiles = new List<ObdenixLiveTileGrid>();
+            this.Loaded += this.OnBoxLoaded;
+            this.Unloaded += this.OnBoxUnloaded;
         }
 
 
@@ -154,6 +156,15 @@ namespace Obdenix.Runtime.Controls
         protected override void InitializeTemplate()
         {
             base.InitializeTemplate();
+
+            // Release the timer and tiles of a previously applied template.
+            if (this.TileTimer != null)
+            {
+                this.TileTimer.Stop();
+                this.TileTimer.Tick -= this.OnTileTimerTick;
+                this.TileTimer = null;
+            }
+            this.Tiles.Clear();
 
             // Initialize layout root grid.
             this.LayoutRoot = this.Content as Grid;
@@ -417,6 +428,25 @@ namespace Obdenix.Runtime.Controls
             }
             catch (Exception ex) { Log.Error(ex); }
 
+        }
+
+
+        private void OnBoxLoaded(object sender, RoutedEventArgs e)
+        {
+            if (this.TileTimer != null && !this.TileTimer.IsEnabled && this.Tiles.Count > 1 && this.Duration > 0)
+            {
+                this.TileTimer.Interval = TimeSpan.FromMilliseconds(this.Duration);
+                this.TileTimer.Start();
+            }
+        }
+
+
+        private void OnBoxUnloaded(object sender, RoutedEventArgs e)
+        {
+            if (this.TileTimer != null)
+            {
+                this.TileTimer.Stop();
+            }
         }
 
 

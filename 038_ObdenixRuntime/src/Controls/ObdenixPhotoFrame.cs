@@ -99,7 +99,15 @@ namespace Obdenix.Runtime.Controls
 			_images = new Dictionary<string, ImageSource>();
 			_imageSwitchTimer = new DispatcherTimer();
 			_imageSwitchTimer.Tick += OnImageSwitchTimerTick;
+			Loaded -= OnFrameLoaded;
+			Loaded += OnFrameLoaded;
+			Unloaded -= OnFrameUnloaded;
+			Unloaded += OnFrameUnloaded;
 		}
+
+		private void OnFrameLoaded(object sender, RoutedEventArgs e) => UpdateInterval(Interval);
+
+		private void OnFrameUnloaded(object sender, RoutedEventArgs e) => _imageSwitchTimer?.Stop();
 
 		protected override void UpdateVisual()
 		{

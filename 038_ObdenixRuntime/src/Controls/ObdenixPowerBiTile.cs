@@ -330,7 +330,7 @@ namespace Obdenix.Runtime.Controls
                     }
 
                     // Eval variables, text and outputs only (default EvalTargetTypes)
-                    if (_reportSettingsCodePerepared != null)
+                    if (_reportFilterCodePerepared != null)
                     {
                         
 
@@ -584,7 +584,7 @@ namespace Obdenix.Runtime.Controls
                         {
                             // Saves a changed refresh token to the database and mirrors it on the
                             // connection, so the next exchange uses the newest token.
-                            connection.AuthToken = UpdateRefreshToken(connection, json.Value<string>("refresh_token")).Result;
+                            connection.AuthToken = await UpdateRefreshToken(connection, json.Value<string>("refresh_token"));
                         }
                     }
 
@@ -632,7 +632,7 @@ namespace Obdenix.Runtime.Controls
 
                                 if (json.ContainsKey("refresh_token") && !string.IsNullOrEmpty(json.Value<string>("refresh_token")))
                                 {
-                                    connection.AuthToken = UpdateRefreshToken(connection, json.Value<string>("refresh_token")).Result;
+                                    connection.AuthToken = await UpdateRefreshToken(connection, json.Value<string>("refresh_token"));
                                 }
                             }
 

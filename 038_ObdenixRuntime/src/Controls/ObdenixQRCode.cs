@@ -137,12 +137,12 @@ namespace Obdenix.Runtime.Controls
                 Format = Type.Equals("Code_128") ? BarcodeFormat.CODE_128 : BarcodeFormat.QR_CODE,
                 Options = new EncodingOptions
                 {
-                    Width = Convert.ToInt32(Width),
-                    Height = Convert.ToInt32(Height),
+                    Width = double.IsNaN(Width) ? 0 : Convert.ToInt32(Width),
+                    Height = double.IsNaN(Height) ? 0 : Convert.ToInt32(Height),
                     Margin = 1,                
                     NoPadding = true
                 },
-                Renderer = new SimpleBitmapRenderer(new SolidBrush(System.Drawing.ColorTranslator.FromHtml(Color)))
+                Renderer = new SimpleBitmapRenderer(new SolidBrush(string.IsNullOrEmpty(Color) ? System.Drawing.Color.Black : System.Drawing.ColorTranslator.FromHtml(Color)))
             };
         }
 

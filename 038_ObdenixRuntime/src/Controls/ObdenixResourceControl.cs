@@ -362,8 +362,8 @@ namespace Obdenix.Runtime.Controls
         [MoonSharp.Interpreter.Interop.MoonSharpVisible(true)]
         public bool SetSourceAndWait(string source, double timeout = 5000)
         {
-            // Blocks the calling thread until the dispatcher work finishes; the timeout argument
-            // is not used, and the reload waits a fixed 1000.
+            // Blocks the calling thread until the dispatcher work finishes; the reload waits up to
+            // the given timeout.
             return Dispatcher.RunWithHighPriorityAsync(async () =>
             {
                 UpdateSource(source);
@@ -376,7 +376,7 @@ namespace Obdenix.Runtime.Controls
                     {
                         // The result is false whenever there is no ResourceID or the ID does not
                         // resolve to a resource.
-                        return await resource.ReloadAsync(1000);
+                        return await resource.ReloadAsync((int)timeout);
                     }
                 }
 
@@ -632,9 +632,11 @@ namespace Obdenix.Runtime.Controls
                             }
                             else
                             {
-                                // This changes the connection of the old resource even when
-                                // newResource is another existing resource.
-                                urlResource.ConnectionId = connection.Id;
+                                // The connection is set on the resource that the control binds to.
+                                if (newResource is UrlResource newUrlResource)
+                                {
+                                    newUrlResource.ConnectionId = connection.Id;
+                                }
                             }
 
                             ResourceID = newResource.ID;

@@ -200,6 +200,7 @@ namespace Obdenix.Runtime.Controls
                     var flipper = Flippers[i];
                     flipper.AnimationSpeed = GetAnimationSpeed(rnd);
                     flipper.Text = text[i].ToString();
+                    UpdateStyleForControl(flipper.GetCharacterBox(), Font);
                 }
             }
             else

@@ -39,8 +39,9 @@ namespace Obdenix.Runtime.Controls
         {
             using (Stream stream = await resource.GetStreamAsync())
             {
-                // The stream must be RTF; loading into Selection replaces the current selection,
-                // not the whole document.
+                // The stream must be RTF; the whole document is selected first, so loading into
+                // Selection replaces all of it.
+                BaseControl.SelectAll();
                 BaseControl.Selection.Load(stream, DataFormats.Rtf);
             }
         }

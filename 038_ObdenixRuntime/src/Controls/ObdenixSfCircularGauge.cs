@@ -125,6 +125,7 @@ public class ObdenixSfCircularGauge : ObdenixSfGauge
         // Runs after the pointer lookups so the current Value, Minimum and Maximum are applied
         // once the parts are known.
         UpdateValue(Value, Minimum, Maximum);
+        UpdateNeedleSize(NeedleSize);
     }
 
     /// <summary>

@@ -815,6 +815,20 @@ namespace Obdenix.Runtime.Controls
         public ObdenixSfScheduler()
         {
             DefaultStyleKey = typeof(ObdenixSfScheduler);
+            Loaded += OnSchedulerLoaded;
+        }
+
+        private void OnSchedulerLoaded(object sender, RoutedEventArgs e)
+        {
+            if (Source is System.Collections.Specialized.INotifyCollectionChanged sourceCollection)
+            {
+                sourceCollection.CollectionChanged -= OnSourceCollectionChanged;
+                sourceCollection.CollectionChanged += OnSourceCollectionChanged;
+                if (TemplateApplied)
+                {
+                    UpdateAppointments();
+                }
+            }
         }
 
         protected override void InitializeTemplate()
@@ -875,8 +889,8 @@ namespace Obdenix.Runtime.Controls
         }
 
         /// <summary>
-        /// Only the collection subscription is removed here. Loading the control again does not
-        /// resubscribe unless Source is set again.
+        /// Only the collection subscription is removed here. Loading the control again
+        /// resubscribes to the current Source.
         /// </summary>
         protected override void OnUnloaded(object sender, RoutedEventArgs e)
         {

@@ -206,6 +206,7 @@ namespace Obdenix.Runtime.Controls
 
             // Value is pushed into the inner control before ValueChanged is subscribed, so this
             // first load does not raise TextChanged or write back into Value.
+            BaseControl.ValueChanged -= BaseControlOnValueChanged;
             UpdateValue(Value);
             BaseControl.ValueChanged += BaseControlOnValueChanged;
 

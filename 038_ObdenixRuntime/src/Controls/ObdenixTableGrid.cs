@@ -343,10 +343,12 @@ namespace Obdenix.Runtime.Controls
                     if (le == null)
                         le = GetListElement();
 
-                    _elementNameMapping = new Dictionary<string, string>();
+                    // Keyed by the column name, ignoring case as the row's property lookup does:
+                    // a column definition's data element names the list column by its name.
+                    _elementNameMapping = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
                     foreach (var c in le.Columns)
-                        if (!_elementNameMapping.ContainsKey(c.ElementName))
-                            _elementNameMapping.Add(c.ElementName, c.Name);
+                        if (!_elementNameMapping.ContainsKey(c.Name))
+                            _elementNameMapping.Add(c.Name, c.Name);
                 }
 
                 if (_columns == null)
@@ -965,8 +967,7 @@ namespace Obdenix.Runtime.Controls
         private void OnBorderTapped(object sender, TappedRoutedEventArgs e)
         {
             // Get the data row.
-            string path = GetBindingExpression(SourceProperty).ParentBinding.Path.Path;
-            ListElement le = RuntimePage.Current.GetScreensDataContext()[path] as ListElement;
+            ListElement le = GetListElement();
 
             // Backgrounds from the previous highlight are restored before the new row is
             // highlighted.
@@ -995,9 +996,9 @@ namespace Obdenix.Runtime.Controls
                     if (!(selectedItem.Child is TextBlock tb))
                         break;
 
-                    // The column name comes from the list element's columns by position, not from
-                    // the configured columns.
-                    dataRowColumn = new DataRowColumn(le.Columns[column].Name, selectedItem, tb);
+                    // The column name comes from the list element column that the configured
+                    // column's data element names.
+                    dataRowColumn = new DataRowColumn(le.Columns[_columns[column].DataElementName].Name, selectedItem, tb);
                     break;
                 }
             }
@@ -1119,7 +1120,7 @@ namespace Obdenix.Runtime.Controls
                                         // mapping turns it into the property name on the row.
                                         string path = _elementNameMapping[binding.Path.Path];
                                         var de = row.Properties[path];
-                                        Binding bind = new Binding(path);
+                                        Binding bind = new Binding(binding.Path.Path);
                                         bind.Source = row;
                                         bind.Converter = DataElementToFormattedStringConverter.Instance;
                                         bind.ConverterParameter = new DataElementToFormattedStringConverterParameterInfo()

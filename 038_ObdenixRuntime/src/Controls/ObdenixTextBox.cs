@@ -401,6 +401,7 @@ public class ObdenixTextBox : ObdenixFontBasedControl<PBUniversalTextBox>
             {
                 RaiseTextChanged(new TextChangedEventArgs(TextChangedEvent, UndoAction.None));
             }
+            _keyPressed = false;
         }
 
         private void BaseControl_PreviewKeyDown(object sender, KeyEventArgs e)
@@ -452,6 +453,8 @@ public class ObdenixTextBox : ObdenixFontBasedControl<PBUniversalTextBox>
         /// </summary>
         private void BaseControl_KeyUp(object sender, KeyEventArgs e)
         {
+            // A key that did not edit the text leaves the flag set; it is cleared on release.
+            _keyPressed = false;
             if (DataValidation)
             {
                 UpdateIsValid(BaseControl.InnerText);

@@ -425,8 +425,10 @@ namespace Obdenix.Runtime.Controls
             {
                 // Remember if it should restart or not.
                 bool isStarted = false;
+                TimeSpan? currentTime = null;
                 if (IsStarted)
                 {
+                    currentTime = ContentStoryboard.GetCurrentTime();
                     Stop();
                     isStarted = true;
                 }
@@ -443,7 +445,7 @@ namespace Obdenix.Runtime.Controls
                         // The text travels the full canvas width plus its own width at Rate units
                         // per second. For example, a 600 wide canvas, 400 wide text and Rate 60
                         // give (600 + 400) / 60, about 16.7 seconds per pass. A Rate of zero makes
-                        // this infinite.
+                        // this infinite, and the duration then becomes Forever so the text stays still.
                         seconds = (double)(holderLength + textLength) / Rate;
                         break;
 
@@ -459,15 +461,14 @@ namespace Obdenix.Runtime.Controls
                         break;
                 }
 
-                var timespan = TimeSpan.FromSeconds(seconds);
+                var timespan = double.IsInfinity(seconds) || double.IsNaN(seconds) ? TimeSpan.MaxValue : TimeSpan.FromSeconds(seconds);
                 textPositionAnimation.From = from;
                 textPositionAnimation.To = to;
-                textPositionAnimation.Duration = new Duration(timespan);
+                textPositionAnimation.Duration = timespan == TimeSpan.MaxValue ? Duration.Forever : new Duration(timespan);
 
                 if (isStarted)
                 {
                     var durationTimeSpan = textPositionAnimation.Duration.HasTimeSpan ? (TimeSpan?)textPositionAnimation.Duration.TimeSpan : null;
-                    TimeSpan? currentTime = ContentStoryboard.GetCurrentTime();
                     // The old elapsed time is wrapped to one cycle of the new duration. A missing
                     // duration counts as one second, and a missing current time counts as zero.
                     // For example, 25 s elapsed with a 10 s cycle resumes at 5 s.

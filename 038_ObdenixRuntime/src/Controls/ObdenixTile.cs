@@ -100,6 +100,13 @@ namespace Obdenix.Runtime.Controls
             // We work with ObjectElements as data types.
             BindingOperations.ClearBinding(this, DataContextProperty);
 
+            if (subscribedList != null)
+            {
+                subscribedList.PropertyChanged -= OnSourcePropertyChanged;
+                subscribedList.Items.CollectionChanged -= OnSourceCollectionChanged;
+                subscribedList = null;
+            }
+
             if (!string.IsNullOrWhiteSpace(source))
             {
                 if (sourceIndex < 0)
@@ -121,10 +128,11 @@ namespace Obdenix.Runtime.Controls
                 var dataPoint = RuntimePage.Current.ViewerEngine.Obdenix.Data.GetDataElement(source);
                 if (dataPoint is ListElement le)
                 {
-                    // The handlers are added each time this runs and are never removed here, so
-                    // repeated updates on the same list register them again.
+                    // The handlers are added each time this runs; those on the previous list are
+                    // removed above, so only the current list stays registered.
                     le.PropertyChanged += OnSourcePropertyChanged;
                     le.Items.CollectionChanged += OnSourceCollectionChanged;
+                    subscribedList = le;
                 }
             }
             else
@@ -132,6 +140,8 @@ namespace Obdenix.Runtime.Controls
                 DataContext = null;
             }
         }
+
+        private ListElement subscribedList;
 
         private void OnSourcePropertyChanged(object sender, PropertyChangedEventArgs e)
         {
@@ -151,7 +161,7 @@ namespace Obdenix.Runtime.Controls
         {
             var binding = new Binding($"{source}[{sourceIndex}]")
             {
-                Mode = BindingMode.OneWayToSource,
+                Mode = BindingMode.OneWay,
                 UpdateSourceTrigger = UpdateSourceTrigger.Explicit,
             };
 

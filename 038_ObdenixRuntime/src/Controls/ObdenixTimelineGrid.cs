@@ -459,6 +459,14 @@ namespace Obdenix.Runtime.Controls
                     }
                 }
 
+                // A column without a segment border, such as the start limit's with nothing
+                // before it, has no block to hold a centred caption, so it gets none, as in the
+                // Designer.
+                if (columnBorder == null)
+                {
+                    return;
+                }
+
                 if (columnBorder.Child == null)
                 {
                     captionGrid = new Grid();
@@ -543,7 +551,7 @@ namespace Obdenix.Runtime.Controls
             // give half, a quarter and a quarter of the width.
             if (InputType == TimelineType.Duration)
             {
-                entries = source.ToList<ObjectElement>();
+                entries = source.ToList<ObjectElement>().Where(element => int.TryParse(element.Properties[ColumnNameDuration].Value.ToString(), out _)).ToList();
                 foreach (ObjectElement element in source)
                 {
                     // Values that don't parse as integers add no column.

@@ -485,6 +485,10 @@ public class ObdenixVideo : ObdenixResourceControl<PBMediaElement>
                     tcs.SetException(ex);
                 }
             }
+            else
+            {
+                tcs.SetResult(string.Empty);
+            }
         });
 
         // Blocks the calling script until the frame is encoded. A capture exception is rethrown
@@ -687,7 +691,7 @@ public class ObdenixVideo : ObdenixResourceControl<PBMediaElement>
     {
         // Only a playing video is paused and marked, so a video already paused by a script is not
         // resumed on return.
-        if (BaseControl.GetMediaState() == MediaState.Play)
+        if (BaseControl != null && BaseControl.GetMediaState() == MediaState.Play)
         {
             Pause();
 

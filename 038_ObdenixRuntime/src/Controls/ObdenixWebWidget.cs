@@ -218,10 +218,6 @@ public class ObdenixWebWidget : BrowserBasedObdenixControl<ObdenixChromiumWebBro
                 webViewRequestHandler.Authentication = _authentication;
             }
 
-            _html = "<!DOCTYPE html><html lang = \"en\">";
-
-            _html += "<head><meta charset = \"utf-8\"/><title></title></head><body>\r\n\r\n";
-
             // evaluate script inside text
             try
             {
@@ -242,6 +238,10 @@ public class ObdenixWebWidget : BrowserBasedObdenixControl<ObdenixChromiumWebBro
             {
                 Common.Logging.Log.Error(ex);
             }
+            _html = "<!DOCTYPE html><html lang = \"en\">";
+
+            _html += "<head><meta charset = \"utf-8\"/><title></title></head><body>\r\n\r\n";
+
             _html += html;
             
             _html += "\r\n\r\n</body></html>";
@@ -333,21 +333,21 @@ public class ObdenixWebWidget : BrowserBasedObdenixControl<ObdenixChromiumWebBro
     {
         try
         {
-            // Preparation is cached once and never invalidated.
-            if (_injectionScriptPerepared == null)
+            // Preparation is cached on the script text and redone only when the script changes.
+            string script = InjectionScript;
+            if (_injectionScriptPerepared == null || !script.Equals(_injectionScriptPerepared.Text))
             {
-                var ht = await ScriptHelper.PrepareEvalTextAsync(InjectionScript, true).ConfigureAwait(true);
+                var ht = await ScriptHelper.PrepareEvalTextAsync(script, true).ConfigureAwait(true);
                 _injectionScriptPerepared = ht;
             }
             if (_injectionScriptPerepared != null)
             {
                 var result = await ScriptHelper.EvalPreparedTextAsync(_injectionScriptPerepared).ConfigureAwait(true);
-                // The evaluated result overwrites the InjectionScript property itself. Later loads
-                // therefore run the already evaluated text.
-                InjectionScript = result;
+                // The evaluated result is run; the InjectionScript property keeps its source text.
+                script = result;
             }
 
-            await BaseControl.EvaluateScriptAsync("eval", InjectionScript);
+            await BaseControl.EvaluateScriptAsync("eval", script);
         }
         catch (Exception ex)
         {

@@ -100,9 +100,9 @@ namespace Obdenix.Runtime.Controls
                         offset,
                         new Point(offset.X + element.DesiredSize.Width, offset.Y + element.DesiredSize.Height)));
 
-                    // In vertical mode this holds the right edge of the last child. It is returned
+                    // In vertical mode this holds the furthest right edge of any child. It is returned
                     // as the panel width despite its name.
-                    panelHeight = offset.X + element.DesiredSize.Width;
+                    panelHeight = Math.Max(panelHeight, offset.X + element.DesiredSize.Width);
 
                     if (element.DesiredSize.Width > maxPanelWidth)
                         maxPanelWidth = element.DesiredSize.Width;
@@ -145,10 +145,10 @@ namespace Obdenix.Runtime.Controls
                         offset,
                         new Point(offset.X + element.DesiredSize.Width, offset.Y + element.DesiredSize.Height)));
 
-                    // In horizontal mode this holds the bottom edge of the last child, used as the
+                    // In horizontal mode this holds the furthest bottom edge of any child, used as the
                     // panel height despite its name. Example: rows of heights 30 then 20 give 30 +
                     // 20 = 50.
-                    panelWidth = offset.Y + element.DesiredSize.Height;
+                    panelWidth = Math.Max(panelWidth, offset.Y + element.DesiredSize.Height);
 
                     if (element.DesiredSize.Height > maxPanelHeight)
                         maxPanelHeight = element.DesiredSize.Height;

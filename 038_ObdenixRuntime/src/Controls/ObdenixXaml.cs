@@ -501,12 +501,16 @@ namespace Obdenix.Runtime.Controls
                 // Refreshes straight away from the new source. A value that is not IEnumerable
                 // arrives as null.
                 obdenixChartSeries.UpdateFromSpecialSource(e.NewValue as IEnumerable);
-                // Detaches the old collection from the shared map and its Changed event before the
-                // new source is registered.
+                // Removes this series from the old collection's list, and detaches the collection
+                // from the shared map and its Changed event once no series remain on it.
                 if (e.OldValue is ObjectElementCollection oldCollection && _dataSourcesAttachedToChartSeries.ContainsKey(oldCollection))
                 {
-                    _dataSourcesAttachedToChartSeries.Remove(oldCollection);
-                    oldCollection.Changed -= OnCollectionChanged;
+                    _dataSourcesAttachedToChartSeries[oldCollection]?.Remove(obdenixChartSeries);
+                    if (_dataSourcesAttachedToChartSeries[oldCollection] == null || _dataSourcesAttachedToChartSeries[oldCollection].Count == 0)
+                    {
+                        _dataSourcesAttachedToChartSeries.Remove(oldCollection);
+                        oldCollection.Changed -= OnCollectionChanged;
+                    }
                 }
                 if (e.NewValue is ObjectElementCollection newCollection)
                 {
@@ -544,12 +548,13 @@ namespace Obdenix.Runtime.Controls
                 {
                     a.Value?.Remove(sender);
                 }
-                // Changed is dropped only for collections whose list is empty or null. The key
-                // itself stays in the map.
+                // Changed is dropped only for collections whose list is empty or null. Those keys
+                // also leave the map.
                 foreach (var collection in _dataSourcesAttachedToChartSeries.Where(a => a.Value == null || a.Value.Count == 0)
-                    .Select(a => a.Key))
+                    .Select(a => a.Key).ToList())
                 {
                     collection.Changed -= OnCollectionChanged;
+                    _dataSourcesAttachedToChartSeries.Remove(collection);
                 }
             }
         }

@@ -148,6 +148,11 @@ public class ScrollableItemsControl : TemplateItemsControl
 
     private void RestoreControlFromImage()
     {
+        if (_contentPresenter == null || _itemsPresenter == null)
+        {
+            return;
+        }
+
         // Clearing the content drops the only reference this control holds to the snapshot bitmap.
         _contentPresenter!.Content = null;
         _itemsPresenter!.Visibility = Visibility.Visible;

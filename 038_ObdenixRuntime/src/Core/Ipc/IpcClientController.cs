@@ -78,8 +78,10 @@ namespace Obdenix.Runtime.Core.Ipc
 				// held.
 				var _builder = _sb;
 				_builder.Clear();
-				// The response is every line read until Peek reports -1. AppendLine adds a newline
-				// after each line, so the result ends with one.
+				// The response is the first line, awaited until it arrives, plus every further line
+				// read until Peek reports -1. AppendLine adds a newline after each line, so the
+				// result ends with one.
+				_builder.AppendLine(await _reader.ReadLineAsync().ConfigureAwait(false));
 				while (_reader.Peek() != -1)
 				{
 					_builder.AppendLine(await _reader.ReadLineAsync().ConfigureAwait(false));

@@ -135,6 +135,8 @@ namespace Obdenix.Runtime.Core.Sip
             // The media session is created before the previous call is ended. EndCall then
             // declines a pending incoming call, hangs up an active one, or cancels an outgoing
             // attempt.
+            _userAgent.RemotePutOnHold -= OnRemotePutOnHold;
+            _userAgent.RemoteTookOffHold -= OnRemoteTookOffHold;
             _userAgent.RemotePutOnHold += OnRemotePutOnHold;
             _userAgent.RemoteTookOffHold += OnRemoteTookOffHold;
 
@@ -261,6 +263,8 @@ namespace Obdenix.Runtime.Core.Sip
             }
 
             MediaSession = CreateMediaSession();
+            _userAgent.RemotePutOnHold -= OnRemotePutOnHold;
+            _userAgent.RemoteTookOffHold -= OnRemoteTookOffHold;
             _userAgent.RemotePutOnHold += OnRemotePutOnHold;
             _userAgent.RemoteTookOffHold += OnRemoteTookOffHold;
 
@@ -421,7 +425,7 @@ namespace Obdenix.Runtime.Core.Sip
         private void CallFinished(SIPDialogue dialogue)
         {
             _pendingIncomingCall = null;
-            CallEnded.Invoke(this, dialogue?.RemoteUserField?.ToParameterlessString() ?? "unknown");
+            CallEnded?.Invoke(this, dialogue?.RemoteUserField?.ToParameterlessString() ?? "unknown");
         }
 
         private void IncomingCallCancelled(ISIPServerUserAgent uas, SIPRequest cancelRequest)

@@ -170,7 +170,7 @@ namespace Obdenix.Runtime.Core.Sip
 
         public async Task SendTtsAsync(string text)
         {
-            _sipClient?.SendTtsAsync(text);
+            await (_sipClient?.SendTtsAsync(text) ?? Task.CompletedTask).ConfigureAwait(false);
         }
 
         public void EndCurrentCall()
@@ -223,7 +223,7 @@ namespace Obdenix.Runtime.Core.Sip
         {
             if (disposing)
             {
-                _sipClient.Shutdown();
+                _sipClient?.Shutdown();
 
                 _sipTransportManager.Shutdown();
 

@@ -94,8 +94,8 @@ namespace Obdenix.Runtime
 
         /// <summary>
         /// Writes the value as its ToString() text, and null is stored as an empty string. With an
-        /// accessibility, the row is fully replaced including its permissions. Without one, REPLACE
-        /// also rewrites the row, so Accessibility falls back to the column default 0. Returns
+        /// accessibility, the row is fully replaced including its permissions. Without one, only
+        /// the value is written; an existing row keeps its Accessibility, a new row gets 0. Returns
         /// false for an empty name and default(false) when the write fails and is logged.
         /// </summary>
         public static async Task<bool> SaveVariableValueToDatabaseAsync(string obdenixId, string name, object value, DatabaseAccessibility? externalAccessibility, bool directExternalAccess = false)
@@ -126,7 +126,7 @@ namespace Obdenix.Runtime
                         }
                         else
                         {
-                            command.CommandText = @"REPLACE INTO Variables (Name, Value) VALUES (@Name, @Value);";
+                            command.CommandText = @"INSERT OR IGNORE INTO Variables (Name, Value) VALUES (@Name, @Value); UPDATE Variables SET Value=@Value WHERE Name=@Name;";
                             command.Parameters.AddWithValue("@Name", name);
                             command.Parameters.AddWithValue("@Value", value?.ToString() ?? string.Empty);
                         }
@@ -250,8 +250,10 @@ namespace Obdenix.Runtime
             {
                 using (var transaction = command.Connection.BeginTransaction())
                 {
-                    // Both this and CleanObdenixEdgeTableAsync append VACUUM to their DELETE, and
-                    // that VACUUM runs inside the open transaction.
+                    command.Transaction = transaction;
+
+                    // Both this and CleanObdenixEdgeTableAsync append VACUUM to their DELETE only
+                    // outside a transaction, so VACUUM runs once after the commit below.
                     await ClearEdgeTitleMapAsync(obdenixId, command);
 
                     foreach (var dsPair in edgeMapping)
@@ -274,6 +276,10 @@ namespace Obdenix.Runtime
                     await CleanObdenixEdgeTableAsync(obdenixId, command).ConfigureAwait(false);
 
                     transaction.Commit();
+
+                    command.Transaction = null;
+                    command.CommandText = @"VACUUM;";
+                    await command.ExecuteNonQueryAsync().ConfigureAwait(false);
                 }
 
                 return null;
@@ -384,7 +390,8 @@ namespace Obdenix.Runtime
 
             // Removes every edge row with no mapping pointing at it. This must run after the
             // remap, or devices about to be mapped again would be deleted.
-            command.CommandText = @"DELETE FROM ObdenixEdge WHERE Rowid IN(SELECT ObdenixEdge.Rowid FROM ObdenixEdge LEFT JOIN ObdenixEdgeMapping ON ObdenixEdge.Rowid=ObdenixEdgeMapping.Edge WHERE ObdenixEdgeMapping.Edge IS NULL); VACUUM;";
+            command.CommandText = @"DELETE FROM ObdenixEdge WHERE Rowid IN(SELECT ObdenixEdge.Rowid FROM ObdenixEdge LEFT JOIN ObdenixEdgeMapping ON ObdenixEdge.Rowid=ObdenixEdgeMapping.Edge WHERE ObdenixEdgeMapping.Edge IS NULL);"
+                + (command.Transaction == null ? " VACUUM;" : string.Empty);
             await command.ExecuteNonQueryAsync().ConfigureAwait(false);
         }
 
@@ -407,7 +414,7 @@ namespace Obdenix.Runtime
         {
             if (string.IsNullOrEmpty(obdenixId)) throw new ArgumentNullException(nameof(obdenixId));
 
-            command.CommandText = @"DELETE FROM ObdenixEdgeMapping; VACUUM";
+            command.CommandText = command.Transaction == null ? @"DELETE FROM ObdenixEdgeMapping; VACUUM" : @"DELETE FROM ObdenixEdgeMapping;";
             return await command.ExecuteNonQueryAsync().ConfigureAwait(false);
         }
 

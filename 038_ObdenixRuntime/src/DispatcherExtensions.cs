@@ -248,10 +248,11 @@ namespace Obdenix.Runtime
             // avoids a useless callback.
             if (cancellationToken != CancellationToken.None)
             {
-                // The registration is never disposed, so it stays attached to the token's source
-                // until that source is disposed. Cancelling only completes the returned task
-                // early; the callback itself is not stopped and may still run to the end.
-                cancellationToken.Register(() => tcs.TrySetCanceled());
+                // The registration is disposed once the returned task completes. Cancelling only
+                // completes the returned task early; the callback itself is not stopped and may
+                // still run to the end.
+                var registration = cancellationToken.Register(() => tcs.TrySetCanceled());
+                _ = tcs.Task.ContinueWith(_ => registration.Dispose(), CancellationToken.None, TaskContinuationOptions.None, TaskScheduler.Default);
             }
 
 #pragma warning disable VSTHRD101
@@ -294,7 +295,8 @@ namespace Obdenix.Runtime
 
             if (cancellationToken != CancellationToken.None)
             {
-                cancellationToken.Register(() => tcs.TrySetCanceled());
+                var registration = cancellationToken.Register(() => tcs.TrySetCanceled());
+                _ = tcs.Task.ContinueWith(_ => registration.Dispose(), CancellationToken.None, TaskContinuationOptions.None, TaskScheduler.Default);
             }
 
 #pragma warning disable VSTHRD101

@@ -82,9 +82,17 @@ internal class DispatcherManager : IDispatcherManager
     {
         if (Application.Current == null || Application.Current.Dispatcher == null || Application.Current.Dispatcher.CheckAccess())
         {
-            // Here the action goes through Task.Factory.StartNew instead of running inline as the
-            // synchronous Run does, so the task may complete later.
-            return Task.Factory.StartNew(() => action());
+            // Here the action runs inline as the synchronous Run does; an exception it throws is
+            // carried by the returned task.
+            try
+            {
+                action();
+                return Task.CompletedTask;
+            }
+            catch (Exception ex)
+            {
+                return Task.FromException(ex);
+            }
         }
         else
         {

@@ -229,9 +229,9 @@ namespace Obdenix.Runtime
             else
             {
                 var response = RuntimePage.Current.ManagementServiceClient.CallGetEnvironmentVariable(VOIPVariableName);
-                // Unlike ReadVariable there is no null check, so a failed pipe call (null
-                // response) throws a NullReferenceException here.
-                json = (string)response.Result.Content; 
+                // As in ReadVariable, a failed pipe call (null response) gives null instead of
+                // throwing.
+                json = (string)response.Result?.Content; 
             }
 
             // An empty or missing value means "no VoIP configured" and returns null rather than a
@@ -264,7 +264,7 @@ namespace Obdenix.Runtime
             else
             {
                 var response = RuntimePage.Current.ManagementServiceClient.CallGetEnvironmentVariable(DisplayResolutionEnvironmentVariableName);
-                isFlagSet = (string)response.Result.Content; 
+                isFlagSet = (string)response.Result?.Content; 
             }
 
             // Any non-whitespace content counts as set, including "false"; the value itself is
@@ -295,7 +295,7 @@ namespace Obdenix.Runtime
             else
             {
                 var response = RuntimePage.Current.ManagementServiceClient.CallGetEnvironmentVariable(DebugModeVariableName);
-                debugMode = (string)response.Result.Content; 
+                debugMode = (string)response.Result?.Content; 
             }
 
             return debugMode;
@@ -311,7 +311,7 @@ namespace Obdenix.Runtime
             else
             {
                 var response = RuntimePage.Current.ManagementServiceClient.CallGetEnvironmentVariable(UserDefinedEncryptionKey);
-                key = (string)response.Result.Content; 
+                key = (string)response.Result?.Content; 
             }
 
             return key;

@@ -336,7 +336,7 @@ namespace Obdenix.Runtime.ExitPoints
                                     // A missing WebAuthParameter becomes an empty Parameter value.
                                     var param = el.Element(ns + "WebAuthParameter")?.Value ?? string.Empty;
                                     el.Element(ns + "WebAuthScheme").Remove();
-                                    el.Element(ns + "WebAuthParameter").Remove();
+                                    el.Element(ns + "WebAuthParameter")?.Remove();
 
                                     el.AddEmptyToken("Authentication");
                                     var auth = el.Element(ns + "Authentication");
@@ -1192,7 +1192,7 @@ namespace Obdenix.Runtime.ExitPoints
                 string ogXml = originalXml;
                 Regex pattern = new Regex("(?<=\"SamplingInterval\": \")([0-9]+)(?=\")");
 
-                ogXml = pattern.Replace(ogXml, m => $"{double.Parse(m.Value, CultureInfo.InvariantCulture) / 1000d}");
+                ogXml = pattern.Replace(ogXml, m => (double.Parse(m.Value, CultureInfo.InvariantCulture) / 1000d).ToString(CultureInfo.InvariantCulture));
 
                 // Every "SamplingInterval" key is renamed, including ones whose value was not a
                 // plain integer.

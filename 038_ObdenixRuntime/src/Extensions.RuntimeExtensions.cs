@@ -70,6 +70,7 @@ namespace Obdenix.Runtime
                     // Control event scripts are stored in an attribute in the namespace bound to
                     // the "controls" prefix.
                     var ns = viewXml.GetNamespaceOfPrefix("controls");
+                    if (ns == null) { continue; }
                     foreach (var viewXmlElement in viewXml.Descendants())
                     {
                         //controls:ObdenixXaml.EventScripts

@@ -142,11 +142,10 @@ internal static class FileHelper
     /// <param name="content">The content of the file</param>
     public static void CreateFile(string path, string content)
     {
-        // For a bare file name the directory is empty, so the Directory calls below receive an
-        // empty string.
+        // For a bare file name the directory is empty, so no directory is created.
         var directory = Path.GetDirectoryName(path);
 
-        if (!Directory.Exists(directory))
+        if (!string.IsNullOrEmpty(directory) && !Directory.Exists(directory))
         {
             Directory.CreateDirectory(directory);
         }
@@ -173,7 +172,7 @@ internal static class FileHelper
     {
         var directory = Path.GetDirectoryName(path);
 
-        if (!Directory.Exists(directory))
+        if (!string.IsNullOrEmpty(directory) && !Directory.Exists(directory))
         {
             Directory.CreateDirectory(directory);
         }

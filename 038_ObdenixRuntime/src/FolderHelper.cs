@@ -97,9 +97,8 @@ internal static class FolderHelper
 
 
         var manifestFile = new FileInfo(Path.Combine(directory.FullName, name + ".pbmx"));
-        // OpenOrCreate does not truncate, so a shorter new package written over a longer old one
-        // keeps the old trailing bytes.
-        using (var fs = manifestFile.Open(FileMode.OpenOrCreate))
+        // Create truncates an existing file, so a new package fully replaces any old one.
+        using (var fs = manifestFile.Open(FileMode.Create))
         {
             await stream.CopyToAsync(fs);
         }
@@ -168,8 +167,8 @@ internal static class FolderHelper
         var tempFolder = new DirectoryInfo(Path.Combine(FolderPaths.ObdenixLocalStatePath, "Temp"));
         if (tempFolder.Exists)
         {
-            // Delete without recursion throws when the Temp folder is not empty.
-            tempFolder.Delete();
+            // Delete with recursion removes the Temp folder together with its contents.
+            tempFolder.Delete(true);
         }
     }
 

@@ -86,10 +86,10 @@ public static class BindingHelper
                                 // The walk starts from the grandparent of target, so the direct
                                 // parent itself is never checked.
                                 parent = VisualTreeHelper.GetParent(parent);
-                                // Reaching the root returns false even though the value has
-                                // already been written.
+                                // Reaching the root returns true, since the value has already
+                                // been written.
                                 if (parent == null)
-                                    return false;
+                                    return true;
 
                                 // The nearest ObdenixItemsControl or ObdenixTile wins, whichever
                                 // comes first going upward.
@@ -229,8 +229,7 @@ public static class BindingHelper
             // 2. Versuch: Über Objekt-Elemente (IsInListEditMode) / an Udts binden
             if (bindingExpression.ResolvedSource is ObjectElement udtSource)
             {
-                // Unlike the Data branch, this does not stop when neither write succeeds. The list
-                // update below still runs, and the method returns true.
+                // If neither write succeeds, the method returns false before any list update.
                 if (bindingExpression.ResolvedSourcePropertyName is string resolvedSourceName
                     && udtSource.Properties?[resolvedSourceName] is StringElement stringEmnt)
                 {
@@ -241,6 +240,10 @@ public static class BindingHelper
                     && double.TryParse(stringValue, out double val))
                 {
                     numbElement.SetValue(val);
+                }
+                else
+                {
+                    return false;
                 }
 
                 // Wurde in der Liste geändert? Dann die Änderung bei der ListElement triggern
@@ -271,10 +274,10 @@ public static class BindingHelper
                         while (parent != null)
                         {
                             // Same walk as in TryUpdateBindingSource: it starts at the grandparent
-                            // and returns false at the root.
+                            // and returns true at the root.
                             parent = VisualTreeHelper.GetParent(parent);
                             if (parent == null)
-                                return false;
+                                return true;
 
                             if (parent is ObdenixItemsControl itemsControl)
                             {
@@ -314,8 +317,7 @@ public static class BindingHelper
                     }
                 }
 
-                // Returns true for any ObjectElement source, including when the property was
-                // missing or the number failed to parse.
+                // Returns true for an ObjectElement source once the property value was written.
                 return true;
             }
         }

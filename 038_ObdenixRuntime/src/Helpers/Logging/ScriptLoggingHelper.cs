@@ -125,9 +125,9 @@ namespace Obdenix.Runtime.Helpers.Logging
                     // Only text after the first underscore of the first part is kept as the
                     // dataflow name.
                     var dataFlowName = firstUnderscore >= 0 ? dataFlowNameTemp[(firstUnderscore + 1)..] : dataFlowNameTemp;
-                    // "fn0__onOutput" becomes "0__onOutput" after removing "fn", and int.Parse
-                    // throws on it; the caller's catch then discards the details.
-                    var stepNumber = stepNumberTemp.Replace("fn", "").Trim('_');
+                    // "fn0__onOutput" becomes "0__onOutput" after removing "fn"; only the part
+                    // before the event suffix is kept as the step number.
+                    var stepNumber = stepNumberTemp.Replace("fn", "").Trim('_').Split('_')[0];
                     var stepType = GetDataFlowStepTypeName(dataFlowName, int.Parse(stepNumber));
 
                     var dataFlow = RuntimePage.Current.ViewerEngine.Obdenix.Data.Elements
@@ -217,10 +217,13 @@ namespace Obdenix.Runtime.Helpers.Logging
                     _ => "Data source",
                 };
 
-                if (!listElement.Columns.Any(p => p.Name.Equals(dataAccess.ColumnName, StringComparison.OrdinalIgnoreCase)))
+                if (!dataAccess.ColumnName.IsNullOrWhiteSpace() && !listElement.Columns.Any(p => p.Name.Equals(dataAccess.ColumnName, StringComparison.OrdinalIgnoreCase)))
                 {
                     return $"Column '{dataAccess.ColumnName}' not found in {errorListType} '{dataAccess.DataListName}'.";
                 }
+
+                if (dataAccess.IndexExpression.IsNullOrWhiteSpace())
+                    continue;
 
                 if (dataAccess.IndexExpression != null && int.TryParse(dataAccess.IndexExpression, out var index))
                 {

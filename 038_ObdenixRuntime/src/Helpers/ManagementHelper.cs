@@ -35,9 +35,9 @@ internal static class ManagementHelper
     /// <returns>True, if the credentials are valid.</returns>
     public static async Task<bool> IsValidOsCredentialsAsync(string username, string password)
     {
-        // ASCII encoding turns non-ASCII characters into '?', so such credentials differ from what
+        // UTF-8 encoding keeps non-ASCII characters, so the credentials match what
         // was typed.
-        var base64Credentials = Convert.ToBase64String(Encoding.ASCII.GetBytes(username + ":" + password));
+        var base64Credentials = Convert.ToBase64String(Encoding.UTF8.GetBytes(username + ":" + password));
 
         // After a success, matching credentials are accepted without contacting the service again.
         if (_credCache != null && _credCache.Equals(base64Credentials, StringComparison.InvariantCulture))
@@ -71,7 +71,7 @@ internal static class ManagementHelper
     public static async Task RestartAsync(string username, string password)
     {
         using var request = new HttpRequestMessage(HttpMethod.Post, new Uri("http://localhost:8080/api/control/restart"));
-        request.Headers.Authorization = new AuthenticationHeaderValue("Basic", Convert.ToBase64String(Encoding.ASCII.GetBytes(username + ":" + password)));
+        request.Headers.Authorization = new AuthenticationHeaderValue("Basic", Convert.ToBase64String(Encoding.UTF8.GetBytes(username + ":" + password)));
 
         await Instance.SendAsync(request).ConfigureAwait(continueOnCapturedContext: false);
     }

@@ -169,11 +169,11 @@ namespace Obdenix.Runtime
                         }
                     }
 
-                    // Only the preferred DNS server is set, so alternateDns has no effect here;
+                    // The alternate DNS server, when given, follows the preferred one;
                     // passing null clears the static DNS list.
                     if (Obdenix.StringExtensions.IsNotNullOrEmpty(preferredDns))
                     {
-                        ret = (uint)mo.InvokeMethod("SetDNSServerSearchOrder", new object[] { new string[] { preferredDns } });
+                        ret = (uint)mo.InvokeMethod("SetDNSServerSearchOrder", new object[] { Obdenix.StringExtensions.IsNotNullOrEmpty(alternateDns) ? new string[] { preferredDns, alternateDns } : new string[] { preferredDns } });
                     }
                     else
                     {

@@ -46,15 +46,14 @@ namespace Obdenix.Runtime
 
         public static async System.Threading.Tasks.Task RestartAsync(string username, string password)
         {
-            // fire-and-forget, since we cannot expect to receive a response when the Device Server restarts
+            // the request is awaited, so it is sent before the client is disposed
             using (var client = new System.Net.Http.HttpClient())
             {
                 client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Basic", System.Convert.ToBase64String(System.Text.Encoding.ASCII.GetBytes(username + ":" + password)));
 
                 var url = "http://localhost:8080/api/control/restart";
-                // The task is not awaited, and the client is disposed as soon as the call returns,
-                // so this method never reports failures.
-                client.PostAsync(url, null);
+                // The task is awaited before the client is disposed, so failures reach the caller.
+                await client.PostAsync(url, null);
             }
         }
 

@@ -45,7 +45,11 @@ internal class WebServerClient
     /// <param name="state">Activate - true, deactivate - false.</param>
     public async Task CallSetCloudStateAsync(bool state)
     {
-        await ClientRequestAsync("SetCloudConnectionState", state).ConfigureAwait(false);
+        var response = await ClientRequestAsync("SetCloudConnectionState", state, true).ConfigureAwait(false);
+        if (response == null)
+        {
+            throw new Exception("The web server request failed");
+        }
     }
 
     /// <summary>
@@ -107,7 +111,11 @@ internal class WebServerClient
                 OrganizationName = organizationName 
             };
 	        
-            await ClientRequestAsync("JoinObdenixHub", clientRequestDataModel).ConfigureAwait(false);
+            var response = await ClientRequestAsync("JoinObdenixHub", clientRequestDataModel, true).ConfigureAwait(false);
+            if (response == null)
+            {
+                throw new Exception("The web server request failed");
+            }
         }
         else
         {

@@ -17,6 +17,7 @@ namespace Obdenix.Runtime
     public class MoonsharpCustomDebugger : IDebugger, IDisposable
     {
         private bool _stepedInFunctionBody;
+        private bool _stepInAfterStepOut;
         private DebuggerAction _nextAction;
         private DebugService _debugService;
         private readonly List<WatchItem>[] _watchItems;
@@ -63,12 +64,18 @@ namespace Obdenix.Runtime
         // Ist für das Highlighten der aktuellen Zeile
         private void RefreshCodeView(SourceRef sourceCodeRef)
         {
+            if (_stepInAfterStepOut)
+            {
+                _stepInAfterStepOut = false;
+                DebugAction(new DebuggerAction { Action = DebuggerAction.ActionType.StepIn });
+                return;
+            }
             // A pause inside a different source is not shown; stepping out and back in moves
             // execution back toward the debugged source.
             if (SourceCode != null && sourceCodeRef != null && SourceCode.SourceID != sourceCodeRef.SourceIdx)
             {
+                _stepInAfterStepOut = true;
                 DebugAction(new DebuggerAction { Action = DebuggerAction.ActionType.StepOut });
-                DebugAction(new DebuggerAction { Action = DebuggerAction.ActionType.StepIn });
                 return;
             }
 

@@ -30,6 +30,7 @@ internal class MoonsharpDebuggerServer : IDisposable
     private StreamWriter _tcpClentStreamWriter;
     private TcpListener _serverSocket;
     private readonly Queue<DebuggerActionBase> _debuggerActionsQueue;
+    private volatile bool _disposed;
 
     #endregion Fields
 
@@ -258,6 +259,10 @@ internal class MoonsharpDebuggerServer : IDisposable
             Log.Error(ex);
 
         }
+        finally
+        {
+            IsInDebugProcess = false;
+        }
     }
 
     /// <summary>
@@ -266,12 +271,17 @@ internal class MoonsharpDebuggerServer : IDisposable
     /// </summary>
     private void ActionsQueue()
     {
-        while (true)
+        while (!_disposed)
         {
-            if (_debuggerActionsQueue.Count > 0)
+            DebuggerActionBase action = null;
+            lock (_debuggerActionsQueue)
             {
-                // dequeue the action then handle it
-                var action = _debuggerActionsQueue.Dequeue();
+                if (_debuggerActionsQueue.Count > 0)
+                    // dequeue the action then handle it
+                    action = _debuggerActionsQueue.Dequeue();
+            }
+            if (action != null)
+            {
 
                 try
                 {
@@ -413,7 +423,8 @@ internal class MoonsharpDebuggerServer : IDisposable
     /// </summary>
     private void SendTcpDataToDebuggerClient(DebuggerActionBase debuggerActionBase)
     {
-        _debuggerActionsQueue.Enqueue(debuggerActionBase);
+        lock (_debuggerActionsQueue)
+            _debuggerActionsQueue.Enqueue(debuggerActionBase);
     }
 
     #endregion Data Methods
@@ -434,6 +445,8 @@ internal class MoonsharpDebuggerServer : IDisposable
     {
         if (disposing)
         {
+            _disposed = true;
+
             if (_serverSocket != null)
                 _serverSocket.Stop();
 

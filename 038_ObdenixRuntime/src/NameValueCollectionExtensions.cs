@@ -111,7 +111,7 @@ namespace Obdenix.Runtime
         public static NameValueCollection Merge(this NameValueCollection value, NameValueCollection source)
         {
             // Copy keys from source
-            if (value != null)
+            if (value != null && source != null)
             {
                 foreach (string key in source.AllKeys)
                 {

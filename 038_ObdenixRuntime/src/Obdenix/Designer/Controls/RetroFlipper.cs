@@ -119,7 +119,7 @@ namespace Obdenix.Designer.Controls
 			EdgeCornerRadiusProperty =
 				DependencyProperty.Register("EdgeCornerRadius",
 					typeof(CornerRadius), typeof(RetroFlipper),
-						new PropertyMetadata(null));
+						new PropertyMetadata(default(CornerRadius)));
 			// Makes the control pick up its default style keyed by its own type, which supplies
 			// PART_Container.
 			DefaultStyleKeyProperty.OverrideMetadata(

@@ -83,12 +83,14 @@ public class ObdenixChromiumWebBrowser : Grid, IDisposable
             return;
         }
 
-        // The HwndHost browser is created on Loaded rather than here; until then Address and
-        // RequestHandler are buffered.
+        // The HwndHost browser is created on Loaded, or here when the control is already loaded;
+        // until then Address and RequestHandler are buffered.
         if (FullPower)
         {
             _fullPowerPending = true;
             Loaded += OnLoadedCreateHwndBrowser;
+            if (IsLoaded)
+                OnLoadedCreateHwndBrowser(this, null!);
         }
         else
         {

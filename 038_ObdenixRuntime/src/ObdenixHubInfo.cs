@@ -20,8 +20,8 @@ namespace Obdenix.Runtime
                 _hubUrl = value;
 
                 // Every assignment writes through to the database for the board the current viewer
-                // engine runs. That includes the assignment in FromXml, so setting this outside a
-                // running page needs RuntimePage.Current to be available.
+                // engine runs, so setting this outside a running page needs RuntimePage.Current
+                // to be available.
                 DatabaseHelper.WriteVisualizationProperty(RuntimePage.Current.ViewerEngine.ObdenixID,
                     "HubUrl", 
                     value);
@@ -91,10 +91,12 @@ namespace Obdenix.Runtime
             var obdeNixID = ObjectContext.Get("ObdenixID", RuntimePage.Current.ViewerEngine.ObdenixID);
             var urlFromDb = DatabaseHelper.ReadVisualizationProperty(obdeNixID, "HubUrl");
             var keyFromDb = DatabaseHelper.ReadVisualizationProperty(obdeNixID, "HubUserGroupKey");
-            // An empty or missing database value falls back to the XML value. The setter then
-            // writes the chosen value back to the database.
-            result.HubUrl = (String.IsNullOrEmpty(urlFromDb)) ? hubUrl : urlFromDb;
-            result.UserGroupKey = (String.IsNullOrEmpty(keyFromDb)) ? userGroupKey : keyFromDb;
+            // An empty or missing database value falls back to the XML value. The chosen value
+            // is then written back to the database for the same board.
+            result._hubUrl = (String.IsNullOrEmpty(urlFromDb)) ? hubUrl : urlFromDb;
+            DatabaseHelper.WriteVisualizationProperty(obdeNixID, "HubUrl", result._hubUrl);
+            result._userGroupKey = (String.IsNullOrEmpty(keyFromDb)) ? userGroupKey : keyFromDb;
+            DatabaseHelper.WriteVisualizationProperty(obdeNixID, "HubUserGroupKey", result._userGroupKey);
             
 
             return result;

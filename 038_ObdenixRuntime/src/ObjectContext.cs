@@ -389,7 +389,7 @@ namespace Obdenix.Runtime
             if (_stack != null)
             {
                 var s = _stack.ToArray();
-                for (int i = s.Length - 1; i >= 0; i--)
+                for (int i = 0; i < s.Length; i++)
                 {
                     foreach (var item in s[i]._data)
                     {

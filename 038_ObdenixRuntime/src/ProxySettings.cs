@@ -69,10 +69,10 @@ namespace Obdenix.Runtime
             using (var rKey = Registry.CurrentUser.OpenSubKey(KeyPath, true))
             {
                 rKey.SetValue("ProxyEnable", 0);
-                // DeleteValue throws if the value is already absent, for example when Disable is
+                // DeleteValue skips a value that is already absent, for example when Disable is
                 // called twice.
-                rKey.DeleteValue("ProxyServer");
-                rKey.DeleteValue("ProxyOverride");
+                rKey.DeleteValue("ProxyServer", false);
+                rKey.DeleteValue("ProxyOverride", false);
 
                 return (int)rKey.GetValue("ProxyEnable", 1) == 0;
             }

@@ -6,8 +6,7 @@ namespace Obdenix.Runtime
     {
         /// <summary>
         /// lessThanKb of -1 turns the size filter off. For web access only readable files are
-        /// listed. Entries are sorted by file name ignoring case. Values are not JSON-escaped, so a
-        /// quote in a name breaks the output.
+        /// listed. Entries are sorted by file name ignoring case. Values are JSON-escaped.
         /// </summary>
         public static string ReadListAsJson(System.Collections.Generic.IEnumerable<Resource> resources, bool forWebAccessValue = false, double lessThanKb = -1)
         {
@@ -30,12 +29,12 @@ namespace Obdenix.Runtime
 
                         var (source, path, file) = r.Parts;
                         builder
-                            .Append("\t\t{ \"ID\": \"").Append(fileResource.ID)
-                            .Append("\", \"path\": \"").Append(path)
-                            .Append("\", \"file\": \"").Append(file)
+                            .Append("\t\t{ \"ID\": \"").Append(System.Web.HttpUtility.JavaScriptStringEncode(fileResource.ID))
+                            .Append("\", \"path\": \"").Append(System.Web.HttpUtility.JavaScriptStringEncode(path))
+                            .Append("\", \"file\": \"").Append(System.Web.HttpUtility.JavaScriptStringEncode(file))
                             .Append("\", \"canRead\": \"").Append(fileResource.CanRead)
                             .Append("\", \"canWrite\": \"").Append(fileResource.CanWrite)
-                            .Append("\", \"source\": \"").Append(source)
+                            .Append("\", \"source\": \"").Append(System.Web.HttpUtility.JavaScriptStringEncode(source))
                             .Append("\" }");
                     }
                 }

@@ -190,13 +190,12 @@ namespace Obdenix.Runtime
 			}
 
 			/// <summary>
-			/// The network list is fetched in the background and the task is not awaited, so the
-			/// LAN and WiFi lines below use the list from an earlier call. On the first call that
-			/// list is null and both end up empty.
+			/// The network list is fetched on a background thread and waited for, so the LAN and
+			/// WiFi lines below use the current list.
 			/// </summary>
 			public void RefreshNetworkData()
 			{
-				_ = Task.Run(async () => { _networks = await Network.GetNetworkInformationAsync(); });
+				_networks = Task.Run(async () => await Network.GetNetworkInformationAsync()).GetAwaiter().GetResult();
 				// Writing HostIpAddress calls SetProperty and never goes through the refreshing
 				// getter, so this does not recurse.
 				HostIpAddress = Network.GetCurrentIpv4Address();

@@ -100,11 +100,13 @@ public partial class DisplayImageOrIcon
 	}
 	
 	/// <summary>
-	/// Visibility is only ever set to Visible here, so switching from an image to an icon, or to an
-	/// empty value, leaves the earlier element shown.
+	/// Both elements are collapsed first, so only the element matching the new value is shown.
 	/// </summary>
 	private void UpdateSource(object source)
 	{
+		Image.Visibility = Visibility.Collapsed;
+		Icon.Visibility = Visibility.Collapsed;
+
 		switch (source)
 		{
 			case BitmapImage bitmapImage:

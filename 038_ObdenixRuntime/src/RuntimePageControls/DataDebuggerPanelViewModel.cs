@@ -640,7 +640,7 @@ public class DataDebuggerPanelViewModel : INotifyPropertyChanged
             case FunctionScriptParameterType.Number:
                 // Numbers are parsed invariantly, so "1.5" works and "1,5" does not. Text that
                 // fails to parse becomes 0 instead of raising an error.
-                return double.TryParse(raw, NumberStyles.Any, CultureInfo.InvariantCulture, out var d) ? d : 0d;
+                return double.TryParse(raw, NumberStyles.Float, CultureInfo.InvariantCulture, out var d) ? d : 0d;
             case FunctionScriptParameterType.Boolean:
                 // Unparseable or null text becomes false. bool.TryParse accepts "true" and "True"
                 // but not "1".

@@ -579,10 +579,15 @@ public class DataDebuggerPreviewViewModel : INotifyPropertyChanged, IDisposable
                 return;
             }
 
+            // Arguments follow the order of ScriptParameters as built in LoadData when this node is
+            // selected; otherwise each parameter gets its type default.
+            var args = isViewingThisItem && ScriptParameters != null
+                ? ScriptParameters.Select(p => p.Value).ToArray()
+                : script.Parameters.Select(p => GetFunctionDefaultValue(p)).ToArray();
+
             _ = Task.Run(async () =>
             {
-                // Arguments follow the order of ScriptParameters as built in LoadData.
-                var result = await ScriptHelper.EvalFuncAsync(script.Name, ScriptParameters.Select(p => p.Value).ToArray()).ConfigureAwait(false);
+                var result = await ScriptHelper.EvalFuncAsync(script.Name, args).ConfigureAwait(false);
                 
                 if (isViewingThisItem)
                 {

@@ -81,9 +81,8 @@ namespace Obdenix.Runtime
 					screen.View =
 						string.Concat(el.Nodes().Select(x => x.ToString()).ToArray());
 					// Styles are taken from the children of the first child of the first child of
-					// View, so View must contain at least two levels of nested elements or this
-					// throws.
-					foreach (var child in ((el.FirstNode as XElement).FirstNode as XElement)!.Elements()
+					// View; if View has fewer than two levels of nested elements, no styles are read.
+					foreach (var child in (((el.FirstNode as XElement)?.FirstNode as XElement)?.Elements() ?? Enumerable.Empty<XElement>())
 					             .Where(x => x.Name.LocalName.Equals("Style", StringComparison.Ordinal)))
 					{
 						var content = child.ToString();
@@ -98,7 +97,7 @@ namespace Obdenix.Runtime
 								content = ConvertPbmxDataSchemeToLocalFolderInUriStyle(content, obdeNixID);
 							}
 						}
-						else if (content.Contains("~CF://"))
+						if (content.Contains("~CF://"))
 						{
 							var obdeNixID = ObjectContext.Get("ObdenixID", string.Empty);
 							if (obdeNixID.IsNotNullOrEmpty())

@@ -18,7 +18,7 @@ namespace Obdenix.Runtime.Scripting
 			var handlerConstant = Expression.Constant(handler);
 			// The handler gets the delegate's own arguments plus the first argument repeated at
 			// the end, e.g. (sender, e) becomes [sender, e, sender].
-			var args = methodParameters.Concat(new[] { methodParameters[0] }).ToArray();
+			var args = methodParameters.Concat(new[] { methodParameters[0] }).Select(p => (Expression)Expression.Convert(p, typeof(object))).ToArray();
 			var argsArray = Expression.NewArrayInit(typeof(object), args);
 			var body = Expression.Call(handlerConstant, handler.GetType().GetMethod("ControlEventHandlerAsync"), argsArray);
 			// The call is wrapped in a void block so the lambda fits delegate types that return

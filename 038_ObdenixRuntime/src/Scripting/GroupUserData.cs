@@ -26,6 +26,9 @@ namespace Obdenix.Runtime.Scripting
     {
         public GroupUserData(List<FrameworkElement> controls) : base(controls) { }
 
+        // Elements shown only for a snapshot; they are collapsed again once the group is rendered.
+        private readonly List<FrameworkElement> _collapsedForSnapshot = new List<FrameworkElement>();
+
         //Properties
         [MoonSharpVisible(true)]
         public bool Visible
@@ -235,7 +238,7 @@ namespace Obdenix.Runtime.Scripting
         }
 
         [MoonSharpVisible(true)]
-        public async void SaveScreenshotToOneDrive(string connection, string folder, string filename)
+        public void SaveScreenshotToOneDrive(string connection, string folder, string filename)
         {
             filename = FileHelper.EnsurePngExtension(filename);
 
@@ -291,7 +294,7 @@ namespace Obdenix.Runtime.Scripting
         }
 
         [MoonSharpVisible(true)]
-        public async void SaveScreenshotToSharePoint(string connection, string folder, string filename)
+        public void SaveScreenshotToSharePoint(string connection, string folder, string filename)
         {
             filename = FileHelper.EnsurePngExtension(filename);
 
@@ -422,11 +425,18 @@ namespace Obdenix.Runtime.Scripting
                 // stays valid for the crop that follows.
                 controls.Add(control);
 
-                // Restore visibility if it was collapsed before
+                // Visibility is restored once the group has been rendered
                 if (hidden)
-                    control.Visibility = Visibility.Collapsed;
+                    _collapsedForSnapshot.Add(control);
             }
             return controls;
+        }
+
+        private void RestoreCollapsed()
+        {
+            foreach (var control in _collapsedForSnapshot)
+                control.Visibility = Visibility.Collapsed;
+            _collapsedForSnapshot.Clear();
         }
 
         private async Task WaitForRender(FrameworkElement control)
@@ -451,7 +461,10 @@ namespace Obdenix.Runtime.Scripting
             var firstControl = controls[0] as Obdenix.Runtime.Controls.ObdenixControl;
             var layoutGrid = firstControl?.GetParent<ObdenixGrid>();
             if (layoutGrid == null)
+            {
+                RestoreCollapsed();
                 throw new InvalidOperationException("Parent layoutGrid not found.");
+            }
 
             double minX = controls.Min(c => c.Margin.Left);
             double minY = controls.Min(c => c.Margin.Top);
@@ -474,6 +487,7 @@ namespace Obdenix.Runtime.Scripting
 
             // Full-grid bitmap at monitor DPI (crisp)
             var fullBmp = Obdenix.Runtime.Helpers.ScreenshotManager.RenderVisualAtDisplayDpi(layoutGrid);
+            RestoreCollapsed();
             if (fullBmp.CanFreeze) fullBmp.Freeze();
 
             // Convert DIP crop rect to physical pixels using the same DPI as the render

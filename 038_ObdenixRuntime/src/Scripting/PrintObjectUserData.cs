@@ -160,7 +160,11 @@ namespace Obdenix.Runtime.Scripting
 
                 // The dialog is created once and reused. PrintDocument prints without showing it.
                 if (_printDialog == null)
+                {
                     _printDialog = new PrintDialog();
+                    if (!PrinterName.IsNullOrWhiteSpace())
+                        _printDialog.PrintQueue = new System.Printing.LocalPrintServer().GetPrintQueue(PrinterName);
+                }
 
                 // Orientation is applied again on every print, so changing Landscape between calls
                 // takes effect.

@@ -29,7 +29,15 @@ namespace Obdenix.Runtime.Scripting
         [MoonSharpVisible(true)]
         public DynValue Background
         {
-            get { return Value.Background == null ? DynValue.Nil : UserData.Create(Value.Background); }
+            get
+            {
+                var background = DynValue.Nil;
+                DispatcherHelper.Run(() =>
+                {
+                    background = Value.Background == null ? DynValue.Nil : UserData.Create(Value.Background);
+                });
+                return background;
+            }
             set
             {
                 if (value == null || value.Type != DataType.UserData || value.UserData == null ||
@@ -38,7 +46,7 @@ namespace Obdenix.Runtime.Scripting
                     throw new ArgumentException($"Screen background must be of type {nameof(SolidColorBrush)}.");
                 }
 
-                Value.Background = value.UserData.Object as SolidColorBrush;
+                DispatcherHelper.Run(() => Value.Background = value.UserData.Object as SolidColorBrush);
             }
         }
 
@@ -198,6 +206,12 @@ namespace Obdenix.Runtime.Scripting
         {
             FrameworkElement control = null;
 
+            if (Value != null && !Value.CheckAccess())
+            {
+                DispatcherHelper.Run(() => control = CreateControl(type, left, top, width, height));
+                return control;
+            }
+
             switch (type)
             {
                 case ControlTypes.Image:
@@ -285,7 +299,9 @@ namespace Obdenix.Runtime.Scripting
         {
             if (panel != null && panel is Panel)
             {
-                return panel.Children.Count;
+                var count = 0;
+                DispatcherHelper.Run(() => count = panel.Children.Count);
+                return count;
             }
             return 0;
         }
@@ -307,7 +323,7 @@ namespace Obdenix.Runtime.Scripting
 
                 Controls.Remove(kvp.Key);
 
-                DispatcherHelper.Run(() => Value.Children.Remove(kvp.Value));
+                DispatcherHelper.Run(() => (kvp.Value.Parent as Panel)?.Children.Remove(kvp.Value));
             }
         }
 

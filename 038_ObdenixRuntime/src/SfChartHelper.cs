@@ -236,7 +236,7 @@ namespace Obdenix.Runtime
                         // The stops are spread over the distance from startValue to value, not
                         // over the whole scale. For example, start 0 and value 50 put the stops at
                         // 0, 15, 35, 40 and 49.
-                        var stopOffset = startAbsolute * stopOffsets[i];
+                        var stopOffset = (value - startValue) * stopOffsets[i];
                         Color color = Color.FromArgb(alphaValues[i], mainColor.R, mainColor.G, mainColor.B);
                         gradientStops.Add(new GaugeGradientStop()
                         {

@@ -53,12 +53,13 @@ namespace Obdenix.Runtime
                 if (screenStyle != null && screenStyle.Xaml.IsNotNullOrWhiteSpace())
                 {
                     Style? style = null;
-                    // For TextBlock the stored Style object is reused as is. Any other target type
-                    // needs the XAML re-parsed so that TargetType and BasedOn can be rewritten.
+                    // For TextBlock the stored Style object is reused, copied first if unsealed. Any
+                    // other target type needs the XAML re-parsed so that TargetType and BasedOn can
+                    // be rewritten.
                     if (targetType == DefaultTargetType)
                     {
                         // Vorhandener Style wird direkt genutzt.
-                        style = UpdateStyleCustomFonts(screenStyle.Style);
+                        style = UpdateStyleCustomFonts(screenStyle.Style is { IsSealed: false } storedStyle ? CloneStyleViaXaml(storedStyle) ?? CloneStyleManually(storedStyle) : screenStyle.Style);
                     }
                     else if (screenStyle.Xaml.IsNotNullOrWhiteSpace())
                     {
@@ -115,7 +116,7 @@ namespace Obdenix.Runtime
 
                     // Ausnahme: TextDecorations werden abweichend von Setzern konstruiert:
                     // <Setter.Value><TextDecorationCollection> .. </TextDecorationCollection></Setter.Value>
-                    element.Elements().Where(e => e.Attribute("Property").Value == "TextDecorations").Remove();
+                    element.Elements().Where(e => e.Attribute("Property")?.Value == "TextDecorations").Remove();
                 }
                 return UpdateStyleCustomFonts(XamlReader.Parse(element.ToString()) as Style);
             }

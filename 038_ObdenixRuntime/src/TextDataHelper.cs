@@ -47,9 +47,9 @@ namespace Obdenix.Runtime
                     // The ID is required only for the local schemes. It throws if blank, and that
                     // is caught below like any other failure.
                     uri = UriSchemeHelper.ConvertPmbxSchemes(uri, obdeNixID.GetOrThrowIfNullOrWhiteSpace(nameof(obdeNixID)), preview: preview);
-                    // The converted URI is still in ms-appx or ms-appdata form and is opened as a
-                    // file path as is.
-                    var fileInfo = new FileInfo(uri.ToString());
+                    // The converted ms-appx or ms-appdata URI is opened as a file in the program's
+                    // folder or in the local state folder.
+                    var fileInfo = new FileInfo(UriSchemeHelper.ConvertAppDataSchemeToLocalFolder(uri.ToString().Replace("ms-appx:///", AppContext.BaseDirectory))!);
                     using var fileStream = fileInfo.OpenRead();
                     using var sr = new StreamReader(fileStream);
                     result = await sr.ReadToEndAsync().ConfigureAwait(true);

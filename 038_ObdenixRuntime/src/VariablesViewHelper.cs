@@ -24,7 +24,7 @@ namespace Obdenix.Runtime
             {
                 return ("Null");
             }
-            var itemType = items.GetType().GetGenericArguments()[0];
+            var itemType = items.GetType().IsArray ? items.GetType().GetElementType() : (items.GetType().GetGenericArguments().FirstOrDefault() ?? typeof(object));
             int collectionCount = 0;
             if (items is IList)
             {

@@ -703,6 +703,14 @@ namespace Obdenix.Runtime
             catch (Exception ex)
             {
                 Log.Error(ex);
+
+                // A start that fails after the ID is stored is stopped, so its partial state is
+                // cleaned up and the same project can be started again.
+                if (ObdenixID != null && ObdenixID == obdeNixDescription?.ID)
+                {
+                    await StopObdenixAsync(false).ConfigureAwait(true);
+                }
+
                 throw;
             }
             finally

@@ -148,10 +148,10 @@ namespace Obdenix.Runtime
                         // delete defect obdenix visualization
                         try
                         {
-                            // DefaultObdenixKey is the property key "DefaultObdenix", not a
-                            // board ID. The call is not awaited, so any failure in it is not
-                            // caught here.
-                            _ = DeleteObdenixAsync(DefaultObdenixKey);
+                            // The defective board was never added to the collection, so its
+                            // folder and package file are removed directly.
+                            FolderHelper.DeleteObdenixFolder(folder.Name);
+                            FolderHelper.DeleteObdenixPackageFile(folder.Name);
                             Log.Error($"Could not load visualization with ID: {folder.FullName}. It was deleted.");
                         }
                         catch
@@ -270,8 +270,8 @@ namespace Obdenix.Runtime
         /// <returns>A task representing the asynchronous operation.</returns>
         public async Task<XElement> LoadXmlAsync()
         {
-            // A missing file or any read failure yields an empty Configuration element, so callers
-            // always get a usable root.
+            // A missing file or unparsable XML yields an empty Configuration element. Other read
+            // failures are logged and rethrown.
             var workspaceFile = new FileInfo(Path.Combine(FolderPaths.ObdenixLocalStatePath, RuntimeConfigFileName));
 
             // If the configuration file does not exist, return an empty collection.
@@ -296,8 +296,10 @@ namespace Obdenix.Runtime
             {
                 Log.Error(error);
             }
-            catch (Exception)
+            catch (Exception error)
             {
+                Log.Error(error);
+                throw;
             }
 
             return new XElement("Configuration");
@@ -525,7 +527,7 @@ namespace Obdenix.Runtime
 
                 // Change the active visualization to the one just installed in case the user hasn't
                 // activated a obdenix yet (= is still using the predefined default visualization).
-                if (Obdenixs.Count == 1 || String.IsNullOrEmpty(DefaultObdenix))
+                if (Obdenixs.Count == 1 || String.IsNullOrEmpty(DefaultObdenix) || DefaultObdenix.Equals(Constants.DefaultVisualizationId, StringComparison.InvariantCulture))
                     activate = true;
 
                 // add variables with set values to database before obdenix was activated

@@ -116,7 +116,9 @@ public class FlowController : BaseApiAuthController
         }
         catch ( Exception error )
         {
-            return Content( $"Error downloading Hub flow project file.\r\n{error.ToString()}" );
+            Log.Error( error, "Error downloading Hub flow project file." );
+            return StatusCode( StatusCodes.Status500InternalServerError,
+                               "Error downloading Hub flow project file." );
         }
     }
 

@@ -96,14 +96,17 @@ namespace Obdenix.HUB.Controllers
                 FallbackEmail = string.Empty,
             };
             
-            // A failed save is swallowed and the client still gets 200, so repeated or rejected
-            // registrations look the same as successful ones.
+            // A failed save returns 500, so the client does not take an unsaved registration
+            // for a successful one.
             try
             {
                 await _obdenixDatabase.PushNotificationSubscriptionsRepository.SavePushNotificationSubscriptionAsync(pushNotificationSubscription);
             }
-            catch (Exception)
-            {}
+            catch (Exception e)
+            {
+                Console.WriteLine(e);
+                return StatusCode(500);
+            }
 
             return Ok();
         }

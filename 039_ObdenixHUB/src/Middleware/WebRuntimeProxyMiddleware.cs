@@ -44,6 +44,11 @@ public class WebRuntimeProxyMiddleware
     private readonly ConcurrentDictionary<string, HttpMessageInvoker> _invokers = new();
 
     /// <summary>
+    /// One gate per instance id, so access-code submissions for an instance are checked one at a time.
+    /// </summary>
+    private static readonly ConcurrentDictionary<string, SemaphoreSlim> _accessCodeGates = new();
+
+    /// <summary>
     /// The same config is shared by every forward, the WebSocket tunnels included.
     /// </summary>
     private static readonly ForwarderRequestConfig _requestConfig = new()
@@ -1228,6 +1233,25 @@ window.WebSocket=Frozen;
                 // StringValues.ToString never returns null, so whenever a form was posted
                 // "submitted" is non-null. It stays null only without form content.
                 submitted = form["code"].ToString()?.Trim();
+            }
+
+            // Submissions for one instance take turns, and a wrong code holds the turn for one second,
+            // as a wrong password does at sign-in.
+            if (submitted != null)
+            {
+                var gate = _accessCodeGates.GetOrAdd(instanceId, _ => new SemaphoreSlim(1, 1));
+                await gate.WaitAsync(context.RequestAborted);
+                try
+                {
+                    if (submitted != code)
+                    {
+                        await Task.Delay(TimeSpan.FromSeconds(1), context.RequestAborted);
+                    }
+                }
+                finally
+                {
+                    gate.Release();
+                }
             }
 
             // An exact, case-sensitive string comparison after trimming. An empty submission never

@@ -140,7 +140,13 @@ namespace Obdenix.WebServer.ApiControllers
             var result = await HttpContext.Request.BodyReader.ReadAsync(CancellationToken.None).ConfigureAwait(false);
             var newPassword = System.Text.Encoding.Unicode.GetString(result.Buffer.ToArray());
             var userName = LoggedInUserName;
-            var userInformation = Convert.FromBase64String(HttpContext.Request.Headers["Authorization"].ToString().Split(' ')[1]);
+            if (!AuthenticationHeaderValue.TryParse(HttpContext.Request.Headers["Authorization"].ToString(), out var authorization)
+                || !string.Equals(authorization.Scheme, "Basic", StringComparison.OrdinalIgnoreCase)
+                || string.IsNullOrEmpty(authorization.Parameter))
+            {
+                return StatusCode(400, "The current password is required to change the password.");
+            }
+            var userInformation = Convert.FromBase64String(authorization.Parameter);
             var oldPassword = System.Text.Encoding.UTF8.GetString(userInformation).Split(':', 2)[1];
 
             var credentials = new Dictionary<string, string>

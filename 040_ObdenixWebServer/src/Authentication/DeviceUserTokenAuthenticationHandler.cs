@@ -144,8 +144,8 @@ namespace Obdenix.WebServer.Authentication
             // still be null for an admin token.
             var claims = new[]
             {
-                new Claim(ClaimTypes.NameIdentifier, user.ID),
-                new Claim(ClaimTypes.Name, user.Username),
+                new Claim(ClaimTypes.NameIdentifier, user.ID ?? string.Empty),
+                new Claim(ClaimTypes.Name, user.Username ?? string.Empty),
                 new Claim("IsWindowsAdmin", $"{user.IsWindowsAdmin}")
             };
 

@@ -80,7 +80,14 @@ namespace Obdenix.WebServer.Authentication {
                     var headers = Request.Headers["Permissions"];
                     string json = headers.ToString();
                     var test = JsonConvert.DeserializeObject<ObdenixHubBoxPermissions>(json);
-                    boxPermissions = TokenAuthenticationService.ConvertPermissionsToRolePermissions(test);
+                    ObdenixHubBoxPermissionsResponse hubPermissionsResponse = await TokenAuthenticationService.GetBoxPermissionAsync(validTokenResult.Item1, authToken);
+                    if (hubPermissionsResponse.TrustedBoxPermissionsNotFoundInHubServer) {
+                        AuthEventLogger.LogFailedLogin("HubNotFound", clientIp);
+                        Response.Headers.Add("TrustedBoxPermissionsNotFoundInHubServer", "True");
+                        return AuthenticateResult.Fail("Authorization failed: Trusted Box Not Found In Hub Server");
+                    }
+                    var hubPermissions = TokenAuthenticationService.ConvertPermissionsToRolePermissions(hubPermissionsResponse.Data) ?? new List<string>();
+                    boxPermissions = TokenAuthenticationService.ConvertPermissionsToRolePermissions(test)?.Intersect(hubPermissions).ToList();
                 }
                 else {
                     ObdenixHubBoxPermissionsResponse permissionsResponse = await TokenAuthenticationService.GetBoxPermissionAsync(validTokenResult.Item1, authToken);

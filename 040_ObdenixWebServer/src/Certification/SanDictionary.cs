@@ -56,8 +56,8 @@ namespace Obdenix.WebServer.Certification
                 throw new ArgumentNullException("uri");
             }
             byte[] encodedUri = uri.ToString().Select(c => (byte)c).ToArray();
-            // The URI text is stored under the DNS name tag, so it is written out with that tag.
-            this.TryAdd(TypeTag.DnsName, encodedUri);
+            // The URI text is stored under the uniformResourceIdentifier tag ([6], 0x86).
+            this.TryAdd(TypeTag.UniformResourceLocator, encodedUri);
         }
 
         private bool TryAdd(TypeTag tag, byte[] data)

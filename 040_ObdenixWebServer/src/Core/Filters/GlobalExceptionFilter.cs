@@ -12,8 +12,8 @@ namespace Obdenix.WebServer.Core.Filters;
 public class GlobalExceptionFilter : IExceptionFilter
 {
     /// <summary>
-    /// async void lets MVC continue before the awaited write and log finish; the handled flag is
-    /// set before the first await completes only on the JSON result path.
+    /// async void lets MVC continue before the awaited log finishes; the error body is written
+    /// and the handled flag is set before the first await.
     /// </summary>
     public async void OnException(ExceptionContext exceptionContext)
     {
@@ -32,7 +32,7 @@ public class GlobalExceptionFilter : IExceptionFilter
             // Endpoints marked UseJsonResultForErrors get the helper's JSON error body written
             // directly; others get the plain message serialized as a JSON string.
             if (endpointAttribute != null && endpointAttribute.Count > 0)
-                await exceptionContext.HttpContext.Response.WriteAsync(ContentHelper.GenerateJsonErrorResult(exception.Message)).ConfigureAwait(false);
+                exceptionContext.HttpContext.Response.WriteAsync(ContentHelper.GenerateJsonErrorResult(exception.Message)).GetAwaiter().GetResult();
             else
             {
                 var response = exceptionContext.HttpContext.Response;

@@ -35,9 +35,10 @@ public class ReadBodyContentModelBinder: IModelBinder
         if (ParseFormUrlEncodedContent)
         {
             // Example: "a=1&b=x%20y&c" gives {a:"1", b:"x y", c:""}. A repeated key such as
-            // "a=1&a=2" makes ToDictionary throw.
+            // "a=1&a=2" keeps its last value.
             var dictionaryValue = Regex.Matches(content, @"([^?=&]+)(=([^&]*))?").Cast<Match>()
-                .ToDictionary(x => x.Groups[1].Value, x => HttpUtility.UrlDecode(x.Groups[3].Value));
+                .GroupBy(x => x.Groups[1].Value)
+                .ToDictionary(g => g.Key, g => HttpUtility.UrlDecode(g.Last().Groups[3].Value));
             bindingContext.Result = ModelBindingResult.Success(dictionaryValue);
         }
         else

@@ -51,14 +51,16 @@ public class MessageBrokerListener : IDisposable, IAsyncDisposable
 			await StopAsync();
 		}
 
-		_cancellationTokenSource = new CancellationTokenSource();
+		var cancellationTokenSource = new CancellationTokenSource();
+		_cancellationTokenSource = cancellationTokenSource;
 
 		Log.Info(_logPrx + " Starting server...");
 
 		// Each pass of this outer loop fetches the queue ID and connection string again and builds
 		// a new client. An inner break leads here.
-		while (!_cancellationTokenSource.IsCancellationRequested)
+		while (!cancellationTokenSource.IsCancellationRequested)
 		{
+			ServiceBusClient? serviceBusClient = null;
 			try
 			{
 				try
@@ -84,7 +86,7 @@ public class MessageBrokerListener : IDisposable, IAsyncDisposable
 
 					Log.Verbose(_logPrx + " Queue connection string has been received successfully");
 
-					var serviceBusClient = new ServiceBusClient(
+					serviceBusClient = new ServiceBusClient(
 						queueConnectionString,
 						new ServiceBusClientOptions()
 						{
@@ -94,8 +96,6 @@ public class MessageBrokerListener : IDisposable, IAsyncDisposable
 								MaxRetries = 2
 							}
 						});
-					await using var _ = serviceBusClient.ConfigureAwait(false);
-
 					Log.Verbose(_logPrx + " ServiceBusClient has been created successfully");
 
 					_serviceBusSender = serviceBusClient.CreateSender(queueName);
@@ -105,7 +105,7 @@ public class MessageBrokerListener : IDisposable, IAsyncDisposable
 					// The loop can be infinitely used, even if the ServiceBusProcessor throws an error, because
 					// the client enters again at the bottom of the while loop. And calls to ReceiveMessagesAsync inside HandleAcceptedSession,
 					// will restore the connection to the service.
-					while (!_cancellationTokenSource.IsCancellationRequested)
+					while (!cancellationTokenSource.IsCancellationRequested)
 					{
 						try
 						{
@@ -115,11 +115,11 @@ public class MessageBrokerListener : IDisposable, IAsyncDisposable
 							// that are still running. The finally block below waits on it.
 							_handleAcceptedSessionTasks.RemoveAll(c => c.IsCompleted);
 
-							var receiver = await serviceBusClient.AcceptNextSessionAsync(queueName, cancellationToken: _cancellationTokenSource.Token).ConfigureAwait(false);
+							var receiver = await serviceBusClient.AcceptNextSessionAsync(queueName, cancellationToken: cancellationTokenSource.Token).ConfigureAwait(false);
 
 							// Each session is handled on its own task, so the loop can accept the
 							// next session at once.
-							_handleAcceptedSessionTasks.Add(Task.Run(() => HandleAcceptedSession(receiver), _cancellationTokenSource.Token));
+							_handleAcceptedSessionTasks.Add(Task.Run(() => HandleAcceptedSession(receiver), cancellationTokenSource.Token));
 
 							LogVerbose("Accepted sessionId: " + receiver.SessionId);
 						}
@@ -189,7 +189,7 @@ public class MessageBrokerListener : IDisposable, IAsyncDisposable
 					// Gives running sessions up to 2 s to finish before the sender they reply
 					// through is disposed. If cancellation is requested, Task.Delay throws, and
 					// that exception is swallowed here.
-					await Task.WhenAny(Task.WhenAll(_handleAcceptedSessionTasks), Task.Delay(2000, _cancellationTokenSource.Token)).ConfigureAwait(false);
+					await Task.WhenAny(Task.WhenAll(_handleAcceptedSessionTasks), Task.Delay(2000, cancellationTokenSource.Token)).ConfigureAwait(false);
 				}
 				catch
 				{ }
@@ -197,6 +197,11 @@ public class MessageBrokerListener : IDisposable, IAsyncDisposable
 				if (_serviceBusSender != null)
 				{
 					await _serviceBusSender.DisposeAsync().ConfigureAwait(false);
+				}
+
+				if (serviceBusClient != null)
+				{
+					await serviceBusClient.DisposeAsync().ConfigureAwait(false);
 				}
 			}
 		}

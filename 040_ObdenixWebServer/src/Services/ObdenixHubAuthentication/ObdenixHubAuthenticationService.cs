@@ -214,8 +214,8 @@ namespace Obdenix.WebServer.Services.ObdenixHubAuthentication
             var httpClient = await ProxyHttpClientManager.Instance.GetClientAsync();
             using var httpResponse = await httpClient.SendAsync(requestMessage);
 
-            // An error status with an empty body is not thrown here, so the stored key is still
-            // removed below.
+            // An error status with an empty body is not thrown here; EnsureSuccessStatusCode below
+            // throws it before the stored key is removed.
             if (!httpResponse.IsSuccessStatusCode)
             {
                 var contentString = await httpResponse.Content.ReadAsStringAsync();
@@ -238,6 +238,7 @@ namespace Obdenix.WebServer.Services.ObdenixHubAuthentication
                 }
             }
 
+            httpResponse.EnsureSuccessStatusCode();
             // The local key is removed once the request is done, so a later lookup for this hub
             // returns null.
             await ObdenixHubPublicKeyService.RemoveObdenixHubKeyAsync(hubUrl);
@@ -277,6 +278,7 @@ namespace Obdenix.WebServer.Services.ObdenixHubAuthentication
                 }
             }
 
+            response.EnsureSuccessStatusCode();
             var contentString2 = await response.Content.ReadAsStringAsync(cancellationToken).ConfigureAwait(false);
             // Read with Newtonsoft; a body of "null" gives a null result, which the caller
             // dereferences.

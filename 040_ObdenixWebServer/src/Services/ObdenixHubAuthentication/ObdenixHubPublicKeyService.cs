@@ -45,6 +45,7 @@ namespace Obdenix.WebServer.Services.ObdenixHubAuthentication
             }
             catch (Exception)
             {
+                _obdenixHubPublicKeys ??= new List<ObdenixHubPublicKey>();
             }
             finally
             {

@@ -72,10 +72,10 @@ public class WebPipeServer
 				case "Authenticate":
 					response.IsSuccessful = await AuthenticateAsync(pipeServerRequest).ConfigureAwait(false);
 					break;
-				// IsSuccessful stays false even when the join completes, since this case never
-				// sets it.
+				// IsSuccessful is set to true once the join completes.
 				case "JoinObdenixHub":
 					await ProcessJoinObdenixHubAsync(pipeServerRequest).ConfigureAwait(false);
+					response.IsSuccessful = true;
 					break;
 				default:
 					throw new Exception("The method '" + pipeServerRequest.MessageType + "' does not exist.");

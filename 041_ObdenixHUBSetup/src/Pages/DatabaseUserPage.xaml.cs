@@ -510,6 +510,6 @@ public partial class DatabaseUserPage : Page
     {
         // Only Next is toggled. Back stays usable during a check, which is why the checks test
         // _isActive after each await.
-        NextButton.IsEnabled = enabled;
+        if (NextButton != null) NextButton.IsEnabled = enabled;
     }
 }

@@ -249,11 +249,19 @@ public partial class SetupProgressPage : Page
             // the cancelled page.
             throw;
         }
-        catch
+        catch (Exception ex)
         {
-            // Any other error while checking is treated as "no backup possible" and the update
-            // continues without asking.
-            return true;
+            // Any other error while checking means no backup can be made, so the user decides
+            // whether the update continues.
+            LogService.LogError("Could not check whether the database exists before the backup.", ex);
+            return MessageBox.Show(
+                $"It could not be checked whether the database '{db}' exists, so it was not backed up:" +
+                $"\n\n{ex.Message}\n\n" +
+                "Without a backup you won't be able to restore the database if the update fails." +
+                "\n\nContinue the update anyway?",
+                "Database backup failed",
+                MessageBoxButton.YesNo,
+                MessageBoxImage.Warning) == MessageBoxResult.Yes;
         }
 
         if (!exists)

@@ -92,10 +92,10 @@ namespace Obdenix.Runtime
             var parsedFrom = DateTime.MinValue;
             var parsedTo = DateTime.MinValue;
 
-            // Both bounds must parse even when SelectTimeframe is false; if either fails, nothing
-            // is fetched and the existing Items are kept.
-            if (!DateTime.TryParseExact(from, "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out parsedFrom) ||
-                !DateTime.TryParseExact(to, "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out parsedTo))
+            // When SelectTimeframe is true, both bounds must parse; if either fails, nothing is
+            // fetched and the existing Items are kept.
+            if (SelectTimeframe && (!DateTime.TryParseExact(from, "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out parsedFrom) ||
+                !DateTime.TryParseExact(to, "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out parsedTo)))
             {
                 return false;
             }

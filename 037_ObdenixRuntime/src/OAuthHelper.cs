@@ -149,6 +149,10 @@ namespace Obdenix.Runtime
                     request.Content = new FormUrlEncodedContent(data);
                     response = await httpClient.SendAsync(request);
                     responseString = await response.Content.ReadAsStringAsync();                    
+                    if (!response.IsSuccessStatusCode)
+                    {
+                        throw new Exception("Server returned with error: " + responseString);
+                    }
                 }                
                 finally
                 {

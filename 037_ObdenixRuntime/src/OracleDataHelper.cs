@@ -200,10 +200,10 @@ namespace Obdenix.Runtime
 
             builder.Append(';');
 
-            // User and password are inserted as given, with no quoting. A value containing ';' or
-            // '=' changes how the string parses.
-            builder.AppendFormat("User Id={0};", userName);
-            builder.AppendFormat("Password={0}", password);
+            // User and password are quoted where needed, so a value containing ';' or '=' stays
+            // one value.
+            DbConnectionStringBuilder.AppendKeyValuePair(builder, "User Id", userName);
+            DbConnectionStringBuilder.AppendKeyValuePair(builder, "Password", password);
 
             return builder.ToString();
 

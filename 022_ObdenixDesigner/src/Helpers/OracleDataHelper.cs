@@ -182,10 +182,10 @@ namespace Obdenix.Designer.Helpers
             }
 
             connectionString.Append(';');
-            // User name and password are inserted as given, and empty defaults produce "User
+            // User name and password are quoted where needed, and empty defaults produce "User
             // Id=;Password=".
-            connectionString.AppendFormat("User Id={0};", userName);
-            connectionString.AppendFormat("Password={0}", password);
+            DbConnectionStringBuilder.AppendKeyValuePair(connectionString, "User Id", userName);
+            DbConnectionStringBuilder.AppendKeyValuePair(connectionString, "Password", password);
             return connectionString.ToString();
         }
 

@@ -44,4 +44,25 @@ public class ListAndConstraintTests
         Assert.False(function.CheckFunctionParameters(new Dictionary<string, object> { ["code"] = null! }, out var message));
         Assert.Contains("regex", message);
     }
+
+    [Fact]
+    public void A_number_constraint_with_a_tenth_tick_lists_its_maximum()
+    {
+        var values = new NumberConstraint(0, 1, 0.1).GetConstraintValues();
+
+        Assert.Equal(11, values.Count);
+        Assert.Equal(1.ToString(), values[^1]);
+    }
+
+    [Fact]
+    public void A_number_on_a_tenth_tick_grid_passes_validation()
+    {
+        var element = new ObdenixNumberElement
+        {
+            Name = "Speed",
+            Constraint = new ElementConstraint { Type = ConstraintType.NumberConstraint, Value = new NumberConstraint(0, 1, 0.1) },
+        };
+
+        Assert.True(element.ValidateConstrains(0.3));
+    }
 }

@@ -129,4 +129,10 @@ public class RuntimeHelperTests
             app.ConnectionCollection = previous;
         }
     }
+
+    [Fact]
+    public void Script_block_between_literal_text_counts_as_code()
+    {
+        Assert.True(ScriptHelper.ContainsCode("Line #{ return 1 }# stopped"));
+    }
 }

@@ -65,4 +65,16 @@ public class ListAndConstraintTests
 
         Assert.True(element.ValidateConstrains(0.3));
     }
+
+    [Fact]
+    public void A_string_with_an_empty_regex_constraint_passes_validation()
+    {
+        var element = new ObdenixStringElement
+        {
+            Name = "Code",
+            Constraint = new ElementConstraint { Type = ConstraintType.StringConstraint, Value = new StringConstraintRegex { Regex = "" } },
+        };
+
+        Assert.True(element.ValidateConstrains("A1"));
+    }
 }

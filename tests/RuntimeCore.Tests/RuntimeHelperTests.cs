@@ -135,4 +135,16 @@ public class RuntimeHelperTests
     {
         Assert.True(ScriptHelper.ContainsCode("Line #{ return 1 }# stopped"));
     }
+
+    [Fact]
+    public void Oracle_password_with_a_semicolon_comes_back_whole()
+    {
+        var helper = new OracleDataHelper();
+        var connectionString = helper.CreateConnectionString("dbhost", 1521, "ORCL", "scott", "pa;ss");
+
+        helper.RestoreFromOracleConnectionString(connectionString, out _, out _, out _, out var userName, out var password);
+
+        Assert.Equal("scott", userName);
+        Assert.Equal("pa;ss", password);
+    }
 }

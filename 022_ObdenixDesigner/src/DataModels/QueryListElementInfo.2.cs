@@ -1325,10 +1325,11 @@ namespace Obdenix.Designer.DataModels
 				for (var i = currentindex; i < sortedTimestampList.Count; i++)
 				{
 					var current = sortedTimestampList[i];
-					// Both bounds are inclusive, so an item lying exactly on a boundary goes to
-					// the earlier bucket and is consumed there. With start 10:00, a 60 s interval
-					// and items at 10:00:30 and 10:01:00, both are relabelled 10:00.
-					if (current.timestamp >= start && current.timestamp <= end)
+					// The start bound is inclusive and the end bound exclusive, so an item lying
+					// exactly on a boundary goes to the bucket that starts there. With start 10:00,
+					// a 60 s interval and items at 10:00:30 and 10:01:00, they are relabelled 10:00
+					// and 10:01.
+					if (current.timestamp >= start && current.timestamp < end)
 					{
 						sortedTimestampList[i].element.Properties[groupColumn].Value = dateList[y].ToString(outputDateFormat);
 						currentindex = i + 1;

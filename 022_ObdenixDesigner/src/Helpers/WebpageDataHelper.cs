@@ -58,7 +58,16 @@ namespace Obdenix.Designer.Helpers
             // column plus two generated ones, so that row gives three columns.
             foreach (var cell in rows[0].SelectNodes(".//td|th"))
             {
-                result.Columns.Add(new DataColumn(takeFirstAsHeader ? NormalizeCellText(cell.InnerText) : $"Column{result.Columns.Count}", typeof(string)));
+                var columnName = takeFirstAsHeader ? NormalizeCellText(cell.InnerText) : $"Column{result.Columns.Count}";
+                var baseColumnName = columnName;
+                var suffix = 1;
+                while (result.Columns.Contains(columnName))
+                {
+                    columnName = $"{baseColumnName}_{suffix}";
+                    suffix++;
+                }
+
+                result.Columns.Add(new DataColumn(columnName, typeof(string)));
                 var imageCell = cell.Attributes["colspan"];
                 if (imageCell != null)
                 {
@@ -131,11 +140,11 @@ namespace Obdenix.Designer.Helpers
             }
             if (bodyNodes == null)
             {
-                data = GetTableData(table, takeFirstAsHeader, maxItems);
+                data = GetTableData(table, takeFirstAsHeader && headerNodes == null, maxItems);
             }
             else
             {
-                data = GetTableData(bodyNodes, takeFirstAsHeader, maxItems);
+                data = GetTableData(bodyNodes, takeFirstAsHeader && headerNodes == null, maxItems);
             }
             // With no data, columns stay as found and no padding or extra columns are added.
             if (data.Count == 0)

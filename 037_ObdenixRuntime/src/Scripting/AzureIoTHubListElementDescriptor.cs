@@ -60,7 +60,7 @@ namespace Obdenix.Runtime.Scripting
                         {
                             Log.Warning($"{Value?.Name ?? "UnknownDataSource"},SendEvent,MessageProperties,ValueTypeIsWrong");
                         }  
-                        dictionary.Add(keyValuePair.Key.CastToString(), keyValuePair.Value.CastToString());
+                        dictionary.Add(keyValuePair.Key.CastToString(), keyValuePair.Value.Type == DataType.Boolean ? (keyValuePair.Value.Boolean ? "true" : "false") : keyValuePair.Value.CastToString());
                     }
                     
                     Value?.SendEvent(message, dictionary);

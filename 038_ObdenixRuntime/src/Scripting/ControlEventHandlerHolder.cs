@@ -70,7 +70,7 @@ namespace Obdenix.Runtime.Scripting
 				{
 					// All shared-variable semaphores of this script are held for the whole run and
 					// released in finally.
-					await Task.WhenAll(variableSemaphores.Select(a => a.WaitAsync())).ConfigureAwait(false);
+					await InterpreterManager.Instance.WaitScriptSemaphoresAsync(variableSemaphores).ConfigureAwait(false);
 				}
 
 				interpreter = await InterpreterManager.Instance.GetAvailableInterpreterAsync().ConfigureAwait(false);

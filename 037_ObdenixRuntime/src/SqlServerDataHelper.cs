@@ -19,9 +19,15 @@ namespace Obdenix.Runtime
 
         public static string CreateConnectionString(string serverName, string catalog, string userName, string password)
         {
-            // Values are inserted into the string unescaped. A ';' inside a value adds or
-            // overrides keywords.
-            string connectionString = $"Data Source={serverName}; Initial Catalog={catalog}; User ID={userName}; Password={password};";
+            // Values are quoted by the builder where needed, so a ';' stays inside its value.
+            SqlConnectionStringBuilder builder = new SqlConnectionStringBuilder
+            {
+                DataSource = serverName ?? string.Empty,
+                InitialCatalog = catalog ?? string.Empty,
+                UserID = userName ?? string.Empty,
+                Password = password ?? string.Empty
+            };
+            string connectionString = builder.ConnectionString;
 
             return connectionString;
         }
@@ -201,11 +207,11 @@ namespace Obdenix.Runtime
 
                             int? sqlLength = null;
                             object lengthValue;
-                            // Length is read only when it is a double. An int length is ignored,
+                            // Length is read when it is a double or an int. Other types are ignored,
                             // and a parameter that needs a length then throws further down.
-                            if (subValues.TryGetValue("Length", out lengthValue) && lengthValue is double)
+                            if (subValues.TryGetValue("Length", out lengthValue) && (lengthValue is double || lengthValue is int))
                             {
-                                double length = (double)lengthValue;
+                                double length = Convert.ToDouble(lengthValue);
                                 try
                                 {
                                     // An out-of-range length throws OverflowException, which is
@@ -266,7 +272,7 @@ namespace Obdenix.Runtime
                     }
                 }
 
-                SqlDataReader reader = command.ExecuteReader();
+                using SqlDataReader reader = command.ExecuteReader();
                 DataTable resultTable = new DataTable();
                 // Only the first result set is returned. Load may close the reader once the
                 // results are consumed.
@@ -304,8 +310,8 @@ namespace Obdenix.Runtime
                     }
                 }
 
-                // The reader is never disposed, so the connection stays busy with it until it is
-                // closed or garbage collected.
+                // The reader is disposed when this block ends, also when loading throws, so the
+                // connection is free for the next command.
                 return resultTable;
             }
         }
@@ -329,10 +335,11 @@ namespace Obdenix.Runtime
                 case SqlDbType.DateTime:
                 case SqlDbType.SmallDateTime:
                 case SqlDbType.Date:
-                case SqlDbType.Time:
                 case SqlDbType.DateTime2:
                     // Date types start from the current local time, not a fixed value.
                     return DateTime.Now;
+                case SqlDbType.Time:
+                    return DateTime.Now.TimeOfDay;
                 case SqlDbType.Decimal:
                 case SqlDbType.Money:
                 case SqlDbType.SmallMoney:

@@ -18,9 +18,14 @@ internal static class SqlServerDataHelper
 {
   public static string CreateConnectionString(string serverName, string catalog, string userName, string password)
   {
-    // Values are inserted verbatim, so a semicolon inside any argument changes how the connection
-    // string is parsed.
-    return $"Data Source={serverName}; Initial Catalog={catalog}; User ID={userName}; Password={password};";
+    // Values are quoted by the builder where needed, so a semicolon stays inside its value.
+    return new SqlConnectionStringBuilder
+    {
+      DataSource = serverName ?? string.Empty,
+      InitialCatalog = catalog ?? string.Empty,
+      UserID = userName ?? string.Empty,
+      Password = password ?? string.Empty
+    }.ConnectionString;
   }
 
   /// <summary>
@@ -264,9 +269,8 @@ internal static class SqlServerDataHelper
       }
 
 
-      // The reader is not disposed here; it closes when Load reaches the end of the last result
-      // set.
-      var reader = cmd.ExecuteReader();
+      // The reader is disposed when this block ends, also when loading throws.
+      using var reader = cmd.ExecuteReader();
       var results = new DataTable();
       results.Load(reader);
 
@@ -329,10 +333,11 @@ internal static class SqlServerDataHelper
       case SqlDbType.DateTime:
       case SqlDbType.SmallDateTime:
       case SqlDbType.Date:
-      case SqlDbType.Time:
       case SqlDbType.DateTime2:
         // Date and time types default to the current local time, not to a fixed value.
         return DateTime.Now;
+      case SqlDbType.Time:
+        return DateTime.Now.TimeOfDay;
       case SqlDbType.Decimal:
       case SqlDbType.Money:
       case SqlDbType.SmallMoney:

@@ -508,7 +508,7 @@ namespace Obdenix.Runtime.Scripting
                 case Table variableData:
                     return Add(variableData);
                 case ListElementBaseUserData<T> newData:
-                    return Add(newData);
+                    return Add(new Script(), newData);
                 case DynValue dynValueData:
                     if (dynValueData.Type == DataType.UserData && dynValueData.UserData != null)
                     {
@@ -623,7 +623,7 @@ namespace Obdenix.Runtime.Scripting
         [MoonSharpVisible(true)]
         public bool Add(QueryListElementUserData data)
         {
-            Add(data.GetOrThrowIfNull("data").Value.Items);
+            Add(new Script(), data.GetOrThrowIfNull("data").Value.Items);
             return true;
         }
 

@@ -623,7 +623,7 @@ namespace Obdenix.Runtime
 			// Each data source name is taken once, so an element named by several instructions
 			// gets one queued operation, and that operation receives the whole instruction set.
 			var scalarDataSources = instructionSet.ScalarInstructions.Select(instruction => instruction.DataSourceName).Distinct();
-			var operationQueue = new List<Action>();
+			var operationQueue = new List<Func<Task>>();
 
 			foreach (var dataSourceName in scalarDataSources)
 			{
@@ -638,9 +638,9 @@ namespace Obdenix.Runtime
 						// The operations are only queued here. Every source is checked for
 						// existence and write permission before any of them is changed, so a
 						// rejected source stops the whole batch before anything is written.
-						operationQueue.Add(() =>
+						operationQueue.Add(async () =>
 						{
-							writeableElement.ExecuteInstructionSetAsync(instructionSet, cancellationToken).ConfigureAwait(false);
+							await writeableElement.ExecuteInstructionSetAsync(instructionSet, cancellationToken).ConfigureAwait(false);
 							return;
 						});
 					}
@@ -670,9 +670,9 @@ namespace Obdenix.Runtime
 
 					if (dataElement.CanWrite)
 					{
-						operationQueue.Add(() =>
+						operationQueue.Add(async () =>
 						{
-							obdenixListElement.ExecuteInstructionSetAsync(instructionSet, cancellationToken).ConfigureAwait(false);
+							await obdenixListElement.ExecuteInstructionSetAsync(instructionSet, cancellationToken).ConfigureAwait(false);
 							return;
 						});
 					}

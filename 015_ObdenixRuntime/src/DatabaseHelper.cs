@@ -154,9 +154,8 @@ namespace Obdenix.Runtime
                     using (SqliteTransaction transaction = command.Connection.BeginTransaction())
                     {
                         command.Transaction = transaction;
-                        // With an accessibility given, it is written as well. Without one, REPLACE
-                        // deletes and re-inserts the row, which resets Accessibility to the column
-                        // default of 0.
+                        // With an accessibility given, it is written as well. Without one, only the
+                        // value is written; an existing row keeps its Accessibility, a new row gets 0.
                         if (externalAccessibility != null)
                         {
                             command.CommandText = "INSERT OR REPLACE INTO Variables (Name, Value, Accessibility) VALUES (@Name, @Value, @Accessibility);";
@@ -168,7 +167,7 @@ namespace Obdenix.Runtime
                         }
                         else
                         {
-                            command.CommandText = "REPLACE INTO Variables (Name, Value) VALUES (@Name, @Value);";
+                            command.CommandText = "INSERT OR IGNORE INTO Variables (Name, Value) VALUES (@Name, @Value); UPDATE Variables SET Value=@Value WHERE Name=@Name;";
                             command.Parameters.AddWithValue("@Name", name);
                             command.Parameters.AddWithValue("@Value", value?.ToString() ?? string.Empty);
                         }

@@ -86,8 +86,8 @@ namespace Obdenix.HUB.RuntimeWrapper.Helpers
         {
             var folder = Path.GetDirectoryName(path);
             // Path.GetDirectoryName returns an empty string or null for a bare file name or a root
-            // path.
-            if (!Directory.Exists(folder))
+            // path, and then no folder is created.
+            if (!string.IsNullOrEmpty(folder) && !Directory.Exists(folder))
             {
                 Directory.CreateDirectory(folder);
             }
@@ -105,7 +105,7 @@ namespace Obdenix.HUB.RuntimeWrapper.Helpers
         public static void CreateFile(string path, byte[] content)
         {
             var folder = Path.GetDirectoryName(path);
-            if (!Directory.Exists(folder))
+            if (!string.IsNullOrEmpty(folder) && !Directory.Exists(folder))
             {
                 Directory.CreateDirectory(folder);
             }

@@ -58,9 +58,8 @@ namespace Obdenix.Runtime
         public bool GetBoolean(string name, bool defaultValue)
         {
             var item = this[name.GetOrThrowIfNullOrWhiteSpace(nameof(name))];
-            // A missing property yields false, not defaultValue. defaultValue only applies when
-            // the stored text does not convert.
-            return item == null ? false : item.Value.AsBoolean(defaultValue);
+            // A missing property yields defaultValue, as does stored text that does not convert.
+            return item == null ? defaultValue : item.Value.AsBoolean(defaultValue);
         }
 
         public double GetDouble(string name)

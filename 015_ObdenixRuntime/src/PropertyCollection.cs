@@ -89,9 +89,8 @@ namespace Obdenix.Runtime
         {
             var property = this[name.GetOrThrowIfNullOrWhiteSpace(nameof(name))];
 
-            // A missing property returns false, not defaultValue; the default only applies when
-            // the stored text cannot be read as a boolean.
-            if (property == null) return false;
+            // A missing property returns defaultValue.
+            if (property == null) return defaultValue;
 
             return property.Value.AsBoolean(defaultValue);
         }

@@ -76,9 +76,8 @@ internal class PropertyCollection : DataCollection<Property>
         var prop = this[name.GetOrThrowIfNullOrWhiteSpace(nameof(name))];
         if (prop is null)
         {
-            // A missing property returns false, not defaultValue; defaultValue applies only when
-            // the stored text cannot be converted.
-            return false;
+            // A missing property returns defaultValue.
+            return defaultValue;
         }
 
         return prop.Value.AsBoolean(defaultValue);

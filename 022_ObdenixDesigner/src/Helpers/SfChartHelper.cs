@@ -677,7 +677,7 @@ namespace Obdenix.Designer.Helpers
                         // Stop values are placed along the filled span from startValue to value,
                         // not along the whole scale. Example: startValue 0, value 40, offset 0.7
                         // gives a stop at 28.
-                        var offsetRange = range * offsets[i];
+                        var offsetRange = (value - startValue) * offsets[i];
                         var alpha = alphaValues[i];
                         var color = System.Windows.Media.Color.FromArgb(alpha, color1.R, color1.G, color1.B);
 

@@ -2058,8 +2058,8 @@ namespace Obdenix.Runtime
                 }
                 else if (method == WifiHelper.WifiMethod.WPS)
                 {
-                    // WPS reports only that it started, because the result of the connection is
-                    // not waited for here.
+                    // WPS reports only that it was tried; the status of the connection is not
+                    // returned.
                     await WifiHelper.WpsConnectAsync(wifiAdapter.NetworkReport.AvailableNetworks.FirstOrDefault(n => n.Ssid.Equals(ssid)));
                     result.Content = $"{{ \"result\" : \"Trying to connect with WPS\" }}";
                     return result;

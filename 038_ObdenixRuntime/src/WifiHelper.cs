@@ -192,9 +192,9 @@ namespace Obdenix.Runtime
         public static async Task WpsConnectAsync(WiFiAvailableNetwork network)
         {
             _wifiAdapter = await GetWifiAdapterAsync().ConfigureAwait(false);
-            // No credential and an empty SSID are passed; the connect call is not awaited, so this
-            // method returns before the WPS attempt finishes and its status is not reported.
-            _wifiAdapter.ConnectAsync(network, WiFiReconnectionKind.Automatic, null, string.Empty, WiFiConnectionMethod.WpsPushButton);
+            // No credential and an empty SSID are passed; the connect call is awaited, so errors
+            // reach the caller.
+            await _wifiAdapter.ConnectAsync(network, WiFiReconnectionKind.Automatic, null, string.Empty, WiFiConnectionMethod.WpsPushButton);
         }
 
         public static async Task Disconnect()

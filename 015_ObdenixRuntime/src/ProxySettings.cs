@@ -69,10 +69,10 @@ namespace Obdenix.Runtime
             using (var registry = Registry.CurrentUser.OpenSubKey("Software\\Microsoft\\Windows\\CurrentVersion\\Internet Settings", true))
             {
                 registry.SetValue("ProxyEnable", 0);
-                // DeleteValue throws when the value is absent, so disabling when no server or
-                // override is stored fails after ProxyEnable is already 0.
-                registry.DeleteValue("ProxyServer");
-                registry.DeleteValue("ProxyOverride");
+                // DeleteValue skips a value that is already absent, so disabling when no server or
+                // override is stored still succeeds.
+                registry.DeleteValue("ProxyServer", false);
+                registry.DeleteValue("ProxyOverride", false);
 
                 return (int)registry.GetValue("ProxyEnable", 1) == 0;
             }

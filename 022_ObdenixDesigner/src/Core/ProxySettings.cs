@@ -84,9 +84,9 @@ internal static class ProxySettings
         using RegistryKey key = Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Internet Settings", true);
 
         key.SetValue("ProxyEnable", 0);
-        // DeleteValue throws when the value does not exist, so disabling twice fails here.
-        key.DeleteValue("ProxyServer");
-        key.DeleteValue("ProxyOverride");
+        // DeleteValue skips a value that does not exist, so disabling twice succeeds.
+        key.DeleteValue("ProxyServer", false);
+        key.DeleteValue("ProxyOverride", false);
 
         return (int)key.GetValue("ProxyEnable", 1) == 0;
     }

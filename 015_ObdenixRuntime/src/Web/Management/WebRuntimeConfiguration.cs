@@ -40,8 +40,9 @@ namespace Obdenix.Runtime.Web.Management
 
 
         /// <summary>
-        /// A missing or unreadable file yields an empty configuration rather than an exception; the
-        /// next save then creates the file from scratch.
+        /// A missing or unparsable file yields an empty configuration rather than an exception; the
+        /// next save then creates the file from scratch. An I/O error, such as a locked file, is
+        /// thrown, so nothing is saved over the file.
         /// </summary>
         public static WebRuntimeConfiguration Load()
         {
@@ -59,7 +60,7 @@ namespace Obdenix.Runtime.Web.Management
                     }
                 }
             }
-            catch (Exception ex)
+            catch (Exception ex) when (ex is not IOException)
             {
                 Log.Error(ex);
             }

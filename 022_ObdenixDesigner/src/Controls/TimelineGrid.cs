@@ -806,14 +806,13 @@ namespace Obdenix.Designer.Controls
 
 			if (InputType == TimelineType.Duration)
 			{
-				objectsWTimelineBorder = source.ToList();
+				objectsWTimelineBorder = source.Where(ds => Int32.TryParse(ds.Properties[ColumnNameDuration].Value.ToString(), out _)).ToList();
 
 				foreach (var ds in source)
 				{
 					int intDs;
-					// A duration that is not an integer is skipped for the column layout but still
-					// gets a colour block and label. Its columnIndex then points past the defined
-					// columns.
+					// A duration that is not an integer adds no column, and it gets no colour block
+					// or label either.
 					if (Int32.TryParse(ds.Properties[ColumnNameDuration].Value.ToString(), out intDs))
 					{
 						gridColumnsString += $"{intDs}*,";

@@ -63,7 +63,7 @@ public class ObdenixWrapPanel : Panel
             foreach (UIElement child in this.Children)
             {
                 child.Arrange(new Rect(currentPoint, new Point(currentPoint.X + child.DesiredSize.Width, currentPoint.Y + child.DesiredSize.Height)));
-                totalWid = currentPoint.X + child.DesiredSize.Width;
+                totalWid = System.Math.Max(totalWid, currentPoint.X + child.DesiredSize.Width);
                 if (child.DesiredSize.Width > colWid)
                     colWid = child.DesiredSize.Width;
 

@@ -557,19 +557,20 @@ namespace Obdenix.Runtime.Controls
         {
             try
             {
-                if (_injectionScriptPerepared == null)
+                string script = InjectionScript;
+                if (_injectionScriptPerepared == null || !script.Equals(_injectionScriptPerepared.Text))
                 {
-                    var preparedText = await ScriptHelper.PrepareEvalTextAsync(InjectionScript, true).ConfigureAwait(true);
+                    var preparedText = await ScriptHelper.PrepareEvalTextAsync(script, true).ConfigureAwait(true);
                     _injectionScriptPerepared = preparedText;
                 }
 
                 if (_injectionScriptPerepared != null)
                 {
                     var evaluatedText = await ScriptHelper.EvalPreparedTextAsync(_injectionScriptPerepared).ConfigureAwait(true);
-                    InjectionScript = evaluatedText;
+                    script = evaluatedText;
                 }
 
-                await BaseControl.EvaluateScriptAsync("eval", InjectionScript);
+                await BaseControl.EvaluateScriptAsync("eval", script);
             }
             catch (Exception ex)
             {

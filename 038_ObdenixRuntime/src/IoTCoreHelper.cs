@@ -14,9 +14,9 @@ namespace Obdenix.Runtime
 
         public static async System.Threading.Tasks.Task<bool> IsValidIoTCredentialsAsync(string username, string password)
         {
-            // Base64 of ASCII "user:password", for example "a:b" becomes "YTpi"; characters
-            // outside ASCII turn into '?', so two such passwords can encode the same way.
-            var base64Credentials = System.Convert.ToBase64String(System.Text.Encoding.ASCII.GetBytes(username + ":" + password));
+            // Base64 of UTF-8 "user:password", for example "a:b" becomes "YTpi"; characters
+            // outside ASCII are kept, so passwords that differ in them encode differently.
+            var base64Credentials = System.Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(username + ":" + password));
 
             if (_cache != null && _cache.Equals(base64Credentials))
             {

@@ -258,7 +258,7 @@ namespace Obdenix.Designer.AzureServiceBus
             // disposes anyway.
             await Task.WhenAny(Task.WhenAll(_handleAcceptedTopicMessageTasks), Task.Delay(2000));
 
-            await Task.WhenAny(Task.WhenAll(new[] { _backgroundListenerTask }), Task.Delay(2000));
+            await Task.WhenAny(Task.WhenAll(new[] { _backgroundListenerTask ?? Task.CompletedTask }), Task.Delay(2000));
 
             // Clearing the events detaches every subscriber, so a later ConnectAsync on this
             // instance, other than a reconnect, raises events to no one until handlers are added again.

@@ -9,8 +9,8 @@ namespace Obdenix.Designer.Controls
     public partial class DisplayImageOrIcon : UserControl
     {
         /// <summary>
-        /// The default is an empty string, which UpdateSource ignores, so nothing is displayed
-        /// until Source is set.
+        /// The default is an empty string, for which UpdateSource shows neither element, so nothing
+        /// is displayed until Source is set.
         /// </summary>
         public static readonly DependencyProperty SourceProperty =
             DependencyProperty.Register(
@@ -138,6 +138,10 @@ namespace Obdenix.Designer.Controls
                         Icon.Visibility = Visibility.Visible;
                         Image.Visibility = Visibility.Collapsed;
                     }
+                    break;
+                default:
+                    Image.Visibility = Visibility.Collapsed;
+                    Icon.Visibility = Visibility.Collapsed;
                     break;
             }
         }

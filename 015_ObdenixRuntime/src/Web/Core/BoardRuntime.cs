@@ -1254,7 +1254,7 @@ public sealed partial class BoardRuntime : IAsyncDisposable
 
 		return type.ToString() switch
 		{
-			"Number" => double.TryParse(value, NumberStyles.Any, CultureInfo.InvariantCulture, out var number) ? number : 0d,
+			"Number" => double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out var number) ? number : 0d,
 			"Boolean" => bool.TryParse(value, out var boolean) && boolean,
 			_ => value
 		};

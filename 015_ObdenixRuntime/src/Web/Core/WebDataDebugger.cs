@@ -620,7 +620,7 @@ internal static class WebDataDebugger
     private static object ConvertFunctionArg(string? raw, FunctionScriptParameterType parameterType)
         => parameterType switch
         {
-            FunctionScriptParameterType.Number => double.TryParse(raw, NumberStyles.Any, CultureInfo.InvariantCulture, out double number) ? number : 0d,
+            FunctionScriptParameterType.Number => double.TryParse(raw, NumberStyles.Float, CultureInfo.InvariantCulture, out double number) ? number : 0d,
             FunctionScriptParameterType.Boolean => bool.TryParse(raw, out bool boolean) && boolean,
             _ => raw ?? string.Empty
         };

@@ -295,9 +295,10 @@ namespace Obdenix.WebServer.Services.MessageBrokerService
                         var tokenHandler = new JwtSecurityTokenHandler();
                         var jwtToken = tokenHandler.ReadToken(accessToken) as JwtSecurityToken;
 
-                        // try to get role data from given data freom hub, If the permissions data is missed in request the data will get from the hub. (for backward compability) 
-                        // That also prevents that in case of the hub update, does not change box code.
-                        if (permissions is JObject permissionsObj && permissionsObj.HasValues)
+                        // The permissions given with the message only narrow a full-access token; for any other
+                        // token the data is taken from the hub, as the sender can write the message's permissions.
+                        var trustedHub = jwtToken?.Claims.FirstOrDefault(claim => claim.Type == "HubFullAccessTrusted")?.Value;
+                        if (trustedHub?.Equals("True", StringComparison.CurrentCultureIgnoreCase) == true && permissions is JObject permissionsObj && permissionsObj.HasValues)
                         {
                             return (null, new Role()
                             {
@@ -315,7 +316,6 @@ namespace Obdenix.WebServer.Services.MessageBrokerService
                         }
                         else
                         {
-                            var trustedHub = jwtToken?.Claims.FirstOrDefault(claim => claim.Type == "HubFullAccessTrusted")?.Value;
                             if (trustedHub?.Equals("True", StringComparison.CurrentCultureIgnoreCase) == true)
                             {
                                 // if the hub url trusted, all permissions will be given

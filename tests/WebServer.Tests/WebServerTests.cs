@@ -215,6 +215,44 @@ public class WebServerTests(BoxFixture box)
     }
 
     [Fact]
+    public async Task PipeServer_JoinsAHub_AndReportsTheJoinAsSuccessful()
+    {
+        using var hubKey = RSA.Create(2048);
+        await using var hub = await StartHubAsync(Convert.ToBase64String(hubKey.ExportRSAPublicKey()));
+        var hubUrl = hub.Urls.First() + "/";
+
+        var joined = await new WebPipeServer().HandleClientRequestAsync(new PipeServerRequest { MessageType = "JoinObdenixHub", Content = JObject.FromObject(new { hubUrl, hubUsername = "hub-user", hubUserPassword = "hub-password", boxUsername = BoxFixture.AdminName, boxUserPassword = BoxFixture.AdminPassword, boxId = "box-1" }) });
+        await Obdenix.WebServer.Services.ObdenixHubAuthentication.ObdenixHubPublicKeyService.RemoveObdenixHubKeyAsync(hubUrl);
+
+        Assert.False(joined.HasError, joined.ErrorMessage);
+        Assert.True(joined.IsSuccessful);
+    }
+
+    [Fact]
+    public async Task LeavingAHub_ThatAnswersWithAnError_KeepsItsTokensIn()
+    {
+        using var hubKey = RSA.Create(2048);
+        await using var hub = await StartHubAsync(Convert.ToBase64String(hubKey.ExportRSAPublicKey()), leaveStatusCode: StatusCodes.Status500InternalServerError);
+        var hubUrl = hub.Urls.First() + "/";
+        var admin = box.Client(BoxFixture.AdminName, BoxFixture.AdminPassword);
+        admin.DefaultRequestHeaders.Add("UsernamePassword", Convert.ToBase64String(Encoding.UTF8.GetBytes(BoxFixture.AdminName + ":" + BoxFixture.AdminPassword)));
+        Assert.True((await admin.PostAsync($"/api/webserver/JoinObdenixHub?hubUrl={Uri.EscapeDataString(hubUrl)}&boxId=box-1&authToken=hub-user-token", null)).IsSuccessStatusCode);
+        var hubClient = box.Factory.CreateClient();
+        hubClient.DefaultRequestHeaders.Authorization = new("Bearer", HubToken(hubKey));
+        try
+        {
+            var left = await admin.PostAsync($"/api/webserver/LeaveObdenixHub?hubUrl={Uri.EscapeDataString(hubUrl)}&boxId=box-1&authToken=hub-user-token", null);
+
+            Assert.False(left.IsSuccessStatusCode);
+            Assert.Equal(HttpStatusCode.OK, (await hubClient.GetAsync("/api/userrole")).StatusCode);
+        }
+        finally
+        {
+            await Obdenix.WebServer.Services.ObdenixHubAuthentication.ObdenixHubPublicKeyService.RemoveObdenixHubKeyAsync(hubUrl);
+        }
+    }
+
+    [Fact]
     public async Task CloudMessages_RunTheirAction_ForAUserAllowedToUseTheCloud()
     {
         var admin = box.Client(BoxFixture.AdminName, BoxFixture.AdminPassword);
@@ -310,16 +348,17 @@ public class WebServerTests(BoxFixture box)
     }
 
     /// <summary>
-    /// A hub that answers join and leave requests, on a free local port; join hands out the
-    /// given public key.
+    /// A hub that answers sign-in, join and leave requests, on a free local port; join hands out
+    /// the given public key, and leave answers with the given status, without a body unless 200.
     /// </summary>
-    private static async Task<WebApplication> StartHubAsync(string publicKey)
+    private static async Task<WebApplication> StartHubAsync(string publicKey, int leaveStatusCode = StatusCodes.Status200OK)
     {
         var builder = WebApplication.CreateSlimBuilder();
         builder.WebHost.UseUrls("http://127.0.0.1:0");
         var hub = builder.Build();
         hub.MapPost("/api/external/BoxAuth/join-hub", () => Results.Json(new { data = new { boxPublicKey = publicKey } }));
-        hub.MapPost("/api/external/BoxAuth/leave-hub", () => Results.Json(new { data = (object)null }));
+        hub.MapPost("/api/external/BoxAuth/leave-hub", () => leaveStatusCode == StatusCodes.Status200OK ? Results.Json(new { data = (object)null }) : Results.StatusCode(leaveStatusCode));
+        hub.MapPost("/api/external/Auth/token", () => Results.Json(new { data = new { accessToken = "hub-user-token", userGroups = Array.Empty<object>() } }));
         await hub.StartAsync();
         return hub;
     }

@@ -733,6 +733,15 @@ public sealed class HubServerTests(HubProcesses hub)
     }
 
     [Fact]
+    public async Task FlowProjectDownload_OfAProjectTheHubDoesNotHold_Fails()
+    {
+        await GrantAsync("FlowUse");
+        var download = await hub.Admin.PostAsync("api/Flow/DownloadFlowProjectFile", HubProcesses.Json(new { applicationId = Guid.NewGuid().ToString() }));
+
+        Assert.Equal(HttpStatusCode.InternalServerError, download.StatusCode);
+    }
+
+    [Fact]
     public async Task LiveUpdates_AGroupThatReadsAListJoinsItsUpdates()
     {
         var group = await GrantAsync("Lists");

@@ -14,9 +14,9 @@ namespace Obdenix.Runtime
 
         public static async System.Threading.Tasks.Task<bool> IsValidIoTCredentialsAsync(string username, string password)
         {
-            // Base64 of ASCII "user:password", for example "a:b" becomes "YTpi"; characters
-            // outside ASCII turn into '?', so two such passwords can encode the same way.
-            var base64Credentials = System.Convert.ToBase64String(System.Text.Encoding.ASCII.GetBytes(username + ":" + password));
+            // Base64 of UTF-8 "user:password", for example "a:b" becomes "YTpi"; characters
+            // outside ASCII are kept, so passwords that differ in them encode differently.
+            var base64Credentials = System.Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(username + ":" + password));
 
             if (_cache != null && _cache.Equals(base64Credentials))
             {
@@ -46,15 +46,14 @@ namespace Obdenix.Runtime
 
         public static async System.Threading.Tasks.Task RestartAsync(string username, string password)
         {
-            // fire-and-forget, since we cannot expect to receive a response when the Device Server restarts
+            // the request is awaited, so it is sent before the client is disposed
             using (var client = new System.Net.Http.HttpClient())
             {
                 client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Basic", System.Convert.ToBase64String(System.Text.Encoding.ASCII.GetBytes(username + ":" + password)));
 
                 var url = "http://localhost:8080/api/control/restart";
-                // The task is not awaited, and the client is disposed as soon as the call returns,
-                // so this method never reports failures.
-                client.PostAsync(url, null);
+                // The task is awaited before the client is disposed, so failures reach the caller.
+                await client.PostAsync(url, null);
             }
         }
 

@@ -22,6 +22,7 @@ namespace Obdenix.Runtime.Scripting
         internal Interpreter DebuggerInterpreter { get; private set; }
         public SemaphoreSlim SemaphoreAddInterpreter { get; } = new SemaphoreSlim(1,1);
         public SemaphoreSlim SemaphoreGetInterpreter { get; } = new SemaphoreSlim(1, 1);
+        private readonly SemaphoreSlim _semaphoreWaitScriptSemaphores = new SemaphoreSlim(1, 1);
 
         private readonly BlockingCollection<Interpreter> _interpreters;
         private readonly int _interpretersMinCount = Environment.ProcessorCount;
@@ -185,6 +186,23 @@ namespace Obdenix.Runtime.Scripting
             return null;
         }
 
+        /// <summary>
+        /// Takes the semaphores one after another while holding one gate, so two callers never
+        /// each hold one of them and wait for the other.
+        /// </summary>
+        public async Task WaitScriptSemaphoresAsync(List<SemaphoreSlim> semaphores)
+        {
+            await _semaphoreWaitScriptSemaphores.WaitAsync().ConfigureAwait(false);
+            try
+            {
+                foreach (var semaphore in semaphores) await semaphore.WaitAsync().ConfigureAwait(false);
+            }
+            finally
+            {
+                _semaphoreWaitScriptSemaphores.Release();
+            }
+        }
+
         public async Task<Interpreter> GetAvailableInterpreterAsync()
         {
             try
@@ -267,6 +285,9 @@ namespace Obdenix.Runtime.Scripting
             lock (_locker)
             {
                 _scriptHolders.Remove(id);
+                _functions.Remove(id);
+                _scripts.Remove(id);
+                _scriptsAsync.Remove(id);
             }
 
             _interpreters.ForEach(a => a.RemoveScript(id));
@@ -277,10 +298,7 @@ namespace Obdenix.Runtime.Scripting
         {
             AddScriptHolder(id, scriptCode, additionallyAddedScriptlinesCount);
 
-            if (!_functions.ContainsKey(id))
-            {
-                _functions.Add(id, scriptCode);
-            }
+            _functions[id] = scriptCode;
 
             _interpreters.ForEach(a => a.LoadFunction(id, scriptCode));
             MainInterpreter.LoadFunction(id, scriptCode);
@@ -290,10 +308,7 @@ namespace Obdenix.Runtime.Scripting
         {
             AddScriptHolder(id, scriptCode, additionallyAddedScriptlinesCount);
 
-            if (!_scripts.ContainsKey(id))
-            {
-                _scripts.Add(id, scriptCode);
-            }
+            _scripts[id] = scriptCode;
 
             _interpreters.ForEach(a => a.AddScript(id, scriptCode));
             MainInterpreter.AddScript(id, scriptCode);
@@ -303,10 +318,7 @@ namespace Obdenix.Runtime.Scripting
         {
             AddScriptHolder(id, scriptCode, additionallyAddedScriptlinesCount);
 
-            if (!_scriptsAsync.ContainsKey(id))
-            {
-                _scriptsAsync.Add(id, scriptCode);
-            }
+            _scriptsAsync[id] = scriptCode;
 
             // Only the first engine logs a load error, so one bad script is not logged once per
             // engine.

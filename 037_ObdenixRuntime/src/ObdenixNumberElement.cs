@@ -232,7 +232,10 @@ public class ObdenixNumberElement : NumberElement, IDisposable, IObdenixApiWrite
             {
                 if (ticksSize != 0) //TickSize and value should match, allways start with min value og the constraints. This method also filters 0/0 = NAN
                 {
-                    if (FitsTickGrid(checkValue, min, ticksSize))
+                    // The quotient is rounded to 9 decimals, as in ObdenixListElement, so a value on
+                    // the grid such as 0.3 with TickSize 0.1 is not rejected by floating-point error.
+                    var fitTs = (checkValue - min) / (double)ticksSize;
+                    if (IsInteger(Math.Round(fitTs, 9)))
                     {
                         return true;
                     }
@@ -283,7 +286,8 @@ public class ObdenixNumberElement : NumberElement, IDisposable, IObdenixApiWrite
                     return;
                 }
                 //TickSize and value should match, allways start with min value from the constraints
-                if (FitsTickGrid(value, constraint.Min, (double)constraint.TickSize))
+                var fitTickSize = (value - constraint.Min) / (double)constraint.TickSize;
+                if (IsInteger(Math.Round(fitTickSize, 9)))
                 {
                     SetValue(value);
                     return;
@@ -300,18 +304,6 @@ public class ObdenixNumberElement : NumberElement, IDisposable, IObdenixApiWrite
     private bool IsInteger(double num)
     {
         return Math.Ceiling(num) == Math.Floor(num);
-    }
-
-    private bool FitsTickGrid(double value, double min, double tickSize)
-    {
-        try
-        {
-            return ((decimal)value - (decimal)min) % (decimal)tickSize == 0m;
-        }
-        catch (ArithmeticException)
-        {
-            return IsInteger((value - min) / tickSize);
-        }
     }
    
 

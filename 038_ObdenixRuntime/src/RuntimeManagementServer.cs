@@ -1207,8 +1207,7 @@ namespace Obdenix.Runtime
                         // Values that are not strings are stored in their ToString form. A null
                         // Data throws here and the outer catch reports it.
                         var value = scalarInstruction.Data as string ?? scalarInstruction.Data.ToString();
-                        await DatabaseHelper.SaveVariableValueToDatabaseAsync(obdenixId, scalarInstruction.DataSourceName, value,
-                            DatabaseHelper.ReadVariableAccessibility(obdenixId, scalarInstruction.DataSourceName), true);
+                        await DatabaseHelper.SaveVariableValueToDatabaseAsync(obdenixId, scalarInstruction.DataSourceName, value, null, true);
                     }
 
                     return "{\r\n\t\"message\": \"OK.\"\r\n}";

@@ -325,7 +325,7 @@ namespace Obdenix.HUB.Setup.Services
             // Unchanged switch: the existing HTTPS endpoint is carried over in full.
             if (!httpsProvided && endpoints.HasHttps)
             {
-                applyHttps(endpoints.HttpsPort, endpoints.HttpsHasCertificate);
+                applyHttps(httpsPortProvided ? null : endpoints.HttpsPort, endpoints.HttpsHasCertificate);
                 LogService.Log($"Update: preserving the {product}'s existing HTTPS endpoint (port {endpoints.HttpsPort}).");
             }
             else if (httpsProvided && httpsEnabled && !httpsPortProvided && !string.IsNullOrEmpty(endpoints.HttpsPort))

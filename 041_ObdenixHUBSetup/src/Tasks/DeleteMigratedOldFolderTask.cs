@@ -307,6 +307,19 @@ namespace Obdenix.HUB.Setup.Tasks
             foreach (DirectoryInfo sub in SafeChildren(dir, d => d.EnumerateDirectories()))
             {
                 ct.ThrowIfCancellationRequested();
+                if ((sub.Attributes & FileAttributes.ReparsePoint) != 0)
+                {
+                    // A junction or symlink is removed as a link only; its target is left alone.
+                    try
+                    {
+                        sub.Delete();
+                    }
+                    catch
+                    {
+                        leftovers++;
+                    }
+                    continue;
+                }
                 leftovers += DeleteRecursively(sub, ct);
             }
 

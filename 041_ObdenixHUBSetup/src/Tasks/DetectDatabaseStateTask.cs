@@ -91,6 +91,13 @@ namespace Obdenix.HUB.Setup.Tasks
                         }
                     }
 
+                    // An existing database only gets the schema when the probe below shows it is
+                    // empty or confirmed to be cleared.
+                    if (dbExists)
+                    {
+                        createSchema = false;
+                    }
+
                     // What kind of database is there, if any: empty (reuse it), a
                     // Hub database (upgrade in place) or foreign content.
                     DatabaseContent content = dbExists
@@ -199,7 +206,7 @@ namespace Obdenix.HUB.Setup.Tasks
 
             // AddUser is only ever set to True here, never reset, so an earlier True value stays
             // in place.
-            if (createSchema | mapExistingLogin)
+            if (createSchema | mapExistingLogin | createLogin)
             {
                 context.SetVariable("AddUser", "True");
             }

@@ -399,7 +399,7 @@ namespace Obdenix.HUB.Setup.Tasks
             // The doubled braces produce a literal "{Name}" placeholder for the context to
             // resolve.
             var fromSetup = context.Resolve($"{{{variableName}}}");
-            return !string.IsNullOrWhiteSpace(fromSetup)
+            return !string.IsNullOrWhiteSpace(fromSetup) && !fromSetup.Contains('{')
                 ? fromSetup
                 : PreviousManifestFirewallRules.For(manifestPath, componentId, legacyComponentId);
         }

@@ -270,6 +270,43 @@ public class InstallerTests
     }
 
     [Fact]
+    public async Task MigratedOldFolderIsRemovedButNotWhatALinkInsideItPointsTo()
+    {
+        using var folder = new TempFolder();
+        var old = Path.Combine(folder.Path, "old");
+        folder.File(Path.Combine("old", "Obdenix.HUB.dll"), "");
+        var kept = folder.File(Path.Combine("elsewhere", "keep.txt"), "keep");
+        Directory.CreateSymbolicLink(Path.Combine(old, "linked"), Path.GetDirectoryName(kept)!);
+        var context = new TaskContext();
+        context.SetVariable("HubDataMigrationComplete", "True");
+        context.SetVariable("HubDataMigrationConflicts", "0");
+        var data = Path.Combine(folder.Path, "data");
+        var task = new DeleteMigratedOldFolderTask
+        {
+            OldPath = old,
+            InstallPath = Path.Combine(folder.Path, "new"),
+            DataPath = data,
+            ReadConnectionString = _ => "settings",
+            OpenStore = (_, _) => Task.FromResult<IHubSettingsStore>(new SettingsAt(data)),
+        };
+
+        await task.ExecuteAsync(context);
+
+        Assert.False(Directory.Exists(old));
+        Assert.True(File.Exists(kept));
+    }
+
+    /// <summary>Hub settings that all name one folder.</summary>
+    private sealed class SettingsAt(string path) : IHubSettingsStore
+    {
+        public Task<(bool Found, string Value)> ReadAsync(string settingName, CancellationToken cancellationToken) => Task.FromResult((true, path));
+        public Task UpsertAsync(string settingName, string value, string settingType, string description, CancellationToken cancellationToken) => throw new NotSupportedException();
+        public Task<IReadOnlyList<string>> ReadStoredFileNamesAsync(CancellationToken cancellationToken) => throw new NotSupportedException();
+        public Task<IReadOnlyList<string>> ReadFlowApplicationIdsAsync(CancellationToken cancellationToken) => throw new NotSupportedException();
+        public ValueTask DisposeAsync() => ValueTask.CompletedTask;
+    }
+
+    [Fact]
     public void FolderRulesFindTheInstallFolderAPathLiesIn()
     {
         using var folder = new TempFolder();

@@ -1,8 +1,0 @@
-using Obdenix.HUB.Data.Models;
-
-namespace Obdenix.HUB.Data.Repositories
-{
-    public partial class SharedVariableListRepository : Repository<SharedVariableList>
-    {
-    }
-}

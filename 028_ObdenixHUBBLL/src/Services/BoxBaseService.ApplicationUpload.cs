@@ -374,7 +374,7 @@ public abstract partial class BoxBaseService
                 await ObdenixBoxConnection.UploadVisualizationAsync(info, stream).ConfigureAwait(false);
             }
 
-            // GCA-291 Activate after upload
+            // Activate after upload
             await ObdenixBoxConnection.ActivateObdenixAsync(info, manifestId);
             // Activation follows the upload; an exception in either step yields the same generic
             // error and is not logged here.

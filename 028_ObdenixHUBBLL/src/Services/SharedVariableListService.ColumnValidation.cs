@@ -199,9 +199,9 @@ namespace Obdenix.HUB.BLL.Services
             foreach (var column in columns.Where(c =>
                          c.Validation?.ValidationType == ColumnValidationType.HubList))
             {
-                var h = column.Validation.HubListValidation;
-                var hasList = h is { ValidationListId: not null };
-                var hasColumnName = h != null && !string.IsNullOrWhiteSpace(h.ValidationListColumnName);
+                var hubListValidation = column.Validation.HubListValidation;
+                var hasList = hubListValidation is { ValidationListId: not null };
+                var hasColumnName = hubListValidation != null && !string.IsNullOrWhiteSpace(hubListValidation.ValidationListColumnName);
 
                 if (!hasList || !hasColumnName)
                 {
@@ -489,9 +489,9 @@ namespace Obdenix.HUB.BLL.Services
                                 columnSettings = await _obdenixDatabase.SharedVariableListColumnUserSettingRepository
                                     .GetColumnUserSettingsAsync(dbModel.SharedVariableListId, _session.UserID);
                             }
-                            catch (Exception ex2)
+                            catch (Exception cleanupException)
                             {
-                                Log.Warning(ex2, $"A problem occurred while deleting invalid filters for user '{userName}' and list '{dbModel.Name}'.");
+                                Log.Warning(cleanupException, $"A problem occurred while deleting invalid filters for user '{userName}' and list '{dbModel.Name}'.");
                             }
                         }
                     }

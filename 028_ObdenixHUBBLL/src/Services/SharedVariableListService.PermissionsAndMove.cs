@@ -82,10 +82,10 @@ namespace Obdenix.HUB.BLL.Services
                 // Duplicate IDs are removed so a list is moved and reported once. A null request
                 // or ID list is passed on as null for ValidateBulkListIds to judge.
                 var sharedVariableListIds = request?.SharedVariableListIDs?.Distinct().ToList();
-                var v = ValidateBulkListIds(sharedVariableListIds);
-                if (v != null)
+                var validationError = ValidateBulkListIds(sharedVariableListIds);
+                if (validationError != null)
                 {
-                    return new ResponseResult<List<BulkListOperationOutcome>>(v);
+                    return new ResponseResult<List<BulkListOperationOutcome>>(validationError);
                 }
 
                 var inTargetGroup = await _obdenixDatabase.UserGroupUserRepository

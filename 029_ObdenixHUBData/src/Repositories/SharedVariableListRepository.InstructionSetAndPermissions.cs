@@ -70,15 +70,15 @@ foreach (var instruction in instructionSet.ListInstructions)
                 var keys = instruction.Data.Keys.ToList();
                 foreach (var key in keys)
                 {
-                    var c = ",";
+                    var separator = ",";
                     // IndexOf scans the list on every pass. The comma is left out only after the
                     // last key, which is unique because dictionary keys are unique.
                     if (keys.IndexOf(key) == keys.Count - 1)
                     {
-                        c = "";
+                        separator = "";
                     }
 
-                    commandStringBuilder.Append($"{DataTableHelper.QuoteIdentifier(key)}{c} ");
+                    commandStringBuilder.Append($"{DataTableHelper.QuoteIdentifier(key)}{separator} ");
                 }
 
                 commandStringBuilder.Append(")");
@@ -89,13 +89,13 @@ foreach (var instruction in instructionSet.ListInstructions)
                 foreach (var value in values)
                 {
                     counter++;
-                    var c = ",";
+                    var separator = ",";
                     if (counter == values.Count - 1)
                     {
-                        c = "";
+                        separator = "";
                     }
 
-                    commandStringBuilder.Append($"{DataTableHelper.GetSqlValue(value)}{c}");
+                    commandStringBuilder.Append($"{DataTableHelper.GetSqlValue(value)}{separator}");
                 }
 
                 commandStringBuilder.Append(")");
@@ -115,15 +115,15 @@ foreach (var instruction in instructionSet.ListInstructions)
                 foreach (var value in values)
                 {
                     counter++;
-                    var c = ",";
+                    var separator = ",";
                     if (counter == values.Count - 1)
                     {
-                        c = "";
+                        separator = "";
                     }
 
                     // keys[counter] pairs each value with its column by position in the
                     // dictionary.
-                    commandStringBuilder.Append($"{DataTableHelper.QuoteIdentifier(keys[counter])}={DataTableHelper.GetSqlValue(value)}{c}");
+                    commandStringBuilder.Append($"{DataTableHelper.QuoteIdentifier(keys[counter])}={DataTableHelper.GetSqlValue(value)}{separator}");
                 }
 
                 // Rows are located by the table's ID column, using the instruction's LineNumber.

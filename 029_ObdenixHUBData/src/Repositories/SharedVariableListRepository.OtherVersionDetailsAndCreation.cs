@@ -217,7 +217,7 @@ namespace Obdenix.HUB.Data.Repositories
 
 
                     #region Add Rows
-                    foreach (Dictionary<long, List<SharedVariableListDataRowItemModel>> dictionary in rows.GetChunksWithByteLimitWithDependentFixedValue<KeyValuePair<long, List<SharedVariableListDataRowItemModel>>, List<SharedVariableListDataRowItemModel>, string>(
+                    foreach (Dictionary<long, List<SharedVariableListDataRowItemModel>> rowChunk in rows.GetChunksWithByteLimitWithDependentFixedValue<KeyValuePair<long, List<SharedVariableListDataRowItemModel>>, List<SharedVariableListDataRowItemModel>, string>(
                                x => x.Value,
                                tableName.Length,
                                ConfigurationManagerHelper.BatchSize + 10,
@@ -226,12 +226,12 @@ namespace Obdenix.HUB.Data.Repositories
                             ))
 
                     {
-                        sb.AppendLine($"INSERT INTO [variablelist].{DataTableHelper.QuoteIdentifier(tableName)}({GetRowColumnsSql(dictionary!.Select(kvp => kvp.Value).First())}) ");
+                        sb.AppendLine($"INSERT INTO [variablelist].{DataTableHelper.QuoteIdentifier(tableName)}({GetRowColumnsSql(rowChunk!.Select(kvp => kvp.Value).First())}) ");
 
                         var count = 0;
-                        var total = dictionary.Count;
+                        var total = rowChunk.Count;
 
-                        foreach (var kvp in dictionary)
+                        foreach (var kvp in rowChunk)
                         {
                             sb.Append($" VALUES({GetRowValuesSql(kvp.Value)})");
                             if (count < total - 1)

@@ -57,7 +57,7 @@ namespace Obdenix.HUB.Data.Repositories
                     dynamic filterCollection = JsonConvert.DeserializeObject<ExpandoObject>(filterParams, converters: new ExpandoObjectConverter());
                     string logicalOperator = " WHERE ";
                     DataTable metaDataTable = new();
-                    int c = 0;
+                    int appliedConditionCount = 0;
                         
                     try
                     {
@@ -140,13 +140,13 @@ namespace Obdenix.HUB.Data.Repositories
                             // first applied condition always gets WHERE. Filters that fail or are
                             // skipped leave the connector as it was.
                             logicalOperator = " AND ";
-                            c++;
+                            appliedConditionCount++;
                         }
                     }
 
                     // If no condition was applied, the filter is empty, so both the page query and
                     // the count query run unfiltered.
-                    filter = c > 0 ? filterSb.ToString() : "";
+                    filter = appliedConditionCount > 0 ? filterSb.ToString() : "";
                 }
                 #endregion
 

@@ -506,13 +506,13 @@ public partial class SharedVariableListRepository : Repository<SharedVariableLis
                         var firstRow = dt.NewRow();
                         for (int i = 0; i < dt.Columns.Count; i++)
                         {
-                            var v = dr[i];
+                            var cellValue = dr[i];
 
-                            if (v != DBNull.Value)
+                            if (cellValue != DBNull.Value)
                             {
                                 notNullColumns.Add(i);
                             }
-                            firstRow[i] = v;
+                            firstRow[i] = cellValue;
                         }
 
                         dt.Rows.Add(firstRow);

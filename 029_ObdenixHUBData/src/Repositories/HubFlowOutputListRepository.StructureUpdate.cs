@@ -354,7 +354,7 @@ namespace Obdenix.HUB.Data.Repositories
                                             foreach (var nextColumnDisplayIndex in nextColumnDisplayIndexPerUser)
                                             {
                                                 // add new default column setting
-                                                int newNextColumnDisplayIndex = (int)nextColumnDisplayIndex.Value + 1;
+                                                int newNextColumnDisplayIndex = nextColumnDisplayIndex.Value + 1;
                                                 HubFlowOutputListColumnUserSettings newColumnSetting = new()
                                                 {
                                                     UserId = nextColumnDisplayIndex.Key,

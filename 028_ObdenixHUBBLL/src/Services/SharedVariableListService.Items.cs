@@ -76,7 +76,7 @@ namespace Obdenix.HUB.BLL.Services
 								var instructions = new ObdenixHUBDataListInstruction(dataSourceName)
 								{
 										OpCode = ObdenixHUBDataListInstructionType.Insert,
-										Data = data.ToDictionary(kvp => kvp.Key, kvp => (object)((JsonElement)kvp.Value).ConvertToParameterValue())
+										Data = data.ToDictionary(kvp => kvp.Key, kvp => ((JsonElement)kvp.Value).ConvertToParameterValue())
 								};
 								instructionSet.ListInstructions.Add(instructions);
 								instructionSet.Validate();
@@ -117,7 +117,7 @@ namespace Obdenix.HUB.BLL.Services
 								{
 										LineNumber = rowId,
 										OpCode = ObdenixHUBDataListInstructionType.Update,
-										Data = data.ToDictionary(kvp => kvp.Key, kvp => (object)((JsonElement)kvp.Value).ConvertToParameterValue())
+										Data = data.ToDictionary(kvp => kvp.Key, kvp => ((JsonElement)kvp.Value).ConvertToParameterValue())
 								};
 								instructionSet.ListInstructions.Add(instructions);
 								instructionSet.Validate();

@@ -553,8 +553,7 @@ namespace Obdenix.HUB.Data.Repositories
             await using var cmd = new SqlCommand("SELECT COUNT(1) FROM variablelist." + DataTableHelper.QuoteIdentifier(tableName), conn);
             var sqlRowsCount = await cmd.ExecuteScalarAsync();
             // The cast assumes COUNT fits in int; COUNT itself fails above int range.
-            var rowsCount = (int)sqlRowsCount;
-            return rowsCount;
+            return (int)sqlRowsCount;
         }
 
 

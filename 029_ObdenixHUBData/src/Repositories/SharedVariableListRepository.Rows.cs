@@ -358,8 +358,7 @@ public partial class SharedVariableListRepository : Repository<SharedVariableLis
 
 	public async Task<DataTable> GetSharedVariableListDataAsync(string userGroupKey, string name, bool isAscendingOrder, int? maxRows, VariableListFilterOptionModel filterOptionModel, int? skipRows = null)
 	{
-		var result = await GetDataTableAsync(name, isAscendingOrder, maxRows, userGroupKey, filterOptionModel, skipRows);
-		return result;
+		return await GetDataTableAsync(name, isAscendingOrder, maxRows, userGroupKey, filterOptionModel, skipRows);
 	}
 
 	public Task<Dictionary<string, int>> GetSharedVariableListsByNamesAsync(string[] listNames)

@@ -299,7 +299,7 @@ namespace Obdenix.HUB.BLL.Services
                     // Every Box is its own, independent target - reading them in parallel is what brings the
                     // dialog up at roughly the speed of the slowest Box instead of the sum of all of them. The
                     // gate keeps that from opening one WebSocket per variable on every Box at once.
-                    using (SemaphoreSlim gate = new SemaphoreSlim(8))
+                    using (SemaphoreSlim gate = new SemaphoreSlim(MaxParallelBoxReads))
                     {
                         await Task.WhenAll(connectionInfos.Select(async pair =>
                         {

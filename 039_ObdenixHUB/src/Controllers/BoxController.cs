@@ -7,7 +7,7 @@ using Obdenix.HUB.Web.Common.DTO;
 
 namespace Obdenix.HUB.Controllers
 {
-    // The rest of BoxController, its services and constructor, stands in BoxController.2.cs.
+    // The rest of BoxController, its services and constructor, stands in BoxController.CertificateDownload.cs.
     public partial class BoxController
     {
 

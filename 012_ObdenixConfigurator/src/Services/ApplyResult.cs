@@ -3,9 +3,9 @@ using System.Collections.Generic;
 namespace Obdenix.Configurator.Services;
 
 /// <summary>
-/// Result of an install/uninstall/upgrade run from the GUI (issues #30/#23).
+/// Result of an install/uninstall/upgrade run from the GUI.
 /// Outcome plus warnings only — the reasoning for each warning belongs in the log
-/// view (issue #37), not in a dialog.
+/// view, not in a dialog.
 /// </summary>
 public sealed class ApplyResult
 {
@@ -22,6 +22,6 @@ public sealed class ApplyResult
     public List<string> Warnings { get; } = new List<string>();
 
     /// <summary>True when a port held by a non-Obdenix process is among the warnings —
-    /// the GUI then offers "Restore ports from backup" (issue #37).</summary>
+    /// the GUI then offers "Restore ports from backup".</summary>
     public bool RestoreOffered { get; set; }
 }

@@ -14,7 +14,7 @@ using Obdenix.HUB.Setup.Shared.Tasks;
 namespace Obdenix.Configurator.Services;
 
 /// <summary>
-/// Keeps inbound firewall rules in step with endpoint port changes (WI-5.2).
+/// Keeps inbound firewall rules in step with endpoint port changes.
 /// Each update adds rules for the new ports, removes the rules of stale ports and records the new
 /// rule names in the uninstall manifest.
 /// </summary>
@@ -42,7 +42,7 @@ public static class FirewallRuleUpdater
                 oldPorts: ManagedPorts(snapshot.Hub),
                 newPorts: ManagedPorts(snapshot.Hub, pending.HubHttpPort, pending.HubHttpsEnabled, pending.HubHttpsPort),
                 warnings);
-            // B8: rules created AFTER install (REC-13) are missing from the uninstall manifest unless it is patched.
+            // Rules created AFTER install are missing from the uninstall manifest unless it is patched.
             PatchManifests(installation, isHub: true,
                 ManagedPorts(snapshot.Hub),
                 ManagedPorts(snapshot.Hub, pending.HubHttpPort, pending.HubHttpsEnabled, pending.HubHttpsPort),
@@ -97,7 +97,7 @@ public static class FirewallRuleUpdater
             {
                 await FirewallService.AllowInboundTcpAsync(ruleBase, port);
             }
-            // B10: remove only the stale NAMES. A port can appear in both sets (HTTP swapped with HTTPS);
+            // Remove only the stale NAMES. A port can appear in both sets (HTTP swapped with HTTPS);
             // Except keeps a shared port's rule so it is never removed immediately after being created.
             foreach (int port in oldPorts.Except(newPorts))
             {
@@ -112,7 +112,7 @@ public static class FirewallRuleUpdater
         }
     }
 
-    /// <summary>B8: patches the uninstall manifest's RemoveFirewallRuleTask with rule names created after install (REC-13).</summary>
+    /// <summary>Patches the uninstall manifest's RemoveFirewallRuleTask with rule names created after install.</summary>
     private static void PatchManifests(InstallationVm installation, bool isHub, HashSet<int> oldPorts, HashSet<int> newPorts, List<string> warnings)
     {
         string ruleBase = isHub ? HubRuleBase : ApiRuleBase;
@@ -241,7 +241,7 @@ public static class FirewallRuleUpdater
     /// <summary>
     /// Returns whether the manifest records the rules (patched now or already recorded). The "no
     /// RemoveFirewallRuleTask recorded" path is non-fatal, so it reports false (warns instead) — "no
-    /// firewall" must never be silent (A7.6).
+    /// firewall" must never be silent.
     /// </summary>
     private static bool PatchOne(string manifestPath, string?[] componentIds, string newNames, HashSet<int> oldPorts, string ruleBase, List<string> warnings)
     {
@@ -293,7 +293,7 @@ public static class FirewallRuleUpdater
             LogService.Log($"Uninstall manifest '{manifestPath}' firewall rules updated: '{previous}' → '{merged}'.");
             return true;
         }
-        // A7.6: a manifest with NO RemoveFirewallRuleTask leaves new rules un-revert-able — say so.
+        // A manifest with NO RemoveFirewallRuleTask leaves new rules un-revert-able — say so.
         warnings.Add($"'{manifestPath}' records no firewall rules to update. A later uninstall may leave the new rule open.");
         return false;
     }

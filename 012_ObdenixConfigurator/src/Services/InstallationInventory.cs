@@ -36,7 +36,7 @@ public sealed class InstalledSide
     /// <summary>The configured database name, or null when unreadable.</summary>
     public string? Database { get; set; }
 
-    /// <summary>A12.12: true when the connection string is the literal unconfigured placeholder.</summary>
+    /// <summary>True when the connection string is the literal unconfigured placeholder.</summary>
     public bool HasDummyConnectionString { get; set; }
 }
 
@@ -91,7 +91,7 @@ public static class InstallationInventory
     }
 
     /// <summary>
-    /// Describes ONE location the user picked: the single side whose exe lives there (A7.4).
+    /// Describes ONE location the user picked: the single side whose exe lives there.
     /// Null when the folder holds neither exe.
     /// </summary>
     public static InstallationVm? ClassifyBrowsedFolder(string folder)
@@ -135,7 +135,7 @@ public static class InstallationInventory
                 InstalledSide side = new()
                 {
                     InstallId = entry.InstallId,
-                    // A7.4: the registry's InstallPath is canonicalized ONCE, here — so a file:// hand-off
+                    // The registry's InstallPath is canonicalized ONCE, here — so a file:// hand-off
                     // can match it exactly and no downstream path (connection key, manifest lookup) sees a
                     // trailing-slash spelling of the same folder.
                     InstallPath = PathIdentity.Normalize(entry.InstallPath),
@@ -160,7 +160,7 @@ public static class InstallationInventory
         side.IsIisEra = File.Exists(Path.Combine(side.InstallPath, "web.config"));
 
         // The product version comes from the side's own executable, not from the registry: one Hub
-        // version writes both sides' Version, so it cannot tell them apart (A6.4).
+        // version writes both sides' Version, so it cannot tell them apart.
         side.ProductVersion = ProductVersionReader.TryReadVersion(side.InstallPath, exeName)
             ?? (string.IsNullOrWhiteSpace(side.Version) ? null : side.Version);
 
@@ -176,7 +176,7 @@ public static class InstallationInventory
         }
 
         string? connectionString = DatabaseService.TryReadConnectionString(side.AppSettingsPath);
-        // A12.12: the literal placeholder is the dummy (first-install marker), plus the substring test
+        // The literal placeholder is the dummy (first-install marker), plus the substring test
         // for its other casing variants.
         side.HasDummyConnectionString = connectionString is not null
             && (connectionString == "Server=localhost\\SQLEXPRESS;Initial Catalog=<ObdenixHUB>;Integrated Security=False;User ID=<dummy>;Password='<dummy>';Persist Security Info=True;TrustServerCertificate=True;Max Pool Size=100"
@@ -192,7 +192,7 @@ public static class InstallationInventory
     /// <summary>
     /// Pairs HUB sides with API sides. A HUB without an API yields a (hub, null) entry; an API without a
     /// HUB yields its own entry. Candidate API sides must share the HUB's canonical server AND database;
-    /// a tie is broken by method 1 (sibling folder) and then by the most recently written entry (REC-07).
+    /// a tie is broken by method 1 (sibling folder) and then by the most recently written entry.
     /// </summary>
     private static List<InstallationVm> Pair(List<InstalledSide> hubs, List<InstalledSide> apis)
     {

@@ -1,6 +1,6 @@
 namespace Obdenix.Configurator.Services;
 
-/// <summary>Classification of a lexical token in a JSON document (Round 7 editor highlighting).</summary>
+/// <summary>Classification of a lexical token in a JSON document (editor highlighting).</summary>
 public enum JsonTokenKind
 {
     Plain,
@@ -30,7 +30,7 @@ public readonly struct JsonToken
 }
 
 /// <summary>
-/// JSON lexing for the configurator's syntax-highlighted editor. Round 7 (WI-6.1/REC-70): appsettings.json
+/// JSON lexing for the configurator's syntax-highlighted editor. appsettings.json
 /// documents may carry JSONC comments, so this lexer accepts them.
 /// </summary>
 public static class JsonSyntax
@@ -38,7 +38,7 @@ public static class JsonSyntax
     /// <summary>
     /// Tokenises <paramref name="text"/> into a contiguous, full-coverage token stream (every character
     /// belongs to exactly one token; concatenating the ranges reproduces the text). Strings before a ':'
-    /// are property names (REC-70); '//' line and '/* */' block comments are recognised (REC-70/REC-71).
+    /// are property names; '//' line and '/* */' block comments are recognised.
     /// </summary>
     public static List<JsonToken> Tokenize(string? text)
     {
@@ -144,7 +144,7 @@ public static class JsonSyntax
                 continue;
             }
 
-            // M8: any other run of characters becomes one Plain token, so the stream stays contiguous
+            // Any other run of characters becomes one Plain token, so the stream stays contiguous
             // with nothing swallowed.
             int errorStart = i;
             // A lone '-' without a following digit is a token start but matches no rule, so it

@@ -5,7 +5,7 @@ using System.Text;
 namespace Obdenix.Configurator.Services;
 
 /// <summary>
-/// Canonical path identity (A7.4): both sides of every path compare use this one Normalize, so a
+/// Canonical path identity: both sides of every path compare use this one Normalize, so a
 /// trailing separator can never make the same folder look two different ways.
 /// </summary>
 internal static class PathIdentity

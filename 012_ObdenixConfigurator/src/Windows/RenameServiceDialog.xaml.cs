@@ -5,7 +5,7 @@ using Obdenix.Configurator.Windows;
 
 namespace Obdenix.Configurator.Windows;
 
-/// <summary>Dialog for renaming one Hub service (issue #28).</summary>
+/// <summary>Dialog for renaming one Hub service.</summary>
 public partial class RenameServiceDialog : Window
 {
     private readonly string _currentName;

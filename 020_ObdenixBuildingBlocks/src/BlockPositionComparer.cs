@@ -22,12 +22,12 @@ public class BlockPositionComparer : IComparer<Block>
 	{
 		// The sort key is Y + sin(3°)·X ≈ Y + 0.0523·X. A block at (1000, 100) gives 152.3, so it
 		// sorts after a block at (0, 150).
-		double num = a.Y + _offset * a.X;
-		double num2 = b.Y + _offset * b.X;
-		double num3 = num - num2;
-		if (!(num3 < 0.0))
+		double keyA = a.Y + _offset * a.X;
+		double keyB = b.Y + _offset * b.X;
+		double difference = keyA - keyB;
+		if (!(difference < 0.0))
 		{
-			if (!(num3 > 0.0))
+			if (!(difference > 0.0))
 			{
 				return 0;
 			}

@@ -36,26 +36,26 @@ namespace Obdenix.BuildingBlocks
         {
             // The user variable names are resolved through the Lua name table, so the generated
             // identifiers match those used by other variable blocks.
-            string value = Blockx.Lua.Names.GetName((string)base.GetFieldValue("ERRMSGVAR"), NameType.Variable);
-            string value2 = Blockx.Lua.Names.GetName((string)base.GetFieldValue("ERRTYPEVAR"), NameType.Variable);
-            string value3 = Blockx.Lua.Names.GetName((string)base.GetFieldValue("ERRCODEVAR"), NameType.Variable);
+            string messageVariable = Blockx.Lua.Names.GetName((string)base.GetFieldValue("ERRMSGVAR"), NameType.Variable);
+            string typeVariable = Blockx.Lua.Names.GetName((string)base.GetFieldValue("ERRTYPEVAR"), NameType.Variable);
+            string codeVariable = Blockx.Lua.Names.GetName((string)base.GetFieldValue("ERRCODEVAR"), NameType.Variable);
 
             // The protected body and the handler are each indented one level and closed with
             // "end", forming two anonymous functions that are passed to trycatchfn.
-            string text = Blockx.Lua.PrefixLines(Blockx.Lua.StatementToCode(this, "RUN") + "end", "   ");
+            string body = Blockx.Lua.PrefixLines(Blockx.Lua.StatementToCode(this, "RUN") + "end", "   ");
 
             // On failure the handler copies the message, type and code fields of the error object
             // into the three chosen variables.
-            string text2 = Blockx.Lua.PrefixLines(
+            string handler = Blockx.Lua.PrefixLines(
                 "function(e)\n"
-                + "   " + value + " = e.message\n"
-                + "   " + value2 + " = e.type\n"
-                + "   " + value3 + " = e.code\n"
+                + "   " + messageVariable + " = e.message\n"
+                + "   " + typeVariable + " = e.type\n"
+                + "   " + codeVariable + " = e.code\n"
                 + "end", "   ");
 
             // The whole trycatchfn(...) call is used as a Boolean value. Its result reports
             // whether the body ran without error.
-            return ($"trycatchfn(function()\n{text},\n{text2})\n", Order.Atomic);
+            return ($"trycatchfn(function()\n{body},\n{handler})\n", Order.Atomic);
         }
     }
 }

@@ -40,22 +40,22 @@ namespace Obdenix.BuildingBlocks
         /// </summary>
         public override CodeInfo GenerateCode()
         {
-            bool flag = (string)GetFieldValue("MODE") == "UNTIL";
-            Order order = flag ? Order.Unary : Order.None;
+            bool isUntil = (string)GetFieldValue("MODE") == "UNTIL";
+            Order order = isUntil ? Order.Unary : Order.None;
             // An empty condition socket becomes false, so WHILE never runs the body and UNTIL
             // loops until a break.
-            string text = Blockx.Lua.ValueToCode(this, "BOOL", order) ?? "false";
+            string condition = Blockx.Lua.ValueToCode(this, "BOOL", order) ?? "false";
 
-            string text2 = Blockx.Lua.StatementToCode(this, "DO");
+            string body = Blockx.Lua.StatementToCode(this, "DO");
             // The continue label is added so that continue blocks inside the body jump to the end
             // of the iteration.
-            text2 = Blockx.Lua.AddContinueLabel(text2);
-            if (flag)
+            body = Blockx.Lua.AddContinueLabel(body);
+            if (isUntil)
             {
-                text = "not " + text;
+                condition = "not " + condition;
             }
 
-            return "while " + text + " do\n" + text2 + "end\n";
+            return "while " + condition + " do\n" + body + "end\n";
         }
     }
 }

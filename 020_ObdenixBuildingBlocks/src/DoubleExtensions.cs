@@ -32,10 +32,10 @@ namespace Obdenix.BuildingBlocks
 
             // The tolerance scales with the magnitudes. For 100 and 100.00000000000001 it is (100
             // + 100 + 10) * 2.2e-16, about 4.7e-14, so the two count as close.
-            var num1 = (Math.Abs(value) + Math.Abs(value2) + GridSize) * Epsilon;
-            var num2 = value - value2;
+            var tolerance = (Math.Abs(value) + Math.Abs(value2) + GridSize) * Epsilon;
+            var difference = value - value2;
 
-            return -num1 < num2 && num1 > num2;
+            return -tolerance < difference && tolerance > difference;
         }
 
         /// <summary>

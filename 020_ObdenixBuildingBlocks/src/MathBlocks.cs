@@ -127,12 +127,12 @@ namespace Obdenix.BuildingBlocks
         /// </summary>
         private static object Validate(Field field, object newValue)
         {
-            uint num;
-            if (uint.TryParse(newValue as string, out num))
+            uint number;
+            if (uint.TryParse(newValue as string, out number))
             {
-                if (num <= 255u)
+                if (number <= 255u)
                 {
-                    return num.ToString();
+                    return number.ToString();
                 }
             }
             return null;
@@ -200,25 +200,25 @@ namespace Obdenix.BuildingBlocks
             // The input is requested at Multiplicative precedence because it is followed directly
             // by "%". An input like "a + b" is then wrapped as "(a + b) % 2" instead of being
             // split by the modulo. An empty input falls back to 0.
-            string text = Blockx.Lua.ValueToCode(this, "NUM", Order.Multiplicative) ?? "0";
-            string text2 = (string)base.GetFieldValue("PROPERTY");
+            string numberCode = Blockx.Lua.ValueToCode(this, "NUM", Order.Multiplicative) ?? "0";
+            string property = (string)base.GetFieldValue("PROPERTY");
 
-            switch (text2)
+            switch (property)
             {
                 case "EVEN":
-                    return (text + " % 2 == 0", Order.Relational);
+                    return (numberCode + " % 2 == 0", Order.Relational);
                 // Lua's % is floored, so the result takes the sign of the divisor. -3 % 2 yields
                 // 1, which lets "== 1" detect negative odd numbers too.
                 case "ODD":
-                    return (text + " % 2 == 1", Order.Relational);
+                    return (numberCode + " % 2 == 1", Order.Relational);
                 case "WHOLE":
                     // Any value with a fractional part leaves a nonzero remainder here, for
                     // example 2.5 % 1 == 0.5.
-                    return (text + " % 1 == 0", Order.Relational);
+                    return (numberCode + " % 1 == 0", Order.Relational);
                 case "POSITIVE":
-                    return (text + " > 0", Order.Relational);
+                    return (numberCode + " > 0", Order.Relational);
                 case "NEGATIVE":
-                    return (text + " < 0", Order.Relational);
+                    return (numberCode + " < 0", Order.Relational);
                 default:
                     // An unknown PROPERTY value produces a constant false rather than an error.
                     return ("false", Order.Relational);
@@ -317,19 +317,19 @@ namespace Obdenix.BuildingBlocks
         public override CodeInfo GenerateCode()
         {
             string value = Blockx.Lua.ValueToCode(this, "NUM", Order.None) ?? "0";
-            string text = (string)base.GetFieldValue("OP");
-            string text2;
+            string operation = (string)base.GetFieldValue("OP");
+            string code;
             // Any OP other than ROUNDUP rounds down.
-            if (text == "ROUNDUP")
+            if (operation == "ROUNDUP")
             {
-                text2 = "math.ceil(" + value + ")";
+                code = "math.ceil(" + value + ")";
             }
             else
             {
-                text2 = "math.floor(" + value + ")";
+                code = "math.floor(" + value + ")";
             }
 
-            return (text2, Order.High);
+            return (code, Order.High);
         }
     }
 
@@ -395,11 +395,11 @@ namespace Obdenix.BuildingBlocks
 
         public override CodeInfo GenerateCode()
         {
-            string text = (string)base.GetFieldValue("OP");
+            string operation = (string)base.GetFieldValue("OP");
             // Negation is the only operator emitted as a prefix rather than a function call. Its
             // input is therefore requested at Unary precedence so that compound expressions get
             // parenthesised.
-            if (text == "NEG")
+            if (operation == "NEG")
             {
                 string value = Blockx.Lua.ValueToCode(this, "NUM", Order.Unary);
                 if (value == null)
@@ -407,9 +407,9 @@ namespace Obdenix.BuildingBlocks
                     value = "0";
                 }
 
-                string text2 = "-" + value;
+                string code = "-" + value;
 
-                return (text2, Order.Unary);
+                return (code, Order.Unary);
             }
             else
             {
@@ -422,40 +422,40 @@ namespace Obdenix.BuildingBlocks
                     value = "0";
                 }
 
-                switch (text)
+                switch (operation)
                 {
                     case "ROOT":
                         {
-                            string text2 = "math.sqrt(" + value + ")";
-                            return (text2, Order.High);
+                            string code = "math.sqrt(" + value + ")";
+                            return (code, Order.High);
                         }
                     case "ABS":
                         {
-                            string text2 = "math.abs(" + value + ")";
-                            return (text2, Order.High);
+                            string code = "math.abs(" + value + ")";
+                            return (code, Order.High);
                         }
                     case "EXP":
                         {
-                            string text2 = "math.exp(" + value + ")";
-                            return (text2, Order.High);
+                            string code = "math.exp(" + value + ")";
+                            return (code, Order.High);
                         }
                     case "LOG":
                         {
-                            string text2 = "math.log(" + value + ")";
-                            return (text2, Order.High);
+                            string code = "math.log(" + value + ")";
+                            return (code, Order.High);
                         }
                     case "LOG10":
                         {
                             // The second argument of Lua's math.log is the base. log10 is
                             // therefore written as math.log(x, 10).
-                            string text2 = "math.log(" + value + ", 10)";
-                            return (text2, Order.High);
+                            string code = "math.log(" + value + ", 10)";
+                            return (code, Order.High);
                         }
                     default:
                         {
                             // An unknown OP passes the input through unchanged.
-                            string text2 = value;
-                            return (text2, Order.None);
+                            string code = value;
+                            return (code, Order.None);
                         }
                 }
             }

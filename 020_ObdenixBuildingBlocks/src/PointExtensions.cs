@@ -67,10 +67,10 @@ namespace Obdenix.BuildingBlocks
             if (value1 == value2)
                 return true;
 
-            var num1 = (Math.Abs(value1) + Math.Abs(value2) + 10.0d) * 2.22044604925031E-16;
-            var num2 = value1 - value2;
+            var tolerance = (Math.Abs(value1) + Math.Abs(value2) + 10.0d) * 2.22044604925031E-16;
+            var difference = value1 - value2;
 
-            return -num1 < num2 && num1 > num2;
+            return -tolerance < difference && tolerance > difference;
         }
 
         /// <summary>

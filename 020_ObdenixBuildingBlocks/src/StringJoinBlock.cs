@@ -124,10 +124,10 @@ namespace Obdenix.BuildingBlocks
             {
                 // Both sides are requested at concatenation precedence so that each operand of ..
                 // is parenthesized when it needs to be.
-                string text1 = Blockx.Lua.ValueToCode(this, "ADD0", Order.Concatenation) ?? "''";
-                string text2 = Blockx.Lua.ValueToCode(this, "ADD1", Order.Concatenation) ?? "''";
+                string left = Blockx.Lua.ValueToCode(this, "ADD0", Order.Concatenation) ?? "''";
+                string right = Blockx.Lua.ValueToCode(this, "ADD1", Order.Concatenation) ?? "''";
 
-                return ($"{text1} .. {text2}", Order.Concatenation);
+                return ($"{left} .. {right}", Order.Concatenation);
             }
             else
             {

@@ -391,12 +391,12 @@ public class WorkspaceSurface : TemplatedControl
 			if (_middleButtonPressedPosition.HasValue)
 			{
 				Point position = e.GetPosition(ScrollViewer);
-				double num = position.Y - _middleButtonPressedPosition.Value.Y;
-				double num2 = position.X - _middleButtonPressedPosition.Value.X;
+				double deltaY = position.Y - _middleButtonPressedPosition.Value.Y;
+				double deltaX = position.X - _middleButtonPressedPosition.Value.X;
 				// The pan is the reverse of the drag and is floored at 0. Dragging the mouse down
 				// by 50 px scrolls up by 50 px.
-				double verticalOffset = Math.Max(_verticalOffset + -num, 0.0);
-				double horizontalOffset = Math.Max(_horizontalOffset + -num2, 0.0);
+				double verticalOffset = Math.Max(_verticalOffset + -deltaY, 0.0);
+				double horizontalOffset = Math.Max(_horizontalOffset + -deltaX, 0.0);
 				ScrollViewer.ScrollToVerticalOffset(verticalOffset);
 				ScrollViewer.ScrollToHorizontalOffset(horizontalOffset);
 			}

@@ -360,8 +360,7 @@ namespace Obdenix.BuildingBlocks
             // DEC comes from a number field with a minimum of 1 and whole steps, so it is a
             // positive integer. It is interpolated with the current culture's formatting, unlike
             // the invariant formatting used for the literals above.
-            string text = $"math.roundwithdecimals({ value}, {value2})";
-            return (text, Order.High);
+            return ($"math.roundwithdecimals({ value}, {value2})", Order.High);
         }
     }
      [TypeName("math_single")]
@@ -407,9 +406,7 @@ namespace Obdenix.BuildingBlocks
                     value = "0";
                 }
 
-                string code = "-" + value;
-
-                return (code, Order.Unary);
+                return ("-" + value, Order.Unary);
             }
             else
             {
@@ -426,36 +423,30 @@ namespace Obdenix.BuildingBlocks
                 {
                     case "ROOT":
                         {
-                            string code = "math.sqrt(" + value + ")";
-                            return (code, Order.High);
+                            return ("math.sqrt(" + value + ")", Order.High);
                         }
                     case "ABS":
                         {
-                            string code = "math.abs(" + value + ")";
-                            return (code, Order.High);
+                            return ("math.abs(" + value + ")", Order.High);
                         }
                     case "EXP":
                         {
-                            string code = "math.exp(" + value + ")";
-                            return (code, Order.High);
+                            return ("math.exp(" + value + ")", Order.High);
                         }
                     case "LOG":
                         {
-                            string code = "math.log(" + value + ")";
-                            return (code, Order.High);
+                            return ("math.log(" + value + ")", Order.High);
                         }
                     case "LOG10":
                         {
                             // The second argument of Lua's math.log is the base. log10 is
                             // therefore written as math.log(x, 10).
-                            string code = "math.log(" + value + ", 10)";
-                            return (code, Order.High);
+                            return ("math.log(" + value + ", 10)", Order.High);
                         }
                     default:
                         {
                             // An unknown OP passes the input through unchanged.
-                            string code = value;
-                            return (code, Order.None);
+                            return (value, Order.None);
                         }
                 }
             }

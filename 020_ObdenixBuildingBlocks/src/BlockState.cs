@@ -38,9 +38,9 @@ public class BlockState
 			}
 			// Falls back to a case-insensitive lookup only when the exact key is missing and the
 			// flag is on.
-			if (Constants.UseOptionCaseInsensitiveForTryGetValueInBlockState && _data.TryGetValue(key, StringComparison.OrdinalIgnoreCase, out var value2))
+			if (Constants.UseOptionCaseInsensitiveForTryGetValueInBlockState && _data.TryGetValue(key, StringComparison.OrdinalIgnoreCase, out var valueIgnoringCase))
 			{
-				return value2;
+				return valueIgnoringCase;
 			}
 		}
 		return null;

@@ -70,11 +70,11 @@ public class BlockVariableReferenceMapCollection
 		foreach (KeyValuePair<string, VariableReference> item in variableReferences._map)
 		{
 			string key = item.Key;
-			VariableReference value2 = item.Value;
+			VariableReference otherReference = item.Value;
 			// Subtracts the other collection's counts. Count is a uint, so taking off more than is
 			// held wraps around to a huge value instead of going below 1, and the entry is then
 			// kept.
-			if (_map.TryGetValue(key, out var value) && (value.Count -= value2.Count) < 1)
+			if (_map.TryGetValue(key, out var ownReference) && (ownReference.Count -= otherReference.Count) < 1)
 			{
 				_map.Remove(key);
 			}

@@ -280,12 +280,12 @@ namespace Obdenix.BuildingBlocks
         {
             // Both bounds fall back to 0 when their input is empty, so an unconnected block emits
             // math.random(0, 0).
-            string value = Blockx.Lua.ValueToCode(this, "FROM", Order.None) ?? "0";
-            string value2 = Blockx.Lua.ValueToCode(this, "TO", Order.None) ?? "0";
+            string from = Blockx.Lua.ValueToCode(this, "FROM", Order.None) ?? "0";
+            string to = Blockx.Lua.ValueToCode(this, "TO", Order.None) ?? "0";
             // The arguments are passed in the order FROM, TO. Lua's two-argument math.random
             // includes both bounds.
-            string value3 = "math.random(" + value + ", " + value2 + ")";
-            return (value3, Order.High);
+            string code = "math.random(" + from + ", " + to + ")";
+            return (code, Order.High);
         }
     }
 
@@ -355,12 +355,12 @@ namespace Obdenix.BuildingBlocks
 
         public override CodeInfo GenerateCode()
         {
-            string value = Blockx.Lua.ValueToCode(this, "NUM", Order.None) ?? "0";
-            double value2 = (double)base.GetFieldValue("DEC");
+            string number = Blockx.Lua.ValueToCode(this, "NUM", Order.None) ?? "0";
+            double decimals = (double)base.GetFieldValue("DEC");
             // DEC comes from a number field with a minimum of 1 and whole steps, so it is a
             // positive integer. It is interpolated with the current culture's formatting, unlike
             // the invariant formatting used for the literals above.
-            return ($"math.roundwithdecimals({ value}, {value2})", Order.High);
+            return ($"math.roundwithdecimals({ number}, {decimals})", Order.High);
         }
     }
      [TypeName("math_single")]

@@ -464,27 +464,27 @@ public class WorkspaceSurface : TemplatedControl
 			// of day, and the DATE field is renamed to keep it.
 			if (element.TryGetAttributeValueIfNotEmptyOrWhiteSpace("type", out var value2) && value2 == "date_createlua")
 			{
-				XElement xElement = null;
-				XElement xElement2 = null;
+				XElement dateField = null;
+				XElement timeField = null;
 				foreach (XElement item in element.Elements().Where((XElement e) => e.Name.LocalName.Equals("field", StringComparison.InvariantCulture)))
 				{
-					if (item.TryGetAttributeValueIfNotEmptyOrWhiteSpace("name", out var value3) && value3 == "DATE")
+					if (item.TryGetAttributeValueIfNotEmptyOrWhiteSpace("name", out var fieldName) && fieldName == "DATE")
 					{
-						xElement = item;
+						dateField = item;
 					}
-					else if (item.TryGetAttributeValueIfNotEmptyOrWhiteSpace("name", out value3) && value3 == "TIME")
+					else if (item.TryGetAttributeValueIfNotEmptyOrWhiteSpace("name", out fieldName) && fieldName == "TIME")
 					{
-						xElement2 = item;
+						timeField = item;
 					}
 				}
 				// If the TIME text does not parse with the invariant culture, both fields are left
 				// as they are.
 				DateTime date = DateTime.MinValue;
-				if (xElement != null && xElement2 != null && DateTime.TryParse(xElement2.Value, CultureInfo.InvariantCulture, DateTimeStyles.NoCurrentDateDefault, out var result) && (result.Date != DateTime.MinValue.Date || DateTime.TryParse(xElement.Value, CultureInfo.InvariantCulture, DateTimeStyles.None, out date)))
+				if (dateField != null && timeField != null && DateTime.TryParse(timeField.Value, CultureInfo.InvariantCulture, DateTimeStyles.NoCurrentDateDefault, out var time) && (time.Date != DateTime.MinValue.Date || DateTime.TryParse(dateField.Value, CultureInfo.InvariantCulture, DateTimeStyles.None, out date)))
 				{
-					xElement.Value = ((result.Date == DateTime.MinValue.Date) ? (date.Date + result.TimeOfDay) : result).ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
-					xElement.Attribute("name").Value = "DATETIME";
-					xElement2.Remove();
+					dateField.Value = ((time.Date == DateTime.MinValue.Date) ? (date.Date + time.TimeOfDay) : time).ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
+					dateField.Attribute("name").Value = "DATETIME";
+					timeField.Remove();
 				}
 			}
 		}
@@ -501,42 +501,42 @@ public class WorkspaceSurface : TemplatedControl
 	/// </summary>
 	private static void MigrateHubFolderValueInputToState(XElement blockElement)
 	{
-		XElement xElement = blockElement.Elements().FirstOrDefault((XElement e) => e.Name.LocalName.Equals("value", StringComparison.InvariantCulture) && e.TryGetAttributeValueIfNotEmptyOrWhiteSpace("name", out var value) && value == "FOLDER");
-		if (xElement == null)
+		XElement folderInput = blockElement.Elements().FirstOrDefault((XElement e) => e.Name.LocalName.Equals("value", StringComparison.InvariantCulture) && e.TryGetAttributeValueIfNotEmptyOrWhiteSpace("name", out var value) && value == "FOLDER");
+		if (folderInput == null)
 		{
 			return;
 		}
-		string text = null;
-		XElement xElement2 = xElement.Elements().FirstOrDefault((XElement e) => e.Name.LocalName.Equals("block", StringComparison.InvariantCulture));
-		if (xElement2 != null && xElement2.TryGetAttributeValueIfNotEmptyOrWhiteSpace("type", out var value2) && (value2 == "text" || value2 == "text_2"))
+		string folder = null;
+		XElement textBlock = folderInput.Elements().FirstOrDefault((XElement e) => e.Name.LocalName.Equals("block", StringComparison.InvariantCulture));
+		if (textBlock != null && textBlock.TryGetAttributeValueIfNotEmptyOrWhiteSpace("type", out var blockType) && (blockType == "text" || blockType == "text_2"))
 		{
-			XElement xElement3 = xElement2.Elements().FirstOrDefault((XElement e) => e.Name.LocalName.Equals("field", StringComparison.InvariantCulture) && e.TryGetAttributeValueIfNotEmptyOrWhiteSpace("name", out var value3) && value3 == "TEXT");
-			if (xElement3 != null)
+			XElement textField = textBlock.Elements().FirstOrDefault((XElement e) => e.Name.LocalName.Equals("field", StringComparison.InvariantCulture) && e.TryGetAttributeValueIfNotEmptyOrWhiteSpace("name", out var value3) && value3 == "TEXT");
+			if (textField != null)
 			{
-				text = xElement3.Value;
+				folder = textField.Value;
 			}
 		}
-		xElement.Remove();
-		if (text != null)
+		folderInput.Remove();
+		if (folder != null)
 		{
-			XAttribute xAttribute = blockElement.Attribute("state");
-			Dictionary<string, string> dictionary = new Dictionary<string, string>();
-			if (xAttribute != null && !string.IsNullOrWhiteSpace(xAttribute.Value))
+			XAttribute stateAttribute = blockElement.Attribute("state");
+			Dictionary<string, string> state = new Dictionary<string, string>();
+			if (stateAttribute != null && !string.IsNullOrWhiteSpace(stateAttribute.Value))
 			{
 				try
 				{
 					// State that cannot be decoded is replaced by an empty dictionary, so any
 					// other state keys it held are lost.
-					dictionary = JsonConvert.DeserializeObject<Dictionary<string, string>>(System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(xAttribute.Value))) ?? new Dictionary<string, string>();
+					state = JsonConvert.DeserializeObject<Dictionary<string, string>>(System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(stateAttribute.Value))) ?? new Dictionary<string, string>();
 				}
 				catch
 				{
-					dictionary = new Dictionary<string, string>();
+					state = new Dictionary<string, string>();
 				}
 			}
-			dictionary["FOLDER"] = text;
-			string value4 = Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(dictionary)));
-			blockElement.SetAttributeValue("state", value4);
+			state["FOLDER"] = folder;
+			string encodedState = Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(state)));
+			blockElement.SetAttributeValue("state", encodedState);
 		}
 	}
 }

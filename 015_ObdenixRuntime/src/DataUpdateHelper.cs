@@ -20,17 +20,17 @@ internal static class DataUpdateHelper
 {
 	public static Dictionary<string, string> Browse(Data data)
 	{
-		Dictionary<string, string> dictionary = new Dictionary<string, string>();
+		Dictionary<string, string> typeNames = new Dictionary<string, string>();
 		if (data != null)
 		{
 			foreach (DataElement item in data.Elements.Where((DataElement e) => e.CanRead))
 			{
 				// The type name drops "Element", so StringElement is reported as "String". A
 				// duplicate name would make Add throw.
-				dictionary.Add(item.Name, ((object)item).GetType().Name.Replace("Element", string.Empty));
+				typeNames.Add(item.Name, ((object)item).GetType().Name.Replace("Element", string.Empty));
 			}
 		}
-		return dictionary;
+		return typeNames;
 	}
 
 	/// <summary>
@@ -39,15 +39,15 @@ internal static class DataUpdateHelper
 	/// </summary>
 	public static Dictionary<string, Tuple<string, ElementConstraint>> BrowseVariablesWithConstraints(Data data)
 	{
-		Dictionary<string, Tuple<string, ElementConstraint>> dictionary = new Dictionary<string, Tuple<string, ElementConstraint>>();
+		Dictionary<string, Tuple<string, ElementConstraint>> variables = new Dictionary<string, Tuple<string, ElementConstraint>>();
 		if (data != null)
 		{
 			foreach (DataElement item in data.Elements.Where((DataElement e) => e.CanRead))
 			{
-				dictionary.Add(item.Name, new Tuple<string, ElementConstraint>(((object)item).GetType().Name.Replace("Element", string.Empty), item.Constraint));
+				variables.Add(item.Name, new Tuple<string, ElementConstraint>(((object)item).GetType().Name.Replace("Element", string.Empty), item.Constraint));
 			}
 		}
-		return dictionary;
+		return variables;
 	}
 
 	/// <summary>
@@ -55,18 +55,18 @@ internal static class DataUpdateHelper
 	/// </summary>
 	public static Dictionary<string, Tuple<string, DataElement>> BrowseVariablesWithValues(Data data, bool ignoreLists)
 	{
-		Dictionary<string, Tuple<string, DataElement>> dictionary = new Dictionary<string, Tuple<string, DataElement>>();
+		Dictionary<string, Tuple<string, DataElement>> variables = new Dictionary<string, Tuple<string, DataElement>>();
 		if (data != null)
 		{
 			foreach (DataElement item in data.Elements.Where((DataElement e) => e.CanRead))
 			{
 				if (!ignoreLists || !(item is ListElement))
 				{
-					dictionary.Add(item.Name, new Tuple<string, DataElement>(((object)item).GetType().Name.Replace("Element", string.Empty), item));
+					variables.Add(item.Name, new Tuple<string, DataElement>(((object)item).GetType().Name.Replace("Element", string.Empty), item));
 				}
 			}
 		}
-		return dictionary;
+		return variables;
 	}
 
 	/// <summary>
@@ -111,24 +111,24 @@ internal static class DataUpdateHelper
 		case ListElement listElement:
 		{
 			stringBuilder.Append("\t\"columns\": [\r\n");
-			int num = 0;
+			int index = 0;
 			foreach (ListElementColumn column in listElement.Columns)
 			{
 				stringBuilder.Append("\t\t{ \"name\": \"").Append(column.Name).Append("\", \"type\": \"")
 					.Append(column.DataType)
 					.Append("\" }")
-					.Append((num++ < listElement.Columns.Count - 1) ? ",\r\n" : "\r\n");
+					.Append((index++ < listElement.Columns.Count - 1) ? ",\r\n" : "\r\n");
 			}
 			stringBuilder.Append("\t],\r\n");
 			stringBuilder.Append("\t\"items\": [\r\n");
-			num = 0;
+			index = 0;
 			// Only object rows are written, yet the comma test counts every item, so a list
 			// holding other items can end with a trailing comma.
-			foreach (ObjectElement item2 in listElement.Items.OfType<ObjectElement>())
+			foreach (ObjectElement row in listElement.Items.OfType<ObjectElement>())
 			{
 				stringBuilder.Append("\t\t[\r\n");
-				int num2 = 0;
-				foreach (DataElement property in item2.Properties)
+				int propertyIndex = 0;
+				foreach (DataElement property in row.Properties)
 				{
 					stringBuilder.Append("\t\t\t{ \"name\": \"").Append(property.Name).Append("\", \"value\": ");
 					if (property is StringElement)
@@ -143,9 +143,9 @@ internal static class DataUpdateHelper
 					{
 						stringBuilder.Append(((object)property.Value ?? ((object)false)).ToString().ToLower());
 					}
-					stringBuilder.Append((num2++ < item2.Properties.Count - 1) ? " },\r\n" : " }\r\n");
+					stringBuilder.Append((propertyIndex++ < row.Properties.Count - 1) ? " },\r\n" : " }\r\n");
 				}
-				stringBuilder.Append("\t\t]").Append((num++ < listElement.Items.Count - 1) ? ",\r\n" : "\r\n");
+				stringBuilder.Append("\t\t]").Append((index++ < listElement.Items.Count - 1) ? ",\r\n" : "\r\n");
 			}
 			stringBuilder.Append("\t]\r\n");
 			break;
@@ -159,8 +159,8 @@ internal static class DataUpdateHelper
 
 	public static JToken FormToJson(Data data, string[] dataSourceNames)
 	{
-		JArray jArray = new JArray();
-		JArray jArray2 = new JArray();
+		JArray listData = new JArray();
+		JArray scalarData = new JArray();
 		string[] array = dataSourceNames;
 		foreach (string name in array)
 		{
@@ -175,12 +175,12 @@ internal static class DataUpdateHelper
 			}
 			if (dataElement is ObdenixListElement obdenixListElement)
 			{
-				JObject jObject = new JObject
+				JObject list = new JObject
 				{
 					{ "Name", dataElement.Name },
 					{ "CanWrite", dataElement.CanWrite }
 				};
-				JArray jArray3 = new JArray();
+				JArray columns = new JArray();
 				foreach (ListElementColumn column in obdenixListElement.Columns)
 				{
 					JObject item = new JObject
@@ -192,13 +192,13 @@ internal static class DataUpdateHelper
 							column.DataType.ToString()
 						}
 					};
-					jArray3.Add(item);
+					columns.Add(item);
 				}
-				jObject.Add("Columns", jArray3);
-				JArray jArray4 = new JArray();
+				list.Add("Columns", columns);
+				JArray items = new JArray();
 				foreach (ObjectElement listRow in obdenixListElement.Items.OfType<ObjectElement>())
 				{
-					JArray jArray5 = new JArray();
+					JArray cells = new JArray();
 					foreach (DataElement itemProperty in listRow.Properties)
 					{
 						// Properties without a matching column are skipped; matching ignores case
@@ -207,32 +207,32 @@ internal static class DataUpdateHelper
 						{
 							continue;
 						}
-						JObject jObject2 = new JObject
+						JObject cell = new JObject
 						{
 							{ "Column", itemProperty.Name }
 						};
 						switch (itemProperty)
 						{
 						case StringElement:
-							jObject2.Add(new JProperty("Value", (object)itemProperty.Value ?? string.Empty));
+							cell.Add(new JProperty("Value", (object)itemProperty.Value ?? string.Empty));
 							break;
 						case NumberElement:
-							jObject2.Add(new JProperty("Value", (object)itemProperty.Value ?? 0));
+							cell.Add(new JProperty("Value", (object)itemProperty.Value ?? 0));
 							break;
 						case BooleanElement:
-							jObject2.Add(new JProperty("Value", (object)itemProperty.Value ?? false));
+							cell.Add(new JProperty("Value", (object)itemProperty.Value ?? false));
 							break;
 						}
-						jArray5.Add(jObject2);
+						cells.Add(cell);
 					}
-					jArray4.Add(jArray5);
+					items.Add(cells);
 				}
-				jObject.Add("Items", jArray4);
-				jArray.Add(jObject);
+				list.Add("Items", items);
+				listData.Add(list);
 			}
 			else
 			{
-				JObject jObject3 = new JObject
+				JObject scalar = new JObject
 				{
 					{ "Name", dataElement.Name }
 				};
@@ -241,14 +241,14 @@ internal static class DataUpdateHelper
 					{ "CanRead", dataElement.CanRead },
 					{ "CanWrite", dataElement.CanWrite }
 				};
-				jObject3.Add(new JProperty("Accessibility", content));
+				scalar.Add(new JProperty("Accessibility", content));
 				// True only when the element supports upload-defined values and its flag is set.
-				jObject3.Add(new JProperty("SetValueOnUpload", dataElement is IUploadDefinedVariable { SetValueOnUpload: not false }));
+				scalar.Add(new JProperty("SetValueOnUpload", dataElement is IUploadDefinedVariable { SetValueOnUpload: not false }));
 				switch (dataElement)
 				{
 				case StringElement:
-					jObject3.Add(new JProperty("Value", (object)dataElement.Value ?? string.Empty));
-					jObject3.Add(new JProperty("Type", "String"));
+					scalar.Add(new JProperty("Value", (object)dataElement.Value ?? string.Empty));
+					scalar.Add(new JProperty("Type", "String"));
 					{
 						// A text constraint is either a fixed value list or a regular expression;
 						// only the matching one is added.
@@ -265,7 +265,7 @@ internal static class DataUpdateHelper
 									new JArray(source.Select((StringConstraintValue x) => x.Value))
 								}
 							};
-							jObject3.Add(new JProperty("Constraint", content3));
+							scalar.Add(new JProperty("Constraint", content3));
 						}
 						if (dataElement.Constraint?.Value is StringConstraintRegex stringConstraintRegex)
 						{
@@ -277,14 +277,14 @@ internal static class DataUpdateHelper
 								},
 								{ "Regex", stringConstraintRegex.Regex }
 							};
-							jObject3.Add(new JProperty("Constraint", content4));
+							scalar.Add(new JProperty("Constraint", content4));
 						}
 						break;
 					}
 				case NumberElement:
 				{
-					jObject3.Add(new JProperty("Value", (object)dataElement.Value ?? 0));
-					jObject3.Add(new JProperty("Type", "Number"));
+					scalar.Add(new JProperty("Value", (object)dataElement.Value ?? 0));
+					scalar.Add(new JProperty("Type", "Number"));
 					// A number constraint of any other type makes this cast throw.
 					NumberConstraint numberConstraint = (NumberConstraint)dataElement.Constraint?.Value;
 					if (numberConstraint == null)
@@ -301,28 +301,28 @@ internal static class DataUpdateHelper
 						{ "Max", numberConstraint.Max },
 						{ "TickSize", numberConstraint.TickSize }
 					};
-					jObject3.Add(new JProperty("Constraint", content2));
+					scalar.Add(new JProperty("Constraint", content2));
 					break;
 				}
 				case BooleanElement:
-					jObject3.Add(new JProperty("Value", (object)dataElement.Value ?? false));
-					jObject3.Add(new JProperty("Type", "Boolean"));
+					scalar.Add(new JProperty("Value", (object)dataElement.Value ?? false));
+					scalar.Add(new JProperty("Type", "Boolean"));
 					break;
 				}
-				jArray2.Add(jObject3);
+				scalarData.Add(scalar);
 			}
 		}
 		return new JObject
 		{
-			{ "ScalarData", jArray2 },
-			{ "ListData", jArray }
+			{ "ScalarData", scalarData },
+			{ "ListData", listData }
 		};
 	}
 
 	public static JToken RowToJson(Data data, string[] dataSourceNames, int lineNumber, string[] columnNames)
 	{
-		JArray jArray = new JArray();
-		JArray jArray2 = new JArray();
+		JArray listData = new JArray();
+		JArray scalarData = new JArray();
 		string[] array = dataSourceNames;
 		foreach (string name in array)
 		{
@@ -337,12 +337,12 @@ internal static class DataUpdateHelper
 			}
 			if (dataElement is ObdenixListElement obdenixListElement)
 			{
-				JObject jObject = new JObject
+				JObject list = new JObject
 				{
 					{ "Name", dataElement.Name },
 					{ "CanWrite", dataElement.CanWrite }
 				};
-				JArray jArray3 = new JArray();
+				JArray columns = new JArray();
 				foreach (ListElementColumn column in obdenixListElement.Columns)
 				{
 					// Column names are matched here with exact case but below with case ignored,
@@ -360,88 +360,88 @@ internal static class DataUpdateHelper
 							column.DataType.ToString()
 						}
 					};
-					jArray3.Add(item);
+					columns.Add(item);
 				}
 				// Any requested name that matched no column makes the counts differ, and the
 				// request is refused.
-				if (columnNames.Length != jArray3.Count)
+				if (columnNames.Length != columns.Count)
 				{
 					throw new InvalidOperationException("At least one column name is incorrect and doesn't exist");
 				}
-				jObject.Add("Columns", jArray3);
-				JArray jArray4 = new JArray();
-				IEnumerable<ObjectElement> enumerable = obdenixListElement.Items.OfType<ObjectElement>();
+				list.Add("Columns", columns);
+				JArray items = new JArray();
+				IEnumerable<ObjectElement> rows = obdenixListElement.Items.OfType<ObjectElement>();
 				// The line number is zero-based over object rows only; for example, with three
 				// rows only 0, 1 and 2 are accepted.
-				if (lineNumber < 0 || lineNumber > enumerable.Count() - 1)
+				if (lineNumber < 0 || lineNumber > rows.Count() - 1)
 				{
 					throw new InvalidOperationException($"Couldn't read line at number {lineNumber}");
 				}
-				int num = 0;
-				ObjectElement objectElement = null;
-				foreach (ObjectElement item2 in enumerable)
+				int index = 0;
+				ObjectElement selectedRow = null;
+				foreach (ObjectElement candidate in rows)
 				{
-					if (num == lineNumber)
+					if (index == lineNumber)
 					{
-						objectElement = item2;
+						selectedRow = candidate;
 						break;
 					}
-					num++;
+					index++;
 				}
-				JArray jArray5 = new JArray();
-				foreach (DataElement rowCol in objectElement.Properties)
+				JArray cells = new JArray();
+				foreach (DataElement rowCol in selectedRow.Properties)
 				{
 					if (!columnNames.Any((string c) => c.Equals(rowCol.Name, StringComparison.CurrentCultureIgnoreCase)))
 					{
 						continue;
 					}
-					JObject jObject2 = new JObject
+					JObject cell = new JObject
 					{
 						{ "Column", rowCol.Name }
 					};
 					switch (rowCol)
 					{
 					case StringElement:
-						jObject2.Add(new JProperty("Value", (object)rowCol.Value ?? string.Empty));
+						cell.Add(new JProperty("Value", (object)rowCol.Value ?? string.Empty));
 						break;
 					case NumberElement:
-						jObject2.Add(new JProperty("Value", (object)rowCol.Value ?? 0));
+						cell.Add(new JProperty("Value", (object)rowCol.Value ?? 0));
 						break;
 					case BooleanElement:
-						jObject2.Add(new JProperty("Value", (object)rowCol.Value ?? false));
+						cell.Add(new JProperty("Value", (object)rowCol.Value ?? false));
 						break;
 					}
-					jArray5.Add(jObject2);
+					cells.Add(cell);
 				}
-				jArray4.Add(jArray5);
-				jObject.Add("Items", jArray4);
-				jArray.Add(jObject);
+				items.Add(cells);
+				list.Add("Items", items);
+				listData.Add(list);
 			}
 			else
 			{
-				JObject jObject3 = new JObject
+				JObject scalar = new JObject
 				{
 					{ "Name", dataElement.Name }
 				};
 				switch (dataElement)
 				{
 				case StringElement:
-					jObject3.Add(new JProperty("Value", (object)dataElement.Value ?? string.Empty));
+					scalar.Add(new JProperty("Value", (object)dataElement.Value ?? string.Empty));
 					break;
 				case NumberElement:
-					jObject3.Add(new JProperty("Value", (object)dataElement.Value ?? 0));
+					scalar.Add(new JProperty("Value", (object)dataElement.Value ?? 0));
 					break;
 				case BooleanElement:
-					jObject3.Add(new JProperty("Value", (object)dataElement.Value ?? false));
+					scalar.Add(new JProperty("Value", (object)dataElement.Value ?? false));
 					break;
 				}
-				jArray2.Add(jObject3);
+				scalarData.Add(scalar);
 			}
 		}
 		return new JObject
 		{
-			{ "ScalarData", jArray2 },
-			{ "ListData", jArray }
+			{ "ScalarData", scalarData },
+			{ "ListData", listData }
 		};
 	}
 
@@ -508,43 +508,43 @@ internal static class DataUpdateHelper
 		// runs before any task starts, so a refused source stops the whole batch before anything
 		// is written.
 		IEnumerable<string> distinct = ((IEnumerable<ObdenixDataScalarInstruction>)instructionSet.ScalarInstructions).Select((ObdenixDataScalarInstruction instruction) => instruction.DataSourceName).Distinct();
-		List<Func<Task>> list = new List<Func<Task>>();
-		foreach (string item in distinct)
+		List<Func<Task>> tasks = new List<Func<Task>>();
+		foreach (string scalarSourceName in distinct)
 		{
-			DataElement dataElement = data[item];
+			DataElement dataElement = data[scalarSourceName];
 			// A source that cannot take scalar instructions throws with no message; a missing
 			// source fails the same way because the type test on null is false.
 			if (!(dataElement is IObdenixApiWriteableScalarElement scalarElement))
 			{
 				throw new InvalidOperationException();
 			}
-			DataElement dataElement2 = data[item];
+			DataElement dataElement2 = data[scalarSourceName];
 			if (!dataElement2.CanWrite)
 			{
 				throw new InvalidOperationException("Pushing data into the element with name '" + dataElement2.Name + "' is not allowed. You may allow data pushing for the element using the designer application.");
 			}
 			// The whole instruction set goes to each element; the element picks out the
 			// instructions meant for it.
-			list.Add(() => scalarElement.ExecuteInstructionSetAsync(instructionSet, cancellationToken));
+			tasks.Add(() => scalarElement.ExecuteInstructionSetAsync(instructionSet, cancellationToken));
 		}
 		distinct = ((IEnumerable<ObdenixDataListInstruction>)instructionSet.ListInstructions).Select((ObdenixDataListInstruction instruction) => instruction.DataSourceName).Distinct();
-		foreach (string item2 in distinct)
+		foreach (string listSourceName in distinct)
 		{
-			DataElement dataElement3 = data[item2];
+			DataElement dataElement3 = data[listSourceName];
 			if (!(dataElement3 is ObdenixListElement obdenixListElement))
 			{
 				throw new InvalidOperationException();
 			}
-			DataElement dataElement4 = data[item2];
+			DataElement dataElement4 = data[listSourceName];
 			if (!dataElement4.CanWrite)
 			{
 				throw new InvalidOperationException("Pushing data into the list with name '" + dataElement4.Name + "' is not allowed. You may allow data pushing for the list using the designer application.");
 			}
-			list.Add(() => obdenixListElement.ExecuteInstructionSetAsync(instructionSet, cancellationToken));
+			tasks.Add(() => obdenixListElement.ExecuteInstructionSetAsync(instructionSet, cancellationToken));
 		}
 		// Scalar and list sources are updated concurrently on pool threads, so no order between
 		// sources is kept, and the first failure is rethrown only after all tasks finish.
-		await Task.WhenAll(list.Select((Func<Task> x) => Task.Run(x)));
+		await Task.WhenAll(tasks.Select((Func<Task> x) => Task.Run(x)));
 	}
 
 	private static string ReadStringValueFromStream(Stream stream)
@@ -591,24 +591,24 @@ internal static class DataUpdateHelper
 	{
 		// Only columns whose Validate call succeeds count as targets, so a header naming a column
 		// that fails validation is refused.
-		ListElementColumn[] array = element.Columns?.Where((ListElementColumn c) => c.Validate()).ToArray();
-		if (array == null || array.Length == 0)
+		ListElementColumn[] validColumns = element.Columns?.Where((ListElementColumn c) => c.Validate()).ToArray();
+		if (validColumns == null || validColumns.Length == 0)
 		{
 			throw new InvalidOperationException("No valid columns found in list element.");
 		}
 		try
 		{
 			using CsvReader csvReader = new CsvReader(stream, ',', EmptyLineBehavior.NoColumns);
-			List<string> list = new List<string>();
-			List<string> list2 = new List<string>();
+			List<string> fields = new List<string>();
+			List<string> headerRow = new List<string>();
 			// An empty stream fails here, before the header is checked.
-			if (!csvReader.ReadRow(list2))
+			if (!csvReader.ReadRow(headerRow))
 			{
 				throw new Exception("No rows to read.");
 			}
-			ValidateHeaderRow(list2, array);
+			ValidateHeaderRow(headerRow, validColumns);
 			using DataTable dataTable = new DataTable();
-			foreach (string columnName in list2)
+			foreach (string columnName in headerRow)
 			{
 				// A "_diff_row_" header that comes first adds a uint column before the typed
 				// column of the same name, so the DataTable holds one more column than the header
@@ -620,7 +620,7 @@ internal static class DataUpdateHelper
 				// First throws when no column matches instead of returning null, so the null check
 				// below is never reached; a header name is already checked against the valid
 				// columns by ValidateHeaderRow.
-				ListElementColumn listElementColumn = array.First((ListElementColumn c) => c.Name.Equals(columnName, StringComparison.OrdinalIgnoreCase));
+				ListElementColumn listElementColumn = validColumns.First((ListElementColumn c) => c.Name.Equals(columnName, StringComparison.OrdinalIgnoreCase));
 				if (listElementColumn == null)
 				{
 					throw new Exception();
@@ -643,27 +643,27 @@ internal static class DataUpdateHelper
 				Type dataType = type;
 				dataTable.Columns.Add(new DataColumn(columnName, dataType));
 			}
-			while (csvReader.ReadRow(list))
+			while (csvReader.ReadRow(fields))
 			{
 				// Every data row must carry exactly one field per table column; a short or long
 				// row aborts the whole upload rather than being skipped.
-				if (list.Count != dataTable.Columns.Count)
+				if (fields.Count != dataTable.Columns.Count)
 				{
 					throw new Exception();
 				}
 				DataRow dataRow = dataTable.NewRow();
-				foreach (string item in list2)
+				foreach (string item in headerRow)
 				{
 					// IndexOf returns the first match, so a header that names the same column
 					// twice maps both positions to the first field.
-					Type type2 = dataTable.Columns[list2.IndexOf(item)].DataType;
+					Type columnType = dataTable.Columns[headerRow.IndexOf(item)].DataType;
 					// Values are converted with the invariant culture, so "1.5" parses as one and
 					// a half on every host, while "1,5" inside a quoted field fails the conversion
 					// and aborts the upload.
-					dataRow[item] = Convert.ChangeType(list[list2.IndexOf(item)], type2, CultureInfo.InvariantCulture);
+					dataRow[item] = Convert.ChangeType(fields[headerRow.IndexOf(item)], columnType, CultureInfo.InvariantCulture);
 				}
 				dataTable.Rows.Add(dataRow);
-				list.Clear();
+				fields.Clear();
 			}
 			// An upload with a header but no data rows is rejected.
 			if (dataTable.Rows.Count <= 0)

@@ -254,7 +254,7 @@ internal static class DataUpdateHelper
 						// only the matching one is added.
 						if (dataElement.Constraint?.Value is ElementConstraintCollection source)
 						{
-							JObject content3 = new JObject
+							JObject valuesConstraint = new JObject
 							{
 								{
 									"Type",
@@ -265,11 +265,11 @@ internal static class DataUpdateHelper
 									new JArray(source.Select((StringConstraintValue x) => x.Value))
 								}
 							};
-							scalar.Add(new JProperty("Constraint", content3));
+							scalar.Add(new JProperty("Constraint", valuesConstraint));
 						}
 						if (dataElement.Constraint?.Value is StringConstraintRegex stringConstraintRegex)
 						{
-							JObject content4 = new JObject
+							JObject regexConstraint = new JObject
 							{
 								{
 									"Type",
@@ -277,7 +277,7 @@ internal static class DataUpdateHelper
 								},
 								{ "Regex", stringConstraintRegex.Regex }
 							};
-							scalar.Add(new JProperty("Constraint", content4));
+							scalar.Add(new JProperty("Constraint", regexConstraint));
 						}
 						break;
 					}
@@ -291,7 +291,7 @@ internal static class DataUpdateHelper
 					{
 						break;
 					}
-					JObject content2 = new JObject
+					JObject rangeConstraint = new JObject
 					{
 						{
 							"Type",
@@ -301,7 +301,7 @@ internal static class DataUpdateHelper
 						{ "Max", numberConstraint.Max },
 						{ "TickSize", numberConstraint.TickSize }
 					};
-					scalar.Add(new JProperty("Constraint", content2));
+					scalar.Add(new JProperty("Constraint", rangeConstraint));
 					break;
 				}
 				case BooleanElement:
@@ -482,17 +482,17 @@ internal static class DataUpdateHelper
 		}
 		switch (dataElement)
 		{
-		case StringElement element3:
-			UpdateValue(element3, ReadStringValueFromStream(stream));
+		case StringElement stringElement:
+			UpdateValue(stringElement, ReadStringValueFromStream(stream));
 			break;
-		case NumberElement element2:
-			UpdateValue(element2, ReadStringValueFromStream(stream));
+		case NumberElement numberElement:
+			UpdateValue(numberElement, ReadStringValueFromStream(stream));
 			break;
-		case BooleanElement element:
-			UpdateValue(element, ReadStringValueFromStream(stream));
+		case BooleanElement booleanElement:
+			UpdateValue(booleanElement, ReadStringValueFromStream(stream));
 			break;
-		case ListElement element4:
-			UpdateValue(element4, stream);
+		case ListElement listElement:
+			UpdateValue(listElement, stream);
 			break;
 		default:
 			throw new InvalidOperationException("Data cannot be pushed to elements of type '" + ((object)dataElement).GetType().Name);

@@ -3229,11 +3229,11 @@ internal sealed class RuntimeManagementServer
 
         // A role flag counts only when it is a real JSON Boolean set to true. Strings such as
         // "true" are ignored, and names are matched without regard to case.
-        var isRole = roleValue is JObject role && role.TryGetValue("CanManageVisualizations", StringComparison.OrdinalIgnoreCase, out var value) &&
-                     value.Type == JTokenType.Boolean && value.Value<bool>();
+        var canManageVisualizations = roleValue is JObject role && role.TryGetValue("CanManageVisualizations", StringComparison.OrdinalIgnoreCase, out var manageVisualizationsFlag) &&
+                     manageVisualizationsFlag.Type == JTokenType.Boolean && manageVisualizationsFlag.Value<bool>();
 
-        var isRole2 = roleValue is JObject role2 && role2.TryGetValue("CanWriteData", StringComparison.OrdinalIgnoreCase, out var value2) &&
-                      value2.Type == JTokenType.Boolean && value2.Value<bool>();
+        var canWriteData = roleValue is JObject role2 && role2.TryGetValue("CanWriteData", StringComparison.OrdinalIgnoreCase, out var writeDataFlag) &&
+                      writeDataFlag.Type == JTokenType.Boolean && writeDataFlag.Value<bool>();
 
         var machineHost = RuntimeApplication.Current?.HostName ?? string.Empty;
         var activeBoardId = _context.GetActiveBoardId();
@@ -3244,7 +3244,7 @@ internal sealed class RuntimeManagementServer
             package.Id == activeBoardId,
             package.Id == activeBoardId)).ToList();
 
-        var html = new OverviewPage(machineHost, username, isRole, isRole2, _context.GetActiveRuntime(), boards)
+        var html = new OverviewPage(machineHost, username, canManageVisualizations, canWriteData, _context.GetActiveRuntime(), boards)
             .Build();
 
         return new ServerResult

@@ -27,7 +27,7 @@ internal static class DataUpdateHelper
 			{
 				// The type name drops "Element", so StringElement is reported as "String". A
 				// duplicate name would make Add throw.
-				typeNames.Add(item.Name, ((object)item).GetType().Name.Replace("Element", string.Empty));
+				typeNames.Add(item.Name, item.GetType().Name.Replace("Element", string.Empty));
 			}
 		}
 		return typeNames;
@@ -44,7 +44,7 @@ internal static class DataUpdateHelper
 		{
 			foreach (DataElement item in data.Elements.Where((DataElement e) => e.CanRead))
 			{
-				variables.Add(item.Name, new Tuple<string, ElementConstraint>(((object)item).GetType().Name.Replace("Element", string.Empty), item.Constraint));
+				variables.Add(item.Name, new Tuple<string, ElementConstraint>(item.GetType().Name.Replace("Element", string.Empty), item.Constraint));
 			}
 		}
 		return variables;
@@ -62,7 +62,7 @@ internal static class DataUpdateHelper
 			{
 				if (!ignoreLists || !(item is ListElement))
 				{
-					variables.Add(item.Name, new Tuple<string, DataElement>(((object)item).GetType().Name.Replace("Element", string.Empty), item));
+					variables.Add(item.Name, new Tuple<string, DataElement>(item.GetType().Name.Replace("Element", string.Empty), item));
 				}
 			}
 		}
@@ -151,7 +151,7 @@ internal static class DataUpdateHelper
 			break;
 		}
 		default:
-			throw new InvalidOperationException("Data cannot be read from elements of type '" + ((object)dataElement).GetType().Name);
+			throw new InvalidOperationException("Data cannot be read from elements of type '" + dataElement.GetType().Name);
 		}
 		stringBuilder.Append("}\r\n");
 		return stringBuilder.ToString();
@@ -161,8 +161,7 @@ internal static class DataUpdateHelper
 	{
 		JArray listData = new JArray();
 		JArray scalarData = new JArray();
-		string[] array = dataSourceNames;
-		foreach (string name in array)
+		foreach (string name in dataSourceNames)
 		{
 			DataElement dataElement = data[name];
 			if (dataElement == null)
@@ -323,8 +322,7 @@ internal static class DataUpdateHelper
 	{
 		JArray listData = new JArray();
 		JArray scalarData = new JArray();
-		string[] array = dataSourceNames;
-		foreach (string name in array)
+		foreach (string name in dataSourceNames)
 		{
 			DataElement dataElement = data[name];
 			if (dataElement == null)
@@ -495,7 +493,7 @@ internal static class DataUpdateHelper
 			UpdateValue(listElement, stream);
 			break;
 		default:
-			throw new InvalidOperationException("Data cannot be pushed to elements of type '" + ((object)dataElement).GetType().Name);
+			throw new InvalidOperationException("Data cannot be pushed to elements of type '" + dataElement.GetType().Name);
 		}
 		// Change listeners are notified only after the value has been stored; a failed conversion
 		// throws first and raises nothing.

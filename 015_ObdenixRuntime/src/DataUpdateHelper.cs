@@ -516,10 +516,10 @@ internal static class DataUpdateHelper
 			{
 				throw new InvalidOperationException();
 			}
-			DataElement dataElement2 = data[scalarSourceName];
-			if (!dataElement2.CanWrite)
+			DataElement writeTarget = data[scalarSourceName];
+			if (!writeTarget.CanWrite)
 			{
-				throw new InvalidOperationException("Pushing data into the element with name '" + dataElement2.Name + "' is not allowed. You may allow data pushing for the element using the designer application.");
+				throw new InvalidOperationException("Pushing data into the element with name '" + writeTarget.Name + "' is not allowed. You may allow data pushing for the element using the designer application.");
 			}
 			// The whole instruction set goes to each element; the element picks out the
 			// instructions meant for it.
@@ -528,15 +528,15 @@ internal static class DataUpdateHelper
 		distinct = ((IEnumerable<ObdenixDataListInstruction>)instructionSet.ListInstructions).Select((ObdenixDataListInstruction instruction) => instruction.DataSourceName).Distinct();
 		foreach (string listSourceName in distinct)
 		{
-			DataElement dataElement3 = data[listSourceName];
-			if (!(dataElement3 is ObdenixListElement obdenixListElement))
+			DataElement listDataElement = data[listSourceName];
+			if (!(listDataElement is ObdenixListElement obdenixListElement))
 			{
 				throw new InvalidOperationException();
 			}
-			DataElement dataElement4 = data[listSourceName];
-			if (!dataElement4.CanWrite)
+			DataElement listWriteTarget = data[listSourceName];
+			if (!listWriteTarget.CanWrite)
 			{
-				throw new InvalidOperationException("Pushing data into the list with name '" + dataElement4.Name + "' is not allowed. You may allow data pushing for the list using the designer application.");
+				throw new InvalidOperationException("Pushing data into the list with name '" + listWriteTarget.Name + "' is not allowed. You may allow data pushing for the list using the designer application.");
 			}
 			tasks.Add(() => obdenixListElement.ExecuteInstructionSetAsync(instructionSet, cancellationToken));
 		}

@@ -501,9 +501,9 @@ public class ExtensionHost : IExtensionHost, IServiceProvider, IAppHost
             {
                 await _pipe!.SendErrorAsync(ex, 30000);
             }
-            catch (Exception ex2)
+            catch (Exception sendError)
             {
-                _log?.Error(ex2.Message);
+                _log?.Error(sendError.Message);
             }
 
             /* stop extension */

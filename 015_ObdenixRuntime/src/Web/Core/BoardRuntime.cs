@@ -469,10 +469,10 @@ public sealed partial class BoardRuntime : IAsyncDisposable
 					return true;
 
 				case BooleanElement:
-					if (!bool.TryParse(value, out var flag))
+					if (!bool.TryParse(value, out var boolean))
 						return false;
 
-					_data.SetDataElement(bindingPath, flag);
+					_data.SetDataElement(bindingPath, boolean);
 					return true;
 
 				default:

@@ -419,8 +419,7 @@ namespace Obdenix.BuildingBlocks
             // An empty MESSAGE input raises an error with an empty string rather than omitting the
             // argument.
             string value = Blockx.Lua.ValueToCode(this, "MESSAGE", Order.None) ?? "''";
-            string text = "error(" + value + ")\n";
-            return text;
+            return "error(" + value + ")\n";
         }
      
         public override bool HasDefaultQuickAddBlock(Connection connection)
@@ -472,9 +471,7 @@ namespace Obdenix.BuildingBlocks
             }
             else
             {
-                string text = "return " + returnValue + "\n";
-
-                return text;
+                return "return " + returnValue + "\n";
             }
         }
     }

@@ -249,8 +249,7 @@ namespace Obdenix.BuildingBlocks
         {
             // math.random() takes no arguments and needs no parenthesising, which is why it is
             // returned with High precedence.
-            string value = "math.random()";
-            return (value, Order.High);
+            return ("math.random()", Order.High);
         }
     }
 
@@ -284,8 +283,7 @@ namespace Obdenix.BuildingBlocks
             string to = Blockx.Lua.ValueToCode(this, "TO", Order.None) ?? "0";
             // The arguments are passed in the order FROM, TO. Lua's two-argument math.random
             // includes both bounds.
-            string code = "math.random(" + from + ", " + to + ")";
-            return (code, Order.High);
+            return ("math.random(" + from + ", " + to + ")", Order.High);
         }
     }
 

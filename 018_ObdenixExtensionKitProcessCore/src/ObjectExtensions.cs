@@ -16,7 +16,7 @@ public static class ObjectExtensions
     {
         // The message is format filled with args under invariant culture.
         if (value == null)
-            throw new ArgumentNullException(paramName, ((string)format).ReplaceWith(args));
+            throw new ArgumentNullException(paramName, format.ReplaceWith(args));
     }
 
     public static void ThrowIfNull(this object? value, string paramName, string message)
@@ -36,7 +36,7 @@ public static class ObjectExtensions
     public static T GetOrThrowIfNull<T>(this T? value, string paramName, string format, params object?[] args) where T : class
     {
         if (value == null)
-            throw new ArgumentNullException(paramName, ((string)format).ReplaceWith(args));
+            throw new ArgumentNullException(paramName, format.ReplaceWith(args));
 
         return value;
     }

@@ -15,7 +15,7 @@ public class BlockPositionComparer : IComparer<Block>
 
 	public BlockPositionComparer()
 	{
-		_offset = Math.Sin(3.0.ToRadians());
+		_offset = Math.Sin(ScanAngle.ToRadians());
 	}
 
 	public int Compare(Block a, Block b)

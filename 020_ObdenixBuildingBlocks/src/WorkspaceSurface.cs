@@ -27,9 +27,9 @@ public class WorkspaceSurface : TemplatedControl
 
 	public const double SurfaceSize = 9000.0;
 
-	public static readonly DependencyProperty SurfaceWidthProperty = DependencyProperty.Register("SurfaceWidth", typeof(double), typeof(WorkspaceSurface), new FrameworkPropertyMetadata(9000.0));
+	public static readonly DependencyProperty SurfaceWidthProperty = DependencyProperty.Register("SurfaceWidth", typeof(double), typeof(WorkspaceSurface), new FrameworkPropertyMetadata(SurfaceSize));
 
-	public static readonly DependencyProperty SurfaceHeightProperty = DependencyProperty.Register("SurfaceHeight", typeof(double), typeof(WorkspaceSurface), new FrameworkPropertyMetadata(9000.0));
+	public static readonly DependencyProperty SurfaceHeightProperty = DependencyProperty.Register("SurfaceHeight", typeof(double), typeof(WorkspaceSurface), new FrameworkPropertyMetadata(SurfaceSize));
 
 	public static readonly RoutedEvent ZoomChangedEvent = EventManager.RegisterRoutedEvent("ZoomChanged", RoutingStrategy.Bubble, typeof(ZoomChangedEventHandler), typeof(WorkspaceSurface));
 
@@ -247,22 +247,22 @@ public class WorkspaceSurface : TemplatedControl
 
 	public void ZoomToMinimum()
 	{
-		ZoomTo(0.6);
+		ZoomTo(MinimalZoom);
 	}
 
 	public void ZoomToMaximum()
 	{
-		ZoomTo(3.0);
+		ZoomTo(MaximalZoom);
 	}
 
 	public void ZoomIn(double x = 0.0, double y = 0.0)
 	{
-		ZoomTo(ZoomLevel + 0.2);
+		ZoomTo(ZoomLevel + ZoomAddStep);
 	}
 
 	public void ZoomOut(double x = 0.0, double y = 0.0)
 	{
-		ZoomTo(ZoomLevel - 0.2);
+		ZoomTo(ZoomLevel - ZoomAddStep);
 	}
 
 	/// <summary>
@@ -271,7 +271,7 @@ public class WorkspaceSurface : TemplatedControl
 	/// </summary>
 	public void ZoomTo(double newZoomLevel, double x = 0.0, double y = 0.0, bool showInfoBox = true)
 	{
-		newZoomLevel = Math.Min(Math.Max(newZoomLevel, 0.6), 3.0);
+		newZoomLevel = Math.Min(Math.Max(newZoomLevel, MinimalZoom), MaximalZoom);
 		// The matrix comes from this control's own RenderTransform and is scaled to the absolute
 		// level, so the zoom never compounds across calls.
 		Matrix value = base.RenderTransform.Value;

@@ -263,8 +263,8 @@ namespace Obdenix.Common.Helpers
                         byte[] bytes = Convert.FromBase64String(b64);
                         string json = System.Text.Encoding.UTF8.GetString(bytes);
 
-                        using var doc2 = JsonDocument.Parse(json);
-                        var root = doc2.RootElement;
+                        using var stateDocument = JsonDocument.Parse(json);
+                        var root = stateDocument.RootElement;
                         if (root.ValueKind != JsonValueKind.Object)
                             continue; // ungültiges Format → ignorieren
 

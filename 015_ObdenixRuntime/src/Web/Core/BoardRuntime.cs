@@ -323,13 +323,13 @@ public sealed partial class BoardRuntime : IAsyncDisposable
 		if (string.IsNullOrWhiteSpace(queryName) || _data?[queryName] is not QueryListElement query)
 			return null;
 
-		var dictionary = new Dictionary<string, object>(StringComparer.Ordinal);
+		var queryParameters = new Dictionary<string, object>(StringComparer.Ordinal);
 		foreach (var (key, value) in parameters)
-			dictionary[key] = value ?? string.Empty;
+			queryParameters[key] = value ?? string.Empty;
 
 		try
 		{
-			var items = await query.GetOnlyItemsAsync(dictionary).ConfigureAwait(false);
+			var items = await query.GetOnlyItemsAsync(queryParameters).ConfigureAwait(false);
 			var columns = query.Columns?.Select(c => c.Name).ToList() ?? new List<string>();
 			var rows = new List<Dictionary<string, string?>>();
 			foreach (var item in items.OfType<ObjectElement>())
@@ -570,14 +570,14 @@ public sealed partial class BoardRuntime : IAsyncDisposable
 			if (!key.Equals("rowdata", StringComparison.OrdinalIgnoreCase) || value.ValueKind != JsonValueKind.Object)
 				continue;
 			
-			var dictionary = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+			var rowData = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 			foreach (var property in value.EnumerateObject())
 			{
 				// String values are taken unquoted; other values keep their JSON text, for example
 				// 12 becomes "12" and true becomes "true".
-				dictionary[property.Name] = property.Value.ValueKind == JsonValueKind.String ? property.Value.GetString() ?? string.Empty : property.Value.ToString();
+				rowData[property.Name] = property.Value.ValueKind == JsonValueKind.String ? property.Value.GetString() ?? string.Empty : property.Value.ToString();
 			}
-			return dictionary;
+			return rowData;
 		}
 
 		return null;
@@ -1002,28 +1002,28 @@ public sealed partial class BoardRuntime : IAsyncDisposable
 	{
 		object? Get(string key) => properties != null && properties.TryGetValue(key, out var value) ? JsonElementToObject(value) : null;
 
-		var dictionary = new Dictionary<string, object?>(StringComparer.OrdinalIgnoreCase);
+		var eventArgs = new Dictionary<string, object?>(StringComparer.OrdinalIgnoreCase);
 
 		if (eventName.Equals("KeyInput", StringComparison.OrdinalIgnoreCase))
 		{
-			dictionary["text"] = Get("text") as string ?? string.Empty;
+			eventArgs["text"] = Get("text") as string ?? string.Empty;
 		}
 		else if (eventName.Equals("KeyPressed", StringComparison.OrdinalIgnoreCase))
 		{
 			// Missing values default to 0; an undefined key code becomes VKeys.SPACE.
 			var keyCode = Convert.ToInt32(Get("keycode") ?? 0d, CultureInfo.InvariantCulture);
-			dictionary["key"] = Enum.IsDefined(typeof(VKeys), keyCode) ? (VKeys)keyCode : VKeys.SPACE;
+			eventArgs["key"] = Enum.IsDefined(typeof(VKeys), keyCode) ? (VKeys)keyCode : VKeys.SPACE;
 
 			var modifier = Convert.ToInt32(Get("modifier") ?? 0d, CultureInfo.InvariantCulture);
-			dictionary["modifier"] = (VKeyModifiers)modifier;
+			eventArgs["modifier"] = (VKeyModifiers)modifier;
 		}
 		else if (eventName.Equals("ScreenClicked", StringComparison.OrdinalIgnoreCase))
 		{
-			dictionary["x"] = Convert.ToInt32(Get("x") ?? 0d, CultureInfo.InvariantCulture);
-			dictionary["y"] = Convert.ToInt32(Get("y") ?? 0d, CultureInfo.InvariantCulture);
+			eventArgs["x"] = Convert.ToInt32(Get("x") ?? 0d, CultureInfo.InvariantCulture);
+			eventArgs["y"] = Convert.ToInt32(Get("y") ?? 0d, CultureInfo.InvariantCulture);
 		}
 
-		return new WebEventArgsUserData(dictionary);
+		return new WebEventArgsUserData(eventArgs);
 	}
 
 	private static readonly HashSet<string> GlobalEventsWithoutParameter = new(StringComparer.OrdinalIgnoreCase)

@@ -71,7 +71,7 @@ namespace Obdenix.HUB.Common
         {
             byte[] iv = new byte[16];
 
-            byte[] array;
+            byte[] encrypted;
 
             using (Aes aesAlg = Aes.Create())
             {
@@ -82,16 +82,16 @@ namespace Obdenix.HUB.Common
 
                 using (MemoryStream memoryStream = new MemoryStream())
                 {
-                    using CryptoStream cryptoStream = new CryptoStream((Stream)memoryStream, encryptor, CryptoStreamMode.Write);
-                    using (StreamWriter streamWriter = new StreamWriter((Stream)cryptoStream))
+                    using CryptoStream cryptoStream = new CryptoStream(memoryStream, encryptor, CryptoStreamMode.Write);
+                    using (StreamWriter streamWriter = new StreamWriter(cryptoStream))
                     {
                         streamWriter.Write(plainText);
                     }
-                    array = memoryStream.ToArray();
+                    encrypted = memoryStream.ToArray();
                 }
             }
 
-            return Convert.ToBase64String(array);
+            return Convert.ToBase64String(encrypted);
         }
 
         public static byte[] EncryptBytes(string key, byte[] data)
@@ -130,8 +130,8 @@ namespace Obdenix.HUB.Common
                 ICryptoTransform decryptor = aesAlg.CreateDecryptor(aesAlg.Key, aesAlg.IV);
 
                 using MemoryStream memoryStream = new MemoryStream(buffer);
-                using CryptoStream cryptoStream = new CryptoStream((Stream)memoryStream, decryptor, CryptoStreamMode.Read);
-                using StreamReader streamReader = new StreamReader((Stream)cryptoStream);
+                using CryptoStream cryptoStream = new CryptoStream(memoryStream, decryptor, CryptoStreamMode.Read);
+                using StreamReader streamReader = new StreamReader(cryptoStream);
                 return streamReader.ReadToEnd();
             }
         }

@@ -801,7 +801,7 @@ namespace ERPConnect
                         break;
 
                     default:
-                        throw new ArgumentException(string.Format("Unexpected child table type '{0}'", (object)nestedNameTabType), "nestedNameTabType");
+                        throw new ArgumentException(string.Format("Unexpected child table type '{0}'", nestedNameTabType), "nestedNameTabType");
                 }
             }
 

@@ -39,8 +39,8 @@ namespace Obdenix.Controls
 
         private static void OnIsOnPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            var obj = (PBToggleSwitchOld)d;
-            obj.OnIsOnChanged((bool)e.OldValue, (bool)e.NewValue);
+            var toggleSwitch = (PBToggleSwitchOld)d;
+            toggleSwitch.OnIsOnChanged((bool)e.OldValue, (bool)e.NewValue);
         }
 
         /// <summary>
@@ -68,8 +68,8 @@ namespace Obdenix.Controls
 
         private static void OnHeaderPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            var obj = (PBToggleSwitchOld)d;
-            obj.OnHeaderChanged((string)e.OldValue, (string)e.NewValue);
+            var toggleSwitch = (PBToggleSwitchOld)d;
+            toggleSwitch.OnHeaderChanged((string)e.OldValue, (string)e.NewValue);
         }
 
         /// <summary>
@@ -96,8 +96,8 @@ namespace Obdenix.Controls
 
         private static void OnOnContentPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            var obj = (PBToggleSwitchOld)d;
-            obj.OnOnContentChanged((string)e.OldValue, (string)e.NewValue);
+            var toggleSwitch = (PBToggleSwitchOld)d;
+            toggleSwitch.OnOnContentChanged((string)e.OldValue, (string)e.NewValue);
         }
 
         /// <summary>
@@ -124,8 +124,8 @@ namespace Obdenix.Controls
 
         private static void OnOffContentPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            var obj = (PBToggleSwitchOld)d;
-            obj.OnOffContentChanged((string)e.OldValue, (string)e.NewValue);
+            var toggleSwitch = (PBToggleSwitchOld)d;
+            toggleSwitch.OnOffContentChanged((string)e.OldValue, (string)e.NewValue);
         }
 
         protected virtual void OnOffContentChanged(string oldValue, string newValue)

@@ -201,20 +201,20 @@ namespace Obdenix.HUB.BLL.Services
                         {
                             settingSaveParams.Value = settingSaveParams.Value + "\\";
                         }
-                        var value2 = settingSaveParams.Value;
+                        var storageRoot = settingSaveParams.Value;
 
                         // A relative root is taken as relative to the application folder, and the
                         // joined form is both validated and stored.
                         if (!Path.IsPathFullyQualified(settingSaveParams.Value))
                         {
-                            value2 = Path.Join(AppDomain.CurrentDomain.BaseDirectory, value2);
-                            settingSaveParams.Value = value2;
+                            storageRoot = Path.Join(AppDomain.CurrentDomain.BaseDirectory, storageRoot);
+                            settingSaveParams.Value = storageRoot;
                         }
 
                         // The previous value is passed so that keeping the current root, even
                         // written differently, is accepted although that folder already holds
                         // files.
-                        if (!ValidatePath(value2, previousSettingValue))
+                        if (!ValidatePath(storageRoot, previousSettingValue))
                         {
                             return new ResponseResult(ResourcesHelper.GetValue("SettingsControllerHandler_InvalidPath"));
                         }

@@ -304,8 +304,8 @@ public sealed class ExternalFunctionManager
         {
             // bool.TryParse already accepts "true" and "false" in any case, so only "1" adds
             // something; "yes" or "0" yield false.
-            if (bool.TryParse(s, out var b2))
-                return b2;
+            if (bool.TryParse(s, out var parsed))
+                return parsed;
 
             // Common aliases
             return s.Equals("1") || s.Equals("true", StringComparison.OrdinalIgnoreCase);

@@ -63,8 +63,8 @@ class ExtensionPushManager
                     var item = info.Items[0];
                     if (item is not null)
                     {
-                        var obj = listElement.Items[info.Index];
-                        if (obj is not null)
+                        var targetItem = listElement.Items[info.Index];
+                        if (targetItem is not null)
                         {
                             foreach (var prop in item)
                             {
@@ -72,7 +72,7 @@ class ExtensionPushManager
                                 var value = prop.Value;
                                 // Keys with no matching property on the target item are ignored;
                                 // only existing properties are changed.
-                                var dataElement = obj.Properties[column];
+                                var dataElement = targetItem.Properties[column];
                                 if (dataElement is not null)
                                 {
                                     // Values are coerced by the existing element type with the

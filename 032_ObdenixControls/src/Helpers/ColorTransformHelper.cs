@@ -11,9 +11,9 @@ namespace Obdenix.Controls.Helpers
             float g = color.G;
             float b = color.B;
 
-            double num = 1.0 - ((0.299 * r) + (0.587 * g) + (0.114 * b)) / 255.0;
+            double darkness = 1.0 - ((0.299 * r) + (0.587 * g) + (0.114 * b)) / 255.0;
 
-            return num >= 0.5;
+            return darkness >= 0.5;
         }
 
         /// <summary>

@@ -567,46 +567,46 @@ namespace ERPConnect
             // new objects, and the SNC values are copied into the clone's own SNCSettings
             // instance. Runtime state such as IsOpen, the implementation and the cache is not
             // copied.
-            var obj = new R3Connection();
+            var clone = new R3Connection();
             try
             {
-                obj.ConnectionString = this.ConnectionString;
-                obj.CacheMetadata = this.CacheMetadata;
-                obj.Client = this.Client;
-                obj.DynamicABAPCustomFunction = this.DynamicABAPCustomFunction;
-                obj.Host = this.Host;
-                obj.Language = this.Language;
-                obj.LogDir = this.LogDir;
-                obj.Logging = this.Logging;
-                obj.LogonGroup = this.LogonGroup;
-                obj.MessageServer = this.MessageServer;
-                obj.MessageServerService = this.MessageServerService;
-                obj.SAProuterString = this.SAProuterString;
-                obj.Password = this.Password;
-                obj.LogonTicket = this.LogonTicket;
-                obj.Protocol = this.Protocol;
+                clone.ConnectionString = this.ConnectionString;
+                clone.CacheMetadata = this.CacheMetadata;
+                clone.Client = this.Client;
+                clone.DynamicABAPCustomFunction = this.DynamicABAPCustomFunction;
+                clone.Host = this.Host;
+                clone.Language = this.Language;
+                clone.LogDir = this.LogDir;
+                clone.Logging = this.Logging;
+                clone.LogonGroup = this.LogonGroup;
+                clone.MessageServer = this.MessageServer;
+                clone.MessageServerService = this.MessageServerService;
+                clone.SAProuterString = this.SAProuterString;
+                clone.Password = this.Password;
+                clone.LogonTicket = this.LogonTicket;
+                clone.Protocol = this.Protocol;
                 var leObj = this.SAPEncodingInfo;
-                obj.SAPEncodingInfo = leObj == null ? null : new SAPEncodingInfo(leObj);
-                obj.SID = this.SID;
-                obj.SkipGetSystemInfo = this.SkipGetSystemInfo;
+                clone.SAPEncodingInfo = leObj == null ? null : new SAPEncodingInfo(leObj);
+                clone.SID = this.SID;
+                clone.SkipGetSystemInfo = this.SkipGetSystemInfo;
                 // This assumes both SNCSettings are non-null. The constructor sets one, but the
                 // SNC constructor can pass in null.
-                obj.SNCSettings.Enabled = this.SNCSettings.Enabled;
-                obj.SNCSettings.LibraryPath = this.SNCSettings.LibraryPath;
-                obj.SNCSettings.Mechanism = this.SNCSettings.Mechanism;
-                obj.SNCSettings.PartnerName = this.SNCSettings.PartnerName;
-                obj.SNCSettings.OwnName = this.SNCSettings.OwnName;
-                obj.SNCSettings.QualityOfProtection = this.SNCSettings.QualityOfProtection;
-                obj.SystemNumber = this.SystemNumber;
-                obj.UseGui = this.UseGui;
-                obj.UserName = this.UserName;
-                obj.UsesLoadBalancing = this.UsesLoadBalancing;
+                clone.SNCSettings.Enabled = this.SNCSettings.Enabled;
+                clone.SNCSettings.LibraryPath = this.SNCSettings.LibraryPath;
+                clone.SNCSettings.Mechanism = this.SNCSettings.Mechanism;
+                clone.SNCSettings.PartnerName = this.SNCSettings.PartnerName;
+                clone.SNCSettings.OwnName = this.SNCSettings.OwnName;
+                clone.SNCSettings.QualityOfProtection = this.SNCSettings.QualityOfProtection;
+                clone.SystemNumber = this.SystemNumber;
+                clone.UseGui = this.UseGui;
+                clone.UserName = this.UserName;
+                clone.UsesLoadBalancing = this.UsesLoadBalancing;
                 var oCert = this.X509Certificate;
-                obj.X509Certificate = oCert == null ? null : new X509Certificate2(this.X509Certificate);
+                clone.X509Certificate = oCert == null ? null : new X509Certificate2(this.X509Certificate);
                 var leTls = this.TlsSettings;
                 if (leTls != null)
                 {
-                    obj.TlsSettings = new TlsSettings
+                    clone.TlsSettings = new TlsSettings
                     {
                         IsEnabled = leTls.IsEnabled,
                         TrustAll = leTls.TrustAll,
@@ -616,20 +616,20 @@ namespace ERPConnect
                     };
                 }
 
-                obj.UsesWebSocket = this.UsesWebSocket;
-                obj.WebSocketHost = this.WebSocketHost;
-                obj.WebSocketPort = this.WebSocketPort;
+                clone.UsesWebSocket = this.UsesWebSocket;
+                clone.WebSocketHost = this.WebSocketHost;
+                clone.WebSocketPort = this.WebSocketPort;
 
-                obj.AliasUser = this.AliasUser;
+                clone.AliasUser = this.AliasUser;
             }
             catch
             {
                 // If copying fails part-way, the partly built clone is disposed before rethrowing.
-                obj.Dispose();
+                clone.Dispose();
                 throw;
             }
 
-            return obj;
+            return clone;
         }
 
         #endregion

@@ -163,11 +163,11 @@ namespace Wellano.Common
 
             // The shift and or are done in uint; the result fits 16 bits, so the narrowing cast
             // loses nothing.
-            var num = (uint)buffer[offset] << 8 | buffer[offset + 1];
+            var bits = (uint)buffer[offset] << 8 | buffer[offset + 1];
 
             unchecked
             {
-                value = (ushort)num;
+                value = (ushort)bits;
             }
 
             return sizeof(ushort);
@@ -201,9 +201,9 @@ namespace Wellano.Common
 
             // Reads the eight bytes big-endian first, so the double's bit pattern is independent
             // of the host order.
-            _ = Read(buffer, offset, out ulong num);
+            _ = Read(buffer, offset, out ulong bits);
 
-            value = *(double*)&num;
+            value = *(double*)&bits;
             return sizeof(double);
         }
 

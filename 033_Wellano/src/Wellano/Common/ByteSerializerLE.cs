@@ -157,11 +157,11 @@ namespace Wellano.Common
             }
 
             // The two bytes combine in uint and always fit 16 bits before narrowing.
-            var num = buffer[offset] | (uint)buffer[offset + 1] << 8;
+            var bits = buffer[offset] | (uint)buffer[offset + 1] << 8;
 
             unchecked
             {
-                value = (ushort)num;
+                value = (ushort)bits;
             }
 
             return sizeof(ushort);

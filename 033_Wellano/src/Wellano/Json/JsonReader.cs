@@ -533,17 +533,17 @@ namespace Wellano.Json
 		public string ReadString()
 		{
 			// Read result is the string but might be preceded by an element separator.
-			var str = this.Read();
+			var result = this.Read();
 
 			// As in ReadName, one leading comma is consumed, so this works for the first member or
 			// element and for later ones alike.
-			if (JsonReadResult.MemberOrElement == str)
+			if (JsonReadResult.MemberOrElement == result)
 			{
 				// If preceded by comma read the string for real.
-				str = this.Read();
+				result = this.Read();
 			}
 
-			switch (str)
+			switch (result)
 			{
 				case JsonReadResult.String:
 					return this.tokenBuilder.ToString();

@@ -110,8 +110,7 @@ public partial class SharedVariableListService : ISharedVariableListService
                     VariableLists = variableLists,
                     MqttDataExchangeBaseTopic = baseTopicSetting?.SettingValue ?? string.Empty
                 };
-                var ruslt = new ResponseResult<DTO.Response.SharedVariableLists.GetVariableListsResponse>(data: response);
-                return ruslt;
+                return new ResponseResult<DTO.Response.SharedVariableLists.GetVariableListsResponse>(data: response);
             }
             else
             {
@@ -120,15 +119,13 @@ public partial class SharedVariableListService : ISharedVariableListService
                     ListGroups = new List<SharedVariableListGroupResponse>(),
                     VariableLists = new List<SharedVariableListResponse>(),
                 };
-                var ruslt = new ResponseResult<DTO.Response.SharedVariableLists.GetVariableListsResponse>(data: response);
-                return ruslt;
+                return new ResponseResult<DTO.Response.SharedVariableLists.GetVariableListsResponse>(data: response);
             }
         }
         catch (Exception ex)
         {
             Log.Error(ex, ex.Message);
-            var ruslt = new ResponseResult<DTO.Response.SharedVariableLists.GetVariableListsResponse>(error: ex.Message);
-            return ruslt;
+            return new ResponseResult<DTO.Response.SharedVariableLists.GetVariableListsResponse>(error: ex.Message);
         }
     }
 

@@ -35,8 +35,7 @@ namespace ERPConnect
 				// Builds a new X030L from whatever Imports currently holds, so it is only
 				// meaningful after Execute.
 				var serverStructure = (RFCStructure)rfcFunction.Imports[KeyHeader].ParamValue;
-				var result = new X030L(in serverStructure);
-				return result;
+				return new X030L(in serverStructure);
 			}
 		}
 

@@ -1411,9 +1411,9 @@ namespace ERPConnect
             }
 
             // Fields and selections are loaded eagerly, so creating a query costs a round trip.
-            var x = new Query(this) { Name = queryName, WorkArea = workSpace, UserGroup = userGroup };
-            x.RefreshFieldsAndSelections();
-            return x;
+            var query = new Query(this) { Name = queryName, WorkArea = workSpace, UserGroup = userGroup };
+            query.RefreshFieldsAndSelections();
+            return query;
         }
 
         /// <summary>

@@ -49,7 +49,7 @@ internal class ObdenixJsonDifference
             // Screens are keyed by title, so a later screen with a duplicate title replaces the
             // earlier one's counts.
             _oldScreenControlls[oldScreen.Title] = new();
-            foreach (var oldControl in (List<object>)oldScreen.Controls)
+            foreach (var oldControl in oldScreen.Controls)
             {
                 JObject item = JObject.FromObject(oldControl);
                 // Controls without a ControlTypeName are counted together under "unknown".
@@ -62,7 +62,7 @@ internal class ObdenixJsonDifference
         foreach (ObdenixScreen newScreen in _newJson.Screens)
         {
             _newScreenControlls[newScreen.Title] = new();
-            foreach (var newControl in (List<object>)newScreen.Controls)
+            foreach (var newControl in newScreen.Controls)
             {
                 JObject item = JObject.FromObject(newControl);
                 _newScreenControlls[newScreen.Title].TryAdd(item?["ControlTypeName"]?.ToString() ?? "unknown", 0);
@@ -223,7 +223,7 @@ internal class ObdenixJsonDifference
 
     private void CompareData()
     {
-        _differences["Data"] = CompareObjectList((List<object>)_oldJson.Data.Elements, (List<object>)_newJson.Data.Elements);
+        _differences["Data"] = CompareObjectList(_oldJson.Data.Elements, _newJson.Data.Elements);
     }
 
     /// <summary>

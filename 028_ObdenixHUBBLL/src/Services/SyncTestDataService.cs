@@ -962,7 +962,7 @@ namespace Obdenix.HUB.BLL.Services
                 userGroupIdForCreation,
                 false);
 
-            var newId = (int)result;
+            var newId = result;
 
             // A list created only to back a validation gets no group link. The link that
             // CreateNewTableAsync adds automatically is deleted here.

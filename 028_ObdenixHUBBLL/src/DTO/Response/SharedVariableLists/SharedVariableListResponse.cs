@@ -107,7 +107,7 @@ namespace Obdenix.HUB.BLL.DTO.Response.SharedVariableLists
                 this.MqttDataExchangeConfig = new MqttDataExchangeListConfigResponse
                 {
                     Topic = dbModel.MqttDataExchangeConfig.Topic,
-                    QoS = (int)dbModel.MqttDataExchangeConfig.QoS,
+                    QoS = dbModel.MqttDataExchangeConfig.QoS,
                     Retain = dbModel.MqttDataExchangeConfig.Retain
                 };
             }

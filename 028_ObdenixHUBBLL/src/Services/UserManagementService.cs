@@ -118,10 +118,10 @@ namespace Obdenix.HUB.BLL.Services
                 var users = await _obdenixDatabase.Users.GetAllUsersAsync();
                 var accessRights = (await _accessRightService.GetAccessRightsAsync()).Data;
 
-                // Access right 1 is removed from the list offered in the management UI, so it
+                // The Admin access right is removed from the list offered in the management UI, so it
                 // can't be assigned or removed from here; only the fetched list is changed, not
                 // the stored data.
-                accessRights.RemoveAll(a => a.Id == 1);
+                accessRights.RemoveAll(a => a.Id == (int)AccessRightEnum.Admin);
 
                 userManagementResponse.UngroupedUsers = users.Where(p => p.UserGroupUsers.Count() == 0).Select(p => new UserResponse(p)).ToList();
                 userManagementResponse.GroupedUsers = users.Where(p => p.UserGroupUsers.Count() > 0).Select(p => new UserResponse(p)).ToList();

@@ -1,5 +1,6 @@
 using Microsoft.EntityFrameworkCore;
 
+using Obdenix.HUB.Data.Common.Enums;
 using Obdenix.HUB.Data.Models;
 
 namespace Obdenix.HUB.Data.Repositories;
@@ -18,7 +19,7 @@ public class UserGroupAccessRightRepository(ObdenixHubDataBaseContext context) :
     {
         // group where the group has the AdminRight (Id 1)
         UserGroup ret = await Context.UserGroups.Join(Context.UserGroupAccessRights, ug => ug.UserGroupId, ugar => ugar.UserGroupId, (ug, ugar) => new { ug, ugar })
-            .Where(g => g.ugar.AccessRightId == 1).Select(h => h.ug).Distinct().FirstOrDefaultAsync();
+            .Where(g => g.ugar.AccessRightId == (int)AccessRightEnum.Admin).Select(h => h.ug).Distinct().FirstOrDefaultAsync();
 
         return ret;
     }
@@ -32,7 +33,7 @@ public class UserGroupAccessRightRepository(ObdenixHubDataBaseContext context) :
         // user referenced in the admin group
         return await (from g in Context.Users
                       from al in g.UserGroupUsers
-                      where al.UserGroup.UserGroupAccessRights.Any(ar => ar.AccessRight.AccessRightId == 1) && g.UserId == userId
+                      where al.UserGroup.UserGroupAccessRights.Any(ar => ar.AccessRight.AccessRightId == (int)AccessRightEnum.Admin) && g.UserId == userId
                       select g).AnyAsync();
     }
 

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Microsoft.EntityFrameworkCore;
+using Obdenix.HUB.Data.Common.Enums;
 using Obdenix.HUB.Data.Models;
 
 namespace Obdenix.HUB.Data.Repositories
@@ -141,7 +142,7 @@ namespace Obdenix.HUB.Data.Repositories
         public async Task<List<User>> GetAllAdminUsersAsync()
         {
             return await Entities
-                .Where(u => u.UserGroupUsers.Any(g => g.UserGroup.UserGroupAccessRights.Any(ar => ar.AccessRightId == 1)))
+                .Where(u => u.UserGroupUsers.Any(g => g.UserGroup.UserGroupAccessRights.Any(ar => ar.AccessRightId == (int)AccessRightEnum.Admin)))
                 .ToListAsync();
         }
 
@@ -180,7 +181,7 @@ namespace Obdenix.HUB.Data.Repositories
             // Admins are the members of a group holding the administrator right (ID 1). False both
             // for a missing user and for a non-admin.
             return await Context.Users
-                .AnyAsync(p => p.UserId == userId && p.UserGroupUsers.Any(g => g.UserGroup.UserGroupAccessRights.Any(ar => ar.AccessRightId == 1)));
+                .AnyAsync(p => p.UserId == userId && p.UserGroupUsers.Any(g => g.UserGroup.UserGroupAccessRights.Any(ar => ar.AccessRightId == (int)AccessRightEnum.Admin)));
         }
     }
 }

@@ -26,7 +26,7 @@ namespace Obdenix.Designer
         private async void OnCheckForExtensionUpdates(object sender, RoutedEventArgs e)
         {
             // The extensions installed in the old folder are compared with those in the current
-            // one, as the start-up migration in MainWindow.30 reads them.
+            // one, as the start-up migration in MainWindow.WindowLoaded.xaml.cs reads them.
             var extensionsFolderPath = FolderHelper.GetExtensionsFolderPath();
             var installedExtensionsOld = new ExtensionCatalog(FolderHelper.GetExtensionsOldFolderPath()).ReadExtensionsFromFile()
                                          ?? Array.Empty<ExtensionCatalogEntry>();

@@ -28,37 +28,37 @@ public partial class MainWindow : ObdenixWindow
 			return false;
 		}
 		DragData dragData = new DragData(data);
-		int num = Convert.ToInt32(dragData.Value1);
+		int screenIndex = Convert.ToInt32(dragData.Value1);
 		int id = Convert.ToInt32(dragData.Value2);
 		string value = dragData.Value3;
 		TreeViewNodeItem treeViewNodeItem = (treeViewItem as FrameworkElement)?.DataContext as TreeViewNodeItem;
 		TreeViewLeafItem treeViewLeafItem = (treeViewItem as FrameworkElement)?.DataContext as TreeViewLeafItem;
-		TreeViewNodeItem treeViewNodeItem2 = null;
+		TreeViewNodeItem screenNode = null;
 		ScreenInfo screenInfo = null;
 		// The owning screen is found from a node, from a leaf's parent, or is left null when
 		// neither gives a ScreenInfo.
-		if (((treeViewNodeItem != null ? treeViewNodeItem.GetParentScreenNode() : null) ?? (treeViewLeafItem != null ? treeViewLeafItem.Parent?.GetParentScreenNode() : null))?.Object is ScreenInfo screenInfo2 && this.GetScreenIndex(screenInfo2) == num && num == ViewModel.CurrentScreenIndex)
+		if (((treeViewNodeItem != null ? treeViewNodeItem.GetParentScreenNode() : null) ?? (treeViewLeafItem != null ? treeViewLeafItem.Parent?.GetParentScreenNode() : null))?.Object is ScreenInfo screenInfo2 && this.GetScreenIndex(screenInfo2) == screenIndex && screenIndex == ViewModel.CurrentScreenIndex)
 		{
 			screenInfo = screenInfo2;
 		}
 		if (screenInfo != null)
 		{
-			int num2 = 0;
+			int targetGroupNumber = 0;
 			if (treeViewNodeItem?.Object is ControlGroupInfo controlGroupInfo)
 			{
-				num2 = controlGroupInfo.ID;
+				targetGroupNumber = controlGroupInfo.ID;
 			}
 			else if (treeViewLeafItem?.Object is ControlInfo { GroupNumber: >0 } controlInfo)
 			{
-				num2 = controlInfo.GroupNumber;
+				targetGroupNumber = controlInfo.GroupNumber;
 			}
 			else if (treeViewLeafItem?.Parent?.Object is ControlInfo { GroupNumber: >0 } controlInfo2)
 			{
-				num2 = controlInfo2.GroupNumber;
+				targetGroupNumber = controlInfo2.GroupNumber;
 			}
 			// A group that is not a component instance cannot be dropped into a group that belongs
 			// to one.
-			if (num2 > 0 && ComponentHelper.GetComponentInstanceForGroup(screenInfo, num2) != null && screenInfo.Groups.Get(id)?.ComponentInstanceId == null)
+			if (targetGroupNumber > 0 && ComponentHelper.GetComponentInstanceForGroup(screenInfo, targetGroupNumber) != null && screenInfo.Groups.Get(id)?.ComponentInstanceId == null)
 			{
 				return false;
 			}
@@ -69,10 +69,10 @@ public partial class MainWindow : ObdenixWindow
 			{
 				changeDropPositionFromBelowToOn = false;
 			}
-			treeViewNodeItem2 = treeViewNodeItem.GetParentScreenNode();
+			screenNode = treeViewNodeItem.GetParentScreenNode();
 			// A group cannot be dropped on itself or on one of its own descendants, which would
 			// form a cycle.
-			if (treeViewNodeItem2 != null && treeViewNodeItem2.Object is ScreenInfo screenInfo3 && this.GetScreenIndex(screenInfo3) == num && num == ViewModel.CurrentScreenIndex && controlGroupInfo2.ID != id && !screenInfo3.Groups.IsParentOf(id, controlGroupInfo2))
+			if (screenNode != null && screenNode.Object is ScreenInfo screenInfo3 && this.GetScreenIndex(screenInfo3) == screenIndex && screenIndex == ViewModel.CurrentScreenIndex && controlGroupInfo2.ID != id && !screenInfo3.Groups.IsParentOf(id, controlGroupInfo2))
 			{
 				return true;
 			}
@@ -85,8 +85,8 @@ public partial class MainWindow : ObdenixWindow
 			{
 				changeDropPositionFromBelowToOn = false;
 			}
-			treeViewNodeItem2 = (treeViewNodeItem2 ?? parent?.GetParentScreenNode());
-			if (treeViewNodeItem2 != null && treeViewNodeItem2.Object is ScreenInfo screenInfo4 && this.GetScreenIndex(screenInfo4) == num && num == ViewModel.CurrentScreenIndex && controlInfo3.ID != value)
+			screenNode = (screenNode ?? parent?.GetParentScreenNode());
+			if (screenNode != null && screenNode.Object is ScreenInfo screenInfo4 && this.GetScreenIndex(screenInfo4) == screenIndex && screenIndex == ViewModel.CurrentScreenIndex && controlInfo3.ID != value)
 			{
 				if (controlInfo3.GroupNumber > 0)
 				{
@@ -110,18 +110,18 @@ public partial class MainWindow : ObdenixWindow
 			{
 				changeDropPositionFromBelowToOn = false;
 			}
-			treeViewNodeItem2 = (treeViewNodeItem2 ?? parent2?.GetParentScreenNode());
-			if (treeViewNodeItem2 != null && treeViewNodeItem2.Object is ScreenInfo screenInfo5 && this.GetScreenIndex(screenInfo5) == num && num == ViewModel.CurrentScreenIndex && controlInfo4.ID != value)
+			screenNode = (screenNode ?? parent2?.GetParentScreenNode());
+			if (screenNode != null && screenNode.Object is ScreenInfo screenInfo5 && this.GetScreenIndex(screenInfo5) == screenIndex && screenIndex == ViewModel.CurrentScreenIndex && controlInfo4.ID != value)
 			{
 				return true;
 			}
 			return false;
 		}
-		if (treeViewNodeItem?.Object is ScreenInfo screenInfo6 && this.GetScreenIndex(screenInfo6) == num && num == ViewModel.CurrentScreenIndex)
+		if (treeViewNodeItem?.Object is ScreenInfo screenInfo6 && this.GetScreenIndex(screenInfo6) == screenIndex && screenIndex == ViewModel.CurrentScreenIndex)
 		{
 			return true;
 		}
-		if (treeViewLeafItem?.Parent?.Object is ScreenInfo screenInfo7 && this.GetScreenIndex(screenInfo7) == num && num == ViewModel.CurrentScreenIndex)
+		if (treeViewLeafItem?.Parent?.Object is ScreenInfo screenInfo7 && this.GetScreenIndex(screenInfo7) == screenIndex && screenIndex == ViewModel.CurrentScreenIndex)
 		{
 			return true;
 		}
@@ -152,26 +152,25 @@ public partial class MainWindow : ObdenixWindow
 		{
 			return false;
 		}
-		bool flag = changeDropPositionFromBelowToOn;
-		string[] array = source;
-		foreach (string id in array)
+		bool allowChangeDropPositionFromBelowToOn = changeDropPositionFromBelowToOn;
+		foreach (string id in source)
 		{
 			// Each check starts from the caller's value, so a change made for one ID does not leak
 			// into the next.
 			bool changeDropPositionFromBelowToOn2 = changeDropPositionFromBelowToOn;
 			// Builds a single-control payload in the same "type|screen|id" layout, for example
 			// "Control|2|btn1".
-			string data2 = $"{DragDataTypes.Control}|{value}|{id}";
-			if (!CanDropControlOnPackageExplorerTreeView(treeView, treeViewItem, data2, ref changeDropPositionFromBelowToOn2))
+			string controlData = $"{DragDataTypes.Control}|{value}|{id}";
+			if (!CanDropControlOnPackageExplorerTreeView(treeView, treeViewItem, controlData, ref changeDropPositionFromBelowToOn2))
 			{
 				return false;
 			}
 			if (!changeDropPositionFromBelowToOn2)
 			{
-				flag = false;
+				allowChangeDropPositionFromBelowToOn = false;
 			}
 		}
-		changeDropPositionFromBelowToOn = flag;
+		changeDropPositionFromBelowToOn = allowChangeDropPositionFromBelowToOn;
 		return true;
 	}
 
@@ -182,37 +181,37 @@ public partial class MainWindow : ObdenixWindow
 			return;
 		}
 		DragData dragData = new DragData(data);
-		if (!(((treeViewItem as FrameworkElement)?.DataContext as TreeViewNodeItem) is TreeViewNodeItem treeViewNodeItem))
+		if (!(((treeViewItem as FrameworkElement)?.DataContext as TreeViewNodeItem) is TreeViewNodeItem targetNode))
 		{
 			return;
 		}
 		if (dragData.Type == DragDataTypes.Data)
 		{
-			if (GetDataItem(dragData.Value1) is TreeViewBaseItem treeViewBaseItem)
+			if (GetDataItem(dragData.Value1) is TreeViewBaseItem dataItem)
 			{
-				ViewModel.MoveData(treeViewBaseItem, treeViewNodeItem);
+				ViewModel.MoveData(dataItem, targetNode);
 			}
 		}
 		else if (dragData.Type == DragDataTypes.Variable)
 		{
-			if (GetVariableItem(dragData.Value1) is TreeViewBaseItem treeViewBaseItem2)
+			if (GetVariableItem(dragData.Value1) is TreeViewBaseItem variableItem)
 			{
-				ViewModel.MoveVariable(treeViewBaseItem2, treeViewNodeItem);
+				ViewModel.MoveVariable(variableItem, targetNode);
 			}
 		}
 		else if (dragData.Type == DragDataTypes.TimerScript || dragData.Type == DragDataTypes.ActivationScript || dragData.Type == DragDataTypes.FunctionScript || dragData.Type == DragDataTypes.GlobalEventScript || dragData.Type == DragDataTypes.RefreshedScript || dragData.Type == DragDataTypes.ControlScript)
 		{
-			TreeViewBaseItem? treeViewBaseItem2 = ((dragData.Type == DragDataTypes.ControlScript) ? GetControlScriptLeafInScreen(dragData.Value1, dragData.Value2) : GetScriptItem(dragData.Value1));
-			if (treeViewBaseItem2 != null)
+			TreeViewBaseItem? scriptItem = ((dragData.Type == DragDataTypes.ControlScript) ? GetControlScriptLeafInScreen(dragData.Value1, dragData.Value2) : GetScriptItem(dragData.Value1));
+			if (scriptItem != null)
 			{
-				ViewModel.MoveScript(treeViewBaseItem2, treeViewNodeItem);
+				ViewModel.MoveScript(scriptItem, targetNode);
 			}
 		}
 		else if (dragData.Type == DragDataTypes.Screen)
 		{
-			if (GetScreenItem(dragData.Value1) is TreeViewBaseItem treeViewBaseItem3)
+			if (GetScreenItem(dragData.Value1) is TreeViewBaseItem screenItem)
 			{
-				ViewModel.MoveScreen(treeViewBaseItem3, treeViewNodeItem);
+				ViewModel.MoveScreen(screenItem, targetNode);
 			}
 		}
 		else
@@ -238,7 +237,7 @@ public partial class MainWindow : ObdenixWindow
 			TreeViewLeafItem? treeViewLeafItem = GetResourceItem(dragData.Value1) ?? GetResourceItem(resourceInfo.Path);
 			if (treeViewLeafItem != null)
 			{
-				ViewModel.MoveResource(treeViewLeafItem, treeViewNodeItem);
+				ViewModel.MoveResource(treeViewLeafItem, targetNode);
 			}
 		}
 	}
@@ -250,30 +249,30 @@ public partial class MainWindow : ObdenixWindow
 			return;
 		}
 		DragData dragData = new DragData(data);
-		if (!(((treeViewItem as FrameworkElement)?.DataContext as TreeViewNodeItem) is TreeViewNodeItem treeViewNodeItem))
+		if (!(((treeViewItem as FrameworkElement)?.DataContext as TreeViewNodeItem) is TreeViewNodeItem targetNode))
 		{
 			return;
 		}
 		if (dragData.Type == DragDataTypes.DataFolder)
 		{
-			if (GetDataFolderNode(dragData.Value1) is TreeViewNodeItem treeViewNodeItem2)
+			if (GetDataFolderNode(dragData.Value1) is TreeViewNodeItem dataFolder)
 			{
-				ViewModel.MoveDataFolder(treeViewNodeItem2, treeViewNodeItem);
+				ViewModel.MoveDataFolder(dataFolder, targetNode);
 			}
 		}
 		else if (dragData.Type == DragDataTypes.VariableFolder)
 		{
-			if (GetVariableFolderNode(dragData.Value1) is TreeViewNodeItem treeViewNodeItem3)
+			if (GetVariableFolderNode(dragData.Value1) is TreeViewNodeItem variableFolder)
 			{
-				ViewModel.MoveVariableFolder(treeViewNodeItem3, treeViewNodeItem);
+				ViewModel.MoveVariableFolder(variableFolder, targetNode);
 			}
 		}
 		else if (dragData.Type == DragDataTypes.TimerScript || dragData.Type == DragDataTypes.ActivationScript || dragData.Type == DragDataTypes.FunctionScript || dragData.Type == DragDataTypes.GlobalEventScript || dragData.Type == DragDataTypes.RefreshedScript || dragData.Type == DragDataTypes.ControlScript)
 		{
-			TreeViewNodeItem? treeViewNodeItem3 = ((dragData.Type == DragDataTypes.ControlScript) ? GetControlScriptFolderInScreen(dragData.Value1, dragData.Value2) : GetScriptFolderNode(dragData.Value1));
-			if (treeViewNodeItem3 != null)
+			TreeViewNodeItem? scriptFolder = ((dragData.Type == DragDataTypes.ControlScript) ? GetControlScriptFolderInScreen(dragData.Value1, dragData.Value2) : GetScriptFolderNode(dragData.Value1));
+			if (scriptFolder != null)
 			{
-				ViewModel.MoveScriptFolder(treeViewNodeItem3, treeViewNodeItem);
+				ViewModel.MoveScriptFolder(scriptFolder, targetNode);
 			}
 		}
 		else
@@ -282,24 +281,24 @@ public partial class MainWindow : ObdenixWindow
 			{
 				return;
 			}
-			bool flag = false;
+			bool isAnyResourceUsed = false;
 			// One bound resource anywhere under the folder blocks moving the whole folder. A null
 			// path is treated as empty.
 			foreach (ResourceInfo item in ViewModel.Package.Resources.GetResourcesBelowPath(dragData.Value1 ?? string.Empty))
 			{
 				if (ViewModel.Package.IsResourceElementUsed(item))
 				{
-					flag = true;
+					isAnyResourceUsed = true;
 					break;
 				}
 			}
-			if (flag)
+			if (isAnyResourceUsed)
 			{
 				MessageBoxHelper.Show(this, ResourcesHelper.GetValue("MainWindow_ResourceCannotBeMoved_SinceAtLeastOneResourceIsStillBoundedT"));
 			}
-			else if (GetResourceFolderNode(dragData.Value1) is TreeViewNodeItem treeViewNodeItem4)
+			else if (GetResourceFolderNode(dragData.Value1) is TreeViewNodeItem resourceFolder)
 			{
-				ViewModel.MoveResourceFolder(treeViewNodeItem4, treeViewNodeItem);
+				ViewModel.MoveResourceFolder(resourceFolder, targetNode);
 			}
 		}
 	}
@@ -315,27 +314,27 @@ public partial class MainWindow : ObdenixWindow
 		TreeViewNodeItem? treeViewNodeItem = (treeViewItem as FrameworkElement)?.DataContext as TreeViewNodeItem;
 		TreeViewLeafItem? treeViewLeafItem = (treeViewItem as FrameworkElement)?.DataContext as TreeViewLeafItem;
 		ScreenInfo? screenInfo = null;
-		TreeViewNodeItem? treeViewNodeItem2 = null;
+		TreeViewNodeItem? screenNode = null;
 		int screenIndex = Convert.ToInt32(cp.Value1);
 		if (treeViewNodeItem != null)
 		{
 			if (treeViewNodeItem.Type == TreeViewNodeItemTypes.Screen)
 			{
-				treeViewNodeItem2 = treeViewNodeItem;
+				screenNode = treeViewNodeItem;
 				screenInfo = treeViewNodeItem.Object as ScreenInfo;
 			}
 			else
 			{
-				treeViewNodeItem2 = treeViewNodeItem?.GetParentScreenNode();
-				screenInfo = treeViewNodeItem2?.Object as ScreenInfo;
+				screenNode = treeViewNodeItem?.GetParentScreenNode();
+				screenInfo = screenNode?.Object as ScreenInfo;
 			}
 		}
 		else if (treeViewLeafItem != null)
 		{
-			treeViewNodeItem2 = treeViewLeafItem?.GetParentScreenNode();
-			screenInfo = treeViewNodeItem2?.Object as ScreenInfo;
+			screenNode = treeViewLeafItem?.GetParentScreenNode();
+			screenInfo = screenNode?.Object as ScreenInfo;
 		}
-		if (treeViewNodeItem2 == null || screenInfo == null)
+		if (screenNode == null || screenInfo == null)
 		{
 			return;
 		}
@@ -394,12 +393,12 @@ public partial class MainWindow : ObdenixWindow
 			{
 				if (byID.GroupNumber == controlGroupInfo.ParentID)
 				{
-					int num = Designer.Model.CalculateGroupIndexForControl(byID);
-					int num2 = Designer.Model.CalculateGroupIndexForGroup(controlGroupInfo.ID);
+					int movedControlIndex = Designer.Model.CalculateGroupIndexForControl(byID);
+					int targetGroupIndex = Designer.Model.CalculateGroupIndexForGroup(controlGroupInfo.ID);
 					// When the control already sits directly after the target group in the same
 					// parent (own index = group index + 1), the drop would change nothing, so it
 					// is skipped.
-					if (num > -1 && num2 > -1 && num == num2 + 1)
+					if (movedControlIndex > -1 && targetGroupIndex > -1 && movedControlIndex == targetGroupIndex + 1)
 					{
 						return;
 					}
@@ -410,9 +409,9 @@ public partial class MainWindow : ObdenixWindow
 					Designer.RemoveControl(byID);
 					// firstIndex: true gives the index in front of the group; the Below branch passes
 					// false to land after it.
-					int controlIndexInGroupForSurface = treeViewNodeItem2.CalculateControlIndexInGroupForSurface(controlGroupInfo.ID, firstIndex: true);
+					int controlIndexInGroupForSurface = screenNode.CalculateControlIndexInGroupForSurface(controlGroupInfo.ID, firstIndex: true);
 					int parentID = controlGroupInfo.ParentID;
-					int groupIndexInGroup = treeViewNodeItem2.CalculateGroupIndexForGroup(controlGroupInfo.ID);
+					int groupIndexInGroup = screenNode.CalculateGroupIndexForGroup(controlGroupInfo.ID);
 					Designer.RemoveGroupIfEmpty(byID.GroupNumber, -1);
 					byID.GroupNumber = parentID;
 					AdjustVisibilityAndLockState(byID, parentID);
@@ -435,8 +434,8 @@ public partial class MainWindow : ObdenixWindow
 					{
 						return;
 					}
-					TreeViewBaseItem treeViewBaseItem2 = treeViewNodeItem.First();
-					if (treeViewBaseItem2 != null && treeViewBaseItem2.IsControl(out ControlInfo control2) && control2 == byID)
+					TreeViewBaseItem firstChild = treeViewNodeItem.First();
+					if (firstChild != null && firstChild.IsControl(out ControlInfo firstControl) && firstControl == byID)
 					{
 						return;
 					}
@@ -445,7 +444,7 @@ public partial class MainWindow : ObdenixWindow
 				try
 				{
 					Designer.RemoveControl(byID);
-					int controlIndexInGroupForSurface2 = treeViewNodeItem2.CalculateControlIndexInGroupForSurface(controlGroupInfo.ID, firstIndex: true);
+					int controlIndexInGroupForSurface2 = screenNode.CalculateControlIndexInGroupForSurface(controlGroupInfo.ID, firstIndex: true);
 					// The target group is passed as the group to keep, so it is not removed when
 					// the control moves into it.
 					Designer.RemoveGroupIfEmpty(byID.GroupNumber, controlGroupInfo.ID);
@@ -468,9 +467,9 @@ public partial class MainWindow : ObdenixWindow
 					Designer.RemoveControl(byID);
 					// Same steps as the Above branch, but the control index and the group index
 					// are both shifted by one so the control lands after the group.
-					int controlIndexInGroupForSurface3 = treeViewNodeItem2.CalculateControlIndexInGroupForSurface(controlGroupInfo.ID, firstIndex: false);
+					int controlIndexInGroupForSurface3 = screenNode.CalculateControlIndexInGroupForSurface(controlGroupInfo.ID, firstIndex: false);
 					int parentID2 = controlGroupInfo.ParentID;
-					int groupIndexInGroup2 = treeViewNodeItem2.CalculateGroupIndexForGroup(controlGroupInfo.ID) + 1;
+					int groupIndexInGroup2 = screenNode.CalculateGroupIndexForGroup(controlGroupInfo.ID) + 1;
 					Designer.RemoveGroupIfEmpty(byID.GroupNumber, -1);
 					byID.GroupNumber = parentID2;
 					AdjustVisibilityAndLockState(byID, parentID2);
@@ -500,11 +499,11 @@ public partial class MainWindow : ObdenixWindow
 			{
 				if (byID.GroupNumber == controlInfo.GroupNumber)
 				{
-					int num3 = Designer.Model.CalculateGroupIndexForControl(byID);
-					int num4 = Designer.Model.CalculateGroupIndexForControl(controlInfo);
+					int movedIndexInGroup = Designer.Model.CalculateGroupIndexForControl(byID);
+					int targetIndexInGroup = Designer.Model.CalculateGroupIndexForControl(controlInfo);
 					// Same no-op check as for groups: the control already sits directly after the
 					// target in the same group.
-					if (num3 > -1 && num4 > -1 && num3 == num4 + 1)
+					if (movedIndexInGroup > -1 && targetIndexInGroup > -1 && movedIndexInGroup == targetIndexInGroup + 1)
 					{
 						return;
 					}
@@ -515,9 +514,9 @@ public partial class MainWindow : ObdenixWindow
 					Designer.RemoveControl(byID);
 					// Surface order and tree order run in opposite directions, so "above" in the
 					// tree is the target's surface index plus one.
-					int controlIndexInSurface = treeViewNodeItem2.CalculateControlIndexForSurface(controlInfo) + 1;
+					int controlIndexInSurface = screenNode.CalculateControlIndexForSurface(controlInfo) + 1;
 					int groupNumber2 = controlInfo.GroupNumber;
-					int groupIndexInSurface = treeViewNodeItem2.CalculateGroupIndexForControl(controlInfo);
+					int groupIndexInSurface = screenNode.CalculateGroupIndexForControl(controlInfo);
 					byID.GroupNumber = groupNumber2;
 					AdjustVisibilityAndLockState(byID, groupNumber2);
 					Designer.AddControlAtIndex(byID, controlIndexInSurface, groupNumber2, groupIndexInSurface);
@@ -536,7 +535,7 @@ public partial class MainWindow : ObdenixWindow
 				{
 					// Dropping on a control forms a new group from both controls; the helper does
 					// the removal and re-adding itself.
-					ControlGroupingHelper.GroupControlWithControl(Designer, treeViewNodeItem2, byID, controlInfo);
+					ControlGroupingHelper.GroupControlWithControl(Designer, screenNode, byID, controlInfo);
 					HandleComponentPropagationAfterDrop(screenInfo, screenIndex, byID, groupNumber);
 					return;
 				}
@@ -551,11 +550,11 @@ public partial class MainWindow : ObdenixWindow
 				try
 				{
 					Designer.RemoveControl(byID);
-					int controlIndexInSurface2 = treeViewNodeItem2.CalculateControlIndexForSurface(controlInfo);
+					int controlIndexInSurface2 = screenNode.CalculateControlIndexForSurface(controlInfo);
 					int groupNumber3 = controlInfo.GroupNumber;
 					// "Below" keeps the target's surface index and places the control one step
 					// later in the group order.
-					int groupIndexInSurface2 = treeViewNodeItem2.CalculateGroupIndexForControl(controlInfo) + 1;
+					int groupIndexInSurface2 = screenNode.CalculateGroupIndexForControl(controlInfo) + 1;
 					byID.GroupNumber = groupNumber3;
 					AdjustVisibilityAndLockState(byID, groupNumber3);
 					Designer.AddControlAtIndex(byID, controlIndexInSurface2, groupNumber3, groupIndexInSurface2);

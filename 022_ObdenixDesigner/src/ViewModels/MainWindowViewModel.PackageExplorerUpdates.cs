@@ -66,8 +66,8 @@ internal partial class MainWindowViewModel : ViewModelBase
     string themeOrFallback = string.IsNullOrEmpty(themeFromSettings) ? "Light" : themeFromSettings;
     // Falls back from the stored theme to "Light" and then to the first listed theme; an empty
     // theme list leaves the selection null.
-    string str = this.SupportedThemes.FirstOrDefault<string>((a => string.Equals(a, themeOrFallback, StringComparison.OrdinalIgnoreCase))) ?? this.SupportedThemes.FirstOrDefault<string>((a => string.Equals(a, "Light", StringComparison.OrdinalIgnoreCase))) ?? this.SupportedThemes.FirstOrDefault<string>();
-    this.SelectedTheme = str;
+    string selectedTheme = this.SupportedThemes.FirstOrDefault<string>((a => string.Equals(a, themeOrFallback, StringComparison.OrdinalIgnoreCase))) ?? this.SupportedThemes.FirstOrDefault<string>((a => string.Equals(a, "Light", StringComparison.OrdinalIgnoreCase))) ?? this.SupportedThemes.FirstOrDefault<string>();
+    this.SelectedTheme = selectedTheme;
   }
 
   public void UpdateScriptsInPackageExplorer(bool saveSelectedState = false)
@@ -140,29 +140,29 @@ internal partial class MainWindowViewModel : ViewModelBase
   {
     TreeViewNodeItem packageExplorerItemsChild = this.PackageExplorerItems[0];
     // The data-events folder sits at index 4 under scripts for apps and at index 1 otherwise.
-    int num = this.Package.Type == PackageInfoTypes.UI ? 4 : 1;
-    TreeViewNodeItem treeViewNodeItem = (TreeViewNodeItem) null;
+    int dataEventsFolderIndex = this.Package.Type == PackageInfoTypes.UI ? 4 : 1;
+    TreeViewNodeItem dataEventsFolder = (TreeViewNodeItem) null;
     TreeViewNodeItem target;
     // Each step checks its bounds and type, so a tree without that folder leaves nothing to
     // update.
-    if (packageExplorerItemsChild.Children.Count > 2 && packageExplorerItemsChild.Children[2] is TreeViewNodeItem scriptsNode && scriptsNode.Children.Count > num && (target = scriptsNode.Children[num] as TreeViewNodeItem) != null)
-      treeViewNodeItem = target;
+    if (packageExplorerItemsChild.Children.Count > 2 && packageExplorerItemsChild.Children[2] is TreeViewNodeItem scriptsNode && scriptsNode.Children.Count > dataEventsFolderIndex && (target = scriptsNode.Children[dataEventsFolderIndex] as TreeViewNodeItem) != null)
+      dataEventsFolder = target;
     // Cast assumes every child of that folder is a leaf; any other child type throws.
-    IEnumerable<TreeViewLeafItem> source1 = treeViewNodeItem?.Children.Cast<TreeViewLeafItem>();
-    TreeViewLeafItem treeViewLeafItem = source1 != null ? source1.FirstOrDefault<TreeViewLeafItem>((Func<TreeViewLeafItem, bool>) (a => a.Name == name)) : (TreeViewLeafItem) null;
+    IEnumerable<TreeViewLeafItem> dataEventLeaves = dataEventsFolder?.Children.Cast<TreeViewLeafItem>();
+    TreeViewLeafItem treeViewLeafItem = dataEventLeaves != null ? dataEventLeaves.FirstOrDefault<TreeViewLeafItem>((Func<TreeViewLeafItem, bool>) (a => a.Name == name)) : (TreeViewLeafItem) null;
     if (treeViewLeafItem != null)
     {
-      // The first data-event script whose element has this name is taken; if none exists, source2
-      // is null and the next line throws.
-      Tuple<ScreenInfo, InfoObject, ScriptInfo, InfoObject> source2 = this.Package.GetScripts<ScriptInfo>((IList<string>) null).FirstOrDefault<Tuple<ScreenInfo, InfoObject, ScriptInfo, InfoObject>>((Func<Tuple<ScreenInfo, InfoObject, ScriptInfo, InfoObject>, bool>) (s => s.Item3 is DataEventScriptInfo && (s.Item2 as DataElementInfo).Name == name));
-      ValueTuple<object, ScriptInfo> valueTuple = new ValueTuple<object, ScriptInfo>((object) source2.Item2, source2.Item3);
+      // The first data-event script whose element has this name is taken; if none exists,
+      // dataEventScript is null and the next line throws.
+      Tuple<ScreenInfo, InfoObject, ScriptInfo, InfoObject> dataEventScript = this.Package.GetScripts<ScriptInfo>((IList<string>) null).FirstOrDefault<Tuple<ScreenInfo, InfoObject, ScriptInfo, InfoObject>>((Func<Tuple<ScreenInfo, InfoObject, ScriptInfo, InfoObject>, bool>) (s => s.Item3 is DataEventScriptInfo && (s.Item2 as DataElementInfo).Name == name));
+      ValueTuple<object, ScriptInfo> valueTuple = new ValueTuple<object, ScriptInfo>((object) dataEventScript.Item2, dataEventScript.Item3);
       treeViewLeafItem.Object = (object) valueTuple;
       // Query nodes with the same name are pointed at the same data element, so they stay
       // consistent with the refreshed leaf.
-      foreach (TreeViewNodeItem treeViewNodeItem1 in packageExplorerItemsChild.GetQueryNodes())
+      foreach (TreeViewNodeItem queryNode in packageExplorerItemsChild.GetQueryNodes())
       {
-        if (treeViewNodeItem1.Name.Equals(name, StringComparison.InvariantCulture))
-          treeViewNodeItem1.Object = valueTuple.Item1;
+        if (queryNode.Name.Equals(name, StringComparison.InvariantCulture))
+          queryNode.Object = valueTuple.Item1;
       }
     }
     this.RaisePropertyChanged("ScriptsPackageExplorerItems");
@@ -170,21 +170,21 @@ internal partial class MainWindowViewModel : ViewModelBase
 
   internal void CheckPackageExplorerTags()
   {
-    bool flag = this.PackageExplorerItems[0].GetDescendants().Any<TreeViewBaseItem>((Func<TreeViewBaseItem, bool>) (p =>
+    bool hasTags = this.PackageExplorerItems[0].GetDescendants().Any<TreeViewBaseItem>((Func<TreeViewBaseItem, bool>) (p =>
     {
       IReadOnlyCollection<string> tags = p.PackageExplorerItemInfo?.Tags;
       return tags != null && tags.Count > 0;
     }));
-    this.PackageExplorerCurrentHasTags = flag;
+    this.PackageExplorerCurrentHasTags = hasTags;
   }
 
   internal void CheckForComponentsOnlyUsedByTheWpfRuntime()
   {
-    bool flag = this.Package?.ContainsComponentsOnlyUsedByTheWpfRuntime() ?? false;
+    bool usesWpfRuntimeComponents = this.Package?.ContainsComponentsOnlyUsedByTheWpfRuntime() ?? false;
     // The property change is raised only when the value really changes.
-    if (flag == this.UsesWpfRuntimeComponents)
+    if (usesWpfRuntimeComponents == this.UsesWpfRuntimeComponents)
       return;
-    this.UsesWpfRuntimeComponents = flag;
+    this.UsesWpfRuntimeComponents = usesWpfRuntimeComponents;
     this.RaisePropertyChanged("UsesWpfRuntimeComponents");
   }
 
@@ -209,39 +209,39 @@ internal partial class MainWindowViewModel : ViewModelBase
     object sender,
     NotifyCollectionChangedEventArgs args)
   {
-    bool? nullable1;
-    bool? nullable2;
+    bool? noResult;
+    bool? hasCloudConnection;
     if (args.NewItems == null)
     {
-      nullable1 = new bool?();
-      nullable2 = nullable1;
+      noResult = new bool?();
+      hasCloudConnection = noResult;
     }
     else
     {
       IEnumerable<CloudResourceConnectionInfo> source = args.NewItems.OfType<CloudResourceConnectionInfo>();
       if (source == null)
       {
-        nullable1 = new bool?();
-        nullable2 = nullable1;
+        noResult = new bool?();
+        hasCloudConnection = noResult;
       }
       else
-        nullable2 = new bool?(source.Any<CloudResourceConnectionInfo>());
+        hasCloudConnection = new bool?(source.Any<CloudResourceConnectionInfo>());
     }
-    bool? nullable3 = nullable2;
+    bool? isCloudConnectionChange = hasCloudConnection;
     // The context menu is rebuilt only when a cloud connection was added or removed; other
     // collection changes, including a reset with no item lists, are ignored.
-    if (!nullable3.GetValueOrDefault())
+    if (!isCloudConnectionChange.GetValueOrDefault())
     {
       IEnumerable<CloudResourceConnectionInfo> source = args.OldItems?.OfType<CloudResourceConnectionInfo>();
       if (source == null)
       {
-        nullable1 = new bool?();
-        nullable2 = nullable1;
+        noResult = new bool?();
+        hasCloudConnection = noResult;
       }
       else
-        nullable2 = new bool?(source.Any<CloudResourceConnectionInfo>());
-      nullable3 = nullable2;
-      if (!nullable3.GetValueOrDefault())
+        hasCloudConnection = new bool?(source.Any<CloudResourceConnectionInfo>());
+      isCloudConnectionChange = hasCloudConnection;
+      if (!isCloudConnectionChange.GetValueOrDefault())
         return;
     }
     MainWindow.Current.RefreshSharedCloudResourceConnectionsContextMenu(this.Package);
@@ -257,12 +257,12 @@ internal partial class MainWindowViewModel : ViewModelBase
       List<string> explorerCurrentTagsFilter = this.ExplorerCurrentTagsFilter;
       if (explorerCurrentTagsFilter == null || !(explorerCurrentTagsFilter).Any<string>())
       {
-        foreach (TreeViewBaseItem obj in descendants)
+        foreach (TreeViewBaseItem item in descendants)
         {
           if (changeExpandCollapse)
-            obj.IsExpanded = false;
-          obj.IsSelected = false;
-          obj.IsMatched = true;
+            item.IsExpanded = false;
+          item.IsSelected = false;
+          item.IsMatched = true;
         }
         // Collapse-all is followed by reopening the top folders; the extra two exist only for
         // apps.
@@ -289,20 +289,20 @@ internal partial class MainWindowViewModel : ViewModelBase
       if (changeExpandCollapse)
         treeViewBaseItem.IsExpanded = true;
       IEnumerable<TreeViewNodeItem> ancestors = treeViewBaseItem.GetAncestors();
-      if (treeViewBaseItem is TreeViewNodeItem obj)
+      if (treeViewBaseItem is TreeViewNodeItem matchedNode)
       {
-        foreach (TreeViewBaseItem treeViewBaseItem1 in obj.GetDescendants())
+        foreach (TreeViewBaseItem descendant in matchedNode.GetDescendants())
         {
-          treeViewBaseItem1.IsMatched = true;
+          descendant.IsMatched = true;
           if (changeExpandCollapse)
-            treeViewBaseItem1.IsExpanded = true;
+            descendant.IsExpanded = true;
         }
       }
-      foreach (TreeViewNodeItem treeViewNodeItem in ancestors)
+      foreach (TreeViewNodeItem ancestor in ancestors)
       {
-        treeViewNodeItem.IsMatched = true;
+        ancestor.IsMatched = true;
         if (changeExpandCollapse)
-          treeViewNodeItem.IsExpanded = true;
+          ancestor.IsExpanded = true;
       }
     }
   }
@@ -315,33 +315,32 @@ internal partial class MainWindowViewModel : ViewModelBase
   {
     // A match is a substring, prefix or suffix of the name in either case; an empty criterion
     // matches every name.
-    bool flag1 = criteria.IsNullOrEmpty() || source.Contains(criteria) || source.ToLower().Contains(criteria.ToLower()) || criteria.EndsWith(source) || source.ToLower().EndsWith(criteria.ToLower()) || source.StartsWith(criteria) || source.ToLower().StartsWith(criteria.ToLower());
-    int num;
+    bool isNameMatched = criteria.IsNullOrEmpty() || source.Contains(criteria) || source.ToLower().Contains(criteria.ToLower()) || criteria.EndsWith(source) || source.ToLower().EndsWith(criteria.ToLower()) || source.StartsWith(criteria) || source.ToLower().StartsWith(criteria.ToLower());
+    int areTagsMatched;
     if (explorerCurrentTagsFilter == null || !explorerCurrentTagsFilter.Any<string>())
     {
-      num = 1;
+      areTagsMatched = 1;
     }
     else
     {
-      IEnumerable<string> source1 = nodeTags?.Intersect<string>((IEnumerable<string>) explorerCurrentTagsFilter);
+      IEnumerable<string> sharedTags = nodeTags?.Intersect<string>((IEnumerable<string>) explorerCurrentTagsFilter);
       // When tags are being filtered, an item needs at least one shared tag; items without tags
       // never pass.
-      num = source1 != null ? (source1.Any<string>() ? 1 : 0) : 0;
+      areTagsMatched = sharedTags != null ? (sharedTags.Any<string>() ? 1 : 0) : 0;
     }
-    int flag2 = (flag1 ? 1 : 0) & num;
-    return flag2 != 0;
+    return ((isNameMatched ? 1 : 0) & areTagsMatched) != 0;
   }
 
   private void SetChildrenMatch(
     IEnumerable<TreeViewBaseItem> nodes,
-    bool flag,
+    bool isMatched,
     bool changeExpandCollapse)
   {
     foreach (TreeViewBaseItem node in nodes)
     {
-      node.IsMatched = flag;
+      node.IsMatched = isMatched;
       if (changeExpandCollapse)
-        node.IsExpanded = flag;
+        node.IsExpanded = isMatched;
     }
   }
 
@@ -353,7 +352,7 @@ internal partial class MainWindowViewModel : ViewModelBase
     {
       // A folder entry is stale when no node of the same type has that key, where a node without
       // Data is keyed by its type name.
-      foreach (KeyValuePair<string, PackageExplorerItemInfo> unknownItem in this.Package.PackageExplorerInfo.PackageExplorerFoldersInfo[key.Key].Where<KeyValuePair<string, PackageExplorerItemInfo>>((Func<KeyValuePair<string, PackageExplorerItemInfo>, bool>) (keyItem => !items.Any<TreeViewBaseItem>((Func<TreeViewBaseItem, bool>) (p => p is TreeViewNodeItem obj && obj.Type == key.Key && (obj.Data ?? obj.Type.ToString()) == keyItem.Key)))))
+      foreach (KeyValuePair<string, PackageExplorerItemInfo> unknownItem in this.Package.PackageExplorerInfo.PackageExplorerFoldersInfo[key.Key].Where<KeyValuePair<string, PackageExplorerItemInfo>>((Func<KeyValuePair<string, PackageExplorerItemInfo>, bool>) (keyItem => !items.Any<TreeViewBaseItem>((Func<TreeViewBaseItem, bool>) (p => p is TreeViewNodeItem node && node.Type == key.Key && (node.Data ?? node.Type.ToString()) == keyItem.Key)))))
       {
         if (!dictionary.ContainsKey(key.Key))
           dictionary.Add(key.Key, new List<string>());

@@ -176,13 +176,13 @@ namespace Obdenix.Designer.ViewModels
             Package.FunctionScripts.Add(functionScript);
 
             // Prepare tree view item
-            (object screen, ScriptInfo script) obj = (null, functionScript);
+            (object screen, ScriptInfo script) screenScript = (null, functionScript);
             // The leaf's Object is a (screen, script) tuple with a null screen.
             // DeletePackageExplorerScriptLeafItemByScript matches leaves on this tuple shape.
             TreeViewLeafItem leaf = new TreeViewLeafItem(functionScript.Name, TreeViewLeafItemTypes.FunctionScript, functionScript.Name)
             {
                 Parent = treeViewNodeItem,
-                Object = obj
+                Object = screenScript
             };
 
             // Add tree view item alphabetical sorted
@@ -862,9 +862,9 @@ namespace Obdenix.Designer.ViewModels
                 }
                 else if (item is TreeViewLeafItem leaf && leaf.Object != null)
                 {
-                    if (leaf.Object is ValueTuple<object, ScriptInfo> obj)
+                    if (leaf.Object is ValueTuple<object, ScriptInfo> screenScript)
                     {
-                        ScriptInfo script = obj.Item2;
+                        ScriptInfo script = screenScript.Item2;
                         // File scripts also match by name, so a different instance with the same
                         // name is removed as well.
                         if (script.Equals(deletedScript)

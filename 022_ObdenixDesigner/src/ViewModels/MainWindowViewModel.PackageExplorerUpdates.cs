@@ -36,19 +36,19 @@ internal partial class MainWindowViewModel : ViewModelBase
     }
     // Removing while enumerating is safe here only because the method returns at once after the
     // removal.
-    foreach (object packageExplorerResourceItem1 in packageExplorerResourceItems)
+    foreach (object packageExplorerResourceItem in packageExplorerResourceItems)
     {
       // Folders with children are searched depth-first; the first removal ends the whole search,
       // so only one leaf with a matching path is removed even if several share it.
-      if (packageExplorerResourceItem1 is TreeViewNodeItem packageExplorerResourceItem2 && packageExplorerResourceItem2.Children.Count > 0)
+      if (packageExplorerResourceItem is TreeViewNodeItem folderNode && folderNode.Children.Count > 0)
       {
-        if (!this.DeletePackageExplorerResourceLeafItemByResourceName(resourcePath, packageExplorerResourceItem2.Children))
+        if (!this.DeletePackageExplorerResourceLeafItemByResourceName(resourcePath, folderNode.Children))
           continue;
         return true;
       }
       // An empty folder node never matches here because it is not a leaf, so it is neither
       // searched nor removed.
-      if (packageExplorerResourceItem1 is TreeViewLeafItem treeViewLeafItem && treeViewLeafItem.Data == resourcePath)
+      if (packageExplorerResourceItem is TreeViewLeafItem treeViewLeafItem && treeViewLeafItem.Data == resourcePath)
       {
         // Removal goes through the leaf's parent; a leaf with no parent is left in place but is
         // still reported as deleted.

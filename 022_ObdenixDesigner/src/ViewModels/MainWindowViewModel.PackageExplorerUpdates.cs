@@ -52,7 +52,7 @@ internal partial class MainWindowViewModel : ViewModelBase
       {
         // Removal goes through the leaf's parent; a leaf with no parent is left in place but is
         // still reported as deleted.
-        treeViewLeafItem.Parent?.Children.Remove((object) treeViewLeafItem);
+        treeViewLeafItem.Parent?.Children.Remove(treeViewLeafItem);
         return true;
       }
     }
@@ -141,7 +141,7 @@ internal partial class MainWindowViewModel : ViewModelBase
     TreeViewNodeItem packageExplorerItemsChild = this.PackageExplorerItems[0];
     // The data-events folder sits at index 4 under scripts for apps and at index 1 otherwise.
     int dataEventsFolderIndex = this.Package.Type == PackageInfoTypes.UI ? 4 : 1;
-    TreeViewNodeItem dataEventsFolder = (TreeViewNodeItem) null;
+    TreeViewNodeItem dataEventsFolder = null;
     TreeViewNodeItem target;
     // Each step checks its bounds and type, so a tree without that folder leaves nothing to
     // update.
@@ -149,14 +149,14 @@ internal partial class MainWindowViewModel : ViewModelBase
       dataEventsFolder = target;
     // Cast assumes every child of that folder is a leaf; any other child type throws.
     IEnumerable<TreeViewLeafItem> dataEventLeaves = dataEventsFolder?.Children.Cast<TreeViewLeafItem>();
-    TreeViewLeafItem treeViewLeafItem = dataEventLeaves != null ? dataEventLeaves.FirstOrDefault<TreeViewLeafItem>((Func<TreeViewLeafItem, bool>) (a => a.Name == name)) : (TreeViewLeafItem) null;
+    TreeViewLeafItem treeViewLeafItem = dataEventLeaves != null ? dataEventLeaves.FirstOrDefault<TreeViewLeafItem>((Func<TreeViewLeafItem, bool>) (a => a.Name == name)) : null;
     if (treeViewLeafItem != null)
     {
       // The first data-event script whose element has this name is taken; if none exists,
       // dataEventScript is null and the next line throws.
       Tuple<ScreenInfo, InfoObject, ScriptInfo, InfoObject> dataEventScript = this.Package.GetScripts<ScriptInfo>((IList<string>) null).FirstOrDefault<Tuple<ScreenInfo, InfoObject, ScriptInfo, InfoObject>>((Func<Tuple<ScreenInfo, InfoObject, ScriptInfo, InfoObject>, bool>) (s => s.Item3 is DataEventScriptInfo && (s.Item2 as DataElementInfo).Name == name));
-      ValueTuple<object, ScriptInfo> valueTuple = new ValueTuple<object, ScriptInfo>((object) dataEventScript.Item2, dataEventScript.Item3);
-      treeViewLeafItem.Object = (object) valueTuple;
+      ValueTuple<object, ScriptInfo> valueTuple = new ValueTuple<object, ScriptInfo>(dataEventScript.Item2, dataEventScript.Item3);
+      treeViewLeafItem.Object = valueTuple;
       // Query nodes with the same name are pointed at the same data element, so they stay
       // consistent with the refreshed leaf.
       foreach (TreeViewNodeItem queryNode in packageExplorerItemsChild.GetQueryNodes())

@@ -139,28 +139,28 @@ public partial class MainWindow : ObdenixWindow
 			return false;
 		}
 		DragData dragData = new DragData(data);
-		int value = Convert.ToInt32(dragData.Value1);
+		int screenIndex = Convert.ToInt32(dragData.Value1);
 		// Value2 holds the control IDs separated by ';'. Empty entries are dropped, so an empty
 		// list rejects the drop.
-		string[] source = (dragData.Value2 ?? string.Empty).Split(';', StringSplitOptions.RemoveEmptyEntries);
-		if (source.Length == 0)
+		string[] controlIds = (dragData.Value2 ?? string.Empty).Split(';', StringSplitOptions.RemoveEmptyEntries);
+		if (controlIds.Length == 0)
 		{
 			return false;
 		}
 		// A selection cannot be dropped onto one of its own controls.
-		if (((treeViewItem as FrameworkElement)?.DataContext as TreeViewLeafItem)?.Object is ControlInfo controlInfo && source.Contains(controlInfo.ID))
+		if (((treeViewItem as FrameworkElement)?.DataContext as TreeViewLeafItem)?.Object is ControlInfo controlInfo && controlIds.Contains(controlInfo.ID))
 		{
 			return false;
 		}
 		bool allowChangeDropPositionFromBelowToOn = changeDropPositionFromBelowToOn;
-		foreach (string id in source)
+		foreach (string id in controlIds)
 		{
 			// Each check starts from the caller's value, so a change made for one ID does not leak
 			// into the next.
 			bool changeDropPositionFromBelowToOn2 = changeDropPositionFromBelowToOn;
 			// Builds a single-control payload in the same "type|screen|id" layout, for example
 			// "Control|2|btn1".
-			string controlData = $"{DragDataTypes.Control}|{value}|{id}";
+			string controlData = $"{DragDataTypes.Control}|{screenIndex}|{id}";
 			if (!CanDropControlOnPackageExplorerTreeView(treeView, treeViewItem, controlData, ref changeDropPositionFromBelowToOn2))
 			{
 				return false;
@@ -309,13 +309,13 @@ public partial class MainWindow : ObdenixWindow
 		{
 			return;
 		}
-		DragData cp = new DragData(data);
-		string? value = cp.Value2;
+		DragData dragData = new DragData(data);
+		string? controlId = dragData.Value2;
 		TreeViewNodeItem? treeViewNodeItem = (treeViewItem as FrameworkElement)?.DataContext as TreeViewNodeItem;
 		TreeViewLeafItem? treeViewLeafItem = (treeViewItem as FrameworkElement)?.DataContext as TreeViewLeafItem;
 		ScreenInfo? screenInfo = null;
 		TreeViewNodeItem? screenNode = null;
-		int screenIndex = Convert.ToInt32(cp.Value1);
+		int screenIndex = Convert.ToInt32(dragData.Value1);
 		if (treeViewNodeItem != null)
 		{
 			if (treeViewNodeItem.Type == TreeViewNodeItemTypes.Screen)
@@ -338,20 +338,20 @@ public partial class MainWindow : ObdenixWindow
 		{
 			return;
 		}
-		ControlInfo? byID = screenInfo.Controls.GetByID(value);
+		ControlInfo? draggedControl = screenInfo.Controls.GetByID(controlId);
 		// A control found on the target screen is accepted only when the drag came from that same
 		// screen.
-		if (byID != null && ViewModel.Package.Screens.IndexOf(screenInfo) != screenIndex)
+		if (draggedControl != null && ViewModel.Package.Screens.IndexOf(screenInfo) != screenIndex)
 		{
 			return;
 		}
 		// The original group number is kept so component propagation can compare it after
 		// GroupNumber is overwritten.
-		int groupNumber = byID?.GroupNumber ?? 0;
-		IDisposable disposable;
+		int groupNumber = draggedControl?.GroupNumber ?? 0;
+		IDisposable undoScope;
 		if (treeViewNodeItem?.Object is ScreenInfo)
 		{
-			if (byID.GroupNumber == 0)
+			if (draggedControl.GroupNumber == 0)
 			{
 				if (treeViewNodeItem.Children.Count == 1)
 				{
@@ -361,39 +361,39 @@ public partial class MainWindow : ObdenixWindow
 				}
 				// Skips the drop when the control is already the screen's first child, since
 				// re-adding it would leave the order unchanged.
-				if (treeViewNodeItem.First() is TreeViewBaseItem treeViewBaseItem && treeViewBaseItem.IsControl(out ControlInfo control) && control == byID)
+				if (treeViewNodeItem.First() is TreeViewBaseItem treeViewBaseItem && treeViewBaseItem.IsControl(out ControlInfo control) && control == draggedControl)
 				{
 					return;
 				}
 			}
-			disposable = App.UndoManager.BeginScopeWithGeneralCompositeAction(screenIndex, ResourcesHelper.GetValue("UndoManager_RearrangedControlInHierarchy_0", "#[ONSCREEN]#"));
+			undoScope = App.UndoManager.BeginScopeWithGeneralCompositeAction(screenIndex, ResourcesHelper.GetValue("UndoManager_RearrangedControlInHierarchy_0", "#[ONSCREEN]#"));
 			try
 			{
 				// The control is removed before any index is computed, so the indices below are
 				// measured without it and it is never counted twice.
-				Designer.RemoveControl(byID);
+				Designer.RemoveControl(draggedControl);
 				// Runs while the control still holds its old group number, so the group it leaves
 				// can be dropped if that empties it.
-				Designer.RemoveGroupIfEmpty(byID.GroupNumber, -1);
-				byID.GroupNumber = 0;
-				Designer.AddControl(byID);
+				Designer.RemoveGroupIfEmpty(draggedControl.GroupNumber, -1);
+				draggedControl.GroupNumber = 0;
+				Designer.AddControl(draggedControl);
 				// groupNumber was captured before the move, so propagation sees both the old group
 				// and the new one.
-				HandleComponentPropagationAfterDrop(screenInfo, screenIndex, byID, groupNumber);
+				HandleComponentPropagationAfterDrop(screenInfo, screenIndex, draggedControl, groupNumber);
 				return;
 			}
 			finally
 			{
-				disposable?.Dispose();
+				undoScope?.Dispose();
 			}
 		}
 		if (treeViewNodeItem?.Object is ControlGroupInfo controlGroupInfo)
 		{
 			if (dropPosition == DropPosition.Above)
 			{
-				if (byID.GroupNumber == controlGroupInfo.ParentID)
+				if (draggedControl.GroupNumber == controlGroupInfo.ParentID)
 				{
-					int movedControlIndex = Designer.Model.CalculateGroupIndexForControl(byID);
+					int movedControlIndex = Designer.Model.CalculateGroupIndexForControl(draggedControl);
 					int targetGroupIndex = Designer.Model.CalculateGroupIndexForGroup(controlGroupInfo.ID);
 					// When the control already sits directly after the target group in the same
 					// parent (own index = group index + 1), the drop would change nothing, so it
@@ -403,30 +403,30 @@ public partial class MainWindow : ObdenixWindow
 						return;
 					}
 				}
-				disposable = App.UndoManager.BeginScopeWithGeneralCompositeAction(screenIndex, ResourcesHelper.GetValue("UndoManager_RearrangedControlInHierarchy_0", "#[ONSCREEN]#"));
+				undoScope = App.UndoManager.BeginScopeWithGeneralCompositeAction(screenIndex, ResourcesHelper.GetValue("UndoManager_RearrangedControlInHierarchy_0", "#[ONSCREEN]#"));
 				try
 				{
-					Designer.RemoveControl(byID);
+					Designer.RemoveControl(draggedControl);
 					// firstIndex: true gives the index in front of the group; the Below branch passes
 					// false to land after it.
 					int controlIndexInGroupForSurface = screenNode.CalculateControlIndexInGroupForSurface(controlGroupInfo.ID, firstIndex: true);
 					int parentID = controlGroupInfo.ParentID;
 					int groupIndexInGroup = screenNode.CalculateGroupIndexForGroup(controlGroupInfo.ID);
-					Designer.RemoveGroupIfEmpty(byID.GroupNumber, -1);
-					byID.GroupNumber = parentID;
-					AdjustVisibilityAndLockState(byID, parentID);
-					Designer.AddControlAtIndex(byID, controlIndexInGroupForSurface, parentID, groupIndexInGroup);
-					HandleComponentPropagationAfterDrop(screenInfo, screenIndex, byID, groupNumber);
+					Designer.RemoveGroupIfEmpty(draggedControl.GroupNumber, -1);
+					draggedControl.GroupNumber = parentID;
+					AdjustVisibilityAndLockState(draggedControl, parentID);
+					Designer.AddControlAtIndex(draggedControl, controlIndexInGroupForSurface, parentID, groupIndexInGroup);
+					HandleComponentPropagationAfterDrop(screenInfo, screenIndex, draggedControl, groupNumber);
 					return;
 				}
 				finally
 				{
-					disposable?.Dispose();
+					undoScope?.Dispose();
 				}
 			}
 			if (dropPosition == DropPosition.On)
 			{
-				if (controlGroupInfo.ID == byID.GroupNumber)
+				if (controlGroupInfo.ID == draggedControl.GroupNumber)
 				{
 					// Dropping a control onto its own group when it is the only child, or already
 					// the first child, leaves the order unchanged.
@@ -435,51 +435,51 @@ public partial class MainWindow : ObdenixWindow
 						return;
 					}
 					TreeViewBaseItem firstChild = treeViewNodeItem.First();
-					if (firstChild != null && firstChild.IsControl(out ControlInfo firstControl) && firstControl == byID)
+					if (firstChild != null && firstChild.IsControl(out ControlInfo firstControl) && firstControl == draggedControl)
 					{
 						return;
 					}
 				}
-				disposable = App.UndoManager.BeginScopeWithGeneralCompositeAction(screenIndex, ResourcesHelper.GetValue("UndoManager_RearrangedControlInHierarchy_0", "#[ONSCREEN]#"));
+				undoScope = App.UndoManager.BeginScopeWithGeneralCompositeAction(screenIndex, ResourcesHelper.GetValue("UndoManager_RearrangedControlInHierarchy_0", "#[ONSCREEN]#"));
 				try
 				{
-					Designer.RemoveControl(byID);
+					Designer.RemoveControl(draggedControl);
 					int controlIndexInGroupForSurface2 = screenNode.CalculateControlIndexInGroupForSurface(controlGroupInfo.ID, firstIndex: true);
 					// The target group is passed as the group to keep, so it is not removed when
 					// the control moves into it.
-					Designer.RemoveGroupIfEmpty(byID.GroupNumber, controlGroupInfo.ID);
-					byID.GroupNumber = controlGroupInfo.ID;
-					AdjustVisibilityAndLockState(byID, controlGroupInfo);
-					Designer.AddControlAtIndex(byID, controlIndexInGroupForSurface2, controlGroupInfo.ID, 0);
-					HandleComponentPropagationAfterDrop(screenInfo, screenIndex, byID, groupNumber);
+					Designer.RemoveGroupIfEmpty(draggedControl.GroupNumber, controlGroupInfo.ID);
+					draggedControl.GroupNumber = controlGroupInfo.ID;
+					AdjustVisibilityAndLockState(draggedControl, controlGroupInfo);
+					Designer.AddControlAtIndex(draggedControl, controlIndexInGroupForSurface2, controlGroupInfo.ID, 0);
+					HandleComponentPropagationAfterDrop(screenInfo, screenIndex, draggedControl, groupNumber);
 					return;
 				}
 				finally
 				{
-					disposable?.Dispose();
+					undoScope?.Dispose();
 				}
 			}
 			if (dropPosition == DropPosition.Below || dropPosition == DropPosition.BelowNode)
 			{
-				disposable = App.UndoManager.BeginScopeWithGeneralCompositeAction(screenIndex, ResourcesHelper.GetValue("UndoManager_RearrangedControlInHierarchy_0", "#[ONSCREEN]#"));
+				undoScope = App.UndoManager.BeginScopeWithGeneralCompositeAction(screenIndex, ResourcesHelper.GetValue("UndoManager_RearrangedControlInHierarchy_0", "#[ONSCREEN]#"));
 				try
 				{
-					Designer.RemoveControl(byID);
+					Designer.RemoveControl(draggedControl);
 					// Same steps as the Above branch, but the control index and the group index
 					// are both shifted by one so the control lands after the group.
 					int controlIndexInGroupForSurface3 = screenNode.CalculateControlIndexInGroupForSurface(controlGroupInfo.ID, firstIndex: false);
 					int parentID2 = controlGroupInfo.ParentID;
 					int groupIndexInGroup2 = screenNode.CalculateGroupIndexForGroup(controlGroupInfo.ID) + 1;
-					Designer.RemoveGroupIfEmpty(byID.GroupNumber, -1);
-					byID.GroupNumber = parentID2;
-					AdjustVisibilityAndLockState(byID, parentID2);
-					Designer.AddControlAtIndex(byID, controlIndexInGroupForSurface3, parentID2, groupIndexInGroup2);
-					HandleComponentPropagationAfterDrop(screenInfo, screenIndex, byID, groupNumber);
+					Designer.RemoveGroupIfEmpty(draggedControl.GroupNumber, -1);
+					draggedControl.GroupNumber = parentID2;
+					AdjustVisibilityAndLockState(draggedControl, parentID2);
+					Designer.AddControlAtIndex(draggedControl, controlIndexInGroupForSurface3, parentID2, groupIndexInGroup2);
+					HandleComponentPropagationAfterDrop(screenInfo, screenIndex, draggedControl, groupNumber);
 					return;
 				}
 				finally
 				{
-					disposable?.Dispose();
+					undoScope?.Dispose();
 				}
 			}
 		}
@@ -497,9 +497,9 @@ public partial class MainWindow : ObdenixWindow
 			}
 			if (dropPosition == DropPosition.Above)
 			{
-				if (byID.GroupNumber == controlInfo.GroupNumber)
+				if (draggedControl.GroupNumber == controlInfo.GroupNumber)
 				{
-					int movedIndexInGroup = Designer.Model.CalculateGroupIndexForControl(byID);
+					int movedIndexInGroup = Designer.Model.CalculateGroupIndexForControl(draggedControl);
 					int targetIndexInGroup = Designer.Model.CalculateGroupIndexForControl(controlInfo);
 					// Same no-op check as for groups: the control already sits directly after the
 					// target in the same group.
@@ -508,62 +508,62 @@ public partial class MainWindow : ObdenixWindow
 						return;
 					}
 				}
-				disposable = App.UndoManager.BeginScopeWithGeneralCompositeAction(screenIndex, ResourcesHelper.GetValue("UndoManager_RearrangedControlInHierarchy_0", "#[ONSCREEN]#"));
+				undoScope = App.UndoManager.BeginScopeWithGeneralCompositeAction(screenIndex, ResourcesHelper.GetValue("UndoManager_RearrangedControlInHierarchy_0", "#[ONSCREEN]#"));
 				try
 				{
-					Designer.RemoveControl(byID);
+					Designer.RemoveControl(draggedControl);
 					// Surface order and tree order run in opposite directions, so "above" in the
 					// tree is the target's surface index plus one.
 					int controlIndexInSurface = screenNode.CalculateControlIndexForSurface(controlInfo) + 1;
 					int groupNumber2 = controlInfo.GroupNumber;
 					int groupIndexInSurface = screenNode.CalculateGroupIndexForControl(controlInfo);
-					byID.GroupNumber = groupNumber2;
-					AdjustVisibilityAndLockState(byID, groupNumber2);
-					Designer.AddControlAtIndex(byID, controlIndexInSurface, groupNumber2, groupIndexInSurface);
-					HandleComponentPropagationAfterDrop(screenInfo, screenIndex, byID, groupNumber);
+					draggedControl.GroupNumber = groupNumber2;
+					AdjustVisibilityAndLockState(draggedControl, groupNumber2);
+					Designer.AddControlAtIndex(draggedControl, controlIndexInSurface, groupNumber2, groupIndexInSurface);
+					HandleComponentPropagationAfterDrop(screenInfo, screenIndex, draggedControl, groupNumber);
 					return;
 				}
 				finally
 				{
-					disposable?.Dispose();
+					undoScope?.Dispose();
 				}
 			}
 			if (dropPosition == DropPosition.On)
 			{
-				disposable = App.UndoManager.BeginScopeWithGeneralCompositeAction(screenIndex, ResourcesHelper.GetValue("UndoManager_RearrangedControlInHierarchy_0", "#[ONSCREEN]#"));
+				undoScope = App.UndoManager.BeginScopeWithGeneralCompositeAction(screenIndex, ResourcesHelper.GetValue("UndoManager_RearrangedControlInHierarchy_0", "#[ONSCREEN]#"));
 				try
 				{
 					// Dropping on a control forms a new group from both controls; the helper does
 					// the removal and re-adding itself.
-					ControlGroupingHelper.GroupControlWithControl(Designer, screenNode, byID, controlInfo);
-					HandleComponentPropagationAfterDrop(screenInfo, screenIndex, byID, groupNumber);
+					ControlGroupingHelper.GroupControlWithControl(Designer, screenNode, draggedControl, controlInfo);
+					HandleComponentPropagationAfterDrop(screenInfo, screenIndex, draggedControl, groupNumber);
 					return;
 				}
 				finally
 				{
-					disposable?.Dispose();
+					undoScope?.Dispose();
 				}
 			}
 			if (dropPosition == DropPosition.Below || dropPosition == DropPosition.BelowNode)
 			{
-				disposable = App.UndoManager.BeginScopeWithGeneralCompositeAction(screenIndex, ResourcesHelper.GetValue("UndoManager_RearrangedControlInHierarchy_0", "#[ONSCREEN]#"));
+				undoScope = App.UndoManager.BeginScopeWithGeneralCompositeAction(screenIndex, ResourcesHelper.GetValue("UndoManager_RearrangedControlInHierarchy_0", "#[ONSCREEN]#"));
 				try
 				{
-					Designer.RemoveControl(byID);
+					Designer.RemoveControl(draggedControl);
 					int controlIndexInSurface2 = screenNode.CalculateControlIndexForSurface(controlInfo);
 					int groupNumber3 = controlInfo.GroupNumber;
 					// "Below" keeps the target's surface index and places the control one step
 					// later in the group order.
 					int groupIndexInSurface2 = screenNode.CalculateGroupIndexForControl(controlInfo) + 1;
-					byID.GroupNumber = groupNumber3;
-					AdjustVisibilityAndLockState(byID, groupNumber3);
-					Designer.AddControlAtIndex(byID, controlIndexInSurface2, groupNumber3, groupIndexInSurface2);
-					HandleComponentPropagationAfterDrop(screenInfo, screenIndex, byID, groupNumber);
+					draggedControl.GroupNumber = groupNumber3;
+					AdjustVisibilityAndLockState(draggedControl, groupNumber3);
+					Designer.AddControlAtIndex(draggedControl, controlIndexInSurface2, groupNumber3, groupIndexInSurface2);
+					HandleComponentPropagationAfterDrop(screenInfo, screenIndex, draggedControl, groupNumber);
 					return;
 				}
 				finally
 				{
-					disposable?.Dispose();
+					undoScope?.Dispose();
 				}
 			}
 		}

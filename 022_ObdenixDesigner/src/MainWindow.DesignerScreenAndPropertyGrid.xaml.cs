@@ -356,21 +356,21 @@ namespace Obdenix.Designer
                     break;
 
                 case MultipleSelectionInfo singleInfo when Designer.IsMultipleSelection():
-                    (bool fixedValue, bool visibilityValue, bool isFixedLocked, bool isVisibilityLocked) result2 = Designer.GetFixedAndVisibilityInfoForMultipleSelection();
+                    (bool fixedValue, bool visibilityValue, bool isFixedLocked, bool isVisibilityLocked) multipleSelectionState = Designer.GetFixedAndVisibilityInfoForMultipleSelection();
                     // Fixed and Visibility are set with change events suppressed, so loading the
                     // current state into the model does not fire
                     // OnDesignerMultipleSelectionControlModelPropertyChanged and write the values
                     // back to every control as a user edit.
                     using (singleInfo.BeginScopeToSuppressChangeEvents())
                     {
-                        singleInfo.Fixed = result2.fixedValue;
-                        singleInfo.Visibility = result2.visibilityValue;
+                        singleInfo.Fixed = multipleSelectionState.fixedValue;
+                        singleInfo.Visibility = multipleSelectionState.visibilityValue;
                     }
 
                     // The locked flags are set outside the suppression scope, so their change
                     // notifications still reach the property grid.
-                    singleInfo.IsFixedLocked = result2.isFixedLocked;
-                    singleInfo.IsVisibilityLocked = result2.isVisibilityLocked;
+                    singleInfo.IsFixedLocked = multipleSelectionState.isFixedLocked;
+                    singleInfo.IsVisibilityLocked = multipleSelectionState.isVisibilityLocked;
                     break;
             }
         }

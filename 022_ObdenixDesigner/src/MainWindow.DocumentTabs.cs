@@ -646,9 +646,9 @@ namespace Obdenix.Designer
             if (designer.SelectedItem is DesignerControl control && control.Model is ControlInfo model)
             {
                 // Load the conditional formatting model from the current model
-                var model2 = ConditionalFormattingConverter.FromJsonRepresentation(model.ConditionalFormatting);
+                var conditionalFormatting = ConditionalFormattingConverter.FromJsonRepresentation(model.ConditionalFormatting);
 
-                var dialog = new ConditionalFormattingDialog(model, model2)
+                var dialog = new ConditionalFormattingDialog(model, conditionalFormatting)
                 {
                     Owner = Current
                 };

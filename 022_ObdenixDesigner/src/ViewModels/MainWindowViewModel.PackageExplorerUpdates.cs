@@ -88,7 +88,7 @@ internal partial class MainWindowViewModel : ViewModelBase
         if (saveSelectedState)
         {
           Dictionary<string, bool> expandedStateFile = new Dictionary<string, bool>();
-          foreach (object descendant in (IEnumerable) treeViewNodeItem.Children)
+          foreach (object descendant in treeViewNodeItem.Children)
           {
             if (descendant is TreeViewBaseItem treeViewBaseItem)
             {
@@ -120,7 +120,7 @@ internal partial class MainWindowViewModel : ViewModelBase
         Dictionary<string, bool> expandedStateFile;
         if (saveSelectedState && folderNameToExpandedState.TryGetValue(packageExplorer.Name, out expandedStateFile))
         {
-          foreach (object descendant in (IEnumerable) packageExplorer.Children)
+          foreach (object descendant in packageExplorer.Children)
           {
             // Restoring matches by item name, whereas saving keyed script items by script name, so
             // items whose label differs from their script name are not reselected.
@@ -149,12 +149,12 @@ internal partial class MainWindowViewModel : ViewModelBase
       dataEventsFolder = target;
     // Cast assumes every child of that folder is a leaf; any other child type throws.
     IEnumerable<TreeViewLeafItem> dataEventLeaves = dataEventsFolder?.Children.Cast<TreeViewLeafItem>();
-    TreeViewLeafItem treeViewLeafItem = dataEventLeaves != null ? dataEventLeaves.FirstOrDefault<TreeViewLeafItem>((Func<TreeViewLeafItem, bool>) (a => a.Name == name)) : null;
+    TreeViewLeafItem treeViewLeafItem = dataEventLeaves != null ? dataEventLeaves.FirstOrDefault<TreeViewLeafItem>(a => a.Name == name) : null;
     if (treeViewLeafItem != null)
     {
       // The first data-event script whose element has this name is taken; if none exists,
       // dataEventScript is null and the next line throws.
-      Tuple<ScreenInfo, InfoObject, ScriptInfo, InfoObject> dataEventScript = this.Package.GetScripts<ScriptInfo>((IList<string>) null).FirstOrDefault<Tuple<ScreenInfo, InfoObject, ScriptInfo, InfoObject>>((Func<Tuple<ScreenInfo, InfoObject, ScriptInfo, InfoObject>, bool>) (s => s.Item3 is DataEventScriptInfo && (s.Item2 as DataElementInfo).Name == name));
+      Tuple<ScreenInfo, InfoObject, ScriptInfo, InfoObject> dataEventScript = this.Package.GetScripts<ScriptInfo>(null).FirstOrDefault<Tuple<ScreenInfo, InfoObject, ScriptInfo, InfoObject>>(s => s.Item3 is DataEventScriptInfo && (s.Item2 as DataElementInfo).Name == name);
       ValueTuple<object, ScriptInfo> valueTuple = new ValueTuple<object, ScriptInfo>(dataEventScript.Item2, dataEventScript.Item3);
       treeViewLeafItem.Object = valueTuple;
       // Query nodes with the same name are pointed at the same data element, so they stay
@@ -170,11 +170,11 @@ internal partial class MainWindowViewModel : ViewModelBase
 
   internal void CheckPackageExplorerTags()
   {
-    bool hasTags = this.PackageExplorerItems[0].GetDescendants().Any<TreeViewBaseItem>((Func<TreeViewBaseItem, bool>) (p =>
+    bool hasTags = this.PackageExplorerItems[0].GetDescendants().Any<TreeViewBaseItem>(p =>
     {
       IReadOnlyCollection<string> tags = p.PackageExplorerItemInfo?.Tags;
       return tags != null && tags.Count > 0;
-    }));
+    });
     this.PackageExplorerCurrentHasTags = hasTags;
   }
 
@@ -283,7 +283,7 @@ internal partial class MainWindowViewModel : ViewModelBase
     // Everything is first marked unmatched, then matches, their subtrees and their ancestors are
     // turned back on, so a match stays reachable in the tree.
     this.SetChildrenMatch(descendants, false, changeExpandCollapse);
-    foreach (TreeViewBaseItem treeViewBaseItem in descendants.Where<TreeViewBaseItem>((Func<TreeViewBaseItem, bool>) (s => this.IsCriteriaMatched(s.Name, this.ExplorerCurrentFilter, (IReadOnlyCollection<string>) s.PackageExplorerItemInfo?.Tags, (IReadOnlyCollection<string>) this.ExplorerCurrentTagsFilter))))
+    foreach (TreeViewBaseItem treeViewBaseItem in descendants.Where<TreeViewBaseItem>(s => this.IsCriteriaMatched(s.Name, this.ExplorerCurrentFilter, s.PackageExplorerItemInfo?.Tags, this.ExplorerCurrentTagsFilter)))
     {
       treeViewBaseItem.IsMatched = true;
       if (changeExpandCollapse)
@@ -323,7 +323,7 @@ internal partial class MainWindowViewModel : ViewModelBase
     }
     else
     {
-      IEnumerable<string> sharedTags = nodeTags?.Intersect<string>((IEnumerable<string>) explorerCurrentTagsFilter);
+      IEnumerable<string> sharedTags = nodeTags?.Intersect<string>(explorerCurrentTagsFilter);
       // When tags are being filtered, an item needs at least one shared tag; items without tags
       // never pass.
       areTagsMatched = sharedTags != null ? (sharedTags.Any<string>() ? 1 : 0) : 0;
@@ -352,7 +352,7 @@ internal partial class MainWindowViewModel : ViewModelBase
     {
       // A folder entry is stale when no node of the same type has that key, where a node without
       // Data is keyed by its type name.
-      foreach (KeyValuePair<string, PackageExplorerItemInfo> unknownItem in this.Package.PackageExplorerInfo.PackageExplorerFoldersInfo[key.Key].Where<KeyValuePair<string, PackageExplorerItemInfo>>((Func<KeyValuePair<string, PackageExplorerItemInfo>, bool>) (keyItem => !items.Any<TreeViewBaseItem>((Func<TreeViewBaseItem, bool>) (p => p is TreeViewNodeItem node && node.Type == key.Key && (node.Data ?? node.Type.ToString()) == keyItem.Key)))))
+      foreach (KeyValuePair<string, PackageExplorerItemInfo> unknownItem in this.Package.PackageExplorerInfo.PackageExplorerFoldersInfo[key.Key].Where<KeyValuePair<string, PackageExplorerItemInfo>>(keyItem => !items.Any<TreeViewBaseItem>(p => p is TreeViewNodeItem node && node.Type == key.Key && (node.Data ?? node.Type.ToString()) == keyItem.Key)))
       {
         if (!dictionary.ContainsKey(key.Key))
           dictionary.Add(key.Key, new List<string>());

@@ -81,7 +81,7 @@ namespace Obdenix.Runtime
             {
                 if (sender is System.Windows.Controls.Button button)
                 {
-                    // Take only the text string and not much ToString, FIS-2782
+                    // Take only the text string and not much ToString
                     if (ButtonDefinitions.TryGetValue(button.Content as string, out ICommand command))
                     {
                         if (command != null && command.CanExecute(null))

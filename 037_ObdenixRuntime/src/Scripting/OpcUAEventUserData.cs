@@ -132,7 +132,7 @@ namespace Obdenix.Runtime.Scripting
 
         protected override DynValue TryIndexUnknown(Script script, double index)
         {
-            // PB-6942 - do not allow the access to the event data using the index; makes no sense, may lead to half filled data (index 0 is the name)
+            // Do not allow the access to the event data using the index; makes no sense, may lead to half filled data (index 0 is the name)
             throw new NotSupportedException("Not allowed to access event data using index.");
         }
         

@@ -177,7 +177,7 @@ namespace Obdenix
 		/// <returns>List of children</returns>
 		public static IEnumerable<DependencyObject> GetDescendents(this DependencyObject value, Type[] ignoreChildrenForTypes = null)
 		{
-            // FIS-34134: break early for default(T), e.g. null
+            // Break early for default(T), e.g. null
             if (value == null)
                 yield break;
 
@@ -189,7 +189,6 @@ namespace Obdenix
                 if (current != value)
                     yield return current;
 
-                // from FIS-5707
                 if (ignoreChildrenForTypes != null && ignoreChildrenForTypes.Length > 0)
                 {
                     // An element of an ignored type is still returned, but its children are not
@@ -204,7 +203,7 @@ namespace Obdenix
                 // template is applied, is still searched through its Content.
                 if (count == 0)
                 {
-                    // from FIS-33579 (Content Presenter Contents aren't visible Children, so if no children, we now check if control is ContentControl and we step down)
+                    // Content Presenter Contents aren't visible Children, so if no children, we now check if control is ContentControl and we step down
                     var control = current as ContentControl;
                     if (control != null)
                     {
@@ -234,7 +233,7 @@ namespace Obdenix
         /// <returns>List of children</returns>
         public static IEnumerable<DependencyObject> GetDescendentsInLogicalTree(this DependencyObject value)
         {
-            // FIS-34134: break early for default(T), e.g. null
+            // Break early for default(T), e.g. null
             if (value == null)
                 yield break;
 
@@ -257,7 +256,6 @@ namespace Obdenix
                     logicalChildren.Add(logicalChild as DependencyObject);
                 }
 
-                // from FIS-33579
                 if (logicalChildren.Count == 0)
                 {
                     //Content presenters don't have a logical child so look for them through a visual tree child
@@ -454,7 +452,6 @@ namespace Obdenix
                         }
                     }
 
-                    // format from FIS-9659
                     identifier.Insert(0,  $"{current.GetType().Name}[{currentIndex}]");
                     identifier.Insert(0, "/");
                 }

@@ -102,7 +102,7 @@ namespace Obdenix.WebServer.Authentication
                     return AuthenticateResult.Fail(message);
                 }
 
-                // #1486  From now on we authenticate the user against the Box and not any more against the hub server.
+                // From now on we authenticate the user against the Box and not any more against the hub server.
                 authInfo = await AuthenticationService.AuthenticateAsync(username, password).ConfigureAwait(false);
 
                 // A null user means the credentials were rejected; errorMessage carries the

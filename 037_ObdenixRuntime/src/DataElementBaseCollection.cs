@@ -106,13 +106,13 @@ namespace Obdenix.Runtime
         }
 
         /// <summary>
-        /// A djb2-style rolling hash (num*33 + c), where '|' ends each property and '*' ends each
+        /// A djb2-style rolling hash (hash*33 + c), where '|' ends each property and '*' ends each
         /// element. Example: one element with a single property "A" (65) gives ((65*33)+124)*33+42
         /// = 75009. Overflow wraps silently.
         /// </summary>
         public int CalculateItemsHash()
         {
-            int num = 0;
+            int hash = 0;
             try
             {
                 foreach (DataElement element in this)
@@ -124,14 +124,14 @@ namespace Obdenix.Runtime
                             string val = item.Value?.ToString() ?? "";
                             for (int i = 0; i < val.Length; ++i)
                             {
-                                num = ((num << 5) + num) + val[i];
+                                hash = ((hash << 5) + hash) + val[i];
                             }
 
-                            num = ((num << 5) + num) + '|';
+                            hash = ((hash << 5) + hash) + '|';
                         }
                     }
 
-                    num = ((num << 5) + num) + '*';
+                    hash = ((hash << 5) + hash) + '*';
                 }
             }
             catch
@@ -139,7 +139,7 @@ namespace Obdenix.Runtime
                 // ignore
             }
 
-            return num;
+            return hash;
         }
 
         #endregion

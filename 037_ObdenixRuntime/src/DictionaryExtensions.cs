@@ -36,9 +36,9 @@ namespace Obdenix.Runtime
 		/// <returns>Value of the key.</returns>
 		public static TValue? GetOrDefault<TKey, TValue>(this IDictionary<TKey, TValue> value, TKey key)
 		{
-			if (value != null && value.TryGetValue(key, out var value2))
+			if (value != null && value.TryGetValue(key, out var found))
 			{
-				return value2;
+				return found;
 			}
 
 			return default(TValue);

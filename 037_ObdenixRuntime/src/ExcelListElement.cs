@@ -63,7 +63,7 @@ public class ExcelListElement : ResourceBasedReloadableListElement
 			// Disposed early on purpose; the finally block disposes it again, which streams allow.
 			st.Dispose();
 			ObjectElementCollection objectElementCollection = new ObjectElementCollection();
-			foreach (Dictionary<string, object> item2 in rawDataFromWorkSheet)
+			foreach (Dictionary<string, object> row in rawDataFromWorkSheet)
 			{
 				try
 				{
@@ -72,9 +72,9 @@ public class ExcelListElement : ResourceBasedReloadableListElement
 					{
 						// A column missing from the row gets an empty string, so every item
 						// carries every configured column.
-						if (item2.ContainsKey(column.ElementName))
+						if (row.ContainsKey(column.ElementName))
 						{
-							objectElement.Add(column.CreateProperty(item2[column.ElementName]));
+							objectElement.Add(column.CreateProperty(row[column.ElementName]));
 						}
 						else
 						{

@@ -31,7 +31,7 @@ public class FeedListElement : ResourceBasedReloadableListElement
 					return false;
 				}
 				SyndicationFeed syndicationFeed = SyndicationFeed.Load(XmlReader.Create(stream));
-				int num = 0;
+				int addedCount = 0;
 				ObjectElementCollection objectElementCollection = new ObjectElementCollection();
 				foreach (SyndicationItem item in syndicationFeed.Items)
 				{
@@ -39,7 +39,7 @@ public class FeedListElement : ResourceBasedReloadableListElement
 					{
 						// MaxItems of zero or less means no limit; otherwise items stop once that
 						// many are added.
-						if (base.MaxItems > 0 && num >= base.MaxItems)
+						if (base.MaxItems > 0 && addedCount >= base.MaxItems)
 						{
 							break;
 						}
@@ -59,7 +59,7 @@ public class FeedListElement : ResourceBasedReloadableListElement
 						objectElementCollection.Add(objectElement);
 						// Counted only after a successful add, so items that throw do not use up
 						// MaxItems.
-						num++;
+						addedCount++;
 					}
 					catch (Exception exception)
 					{

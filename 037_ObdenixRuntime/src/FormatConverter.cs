@@ -1896,8 +1896,8 @@ namespace Obdenix.Runtime
         {
             var calendar = ci.Calendar;
             var dtf = ci.DateTimeFormat;
-            int num = calendar.GetWeekOfYear(value, dtf.CalendarWeekRule, dtf.FirstDayOfWeek);
-            return num.ToString(cc ? "00" : "#0", ci);
+            int weekOfYear = calendar.GetWeekOfYear(value, dtf.CalendarWeekRule, dtf.FirstDayOfWeek);
+            return weekOfYear.ToString(cc ? "00" : "#0", ci);
         }
 
         private string ConvertDateTimeSap(double value)
@@ -2049,17 +2049,17 @@ namespace Obdenix.Runtime
         {
             // DayNames index matches the DayOfWeek numbering, with Sunday as 0, which is why the
             // loop compares against it directly.
-            int num = culture.DateTimeFormat.DayNames.IndexOf((n) => n.Equals(dayName, StringComparison.OrdinalIgnoreCase));
-            if (num < 0)
+            int dayIndex = culture.DateTimeFormat.DayNames.IndexOf((n) => n.Equals(dayName, StringComparison.OrdinalIgnoreCase));
+            if (dayIndex < 0)
             {
-                num = culture.DateTimeFormat.AbbreviatedDayNames.IndexOf((n) => n.Equals(dayName, StringComparison.OrdinalIgnoreCase));
+                dayIndex = culture.DateTimeFormat.AbbreviatedDayNames.IndexOf((n) => n.Equals(dayName, StringComparison.OrdinalIgnoreCase));
             }
-            if (num > -1)
+            if (dayIndex > -1)
             {
                 // It starts from today and steps back, so "Monday" on a Monday gives today, and on
                 // a Tuesday gives yesterday. The time is always midnight.
                 result = new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day, culture.Calendar);
-                while (((int)result.DayOfWeek) != num)
+                while (((int)result.DayOfWeek) != dayIndex)
                 {
                     result = result.AddDays(-1);
                 }

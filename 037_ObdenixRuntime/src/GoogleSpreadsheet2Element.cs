@@ -87,23 +87,23 @@ public class GoogleSpreadsheet2Element : ReloadableListElement
 			stopWatch.Restart();
 		}
 		ObjectElementCollection objectElementCollection = new ObjectElementCollection();
-		decimal num = default(decimal);
-		foreach (Dictionary<string, string> item3 in list)
+		decimal numberValue = default(decimal);
+		foreach (Dictionary<string, string> row in list)
 		{
 			try
 			{
 				ObjectElement objectElement = new ObjectElement();
 				foreach (ListElementColumn column in Columns)
 				{
-					if (item3.ContainsKey(column.ElementName))
+					if (row.ContainsKey(column.ElementName))
 					{
 						if (column.DataType == ListElementColumnDataType.Number)
 						{
 							// Number columns that fail to parse become 0 rather than dropping the
 							// row; parsing follows the current culture.
-							if (decimal.TryParse(item3[column.ElementName], out num))
+							if (decimal.TryParse(row[column.ElementName], out numberValue))
 							{
-								objectElement.Add(column.CreateProperty(num));
+								objectElement.Add(column.CreateProperty(numberValue));
 							}
 							else
 							{
@@ -112,7 +112,7 @@ public class GoogleSpreadsheet2Element : ReloadableListElement
 						}
 						else
 						{
-							objectElement.Add(column.CreateProperty(item3[column.ElementName]));
+							objectElement.Add(column.CreateProperty(row[column.ElementName]));
 						}
 					}
 					else

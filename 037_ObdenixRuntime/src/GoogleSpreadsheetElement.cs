@@ -63,23 +63,23 @@ public class GoogleSpreadsheetElement : ReloadableListElement
 			stopWatch.Restart();
 		}
 		ObjectElementCollection objectElementCollection = new ObjectElementCollection();
-		decimal num = default(decimal);
-		foreach (Dictionary<string, string> item3 in list)
+		decimal numberValue = default(decimal);
+		foreach (Dictionary<string, string> row in list)
 		{
 			try
 			{
 				ObjectElement objectElement = new ObjectElement();
 				foreach (ListElementColumn column in Columns)
 				{
-					if (item3.ContainsKey(column.ElementName))
+					if (row.ContainsKey(column.ElementName))
 					{
 						if (column.DataType == ListElementColumnDataType.Number)
 						{
 							// Text that is not a number becomes 0 for Number columns; parsing uses
 							// the current culture.
-							if (decimal.TryParse(item3[column.ElementName], out num))
+							if (decimal.TryParse(row[column.ElementName], out numberValue))
 							{
-								objectElement.Add(column.CreateProperty(num));
+								objectElement.Add(column.CreateProperty(numberValue));
 							}
 							else
 							{
@@ -88,7 +88,7 @@ public class GoogleSpreadsheetElement : ReloadableListElement
 						}
 						else
 						{
-							objectElement.Add(column.CreateProperty(item3[column.ElementName]));
+							objectElement.Add(column.CreateProperty(row[column.ElementName]));
 						}
 					}
 					else

@@ -29,7 +29,7 @@ namespace Obdenix.Runtime
                 case QueryListElementParameterTypes.Number:
                     // Unparsable numbers fall back to 0, using the current culture, so "1.5" can
                     // fail where the decimal separator is ','.
-                    def.DefaultValue = double.TryParse(defaultValueText, out var num) ? num : 0d;
+                    def.DefaultValue = double.TryParse(defaultValueText, out var number) ? number : 0d;
                     break;
                 case QueryListElementParameterTypes.Boolean:
                     // Anything other than a parsable "true" gives false.

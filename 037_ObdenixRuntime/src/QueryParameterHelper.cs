@@ -156,11 +156,11 @@ namespace Obdenix.Runtime
 
                             if (finalValue.IsNumericType())
                             {
-                                double num;
-                                if (double.TryParse(finalValue.ToString(), out num))
+                                double number;
+                                if (double.TryParse(finalValue.ToString(), out number))
                                 {
                                     // Any non-zero number is true. Both 0 and 0.0 are false.
-                                    parameterValues[parameterEntry.Name] = (num == default(double) ? false : true);
+                                    parameterValues[parameterEntry.Name] = (number == default(double) ? false : true);
                                     continue;
                                 }
                             }

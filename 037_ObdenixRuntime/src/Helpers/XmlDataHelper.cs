@@ -98,14 +98,14 @@ namespace Obdenix.Runtime.Helpers
                         // A name like "child.attr" splits into two parts; empty segments are
                         // dropped.
                         var colName = column.ElementName.Split(new[] { '.' }, StringSplitOptions.RemoveEmptyEntries);
-                        string result2 = string.Empty;
+                        string columnValue = string.Empty;
 
                         if (colName.Length == 1)
                         {
                             var atrEle = element.Attribute(colName[0]);
                             if (atrEle != null)
                             {
-                                result2 = atrEle.Value;
+                                columnValue = atrEle.Value;
                             }
                         }
 
@@ -115,14 +115,14 @@ namespace Obdenix.Runtime.Helpers
                         {
                             if (element.Name.LocalName.Equals(colName[0]))
                             {
-                                result2 = element.AttributeValueOrDefault(colName[1]);
+                                columnValue = element.AttributeValueOrDefault(colName[1]);
                             }
                             else
                             {
                                 var childElement = element.Element(colName[0]);
                                 if (childElement != null)
                                 {
-                                    result2 = childElement.AttributeValueOrDefault(colName[1]);
+                                    columnValue = childElement.AttributeValueOrDefault(colName[1]);
                                 }
                             }
                         }
@@ -130,18 +130,18 @@ namespace Obdenix.Runtime.Helpers
                         {
                             if (!element.HasElements && (colName.Length != 1 || element.Attribute(colName[0]) == null))
                             {
-                                result2 = element.Value;
+                                columnValue = element.Value;
                             }
                             else
                             {
                                 var childElement = element.Element(colName[0]);
                                 if (childElement != null)
                                 {
-                                    result2 = childElement.Value;
+                                    columnValue = childElement.Value;
                                 }
                             }
                         }
-                        objEle.Add(column.CreateProperty(result2));
+                        objEle.Add(column.CreateProperty(columnValue));
                     }
                     objectCollection.Add(objEle);
                 }

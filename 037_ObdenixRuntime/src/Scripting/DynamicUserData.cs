@@ -199,19 +199,19 @@ namespace Obdenix.Runtime.Scripting
 
             // Assigning an object wrapper to a numeric list position replaces that item;
             // out-of-range or overflowing positions are ignored.
-            if (!isDirectIndexing && Value is IListElement list1 && index.Type == DataType.Number && value.Type == DataType.UserData && value.UserData.Object is ObjectElementUserData objElemUData)
+            if (!isDirectIndexing && Value is IListElement list && index.Type == DataType.Number && value.Type == DataType.UserData && value.UserData.Object is ObjectElementUserData objElemUData)
             {
                 try
                 {
                     var indexNumber = Convert.ToInt32(index.Number);
                     DispatcherHelper.Run(new Action(() =>
                     {
-                        if (list1.Items.ValidateIndex(indexNumber))
+                        if (list.Items.ValidateIndex(indexNumber))
                         {
                             var objElem = value.UserData.Object as ObjectElementUserData;
                             if (objElem != null && objElem.Value != null)
                             {
-                                list1.Items[indexNumber] = objElem.Value;
+                                list.Items[indexNumber] = objElem.Value;
                             }
                         }
                     }));

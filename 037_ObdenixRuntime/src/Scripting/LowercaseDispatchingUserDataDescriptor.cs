@@ -84,10 +84,10 @@ namespace Obdenix.Runtime.Scripting
 
 		public override bool SetIndex(Script script, object obj, DynValue index, DynValue value, bool isDirectIndexing)
 		{
-			bool flag;
+			bool isSet;
 			try
 			{
-				flag = DispatcherHelper.Run(() => base.SetIndex(script, obj, index, value, isDirectIndexing));
+				isSet = DispatcherHelper.Run(() => base.SetIndex(script, obj, index, value, isDirectIndexing));
 			}
 			catch (ScriptRuntimeException)
 			{
@@ -100,20 +100,20 @@ namespace Obdenix.Runtime.Scripting
 			}
 			// A set that was declined without throwing falls back to the lowercase lookup, then to
 			// the unknown-member hook, which subclasses use to create new members.
-			if (!flag)
+			if (!isSet)
 			{
 				index = index.ToScalar();
 				if (index.Type != DataType.String)
 				{
 					return false;
 				}
-				flag = TrySetIndexLowercase(script, obj, index.String, value);
-				if (!flag)
+				isSet = TrySetIndexLowercase(script, obj, index.String, value);
+				if (!isSet)
 				{
-					flag = TrySetIndexUnknown(script, this, index.String, value);
+					isSet = TrySetIndexUnknown(script, this, index.String, value);
 				}
 			}
-			return flag;
+			return isSet;
 		}
 
 		protected virtual bool TrySetIndexLowercase(Script script, object obj, string indexName, DynValue value)

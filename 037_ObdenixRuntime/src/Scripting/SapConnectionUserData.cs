@@ -201,9 +201,9 @@ namespace Obdenix.Runtime.Scripting
                             // string rather than failing the call.
                             try
                             {
-                                var num = Convert.ToDouble(value);
+                                var number = Convert.ToDouble(value);
 
-                                valueList[key] = DynValue.NewNumber(num);
+                                valueList[key] = DynValue.NewNumber(number);
                             }
                             catch
                             {

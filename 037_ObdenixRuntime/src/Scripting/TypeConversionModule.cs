@@ -497,9 +497,9 @@ namespace Obdenix.Runtime.Scripting
                     if (isNumeric)
                     {
                         // Strings holding numbers are accepted here as well as numbers.
-                        var num = arg.CastToNumber();
+                        var number = arg.CastToNumber();
 
-                        if (!num.HasValue)
+                        if (!number.HasValue)
                         {
                             throw ScriptRuntimeException.BadArgument(i, funcName, $"unable to convert value of type {arg.Type} to number type");
                         }
@@ -507,7 +507,7 @@ namespace Obdenix.Runtime.Scripting
                         // Convert.ChangeType rounds fractional values and throws on out-of-range
                         // values, for example 300 to byte; that overflow becomes "unable to
                         // convert value".
-                        resultList.Add((T)Convert.ChangeType(num, type));
+                        resultList.Add((T)Convert.ChangeType(number, type));
                     }
                     else
                     {

@@ -263,14 +263,14 @@ public class ObdenixRuleChangerDataBlockCollection : ObservableCollection<Obdeni
                         found = false;
                     }
                 }
-                else if (value is bool flag)
+                else if (value is bool boolValue)
                 {
                     // Only EQ and NE are checked for booleans; any other operator with a parsable
                     // "true"/"false" criterion leaves the rule satisfied.
                     if (bool.TryParse(rule.Value, out bool criteriaFlag))
                     {
-                        if ((rule.Operator == ObdenixRuleChangerDataOperators.EQ && flag != criteriaFlag)
-                        || (rule.Operator == ObdenixRuleChangerDataOperators.NE && flag == criteriaFlag))
+                        if ((rule.Operator == ObdenixRuleChangerDataOperators.EQ && boolValue != criteriaFlag)
+                        || (rule.Operator == ObdenixRuleChangerDataOperators.NE && boolValue == criteriaFlag))
                         { 
                             found = false;
                         }

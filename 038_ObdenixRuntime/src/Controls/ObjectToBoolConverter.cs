@@ -54,8 +54,8 @@ namespace Obdenix.Runtime.Controls
 
 				if (value is Double)
 				{
-					var value2 = (Double)value;
-					if (value2 == 0)
+					var valueDouble = (Double)value;
+					if (valueDouble == 0)
 					{
 						return false;
 					}
@@ -63,8 +63,8 @@ namespace Obdenix.Runtime.Controls
 
 				if (value is Decimal)
 				{
-					var value2 = (Decimal)value;
-					if (value2 == 0)
+					var valueDecimal = (Decimal)value;
+					if (valueDecimal == 0)
 					{
 						return false;
 					}

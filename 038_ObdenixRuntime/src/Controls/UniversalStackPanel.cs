@@ -83,7 +83,7 @@ namespace Obdenix.Runtime.Controls
         protected override Size ArrangeOverride(Size finalSize)
         {
             Point childLocation = new Point(0, 0);
-            int num1 = 0;
+            int arrangedCount = 0;
             if (Orientation == Orientation.Horizontal)
             {
                 foreach (UIElement element in Children)
@@ -93,9 +93,9 @@ namespace Obdenix.Runtime.Controls
                     {
                         double width = element.DesiredSize.Width;
                         double height = element.DesiredSize.Height;
-                        // num1 counts only arranged visible children but is compared with the
+                        // arrangedCount counts only arranged visible children but is compared with the
                         // total child count.
-                        if (num1 + 1 < this.Children.Count)
+                        if (arrangedCount + 1 < this.Children.Count)
                         {
                             if (element is FrameworkElement f)
                             {
@@ -109,7 +109,7 @@ namespace Obdenix.Runtime.Controls
                         }
                         element.Arrange(new Rect(childLocation, new Point(childLocation.X + width, childLocation.Y + height)));
                         childLocation.X += width;
-                        num1 += 1;
+                        arrangedCount += 1;
                     }
                 }
             }
@@ -122,7 +122,7 @@ namespace Obdenix.Runtime.Controls
                     {
                         double width = element.DesiredSize.Width;
                         double height = element.DesiredSize.Height;
-                        if (num1 + 1 < this.Children.Count)
+                        if (arrangedCount + 1 < this.Children.Count)
                         {
                             if (element is FrameworkElement f)
                             {
@@ -134,7 +134,7 @@ namespace Obdenix.Runtime.Controls
                         }
                         element.Arrange(new Rect(childLocation, new Point(childLocation.X + width, childLocation.Y + height)));
                         childLocation.Y += height;
-                        num1 += 1;
+                        arrangedCount += 1;
                     }
                 }
             }

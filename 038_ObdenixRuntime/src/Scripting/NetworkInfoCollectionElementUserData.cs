@@ -35,7 +35,7 @@ namespace Obdenix.Runtime.Scripting
                         var isWlan = eth.Properties?["IsWlan"];
                         // Only an explicit false counts as wired; a missing or non-bool IsWlan is
                         // skipped. The first match wins.
-                        if (isWlan != null && isWlan.Value is bool flag && flag == false)
+                        if (isWlan != null && isWlan.Value is bool isWlanValue && isWlanValue == false)
                             return eth.ToDynValue();
                     }
                 }
@@ -55,7 +55,7 @@ namespace Obdenix.Runtime.Scripting
                     {
                         var isWlan = eth.Properties?["IsWlan"];
                         // The first item whose IsWlan is true is returned; Nil if none.
-                        if (isWlan != null && isWlan.Value is bool flag && flag)
+                        if (isWlan != null && isWlan.Value is bool isWlanValue && isWlanValue)
                             return eth.ToDynValue();
                     }
                 }

@@ -204,7 +204,7 @@ namespace Obdenix.Runtime
             var rootObject = new JObject(); // matrix objects need to be wrapped inside of an object
 
             // get the Value property from the tag
-            var tagProperty = ((object)tag).GetType().GetProperties().FirstOrDefault(p => { return p.Name.Equals("Value"); });
+            var tagProperty = tag.GetType().GetProperties().FirstOrDefault(p => { return p.Name.Equals("Value"); });
             if (tagProperty != null)
             {
                 var matrix = GetJsonArrayFromMatrix(tagProperty.GetValue(tag) as Array); // get the value of the tag as a matrix with the specific dimensions

@@ -16,13 +16,13 @@ namespace Obdenix.Runtime.Controls
 
 		public object Source
 		{
-			get => (object)GetValue(SourceProperty);
+			get => GetValue(SourceProperty);
 			set => SetValue(SourceProperty, value);
 		}
 
 		public static readonly DependencyProperty SourceProperty = DependencyProperty.Register(nameof(Source), typeof(object), typeof(ObdenixComboBox), new PropertyMetadata(null, OnSourcePropertyChanged));
 
-		private static void OnSourcePropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e) => ((ObdenixComboBox)d).OnSourceChanged((object)e.OldValue, (object)e.NewValue);
+		private static void OnSourcePropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e) => ((ObdenixComboBox)d).OnSourceChanged(e.OldValue, e.NewValue);
 		
 		protected virtual void OnSourceChanged(object oldValue, object newValue)
 		{ 

@@ -20,7 +20,7 @@ namespace Obdenix.Runtime.Controls
         /// </summary>
         public static readonly DependencyProperty DurationProperty =
             DependencyProperty.Register("Duration", typeof(int), typeof(ObdenixLiveTileBox),
-                new PropertyMetadata((int)3000, OnDurationPropertyChanged));
+                new PropertyMetadata(3000, OnDurationPropertyChanged));
 
         /// <summary>
         /// Identifies the <see cref="ID"/> dependency property.

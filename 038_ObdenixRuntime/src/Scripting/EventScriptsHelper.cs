@@ -22,7 +22,7 @@ namespace Obdenix.Runtime.Scripting
 					try
 					{
 						var scriptDefinitions = ScriptCollection.Parse(scripts);
-						var validEvents = ((object)control).GetType().GetRuntimeEvents().ToArray();
+						var validEvents = control.GetType().GetRuntimeEvents().ToArray();
 						foreach (var scriptDefinition in scriptDefinitions)
 						{
 							// Special-name events are excluded, and a definition with a null name
@@ -40,7 +40,7 @@ namespace Obdenix.Runtime.Scripting
 										dummyControlId = fe.Name;
 									}
 
-									var d = RuntimeScriptHelper.AddScriptForScreenControlTemplateEvent(context.GetScreenTitle(), ((object)control).GetType().Name, dummyControlId, templateName, containerName, eventInfo.Name, scriptDefinition.Script, eventInfo.EventHandlerType, control);
+									var d = RuntimeScriptHelper.AddScriptForScreenControlTemplateEvent(context.GetScreenTitle(), control.GetType().Name, dummyControlId, templateName, containerName, eventInfo.Name, scriptDefinition.Script, eventInfo.EventHandlerType, control);
 									// A null delegate is turned into an exception so the failure
 									// is logged below instead of crashing at AddMethod.
 									if (d == null)
@@ -52,14 +52,14 @@ namespace Obdenix.Runtime.Scripting
 								}
 								catch (Exception ex)
 								{
-									Log.Error(ex, "Unable to create delegate handler for event '{0}' of control of type '{1}'.", eventInfo.Name, ((object)control).GetType().Name);
+									Log.Error(ex, "Unable to create delegate handler for event '{0}' of control of type '{1}'.", eventInfo.Name, control.GetType().Name);
 								}
 							}
 						}
 					}
 					catch (Exception ex)
 					{
-						Log.Error(ex, "Unable to process event script definitions for control of type '{0}'.", ((object)control).GetType().Name);
+						Log.Error(ex, "Unable to process event script definitions for control of type '{0}'.", control.GetType().Name);
 					}
 				}
 			}

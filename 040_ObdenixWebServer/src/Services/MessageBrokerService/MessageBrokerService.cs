@@ -479,7 +479,7 @@ namespace Obdenix.WebServer.Services.MessageBrokerService
                 response = new MessageBrokerResponse()
                 {
                     HasError = true,
-                    ErrorMessage = (string)$"Message size exceeds the maximum allowed size. Message size is {Math.Round(responseBytes.Length / 1024.00 / 1024.00, 2)}Mb, max allowed size is 5Mb"
+                    ErrorMessage = $"Message size exceeds the maximum allowed size. Message size is {Math.Round(responseBytes.Length / 1024.00 / 1024.00, 2)}Mb, max allowed size is 5Mb"
                 };
                 return (JsonConvert.SerializeObject(response), followUpAction);
             }

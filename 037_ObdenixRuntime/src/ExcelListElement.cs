@@ -55,8 +55,8 @@ public class ExcelListElement : ResourceBasedReloadableListElement
 			if (st.Length == 0L && DataResource is UrlResource)
 			{
 				st.Dispose();
-				string s = DateTime.Now.ToString("dd.MM.yyyy HH:mm:ss.fff", CultureInfo.InvariantCulture);
-				st = new MemoryStream(Encoding.UTF8.GetBytes("Response,Timestamp\r\nOK," + s));
+				string timestamp = DateTime.Now.ToString("dd.MM.yyyy HH:mm:ss.fff", CultureInfo.InvariantCulture);
+				st = new MemoryStream(Encoding.UTF8.GetBytes("Response,Timestamp\r\nOK," + timestamp));
 			}
 			// The -1 is passed as the row limit argument; the unnamed out value is discarded.
 			List<Dictionary<string, object>> rawDataFromWorkSheet = ExcelHelper.GetRawDataFromWorkSheet(st, ColumnNamesInFirstRow, -1, SwitchRowCol, Range, WorkSheetName, out var _, UseUnicodeColumNames);

@@ -118,9 +118,9 @@ namespace Obdenix.Runtime
                     {
                         // Plain text is taken from the HTML node text, then entities are decoded
                         // and the result trimmed.
-                        var tmp = entry["body"]["content"].ToString();
+                        var html = entry["body"]["content"].ToString();
                         HtmlDocument doc = new HtmlDocument();
-                        doc.LoadHtml(tmp);
+                        doc.LoadHtml(html);
                         body = WebUtility.HtmlDecode(doc.DocumentNode.InnerText).Trim();
                     }
                 }

@@ -952,11 +952,11 @@ namespace Obdenix.Runtime
 
         public static string GetCombinedMessageColumnName(string id, int subscriptionNumber)
         {
-            // Searches the trimmed id for the last '/', but line 875 substrings the untrimmed id,
+            // Searches the trimmed id for the last '/', but the Substring below uses the untrimmed id,
             // so a trailing slash gives an empty alias. "a/b" gives "b"; "a/b/" gives "". The name
             // is "Sub{n}_{alias}", for example "Sub2_b".
-            var tmp = (id ?? string.Empty).TrimEnd('/').LastIndexOf('/');
-            var alias = ConvertHelper.ConvertToValidName((tmp > -1) ? id.Substring(tmp + 1) : id);
+            var lastSlashIndex = (id ?? string.Empty).TrimEnd('/').LastIndexOf('/');
+            var alias = ConvertHelper.ConvertToValidName((lastSlashIndex > -1) ? id.Substring(lastSlashIndex + 1) : id);
             var columnName = $"Sub{subscriptionNumber}_{alias}";
             return columnName;
         }

@@ -214,9 +214,9 @@ namespace Obdenix.Runtime.Scripting
 
                 if (availableInterpreter == null)
                 {
-                    var s = _interpreters.OrderBy(a => a.Semaphore.WaitingCount);
+                    var byWaitingCount = _interpreters.OrderBy(a => a.Semaphore.WaitingCount);
 
-                    availableInterpreter = s.FirstOrDefault();
+                    availableInterpreter = byWaitingCount.FirstOrDefault();
                 }
 
                 return availableInterpreter;

@@ -31,8 +31,8 @@ public class ObdenixSignalCollection : ObservableCollection<ObdenixSignal>
         // Null or whitespace input gives an empty collection, not an error.
         if (text.IsNotNullOrWhiteSpace())
         {
-            var s = text.Split(new[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
-            foreach (var sp in s)
+            var fragments = text.Split(new[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
+            foreach (var sp in fragments)
             {
                 var sps = sp.Split(new[] { '$' }, StringSplitOptions.RemoveEmptyEntries);
                 // A fragment that has neither two nor three '$' parts is logged and skipped. Empty

@@ -51,8 +51,8 @@ namespace Obdenix.Runtime.Core
 
             // The stream must be rewound after writing or ReadToEnd returns nothing.
             memStream.Position = 0;
-            var str = new StreamReader(memStream);
-            var result = str.ReadToEnd();
+            var reader = new StreamReader(memStream);
+            var result = reader.ReadToEnd();
 
             return result;
         }

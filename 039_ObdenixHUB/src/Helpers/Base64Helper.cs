@@ -14,9 +14,9 @@ namespace Obdenix.HUB.Helpers
                 stream.Position = 0;
                 await stream.CopyToAsync(ms);
                 var fileBytes = ms.ToArray();
-                var s = Convert.ToBase64String(fileBytes);
+                var base64 = Convert.ToBase64String(fileBytes);
 
-                return "data:image/png;base64," + s;
+                return "data:image/png;base64," + base64;
             }
         }
     }

@@ -37,8 +37,8 @@ namespace Obdenix.WebServer.ApiControllers
         {
             var allUsers = await UserManagementService.UsersGetAllAsync().ConfigureAwait(false);
 
-            var tmp = JsonConvert.SerializeObject(allUsers);
-            var users = JsonConvert.DeserializeObject<List<User>>(tmp);
+            var usersJson = JsonConvert.SerializeObject(allUsers);
+            var users = JsonConvert.DeserializeObject<List<User>>(usersJson);
             foreach (var user in users)
             {
                 if (user.PasswordHash.IsNotNullOrWhiteSpace()) user.HasPassword = true;

@@ -100,18 +100,18 @@ namespace Obdenix.WebServer.Certification
             // 0x30 opens a DER SEQUENCE; its length excludes these two header bytes.
             extValue[0] = 0x30;
             extValue[1] = (byte)(_length - 2);
-            int o = 2;
+            int offset = 2;
             // Output follows dictionary key order, then insertion order within each tag.
             foreach (TypeTag key in this.Keys)
             {
                 foreach (byte[] data in this[key])
                 {
-                    extValue[o] = (byte)key;
-                    o++; // space for type tag
-                    extValue[o] = (byte)data.Length;
-                    o++; // space for length
-                    Array.Copy(data, 0, extValue, o, data.Length);
-                    o += data.Length;
+                    extValue[offset] = (byte)key;
+                    offset++; // space for type tag
+                    extValue[offset] = (byte)data.Length;
+                    offset++; // space for length
+                    Array.Copy(data, 0, extValue, offset, data.Length);
+                    offset += data.Length;
                 }
             }
             return new AsnEncodedData(new Oid(SanOid), extValue);

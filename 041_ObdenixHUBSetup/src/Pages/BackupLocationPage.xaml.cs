@@ -168,8 +168,8 @@ public partial class BackupLocationPage : Page
         {
             if (string.IsNullOrWhiteSpace(p)) return Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
             if (Directory.Exists(p)) return p;
-            string d = Path.GetDirectoryName(p);
-            return Directory.Exists(d) ? d : Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
+            string directory = Path.GetDirectoryName(p);
+            return Directory.Exists(directory) ? directory : Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
         }
         catch { return Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData); }
     }

@@ -29,7 +29,7 @@ public class JsonListElement : ResourceBasedReloadableListElement
   protected override async Task<bool> ReloadOverrideAsync(Guid? flowId = null)
   {
     // Response
-    var s = string.Empty;
+    var json = string.Empty;
 
     using (var stream = await DataResource!.GetStreamDirectlyAsync()) {
       if (stream == null) {
@@ -41,11 +41,11 @@ public class JsonListElement : ResourceBasedReloadableListElement
       // and a timestamp is parsed instead, so an empty 200 response still yields a row.
       if (stream.Length == 0 && DataResource is UrlResource) {
         var timestamp = DateTime.Now.ToString("dd.MM.yyyy HH:mm:ss.fff", CultureInfo.InvariantCulture);
-        s = "{\"Response\":\"OK\", \"Timestamp\": \"" + timestamp + "\"}";
+        json = "{\"Response\":\"OK\", \"Timestamp\": \"" + timestamp + "\"}";
       }
       else {
         using (var reader = new StreamReader(stream)) {
-          s = reader.ReadToEnd();
+          json = reader.ReadToEnd();
         }
       }
     }
@@ -57,7 +57,7 @@ public class JsonListElement : ResourceBasedReloadableListElement
       jPath = await ScriptHelper.EvalFuncAsync(_jPathScriptFuncName, true, typeof(string), false) as string;
     }
 
-    Items = JsonDataHelper.ParseTableFromJson(Columns, s, jPath, SkipRows, MaxItems, UseFullPathForColumnNaming);
+    Items = JsonDataHelper.ParseTableFromJson(Columns, json, jPath, SkipRows, MaxItems, UseFullPathForColumnNaming);
     return true;
   }
 

@@ -32,13 +32,13 @@ namespace Obdenix.Runtime.Controls
         /// </summary>
         public string ToStringRepresentation()
         {
-            var s = new StringBuilder();
+            var builder = new StringBuilder();
 
-            s.Append(this.Color.ToString()).Append("$");
-            s.Append(this.DefaultType.ToString()).Append("$");
-            s.Append(this.Rules?.ToStringRepresentation() ?? string.Empty);
+            builder.Append(this.Color.ToString()).Append("$");
+            builder.Append(this.DefaultType.ToString()).Append("$");
+            builder.Append(this.Rules?.ToStringRepresentation() ?? string.Empty);
 
-            return s.ToString();
+            return builder.ToString();
         }
     }
 }

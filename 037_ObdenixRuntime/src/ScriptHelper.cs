@@ -866,12 +866,12 @@ namespace Obdenix.Runtime
 
                     if (tokens?.Length == 3)
                     {
-                        string temp = tokens[1].Trim();
+                        string position = tokens[1].Trim();
                         // A range position has the form "(l1,c1-l2,c2)", which contains a dash and
                         // splits into three parts on commas.
-                        if (temp.Contains("-") && temp.Split(',').Length == 3)
+                        if (position.Contains("-") && position.Split(',').Length == 3)
                         {
-                            var positionInLines = temp.Split('-');
+                            var positionInLines = position.Split('-');
                             string?[]? pos1 = positionInLines[0]?.Trim(new char[] { '(', ')' })?.Split(',');
                             // Any conversion or index failure in this parsing is caught below and
                             // returns the raw message with no position.
@@ -910,10 +910,10 @@ namespace Obdenix.Runtime
                     {
                         // Same parsing as the three-token case, using the fourth token for
                         // messages with two extra leading parts.
-                        string temp = tokens[3].Trim();
-                        if (temp.Contains("-") && temp.Split(',').Length == 3)
+                        string position = tokens[3].Trim();
+                        if (position.Contains("-") && position.Split(',').Length == 3)
                         {
-                            var positionInLines = temp.Split('-');
+                            var positionInLines = position.Split('-');
                             string?[]? pos1 = positionInLines[0]?.Trim(new char[] { '(', ')' })?.Split(',');
                             int l1 = Convert.ToInt32(pos1?[0], System.Globalization.CultureInfo.InvariantCulture) - additionalyAddedScriptlinesCount;
                             int c1 = Convert.ToInt32(pos1?[1], System.Globalization.CultureInfo.InvariantCulture);
@@ -987,7 +987,7 @@ namespace Obdenix.Runtime
         {
             // Two padding characters let the loop look at i + 1 and i + 2 without a bounds check.
             // The loop stops before them, so they never reach the output.
-            string temp = (text ?? string.Empty) + "\n\n";
+            string paddedText = (text ?? string.Empty) + "\n\n";
             char sob = type == BlockType.Code ? '{' : '[';
             char eob = type == BlockType.Code ? '}' : ']';
             string name = type == BlockType.Code ? "Code" : "Parameter";
@@ -998,11 +998,11 @@ namespace Obdenix.Runtime
 
             // Scans for "#{"/"}#" (or "#["/"]#"). Inside an active block, "#{{" and "}}#" stand
             // for a literal "#{" and "}#" in the block body.
-            for (int i = 0; i < temp.Length - 2; i++)
+            for (int i = 0; i < paddedText.Length - 2; i++)
             {
-                if (temp[i] == '#' && temp[i + 1] == sob)
+                if (paddedText[i] == '#' && paddedText[i + 1] == sob)
                 {
-                    if (temp[i + 2] == sob)
+                    if (paddedText[i + 2] == sob)
                     {
                         if (!active)
                         {
@@ -1026,7 +1026,7 @@ namespace Obdenix.Runtime
                         i++;
                     }
                 }
-                else if (temp[i] == eob && temp[i + 1] == eob && temp[i + 2] == '#')
+                else if (paddedText[i] == eob && paddedText[i + 1] == eob && paddedText[i + 2] == '#')
                 {
                     if (!active)
                     {
@@ -1036,7 +1036,7 @@ namespace Obdenix.Runtime
                     bvalue.Append(eob).Append("#");
                     i += 2;
                 }
-                else if (temp[i] == eob && temp[i + 1] == '#')
+                else if (paddedText[i] == eob && paddedText[i + 1] == '#')
                 {
                     if (!active)
                     {
@@ -1064,11 +1064,11 @@ namespace Obdenix.Runtime
                 {
                     if (active)
                     {
-                        bvalue.Append(temp[i]);
+                        bvalue.Append(paddedText[i]);
                     }
                     else
                     {
-                        result.Append(temp[i]);
+                        result.Append(paddedText[i]);
                     }
                 }
             }
@@ -1081,7 +1081,7 @@ namespace Obdenix.Runtime
         /// </summary>
         private static async Task<string> EvalBlocksAsync(string text, BlockType type, Func<string, Task<string?>> replaceFunc)
         {
-            string temp = (text ?? string.Empty) + "\n\n";
+            string paddedText = (text ?? string.Empty) + "\n\n";
             char sob = type == BlockType.Code ? '{' : '[';
             char eob = type == BlockType.Code ? '}' : ']';
             string name = type == BlockType.Code ? "Code" : "Parameter";
@@ -1090,11 +1090,11 @@ namespace Obdenix.Runtime
             StringBuilder result = new StringBuilder();
             StringBuilder bvalue = new StringBuilder();
 
-            for (int i = 0; i < temp.Length - 2; i++)
+            for (int i = 0; i < paddedText.Length - 2; i++)
             {
-                if (temp[i] == '#' && temp[i + 1] == sob)
+                if (paddedText[i] == '#' && paddedText[i + 1] == sob)
                 {
-                    if (temp[i + 2] == sob)
+                    if (paddedText[i + 2] == sob)
                     {
                         if (!active)
                         {
@@ -1115,7 +1115,7 @@ namespace Obdenix.Runtime
                         i++;
                     }
                 }
-                else if (temp[i] == eob && temp[i + 1] == eob && temp[i + 2] == '#')
+                else if (paddedText[i] == eob && paddedText[i + 1] == eob && paddedText[i + 2] == '#')
                 {
                     if (!active)
                     {
@@ -1125,7 +1125,7 @@ namespace Obdenix.Runtime
                     bvalue.Append(eob).Append("#");
                     i += 2;
                 }
-                else if (temp[i] == eob && temp[i + 1] == '#')
+                else if (paddedText[i] == eob && paddedText[i + 1] == '#')
                 {
                     if (!active)
                     {
@@ -1154,11 +1154,11 @@ namespace Obdenix.Runtime
                 {
                     if (active)
                     {
-                        bvalue.Append(temp[i]);
+                        bvalue.Append(paddedText[i]);
                     }
                     else
                     {
-                        result.Append(temp[i]);
+                        result.Append(paddedText[i]);
                     }
                 }
             }

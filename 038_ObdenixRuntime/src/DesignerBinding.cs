@@ -165,45 +165,45 @@ internal class DesignerBinding
             return false;
         }
 
-        var m = matches[0];
-        var n = m.Groups["name"].Value;
-        if (n.IsNullOrEmpty())
+        var match = matches[0];
+        var elementName = match.Groups["name"].Value;
+        if (elementName.IsNullOrEmpty())
         {
             return false;
         }
 
-        var b = new DesignerBinding
+        var result = new DesignerBinding
         {
-            ElementName = n,
+            ElementName = elementName,
         };
 
-        var path = m.Groups["path"];
-        var pkey = m.Groups["pkey"];
+        var path = match.Groups["path"];
+        var pkey = match.Groups["pkey"];
         // A plain identifier path takes precedence over a quoted key; both groups cannot succeed
         // in the same match.
-        var p = path.Success ? path.Value : (pkey.Success ? pkey.Value : null);
-        if (!p.IsNullOrEmpty())
+        var pathValue = path.Success ? path.Value : (pkey.Success ? pkey.Value : null);
+        if (!pathValue.IsNullOrEmpty())
         {
-            // p can be " ["1459179_Grid.Daten1"].Name " in case this is an archive database
-            if (p.Length > 4 && p.StartsWith("[\"") && p.EndsWith("\"]"))
+            // pathValue can be " ["1459179_Grid.Daten1"].Name " in case this is an archive database
+            if (pathValue.Length > 4 && pathValue.StartsWith("[\"") && pathValue.EndsWith("\"]"))
             {
                 // Strips the bracket and quotes a legacy path may still carry, e.g. "[\"A.B\"]"
                 // becomes "A.B".
-                p = p.Substring(2, p.Length - 4);
+                pathValue = pathValue.Substring(2, pathValue.Length - 4);
             }
 
-            b.Path = p;
+            result.Path = pathValue;
         }
 
-        var i = m.Groups["idx"].Value.Trim('[', ']');
-        if (i.IsNotNullOrEmpty())
+        var indexText = match.Groups["idx"].Value.Trim('[', ']');
+        if (indexText.IsNotNullOrEmpty())
         {
-            b.Index = int.Parse(i);
+            result.Index = int.Parse(indexText);
         }
 
-        var psep = m.Groups["psep"];
-        var pname = m.Groups["pname"];
-        var pval = m.Groups["pval"];
+        var psep = match.Groups["psep"];
+        var pname = match.Groups["pname"];
+        var pval = match.Groups["pval"];
         var parameterCount = 0;
         if (psep.Success && pname.Success && pval.Success)
         {
@@ -232,40 +232,40 @@ internal class DesignerBinding
 
         if (parameterCount > 0)
         {
-            b.ParametersString = m.Groups["parms"].Value;
+            result.ParametersString = match.Groups["parms"].Value;
 
-            var p2 = new Dictionary<string, object>();
+            var parameters = new Dictionary<string, object>();
             for (var j = 0; j < parameterCount; j++)
             {
                 var key = pname.Captures[j]?.Value;
                 var val = pval.Captures[j]?.Value;
 
                 // When a key repeats, the first value wins and later duplicates are skipped.
-                if (key.IsNotNullOrEmpty() && !p2.ContainsKey(key))
+                if (key.IsNotNullOrEmpty() && !parameters.ContainsKey(key))
                 {
-                    p2.Add(key, DecodeParameterValue(val));
+                    parameters.Add(key, DecodeParameterValue(val));
                 }
             }
 
-            b.Extra = p2;
+            result.Extra = parameters;
         }
 
-        var opts = m.Groups["opts"];
-        var optval = m.Groups["optval"];
+        var opts = match.Groups["opts"];
+        var optval = match.Groups["optval"];
 
         if (opts.Success && optval.Success)
         {
-            var o = optval.Value;
-            if (o.IsNullOrEmpty())
+            var options = optval.Value;
+            if (options.IsNullOrEmpty())
             {
                 // Empty parentheses "()" leave Options null, so they are not written back out.
-                o = null;
+                options = null;
             }
 
-            b.Options = o;
+            result.Options = options;
         }
 
-        binding = b;
+        binding = result;
         return true;
     }
 

@@ -33,20 +33,20 @@ namespace Obdenix.HUB.Data.Common.Helpers
         //To use with ConvertDataTable
         private static T GetItem<T>(DataRow dr)
         {
-            Type temp = typeof(T);
-            T obj = Activator.CreateInstance<T>();
+            Type type = typeof(T);
+            T item = Activator.CreateInstance<T>();
 
             foreach (DataColumn column in dr.Table.Columns)
             {
-                foreach (System.Reflection.PropertyInfo pro in temp.GetProperties())
+                foreach (System.Reflection.PropertyInfo pro in type.GetProperties())
                 {
                     if (pro.Name.Equals(column.ColumnName, StringComparison.OrdinalIgnoreCase))
-                        pro.SetValue(obj, dr[column.ColumnName] == DBNull.Value ? null : dr[column.ColumnName], null);
+                        pro.SetValue(item, dr[column.ColumnName] == DBNull.Value ? null : dr[column.ColumnName], null);
                     else
                         continue;
                 }
             }
-            return obj;
+            return item;
         }
 
         // Characters rejected by IsValidSqlIdentifierName.

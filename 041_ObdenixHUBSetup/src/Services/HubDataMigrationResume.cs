@@ -18,9 +18,9 @@ internal static class HubDataMigrationResume
         string preservedDataRoot = Path.Combine(DefaultPaths.DefaultDataRoot, "ObdenixHub");
         foreach (var (spec, exists, value) in rows)
         {
-            var d = HubDataMigrationPlanner.Decide(spec, exists, value, oldPath, null, preservedDataRoot);
+            var decision = HubDataMigrationPlanner.Decide(spec, exists, value, oldPath, null, preservedDataRoot);
             // Only Migrate counts; Skip and CrashSignatureProbe decisions leave the result false.
-            if (d.Kind == HubDataMigrationPlanner.DecisionKind.Migrate) return true;
+            if (decision.Kind == HubDataMigrationPlanner.DecisionKind.Migrate) return true;
         }
         return false;
     }

@@ -199,58 +199,58 @@ public static class BeckhoffDataHelper
                     }
                 case 2:
                     {
-                        JObject jObject2 = new JObject();
+                        JObject rowObject = new JObject();
 
                         for (int j = 0; j < matrix.GetLength(1); j++)
                         {
-                            jObject2.Add($"{j}", JToken.FromObject(matrix.GetValue(i, j)));
+                            rowObject.Add($"{j}", JToken.FromObject(matrix.GetValue(i, j)));
                         }
 
-                        json.Add(jObject2);
+                        json.Add(rowObject);
                         break;
                     }
                 case 3:
                     {
-                        JObject jObject2 = new JObject();
+                        JObject rowObject = new JObject();
 
                         for (int j = 0; j < matrix.GetLength(1); j++)
                         {
-                            JObject jObject3 = new JObject();
+                            JObject entryObject = new JObject();
 
                             for (int k = 0; k < matrix.GetLength(2); k++)
                             {
-                                jObject3.Add($"{j}_{k}", JToken.FromObject(matrix.GetValue(i, j, k)));
+                                entryObject.Add($"{j}_{k}", JToken.FromObject(matrix.GetValue(i, j, k)));
                             }
 
-                            jObject2.Add($"{j}", jObject3);
+                            rowObject.Add($"{j}", entryObject);
                         }
-                        json.Add(jObject2);
+                        json.Add(rowObject);
                         break;
                     }
                 case 4:
                     {
-                        JObject jObject2 = new JObject();
+                        JObject rowObject = new JObject();
 
                         for (int j = 0; j < matrix.GetLength(1); j++)
                         {
-                            JObject jObject3 = new JObject();
+                            JObject entryObject = new JObject();
 
                             for (int k = 0; k < matrix.GetLength(2); k++)
                             {
-                                JObject jObject4 = new JObject();
+                                JObject innerEntryObject = new JObject();
 
                                 for (int l = 0; l < matrix.GetLength(3); l++)
                                 {
-                                    jObject4.Add($"{j}_{k}_{l}", JToken.FromObject(matrix.GetValue(i, j, k, l)));
+                                    innerEntryObject.Add($"{j}_{k}_{l}", JToken.FromObject(matrix.GetValue(i, j, k, l)));
                                 }
 
-                                jObject3.Add($"{j}_{k}", jObject4);
+                                entryObject.Add($"{j}_{k}", innerEntryObject);
                             }
 
-                            jObject2.Add($"{j}", jObject3);
+                            rowObject.Add($"{j}", entryObject);
                         }
 
-                        json.Add(jObject2);
+                        json.Add(rowObject);
                         break;
                     }
                 default:

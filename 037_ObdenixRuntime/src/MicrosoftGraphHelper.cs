@@ -668,11 +668,11 @@ namespace Obdenix.Runtime
                         {
                             // The fallback asks for a fresh access token from the connection token
                             // captured at the start, not from the database value.
-                            var tokenFromCon2 = await GetAccessToken(tokenFromCon, GetScopeFromMicrosoftGraphDatasourceType(connection.DatasourceType), CancellationToken.None).ConfigureAwait(false);
+                            var retryToken = await GetAccessToken(tokenFromCon, GetScopeFromMicrosoftGraphDatasourceType(connection.DatasourceType), CancellationToken.None).ConfigureAwait(false);
 
                             using (var request = new HttpRequestMessage(HttpMethod.Get, url))
                             {
-                                request.Headers.Add("Authorization", "Bearer " + tokenFromCon2.AccessToken);
+                                request.Headers.Add("Authorization", "Bearer " + retryToken.AccessToken);
 
                                 // Ajouter les headers additionnels s'il y en a
                                 if (additionnalHeaders != null && additionnalHeaders.Count > 0)
@@ -690,7 +690,7 @@ namespace Obdenix.Runtime
                                     JObject data = JObject.Parse(responseContent);
 
                                     // Mettre à jour le token de la connexion avec le DB si réussi
-                                    connection.AuthToken = UpdateRefreshToken(connection, tokenFromCon2.RefreshToken).Result;
+                                    connection.AuthToken = UpdateRefreshToken(connection, retryToken.RefreshToken).Result;
 
                                     return data;
                                 }
@@ -869,11 +869,11 @@ namespace Obdenix.Runtime
                         // Si échec avec le token DB, réessayer avec le token de la connexion
                         try
                         {
-                            var tokenFromCon2 = await GetAccessToken(tokenFromCon, GetScopeFromMicrosoftGraphDatasourceType(connection.DatasourceType), CancellationToken.None).ConfigureAwait(false);
+                            var retryToken = await GetAccessToken(tokenFromCon, GetScopeFromMicrosoftGraphDatasourceType(connection.DatasourceType), CancellationToken.None).ConfigureAwait(false);
 
                             using (var request = new HttpRequestMessage(HttpMethod.Get, url))
                             {
-                                request.Headers.Add("Authorization", "Bearer " + tokenFromCon2.AccessToken);
+                                request.Headers.Add("Authorization", "Bearer " + retryToken.AccessToken);
 
                                 // Ajouter les headers supplémentaires s'il y en a
                                 if (additionalHeaders != null && additionalHeaders.Count > 0)
@@ -897,7 +897,7 @@ namespace Obdenix.Runtime
                                         ms.Position = 0; // Réinitialiser la position
 
                                         // Mettre à jour le token de la connexion avec le DB si réussi
-                                        connection.AuthToken = UpdateRefreshToken(connection, tokenFromCon2.RefreshToken).Result;
+                                        connection.AuthToken = UpdateRefreshToken(connection, retryToken.RefreshToken).Result;
 
                                         return ms; // MemoryStream retourné pour traitement asynchrone en dehors
                                     }
@@ -1061,13 +1061,13 @@ namespace Obdenix.Runtime
                         // Si échec avec le token DB, réessayer avec le token de la connexion
                         try
                         {
-                            var tokenFromCon2 = await this.GetAccessToken(tokenFromCon, GetScopeFromMicrosoftGraphDatasourceType(connection.DatasourceType), CancellationToken.None).ConfigureAwait(false);
+                            var retryToken = await this.GetAccessToken(tokenFromCon, GetScopeFromMicrosoftGraphDatasourceType(connection.DatasourceType), CancellationToken.None).ConfigureAwait(false);
                             using (var request = new HttpRequestMessage(HttpMethod.Post, url)
                             {
                                 Content = new StringContent(jsonData, Encoding.UTF8, "application/json")
                             })
                             {
-                                request.Headers.Add("Authorization", "Bearer " + tokenFromCon2.AccessToken);
+                                request.Headers.Add("Authorization", "Bearer " + retryToken.AccessToken);
                                 // Ajouter les headers additionnels s'il y en a
                                 if (additionalHeaders != null && additionalHeaders.Count > 0)
                                 {
@@ -1080,7 +1080,7 @@ namespace Obdenix.Runtime
 
                                 response.EnsureSuccessStatusCode();
                                 // Mettre à jour le token de la connexion avec le DB si réussi
-                                connection.AuthToken = UpdateRefreshToken(connection, tokenFromCon2.RefreshToken).Result; // Update authToken in connection
+                                connection.AuthToken = UpdateRefreshToken(connection, retryToken.RefreshToken).Result; // Update authToken in connection
                                 return await response.Content.ReadAsStringAsync();
                             }
                         }
@@ -1242,13 +1242,13 @@ namespace Obdenix.Runtime
                         // Si échec avec le token DB, réessayer avec le token de la connexion
                         try
                         {
-                            var tokenFromCon2 = await this.GetAccessToken(tokenFromCon, GetScopeFromMicrosoftGraphDatasourceType(connection.DatasourceType), CancellationToken.None).ConfigureAwait(false);
+                            var retryToken = await this.GetAccessToken(tokenFromCon, GetScopeFromMicrosoftGraphDatasourceType(connection.DatasourceType), CancellationToken.None).ConfigureAwait(false);
                             using (var request = new HttpRequestMessage(new HttpMethod("PATCH"), url)
                             {
                                 Content = new StringContent(jsonData, Encoding.UTF8, "application/json")
                             })
                             {
-                                request.Headers.Add("Authorization", "Bearer " + tokenFromCon2.AccessToken);
+                                request.Headers.Add("Authorization", "Bearer " + retryToken.AccessToken);
                                 if (additionalHeaders != null && additionalHeaders.Count > 0)
                                 {
                                     foreach (var header in additionalHeaders)
@@ -1261,7 +1261,7 @@ namespace Obdenix.Runtime
                                 {
                                     response.EnsureSuccessStatusCode(); // Vérifie si la requête est un succès
                                     // Mettre à jour le token de la connexion avec le DB si réussi
-                                    connection.AuthToken = UpdateRefreshToken(connection, tokenFromCon2.RefreshToken).Result; // Update authToken in connection
+                                    connection.AuthToken = UpdateRefreshToken(connection, retryToken.RefreshToken).Result; // Update authToken in connection
 
                                     return true;
                                 }
@@ -1417,7 +1417,7 @@ namespace Obdenix.Runtime
                         // Si échec avec le token DB, réessayer avec le token de la connexion
                         try
                         {
-                            var tokenFromCon2 = await this.GetAccessToken(tokenFromCon, GetScopeFromMicrosoftGraphDatasourceType(connection.DatasourceType), CancellationToken.None).ConfigureAwait(false);
+                            var retryToken = await this.GetAccessToken(tokenFromCon, GetScopeFromMicrosoftGraphDatasourceType(connection.DatasourceType), CancellationToken.None).ConfigureAwait(false);
                             // The request and content are rebuilt for the retry, since the first
                             // request was disposed with its using block.
                             using (var request = new HttpRequestMessage(HttpMethod.Put, url)
@@ -1426,12 +1426,12 @@ namespace Obdenix.Runtime
                             })
                             {
                                 request.Content.Headers.ContentType = new MediaTypeHeaderValue("application/octet-stream");
-                                request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", tokenFromCon2.AccessToken);
+                                request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", retryToken.AccessToken);
 
                                 HttpResponseMessage response = await httpClient.SendAsync(request).ConfigureAwait(false);
                                 response.EnsureSuccessStatusCode();
 
-                                connection.AuthToken = UpdateRefreshToken(connection, tokenFromCon2.RefreshToken).Result; // Update authToken in connection
+                                connection.AuthToken = UpdateRefreshToken(connection, retryToken.RefreshToken).Result; // Update authToken in connection
 
                                 return true;
                             }
@@ -1588,10 +1588,10 @@ namespace Obdenix.Runtime
                         // Si échec avec le token DB, réessayer avec le token de la connexion
                         try
                         {
-                            var tokenFromCon2 = await this.GetAccessToken(tokenFromCon, GetScopeFromMicrosoftGraphDatasourceType(connection.DatasourceType), CancellationToken.None).ConfigureAwait(false);
+                            var retryToken = await this.GetAccessToken(tokenFromCon, GetScopeFromMicrosoftGraphDatasourceType(connection.DatasourceType), CancellationToken.None).ConfigureAwait(false);
                             using (var request = new HttpRequestMessage(HttpMethod.Delete, url))
                             {
-                                request.Headers.Add("Authorization", "Bearer " + tokenFromCon2.AccessToken);
+                                request.Headers.Add("Authorization", "Bearer " + retryToken.AccessToken);
 
                                 if (additionalHeaders != null && additionalHeaders.Count > 0)
                                 {
@@ -1604,7 +1604,7 @@ namespace Obdenix.Runtime
                                 using (var response = await httpClient.SendAsync(request).ConfigureAwait(false))
                                 {
                                     response.EnsureSuccessStatusCode();
-                                    connection.AuthToken = UpdateRefreshToken(connection, tokenFromCon2.RefreshToken).Result; // Update authToken in connection
+                                    connection.AuthToken = UpdateRefreshToken(connection, retryToken.RefreshToken).Result; // Update authToken in connection
 
                                     return true;
                                 }

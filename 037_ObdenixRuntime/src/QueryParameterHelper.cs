@@ -123,10 +123,10 @@ namespace Obdenix.Runtime
                                 string strVal = finalValue as string;
                                 if (strVal != null)
                                 {
-                                    double d2;
-                                    if (double.TryParse(strVal, out d2))
+                                    double parsedNumber;
+                                    if (double.TryParse(strVal, out parsedNumber))
                                     {
-                                        parameterValues[parameterEntry.Name] = d2;
+                                        parameterValues[parameterEntry.Name] = parsedNumber;
                                         continue;
                                     }
                                 }

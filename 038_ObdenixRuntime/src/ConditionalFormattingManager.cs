@@ -313,10 +313,10 @@ namespace Obdenix.Runtime
 
             foreach (var property in resetCandidates)
             {
-                var property2 = control.GetType().GetProperty(property.PropertyName);
-                if(property2 is not null)
+                var propertyInfo = control.GetType().GetProperty(property.PropertyName);
+                if(propertyInfo is not null)
                 {
-                    property2.SetValue(controlHolder.Control, property.PropertyValue);
+                    propertyInfo.SetValue(controlHolder.Control, property.PropertyValue);
                     // The tracking entry is removed once its value is restored, so the next rule
                     // match captures a fresh original value.
                     controlHolder.ControlTrackingProperties.Remove(property);
@@ -509,12 +509,12 @@ namespace Obdenix.Runtime
                 return false;
             }
 
-            var dataElement2 = listElement[contitionBlock.RowIndex].Properties[contitionBlock.DataSourceColumnName];
-            if (dataElement2 is null)
+            var cellElement = listElement[contitionBlock.RowIndex].Properties[contitionBlock.DataSourceColumnName];
+            if (cellElement is null)
             {
                 return false;
             }
-            value = dataElement2.Value?.ToString();
+            value = cellElement.Value?.ToString();
             return true;
         }
         /// <summary>

@@ -36,8 +36,8 @@ namespace Obdenix.Runtime.Scripting
 			{
 				return TrySetIndex(script, obj, indexName, value);
 			}
-			DynValue value2 = value.ToObjectElement().ToDynValue();
-			return TrySetIndex(script, obj, indexName, value2);
+			DynValue elementValue = value.ToObjectElement().ToDynValue();
+			return TrySetIndex(script, obj, indexName, elementValue);
 		}
 
 		public DataElement GetElement(string name)

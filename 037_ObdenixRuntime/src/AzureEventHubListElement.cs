@@ -246,10 +246,10 @@ namespace Obdenix.Runtime
                                 app.CheckAccess(RA.Data);
                                 var dataAccess = RuntimeApplication.Current.Data;
 
-                                var context2 = new AzureEventHubMessageContext(dataTimestamp, data);
+                                var messageContext = new AzureEventHubMessageContext(dataTimestamp, data);
                                 // Runs in message order; a script failure ends the batch and skips
                                 // Update.
-                                await ScriptHelper.EvalFuncAsync(_scriptFuncName, new AzureEventHubMessageUserData(context2)).ConfigureAwait(true);
+                                await ScriptHelper.EvalFuncAsync(_scriptFuncName, new AzureEventHubMessageUserData(messageContext)).ConfigureAwait(true);
                             }
                         }
 

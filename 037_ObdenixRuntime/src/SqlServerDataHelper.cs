@@ -282,8 +282,8 @@ namespace Obdenix.Runtime
                 // are available only after every result set has been consumed.
                 while (reader.IsClosed == false)
                 {
-                    var resultTable2 = new DataTable();
-                    resultTable2.Load(reader);
+                    var discardedTable = new DataTable();
+                    discardedTable.Load(reader);
                 }
 
                 if (parameters != null && parameters.Count > 0)

@@ -219,15 +219,15 @@ namespace Obdenix.Runtime
                         }
                     }
 
-                    var handler1 = new HttpClientHandler
+                    var handler = new HttpClientHandler
                     {
                         AutomaticDecompression = DecompressionMethods.GZip | DecompressionMethods.Deflate,
                         AllowAutoRedirect = AllowAutoRedirect,
                     };
 
-                    urlResConnection.ApplyCertificatePolicy(handler1);
+                    urlResConnection.ApplyCertificatePolicy(handler);
 
-                    client = new HttpClient(handler1);
+                    client = new HttpClient(handler);
                     
                     // Grant type 3 sends the consumer key and token as query parameters; every
                     // other grant type sends a header built from the token type.
@@ -397,14 +397,14 @@ namespace Obdenix.Runtime
                         }
                     }
 
-                    var handler1 = new HttpClientHandler
+                    var handler = new HttpClientHandler
                     {
                         AutomaticDecompression = DecompressionMethods.GZip | DecompressionMethods.Deflate
                     };
 
-                    urlResConnection.ApplyCertificatePolicy(handler1);
+                    urlResConnection.ApplyCertificatePolicy(handler);
 
-                    client = new HttpClient(handler1);
+                    client = new HttpClient(handler);
 
                     if (oAuth.ServerInformation.GrantType == 3)
                     {

@@ -394,22 +394,22 @@ namespace Obdenix.Runtime
 
             var baseID = GetType().Name + "_" + Name;
 
-            string param2;
+            string evaluatedParameter;
 
             if (Parameter?.Contains("#[") ?? false)
             {
-                param2 = ScriptHelper.EvalText(id: baseID + "_parameter", Parameter, returnTextOnError: true);
+                evaluatedParameter = ScriptHelper.EvalText(id: baseID + "_parameter", Parameter, returnTextOnError: true);
             }
             else
             {
-                param2 = Parameter;
+                evaluatedParameter = Parameter;
             }
 
 
             var data = new CustomListData
             {
                 ListName = Name,
-                Parameter = param2,
+                Parameter = evaluatedParameter,
                 Properties = Properties.ToEvaluatedPropertyCollection(Definition?.PropertyInputDefaults, baseID),
             };
 

@@ -1468,12 +1468,12 @@ namespace Obdenix.Runtime
 				var dialog = new PasswordDialog("Please enter your windows credentials.", "This will remove the 'Obdenix' user auto login settings and adds pc into the domain.");
 				if (dialog.ShowDialog() == true)
 				{
-					var dialog2 = new PasswordDialog("Please enter your windows domain credentials.", "This will remove the 'Obdenix' user auto login settings and adds pc into the domain.", true);
-					if (dialog2.ShowDialog() == true)
+					var domainDialog = new PasswordDialog("Please enter your windows domain credentials.", "This will remove the 'Obdenix' user auto login settings and adds pc into the domain.", true);
+					if (domainDialog.ShowDialog() == true)
 					{
 						// Sent as base64 UTF-8 of domain|user|password|device name, separated by
 						// pipes; a pipe inside any value breaks the fields.
-						var json = Convert.ToBase64String(Encoding.UTF8.GetBytes($"{dialog2.DomainNameTxt.Text}|{dialog2.UsernameTB.Text}|{dialog2.PasswordTB.Password}|{dialog2.DeviceNameTxt.Text}"));
+						var json = Convert.ToBase64String(Encoding.UTF8.GetBytes($"{domainDialog.DomainNameTxt.Text}|{domainDialog.UsernameTB.Text}|{domainDialog.PasswordTB.Password}|{domainDialog.DeviceNameTxt.Text}"));
 						var response = await ManagementServiceClient.CallChangeObdenixBoxUserAsync(json);
 						if (response.HasError)
 						{

@@ -152,14 +152,14 @@ namespace Obdenix.Runtime
                     var finalFontFamilyValueWithoutPath = fontFamilyValue.Source.Split('#').Last();
                     if (ObdenixCustomInternalFonts.IsFontALocalItem(finalFontFamilyValueWithoutPath))
                     {
-                        string fontFamilyValue1 = finalFontFamilyValueWithoutPath;
+                        string localFontName = finalFontFamilyValueWithoutPath;
                         var fontStyle = fontStyleSetter?.Value?.ToString() ?? "Normal";
                         var fontWeight = fontWeightSetter?.Value?.ToString() ?? "Normal";
                         // The chosen font file already carries the style and weight. The setters
                         // are then reset to Normal so WPF does not synthesize bold or italic on
                         // top of it.
-                        var fontFamilyValue2 = ObdenixCustomInternalFonts.GetFontFamilyOrFallback(fontFamilyValue1, fontStyle, fontWeight);
-                        fontFamilySetter.Value = fontFamilyValue2;
+                        var resolvedFontFamily = ObdenixCustomInternalFonts.GetFontFamilyOrFallback(localFontName, fontStyle, fontWeight);
+                        fontFamilySetter.Value = resolvedFontFamily;
                         if (fontStyleSetter != null) fontStyleSetter.Value = FontStyles.Normal;
                         if (fontWeightSetter != null) fontWeightSetter.Value = FontWeights.Normal;
                     }

@@ -562,17 +562,17 @@ namespace Obdenix.Runtime
 
                     // Add function scripts 
 
-                    int functionScriptCount2 = 0;
+                    int functionScriptIndex = 0;
 
                     foreach (FunctionScript functionScript in Obdenix.FunctionScriptCollection)
                     {
-                        functionScriptCount2++;
+                        functionScriptIndex++;
 
                         try
                         {
                             // Unnamed function scripts are named by their 1-based position, for
                             // example "function_script_3".
-                            await ScriptEvaluator.AddScriptAsync($"function_script_{(functionScript.Name ?? functionScriptCount2.ToString())}", 
+                            await ScriptEvaluator.AddScriptAsync($"function_script_{(functionScript.Name ?? functionScriptIndex.ToString())}", 
                                 functionScript.ExecutableScript, default).ConfigureAwait(true);
                         }
                         catch (Exception e)

@@ -187,8 +187,8 @@ namespace Obdenix.Runtime.Controls
 
             foreach (var p in allChildren.Where(c => (c as IIsTabable) != null))
             {
-                var p0 = (IIsTabable)p;
-                sortedList.Add((p0 as Control), ObdenixXaml.GetGroup(p0.GetTabControl()));
+                var tabable = (IIsTabable)p;
+                sortedList.Add((tabable as Control), ObdenixXaml.GetGroup(tabable.GetTabControl()));
             }
 
             foreach (var p in sortedList.OrderBy(c => c.Value).ThenBy(c => c.Key.TranslatePoint(new Point(0, 0), this).Y)

@@ -27,21 +27,21 @@ namespace Obdenix.Runtime.Scripting
       }
 
       string json = args.AsType(0, "json", DataType.String, true).String;
-      Regex regex1 = new Regex(@"\\[uU]([0-9a-f]{4})");
-      string json1 = regex1.Replace(json, match =>
+      Regex unicodeEscapeRegex = new Regex(@"\\[uU]([0-9a-f]{4})");
+      string unescapedJson = unicodeEscapeRegex.Replace(json, match =>
       {
         char c = (char)int.Parse(match.Value.Substring(2), System.Globalization.NumberStyles.HexNumber);
         return (c == '"' || c == '\\' || c < ' ') ? "\\u{" + match.Value.Substring(2) + "}" : c.ToString();
       });
 
       // An escaped slash "\/" becomes a plain "/".
-      Regex regex2 = new Regex(@"([\\]\/)");
-      if(regex2.IsMatch(json1))
+      Regex escapedSlashRegex = new Regex(@"([\\]\/)");
+      if(escapedSlashRegex.IsMatch(unescapedJson))
       {
-        json1 = regex2.Replace(json1, "/");
+        unescapedJson = escapedSlashRegex.Replace(unescapedJson, "/");
       }
 
-      return DynValue.NewTable(MoonSharp.Interpreter.Serialization.Json.JsonTableConverter.ParseString(json1, executionContext.GetScript()).Table);
+      return DynValue.NewTable(MoonSharp.Interpreter.Serialization.Json.JsonTableConverter.ParseString(unescapedJson, executionContext.GetScript()).Table);
     }
 
     [MoonSharpModuleMethod(Name = GetValueFromPathName)]

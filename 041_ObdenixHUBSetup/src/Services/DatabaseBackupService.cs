@@ -36,13 +36,13 @@ namespace Obdenix.HUB.Setup.Services
             {
                 // Connects to master rather than the target database, so the backup does not
                 // depend on the database being openable.
-                var conn = DatabaseService.BuildAdminConnectionString(server, "master", adminUseSqlAuth, adminUsername, adminPassword);
-                await using var conn2 = new SqlConnection(conn);
-                await conn2.OpenAsync(cancellationToken).ConfigureAwait(false);
+                var connectionString = DatabaseService.BuildAdminConnectionString(server, "master", adminUseSqlAuth, adminUsername, adminPassword);
+                await using var connection = new SqlConnection(connectionString);
+                await connection.OpenAsync(cancellationToken).ConfigureAwait(false);
 
                 var directory = !string.IsNullOrWhiteSpace(backupDirectory)
                     ? backupDirectory.Trim()
-                    : await QueryDefaultBackupDirectoryAsync(conn2, cancellationToken).ConfigureAwait(false);
+                    : await QueryDefaultBackupDirectoryAsync(connection, cancellationToken).ConfigureAwait(false);
 
                 // Empty directory: no destination was configured, so the file goes to the
                 // instance default — SQL Server resolves it by itself.
@@ -59,7 +59,7 @@ namespace Obdenix.HUB.Setup.Services
                           $"TO DISK = @path WITH INIT, NAME = N'Obdenix Hub pre-update backup', STATS = 10";
                 // A command timeout of 0 means no limit; large databases would otherwise be cut
                 // off after the default 30 seconds.
-                await using var cmd = new SqlCommand(sql, conn2) { CommandTimeout = 0 };
+                await using var cmd = new SqlCommand(sql, connection) { CommandTimeout = 0 };
                 cmd.Parameters.AddWithValue("@path", target);
                 LogService.Log($"Backing up database '{databaseName}' to '{target}'...");
                 await cmd.ExecuteNonQueryAsync(cancellationToken).ConfigureAwait(false);
@@ -95,11 +95,11 @@ namespace Obdenix.HUB.Setup.Services
             {
                 // The short connect timeout keeps the finish screen from hanging on an unreachable
                 // server.
-                var conn = DatabaseService.BuildAdminConnectionString(server, "master", adminUseSqlAuth, adminUsername, adminPassword,
+                var connectionString = DatabaseService.BuildAdminConnectionString(server, "master", adminUseSqlAuth, adminUsername, adminPassword,
                                                                       ProbeTimeoutSeconds);
-                await using var conn2 = new SqlConnection(conn);
-                await conn2.OpenAsync(cancellationToken).ConfigureAwait(false);
-                return await QueryDefaultBackupDirectoryAsync(conn2, cancellationToken).ConfigureAwait(false);
+                await using var connection = new SqlConnection(connectionString);
+                await connection.OpenAsync(cancellationToken).ConfigureAwait(false);
+                return await QueryDefaultBackupDirectoryAsync(connection, cancellationToken).ConfigureAwait(false);
             }
             catch (System.OperationCanceledException)
             {

@@ -279,10 +279,10 @@ namespace Obdenix.WebServer.Services.ObdenixHubAuthentication
             }
 
             response.EnsureSuccessStatusCode();
-            var contentString2 = await response.Content.ReadAsStringAsync(cancellationToken).ConfigureAwait(false);
+            var responseBody = await response.Content.ReadAsStringAsync(cancellationToken).ConfigureAwait(false);
             // Read with Newtonsoft; a body of "null" gives a null result, which the caller
             // dereferences.
-            var authenticationResult = JsonConvert.DeserializeObject<ObdenixHubAuthenticationResponse>(contentString2);
+            var authenticationResult = JsonConvert.DeserializeObject<ObdenixHubAuthenticationResponse>(responseBody);
             return authenticationResult;
         }
     }

@@ -160,9 +160,9 @@ namespace Obdenix.Runtime.Scripting
 			{
 				throw new ScriptRuntimeException("Invalid base64 string: " + ex.Message);
 			}
-			catch (Exception ex2)
+			catch (Exception ex)
 			{
-				throw new ScriptRuntimeException(ex2);
+				throw new ScriptRuntimeException(ex);
 			}
 		}
 
@@ -198,9 +198,9 @@ namespace Obdenix.Runtime.Scripting
 			{
 				throw new ScriptRuntimeException("Invalid base64 string: " + ex.Message);
 			}
-			catch (Exception ex2)
+			catch (Exception ex)
 			{
-				throw new ScriptRuntimeException(ex2);
+				throw new ScriptRuntimeException(ex);
 			}
 		}
 	}

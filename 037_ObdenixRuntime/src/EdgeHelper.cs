@@ -60,7 +60,7 @@ namespace Obdenix.Runtime
                 using (var request = new System.Net.Http.HttpRequestMessage(System.Net.Http.HttpMethod.Get, deviceAddress))
                 {
                     request.Headers.Authorization = new AuthenticationHeaderValue("Basic", Convert.ToBase64String(Encoding.UTF8.GetBytes(device.Username + ":" + device.Password)));
-                    request.RequestUri = new Uri($"http://{deviceAddress ?? device.Identifier}:{40404}/management/info");
+                    request.RequestUri = new Uri($"http://{deviceAddress ?? device.Identifier}:{Constants.EdgeManagementPort}/management/info");
 
                     using (var response = await httpClient.SendAsync(request, cancellationToken).ConfigureAwait(false))
                     {
@@ -126,7 +126,7 @@ namespace Obdenix.Runtime
         {
             using (var httpClient = new System.Net.Http.HttpClient())
             {
-                using (var request = new System.Net.Http.HttpRequestMessage(System.Net.Http.HttpMethod.Get, $"http://{address}:{40404}/management/hostname"))
+                using (var request = new System.Net.Http.HttpRequestMessage(System.Net.Http.HttpMethod.Get, $"http://{address}:{Constants.EdgeManagementPort}/management/hostname"))
                 {
                     request.Headers.Authorization = new AuthenticationHeaderValue("Basic", CryptoHelper.StringToBase64(username + ":" + password));
 

@@ -34,7 +34,7 @@ namespace Obdenix.Runtime
 		public ObdenixEdgeConnection(ObdenixEdgeDevice device, CancellationToken token)
 		{
 			_ct = token;
-			_port = device.Port ?? 40406;
+			_port = device.Port ?? Constants.EdgeDataPort;
 			Device = device;
 			_nullcounter = 0;
 			ConnectionState = ConnectionState.Disconnected;

@@ -164,7 +164,7 @@ public static class ListColumnGrowthHelper
         // Only values longer than 850 characters can break the 1700-byte key limit. For example,
         // 900 characters is 1800 bytes in NVARCHAR, over 1700.
         var suspects = stringValues
-            .Where(v => v.Chars > 850)
+            .Where(v => v.Chars > DataTableHelper.IndexKeyMaxChars)
             .GroupBy(v => v.Column, StringComparer.OrdinalIgnoreCase)
             .Select(g => (g.Key, g.Max(v => v.Chars)))
             .ToList();
@@ -179,7 +179,7 @@ public static class ListColumnGrowthHelper
             var (ceiling, indexNames) = await GetColumnIndexCeilingAsync(conn, schema, physicalTable, column).ConfigureAwait(false);
             // An include-only column (ceiling 4000) does not explain a 1946 key error, so it is
             // not blamed.
-            if (indexNames != null && ceiling == 850)
+            if (indexNames != null && ceiling == DataTableHelper.IndexKeyMaxChars)
             {
                 var message = $"Cannot store a value of {chars} characters in list column [{schema}].[{physicalTable}].[{column}] " +
                               $"because the database index(es) [{indexNames}] use this column as a KEY column and SQL Server limits " +
@@ -539,7 +539,7 @@ WHERE ic.object_id = OBJECT_ID(@obj) AND c.name = @col AND i.type IN (1, 2);", c
 
         // 850 nchar is 1700 bytes, the key limit. 4000 is the largest finite NVARCHAR, so an
         // include-only column can reach it but not MAX.
-        var ceiling = isKeyColumn ? 850 : 4000;
+        var ceiling = isKeyColumn ? DataTableHelper.IndexKeyMaxChars : DataTableHelper.MaxNonLobStringLength;
         return (ceiling, string.Join(", ", names));
     }
 

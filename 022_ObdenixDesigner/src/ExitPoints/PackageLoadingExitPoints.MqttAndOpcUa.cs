@@ -30,48 +30,48 @@ public static partial class PackageLoadingExitPoints
 			return null;
 		}
 		JObject jObject = JsonConvert.DeserializeObject(json) as JObject;
-		if (!(jObject["Data"]?["Elements"] is JArray jArray))
+		if (!(jObject["Data"]?["Elements"] is JArray elements))
 		{
 			return jObject.ToString();
 		}
-		foreach (JObject item in jArray)
+		foreach (JObject element in elements)
 		{
-			string value = ((JToken)item).Value<string>("ElementTypeName");
+			string elementTypeName = ((JToken)element).Value<string>("ElementTypeName");
 			// Only old MQTT list elements are converted; the presence of MessageType marks an
 			// element as already converted, which keeps a second run from rewriting it.
-			if (string.IsNullOrEmpty(value) || !value.Equals("MqttListElementInfo", StringComparison.InvariantCulture) || item.ContainsKey("MessageType"))
+			if (string.IsNullOrEmpty(elementTypeName) || !elementTypeName.Equals("MqttListElementInfo", StringComparison.InvariantCulture) || element.ContainsKey("MessageType"))
 			{
 				continue;
 			}
-			if (item["Subscriptions"] is JArray jArray2)
+			if (element["Subscriptions"] is JArray subscriptions)
 			{
 				MqttListElementSubscriptionTopicInfoCollection collection = new MqttListElementSubscriptionTopicInfoCollection();
-				int num = 0;
-				foreach (JToken item2 in jArray2)
+				int topicIndex = 0;
+				foreach (JToken subscription in subscriptions)
 				{
-					if (((JObject)item2)["Topics"] is JArray jArray3)
+					if (((JObject)subscription)["Topics"] is JArray topics)
 					{
-						foreach (JObject item3 in jArray3)
+						foreach (JObject topic in topics)
 						{
-							string value2 = ((JToken)item3).Value<string>("Value");
-							string value3 = ((JToken)item3).Value<string>("QosLevel");
-							if (!string.IsNullOrEmpty(value2))
+							string topicFilter = ((JToken)topic).Value<string>("Value");
+							string qosLevelName = ((JToken)topic).Value<string>("QosLevel");
+							if (!string.IsNullOrEmpty(topicFilter))
 							{
 								// Missing QoS defaults to AtLeastOnce; an unknown name makes
 								// Enum.Parse throw and aborts the whole update.
-								MqttQualityOfServiceLevel ql = (MqttQualityOfServiceLevel)Enum.Parse(typeof(MqttQualityOfServiceLevel), value3 ?? "AtLeastOnce");
-								List<MqttListElementSubscriptionTopicInfo> subscriptionsByTopic = collection.GetSubscriptionsByTopic(value2);
+								MqttQualityOfServiceLevel qosLevel = (MqttQualityOfServiceLevel)Enum.Parse(typeof(MqttQualityOfServiceLevel), qosLevelName ?? "AtLeastOnce");
+								List<MqttListElementSubscriptionTopicInfo> subscriptionsByTopic = collection.GetSubscriptionsByTopic(topicFilter);
 								if (subscriptionsByTopic.Count > 0)
 								{
 									{
-										foreach (MqttListElementSubscriptionTopicInfo item4 in subscriptionsByTopic)
+										foreach (MqttListElementSubscriptionTopicInfo existingTopic in subscriptionsByTopic)
 										{
 											// Duplicate topics across old subscriptions collapse
 											// into one entry that keeps the highest QoS level
 											// seen.
-											if (ql > item4.QosLevel)
+											if (qosLevel > existingTopic.QosLevel)
 											{
-												item4.QosLevel = ql;
+												existingTopic.QosLevel = qosLevel;
 											}
 										}
 										continue;
@@ -79,23 +79,23 @@ public static partial class PackageLoadingExitPoints
 								}
 								collection.Add(new MqttListElementSubscriptionTopicInfo
 								{
-									Title = $"t_{num++}",
-									TopicFilter = value2,
-									QosLevel = ql
+									Title = $"t_{topicIndex++}",
+									TopicFilter = topicFilter,
+									QosLevel = qosLevel
 								});
 							}
 						}
 					}
 				}
-				item.Remove("Subscriptions");
-				item.Add("Subscriptions", JArray.FromObject(collection));
+				element.Remove("Subscriptions");
+				element.Add("Subscriptions", JArray.FromObject(collection));
 			}
-			item.Remove("Script");
+			element.Remove("Script");
 			// Converted elements always become Advanced and their stored values are reset to an
 			// empty array.
-			item.Add("MessageType", new JValue("Advanced"));
-			item.Remove("Value");
-			item.Add("Value", new JArray());
+			element.Add("MessageType", new JValue("Advanced"));
+			element.Remove("Value");
+			element.Add("Value", new JArray());
 		}
 		return jObject.ToString();
 	}
@@ -117,26 +117,26 @@ public static partial class PackageLoadingExitPoints
 	{
 		foreach (JToken element in jsonObject["Data"]["Elements"])
 		{
-			JToken jToken = element["AppliedSteps"];
-			if (jToken == null)
+			JToken appliedSteps = element["AppliedSteps"];
+			if (appliedSteps == null)
 			{
 				continue;
 			}
-			List<JToken> list = new List<JToken>();
-			bool flag = false;
-			int num = jToken.Count();
-			for (int i = 0; i < num; i++)
+			List<JToken> changeTypeRun = new List<JToken>();
+			bool inRun = false;
+			int stepCount = appliedSteps.Count();
+			for (int i = 0; i < stepCount; i++)
 			{
-				JToken jToken2 = jToken[i];
-				string text = jToken2["AppliedStepTypeName"].Value<string>() ?? string.Empty;
+				JToken step = appliedSteps[i];
+				string stepTypeName = step["AppliedStepTypeName"].Value<string>() ?? string.Empty;
 				// Only old-shape change-type steps (no ColumnDataTypes) start or extend a run;
 				// already-converted steps count as a run terminator.
-				if (text == "QueryListElementAppliedStepChangeTypeInfo" && jToken2["ColumnDataTypes"] == null)
+				if (stepTypeName == "QueryListElementAppliedStepChangeTypeInfo" && step["ColumnDataTypes"] == null)
 				{
-					flag = true;
-					list.Add(jToken2);
+					inRun = true;
+					changeTypeRun.Add(step);
 				}
-				if (!flag)
+				if (!inRun)
 				{
 					continue;
 				}
@@ -144,44 +144,43 @@ public static partial class PackageLoadingExitPoints
 				// step. When the run ends at a non-change step, that step is not in the list and
 				// the merged step is inserted before it; when it ends at the last step, that step
 				// is in the list and the merged step is inserted before it and then it is removed.
-				if (!(text == "QueryListElementAppliedStepChangeTypeInfo") || i == num - 1)
+				if (!(stepTypeName == "QueryListElementAppliedStepChangeTypeInfo") || i == stepCount - 1)
 				{
-					string[] values = list.Select((JToken appS) => appS["ColumnName"].Value<string>()).ToArray();
-					string[] values2 = list.Select((JToken appS) => appS["ColumnDataType"].Value<string>()).ToArray();
+					string[] columnNames = changeTypeRun.Select((JToken appS) => appS["ColumnName"].Value<string>()).ToArray();
+					string[] columnDataTypes = changeTypeRun.Select((JToken appS) => appS["ColumnDataType"].Value<string>()).ToArray();
 					// Default values stay a list so nulls keep their position per column.
-					IEnumerable<string> values3 = list.Select((JToken appS) => appS["ColumnDefaultValue"]?.Value<string>());
-					JArray jArray = new JArray();
-					string item;
-					foreach (string item2 in values3)
+					IEnumerable<string> columnDefaultValues = changeTypeRun.Select((JToken appS) => appS["ColumnDefaultValue"]?.Value<string>());
+					JArray defaultValuesArray = new JArray();
+					string columnNamesText;
+					foreach (string defaultValue in columnDefaultValues)
 					{
-						jArray.Add(item2);
+						defaultValuesArray.Add(defaultValue);
 					}
-					JObject jObject = new JObject
+					JObject mergedStep = new JObject
 					{
-						["ColumnDataTypes"] = string.Join(",", values2),
-						["ColumnDefaultValues"] = jArray
+						["ColumnDataTypes"] = string.Join(",", columnDataTypes),
+						["ColumnDefaultValues"] = defaultValuesArray
 					};
-					item = null;
-					string[] array = values;
-					foreach (string text2 in array)
+					columnNamesText = null;
+					foreach (string columnName in columnNames)
 					{
-						item += "[" + text2 + "]";
+						columnNamesText += "[" + columnName + "]";
 					}
-					jObject["ColumnNames"] = item;
-					jObject["AppliedStepTypeName"] = "QueryListElementAppliedStepChangeTypeInfo";
-					jToken2.AddBeforeSelf(jObject);
-					// The merged step now sits before the current step, and the list.Count steps
-					// it replaces are removed below, so the index and length shrink by list.Count
+					mergedStep["ColumnNames"] = columnNamesText;
+					mergedStep["AppliedStepTypeName"] = "QueryListElementAppliedStepChangeTypeInfo";
+					step.AddBeforeSelf(mergedStep);
+					// The merged step now sits before the current step, and the changeTypeRun.Count steps
+					// it replaces are removed below, so the index and length shrink by changeTypeRun.Count
 					// - 1. Example: steps [C1,C2,C3,X] at i=3 gives one merged step plus X; i
-					// becomes 1 and num 2, so the loop resumes at X's successor.
-					i -= list.Count - 1;
-					num -= list.Count - 1;
-					list.ForEach(delegate(JToken JToken)
+					// becomes 1 and stepCount 2, so the loop resumes at X's successor.
+					i -= changeTypeRun.Count - 1;
+					stepCount -= changeTypeRun.Count - 1;
+					changeTypeRun.ForEach(delegate(JToken JToken)
 					{
 						JToken.Remove();
 					});
-					list = new List<JToken>();
-					flag = false;
+					changeTypeRun = new List<JToken>();
+					inRun = false;
 				}
 			}
 		}
@@ -204,26 +203,26 @@ public static partial class PackageLoadingExitPoints
 	private static string RemoveOldCharts(string json)
 	{
 		JObject jObject = JsonConvert.DeserializeObject(json) as JObject;
-		JArray jArray = jObject["Screens"] as JArray;
-		List<JToken> list = new List<JToken>();
-		foreach (JToken item in jArray)
+		JArray screens = jObject["Screens"] as JArray;
+		List<JToken> oldCharts = new List<JToken>();
+		foreach (JToken screen in screens)
 		{
-			foreach (JToken item2 in item["Controls"] as JArray)
+			foreach (JToken control in screen["Controls"] as JArray)
 			{
-				JValue jValue = item2["ControlTypeName"] as JValue;
-				if (((object)jValue.Value).Equals("PieChartInfo") || ((object)jValue.Value).Equals("ClusteredBarChartInfo") || ((object)jValue.Value).Equals("ClusteredColumnChartInfo") || ((object)jValue.Value).Equals("RadialGaugeChartInfo") || ((object)jValue.Value).Equals("DoughnutChartInfo") || ((object)jValue.Value).Equals("StackedBarChartInfo") || ((object)jValue.Value).Equals("StackedColumnChartInfo"))
+				JValue controlTypeName = control["ControlTypeName"] as JValue;
+				if (((object)controlTypeName.Value).Equals("PieChartInfo") || ((object)controlTypeName.Value).Equals("ClusteredBarChartInfo") || ((object)controlTypeName.Value).Equals("ClusteredColumnChartInfo") || ((object)controlTypeName.Value).Equals("RadialGaugeChartInfo") || ((object)controlTypeName.Value).Equals("DoughnutChartInfo") || ((object)controlTypeName.Value).Equals("StackedBarChartInfo") || ((object)controlTypeName.Value).Equals("StackedColumnChartInfo"))
 				{
-					list.Add(item2);
+					oldCharts.Add(control);
 				}
 			}
 		}
-		bool flag = false;
-		foreach (JToken item3 in list)
+		bool removedAny = false;
+		foreach (JToken oldChart in oldCharts)
 		{
-			item3.Remove();
-			flag = true;
+			oldChart.Remove();
+			removedAny = true;
 		}
-		if (flag)
+		if (removedAny)
 		{
 			// During a load with a summary the warning is collected; otherwise it is shown
 			// directly over the main window.
@@ -252,54 +251,54 @@ public static partial class PackageLoadingExitPoints
 			return null;
 		}
 		JObject jObject = JsonConvert.DeserializeObject(json) as JObject;
-		if (!(jObject["Data"]?["Elements"] is JArray jArray))
+		if (!(jObject["Data"]?["Elements"] is JArray elements))
 		{
 			return jObject.ToString();
 		}
 		_ = new List<JObject>();
-		foreach (JObject item in jArray)
+		foreach (JObject element in elements)
 		{
-			string value = ((JToken)item).Value<string>("ElementTypeName");
-			if (string.IsNullOrEmpty(value) || !value.Equals("OpcUAListElementInfo", StringComparison.InvariantCulture) || item.ContainsKey("MessageType"))
+			string elementTypeName = ((JToken)element).Value<string>("ElementTypeName");
+			if (string.IsNullOrEmpty(elementTypeName) || !elementTypeName.Equals("OpcUAListElementInfo", StringComparison.InvariantCulture) || element.ContainsKey("MessageType"))
 			{
 				continue;
 			}
-			if (((JToken)item).Value<string>("Name") == null)
+			if (((JToken)element).Value<string>("Name") == null)
 			{
 				_ = string.Empty;
 			}
-			OpcUaMessageType messageType = (((JToken)item).Value<bool>("QueueSubscriptionColumns") ? OpcUaMessageType.Simple : OpcUaMessageType.Advanced);
-			int value2 = ((JToken)item).Value<int>("QueueSize");
-			item.GetValue("Endpoint", StringComparison.InvariantCulture);
-			item.GetValue("Session", StringComparison.InvariantCulture);
-			item.GetValue("ApplicationInstance", StringComparison.InvariantCulture);
-			JToken jToken = item.GetValue("Columns", StringComparison.InvariantCulture);
-			JToken jToken2 = item.GetValue("Value", StringComparison.InvariantCulture);
+			OpcUaMessageType messageType = (((JToken)element).Value<bool>("QueueSubscriptionColumns") ? OpcUaMessageType.Simple : OpcUaMessageType.Advanced);
+			int queueSize = ((JToken)element).Value<int>("QueueSize");
+			element.GetValue("Endpoint", StringComparison.InvariantCulture);
+			element.GetValue("Session", StringComparison.InvariantCulture);
+			element.GetValue("ApplicationInstance", StringComparison.InvariantCulture);
+			JToken columns = element.GetValue("Columns", StringComparison.InvariantCulture);
+			JToken values = element.GetValue("Value", StringComparison.InvariantCulture);
 			if (messageType == OpcUaMessageType.Simple)
 			{
-				jToken.ToList();
-				jToken2.ToList();
+				columns.ToList();
+				values.ToList();
 			}
-			item.Value<string>("Save");
-			string text = string.Empty;
+			element.Value<string>("Save");
+			string refreshedScript = string.Empty;
 			// The old Refreshed event script is taken out here and later rebuilt, prefixed to the
 			// accumulated subscription scripts.
-			if (item["Events"] is JArray jArray2)
+			if (element["Events"] is JArray oldEvents)
 			{
-				foreach (JToken item2 in jArray2)
+				foreach (JToken oldEvent in oldEvents)
 				{
-					if (item2.Value<string>("Name").Equals("Refreshed", StringComparison.InvariantCulture))
+					if (oldEvent.Value<string>("Name").Equals("Refreshed", StringComparison.InvariantCulture))
 					{
-						text = item2.Value<string>("Script");
-						item2.Remove();
+						refreshedScript = oldEvent.Value<string>("Script");
+						oldEvent.Remove();
 						break;
 					}
 				}
 			}
-			string text2 = string.Empty;
-			if (item["Subscriptions"] is JArray { HasValues: not false })
+			string communicationInformationJson = string.Empty;
+			if (element["Subscriptions"] is JArray { HasValues: not false })
 			{
-				if (item["VariablesData"]?["Variables"] is JArray { HasValues: not false })
+				if (element["VariablesData"]?["Variables"] is JArray { HasValues: not false })
 				{
 					if (LoadingSummary.Current != null)
 					{
@@ -313,107 +312,107 @@ public static partial class PackageLoadingExitPoints
 				OpcUaListElementSubscriptionInfo opcUaListElementSubscriptionInfo = (OpcUaListElementSubscriptionInfo)OpcUaListElementCommunicationInfoFactory.CreateFromCommunicationType(OpcUaCommunicationType.Subscription);
 				// Only the first subscription's settings are carried over; the new model has a
 				// single subscription.
-				if (item["Subscriptions"].First()["Settings"] is JObject jObject2)
+				if (element["Subscriptions"].First()["Settings"] is JObject settings)
 				{
-					opcUaListElementSubscriptionInfo.KeepAliveCount = ((JToken)jObject2).Value<uint>("KeepAliveCount");
-					opcUaListElementSubscriptionInfo.PublishingInterval = ((JToken)jObject2).Value<int>("PublishingInterval");
-					opcUaListElementSubscriptionInfo.Priority = ((JToken)jObject2).Value<byte>("Priority");
-					opcUaListElementSubscriptionInfo.LifetimeCount = ((JToken)jObject2).Value<uint>("LifetimeCount");
-					opcUaListElementSubscriptionInfo.MaxNotificationsPerPublish = ((JToken)jObject2).Value<uint>("MaxNotificationsPerPublish");
+					opcUaListElementSubscriptionInfo.KeepAliveCount = ((JToken)settings).Value<uint>("KeepAliveCount");
+					opcUaListElementSubscriptionInfo.PublishingInterval = ((JToken)settings).Value<int>("PublishingInterval");
+					opcUaListElementSubscriptionInfo.Priority = ((JToken)settings).Value<byte>("Priority");
+					opcUaListElementSubscriptionInfo.LifetimeCount = ((JToken)settings).Value<uint>("LifetimeCount");
+					opcUaListElementSubscriptionInfo.MaxNotificationsPerPublish = ((JToken)settings).Value<uint>("MaxNotificationsPerPublish");
 				}
-				string text3 = ResourcesHelper.GetValue("_General__AccumulatedScriptsOfAllPreviousSubscriptions_");
-				int num = 1;
-				foreach (JToken item3 in item["Subscriptions"])
+				string accumulatedScripts = ResourcesHelper.GetValue("_General__AccumulatedScriptsOfAllPreviousSubscriptions_");
+				int subscriptionNumber = 1;
+				foreach (JToken subscription in element["Subscriptions"])
 				{
 					// Item titles get a per-subscription prefix, e.g. Sub2_Temperature for the
 					// second subscription.
-					string text4 = $"Sub{num++}_";
-					string text5 = item3.Value<string>("Script") ?? string.Empty;
-					if (!string.IsNullOrEmpty(text5))
+					string titlePrefix = $"Sub{subscriptionNumber++}_";
+					string subscriptionScript = subscription.Value<string>("Script") ?? string.Empty;
+					if (!string.IsNullOrEmpty(subscriptionScript))
 					{
-						text3 = text3 + "\r\n\r\n" + text5;
+						accumulatedScripts = accumulatedScripts + "\r\n\r\n" + subscriptionScript;
 					}
 					_ = new JArray();
 					_ = new JArray();
-					if (item3["Items"] is JArray jArray3)
+					if (subscription["Items"] is JArray subscriptionItems)
 					{
-						foreach (JToken item4 in jArray3)
+						foreach (JToken subscriptionItem in subscriptionItems)
 						{
-							NodeId nodeId = new NodeId(item4.Value<string>("Identifier"));
-							if (!Enum.TryParse<NodeClass>(item4.Value<string>("Type") ?? "Variable", out var result))
+							NodeId nodeId = new NodeId(subscriptionItem.Value<string>("Identifier"));
+							if (!Enum.TryParse<NodeClass>(subscriptionItem.Value<string>("Type") ?? "Variable", out var nodeClass))
 							{
-								result = NodeClass.Unspecified;
+								nodeClass = NodeClass.Unspecified;
 							}
-							OpcUaListElementSubscriptionItemEventInfoCollection opcUaListElementSubscriptionItemEventInfoCollection = JsonHelper.DeserializeObject<OpcUaListElementSubscriptionItemEventInfoCollection>((item4["Events"] ?? ((object)new JArray())).ToString());
+							OpcUaListElementSubscriptionItemEventInfoCollection opcUaListElementSubscriptionItemEventInfoCollection = JsonHelper.DeserializeObject<OpcUaListElementSubscriptionItemEventInfoCollection>((subscriptionItem["Events"] ?? ((object)new JArray())).ToString());
 							string nodeIdString = nodeId.ToIdentifierString();
-							string text6 = item4.Value<string>("ID");
-							string text7 = text6.Split('/').Last();
+							string itemPath = subscriptionItem.Value<string>("ID");
+							string itemName = itemPath.Split('/').Last();
 							// A node already added from an earlier subscription is skipped, so the
 							// first occurrence wins.
 							if (!opcUaListElementSubscriptionInfo.ItemCollection.Any((OpcUaListElementCommunicationItemInfo i) => i.NodeIdentifier.Equals(nodeIdString, StringComparison.InvariantCulture)))
 							{
-								string title = text4 + text7;
+								string title = titlePrefix + itemName;
 								opcUaListElementSubscriptionInfo.ItemCollection.Add(new OpcUaListElementCommunicationItemInfo
 								{
 									DataType = OpcUaDataType.Undefined,
-									NamespaceUri = item4.Value<string>("NamespaceUri") ?? string.Empty,
+									NamespaceUri = subscriptionItem.Value<string>("NamespaceUri") ?? string.Empty,
 									NodeId = nodeId,
 									NodeIdentifier = nodeIdString,
 									NodeIdentifierType = nodeId.IdType,
-									NodeClass = result,
+									NodeClass = nodeClass,
 									Title = title,
-									Path = text6,
+									Path = itemPath,
 									Events = opcUaListElementSubscriptionItemEventInfoCollection
 								});
 							}
 						}
 					}
-					if (item["Events"] is JArray jArray4)
+					if (element["Events"] is JArray events)
 					{
-						string text8 = string.Empty;
-						if (!string.IsNullOrEmpty(text))
+						string refreshedEventScript = string.Empty;
+						if (!string.IsNullOrEmpty(refreshedScript))
 						{
-							text8 = text;
+							refreshedEventScript = refreshedScript;
 						}
 						// Subscription scripts are appended only when at least one was non-empty,
 						// detected by the accumulator still equalling its header text.
-						if (!text3.Equals(ResourcesHelper.GetValue("_General__AccumulatedScriptsOfAllPreviousSubscriptions_"), StringComparison.InvariantCulture))
+						if (!accumulatedScripts.Equals(ResourcesHelper.GetValue("_General__AccumulatedScriptsOfAllPreviousSubscriptions_"), StringComparison.InvariantCulture))
 						{
-							if (!string.IsNullOrEmpty(text8))
+							if (!string.IsNullOrEmpty(refreshedEventScript))
 							{
-								text8 += "\r\n\r\n";
+								refreshedEventScript += "\r\n\r\n";
 							}
-							text8 += text3;
+							refreshedEventScript += accumulatedScripts;
 						}
-						bool flag = false;
-						foreach (JToken item5 in jArray4)
+						bool refreshedEventFound = false;
+						foreach (JToken existingEvent in events)
 						{
-							if (item5.Value<string>("Name").Equals("Refreshed", StringComparison.InvariantCulture))
+							if (existingEvent.Value<string>("Name").Equals("Refreshed", StringComparison.InvariantCulture))
 							{
-								item5["Script"] = text8;
-								flag = true;
+								existingEvent["Script"] = refreshedEventScript;
+								refreshedEventFound = true;
 								break;
 							}
 						}
-						if (!flag)
+						if (!refreshedEventFound)
 						{
-							JObject item6 = new JObject
+							JObject refreshedEvent = new JObject
 							{
 								{ "Name", "Refreshed" },
-								{ "Script", text8 }
+								{ "Script", refreshedEventScript }
 							};
-							jArray4.Add(item6);
+							events.Add(refreshedEvent);
 						}
 					}
-					text2 = JsonHelper.SerializeModel(opcUaListElementSubscriptionInfo);
+					communicationInformationJson = JsonHelper.SerializeModel(opcUaListElementSubscriptionInfo);
 				}
 			}
-			if (messageType == OpcUaMessageType.Advanced && item["VariablesData"] is JObject jObject3 && jObject3["Variables"] is JArray jArray5 && jArray5.HasValues && string.IsNullOrEmpty(text2))
+			if (messageType == OpcUaMessageType.Advanced && element["VariablesData"] is JObject variablesData && variablesData["Variables"] is JArray variables && variables.HasValues && string.IsNullOrEmpty(communicationInformationJson))
 			{
 				OpcUaListElementVariablesInfo opcUaListElementVariablesInfo = (OpcUaListElementVariablesInfo)OpcUaListElementCommunicationInfoFactory.CreateFromCommunicationType(OpcUaCommunicationType.Variables);
-				int value3 = jObject3.Value<int>("UpdateInterval");
-				jObject3.Value<string>("Script");
-				if (jObject3.Value<bool>("RunScriptOnlyWhenDataChanged"))
+				int updateInterval = variablesData.Value<int>("UpdateInterval");
+				variablesData.Value<string>("Script");
+				if (variablesData.Value<bool>("RunScriptOnlyWhenDataChanged"))
 				{
 					if (LoadingSummary.Current != null)
 					{
@@ -424,43 +423,43 @@ public static partial class PackageLoadingExitPoints
 						MessageBoxHelper.ShowWarning(MainWindow.Current, ResourcesHelper.GetValue("PackageLoadingExitPoints_TheRefreshedScriptWillNowBeTriggeredOnEveryDataRefresh_ToTri"));
 					}
 				}
-				opcUaListElementVariablesInfo.ReloadInterval = value3;
-				foreach (JToken item7 in jArray5)
+				opcUaListElementVariablesInfo.ReloadInterval = updateInterval;
+				foreach (JToken variable in variables)
 				{
 					// An identifier that fails to parse is reported and that variable is skipped;
 					// the rest still convert.
 					try
 					{
-						string value4 = item7.Value<string>("NamespaceUri");
-						NodeId nodeId2 = new NodeId(item7.Value<string>("Identifier"));
-						string value5 = item7.Value<string>("ID");
+						string namespaceUri = variable.Value<string>("NamespaceUri");
+						NodeId variableNodeId = new NodeId(variable.Value<string>("Identifier"));
+						string variablePath = variable.Value<string>("ID");
 						opcUaListElementVariablesInfo.ItemCollection.Add(new OpcUaListElementCommunicationItemInfo
 						{
 							NodeClass = NodeClass.Variable,
-							NodeIdentifier = nodeId2.ToIdentifierString(),
-							NodeIdentifierType = nodeId2.IdType,
+							NodeIdentifier = variableNodeId.ToIdentifierString(),
+							NodeIdentifierType = variableNodeId.IdType,
 							DataType = OpcUaDataType.Undefined,
-							NamespaceUri = value4,
-							Path = value5
+							NamespaceUri = namespaceUri,
+							Path = variablePath
 						});
 					}
 					catch (Exception)
 					{
 						if (LoadingSummary.Current != null)
 						{
-							LoadingSummary.Current.AddError(ResourcesHelper.GetValue("PackageLoadingExitPoints_CouldNotParseIdentifier_0_OfOPCUAVariable_1_", item7.Value<string>("Identifier") ?? string.Empty, item7.Value<string>("Name") ?? string.Empty));
+							LoadingSummary.Current.AddError(ResourcesHelper.GetValue("PackageLoadingExitPoints_CouldNotParseIdentifier_0_OfOPCUAVariable_1_", variable.Value<string>("Identifier") ?? string.Empty, variable.Value<string>("Name") ?? string.Empty));
 						}
 						else
 						{
-							MessageBoxHelper.ShowError(MainWindow.Current, ResourcesHelper.GetValue("PackageLoadingExitPoints_CouldNotParseIdentifier_0_OfOPCUAVariable_1_", item7.Value<string>("Identifier") ?? string.Empty, item7.Value<string>("Name") ?? string.Empty));
+							MessageBoxHelper.ShowError(MainWindow.Current, ResourcesHelper.GetValue("PackageLoadingExitPoints_CouldNotParseIdentifier_0_OfOPCUAVariable_1_", variable.Value<string>("Identifier") ?? string.Empty, variable.Value<string>("Name") ?? string.Empty));
 						}
 					}
 				}
-				item.Remove("QueueSubscriptionColumns");
-				item.Remove("VariablesData");
-				text2 = JsonHelper.SerializeModel(opcUaListElementVariablesInfo);
+				element.Remove("QueueSubscriptionColumns");
+				element.Remove("VariablesData");
+				communicationInformationJson = JsonHelper.SerializeModel(opcUaListElementVariablesInfo);
 			}
-			if (item["Methods"] is JArray { HasValues: not false })
+			if (element["Methods"] is JArray { HasValues: not false })
 			{
 				if (LoadingSummary.Current != null)
 				{
@@ -473,13 +472,13 @@ public static partial class PackageLoadingExitPoints
 			}
 			// An element with neither subscriptions nor variables still gets an empty
 			// CommunicationInformation object.
-			if (string.IsNullOrEmpty(text2))
+			if (string.IsNullOrEmpty(communicationInformationJson))
 			{
-				text2 = "{}";
+				communicationInformationJson = "{}";
 			}
-			item.Add("CommunicationInformation", JToken.Parse(text2));
-			item.Remove("ElementTypeName");
-			item.Add("ElementTypeName", "OpcUaListElementInfo");
+			element.Add("CommunicationInformation", JToken.Parse(communicationInformationJson));
+			element.Remove("ElementTypeName");
+			element.Add("ElementTypeName", "OpcUaListElementInfo");
 		}
 		return jObject.ToString();
 	}
@@ -491,24 +490,23 @@ public static partial class PackageLoadingExitPoints
 	public static void UpdateOpcUaCertificateFolder(string tempPackageFolderPath)
 	{
 		CertificateType certType = CertificateType.OPCUA;
-		Dictionary<string, StoreName> dictionary = new Dictionary<string, StoreName>();
-		dictionary.Add("MY", StoreName.My);
-		dictionary.Add("Trusted", StoreName.TrustedPeople);
-		dictionary.Add("Rejected", StoreName.Disallowed);
-		string[] array = new string[2] { "private", "certs" };
-		foreach (KeyValuePair<string, StoreName> item in dictionary)
+		Dictionary<string, StoreName> storeNamesByFolder = new Dictionary<string, StoreName>();
+		storeNamesByFolder.Add("MY", StoreName.My);
+		storeNamesByFolder.Add("Trusted", StoreName.TrustedPeople);
+		storeNamesByFolder.Add("Rejected", StoreName.Disallowed);
+		string[] subFolders = new string[2] { "private", "certs" };
+		foreach (KeyValuePair<string, StoreName> store in storeNamesByFolder)
 		{
-			string[] array2 = array;
-			foreach (string subPath in array2)
+			foreach (string subPath in subFolders)
 			{
-				if (!Directory.Exists($"{tempPackageFolderPath}/System/OPCUA/CertificateStores/{item.Key}/{subPath}"))
+				if (!Directory.Exists($"{tempPackageFolderPath}/System/OPCUA/CertificateStores/{store.Key}/{subPath}"))
 				{
 					continue;
 				}
-				DirectoryInfo directoryInfo = new DirectoryInfo($"{tempPackageFolderPath}/System/OPCUA/CertificateStores/{item.Key}/{subPath}");
+				DirectoryInfo directoryInfo = new DirectoryInfo($"{tempPackageFolderPath}/System/OPCUA/CertificateStores/{store.Key}/{subPath}");
 				foreach (FileInfo file in directoryInfo.GetFiles())
 				{
-					X509CertificateHelper.AddCertificate(certType, item.Value, tempPackageFolderPath, file.FullName, string.Empty);
+					X509CertificateHelper.AddCertificate(certType, store.Value, tempPackageFolderPath, file.FullName, string.Empty);
 				}
 			}
 		}
@@ -534,16 +532,16 @@ public static partial class PackageLoadingExitPoints
 		{
 			return;
 		}
-		string value = string.Empty;
-		JToken jToken = appliedStep[propertyName];
-		if (jToken != null && jToken.Type == JTokenType.String)
+		string script = string.Empty;
+		JToken propertyValue = appliedStep[propertyName];
+		if (propertyValue != null && propertyValue.Type == JTokenType.String)
 		{
-			value = jToken.Value<string>() ?? string.Empty;
-			JObject item = new JObject
+			script = propertyValue.Value<string>() ?? string.Empty;
+			JObject scriptObject = new JObject
 			{
-				["Script"] = value
+				["Script"] = script
 			};
-			appliedStep[propertyName] = item;
+			appliedStep[propertyName] = scriptObject;
 		}
 	}
 
@@ -551,19 +549,19 @@ public static partial class PackageLoadingExitPoints
 	{
 		foreach (JToken element in jsonObject["Data"]["Elements"])
 		{
-			JToken jToken = element["AppliedSteps"];
-			if (jToken == null)
+			JToken appliedSteps = element["AppliedSteps"];
+			if (appliedSteps == null)
 			{
 				continue;
 			}
-			int num = jToken.Count();
-			for (int i = 0; i < num; i++)
+			int stepCount = appliedSteps.Count();
+			for (int i = 0; i < stepCount; i++)
 			{
-				JToken jToken2 = jToken[i];
-				string text = jToken2["AppliedStepTypeName"].Value<string>() ?? string.Empty;
-				UpdateQueryListAppliedStep(text, "QueryListElementAppliedStepAddColumnInfo", jToken2, "ColumnCreationCode");
-				UpdateQueryListAppliedStep(text, "QueryListElementAppliedStepFilterInfo", jToken2, "RowFilterCode");
-				UpdateQueryListAppliedStep(text, "QueryListElementAppliedStepUpdateColumnInfo", jToken2, "ColumnUpdateCode");
+				JToken step = appliedSteps[i];
+				string stepTypeName = step["AppliedStepTypeName"].Value<string>() ?? string.Empty;
+				UpdateQueryListAppliedStep(stepTypeName, "QueryListElementAppliedStepAddColumnInfo", step, "ColumnCreationCode");
+				UpdateQueryListAppliedStep(stepTypeName, "QueryListElementAppliedStepFilterInfo", step, "RowFilterCode");
+				UpdateQueryListAppliedStep(stepTypeName, "QueryListElementAppliedStepUpdateColumnInfo", step, "ColumnUpdateCode");
 			}
 		}
 		return jsonObject.ToString();

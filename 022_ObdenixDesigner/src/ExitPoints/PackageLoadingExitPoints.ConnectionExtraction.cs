@@ -640,9 +640,9 @@ namespace Obdenix.Designer.ExitPoints
                     }
                 }
 
-                // The cast to object uses JToken.ToString, which gives indented JSON, so the
-                // output formatting can differ from the input even when nothing changed.
-                return ((object)vistionObject).ToString();
+                // JToken.ToString gives indented JSON, so the output formatting can differ from
+                // the input even when nothing changed.
+                return vistionObject.ToString();
             }
             catch (Exception ex)
             {

@@ -36,7 +36,7 @@ public static partial class PackageLoadingExitPoints
 		}
 		foreach (JObject element in elements)
 		{
-			string elementTypeName = ((JToken)element).Value<string>("ElementTypeName");
+			string elementTypeName = element.Value<string>("ElementTypeName");
 			// Only old MQTT list elements are converted; the presence of MessageType marks an
 			// element as already converted, which keeps a second run from rewriting it.
 			if (string.IsNullOrEmpty(elementTypeName) || !elementTypeName.Equals("MqttListElementInfo", StringComparison.InvariantCulture) || element.ContainsKey("MessageType"))
@@ -53,8 +53,8 @@ public static partial class PackageLoadingExitPoints
 					{
 						foreach (JObject topic in topics)
 						{
-							string topicFilter = ((JToken)topic).Value<string>("Value");
-							string qosLevelName = ((JToken)topic).Value<string>("QosLevel");
+							string topicFilter = topic.Value<string>("Value");
+							string qosLevelName = topic.Value<string>("QosLevel");
 							if (!string.IsNullOrEmpty(topicFilter))
 							{
 								// Missing QoS defaults to AtLeastOnce; an unknown name makes
@@ -210,7 +210,7 @@ public static partial class PackageLoadingExitPoints
 			foreach (JToken control in screen["Controls"] as JArray)
 			{
 				JValue controlTypeName = control["ControlTypeName"] as JValue;
-				if (((object)controlTypeName.Value).Equals("PieChartInfo") || ((object)controlTypeName.Value).Equals("ClusteredBarChartInfo") || ((object)controlTypeName.Value).Equals("ClusteredColumnChartInfo") || ((object)controlTypeName.Value).Equals("RadialGaugeChartInfo") || ((object)controlTypeName.Value).Equals("DoughnutChartInfo") || ((object)controlTypeName.Value).Equals("StackedBarChartInfo") || ((object)controlTypeName.Value).Equals("StackedColumnChartInfo"))
+				if (controlTypeName.Value.Equals("PieChartInfo") || controlTypeName.Value.Equals("ClusteredBarChartInfo") || controlTypeName.Value.Equals("ClusteredColumnChartInfo") || controlTypeName.Value.Equals("RadialGaugeChartInfo") || controlTypeName.Value.Equals("DoughnutChartInfo") || controlTypeName.Value.Equals("StackedBarChartInfo") || controlTypeName.Value.Equals("StackedColumnChartInfo"))
 				{
 					oldCharts.Add(control);
 				}
@@ -258,17 +258,17 @@ public static partial class PackageLoadingExitPoints
 		_ = new List<JObject>();
 		foreach (JObject element in elements)
 		{
-			string elementTypeName = ((JToken)element).Value<string>("ElementTypeName");
+			string elementTypeName = element.Value<string>("ElementTypeName");
 			if (string.IsNullOrEmpty(elementTypeName) || !elementTypeName.Equals("OpcUAListElementInfo", StringComparison.InvariantCulture) || element.ContainsKey("MessageType"))
 			{
 				continue;
 			}
-			if (((JToken)element).Value<string>("Name") == null)
+			if (element.Value<string>("Name") == null)
 			{
 				_ = string.Empty;
 			}
-			OpcUaMessageType messageType = (((JToken)element).Value<bool>("QueueSubscriptionColumns") ? OpcUaMessageType.Simple : OpcUaMessageType.Advanced);
-			int queueSize = ((JToken)element).Value<int>("QueueSize");
+			OpcUaMessageType messageType = (element.Value<bool>("QueueSubscriptionColumns") ? OpcUaMessageType.Simple : OpcUaMessageType.Advanced);
+			int queueSize = element.Value<int>("QueueSize");
 			element.GetValue("Endpoint", StringComparison.InvariantCulture);
 			element.GetValue("Session", StringComparison.InvariantCulture);
 			element.GetValue("ApplicationInstance", StringComparison.InvariantCulture);
@@ -314,11 +314,11 @@ public static partial class PackageLoadingExitPoints
 				// single subscription.
 				if (element["Subscriptions"].First()["Settings"] is JObject settings)
 				{
-					opcUaListElementSubscriptionInfo.KeepAliveCount = ((JToken)settings).Value<uint>("KeepAliveCount");
-					opcUaListElementSubscriptionInfo.PublishingInterval = ((JToken)settings).Value<int>("PublishingInterval");
-					opcUaListElementSubscriptionInfo.Priority = ((JToken)settings).Value<byte>("Priority");
-					opcUaListElementSubscriptionInfo.LifetimeCount = ((JToken)settings).Value<uint>("LifetimeCount");
-					opcUaListElementSubscriptionInfo.MaxNotificationsPerPublish = ((JToken)settings).Value<uint>("MaxNotificationsPerPublish");
+					opcUaListElementSubscriptionInfo.KeepAliveCount = settings.Value<uint>("KeepAliveCount");
+					opcUaListElementSubscriptionInfo.PublishingInterval = settings.Value<int>("PublishingInterval");
+					opcUaListElementSubscriptionInfo.Priority = settings.Value<byte>("Priority");
+					opcUaListElementSubscriptionInfo.LifetimeCount = settings.Value<uint>("LifetimeCount");
+					opcUaListElementSubscriptionInfo.MaxNotificationsPerPublish = settings.Value<uint>("MaxNotificationsPerPublish");
 				}
 				string accumulatedScripts = ResourcesHelper.GetValue("_General__AccumulatedScriptsOfAllPreviousSubscriptions_");
 				int subscriptionNumber = 1;

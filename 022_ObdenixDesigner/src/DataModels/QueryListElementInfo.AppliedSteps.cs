@@ -1396,12 +1396,12 @@ namespace Obdenix.Designer.DataModels
 			System.Reflection.PropertyInfo[] props = new System.Reflection.PropertyInfo[columnMap.Keys.Count];
 			foreach (object item in resultList)
 			{
-				dynamic obj = item.GetType();
+				dynamic rowType = item.GetType();
 
 				int i = 0;
 				foreach (string colName in columnMap.Keys)
 				{
-					props[i++] = obj.GetProperty(colName);
+					props[i++] = rowType.GetProperty(colName);
 				}
 				break;
 			}

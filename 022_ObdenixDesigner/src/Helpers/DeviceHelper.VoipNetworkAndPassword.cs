@@ -443,13 +443,13 @@ namespace Obdenix.Designer.Helpers
             {
                 try
                 {
-                    var obj = new Dictionary<string, string>
+                    var queryParameters = new Dictionary<string, string>
                     {
                         { "option", "r" },
                         { "delay", "2" }
                     };
                     await RestHelper.PostAsync(device.GetBaseUri(false, true)?.ToString() + "device/status",
-                            null, null, cancellationToken, obj, null, true,
+                            null, null, cancellationToken, queryParameters, null, true,
                             await device.GetAuthorizationHeaderValueAsync(cancellationToken).ConfigureAwait(false))
                         .ConfigureAwait(false);
                 }

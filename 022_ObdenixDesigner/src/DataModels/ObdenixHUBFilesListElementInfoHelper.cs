@@ -1,6 +1,5 @@
-using Obdenix.Common.Core.Versioning;
-using Obdenix.Designer.Core;
 using Obdenix.Designer.Helpers;
+using Obdenix.Designer.Helpers.ElementInfoHelpers;
 using System;
 using System.Data;
 using System.Linq;
@@ -9,60 +8,55 @@ using System.Threading.Tasks;
 
 namespace Obdenix.Designer.DataModels
 {
-    internal class ObdenixHUBFilesListElementInfoHelper : DataSourceHelperWithTokens<ObdenixHUBFilesListElementInfo>
+    internal class ObdenixHUBFilesListElementInfoHelper : ElementInfoHelper<ObdenixHUBFilesListElementInfo>
     {
-        public ObdenixHUBFilesListElementInfoHelper(ObdenixHUBFilesListElementInfo hubfilesElement) : base(hubfilesElement) { }
+        private bool _disposed;
 
-        /// <summary>
-        /// Errors are shown to the user, and null is returned instead of throwing. Callers must
-        /// treat null as "no data".
-        /// </summary>
-        protected override async Task<DataTable> FetchAsync(CancellationToken token, SectionData sectionData)
+        public ObdenixHUBFilesListElementInfoHelper(ObdenixHUBFilesListElementInfo elementInfo) : base(elementInfo)
         {
-            try
+        }
+
+        public override async Task GetPreviewDataAsync(CancellationToken cancellationToken)
+        {
+            // The column order below must match the value order in Rows.Add.
+            var resultSet = new ElementInfoPreviewData();
+            var dataTable = new DataTable();
+            dataTable.Columns.Add("Id");
+            dataTable.Columns.Add("Name");
+            dataTable.Columns.Add("Path");
+            dataTable.Columns.Add("DateModified");
+            dataTable.Columns.Add("DateCreated");
+            dataTable.Columns.Add("DocumentType");
+            dataTable.Columns.Add("Size");
+            dataTable.Columns.Add("IsDirectory");
+            // A MaxItems of 0 means no element limit; otherwise the lower of the two counts is
+            // used.
+            var maxRows = this.ElementInfo.MaxItems.ToInt32() == 0 ? SettingsHelper.ReadPreviewDataCount() : Math.Min(this.ElementInfo.MaxItems.ToInt32(), SettingsHelper.ReadPreviewDataCount());
+            var files = this.ElementInfo.CheckSubfolders ? await HubFilesHelper.GetFilesRecursiveAsync(ScriptHelper.EvalText(this.ElementInfo.HubPath), cancellationToken) : await HubFilesHelper.GetFilesFlatAsync(ScriptHelper.EvalText(this.ElementInfo.HubPath), cancellationToken);
+            // The "all" type keeps every file; other types match on the extension with a leading
+            // dot, ignoring case. The newest modified dates are taken first.
+            foreach (var file in files.Where(f => this.ElementInfo.DocumentType.ToString() == "all" || f.Item6.Equals("." + this.ElementInfo.DocumentType + "", StringComparison.OrdinalIgnoreCase)).OrderByDescending(f => f.Item4).Take(maxRows))
             {
-                ObdenixHubInfo hubInfo = ObdenixProject.Package.ObdenixHubInfo;
-
-                if (hubInfo.HubUrl.IsNullOrEmpty())
-                {
-                    MessageBoxHelper.ShowError(MainWindow.Current, string.Format(ResourcesHelper.GetValue("_General_NoHubConnectionSet"), ObdenixHUBHelper.MINIMUMHUBVERSIONFORDATASOURCEPOST));
-
-                    return null;
-                }
-
-                if (hubInfo.Version == new ProductVersion(1,0,0,0)) //checking not needed, if HUB version is already higher than minimum from beginning
-                {
-                    try
-                    {
-                        string hubversion = await ObdenixHUBHelper.GetHubVersionAsync(hubInfo.HubUrl, hubInfo.UserGroupKey, token);
-                       hubInfo.Version = new ProductVersion(hubversion);
-                    }
-                    catch
-                    {
-                        // An unreachable hub only shows a message. Execution goes on to the
-                        // version check with the old version, which then reports the version error
-                        // as well.
-                        MessageBoxHelper.ShowError(MainWindow.Current, ResourcesHelper.GetValue("_General_ObdenixHubIsNotReachable"));
-                    }
-                }
-
-                if (hubInfo.Version > ObdenixHUBHelper.MINIMUMHUBVERSIONFORDATASOURCEPOST)
-                {
-                    // The last segment of the hub path after '/' is passed as the folder name; for
-                    // "a/b/c" that is "c". The DocumentType is cast by value, so both enums must
-                    // keep the same numeric order.
-                    return await DataTableHelper.GetFilesFromFolderAndSubFoldersAsObdenixHubFilesTableAsync(ObdenixProject.Package.ObdenixHubInfo, InnerElement.HubPath, InnerElement.HubPath.Split('/').Last(), (ObdenixHubDocumentType)InnerElement.DocumentType, InnerElement.CheckSubfolders, InnerElement.MaxItems, token);
-                }
-                else
-                {
-                    MessageBoxHelper.ShowError(MainWindow.Current, string.Format(ResourcesHelper.GetValue("_General_ObdenixHubVersion"), ObdenixHUBHelper.MINIMUMHUBVERSIONFORDATASOURCEPOST));
-                }
+                // The size is stored as formatted text, not as a number.
+                dataTable.Rows.Add(file.Item1, file.Item2, file.Item3, file.Item4, file.Item5, file.Item6, HubFilesHelper.FormatFileSize(file.Item7), file.isDirectory);
             }
-            catch(Exception ex)
+
+            resultSet.DataTable = dataTable;
+
+            this.LastPreviewData = resultSet;
+            this.UpdatePreviewData(true);
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (!disposing || this._disposed)
             {
-                MessageBoxHelper.ShowError(MainWindow.Current, ex.Message);
+                return;
             }
-            return null;
+
+            this._disposed = true;
+
+            base.Dispose(disposing);
         }
     }
 }

@@ -192,10 +192,10 @@ namespace Obdenix.Designer.Controls
         /// </summary>
         private void DataSourceSelectorPopup_Unloaded(object sender, RoutedEventArgs e)
         {
-            // SD-30861 Speichernutzung: Beim Schliessen den PendingState löschen! (Wir wollen niht, dass die Objekte noch hängen bleiben...)
+            // Speichernutzung: Beim Schliessen den PendingState löschen! (Wir wollen niht, dass die Objekte noch hängen bleiben...)
             if (_pendingUpdateValues != null) UpdateBoundValue(false);
 
-            // SD-15756: Cleanup before Popup dies. This is necessary cause the Popup has overlayed resouces for datatemplate
+            // Cleanup before Popup dies. This is necessary cause the Popup has overlayed resouces for datatemplate
             // which blocks the release of the AutoCompleteTextBox-control. 
             CmbDataSourceSelector.CleanupAndDispose();
             CmbDataSourceColumnSelector.CleanupAndDispose();
@@ -284,7 +284,7 @@ namespace Obdenix.Designer.Controls
                 && EnableUseRowIndex 
                 && Value.IsNotNullOrWhiteSpace())
             {
-                // SD-12780: Wir wollen [index] in den DesignerBindings gar nicht mehr verwenden, aber
+                // Wir wollen [index] in den DesignerBindings gar nicht mehr verwenden, aber
                 // wir behandeln es einfach wie ein numerisches Binding, und fügen es deshalb temporär ein,
                 // damit wir den Value zerlegen können.
                 isDesignerBindingValue = DesignerBinding.Parse(Value.Replace("[index]", "[0]"), true);
@@ -340,19 +340,19 @@ namespace Obdenix.Designer.Controls
             }
 
             // A binding counts as complete only with a source name, a column name and a row of
-            // zero or more; a bare "{source}" fails this test and is handled by the SD-25488
-            // branch below.
+            // zero or more; a bare "{source}" fails this test and is handled by the branch
+            // below that takes a value without column binding.
             var hasValidBinding = !string.IsNullOrEmpty(bindingDataSourceName)
                                   && !string.IsNullOrEmpty(bindingDataSourceColumnName)
                                   && rowIndex >= 0;
 
-            // SD-5005: Wenn wir im TemplateDesigner sind, wollen wir eine Liste anzeigen, die nur Spalten aus der Datenquelle des
+            // Wenn wir im TemplateDesigner sind, wollen wir eine Liste anzeigen, die nur Spalten aus der Datenquelle des
             // ListView-Objekts, an die die Vorlage gebunden ist, enthält ("Colors").
             if (TemplateDesignerActive && !IgnoreTemplateDesignerActivity)
             {
                 if (_ignoreDatasources)
                 {
-                    // SD-7090: In diesem Fall müssen nur alle Spalten der Datenquellen des ListView-Objekts angezeigt werden.
+                    // In diesem Fall müssen nur alle Spalten der Datenquellen des ListView-Objekts angezeigt werden.
                     CmbDataSourceSelectorBlock.Visibility = Visibility.Collapsed;
 
                     // An empty column list shows the no-source message in place of the column
@@ -371,7 +371,7 @@ namespace Obdenix.Designer.Controls
                         {
                             var columnBinding = CmbDataSourceColumnSelector.AutoCompleteSource.Cast<DataSourceColumnBinding>().FirstOrDefault(a => a.Name.Equals(bindingDataSourceColumnName, StringComparison.InvariantCultureIgnoreCase));
                             CmbDataSourceColumnSelector.SelectedItem = columnBinding; 
-                            // SD-23764: Der Popup scheint beim Schließen der Datenquelle und wieder öffnen nicht das Binding zu selektieren.                    
+                            // Der Popup scheint beim Schließen der Datenquelle und wieder öffnen nicht das Binding zu selektieren.                    
                         }
                     }                  
                 }
@@ -425,7 +425,7 @@ namespace Obdenix.Designer.Controls
                 }
 
                 // Sorting by name fixes the order in which sources appear in the selector.
-                foreach (var element in elements.OrderBy(v => v.Name)) //SD-54686
+                foreach (var element in elements.OrderBy(v => v.Name))
                 {
                     var listElementInfo = element as ListElementInfo;
 
@@ -457,7 +457,7 @@ namespace Obdenix.Designer.Controls
                 CmbDataSourceColumnSelector.Visibility = Visibility.Collapsed;
                 CmbDataSourceColumnSelector.SelectedItem = null;
 
-                // SD-23014: Für die Datenangabe der Tabelle brauchen wir die Zeilenangabe nicht (die einzelnen Columnbindings enthalten die Zeilenangaben selbst). 
+                // Für die Datenangabe der Tabelle brauchen wir die Zeilenangabe nicht (die einzelnen Columnbindings enthalten die Zeilenangaben selbst). 
                 SourceRowPanel.Visibility = _dataInfoType == "Columns" ||
                                             _dataInfoType == "ColumnsAndVariables"
                     ? Visibility.Collapsed
@@ -490,7 +490,7 @@ namespace Obdenix.Designer.Controls
                 }
                 else if (!string.IsNullOrEmpty(bindingDataSourceName) && currentDataSourceBinding != null)
                 {
-                    // SD-25488: The incoming value should be without column binding. E.g. {datasource}
+                    // The incoming value should be without column binding. E.g. {datasource}
                     CmbDataSourceSelector.SelectedItem = currentDataSourceBinding.IsListType ? null : currentDataSourceBinding;
                 }
                 else
@@ -543,7 +543,7 @@ namespace Obdenix.Designer.Controls
 
             UpdateCopyBindingButtonState();
 
-            // SD-15268: Es wird immer ein Value berechnet, d.h. es kann sein, dass ein identischer Wert selectiert wird, und somit
+            // Es wird immer ein Value berechnet, d.h. es kann sein, dass ein identischer Wert selectiert wird, und somit
             // wird das Value auf einen Standardwert gesetzt.
             RecordPendingValue();
         }
@@ -581,7 +581,7 @@ namespace Obdenix.Designer.Controls
 
         private void AddDataSourcesWhichAreInCreationProcess(List<DataElementInfo> elements)
         {
-            // SD-40975: ExternalDataSource ersetzt die DataSource aus der Liste, damit wir auch 
+            // ExternalDataSource ersetzt die DataSource aus der Liste, damit wir auch 
             //           die neu erstellte DataSource noch angezeigt bekommen!
             if (ExternalDataSource == null)
                 return;
@@ -735,7 +735,7 @@ namespace Obdenix.Designer.Controls
 
                     if (ObjectContext.Get(ObjectContextID.TemplateDesignerSubDes, false))
                     {
-                        // SD-34468 Dieser Fall sollte eigentlich nie auftreten, denn wenn man im SubDesigner ist, 
+                        // Dieser Fall sollte eigentlich nie auftreten, denn wenn man im SubDesigner ist, 
                         // sollte man nur die Daten der Vorlage anzeigen. Tut er aber. Für diesen Fall behandle 
                         // ich ihn aber auch hier. Entsprechend mit DesignerBinding, das am Ende rauskommt.
                         var templateDesignerModel = ObjectContext.Get<ControlInfo>(ObjectContextID.TemplateDesignerSModel, null);
@@ -808,7 +808,7 @@ namespace Obdenix.Designer.Controls
             }
             else
             {
-                // SD-23014: Die Zeile wird bei einer Tabelle nicht benötigt!
+                // Die Zeile wird bei einer Tabelle nicht benötigt!
                 if (_dataInfoType == "Columns" || _dataInfoType == "ColumnsAndVariables")
                 {
                     // The doubled braces in the format string yield literal braces, giving
@@ -848,7 +848,7 @@ namespace Obdenix.Designer.Controls
 
                 if (_boundedObject != null && _boundedObjectPropertyName.IsNotNullOrEmpty())
                 {
-                    // SD-25633: The property is identified with a standard filter
+                    // The property is identified with a standard filter
                     // based on the "_boundedObjectPropertyName":
                     var boundPropertyInfo = _boundedObject.GetType().GetProperties()
                                                     .Where(prop => prop.Name.Equals(_boundedObjectPropertyName))
@@ -936,7 +936,7 @@ namespace Obdenix.Designer.Controls
                     // The bounded property is bound to a column or variable (that implies a source property and a dataSource element name)
                     var boundedPropertySourceElement = GetElements().FirstOrDefault(p => p.Name.Equals(dataSourceName, StringComparison.OrdinalIgnoreCase) && p is ListElementInfo) as ListElementInfo;
 
-                    //SD-33598: The data type of the bounded property could be the source for the filter property (the type returned from the condition expression)
+                    // The data type of the bounded property could be the source for the filter property (the type returned from the condition expression)
                     var dataTypeFromBoundedProperty = columnName != null ? boundedPropertySourceElement?.Columns[columnName]?.DataType : default(DataElementInfoTypes?);
 
                     if (dataTypeFromBoundedProperty != null)

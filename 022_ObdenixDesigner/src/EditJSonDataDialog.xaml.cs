@@ -385,7 +385,7 @@ namespace Obdenix.Designer
         }
 
         /// <summary>
-        ///     WC-513: Check if connections are used by several datasources, as the inner connection is created on
+        ///     Check if connections are used by several datasources, as the inner connection is created on
         ///     form validation.
         ///     If so, let the user update all or create a new connection.
         /// </summary>

@@ -482,7 +482,7 @@ internal class AutoCompleteTextBox : SfTextBoxExt
         return (item?.GetType().GetProperty(SearchItemPath));
     }
 
-    //#issue 40981 - Not Showing Full List of Items in combo box load time
+    //Not Showing Full List of Items in combo box load time
     //Changing the filtering logic for combobox - when there is only one item in the filtered list,
     //during the combobox lost focus event the combobox will only have one item in list, which needs to be changed to the whole list
     private bool ShowAllItemsWhenOneItemIsSelectedFilter(string text, object item)

@@ -116,7 +116,7 @@ namespace Obdenix.Designer.Scripting
                 string? errorCode = null;
                 string? stackTrace = e.StackTrace;
 
-                // Handle ERPConnect.XQLException, cf. #21372
+                // Handle ERPConnect.XQLException
                 if (e is XQLException)
                 {
                     // SAP errors come wrapped in an XQL exception; the ABAP exception name then

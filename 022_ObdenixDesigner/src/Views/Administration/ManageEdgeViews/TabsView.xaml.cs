@@ -153,7 +153,7 @@ namespace Obdenix.Designer.Views.Administration.ManageEdgeViews
             }
         }
 
-        // HINT: We have to prevent opening a context menu because this is only a workaround (See PDL-4499)
+        // HINT: We have to prevent opening a context menu because this is only a workaround
         private void OnUpdateButtonContextMenuOpening(object sender, ContextMenuEventArgs e)
         {
             e.Handled = true;

@@ -200,15 +200,15 @@ namespace Obdenix.Designer.Controls
 				// other shape fails the MemberExpression or PropertyInfo cast and throws, so the
 				// body is never checked more loosely than that.
 				PropertyInfo propertyInfo = (PropertyInfo)((MemberExpression)expression.Body).Member;
-				UIElement uIElement = (UIElement)propertyInfo.GetValue(target);
+				UIElement element = (UIElement)propertyInfo.GetValue(target);
 				// A visual that was never added stays null, so removing it again does nothing and
 				// RemoveVisuals can run any number of times.
-				if (uIElement != null)
+				if (element != null)
 				{
 					// The element is taken out of LayoutRoot and its property is set to null
 					// together. The matching Add method then builds a fresh element next time
 					// instead of updating one that is no longer in the tree.
-					this.LayoutRoot.Children.Remove(uIElement);
+					this.LayoutRoot.Children.Remove(element);
 					propertyInfo.SetValue(target, null, null);
 				}
 			}
@@ -219,7 +219,7 @@ namespace Obdenix.Designer.Controls
 			// visual is kept.
 			if (condition)
 			{
-				this.RemoveVisual((target), (expression));
+				this.RemoveVisual(target, expression);
 			}
 		}
 		protected void AddSurfaceMarginLeft(Context context)
@@ -297,8 +297,8 @@ namespace Obdenix.Designer.Controls
 		}
 		protected void AddGroupLineLeft(Context context, BaselineItem[] items, double x)
 		{
-			double num = double.MaxValue;
-			double num2 = double.MinValue;
+			double top = double.MaxValue;
+			double bottom = double.MinValue;
 			// Union drops duplicates and always includes the group's own bounds, so the line spans
 			// both the matched items and the group. With an empty items array it spans only the
 			// group. The scan starts at MaxValue and MinValue so the first rectangle always
@@ -306,13 +306,13 @@ namespace Obdenix.Designer.Controls
 			foreach (Bounds bounds in Enumerable.Union(Enumerable.Select(items, (BaselineItem i) => i.Bounds), new Bounds[] { context.GroupBounds }))
 			{
 				Rect rect = bounds.ScaledValue;
-				if (rect.Top < num)
+				if (rect.Top < top)
 				{
-					num = rect.Top;
+					top = rect.Top;
 				}
-				if (rect.Bottom > num2)
+				if (rect.Bottom > bottom)
 				{
-					num2 = rect.Bottom;
+					bottom = rect.Bottom;
 				}
 			}
 			// Each guide is created once and added to LayoutRoot, then only its coordinates change
@@ -328,26 +328,26 @@ namespace Obdenix.Designer.Controls
 				};
 				this.LayoutRoot.Children.Add(this.GroupLineLeft);
 			}
-			this.GroupLineLeft.Y1 = num;
-			this.GroupLineLeft.Y2 = num2;
+			this.GroupLineLeft.Y1 = top;
+			this.GroupLineLeft.Y2 = bottom;
 			// Setting both X values to x makes the line vertical. Its length comes from the
 			// scanned Top and Bottom.
 			this.GroupLineLeft.X1 = (this.GroupLineLeft.X2 = x);
 		}
 		protected void AddGroupLineTop(Context context, BaselineItem[] items, double y)
 		{
-			double num = double.MaxValue;
-			double num2 = double.MinValue;
+			double left = double.MaxValue;
+			double right = double.MinValue;
 			foreach (Bounds bounds in Enumerable.Union(Enumerable.Select(items, (BaselineItem i) => i.Bounds), new Bounds[] { context.GroupBounds }))
 			{
 				Rect rect = bounds.ScaledValue;
-				if (rect.Left < num)
+				if (rect.Left < left)
 				{
-					num = rect.Left;
+					left = rect.Left;
 				}
-				if (rect.Right > num2)
+				if (rect.Right > right)
 				{
-					num2 = rect.Right;
+					right = rect.Right;
 				}
 			}
 			if (this.GroupLineTop == null)
@@ -361,26 +361,26 @@ namespace Obdenix.Designer.Controls
 				};
 				this.LayoutRoot.Children.Add(this.GroupLineTop);
 			}
-			this.GroupLineTop.X1 = num;
-			this.GroupLineTop.X2 = num2;
+			this.GroupLineTop.X1 = left;
+			this.GroupLineTop.X2 = right;
 			// Setting both Y values to y makes the line horizontal. Its length comes from the
 			// scanned Left and Right.
 			this.GroupLineTop.Y1 = (this.GroupLineTop.Y2 = y);
 		}
 		protected void AddGroupLineRight(Context context, BaselineItem[] items, double x)
 		{
-			double num = double.MaxValue;
-			double num2 = double.MinValue;
+			double top = double.MaxValue;
+			double bottom = double.MinValue;
 			foreach (Bounds bounds in Enumerable.Union(Enumerable.Select(items, (BaselineItem i) => i.Bounds), new Bounds[] { context.GroupBounds }))
 			{
 				Rect rect = bounds.ScaledValue;
-				if (rect.Top < num)
+				if (rect.Top < top)
 				{
-					num = rect.Top;
+					top = rect.Top;
 				}
-				if (rect.Bottom > num2)
+				if (rect.Bottom > bottom)
 				{
-					num2 = rect.Bottom;
+					bottom = rect.Bottom;
 				}
 			}
 			if (this.GroupLineRight == null)
@@ -394,24 +394,24 @@ namespace Obdenix.Designer.Controls
 				};
 				this.LayoutRoot.Children.Add(this.GroupLineRight);
 			}
-			this.GroupLineRight.Y1 = num;
-			this.GroupLineRight.Y2 = num2;
+			this.GroupLineRight.Y1 = top;
+			this.GroupLineRight.Y2 = bottom;
 			this.GroupLineRight.X1 = (this.GroupLineRight.X2 = x);
 		}
 		protected void AddGroupLineBottom(Context context, BaselineItem[] items, double y)
 		{
-			double num = double.MaxValue;
-			double num2 = double.MinValue;
+			double left = double.MaxValue;
+			double right = double.MinValue;
 			foreach (Bounds bounds in Enumerable.Union(Enumerable.Select(items, (BaselineItem i) => i.Bounds), new Bounds[] { context.GroupBounds }))
 			{
 				Rect rect = bounds.ScaledValue;
-				if (rect.Left < num)
+				if (rect.Left < left)
 				{
-					num = rect.Left;
+					left = rect.Left;
 				}
-				if (rect.Right > num2)
+				if (rect.Right > right)
 				{
-					num2 = rect.Right;
+					right = rect.Right;
 				}
 			}
 			if (this.GroupLineBottom == null)
@@ -425,24 +425,24 @@ namespace Obdenix.Designer.Controls
 				};
 				this.LayoutRoot.Children.Add(this.GroupLineBottom);
 			}
-			this.GroupLineBottom.X1 = num;
-			this.GroupLineBottom.X2 = num2;
+			this.GroupLineBottom.X1 = left;
+			this.GroupLineBottom.X2 = right;
 			this.GroupLineBottom.Y1 = (this.GroupLineBottom.Y2 = y);
 		}
 		protected void AddGroupLineCenterY(Context context, BaselineItem[] items, double y)
 		{
-			double num = double.MaxValue;
-			double num2 = double.MinValue;
+			double left = double.MaxValue;
+			double right = double.MinValue;
 			foreach (Bounds bounds in Enumerable.Union(Enumerable.Select(items, (BaselineItem i) => i.Bounds), new Bounds[] { context.GroupBounds }))
 			{
 				Rect rect = bounds.ScaledValue;
-				if (rect.Left < num)
+				if (rect.Left < left)
 				{
-					num = rect.Left;
+					left = rect.Left;
 				}
-				if (rect.Right > num2)
+				if (rect.Right > right)
 				{
-					num2 = rect.Right;
+					right = rect.Right;
 				}
 			}
 			if (this.GroupLineCenterY == null)
@@ -456,24 +456,24 @@ namespace Obdenix.Designer.Controls
 				};
 				this.LayoutRoot.Children.Add(this.GroupLineCenterY);
 			}
-			this.GroupLineCenterY.X1 = num;
-			this.GroupLineCenterY.X2 = num2;
+			this.GroupLineCenterY.X1 = left;
+			this.GroupLineCenterY.X2 = right;
 			this.GroupLineCenterY.Y1 = (this.GroupLineCenterY.Y2 = y);
 		}
 		protected void AddGroupLineCenterX(Context context, BaselineItem[] items, double x)
 		{
-			double num = double.MaxValue;
-			double num2 = double.MinValue;
+			double top = double.MaxValue;
+			double bottom = double.MinValue;
 			foreach (Bounds bounds in Enumerable.Union(Enumerable.Select(items, (BaselineItem i) => i.Bounds), new Bounds[] { context.GroupBounds }))
 			{
 				Rect rect = bounds.ScaledValue;
-				if (rect.Top < num)
+				if (rect.Top < top)
 				{
-					num = rect.Top;
+					top = rect.Top;
 				}
-				if (rect.Bottom > num2)
+				if (rect.Bottom > bottom)
 				{
-					num2 = rect.Bottom;
+					bottom = rect.Bottom;
 				}
 			}
 			if (this.GroupLineCenterX == null)
@@ -487,24 +487,24 @@ namespace Obdenix.Designer.Controls
 				};
 				this.LayoutRoot.Children.Add(this.GroupLineCenterX);
 			}
-			this.GroupLineCenterX.Y1 = num;
-			this.GroupLineCenterX.Y2 = num2;
+			this.GroupLineCenterX.Y1 = top;
+			this.GroupLineCenterX.Y2 = bottom;
 			this.GroupLineCenterX.X1 = (this.GroupLineCenterX.X2 = x);
 		}
 		protected void AddGroupMarginLeft(Context context, BaselineItem[] items, double x)
 		{
-			double num = double.MaxValue;
-			double num2 = double.MinValue;
+			double top = double.MaxValue;
+			double bottom = double.MinValue;
 			foreach (Bounds bounds in Enumerable.Union(Enumerable.Select(items, (BaselineItem i) => i.Bounds), new Bounds[] { context.GroupBounds }))
 			{
 				Rect rect = bounds.ScaledValue;
-				if (rect.Top < num)
+				if (rect.Top < top)
 				{
-					num = rect.Top;
+					top = rect.Top;
 				}
-				if (rect.Bottom > num2)
+				if (rect.Bottom > bottom)
 				{
-					num2 = rect.Bottom;
+					bottom = rect.Bottom;
 				}
 			}
 			if (this.GroupMarginLeft == null)
@@ -519,11 +519,11 @@ namespace Obdenix.Designer.Controls
 			}
 			// The shaded area ends exactly at x and reaches Distance to the left. For x = 100 and
 			// Distance = 20 it covers 80 to 100.
-			this.GroupMarginLeft.Margin = new Thickness(x - context.Distance, num, 0.0, 0.0);
+			this.GroupMarginLeft.Margin = new Thickness(x - context.Distance, top, 0.0, 0.0);
 			this.GroupMarginLeft.Width = context.Distance;
 			// The extra 1.0 covers both end rows. For top 10 and bottom 50 the height is 41, not
 			// 40.
-			this.GroupMarginLeft.Height = num2 - num + 1.0;
+			this.GroupMarginLeft.Height = bottom - top + 1.0;
 			// Top and Left alignment make Margin act as an absolute offset inside LayoutRoot. Any
 			// other alignment would shift the area.
 			this.GroupMarginLeft.VerticalAlignment = VerticalAlignment.Top;
@@ -531,18 +531,18 @@ namespace Obdenix.Designer.Controls
 		}
 		protected void AddGroupMarginTop(Context context, BaselineItem[] items, double y)
 		{
-			double num = double.MaxValue;
-			double num2 = double.MinValue;
+			double left = double.MaxValue;
+			double right = double.MinValue;
 			foreach (Bounds bounds in Enumerable.Union(Enumerable.Select(items, (BaselineItem i) => i.Bounds), new Bounds[] { context.GroupBounds }))
 			{
 				Rect rect = bounds.ScaledValue;
-				if (rect.Left < num)
+				if (rect.Left < left)
 				{
-					num = rect.Left;
+					left = rect.Left;
 				}
-				if (rect.Right > num2)
+				if (rect.Right > right)
 				{
-					num2 = rect.Right;
+					right = rect.Right;
 				}
 			}
 			if (this.GroupMarginTop == null)
@@ -557,26 +557,26 @@ namespace Obdenix.Designer.Controls
 			}
 			// The shaded area ends at y and reaches Distance upward. For y = 60 and Distance = 15
 			// it covers 45 to 60.
-			this.GroupMarginTop.Margin = new Thickness(num, y - context.Distance, 0.0, 0.0);
-			this.GroupMarginTop.Width = num2 - num + 1.0;
+			this.GroupMarginTop.Margin = new Thickness(left, y - context.Distance, 0.0, 0.0);
+			this.GroupMarginTop.Width = right - left + 1.0;
 			this.GroupMarginTop.Height = context.Distance;
 			this.GroupMarginTop.VerticalAlignment = VerticalAlignment.Top;
 			this.GroupMarginTop.HorizontalAlignment = HorizontalAlignment.Left;
 		}
 		protected void AddGroupMarginRight(Context context, BaselineItem[] items, double x)
 		{
-			double num = double.MaxValue;
-			double num2 = double.MinValue;
+			double top = double.MaxValue;
+			double bottom = double.MinValue;
 			foreach (Bounds bounds in Enumerable.Union(Enumerable.Select(items, (BaselineItem i) => i.Bounds), new Bounds[] { context.GroupBounds }))
 			{
 				Rect rect = bounds.ScaledValue;
-				if (rect.Top < num)
+				if (rect.Top < top)
 				{
-					num = rect.Top;
+					top = rect.Top;
 				}
-				if (rect.Bottom > num2)
+				if (rect.Bottom > bottom)
 				{
-					num2 = rect.Bottom;
+					bottom = rect.Bottom;
 				}
 			}
 			if (this.GroupMarginRight == null)
@@ -591,26 +591,26 @@ namespace Obdenix.Designer.Controls
 			}
 			// Unlike the left margin, this one starts at x and reaches Distance to the right. For
 			// x = 100 and Distance = 20 it covers 100 to 120.
-			this.GroupMarginRight.Margin = new Thickness(x, num, 0.0, 0.0);
+			this.GroupMarginRight.Margin = new Thickness(x, top, 0.0, 0.0);
 			this.GroupMarginRight.Width = context.Distance;
-			this.GroupMarginRight.Height = num2 - num + 1.0;
+			this.GroupMarginRight.Height = bottom - top + 1.0;
 			this.GroupMarginRight.VerticalAlignment = VerticalAlignment.Top;
 			this.GroupMarginRight.HorizontalAlignment = HorizontalAlignment.Left;
 		}
 		protected void AddGroupMarginBottom(Context context, BaselineItem[] items, double y)
 		{
-			double num = double.MaxValue;
-			double num2 = double.MinValue;
+			double left = double.MaxValue;
+			double right = double.MinValue;
 			foreach (Bounds bounds in Enumerable.Union(Enumerable.Select(items, (BaselineItem i) => i.Bounds), new Bounds[] { context.GroupBounds }))
 			{
 				Rect rect = bounds.ScaledValue;
-				if (rect.Left < num)
+				if (rect.Left < left)
 				{
-					num = rect.Left;
+					left = rect.Left;
 				}
-				if (rect.Right > num2)
+				if (rect.Right > right)
 				{
-					num2 = rect.Right;
+					right = rect.Right;
 				}
 			}
 			if (this.GroupMarginBottom == null)
@@ -624,8 +624,8 @@ namespace Obdenix.Designer.Controls
 				this.LayoutRoot.Children.Add(this.GroupMarginBottom);
 			}
 			// The shaded area starts at y and reaches Distance downward.
-			this.GroupMarginBottom.Margin = new Thickness(num, y, 0.0, 0.0);
-			this.GroupMarginBottom.Width = num2 - num + 1.0;
+			this.GroupMarginBottom.Margin = new Thickness(left, y, 0.0, 0.0);
+			this.GroupMarginBottom.Width = right - left + 1.0;
 			this.GroupMarginBottom.Height = context.Distance;
 			this.GroupMarginBottom.VerticalAlignment = VerticalAlignment.Top;
 			this.GroupMarginBottom.HorizontalAlignment = HorizontalAlignment.Left;

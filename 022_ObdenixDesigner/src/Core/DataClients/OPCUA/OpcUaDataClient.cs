@@ -458,8 +458,8 @@ public class OpcUaDataClient : IDisposable
                 {
                     EventFieldList eventFieldList = (EventFieldList)args.NotificationValue;
                     VariantCollection eventFields = eventFieldList.EventFields;
-                    int num = 2;
-                    int num2 = 8;
+                    int eventTypeIndex = 2;
+                    int messageIndex = 8;
                     if (monitoredItem.Filter is EventFilter)
                     {
                         EventFilter eventFilter = (EventFilter)monitoredItem.Filter;
@@ -467,17 +467,17 @@ public class OpcUaDataClient : IDisposable
                         // clauses, so the "EventType" and "Message" fields are located by browse
                         // name. When no clause matches, the fixed positions 2 and 8 are used
                         // instead.
-                        int num3 = eventFilter.SelectClauses.FindIndex((SimpleAttributeOperand s) => s.BrowsePath.Any((QualifiedName p) => p.Name.Equals("EventType", StringComparison.InvariantCulture)));
-                        num = ((num3 >= 0) ? num3 : 2);
-                        int num4 = eventFilter.SelectClauses.FindIndex((SimpleAttributeOperand s) => s.BrowsePath.Any((QualifiedName p) => p.Name.Equals("Message", StringComparison.InvariantCulture)));
-                        num2 = ((num4 >= 0) ? num4 : 8);
+                        int eventTypeClauseIndex = eventFilter.SelectClauses.FindIndex((SimpleAttributeOperand s) => s.BrowsePath.Any((QualifiedName p) => p.Name.Equals("EventType", StringComparison.InvariantCulture)));
+                        eventTypeIndex = ((eventTypeClauseIndex >= 0) ? eventTypeClauseIndex : 2);
+                        int messageClauseIndex = eventFilter.SelectClauses.FindIndex((SimpleAttributeOperand s) => s.BrowsePath.Any((QualifiedName p) => p.Name.Equals("Message", StringComparison.InvariantCulture)));
+                        messageIndex = ((messageClauseIndex >= 0) ? messageClauseIndex : 8);
                     }
 
                     // The event type NodeId is read back from the server so the text shows its
                     // display name, e.g. "<event type name>: '<message>'". This needs a connected
                     // session, because ReadNode calls CheckConnection first.
-                    NodeId nodeId = eventFields[num].Value as NodeId;
-                    value = ReadNode(nodeId).DisplayName.Text + ": '" + ((object)eventFields[num2].Value).ToString() + "'";
+                    NodeId nodeId = eventFields[eventTypeIndex].Value as NodeId;
+                    value = ReadNode(nodeId).DisplayName.Text + ": '" + ((object)eventFields[messageIndex].Value).ToString() + "'";
                 }
                 else
                 {

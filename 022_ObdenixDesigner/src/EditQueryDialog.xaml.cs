@@ -629,9 +629,9 @@ namespace Obdenix.Designer
             }
         });
 
-        private void EnableDisableStep(object step, bool flag)
+        private void EnableDisableStep(object step, bool enable)
         {
-            var args = ResourcesHelper.GetValue(flag ? "EditQueryDialog_EnablingAStepMayCauseErrorsInFollowingStepsDuringProcessing_" :
+            var args = ResourcesHelper.GetValue(enable ? "EditQueryDialog_EnablingAStepMayCauseErrorsInFollowingStepsDuringProcessing_" :
                 "EditQueryDialog_DisablingAStepMayCauseErrorsInFollowingStepsDuringProcessing_", "\n\n");
 
             if (!MessageBoxHelper.Confirm(this, args))
@@ -648,7 +648,7 @@ namespace Obdenix.Designer
 
             if (step is QueryListElementAppliedStepInfo appliedStepInfo)
             {
-                appliedStepInfo.IsEnabled = flag;
+                appliedStepInfo.IsEnabled = enable;
             }
 
             // The whole flow is rerun so that the error state reflects the new enabled set.
@@ -656,7 +656,7 @@ namespace Obdenix.Designer
 
             // After disabling, the last step is selected instead of the disabled one, because a
             // disabled step has no result of its own to preview.
-            QueryAppliedSelectedStep = flag ? step : QueryAppliedSteps[^1];
+            QueryAppliedSelectedStep = enable ? step : QueryAppliedSteps[^1];
         }
 
         private void OnEnableAppliedStepButtonClick(object sender, RoutedEventArgs e)

@@ -271,14 +271,14 @@ namespace Obdenix.Designer.Controls
                 else
                 {
                     // parse rules - parse once before iteration
-                    var num = 1;
+                    var templateNumber = 1;
                     // Rules are parsed once into a map keyed Template1, Template2 and so on, in
                     // the order of RuleBasedTemplates, so the key each rule reports always points
                     // back to its own template.
                     var ruleBasedTemplatesMap = new Dictionary<string, Tuple<TemplateInfo, ObdenixTemplateSelectorBlockCollection>>();
                     foreach (var rbt in Model.RuleBasedTemplates)
                     {
-                        var name = $"Template{num++}";
+                        var name = $"Template{templateNumber++}";
                         ruleBasedTemplatesMap.Add(name, new Tuple<TemplateInfo, ObdenixTemplateSelectorBlockCollection>(
                             rbt.Template, ObdenixTemplateSelectorBlockCollection.Parse($"{name}#{rbt.Rules}")));
                     }

@@ -183,14 +183,14 @@ namespace Obdenix.Designer.Controls
             }
             else
             {
-                var flag = false;
+                var isHorizontalThumb = false;
 
                 if ((thumb == ResizeThumbs.CenterLeft) || (thumb == ResizeThumbs.CenterRight))
                 {
-                    flag = true;
+                    isHorizontalThumb = true;
                 }
 
-                if (flag)
+                if (isHorizontalThumb)
                 {
                     var width = ((System.Windows.Controls.Grid)this.BaseControl.Items[0]).Width;
 

@@ -46,7 +46,7 @@ namespace Obdenix.Designer.Controls
             try
             {
                 bool isChecked = this.InputCheckBox.IsChecked.GetValueOrDefault();
-                bool flag = true;
+                bool allSeriesAllowed = true;
                 // Only switching on is checked; switching off, or a chart with no series, is
                 // always accepted.
                 if (isChecked && this.ChartSeries != null && this.ChartSeries.Count > 0)
@@ -57,13 +57,13 @@ namespace Obdenix.Designer.Controls
                         {
                             if (!TimeAxisPropertyEditor._allowedSeriesTypes.Contains(enumerator.Current.GetType()))
                             {
-                                flag = false;
+                                allSeriesAllowed = false;
                                 break;
                             }
                         }
                     }
                 }
-                if (flag)
+                if (allSeriesAllowed)
                 {
                     this.Value = isChecked;
                 }

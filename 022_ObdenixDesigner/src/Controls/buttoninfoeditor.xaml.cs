@@ -92,11 +92,11 @@ namespace Obdenix.Designer.Controls
                     // assignment starts from this copy, so the first reset is lost: with Left=4
                     // and Right=6 the result is Left=4, Right=0.
                     Thickness iconPadding = buttonInfo.IconPadding;
-                    bool buttonInfoIconPosition = (buttonInfo.IconPosition == DataModels.ButtonInfoIconPositions.Top) | (buttonInfo.IconPosition == DataModels.ButtonInfoIconPositions.Bottom);
-                    bool flag2 = (buttonInfo.IconPosition == DataModels.ButtonInfoIconPositions.Left) | (buttonInfo.IconPosition == DataModels.ButtonInfoIconPositions.Right);
+                    bool isVerticalIconPosition = (buttonInfo.IconPosition == DataModels.ButtonInfoIconPositions.Top) | (buttonInfo.IconPosition == DataModels.ButtonInfoIconPositions.Bottom);
+                    bool isHorizontalIconPosition = (buttonInfo.IconPosition == DataModels.ButtonInfoIconPositions.Left) | (buttonInfo.IconPosition == DataModels.ButtonInfoIconPositions.Right);
                     // Vertical icon layouts drop horizontal paddings; horizontal layouts below
                     // drop vertical ones.
-                    if (buttonInfoIconPosition)
+                    if (isVerticalIconPosition)
                     {
 
 
@@ -115,7 +115,7 @@ namespace Obdenix.Designer.Controls
 
                     }
 
-                    if (flag2)
+                    if (isHorizontalIconPosition)
                     {
 
                         if (buttonInfo.IconPadding.Top > 0)

@@ -167,12 +167,12 @@ namespace Obdenix.Designer.Controls
             {
                 OwnerWindow.TryRunWithDispatcher(delegate
                 {
-                    bool flag = false;
+                    bool clearName = false;
                     if (ObdenixProject.Package.ContainsControlUsedInScriptFileNames(ControlName.Text))
                     {
                         if (MessageBoxHelper.Confirm(OwnerWindow, ResourcesHelper.GetValue("EditorLogicSection_ControlName_0_IsStillInUse_DoYouReallyWantToDeleteControlName", ControlName.Text)))
                         {
-                            flag = true;
+                            clearName = true;
                         }
                         else
                         {
@@ -181,10 +181,10 @@ namespace Obdenix.Designer.Controls
                     }
                     else
                     {
-                        flag = true;
+                        clearName = true;
                     }
 
-                    if (flag)
+                    if (clearName)
                     {
                         // Clears the text box and the model name together so the cleared name is
                         // not restored on lost focus.

@@ -24,8 +24,7 @@ namespace Obdenix.Designer.DataModels
         /// </summary>
         internal async Task<bool> ExecuteAsync()
         {
-            bool flag = await Task.FromResult<bool>(false).ConfigureAwait(false);
-            return flag;
+            return await Task.FromResult<bool>(false).ConfigureAwait(false);
         }
 
         internal void Clear()
@@ -46,14 +45,14 @@ namespace Obdenix.Designer.DataModels
                 throw new InvalidOperationException();
             }
 
-            int num = 0;
+            int instructionCount = 0;
             using (List<ObdenixDataListInstruction>.Enumerator enumerator = this.ListInstructions.GetEnumerator())
             {
                 while (enumerator.MoveNext())
                 {
                     ObdenixDataListInstruction obdenixDataListInstruction = enumerator.Current;
                     obdenixDataListInstruction.Validate();
-                    num++;
+                    instructionCount++;
                 }
             }
 
@@ -63,12 +62,12 @@ namespace Obdenix.Designer.DataModels
                 {
                     ObdenixDataScalarInstruction obdenixDataScalarInstruction = enumerator.Current;
                     obdenixDataScalarInstruction.Validate();
-                    num++;
+                    instructionCount++;
                 }
             }
 
-            // num counts instructions in both lists, so one instruction of either kind is enough.
-            if (num == 0)
+            // The count covers instructions in both lists, so one instruction of either kind is enough.
+            if (instructionCount == 0)
             {
                 throw new InvalidOperationException();
             }

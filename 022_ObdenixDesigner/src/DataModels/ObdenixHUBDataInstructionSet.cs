@@ -21,8 +21,7 @@ namespace Obdenix.Designer.DataModels
         /// </summary>
         internal async Task<bool> ExecuteAsync()
         {
-            bool flag = await Task.FromResult<bool>(false).ConfigureAwait(false);
-            return flag;
+            return await Task.FromResult<bool>(false).ConfigureAwait(false);
         }
 
         internal void Clear()
@@ -41,18 +40,18 @@ namespace Obdenix.Designer.DataModels
                 throw new InvalidOperationException();
             }
 
-            int num = 0;
+            int instructionCount = 0;
             using (List<ObdenixHUBDataListInstruction>.Enumerator enumerator = this.ListInstructions.GetEnumerator())
             {
                 while (enumerator.MoveNext())
                 {
                     ObdenixHUBDataListInstruction obdenixHUBDataListInstruction = enumerator.Current;
                     obdenixHUBDataListInstruction.Validate();
-                    num++;
+                    instructionCount++;
                 }
             }
 
-            if (num == 0)
+            if (instructionCount == 0)
             {
                 throw new InvalidOperationException();
             }

@@ -85,10 +85,10 @@ namespace Obdenix.Designer.DataModels
             int maxRows)
         {
             // A maxRows of 0 means all rows. For example, with 10 items, 0 gives 10 rows and 3
-            // gives 3 rows. A negative value stops after the first row, because num (1) is already
-            // at least maxRows.
+            // gives 3 rows. A negative value stops after the first row, because the row count (1) is
+            // already at least maxRows.
             maxRows = maxRows == 0 ? resp.ListData.First().Items.Length : maxRows;
-            int num = 0;
+            int rowCount = 0;
             foreach (ObdenixApiDataSourceRow current1 in resp.ListData.First().Items)
             {
                 System.Data.DataRow row = table.NewRow();
@@ -103,8 +103,8 @@ namespace Obdenix.Designer.DataModels
                 }
 
                 table.Rows.Add(row);
-                ++num;
-                if (num >= maxRows)
+                ++rowCount;
+                if (rowCount >= maxRows)
                 {
                     break;
                 }

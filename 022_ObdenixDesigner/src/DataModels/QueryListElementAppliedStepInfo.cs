@@ -134,16 +134,16 @@ namespace Obdenix.Designer.DataModels
         {
             // GetCustomAttribute is called with inherit false, so a subclass does not inherit its
             // base type's display name.
-            string text = GetType().GetCustomAttribute<DisplayNameAttribute>(false)?.DisplayName ?? GetTypeID().SplitOnCapitalLetters();
+            string displayName = GetType().GetCustomAttribute<DisplayNameAttribute>(false)?.DisplayName ?? GetTypeID().SplitOnCapitalLetters();
             if (addExtraText)
             {
-                string text2 = GetDisplayNameExtraText();
-                if (!text2.IsNullOrEmpty())
+                string extraText = GetDisplayNameExtraText();
+                if (!extraText.IsNullOrEmpty())
                 {
-                    text += $" ({text2})";
+                    displayName += $" ({extraText})";
                 }
             }
-            return text;
+            return displayName;
         }
 
         public bool HasAssociatedDialog()

@@ -107,25 +107,25 @@ internal sealed class CefRasterScaleTracker
 		}
 		// Without a zoom ancestor the content scale counts as 1. Example: ContentScale 1.5 ×
 		// DpiScaleX 1.25 = 1.875.
-		double num = (_zoomControl?.ContentScale ?? 1.0) * VisualTreeHelper.GetDpi(_owner).DpiScaleX;
+		double rasterScale = (_zoomControl?.ContentScale ?? 1.0) * VisualTreeHelper.GetDpi(_owner).DpiScaleX;
 		// A NaN, infinite or non-positive product leaves the current scale in place.
-		if (double.IsNaN(num) || double.IsInfinity(num) || num <= 0.0)
+		if (double.IsNaN(rasterScale) || double.IsInfinity(rasterScale) || rasterScale <= 0.0)
 		{
 			return;
 		}
 		// Clamped to 1..3, so 0.5 becomes 1.0 and 4.2 becomes 3.0.
-		num = Math.Min(Math.Max(num, 1.0), 3.0);
+		rasterScale = Math.Min(Math.Max(rasterScale, 1.0), 3.0);
 		// _appliedScale starts at 0, so the first valid result always passes this check, since it
 		// is at least 1.
-		if (Math.Abs(num - _appliedScale) < 0.05)
+		if (Math.Abs(rasterScale - _appliedScale) < 0.05)
 		{
 			return;
 		}
 		// Recorded before the browser is initialized, so later comparisons use the pending value.
-		_appliedScale = num;
+		_appliedScale = rasterScale;
 		if (browser.IsBrowserInitialized)
 		{
-			browser.NotifyDpiChange((float)num);
+			browser.NotifyDpiChange((float)rasterScale);
 		}
 		else
 		{

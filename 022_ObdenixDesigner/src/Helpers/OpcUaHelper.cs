@@ -1488,19 +1488,19 @@ namespace Obdenix.Designer.Helpers
                     }
                     else
                     {
-                        var flag = false;
+                        var alreadyAdded = false;
                         // Skips references whose node id is already among the parent's children,
                         // so duplicates returned by the server appear once.
                         foreach (var child in parent.Children)
                         {
                             if (child.Reference != null && child.Reference.NodeId == referenceDescription.NodeId)
                             {
-                                flag = true;
+                                alreadyAdded = true;
                                 break;
                             }
                         }
 
-                        if (!flag)
+                        if (!alreadyAdded)
                         {
                             var node = TreeViewObjectNode.Create(parent, referenceDescription, context);
                             var refNodeId = referenceDescription.NodeId;

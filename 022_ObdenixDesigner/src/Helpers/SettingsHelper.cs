@@ -90,11 +90,11 @@ internal static class SettingsHelper
         try
         {
             var currentSection = currentConfig.GetSection("userSettings/Obdenix.Designer.Properties.Settings") as ClientSettingsSection;
-            var flag = currentSection?.Settings.Get("IsConfigFileTransferredFromOldToNewPath");
+            var transferredSetting = currentSection?.Settings.Get("IsConfigFileTransferredFromOldToNewPath");
 
             // The flag is compared as raw inner XML against exactly "true". Once it is set, the
             // move is never attempted again for this config.
-            if (flag != null && flag.Value.ValueXml.InnerXml == "true")
+            if (transferredSetting != null && transferredSetting.Value.ValueXml.InnerXml == "true")
             {
                 return;
             }

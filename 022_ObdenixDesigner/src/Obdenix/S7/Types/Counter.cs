@@ -30,16 +30,16 @@ namespace Obdenix.S7.Types
         public static byte[] ToByteArray(ushort value)
         {
             byte[] data = new byte[2];
-            // Writes high byte first: 4660 gives data[1] = 0x34, then num drops to 4608 and
-            // data[0] = 0x12.
+            // Writes high byte first: 4660 gives data[1] = 0x34, then the remaining value drops to
+            // 4608 and data[0] = 0x12.
             int n = 2;
-            long num = value;
+            long remaining = value;
             for (int index = 0; index < n; ++index)
             {
                 long place = (long)Math.Pow(256, index);
-                long result = num / place;
+                long result = remaining / place;
                 data[n - index - 1] = (byte)(result & 255);
-                num -= data[n - index - 1] * place;
+                remaining -= data[n - index - 1] * place;
             }
             return data;
         }

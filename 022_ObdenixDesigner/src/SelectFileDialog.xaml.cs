@@ -909,22 +909,22 @@ namespace Obdenix.Designer
                 // not read and ReloadInterval stays as it was passed in.
                 if (ReloadInterval >= 0)
                 {
-                    int num;
+                    int interval;
                     // Empty or whitespace text counts as 0. Any text that is not an integer, such
                     // as "1.5" or "abc", is rejected.
-                    if (!int.TryParse(ReloadIntervalTextBox.Text.IsNullOrWhiteSpace() ? "0" : ReloadIntervalTextBox.Text, out num))
+                    if (!int.TryParse(ReloadIntervalTextBox.Text.IsNullOrWhiteSpace() ? "0" : ReloadIntervalTextBox.Text, out interval))
                     {
                         MessageBoxHelper.ShowError(this, ResourcesHelper.GetValue("_General_ReloadIntervalIsNotValid_"));
                         return;
                     }
                     // 0 is accepted and any value of 2 or more is accepted. 1 and every negative
                     // number are rejected, so -5 fails here just as 1 does.
-                    if (num != 0 && num < 2)
+                    if (interval != 0 && interval < 2)
                     {
                         MessageBoxHelper.ShowError(this, ResourcesHelper.GetValue("_General_ReloadIntervalMustNotBeLessThan2Seconds_"));
                         return;
                     }
-                    ReloadInterval = num;
+                    ReloadInterval = interval;
                 }
 
                 DialogResult = true;

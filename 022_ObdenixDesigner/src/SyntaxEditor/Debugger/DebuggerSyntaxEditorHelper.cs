@@ -18,15 +18,15 @@ internal static class DebuggerSyntaxEditorHelper
 {
 	private static IAstNode? FindContainingStatement(ILLParseData parseData, TextSnapshotOffset snapshotOffset)
 	{
-		var num = snapshotOffset.Offset;
+		var offset = snapshotOffset.Offset;
 		if (parseData.Snapshot != null)
 		{
 			// Offsets come from whatever snapshot the caller holds; the AST was built from the
 			// parse snapshot, so the offset is translated first or the node lookup would land on
 			// shifted text.
-			num = (int)snapshotOffset.TranslateTo(parseData.Snapshot!, default(TextOffsetTrackingMode));
+			offset = (int)snapshotOffset.TranslateTo(parseData.Snapshot!, default(TextOffsetTrackingMode));
 		}
-		for (var parseNode = parseData.Ast.FindDescendantNode(num); parseNode != null; parseNode = parseNode.Parent)
+		for (var parseNode = parseData.Ast.FindDescendantNode(offset); parseNode != null; parseNode = parseNode.Parent)
 		{
 			var astNode = parseNode;
 			if (astNode != null)
@@ -136,10 +136,10 @@ internal static class DebuggerSyntaxEditorHelper
 		{
 			if (current.Tag.IsEnabled)
 			{
-				var num = current.VersionRange.Translate(document!.CurrentSnapshot).StartPosition.Line;
+				var lineIndex = current.VersionRange.Translate(document!.CurrentSnapshot).StartPosition.Line;
 				// Editor line indexes are zero-based; callers get one-based line numbers, e.g.
 				// index 4 is reported as 5.
-				yield return num + 1;
+				yield return lineIndex + 1;
 			}
 		}
 	}

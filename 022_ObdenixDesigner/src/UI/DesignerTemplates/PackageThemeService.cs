@@ -343,14 +343,14 @@ internal static class PackageThemeService
 		}
 
 		// Step 5: Calculate color frequencies for each section
-		var list1 = styleColors
+		var styleColorItems = styleColors
 			.SelectMany(a => a.Colors)
 			.GroupBy(a => a.Key, StringComparer.InvariantCultureIgnoreCase)
 			.Select(a => new ProjectColorItem(a.Key, a.Count(), null))
 			.OrderByDescending(a => a.Count)
 			.ToList();
 
-		var list2 = screenColors
+		var screenColorItems = screenColors
 			.SelectMany(a => a.Colors)
 			.GroupBy(a => a.Key, StringComparer.InvariantCultureIgnoreCase)
 			.Select(a => new ProjectColorItem(a.Key, a.Count(), null))
@@ -358,15 +358,15 @@ internal static class PackageThemeService
 			.ToList();
 
 		// Step 6: Remove screen colors that already appear in styles
-		var list3 = new List<ProjectColorItem>(list2);
+		var screenColorItemsCopy = new List<ProjectColorItem>(screenColorItems);
 
-		foreach (ProjectColorItem colorItem in list3)
+		foreach (ProjectColorItem colorItem in screenColorItemsCopy)
 		{
 			// A screen colour that also appears in a style is dropped from the screen section, so
 			// each colour appears once in the result and the style section wins.
-			if (list1.Any(a => a.Color.Equals(colorItem.Color, StringComparison.InvariantCultureIgnoreCase)))
+			if (styleColorItems.Any(a => a.Color.Equals(colorItem.Color, StringComparison.InvariantCultureIgnoreCase)))
 			{
-				list2.Remove(colorItem);
+				screenColorItems.Remove(colorItem);
 			}
 		}
 
@@ -375,9 +375,9 @@ internal static class PackageThemeService
 		screenColors.AddRange(colorProps);
 
 		// Step 8: Merge and organize category lists
-		list2.InsertRange(0, list1);
+		screenColorItems.InsertRange(0, styleColorItems);
 
-		return (list2, projColors, screenColors);
+		return (screenColorItems, projColors, screenColors);
 	}
 
 	/// <summary>
@@ -465,9 +465,9 @@ internal static class PackageThemeService
 					// all eight digits: "#ffff0000". "Transparent" is 0x00FFFFFF, which prints as
 					// "#ffffff" and drops the zero alpha. The result is lower case, so later
 					// comparisons must ignore case.
-					int num = Color.FromName(col).ToArgb();
-					if (num != 0)
-						col = "#" + $"{num:x6}";
+					int argb = Color.FromName(col).ToArgb();
+					if (argb != 0)
+						col = "#" + $"{argb:x6}";
 					rawColors[i] = col;
 				}
 

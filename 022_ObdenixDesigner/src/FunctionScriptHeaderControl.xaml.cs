@@ -19,7 +19,7 @@ namespace Obdenix.Designer
 
         private void OnSettingsButtonClick(object sender, RoutedEventArgs e)
         {
-            this.OpenSettingsRequested?.Invoke((object)this, System.EventArgs.Empty);
+            this.OpenSettingsRequested?.Invoke(this, System.EventArgs.Empty);
         }
     }
 }

@@ -38,8 +38,8 @@ namespace Obdenix.Designer.Controls
         static ButtonItem()
         {
             // Empty-string default, so the caption is never null until a model value is applied.
-            TextProperty = System.Windows.DependencyProperty.Register("Text", typeof(string), typeof(ButtonItem), new System.Windows.PropertyMetadata((object)string.Empty));
-            System.Windows.FrameworkElement.DefaultStyleKeyProperty.OverrideMetadata(typeof(ButtonItem), (System.Windows.PropertyMetadata)new System.Windows.FrameworkPropertyMetadata((object)typeof(ButtonItem)));
+            TextProperty = System.Windows.DependencyProperty.Register("Text", typeof(string), typeof(ButtonItem), new System.Windows.PropertyMetadata(string.Empty));
+            System.Windows.FrameworkElement.DefaultStyleKeyProperty.OverrideMetadata(typeof(ButtonItem), new System.Windows.FrameworkPropertyMetadata(typeof(ButtonItem)));
         }
 
         /// <summary>

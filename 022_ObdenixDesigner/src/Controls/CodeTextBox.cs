@@ -284,7 +284,7 @@ namespace Obdenix.Designer.Controls
         public bool HideBinButton
         {
             get => (bool)this.GetValue(CodeTextBox.HideBinButtonProperty);
-            set => this.SetValue(CodeTextBox.HideBinButtonProperty, (object)value);
+            set => this.SetValue(CodeTextBox.HideBinButtonProperty, value);
         }
 
         public SimpleScriptInfo SimpleScript { get; set; }

@@ -32,7 +32,7 @@ namespace Obdenix.Designer.Controls
 
             set
             {
-                this.SetValue(ControlValueBindingEditor.ModelProperty, (object)value);
+                this.SetValue(ControlValueBindingEditor.ModelProperty, value);
             }
         }
 
@@ -107,7 +107,7 @@ namespace Obdenix.Designer.Controls
 
             set
             {
-                this.SetValue(ControlValueBindingEditor.DataInfoTypeProperty, (object)value);
+                this.SetValue(ControlValueBindingEditor.DataInfoTypeProperty, value);
             }
         }
 
@@ -126,7 +126,7 @@ namespace Obdenix.Designer.Controls
 
             set
             {
-                this.SetValue(ControlValueBindingEditor.IgnoreDatasourcesProperty, (object)value);
+                this.SetValue(ControlValueBindingEditor.IgnoreDatasourcesProperty, value);
             }
         }
 

@@ -55,7 +55,7 @@ internal class SizeChrome : DesignerChrome
         // The theme's SizeChrome style must supply WidthGrid, WidthText, HeightGrid and
         // HeightText.
         DefaultStyleKeyProperty.OverrideMetadata(typeof (SizeChrome),
-            new FrameworkPropertyMetadata((object)typeof (SizeChrome)));
+            new FrameworkPropertyMetadata(typeof (SizeChrome)));
     }
 
 

@@ -53,7 +53,7 @@ internal class SizeGroupChrome : DesignerGroupChrome
     static SizeGroupChrome()
     {
         DefaultStyleKeyProperty.OverrideMetadata(typeof (SizeGroupChrome),
-            new FrameworkPropertyMetadata((object)typeof (SizeGroupChrome)));
+            new FrameworkPropertyMetadata(typeof (SizeGroupChrome)));
     }
 
 

@@ -32,7 +32,7 @@ namespace Obdenix.Designer.Controls
 
 		public new object Source
 		{
-			get { return (object)GetValue(SourceProperty); }
+			get { return GetValue(SourceProperty); }
 			set { SetValue(SourceProperty, value); }
 		}
 

@@ -27,7 +27,7 @@ namespace Obdenix.Designer.Controls
 
         private void OnOpenDialogButtonClick(object sender, RoutedEventArgs e)
         {
-            Window window1 = Window.GetWindow((DependencyObject)this);
+            Window window1 = Window.GetWindow(this);
             WindowExtensions.TryRunWithDispatcher(window1, (System.Action)(() =>
             {
                 // The dialog edits the bound object's tiles directly; a non-LiveTileBoxInfo object

@@ -72,7 +72,7 @@ namespace Obdenix.Designer.Controls
                     // Reverts the box instead of writing Value, so the model keeps a false time
                     // axis and the user gets a warning.
                     this.InputCheckBox.IsChecked = new bool?(false);
-                    MessageBoxHelper.ShowWarning(Window.GetWindow((System.Windows.DependencyObject)this), ResourcesHelper.GetValue("TimeAxisPropertyEditor_NotPossibleToSetTimeAxis"));
+                    MessageBoxHelper.ShowWarning(Window.GetWindow(this), ResourcesHelper.GetValue("TimeAxisPropertyEditor_NotPossibleToSetTimeAxis"));
                 }
             }
             finally

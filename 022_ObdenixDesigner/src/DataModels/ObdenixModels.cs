@@ -145,7 +145,7 @@ namespace Obdenix.Designer.DataModels
             ObdenixApiDataSourceRow row,
             System.Data.DataColumn column)
         {
-            object value = (object)null;
+            object value = null;
             foreach (ObdenixApiDataSourceCell cell in row)
             {
                 if (cell.Column.Equals(column.Caption,
@@ -174,19 +174,19 @@ namespace Obdenix.Designer.DataModels
         {
             if (type == typeof(bool))
             {
-                return (object)false;
+                return false;
             }
 
             if (type == typeof(double))
             {
                 // This boxes an int 0, not 0.0. DataRow converts it when it is stored in a double
                 // column.
-                return (object)0;
+                return 0;
             }
 
             if (type == typeof(string))
             {
-                return (object)string.Empty;
+                return string.Empty;
             }
 
             // Only bool, double and string have defaults; any other type throws.

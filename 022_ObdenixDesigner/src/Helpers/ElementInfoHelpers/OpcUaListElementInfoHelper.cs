@@ -99,7 +99,7 @@ namespace Obdenix.Designer.Helpers.ElementInfoHelpers
             {
                 // Rows are matched by the node id's text; with no break, the last matching row
                 // wins.
-                if (row[nodeIdColumn].Equals(((object)nodeId).ToString()))
+                if (row[nodeIdColumn].Equals(nodeId.ToString()))
                 {
                     currentRow = row;
                 }

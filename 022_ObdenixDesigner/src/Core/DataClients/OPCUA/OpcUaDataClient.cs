@@ -477,7 +477,7 @@ public class OpcUaDataClient : IDisposable
                     // display name, e.g. "<event type name>: '<message>'". This needs a connected
                     // session, because ReadNode calls CheckConnection first.
                     NodeId nodeId = eventFields[eventTypeIndex].Value as NodeId;
-                    value = ReadNode(nodeId).DisplayName.Text + ": '" + ((object)eventFields[messageIndex].Value).ToString() + "'";
+                    value = ReadNode(nodeId).DisplayName.Text + ": '" + eventFields[messageIndex].Value.ToString() + "'";
                 }
                 else
                 {

@@ -160,15 +160,15 @@ namespace Obdenix.Designer.Controls
                 parent = parentOf(parent);
             }
         }
-        private void SetChildrenMatch(ObservableCollection<SnippetNodeItem> nodes, bool flag)
+        private void SetChildrenMatch(ObservableCollection<SnippetNodeItem> nodes, bool isMatched)
         {
             foreach (var node in nodes)
             {
-                node.IsMatched = flag;
-                node.IsExpanded = flag;
+                node.IsMatched = isMatched;
+                node.IsExpanded = isMatched;
                 if (node.Children.Count > 0)
                 {
-                    SetChildrenMatch(node.Children, flag);
+                    SetChildrenMatch(node.Children, isMatched);
                 }
             }
         }

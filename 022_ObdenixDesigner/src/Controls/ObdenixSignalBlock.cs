@@ -643,7 +643,7 @@ namespace Obdenix.Designer.Controls {
                             }
                         }
                     }
-                    else if (Value is bool flag) {
+                    else if (Value is bool boolValue) {
                         for (int j = 0; j < SignalList.Count; j++) {
                             var signal = SignalList[j];
                             foreach (var item in signal.Rules.ForBooleans) {
@@ -651,10 +651,10 @@ namespace Obdenix.Designer.Controls {
                                 // bool.TryParse accepts "True" or "False" in any case; any other
                                 // text disables that rule. Only EQ and NE are applied to booleans.
                                 if (bool.TryParse(item.Value, out value)) {
-                                    if (item.Operator == ObdenixSignalOperator.EQ && flag == value) {
+                                    if (item.Operator == ObdenixSignalOperator.EQ && boolValue == value) {
                                         newSignalTypes[j] = item.Type;
                                     }
-                                    else if (item.Operator == ObdenixSignalOperator.NE && flag != value) {
+                                    else if (item.Operator == ObdenixSignalOperator.NE && boolValue != value) {
                                         newSignalTypes[j] = item.Type;
                                     }
                                 }

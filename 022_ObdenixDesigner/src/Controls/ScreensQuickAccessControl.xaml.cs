@@ -75,9 +75,9 @@ namespace Obdenix.Designer.Controls
             ((ScreensQuickAccessControl)d).IsDesignerLoadedAndShownChanged((bool)e.NewValue);
         }
 
-        protected virtual void IsDesignerLoadedAndShownChanged(bool flag)
+        protected virtual void IsDesignerLoadedAndShownChanged(bool isLoadedAndShown)
         {
-            if (flag)
+            if (isLoadedAndShown)
             {
                 LoadData();
             }            

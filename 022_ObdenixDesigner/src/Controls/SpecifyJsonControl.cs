@@ -52,14 +52,14 @@ internal partial class SpecifyJsonControl : UserControl
             JPathTextBox.Text = AsJPath(JsonDataObject.JPath);
             UseFullPathForColumnNamingCheckBox.IsChecked = JsonDataObject.UseFullPathForColumnNaming;
 
-            if (JsonDataObject is JSonListElementInfo list01)
+            if (JsonDataObject is JSonListElementInfo listElement)
             {
                 // A non-numeric or empty MaxItems string shows as 0 rows.
-                MaxRowsTextBox.MaxRows = int.TryParse(list01.MaxItems, out var maxRows) ? maxRows : 0;
+                MaxRowsTextBox.MaxRows = int.TryParse(listElement.MaxItems, out var maxRows) ? maxRows : 0;
             }
-            else if (JsonDataObject is QueryListElementAppliedStepParseTableFromJsonInfo list02)
+            else if (JsonDataObject is QueryListElementAppliedStepParseTableFromJsonInfo appliedStep)
             {
-                MaxRowsTextBox.MaxRows = list02.MaxItems;
+                MaxRowsTextBox.MaxRows = appliedStep.MaxItems;
             }
 
             SkipRowsTextBox.Text = JsonDataObject.SkipRows.ToString(CultureInfo.InvariantCulture);
@@ -83,13 +83,13 @@ internal partial class SpecifyJsonControl : UserControl
         JsonDataObject.JPath = CleanJPath(JPathTextBox.Text);
         JsonDataObject.UseFullPathForColumnNaming = UseFullPathForColumnNamingCheckBox.IsChecked.GetValueOrDefault();
 
-        if (JsonDataObject is JSonListElementInfo list01)
+        if (JsonDataObject is JSonListElementInfo listElement)
         {
-            list01.MaxItems = MaxRowsTextBox.MaxRows.ToString();
+            listElement.MaxItems = MaxRowsTextBox.MaxRows.ToString();
         }
-        else if (JsonDataObject is QueryListElementAppliedStepParseTableFromJsonInfo list02)
+        else if (JsonDataObject is QueryListElementAppliedStepParseTableFromJsonInfo appliedStep)
         {
-            list02.MaxItems = MaxRowsTextBox.MaxRows;
+            appliedStep.MaxItems = MaxRowsTextBox.MaxRows;
         }
 
         // Non-numeric skip text is stored as 0.

@@ -43,13 +43,13 @@ internal partial class SpecifyXmlControl : UserControl
             PathTextBox.Text = XmlDataObject.ElementName;
 
             // A non-numeric or empty MaxItems string shows as 0 rows.
-            if (XmlDataObject is XmlListElementInfo list01)
+            if (XmlDataObject is XmlListElementInfo listElement)
             {
-                MaxRowsTextBox.MaxRows = int.TryParse(list01.MaxItems, out var maxRows) ? maxRows : 0;
+                MaxRowsTextBox.MaxRows = int.TryParse(listElement.MaxItems, out var maxRows) ? maxRows : 0;
             }
-            else if (XmlDataObject is QueryListElementAppliedStepParseTableFromXmlInfo list02)
+            else if (XmlDataObject is QueryListElementAppliedStepParseTableFromXmlInfo appliedStep)
             {
-                MaxRowsTextBox.MaxRows = list02.MaxItems;
+                MaxRowsTextBox.MaxRows = appliedStep.MaxItems;
             }
         });
     }

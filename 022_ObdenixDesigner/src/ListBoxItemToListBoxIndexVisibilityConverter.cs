@@ -44,8 +44,8 @@ namespace Obdenix.Designer
                     break;
                 // A XAML ConverterParameter arrives as a string, so it is parsed as well as taken
                 // as an int.
-                case string s when int.TryParse(s, out int num):
-                    baseIndex = num;
+                case string s when int.TryParse(s, out int parsedIndex):
+                    baseIndex = parsedIndex;
                     break;
             }
 

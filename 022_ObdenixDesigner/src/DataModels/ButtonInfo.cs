@@ -131,9 +131,9 @@ internal class ButtonInfo : ControlInfo, IFontBasedControl
             SetProperty<ResourceInfo>(null, ref _iconResource, "IconResource");
             if (value != null && value.Contains(';'))
             {
-                string[] array = value.Split(';');
-                SetProperty(array[1], ref _iconName, "IconName");
-                SetProperty(array[0], ref _iconXaml, "IconXaml");
+                string[] iconParts = value.Split(';');
+                SetProperty(iconParts[1], ref _iconName, "IconName");
+                SetProperty(iconParts[0], ref _iconXaml, "IconXaml");
             }
             else
             {

@@ -120,10 +120,10 @@ namespace Obdenix.Designer.DataModels
 			{
 				// RemoveEmptyEntries drops gaps, so "a||b" or a trailing '|' yields two entries,
 				// not empty ones.
-				string[] array = Source.Split(new char[1] { '|' }, StringSplitOptions.RemoveEmptyEntries);
-				for (int i = 0; i < array.Length; i++)
+				string[] entries = Source.Split(new char[1] { '|' }, StringSplitOptions.RemoveEmptyEntries);
+				for (int i = 0; i < entries.Length; i++)
 				{
-					string id = array[i];
+					string id = entries[i];
 					// With no package in the context, every entry skips the lookup and is treated
 					// as a path.
 					ResourceInfo byId = packageInfo?.Resources.GetById(id);

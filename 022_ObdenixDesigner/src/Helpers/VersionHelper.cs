@@ -28,10 +28,10 @@ public static class VersionHelper
 
         try
         {
-            var array = versionObjectString.Split('.');
+            var parts = versionObjectString.Split('.');
             // Exactly five dot-separated parts count as a plain version string, e.g. "1.2.3.4.5";
             // anything else is parsed as JSON.
-            if (array.Length == 5)
+            if (parts.Length == 5)
             {
                 // version string
                 val = versionObjectString;

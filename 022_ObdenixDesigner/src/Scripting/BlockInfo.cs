@@ -224,16 +224,16 @@ public class BlockInfo
             // Any other definition has the form "Type|Data", for example
             // "pb_get_string_variable|Temperature". Only the first two segments are read; a
             // definition without '|' sets only Type.
-            var array = definition.Split('|');
+            var parts = definition.Split('|');
 
-            if (array.Length > 0)
+            if (parts.Length > 0)
             {
-                result.Type = array[0];
+                result.Type = parts[0];
             }
 
-            if (array.Length > 1)
+            if (parts.Length > 1)
             {
-                result.Data = array[1];
+                result.Data = parts[1];
             }
         }
 

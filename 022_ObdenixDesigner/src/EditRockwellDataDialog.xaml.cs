@@ -768,10 +768,10 @@ namespace Obdenix.Designer
 				if (!args.Handled)
 				{
 					args.Handled = true;
-					var args2 = new MouseWheelEventArgs(args.MouseDevice, args.Timestamp, args.Delta);
-					args2.RoutedEvent = Mouse.MouseWheelEvent;
-					args2.Source = sender;
-					(((sender as Panel)?.Parent as UIElement) ?? (sender as Control)?.Parent as UIElement).RaiseEvent(args2);
+					var eventArg = new MouseWheelEventArgs(args.MouseDevice, args.Timestamp, args.Delta);
+					eventArg.RoutedEvent = Mouse.MouseWheelEvent;
+					eventArg.Source = sender;
+					(((sender as Panel)?.Parent as UIElement) ?? (sender as Control)?.Parent as UIElement).RaiseEvent(eventArg);
 				}
 			}
 			catch

@@ -566,13 +566,13 @@ namespace Obdenix.Designer
                 if (!e.Handled)
                 {
                     e.Handled = true;
-                    var e2 = new MouseWheelEventArgs(e.MouseDevice, e.Timestamp, e.Delta)
+                    var eventArg = new MouseWheelEventArgs(e.MouseDevice, e.Timestamp, e.Delta)
                     {
                         RoutedEvent = MouseWheelEvent,
                         Source = sender
                     };
                     var parent = (sender as Panel)?.Parent as System.Windows.UIElement ?? (sender as Control)?.Parent as System.Windows.UIElement;
-                    parent.RaiseEvent(e2);
+                    parent.RaiseEvent(eventArg);
                 }
             }
             catch

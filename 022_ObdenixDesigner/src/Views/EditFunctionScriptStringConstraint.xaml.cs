@@ -250,9 +250,7 @@ namespace Obdenix.Designer.Views
                     {
                         parent = (sender as System.Windows.Controls.Control)?.Parent as UIElement;
                     }
-                    var obj = parent;
-
-                    obj.RaiseEvent(args);
+                    parent.RaiseEvent(args);
                 }
             }
             catch

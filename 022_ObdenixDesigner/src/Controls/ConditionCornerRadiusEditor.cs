@@ -10,8 +10,7 @@ class ConditionCornerRadiusEditor : ConditionEditor<CornerRadiusPropertyEditor>
 {
     protected override CornerRadiusPropertyEditor CreateEditor()
     {
-        CornerRadiusPropertyEditor editor = base.CreateEditor();
-        return editor;
+        return base.CreateEditor();
     }
 
     protected override void SetValueDependencyProperty()

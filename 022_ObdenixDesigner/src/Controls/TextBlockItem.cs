@@ -348,8 +348,7 @@ namespace Obdenix.Designer.Controls
 
         public static ControlInfo CreateModel()
         {
-            TextBlockInfo model = new TextBlockInfo();
-            return model;
+            return new TextBlockInfo();
         }
 
         protected override bool IsDropPossible(DragData dragData)

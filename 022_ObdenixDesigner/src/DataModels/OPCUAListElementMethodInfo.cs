@@ -110,8 +110,7 @@ namespace Obdenix.Designer.DataModels
     /// </summary>
     protected override object CloneOverride()
     {
-      var method = new OpcUAListElementMethodInfo();
-      return method;
+      return new OpcUAListElementMethodInfo();
     }
 
     /// <summary>

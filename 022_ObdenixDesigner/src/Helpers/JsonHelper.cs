@@ -211,8 +211,7 @@ namespace Obdenix.Designer.Helpers {
             // errors still propagate.
             if (!String.IsNullOrWhiteSpace(filePath) && File.Exists(filePath)) {
                 String json = File.ReadAllText(filePath);
-                PackageInfo query = DeserializePackage(json);
-                return query;
+                return DeserializePackage(json);
             }
             return null;
         }

@@ -1,1209 +1,1240 @@
 namespace Obdenix {
+    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "4.0.0.0")]
+    [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
     public partial class Resources_en_US {
+        
+        private static global::System.Resources.ResourceManager resourceMan;
+        
+        private static global::System.Globalization.CultureInfo resourceCulture;
+        
+        [global::System.Diagnostics.CodeAnalysis.SuppressMessageAttribute("Microsoft.Performance", "CA1811:AvoidUncalledPrivateCode")]
+        internal Resources_en_US() {
+        }
 
-        public static string _General_ColumnDefaultValueIsNotValidForStep_0_OfDataflowElement_1_ {
+        [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
+        public static global::System.Resources.ResourceManager ResourceManager {
             get {
-                return ResourceManager.GetString("_General_ColumnDefaultValueIsNotValidForStep_0_OfDataflowElement_1_", resourceCulture);
+                if (object.ReferenceEquals(resourceMan, null)) {
+                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("Obdenix.Localization.Properties.Resources.en-US", typeof(Resources_en_US).Assembly);
+                    resourceMan = temp;
+                }
+                return resourceMan;
             }
         }
         
-        public static string _General_ColumnDefinitionsAreNotValid_ {
+        [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
+        public static global::System.Globalization.CultureInfo Culture {
             get {
-                return ResourceManager.GetString("_General_ColumnDefinitionsAreNotValid_", resourceCulture);
+                return resourceCulture;
             }
+            set {
+                resourceCulture = value;
+            }
+        }
+
+        public static string _General__0_Error_1_ {
+            get {
+                return ResourceManager.GetString("_General__0_Error_1_", resourceCulture);
+            }
+        }
+        
+        public static string _General__0_IsAlreadyOnTheLatestVersion_ {
+            get {
+                return ResourceManager.GetString("_General__0_IsAlreadyOnTheLatestVersion_", resourceCulture);
+            }
         }
         
-        public static string _General_ColumnName {
+        public static string _General__0_IsNotReady_ {
             get {
-                return ResourceManager.GetString("_General_ColumnName", resourceCulture);
+                return ResourceManager.GetString("_General__0_IsNotReady_", resourceCulture);
             }
         }
         
-        public static string _General_ColumnNameAlreadyExistsInCurrentList_ {
+        public static string _General__0_IsNULL_ {
             get {
-                return ResourceManager.GetString("_General_ColumnNameAlreadyExistsInCurrentList_", resourceCulture);
+                return ResourceManager.GetString("_General__0_IsNULL_", resourceCulture);
             }
         }
         
-        public static string _General_ColumnNameIsMissing_ {
+        public static string _General__0_UserNeedsSystemSettingsPermission {
             get {
-                return ResourceManager.GetString("_General_ColumnNameIsMissing_", resourceCulture);
+                return ResourceManager.GetString("_General__0_UserNeedsSystemSettingsPermission", resourceCulture);
             }
         }
         
-        public static string _General_ColumnNameIsNotValid_ {
+        public static string _General__AccumulatedScriptsOfAllPreviousSubscriptions_ {
             get {
-                return ResourceManager.GetString("_General_ColumnNameIsNotValid_", resourceCulture);
+                return ResourceManager.GetString("_General__AccumulatedScriptsOfAllPreviousSubscriptions_", resourceCulture);
             }
         }
         
-        public static string _General_ColumnNamesInFirstRow {
+        public static string _General__calledIfAMessageWasReceived_ {
             get {
-                return ResourceManager.GetString("_General_ColumnNamesInFirstRow", resourceCulture);
+                return ResourceManager.GetString("_General__calledIfAMessageWasReceived_", resourceCulture);
             }
         }
         
-        public static string _General_ColumnRangeChart {
+        public static string _General__chooseLater_ {
             get {
-                return ResourceManager.GetString("_General_ColumnRangeChart", resourceCulture);
+                return ResourceManager.GetString("_General__chooseLater_", resourceCulture);
             }
         }
         
-        public static string _General_Columns {
+        public static string _General__defaultPortIs_0_ {
             get {
-                return ResourceManager.GetString("_General_Columns", resourceCulture);
+                return ResourceManager.GetString("_General__defaultPortIs_0_", resourceCulture);
             }
         }
         
-        public static string _General_ColumnsMustNotBeEmpty_HaveYouLoadedDataFromTheSource_ {
+        public static string _General__input_ {
             get {
-                return ResourceManager.GetString("_General_ColumnsMustNotBeEmpty_HaveYouLoadedDataFromTheSource_", resourceCulture);
+                return ResourceManager.GetString("_General__input_", resourceCulture);
             }
         }
         
-        public static string _General_ColumnThreshold {
+        public static string _General__invalidType_ {
             get {
-                return ResourceManager.GetString("_General_ColumnThreshold", resourceCulture);
+                return ResourceManager.GetString("_General__invalidType_", resourceCulture);
             }
         }
         
-        public static string _General_Common {
+        public static string _General__n_a_ {
             get {
-                return ResourceManager.GetString("_General_Common", resourceCulture);
+                return ResourceManager.GetString("_General__n_a_", resourceCulture);
             }
         }
         
-        public static string _General_CompletedWithErrors_ {
+        public static string _General__numberOfLastAvailableMessages_ {
             get {
-                return ResourceManager.GetString("_General_CompletedWithErrors_", resourceCulture);
+                return ResourceManager.GetString("_General__numberOfLastAvailableMessages_", resourceCulture);
             }
         }
         
-        public static string _General_ConditionalFormatting {
+        public static string _General_AccessibleViaAPI {
             get {
-                return ResourceManager.GetString("_General_ConditionalFormatting", resourceCulture);
+                return ResourceManager.GetString("_General_AccessibleViaAPI", resourceCulture);
             }
         }
         
-        public static string _General_ConfirmPassword {
+        public static string _General_Accumulate {
             get {
-                return ResourceManager.GetString("_General_ConfirmPassword", resourceCulture);
+                return ResourceManager.GetString("_General_Accumulate", resourceCulture);
             }
         }
         
-        public static string _General_Connect {
+        public static string _General_AClientCertificateIsNecessaryForOPCUAList_ {
             get {
-                return ResourceManager.GetString("_General_Connect", resourceCulture);
+                return ResourceManager.GetString("_General_AClientCertificateIsNecessaryForOPCUAList_", resourceCulture);
             }
         }
         
-        public static string _General_Connect_1_2_3 {
+        public static string _General_Action {
             get {
-                return ResourceManager.GetString("_General_Connect_1_2_3", resourceCulture);
+                return ResourceManager.GetString("_General_Action", resourceCulture);
             }
         }
         
-        public static string _General_Connected {
+        public static string _General_Actions {
             get {
-                return ResourceManager.GetString("_General_Connected", resourceCulture);
+                return ResourceManager.GetString("_General_Actions", resourceCulture);
             }
         }
         
-        public static string _General_Connecting_ {
+        public static string _General_Activate {
             get {
-                return ResourceManager.GetString("_General_Connecting_", resourceCulture);
+                return ResourceManager.GetString("_General_Activate", resourceCulture);
             }
         }
         
-        public static string _General_Connection {
+        public static string _General_Add {
             get {
-                return ResourceManager.GetString("_General_Connection", resourceCulture);
+                return ResourceManager.GetString("_General_Add", resourceCulture);
             }
         }
         
-        public static string _General_Connections {
+        public static string _General_AddAConditionThatHasToBeMatched {
             get {
-                return ResourceManager.GetString("_General_Connections", resourceCulture);
+                return ResourceManager.GetString("_General_AddAConditionThatHasToBeMatched", resourceCulture);
             }
         }
         
-        public static string _General_ConnectionString {
+        public static string _General_AddANDCondition {
             get {
-                return ResourceManager.GetString("_General_ConnectionString", resourceCulture);
+                return ResourceManager.GetString("_General_AddANDCondition", resourceCulture);
             }
         }
         
-        public static string _General_ConnectionTest {
+        public static string _General_AddANumberToNumberAndReturnTheFinalValue_ {
             get {
-                return ResourceManager.GetString("_General_ConnectionTest", resourceCulture);
+                return ResourceManager.GetString("_General_AddANumberToNumberAndReturnTheFinalValue_", resourceCulture);
             }
         }
         
-        public static string _General_ConnectToADataSource {
+        public static string _General_AddANumberToVariable_ {
             get {
-                return ResourceManager.GetString("_General_ConnectToADataSource", resourceCulture);
+                return ResourceManager.GetString("_General_AddANumberToVariable_", resourceCulture);
             }
         }
         
-        public static string _General_ConstrainANumberToBeBetweenTheSpecifiedLimits_inclusive_ {
+        public static string _General_AddBoxestoGroup {
             get {
-                return ResourceManager.GetString("_General_ConstrainANumberToBeBetweenTheSpecifiedLimits_inclusive_", resourceCulture);
+                return ResourceManager.GetString("_General_AddBoxestoGroup", resourceCulture);
             }
         }
         
-        public static string _General_ConstrainVariableToCertainValues {
+        public static string _General_AddColumn {
             get {
-                return ResourceManager.GetString("_General_ConstrainVariableToCertainValues", resourceCulture);
+                return ResourceManager.GetString("_General_AddColumn", resourceCulture);
             }
         }
         
-        public static string _General_Contain {
+        public static string _General_AddCondition {
             get {
-                return ResourceManager.GetString("_General_Contain", resourceCulture);
+                return ResourceManager.GetString("_General_AddCondition", resourceCulture);
             }
         }
         
-        public static string _General_Contains {
+        public static string _General_AddDataflow {
             get {
-                return ResourceManager.GetString("_General_Contains", resourceCulture);
+                return ResourceManager.GetString("_General_AddDataflow", resourceCulture);
             }
         }
         
-        public static string _General_Contains_1 {
+        public static string _General_AddDropboxResource {
             get {
-                return ResourceManager.GetString("_General_Contains_1", resourceCulture);
+                return ResourceManager.GetString("_General_AddDropboxResource", resourceCulture);
             }
         }
         
-        public static string _General_Contains_ToolTip {
+        public static string _General_AddExtension {
             get {
-                return ResourceManager.GetString("_General_Contains_ToolTip", resourceCulture);
+                return ResourceManager.GetString("_General_AddExtension", resourceCulture);
             }
         }
         
-        public static string _General_Contrain {
+        public static string _General_AddFolder {
             get {
-                return ResourceManager.GetString("_General_Contrain", resourceCulture);
+                return ResourceManager.GetString("_General_AddFolder", resourceCulture);
             }
         }
         
-        public static string _General_Control0 {
+        public static string _General_AddFormatting {
             get {
-                return ResourceManager.GetString("_General_Control0", resourceCulture);
+                return ResourceManager.GetString("_General_AddFormatting", resourceCulture);
             }
         }
         
-        public static string _General_CONTROLS {
+        public static string _General_AddGoogleDriveResource {
             get {
-                return ResourceManager.GetString("_General_CONTROLS", resourceCulture);
+                return ResourceManager.GetString("_General_AddGoogleDriveResource", resourceCulture);
             }
         }
         
-        public static string _General_CONTROLS_1 {
+        public static string _General_AddingASecondItemWithTheSameTitleIsNotPossible_ {
             get {
-                return ResourceManager.GetString("_General_CONTROLS_1", resourceCulture);
+                return ResourceManager.GetString("_General_AddingASecondItemWithTheSameTitleIsNotPossible_", resourceCulture);
             }
         }
         
-        public static string _General_Controls_1_2 {
+        public static string _General_AddItem {
             get {
-                return ResourceManager.GetString("_General_Controls_1_2", resourceCulture);
+                return ResourceManager.GetString("_General_AddItem", resourceCulture);
             }
         }
         
-        public static string _General_ControlWhetherVoltageShouldBeAppliedToVoutOfThePort {
+        public static string _General_AddItemInList {
             get {
-                return ResourceManager.GetString("_General_ControlWhetherVoltageShouldBeAppliedToVoutOfThePort", resourceCulture);
+                return ResourceManager.GetString("_General_AddItemInList", resourceCulture);
             }
         }
         
-        public static string _General_ConvertInputValue_numberOrBoolean_ToString_ {
+        public static string _General_AddItemToList_ {
             get {
-                return ResourceManager.GetString("_General_ConvertInputValue_numberOrBoolean_ToString_", resourceCulture);
+                return ResourceManager.GetString("_General_AddItemToList_", resourceCulture);
             }
         }
         
-        public static string _General_ConvertInputValue_stringOrBoolean_ToNumber_ {
+        public static string _General_AddItemToSelectedList_ {
             get {
-                return ResourceManager.GetString("_General_ConvertInputValue_stringOrBoolean_ToNumber_", resourceCulture);
+                return ResourceManager.GetString("_General_AddItemToSelectedList_", resourceCulture);
             }
         }
         
-        public static string _General_ConvertInputValueToString_ {
+        public static string _General_AddList {
             get {
-                return ResourceManager.GetString("_General_ConvertInputValueToString_", resourceCulture);
+                return ResourceManager.GetString("_General_AddList", resourceCulture);
             }
         }
         
-        public static string _General_ConvertToNumber {
+        public static string _General_AddLocalResource {
             get {
-                return ResourceManager.GetString("_General_ConvertToNumber", resourceCulture);
+                return ResourceManager.GetString("_General_AddLocalResource", resourceCulture);
             }
         }
         
-        public static string _General_ConvertToString {
+        public static string _General_AddLookupColumn {
             get {
-                return ResourceManager.GetString("_General_ConvertToString", resourceCulture);
+                return ResourceManager.GetString("_General_AddLookupColumn", resourceCulture);
             }
         }
         
-        public static string _General_ConvertToText {
+        public static string _General_AddNetworkShareResource {
             get {
-                return ResourceManager.GetString("_General_ConvertToText", resourceCulture);
+                return ResourceManager.GetString("_General_AddNetworkShareResource", resourceCulture);
             }
         }
         
-        public static string _General_Copy {
+        public static string _General_AddOneDriveResource {
             get {
-                return ResourceManager.GetString("_General_Copy", resourceCulture);
+                return ResourceManager.GetString("_General_AddOneDriveResource", resourceCulture);
             }
         }
         
-        public static string _General_CopyConditionalFormatting {
+        public static string _General_AddORBlock {
             get {
-                return ResourceManager.GetString("_General_CopyConditionalFormatting", resourceCulture);
+                return ResourceManager.GetString("_General_AddORBlock", resourceCulture);
             }
         }
         
-        public static string _General_CopyingUsersAndRolesTo_0_ {
+        public static string _General_AddReloadFlow {
             get {
-                return ResourceManager.GetString("_General_CopyingUsersAndRolesTo_0_", resourceCulture);
+                return ResourceManager.GetString("_General_AddReloadFlow", resourceCulture);
             }
         }
         
-        public static string _General_CopyTemplate {
+        public static string _General_AddResource {
             get {
-                return ResourceManager.GetString("_General_CopyTemplate", resourceCulture);
+                return ResourceManager.GetString("_General_AddResource", resourceCulture);
             }
         }
         
-        public static string _General_CopyWithQueries {
+        public static string _General_Address {
             get {
-                return ResourceManager.GetString("_General_CopyWithQueries", resourceCulture);
+                return ResourceManager.GetString("_General_Address", resourceCulture);
             }
         }
         
-        public static string _General_CornerRadius {
+        public static string _General_AddRow {
             get {
-                return ResourceManager.GetString("_General_CornerRadius", resourceCulture);
+                return ResourceManager.GetString("_General_AddRow", resourceCulture);
             }
         }
         
-        public static string _General_Couldn_tParseAndProcessJSONDataRetrievedFromLuaScriptDataSou {
+        public static string _General_AddRowAtEnd {
             get {
-                return ResourceManager.GetString("_General_Couldn_tParseAndProcessJSONDataRetrievedFromLuaScriptDataSou", resourceCulture);
+                return ResourceManager.GetString("_General_AddRowAtEnd", resourceCulture);
             }
         }
         
-        public static string _General_CouldNotConnect_ {
+        public static string _General_AddRowAtIndex {
             get {
-                return ResourceManager.GetString("_General_CouldNotConnect_", resourceCulture);
+                return ResourceManager.GetString("_General_AddRowAtIndex", resourceCulture);
             }
         }
         
-        public static string _General_CouldNotGenerateUniqueTitle_MaxAmountOfTitles_0_Reached_ {
+        public static string _General_AddScreen {
             get {
-                return ResourceManager.GetString("_General_CouldNotGenerateUniqueTitle_MaxAmountOfTitles_0_Reached_", resourceCulture);
+                return ResourceManager.GetString("_General_AddScreen", resourceCulture);
             }
         }
         
-        public static string _General_CouldNotInsert_ClipboardDidNotContainUsefulData_ {
+        public static string _General_AddSharePointResource {
             get {
-                return ResourceManager.GetString("_General_CouldNotInsert_ClipboardDidNotContainUsefulData_", resourceCulture);
+                return ResourceManager.GetString("_General_AddSharePointResource", resourceCulture);
             }
         }
         
-        public static string _General_CouldNotLoadConnection_ConnectionNotFound_ {
+        public static string _General_AddsItemToSelectedList_ {
             get {
-                return ResourceManager.GetString("_General_CouldNotLoadConnection_ConnectionNotFound_", resourceCulture);
+                return ResourceManager.GetString("_General_AddsItemToSelectedList_", resourceCulture);
             }
         }
         
-        public static string _General_CouldNotLoadPreviewData_PleaseReloadYourDatasource_ {
+        public static string _General_AddStep {
             get {
-                return ResourceManager.GetString("_General_CouldNotLoadPreviewData_PleaseReloadYourDatasource_", resourceCulture);
+                return ResourceManager.GetString("_General_AddStep", resourceCulture);
             }
         }
         
-        public static string _General_CouldNotLoadTheConnection_ {
+        public static string _General_AddTheServerCertificateToTheTrustedCertificates_ {
             get {
-                return ResourceManager.GetString("_General_CouldNotLoadTheConnection_", resourceCulture);
+                return ResourceManager.GetString("_General_AddTheServerCertificateToTheTrustedCertificates_", resourceCulture);
             }
         }
         
-        public static string _General_CouldNotPasteData_ {
+        public static string _General_AddVariable {
             get {
-                return ResourceManager.GetString("_General_CouldNotPasteData_", resourceCulture);
+                return ResourceManager.GetString("_General_AddVariable", resourceCulture);
             }
         }
         
-        public static string _General_Count {
+        public static string _General_AddVariable_1_2_3 {
             get {
-                return ResourceManager.GetString("_General_Count", resourceCulture);
+                return ResourceManager.GetString("_General_AddVariable_1_2_3", resourceCulture);
             }
         }
         
-        public static string _General_Count_1 {
+        public static string _General_AddWebResource {
             get {
-                return ResourceManager.GetString("_General_Count_1", resourceCulture);
+                return ResourceManager.GetString("_General_AddWebResource", resourceCulture);
             }
         }
         
-        public static string _General_CountDistinct {
+        public static string _General_Advanced {
             get {
-                return ResourceManager.GetString("_General_CountDistinct", resourceCulture);
+                return ResourceManager.GetString("_General_Advanced", resourceCulture);
             }
         }
         
-        public static string _General_CountHowManyTimesSomeTextOccursWithinSomeOtherText_ {
+        public static string _General_AFileWithTheName_0_AlreadyExists_DoYouWantToReplaceIt_ {
             get {
-                return ResourceManager.GetString("_General_CountHowManyTimesSomeTextOccursWithinSomeOtherText_", resourceCulture);
+                return ResourceManager.GetString("_General_AFileWithTheName_0_AlreadyExists_DoYouWantToReplaceIt_", resourceCulture);
             }
         }
         
-        public static string _General_CountItemsInList {
+        public static string _General_Aggregate {
             get {
-                return ResourceManager.GetString("_General_CountItemsInList", resourceCulture);
+                return ResourceManager.GetString("_General_Aggregate", resourceCulture);
             }
         }
         
-        public static string _General_CountItemsOf {
+        public static string _General_AlarmtMitDemInhalt {
             get {
-                return ResourceManager.GetString("_General_CountItemsOf", resourceCulture);
+                return ResourceManager.GetString("_General_AlarmtMitDemInhalt", resourceCulture);
             }
         }
         
-        public static string _General_CountWith {
+        public static string _General_ALetter_Word_OrLineOfText_ {
             get {
-                return ResourceManager.GetString("_General_CountWith", resourceCulture);
+                return ResourceManager.GetString("_General_ALetter_Word_OrLineOfText_", resourceCulture);
             }
         }
         
-        public static string _General_Create {
+        public static string _General_AlignHorizontal {
             get {
-                return ResourceManager.GetString("_General_Create", resourceCulture);
+                return ResourceManager.GetString("_General_AlignHorizontal", resourceCulture);
             }
         }
         
-        public static string _General_Create_boolean_ {
+        public static string _General_AlignVertical {
             get {
-                return ResourceManager.GetString("_General_Create_boolean_", resourceCulture);
+                return ResourceManager.GetString("_General_AlignVertical", resourceCulture);
             }
         }
         
-        public static string _General_Create_Get_0_ {
+        public static string _General_AllMessages_Advanced_ {
             get {
-                return ResourceManager.GetString("_General_Create_Get_0_", resourceCulture);
+                return ResourceManager.GetString("_General_AllMessages_Advanced_", resourceCulture);
             }
         }
         
-        public static string _General_Create_getVariable_ {
+        public static string _General_AllowAllCertificates {
             get {
-                return ResourceManager.GetString("_General_Create_getVariable_", resourceCulture);
+                return ResourceManager.GetString("_General_AllowAllCertificates", resourceCulture);
             }
         }
         
-        public static string _General_Create_number_ {
+        public static string _General_AllowAllCertificatesIsSetGloballyForAllElements_ThisHasNoEff {
             get {
-                return ResourceManager.GetString("_General_Create_number_", resourceCulture);
+                return ResourceManager.GetString("_General_AllowAllCertificatesIsSetGloballyForAllElements_ThisHasNoEff", resourceCulture);
             }
         }
         
-        public static string _General_Create_Set_0_ {
+        public static string _General_AllTileControls {
             get {
-                return ResourceManager.GetString("_General_Create_Set_0_", resourceCulture);
+                return ResourceManager.GetString("_General_AllTileControls", resourceCulture);
             }
         }
         
-        public static string _General_Create_setVariable_ {
+        public static string _General_AlternateDNS {
             get {
-                return ResourceManager.GetString("_General_Create_setVariable_", resourceCulture);
+                return ResourceManager.GetString("_General_AlternateDNS", resourceCulture);
             }
         }
         
-        public static string _General_Create_string_ {
+        public static string _General_AND {
             get {
-                return ResourceManager.GetString("_General_Create_string_", resourceCulture);
+                return ResourceManager.GetString("_General_AND", resourceCulture);
             }
         }
         
-        public static string _General_CreateAColourWithTheSpecifiedAmountOfRed_Green_AndBlue_AllVa {
+        public static string _General_And2 {
             get {
-                return ResourceManager.GetString("_General_CreateAColourWithTheSpecifiedAmountOfRed_Green_AndBlue_AllVa", resourceCulture);
+                return ResourceManager.GetString("_General_And2", resourceCulture);
             }
         }
         
-        public static string _General_CreateAPieceOfTextByJoiningTogetherAnyNumberOfItems_ {
+        public static string _General_AndContent {
             get {
-                return ResourceManager.GetString("_General_CreateAPieceOfTextByJoiningTogetherAnyNumberOfItems_", resourceCulture);
+                return ResourceManager.GetString("_General_AndContent", resourceCulture);
             }
         }
         
-        public static string _General_CreateBrushFromHexValue_AACCFF_ {
+        public static string _General_AndCreate {
             get {
-                return ResourceManager.GetString("_General_CreateBrushFromHexValue_AACCFF_", resourceCulture);
+                return ResourceManager.GetString("_General_AndCreate", resourceCulture);
             }
         }
         
-        public static string _General_CreateBrushFromSelectedColor_ {
+        public static string _General_AnDerAdresse {
             get {
-                return ResourceManager.GetString("_General_CreateBrushFromSelectedColor_", resourceCulture);
+                return ResourceManager.GetString("_General_AnDerAdresse", resourceCulture);
             }
         }
         
-        public static string _General_CreateConnection {
+        public static string _General_AndMessage {
             get {
-                return ResourceManager.GetString("_General_CreateConnection", resourceCulture);
+                return ResourceManager.GetString("_General_AndMessage", resourceCulture);
             }
         }
         
-        public static string _General_CreateDate {
+        public static string _General_AndRepeatBehaviour {
             get {
-                return ResourceManager.GetString("_General_CreateDate", resourceCulture);
+                return ResourceManager.GetString("_General_AndRepeatBehaviour", resourceCulture);
             }
         }
         
-        public static string _General_CreateNew {
+        public static string _General_AndReturnParameters {
             get {
-                return ResourceManager.GetString("_General_CreateNew", resourceCulture);
+                return ResourceManager.GetString("_General_AndReturnParameters", resourceCulture);
             }
         }
         
-        public static string _General_CreateOppositeBlock {
+        public static string _General_AndValueOfType {
             get {
-                return ResourceManager.GetString("_General_CreateOppositeBlock", resourceCulture);
+                return ResourceManager.GetString("_General_AndValueOfType", resourceCulture);
             }
         }
         
-        public static string _General_CreateTextWith {
+        public static string _General_AnErrorOccurredDuringExecutingTheRequestedOperation_0_1_ {
             get {
-                return ResourceManager.GetString("_General_CreateTextWith", resourceCulture);
+                return ResourceManager.GetString("_General_AnErrorOccurredDuringExecutingTheRequestedOperation_0_1_", resourceCulture);
             }
         }
         
-        public static string _General_CreatingVisualization_ {
+        public static string _General_AnErrorOccurredWhenAdjustingTheConnectionInformationOfTheVis {
             get {
-                return ResourceManager.GetString("_General_CreatingVisualization_", resourceCulture);
+                return ResourceManager.GetString("_General_AnErrorOccurredWhenAdjustingTheConnectionInformationOfTheVis", resourceCulture);
             }
         }
         
-        public static string _General_CurrentPassword {
+        public static string _General_AnErrorOccurredWhenRequestingTheToken_TheServerRespondedWith {
             get {
-                return ResourceManager.GetString("_General_CurrentPassword", resourceCulture);
+                return ResourceManager.GetString("_General_AnErrorOccurredWhenRequestingTheToken_TheServerRespondedWith", resourceCulture);
             }
         }
         
-        public static string _General_CurrentViewItemAndItsControls_ {
+        public static string _General_AnErrorOccurredWhileSaving_ {
             get {
-                return ResourceManager.GetString("_General_CurrentViewItemAndItsControls_", resourceCulture);
+                return ResourceManager.GetString("_General_AnErrorOccurredWhileSaving_", resourceCulture);
             }
         }
         
-        public static string _General_Custom {
+        public static string _General_Animate {
             get {
-                return ResourceManager.GetString("_General_Custom", resourceCulture);
+                return ResourceManager.GetString("_General_Animate", resourceCulture);
             }
         }
         
-        public static string _General_Customize {
+        public static string _General_AnimateControl {
             get {
-                return ResourceManager.GetString("_General_Customize", resourceCulture);
+                return ResourceManager.GetString("_General_AnimateControl", resourceCulture);
             }
         }
         
-        public static string _General_Data {
+        public static string _General_AnimateTheGivenControl_ {
             get {
-                return ResourceManager.GetString("_General_Data", resourceCulture);
+                return ResourceManager.GetString("_General_AnimateTheGivenControl_", resourceCulture);
             }
         }
         
-        public static string _General_Data_1_2 {
+        public static string _General_Animation {
             get {
-                return ResourceManager.GetString("_General_Data_1_2", resourceCulture);
+                return ResourceManager.GetString("_General_Animation", resourceCulture);
             }
         }
         
-        public static string _General_DATA_1_2_3 {
+        public static string _General_AnimationSteps {
             get {
-                return ResourceManager.GetString("_General_DATA_1_2_3", resourceCulture);
+                return ResourceManager.GetString("_General_AnimationSteps", resourceCulture);
             }
         }
         
-        public static string _General_Data_Resource {
+        public static string _General_Answer_1 {
             get {
-                return ResourceManager.GetString("_General_Data_Resource", resourceCulture);
+                return ResourceManager.GetString("_General_Answer_1", resourceCulture);
             }
         }
         
-        public static string _General_Data_Text {
+        public static string _General_Answer_2_1 {
             get {
-                return ResourceManager.GetString("_General_Data_Text", resourceCulture);
+                return ResourceManager.GetString("_General_Answer_2_1", resourceCulture);
             }
         }
         
-        public static string _General_Data_Value {
+        public static string _General_ANumber_ {
             get {
-                return ResourceManager.GetString("_General_Data_Value", resourceCulture);
+                return ResourceManager.GetString("_General_ANumber_", resourceCulture);
             }
         }
         
-        public static string _General_DataAggregation {
+        public static string _General_ANumberBetween0And255_ {
             get {
-                return ResourceManager.GetString("_General_DataAggregation", resourceCulture);
+                return ResourceManager.GetString("_General_ANumberBetween0And255_", resourceCulture);
             }
         }
         
-        public static string _General_Database {
+        public static string _General_API {
             get {
-                return ResourceManager.GetString("_General_Database", resourceCulture);
+                return ResourceManager.GetString("_General_API", resourceCulture);
             }
         }
         
-        public static string _General_DataBlock {
+        public static string _General_Appearance {
             get {
-                return ResourceManager.GetString("_General_DataBlock", resourceCulture);
+                return ResourceManager.GetString("_General_Appearance", resourceCulture);
             }
         }
         
-        public static string _General_Dataflow {
+        public static string _General_AppendEntry {
             get {
-                return ResourceManager.GetString("_General_Dataflow", resourceCulture);
+                return ResourceManager.GetString("_General_AppendEntry", resourceCulture);
             }
         }
         
-        public static string _General_Dataflows {
+        public static string _General_AppendEntryToHubList_ {
             get {
-                return ResourceManager.GetString("_General_Dataflows", resourceCulture);
+                return ResourceManager.GetString("_General_AppendEntryToHubList_", resourceCulture);
             }
         }
         
-        public static string _General_DataFormat {
+        public static string _General_AppendSomeTextToVariable_ {
             get {
-                return ResourceManager.GetString("_General_DataFormat", resourceCulture);
+                return ResourceManager.GetString("_General_AppendSomeTextToVariable_", resourceCulture);
             }
         }
         
-        public static string _General_DataOfTheCurrentMessage_ {
+        public static string _General_AppendsTheProvidedDataSetToTheTable_ {
             get {
-                return ResourceManager.GetString("_General_DataOfTheCurrentMessage_", resourceCulture);
+                return ResourceManager.GetString("_General_AppendsTheProvidedDataSetToTheTable_", resourceCulture);
             }
         }
         
-        public static string _General_DataSource {
+        public static string _General_AppendText {
             get {
-                return ResourceManager.GetString("_General_DataSource", resourceCulture);
+                return ResourceManager.GetString("_General_AppendText", resourceCulture);
             }
         }
         
-        public static string _General_DataSourceColumn {
+        public static string _General_ApplicationIsBeingClosed_ {
             get {
-                return ResourceManager.GetString("_General_DataSourceColumn", resourceCulture);
+                return ResourceManager.GetString("_General_ApplicationIsBeingClosed_", resourceCulture);
             }
         }
         
-        public static string _General_DataSourceName {
+        public static string _General_AreaChart {
             get {
-                return ResourceManager.GetString("_General_DataSourceName", resourceCulture);
+                return ResourceManager.GetString("_General_AreaChart", resourceCulture);
             }
         }
         
-        public static string _General_DataSourcesOfThePackageExplorer {
+        public static string _General_AreaRange {
             get {
-                return ResourceManager.GetString("_General_DataSourcesOfThePackageExplorer", resourceCulture);
+                return ResourceManager.GetString("_General_AreaRange", resourceCulture);
             }
         }
         
-        public static string _General_DataType_1_2_3 {
+        public static string _General_AreYouSureYouWantToDeleteThisConstraint_ {
             get {
-                return ResourceManager.GetString("_General_DataType_1_2_3", resourceCulture);
+                return ResourceManager.GetString("_General_AreYouSureYouWantToDeleteThisConstraint_", resourceCulture);
             }
         }
         
-        public static string _General_DataType_1_2_3_4 {
+        public static string _General_AreYouSureYouWantToDeleteThisParameter_ {
             get {
-                return ResourceManager.GetString("_General_DataType_1_2_3_4", resourceCulture);
+                return ResourceManager.GetString("_General_AreYouSureYouWantToDeleteThisParameter_", resourceCulture);
             }
         }
         
-        public static string _General_DataValidation {
+        public static string _General_AreYouSureYouWantToDeleteThisObdenixEdge_ {
             get {
-                return ResourceManager.GetString("_General_DataValidation", resourceCulture);
+                return ResourceManager.GetString("_General_AreYouSureYouWantToDeleteThisObdenixEdge_", resourceCulture);
             }
         }
         
-        public static string _General_Date {
+        public static string _General_AreYouSureYouWantToDeleteThisRole_ {
             get {
-                return ResourceManager.GetString("_General_Date", resourceCulture);
+                return ResourceManager.GetString("_General_AreYouSureYouWantToDeleteThisRole_", resourceCulture);
             }
         }
         
-        public static string _General_DatePicker {
+        public static string _General_AreYouSureYouWantToDeleteThisSubscription_ {
             get {
-                return ResourceManager.GetString("_General_DatePicker", resourceCulture);
+                return ResourceManager.GetString("_General_AreYouSureYouWantToDeleteThisSubscription_", resourceCulture);
             }
         }
         
-        public static string _General_Deactivate {
+        public static string _General_AreYouSureYouWantToExitTheObdenixDesigner_AllChangesWillBe {
             get {
-                return ResourceManager.GetString("_General_Deactivate", resourceCulture);
+                return ResourceManager.GetString("_General_AreYouSureYouWantToExitTheObdenixDesigner_AllChangesWillBe", resourceCulture);
             }
         }
         
-        public static string _General_Debug {
+        public static string _General_ArgumentMustBeOfTypeTable_ {
             get {
-                return ResourceManager.GetString("_General_Debug", resourceCulture);
+                return ResourceManager.GetString("_General_ArgumentMustBeOfTypeTable_", resourceCulture);
             }
         }
         
-        public static string _General_Decrement {
+        public static string _General_As {
             get {
-                return ResourceManager.GetString("_General_Decrement", resourceCulture);
+                return ResourceManager.GetString("_General_As", resourceCulture);
             }
         }
         
-        public static string _General_DecryptVisualization {
+        public static string _General_ATextToDefineAColour_ {
             get {
-                return ResourceManager.GetString("_General_DecryptVisualization", resourceCulture);
+                return ResourceManager.GetString("_General_ATextToDefineAColour_", resourceCulture);
             }
         }
         
-        public static string _General_Default {
+        public static string _General_AtLeastOneBoxHasADifferentVersionThanTheDesigner_ThisCanCaus {
             get {
-                return ResourceManager.GetString("_General_Default", resourceCulture);
+                return ResourceManager.GetString("_General_AtLeastOneBoxHasADifferentVersionThanTheDesigner_ThisCanCaus", resourceCulture);
             }
         }
         
-        public static string _General_Default_1 {
+        public static string _General_AtLeastOneColumnMustBeSelected_ {
             get {
-                return ResourceManager.GetString("_General_Default_1", resourceCulture);
+                return ResourceManager.GetString("_General_AtLeastOneColumnMustBeSelected_", resourceCulture);
             }
         }
         
-        public static string _General_DefaultGateway {
+        public static string _General_AtOffset {
             get {
-                return ResourceManager.GetString("_General_DefaultGateway", resourceCulture);
+                return ResourceManager.GetString("_General_AtOffset", resourceCulture);
             }
         }
         
-        public static string _General_DefineColumnName_ {
+        public static string _General_AUserWithThisUsernameAlreadyExists_ {
             get {
-                return ResourceManager.GetString("_General_DefineColumnName_", resourceCulture);
+                return ResourceManager.GetString("_General_AUserWithThisUsernameAlreadyExists_", resourceCulture);
             }
         }
         
-        public static string _General_DefineInputValuesForAllFields {
+        public static string _General_Authentication {
             get {
-                return ResourceManager.GetString("_General_DefineInputValuesForAllFields", resourceCulture);
+                return ResourceManager.GetString("_General_Authentication", resourceCulture);
             }
         }
         
-        public static string _General_DefinesAConnectionToAnOracleServer_ {
+        public static string _General_AuthorisationState {
             get {
-                return ResourceManager.GetString("_General_DefinesAConnectionToAnOracleServer_", resourceCulture);
+                return ResourceManager.GetString("_General_AuthorisationState", resourceCulture);
             }
         }
         
-        public static string _General_Delay_ms_ {
+        public static string _General_Authorize {
             get {
-                return ResourceManager.GetString("_General_Delay_ms_", resourceCulture);
+                return ResourceManager.GetString("_General_Authorize", resourceCulture);
             }
         }
         
-        public static string _General_Delete {
+        public static string _General_Authorized_UpdateToken {
             get {
-                return ResourceManager.GetString("_General_Delete", resourceCulture);
+                return ResourceManager.GetString("_General_Authorized_UpdateToken", resourceCulture);
             }
         }
         
-        public static string _General_DeleteBlock {
+        public static string _General_Background {
             get {
-                return ResourceManager.GetString("_General_DeleteBlock", resourceCulture);
+                return ResourceManager.GetString("_General_Background", resourceCulture);
             }
         }
         
-        public static string _General_DeleteBlock_1 {
+        public static string _General_BackgroundColor {
             get {
-                return ResourceManager.GetString("_General_DeleteBlock_1", resourceCulture);
+                return ResourceManager.GetString("_General_BackgroundColor", resourceCulture);
             }
         }
         
-        public static string _General_DeleteCondition {
+        public static string _General_Balloon {
             get {
-                return ResourceManager.GetString("_General_DeleteCondition", resourceCulture);
+                return ResourceManager.GetString("_General_Balloon", resourceCulture);
             }
         }
         
-        public static string _General_DeletingCurrentPropertyFailed_ {
+        public static string _General_BarChart {
             get {
-                return ResourceManager.GetString("_General_DeletingCurrentPropertyFailed_", resourceCulture);
+                return ResourceManager.GetString("_General_BarChart", resourceCulture);
             }
         }
         
-        public static string _General_DeletingVisualization_ {
+        public static string _General_BarThreshold {
             get {
-                return ResourceManager.GetString("_General_DeletingVisualization_", resourceCulture);
+                return ResourceManager.GetString("_General_BarThreshold", resourceCulture);
             }
         }
         
-        public static string _General_Description {
+        public static string _General_BarWidth {
             get {
-                return ResourceManager.GetString("_General_Description", resourceCulture);
+                return ResourceManager.GetString("_General_BarWidth", resourceCulture);
             }
         }
         
-        public static string _General_DetermineIfTheListContainsAValue_ {
+        public static string _General_BarWidthMustNotBeNegative_ {
             get {
-                return ResourceManager.GetString("_General_DetermineIfTheListContainsAValue_", resourceCulture);
+                return ResourceManager.GetString("_General_BarWidthMustNotBeNegative_", resourceCulture);
             }
         }
         
-        public static string _General_DetermineTheNumberOfElementsInTheList_ {
+        public static string _General_BASICS {
             get {
-                return ResourceManager.GetString("_General_DetermineTheNumberOfElementsInTheList_", resourceCulture);
+                return ResourceManager.GetString("_General_BASICS", resourceCulture);
             }
         }
         
-        public static string _General_DetermineWhetherTheTimeElementHasBeenLoaded_ {
+        public static string _General_Blink {
             get {
-                return ResourceManager.GetString("_General_DetermineWhetherTheTimeElementHasBeenLoaded_", resourceCulture);
+                return ResourceManager.GetString("_General_Blink", resourceCulture);
             }
         }
         
-        public static string _General_DisableListener {
+        public static string _General_BlocksForVariable_ {
             get {
-                return ResourceManager.GetString("_General_DisableListener", resourceCulture);
+                return ResourceManager.GetString("_General_BlocksForVariable_", resourceCulture);
             }
         }
         
-        public static string _General_Disconnect {
+        public static string _General_Blue {
             get {
-                return ResourceManager.GetString("_General_Disconnect", resourceCulture);
+                return ResourceManager.GetString("_General_Blue", resourceCulture);
             }
         }
         
-        public static string _General_Disconnecting_ {
+        public static string _General_Boolean {
             get {
-                return ResourceManager.GetString("_General_Disconnecting_", resourceCulture);
+                return ResourceManager.GetString("_General_Boolean", resourceCulture);
             }
         }
         
-        public static string _General_DisplayDialogDefinedByVariousParameters_ {
+        public static string _General_BooleanVariable {
             get {
-                return ResourceManager.GetString("_General_DisplayDialogDefinedByVariousParameters_", resourceCulture);
+                return ResourceManager.GetString("_General_BooleanVariable", resourceCulture);
             }
         }
         
-        public static string _General_DisplayedValue {
+        public static string _General_BorderColor {
             get {
-                return ResourceManager.GetString("_General_DisplayedValue", resourceCulture);
+                return ResourceManager.GetString("_General_BorderColor", resourceCulture);
             }
         }
         
-        public static string _General_DisplayNotificationDialog_ {
+        public static string _General_BorderSize {
             get {
-                return ResourceManager.GetString("_General_DisplayNotificationDialog_", resourceCulture);
+                return ResourceManager.GetString("_General_BorderSize", resourceCulture);
             }
         }
         
-        public static string _General_Do {
+        public static string _General_BoxID {
             get {
-                return ResourceManager.GetString("_General_Do", resourceCulture);
+                return ResourceManager.GetString("_General_BoxID", resourceCulture);
             }
         }
         
-        public static string _General_Document {
+        public static string _General_BoxIP {
             get {
-                return ResourceManager.GetString("_General_Document", resourceCulture);
+                return ResourceManager.GetString("_General_BoxIP", resourceCulture);
             }
         }
         
-        public static string _General_DoesList {
+        public static string _General_BoxIsUpAndRunning {
             get {
-                return ResourceManager.GetString("_General_DoesList", resourceCulture);
+                return ResourceManager.GetString("_General_BoxIsUpAndRunning", resourceCulture);
             }
         }
         
-        public static string _General_Domain {
+        public static string _General_BoxName {
             get {
-                return ResourceManager.GetString("_General_Domain", resourceCulture);
+                return ResourceManager.GetString("_General_BoxName", resourceCulture);
             }
         }
         
-        public static string _General_Don_tSave {
+        public static string _General_BringForward {
             get {
-                return ResourceManager.GetString("_General_Don_tSave", resourceCulture);
+                return ResourceManager.GetString("_General_BringForward", resourceCulture);
             }
         }
         
-        public static string _General_DoNotUseForLocalAddresses {
+        public static string _General_BringToBack {
             get {
-                return ResourceManager.GetString("_General_DoNotUseForLocalAddresses", resourceCulture);
+                return ResourceManager.GetString("_General_BringToBack", resourceCulture);
             }
         }
         
-        public static string _General_DoSomeStatementsSeveralTimes_ {
+        public static string _General_BringToFront {
             get {
-                return ResourceManager.GetString("_General_DoSomeStatementsSeveralTimes_", resourceCulture);
+                return ResourceManager.GetString("_General_BringToFront", resourceCulture);
             }
         }
         
-        public static string _General_Download {
+        public static string _General_BubbleChart {
             get {
-                return ResourceManager.GetString("_General_Download", resourceCulture);
+                return ResourceManager.GetString("_General_BubbleChart", resourceCulture);
             }
         }
         
-        public static string _General_DownloadingUpdateFile_ {
+        public static string _General_Button {
             get {
-                return ResourceManager.GetString("_General_DownloadingUpdateFile_", resourceCulture);
+                return ResourceManager.GetString("_General_Button", resourceCulture);
             }
         }
         
-        public static string _General_DownloadUpdateFile {
+        public static string _General_By {
             get {
-                return ResourceManager.GetString("_General_DownloadUpdateFile", resourceCulture);
+                return ResourceManager.GetString("_General_By", resourceCulture);
             }
         }
         
-        public static string _General_DoYouReallyWantToCloseTheDialog_AllChangesWillBeLost_ {
+        public static string _General_BypassList {
             get {
-                return ResourceManager.GetString("_General_DoYouReallyWantToCloseTheDialog_AllChangesWillBeLost_", resourceCulture);
+                return ResourceManager.GetString("_General_BypassList", resourceCulture);
             }
         }
         
-        public static string _General_DoYouReallyWantToDelete_0_ {
+        public static string _General_ByRowNumber {
             get {
-                return ResourceManager.GetString("_General_DoYouReallyWantToDelete_0_", resourceCulture);
+                return ResourceManager.GetString("_General_ByRowNumber", resourceCulture);
             }
         }
         
-        public static string _General_DoYouReallyWantToDeleteTheFolder_0_ {
+        public static string _General_CallAnAggregateFunctionOnTheListAndReturnValue_ {
             get {
-                return ResourceManager.GetString("_General_DoYouReallyWantToDeleteTheFolder_0_", resourceCulture);
+                return ResourceManager.GetString("_General_CallAnAggregateFunctionOnTheListAndReturnValue_", resourceCulture);
             }
         }
         
-        public static string _General_DoYouReallyWantToDeleteTheVisualization_0_ {
+        public static string _General_CallMethod_ {
             get {
-                return ResourceManager.GetString("_General_DoYouReallyWantToDeleteTheVisualization_0_", resourceCulture);
+                return ResourceManager.GetString("_General_CallMethod_", resourceCulture);
             }
         }
         
-        public static string _General_DoYouReallyWantToResetTheBox_IMPORTANT_ThisWillResetAllRunti {
+        public static string _General_CallMethodForTheList_ {
             get {
-                return ResourceManager.GetString("_General_DoYouReallyWantToResetTheBox_IMPORTANT_ThisWillResetAllRunti", resourceCulture);
+                return ResourceManager.GetString("_General_CallMethodForTheList_", resourceCulture);
             }
         }
         
-        public static string _General_DoYouReallyWantToRestartTheBox_ {
+        public static string _General_Can_tDeleteThisRole_ItIsStillAssignedToSomeUsers_ {
             get {
-                return ResourceManager.GetString("_General_DoYouReallyWantToRestartTheBox_", resourceCulture);
+                return ResourceManager.GetString("_General_Can_tDeleteThisRole_ItIsStillAssignedToSomeUsers_", resourceCulture);
             }
         }
         
-        public static string _General_DoYouReallyWantToSwitchToDebugMode_DatasourcesWillUseCachedD {
+        public static string _General_Cancel {
             get {
-                return ResourceManager.GetString("_General_DoYouReallyWantToSwitchToDebugMode_DatasourcesWillUseCachedD", resourceCulture);
+                return ResourceManager.GetString("_General_Cancel", resourceCulture);
             }
         }
         
-        public static string _General_DoYouWantToOverride_0_Boxes_ {
+        public static string _General_CanContentScroll {
             get {
-                return ResourceManager.GetString("_General_DoYouWantToOverride_0_Boxes_", resourceCulture);
+                return ResourceManager.GetString("_General_CanContentScroll", resourceCulture);
             }
         }
         
-        public static string _General_DoYouWantToSaveYourChanges_ {
+        public static string _General_CandleChart {
             get {
-                return ResourceManager.GetString("_General_DoYouWantToSaveYourChanges_", resourceCulture);
+                return ResourceManager.GetString("_General_CandleChart", resourceCulture);
             }
         }
         
-        public static string _General_DoYouWantToUpdate_0_ {
+        public static string _General_CannotConnectTo_0_PleaseCheckTheURI_ {
             get {
-                return ResourceManager.GetString("_General_DoYouWantToUpdate_0_", resourceCulture);
+                return ResourceManager.GetString("_General_CannotConnectTo_0_PleaseCheckTheURI_", resourceCulture);
             }
         }
         
-        public static string _General_DoYouWantToUpdateTheConnectionsForTheFollowingDatasources_ {
+        public static string _General_CannotCreateSAPConnectionFor_0_ {
             get {
-                return ResourceManager.GetString("_General_DoYouWantToUpdateTheConnectionsForTheFollowingDatasources_", resourceCulture);
+                return ResourceManager.GetString("_General_CannotCreateSAPConnectionFor_0_", resourceCulture);
             }
         }
         
-        public static string _General_DropDown {
+        public static string _General_CannotFindCurrentMQTTPreviewData_DataTableOfLastPreviewDataI {
             get {
-                return ResourceManager.GetString("_General_DropDown", resourceCulture);
+                return ResourceManager.GetString("_General_CannotFindCurrentMQTTPreviewData_DataTableOfLastPreviewDataI", resourceCulture);
             }
         }
         
-        public static string _General_DropYourImageHereToAddToTheSource {
+        public static string _General_CannotFindDataTableForPreviewData {
             get {
-                return ResourceManager.GetString("_General_DropYourImageHereToAddToTheSource", resourceCulture);
+                return ResourceManager.GetString("_General_CannotFindDataTableForPreviewData", resourceCulture);
             }
         }
         
-        public static string _General_Duplicate {
+        public static string _General_CellPadding {
             get {
-                return ResourceManager.GetString("_General_Duplicate", resourceCulture);
+                return ResourceManager.GetString("_General_CellPadding", resourceCulture);
             }
         }
         
-        public static string _General_DuplicateScreen {
+        public static string _General_Certificate {
             get {
-                return ResourceManager.GetString("_General_DuplicateScreen", resourceCulture);
+                return ResourceManager.GetString("_General_Certificate", resourceCulture);
             }
         }
         
-        public static string _General_DynamicSubscriptionsAreNotPossibleForMessageType_simple_ {
+        public static string _General_Change {
             get {
-                return ResourceManager.GetString("_General_DynamicSubscriptionsAreNotPossibleForMessageType_simple_", resourceCulture);
+                return ResourceManager.GetString("_General_Change", resourceCulture);
             }
         }
         
-        public static string _General_Edit {
+        public static string _General_Change_2 {
             get {
-                return ResourceManager.GetString("_General_Edit", resourceCulture);
+                return ResourceManager.GetString("_General_Change_2", resourceCulture);
             }
         }
         
-        public static string _General_EditData {
+        public static string _General_ChangeColumnDataType {
             get {
-                return ResourceManager.GetString("_General_EditData", resourceCulture);
+                return ResourceManager.GetString("_General_ChangeColumnDataType", resourceCulture);
             }
         }
         
-        public static string _General_EditFormatForNumber {
+        public static string _General_ChangeNumberVariable {
             get {
-                return ResourceManager.GetString("_General_EditFormatForNumber", resourceCulture);
+                return ResourceManager.GetString("_General_ChangeNumberVariable", resourceCulture);
             }
         }
         
-        public static string _General_EditName {
+        public static string _General_ChangePassword {
             get {
-                return ResourceManager.GetString("_General_EditName", resourceCulture);
+                return ResourceManager.GetString("_General_ChangePassword", resourceCulture);
             }
         }
         
-        public static string _General_EditProperty {
+        public static string _General_ChangeProxyAuthentication {
             get {
-                return ResourceManager.GetString("_General_EditProperty", resourceCulture);
+                return ResourceManager.GetString("_General_ChangeProxyAuthentication", resourceCulture);
             }
         }
         
-        public static string _General_EditRefreshScript {
+        public static string _General_ChangeScreen {
             get {
-                return ResourceManager.GetString("_General_EditRefreshScript", resourceCulture);
+                return ResourceManager.GetString("_General_ChangeScreen", resourceCulture);
             }
         }
         
-        public static string _General_EditTableColumns {
+        public static string _General_Char {
             get {
-                return ResourceManager.GetString("_General_EditTableColumns", resourceCulture);
+                return ResourceManager.GetString("_General_Char", resourceCulture);
             }
         }
         
-        public static string _General_EditVariable {
+        public static string _General_Chart {
             get {
-                return ResourceManager.GetString("_General_EditVariable", resourceCulture);
+                return ResourceManager.GetString("_General_Chart", resourceCulture);
             }
         }
         
-        public static string _General_EinzelnenWertSchreiben_ {
+        public static string _General_CheckBox {
             get {
-                return ResourceManager.GetString("_General_EinzelnenWertSchreiben_", resourceCulture);
+                return ResourceManager.GetString("_General_CheckBox", resourceCulture);
             }
         }
         
-        public static string _General_Element {
+        public static string _General_CheckIfANumberIsAnEven_Odd_Whole_Positive_OrNegativeNumber_R {
             get {
-                return ResourceManager.GetString("_General_Element", resourceCulture);
+                return ResourceManager.GetString("_General_CheckIfANumberIsAnEven_Odd_Whole_Positive_OrNegativeNumber_R", resourceCulture);
             }
         }
         
-        public static string _General_ElementMustNotBeNull_UseTheZeroArgumentConstructorInstead_ {
+        public static string _General_CheckingBox_ {
             get {
-                return ResourceManager.GetString("_General_ElementMustNotBeNull_UseTheZeroArgumentConstructorInstead_", resourceCulture);
+                return ResourceManager.GetString("_General_CheckingBox_", resourceCulture);
             }
         }
         
-        public static string _General_ElementName {
+        public static string _General_CheckPressedKey {
             get {
-                return ResourceManager.GetString("_General_ElementName", resourceCulture);
+                return ResourceManager.GetString("_General_CheckPressedKey", resourceCulture);
             }
         }
         
-        public static string _General_Ellipse {
+        public static string _General_ChooseAColourAtRandom_ {
             get {
-                return ResourceManager.GetString("_General_Ellipse", resourceCulture);
+                return ResourceManager.GetString("_General_ChooseAColourAtRandom_", resourceCulture);
             }
         }
         
-        public static string _General_Else {
+        public static string _General_ChooseADate_ {
             get {
-                return ResourceManager.GetString("_General_Else", resourceCulture);
+                return ResourceManager.GetString("_General_ChooseADate_", resourceCulture);
             }
         }
         
-        public static string _General_ElseIf {
+        public static string _General_CircularGauge {
             get {
-                return ResourceManager.GetString("_General_ElseIf", resourceCulture);
+                return ResourceManager.GetString("_General_CircularGauge", resourceCulture);
             }
         }
         
-        public static string _General_Email {
+        public static string _General_CleaningUpTemporaryFiles_ {
             get {
-                return ResourceManager.GetString("_General_Email", resourceCulture);
+                return ResourceManager.GetString("_General_CleaningUpTemporaryFiles_", resourceCulture);
             }
         }
         
-        public static string _General_EmailViaObdenixServer {
+        public static string _General_Clear {
             get {
-                return ResourceManager.GetString("_General_EmailViaObdenixServer", resourceCulture);
+                return ResourceManager.GetString("_General_Clear", resourceCulture);
             }
         }
         
-        public static string _General_EmptyBarColor {
+        public static string _General_ClearAllItems {
             get {
-                return ResourceManager.GetString("_General_EmptyBarColor", resourceCulture);
+                return ResourceManager.GetString("_General_ClearAllItems", resourceCulture);
             }
         }
         
-        public static string _General_EmptyBarColorIsNotValid_ {
+        public static string _General_ClearAllRows {
             get {
-                return ResourceManager.GetString("_General_EmptyBarColorIsNotValid_", resourceCulture);
+                return ResourceManager.GetString("_General_ClearAllRows", resourceCulture);
             }
         }
         
-        public static string _General_Enable_DisableDatasource {
+        public static string _General_ClickToCopyTheLink {
             get {
-                return ResourceManager.GetString("_General_Enable_DisableDatasource", resourceCulture);
+                return ResourceManager.GetString("_General_ClickToCopyTheLink", resourceCulture);
             }
         }
         
-        public static string _General_EnableIoPort {
+        public static string _General_Client {
             get {
-                return ResourceManager.GetString("_General_EnableIoPort", resourceCulture);
+                return ResourceManager.GetString("_General_Client", resourceCulture);
             }
         }
         
-        public static string _General_EnableListener {
+        public static string _General_ClientID {
             get {
-                return ResourceManager.GetString("_General_EnableListener", resourceCulture);
+                return ResourceManager.GetString("_General_ClientID", resourceCulture);
             }
         }
         
-        public static string _General_Encryption {
+        public static string _General_ClipboardEmpty_ {
             get {
-                return ResourceManager.GetString("_General_Encryption", resourceCulture);
+                return ResourceManager.GetString("_General_ClipboardEmpty_", resourceCulture);
             }
         }
         
-        public static string _General_English {
+        public static string _General_Close {
             get {
-                return ResourceManager.GetString("_General_English", resourceCulture);
+                return ResourceManager.GetString("_General_Close", resourceCulture);
             }
         }
         
-        public static string _General_EnterPassword_ {
+        public static string _General_CloseConnection {
             get {
-                return ResourceManager.GetString("_General_EnterPassword_", resourceCulture);
+                return ResourceManager.GetString("_General_CloseConnection", resourceCulture);
             }
         }
         
-        public static string _General_EnterUsername_ {
+        public static string _General_Cloud {
             get {
-                return ResourceManager.GetString("_General_EnterUsername_", resourceCulture);
+                return ResourceManager.GetString("_General_Cloud", resourceCulture);
             }
         }
         
-        public static string _General_EnterYourPassword {
+        public static string _General_Code {
             get {
-                return ResourceManager.GetString("_General_EnterYourPassword", resourceCulture);
+                return ResourceManager.GetString("_General_Code", resourceCulture);
             }
         }
         
-        public static string _General_EqualsValue {
+        public static string _General_Color {
             get {
-                return ResourceManager.GetString("_General_EqualsValue", resourceCulture);
+                return ResourceManager.GetString("_General_Color", resourceCulture);
             }
         }
         
-        public static string _General_Error {
+        public static string _General_Color_1 {
             get {
-                return ResourceManager.GetString("_General_Error", resourceCulture);
+                return ResourceManager.GetString("_General_Color_1", resourceCulture);
             }
         }
         
-        public static string _General_ErrorDuringLaunchOfPreview_0_ {
+        public static string _General_ColorFromHexValue {
             get {
-                return ResourceManager.GetString("_General_ErrorDuringLaunchOfPreview_0_", resourceCulture);
+                return ResourceManager.GetString("_General_ColorFromHexValue", resourceCulture);
             }
         }
         
-        public static string _General_ErrorHandling {
+        public static string _General_ColorRowBackground_ {
             get {
-                return ResourceManager.GetString("_General_ErrorHandling", resourceCulture);
+                return ResourceManager.GetString("_General_ColorRowBackground_", resourceCulture);
             }
         }
         
-        public static string _General_ErrorInCircularGauge {
+        public static string _General_ColorRowBackground_1 {
             get {
-                return ResourceManager.GetString("_General_ErrorInCircularGauge", resourceCulture);
+                return ResourceManager.GetString("_General_ColorRowBackground_1", resourceCulture);
             }
         }
         
-        public static string _General_ErrorInLinearGaugeHappened_ {
+        public static string _General_ColorRowBackgroundWithColor {
             get {
-                return ResourceManager.GetString("_General_ErrorInLinearGaugeHappened_", resourceCulture);
+                return ResourceManager.GetString("_General_ColorRowBackgroundWithColor", resourceCulture);
             }
         }
         
-        public static string _General_ErrorOccurredDuringProcessingTheRequest_Error_0_1 {
+        public static string _General_ColorRowText_ {
             get {
-                return ResourceManager.GetString("_General_ErrorOccurredDuringProcessingTheRequest_Error_0_1", resourceCulture);
+                return ResourceManager.GetString("_General_ColorRowText_", resourceCulture);
             }
         }
         
-        public static string _General_ErrorOnGettingObdenixHubListData {
+        public static string _General_ColorRowText_1 {
             get {
-                return ResourceManager.GetString("_General_ErrorOnGettingObdenixHubListData", resourceCulture);
+                return ResourceManager.GetString("_General_ColorRowText_1", resourceCulture);
             }
         }
         
-        public static string _General_ERRORPb_get_screen_control {
+        public static string _General_ColorRowTextWithColor {
             get {
-                return ResourceManager.GetString("_General_ERRORPb_get_screen_control", resourceCulture);
+                return ResourceManager.GetString("_General_ColorRowTextWithColor", resourceCulture);
             }
         }
         
-        public static string _General_ErrorWhileGettingTheWIFINetworks_ {
+        public static string _General_Colors {
             get {
-                return ResourceManager.GetString("_General_ErrorWhileGettingTheWIFINetworks_", resourceCulture);
+                return ResourceManager.GetString("_General_Colors", resourceCulture);
             }
         }
         
-        public static string _General_ErrorWhileRefreshingNetworks_ {
+        public static string _General_ColourWithRed {
             get {
-                return ResourceManager.GetString("_General_ErrorWhileRefreshingNetworks_", resourceCulture);
+                return ResourceManager.GetString("_General_ColourWithRed", resourceCulture);
             }
         }
         
-        public static string _General_Event {
+        public static string _General_Column {
             get {
-                return ResourceManager.GetString("_General_Event", resourceCulture);
+                return ResourceManager.GetString("_General_Column", resourceCulture);
             }
         }
         
-        public static string _General_EventProperty {
+        public static string _General_ColumnChart {
             get {
-                return ResourceManager.GetString("_General_EventProperty", resourceCulture);
+                return ResourceManager.GetString("_General_ColumnChart", resourceCulture);
             }
         }
         
-        public static string _General_ExcelChart {
+        public static string _General_ColumnDataTypeIsNotValidForStep_0_OfDataflowElement_1_ {
             get {
-                return ResourceManager.GetString("_General_ExcelChart", resourceCulture);
+                return ResourceManager.GetString("_General_ColumnDataTypeIsNotValidForStep_0_OfDataflowElement_1_", resourceCulture);
             }
         }
     }

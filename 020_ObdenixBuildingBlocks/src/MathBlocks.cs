@@ -127,12 +127,12 @@ namespace Obdenix.BuildingBlocks
         /// </summary>
         private static object Validate(Field field, object newValue)
         {
-            uint num;
-            if (uint.TryParse(newValue as string, out num))
+            uint number;
+            if (uint.TryParse(newValue as string, out number))
             {
-                if (num <= 255u)
+                if (number <= 255u)
                 {
-                    return num.ToString();
+                    return number.ToString();
                 }
             }
             return null;
@@ -200,25 +200,25 @@ namespace Obdenix.BuildingBlocks
             // The input is requested at Multiplicative precedence because it is followed directly
             // by "%". An input like "a + b" is then wrapped as "(a + b) % 2" instead of being
             // split by the modulo. An empty input falls back to 0.
-            string text = Blockx.Lua.ValueToCode(this, "NUM", Order.Multiplicative) ?? "0";
-            string text2 = (string)base.GetFieldValue("PROPERTY");
+            string numberCode = Blockx.Lua.ValueToCode(this, "NUM", Order.Multiplicative) ?? "0";
+            string property = (string)base.GetFieldValue("PROPERTY");
 
-            switch (text2)
+            switch (property)
             {
                 case "EVEN":
-                    return (text + " % 2 == 0", Order.Relational);
+                    return (numberCode + " % 2 == 0", Order.Relational);
                 // Lua's % is floored, so the result takes the sign of the divisor. -3 % 2 yields
                 // 1, which lets "== 1" detect negative odd numbers too.
                 case "ODD":
-                    return (text + " % 2 == 1", Order.Relational);
+                    return (numberCode + " % 2 == 1", Order.Relational);
                 case "WHOLE":
                     // Any value with a fractional part leaves a nonzero remainder here, for
                     // example 2.5 % 1 == 0.5.
-                    return (text + " % 1 == 0", Order.Relational);
+                    return (numberCode + " % 1 == 0", Order.Relational);
                 case "POSITIVE":
-                    return (text + " > 0", Order.Relational);
+                    return (numberCode + " > 0", Order.Relational);
                 case "NEGATIVE":
-                    return (text + " < 0", Order.Relational);
+                    return (numberCode + " < 0", Order.Relational);
                 default:
                     // An unknown PROPERTY value produces a constant false rather than an error.
                     return ("false", Order.Relational);
@@ -249,8 +249,7 @@ namespace Obdenix.BuildingBlocks
         {
             // math.random() takes no arguments and needs no parenthesising, which is why it is
             // returned with High precedence.
-            string value = "math.random()";
-            return (value, Order.High);
+            return ("math.random()", Order.High);
         }
     }
 
@@ -280,12 +279,11 @@ namespace Obdenix.BuildingBlocks
         {
             // Both bounds fall back to 0 when their input is empty, so an unconnected block emits
             // math.random(0, 0).
-            string value = Blockx.Lua.ValueToCode(this, "FROM", Order.None) ?? "0";
-            string value2 = Blockx.Lua.ValueToCode(this, "TO", Order.None) ?? "0";
+            string from = Blockx.Lua.ValueToCode(this, "FROM", Order.None) ?? "0";
+            string to = Blockx.Lua.ValueToCode(this, "TO", Order.None) ?? "0";
             // The arguments are passed in the order FROM, TO. Lua's two-argument math.random
             // includes both bounds.
-            string value3 = "math.random(" + value + ", " + value2 + ")";
-            return (value3, Order.High);
+            return ("math.random(" + from + ", " + to + ")", Order.High);
         }
     }
 
@@ -317,19 +315,19 @@ namespace Obdenix.BuildingBlocks
         public override CodeInfo GenerateCode()
         {
             string value = Blockx.Lua.ValueToCode(this, "NUM", Order.None) ?? "0";
-            string text = (string)base.GetFieldValue("OP");
-            string text2;
+            string operation = (string)base.GetFieldValue("OP");
+            string code;
             // Any OP other than ROUNDUP rounds down.
-            if (text == "ROUNDUP")
+            if (operation == "ROUNDUP")
             {
-                text2 = "math.ceil(" + value + ")";
+                code = "math.ceil(" + value + ")";
             }
             else
             {
-                text2 = "math.floor(" + value + ")";
+                code = "math.floor(" + value + ")";
             }
 
-            return (text2, Order.High);
+            return (code, Order.High);
         }
     }
 
@@ -355,13 +353,12 @@ namespace Obdenix.BuildingBlocks
 
         public override CodeInfo GenerateCode()
         {
-            string value = Blockx.Lua.ValueToCode(this, "NUM", Order.None) ?? "0";
-            double value2 = (double)base.GetFieldValue("DEC");
+            string number = Blockx.Lua.ValueToCode(this, "NUM", Order.None) ?? "0";
+            double decimals = (double)base.GetFieldValue("DEC");
             // DEC comes from a number field with a minimum of 1 and whole steps, so it is a
             // positive integer. It is interpolated with the current culture's formatting, unlike
             // the invariant formatting used for the literals above.
-            string text = $"math.roundwithdecimals({ value}, {value2})";
-            return (text, Order.High);
+            return ($"math.roundwithdecimals({ number}, {decimals})", Order.High);
         }
     }
      [TypeName("math_single")]
@@ -395,11 +392,11 @@ namespace Obdenix.BuildingBlocks
 
         public override CodeInfo GenerateCode()
         {
-            string text = (string)base.GetFieldValue("OP");
+            string operation = (string)base.GetFieldValue("OP");
             // Negation is the only operator emitted as a prefix rather than a function call. Its
             // input is therefore requested at Unary precedence so that compound expressions get
             // parenthesised.
-            if (text == "NEG")
+            if (operation == "NEG")
             {
                 string value = Blockx.Lua.ValueToCode(this, "NUM", Order.Unary);
                 if (value == null)
@@ -407,9 +404,7 @@ namespace Obdenix.BuildingBlocks
                     value = "0";
                 }
 
-                string text2 = "-" + value;
-
-                return (text2, Order.Unary);
+                return ("-" + value, Order.Unary);
             }
             else
             {
@@ -422,40 +417,34 @@ namespace Obdenix.BuildingBlocks
                     value = "0";
                 }
 
-                switch (text)
+                switch (operation)
                 {
                     case "ROOT":
                         {
-                            string text2 = "math.sqrt(" + value + ")";
-                            return (text2, Order.High);
+                            return ("math.sqrt(" + value + ")", Order.High);
                         }
                     case "ABS":
                         {
-                            string text2 = "math.abs(" + value + ")";
-                            return (text2, Order.High);
+                            return ("math.abs(" + value + ")", Order.High);
                         }
                     case "EXP":
                         {
-                            string text2 = "math.exp(" + value + ")";
-                            return (text2, Order.High);
+                            return ("math.exp(" + value + ")", Order.High);
                         }
                     case "LOG":
                         {
-                            string text2 = "math.log(" + value + ")";
-                            return (text2, Order.High);
+                            return ("math.log(" + value + ")", Order.High);
                         }
                     case "LOG10":
                         {
                             // The second argument of Lua's math.log is the base. log10 is
                             // therefore written as math.log(x, 10).
-                            string text2 = "math.log(" + value + ", 10)";
-                            return (text2, Order.High);
+                            return ("math.log(" + value + ", 10)", Order.High);
                         }
                     default:
                         {
                             // An unknown OP passes the input through unchanged.
-                            string text2 = value;
-                            return (text2, Order.None);
+                            return (value, Order.None);
                         }
                 }
             }

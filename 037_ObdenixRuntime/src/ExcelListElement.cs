@@ -55,15 +55,15 @@ public class ExcelListElement : ResourceBasedReloadableListElement
 			if (st.Length == 0L && DataResource is UrlResource)
 			{
 				st.Dispose();
-				string s = DateTime.Now.ToString("dd.MM.yyyy HH:mm:ss.fff", CultureInfo.InvariantCulture);
-				st = new MemoryStream(Encoding.UTF8.GetBytes("Response,Timestamp\r\nOK," + s));
+				string timestamp = DateTime.Now.ToString("dd.MM.yyyy HH:mm:ss.fff", CultureInfo.InvariantCulture);
+				st = new MemoryStream(Encoding.UTF8.GetBytes("Response,Timestamp\r\nOK," + timestamp));
 			}
 			// The -1 is passed as the row limit argument; the unnamed out value is discarded.
 			List<Dictionary<string, object>> rawDataFromWorkSheet = ExcelHelper.GetRawDataFromWorkSheet(st, ColumnNamesInFirstRow, -1, SwitchRowCol, Range, WorkSheetName, out var _, UseUnicodeColumNames);
 			// Disposed early on purpose; the finally block disposes it again, which streams allow.
 			st.Dispose();
 			ObjectElementCollection objectElementCollection = new ObjectElementCollection();
-			foreach (Dictionary<string, object> item2 in rawDataFromWorkSheet)
+			foreach (Dictionary<string, object> row in rawDataFromWorkSheet)
 			{
 				try
 				{
@@ -72,9 +72,9 @@ public class ExcelListElement : ResourceBasedReloadableListElement
 					{
 						// A column missing from the row gets an empty string, so every item
 						// carries every configured column.
-						if (item2.ContainsKey(column.ElementName))
+						if (row.ContainsKey(column.ElementName))
 						{
-							objectElement.Add(column.CreateProperty(item2[column.ElementName]));
+							objectElement.Add(column.CreateProperty(row[column.ElementName]));
 						}
 						else
 						{

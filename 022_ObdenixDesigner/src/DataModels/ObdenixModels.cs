@@ -85,10 +85,10 @@ namespace Obdenix.Designer.DataModels
             int maxRows)
         {
             // A maxRows of 0 means all rows. For example, with 10 items, 0 gives 10 rows and 3
-            // gives 3 rows. A negative value stops after the first row, because num (1) is already
-            // at least maxRows.
+            // gives 3 rows. A negative value stops after the first row, because the row count (1) is
+            // already at least maxRows.
             maxRows = maxRows == 0 ? resp.ListData.First().Items.Length : maxRows;
-            int num = 0;
+            int rowCount = 0;
             foreach (ObdenixApiDataSourceRow current1 in resp.ListData.First().Items)
             {
                 System.Data.DataRow row = table.NewRow();
@@ -103,8 +103,8 @@ namespace Obdenix.Designer.DataModels
                 }
 
                 table.Rows.Add(row);
-                ++num;
-                if (num >= maxRows)
+                ++rowCount;
+                if (rowCount >= maxRows)
                 {
                     break;
                 }
@@ -145,7 +145,7 @@ namespace Obdenix.Designer.DataModels
             ObdenixApiDataSourceRow row,
             System.Data.DataColumn column)
         {
-            object value = (object)null;
+            object value = null;
             foreach (ObdenixApiDataSourceCell cell in row)
             {
                 if (cell.Column.Equals(column.Caption,
@@ -174,19 +174,19 @@ namespace Obdenix.Designer.DataModels
         {
             if (type == typeof(bool))
             {
-                return (object)false;
+                return false;
             }
 
             if (type == typeof(double))
             {
                 // This boxes an int 0, not 0.0. DataRow converts it when it is stored in a double
                 // column.
-                return (object)0;
+                return 0;
             }
 
             if (type == typeof(string))
             {
-                return (object)string.Empty;
+                return string.Empty;
             }
 
             // Only bool, double and string have defaults; any other type throws.

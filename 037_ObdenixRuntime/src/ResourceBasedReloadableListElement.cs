@@ -143,41 +143,41 @@ namespace Obdenix.Runtime
 
             // Body, Headers and HttpMethod children are only applied to an inline URL resource;
             // with a ResourceID they fall through and are ignored.
-            foreach (XElement element1 in element.Elements())
+            foreach (XElement childElement in element.Elements())
             {
                 if (fileSource == FileSourceType.URL)
                 {
                     if (this.DataResource is UrlResource ur)
                     {
-                        if (element1.Name.LocalName.Equals("Body", StringComparison.InvariantCulture))
+                        if (childElement.Name.LocalName.Equals("Body", StringComparison.InvariantCulture))
                         {
-                            ur.Body = element1.Value ?? string.Empty;
+                            ur.Body = childElement.Value ?? string.Empty;
                             continue;
                         }
 
-                        if (element1.Name.LocalName.Equals("Headers", StringComparison.InvariantCulture))
+                        if (childElement.Name.LocalName.Equals("Headers", StringComparison.InvariantCulture))
                         {
-                            foreach (XElement element2 in element1.Elements())
+                            foreach (XElement headerElement in childElement.Elements())
                             {
                                 // Headers are added one per child element; a duplicate header name
                                 // reaches the dictionary Add as is.
-                                ur.Headers.Add(element2.Name.LocalName, element2.Value ?? string.Empty);
+                                ur.Headers.Add(headerElement.Name.LocalName, headerElement.Value ?? string.Empty);
                             }
                             continue;
                         }
 
-                        if (element1.Name.LocalName.Equals("HttpMethod", StringComparison.InvariantCulture))
+                        if (childElement.Name.LocalName.Equals("HttpMethod", StringComparison.InvariantCulture))
                         {
-                            ur.HttpMethod = new HttpMethod(element1.Value);
+                            ur.HttpMethod = new HttpMethod(childElement.Value);
                             continue;
                         }
                     }
                 }
 
-                if (element1.Name.LocalName.Equals("MaxItems", StringComparison.Ordinal))
+                if (childElement.Name.LocalName.Equals("MaxItems", StringComparison.Ordinal))
                 {
                     // A MaxItems value that does not parse becomes 100, not zero.
-                    MaxItems = (element1?.Value ?? string.Empty).AsInteger(100);
+                    MaxItems = (childElement?.Value ?? string.Empty).AsInteger(100);
                 }
             }
         }

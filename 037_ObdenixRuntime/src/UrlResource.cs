@@ -484,19 +484,19 @@ namespace Obdenix.Runtime
             // A missing or empty HttpMethod attribute defaults to GET.
             this.HttpMethod = !string.IsNullOrEmpty(method) ? new HttpMethod(method) : HttpMethod.Get;
 
-            foreach (XElement element1 in element.Elements())
+            foreach (XElement childElement in element.Elements())
             {
-                if (element1.Name.LocalName.Equals("Body", StringComparison.InvariantCulture))
+                if (childElement.Name.LocalName.Equals("Body", StringComparison.InvariantCulture))
                 {
-                    this.Body = element1.Value ?? string.Empty;
+                    this.Body = childElement.Value ?? string.Empty;
                 }
-                else if (element1.Name.LocalName.Equals("Headers", StringComparison.InvariantCulture))
+                else if (childElement.Name.LocalName.Equals("Headers", StringComparison.InvariantCulture))
                 {
-                    foreach (XElement element2 in element1.Elements())
+                    foreach (XElement headerElement in childElement.Elements())
                     {
                         // Dictionary.Add throws on a repeated header name, ignoring case, and also
                         // when this runs twice on the same instance.
-                        this.Headers.Add(element2.Name.LocalName, element2.Value ?? string.Empty);
+                        this.Headers.Add(headerElement.Name.LocalName, headerElement.Value ?? string.Empty);
                     }
                 }
             }

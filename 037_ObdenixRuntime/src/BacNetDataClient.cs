@@ -83,8 +83,8 @@ namespace Obdenix.Runtime
 
             foreach (var instance in instances)
             {
-                var obj = new BacnetObjectId(objectType, instance);
-                SubscribeCov(address, obj, lifetimeSeconds);
+                var objectId = new BacnetObjectId(objectType, instance);
+                SubscribeCov(address, objectId, lifetimeSeconds);
             }
         }
 

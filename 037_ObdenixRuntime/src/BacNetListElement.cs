@@ -241,16 +241,16 @@ namespace Obdenix.Runtime
                     return;
                 }
 
-                foreach (var obj in rawObjects)
+                foreach (var rawObject in rawObjects)
                 {
                     try
                     {
                         // Each object is expected to format as "type:instance". Any other number
                         // of colon-separated parts skips the object.
-                        var bacnetObjectIdString = obj.ToString().Split(':');
+                        var bacnetObjectIdString = rawObject.ToString().Split(':');
                         if (bacnetObjectIdString.Length <= 1 || bacnetObjectIdString.Length > 2)
                         {
-                            Log.Warning($"BacNetListElement: Invalid object format: {obj}");
+                            Log.Warning($"BacNetListElement: Invalid object format: {rawObject}");
                             continue;
                         }
 
@@ -293,7 +293,7 @@ namespace Obdenix.Runtime
 
                         if (propertyValues == null || !propertyValues.Any())
                         {
-                            Log.Warning($"BacNetListElement: No properties retrieved for object {obj}");
+                            Log.Warning($"BacNetListElement: No properties retrieved for object {rawObject}");
                             continue;
                         }
 
@@ -355,7 +355,7 @@ namespace Obdenix.Runtime
                             }
                             catch (Exception colEx)
                             {
-                                Log.Error(colEx, $"BacNetListElement: Error processing column {column.Name} for object {obj}");
+                                Log.Error(colEx, $"BacNetListElement: Error processing column {column.Name} for object {rawObject}");
                             }
                         }
 
@@ -363,7 +363,7 @@ namespace Obdenix.Runtime
                     }
                     catch (Exception objEx)
                     {
-                        Log.Error(objEx, $"BacNetListElement: Error processing object {obj}");
+                        Log.Error(objEx, $"BacNetListElement: Error processing object {rawObject}");
                     }
                 }
 

@@ -38,17 +38,17 @@ namespace Obdenix.Runtime.Json
             {
                 try
                 {
-                    var obj = pair.Value as JObject;
-                    if (obj == null)
+                    var connectionObject = pair.Value as JObject;
+                    if (connectionObject == null)
                         throw new Exception($"Could not read credential set (id: {pair.Key} from Connections.pbcx");
-                    var elementType = obj.Value<string>("ElementTypeName");
+                    var elementType = connectionObject.Value<string>("ElementTypeName");
                     // Names saved by the designer are mapped to runtime types; for example
                     // "Designer.XInfo" becomes "Runtime.X".
                     elementType = elementType.Replace("Designer", "Runtime");
                     elementType = elementType.Replace("Info", "");
                     var type = elementType != null ? System.Type.GetType(elementType) : null;
 
-                    var model = JsonHelper.DeserializeModel(obj.ToString(), type) as Connection;
+                    var model = JsonHelper.DeserializeModel(connectionObject.ToString(), type) as Connection;
                     // The dictionary key always wins as the id, overriding any id in the body.
                     model.Id = pair.Key;
                     if (string.IsNullOrEmpty(model.Id))

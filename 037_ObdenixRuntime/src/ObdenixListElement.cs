@@ -359,11 +359,11 @@ public class ObdenixListElement : ListElement, IDisposable
                     }
 
                 }
-                foreach (var obj in Items.OfType<ObjectElement>())
+                foreach (var row in Items.OfType<ObjectElement>())
                 {
                     foreach (var column in Columns)
                     {
-                        var property = obj.Properties[column.Name];
+                        var property = row.Properties[column.Name];
                         // Rows that pass their column constraint are written back to themselves so
                         // the property setter runs again. Rows that fail keep their loaded value
                         // unchanged.

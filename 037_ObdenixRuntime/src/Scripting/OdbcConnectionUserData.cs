@@ -78,7 +78,7 @@ namespace Obdenix.Runtime.Scripting
 
                 foreach (System.Data.DataRow dataRow in dataTable.Rows)
                 {
-                    var obj = new ObjectElement();
+                    var row = new ObjectElement();
                     foreach (var column in list.Columns)
                     {
                         // Values are matched by column name, so with duplicate column names the
@@ -87,13 +87,13 @@ namespace Obdenix.Runtime.Scripting
                         {
                             if (dataTable.Columns[i].ColumnName == column.ElementName)
                             {
-                                obj.Add(column.CreateProperty(dataRow[i]));
+                                row.Add(column.CreateProperty(dataRow[i]));
                                 break;
                             }
                         }
                     }
 
-                    list.Items.Add(obj);
+                    list.Items.Add(row);
                 }
             }
 

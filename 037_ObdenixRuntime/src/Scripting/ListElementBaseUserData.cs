@@ -78,10 +78,10 @@ namespace Obdenix.Runtime.Scripting
             var predicate = BuildFindPredicate(columnOrFilter, value);
             // This takes the last matching object and then looks it up by reference. If the same
             // row object is in the list twice, IndexOf returns the earlier position. When nothing
-            // matches, obj is null, and IndexOf(null) should give -1 unless the list holds null
+            // matches, match is null, and IndexOf(null) should give -1 unless the list holds null
             // entries.
-            var obj = Value.Items.LastOrDefault(i => predicate(i));
-            return Value.Items.IndexOf(obj);
+            var match = Value.Items.LastOrDefault(i => predicate(i));
+            return Value.Items.IndexOf(match);
         }
 
         private static Func<ObjectElement, bool> BuildFindPredicate(DynValue columnOrFilter, DynValue value)
@@ -246,7 +246,7 @@ namespace Obdenix.Runtime.Scripting
                 }
                 foreach (var item in Value.Items)
                 {
-                    var obj = new ObjectElement();
+                    var row = new ObjectElement();
                     foreach (var kv in columnMapping)
                     {
                         // kv.Key is used as a position in the source row's Properties. This
@@ -254,21 +254,21 @@ namespace Obdenix.Runtime.Scripting
                         switch (userData.Value.Columns[columnMapping[kv.Key]].DataType)
                         {
                             case ListElementColumnDataType.Boolean:
-                                obj.Add(new BooleanElement()
+                                row.Add(new BooleanElement()
                                 {
                                     Name = item.Properties[kv.Key].Name,
                                     Value = item.Properties[kv.Key].Value,
                                 });
                                 break;
                             case ListElementColumnDataType.String:
-                                obj.Add(new StringElement()
+                                row.Add(new StringElement()
                                 {
                                     Name = item.Properties[kv.Key].Name,
                                     Value = item.Properties[kv.Key].Value,
                                 });
                                 break;
                             case ListElementColumnDataType.Number:
-                                obj.Add(new NumberElement
+                                row.Add(new NumberElement
                                 {
                                     Name = item.Properties[kv.Key].Name,
                                     Value = item.Properties[kv.Key].Value,
@@ -282,34 +282,34 @@ namespace Obdenix.Runtime.Scripting
                     // empty string or 0. This way every new row has a cell for every target
                     // column. The filled cells follow the copied ones, so their order can differ
                     // from the target's column order.
-                    if (obj.Properties.Count < userData.Value.Columns.Count)
+                    if (row.Properties.Count < userData.Value.Columns.Count)
                     {
                         //not all src columns were available in the destination, hence, we need to add the columns from the destination:
                         //(not all columns have been mapped)
                         foreach (var dstCol in userData.Value.Columns)
                         {
-                            if(obj.Properties.Any(c => c.Name == dstCol.Name))
+                            if(row.Properties.Any(c => c.Name == dstCol.Name))
                                 continue;
 
                             //we don't have a column with this name, let's add it:
                             switch (dstCol.DataType)
                             {
                                 case ListElementColumnDataType.Boolean:
-                                    obj.Add(new BooleanElement()
+                                    row.Add(new BooleanElement()
                                     {
                                         Name = dstCol.Name,
                                         Value = false
                                     });
                                     break;
                                 case ListElementColumnDataType.String:
-                                    obj.Add(new StringElement()
+                                    row.Add(new StringElement()
                                     {
                                         Name = dstCol.Name,
                                         Value = string.Empty
                                     });
                                     break;
                                 case ListElementColumnDataType.Number:
-                                    obj.Add(new NumberElement()
+                                    row.Add(new NumberElement()
                                     {
                                         Name = dstCol.Name,
                                         Value = 0
@@ -318,7 +318,7 @@ namespace Obdenix.Runtime.Scripting
                             }
                         }
                     }
-                    newItems.Add(obj);
+                    newItems.Add(row);
                 }
 
 
@@ -410,7 +410,7 @@ namespace Obdenix.Runtime.Scripting
             
             foreach (var item in comparableValue.Items)
             {
-                var obj = new ObjectElement();
+                var row = new ObjectElement();
 
                 // Source properties are matched to target columns by exact, case-sensitive name,
                 // so a source column with no target of that name is dropped.
@@ -424,21 +424,21 @@ namespace Obdenix.Runtime.Scripting
                             switch (column.DataType)
                             {
                                 case ListElementColumnDataType.Boolean:
-                                    obj.Add(new BooleanElement()
+                                    row.Add(new BooleanElement()
                                     {
                                         Name = property.Name,
                                         Value = property.Value
                                     });
                                     break;
                                 case ListElementColumnDataType.String:
-                                    obj.Add(new StringElement()
+                                    row.Add(new StringElement()
                                     {
                                         Name = property.Name,
                                         Value = property.Value
                                     });
                                     break;
                                 case ListElementColumnDataType.Number:
-                                    obj.Add(new NumberElement()
+                                    row.Add(new NumberElement()
                                     {
                                         Name = property.Name,
                                         Value = property.Value
@@ -451,11 +451,11 @@ namespace Obdenix.Runtime.Scripting
 
                 // Target columns the source row did not fill get the type defaults false, an empty
                 // string or 0, so each row covers the whole schema.
-                if (obj.Properties.Count < Value.Columns.Count())
+                if (row.Properties.Count < Value.Columns.Count())
                 {
                     foreach (var column in Value.Columns)
                     {
-                        if (obj.Properties.Any(x => x.Name == column.Name))
+                        if (row.Properties.Any(x => x.Name == column.Name))
                         {
                             continue;
                         }
@@ -463,21 +463,21 @@ namespace Obdenix.Runtime.Scripting
                         switch (column.DataType)
                         {
                             case ListElementColumnDataType.Boolean:
-                                obj.Add(new BooleanElement()
+                                row.Add(new BooleanElement()
                                 {
                                     Name = column.Name,
                                     Value = false
                                 });
                                 break;
                             case ListElementColumnDataType.String:
-                                obj.Add(new StringElement()
+                                row.Add(new StringElement()
                                 {
                                     Name = column.Name,
                                     Value = string.Empty
                                 });
                                 break;
                             case ListElementColumnDataType.Number:
-                                obj.Add(new NumberElement()
+                                row.Add(new NumberElement()
                                 {
                                     Name = column.Name,
                                     Value = 0
@@ -487,7 +487,7 @@ namespace Obdenix.Runtime.Scripting
                     }
                 }
 
-                newItems.Add(obj);
+                newItems.Add(row);
             }
             
             DispatcherHelper.Run(() =>
@@ -531,7 +531,7 @@ namespace Obdenix.Runtime.Scripting
             // assigned. Non-string keys and unknown names are ignored. Lua values are coerced to
             // the column's type: nil becomes an empty string for String columns and 0 for Number
             // columns.
-            var obj = Value.Create();
+            var row = Value.Create();
 
             // Values are updated depending on the data type.
             foreach (var pair in table.Pairs)
@@ -541,26 +541,26 @@ namespace Obdenix.Runtime.Scripting
                     var column = Value.Columns[pair.Key.String];
                     if (column != null)
                     {
-                        obj[pair.Key.String].Value = column.DataType switch
+                        row[pair.Key.String].Value = column.DataType switch
                         {
                             ListElementColumnDataType.String => pair.Value.CastToString() ?? string.Empty,
                             ListElementColumnDataType.Number => pair.Value.CastToNumber() ?? 0,
                             ListElementColumnDataType.Boolean => pair.Value.CastToBool(),
-                            _ => obj[pair.Key.String].Value,
+                            _ => row[pair.Key.String].Value,
                         };
                     }
                 }
             }
 
             // The index is not checked before it is passed to Value.Insert inside the dispatcher.
-            DispatcherHelper.Run(() => { Value.Insert(idx, obj); });
+            DispatcherHelper.Run(() => { Value.Insert(idx, row); });
             return true;
         }
 
         [MoonSharpVisible(true)]
         public bool Add(Table table)
         {
-            var obj = Value.Create();
+            var row = Value.Create();
 
             // Values are updated depending on the data type.
             foreach (var pair in table.Pairs)
@@ -570,18 +570,18 @@ namespace Obdenix.Runtime.Scripting
                     var column = Value.Columns[pair.Key.String];
                     if (column != null)
                     {
-                        obj[pair.Key.String].Value = column.DataType switch
+                        row[pair.Key.String].Value = column.DataType switch
                         {
                             ListElementColumnDataType.String => pair.Value.CastToString() ?? string.Empty,
                             ListElementColumnDataType.Number => pair.Value.CastToNumber() ?? 0,
                             ListElementColumnDataType.Boolean => pair.Value.CastToBool(),
-                            _ => obj[pair.Key.String].Value,
+                            _ => row[pair.Key.String].Value,
                         };
                     }
                 }
             }
 
-            DispatcherHelper.Run(() => { Value.Add(obj); });
+            DispatcherHelper.Run(() => { Value.Add(row); });
             return true;
         }
 
@@ -983,12 +983,12 @@ namespace Obdenix.Runtime.Scripting
 
             foreach(var keyValue in dict)
             {
-                var obj = newList.Create();
+                var row = newList.Create();
                 // The key is written back as a string even when the copied group column is Number
                 // or Boolean.
-                obj.Properties[0].Value = keyValue.Key;
-                obj.Properties[1].Value = keyValue.Value;
-                newList.Add(obj);
+                row.Properties[0].Value = keyValue.Key;
+                row.Properties[1].Value = keyValue.Value;
+                newList.Add(row);
             }
 
             return new ListElementUserData(newList);
@@ -1097,10 +1097,10 @@ namespace Obdenix.Runtime.Scripting
 
             foreach (var keyValue in dict)
             {
-                var obj = newList.Create();
-                obj.Properties[0].Value = keyValue.Key;
-                obj.Properties[1].Value = keyValue.Value;
-                newList.Add(obj);
+                var row = newList.Create();
+                row.Properties[0].Value = keyValue.Key;
+                row.Properties[1].Value = keyValue.Value;
+                newList.Add(row);
             }
 
             return new ListElementUserData(newList);
@@ -1165,10 +1165,10 @@ namespace Obdenix.Runtime.Scripting
         public override IEnumerator Pairs()
         {
             int i = 0;           
-            foreach (var obj in Value.Items)
+            foreach (var row in Value.Items)
             {
                 // The keys are 0-based index strings ("0", "1", ...), not Lua's 1-based integers.
-                yield return DynValue.NewTuple(DynValue.NewString((i++).ToString()), obj.ToDynValue());                
+                yield return DynValue.NewTuple(DynValue.NewString((i++).ToString()), row.ToDynValue());                
             }
         }
     }

@@ -30,9 +30,9 @@ public static class TableExtensions
 					{
 						// Nested tables are kept only when ignoreTableValues is false; other
 						// values that are not primitive are dropped.
-						if (pair.Value.TryConvertToPrimitiveValue(out var obj))
+						if (pair.Value.TryConvertToPrimitiveValue(out var primitiveValue))
 						{
-							dictionary.Add(pair.Key.String, obj);
+							dictionary.Add(pair.Key.String, primitiveValue);
 						}
 						else if (pair.Value.Table is Table dynTable && !ignoreTableValues)
 						{
@@ -65,13 +65,13 @@ public static class TableExtensions
 						{
 							if (colPair.Key.Type == DataType.String
 							    && StringExtensions.IsNotNullOrWhiteSpace(colPair.Key.String)
-							    && colPair.Value.TryConvertToPrimitiveValue(out var obj)
+							    && colPair.Value.TryConvertToPrimitiveValue(out var primitiveValue)
 							    && !dt.Columns.Contains(colPair.Key.String))
 							{
 								// The column type comes from the first row's value, so a later row
 								// with an incompatible value for that column leaves the cell
 								// empty.
-								dt.Columns.Add(new DataColumn(colPair.Key.String, obj.GetType()));
+								dt.Columns.Add(new DataColumn(colPair.Key.String, primitiveValue.GetType()));
 							}
 						}
 
@@ -100,13 +100,13 @@ public static class TableExtensions
 								if (colPair.Key.Type == DataType.String
 								    && StringExtensions.IsNotNullOrWhiteSpace(colPair.Key.String)
 								    && dt.Columns.Contains(colPair.Key.String)
-								    && colPair.Value.TryConvertToPrimitiveValue(out var obj))
+								    && colPair.Value.TryConvertToPrimitiveValue(out var primitiveValue))
 								{
 									// Keys missing from the schema are skipped; values not
 									// convertible to the column type leave the cell empty.
 									try
 									{
-										row[colPair.Key.String] = obj;
+										row[colPair.Key.String] = primitiveValue;
 									}
 									catch (ArgumentException)
 									{

@@ -101,10 +101,10 @@ namespace Obdenix.Runtime.Controls
 
                         // Dates held as numbers are turned into text too, so they must still match
                         // the input format.
-                        if (dateValue is StringElement value)
-                            dateColumnInput = value.Value?.ToString() ?? string.Empty;
-                        else if (dateValue is NumberElement value2)
-                            dateColumnInput = value2.Value?.ToString() ?? string.Empty;
+                        if (dateValue is StringElement stringDate)
+                            dateColumnInput = stringDate.Value?.ToString() ?? string.Empty;
+                        else if (dateValue is NumberElement numberDate)
+                            dateColumnInput = numberDate.Value?.ToString() ?? string.Empty;
 
                         // A missing or non-numeric value column charts as zero.
                         if (valueValue is NumberElement valueValueNumberElement)

@@ -159,10 +159,10 @@ namespace Obdenix.Runtime.Controls
                                     thresholdValue = 0d;
                                     if (DesignerBinding.TryParse(td.ValueOrBinding, out DesignerBinding binding))
                                     {
-                                        var obj = listElement.Items[i];
-                                        if (obj != null)
+                                        var row = listElement.Items[i];
+                                        if (row != null)
                                         {
-                                            var element = obj.Properties[binding.ElementName];
+                                            var element = row.Properties[binding.ElementName];
                                             if (element != null)
                                             {
                                                 if (element is ObdenixNumberElement obdenixNumberElement)

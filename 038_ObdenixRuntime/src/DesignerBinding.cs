@@ -320,10 +320,10 @@ internal class DesignerBinding
                         return collectionItem;
                     }
 
-                    var obj = collectionItem as ObjectElement;
-                    if (obj != null)
+                    var objectElement = collectionItem as ObjectElement;
+                    if (objectElement != null)
                     {
-                        var subElement = obj[Path];
+                        var subElement = objectElement[Path];
                         if (subElement != null)
                         {
                             return subElement;
@@ -334,10 +334,10 @@ internal class DesignerBinding
             }
             if (Path.IsNotNullOrEmpty())
             {
-                var obj = element as ObjectElement;
-                if (obj != null)
+                var objectElement = element as ObjectElement;
+                if (objectElement != null)
                 {
-                    var subElement = obj[Path];
+                    var subElement = objectElement[Path];
                     if (subElement != null)
                     {
                         return subElement;

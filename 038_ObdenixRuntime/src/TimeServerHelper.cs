@@ -18,8 +18,8 @@ namespace Obdenix.Runtime
                 try
                 {
                     var response = await RuntimePage.Current.ManagementServiceClient.CallGetTimeServerStatusAsync().ConfigureAwait(false);
-                    var obj = JObject.Parse(response);
-                    return obj.Value<bool>("state");
+                    var status = JObject.Parse(response);
+                    return status.Value<bool>("state");
                 }
                 catch
                 {

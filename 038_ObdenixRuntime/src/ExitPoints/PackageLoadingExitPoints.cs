@@ -2921,12 +2921,12 @@ namespace Obdenix.Runtime.ExitPoints
                                 if (cf == null || string.IsNullOrWhiteSpace(cf.Value))
                                     continue;
 
-                                var obj = ConditionalFormattingConverter.FromJsonRepresentation(cf.Value);
+                                var conditionalFormatting = ConditionalFormattingConverter.FromJsonRepresentation(cf.Value);
 
-                                if (obj?.IsDataTemplateControl == true)
+                                if (conditionalFormatting?.IsDataTemplateControl == true)
                                 {
-                                    ConditionalFormattingConverter.ConvertRightValuesToIndexBasedFormat(obj, itemsBindingName);
-                                    cf.Value = ConditionalFormattingConverter.ToJsonRepresentation(obj);
+                                    ConditionalFormattingConverter.ConvertRightValuesToIndexBasedFormat(conditionalFormatting, itemsBindingName);
+                                    cf.Value = ConditionalFormattingConverter.ToJsonRepresentation(conditionalFormatting);
                                     elementsChanged = true;
                                 }
                             }

@@ -455,14 +455,14 @@ public class WorkspaceSurface : TemplatedControl
 		try
 		{
 			// Each migration acts only when the block's "type" attribute is non-empty and matches.
-			if (element.TryGetAttributeValueIfNotEmptyOrWhiteSpace("type", out var value) && WorkspaceSurface.HubFolderBlockTypes.Contains(value))
+			if (element.TryGetAttributeValueIfNotEmptyOrWhiteSpace("type", out var blockType) && WorkspaceSurface.HubFolderBlockTypes.Contains(blockType))
 			{
 				WorkspaceSurface.MigrateHubFolderValueInputToState(element);
 			}
 			// Joins separate DATE and TIME fields into a single DATETIME field. The parsed TIME
 			// text gives the result, taking its date from the DATE field when it holds only a time
 			// of day, and the DATE field is renamed to keep it.
-			if (element.TryGetAttributeValueIfNotEmptyOrWhiteSpace("type", out var value2) && value2 == "date_createlua")
+			if (element.TryGetAttributeValueIfNotEmptyOrWhiteSpace("type", out var dateBlockType) && dateBlockType == "date_createlua")
 			{
 				XElement dateField = null;
 				XElement timeField = null;
@@ -501,7 +501,7 @@ public class WorkspaceSurface : TemplatedControl
 	/// </summary>
 	private static void MigrateHubFolderValueInputToState(XElement blockElement)
 	{
-		XElement folderInput = blockElement.Elements().FirstOrDefault((XElement e) => e.Name.LocalName.Equals("value", StringComparison.InvariantCulture) && e.TryGetAttributeValueIfNotEmptyOrWhiteSpace("name", out var value) && value == "FOLDER");
+		XElement folderInput = blockElement.Elements().FirstOrDefault((XElement e) => e.Name.LocalName.Equals("value", StringComparison.InvariantCulture) && e.TryGetAttributeValueIfNotEmptyOrWhiteSpace("name", out var inputName) && inputName == "FOLDER");
 		if (folderInput == null)
 		{
 			return;
@@ -510,7 +510,7 @@ public class WorkspaceSurface : TemplatedControl
 		XElement textBlock = folderInput.Elements().FirstOrDefault((XElement e) => e.Name.LocalName.Equals("block", StringComparison.InvariantCulture));
 		if (textBlock != null && textBlock.TryGetAttributeValueIfNotEmptyOrWhiteSpace("type", out var blockType) && (blockType == "text" || blockType == "text_2"))
 		{
-			XElement textField = textBlock.Elements().FirstOrDefault((XElement e) => e.Name.LocalName.Equals("field", StringComparison.InvariantCulture) && e.TryGetAttributeValueIfNotEmptyOrWhiteSpace("name", out var value3) && value3 == "TEXT");
+			XElement textField = textBlock.Elements().FirstOrDefault((XElement e) => e.Name.LocalName.Equals("field", StringComparison.InvariantCulture) && e.TryGetAttributeValueIfNotEmptyOrWhiteSpace("name", out var fieldName) && fieldName == "TEXT");
 			if (textField != null)
 			{
 				folder = textField.Value;

@@ -1171,7 +1171,7 @@ namespace Wellano.Json
 
 		Dictionary<string, object> ReadDynamicObject()
 		{
-			var obj = new Dictionary<string, object>();
+			var members = new Dictionary<string, object>();
 
 			while (true)
 			{
@@ -1183,15 +1183,15 @@ namespace Wellano.Json
 				var value = this.ReadDynamicValue();
 
 				// A repeated member name throws ArgumentException from Dictionary.Add.
-				obj.Add(name, value);
+				members.Add(name, value);
 			}
 
-			return obj;
+			return members;
 		}
 
 		List<object> ReadDynamicArray()
 		{
-			var obj = new List<object>();
+			var items = new List<object>();
 
 			while (true)
 			{
@@ -1205,30 +1205,30 @@ namespace Wellano.Json
 				switch (result)
 				{
 					case JsonReadResult.EndArray:
-						return obj;
+						return items;
 					case JsonReadResult.StartObject:
-						obj.Add(this.ReadDynamicObject());
+						items.Add(this.ReadDynamicObject());
 						break;
 					case JsonReadResult.StartArray:
-						obj.Add(this.ReadDynamicArray());
+						items.Add(this.ReadDynamicArray());
 						break;
 					case JsonReadResult.Number:
 						if (!this.TryContentAsNumber(out var number))
 							throw new JsonException("Expected number");
 
-						obj.Add(number);
+						items.Add(number);
 						break;
 					case JsonReadResult.String:
-						obj.Add(this.tokenBuilder.ToString());
+						items.Add(this.tokenBuilder.ToString());
 						break;
 					case JsonReadResult.True:
-						obj.Add(true);
+						items.Add(true);
 						break;
 					case JsonReadResult.False:
-						obj.Add(false);
+						items.Add(false);
 						break;
 					case JsonReadResult.Null:
-						obj.Add(null);
+						items.Add(null);
 						break;
 					default:
 						// Reaching the end of input or a stray closing brace inside an array fails

@@ -453,10 +453,10 @@ public static partial class RenderModelBuilder
 
                 var urlPath = (string?)resource.Attribute("UrlPath") ?? string.Empty;
                 var url = host.TrimEnd('/') + "/" + urlPath.TrimStart('/');
-                var resourceId2 = (string?)resource.Attribute("ID");
+                var urlResourceId = (string?)resource.Attribute("ID");
                 var resourceName = (string?)resource.Attribute("Name");
-                if (!string.IsNullOrEmpty(resourceId2))
-                    map[resourceId2] = url;
+                if (!string.IsNullOrEmpty(urlResourceId))
+                    map[urlResourceId] = url;
                 if (!string.IsNullOrEmpty(resourceName))
                     map[resourceName] = url;
             }

@@ -826,7 +826,7 @@ internal sealed class RuntimeManagementServer
                 }
 
                 var dataAccessibility = DatabaseHelper.ReadVariableAccessibility(visualizationId, dataSourceNames);
-                var formObject2 = new JObject
+                var responseObject = new JObject
                 {
                     ["ScalarData"] = new JArray
                     {
@@ -844,7 +844,7 @@ internal sealed class RuntimeManagementServer
                     ["ListData"] = new JArray()
                 };
 
-                return formObject2.ToString();
+                return responseObject.ToString();
             }
 
             var resultDataSourceNames = dataSourceNames.Split(',').Select(name => name.Trim()).ToArray();

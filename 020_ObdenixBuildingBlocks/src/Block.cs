@@ -3768,11 +3768,11 @@ namespace Obdenix.BuildingBlocks
                                 throw new BlockException($"Input {name} already connected for block '{id}'.");
                             }
 
-                            foreach (var child2 in child.Elements())
+                            foreach (var grandchild in child.Elements())
                             {
-                                if (child2.Name.LocalName.Equals("block", StringComparison.InvariantCulture))
+                                if (grandchild.Name.LocalName.Equals("block", StringComparison.InvariantCulture))
                                 {
-                                    var childBlock = FromXml(child2, workspace, overrideIDIfExists);
+                                    var childBlock = FromXml(grandchild, workspace, overrideIDIfExists);
                                     if (childBlock == null)
                                     {
                                         throw new BlockException($"Unable to create child block for input {name} of block '{id}'.");
@@ -3811,11 +3811,11 @@ namespace Obdenix.BuildingBlocks
                                 throw new BlockException($"Input {name} already connected for block '{id}'.");
                             }
 
-                            foreach (var child2 in child.Elements())
+                            foreach (var grandchild in child.Elements())
                             {
-                                if (child2.Name.LocalName.Equals("block", StringComparison.InvariantCulture))
+                                if (grandchild.Name.LocalName.Equals("block", StringComparison.InvariantCulture))
                                 {
-                                    var childBlock = FromXml(child2, workspace, overrideIDIfExists);
+                                    var childBlock = FromXml(grandchild, workspace, overrideIDIfExists);
                                     if (childBlock == null)
                                     {
                                         throw new BlockException($"Unable to create child block for input {name} of block '{id}'.");
@@ -3839,11 +3839,11 @@ namespace Obdenix.BuildingBlocks
                     // A next element on a block without a next connection is ignored.
                     if (block.HasNextStatement)
                     {
-                        foreach (var child2 in child.Elements())
+                        foreach (var grandchild in child.Elements())
                         {
-                            if (child2.Name.LocalName.Equals("block", StringComparison.InvariantCulture))
+                            if (grandchild.Name.LocalName.Equals("block", StringComparison.InvariantCulture))
                             {
-                                var nextBlock = FromXml(child2, workspace, overrideIDIfExists);
+                                var nextBlock = FromXml(grandchild, workspace, overrideIDIfExists);
                                 if (nextBlock == null)
                                 {
                                     throw new BlockException($"Unable to create next block for next statement of block '{id}'.");

@@ -572,10 +572,10 @@ namespace Obdenix.BuildingBlocks
                 // minute 7, second 9 and "PM" with no zero padding.
                 var strTime = date.ToString("h:m:s tt", CultureInfo.InvariantCulture);
                 var parts = strTime.Split(' ');
-                var strTime2 = parts[0].Split(':');
-                HourBox.Text = strTime2[0];
-                MinuteBox.Text = strTime2[1];
-                SecondBox.Text = strTime2[2];
+                var timeFields = parts[0].Split(':');
+                HourBox.Text = timeFields[0];
+                MinuteBox.Text = timeFields[1];
+                SecondBox.Text = timeFields[2];
                 AmPm24Box.Text = parts[1];
             }
             else

@@ -395,7 +395,7 @@ public static class ServiceStartGuard
             held = HeldByThisRun.ToArray();
         }
 
-        var held2 = new List<HeldService>();
+        var heldIncomplete = new List<HeldService>();
         foreach (var serviceName in held)
         {
             // FindIncomplete rereads the registry, so a service whose deployment has finished
@@ -403,11 +403,11 @@ public static class ServiceStartGuard
             var incomplete = FindIncomplete(serviceName);
             if (incomplete is not null)
             {
-                held2.Add(incomplete);
+                heldIncomplete.Add(incomplete);
             }
         }
 
-        return held2;
+        return heldIncomplete;
     }
 
     /// <summary>

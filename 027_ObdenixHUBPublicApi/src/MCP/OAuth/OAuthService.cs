@@ -717,13 +717,13 @@ public class OAuthService : IOAuthService
             }
 
             // Create new public client without expiration
-            var uris2 = redirectUri != null
+            var redirectUris = redirectUri != null
                 ? new[] { redirectUri, "urn:ietf:wg:oauth:2.0:oob" }
                 : new[] { "urn:ietf:wg:oauth:2.0:oob" };
 
             var grantTypes = new[] { "authorization_code", "refresh_token" };
             var responseTypes = new[] { "code" };
-            var scope2 = string.Join(" ", Scopes.AllScopes);
+            var allScopes = string.Join(" ", Scopes.AllScopes);
 
             var dbClient = new McpOauthClient
             {
@@ -731,12 +731,12 @@ public class OAuthService : IOAuthService
                 ClientSecret = null,
                 CreatedAt = DateTime.UtcNow,
                 ExpiresAt = null,
-                RedirectUris = SerializeStringArray(uris2),
+                RedirectUris = SerializeStringArray(redirectUris),
                 TokenEndpointAuthMethod = "none",
                 GrantTypes = SerializeStringArray(grantTypes),
                 ResponseTypes = SerializeStringArray(responseTypes),
                 ClientName = $"Public Client ({clientId})",
-                Scope = scope2
+                Scope = allScopes
             };
 
             await database.McpOauthClientRepository.AddAsync(dbClient);

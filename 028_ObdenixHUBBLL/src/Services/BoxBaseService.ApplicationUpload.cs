@@ -99,7 +99,7 @@ public abstract partial class BoxBaseService
                 // Each box gets fresh streams over the same bytes: one is sent as the upload body,
                 // the other is read as a zip for the licence check, so neither consumes the
                 // other's position.
-                await using var ms2 = new MemoryStream(bytes);
+                await using var uploadStream = new MemoryStream(bytes);
                 await using var packageStream = new MemoryStream(bytes);
                 using var archive = new ZipArchive(packageStream, ZipArchiveMode.Read);
 
@@ -111,8 +111,8 @@ public abstract partial class BoxBaseService
                     groupResult.Warnings.AddRange(licenseWarning);
                 }
 
-                ms2.Position = 0;
-                var result = await UploadAppToBoxAsync(boxConnectionInfos[boxId], manifest.Id, uploadDefinedDataStrings[boxId], new StreamContent(ms2));
+                uploadStream.Position = 0;
+                var result = await UploadAppToBoxAsync(boxConnectionInfos[boxId], manifest.Id, uploadDefinedDataStrings[boxId], new StreamContent(uploadStream));
                 var box = new BoxGroupUploadBox { BoxId = boxId, BoxName = boxNames[boxId] };
                 (result.HasErrors ? response.FailedBoxes : response.UploadedBoxes).Add(box);
             }

@@ -65,11 +65,11 @@ public abstract partial class BoxBaseService
                     // The writer's disposal at the end of this block also closes ms, so the
                     // content is copied into a second stream that stays open and is handed to the
                     // caller.
-                    var ms2 = new MemoryStream();
-                    await ms.CopyToAsync(ms2);
-                    ms2.Position = 0;
+                    var resultStream = new MemoryStream();
+                    await ms.CopyToAsync(resultStream);
+                    resultStream.Position = 0;
 
-                    return ms2;
+                    return resultStream;
                 }
             }
 

@@ -646,9 +646,9 @@ namespace Obdenix.HUB.BLL.Services
                 }
 
                 FileManagementBlobHead head = await _obdenixDatabase.FileManagementBlobHeadRepository.GetByIdAsync(headId);
-                FileManagementBlobHead head2 = await _obdenixDatabase.FileManagementBlobHeadRepository.GetByLocationAsync(head.Path, newName);
+                FileManagementBlobHead existingHead = await _obdenixDatabase.FileManagementBlobHeadRepository.GetByLocationAsync(head.Path, newName);
 
-                if (head2 == null)
+                if (existingHead == null)
                 {
                     head = await _obdenixDatabase.FileManagementBlobHeadRepository.RenameAsync(head.Path, head.Filename, newName);
 
@@ -905,8 +905,8 @@ namespace Obdenix.HUB.BLL.Services
                 }
 
                 FileManagementBlobHead blobHead = await _obdenixDatabase.FileManagementBlobHeadRepository.GetByIdAsync(blob.FileManagementBlobHeadId);
-                string versionId2 = GetBlobVersionId(blob);
-                byte[] bytes = await _storageService.LoadVersionAsync(blobHead.UniqueNameOnDisk, versionId2);
+                string storageVersionId = GetBlobVersionId(blob);
+                byte[] bytes = await _storageService.LoadVersionAsync(blobHead.UniqueNameOnDisk, storageVersionId);
 
                 return new FileManagementDownloadResult()
                 {

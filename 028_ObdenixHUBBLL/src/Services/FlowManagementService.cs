@@ -1360,7 +1360,7 @@ public class FlowManagementService : IFlowManagementService
             {
                 hubListRequestModel ??= JsonConvert.DeserializeObject<HubListRequest>(filterOptionModelJson);
 
-                var variableListFilterOptionModel2 = JsonConvert.DeserializeObject<HubListDataFilterModel>(
+                var dataFilterModel = JsonConvert.DeserializeObject<HubListDataFilterModel>(
                     hubListRequestModel?.DataFilter?.StartsWith("{") ?? false
                                     ? hubListRequestModel?.DataFilter
                                     : "{" + hubListRequestModel?.DataFilter + "}");
@@ -1371,11 +1371,11 @@ public class FlowManagementService : IFlowManagementService
                 variableListFilterOptionModel.Columns = hubListRequestModel.Columns;
                 variableListFilterOptionModel.SqlScript = hubListRequestModel.SqlScript;
 
-                if (variableListFilterOptionModel2 != null)
+                if (dataFilterModel != null)
                 {
                     var rule = new Data.Common.Models.VariableListFilterOptionModels.VariableListFilterConditionModel();
 
-                    foreach (var andBlock in variableListFilterOptionModel2?.AndBlockConditionItems!)
+                    foreach (var andBlock in dataFilterModel?.AndBlockConditionItems!)
                     {
                         rule.AndBlockConditionItems.Add(
                             new Data.Common.Models.VariableListFilterOptionModels.ContitionBlockItemModel()
@@ -1386,7 +1386,7 @@ public class FlowManagementService : IFlowManagementService
                             });
                     }
 
-                    foreach (var orBlock in variableListFilterOptionModel2?.OrBlockItems!)
+                    foreach (var orBlock in dataFilterModel?.OrBlockItems!)
                     {
                         var orBlockItem = new OrBlockItemModel();
                         rule.OrBlockItems.Add(orBlockItem);

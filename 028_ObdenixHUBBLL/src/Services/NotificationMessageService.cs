@@ -60,8 +60,8 @@ namespace Obdenix.HUB.BLL.Services
                 var alertsSmtpPassword = alertsSmtpPasss?.SettingValue;
 
                 useCustomSmtp = !string.IsNullOrWhiteSpace(alertsSmtpServer) && !string.IsNullOrWhiteSpace(alertsSmtpUserName);
-                var emailNotifications2 = await obdenixDatabase.NotificationRepository.GetEmailNotificationsAsync(notificationId);
-                foreach (EmailNotification emailNot in emailNotifications2)
+                var emailNotifications = await obdenixDatabase.NotificationRepository.GetEmailNotificationsAsync(notificationId);
+                foreach (EmailNotification emailNot in emailNotifications)
                 {
                     if (emailNot.SendResult == false)
                     {
@@ -82,8 +82,8 @@ namespace Obdenix.HUB.BLL.Services
                             Mail mail = new Mail() { IsBodyHtml = true, Body = body, Topic = subject, Receiver = emailNotiificationSetting.EmailAddress };
                             if (useCustomSmtp)
                             {
-                                int.TryParse(alertsSmtpPortStr, out int alertsSmtpPort2);
-                                Obdenix.HUB.Common.MailService.SendMail(mail, alertsSmtpServer, alertsSmtpPort2, alertsSmtpUserName, alertsSmtpPassword);
+                                int.TryParse(alertsSmtpPortStr, out int alertsSmtpPortNumber);
+                                Obdenix.HUB.Common.MailService.SendMail(mail, alertsSmtpServer, alertsSmtpPortNumber, alertsSmtpUserName, alertsSmtpPassword);
                             }
                             else
                             {

@@ -169,8 +169,8 @@ namespace Obdenix.HUB.BLL.Services
 
                 var solvedNotifications = dbModelsSolved.Select(p => new NotificationItemResponse(p)).ToList();
 
-                var dbModels2 = await _obdenixDatabase.EmailNotificationSettingRepository.GetUserGroupEmailNotificationSettingsAsync(userGroupId).ConfigureAwait(false);
-                var emailNotificationSettings = dbModels2.Select(p => new EmailNotificationSettingResponse(p)).ToList();
+                var dbEmailSettings = await _obdenixDatabase.EmailNotificationSettingRepository.GetUserGroupEmailNotificationSettingsAsync(userGroupId).ConfigureAwait(false);
+                var emailNotificationSettings = dbEmailSettings.Select(p => new EmailNotificationSettingResponse(p)).ToList();
 
                 var notificationPageResponse = new NotificationPageResponse();
                 notificationPageResponse.Notifications = notifications;

@@ -198,10 +198,10 @@ public partial class SharedVariableListRepository : Repository<Models.SharedVari
                 sbSv.AppendLine($"THROW;");
                 sbSv.AppendLine($"END CATCH");
 
-                await using var connection2 = new SqlConnection(_connectionString);
-                await connection2.OpenAsync();
+                await using var registerConnection = new SqlConnection(_connectionString);
+                await registerConnection.OpenAsync();
                 var sqlSv = sbSv.ToString();
-                await using var svCmd = new SqlCommand(sqlSv, connection2);
+                await using var svCmd = new SqlCommand(sqlSv, registerConnection);
                 svCmd.Parameters.AddWithValue("@ObjectName", objectName);
                 svCmd.Parameters.AddWithValue("@ObjectDBName", $"variablelist.{tableName}");
                 svCmd.Parameters.AddWithValue("@Description", description ?? string.Empty);
@@ -225,10 +225,10 @@ public partial class SharedVariableListRepository : Repository<Models.SharedVari
                     var sbDrop = new StringBuilder();
                     sbDrop.AppendLine($"IF OBJECT_ID(@ObjectName) IS NOT NULL");
                     sbDrop.AppendLine($"    EXEC(N'DROP TABLE ' + @ObjectName);");
-                    await using var connection2 = new SqlConnection(_connectionString);
-                    await connection2.OpenAsync();
-                    var sql2 = sbDrop.ToString();
-                    await using var cmd = new SqlCommand(sql2, connection2);
+                    await using var dropConnection = new SqlConnection(_connectionString);
+                    await dropConnection.OpenAsync();
+                    var dropSql = sbDrop.ToString();
+                    await using var cmd = new SqlCommand(dropSql, dropConnection);
                     cmd.Parameters.AddWithValue("@ObjectName", objectName);
                     await cmd.ExecuteNonQueryAsync();
                 }

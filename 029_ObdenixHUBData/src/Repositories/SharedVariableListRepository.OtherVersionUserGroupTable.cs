@@ -75,9 +75,9 @@ namespace Obdenix.HUB.Data.Repositories
                         // filter builder below needs each column's DataType to build typed
                         // parameters.
                         var queryStringInit = $"SELECT * FROM variablelist.{DataTableHelper.QuoteIdentifier(tableName)}  WHERE 1 = 0";
-                        await using var command2 = new SqlCommand(queryStringInit, connection);
+                        await using var schemaCommand = new SqlCommand(queryStringInit, connection);
 
-                        await using var readerInit = await command2.ExecuteReaderAsync().ConfigureAwait(false);
+                        await using var readerInit = await schemaCommand.ExecuteReaderAsync().ConfigureAwait(false);
                         dataTable.Load(readerInit);
 
                         var sqlBuilderData = new StringBuilder();

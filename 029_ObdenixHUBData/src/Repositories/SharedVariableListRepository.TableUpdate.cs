@@ -362,9 +362,9 @@ namespace Obdenix.HUB.Data.Repositories
                             commandText.AppendLine("END CATCH");
 
                             commandString = commandText.ToString();
-                            await using (SqlCommand command2 = new SqlCommand(commandString, conn))
+                            await using (SqlCommand batchCommand = new SqlCommand(commandString, conn))
                             {
-                                await command2.ExecuteNonQueryAsync();
+                                await batchCommand.ExecuteNonQueryAsync();
                             }
                         }
 

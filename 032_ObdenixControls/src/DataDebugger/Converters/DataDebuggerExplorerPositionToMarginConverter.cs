@@ -113,13 +113,13 @@ namespace Obdenix.Controls.DataDebugger.Converters
 
             for (var i = 0; i < VisualTreeHelper.GetChildrenCount(value); ++i)
             {
-                var childOfChild = VisualTreeHelper.GetChild(value, i);
-                if (childOfChild is T dependencyObject)
+                var child = VisualTreeHelper.GetChild(value, i);
+                if (child is T dependencyObject)
                     return dependencyObject;
 
-                var childOfChild2 = GetChild<T>(childOfChild);
-                if (childOfChild2 != null)
-                    return childOfChild2;
+                var descendant = GetChild<T>(child);
+                if (descendant != null)
+                    return descendant;
             }
 
             return null;

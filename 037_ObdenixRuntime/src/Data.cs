@@ -495,8 +495,8 @@ public class Data : DataElement, ICustomTypeDescriptor, IDataContainer
 
             // Typed args are forwarded whole, so HasChanges and TriggerRefreshScript reach
             // listeners of this container. Plain args are rewrapped by property name.
-            if (e is DataElementPropertyChangedEventArgs args2)
-                RaisePropertyChanged(args2);
+            if (e is DataElementPropertyChangedEventArgs typedArgs)
+                RaisePropertyChanged(typedArgs);
             else
                 RaisePropertyChanged(e.PropertyName, true);
 

@@ -19,59 +19,59 @@ namespace Obdenix.Runtime.Controls
 		/// </summary>
 		public static void AddTappedHandler(this DependencyObject d, TappedEventHandler handler)
 		{
-			UIElement uIElement = d as UIElement;
-			if (uIElement != null)
+			UIElement element = d as UIElement;
+			if (element != null)
 			{
-				uIElement.MouseDown += OnTappedElementMouseDown;
-				uIElement.MouseUp += OnTappedElementMouseUp;
-				uIElement.AddHandler(TappedEvent, handler);
+				element.MouseDown += OnTappedElementMouseDown;
+				element.MouseUp += OnTappedElementMouseUp;
+				element.AddHandler(TappedEvent, handler);
 			}
 		}
 
 		public static void RemoveTappedHandler(DependencyObject d, TappedEventHandler handler)
 		{
-			UIElement uIElement = d as UIElement;
-			if (uIElement != null)
+			UIElement element = d as UIElement;
+			if (element != null)
 			{
-				uIElement.MouseDown -= OnTappedElementMouseDown;
-				uIElement.MouseUp -= OnTappedElementMouseUp;
-				uIElement.RemoveHandler(TappedEvent, handler);
+				element.MouseDown -= OnTappedElementMouseDown;
+				element.MouseUp -= OnTappedElementMouseUp;
+				element.RemoveHandler(TappedEvent, handler);
 			}
 		}
 
 		public static void AddRightTappedHandler(DependencyObject d, TappedEventHandler handler)
 		{
-			UIElement uIElement = d as UIElement;
-			if (uIElement != null)
+			UIElement element = d as UIElement;
+			if (element != null)
 			{
-				uIElement.MouseDown += OnRightTappedElementMouseDown;
-				uIElement.MouseUp += OnRightTappedElementMouseUp;
-				uIElement.AddHandler(RightTappedEvent, handler);
+				element.MouseDown += OnRightTappedElementMouseDown;
+				element.MouseUp += OnRightTappedElementMouseUp;
+				element.AddHandler(RightTappedEvent, handler);
 			}
 		}
 
 		public static void RemoveRightTappedHandler(DependencyObject d, TappedEventHandler handler)
 		{
-			UIElement uIElement = d as UIElement;
-			if (uIElement != null)
+			UIElement element = d as UIElement;
+			if (element != null)
 			{
-				uIElement.MouseDown -= OnRightTappedElementMouseDown;
-				uIElement.MouseUp -= OnRightTappedElementMouseUp;
-				uIElement.RemoveHandler(RightTappedEvent, handler);
+				element.MouseDown -= OnRightTappedElementMouseDown;
+				element.MouseUp -= OnRightTappedElementMouseUp;
+				element.RemoveHandler(RightTappedEvent, handler);
 			}
 		}
 
 		private static void OnTappedElementMouseDown(object sender, MouseButtonEventArgs e)
 		{
-			UIElement uIElement = sender as UIElement;
+			UIElement element = sender as UIElement;
 			// Only a single-click left press not already handled by an inner element can start a
 			// tap; double clicks never do.
-			if (uIElement != null && !e.Handled && e.ChangedButton == MouseButton.Left && e.LeftButton == MouseButtonState.Pressed && e.ClickCount == 1)
+			if (element != null && !e.Handled && e.ChangedButton == MouseButton.Left && e.LeftButton == MouseButtonState.Pressed && e.ClickCount == 1)
 			{
-				uIElement.CaptureMouse();
-				if (uIElement.IsMouseCaptured && (e.ChangedButton != MouseButton.Left || e.LeftButton != MouseButtonState.Pressed || e.ClickCount != 1))
+				element.CaptureMouse();
+				if (element.IsMouseCaptured && (e.ChangedButton != MouseButton.Left || e.LeftButton != MouseButtonState.Pressed || e.ClickCount != 1))
 				{
-					uIElement.ReleaseMouseCapture();
+					element.ReleaseMouseCapture();
 					return;
 				}
 				// Marking the press handled stops outer elements with tap handlers from also
@@ -82,35 +82,35 @@ namespace Obdenix.Runtime.Controls
 
 		private static void OnTappedElementMouseUp(object sender, MouseButtonEventArgs e)
 		{
-			UIElement uIElement = sender as UIElement;
+			UIElement element = sender as UIElement;
 			// Requiring capture means only a press that started on this element can complete a tap
 			// here.
-			if (uIElement != null && uIElement.IsMouseCaptured && e.ChangedButton == MouseButton.Left && e.LeftButton == MouseButtonState.Released && e.ClickCount == 1)
+			if (element != null && element.IsMouseCaptured && e.ChangedButton == MouseButton.Left && e.LeftButton == MouseButtonState.Released && e.ClickCount == 1)
 			{
 				// Capture is released even when the tap is cancelled below, so a release outside
 				// the element still ends the gesture.
 				e.Handled = true;
-				uIElement.ReleaseMouseCapture();
-				UIElement uIElement2 = e.OriginalSource as UIElement;
+				element.ReleaseMouseCapture();
+				UIElement originalSource = e.OriginalSource as UIElement;
 				// The tap is raised only if the release point still hits the source element;
 				// releasing elsewhere cancels it.
-				if (uIElement2 != null && uIElement2.InputHitTest(e.GetPosition(uIElement2)) != null)
+				if (originalSource != null && originalSource.InputHitTest(e.GetPosition(originalSource)) != null)
 				{
-					uIElement.RaiseEvent(new TappedRoutedEventArgs(TappedEvent, uIElement));
+					element.RaiseEvent(new TappedRoutedEventArgs(TappedEvent, element));
 				}
 			}
 		}
 
 		private static void OnRightTappedElementMouseDown(object sender, MouseButtonEventArgs e)
 		{
-			UIElement uIElement = sender as UIElement;
+			UIElement element = sender as UIElement;
 			// Same rules as the left-button tap, applied to the right button.
-			if (uIElement != null && !e.Handled && e.ChangedButton == MouseButton.Right && e.RightButton == MouseButtonState.Pressed && e.ClickCount == 1)
+			if (element != null && !e.Handled && e.ChangedButton == MouseButton.Right && e.RightButton == MouseButtonState.Pressed && e.ClickCount == 1)
 			{
-				uIElement.CaptureMouse();
-				if (uIElement.IsMouseCaptured && (e.ChangedButton != MouseButton.Right || e.RightButton != MouseButtonState.Pressed || e.ClickCount != 1))
+				element.CaptureMouse();
+				if (element.IsMouseCaptured && (e.ChangedButton != MouseButton.Right || e.RightButton != MouseButtonState.Pressed || e.ClickCount != 1))
 				{
-					uIElement.ReleaseMouseCapture();
+					element.ReleaseMouseCapture();
 					return;
 				}
 				e.Handled = true;
@@ -119,17 +119,17 @@ namespace Obdenix.Runtime.Controls
 
 		private static void OnRightTappedElementMouseUp(object sender, MouseButtonEventArgs e)
 		{
-			UIElement uIElement = sender as UIElement;
-			if (uIElement != null && uIElement.IsMouseCaptured && e.ChangedButton == MouseButton.Right && e.RightButton == MouseButtonState.Released && e.ClickCount == 1)
+			UIElement element = sender as UIElement;
+			if (element != null && element.IsMouseCaptured && e.ChangedButton == MouseButton.Right && e.RightButton == MouseButtonState.Released && e.ClickCount == 1)
 			{
 				e.Handled = true;
-				uIElement.ReleaseMouseCapture();
-				UIElement uIElement2 = e.OriginalSource as UIElement;
+				element.ReleaseMouseCapture();
+				UIElement originalSource = e.OriginalSource as UIElement;
 				// As with the left tap, a release away from the source element raises no
 				// RightTapped.
-				if (uIElement2 != null && uIElement2.InputHitTest(e.GetPosition(uIElement2)) != null)
+				if (originalSource != null && originalSource.InputHitTest(e.GetPosition(originalSource)) != null)
 				{
-					uIElement.RaiseEvent(new TappedRoutedEventArgs(RightTappedEvent, uIElement));
+					element.RaiseEvent(new TappedRoutedEventArgs(RightTappedEvent, element));
 				}
 			}
 		}

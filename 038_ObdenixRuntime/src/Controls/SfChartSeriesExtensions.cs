@@ -141,7 +141,7 @@ namespace Obdenix.Runtime.Controls
                         // Holds, for each segment, the threshold value that each definition
                         // resolved to at that segment. It is used below to hand per-segment values
                         // to segments that can draw them.
-                        var _ = new Dictionary<TSegmentType, Dictionary<ThresholdValueDefinition, double>>();
+                        var thresholdsBySegment = new Dictionary<TSegmentType, Dictionary<ThresholdValueDefinition, double>>();
 
                         foreach (var seg in segments.OfType<TSegmentType>())
                         {
@@ -206,13 +206,13 @@ namespace Obdenix.Runtime.Controls
                                 {
                                     seg.Interior = td.SegmentBrush;
                                 }
-                                if (!_.TryGetValue(seg, out var dict2))
+                                if (!thresholdsBySegment.TryGetValue(seg, out var segmentThresholds))
                                 {
-                                    _.Add(seg, dict2 = new Dictionary<ThresholdValueDefinition, double>());
+                                    thresholdsBySegment.Add(seg, segmentThresholds = new Dictionary<ThresholdValueDefinition, double>());
                                 }
                                 // Add throws if the same definition appears twice for one segment,
                                 // so the threshold collection must not hold duplicate definitions.
-                                dict2.Add(td, thresholdValue);
+                                segmentThresholds.Add(td, thresholdValue);
                             }
                             // The row index advances once per segment, not once per definition, so
                             // every definition of a segment reads the same row.
@@ -258,7 +258,7 @@ namespace Obdenix.Runtime.Controls
                         // Definitions that resolved to different values on different segments
                         // can't share one line. Each such segment instead gets its own values to
                         // render.
-                        foreach (var kvp in _)
+                        foreach (var kvp in thresholdsBySegment)
                         {
                             // Segments that can't render per-segment threshold values are skipped,
                             // so those definitions draw no line for that segment.

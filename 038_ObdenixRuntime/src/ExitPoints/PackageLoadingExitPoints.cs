@@ -2345,12 +2345,12 @@ namespace Obdenix.Runtime.ExitPoints
                                 foreach (var template in resources.Elements(XName.Get("DataTemplate",
                                     @"http://schemas.microsoft.com/winfx/2006/xaml/presentation")))
                                 {
-                                    var grid2 = template.Element(XName.Get("Grid",
+                                    var templateGrid = template.Element(XName.Get("Grid",
                                         @"http://schemas.microsoft.com/winfx/2006/xaml/presentation"));
 
-                                    if (grid2 != null)
+                                    if (templateGrid != null)
                                     {
-                                        UpdateButtonIconPositionInDataTemplate(grid2, controlsNs);
+                                        UpdateButtonIconPositionInDataTemplate(templateGrid, controlsNs);
                                     }
                                 }
                             }
@@ -3262,12 +3262,12 @@ namespace Obdenix.Runtime.ExitPoints
                                 foreach (var template in resources.Elements(XName.Get("DataTemplate",
                                     @"http://schemas.microsoft.com/winfx/2006/xaml/presentation")))
                                 {
-                                    var grid2 = template.Element(XName.Get("Grid",
+                                    var templateGrid = template.Element(XName.Get("Grid",
                                         @"http://schemas.microsoft.com/winfx/2006/xaml/presentation"));
 
-                                    if (grid2 != null)
+                                    if (templateGrid != null)
                                     {
-                                        CenterButtonIconPositionInDataTemplate(grid2, controlsNs);
+                                        CenterButtonIconPositionInDataTemplate(templateGrid, controlsNs);
                                     }
                                 }
                             }
@@ -3434,11 +3434,11 @@ namespace Obdenix.Runtime.ExitPoints
                                     {
                                         foreach (var template in resources.Elements(XName.Get("DataTemplate", @"http://schemas.microsoft.com/winfx/2006/xaml/presentation")).ToList())
                                         {
-                                            var grid2 = template.Element(XName.Get("Grid", @"http://schemas.microsoft.com/winfx/2006/xaml/presentation"));
+                                            var templateGrid = template.Element(XName.Get("Grid", @"http://schemas.microsoft.com/winfx/2006/xaml/presentation"));
 
-                                            if (grid2 != null)
+                                            if (templateGrid != null)
                                             {
-                                                UpdateOldControlsInDataTemplate(grid2, controlsNs);
+                                                UpdateOldControlsInDataTemplate(templateGrid, controlsNs);
                                             }
                                         }
                                     }

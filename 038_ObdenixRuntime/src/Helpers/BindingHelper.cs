@@ -113,17 +113,17 @@ public static class BindingHelper
 
                             // Is in some data list row? Then trigger a change of the ListElement!
                             if (bindingExpression.DataItem is ObjectElement
-                                && ((parent as ObdenixTile)?.Parent as FrameworkElement)?.DataContext is Data dataSource1)
+                                && ((parent as ObdenixTile)?.Parent as FrameworkElement)?.DataContext is Data tileDataSource)
                             {
-                                if (dataSource1.Elements[propertyName] is ListElement listElement)
+                                if (tileDataSource.Elements[propertyName] is ListElement listElement)
                                 {
                                     listElement.Update();
                                 }
                             }
                             else if (bindingExpression.DataItem is ObjectElement
-                                     && (parent as ObdenixItemsControl)?.DataContext is Data dataSource2)
+                                     && (parent as ObdenixItemsControl)?.DataContext is Data itemsControlDataSource)
                             {
-                                if (dataSource2.Elements[propertyName] is ListElement listElement)
+                                if (itemsControlDataSource.Elements[propertyName] is ListElement listElement)
                                 {
                                     listElement.Update();
                                 }
@@ -297,18 +297,18 @@ public static class BindingHelper
 
                         // Is in some data list row? Then trigger a change of the ListElement!
                         if (bindingExpression.DataItem is ObjectElement
-                            && ((parent as ObdenixTile)?.Parent as FrameworkElement)?.DataContext is Data dataSource1)
+                            && ((parent as ObdenixTile)?.Parent as FrameworkElement)?.DataContext is Data tileDataSource)
                         {
-                            if (dataSource1.Elements[propertyName] is ListElement listElement)
+                            if (tileDataSource.Elements[propertyName] is ListElement listElement)
                             {
                                 beforeUpdatingListElementAction?.Invoke();
                                 listElement.Update();
                             }
                         }
                         else if (bindingExpression.DataItem is ObjectElement
-                                 && (parent as ObdenixItemsControl)?.DataContext is Data dataSource2)
+                                 && (parent as ObdenixItemsControl)?.DataContext is Data itemsControlDataSource)
                         {
-                            if (dataSource2.Elements[propertyName] is ListElement listElement)
+                            if (itemsControlDataSource.Elements[propertyName] is ListElement listElement)
                             {
                                 beforeUpdatingListElementAction?.Invoke();
                                 listElement.Update();

@@ -131,18 +131,18 @@ public class DataBaseUpdateProcessor
             }
         }
 
-        SqlConnectionStringBuilder scsb2 = new(connectionString);
-        using SqlConnection conn2 = new(scsb2.ConnectionString);
+        SqlConnectionStringBuilder settingsConnectionBuilder = new(connectionString);
+        using SqlConnection settingsConnection = new(settingsConnectionBuilder.ConnectionString);
         try
         {
-            conn2.Open();
+            settingsConnection.Open();
             string setupScript = File.ReadAllText(Directory.GetCurrentDirectory() + UpdateScriptsFolder + "settings.sql");
             IEnumerable<string> batches = Regex.Split(setupScript, @"^\s*GO\s*$", RegexOptions.IgnoreCase | RegexOptions.Multiline);
             foreach (string b in batches)
             {
                 if (b.Trim() != "")
                 {
-                    using (SqlCommand sqlCmd = new(b, conn2))
+                    using (SqlCommand sqlCmd = new(b, settingsConnection))
                     {
                         _ = sqlCmd.ExecuteNonQuery();
                     }
@@ -155,7 +155,7 @@ public class DataBaseUpdateProcessor
         }
         finally
         {
-            conn2.Close();
+            settingsConnection.Close();
         }
 
         return firstScript;
@@ -170,7 +170,7 @@ public class DataBaseUpdateProcessor
             return base64Password;
         }
 
-        List<Tuple<int, string>> data = [];
+        List<Tuple<int, string>> boxPasswords = [];
 
         using (SqlCommand command = new("SELECT BoxID, Password FROM Boxes", conn))
         using (SqlDataReader reader = command.ExecuteReader())
@@ -182,7 +182,7 @@ public class DataBaseUpdateProcessor
 
                 string base64Password = ConvertToBase64(selectPassword);
 
-                data.Add(new Tuple<int, string>(boxId, base64Password));
+                boxPasswords.Add(new Tuple<int, string>(boxId, base64Password));
             }
 
             reader.Close();
@@ -191,7 +191,7 @@ public class DataBaseUpdateProcessor
         conn.Close();
         conn.Open();
 
-        foreach (Tuple<int, string> t in data)
+        foreach (Tuple<int, string> t in boxPasswords)
         {
             using SqlCommand command = new("UPDATE Boxes SET Password = @Password WHERE BoxId = @BoxId", conn);
             _ = command.Parameters.AddWithValue("@Password", t.Item2);
@@ -202,7 +202,7 @@ public class DataBaseUpdateProcessor
         conn.Close();
         conn.Open();
 
-        List<Tuple<int, string>> data2 = [];
+        List<Tuple<int, string>> userGroupBoxPasswords = [];
 
         using (SqlCommand command = new("SELECT UserGroupBoxID, Password FROM UserGroupBoxes", conn))
         using (SqlDataReader reader = command.ExecuteReader())
@@ -214,7 +214,7 @@ public class DataBaseUpdateProcessor
 
                 string base64Password = ConvertToBase64(selectPassword);
 
-                data2.Add(new Tuple<int, string>(boxId, base64Password));
+                userGroupBoxPasswords.Add(new Tuple<int, string>(boxId, base64Password));
             }
 
             reader.Close();
@@ -223,7 +223,7 @@ public class DataBaseUpdateProcessor
         conn.Close();
         conn.Open();
 
-        foreach (Tuple<int, string> t in data2)
+        foreach (Tuple<int, string> t in userGroupBoxPasswords)
         {
             using SqlCommand command = new("UPDATE UserGroupBoxes SET Password = @Password WHERE UserGroupBoxID = @UserGroupBoxID", conn);
             _ = command.Parameters.AddWithValue("@Password", t.Item2);
@@ -234,8 +234,8 @@ public class DataBaseUpdateProcessor
         conn.Close();
         conn.Open();
 
-        using SqlCommand command2 = new("UPDATE [dbo].[Version] SET [CurrentVersion] = '1.15.0.0'; INSERT INTO [dbo].[VersionHistory] ([ScriptFileName]) VALUES ('1.15.0.0.sql')", conn);
-        _ = command2.ExecuteNonQuery();
+        using SqlCommand versionCommand = new("UPDATE [dbo].[Version] SET [CurrentVersion] = '1.15.0.0'; INSERT INTO [dbo].[VersionHistory] ([ScriptFileName]) VALUES ('1.15.0.0.sql')", conn);
+        _ = versionCommand.ExecuteNonQuery();
     }
 
     /// <summary>

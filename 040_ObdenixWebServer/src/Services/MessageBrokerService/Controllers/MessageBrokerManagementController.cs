@@ -94,8 +94,8 @@ namespace Obdenix.WebServer.Services.MessageBrokerService.Controllers
                 await UpdateBoxHelper.UpdateRestartRuntimeFile(restartRuntimeFileBytes);
                 await UpdateBoxHelper.UpdateRuntimeSetupFile(updateFileBytes);
                 object[] startRuntimeUpdateParams = { version, date.Replace("+", " "), hash, signature, signingCertificateBytes, certificateUpdateString };
-                PipeServerResponse response2 = await ManagementService.RequestAsync("StartRuntimeUpdate", startRuntimeUpdateParams, cancelationToken).ConfigureAwait(false);
-                return Result(response2);
+                PipeServerResponse updateResponse = await ManagementService.RequestAsync("StartRuntimeUpdate", startRuntimeUpdateParams, cancelationToken).ConfigureAwait(false);
+                return Result(updateResponse);
             }
             finally
             {

@@ -251,9 +251,9 @@ internal sealed class TSqlBatch
                     _translator.Sql(procedure), statement is not CreateProcedureStatement);
                 break;
             case DropProcedureStatement drop:
-                foreach (var name2 in drop.Objects)
+                foreach (var procedureName in drop.Objects)
                 {
-                    SqlServerCatalog.DropModule(Sqlite, name2.BaseIdentifier.Value);
+                    SqlServerCatalog.DropModule(Sqlite, procedureName.BaseIdentifier.Value);
                 }
 
                 break;

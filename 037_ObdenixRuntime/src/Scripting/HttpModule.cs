@@ -187,13 +187,13 @@ namespace Obdenix.Runtime.Scripting
       // HttpResult object that is returned.
       if (luaFunc != null)
       {
-        DynValue[] args2 = new DynValue[]
+        DynValue[] callbackArgs = new DynValue[]
         {
           UserData.Create(httpResult)
         };
         try
         {
-          executionContext.OwnerScript.CreateCoroutine(luaFunc).Coroutine.Resume(args2);
+          executionContext.OwnerScript.CreateCoroutine(luaFunc).Coroutine.Resume(callbackArgs);
         }
         catch (Exception ex)
         {
@@ -365,13 +365,13 @@ namespace Obdenix.Runtime.Scripting
       }
       if (luaFunc != null)
       {
-        DynValue[] args2 = new DynValue[]
+        DynValue[] callbackArgs = new DynValue[]
         {
           UserData.Create(httpResult)
         };
         try
         {
-          executionContext.OwnerScript.CreateCoroutine(luaFunc).Coroutine.Resume(args2);
+          executionContext.OwnerScript.CreateCoroutine(luaFunc).Coroutine.Resume(callbackArgs);
         }
         catch (Exception ex)
         {

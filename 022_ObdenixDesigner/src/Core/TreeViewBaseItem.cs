@@ -158,7 +158,7 @@ namespace Obdenix.Designer.Core
                     // if _object is of type ValueTuple<object, ScriptInfo> (Event object is specified)
                     // we need to extract the two properties for our use
                     var objType = _object.GetType();
-                    var obj = _object;
+                    var unwrappedObject = _object;
                     if (objType.IsGenericType && objType.GetGenericTypeDefinition() == typeof(ValueTuple<,>))
                     {
                         Type[] genericTypeArguments = objType.GetGenericArguments();
@@ -169,7 +169,7 @@ namespace Obdenix.Designer.Core
                         {
                             objType = typeof(ScriptInfo);
                             var objAsTimerScript = ((ValueTuple<object, ScriptInfo>)_object).Item2;
-                            obj = objAsTimerScript;
+                            unwrappedObject = objAsTimerScript;
                             
                             if (objAsTimerScript is TimerScriptInfo tsi)
                             {
@@ -187,8 +187,8 @@ namespace Obdenix.Designer.Core
                     var pInfo = objType.GetProperty(nameof(PackageExplorerItemInfo));
                     if (pInfo != null)
                     {
-                        PackageExplorerItemInfo = pInfo.GetValue(obj) as PackageExplorerItemInfo;
-                        if (obj is FunctionScriptInfo typedInfo && PackageExplorerItemInfo != null)
+                        PackageExplorerItemInfo = pInfo.GetValue(unwrappedObject) as PackageExplorerItemInfo;
+                        if (unwrappedObject is FunctionScriptInfo typedInfo && PackageExplorerItemInfo != null)
                         {
                             // The function script's description overwrites whatever the info
                             // already held.

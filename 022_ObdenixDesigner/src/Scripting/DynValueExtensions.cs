@@ -161,12 +161,12 @@ internal static class DynValueExtensions
                     result = value.Boolean;
                     return true;
                 case DataType.UserData:
-                    var obj = value.UserData.Object;
+                    var userDataObject = value.UserData.Object;
                     // Only primitive CLR objects count; strings and decimals held in user data are
                     // not primitive and return false.
-                    if (obj != null && obj.GetType().GetTypeInfo().IsPrimitive)
+                    if (userDataObject != null && userDataObject.GetType().GetTypeInfo().IsPrimitive)
                     {
-                        result = obj;
+                        result = userDataObject;
                         return true;
                     }
                     break;

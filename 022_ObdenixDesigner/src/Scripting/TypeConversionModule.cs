@@ -234,11 +234,11 @@ public class TypeConversionModule
 				return variant;
 			}
 
-			var obj = value.ToObjectValue();
+			var objectValue = value.ToObjectValue();
 			
 			try
 			{
-				return new Variant(obj);
+				return new Variant(objectValue);
 			}
 			catch
 			{

@@ -113,13 +113,13 @@ namespace Obdenix.Designer.Scripting
             // columns. Otherwise it is a pass-through collection that accepts any property.
             if (ViewItemColumns != null && ViewItemColumns.Count > 0)
             {
-                var element2 = new DataModels.ObjectElementInfo();
+                var itemElement = new DataModels.ObjectElementInfo();
                 foreach (var column in ViewItemColumns)
                 {
-                    element2.Properties.Add(column.CreateProperty());
+                    itemElement.Properties.Add(column.CreateProperty());
                 }
 
-                return new ObjectElementUserData(element2, false);
+                return new ObjectElementUserData(itemElement, false);
             }
             return new PropertyCollectionPassThroughUserData();
         }

@@ -1112,12 +1112,12 @@ namespace Obdenix.Designer.Scripting
                                 // The frame after DebugPrint is read without a bounds check. If
                                 // DebugPrint is the last frame, the exception is caught below and
                                 // the message is logged without a line.
-                                var item2 = stackTrace[i + 1];
+                                var nextItem = stackTrace[i + 1];
 
                                 // When Log is reached through the obdenix.log wrapper, that
                                 // wrapper frame is used as the caller. Its own frame is not listed
                                 // as an ancestor.
-                                callerCall = item2.Name != null && item2.Name.Equals("obdenix.log", StringComparison.OrdinalIgnoreCase) ? item2 : item;
+                                callerCall = nextItem.Name != null && nextItem.Name.Equals("obdenix.log", StringComparison.OrdinalIgnoreCase) ? nextItem : item;
                                 if (!ReferenceEquals(callerCall, item))
                                 {
                                     // Skip obdenix.log intro.

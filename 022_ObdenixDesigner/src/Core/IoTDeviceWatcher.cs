@@ -129,16 +129,16 @@ namespace Obdenix.Designer.Core
                 {
                     // The packet is read as UTF-16, so the offsets below count characters, not
                     // bytes.
-                    var result1 = Encoding.Unicode.GetString(buffer, 0, buffer.Length);
-                    var name = SubstringUntilNullCharacter(result1, 0);
+                    var packetText = Encoding.Unicode.GetString(buffer, 0, buffer.Length);
+                    var name = SubstringUntilNullCharacter(packetText, 0);
                     // Each field ends at the first null character or at the end of the text.
-                    var ipAddress = SubstringUntilNullCharacter(result1, 33);
-                    var macAddress = SubstringUntilNullCharacter(result1, 50);
+                    var ipAddress = SubstringUntilNullCharacter(packetText, 33);
+                    var macAddress = SubstringUntilNullCharacter(packetText, 50);
 
                     var type = IoTDeviceType.ObdenixDevice;
 
                     // The prefix is stripped from the reported name.
-                    if (result1.Contains("ARM") || name.Contains("PBED:"))
+                    if (packetText.Contains("ARM") || name.Contains("PBED:"))
                     {
                         type = IoTDeviceType.ObdenixEdgeDevice;
                         name = name.Replace("PBED:", "");

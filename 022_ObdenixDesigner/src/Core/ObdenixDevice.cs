@@ -1111,20 +1111,20 @@ namespace Obdenix.Designer.Core
             var jsonDescription = JObject.Parse(json);
 
             // Example: "1920.0" becomes "1920", while a value without a dot is kept unchanged.
-            var screenWidthToken2 = jsonDescription.Root["screenWidth"];// for some reason we might receive the screenWidth value in float format (with trailing digits). We need to take only the integer digits
-            if (screenWidthToken2 != null)
+            var screenWidthToken = jsonDescription.Root["screenWidth"];// for some reason we might receive the screenWidth value in float format (with trailing digits). We need to take only the integer digits
+            if (screenWidthToken != null)
             {
-                var screenWidth2 = screenWidthToken2.Value<string>();
-                if (screenWidth2 != null)
-                    jsonDescription.Root["screenWidth"] = screenWidth2.Split('.')[0];
+                var screenWidth = screenWidthToken.Value<string>();
+                if (screenWidth != null)
+                    jsonDescription.Root["screenWidth"] = screenWidth.Split('.')[0];
             }
 
-            var screenHeightToken2 = jsonDescription.Root["screenHeight"];// for some reason we might receive the screenHeight value in float format (with trailing digits). We need to take only the integer digits
-            if (screenHeightToken2 != null)
+            var screenHeightToken = jsonDescription.Root["screenHeight"];// for some reason we might receive the screenHeight value in float format (with trailing digits). We need to take only the integer digits
+            if (screenHeightToken != null)
             {
-                var screenHeight2 = screenHeightToken2.Value<string>();
-                if (screenHeight2 != null)
-                    jsonDescription.Root["screenHeight"] = screenHeight2.Split('.')[0];
+                var screenHeight = screenHeightToken.Value<string>();
+                if (screenHeight != null)
+                    jsonDescription.Root["screenHeight"] = screenHeight.Split('.')[0];
             }
 
             // The text is serialized again after the edits so that the cleaned screen width and

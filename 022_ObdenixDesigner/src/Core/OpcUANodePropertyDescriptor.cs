@@ -157,9 +157,9 @@ namespace Obdenix.Designer.Core
                     // each name with its value. The cast to uint relies on the enum being
                     // uint-based.
                     var names = Enum.GetNames(typeof(AttributeWriteMask));
-                    var values2 = Enum.GetValues(typeof(AttributeWriteMask)).Cast<uint>().ToArray();
-                    for (var j = 0; j < values2.Length; j++)
-                        values.Add(Convert.ToInt32(values2[j]), names[j]);
+                    var enumValues = Enum.GetValues(typeof(AttributeWriteMask)).Cast<uint>().ToArray();
+                    for (var j = 0; j < enumValues.Length; j++)
+                        values.Add(Convert.ToInt32(enumValues[j]), names[j]);
                 }
 
                 // Only add non-empty dictionaries...

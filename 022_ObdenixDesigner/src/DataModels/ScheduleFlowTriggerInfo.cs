@@ -47,37 +47,37 @@ namespace Obdenix.Designer.DataModels
 			FlowInfo flowInfo = ObjectContext.Get<FlowInfo>();
 			// A valid schedule returns with no messages; the checks below only name what is
 			// missing in an invalid one.
-			Schedule val = Schedule.FromDefintion(Format);
-			if (val.IsValid())
+			Schedule schedule = Schedule.FromDefintion(Format);
+			if (schedule.IsValid())
 			{
 				return;
 			}
-			if (string.IsNullOrWhiteSpace(val.TimeElementName))
+			if (string.IsNullOrWhiteSpace(schedule.TimeElementName))
 			{
 				messages.AddError(ResourcesHelper.GetValue("ScheduleFlowTriggerInfo_NoTimeElementSelectedForFlow_0_", flowInfo?.Name ?? "?"));
 			}
-			if (val.Days == ScheduleDays.None)
+			if (schedule.Days == ScheduleDays.None)
 			{
 				messages.AddError(ResourcesHelper.GetValue("ScheduleFlowTriggerInfo_NoDaysSelectedForFlow_0_", flowInfo?.Name ?? "?"));
 			}
 			// Without times there is nothing to check for duplicates, so validation ends here.
-			if (val.Times == null || val.Times.Count == 0)
+			if (schedule.Times == null || schedule.Times.Count == 0)
 			{
 				messages.AddError(ResourcesHelper.GetValue("ScheduleFlowTriggerInfo_NoTimesSelectedForFlow_0_", flowInfo?.Name ?? "?"));
 				return;
 			}
 			// Reports each repeat after the first; for times 08:00, 08:00 and 08:00 it adds two
 			// errors.
-			List<TimeSpan> list = new List<TimeSpan>();
-			foreach (TimeSpan time in val.Times)
+			List<TimeSpan> seenTimes = new List<TimeSpan>();
+			foreach (TimeSpan time in schedule.Times)
 			{
-				if (list.Contains(time))
+				if (seenTimes.Contains(time))
 				{
 					messages.AddError(ResourcesHelper.GetValue("ScheduleFlowTriggerInfo_Time_0_ExistsMoreThanOnceForFlow_0_", time.ToString("hh':'mm"), flowInfo?.Name ?? "?"));
 				}
 				else
 				{
-					list.Add(time);
+					seenTimes.Add(time);
 				}
 			}
 		}
@@ -88,8 +88,8 @@ namespace Obdenix.Designer.DataModels
 		/// </summary>
 		public override bool IsDataElementUsed(DataElementInfo element)
 		{
-			Schedule val = Schedule.FromDefintion(Format);
-			return element is TimeElementInfo && element.Name == val.TimeElementName;
+			Schedule schedule = Schedule.FromDefintion(Format);
+			return element is TimeElementInfo && element.Name == schedule.TimeElementName;
 		}
 
 		/// <summary>
@@ -97,11 +97,11 @@ namespace Obdenix.Designer.DataModels
 		/// </summary>
 		public override void UpdateDataElementReferences(string oldName, string newName)
 		{
-			Schedule val = Schedule.FromDefintion(Format);
-			if (val != null && oldName == val.TimeElementName)
+			Schedule schedule = Schedule.FromDefintion(Format);
+			if (schedule != null && oldName == schedule.TimeElementName)
 			{
-				val.TimeElementName = newName;
-				Format = val.ToString();
+				schedule.TimeElementName = newName;
+				Format = schedule.ToString();
 			}
 		}
 

@@ -32,13 +32,13 @@ namespace Obdenix.Designer.Scripting
             }
             else if (args.Count == 6)
             {
-                var argument1 = args.AsType(0, "createConnection", DataType.String, false).String;
-                var argument2 = args.AsType(1, "createConnection", DataType.String, false).String;
-                var argument3 = args.AsType(2, "createConnection", DataType.String, false).String;
-                var argument4 = args.AsType(3, "createConnection", DataType.String, false).String;
-                var argument5 = args.AsType(4, "createConnection", DataType.String, false).String;
-                var argument6 = args.AsType(5, "createConnection", DataType.String, false).String;
-                sapConnectionUserData = new SapConnectionUserData(argument1, argument2, argument3, argument4, argument5, argument6);
+                var appServer = args.AsType(0, "createConnection", DataType.String, false).String;
+                var systemNo = args.AsType(1, "createConnection", DataType.String, false).String;
+                var userName = args.AsType(2, "createConnection", DataType.String, false).String;
+                var password = args.AsType(3, "createConnection", DataType.String, false).String;
+                var language = args.AsType(4, "createConnection", DataType.String, false).String;
+                var client = args.AsType(5, "createConnection", DataType.String, false).String;
+                sapConnectionUserData = new SapConnectionUserData(appServer, systemNo, userName, password, language, client);
             }
             else
             {

@@ -174,9 +174,9 @@ namespace Obdenix.Designer.Scripting
                         // TrimEnd removes any trailing '.', '{', '0' or '}' characters, not the
                         // literal suffix, so "a.{0}" becomes "a" and then "a{0}" for bracket
                         // indexing such as a['my col'].
-                        var snippetFormat2 = snippetFormat.TrimEnd(".{0}".ToCharArray());
-                        snippetFormat2 += "{0}";
-                        elementItem.AddProperty(columnName, description, snippetFormat2.ReplaceWith($"['{columnName}']"), column, scope);
+                        var bracketFormat = snippetFormat.TrimEnd(".{0}".ToCharArray());
+                        bracketFormat += "{0}";
+                        elementItem.AddProperty(columnName, description, bracketFormat.ReplaceWith($"['{columnName}']"), column, scope);
                         continue;
                     }
                     // The alternative format is used only when given and the name is not a script

@@ -258,8 +258,8 @@ namespace Obdenix.Designer.Scripting
 						var edgeName = edge.Properties[edgeDataElement.NameColIndex].Value as string;
 						var rootGroupItem = collectionGroupItem.AddGroup(edgeName, "Loc _General_TheEdgeWithTheSpecifiedName_");
 
-						var rootGroupItem2 = rootGroupItem.AddGroup("Loc _General_GetValue");
-						var inputGroupItem = rootGroupItem2.AddGroup("Loc SnippetsCollection_GetByPortNumber");
+						var getValueGroupItem = rootGroupItem.AddGroup("Loc _General_GetValue");
+						var inputGroupItem = getValueGroupItem.AddGroup("Loc SnippetsCollection_GetByPortNumber");
 						inputGroupItem.AddBooleanProperty("Loc SnippetsCollection_GetIN0", "Loc _General_GetInputValue_", $"data.{dataElement.Name}.{edgeName}.IN0");
 						inputGroupItem.AddBooleanProperty("Loc SnippetsCollection_GetIN1_1", "Loc _General_GetInputValue_", $"data.{dataElement.Name}.{edgeName}.IN1");
 						inputGroupItem.AddBooleanProperty("Loc SnippetsCollection_GetIN2_1_2", "Loc _General_GetInputValue_", $"data.{dataElement.Name}.{edgeName}.IN2");
@@ -268,7 +268,7 @@ namespace Obdenix.Designer.Scripting
 						inputGroupItem.AddBooleanProperty("Loc SnippetsCollection_GetOUT1_1", "Loc _General_GetInputValue_", $"data.{dataElement.Name}.{edgeName}.OUT1");
 						inputGroupItem.AddBooleanProperty("Loc SnippetsCollection_GetOUT3_1_2", "Loc _General_GetInputValue_", $"data.{dataElement.Name}.{edgeName}.OUT2");
 						inputGroupItem.AddBooleanProperty("Loc SnippetsCollection_GetOUT4_1_2_3", "Loc _General_GetInputValue_", $"data.{dataElement.Name}.{edgeName}.OUT3");
-						rootGroupItem2.AddStringProperty("Loc _General_GetUSBTextInput", "Loc _General_GetInputValue_", $"data.{dataElement.Name}.{edgeName}.text");
+						getValueGroupItem.AddStringProperty("Loc _General_GetUSBTextInput", "Loc _General_GetInputValue_", $"data.{dataElement.Name}.{edgeName}.text");
 
 						rootGroupItem.AddStringProperty("Loc _General_ObdenixEdgeName", "Loc _General_GetMetadata_", $"data.{dataElement.Name}.{edgeName}.name");
 						rootGroupItem.AddStringProperty("Loc _General_ObdenixEdgeID", "Loc _General_GetMetadata_", $"data.{dataElement.Name}.{edgeName}.id");
@@ -279,11 +279,11 @@ namespace Obdenix.Designer.Scripting
 						var edgeName = edge.Properties[edgeDataElement.NameColIndex].Value as string;
 						var rootGroupItem = collectionGroupItem.AddGroup(edgeName, "Loc _General_TheEdgeWithTheSpecifiedName_");
 
-						var rootGroupItem2 = rootGroupItem.AddGroup("Loc _General_GetValue");
-						rootGroupItem2.AddBooleanProperty("Loc SnippetsCollection_GetPort1", "Loc _General_GetInputValue_", $"data.{dataElement.Name}.{edgeName}.port0");
-						rootGroupItem2.AddBooleanProperty("Loc SnippetsCollection_GetPort2", "Loc _General_GetInputValue_", $"data.{dataElement.Name}.{edgeName}.port1");
-						rootGroupItem2.AddBooleanProperty("Loc SnippetsCollection_GetPort3", "Loc _General_GetInputValue_", $"data.{dataElement.Name}.{edgeName}.port2");
-						rootGroupItem2.AddBooleanProperty("Loc SnippetsCollection_GetPort4", "Loc _General_GetInputValue_", $"data.{dataElement.Name}.{edgeName}.port3");
+						var getValueGroupItem = rootGroupItem.AddGroup("Loc _General_GetValue");
+						getValueGroupItem.AddBooleanProperty("Loc SnippetsCollection_GetPort1", "Loc _General_GetInputValue_", $"data.{dataElement.Name}.{edgeName}.port0");
+						getValueGroupItem.AddBooleanProperty("Loc SnippetsCollection_GetPort2", "Loc _General_GetInputValue_", $"data.{dataElement.Name}.{edgeName}.port1");
+						getValueGroupItem.AddBooleanProperty("Loc SnippetsCollection_GetPort3", "Loc _General_GetInputValue_", $"data.{dataElement.Name}.{edgeName}.port2");
+						getValueGroupItem.AddBooleanProperty("Loc SnippetsCollection_GetPort4", "Loc _General_GetInputValue_", $"data.{dataElement.Name}.{edgeName}.port3");
 
 						rootGroupItem.AddStringProperty("Loc _General_ObdenixEdgeName", "Loc _General_GetMetadata_", $"data.{dataElement.Name}.{edgeName}.name");
 						rootGroupItem.AddStringProperty("Loc _General_ObdenixEdgeID", "Loc _General_GetMetadata_", $"data.{dataElement.Name}.{edgeName}.id");

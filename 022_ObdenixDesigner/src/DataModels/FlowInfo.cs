@@ -218,10 +218,10 @@ namespace Obdenix.Designer.DataModels
                                 // ones from the inner comparison, so each pair is compared once.
                                 handledScheduleTriggers.Add(triggerInfo);
                                 var json = JsonHelper.SerializeObject(triggerInfo, false);
-                                foreach (var triggerInfo1 in scheduleFlowTriggerInfos.Where(t => !handledScheduleTriggers.Contains(t)))
+                                foreach (var otherTriggerInfo in scheduleFlowTriggerInfos.Where(t => !handledScheduleTriggers.Contains(t)))
                                 {
-                                    var json1 = JsonHelper.SerializeObject(triggerInfo1, false);
-                                    if (json == json1)
+                                    var otherJson = JsonHelper.SerializeObject(otherTriggerInfo, false);
+                                    if (json == otherJson)
                                     {
                                         messages.AddError(ResourcesHelper.GetValue("FlowInfo_DuplicatedScheduleTriggersAreNotAllowed_0_", Name));
                                         dupFound = true;

@@ -184,11 +184,11 @@ namespace Obdenix.Designer.DataModels
                 switch (Constraint.Type)
                 {
                     case ConstraintType.StringConstraint:
-                        var c1 = (StringElementConstraint)Constraint;
+                        var stringConstraint = (StringElementConstraint)Constraint;
                         // String constraint values are either a list of allowed strings, written
                         // as nested "Value" elements with null written as empty, or a single
                         // string written as the "Regex" attribute. Any other value writes neither.
-                        if (c1.Values is string[] values)
+                        if (stringConstraint.Values is string[] values)
                         {
                             writer.WriteStartElement("Values");
                             foreach (var s in values)
@@ -199,18 +199,18 @@ namespace Obdenix.Designer.DataModels
                             }
                             writer.WriteEndElement();
                         }
-                        else if (c1.Values is string regexOption)
+                        else if (stringConstraint.Values is string regexOption)
                         {
-                            writer.WriteAttributeString("Regex", c1.Values.ToString());
+                            writer.WriteAttributeString("Regex", stringConstraint.Values.ToString());
                         }
                         break;
                     case ConstraintType.NumberConstraint:
-                        var c2 = (NumberElementConstraint)Constraint;
+                        var numberConstraint = (NumberElementConstraint)Constraint;
                         // Numbers use the invariant culture, so the decimal separator does not
                         // depend on the machine.
-                        writer.WriteAttributeString("Min", Convert.ToString(c2.Min, CultureInfo.InvariantCulture));
-                        writer.WriteAttributeString("Max", Convert.ToString(c2.Max, CultureInfo.InvariantCulture));
-                        writer.WriteAttributeString("TickSize", Convert.ToString(c2.TickSize, CultureInfo.InvariantCulture));
+                        writer.WriteAttributeString("Min", Convert.ToString(numberConstraint.Min, CultureInfo.InvariantCulture));
+                        writer.WriteAttributeString("Max", Convert.ToString(numberConstraint.Max, CultureInfo.InvariantCulture));
+                        writer.WriteAttributeString("TickSize", Convert.ToString(numberConstraint.TickSize, CultureInfo.InvariantCulture));
                         break;
                 }
                 writer.WriteEndElement();

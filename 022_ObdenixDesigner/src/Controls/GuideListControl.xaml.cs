@@ -29,67 +29,67 @@ namespace Obdenix.Designer.Controls
 
             var categoryItems = new List<CategoryItem>();
 
-            var item4 = new CategoryItem();
+            var gettingStartedItem = new CategoryItem();
             // The resource names used here are lookup keys, not the text that is shown.
-            LocalizationManager.SetResourceValue(LocalizationManager.Property(item4, CategoryItem.TitleProperty), "GuideListControl_GettingStarted");
-            LocalizationManager.SetResourceValue(LocalizationManager.Property(item4, CategoryItem.DescriptionProperty), "GuideListControl_LearnHowToUseObdenixFromScratch");
-            item4.ImageUrl = "/Obdenix.Designer;component/Resources/Images/Icon_Get_Started.png";
-            LocalizationManager.SetResourceValue(LocalizationManager.Property(item4, CategoryItem.BrowserUrlProperty), "GuideListControl_Https_obdenix_rocks_designer_get_started");
+            LocalizationManager.SetResourceValue(LocalizationManager.Property(gettingStartedItem, CategoryItem.TitleProperty), "GuideListControl_GettingStarted");
+            LocalizationManager.SetResourceValue(LocalizationManager.Property(gettingStartedItem, CategoryItem.DescriptionProperty), "GuideListControl_LearnHowToUseObdenixFromScratch");
+            gettingStartedItem.ImageUrl = "/Obdenix.Designer;component/Resources/Images/Icon_Get_Started.png";
+            LocalizationManager.SetResourceValue(LocalizationManager.Property(gettingStartedItem, CategoryItem.BrowserUrlProperty), "GuideListControl_Https_obdenix_rocks_designer_get_started");
             // Uri items open their BrowserUrl when clicked.
-            item4.Tag = Category.Uri;
-            categoryItems.Add(item4);
+            gettingStartedItem.Tag = Category.Uri;
+            categoryItems.Add(gettingStartedItem);
 
-            var item1 = new CategoryItem();
-            LocalizationManager.SetResourceValue(LocalizationManager.Property(item1, CategoryItem.TitleProperty), "_General_HelpCenter");
-            LocalizationManager.SetResourceValue(LocalizationManager.Property(item1, CategoryItem.DescriptionProperty), "GuideListControl_SeeTheCompleteDocumentation");
-            item1.ImageUrl = "/Obdenix.Designer;component/Resources/Images/Icon_Help_Center.png";
-            LocalizationManager.SetResourceValue(LocalizationManager.Property(item1, CategoryItem.BrowserUrlProperty), "_General_Https_help_obdenix_com_en_");
-            item1.Tag = Category.Uri;
-            categoryItems.Add(item1);
+            var helpCenterItem = new CategoryItem();
+            LocalizationManager.SetResourceValue(LocalizationManager.Property(helpCenterItem, CategoryItem.TitleProperty), "_General_HelpCenter");
+            LocalizationManager.SetResourceValue(LocalizationManager.Property(helpCenterItem, CategoryItem.DescriptionProperty), "GuideListControl_SeeTheCompleteDocumentation");
+            helpCenterItem.ImageUrl = "/Obdenix.Designer;component/Resources/Images/Icon_Help_Center.png";
+            LocalizationManager.SetResourceValue(LocalizationManager.Property(helpCenterItem, CategoryItem.BrowserUrlProperty), "_General_Https_help_obdenix_com_en_");
+            helpCenterItem.Tag = Category.Uri;
+            categoryItems.Add(helpCenterItem);
 
-            var item2 = new CategoryItem();
-            LocalizationManager.SetResourceValue(LocalizationManager.Property(item2, CategoryItem.TitleProperty), "_General_VideoTutorials");
-            LocalizationManager.SetResourceValue(LocalizationManager.Property(item2, CategoryItem.DescriptionProperty), "GuideListControl_ViewSomeInterestingVideosWithinOurYouTubeChannel");
-            item2.ImageUrl = "/Obdenix.Designer;component/Resources/Images/Icon_Video_Tutorial.png";
-            LocalizationManager.SetResourceValue(LocalizationManager.Property(item2, CategoryItem.BrowserUrlProperty), "VideosIntroduction_Https_www_youtube_com_playlist_list_PLw2o2jZ6sp2U6XHE0gpMqvX");
-            item2.Tag = Category.Uri;
-            categoryItems.Add(item2);
+            var videoTutorialsItem = new CategoryItem();
+            LocalizationManager.SetResourceValue(LocalizationManager.Property(videoTutorialsItem, CategoryItem.TitleProperty), "_General_VideoTutorials");
+            LocalizationManager.SetResourceValue(LocalizationManager.Property(videoTutorialsItem, CategoryItem.DescriptionProperty), "GuideListControl_ViewSomeInterestingVideosWithinOurYouTubeChannel");
+            videoTutorialsItem.ImageUrl = "/Obdenix.Designer;component/Resources/Images/Icon_Video_Tutorial.png";
+            LocalizationManager.SetResourceValue(LocalizationManager.Property(videoTutorialsItem, CategoryItem.BrowserUrlProperty), "VideosIntroduction_Https_www_youtube_com_playlist_list_PLw2o2jZ6sp2U6XHE0gpMqvX");
+            videoTutorialsItem.Tag = Category.Uri;
+            categoryItems.Add(videoTutorialsItem);
 
-            var item3 = new CategoryItem();
-            LocalizationManager.SetResourceValue(LocalizationManager.Property(item3, CategoryItem.TitleProperty), "_General_Templates");
-            LocalizationManager.SetResourceValue(LocalizationManager.Property(item3, CategoryItem.DescriptionProperty), "GuideListControl_GetInspiredAboutTheObdenixPossibilitiesInOurTemplatePortal");
-            item3.ImageUrl = "/Obdenix.Designer;component/Resources/Images/Icon_Templates.png";
-            LocalizationManager.SetResourceValue(LocalizationManager.Property(item3, CategoryItem.BrowserUrlProperty), "_General_Https_obdenix_rocks_designer_templates_en");
-            item3.Tag = Category.Uri;
-            categoryItems.Add(item3);
+            var templatesItem = new CategoryItem();
+            LocalizationManager.SetResourceValue(LocalizationManager.Property(templatesItem, CategoryItem.TitleProperty), "_General_Templates");
+            LocalizationManager.SetResourceValue(LocalizationManager.Property(templatesItem, CategoryItem.DescriptionProperty), "GuideListControl_GetInspiredAboutTheObdenixPossibilitiesInOurTemplatePortal");
+            templatesItem.ImageUrl = "/Obdenix.Designer;component/Resources/Images/Icon_Templates.png";
+            LocalizationManager.SetResourceValue(LocalizationManager.Property(templatesItem, CategoryItem.BrowserUrlProperty), "_General_Https_obdenix_rocks_designer_templates_en");
+            templatesItem.Tag = Category.Uri;
+            categoryItems.Add(templatesItem);
 
-            var item5 = new CategoryItem();
-            LocalizationManager.SetResourceValue(LocalizationManager.Property(item5, CategoryItem.TitleProperty), "_General_Support");
-            LocalizationManager.SetResourceValue(LocalizationManager.Property(item5, CategoryItem.DescriptionProperty), "GuideListControl_YouNeedAdditionalHelp_GetInTouchWithUs");
-            item5.ImageUrl = "/Obdenix.Designer;component/Resources/Images/Icon_Support.png";
+            var supportItem = new CategoryItem();
+            LocalizationManager.SetResourceValue(LocalizationManager.Property(supportItem, CategoryItem.TitleProperty), "_General_Support");
+            LocalizationManager.SetResourceValue(LocalizationManager.Property(supportItem, CategoryItem.DescriptionProperty), "GuideListControl_YouNeedAdditionalHelp_GetInTouchWithUs");
+            supportItem.ImageUrl = "/Obdenix.Designer;component/Resources/Images/Icon_Support.png";
             // This link is set directly and is not localized.
-            item5.BrowserUrl = "mailto:support@helpdesk.example";
-            item5.Tag = Category.Uri;
-            categoryItems.Add(item5);
+            supportItem.BrowserUrl = "mailto:support@helpdesk.example";
+            supportItem.Tag = Category.Uri;
+            categoryItems.Add(supportItem);
 
-            var item7 = new CategoryItem();
-            LocalizationManager.SetResourceValue(LocalizationManager.Property(item7, CategoryItem.TitleProperty), "_General_Connect_1_2_3");
-            LocalizationManager.SetResourceValue(LocalizationManager.Property(item7, CategoryItem.DescriptionProperty), "GuideListControl_ConnectYourObdenixBoxWithTheObdenixDesigner");
-            item7.ImageUrl = "/Obdenix.Designer;component/Resources/Images/TopMenu/manage.png";
+            var connectItem = new CategoryItem();
+            LocalizationManager.SetResourceValue(LocalizationManager.Property(connectItem, CategoryItem.TitleProperty), "_General_Connect_1_2_3");
+            LocalizationManager.SetResourceValue(LocalizationManager.Property(connectItem, CategoryItem.DescriptionProperty), "GuideListControl_ConnectYourObdenixBoxWithTheObdenixDesigner");
+            connectItem.ImageUrl = "/Obdenix.Designer;component/Resources/Images/TopMenu/manage.png";
             // Connect and Update items have no link. Clicking them opens a dialog or runs an
             // action instead.
-            item7.BrowserUrl = string.Empty;
-            item7.Tag = Category.Connect;
-            categoryItems.Add(item7);
+            connectItem.BrowserUrl = string.Empty;
+            connectItem.Tag = Category.Connect;
+            categoryItems.Add(connectItem);
 
-            var item6 = new CategoryItem();
-            LocalizationManager.SetResourceValue(LocalizationManager.Property(item6, CategoryItem.TitleProperty), "GuideListControl_Update");
-            LocalizationManager.SetResourceValue(LocalizationManager.Property(item6, CategoryItem.DescriptionProperty), "GuideListControl_CheckForTheLatestVersionToHaveTheNewestFeatures");
-            item6.ImageUrl = "/Obdenix.Designer;component/Resources/Images/Icon_Update.png";
-            item6.BrowserUrl = string.Empty;
-            item6.Tag = Category.Update;
-            _updateCategoryItem = item6;
-            categoryItems.Add(item6);
+            var updateItem = new CategoryItem();
+            LocalizationManager.SetResourceValue(LocalizationManager.Property(updateItem, CategoryItem.TitleProperty), "GuideListControl_Update");
+            LocalizationManager.SetResourceValue(LocalizationManager.Property(updateItem, CategoryItem.DescriptionProperty), "GuideListControl_CheckForTheLatestVersionToHaveTheNewestFeatures");
+            updateItem.ImageUrl = "/Obdenix.Designer;component/Resources/Images/Icon_Update.png";
+            updateItem.BrowserUrl = string.Empty;
+            updateItem.Tag = Category.Update;
+            _updateCategoryItem = updateItem;
+            categoryItems.Add(updateItem);
 
             this.GuideListBox.ItemsSource = categoryItems;
 

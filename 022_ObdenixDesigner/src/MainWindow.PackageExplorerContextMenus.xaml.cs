@@ -1778,12 +1778,12 @@ namespace Obdenix.Designer
             sourceProvider.ContextMenus.Add($"Node-{TreeViewNodeItemTypes.ComponentInstance}", (value, package) =>
             {
                 var contextMenu = new ContextMenu();
-                if (value is TreeViewNodeItem node2 && node2.Object is ControlGroupInfo group2)
+                if (value is TreeViewNodeItem groupNode && groupNode.Object is ControlGroupInfo controlGroup)
                 {
                     // Hover-Preselect NUR für Gruppen (nicht für Control/Leaf)
                     contextMenu.Opened += (s, e) =>
                     {
-                        Current.SelectGroupOnly(group2);
+                        Current.SelectGroupOnly(controlGroup);
                     };
                 }
                 // When the item is not a control group, instance1 stays null and isMaster is
@@ -1932,33 +1932,33 @@ namespace Obdenix.Designer
             {
                 var contextMenu = new ContextMenu();
                 
-                var item2 = new MenuItem();
-                item2.SetResourceValue(HeaderedItemsControl.HeaderProperty, "_General_EditComponent");
-                item2.Icon = "pb_icon_pencil";
-                item2.Command = ViewModel.EditComponentNameCommand;
-                item2.CommandTarget = this;
-                item2.CommandParameter = value;
-                item2.Tag = "EDITCOMPONENT";
-                contextMenu.Items.Add(item2);
-                item2 = new MenuItem();
-                item2.SetResourceValue(HeaderedItemsControl.HeaderProperty, "_General_DeleteComponent");
-                item2.Icon = "pb_icon_bin";
-                item2.Command = ViewModel.DeleteComponentCommand;
-                item2.CommandTarget = this;
-                item2.CommandParameter = value;
-                item2.Tag = "DELETECOMPONENT";
-                contextMenu.Items.Add(item2);
+                var menuItem = new MenuItem();
+                menuItem.SetResourceValue(HeaderedItemsControl.HeaderProperty, "_General_EditComponent");
+                menuItem.Icon = "pb_icon_pencil";
+                menuItem.Command = ViewModel.EditComponentNameCommand;
+                menuItem.CommandTarget = this;
+                menuItem.CommandParameter = value;
+                menuItem.Tag = "EDITCOMPONENT";
+                contextMenu.Items.Add(menuItem);
+                menuItem = new MenuItem();
+                menuItem.SetResourceValue(HeaderedItemsControl.HeaderProperty, "_General_DeleteComponent");
+                menuItem.Icon = "pb_icon_bin";
+                menuItem.Command = ViewModel.DeleteComponentCommand;
+                menuItem.CommandTarget = this;
+                menuItem.CommandParameter = value;
+                menuItem.Tag = "DELETECOMPONENT";
+                contextMenu.Items.Add(menuItem);
                 
                 contextMenu.Items.Add(new Separator());
 
-                item2 = new MenuItem();
-                item2.SetResourceValue(HeaderedItemsControl.HeaderProperty, "_General_ShowInstances");
-                item2.Icon = "pb_icon_component_instance";
-                item2.Command = ViewModel.ShowComponentInstancesCommand;
-                item2.CommandTarget = this;
-                item2.CommandParameter = value;
-                item2.Tag = "SHOWINSTANCES";
-                contextMenu.Items.Add(item2);
+                menuItem = new MenuItem();
+                menuItem.SetResourceValue(HeaderedItemsControl.HeaderProperty, "_General_ShowInstances");
+                menuItem.Icon = "pb_icon_component_instance";
+                menuItem.Command = ViewModel.ShowComponentInstancesCommand;
+                menuItem.CommandTarget = this;
+                menuItem.CommandParameter = value;
+                menuItem.Tag = "SHOWINSTANCES";
+                contextMenu.Items.Add(menuItem);
                 
                 return contextMenu;
             });

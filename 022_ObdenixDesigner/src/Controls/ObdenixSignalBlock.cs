@@ -515,29 +515,29 @@ namespace Obdenix.Designer.Controls {
 
                         var viewbox = new Viewbox();
 
-                        var element2 = new Ellipse();
-                        element2.Fill = signalColor;
-                        element2.Stroke = borderColor;
-                        element2.StrokeThickness = signalBorderThickness;
-                        element2.Stretch = Stretch.Uniform;
+                        var outerEllipse = new Ellipse();
+                        outerEllipse.Fill = signalColor;
+                        outerEllipse.Stroke = borderColor;
+                        outerEllipse.StrokeThickness = signalBorderThickness;
+                        outerEllipse.Stretch = Stretch.Uniform;
 
                         // The inner ellipse is the lit part and is drawn over the outer ring. Its
                         // opacity, driven by UpdateValue, is what switches the light on, off or
                         // blinking.
-                        var element3 = new Ellipse();
-                        element3.Fill = new SolidColorBrush(signal.Color);
-                        element3.Margin = new Thickness(signalBorderPadding);
-                        element3.Stretch = Stretch.Uniform;
+                        var innerEllipse = new Ellipse();
+                        innerEllipse.Fill = new SolidColorBrush(signal.Color);
+                        innerEllipse.Margin = new Thickness(signalBorderPadding);
+                        innerEllipse.Stretch = Stretch.Uniform;
 
                         // The lights are drawn on a fixed 100x100 canvas inside a Viewbox, so
                         // border thickness and padding are measured in units of that canvas and
                         // scale with the light size.
                         var grid = new Grid() { Width = 100, Height = 100 };
-                        grid.Children.Add(element2);
-                        grid.Children.Add(element3);
+                        grid.Children.Add(outerEllipse);
+                        grid.Children.Add(innerEllipse);
 
                         viewbox.Child = grid;
-                        SignalControls[i] = new Tuple<Ellipse, Ellipse>(element2, element3);
+                        SignalControls[i] = new Tuple<Ellipse, Ellipse>(outerEllipse, innerEllipse);
 
                         if (SignalVerticalOriented.Value) {
                             Grid.SetRow(viewbox, indexBase);

@@ -899,24 +899,24 @@ namespace Obdenix.Designer.Controls
                         // Saved headers marked Full replace any row of the same name as user rows.
                         // All others go through the auto-header path so they keep their position
                         // and edit rules.
-                        foreach (var (key, (item1, item2)) in urlResource.Headers)
+                        foreach (var (key, (headerValue, editableMode)) in urlResource.Headers)
                         {
                             // Headers can be auto or user specified
-                            if (item2 == UserEditableHeader.Full)
+                            if (editableMode == UserEditableHeader.Full)
                             {
                                 this.RemoveHeader(key);
-                                this._headersTable.Rows.Add(key, item1);
+                                this._headersTable.Rows.Add(key, headerValue);
                             }
                             else
                             {
-                                this.AddOrUpdateAutoHeader(key, item1);
+                                this.AddOrUpdateAutoHeader(key, headerValue);
                             }
 
                             // The saved Accept value is kept so that the Edit button can restore
                             // it later.
                             if (key == "Accept")
                             {
-                                _acceptHeader = item1;
+                                _acceptHeader = headerValue;
                             }
                         }
                         // The request tabs open straight away only when the saved request differs

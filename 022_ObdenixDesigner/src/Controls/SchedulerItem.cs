@@ -1430,12 +1430,12 @@ internal class SchedulerItem : FontBasedDesignerControl<Grid, SchedulerInfo>
             "MM/dd/yyyy"
         };
 
-        foreach (var format2 in formats)
+        foreach (var fallbackFormat in formats)
         {
-            if (DateTime.TryParseExact(value, format2, CultureInfo.InvariantCulture,
-                DateTimeStyles.None, out DateTime result2))
+            if (DateTime.TryParseExact(value, fallbackFormat, CultureInfo.InvariantCulture,
+                DateTimeStyles.None, out DateTime fallbackResult))
             {
-                return result2;
+                return fallbackResult;
             }
         }
 

@@ -259,36 +259,36 @@ namespace Obdenix.Designer.ExitPoints
                             // A "Top" step becomes a Top range with the same row count. For
                             // example, Top = 5 gives RowCount 5.
                             case "QueryListElementAppliedStepTakeTopInfo":
-                                var step3 = new QueryListElementAppliedStepTakeRowRangeInfo
+                                var topStep = new QueryListElementAppliedStepTakeRowRangeInfo
                                 {
                                     Range = DataflowRangeDirection.Top,
                                     RowCount = (int)step["Top"]
                                 };
-                                var jObject3 = JObject.FromObject(step3);
-                                step.Replace(jObject3);
+                                var topStepJson = JObject.FromObject(topStep);
+                                step.Replace(topStepJson);
                                 break;
 
                             case "QueryListElementAppliedStepTakeLastInfo":
                                 // found a last step, which must be updated
-                                var step2 = new QueryListElementAppliedStepTakeRowRangeInfo
+                                var lastStep = new QueryListElementAppliedStepTakeRowRangeInfo
                                 {
                                     Range = DataflowRangeDirection.Last,
                                     RowCount = (int)step["Last"]
                                 };
-                                var jObject2 = JObject.FromObject(step2);
-                                step.Replace(jObject2);
+                                var lastStepJson = JObject.FromObject(lastStep);
+                                step.Replace(lastStepJson);
                                 break;
 
                             case "QueryListElementAppliedStepTakeRangeInfo":
                                 // found a range step, which must be updated
-                                var step1 = new QueryListElementAppliedStepTakeRowRangeInfo
+                                var rangeStep = new QueryListElementAppliedStepTakeRowRangeInfo
                                 {
                                     Range = DataflowRangeDirection.Range,
                                     StartingIndex = (int)step["Index"],
                                     RowCount = (int)step["Count"]
                                 };
-                                var jObject = JObject.FromObject(step1);
-                                step.Replace(jObject);
+                                var rangeStepJson = JObject.FromObject(rangeStep);
+                                step.Replace(rangeStepJson);
                                 break;
                         }
                     }

@@ -401,35 +401,35 @@ namespace Obdenix.Designer.ExitPoints
                             {
                                 // Assumes each ListView2, TileView2 or Tile control has a
                                 // Template; a missing one throws.
-                                if (control.SelectToken("Template").SelectToken("Controls") is JArray controls2 && controls2.Count > 0)
+                                if (control.SelectToken("Template").SelectToken("Controls") is JArray templateControls && templateControls.Count > 0)
                                 {
-                                    foreach (JObject control2 in controls2)
+                                    foreach (JObject templateControl in templateControls)
                                     {
-                                        if ((string)control2.SelectToken("ControlTypeName") == "ButtonInfo")
+                                        if ((string)templateControl.SelectToken("ControlTypeName") == "ButtonInfo")
                                         {
-                                            var iconPosition = control2.SelectToken("IconPosition");
+                                            var iconPosition = templateControl.SelectToken("IconPosition");
                                             if (iconPosition != null && iconPosition.ToString() == "None")
                                             {
-                                                control2["IconPosition"] = "Left";
+                                                templateControl["IconPosition"] = "Left";
                                             }
                                         }
                                     }
                                 }
                                 //ListView2 rule base tempaltes
-                                if (control.SelectToken("RuleBasedTemplates") is JArray controls3 && controls3.Count > 0)
+                                if (control.SelectToken("RuleBasedTemplates") is JArray ruleBasedTemplates && ruleBasedTemplates.Count > 0)
                                 {
-                                    foreach (JToken row in controls3)
+                                    foreach (JToken row in ruleBasedTemplates)
                                     {
-                                        if (((JObject)row).SelectToken("Template").SelectToken("Controls") is JArray controls4 && controls4.Count > 0)
+                                        if (((JObject)row).SelectToken("Template").SelectToken("Controls") is JArray ruleTemplateControls && ruleTemplateControls.Count > 0)
                                         {
-                                            foreach (JObject control3 in controls4)
+                                            foreach (JObject ruleTemplateControl in ruleTemplateControls)
                                             {
-                                                if ((string)control3.SelectToken("ControlTypeName") == "ButtonInfo")
+                                                if ((string)ruleTemplateControl.SelectToken("ControlTypeName") == "ButtonInfo")
                                                 {
-                                                    var iconPosition = control3.SelectToken("IconPosition");
+                                                    var iconPosition = ruleTemplateControl.SelectToken("IconPosition");
                                                     if (iconPosition != null && iconPosition.ToString() == "None")
                                                     {
-                                                        control3["IconPosition"] = "Left";
+                                                        ruleTemplateControl["IconPosition"] = "Left";
                                                     }
                                                 }
                                             }

@@ -59,7 +59,7 @@ namespace Obdenix.Designer.Helpers
             if (availableObjects != null && availableObjects.Count > 0)
             {
                 int k = 0;
-                foreach (var obj in availableObjects)
+                foreach (var availableObject in availableObjects)
                 {
                     // The limit is read from settings on every iteration.
                     if (k >= SettingsHelper.ReadPreviewDataCount())
@@ -71,7 +71,7 @@ namespace Obdenix.Designer.Helpers
                         DataRow row = queryResult.NewRow();
                         // Expects text of the form "Type:Instance". Objects without a colon still
                         // add an empty row and count toward the limit.
-                        var objectTypeAndId = obj.ToString().Split(':');
+                        var objectTypeAndId = availableObject.ToString().Split(':');
                         if (objectTypeAndId.Length > 1)
                         {
                             var typeName = objectTypeAndId[0];
@@ -85,7 +85,7 @@ namespace Obdenix.Designer.Helpers
                             }
                             // Falls back to the raw type name when the map has no matching entry.
                             var objectTypePascalCaseName = _bacnetObjectNameToTypeMap.FirstOrDefault((b) => b.Value.ToString() == typeName).Key ?? typeName;
-                            IList<BacnetReadAccessResult> propertyValue = bacNetDataClient.GetPropertyValue(address, obj.Value);
+                            IList<BacnetReadAccessResult> propertyValue = bacNetDataClient.GetPropertyValue(address, availableObject.Value);
                             if (propertyValue != null && propertyValue.Any())
                             {
                                 // Assumes the first read result holds at least four values, in

@@ -707,7 +707,7 @@ namespace Obdenix.Designer.Helpers
                 // are skipped.
                 foreach (var element in package.Data.Elements.OfType<ListElementInfo>())
                 {
-                    var obj = new JsonObject
+                    var elementObj = new JsonObject
                     {
                         ["name"] = element.Name ?? string.Empty,
                         ["elementType"] = element.ElementTypeName ?? element.GetType().Name
@@ -715,8 +715,8 @@ namespace Obdenix.Designer.Helpers
                     // connectionId is included only for connection-backed sources that have a
                     // non-empty id.
                     if (element is ConnectionListElementInfo conn && !string.IsNullOrEmpty(conn.ConnectionId))
-                        obj["connectionId"] = conn.ConnectionId;
-                    arr.Add(obj);
+                        elementObj["connectionId"] = conn.ConnectionId;
+                    arr.Add(elementObj);
                 }
 
                 payload = new JsonObject

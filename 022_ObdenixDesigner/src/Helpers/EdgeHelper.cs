@@ -402,15 +402,15 @@ namespace Obdenix.Designer.Helpers
                     if (response.IsSuccessStatusCode)
                     {
                         var jsonResult = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
-                        var obj = JObject.Parse(jsonResult);
+                        var hostnameInfo = JObject.Parse(jsonResult);
                         ObdenixEdgeType edgeType = ObdenixEdgeType.Edge1;
 
-                        if (obj.ContainsKey("type"))
+                        if (hostnameInfo.ContainsKey("type"))
                         {
-                            edgeType = ParseEdgeType(obj.Value<string>("type"));
+                            edgeType = ParseEdgeType(hostnameInfo.Value<string>("type"));
                         }
 
-                        return new EdgeInformation(obj.Value<string>("hostname"), obj.Value<string>("ip"), edgeType);
+                        return new EdgeInformation(hostnameInfo.Value<string>("hostname"), hostnameInfo.Value<string>("ip"), edgeType);
                     }
 
                     if (response.StatusCode == HttpStatusCode.Unauthorized && throwUnauthorized)
@@ -434,8 +434,8 @@ namespace Obdenix.Designer.Helpers
                     if (response.IsSuccessStatusCode)
                     {
                         var jsonResult = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
-                        var obj = JObject.Parse(jsonResult);
-                        return obj.Value<string>("version");
+                        var versionInfo = JObject.Parse(jsonResult);
+                        return versionInfo.Value<string>("version");
                     }
 
                     if (response.StatusCode == HttpStatusCode.Unauthorized && throwUnauthorized)
@@ -468,8 +468,8 @@ namespace Obdenix.Designer.Helpers
                     {
                         request.Headers.Authorization = new AuthenticationHeaderValue("Basic", CryptoHelper.StringToBase64(device.Username + ":" + device.Password));
 
-                        var obj = new JObject { { "newdevicename", newName } };
-                        request.Content = new StringContent(obj.ToString());
+                        var requestBody = new JObject { { "newdevicename", newName } };
+                        request.Content = new StringContent(requestBody.ToString());
                         request.Content.Headers.ContentType = new MediaTypeHeaderValue("application/json");
 
                         using (var response = await HttpClientSingleton.Instance.SendProxyAwareAsync(request, cancellationToken).ConfigureAwait(false))

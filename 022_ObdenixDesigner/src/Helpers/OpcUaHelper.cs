@@ -1188,31 +1188,31 @@ namespace Obdenix.Designer.Helpers
                         else if (browseType == SelectOpcUaObjectModelNodeDialogBrowseType.OnlyMethods && reference.NodeClass == NodeClass.Method)
                         {
                             var nodeProperties = GetNodeProperties(context, content.NodeId);
-                            var value = nodeProperties?.FirstOrDefault((p) => p.Name.Equals("InputArguments", StringComparison.InvariantCulture))?.Value;
-                            if (!ContainsMultiDimensionArrayParameter(value))
+                            var inputArguments = nodeProperties?.FirstOrDefault((p) => p.Name.Equals("InputArguments", StringComparison.InvariantCulture))?.Value;
+                            if (!ContainsMultiDimensionArrayParameter(inputArguments))
                             {
-                                content.MethodInputParameters = ToParameterCollection(value, session.TypeTree);
+                                content.MethodInputParameters = ToParameterCollection(inputArguments, session.TypeTree);
                             }
-                            var value2 = nodeProperties?.FirstOrDefault((p) => p.Name.Equals("OutputArguments", StringComparison.InvariantCulture))?.Value;
-                            if (!ContainsMultiDimensionArrayParameter(value2))
+                            var outputArguments = nodeProperties?.FirstOrDefault((p) => p.Name.Equals("OutputArguments", StringComparison.InvariantCulture))?.Value;
+                            if (!ContainsMultiDimensionArrayParameter(outputArguments))
                             {
-                                content.MethodOutputParameters = ToParameterCollection(value2, session.TypeTree);
+                                content.MethodOutputParameters = ToParameterCollection(outputArguments, session.TypeTree);
                             }
                         }
                         list.Add(content);
                     }
                 }
 
-                var reference2 = item.Reference;
-                if (reference2 != null)
+                var itemReference = item.Reference;
+                if (itemReference != null)
                 {
-                    var session2 = context?.Session;
-                    var nodeId2 = ConvertExpandedNodeIdToNodeId(reference2.NodeId, session2?.NamespaceUris);
+                    var contextSession = context?.Session;
+                    var itemNodeId = ConvertExpandedNodeIdToNodeId(itemReference.NodeId, contextSession?.NamespaceUris);
                     // Every visited node is removed from AlreadySelected whether marked or not, so
                     // entries left afterwards are nodes not found in this subtree.
-                    if (context.AlreadySelected.Contains(nodeId2))
+                    if (context.AlreadySelected.Contains(itemNodeId))
                     {
-                        context.AlreadySelected.Remove(nodeId2);
+                        context.AlreadySelected.Remove(itemNodeId);
                     }
                 }
 
@@ -1220,9 +1220,9 @@ namespace Obdenix.Designer.Helpers
                 {
                     foreach (var child in item.Children)
                     {
-                        foreach (var item2 in GetSelectedItems(context, child))
+                        foreach (var childData in GetSelectedItems(context, child))
                         {
-                            list.Add(item2);
+                            list.Add(childData);
                         }
                     }
                 }

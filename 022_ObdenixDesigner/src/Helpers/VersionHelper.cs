@@ -39,9 +39,9 @@ public static class VersionHelper
             else
             {
                 // version object in json format
-                var obj = JObject.Parse(versionObjectString);
+                var versionObject = JObject.Parse(versionObjectString);
                 // A missing key yields null, which is passed on to ProductVersion unchanged.
-                val = obj.Value<string>(key);
+                val = versionObject.Value<string>(key);
             }
         }
         catch (Newtonsoft.Json.JsonReaderException)

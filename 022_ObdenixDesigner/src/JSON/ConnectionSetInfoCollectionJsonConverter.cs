@@ -24,10 +24,10 @@ internal class ConnectionSetInfoCollectionJsonConverter : JsonConverter<Connecti
                 "ConnectionSetInfoCollectionJsonConverter_TheConnectionCollectionJsonConverterDoesNotSupportObjectsOfType_0_",
                 objectType));
 
-        var obj = JObject.Load(reader);
+        var connectionsObject = JObject.Load(reader);
         // Each connection is read on its own, and one that fails is logged and skipped without
         // aborting the whole collection.
-        foreach (var jToken in obj)
+        foreach (var jToken in connectionsObject)
             try
             {
                 if (jToken.Value is not JObject item)

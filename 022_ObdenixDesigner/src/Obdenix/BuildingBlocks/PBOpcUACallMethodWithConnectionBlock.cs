@@ -209,10 +209,10 @@ namespace Obdenix.BuildingBlocks
             // Copy selected object
             try
             {
-                var method = this.GetFieldValue("OBJECT") as string;
-                if (!string.IsNullOrWhiteSpace(method))
+                var selectedObject = this.GetFieldValue("OBJECT") as string;
+                if (!string.IsNullOrWhiteSpace(selectedObject))
                 {
-                    markerBlock.SetFieldValue(method!, "OBJECT");
+                    markerBlock.SetFieldValue(selectedObject!, "OBJECT");
                 }
             }
             catch { /* ignore */ }
@@ -220,10 +220,10 @@ namespace Obdenix.BuildingBlocks
             // Copy selected method
             try
             {
-                var obj = this.GetFieldValue("METHOD") as string;
-                if (!string.IsNullOrWhiteSpace(obj))
+                var selectedMethod = this.GetFieldValue("METHOD") as string;
+                if (!string.IsNullOrWhiteSpace(selectedMethod))
                 {
-                    markerBlock.SetFieldValue(obj!, "METHOD");
+                    markerBlock.SetFieldValue(selectedMethod!, "METHOD");
                 }
             }
             catch { /* ignore */ }

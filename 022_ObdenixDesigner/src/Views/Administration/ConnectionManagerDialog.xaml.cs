@@ -765,11 +765,11 @@ namespace Obdenix.Designer.Views.Administration
                             lbx.Items.Clear();
                             foreach (var credential in containerCol)
                             {
-                                var item2 = new ListBoxGridItem(credential,
+                                var credentialItem = new ListBoxGridItem(credential,
                                     credential.ConnectionType.GetValueOrDefault() != ConnectionTypeEnum.HUB
                                         ? containerContext
                                         : null);
-                                lbx.Items.Add(item2);
+                                lbx.Items.Add(credentialItem);
                             }
                         }
 

@@ -208,8 +208,8 @@ namespace Obdenix.Designer.Views.ViewModels.ManageEdge
 
                 for (int i = 0; i < connections.Count; i++)
                 {
-                    var obj = property.GetValue(connections[i]);
-                    row[i + 1] = obj;
+                    var propertyValue = property.GetValue(connections[i]);
+                    row[i + 1] = propertyValue;
                 }
                 data.Rows.Add(row);
             }

@@ -29,9 +29,9 @@ namespace Obdenix.Designer
 
         public static TValue GetOrDefault<TKey, TValue>(this IDictionary<TKey, TValue> value, TKey key)
         {
-            if (value != null && value.TryGetValue(key, out TValue value2))
+            if (value != null && value.TryGetValue(key, out TValue foundValue))
             {
-                return value2;
+                return foundValue;
             }
 
             return default(TValue);

@@ -25,32 +25,32 @@ namespace Obdenix.Designer
         /// </summary>
         public static string GetControlTypeName(this DragData value) 
         {
-            string value2 = null;
+            string controlTypeName = null;
             if (value != null)
             {
                 if (value.Type == DragDataTypes.Control)
                 {
-                    value2 = value.Value1;
+                    controlTypeName = value.Value1;
                 } 
                 else if (value.Type == DragDataTypes.Data 
                     || value.Type == DragDataTypes.Query 
                     || value.Type == DragDataTypes.Variable)
                 {
-                    value2 = value.Value2;
+                    controlTypeName = value.Value2;
                 }
                 else if (value.Type == DragDataTypes.Screen)
                 {
-                    value2 = value.Value2;
+                    controlTypeName = value.Value2;
                 }
                 else if (value.Type == DragDataTypes.Resource)
                 {
-                    value2 = value.Value3;
+                    controlTypeName = value.Value3;
                 }
             }
 
-            if (!value2.IsNullOrEmpty())
+            if (!controlTypeName.IsNullOrEmpty())
             {
-                return value2;
+                return controlTypeName;
             }
 
             return null;

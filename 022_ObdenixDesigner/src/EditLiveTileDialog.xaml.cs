@@ -984,13 +984,13 @@ namespace Obdenix.Designer
                         }
                         else
                         {
-                            System.Reflection.PropertyInfo pi2 = control.GetType().GetProperty(propertyName);
-                            object value2 = pi2.GetValue(control);
-                            if (value2 != value)
+                            System.Reflection.PropertyInfo controlProperty = control.GetType().GetProperty(propertyName);
+                            object oldValue = controlProperty.GetValue(control);
+                            if (oldValue != value)
                             {
-                                pi2.SetValue(control, value);
+                                controlProperty.SetValue(control, value);
 
-                                App.UndoManager.AddPropertyUndoAction(control, propertyName, value2, value);
+                                App.UndoManager.AddPropertyUndoAction(control, propertyName, oldValue, value);
                             }
                         }
                     }

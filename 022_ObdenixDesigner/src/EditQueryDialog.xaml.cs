@@ -546,18 +546,18 @@ namespace Obdenix.Designer
 
         private void OnEditAppliedStepButtonClick(object sender, RoutedEventArgs e) => this.TryRun(() =>
         {
-            if (sender is not MenuItem {DataContext: var obj} || obj == null)
+            if (sender is not MenuItem {DataContext: var stepContext} || stepContext == null)
             {
                 return;
             }
 
-            if (CallAppliedStepDialog(obj as QueryListElementAppliedStepInfo))
+            if (CallAppliedStepDialog(stepContext as QueryListElementAppliedStepInfo))
             {
                 AppliedStepsListBox.Items.Refresh();
 
                 CleanSources();
 
-                if (obj is QueryListElementAppliedStepAddSourceInfo)
+                if (stepContext is QueryListElementAppliedStepAddSourceInfo)
                 {
                     PopulateBaseDatasourceComboBox();
                 }

@@ -426,7 +426,7 @@ namespace Obdenix.Designer
 
         private string ConvertTimeSpan(string value)
         {   
-            TimeSpan value2 = default;
+            TimeSpan parsedTimeSpan = default;
             bool ok = false;
             if (InputFormats != null && InputFormats.Count > 0)
             {
@@ -445,14 +445,14 @@ namespace Obdenix.Designer
                             {
                                 // The x-unit says what one input unit means. For example, "xh"
                                 // with 1.5 gives 1 h 30 min.
-                                if (actFormat == "xd") { value2 = TimeSpan.FromDays(parsedValue); ok = true; break; }
-                                else if (actFormat == "xh") { value2 = TimeSpan.FromHours(parsedValue); ok = true; break; }
-                                else if (actFormat == "xm") { value2 = TimeSpan.FromMinutes(parsedValue); ok = true; break; }
-                                else if (actFormat == "xs") { value2 = TimeSpan.FromSeconds(parsedValue); ok = true; break; }
+                                if (actFormat == "xd") { parsedTimeSpan = TimeSpan.FromDays(parsedValue); ok = true; break; }
+                                else if (actFormat == "xh") { parsedTimeSpan = TimeSpan.FromHours(parsedValue); ok = true; break; }
+                                else if (actFormat == "xm") { parsedTimeSpan = TimeSpan.FromMinutes(parsedValue); ok = true; break; }
+                                else if (actFormat == "xs") { parsedTimeSpan = TimeSpan.FromSeconds(parsedValue); ok = true; break; }
                             }
                         }
                         // Normal
-                        if (TimeSpan.TryParse(value, inputCulture, out value2))
+                        if (TimeSpan.TryParse(value, inputCulture, out parsedTimeSpan))
                         {
                             ok = true;
                             break;
@@ -462,7 +462,7 @@ namespace Obdenix.Designer
             }
             else
             {
-                if (!TimeSpan.TryParse(value, CultureInfo.InvariantCulture, out value2))
+                if (!TimeSpan.TryParse(value, CultureInfo.InvariantCulture, out parsedTimeSpan))
                 {
                     return CreateErrorText(value);
                 }
@@ -474,7 +474,7 @@ namespace Obdenix.Designer
                 return CreateErrorText(value);
             }
 
-            return ConvertTimeSpan(value2);
+            return ConvertTimeSpan(parsedTimeSpan);
         }
 
         private string ConvertTimeSpan(TimeSpan value)
@@ -579,9 +579,9 @@ namespace Obdenix.Designer
                                 sb.Append(ch);
                             }
 
-                            if (double.TryParse(sb.ToString().Trim('E', 'e'), NumberStyles.Any, nfi, out double result2))
+                            if (double.TryParse(sb.ToString().Trim('E', 'e'), NumberStyles.Any, nfi, out double filteredResult))
                             {
-                                result = result2;
+                                result = filteredResult;
                                 return true;
                             }
                         }

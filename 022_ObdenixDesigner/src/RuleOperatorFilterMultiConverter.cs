@@ -27,16 +27,16 @@ namespace Obdenix.Designer
 
             if (columnName != null)
             {
-                var item1 = values[1] as ListElementColumnInfoCollection;
-                var item2 = values[2] as ObdenixTemplateSelectorRule;
+                var columns = values[1] as ListElementColumnInfoCollection;
+                var rule = values[2] as ObdenixTemplateSelectorRule;
 
-                if (item1 != null && item2 != null)
+                if (columns != null && rule != null)
                 {
                     // Checked before the indexer so an unknown column name falls through to the
                     // empty list instead of reaching the name lookup.
-                    if (item1.Any(p => p.Name.Equals(columnName)))
+                    if (columns.Any(p => p.Name.Equals(columnName)))
                     {
-                        var columnInfo = item1[columnName];
+                        var columnInfo = columns[columnName];
                         var operators  = ((EnumerationMember[])new EnumerationExtension(typeof(ObdenixTemplateSelectorRuleOperators)).ProvideValue(null)).ToList();
 
                         // Yes/no columns only allow equal and not equal; every other type keeps

@@ -280,7 +280,7 @@ namespace Obdenix.Designer
                                     obdeNixDevice.Name) //if the device have a name/ipaddress we like to accet it
                                     ? ObdenixDeviceConnectionTypes.IoTHub
                                     : ObdenixDeviceConnectionTypes.AzureServiceBus; //no IOTHub information? so it may the azure device
-                            var result2 =
+                            var taskResult =
                                 await TaskRunner.RunAsync(this,
                                         ResourcesHelper.GetValue("_General_TryingToConnectToObdenixBox_"),
                                         async cancellationToken =>
@@ -299,7 +299,7 @@ namespace Obdenix.Designer
                                     .ConfigureAwait(true);
                             // A failed connection re-opens the credentials dialog instead of
                             // ending the flow.
-                            if (!result2.Handle())
+                            if (!taskResult.Handle())
                             {
                                 continue;
                             }
@@ -364,7 +364,7 @@ namespace Obdenix.Designer
                             wrongPassword = false;
 
                             var promptPasswordChange = false;
-                            result2 = await TaskRunner.RunAsync(this, ResourcesHelper.GetValue("_General_TryingToConnectToObdenixBox_"),
+                            taskResult = await TaskRunner.RunAsync(this, ResourcesHelper.GetValue("_General_TryingToConnectToObdenixBox_"),
                                 async cancellationToken =>
                                 {
                                     promptPasswordChange =
@@ -372,7 +372,7 @@ namespace Obdenix.Designer
                                             cancellationToken).ConfigureAwait(false);
                                 }).ConfigureAwait(true);
                             // The password-change prompt is skipped if the flag could not be read.
-                            if (result2.Handle())
+                            if (taskResult.Handle())
                             {
                                 if (promptPasswordChange)
                                 {
@@ -400,13 +400,13 @@ namespace Obdenix.Designer
                             if (!SettingsHelper.ReadAllowEmptyPasswordUsers()) //empty password is not allowed but the box needs passwords behind others....
                             {
                                 List<User>? users = null;
-                                result2 = await TaskRunner.RunAsync(this, ResourcesHelper.GetValue("SelectDeviceDialog_CheckingUsers"),
+                                taskResult = await TaskRunner.RunAsync(this, ResourcesHelper.GetValue("SelectDeviceDialog_CheckingUsers"),
                                     async cancellationToken =>
                                     {
                                         users = await DeviceHelper.GetUsersAsync(obdeNixDevice, cancellationToken)
                                             .ConfigureAwait(false);
                                     }).ConfigureAwait(true);
-                                if (result2.Handle(null, true, true, false))
+                                if (taskResult.Handle(null, true, true, false))
                                 {
                                     if (users != null)
                                     {
@@ -546,7 +546,7 @@ namespace Obdenix.Designer
                                 if (!SettingsHelper.ReadFullyDeny40404())
                                 {
                                     DeviceHelper.TimeserverResponse? timeserverResponse = null;
-                                    result2 = await TaskRunner.RunAsync(this, ResourcesHelper.GetValue("SelectDeviceDialog_CheckTimeserver"), async () =>
+                                    taskResult = await TaskRunner.RunAsync(this, ResourcesHelper.GetValue("SelectDeviceDialog_CheckTimeserver"), async () =>
                                     {
                                         // Please do not change this call to an asynchronous method to prevent a mistake and mishmash with SetBoxTimeInformationDialog bug.
                                         timeserverResponse =
@@ -555,7 +555,7 @@ namespace Obdenix.Designer
                                     }).ConfigureAwait(true);
                                     // The time settings dialog opens only when the check succeeded
                                     // and reported a bad time server state.
-                                    if (result2.Handle()
+                                    if (taskResult.Handle()
                                         && !timeserverResponse!.State)
                                     {
                                         new SetBoxTimeInformationDialog(obdeNixDevice, timeserverResponse.Timeserver,

@@ -649,10 +649,10 @@ namespace Obdenix.Designer
       foreach (var segment in folderSegments)
       {
         TreeViewItem matchingItem = null;
-        foreach (var obj in currentNode.Items)
+        foreach (var child in currentNode.Items)
         {
           // Folder names are matched case-insensitively against node headers.
-          if (obj is TreeViewItem tvi && string.Equals(tvi.Header?.ToString(), segment, StringComparison.OrdinalIgnoreCase))
+          if (child is TreeViewItem tvi && string.Equals(tvi.Header?.ToString(), segment, StringComparison.OrdinalIgnoreCase))
           {
             matchingItem = tvi;
             break;

@@ -900,9 +900,9 @@ namespace Obdenix.Designer
 				{
 					#region IsDateTimeCategoryBinding
 					bool dateTimeFormat = false;
-					string category1 = string.Empty;
-					string value1 = string.Empty;
-					string value2 = string.Empty;
+					string dateInputFormat = string.Empty;
+					string dateColumn = string.Empty;
+					string valueColumn = string.Empty;
 					if (chart.PrimaryAxis is SfChartDateTimeCategoryAxisInfo dateTimeCategoryAxis)
 					{
 						// is SfChartDateTimeCategoryAxisInfo
@@ -910,17 +910,17 @@ namespace Obdenix.Designer
 						{
 							// is X/Y Coordinate
 							dateTimeFormat = dateTimeCategoryAxis.TimeAxis;
-							category1 = dateTimeCategoryAxis.InputFormat;
-							value1 = xyDataSeriesInfo.XBindingPath;
-							value2 = xyDataSeriesInfo.YBindingPath;
+							dateInputFormat = dateTimeCategoryAxis.InputFormat;
+							dateColumn = xyDataSeriesInfo.XBindingPath;
+							valueColumn = xyDataSeriesInfo.YBindingPath;
 						}
 					}
 					#endregion
-					if (dateTimeFormat && !category1.IsNullOrWhiteSpace() && !value1.IsNullOrWhiteSpace() && !value2.IsNullOrWhiteSpace())
+					if (dateTimeFormat && !dateInputFormat.IsNullOrWhiteSpace() && !dateColumn.IsNullOrWhiteSpace() && !valueColumn.IsNullOrWhiteSpace())
 					{
 						// use dateTimeFormat config
 						var bgdSource = listElement.Items;
-						var dateTimeSource = new DateTimeSource(bgdSource, value1, category1, value2, value1);
+						var dateTimeSource = new DateTimeSource(bgdSource, dateColumn, dateInputFormat, valueColumn, dateColumn);
 						var binder = new Binding();
 						binder.Source = dateTimeSource;
 						binder.Path = new PropertyPath(".");

@@ -379,10 +379,10 @@ internal static class TreeViewNodeItemExtensions
                             group = null;
                             return true;
                         }
-                        else if (item.IsGroup(out ControlGroupInfo item2))
+                        else if (item.IsGroup(out ControlGroupInfo groupItem))
                         {
                             control = null;
-                            group = item2;
+                            group = groupItem;
                             return true;
                         }
                     }

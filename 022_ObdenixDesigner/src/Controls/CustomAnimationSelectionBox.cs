@@ -111,10 +111,10 @@ namespace Obdenix.Designer.Controls
                 // item.
                 if (definitionValue.Type == CustomAnimationTypes.Custom)
                 {
-                    var definition2 = AnimationTypeComboBox.SelectedItem as CustomAnimationDefinition;
-                    if (definition2 != null)
+                    var selectedDefinition = AnimationTypeComboBox.SelectedItem as CustomAnimationDefinition;
+                    if (selectedDefinition != null)
                     {
-                        definition2.AnimationSet = definitionValue.AnimationSet;
+                        selectedDefinition.AnimationSet = definitionValue.AnimationSet;
                     }
                 }
 

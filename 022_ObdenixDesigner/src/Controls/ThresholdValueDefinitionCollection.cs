@@ -185,9 +185,9 @@ namespace Obdenix.Designer.Controls
 
                     if (cfm.Rules.Count > 0)
                     {
-                        var source2 = ConditionalFormattingConverter.ToJsonRepresentation(cfm);
+                        var conditionalFormattingJson = ConditionalFormattingConverter.ToJsonRepresentation(cfm);
 
-                        writer.WriteAttributeString("controls:ObdenixXaml.ConditionalFormatting", source2);
+                        writer.WriteAttributeString("controls:ObdenixXaml.ConditionalFormatting", conditionalFormattingJson);
                     }
                 }
             }

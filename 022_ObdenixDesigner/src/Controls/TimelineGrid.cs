@@ -865,10 +865,10 @@ namespace Obdenix.Designer.Controls
 							limitStart = DateTime.ParseExact(StartLimit, DataFormat, CultureInfo.InvariantCulture);
 						}
 
-						var limitFromSource2 = BindingHelper.GetBinding(EndLimit);
-						if (limitFromSource2 != null)
+						var endLimitFromSource = BindingHelper.GetBinding(EndLimit);
+						if (endLimitFromSource != null)
 						{
-							limitEnd = DateTime.ParseExact(((ObdenixStringElementInfo) limitFromSource2.Source).ValueOfType, DataFormat, CultureInfo.InvariantCulture);
+							limitEnd = DateTime.ParseExact(((ObdenixStringElementInfo) endLimitFromSource.Source).ValueOfType, DataFormat, CultureInfo.InvariantCulture);
 						}
 						else
 						{

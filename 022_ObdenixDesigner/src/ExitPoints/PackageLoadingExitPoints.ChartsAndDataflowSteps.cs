@@ -215,15 +215,15 @@ namespace Obdenix.Designer.ExitPoints
                         if (isLowercase || isUppercase)
                         {
                             // found a lowercase or uppercase modification step
-                            var step2 = new QueryListElementAppliedStepCaseChangeInfo
+                            var caseChangeStep = new QueryListElementAppliedStepCaseChangeInfo
                             {
                                 ColumnName = step["ColumnName"].ToString(),
                                 CaseType = isLowercase ? TextCaseTypes.Lowercase : isUppercase ? TextCaseTypes.Uppercase : TextCaseTypes.Lowercase
                             };
                             // The replacement is serialized from the typed model, so only the
                             // column name carries over from the old step.
-                            var jObject = JObject.FromObject(step2);
-                            step.Replace(jObject);
+                            var caseChangeStepJson = JObject.FromObject(caseChangeStep);
+                            step.Replace(caseChangeStepJson);
                         }
                     }
                 }

@@ -224,9 +224,9 @@ namespace Obdenix.BuildingBlocks
         public PBRuntimeMethodBlock(Workspace workspace, string typeName, string id, string data)
         : base(workspace, typeName, id, data)
         {
-            var data2 = DataHelper.SplitData<string, string>(data);
-            var name = data2.Item1;
-            var method = data2.Item2;
+            var nameAndMethod = DataHelper.SplitData<string, string>(data);
+            var name = nameAndMethod.Item1;
+            var method = nameAndMethod.Item2;
            
             _luaMethod = method;
 

@@ -405,9 +405,9 @@ public partial class MainWindow
                 resourceString = ResourcesHelper.GetValue("MainWindow_DoYouReallyWantToDeleteTheDataSource_0_");
             }
 
-            string message2 = this.GetElementInScriptsUsageMessage(item.Data) + String.Format(resourceString, item.Name);
+            string confirmMessage = this.GetElementInScriptsUsageMessage(item.Data) + String.Format(resourceString, item.Name);
 
-            if (MessageBoxHelper.Confirm(this, message2) == false)
+            if (MessageBoxHelper.Confirm(this, confirmMessage) == false)
                 return;
 
             this.ViewModel.DeleteDataWithChildren(item);

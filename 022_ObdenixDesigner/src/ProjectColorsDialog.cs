@@ -116,7 +116,7 @@ public ProjectColorsDialog()
 
                                         // Gets the corresponding Gradiant for the current theme
                                         var index = currentGradiants.IndexOf(gradiant);
-                                        var gradient2 = ColorHelper.StringToGradientBrush(gradientString) as System.Windows.Media.LinearGradientBrush;
+                                        var oldGradientBrush = ColorHelper.StringToGradientBrush(gradientString) as System.Windows.Media.LinearGradientBrush;
                                         System.Windows.Media.LinearGradientBrush newGradientBrush;
                                         if (index < 0)
                                         {
@@ -124,12 +124,12 @@ public ProjectColorsDialog()
                                             if (bgIndex < 0)
                                                 continue;
                                             var selectedGradientColors = selectedBackgroundGradiants[bgIndex];
-                                            newGradientBrush = ColorHelper.GetBrushWithReplacedColors(gradient2, new string[] { selectedGradientColors.Item1, selectedGradientColors.Item2 });
+                                            newGradientBrush = ColorHelper.GetBrushWithReplacedColors(oldGradientBrush, new string[] { selectedGradientColors.Item1, selectedGradientColors.Item2 });
                                         }
                                         else
                                         {
                                             var selectedGradientColors = selectedGradiants[index];
-                                            newGradientBrush = ColorHelper.GetBrushWithReplacedColors(gradient2, new string[] { selectedGradientColors.Item1, selectedGradientColors.Item2 });
+                                            newGradientBrush = ColorHelper.GetBrushWithReplacedColors(oldGradientBrush, new string[] { selectedGradientColors.Item1, selectedGradientColors.Item2 });
                                         }
                                         newGradientString = ColorHelper.GradientBrushToString(newGradientBrush);
                                     }

@@ -300,12 +300,12 @@ namespace Obdenix.Designer
                         subsiteRequest.Headers.Add("Authorization", "Bearer " + token);
                         using (HttpResponseMessage subsiteResponse = await HttpClientSingleton.Instance.SendAsync(subsiteRequest, cancellationToken).ConfigureAwait(false))
                         {
-                            string response2 = await subsiteResponse.Content.ReadAsStringAsync().ConfigureAwait(false);
+                            string subsiteContent = await subsiteResponse.Content.ReadAsStringAsync().ConfigureAwait(false);
                             // A failed subsite request is not fatal. subsitesJson stays null, and
                             // only the drive list is returned.
                             if (subsiteResponse.IsSuccessStatusCode)
                             {
-                                subsitesJson = response2;
+                                subsitesJson = subsiteContent;
                             }
                             apiString = "https://graph.microsoft.com/v1.0/" + path.Remove(path.LastIndexOf("/root/children")) + "/drives";
                         }
@@ -532,10 +532,10 @@ namespace Obdenix.Designer
                                 {
                                     var json = await nameResponse.Content.ReadAsStringAsync().ConfigureAwait(false);
                                     var groupName = JObject.Parse(json).Value<string>("displayName");
-                                    var id2 = JObject.Parse(json).Value<string>("id");
+                                    var rootSiteId = JObject.Parse(json).Value<string>("id");
                                     // The key uses the root site id returned by this call, not the
                                     // group id, so expanding the node opens that site.
-                                    groupDict.Add("sites/" + id2, groupName);
+                                    groupDict.Add("sites/" + rootSiteId, groupName);
                                 }
                             }
                         }

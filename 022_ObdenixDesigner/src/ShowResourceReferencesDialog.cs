@@ -116,7 +116,7 @@ public partial class ShowResourceReferencesDialog : ObdenixWindow
 
                 backgroundPanel.Children.Add(image);
 
-                var button3 = new Button
+                var backgroundButton = new Button
                 {
                     Content = ResourcesHelper.GetValue("_General_Background"),
                     Margin = new Thickness(5, 0, 0, 0),
@@ -124,9 +124,9 @@ public partial class ShowResourceReferencesDialog : ObdenixWindow
                     Style = linkStyle
                 };
 
-                button3.Click += this.OnLinkButtonClickForControl;
+                backgroundButton.Click += this.OnLinkButtonClickForControl;
 
-                backgroundPanel.Children.Add(button3);
+                backgroundPanel.Children.Add(backgroundButton);
                 this.ControlPanel.Children.Add(backgroundPanel);
             }
 
@@ -142,7 +142,7 @@ public partial class ShowResourceReferencesDialog : ObdenixWindow
 
                 panel.Children.Add(image);
 
-                var button2 = new Button
+                var controlButton = new Button
                 {
                     Content = control.GetDisplayName(true, false, true),
                     Margin = new Thickness(5, 0, 0, 0),
@@ -150,9 +150,9 @@ public partial class ShowResourceReferencesDialog : ObdenixWindow
                     Style = linkStyle
                 };
 
-                button2.Click += this.OnLinkButtonClickForControl;
+                controlButton.Click += this.OnLinkButtonClickForControl;
 
-                panel.Children.Add(button2);
+                panel.Children.Add(controlButton);
                 this.ControlPanel.Children.Add(panel);
             }
         }

@@ -452,12 +452,12 @@ namespace Obdenix.Designer
                 }
 
                 // A team chosen earlier is selected again if it is still in the refreshed list.
-                var selectedTeam2 = _innerElement.MicrosoftTeamsMetadataInfoCollection?
+                var previousTeam = _innerElement.MicrosoftTeamsMetadataInfoCollection?
                     .FirstOrDefault(item => item.Id == _innerElement.SelectedTeamsID);
 
-                if (selectedTeam2 != null)
+                if (previousTeam != null)
                 {
-                    TeamsMetadataComboBox.SelectedItem = selectedTeam2;
+                    TeamsMetadataComboBox.SelectedItem = previousTeam;
                 }
 
 
@@ -498,14 +498,14 @@ namespace Obdenix.Designer
                 {
                     TeamsChannelComboBox.IsEnabled = true;
                     TeamsChannelComboBox.ItemsSource = _innerElement.MicrosoftTeamsChannelInfoCollection;
-                    var selectedChannel2 = _innerElement.MicrosoftTeamsChannelInfoCollection
+                    var previousChannel = _innerElement.MicrosoftTeamsChannelInfoCollection
                         .FirstOrDefault(channel => channel.Id == _innerElement.SelectedChannelID);
 
                     // The previous channel is selected again only if the new team's channels
                     // contain it.
-                    if (selectedChannel2 != null)
+                    if (previousChannel != null)
                     {
-                        TeamsChannelComboBox.SelectedItem = selectedChannel2;
+                        TeamsChannelComboBox.SelectedItem = previousChannel;
                     }
                 }
 

@@ -369,11 +369,11 @@ internal class DesignerBinding
             {
                 // The parameter name, value and separator captures line up one-to-one by position,
                 // so index i gives the same parameter in each.
-                var name2 = parameterNameGroup.Captures[i]?.Value;
+                var parameterName = parameterNameGroup.Captures[i]?.Value;
                 var value = parameterValueGroup.Captures[i]?.Value;
                 // If a name appears twice, the first value is kept.
-                if (name2.IsNotNullOrEmpty() && !parameters.ContainsKey(name2))
-                    parameters.Add(name2, DecodeParameterValue(value));
+                if (parameterName.IsNotNullOrEmpty() && !parameters.ContainsKey(parameterName))
+                    parameters.Add(parameterName, DecodeParameterValue(value));
             }
 
             designerBinding.Extra = parameters;

@@ -82,26 +82,26 @@ namespace Obdenix.Designer.ExitPoints
 
             // Bridge resources embedded in controls at any depth are removed without a warning of
             // their own. The warning only comes from the element and package-resource passes.
-            List<JToken> filteredBridgeSelections2 = obj.SelectTokens("$..Controls[?(@.Resource.ResourceTypeName == 'NetworkShareFileResourceInfo')]").ToList();
+            List<JToken> controlBridgeResources = obj.SelectTokens("$..Controls[?(@.Resource.ResourceTypeName == 'NetworkShareFileResourceInfo')]").ToList();
 
-            for (int i = 0; i < filteredBridgeSelections2.Count; i++)
+            for (int i = 0; i < controlBridgeResources.Count; i++)
             {
-                filteredBridgeSelections2[i].Remove();
+                controlBridgeResources[i].Remove();
             }
 
 
-            bool bridgeResourcesFound2 = false;
+            bool packageBridgeResourcesFound = false;
 
             // The package-level resource list is cleaned separately and has its own warning text.
-            List<JToken> filteredBridgeSelections3 = obj.SelectTokens("$.Resources[?(@.ResourceTypeName == 'NetworkShareFileResourceInfo')]").ToList();
+            List<JToken> packageBridgeResources = obj.SelectTokens("$.Resources[?(@.ResourceTypeName == 'NetworkShareFileResourceInfo')]").ToList();
 
-            for (int i = 0; i < filteredBridgeSelections3.Count; i++)
+            for (int i = 0; i < packageBridgeResources.Count; i++)
             {
-                filteredBridgeSelections3[i].Remove();
-                bridgeResourcesFound2 = true;                
+                packageBridgeResources[i].Remove();
+                packageBridgeResourcesFound = true;                
             }
 
-            if(bridgeResourcesFound2)
+            if(packageBridgeResourcesFound)
             {
                 if (LoadingSummary.Current != null)
                 {

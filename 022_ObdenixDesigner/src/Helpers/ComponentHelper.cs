@@ -1910,17 +1910,17 @@ internal static class ComponentHelper
         {
             if (instance.InstanceId == definition.MasterInstanceId) continue;
 
-            if (!instance.ControlIdMap.TryGetValue(masterControlId, out var instanceControlId2)) continue;
+            if (!instance.ControlIdMap.TryGetValue(masterControlId, out var targetInstanceControlId)) continue;
             if (!instance.ControlIdMap.TryGetValue(referenceMasterControlId, out var referenceInstanceControlId)) continue;
 
             // Skip if the relative position of this control has been overridden
-            var relKey = $"{instanceControlId2}.Margin.Relative";
+            var relKey = $"{targetInstanceControlId}.Margin.Relative";
             if (instance.OverriddenProperties.Contains(relKey)) continue;
 
             var screen = package.Screens.TryGetOrDefault(instance.ScreenIndex);
             if (screen == null) continue;
 
-            var instanceControl = screen.Controls.GetByID(instanceControlId2);
+            var instanceControl = screen.Controls.GetByID(targetInstanceControlId);
             if (instanceControl?.Margin == null) continue;
 
             // Check if the offset already matches

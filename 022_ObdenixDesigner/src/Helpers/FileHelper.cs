@@ -128,10 +128,10 @@ namespace Obdenix.Designer.Helpers
             // Files" entry.
             var allowedTypes = GetFileEndingsFromResourceInfoTypes(types);
 
-            var all2 = "Relevant Files (" + allowedTypes + ")|" + allowedTypes;
+            var relevantFilesFilter = "Relevant Files (" + allowedTypes + ")|" + allowedTypes;
             // With showAll set, "All Files" comes first and the dialog opens on it; otherwise the
             // relevant types come first and "All Files" goes last.
-            var filter = showAll ? all + "|" + all2 : all2 + "|" + all;
+            var filter = showAll ? all + "|" + relevantFilesFilter : relevantFilesFilter + "|" + all;
 
             // iterate over all enums, add them, if they exist
             // forward the others
@@ -148,44 +148,44 @@ namespace Obdenix.Designer.Helpers
                     resourceInfoType == ResourceInfoTypes.All)
                     continue;
 
-                var allowedTypes2 = GetFileEndingsFromResourceInfoTypes(resourceInfoType);
+                var typeFileEndings = GetFileEndingsFromResourceInfoTypes(resourceInfoType);
                 // Every entry is a "label|patterns" pair joined by "|", e.g. "Image
                 // (*.jpg;*.jpeg;*.png;*.bmp;*.gif)|*.jpg;*.jpeg;*.png;*.bmp;*.gif".
                 filter += "|";
                 switch (resourceInfoType)
                 {
                     case ResourceInfoTypes.Image:
-                        filter += "Image (" + allowedTypes2 + ")|" + allowedTypes2;
+                        filter += "Image (" + typeFileEndings + ")|" + typeFileEndings;
                         break;
                     case ResourceInfoTypes.PDF:
-                        filter += "Pdf (" + allowedTypes2 + ")|" + allowedTypes2;
+                        filter += "Pdf (" + typeFileEndings + ")|" + typeFileEndings;
                         break;
                     case ResourceInfoTypes.Video:
-                        filter += "Video (" + allowedTypes2 + ")|" + allowedTypes2;
+                        filter += "Video (" + typeFileEndings + ")|" + typeFileEndings;
                         break;
                     case ResourceInfoTypes.Font:
-                        filter += "Font (" + allowedTypes2 + ")|" + allowedTypes2;
+                        filter += "Font (" + typeFileEndings + ")|" + typeFileEndings;
                         break;
                     case ResourceInfoTypes.Script:
-                        filter += "Script (" + allowedTypes2 + ")|" + allowedTypes2;
+                        filter += "Script (" + typeFileEndings + ")|" + typeFileEndings;
                         break;
                     case ResourceInfoTypes.RichText:
-                        filter += "Rich Text (" + allowedTypes2 + ")|" + allowedTypes2;
+                        filter += "Rich Text (" + typeFileEndings + ")|" + typeFileEndings;
                         break;
                     case ResourceInfoTypes.Xml:
-                        filter += "Xml (" + allowedTypes2 + ")|" + allowedTypes2;
+                        filter += "Xml (" + typeFileEndings + ")|" + typeFileEndings;
                         break;
                     case ResourceInfoTypes.Excel:
-                        filter += "Excel (" + allowedTypes2 + ")|" + allowedTypes2;
+                        filter += "Excel (" + typeFileEndings + ")|" + typeFileEndings;
                         break;
                     case ResourceInfoTypes.Csv:
-                        filter += "Csv (" + allowedTypes2 + ")|" + allowedTypes2;
+                        filter += "Csv (" + typeFileEndings + ")|" + typeFileEndings;
                         break;
                     case ResourceInfoTypes.Json:
-                        filter += "Json (" + allowedTypes2 + ")|" + allowedTypes2;
+                        filter += "Json (" + typeFileEndings + ")|" + typeFileEndings;
                         break;
                     case ResourceInfoTypes.Text:
-                        filter += "Text (" + allowedTypes2 + ")|" + allowedTypes2;
+                        filter += "Text (" + typeFileEndings + ")|" + typeFileEndings;
                         break;
                 }
             }

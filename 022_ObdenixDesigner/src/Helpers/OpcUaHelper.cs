@@ -2019,9 +2019,9 @@ namespace Obdenix.Designer.Helpers
             // security mode.
             if (first.ServerCertificate == null || second.ServerCertificate == null)
             {
-                var isEqual = first.EndpointUrl.Equals(second.EndpointUrl);
-                var isEqual2 = first.SecurityLevel.Equals(second.SecurityLevel) && first.SecurityMode.Equals(second.SecurityMode);
-                return isEqual && isEqual2;
+                var isUrlEqual = first.EndpointUrl.Equals(second.EndpointUrl);
+                var isSecurityEqual = first.SecurityLevel.Equals(second.SecurityLevel) && first.SecurityMode.Equals(second.SecurityMode);
+                return isUrlEqual && isSecurityEqual;
             }
 
             return first.Equals(second);

@@ -113,10 +113,10 @@ namespace Obdenix.BuildingBlocks
             if (IsExistsCheck)
                 return ($"item.{FunctionName}exists({itemArg})", Order.None);
 
-            var column2 = GetFieldValue("GETCOLUMN") as string;
+            var selectedColumn = GetFieldValue("GETCOLUMN") as string;
             var access = string.Empty;
-            if (!string.IsNullOrEmpty(column2))
-                access = IsLuaIdentifier(column2) ? $".{column2}" : $"[{Blockx.Lua.Quote(column2)}]";
+            if (!string.IsNullOrEmpty(selectedColumn))
+                access = IsLuaIdentifier(selectedColumn) ? $".{selectedColumn}" : $"[{Blockx.Lua.Quote(selectedColumn)}]";
 
             return ($"item.{FunctionName}({itemArg}){access}", Order.None);
         }

@@ -458,9 +458,9 @@ public partial class EditOpcUaSubscriptionDataItemDialog
         {
             InnerElement.NamespaceUri = namespaceUri.TrimStart("ns=", StringComparison.InvariantCultureIgnoreCase);
 
-            if (ushort.TryParse(InnerElement.NamespaceUri, out var namespaceIndex2))
+            if (ushort.TryParse(InnerElement.NamespaceUri, out var parsedNamespaceIndex))
             {
-                namespaceIndex = namespaceIndex2.ToString(CultureInfo.InvariantCulture);
+                namespaceIndex = parsedNamespaceIndex.ToString(CultureInfo.InvariantCulture);
             }
             else if (!string.IsNullOrEmpty(InnerElement.NamespaceUri))
             {

@@ -48,7 +48,7 @@ namespace Obdenix.Designer
                     int index = 0;
                     foreach (HierarchyItem item in groupItem.Parent.Children)
                     {
-                        if (item.IsGroup(out HierarchyGroupItem groupItem2) && groupItem2.Object.ID == groupID)
+                        if (item.IsGroup(out HierarchyGroupItem childGroup) && childGroup.Object.ID == groupID)
                         {
                             return index;
                         }

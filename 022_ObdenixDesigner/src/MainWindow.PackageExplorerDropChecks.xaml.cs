@@ -424,15 +424,15 @@ public partial class MainWindow : ObdenixWindow
             else
             if (parentTreeViewLeaf?.Object is ControlInfo controlInfo)
             {
-                var parentNode2 = parentTreeViewLeaf?.Parent;
-                if (parentNode2.IsItemObjectLastChild(controlInfo))
+                var leafParentNode = parentTreeViewLeaf?.Parent;
+                if (leafParentNode.IsItemObjectLastChild(controlInfo))
                 {
                     changeDropPositionFromBelowToOn = false;
                 }
                     
                 // parentNode is always null at this point, so ??= simply assigns the screen found
                 // from the leaf's parent.
-                parentNode ??= parentNode2.GetParentScreenNode();
+                parentNode ??= leafParentNode.GetParentScreenNode();
                 if (parentNode != null)
                 {
                     if (parentNode.Object is ScreenInfo screenInfo)
@@ -448,13 +448,13 @@ public partial class MainWindow : ObdenixWindow
             else
             if (parentTreeViewLeaf?.Parent?.Object is ControlInfo controlInfo1)
             {
-                var parentNode2 = parentTreeViewLeaf?.Parent;
-                if (parentNode2.IsItemObjectLastChild(controlInfo1))
+                var leafParentNode = parentTreeViewLeaf?.Parent;
+                if (leafParentNode.IsItemObjectLastChild(controlInfo1))
                 {
                     changeDropPositionFromBelowToOn = false;
                 }
                 
-                parentNode ??= parentNode2.GetParentScreenNode();
+                parentNode ??= leafParentNode.GetParentScreenNode();
                 if (parentNode != null)
                 {
                     if (parentNode.Object is ScreenInfo screenInfo)

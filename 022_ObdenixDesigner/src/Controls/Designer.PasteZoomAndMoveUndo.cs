@@ -135,11 +135,11 @@ namespace Obdenix.Designer.Controls
                                     // ID in this model, if one exists. Otherwise the group is
                                     // created without any.
                                     var newName = groupNameCreator(g);
-                                    var g2 = Model.Groups.Get(g.ID);
+                                    var existingGroup = Model.Groups.Get(g.ID);
                                     // The outermost recreated group is added at the root (parent
                                     // 0). Nested ones are appended under their parent with
                                     // int.MaxValue as the position, i.e. at the end.
-                                    parentGroup = AddGroup(0, 0, newName, g2?.ConditionalFormatting);
+                                    parentGroup = AddGroup(0, 0, newName, existingGroup?.ConditionalFormatting);
                                     groupsDictionary.Add(g.ID, parentGroup.ID);
                                 }
 
@@ -154,8 +154,8 @@ namespace Obdenix.Designer.Controls
                                     else
                                     {
                                         var newName = groupNameCreator(g);
-                                        var g2 = Model.Groups.Get(g.ID);
-                                        parentGroup = AddGroup(parentGroup.ID, int.MaxValue, newName, g2?.ConditionalFormatting);
+                                        var existingGroup = Model.Groups.Get(g.ID);
+                                        parentGroup = AddGroup(parentGroup.ID, int.MaxValue, newName, existingGroup?.ConditionalFormatting);
                                         groupsDictionary.Add(g.ID, parentGroup.ID);
                                     }
                                 }

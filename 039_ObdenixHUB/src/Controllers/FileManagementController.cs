@@ -69,7 +69,7 @@ namespace Obdenix.HUB.Controllers
         }
 
         [HttpPost]
-        [FileManagementAccessAttribute(FileManagementAccessEnum.Read)]
+        [FileManagementAccessAttribute(FileManagementAccessEnum.Edit)]
         [HUBAuthorizeAttribute(new[] { AccessRightEnum.PbtUploadPublish, AccessRightEnum.Admin })]
         public async Task<ActionResult<ResponseResult>> CreateDirectory([FromBody] FileManagementCreateDirectoryRequest request)
         {

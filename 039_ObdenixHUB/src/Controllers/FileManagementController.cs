@@ -332,6 +332,12 @@ namespace Obdenix.HUB.Controllers
                 {
                     var fileManagementRequest = body as FileManagementListBaseRequest;
                     hasRights = await _fileManagementAccessService.CheckAccessRightsAsync(fileManagementRequest.fileIds.ToList(), requiredRights);
+
+                    // Copy and move also write into their destination.
+                    if (hasRights && body is FileManagementMoveRequest moveRequest)
+                    {
+                        hasRights = await _fileManagementAccessService.CheckAccessRightsAsync(moveRequest.destination, FileManagementAccessEnum.Edit);
+                    }
                 }
 
                 if (!hasRights)

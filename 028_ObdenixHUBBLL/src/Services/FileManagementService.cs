@@ -821,7 +821,7 @@ namespace Obdenix.HUB.BLL.Services
             {
                 FileManagementBlob newActiveVersion = await _obdenixDatabase.FileManagementBlobRepository.GetAsync(versionId);
 
-                if (newActiveVersion == null)
+                if (newActiveVersion == null || !await _fileManagementAccessService.CheckAccessRightsAsync(newActiveVersion.FileManagementBlobHeadId, FileManagementAccessEnum.Edit))
                 {
                     return new ResponseResult("The requested file version was not found.", statusCode: 404);
                 }
@@ -895,7 +895,7 @@ namespace Obdenix.HUB.BLL.Services
             {
                 FileManagementBlob blob = await _obdenixDatabase.FileManagementBlobRepository.GetAsync(versionId);
 
-                if (blob == null)
+                if (blob == null || !await _fileManagementAccessService.CheckAccessRightsAsync(blob.FileManagementBlobHeadId, FileManagementAccessEnum.Read))
                 {
                     return new FileManagementDownloadResult
                     {
@@ -932,7 +932,7 @@ namespace Obdenix.HUB.BLL.Services
             {
                 FileManagementBlob blob = await _obdenixDatabase.FileManagementBlobRepository.GetAsync(versionId);
 
-                if (blob == null)
+                if (blob == null || !await _fileManagementAccessService.CheckAccessRightsAsync(blob.FileManagementBlobHeadId, FileManagementAccessEnum.Edit))
                 {
                     return new ResponseResult("The requested file version was not found.", statusCode: 404);
                 }
@@ -979,7 +979,7 @@ namespace Obdenix.HUB.BLL.Services
             {
                 FileManagementBlob blob = await _obdenixDatabase.FileManagementBlobRepository.GetAsync(versionId);
 
-                if (blob == null)
+                if (blob == null || !await _fileManagementAccessService.CheckAccessRightsAsync(blob.FileManagementBlobHeadId, FileManagementAccessEnum.Read))
                 {
                     return new ResponseResult("The requested file version was not found.", statusCode: 404);
                 }

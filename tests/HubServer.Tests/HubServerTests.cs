@@ -440,6 +440,59 @@ public sealed class HubServerTests(HubProcesses hub)
     }
 
     [Fact]
+    public async Task FileManagement_AGroupThatOnlyReadsAFolder_WritesNothingIntoIt_AndReachesNoVersionOfAnotherFile()
+    {
+        var suffix = Guid.NewGuid().ToString("N")[..8];
+        async Task<JsonElement> DataAsync()
+            => (await ReadAsync(await hub.Admin.PostAsync("api/UserManagement/GetUserManagementData", null))).GetProperty("data");
+        async Task<long> HeadIdAsync(HttpClient client, string location, string name)
+            => (await ReadAsync(await client.PostAsync("api/FileManagement/List", HubProcesses.Json(new { location })))).GetProperty("data").GetProperty("files").EnumerateArray().Single(f => f.GetProperty("name").GetString() == name).GetProperty("headId").GetInt64();
+        MultipartFormDataContent Upload(string name, string text) => new() { { new StringContent(text), "file", name }, { new StringContent("/"), "path" } };
+        using var user = hub.Client(hub.Hub);
+        HubProcesses.SignIn(user, hub.UserAccount, HubProcesses.Password);
+        await hub.Admin.PostAsync("api/UserManagement/SaveUserGroup", HubProcesses.Json(new { name = $"Readers{suffix}", key = Guid.NewGuid().ToString() }));
+        var data = await DataAsync();
+        var group = data.GetProperty("userGroups").EnumerateArray().Single(g => g.GetProperty("name").GetString() == $"Readers{suffix}").GetProperty("userGroupID").GetInt32();
+        var userId = data.GetProperty("ungroupedUsers").EnumerateArray().Single(u => u.GetProperty("userName").GetString() == hub.UserAccount).GetProperty("userID").GetInt32();
+        var upload = data.GetProperty("accessRights").EnumerateArray().Single(r => r.GetProperty("name").GetString() == "PbtUploadPublish").GetProperty("id").GetInt32();
+        await hub.Admin.PostAsync("api/UserManagement/SaveUserGroupAccessRight", HubProcesses.Json(new { userGroupId = group, accessRightId = upload, selected = true }));
+        await hub.Admin.PostAsync("api/UserManagement/ChangeUserGroup", HubProcesses.Json(new { userID = userId, userGroupID = group }));
+        try
+        {
+            // The admin's folder, which the group may only read, and the admin's own file.
+            await hub.Admin.PostAsync("api/FileManagement/CreateDirectory", HubProcesses.Json(new { location = "/", directoryName = $"shared{suffix}" }));
+            await hub.Admin.PostAsync("api/FileManagement/Upload", Upload($"plan{suffix}.txt", "the admin's plan"));
+            var shared = await HeadIdAsync(hub.Admin, "/", $"shared{suffix}");
+            await hub.Admin.PostAsync("api/FileManagement/UpdateAccessRights", HubProcesses.Json(new { fileId = shared, accessRights = new[] { new { userGroupId = group, accessRights = 0 } } }));
+            var plan = await HeadIdAsync(hub.Admin, "/", $"plan{suffix}.txt");
+            var planVersion = (await ReadAsync(await hub.Admin.PostAsync("api/FileManagement/GetFileVersions", HubProcesses.Json(new { fileId = plan })))).GetProperty("data").GetProperty("versions")[0].GetProperty("id").GetInt64();
+            // The user's own file and folder at the root.
+            await user.PostAsync("api/FileManagement/Upload", Upload($"notes{suffix}.txt", "the user's notes"));
+            await user.PostAsync("api/FileManagement/CreateDirectory", HubProcesses.Json(new { location = "/", directoryName = $"own{suffix}" }));
+            var notes = await HeadIdAsync(user, "/", $"notes{suffix}.txt");
+
+            var read = await user.PostAsync("api/FileManagement/List", HubProcesses.Json(new { location = $"/shared{suffix}/" }));
+            var created = await user.PostAsync("api/FileManagement/CreateDirectory", HubProcesses.Json(new { location = $"/shared{suffix}/", directoryName = "drafts" }));
+            var copied = await user.PostAsync("api/FileManagement/Copy", HubProcesses.Json(new { fileIds = new[] { notes }, destination = $"/shared{suffix}/", fullPaths = new[] { $"/notes{suffix}.txt" }, overwrite = false }));
+            var moved = await user.PostAsync("api/FileManagement/Move", HubProcesses.Json(new { fileIds = new[] { notes }, destination = $"/shared{suffix}/", fullPaths = Array.Empty<string>(), overwrite = false }));
+            var version = await user.PostAsync("api/FileManagement/DownloadFileVersion", HubProcesses.Json(new { fileId = notes, versionId = planVersion }));
+            var movedToOwn = await user.PostAsync("api/FileManagement/Move", HubProcesses.Json(new { fileIds = new[] { notes }, destination = $"/own{suffix}/", fullPaths = Array.Empty<string>(), overwrite = false }));
+
+            Assert.Equal(HttpStatusCode.OK, read.StatusCode);
+            Assert.Equal(HttpStatusCode.Forbidden, created.StatusCode);
+            Assert.Equal(HttpStatusCode.Forbidden, copied.StatusCode);
+            Assert.Equal(HttpStatusCode.Forbidden, moved.StatusCode);
+            Assert.DoesNotContain("the admin's plan", await version.Content.ReadAsStringAsync());
+            Assert.Equal(HttpStatusCode.OK, movedToOwn.StatusCode);
+        }
+        finally
+        {
+            // The user leaves the group again, as the other jobs take it: in no group.
+            hub.Execute("DELETE FROM UserGroupUsers WHERE UserID = $user", ("$user", userId));
+        }
+    }
+
+    [Fact]
     public async Task SharedConnections_AreSavedWithTheirTypes_AndReachTheDesignerByGroupKey_AndOneWithoutATypeIsRefused()
     {
         var key = (await ReadAsync(await hub.Admin.PostAsync("api/Security/GetSecurity", null))).GetProperty("data").GetProperty("userGroupKey").GetString();

@@ -1,6 +1,7 @@
 using System.IdentityModel.Tokens.Jwt;
 using System.Security.Claims;
 using System.Text;
+using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging.Abstractions;
@@ -15,15 +16,15 @@ public class OAuthTests
 {
     private const string Secret = "a-test-signing-secret-of-32-bytes!!";
 
-    private static OAuthService Service() => new(
+    private static IConfiguration Configuration() =>
         new ConfigurationBuilder().AddInMemoryCollection(new Dictionary<string, string>
         {
             ["JwtOptions:JwtSecretKey"] = Secret,
             ["JwtOptions:Issuer"] = "hub",
             ["JwtOptions:Audience"] = "hub-api"
-        }).Build(),
-        NullLogger<OAuthService>.Instance,
-        new ServiceCollection().BuildServiceProvider());
+        }).Build();
+
+    private static OAuthService Service() => new(Configuration(), NullLogger<OAuthService>.Instance, new ServiceCollection().BuildServiceProvider());
 
     [Fact]
     public async Task Authorization_code_is_refused_for_another_client_redirect_or_verifier()
@@ -52,10 +53,10 @@ public class OAuthTests
     }
 
     [Fact]
-    public void Access_token_signed_with_another_key_is_refused()
+    public void Access_token_signed_with_another_key_or_for_another_resource_is_refused()
     {
-        static string Token(string secret) => new JwtSecurityTokenHandler().WriteToken(new JwtSecurityToken(
-            "hub", "hub-api", [new Claim("UserGroupId", "7"), new Claim("scope", "read:lists")],
+        static string Token(string secret, string audience = "hub-api") => new JwtSecurityTokenHandler().WriteToken(new JwtSecurityToken(
+            "hub", audience, [new Claim("UserGroupId", "7"), new Claim("scope", "read:lists")],
             expires: DateTime.UtcNow.AddMinutes(5),
             signingCredentials: new SigningCredentials(new SymmetricSecurityKey(Encoding.ASCII.GetBytes(secret)), SecurityAlgorithms.HmacSha256)));
         var service = Service();
@@ -64,5 +65,12 @@ public class OAuthTests
         Assert.Equal(["read:lists"], service.GetScopesFromAccessToken(Token(Secret)));
         Assert.Null(service.ValidateAccessToken(Token("another-signing-secret-of-32-bytes!")));
         Assert.Null(service.ValidateAccessToken("not a token"));
+
+        // A token bound to a resource (RFC 8707) is taken for this server's host only.
+        var accessor = new HttpContextAccessor { HttpContext = new DefaultHttpContext { Request = { Host = new HostString("hub.test") } } };
+        var onHost = new OAuthService(Configuration(), NullLogger<OAuthService>.Instance,
+            new ServiceCollection().AddSingleton<IHttpContextAccessor>(accessor).BuildServiceProvider());
+        Assert.Equal(7, onHost.ValidateAccessToken(Token(Secret, "https://hub.test/mcp")));
+        Assert.Null(onHost.ValidateAccessToken(Token(Secret, "https://other.test/mcp")));
     }
 }

@@ -6,6 +6,7 @@ using System.IdentityModel.Tokens.Jwt;
 using System.Text;
 using System.Text.Json;
 using System.Collections.Concurrent;
+using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.DependencyInjection;
@@ -343,12 +344,13 @@ public class OAuthService : IOAuthService
                 ValidAudiences = new[] { jwtOptions.Audience },
                 AudienceValidator = (audiences, securityToken, parameters) =>
                 {
-                    // Accept configured audience or any HTTPS URL (OAuth resource indicators)
+                    // Accept configured audience or an HTTPS URL of this server's host (OAuth resource indicators)
                     if (audiences.Any(a => a == jwtOptions.Audience))
                     {
                         return true;
                     }
-                    if (audiences.Any(a => a.StartsWith("https://", StringComparison.OrdinalIgnoreCase)))
+                    var host = _services.GetService<IHttpContextAccessor>()?.HttpContext?.Request.Host.Value;
+                    if (host != null && audiences.Any(a => Uri.TryCreate(a, UriKind.Absolute, out var uri) && uri.Scheme == Uri.UriSchemeHttps && string.Equals(uri.Authority, host, StringComparison.OrdinalIgnoreCase)))
                     {
                         return true;
                     }

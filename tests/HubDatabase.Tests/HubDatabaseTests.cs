@@ -137,6 +137,24 @@ public sealed class HubDatabaseTests : IDisposable
         Assert.Equal((listId, "Machines", "variablelist.Machines"), (list.SharedVariableListId, list.Name, list.SharedVariableListDbobjectName));
     }
 
+    /// <summary>A list of another user's group is neither read nor deleted, also not under the name of the user's own list.</summary>
+    [Fact]
+    public async Task SharedVariableList_OfAnotherGroup_IsNeitherReadNorDeleted()
+    {
+        var (ownerId, ownerGroupId, _) = await AddUserInGroupAsync("owner");
+        var (otherId, otherGroupId, _) = await AddUserInGroupAsync("other");
+        using var scope = _services.CreateScope();
+        var lists = scope.ServiceProvider.GetRequiredService<IObdenixHUBDatabase>().SharedVariableListRepository;
+        var ownersListId = await lists.CreateNewTableAsync("Orders", null, ownerId, [new SharedVariableListSchemaColumnData { Name = "Text", Type = SharedVariableListColumnTypeEnum.String, MaxLength = 10 }], ownerGroupId);
+        await lists.CreateNewTableAsync("Mine", null, otherId, [new SharedVariableListSchemaColumnData { Name = "Text", Type = SharedVariableListColumnTypeEnum.String, MaxLength = 10 }], otherGroupId);
+
+        await Assert.ThrowsAsync<Exception>(() => lists.GetFullDataTableAsync("Orders", otherId));
+        await Assert.ThrowsAsync<Exception>(() => lists.DeleteTable(ownersListId, "Mine", otherId));
+
+        Assert.Equal(ownersListId, (await lists.GetSharedVariableListByNameAsync("Orders")).Value);
+        Assert.Empty((await lists.GetFullDataTableAsync("Orders", ownerId)).Rows);
+    }
+
     /// <summary>
     /// A text longer than its column is refused as SQL Server refuses it (2628), and the list's own write widens
     /// the column first (sys.columns, ALTER COLUMN in a TRY batch) and then stores it.

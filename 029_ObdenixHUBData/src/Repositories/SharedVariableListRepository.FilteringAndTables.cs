@@ -100,7 +100,7 @@ namespace Obdenix.HUB.Data.Repositories
         /// <param name="sharedVariableListGroupId">Variable list group Id</param>
         public async Task<bool> DeleteTable(int sharedVariableListID, string tableName, int userId, bool shouldDeleteGroup = false, int sharedVariableListGroupId = 0)
         {
-            var anyTablesForCurrentUser = await GetUserSharedVariableListsQuery(userId).AnyAsync(p => p.Name.ToLower() == tableName.ToLower());
+            var anyTablesForCurrentUser = await GetUserSharedVariableListsQuery(userId).AnyAsync(p => p.SharedVariableListId == sharedVariableListID && p.Name.ToLower() == tableName.ToLower());
             if (!anyTablesForCurrentUser)
             {
                 throw new Exception(ResourcesHelper.GetValue("_General_UserDoesNotHaveTableWithName_0", tableName));
@@ -503,6 +503,11 @@ namespace Obdenix.HUB.Data.Repositories
         /// </summary>
         public async Task<DataTable> GetFullDataTableAsync(string tableName, int userId)
         {
+            if (!await GetUserSharedVariableListsQuery(userId).AnyAsync(p => p.Name.ToLower() == tableName.ToLower()))
+            {
+                throw new Exception(ResourcesHelper.GetValue("_General_UserDoesNotHaveTableWithName_0", tableName));
+            }
+
             await using var conn = new SqlConnection(_connectionString);
             await conn.OpenAsync();
 

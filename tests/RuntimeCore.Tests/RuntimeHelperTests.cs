@@ -58,6 +58,19 @@ public class RuntimeHelperTests
     }
 
     [Fact]
+    public void Mail_connection_password_reads_as_the_Designer_encrypts_it_and_plain_text_still_loads()
+    {
+        string Json(string password) => "{\"mail\":{\"ElementTypeName\":\"Obdenix.Designer.ConnectionManager.MailConnectionInfo\",\"Server\":\"imap.example.test\",\"UserName\":\"user\",\"Password\":\"" + password + "\"}}";
+
+        var encrypted = Assert.IsType<MailConnection>(Assert.Single(Obdenix.Runtime.Helpers.JsonHelper.DeserializeConnections(Json(Obdenix.Common.CryptoBase.EncryptText("mail secret")))));
+        var plain = Assert.IsType<MailConnection>(Assert.Single(Obdenix.Runtime.Helpers.JsonHelper.DeserializeConnections(Json("mail secret"))));
+
+        Assert.Equal("mail secret", encrypted.Password);
+        Assert.Equal("mail secret", plain.Password);
+        Assert.DoesNotContain("mail secret", Newtonsoft.Json.JsonConvert.SerializeObject(encrypted));
+    }
+
+    [Fact]
     public void Collection_reports_its_count_after_notifications_are_enabled_again()
     {
         var items = new DataElementCollection();

@@ -1,10 +1,12 @@
+using Newtonsoft.Json;
 using Obdenix.Common.Core.Enums;
+using Obdenix.Runtime.Json;
 
 namespace Obdenix.Runtime.ConnectionManager
 {
     /// <summary>
     /// Mail account with separate incoming (Server/Port) and outgoing (ServerSMTP/PortSMTP)
-    /// endpoints. The password is stored as plain text and has no converter attribute.
+    /// endpoints. The password goes through PasswordJsonConverter, as the Designer's MailConnectionInfo writes it.
     /// </summary>
     public class MailConnection : Connection
     {
@@ -77,6 +79,7 @@ namespace Obdenix.Runtime.ConnectionManager
 
         private string _password;
 
+        [JsonConverter(typeof(PasswordJsonConverter))]
         public string Password
         {
             get

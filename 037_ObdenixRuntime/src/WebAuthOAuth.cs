@@ -75,7 +75,8 @@ namespace Obdenix.Runtime
 				}
 				else if (childElement.Name.LocalName.Equals(nameof(RefreshToken), StringComparison.InvariantCulture))
 				{
-					RefreshToken = childElement?.Value ?? string.Empty;
+					var refreshToken = childElement?.Value ?? string.Empty;
+					RefreshToken = CryptoHelper.TryDecryptText(refreshToken, out string decrypted) ? decrypted : refreshToken;
 				}
 				else if (childElement.Name.LocalName.Equals("AccessTokenUri", StringComparison.InvariantCulture))
 				{

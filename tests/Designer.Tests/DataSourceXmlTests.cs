@@ -1,5 +1,6 @@
 using System.Data;
 using System.Xml;
+using System.Xml.Linq;
 using Obdenix.Designer.DataModels;
 using Obdenix.Designer.Helpers;
 using Xunit;
@@ -25,6 +26,24 @@ public class DataSourceXmlTests
 
             Assert.Contains("<Items>", text.ToString());
         }
+    }
+
+    [Fact]
+    public void An_OAuth_refresh_token_is_saved_encrypted_and_the_runtime_reads_it()
+    {
+        var auth = new WebAuthOAuthInfo { AccessToken = "access", RefreshToken = "long lived refresh" };
+        var text = new StringWriter();
+        using (var writer = new XmlTextWriter(text))
+        {
+            writer.WriteStartElement("Authentication");
+            auth.WriteXmlElements(writer);
+            writer.WriteEndElement();
+        }
+        var runtimeAuth = new global::Obdenix.Runtime.WebAuthOAuth();
+        runtimeAuth.FromXml(XElement.Parse(text.ToString()));
+
+        Assert.DoesNotContain("long lived refresh", text.ToString());
+        Assert.Equal("long lived refresh", runtimeAuth.RefreshToken);
     }
 
     [Fact]

@@ -3,6 +3,7 @@ using System.Globalization;
 using System.Net.Http.Headers;
 using System.Xml;
 using Newtonsoft.Json;
+using Obdenix.Common;
 using Obdenix.Designer.Core;
 using Obdenix.Designer.Helpers;
 using Obdenix.Designer.Json;
@@ -112,7 +113,7 @@ namespace Obdenix.Designer.DataModels
                 writer.WriteElementString("Expires", unixDateTime);
             }
             writer.WriteElementString("ExpiresIn", ExpiresIn.ToString(CultureInfo.InvariantCulture));
-            writer.WriteElementString("RefreshToken", RefreshToken);
+            writer.WriteElementString("RefreshToken", CryptoBase.EncryptText(RefreshToken));
 
             ServerInformation.WriteXmlElements(writer);
         }
@@ -127,7 +128,7 @@ namespace Obdenix.Designer.DataModels
                 writer.WriteAttributeString("Expires", unixDateTime);
             }
             writer.WriteAttributeString("ExpiresIn", ExpiresIn.ToString(CultureInfo.InvariantCulture));
-            writer.WriteAttributeString("RefreshToken", RefreshToken);
+            writer.WriteAttributeString("RefreshToken", CryptoBase.EncryptText(RefreshToken));
 
             ServerInformation.WriteXmlAttributes(writer);
         }

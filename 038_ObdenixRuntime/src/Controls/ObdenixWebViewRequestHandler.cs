@@ -93,8 +93,13 @@ namespace Obdenix.Runtime.Controls
 
         protected override bool GetAuthCredentials(IWebBrowser chromiumWebBrowser, IBrowser browser, string originUrl, bool isProxy, string host, int port, string realm, string scheme, IAuthCallback callback)
         {
-            if (this.Authentication.Type == WebViewAuthenticationType.BasicAuth
+            // The stored credentials go only to the host the view shows, never to a proxy; a view
+            // without a host in its address (the widget's own HTML) answers any host it reaches.
+            Uri.TryCreate(chromiumWebBrowser?.Address, UriKind.Absolute, out var address);
+            if ((this.Authentication.Type == WebViewAuthenticationType.BasicAuth
                 || this.Authentication.Type == WebViewAuthenticationType.WindowsAuth)
+                && !isProxy
+                && (string.IsNullOrEmpty(address?.Host) || string.Equals(address.Host, host, StringComparison.OrdinalIgnoreCase)))
             {
                 callback.Continue(this.Authentication.Username, this.Authentication.Password);
             }

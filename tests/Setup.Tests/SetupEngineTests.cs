@@ -99,7 +99,7 @@ public class SetupEngineTests
         var update = new SetupBuilder()
             .SetVariable("InstallPath", temp["Obdenix"])
             .SetVariable("OldInstallPath", "{InstallPath}")
-            .WriteTextFile(temp["ProgramData/recovery.ps1"], "$rtBackup = \"$installPath\\Runtime_backup\"")
+            .WriteTextFile("{InstallPath}/recovery.ps1", "$installPath = '{OldInstallPath}'\n$subBackup = \"$installPath\\${sub}_backup\"")
             .RenameDirectory("{OldInstallPath}/ManagementService", "{OldInstallPath}/ManagementService_backup", continueOnFailure: true)
             .RenameDirectory("{OldInstallPath}/WebServer", "{OldInstallPath}/WebServer_backup", continueOnFailure: true)
             .RenameDirectory("{OldInstallPath}/Runtime", "{OldInstallPath}/Runtime_backup", continueOnFailure: true)
@@ -110,7 +110,7 @@ public class SetupEngineTests
         await Assert.ThrowsAsync<FileNotFoundException>(() => update.ExecuteAsync(progress));
 
         Assert.Contains(reports, r => r.IsFailed);
-        Assert.True(File.Exists(temp["ProgramData/recovery.ps1"]));
+        Assert.Equal($"$installPath = '{temp["Obdenix"]}'\n$subBackup = \"$installPath\\${{sub}}_backup\"", File.ReadAllText(temp["Obdenix/recovery.ps1"]));
         Assert.Equal("old Runtime", File.ReadAllText(temp["Obdenix/Runtime_backup/old.txt"]));
         Assert.False(Directory.Exists(temp["Obdenix/Runtime"]));
 

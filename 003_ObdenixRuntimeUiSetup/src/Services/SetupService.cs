@@ -228,8 +228,10 @@ namespace Obdenix.Runtime.UiSetup.Services
                 .KillProcess(WebServerServiceName, waitForExit: true, timeoutSeconds: 10)
                 .KillProcess("Obdenix.Runtime.Wpf", waitForExit: true, timeoutSeconds: 10);
 
-            // Write recovery PowerShell script (deploys with each install/update)
-            setupBuilder.WriteTextFile(@"C:\ProgramData\Obdenix\recovery.ps1", @"
+            // Write recovery PowerShell script (deploys with each install/update). It runs as SYSTEM,
+            // so it lies in the install folder, not under C:\ProgramData\Obdenix (Users hold full
+            // control there), and takes the install path from this setup, not from Setup.config.
+            setupBuilder.WriteTextFile(@"{InstallPath}\recovery.ps1", @"
 # Obdenix Setup Recovery Script - auto-generated, do not edit
 $configPath = 'C:\ProgramData\Obdenix\LocalState\Setup.config'
 $taskName   = 'ObdenixRecovery'
@@ -263,7 +265,7 @@ Write-Log ""Log file:       $logPath""
 Write-Log ""User context:   $([System.Security.Principal.WindowsIdentity]::GetCurrent().Name)""
 Write-Log ""PS version:     $($PSVersionTable.PSVersion)""
 
-# Read install path from Setup.config
+# Without Setup.config there is no install to recover
 if (!(Test-Path $configPath)) {
     Write-Log ""Setup.config not found at $configPath - nothing to recover, self-removing."" 'WARN'
     Unregister-ScheduledTask -TaskName $taskName -Confirm:$false -ErrorAction SilentlyContinue
@@ -271,16 +273,12 @@ if (!(Test-Path $configPath)) {
     exit 0
 }
 
-$installPath = $null
-foreach ($line in Get-Content $configPath) {
-    if ($line -match '^InstallPath=(.+)$') {
-        $installPath = $Matches[1].Trim()
-        break
-    }
-}
+# The install path, where the backups lie, is written in by the setup: Setup.config lies where
+# Users may write, and this script runs as SYSTEM
+$installPath = '{OldInstallPath}'
 
 if (!$installPath) {
-    Write-Log ""InstallPath not found in Setup.config - nothing to recover, self-removing."" 'WARN'
+    Write-Log ""InstallPath not set - nothing to recover, self-removing."" 'WARN'
     Unregister-ScheduledTask -TaskName $taskName -Confirm:$false -ErrorAction SilentlyContinue
     Remove-Item $MyInvocation.MyCommand.Path -Force -ErrorAction SilentlyContinue
     exit 0
@@ -433,7 +431,7 @@ Restart-Computer -Force
 
             // Register recovery scheduled task (runs as SYSTEM at next startup).
             setupBuilder.ExecutePowerShell(
-                "$a = New-ScheduledTaskAction -Execute 'powershell.exe' -Argument '-NoProfile -ExecutionPolicy Bypass -File \"C:\\ProgramData\\Obdenix\\recovery.ps1\"'; " +
+                "$a = New-ScheduledTaskAction -Execute 'powershell.exe' -Argument '-NoProfile -ExecutionPolicy Bypass -File \"{InstallPath}\\recovery.ps1\"'; " +
                 "$t = New-ScheduledTaskTrigger -AtStartup; " +
                 "$p = New-ScheduledTaskPrincipal -UserId 'SYSTEM' -RunLevel Highest; " +
                 "Register-ScheduledTask -TaskName 'ObdenixRecovery' -Action $a -Trigger $t -Principal $p -Force | Out-Null",
@@ -691,7 +689,7 @@ Restart-Computer -Force
 
                 setupBuilder.ExecutePowerShell(
                     "Unregister-ScheduledTask -TaskName 'ObdenixRecovery' -Confirm:$false -ErrorAction SilentlyContinue; " +
-                    @"Remove-Item 'C:\ProgramData\Obdenix\recovery.ps1' -Force -ErrorAction SilentlyContinue",
+                    @"Remove-Item '{InstallPath}\recovery.ps1' -Force -ErrorAction SilentlyContinue",
                     waitForExit: true, timeoutSeconds: 300, displayName: "Cleaning up recovery task");
             }
 
@@ -707,7 +705,7 @@ Restart-Computer -Force
 
                 setupBuilder.ExecutePowerShell(
                     "Unregister-ScheduledTask -TaskName 'ObdenixRecovery' -Confirm:$false -ErrorAction SilentlyContinue; " +
-                    @"Remove-Item 'C:\ProgramData\Obdenix\recovery.ps1' -Force -ErrorAction SilentlyContinue",
+                    @"Remove-Item '{InstallPath}\recovery.ps1' -Force -ErrorAction SilentlyContinue",
                     waitForExit: true, timeoutSeconds: 300, displayName: "Cleaning up recovery task");
             }
 
@@ -780,7 +778,7 @@ Restart-Computer -Force
             // Cleanup: remove recovery task and script (rollback done)
             setupBuilder.ExecutePowerShell(
                 "Unregister-ScheduledTask -TaskName 'ObdenixRecovery' -Confirm:$false -ErrorAction SilentlyContinue; " +
-                @"Remove-Item 'C:\ProgramData\Obdenix\recovery.ps1' -Force -ErrorAction SilentlyContinue",
+                @"Remove-Item '{InstallPath}\recovery.ps1' -Force -ErrorAction SilentlyContinue",
                 waitForExit: true, timeoutSeconds: 300, displayName: "Cleaning up recovery task");
 
             // Start services last (same as normal install)

@@ -335,7 +335,19 @@ namespace Obdenix.Designer
                     };
                     if (dialog.ShowDialog(this) == true)
                     {
-                        selectedItem.SaveToCertFile(dialog.FileName);
+                        // A .pfx archive carries the private key, so it is saved under a password
+                        // the user gives; a cancelled prompt saves nothing.
+                        string password = null;
+                        if (dialog.FileName.EndsWith(".pfx", StringComparison.Ordinal) && selectedItem.HasPrivateKey)
+                        {
+                            var passwordDialog = new PasswordGetDialog { Owner = this };
+                            if (passwordDialog.ShowDialog() != true)
+                            {
+                                return;
+                            }
+                            password = passwordDialog.Password;
+                        }
+                        selectedItem.SaveToCertFile(dialog.FileName, password);
                     }
                 }
             }).ConfigureAwait(false);

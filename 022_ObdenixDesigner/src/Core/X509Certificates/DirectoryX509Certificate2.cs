@@ -203,10 +203,13 @@ namespace Obdenix.Designer.Core.X509Certificates
         /// <param name="fileName">
         /// Name of the file.
         /// </param>
-        public void SaveToCertFile(string fileName)
+        /// <param name="password">
+        /// Password that protects a PFX file.
+        /// </param>
+        public void SaveToCertFile(string fileName, string password = null)
         {
             // The file is written first, so if export fails FileName keeps its previous value.
-            this.ExportToCertFile(fileName);
+            this.ExportToCertFile(fileName, password);
             FileName = fileName;
         }
 
@@ -216,7 +219,10 @@ namespace Obdenix.Designer.Core.X509Certificates
         /// <param name="fileName">
         /// Name of the file.
         /// </param>
-        public void ExportToCertFile(string fileName)
+        /// <param name="password">
+        /// Password that protects a PFX file.
+        /// </param>
+        public void ExportToCertFile(string fileName, string password = null)
         {
             if (string.IsNullOrEmpty(fileName))
             {
@@ -235,8 +241,8 @@ namespace Obdenix.Designer.Core.X509Certificates
 
             Directory.CreateDirectory(fileName.Substring(0, fileName.LastIndexOf('\\')));
 
-            // PFX exported here carries no password, unlike ExportToFile.
-            var buffer = Export(type);
+            // A PFX carries the private key and is protected by the password given.
+            var buffer = Export(type, password);
 
             // Create a file and open it for writing
             using (FileStream fs = File.Open(fileName, FileMode.Create))

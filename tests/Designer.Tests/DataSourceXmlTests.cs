@@ -31,7 +31,7 @@ public class DataSourceXmlTests
     [Fact]
     public void An_OAuth_refresh_token_is_saved_encrypted_and_the_runtime_reads_it()
     {
-        var auth = new WebAuthOAuthInfo { AccessToken = "access", RefreshToken = "long lived refresh" };
+        var auth = new WebAuthOAuthInfo { AuthenticationType = "OAuth", AccessToken = "access", RefreshToken = "long lived refresh" };
         var text = new StringWriter();
         using (var writer = new XmlTextWriter(text))
         {

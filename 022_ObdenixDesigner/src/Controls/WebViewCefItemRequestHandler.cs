@@ -151,9 +151,13 @@ namespace Obdenix.Designer.Controls
             string originUrl, bool isProxy, string host, int port, string realm, string scheme, IAuthCallback callback)
         {
             // For other authentication types the callback is cancelled, while true is still
-            // returned.
-            if (this.Authentication.Type == WebViewAuthenticationType.BasicAuth ||
+            // returned. The credentials go only to the host the view shows, never to a proxy; a
+            // view without a host in its address (the widget's own HTML) answers any host.
+            Uri.TryCreate(chromiumWebBrowser?.Address, UriKind.Absolute, out var address);
+            if ((this.Authentication.Type == WebViewAuthenticationType.BasicAuth ||
                 this.Authentication.Type == WebViewAuthenticationType.WindowsAuth)
+                && !isProxy
+                && (string.IsNullOrEmpty(address?.Host) || string.Equals(address.Host, host, StringComparison.OrdinalIgnoreCase)))
             {
                 callback.Continue(this.Authentication.Username, this.Authentication.Password);
             }

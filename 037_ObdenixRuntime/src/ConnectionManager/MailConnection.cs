@@ -6,7 +6,8 @@ namespace Obdenix.Runtime.ConnectionManager
 {
     /// <summary>
     /// Mail account with separate incoming (Server/Port) and outgoing (ServerSMTP/PortSMTP)
-    /// endpoints. The password goes through PasswordJsonConverter, as the Designer's MailConnectionInfo writes it.
+    /// endpoints. The password goes through PasswordJsonConverter, as the Designer's
+    /// MailConnectionInfo writes it.
     /// </summary>
     public class MailConnection : Connection
     {

@@ -226,14 +226,15 @@ public class ObdenixBoxConnection
 
     /// <summary>
     /// Sets the password of the logged-in box user. The box stores the SHA-512 hash; a box whose
-    /// runtime version is known also gets the new password for its password rules (API v2).
+    /// runtime version is known also gets the new password for its password rules (API v2). Both
+    /// go in the form body.
     /// </summary>
     public Task<ConnectionResult<bool>> SetPasswordAsync(BoxConnectionInfo info, string newPassword)
     {
-        var passwordHash = Uri.EscapeDataString(Convert.ToBase64String(SHA512.HashData(Encoding.UTF8.GetBytes(newPassword ?? string.Empty))));
+        var passwordHash = Convert.ToBase64String(SHA512.HashData(Encoding.UTF8.GetBytes(newPassword ?? string.Empty)));
         return info.RuntimeVersion == null
-            ? SucceedsAsync(info, HttpMethod.Post, $"/api/users/changepassword?passwordHash={passwordHash}")
-            : SucceedsAsync(info, HttpMethod.Post, $"/api/v2/users/changepassword?passwordHash={passwordHash}&newPassword={Uri.EscapeDataString(newPassword ?? string.Empty)}");
+            ? SucceedsAsync(info, HttpMethod.Post, "/api/users/changepassword", new FormUrlEncodedContent(new Dictionary<string, string> { { "passwordHash", passwordHash } }))
+            : SucceedsAsync(info, HttpMethod.Post, "/api/v2/users/changepassword", new FormUrlEncodedContent(new Dictionary<string, string> { { "passwordHash", passwordHash }, { "newPassword", newPassword ?? string.Empty } }));
     }
 
     #endregion

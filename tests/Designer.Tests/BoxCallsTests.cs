@@ -46,6 +46,24 @@ public class BoxCallsTests(BoxProcess box) : IClassFixture<BoxProcess>
     }
 
     [Fact]
+    public async Task A_password_change_over_the_direct_connection_lets_the_user_sign_in_with_the_new_password()
+    {
+        const string newPassword = "New#Passw0rd12";
+        var changed = Device();
+        changed.Password = newPassword;
+
+        await DeviceHelper.SetDevicePasswordAsync(Device(), newPassword, default);
+        try
+        {
+            Assert.Contains("viewer", (await DeviceHelper.GetUsersAsync(changed, default)).Select(u => u.Username));
+        }
+        finally
+        {
+            await DeviceHelper.SetDevicePasswordAsync(changed, BoxProcess.Password, default);
+        }
+    }
+
+    [Fact]
     public async Task The_default_password_change_hands_the_old_password_to_the_management_service()
     {
         // Refused, as a box's management service that is not there answers; a success would make

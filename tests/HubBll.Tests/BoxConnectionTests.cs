@@ -115,6 +115,30 @@ public class BoxConnectionTests
         Assert.Null(await Connection(cache).GetChannelEncryptionInfoAsync(new BoxConnectionInfo("none", "127.0.0.1", null, null, false)));
     }
 
+    [Fact]
+    public async Task A_new_password_goes_in_the_form_body_not_the_address()
+    {
+        var cache = new TokenCache();
+        cache.UpdateAccessToken("admin", "secret", "http://127.0.0.1:40404", new BoxUserTokenResponse { Token = "t", Expires = DateTime.MaxValue });
+        string body = null;
+        var server = ServeAsync(context =>
+        {
+            body = new StreamReader(context.Request.InputStream).ReadToEnd();
+            Answer(200, "")(context);
+        });
+        var box = Box;
+        box.RuntimeVersion = "3.1.0";
+
+        Assert.True((await Connection(cache).SetPasswordAsync(box, "New#Passw0rd12")).Data);
+        var request = (await server).Single();
+
+        Assert.Equal("/api/v2/users/changepassword", request.Url.AbsolutePath);
+        Assert.Empty(request.Url.Query);
+        var form = System.Web.HttpUtility.ParseQueryString(body);
+        Assert.Equal("New#Passw0rd12", form["newPassword"]);
+        Assert.False(string.IsNullOrEmpty(form["passwordHash"]));
+    }
+
     [Theory]
     [InlineData("box-01.plant.local", true, false)]
     [InlineData("192.168.0.10", false, false)]

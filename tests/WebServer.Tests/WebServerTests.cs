@@ -94,6 +94,33 @@ public class WebServerTests(BoxFixture box)
     }
 
     [Fact]
+    public async Task ChangePassword_TakesTheHashAndTheNewPasswordFromTheBody()
+    {
+        const string newPassword = "Viewer#Passw0rd34";
+        async Task ChangeAsync(string current, string password)
+        {
+            var form = new FormUrlEncodedContent(new Dictionary<string, string>
+            {
+                ["passwordHash"] = Convert.ToBase64String(Encoding.UTF8.GetBytes(BoxFixture.Hash(password))),
+                ["newPassword"] = password
+            });
+            var response = await box.Client(BoxFixture.ViewerName, current).PostAsync("/api/v2/users/changepassword", form);
+            Assert.True(response.IsSuccessStatusCode, await response.Content.ReadAsStringAsync());
+        }
+
+        await ChangeAsync(BoxFixture.ViewerPassword, newPassword);
+        try
+        {
+            Assert.Equal(HttpStatusCode.OK, (await box.Client(BoxFixture.ViewerName, newPassword).GetAsync("/api/userrole")).StatusCode);
+            Assert.Equal(HttpStatusCode.Unauthorized, (await box.Client(BoxFixture.ViewerName, BoxFixture.ViewerPassword).GetAsync("/api/userrole")).StatusCode);
+        }
+        finally
+        {
+            await ChangeAsync(newPassword, BoxFixture.ViewerPassword);
+        }
+    }
+
+    [Fact]
     public async Task UsersUpdate_KeepsTheDefaultAdministrator()
     {
         var admin = box.Client(BoxFixture.AdminName, BoxFixture.AdminPassword);

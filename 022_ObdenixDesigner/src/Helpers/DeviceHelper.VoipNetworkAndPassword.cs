@@ -397,7 +397,8 @@ namespace Obdenix.Designer.Helpers
                     return;
                 }
 
-                using var request = new HttpRequestMessage(HttpMethod.Post, $"{device.GetBaseUri(false, true)}api/v2/users/changePassword?username={username}&passwordHash={hashedPasswordBase64}&newPassword={WebUtility.UrlEncode(newPassword)}");
+                using var request = new HttpRequestMessage(HttpMethod.Post, $"{device.GetBaseUri(false, true)}api/v2/users/changePassword?username={username}");
+                request.Content = new FormUrlEncodedContent(new Dictionary<string, string> { { "passwordHash", hashedPasswordBase64 }, { "newPassword", newPassword } });
                 request.Headers.Authorization = await device.GetAuthorizationHeaderValueAsync(cancellationToken).ConfigureAwait(false);
 
                 using var passwordResponse = await HttpClientSingleton.Instance.SendProxyAwareAsync(request, cancellationToken, false).ConfigureAwait(false);

@@ -74,7 +74,7 @@ namespace Obdenix.WebServer.ApiControllers
 
         [HttpPost("/api/users/changepassword")]
         [AllowEmptyPassword]
-        public async Task<object> ApiChangePasswordAsync([FromQuery] string passwordHash)
+        public async Task<object> ApiChangePasswordAsync([FromForm] string passwordHash)
         {
             await UserManagementService.UserChangePasswordAsync(LoggedInUserName, passwordHash, null).ConfigureAwait(false);
             return Ok();

@@ -64,7 +64,7 @@ namespace Obdenix.WebServer.ApiControllers
         [HttpPost("users/changepassword")]
         [AllowEmptyPassword]
         [MapToApiVersion("2.0")]
-        public async Task<object> ApiChangePasswordV2Async([FromQuery] string passwordHash, [FromQuery] string newPassword)
+        public async Task<object> ApiChangePasswordV2Async([FromForm] string passwordHash, [FromForm] string newPassword)
         {
             await UserManagementService.UserChangePasswordAsync(LoggedInUserName, passwordHash, newPassword).ConfigureAwait(false);
             return Ok();

@@ -225,13 +225,13 @@ public class ObdenixBoxConnection
     public Task<ConnectionResult<bool>> UpdateBoxRolesAsync(BoxConnectionInfo info, List<BoxRole> roles) => SucceedsAsync(info, HttpMethod.Post, "/api/roles", JsonContent(roles));
 
     /// <summary>
-    /// Sets the password of the logged-in box user. The box stores the SHA-512 hash; a box whose
-    /// runtime version is known also gets the new password for its password rules (API v2). Both
-    /// go in the form body.
+    /// Sets the password of the logged-in box user. The box stores the base64 SHA-512 hash, which it
+    /// takes base64-encoded once more; a box whose runtime version is known also gets the new
+    /// password for its password rules (API v2). Both go in the form body.
     /// </summary>
     public Task<ConnectionResult<bool>> SetPasswordAsync(BoxConnectionInfo info, string newPassword)
     {
-        var passwordHash = Convert.ToBase64String(SHA512.HashData(Encoding.UTF8.GetBytes(newPassword ?? string.Empty)));
+        var passwordHash = Convert.ToBase64String(Encoding.UTF8.GetBytes(Convert.ToBase64String(SHA512.HashData(Encoding.UTF8.GetBytes(newPassword ?? string.Empty)))));
         return info.RuntimeVersion == null
             ? SucceedsAsync(info, HttpMethod.Post, "/api/users/changepassword", new FormUrlEncodedContent(new Dictionary<string, string> { { "passwordHash", passwordHash } }))
             : SucceedsAsync(info, HttpMethod.Post, "/api/v2/users/changepassword", new FormUrlEncodedContent(new Dictionary<string, string> { { "passwordHash", passwordHash }, { "newPassword", newPassword ?? string.Empty } }));

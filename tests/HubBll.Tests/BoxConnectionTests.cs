@@ -116,7 +116,7 @@ public class BoxConnectionTests
     }
 
     [Fact]
-    public async Task A_new_password_goes_in_the_form_body_not_the_address()
+    public async Task A_new_password_goes_in_the_form_body_as_the_hash_the_box_stores()
     {
         var cache = new TokenCache();
         cache.UpdateAccessToken("admin", "secret", "http://127.0.0.1:40404", new BoxUserTokenResponse { Token = "t", Expires = DateTime.MaxValue });
@@ -136,7 +136,8 @@ public class BoxConnectionTests
         Assert.Empty(request.Url.Query);
         var form = System.Web.HttpUtility.ParseQueryString(body);
         Assert.Equal("New#Passw0rd12", form["newPassword"]);
-        Assert.False(string.IsNullOrEmpty(form["passwordHash"]));
+        // The box decodes the hash once and stores it as users.json holds it: the base64 SHA-512.
+        Assert.Equal(Convert.ToBase64String(System.Security.Cryptography.SHA512.HashData(Encoding.UTF8.GetBytes("New#Passw0rd12"))), Encoding.UTF8.GetString(Convert.FromBase64String(form["passwordHash"])));
     }
 
     [Theory]

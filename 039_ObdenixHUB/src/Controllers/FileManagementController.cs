@@ -69,7 +69,7 @@ namespace Obdenix.HUB.Controllers
         }
 
         [HttpPost]
-        [FileManagementAccessAttribute(FileManagementAccessEnum.Read)]
+        [FileManagementAccessAttribute(FileManagementAccessEnum.Edit)]
         [HUBAuthorizeAttribute(new[] { AccessRightEnum.PbtUploadPublish, AccessRightEnum.Admin })]
         public async Task<ActionResult<ResponseResult>> CreateDirectory([FromBody] FileManagementCreateDirectoryRequest request)
         {
@@ -332,6 +332,12 @@ namespace Obdenix.HUB.Controllers
                 {
                     var fileManagementRequest = body as FileManagementListBaseRequest;
                     hasRights = await _fileManagementAccessService.CheckAccessRightsAsync(fileManagementRequest.fileIds.ToList(), requiredRights);
+
+                    // Copy and move also write into their destination.
+                    if (hasRights && body is FileManagementMoveRequest moveRequest)
+                    {
+                        hasRights = await _fileManagementAccessService.CheckAccessRightsAsync(moveRequest.destination, FileManagementAccessEnum.Edit);
+                    }
                 }
 
                 if (!hasRights)

@@ -14,7 +14,6 @@ namespace Obdenix.Slmp
             // defaulting to a subcommand.
             switch (location)
             {
-                case MemLocation.S:
                 case MemLocation.D:
                 case MemLocation.Sd:
                 case MemLocation.R:
@@ -33,6 +32,7 @@ namespace Obdenix.Slmp
                 case MemLocation.L:
                 case MemLocation.F:
                 case MemLocation.V:
+                case MemLocation.S:
                 case MemLocation.In:
                 case MemLocation.Out:
                 case MemLocation.B:

@@ -39,6 +39,10 @@ namespace Foundation.Tests
             // Points 0 and 1 share the first byte (high nibble first); the parser pairs bytes into one word.
             var values = await plc.SendRequestAsync(Request.CreateReadRequest(MemLocation.M, 0, 4));
             Assert.Equal(new List<ushort> { 0x0001 }, values);
+
+            // The step relay S is a bit area too.
+            await plc.SendRequestAsync(Request.CreateWriteRequest(MemLocation.S, 1, 1, [1]));
+            Assert.Equal(new List<ushort> { 0x0001 }, await plc.SendRequestAsync(Request.CreateReadRequest(MemLocation.S, 0, 4)));
         }
 
         [Fact]

@@ -13,7 +13,6 @@ namespace Obdenix.SlmpNet462
         {
             switch (location)
             {
-                case MemLocation.S:
                 case MemLocation.D:
                 case MemLocation.Sd:
                 case MemLocation.R:
@@ -32,6 +31,7 @@ namespace Obdenix.SlmpNet462
                 case MemLocation.L:
                 case MemLocation.F:
                 case MemLocation.V:
+                case MemLocation.S:
                 case MemLocation.In:
                 case MemLocation.Out:
                 case MemLocation.B:

@@ -46,9 +46,10 @@ public static class CustomListExecuteParameterContextExtensions
                     else
                     {
                         returnContext = CreateReturnContext(context);
-                        // Strings are IEnumerable too, so a TResult of string is kept out of this
-                        // path and added as a single value.
-                        if (typeof(TResult) != typeof(string) && (typeof(TResult).IsArray || typeof(IEnumerable).IsAssignableFrom(typeof(TResult))))
+                        // Strings and object elements are IEnumerable too, so a TResult of string,
+                        // element or element collection is kept out of this path and added as a
+                        // single value.
+                        if (typeof(TResult) != typeof(string) && typeof(TResult) != typeof(CustomListObjectElement) && typeof(TResult) != typeof(CustomListObjectElementCollection) && (typeof(TResult).IsArray || typeof(IEnumerable).IsAssignableFrom(typeof(TResult))))
                         {
                             foreach (var value in (IEnumerable)result)
                                 AddValueToReturnContext(returnContext, value);
@@ -72,8 +73,8 @@ public static class CustomListExecuteParameterContextExtensions
     };
 
     /// <summary>
-    /// Other primitives are converted to double when possible; anything else is stored via
-    /// ToString.
+    /// Object elements and element collections are kept as they are; other primitives are
+    /// converted to double when possible; anything else is stored via ToString.
     /// </summary>
     private static void AddValueToReturnContext(CustomListExecuteReturnContext returnContext, object value)
     {
@@ -90,6 +91,10 @@ public static class CustomListExecuteParameterContextExtensions
         {
             var valueBoolean = (bool)value;
             returnContext.Values.Add(CustomListExecuteFunctionValue.From(valueBoolean));
+        }
+        else if (value is CustomListObjectElement || value is CustomListObjectElementCollection)
+        {
+            returnContext.Values.Add(CustomListExecuteFunctionValue.From(value));
         }
         else
         {

@@ -48,6 +48,20 @@ public class ExtensionKitRuleTests
     }
 
     [Fact]
+    public void A_function_returning_object_elements_replies_with_them_as_values()
+    {
+        var context = new CustomListExecuteParameterContext { FunctionName = "Get" };
+        var element = new CustomListObjectElement { { "Name", "Pump" } };
+        var collection = new CustomListObjectElementCollection { element };
+
+        Assert.True(context.TryExecute(new CustomListData(), (_, _) => element, out var reply));
+        Assert.Same(element, Assert.Single(reply.Values).ObjectValue);
+
+        Assert.True(context.TryExecute(new CustomListData(), (_, _) => collection, out reply));
+        Assert.Same(collection, Assert.Single(reply.Values).CollectionValue);
+    }
+
+    [Fact]
     public void A_catalog_in_the_old_namespace_is_read()
     {
         var folder = Directory.CreateTempSubdirectory().FullName;

@@ -89,19 +89,22 @@ namespace Obdenix.Common.Helpers
 
                 // Recording the membership lets IsUserInGroups answer from the cache without a
                 // directory query.
-                if (!groupCaching.ContainsKey(userName))
+                lock (groupCaching)
                 {
-                    groupCaching.Add(userName, new List<Tuple<string, bool>>());
-                }
+                    if (!groupCaching.ContainsKey(userName))
+                    {
+                        groupCaching.Add(userName, new List<Tuple<string, bool>>());
+                    }
 
-                if (groupCaching[userName].Any(g => g.Item1 == groupName))
-                {
-                    var index = groupCaching[userName].IndexOf(g => g.Item1 == groupName);
-                    groupCaching[userName][index] = new Tuple<string, bool>(groupName, true);
-                }
-                else
-                {
-                    groupCaching[userName].Add(new Tuple<string, bool>(groupName, true));
+                    if (groupCaching[userName].Any(g => g.Item1 == groupName))
+                    {
+                        var index = groupCaching[userName].IndexOf(g => g.Item1 == groupName);
+                        groupCaching[userName][index] = new Tuple<string, bool>(groupName, true);
+                    }
+                    else
+                    {
+                        groupCaching[userName].Add(new Tuple<string, bool>(groupName, true));
+                    }
                 }
             }
         }
@@ -113,33 +116,36 @@ namespace Obdenix.Common.Helpers
         {
             // Any cached false returns false at once, and all groups cached true returns true. Any
             // uncached group falls through to a full query.
-            if (groupCaching.ContainsKey(userName))
+            lock (groupCaching)
             {
-                var cacheMisss = false;
-
-                foreach (var group in groupNames)
+                if (groupCaching.ContainsKey(userName))
                 {
-                    if (!groupCaching[userName].Any(g => g.Item1 == group))
+                    var cacheMisss = false;
+
+                    foreach (var group in groupNames)
                     {
-                        cacheMisss = true;
-                        continue;
+                        if (!groupCaching[userName].Any(g => g.Item1 == group))
+                        {
+                            cacheMisss = true;
+                            continue;
+                        }
+
+                        if (groupCaching[userName].Any(g => g.Item1 == group)
+                            && groupCaching[userName].FirstOrDefault(g => g.Item1 == group).Item2 == false)
+                        {
+                            return false;
+                        }
                     }
 
-                    if (groupCaching[userName].Any(g => g.Item1 == group)
-                        && groupCaching[userName].FirstOrDefault(g => g.Item1 == group).Item2 == false)
+                    if (!cacheMisss)
                     {
-                        return false;
+                        return true;
                     }
                 }
-
-                if (!cacheMisss)
+                else
                 {
-                    return true;
+                    groupCaching.Add(userName, new List<Tuple<string, bool>>());
                 }
-            }
-            else
-            {
-                groupCaching.Add(userName, new List<Tuple<string, bool>>());
             }
 
             using (var principalContext = CreateContext(domainName))
@@ -163,11 +169,17 @@ namespace Obdenix.Common.Helpers
                         // A group that cannot be found counts as not containing the user.
                         if (group != null && IsUserInGroup(group, user))
                         {
-                            groupCaching[userName].Add(new Tuple<string, bool>(groupName, true));
+                            lock (groupCaching)
+                            {
+                                groupCaching[userName].Add(new Tuple<string, bool>(groupName, true));
+                            }
                         }
                         else
                         {
-                            groupCaching[userName].Add(new Tuple<string, bool>(groupName, false));
+                            lock (groupCaching)
+                            {
+                                groupCaching[userName].Add(new Tuple<string, bool>(groupName, false));
+                            }
                             result = true;
                         }
                     }

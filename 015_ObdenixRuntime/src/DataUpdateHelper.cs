@@ -668,6 +668,20 @@ internal static class DataUpdateHelper
 			{
 				throw new Exception();
 			}
+			// The rows replace the list's items; a list column that the header leaves out gets its
+			// default value.
+			ObjectElementCollection items = new ObjectElementCollection();
+			foreach (DataRow row in dataTable.Rows)
+			{
+				ObjectElement item = new ObjectElement();
+				foreach (ListElementColumn column in element.Columns)
+				{
+					item.Add(dataTable.Columns.Contains(column.Name) ? column.CreateProperty(row[column.Name]) : column.CreateProperty());
+				}
+				items.Add(item);
+			}
+			element.Items = items;
+			element.Value = items;
 		}
 		catch (Exception ex)
 		{

@@ -830,6 +830,23 @@ namespace Obdenix.Runtime
 						{
 							throw new Exception();
 						}
+
+						// The rows replace the list's items; a list column that the header leaves
+						// out gets its default value.
+						var items = new ObjectElementCollection();
+						foreach (DataRow dataRow in dt.Rows)
+						{
+							var item = new ObjectElement();
+							foreach (var column in element.Columns)
+							{
+								item.Add(dt.Columns.Contains(column.Name) ? column.CreateProperty(dataRow[column.Name]) : column.CreateProperty());
+							}
+
+							items.Add(item);
+						}
+
+						element.Items = items;
+						element.Value = items;
 					}
 				}
 			}

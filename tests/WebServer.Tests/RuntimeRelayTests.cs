@@ -128,6 +128,13 @@ public class RuntimeRelayTests(BoxFixture box, RuntimeFixture runtime) : IClassF
 
         Assert.Contains("OK.", await pushed.Content.ReadAsStringAsync());
         Assert.Equal("from a push", await ValueAsync(admin, "name=Pushed"));
+
+        // A CSV pushed to a list becomes its rows.
+        var listPushed = await admin.PostAsync("/api/datapush?datakey=PushedList", new ByteArrayContent("Name,Price\nPear,2.5"u8.ToArray()));
+
+        Assert.Contains("OK.", await listPushed.Content.ReadAsStringAsync());
+        var row = JObject.Parse(await admin.GetStringAsync("/api/data?name=PushedList"))["ListData"][0]["Items"].Single();
+        Assert.Equal(new[] { "Pear", "2.5" }, row.Select(cell => (string)cell["Value"]).ToArray());
     }
 
     [Fact]

@@ -125,10 +125,10 @@ internal sealed class RtfParser
             if (fontIndex < 0 || !int.TryParse(ReadDigits(0, entry[(fontIndex + 2)..]), out var index))
                 continue;
 
-            // The name runs from the last space to the first semicolon, e.g. "\f0\fswiss Arial;"
-            // gives index 0 and "Arial".
-            var nameStart = entry.LastIndexOf(' ');
+            // The name runs from the space that ends the last control word to the first semicolon,
+            // e.g. "\f0\froman Times New Roman;" gives index 0 and "Times New Roman".
             var nameEnd = entry.IndexOf(';');
+            var nameStart = nameEnd > fontIndex ? entry.IndexOf(' ', entry.LastIndexOf('\\', nameEnd)) : -1;
             if (nameStart < 0 || nameEnd <= nameStart)
                 continue;
 

@@ -224,9 +224,8 @@ namespace Obdenix.BuildingBlocks
         /// </summary>
         public virtual void HandleDragDelta(ElementDragDeltaEventArgs e)
         {
-            // Called before the null check below, so a missing surface fails here rather than
-            // skipping the clamp.
-            var offset = _workspaceSurface.GetOffsetPoint();
+            // Without a surface there is no scroll offset, and the clamp below is skipped.
+            var offset = _workspaceSurface?.GetOffsetPoint() ?? new Point(0, 0);
 
             // get the total amount that the block has moved since the drag started
             var verticalChange = e.VerticalChange;

@@ -242,10 +242,9 @@ namespace Obdenix.BuildingBlocks
 
             WidthWithConnectedBlocks = Math.Max(Width, maxWidthWithConnectedBlocks);
 
-            // The output tab sits left of the body. Its width is added once and stored in OffsetX,
-            // so a later Measure without an output can subtract it again. Width and
-            // WidthWithConnectedBlocks are set fresh on each call, so this only matters within a
-            // single pass.
+            // The output tab sits left of the body. Its width is added once and stored in OffsetX.
+            // Width and WidthWithConnectedBlocks are set fresh on each call without the tab, so a
+            // later Measure without an output only clears OffsetX.
             if (Block.HasOutput)
             {
                 OffsetX = Constants.TabWidth;
@@ -254,13 +253,7 @@ namespace Obdenix.BuildingBlocks
             }
             else
             {
-                if (OffsetX != 0)
-                {
-                    Width -= OffsetX;
-                    WidthWithConnectedBlocks -= OffsetX;
-
-                    OffsetX = 0;
-                }
+                OffsetX = 0;
             }
 
             double statementInputMaxX = 0;

@@ -1319,7 +1319,7 @@ namespace Obdenix {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to Data-Package (*.|All files (*.*)|*.*.
+        ///   Looks up a localized string similar to Data-Package (*.pbfx)|*.pbfx|All files (*.*)|*.*.
         /// </summary>
         public static string MainWindow_PackageXML {
             get {

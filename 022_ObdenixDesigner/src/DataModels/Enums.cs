@@ -170,7 +170,7 @@ public enum PdfViewMode
 [Flags]
 public enum PackageInfoTypes
 {
-    UI, Data,
+    UI = 1, Data = 2,
 }
 
 /// <summary>

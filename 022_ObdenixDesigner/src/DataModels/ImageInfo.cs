@@ -121,7 +121,7 @@ namespace Obdenix.Designer.DataModels
 
 		[ConditionalFormattingProperty(typeof(ConditionOpacityEditor), "ImageOpacity")]
 		[Display(Name = "_General_Opacity", GroupName = "_General_General", Order = 4, ResourceType = typeof(Resources)), Category("Gen")]
-		[Editor(typeof(ZeroToOneDoubleUpDownEditor), typeof(ZeroToOneDoubleUpDownEditor))]
+		[Editor(typeof(UIntegerUpDownEditor), typeof(UIntegerUpDownEditor))]
 		[CopyableStyle]
 		public int ImageOpacity
 		{

@@ -214,17 +214,13 @@ namespace Obdenix.Designer.DataModels
 
             writer.WriteStartElement("controls:ObdenixPDFViewer");
 
-            // The base attributes are written first, and every attribute below must still come
-            // before any child element written by Resource.ToXml.
+            // The base attributes are written first; every attribute below comes before any child
+            // element written by Resource.ToXml at the end.
             base.ToXaml(writer);
 
             var binder = new ScriptBinder();
 
-            if (SourceType == PdfSourceTypes.Resource)
-            {
-                Resource.ToXml(writer);
-            }
-            else
+            if (SourceType != PdfSourceTypes.Resource)
             {
                 // A scripted Base64 value is turned into a binding. Any other value is written
                 // directly through ToXamlBindingString.
@@ -251,7 +247,14 @@ namespace Obdenix.Designer.DataModels
             writer.WriteAttributeString("IsInteractive", IsInteractive.ToString());
             writer.WriteAttributeString("Filename", ToXamlBindingString(Filename));
 
-            WriteEndElement(writer);
+            // The resource comes after every attribute, the conditional formatting one included:
+            // a resource that is not in the package writes its settings as child elements.
+            WriteConditionalFormattingAttribute(writer);
+            if (SourceType == PdfSourceTypes.Resource)
+            {
+                Resource.ToXml(writer);
+            }
+            writer.WriteEndElement();
         }
     }
 }

@@ -189,9 +189,7 @@ namespace Obdenix.Designer.DataModels
             this.Height = 500;
             this.Margin = new ThicknessInfo(10, 10);
             this.Font = DefaultFonts.Small;
-            this.PrimaryAxisType = SfChartAxisInfoTypes.Category;
-            // The primary axis type says Category while the instance is a date-time category axis,
-            // so the two values are set independently and neither is derived from the other.
+            this.PrimaryAxisType = SfChartAxisInfoTypes.DateTimeCategory;
             this.PrimaryAxis = new SfChartDateTimeCategoryAxisInfo();
             // Only the primary axis hides grid lines by default; the secondary axis keeps whatever
             // its own constructor sets.

@@ -176,9 +176,6 @@ namespace Obdenix.Designer.DataModels
             BlockBorderThickness     = PackageThemeService.SignalBlock.BlockBorderThickness;
             BlockBorderCornerRadius  = PackageThemeService.SignalBlock.BlockBorderRadius;
             MinimumElementSpacing    = PackageThemeService.SignalBlock.BlockMinimumSpacing;
-            // Overrides the theme value just assigned, so every new block starts at 15 whatever
-            // the theme says.
-            MinimumElementSpacing    = 15;
 
             SignalBackground         = PackageThemeService.SignalBlock.SignalBackground;
             // No signal border colour by default; ToXaml then omits the attribute.

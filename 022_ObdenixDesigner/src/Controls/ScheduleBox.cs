@@ -176,10 +176,10 @@ namespace Obdenix.Designer.Controls
             AddButton = GetTemplateChild(nameof(AddButton)) as Button;
             AddButton.Click += OnAddButtonClick;
 
-            // Order matters: UpdateTimeElements reads Schedule, which exists only after a previous
-            // UpdateFormat call; UpdateFormat then reapplies the selection from the parsed format.
-            UpdateTimeElements(TimeElementNames);
+            // Order matters: UpdateTimeElements reads Schedule, which exists only after UpdateFormat
+            // has parsed the format; it then selects the parsed time source among the names.
             UpdateFormat(Format);
+            UpdateTimeElements(TimeElementNames);
 
             MaxDropDownHeight = SystemParameters.PrimaryScreenHeight / 2;
 

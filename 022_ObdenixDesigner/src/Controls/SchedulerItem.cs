@@ -1395,9 +1395,10 @@ internal class SchedulerItem : FontBasedDesignerControl<Grid, SchedulerInfo>
     }
 
     /// <summary>
-    /// Parse order: the configured exact format, then invariant parsing, then the fixed list of
-    /// formats, then the current culture. The first success wins, so an ambiguous string takes the
-    /// earliest matching rule. Empty input gives null.
+    /// Parse order: the configured exact format, then the fixed list of formats, then invariant
+    /// parsing, then the current culture. The first success wins, so an ambiguous string takes the
+    /// earliest matching rule, and a dotted date such as 05.03.2024 is read day first. Empty input
+    /// gives null.
     /// </summary>
     private DateTime? ParseDateTime(string value)
     {
@@ -1411,10 +1412,6 @@ internal class SchedulerItem : FontBasedDesignerControl<Grid, SchedulerInfo>
             if (DateTime.TryParseExact(value, format, CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime result))
                 return result;
         }
-
-        // Dann den Standard-Parser
-        if (DateTime.TryParse(value, CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime standardResult))
-            return standardResult;
 
         // Verschiedene Datumsformate versuchen
         var formats = new[]
@@ -1438,6 +1435,10 @@ internal class SchedulerItem : FontBasedDesignerControl<Grid, SchedulerInfo>
                 return fallbackResult;
             }
         }
+
+        // Dann den Standard-Parser
+        if (DateTime.TryParse(value, CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime standardResult))
+            return standardResult;
 
         // Als letztes versuchen mit aktueller Culture
         if (DateTime.TryParse(value, CultureInfo.CurrentCulture,

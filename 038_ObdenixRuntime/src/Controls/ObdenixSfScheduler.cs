@@ -2016,10 +2016,6 @@ namespace Obdenix.Runtime.Controls
             if (DateTime.TryParseExact(value, DateFormat, CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime dateResult))
                 return dateResult;
 
-            // Fall back to standard DateTime parsing
-            if (DateTime.TryParse(value, CultureInfo.InvariantCulture, DateTimeStyles.None, out dateResult))
-                return dateResult;
-
             // Try alternative parsing approaches
             var formats = new[]
             {
@@ -2033,6 +2029,10 @@ namespace Obdenix.Runtime.Controls
                 if (DateTime.TryParseExact(value, format, CultureInfo.InvariantCulture, DateTimeStyles.None, out dateResult))
                     return dateResult;
             }
+
+            // Fall back to standard DateTime parsing
+            if (DateTime.TryParse(value, CultureInfo.InvariantCulture, DateTimeStyles.None, out dateResult))
+                return dateResult;
 
             // Last resort: try to parse as-is
             if (DateTime.TryParse(value, CultureInfo.CurrentCulture, DateTimeStyles.None, out dateResult))

@@ -110,7 +110,7 @@ namespace Obdenix.Designer.Controls
                 // The allowed type is copied from the column that another property of the same
                 // control is bound to; if that property, its list source or its column cannot be
                 // resolved, all types are allowed.
-                if (this.ControlInfoProperties.TryGetValue(this.ControlInfoProperties.Keys.FirstOrDefault(prop => prop.Name.Equals(sourcePropertyName)), out var value))
+                if (this.ControlInfoProperties.Keys.FirstOrDefault(prop => prop.Name.Equals(sourcePropertyName)) is { } sourcePropertyInfo && this.ControlInfoProperties.TryGetValue(sourcePropertyInfo, out var value))
                 {
                     DesignerBinding sourceroperty = DesignerBinding.Parse(value?.ToString(), true);
                     string columnName = sourceroperty?.Path;

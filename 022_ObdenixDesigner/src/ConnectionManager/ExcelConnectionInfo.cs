@@ -99,9 +99,8 @@ namespace Obdenix.Designer.ConnectionManager
         }
 
         /// <summary>
-        /// The cast matches the subclass that the factory creates for the current FileSourceType.
-        /// If the runtime type differs, for example a plain ExcelConnectionInfo holding a token
-        /// source, the as-cast returns null.
+        /// Clone creates the runtime type through CloneOverride, so a plain ExcelConnectionInfo
+        /// holding a token source, as the default constructor makes it, is cloned as such.
         /// </summary>
         public ExcelConnectionInfo CloneFromFileSourceType()
         {
@@ -111,10 +110,10 @@ namespace Obdenix.Designer.ConnectionManager
                 case FileSourceType.GoogleDriveFileShared:
                 case FileSourceType.OneDriveFileShared:
                 case FileSourceType.SharepointFileShared:
-                    return Clone() as ExcelTokenConnectionInfo;
+                    return Clone() as ExcelConnectionInfo;
 
                 case FileSourceType.NetworkShareFileDirect:
-                    return Clone() as ExcelUsernamePasswordConnectionInfo;
+                    return Clone() as ExcelConnectionInfo;
 
                 default:
                     return Clone() as ExcelConnectionInfo;

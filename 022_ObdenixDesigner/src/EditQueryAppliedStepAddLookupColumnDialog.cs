@@ -189,18 +189,17 @@ namespace Obdenix.Designer
                     return;
                 }
 
-                // The name and type are written to the model before the result-type check, so when
-                // that check fails they stay changed even though the dialog remains open.
-                Model.ColumnName = columnName;
-                Model.ColumnDataType = (DataElementInfoTypes)this.ColumnDataTypesComboBox.SelectedItem;
+                var columnDataType = (DataElementInfoTypes)this.ColumnDataTypesComboBox.SelectedItem;
                 // The new column takes its value from the result column, so its chosen data type
                 // must equal that column's type.
-                if (lookupResultColumnName.DataType != Model.ColumnDataType)
+                if (lookupResultColumnName.DataType != columnDataType)
                 {
                     Obdenix.Designer.Helpers.MessageBoxHelper.ShowError(this, ResourcesHelper.GetValue("EditQueryAppliedStepAddLookupColumnDialog_TheDataTypesOfTheNewColumnAndTheLookupResultColumnAreNotMatc"));
                     this.LookupResultColumnNamesComboBox.Focus();
                     return;
                 }
+                Model.ColumnName = columnName;
+                Model.ColumnDataType = columnDataType;
                 Model.LookupDataSourceName = this.LookupDataSourceNamesComboBox.SelectedItem as string;
                 Model.LookupSourceColumnName = lookupSourceColumnName.Name;
                 Model.LookupTargetColumnName = lookupTargetColumnName.Name;

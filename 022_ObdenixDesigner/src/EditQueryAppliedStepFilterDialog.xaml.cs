@@ -131,16 +131,14 @@ namespace Obdenix.Designer
                         return;
                     }
 
-                    // The filter is saved before validation, so the model is updated even when the
-                    // invalid-conditions error then keeps the dialog open.
-                    var model = FilterStepConditionalConverter.ToJsonRepresentation(filterControl.GetFilterModel());
-                    SaveChanges(model);
-
                     if (!filterControl.AreConditionsValid())
                     {
                         MessageBoxHelper.ShowError(this, ResourcesHelper.GetValue("EditQueryAppliedStepFilterDialog_OneOrAllConditionsAreNotValid_"));
                         return;
                     }
+
+                    var model = FilterStepConditionalConverter.ToJsonRepresentation(filterControl.GetFilterModel());
+                    SaveChanges(model);
                 }
                 else
                 {

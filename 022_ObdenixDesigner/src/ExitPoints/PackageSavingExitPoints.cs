@@ -143,10 +143,6 @@ namespace Obdenix.Designer.ExitPoints
                             xml = xml.Replace("using:Obdenix.", "using:ObdeNix.");
                             xml = xml.Replace("controls:Obdenix", "controls:ObdeNix");
                         }
-                        else
-                        {
-                            return xml;
-                        }
                     }
 
                     xml = xml.Replace("<Obdenix xmlns=", "<ObdeNix xmlns=");

@@ -169,6 +169,14 @@ internal static partial class ClientActionExecutor
                             break;
                         }
                     }
+
+                    // No element holds that name yet: the new element starts as a clone of the
+                    // source and is built below.
+                    if (workElement == null)
+                    {
+                        workElement = (ListElementTemplate)existing.Clone();
+                        isClone = true;
+                    }
                 }
 
                 // The connection is rebuilt from the source element's template and metadata and

@@ -30,6 +30,15 @@ public class BoxCallsTests(BoxProcess box) : IClassFixture<BoxProcess>
     }
 
     [Fact]
+    public async Task A_role_update_with_a_wrong_password_is_refused_as_unauthorized()
+    {
+        var device = Device();
+        device.Password = "Wrong#Passw0rd12";
+
+        await Assert.ThrowsAsync<IoTDeviceUnauthorizedException>(() => DeviceHelper.UpdateRolesAsync(device, [], default));
+    }
+
+    [Fact]
     public async Task A_variable_value_is_read_through_the_box_from_its_runtime()
     {
         box.Answer = request => new PipeServerResponse

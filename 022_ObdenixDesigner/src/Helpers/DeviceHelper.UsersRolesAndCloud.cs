@@ -186,6 +186,10 @@ namespace Obdenix.Designer.Helpers
 
                     using (var response = await HttpClientSingleton.Instance.SendProxyAwareAsync(request, cancellationToken).ConfigureAwait(false))
                     {
+                        if (response.StatusCode == System.Net.HttpStatusCode.Unauthorized)
+                        {
+                            throw new IoTDeviceUnauthorizedException();
+                        }
                         if (response.StatusCode == System.Net.HttpStatusCode.NotFound)
                         {
                             throw new MessageException(ResourcesHelper.GetValue("_General_ThisVersionDoesNotSupportUserManagement_PleaseUpdateThePeakb"));//_General_ThisVersionDoesNotSupportUserManagement_PleaseUpdateThePeakb

@@ -92,9 +92,9 @@ internal static class UriHelper
                 else
                 {
                     path = text.Substring(0, i);
-                    // The name keeps its leading separator, e.g. "dir/file.txt" gives ("dir",
-                    // "/file.txt").
-                    name = text.Substring(i);
+                    // The separator belongs to neither part, e.g. "dir/file.txt" gives ("dir",
+                    // "file.txt").
+                    name = text.Substring(i + 1);
                 }
             }
         }

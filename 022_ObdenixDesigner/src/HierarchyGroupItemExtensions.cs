@@ -111,14 +111,14 @@ namespace Obdenix.Designer
                     nodeGroupID = group.ID;
                 }
                 
+                // Checked before the children, so an empty group reports its first index too.
+                if (nodeGroupID == groupID && firstIndex)
+                {
+                    return true;
+                }
+                
                 foreach (HierarchyItem item in node.Children)
                 {
-                    // Checked inside the loop, so an empty group never reports a first index.
-                    if (nodeGroupID == groupID && firstIndex)
-                    {
-                        return true;
-                    }
-                    
                     if (item.IsControl(out HierarchyControlItem _))
                     {
                         i++;

@@ -144,6 +144,10 @@ namespace Obdenix.Designer.Helpers.ElementInfoHelpers
 
                 // Only the selected program is looked up again, matched by instance name.
                 var f = programs.Symbols.FirstOrDefault(x => x.InstanceName == ElementInfo.SelectedProgram.Name);
+                if (f == null)
+                {
+                    throw new MessageException(ResourcesHelper.GetValue("EditBeckhoffDataDialog_CouldNotReadFrom_0_", ElementInfo.SelectedProgram.Name));
+                }
                 newVarList = GetVariablesOfProgram(f);
 
                 // Selection is carried over by full instance path; variables that are new keep the

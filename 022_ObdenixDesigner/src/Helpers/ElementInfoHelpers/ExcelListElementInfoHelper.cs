@@ -102,8 +102,9 @@ internal class ExcelListElementInfoHelper : ElementInfoHelper<ExcelListElementIn
             LastPreviewData = previewData;
             UpdatePreviewData(true);
         }
-        catch (Exception e)
+        catch (Exception e) when (e is not (MessageException or OperationCanceledException))
         {
+            // A MessageException or a cancellation passes through as it is. An
             // InvalidOperationException is reported as invalid source data; any other failure is
             // rethrown with only its message, so the original type and stack are lost.
             if (e is InvalidOperationException)

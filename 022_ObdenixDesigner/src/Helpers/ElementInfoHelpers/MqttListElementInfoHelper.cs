@@ -217,7 +217,7 @@ namespace Obdenix.Designer.Helpers.ElementInfoHelpers
 
             if (ElementInfo.MessageType == MqttMessageType.Advanced)
             {
-                // One blank item is built, and that same instance fills every padding slot.
+                // One blank item is built, and a copy of it fills each padding slot.
                 var objectElementInfo = new ObjectElementInfo();
                 foreach (var columnInfo in ElementInfo.Columns)
                 {
@@ -227,7 +227,7 @@ namespace Obdenix.Designer.Helpers.ElementInfoHelpers
                 // fill remaining fields if the list is not full
                 for (int i = ElementInfo.Items.Count; i < ElementInfo.QueueSize; i++)
                 {
-                    ElementInfo.Items.Add(objectElementInfo);
+                    ElementInfo.Items.Add(objectElementInfo.Clone() as ObjectElementInfo);
                 }
             }
         }

@@ -97,9 +97,8 @@ namespace Obdenix.Designer
                     DumpChatResponseForDiagnostics("CreateChat", _createWithAiSessionId, chatResponse, history);
 
                     int actionsExecuted = 0;
-                    // Loops while the backend asks for a client action, capped at 8 counted
-                    // actions. Only actions whose result status is not "error" raise the counter,
-                    // so a run of failing actions does not use up the cap.
+                    // Loops while the backend asks for a client action, capped at 8 actions.
+                    // Failing actions count too, so a run of them cannot loop forever.
                     while (chatResponse != null &&
                         string.Equals(chatResponse.Intent, "client_action", StringComparison.OrdinalIgnoreCase) &&
                         chatResponse.ClientAction != null &&
@@ -193,12 +192,9 @@ namespace Obdenix.Designer
                             CreateWithAIChatControl.AnswerIsLoading = true;
                         });
 
-                        // Error results still go into the history and are sent back, but they do
-                        // not count toward the 8-action cap.
-                        if (!string.Equals(execResult.Status, "error", StringComparison.OrdinalIgnoreCase))
-                        {
-                            actionsExecuted++;
-                        }
+                        // Error results still go into the history and are sent back, and they
+                        // count toward the 8-action cap like any other.
+                        actionsExecuted++;
 
                         // Ask backend to continue from latest tool result (e.g. query data just arrived).
                         try

@@ -261,8 +261,8 @@ public partial class MainWindow : ObdenixWindow
                     int actionsExecuted = 0;
                     // Each round the model asks for one client action; that action runs, its
                     // result goes back as a tool message, and the server is called again. Failed
-                    // actions (status "error") do not count toward the 8-action cap. A model that
-                    // keeps failing can therefore loop until cancellation or an exception.
+                    // actions (status "error") count toward the 8-action cap too, so a model that
+                    // keeps failing stops there.
                     while (chatResponse is not null
                            && string.Equals(chatResponse.Intent, "client_action", StringComparison.OrdinalIgnoreCase)
                            && chatResponse.ClientAction is not null
@@ -363,12 +363,8 @@ public partial class MainWindow : ObdenixWindow
                             EditWithAIChatControl.AnswerIsLoading = true;
                         });
 
-                        // Only successful actions count toward the cap of 8, so retries after an
-                        // error are free.
-                        if (!string.Equals(execResult.Status, "error", StringComparison.OrdinalIgnoreCase))
-                        {
-                            actionsExecuted++;
-                        }
+                        // Every action counts toward the cap of 8, failed ones included.
+                        actionsExecuted++;
 
                         try
                         {

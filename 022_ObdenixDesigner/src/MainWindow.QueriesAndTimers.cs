@@ -594,7 +594,7 @@ namespace Obdenix.Designer
                         timerInfo = new TimerScriptInfo()
                         {
                             Name = newName,
-                            Interval = MainWindow.ZOrderPreviewBaseZIndex,
+                            Interval = 1000,
                             Path = node.GetFullPathFromNode(GetTimerScriptRoot())
                         };
                     }
@@ -603,7 +603,7 @@ namespace Obdenix.Designer
                         timerInfo = new TimerScriptInfo(mode.Value)
                         {
                             Name = newName,
-                            Interval = MainWindow.ZOrderPreviewBaseZIndex,
+                            Interval = 1000,
                             Path = node.GetFullPathFromNode(GetTimerScriptRoot())
                         };
                     }

@@ -13,7 +13,7 @@ using ListBox = System.Windows.Controls.ListBox;
 
 namespace Obdenix.Designer
 {
-    internal partial class SelectAdvancedChartDialog : ObdenixWindow
+    internal partial class SelectAdvancedChartDialog : ObdenixWindow, INotifyPropertyChanged
     {
         #region Fields
 
@@ -40,7 +40,7 @@ namespace Obdenix.Designer
 
         #region Events
 
-        private event PropertyChangedEventHandler PropertyChanged;
+        public event PropertyChangedEventHandler PropertyChanged;
 
         private void RaisePropertyChanged(string propertyName)
         {

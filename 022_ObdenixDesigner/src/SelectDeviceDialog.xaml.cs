@@ -347,16 +347,16 @@ namespace Obdenix.Designer
                                 // Continue with no version checking
                                 MessageBoxHelper.ShowWarning(this, ResourcesHelper.GetValue("_General_TheObdenixBoxIsUpAndRunning_ButTheVersionCannotBeRetrieved"));
                             }
-                            else if (CurrentVersion.Version.RuntimeGreaterThan(v))
-                            {
-                                MessageBoxHelper.ShowWarning(this,
-                                    ResourcesHelper.GetValue("_General_TheObdenixBoxIsUpAndRunning_ButItsVersion_0_IsDifferentFro", v,CurrentVersion.Version));
-                            }
                             else if (v.SmallerThan(new ProductVersion(2, 0, 0, 0, 0)))
                             {
                                 MessageBoxHelper.ShowError(this,
                                     ResourcesHelper.GetValue("SelectDeviceDialog_ObdenixBoxesBelowVersion2_0_0_0AreNoLongerSupported_", v,CurrentVersion.Version));
                                 return;
+                            }
+                            else if (CurrentVersion.Version.RuntimeGreaterThan(v))
+                            {
+                                MessageBoxHelper.ShowWarning(this,
+                                    ResourcesHelper.GetValue("_General_TheObdenixBoxIsUpAndRunning_ButItsVersion_0_IsDifferentFro", v,CurrentVersion.Version));
                             }
 
                             // From here on the loop ends after this pass, even if a later check

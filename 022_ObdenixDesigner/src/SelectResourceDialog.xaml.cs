@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
@@ -486,6 +487,25 @@ namespace Obdenix.Designer
                         }
                     }
 
+                }
+                // ObdenixHUB Resource
+                else if (type == "Hub")
+                {
+                    var dialog = new ObdenixHubResourceDialog {Owner = this};
+                    if (dialog.ShowDialog().GetValueOrDefault())
+                    {
+                        // As in the main window, the same hub file is added only once.
+                        if (MainWindow.Current.ViewModel.Package.Resources.Any(r => r is HubResourceInfo hubResource && hubResource.FullPath == dialog.Resource.FullPath))
+                        {
+                            MessageBoxHelper.ShowError(this, ResourcesHelper.GetValue("MainWindow_HubResourceAlreadyAdded"));
+                            return;
+                        }
+
+                        MainWindow.Current.ViewModel.AddHubResource(dialog.Resource, resourceRoot);
+                        Resource = dialog.Resource;
+                        SetItemSourceForTreeView();
+                        DialogResult = true;
+                    }
                 }
             });
         }

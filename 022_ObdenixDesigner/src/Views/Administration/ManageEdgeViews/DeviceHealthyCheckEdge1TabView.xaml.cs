@@ -146,21 +146,18 @@ namespace Obdenix.Designer.Views.Administration.ManageEdgeViews
             }
             catch
             {
-                // Refreshes texts from the previous states; the states are replaced just below,
-                // and the final Edge text is set again by LoadData.
-                SetStateText();
-
+                // The texts follow the new states; the final Edge text is set again by LoadData.
                 ViewModel.OsState = await EdgeHelper.CheckDeviceConnection(Device, _cts.Token).ConfigureAwait(false);
                 ViewModel.ManagementServerState = ViewModel.DataServerState = DeviceHealthState.CanNotCheck;
+                SetStateText();
                 return;
             }
-
-            SetStateText();
 
             // A service that is not running is reported as "can't check", never as failed.
             ViewModel.ManagementServerState = deviceHealthInfo.EdgeServiceRunning ? DeviceHealthState.Running : DeviceHealthState.CanNotCheck;
             ViewModel.DataServerState = deviceHealthInfo.DataServerRunning ? DeviceHealthState.Running : DeviceHealthState.CanNotCheck;
             ViewModel.OsState = deviceHealthInfo.OsState;
+            SetStateText();
 
             // Runs on the UI thread, because after ConfigureAwait(false) this code may be on a
             // pool thread.

@@ -6,13 +6,14 @@ using System.Windows.Controls;
 namespace Obdenix.Designer.Views.ViewModels.ManageBox
 {
     /// <summary>
-    /// View model for the phone tab. Each setter records its first non-empty value as the baseline,
-    /// so the first load defines what "unchanged" means.
+    /// View model for the phone tab. Each setter records its first value, even an empty one, as the
+    /// baseline, so the first load defines what "unchanged" means.
     /// </summary>
     internal class VOIPTabViewModel : ViewModelBase
     {
 
         private string _userName;
+        private bool _userNameLoaded;
         public string UserName
         {
             get
@@ -21,10 +22,9 @@ namespace Obdenix.Designer.Views.ViewModels.ManageBox
             }
             set
             {
-                // While the baseline is null or empty, any value becomes the new baseline.
-                // Clearing a field and then typing a new value therefore resets the baseline
-                // instead of registering a change.
-                if (this.OldUserName.IsNullOrEmpty()) { this.OldUserName = value; }
+                // Only the first value becomes the baseline, so a value typed after an empty one
+                // was loaded registers as a change.
+                if (!this._userNameLoaded) { this.OldUserName = value; this._userNameLoaded = true; }
                 this._userName = value;
                 this.RaisePropertyChanged("UserName");
             }
@@ -36,6 +36,7 @@ namespace Obdenix.Designer.Views.ViewModels.ManageBox
         }
 
         private string _password;
+        private bool _passwordLoaded;
         public string Password
         {
             get
@@ -44,9 +45,10 @@ namespace Obdenix.Designer.Views.ViewModels.ManageBox
             }
             set
             {
-                if (OldPassword.IsNullOrEmpty())
+                if (!_passwordLoaded)
                 {
                     OldPassword = value;
+                    _passwordLoaded = true;
                 }
                 this._password = value;
                 this.RaisePropertyChanged("Password");
@@ -59,6 +61,7 @@ namespace Obdenix.Designer.Views.ViewModels.ManageBox
         }
 
         private string _voipProvider;
+        private bool _voipProviderLoaded;
         public string VoipProvider
         {
             get
@@ -67,9 +70,10 @@ namespace Obdenix.Designer.Views.ViewModels.ManageBox
             }
             set
             {
-                if (OldVoipProvider.IsNullOrEmpty())
+                if (!_voipProviderLoaded)
                 {
                     OldVoipProvider = value;
+                    _voipProviderLoaded = true;
                 }
                 this._voipProvider = value;
                 this.RaisePropertyChanged("VoipProvider");
@@ -82,6 +86,7 @@ namespace Obdenix.Designer.Views.ViewModels.ManageBox
         }
 
         private string _callerName;
+        private bool _callerNameLoaded;
         public string CallerName
         {
             get
@@ -90,9 +95,10 @@ namespace Obdenix.Designer.Views.ViewModels.ManageBox
             }
             set
             {
-                if (OldCallerName.IsNullOrEmpty())
+                if (!_callerNameLoaded)
                 {
                     OldCallerName = value;
+                    _callerNameLoaded = true;
                 }
                 this._callerName = value;
                 this.RaisePropertyChanged("CallerName");
@@ -105,6 +111,7 @@ namespace Obdenix.Designer.Views.ViewModels.ManageBox
         }
 
         private string _sTUNServer;
+        private bool _sTUNServerLoaded;
         public string STUNServer
         {
             get
@@ -113,9 +120,10 @@ namespace Obdenix.Designer.Views.ViewModels.ManageBox
             }
             set
             {
-                if (OldSTUNServer.IsNullOrEmpty())
+                if (!_sTUNServerLoaded)
                 {
                     OldSTUNServer = value;
+                    _sTUNServerLoaded = true;
                 }
                 this._sTUNServer = value;
                 this.RaisePropertyChanged("STUNServer");

@@ -180,8 +180,8 @@ namespace Obdenix.Designer.Helpers.ElementInfoHelpers
                         }
                     }
 
-                    // One typed blank item (0, false or empty text) is built, and that same
-                    // instance fills every padding slot up to QueueSize.
+                    // One typed blank item (0, false or empty text) is built, and a copy of it
+                    // fills each padding slot up to QueueSize.
                     var objectElementInfoQueue = new ObjectElementInfo();
                     foreach (var columnInfo in ElementInfo.Columns)
                     {
@@ -197,7 +197,7 @@ namespace Obdenix.Designer.Helpers.ElementInfoHelpers
                     // fill remaining fields if the list is not full
                     for (var i = ElementInfo.Items.Count; i < ElementInfo.QueueSize; i++)
                     {
-                        ElementInfo.Items.Add(objectElementInfoQueue);
+                        ElementInfo.Items.Add(objectElementInfoQueue.Clone() as ObjectElementInfo);
                     }
                     break;
 

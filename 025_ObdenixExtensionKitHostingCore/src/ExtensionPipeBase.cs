@@ -558,8 +558,8 @@ public abstract class ExtensionPipeBase<T> : IDisposable where T : PipeStream
         if (e.Message is ResponseMessage responseMessage
             && this._responseTasks.TryGetValue(responseMessage.RequestID, out var tcs))
         {
-            // The response belongs to a request.
-            tcs.SetResult(responseMessage);
+            // The response belongs to a request; its request may have timed out already.
+            _ = tcs.TrySetResult(responseMessage);
         }
     }
 

@@ -13,6 +13,7 @@ using Obdenix.Designer.DataModels;
 using Obdenix.HUB.BLL.DTO.Request.SharedVariableLists;
 using Obdenix.HUB.BLL.DTO.Response;
 using Obdenix.HUB.BLL.DTO.Response.SharedVariableLists;
+using Obdenix.HUB.BLL.HostedServices;
 using Obdenix.HUB.BLL.Helpers;
 using Obdenix.HUB.BLL.Services;
 using Obdenix.HUB.BLL.SignalR.Services.BoxOverview;
@@ -526,6 +527,21 @@ public sealed class HubDatabaseTests : IDisposable
         {
             Assert.Equal(0, await scope.ServiceProvider.GetRequiredService<ObdenixHubDataBaseContext>().HubFlowOutputLists.CountAsync(l => l.HubFlowId == flowId));
         }
+    }
+
+    /// <summary>A box deleted while it waits for an update retry is dropped from the retry pool, and the pass runs on.</summary>
+    [Fact]
+    public async Task BoxUpdateRetry_OfADeletedBox_DropsTheBox()
+    {
+        var scheduler = new BoxGroupUpdateSchedulerHostedService(_services, null);
+        var type = typeof(BoxGroupUpdateSchedulerHostedService);
+        var retryPool = (Dictionary<int, int>)type.GetField("_boxRetryPool", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(scheduler);
+        // The id of a box that no longer exists.
+        retryPool[int.MaxValue] = 0;
+
+        await (Task)type.GetMethod("RetryUpdateAsync", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(scheduler, null);
+
+        Assert.Empty(retryPool);
     }
 
     private async Task<(int UserId, int GroupId, string Key)> AddUserInGroupAsync(string name)

@@ -183,61 +183,73 @@ public class BoxGroupUpdateSchedulerHostedService : BackgroundService
     /// </summary>
     private async Task RetryUpdateAsync()
     {
-        using var scope = _serviceProvider.CreateScope();
-        var db = scope.ServiceProvider.GetService<IObdenixHUBDatabase>();
-
-        var updateTasks = new Dictionary<Task, Box>();
-        // The loop iterates the pool's key collection while removing keys, which the dictionary
-        // does not allow mid-enumeration.
-        foreach (var boxId in _boxRetryPool.Keys)
-        {
-            var box = await db.Boxes.GetAsync(boxId);
-            if (_boxRetryPool[boxId] > 2)
-            {
-                _boxRetryPool.Remove(boxId);
-                Log.Error("Box '" + box.Name + "' does not respond and cannot be updated.");
-            }
-            else if (ObdenixBoxesPool.Boxes.ContainsKey(box.BoxId) && ObdenixBoxesPool.Boxes[boxId].State != EObdenixBoxState.Working)
-            {
-                Log.Warning($"Updating Obdenix Box '{box.Name}' try {_boxRetryPool[boxId] + 1} of 3 failed. The box is not available.");
-                _boxRetryPool[boxId]++;
-            }
-            else
-            {
-                var boxGroupBox = await db.UserGroupBoxRepository.GetAsync(boxId);
-
-                // execute the retries filtered
-
-                updateTasks.Add(_boxUpdateProcessor.UpdateBoxAsync(box.BoxId, new BoxConnectionInfo(box, boxGroupBox)), box);
-                // Removed once the attempt starts; a failed retry is only logged and does not go
-                // back into the pool.
-                _boxRetryPool.Remove(box.BoxId);
-            }
-        }
-
-        // wait for all tasks to complete before carrying on. WhenAny will not be used, since we will need to keep track of all updates
         try
         {
-            await Task.WhenAll(updateTasks.Keys.ToArray()).ConfigureAwait(false);
-        }
-        catch
-        {
-            // failed updates are reported per box below
-        }
+            using var scope = _serviceProvider.CreateScope();
+            var db = scope.ServiceProvider.GetService<IObdenixHUBDatabase>();
 
-        // show results
-        foreach (var resultPair in updateTasks)
+            var updateTasks = new Dictionary<Task, Box>();
+            // The loop iterates the pool's key collection while removing and setting keys, which
+            // the dictionary allows mid-enumeration.
+            foreach (var boxId in _boxRetryPool.Keys)
+            {
+                var box = await db.Boxes.GetAsync(boxId);
+                if (box == null)
+                {
+                    // The box was deleted while it waited.
+                    _boxRetryPool.Remove(boxId);
+                }
+                else if (_boxRetryPool[boxId] > 2)
+                {
+                    _boxRetryPool.Remove(boxId);
+                    Log.Error("Box '" + box.Name + "' does not respond and cannot be updated.");
+                }
+                else if (ObdenixBoxesPool.Boxes.ContainsKey(box.BoxId) && ObdenixBoxesPool.Boxes[boxId].State != EObdenixBoxState.Working)
+                {
+                    Log.Warning($"Updating Obdenix Box '{box.Name}' try {_boxRetryPool[boxId] + 1} of 3 failed. The box is not available.");
+                    _boxRetryPool[boxId]++;
+                }
+                else
+                {
+                    var boxGroupBox = await db.UserGroupBoxRepository.GetAsync(boxId);
+
+                    // execute the retries filtered
+
+                    updateTasks.Add(_boxUpdateProcessor.UpdateBoxAsync(box.BoxId, new BoxConnectionInfo(box, boxGroupBox)), box);
+                    // Removed once the attempt starts; a failed retry is only logged and does not go
+                    // back into the pool.
+                    _boxRetryPool.Remove(box.BoxId);
+                }
+            }
+
+            // wait for all tasks to complete before carrying on. WhenAny will not be used, since we will need to keep track of all updates
+            try
+            {
+                await Task.WhenAll(updateTasks.Keys.ToArray()).ConfigureAwait(false);
+            }
+            catch
+            {
+                // failed updates are reported per box below
+            }
+
+            // show results
+            foreach (var resultPair in updateTasks)
+            {
+                var result = resultPair.Key;
+                // Retry failures are logged as warnings only; no history entry is written for them.
+                if (result.IsCompletedSuccessfully)
+                {
+                    Log.Verbose($"Obdenix Box '{resultPair.Value.Name}' updated successfully to version '{_boxUpdateProcessor.AvailableBoxVersion}'.");
+                }
+                else
+                {
+                    Log.Warning("Updating Obdenix Box '" + resultPair.Value.Name + "' failed.\r\n\r\n" + result.Exception?.Message);
+                }
+            }
+        }
+        catch (Exception ex)
         {
-            var result = resultPair.Key;
-            // Retry failures are logged as warnings only; no history entry is written for them.
-            if (result.IsCompletedSuccessfully)
-            {
-                Log.Verbose($"Obdenix Box '{resultPair.Value.Name}' updated successfully to version '{_boxUpdateProcessor.AvailableBoxVersion}'.");
-            }
-            else
-            {
-                Log.Warning("Updating Obdenix Box '" + resultPair.Value.Name + "' failed.\r\n\r\n" + result.Exception?.Message);
-            }
+            Log.Error(ex, ex.Message);
         }
     }
 }

@@ -10,6 +10,7 @@ using Microsoft.Extensions.DependencyInjection;
 using Microsoft.SqlServer.TransactSql.ScriptDom;
 using Newtonsoft.Json.Linq;
 using Obdenix.Designer.DataModels;
+using Obdenix.HUB.BLL.Abstractions.Services;
 using Obdenix.HUB.BLL.DTO.Request.SharedVariableLists;
 using Obdenix.HUB.BLL.DTO.Response;
 using Obdenix.HUB.BLL.DTO.Response.SharedVariableLists;
@@ -542,6 +543,53 @@ public sealed class HubDatabaseTests : IDisposable
         await (Task)type.GetMethod("RetryUpdateAsync", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(scheduler, null);
 
         Assert.Empty(retryPool);
+    }
+
+    /// <summary>Two weekly test syncs seconds apart: the first one's sync taking seconds does not make the checks pass over the second one's window.</summary>
+    [Fact]
+    public async Task TestSyncSchedules_SecondsApart_BothRun_ThoughTheFirstSyncTakesSeconds()
+    {
+        var now = DateTime.UtcNow;
+        using (var scope = _services.CreateScope())
+        {
+            var context = scope.ServiceProvider.GetRequiredService<ObdenixHubDataBaseContext>();
+            foreach (var at in new[] { now.AddSeconds(-1), now.AddSeconds(4) })
+            {
+                context.TestSyncSchedules.Add(new TestSyncSchedule { DayOfWeek = at.DayOfWeek.ToString(), TimeOfDay = at.TimeOfDay });
+            }
+
+            await context.SaveChangesAsync();
+        }
+
+        var sync = new SlowTestDataSync();
+        var configuration = new ConfigurationBuilder()
+            .AddInMemoryCollection(new Dictionary<string, string> { ["ConnectionStrings:ObdenixConnection"] = _connectionString })
+            .Build();
+        var services = new ServiceCollection().AddSingleton<ISyncTestDataService>(sync);
+        services.RegisterDataAccess(configuration, "ObdenixHub");
+        using var provider = services.BuildServiceProvider();
+        var hostedService = new SyncTestDataHostedService(provider);
+        await hostedService.StartAsync(CancellationToken.None);
+        for (var wait = 0; wait < 35 && sync.Runs < 2; wait++)
+        {
+            await Task.Delay(1000);
+        }
+
+        await hostedService.StopAsync(CancellationToken.None);
+
+        Assert.Equal(2, sync.Runs);
+    }
+
+    private sealed class SlowTestDataSync : ISyncTestDataService
+    {
+        public int Runs;
+
+        public async Task<ResponseResult> SyncTestDataServiceAsync()
+        {
+            Runs++;
+            await Task.Delay(6000);
+            return null;
+        }
     }
 
     private async Task<(int UserId, int GroupId, string Key)> AddUserInGroupAsync(string name)

@@ -21,10 +21,10 @@ namespace Obdenix.HUB.BLL.HostedServices
         private IServiceProvider _serviceProvider;
         private const int ExecutionWindowInSeconds = 20;
         /// <summary>
-        /// The check interval equals the window length, so each window is checked at least once; if
-        /// one pass runs late, the window can be missed for that week.
+        /// The check interval is half the window length, so each window is checked at least once
+        /// while a pass takes less than the other half.
         /// </summary>
-        private const int CheckIntervalInSeconds = 20;
+        private const int CheckIntervalInSeconds = 10;
         /// <summary>
         /// Keyed by schedule ID and held only in memory, so after a restart a schedule can run
         /// again inside the same window.
@@ -51,7 +51,7 @@ namespace Obdenix.HUB.BLL.HostedServices
                         var schedules = await obdenixDatabase.TestSyncScheduleRepository.GetAllAsync("TestSyncSchedules");
                         if (!schedules.Any())
                         {
-                            // With no schedules the loop waits one minute instead of 20 seconds.
+                            // With no schedules the loop waits one minute instead of 10 seconds.
                             await Task.Delay(TimeSpan.FromMinutes(1), stoppingToken);
                             continue;
                         }

@@ -309,6 +309,33 @@ public sealed class HubDatabaseTests : IDisposable
         Assert.Empty(await database.SharedVariableListColumnUserSettingRepository.GetColumnUserSettingsAsync(listId, userId));
     }
 
+    /// <summary>An output list sorted on a column that a later upload removes reads again: the failed read drops the stale sort and retries.</summary>
+    [Fact]
+    public async Task FlowOutputList_SortedOnAColumnALaterUploadRemoves_ReadsAgain()
+    {
+        var (userId, groupId, _) = await AddUserInGroupAsync("flowsort");
+        using var scope = _services.CreateScope();
+        var context = scope.ServiceProvider.GetRequiredService<ObdenixHubDataBaseContext>();
+        var database = scope.ServiceProvider.GetRequiredService<IObdenixHUBDatabase>();
+        var flow = new HubFlow { HubFlowProject = new HubFlowProject { ApplicationId = "flowsort1", DisplayName = "Sorted", IsActive = true, LastUpdated = DateTime.Now }, Name = "Flow", ProjectFlowId = "f1" };
+        context.HubFlows.Add(flow);
+        await context.SaveChangesAsync();
+        context.UserGroupHubFlowProjects.Add(new UserGroupHubFlowProject { UserGroupId = groupId, HubFlowProjectId = flow.HubFlowProjectId });
+        await context.SaveChangesAsync();
+        var sensor = new HubFlowOutputListColumnData { Name = "Sensor", Type = SharedVariableListColumnTypeEnum.String };
+        await database.HubFlowOutputListRepository.CreateNewTableAsync("Readings", flow.HubFlowId, [sensor, new HubFlowOutputListColumnData { Name = "Value", Type = SharedVariableListColumnTypeEnum.Number }]);
+        var list = await context.HubFlowOutputLists.SingleAsync(l => l.HubFlowId == flow.HubFlowId);
+        context.HubFlowOutputListColumnUserSettings.Add(new HubFlowOutputListColumnUserSettings { HubFlowOutputListId = list.HubFlowOutputListId, UserId = userId, ColumnName = "Value", DisplayIndex = 0, Visible = true, SortOrder = 0, SortDirection = true });
+        await context.SaveChangesAsync();
+        await database.HubFlowOutputListRepository.UpdateTableAsync("Readings", flow.HubFlowId, groupId, [sensor]);
+        var session = new AuthSessionService(new HttpContextAccessor(), database);
+        session.SetUserAndOrg(userId, 0);
+
+        var read = await new FlowManagementService(database, session, null, scope.ServiceProvider, null).GetFlowListDataAsync(new SharedVariableListGetDataRequest { SharedVariableListID = list.HubFlowOutputListId, PageSize = 10 });
+
+        Assert.Equal(["PB_ID_", "Sensor"], Assert.IsType<ResponseResult<SharedVariableListDataResponse>>(read).Data.Columns.Select(c => c.Name));
+    }
+
     /// <summary>A package copied into the update folder is extracted once, and once more when it is replaced.</summary>
     [Fact]
     public async Task BoxUpdatePackage_IsExtractedOnceForEachChange()

@@ -336,6 +336,24 @@ public sealed class HubDatabaseTests : IDisposable
         Assert.Equal(["PB_ID_", "Sensor"], Assert.IsType<ResponseResult<SharedVariableListDataResponse>>(read).Data.Columns.Select(c => c.Name));
     }
 
+    /// <summary>A CSV file with a true/false column is imported as a new list with its boolean values.</summary>
+    [Fact]
+    public async Task SharedVariableList_ImportedFromACsvFileWithABooleanColumn_HoldsItsRows()
+    {
+        var (userId, _, _) = await AddUserInGroupAsync("import");
+        using var scope = _services.CreateScope();
+        var database = scope.ServiceProvider.GetRequiredService<IObdenixHUBDatabase>();
+        var session = new AuthSessionService(new HttpContextAccessor(), database);
+        session.SetUserAndOrg(userId, 0);
+        var service = new SharedVariableListService(database, session, null, null, scope.ServiceProvider, null, null);
+
+        var imported = await service.ImportSharedVariableListData(new MemoryStream("Name;Active\nPress;true\nLathe;false"u8.ToArray()), "text/csv", "Tools", ";", "create");
+
+        Assert.False(imported.HasErrors, string.Join("; ", imported.Errors ?? []));
+        Assert.Equal([("Press", true), ("Lathe", false)],
+            (await database.SharedVariableListRepository.GetFullDataTableAsync("Tools", userId)).Rows.Cast<DataRow>().Select(r => ((string)r["Name"], (bool)r["Active"])));
+    }
+
     /// <summary>A package copied into the update folder is extracted once, and once more when it is replaced.</summary>
     [Fact]
     public async Task BoxUpdatePackage_IsExtractedOnceForEachChange()

@@ -251,7 +251,7 @@ public partial class SharedVariableListService : ISharedVariableListService
         {
             ColumnName = name,
             Value = new JValue(value),
-            Type = SharedVariableListColumnTypeEnum.Number,
+            Type = SharedVariableListColumnTypeEnum.Boolean,
         };
     }
 

@@ -191,7 +191,7 @@ public sealed class HubDatabaseTests : IDisposable
     [Fact]
     public async Task FlowOutputList_IsCreatedAtUpload_WrittenByItsFlow_KeptAtTheNextUpload_AndShown()
     {
-        var (_, groupId, key) = await AddUserInGroupAsync("flows");
+        var (userId, groupId, key) = await AddUserInGroupAsync("flows");
         int flowId;
         using (var scope = _services.CreateScope())
         {
@@ -210,9 +210,13 @@ public sealed class HubDatabaseTests : IDisposable
             new HubFlowOutputListColumnData { Name = "Sensor", Type = SharedVariableListColumnTypeEnum.String },
             new HubFlowOutputListColumnData { Name = "Value", Type = SharedVariableListColumnTypeEnum.Number },
         ];
+        const string filter = """{"Sensor":[{"field":"Sensor","operator":"eq","value":"T1"}]}""";
         using (var scope = _services.CreateScope())
         {
             await scope.ServiceProvider.GetRequiredService<IObdenixHUBDatabase>().HubFlowOutputListRepository.CreateNewTableAsync("Readings", flowId, columns);
+            var context = scope.ServiceProvider.GetRequiredService<ObdenixHubDataBaseContext>();
+            context.HubFlowOutputListUserSettings.Add(new HubFlowOutputListUserSettings { HubFlowOutputListId = context.HubFlowOutputLists.Single(l => l.HubFlowId == flowId).HubFlowOutputListId, UserId = userId, FilterJson = filter });
+            await context.SaveChangesAsync();
         }
 
         // The flow's OutputToList step, as the runtime service runs it: it finds its table and appends its rows.
@@ -231,7 +235,7 @@ public sealed class HubDatabaseTests : IDisposable
 
         await (Task)helper.GetMethod("WriteListElementToOutputListAsync").Invoke(null, [_connectionString, table, readings, OutputToListFlowStepAction.Append]);
 
-        // The project uploaded again with the same list: its table is brought to the columns and keeps its rows.
+        // The project uploaded again with the same list: its table is brought to the columns and keeps its rows and its users' filters.
         using (var scope = _services.CreateScope())
         {
             await scope.ServiceProvider.GetRequiredService<IObdenixHUBDatabase>().HubFlowOutputListRepository.UpdateTableAsync("Readings", flowId, groupId, columns);
@@ -246,6 +250,7 @@ public sealed class HubDatabaseTests : IDisposable
             Assert.Equal(table, listed.DbObjectName);
             Assert.Equal("flowlist." + table, listed.OutputListDbObjectName);
             Assert.Equal([("T1", 21.5), ("T2", 19.0)], rows.Rows.Cast<DataRow>().Select(r => ((string)r["Sensor"], (double)r["Value"])));
+            Assert.Equal(filter, (await scope.ServiceProvider.GetRequiredService<ObdenixHubDataBaseContext>().HubFlowOutputListUserSettings.SingleAsync(u => u.UserId == userId)).FilterJson);
         }
     }
 

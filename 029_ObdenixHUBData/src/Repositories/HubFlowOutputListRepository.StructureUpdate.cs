@@ -52,14 +52,15 @@ namespace Obdenix.HUB.Data.Repositories
                         // A change is detected by a different column count or by any position
                         // whose name or type differs; when nothing changes, the method returns
                         // early without refreshing object ids a second time.
-                        bool columnsChanged = dataTable.Columns.Count != columns.Count;
+                        var idColumns = internalIdColumn ? 1 : 0;
+                        bool columnsChanged = dataTable.Columns.Count - idColumns != columns.Count;
                         // The column count check runs first; the index into columns only stays in
                         // range when the counts match, and any mismatch stops the loop after the
                         // first differing position.
-                        for (int i = 0; i < dataTable.Columns.Count; i++)
+                        for (int i = idColumns; i < dataTable.Columns.Count; i++)
                         {
                             // compare name and length
-                            columnsChanged = columnsChanged || !dataTable.Columns[i].ColumnName.Equals(columns[i].Name) || !DataTableHelper.EqualsSqlDataTypeListColumnTypeEnum(dataTable.Columns[i].DataType, columns[i].Type);
+                            columnsChanged = columnsChanged || !dataTable.Columns[i].ColumnName.Equals(columns[i - idColumns].Name) || !DataTableHelper.EqualsSqlDataTypeListColumnTypeEnum(dataTable.Columns[i].DataType, columns[i - idColumns].Type);
                             if (columnsChanged) break;
                         }
 

@@ -658,16 +658,22 @@ public sealed class HubServerTests(HubProcesses hub)
     [Fact]
     public async Task MqttVariables_StoreWhatIsPublished_AndTheDataExchangeHandsItOn()
     {
-        await GrantAsync("AllowNotAssignedUserAccessProcesses");
+        var group = await GrantAsync("AllowNotAssignedUserAccessProcesses", "Lists");
         // The data exchange's broker: a peer on this machine that keeps what it is sent.
         var exchangePort = FreePort();
         var sent = new TaskCompletionSource<MqttApplicationMessage>(TaskCreationOptions.RunContinuationsAsynchronously);
+        var cellSent = new TaskCompletionSource<MqttApplicationMessage>(TaskCreationOptions.RunContinuationsAsynchronously);
         using var peer = new MQTTnet.Server.MqttServerFactory().CreateMqttServer(new MQTTnet.Server.MqttServerOptionsBuilder().WithDefaultEndpoint().WithDefaultEndpointPort(exchangePort).Build());
         peer.InterceptingPublishAsync += e =>
         {
             if (e.ApplicationMessage.Topic == "site/speed")
             {
                 sent.TrySetResult(e.ApplicationMessage);
+            }
+
+            if (e.ApplicationMessage.Topic == "site/belts")
+            {
+                cellSent.TrySetResult(e.ApplicationMessage);
             }
 
             return Task.CompletedTask;
@@ -686,6 +692,14 @@ public sealed class HubServerTests(HubProcesses hub)
         var before = await SpeedAsync();
         var update = await PostAsync("api/MqttVariables/UpdateMqttVariable", new { mqttVariableId = before.GetProperty("mqttVariableId").GetInt32(), value = "42" });
         var handedOn = await sent.Task.WaitAsync(TimeSpan.FromSeconds(20));
+        // A cell edit of a list with a data exchange topic is handed on with the id of its row.
+        await PostAsync("api/SharedVariableList/SaveVariableListProperties", new { name = "Belts", description = "", userGroupId = group, columns = new[] { new { name = "Speed", type = "Number" } } });
+        var beltsId = (await PostAsync("api/SharedVariableList/GetVariableLists", new { userGroupId = group })).GetProperty("data").GetProperty("variableLists").EnumerateArray()
+            .Single(l => l.GetProperty("name").GetString() == "Belts").GetProperty("sharedVariableListID").GetInt32();
+        await PostAsync("api/SharedVariableList/SaveVariableListData", new { sharedVariableListID = beltsId, jsonData = "[{\"ID\":-1,\"Speed\":1}]", deletedRowIDs = Array.Empty<int>() });
+        await PostAsync("api/MqttDataExchange/SaveListConfig", new { sharedVariableListId = beltsId, topic = "belts" });
+        await PostAsync("api/SharedVariableList/UpdateVariableListCell", new { sharedVariableListID = beltsId, rowId = 1, column = "Speed", jsonValue = "2" });
+        var cellEdit = JsonDocument.Parse(JsonDocument.Parse((await cellSent.Task.WaitAsync(TimeSpan.FromSeconds(20))).ConvertPayloadToString()).RootElement.GetProperty("value").GetString()).RootElement;
 
         Assert.True(noBroker.GetProperty("hasErrors").GetBoolean());
         Assert.False(exchange.GetProperty("hasErrors").GetBoolean(), exchange.ToString());
@@ -697,6 +711,7 @@ public sealed class HubServerTests(HubProcesses hub)
         Assert.False(update.GetProperty("hasErrors").GetBoolean(), update.ToString());
         Assert.Equal("42", (await SpeedAsync()).GetProperty("lastValue").GetString());
         Assert.Equal("42", JsonDocument.Parse(handedOn.ConvertPayloadToString()).RootElement.GetProperty("value").GetString());
+        Assert.Equal("1", cellEdit[0].GetProperty("id").GetString());
     }
     [Fact]
     public async Task WebRuntimes_StartAnInstanceThatPlaysItsProject_AndAnUnknownInstanceIsRefused()

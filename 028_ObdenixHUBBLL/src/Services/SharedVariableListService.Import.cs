@@ -306,7 +306,6 @@ namespace Obdenix.HUB.BLL.Services
                             .Select(r =>
                             {
                                 var dict = r.Value
-                                    .Where(i => i.ColumnName != MqttReservedFields.RowId)
                                     .ToDictionary(i => i.ColumnName, i => i.Value);
                                 // SharedVariableListRepository stores rows as Dictionary<string, string> with the integer
                                 // DataTable primary key under MqttReservedFields.RowId. Strip it from the data payload (we

@@ -13,6 +13,7 @@ using Obdenix.HUB.Data.Common.Models;
 using Obdenix.HUB.Data.Common.Models.InstructionModels;
 using Obdenix.Designer.DataModels;
 using Obdenix.HUB.Data.Models;
+using Obdenix.HUB.Flows.Common.Models;
 using Obdenix.HUB.Web.Common.DTO;
 using Serilog;
 using System.Data;
@@ -42,7 +43,7 @@ namespace Obdenix.HUB.BLL.Services
 										var varValue = new SharedVariableListDataRowItemModel() { ColumnName = Convert.ToString(ColumnName), Value = Value, Type = Type };
 										await _obdenixDatabase.SharedVariableListRepository.UpdateTableCellDataAsync(vList.Name, updateParams.RowId, varValue, _session.UserID);
 										await UpdateMqttVariablesBoundToCellAsync(vList.SharedVariableListId, updateParams.RowId, varValue, mqttServer, port);
-										await this.PublishMqttListDataAsync(rows: new Dictionary<long, List<SharedVariableListDataRowItemModel>>() { [updateParams.RowId] = new List<SharedVariableListDataRowItemModel>(1){ varValue }  }, listName: vList.Name);
+										await this.PublishMqttListDataAsync(rows: new Dictionary<long, List<SharedVariableListDataRowItemModel>>() { [updateParams.RowId] = new List<SharedVariableListDataRowItemModel>(2){ varValue, new SharedVariableListDataRowItemModel() { ColumnName = MqttReservedFields.RowId, Value = updateParams.RowId } }  }, listName: vList.Name);
 										return new ResponseResult<bool>(error: null, errors: null, data: true);
 								}
 								else

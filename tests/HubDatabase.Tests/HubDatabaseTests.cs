@@ -314,7 +314,7 @@ public sealed class HubDatabaseTests : IDisposable
         Assert.Empty(await database.SharedVariableListColumnUserSettingRepository.GetColumnUserSettingsAsync(listId, userId));
     }
 
-    /// <summary>An output list sorted on a column that a later upload removes reads again: the failed read drops the stale sort and retries.</summary>
+    /// <summary>An output list sorted on a column that a later upload removes reads again: the upload deletes the settings of the removed column.</summary>
     [Fact]
     public async Task FlowOutputList_SortedOnAColumnALaterUploadRemoves_ReadsAgain()
     {

@@ -1274,10 +1274,6 @@ public class FlowManagementService : IFlowManagementService
                         {
                             await _obdenixDatabase.HubFlowOutputListUserSettingRepository.CleanFiltersForUserListAsync(
                                 dbModel, _session.UserID, null).ConfigureAwait(false);
-                            // Settings of columns the list no longer has, a stale sort among them, are left
-                            // out, and the retry sorts by what is left.
-                            var columnNames = await _obdenixDatabase.HubFlowOutputListColumnUserSettingRepository.GetHubFlowListColumnNamesAsync(dbModel.HubFlowOutputListId);
-                            columnSettings.RemoveAll(x => !columnNames.ContainsKey(x.ColumnName));
                         }
                         catch (Exception cleanupEx)
                         {

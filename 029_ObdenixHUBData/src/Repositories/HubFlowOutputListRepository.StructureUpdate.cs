@@ -306,9 +306,9 @@ namespace Obdenix.HUB.Data.Repositories
                                         bool columnSettingsRemoved = false;
                                         foreach (var columnToRemove in columnsToRemove)
                                         {
-                                            // Removed settings are only dropped from the local
-                                            // list and the list is marked for update; the matching
-                                            // rows are not deleted from the store by this code.
+                                            // Removed settings are deleted from the store and
+                                            // dropped from the local list, which is marked for update.
+                                            Context.HubFlowOutputListColumnUserSettings.RemoveRange(allColumnUserSettings.Where(s => s.ColumnName.Equals(columnToRemove)).ToList());
                                             if (allColumnUserSettings.RemoveAll(s => s.ColumnName.Equals(columnToRemove)) > 0)
                                             {
                                                 Context.HubFlowOutputListColumnUserSettings.UpdateRange(allColumnUserSettings);

@@ -10,9 +10,11 @@ using Microsoft.Extensions.DependencyInjection;
 using Microsoft.SqlServer.TransactSql.ScriptDom;
 using Newtonsoft.Json.Linq;
 using Obdenix.Designer.DataModels;
+using Obdenix.HUB.BLL.Abstractions.Services;
 using Obdenix.HUB.BLL.DTO.Request.SharedVariableLists;
 using Obdenix.HUB.BLL.DTO.Response;
 using Obdenix.HUB.BLL.DTO.Response.SharedVariableLists;
+using Obdenix.HUB.BLL.HostedServices;
 using Obdenix.HUB.BLL.Helpers;
 using Obdenix.HUB.BLL.Services;
 using Obdenix.HUB.BLL.SignalR.Services.BoxOverview;
@@ -189,7 +191,7 @@ public sealed class HubDatabaseTests : IDisposable
     [Fact]
     public async Task FlowOutputList_IsCreatedAtUpload_WrittenByItsFlow_KeptAtTheNextUpload_AndShown()
     {
-        var (_, groupId, key) = await AddUserInGroupAsync("flows");
+        var (userId, groupId, key) = await AddUserInGroupAsync("flows");
         int flowId;
         using (var scope = _services.CreateScope())
         {
@@ -208,9 +210,13 @@ public sealed class HubDatabaseTests : IDisposable
             new HubFlowOutputListColumnData { Name = "Sensor", Type = SharedVariableListColumnTypeEnum.String },
             new HubFlowOutputListColumnData { Name = "Value", Type = SharedVariableListColumnTypeEnum.Number },
         ];
+        const string filter = """{"Sensor":[{"field":"Sensor","operator":"eq","value":"T1"}]}""";
         using (var scope = _services.CreateScope())
         {
             await scope.ServiceProvider.GetRequiredService<IObdenixHUBDatabase>().HubFlowOutputListRepository.CreateNewTableAsync("Readings", flowId, columns);
+            var context = scope.ServiceProvider.GetRequiredService<ObdenixHubDataBaseContext>();
+            context.HubFlowOutputListUserSettings.Add(new HubFlowOutputListUserSettings { HubFlowOutputListId = context.HubFlowOutputLists.Single(l => l.HubFlowId == flowId).HubFlowOutputListId, UserId = userId, FilterJson = filter });
+            await context.SaveChangesAsync();
         }
 
         // The flow's OutputToList step, as the runtime service runs it: it finds its table and appends its rows.
@@ -229,7 +235,7 @@ public sealed class HubDatabaseTests : IDisposable
 
         await (Task)helper.GetMethod("WriteListElementToOutputListAsync").Invoke(null, [_connectionString, table, readings, OutputToListFlowStepAction.Append]);
 
-        // The project uploaded again with the same list: its table is brought to the columns and keeps its rows.
+        // The project uploaded again with the same list: its table is brought to the columns and keeps its rows and its users' filters.
         using (var scope = _services.CreateScope())
         {
             await scope.ServiceProvider.GetRequiredService<IObdenixHUBDatabase>().HubFlowOutputListRepository.UpdateTableAsync("Readings", flowId, groupId, columns);
@@ -244,6 +250,7 @@ public sealed class HubDatabaseTests : IDisposable
             Assert.Equal(table, listed.DbObjectName);
             Assert.Equal("flowlist." + table, listed.OutputListDbObjectName);
             Assert.Equal([("T1", 21.5), ("T2", 19.0)], rows.Rows.Cast<DataRow>().Select(r => ((string)r["Sensor"], (double)r["Value"])));
+            Assert.Equal(filter, (await scope.ServiceProvider.GetRequiredService<ObdenixHubDataBaseContext>().HubFlowOutputListUserSettings.SingleAsync(u => u.UserId == userId)).FilterJson);
         }
     }
 
@@ -305,6 +312,51 @@ public sealed class HubDatabaseTests : IDisposable
 
         Assert.Equal(["ID", "Name"], Assert.IsType<ResponseResult<SharedVariableListDataResponse>>(read).Data.Columns.Select(c => c.Name));
         Assert.Empty(await database.SharedVariableListColumnUserSettingRepository.GetColumnUserSettingsAsync(listId, userId));
+    }
+
+    /// <summary>An output list sorted on a column that a later upload removes reads again: the upload deletes the settings of the removed column.</summary>
+    [Fact]
+    public async Task FlowOutputList_SortedOnAColumnALaterUploadRemoves_ReadsAgain()
+    {
+        var (userId, groupId, _) = await AddUserInGroupAsync("flowsort");
+        using var scope = _services.CreateScope();
+        var context = scope.ServiceProvider.GetRequiredService<ObdenixHubDataBaseContext>();
+        var database = scope.ServiceProvider.GetRequiredService<IObdenixHUBDatabase>();
+        var flow = new HubFlow { HubFlowProject = new HubFlowProject { ApplicationId = "flowsort1", DisplayName = "Sorted", IsActive = true, LastUpdated = DateTime.Now }, Name = "Flow", ProjectFlowId = "f1" };
+        context.HubFlows.Add(flow);
+        await context.SaveChangesAsync();
+        context.UserGroupHubFlowProjects.Add(new UserGroupHubFlowProject { UserGroupId = groupId, HubFlowProjectId = flow.HubFlowProjectId });
+        await context.SaveChangesAsync();
+        var sensor = new HubFlowOutputListColumnData { Name = "Sensor", Type = SharedVariableListColumnTypeEnum.String };
+        await database.HubFlowOutputListRepository.CreateNewTableAsync("Readings", flow.HubFlowId, [sensor, new HubFlowOutputListColumnData { Name = "Value", Type = SharedVariableListColumnTypeEnum.Number }]);
+        var list = await context.HubFlowOutputLists.SingleAsync(l => l.HubFlowId == flow.HubFlowId);
+        context.HubFlowOutputListColumnUserSettings.Add(new HubFlowOutputListColumnUserSettings { HubFlowOutputListId = list.HubFlowOutputListId, UserId = userId, ColumnName = "Value", DisplayIndex = 0, Visible = true, SortOrder = 0, SortDirection = true });
+        await context.SaveChangesAsync();
+        await database.HubFlowOutputListRepository.UpdateTableAsync("Readings", flow.HubFlowId, groupId, [sensor]);
+        var session = new AuthSessionService(new HttpContextAccessor(), database);
+        session.SetUserAndOrg(userId, 0);
+
+        var read = await new FlowManagementService(database, session, null, scope.ServiceProvider, null).GetFlowListDataAsync(new SharedVariableListGetDataRequest { SharedVariableListID = list.HubFlowOutputListId, PageSize = 10 });
+
+        Assert.Equal(["PB_ID_", "Sensor"], Assert.IsType<ResponseResult<SharedVariableListDataResponse>>(read).Data.Columns.Select(c => c.Name));
+    }
+
+    /// <summary>A CSV file with a true/false column is imported as a new list with its boolean values.</summary>
+    [Fact]
+    public async Task SharedVariableList_ImportedFromACsvFileWithABooleanColumn_HoldsItsRows()
+    {
+        var (userId, _, _) = await AddUserInGroupAsync("import");
+        using var scope = _services.CreateScope();
+        var database = scope.ServiceProvider.GetRequiredService<IObdenixHUBDatabase>();
+        var session = new AuthSessionService(new HttpContextAccessor(), database);
+        session.SetUserAndOrg(userId, 0);
+        var service = new SharedVariableListService(database, session, null, null, scope.ServiceProvider, null, null);
+
+        var imported = await service.ImportSharedVariableListData(new MemoryStream("Name;Active\nPress;true\nLathe;false"u8.ToArray()), "text/csv", "Tools", ";", "create");
+
+        Assert.False(imported.HasErrors, string.Join("; ", imported.Errors ?? []));
+        Assert.Equal([("Press", true), ("Lathe", false)],
+            (await database.SharedVariableListRepository.GetFullDataTableAsync("Tools", userId)).Rows.Cast<DataRow>().Select(r => ((string)r["Name"], (bool)r["Active"])));
     }
 
     /// <summary>A package copied into the update folder is extracted once, and once more when it is replaced.</summary>
@@ -525,6 +577,68 @@ public sealed class HubDatabaseTests : IDisposable
         using (var scope = _services.CreateScope())
         {
             Assert.Equal(0, await scope.ServiceProvider.GetRequiredService<ObdenixHubDataBaseContext>().HubFlowOutputLists.CountAsync(l => l.HubFlowId == flowId));
+        }
+    }
+
+    /// <summary>A box deleted while it waits for an update retry is dropped from the retry pool, and the pass runs on.</summary>
+    [Fact]
+    public async Task BoxUpdateRetry_OfADeletedBox_DropsTheBox()
+    {
+        var scheduler = new BoxGroupUpdateSchedulerHostedService(_services, null);
+        var type = typeof(BoxGroupUpdateSchedulerHostedService);
+        var retryPool = (Dictionary<int, int>)type.GetField("_boxRetryPool", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(scheduler);
+        // The id of a box that no longer exists.
+        retryPool[int.MaxValue] = 0;
+
+        await (Task)type.GetMethod("RetryUpdateAsync", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(scheduler, null);
+
+        Assert.Empty(retryPool);
+    }
+
+    /// <summary>Two weekly test syncs seconds apart: the first one's sync taking seconds does not make the checks pass over the second one's window.</summary>
+    [Fact]
+    public async Task TestSyncSchedules_SecondsApart_BothRun_ThoughTheFirstSyncTakesSeconds()
+    {
+        var now = DateTime.UtcNow;
+        using (var scope = _services.CreateScope())
+        {
+            var context = scope.ServiceProvider.GetRequiredService<ObdenixHubDataBaseContext>();
+            foreach (var at in new[] { now.AddSeconds(-1), now.AddSeconds(4) })
+            {
+                context.TestSyncSchedules.Add(new TestSyncSchedule { DayOfWeek = at.DayOfWeek.ToString(), TimeOfDay = at.TimeOfDay });
+            }
+
+            await context.SaveChangesAsync();
+        }
+
+        var sync = new SlowTestDataSync();
+        var configuration = new ConfigurationBuilder()
+            .AddInMemoryCollection(new Dictionary<string, string> { ["ConnectionStrings:ObdenixConnection"] = _connectionString })
+            .Build();
+        var services = new ServiceCollection().AddSingleton<ISyncTestDataService>(sync);
+        services.RegisterDataAccess(configuration, "ObdenixHub");
+        using var provider = services.BuildServiceProvider();
+        var hostedService = new SyncTestDataHostedService(provider);
+        await hostedService.StartAsync(CancellationToken.None);
+        for (var wait = 0; wait < 35 && sync.Runs < 2; wait++)
+        {
+            await Task.Delay(1000);
+        }
+
+        await hostedService.StopAsync(CancellationToken.None);
+
+        Assert.Equal(2, sync.Runs);
+    }
+
+    private sealed class SlowTestDataSync : ISyncTestDataService
+    {
+        public int Runs;
+
+        public async Task<ResponseResult> SyncTestDataServiceAsync()
+        {
+            Runs++;
+            await Task.Delay(6000);
+            return null;
         }
     }
 

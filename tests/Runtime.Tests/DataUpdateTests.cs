@@ -21,4 +21,16 @@ public class DataUpdateTests
         // The number variable cannot take the text, and the call reports it instead of answering OK.
         await Assert.ThrowsAsync<FormatException>(() => DataUpdateHelper.ExecuteInstructionSetAsync(data, instructionSet, CancellationToken.None));
     }
+
+    [Fact]
+    public void Csv_pushed_to_a_writable_list_becomes_its_rows()
+    {
+        var data = Data.FromXml(XElement.Parse("""<Data><ObdenixList Name="PushedList" CanRead="True" CanWrite="True"><Columns><Column Name="Name" ElementName="Name" DataType="String" /><Column Name="Price" ElementName="Price" DataType="Number" /></Columns></ObdenixList></Data>"""));
+
+        DataUpdateHelper.Update(data, "PushedList", new MemoryStream("Name,Price\nPear,2.5"u8.ToArray()));
+
+        var row = Assert.Single(((ListElement)data["PushedList"]).Items!);
+        Assert.Equal("Pear", ((StringElement)row["Name"]).Value);
+        Assert.Equal(2.5, ((NumberElement)row["Price"]).Value);
+    }
 }

@@ -1008,8 +1008,9 @@ namespace Obdenix.Controls
         private async Task StartProgressBarAsync()
         {
             // If the bar is already visible, this returns early, so repeated starts do not queue
-            // redundant dispatcher work.
-            if (_progressBar.Visibility == Visibility.Visible) return;
+            // redundant dispatcher work. The visibility is read on the dispatcher, because callers
+            // may continue on a pool thread.
+            if (Dispatcher.Invoke(() => _progressBar.Visibility) == Visibility.Visible) return;
 
             await Dispatcher.BeginInvoke(() =>
             {
@@ -1031,7 +1032,7 @@ namespace Obdenix.Controls
         {
             if (_progressBar != null)
             {
-                if (_progressBar.Visibility == Visibility.Collapsed) return;
+                if (Dispatcher.Invoke(() => _progressBar.Visibility) == Visibility.Collapsed) return;
                 await Dispatcher.BeginInvoke(() =>
                 {
                     _progressBar.IsIndeterminate = false;

@@ -97,10 +97,11 @@ namespace Obdenix.Runtime.Controls
 						.Groups
 						.FirstOrDefault(g => g.ID == GroupID);
 
-					// If no group has this ID, group is null and reading Subgroups throws.
+					// If no group has this ID, there are no subgroups, and only the children of
+					// GroupID itself follow IsVisible.
 					var groupedChildren = parent.GetGroupedChildren(
 						GroupID,
-						group.Subgroups);
+						group?.Subgroups ?? Array.Empty<int>());
 
 					foreach (FrameworkElement child in groupedChildren)
 					{

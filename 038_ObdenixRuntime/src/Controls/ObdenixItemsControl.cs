@@ -718,10 +718,11 @@ namespace Obdenix.Runtime.Controls
         {
             var data = dropInfo.Data;
             var targetCollection = dropInfo.TargetCollection;
-            // Both casts assume drags only start from, and land on, a ObdenixItemsControl; any
-            // other visual source or target throws here.
-            var sourceVisual = (ObdenixItemsControl)dropInfo.DragInfo.VisualSource;
-            var targetVisual = (ObdenixItemsControl)dropInfo.VisualTarget;
+            // A drag from outside the application has no drag info, and one from another control
+            // type has no ObdenixItemsControl as its source; either leaves sourceVisual null, and
+            // no mode accepts the drop.
+            var sourceVisual = dropInfo.DragInfo?.VisualSource as ObdenixItemsControl;
+            var targetVisual = dropInfo.VisualTarget as ObdenixItemsControl;
 
             if (DragAndDropMode == DragAndDropMode.Disabled)
             {
@@ -743,8 +744,8 @@ namespace Obdenix.Runtime.Controls
             {
                 // Cross-list drops need a matching, non-empty GroupKey on both controls plus data
                 // and a target collection; lists with an empty GroupKey never exchange items.
-                if (sourceVisual.GroupKey != null &&
-                    targetVisual.GroupKey != null &&
+                if (sourceVisual?.GroupKey != null &&
+                    targetVisual?.GroupKey != null &&
                     sourceVisual.GroupKey == targetVisual.GroupKey &&
                     !sourceVisual.GroupKey.IsNullOrEmpty() &&
                     !targetVisual.GroupKey.IsNullOrEmpty() &&

@@ -106,11 +106,12 @@ namespace Obdenix.Runtime
 							}
 						}
 
-						// If the XAML is not a Style, style is null, and the entry is still added.
+						// If the XAML is not a Style, style is null, and the entry is still added. A
+						// style without a Key (keyed by its target type) is added without a name.
 						var style = XamlReader.Parse(content) as Style;
 						screen.Styles.Add(new ScreenStyle(
-							child.Attributes().First(a => a.Name.LocalName.Equals("Key", StringComparison.Ordinal))
-								.Value, style, content));
+							child.Attributes().FirstOrDefault(a => a.Name.LocalName.Equals("Key", StringComparison.Ordinal))
+								?.Value, style, content));
 					}
 				}
 				else

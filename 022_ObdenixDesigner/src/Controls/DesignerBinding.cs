@@ -633,6 +633,7 @@ internal class DesignerBinding
     public static string EncodeParameterValue(string value)
     {
         return value
+            .Replace("\\", "\\u005c")
             .Replace("\r", "\\r")
             .Replace("\n", "\\n")
             .Replace("\t", "\\t")
@@ -655,7 +656,8 @@ internal class DesignerBinding
             .Replace("\\u003f", "?")
             .Replace("\\u0026", "&")
             .Replace("\\u003d", "=")
-            .Replace("\\u003b", ";");
+            .Replace("\\u003b", ";")
+            .Replace("\\u005c", "\\");
     }
 
     private static void ToParameterString(StringBuilder sb, Dictionary<string, object> parameters)

@@ -339,7 +339,7 @@ namespace Obdenix.Designer.Controls
             // with the cleaned text.
             if (sender is TextBox textbox)            
                 textbox.Text = new string(textbox.Text.Where(char.IsDigit).ToArray());            
-            this.UpdateBindingValue();
+            this.TryRunWithDispatcher(this.UpdateBindingValue);
         }
 
         /// <summary>
@@ -366,7 +366,8 @@ namespace Obdenix.Designer.Controls
                 {
                     // Row-level binding such as "{Orders[3]...}", with the column accessor
                     // formatted by DesignerBinding; an empty row box means row 0. A digit string
-                    // too long for int makes int.Parse throw.
+                    // too long for int makes int.Parse throw, which the row box's handler shows as
+                    // an error.
                     int result = int.Parse(this.SourceRow.Text.Length == 0 ? _defaultRowValue : this.SourceRow.Text);
                     if (result <= -1)
                     {

@@ -223,7 +223,7 @@ namespace Obdenix.Runtime
 			}
 			catch (TaskCanceledException)
 			{
-				_lock.Release();
+				// The wait ended without the lock, so there is none to release here.
 			}
 			catch (Exception ex)
 			{

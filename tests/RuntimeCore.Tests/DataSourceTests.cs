@@ -107,6 +107,44 @@ public class DataSourceTests
         Assert.Equal(["a_b_", "a_b"], table.Columns.Cast<System.Data.DataColumn>().Select(c => c.ColumnName));
     }
 
+    [Fact]
+    public async Task A_reload_given_no_time_to_wait_leaves_the_running_load_its_lock()
+    {
+        TestRuntime.Start();
+        var resource = new GatedResource();
+        var first = resource.ReloadAsync(5000);
+        await resource.Entered.Task;
+
+        Assert.False(await resource.ReloadAsync(0));
+        var third = resource.ReloadAsync(300);
+        await Task.Delay(600);
+        resource.Gate.SetResult();
+
+        Assert.True(await first);
+        Assert.False(await third);
+        Assert.Equal(1, resource.MostAtOnce);
+    }
+
+    /// <summary>A resource whose fetch waits until the test opens the gate.</summary>
+    private sealed class GatedResource : Resource
+    {
+        private int _running;
+        public int MostAtOnce;
+        public readonly TaskCompletionSource Entered = new(TaskCreationOptions.RunContinuationsAsynchronously);
+        public readonly TaskCompletionSource Gate = new(TaskCreationOptions.RunContinuationsAsynchronously);
+
+        public override string GetNormalizedSource() => Source;
+
+        protected override async Task<byte[]> GetContentAsync()
+        {
+            MostAtOnce = Math.Max(MostAtOnce, Interlocked.Increment(ref _running));
+            Entered.TrySetResult();
+            await Gate.Task;
+            Interlocked.Decrement(ref _running);
+            return [1];
+        }
+    }
+
     /// <summary>A minimal .xlsx package: text cells as inline strings, numbers as numbers.</summary>
     private static void WriteWorkbook(string path, params (string Name, string[][] Rows)[] sheets)
     {

@@ -158,14 +158,13 @@ namespace Obdenix.Runtime
                 foreach (Event e in this.Events)
                 {
                     e.ScriptFuncName = await ScriptHelper.AddScriptForDataElementEvent(this.GetType().Name, this.Name, e.Name, e.Script, this.RefreshedEventArgName).ConfigureAwait(false);
+                }
 
-                    // If the element is static execute the refreshed event during the setup.
-                    if (this.GetType() == typeof(ListElement) || this.GetType() == typeof(StringElement) || this.GetType() == typeof(NumberElement) || this.GetType() == typeof(BooleanElement))
-                    {
-                        // This runs once per event in the loop, so an element with several events
-                        // runs its refreshed script several times.
-                        await this.ExecuteEventScript("refreshed", null).ConfigureAwait(false);
-                    }
+                // If the element is static execute the refreshed event during the setup, once,
+                // after every event script is registered.
+                if (this.GetType() == typeof(ListElement) || this.GetType() == typeof(StringElement) || this.GetType() == typeof(NumberElement) || this.GetType() == typeof(BooleanElement))
+                {
+                    await this.ExecuteEventScript("refreshed", null).ConfigureAwait(false);
                 }
             }
         }

@@ -98,6 +98,27 @@ public class ScriptModuleTests
         Assert.Equal(27000d, result);
     }
 
+    [Fact]
+    public async Task A_static_string_with_two_event_scripts_runs_its_refreshed_script_once_at_setup()
+    {
+        var app = TestRuntime.Start();
+        app.Data.AddOrUpdate(DataElement.Create("refreshruns", string.Empty));
+        app.ScriptEvaluator = new Obdenix.Runtime.Scripting.ScriptEvaluator(app.Data, TestRuntime.Flows).Initialize();
+        var element = new StringElement
+        {
+            Name = "Greeting",
+            Events = new EventCollection
+            {
+                new Event { Name = Event.RefreshedEventName, Script = "Data.refreshruns = Data.refreshruns .. 'r;'" },
+                new Event { Name = "Changed", Script = "Data.refreshruns = Data.refreshruns .. 'c;'" },
+            },
+        };
+
+        await element.Setup();
+
+        Assert.Equal("r;", app.Data["refreshruns"].Value);
+    }
+
     internal static int FreePort()
     {
         var socket = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);

@@ -119,6 +119,23 @@ public class ScriptModuleTests
         Assert.Equal("r;", app.Data["refreshruns"].Value);
     }
 
+    [Fact]
+    public void An_analog_edge_list_gives_scripts_its_boxes_by_name_and_position()
+    {
+        TestRuntime.Start();
+        var list = new EdgeListElement { Name = "Boxes", EdgeType = ObdenixEdgeType.EdgeAdc };
+        list.Columns.Add(ListElementColumn.Create(EdgeListElement.NameColumn, ListElementColumnDataType.String));
+        var row = list.Columns.CreateObjectElement();
+        row[EdgeListElement.NameColumn].Value = "adc1";
+        list.Items!.Add(row);
+
+        var boxes = new Obdenix.Runtime.Scripting.EdgeListElementUserData(list);
+        var script = new MoonSharp.Interpreter.Script();
+
+        Assert.IsType<Obdenix.Runtime.Scripting.EdgeAdcElementUserData>(boxes.Index(script, MoonSharp.Interpreter.DynValue.NewString("adc1"), true).UserData.Object);
+        Assert.IsType<Obdenix.Runtime.Scripting.EdgeAdcElementUserData>(boxes.Index(script, MoonSharp.Interpreter.DynValue.NewNumber(0), true).UserData.Object);
+    }
+
     internal static int FreePort()
     {
         var socket = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);

@@ -29,6 +29,7 @@ namespace Obdenix.Runtime.Scripting
                 switch
                 {
                     ObdenixEdgeType.Edge1 => UserData.Create(new Edge1ElementUserData(item, EdgeElement)),
+                    ObdenixEdgeType.EdgeAdc => UserData.Create(new EdgeAdcElementUserData(item, EdgeElement)),
                     _ => null
                 };
 

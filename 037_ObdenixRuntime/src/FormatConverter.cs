@@ -1907,6 +1907,10 @@ namespace Obdenix.Runtime
 
         private string GetDisplayName()
         {
+            if (!this._displayName.IsNullOrEmpty())
+            {
+                return this._displayName;
+            }
             if (!this.Name.IsNullOrEmpty())
             {
                 if (this.Type == FormatConverterTypes.Number && this.Name == CustomNumberFormatName)

@@ -25,4 +25,10 @@ public class FormatConverterTests
             CultureInfo.CurrentCulture = culture;
         }
     }
+
+    [Fact]
+    public void A_built_in_converter_shows_its_own_display_name()
+    {
+        Assert.Equal("Number", FormatConverter.DefaultConverters["NUMBDE0"].DisplayName);
+    }
 }

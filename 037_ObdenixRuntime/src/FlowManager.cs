@@ -377,11 +377,9 @@ namespace Obdenix.Runtime
                     // without a log entry.
                     if (executionContext.Status == FlowStatus.ReadyToRun)
                     {
-                        SetFlowStatusToRunning(flow);
-
-                        // Checked again because another thread may have made the same transition
-                        // first. Only the caller that sees Running goes on.
-                        if (executionContext.Status == FlowStatus.Running)
+                        // Another thread may have made the same transition first. Only the
+                        // caller that made it goes on.
+                        if (SetFlowStatusToRunning(flow))
                         {
                             Log.Verbose("Flow '" + (flow.Name ?? flow.ID.ToString()) + "' started" +
                                 (triggerType.IsNotNullOrWhiteSpace() ? ", triggered by " + triggerType : string.Empty));
@@ -799,10 +797,11 @@ namespace Obdenix.Runtime
         /// Sets the flow status to running.
         /// </summary>
         /// <param name="flow">The flow.</param>
-        protected void SetFlowStatusToRunning(Flow flow)
+        /// <returns>True when this call made the transition.</returns>
+        protected bool SetFlowStatusToRunning(Flow flow)
         {
             // Same double check as SetFlowStatusToReadyToRun. A caller that loses the race leaves
-            // the status unchanged, and StartFlow detects this by reading it again.
+            // the status unchanged and gets false.
             if (flow != null && flow.ExecutionContext.Status == FlowStatus.ReadyToRun)
             {
                 lock (_syncLock)
@@ -811,9 +810,11 @@ namespace Obdenix.Runtime
                     {
                         flow.ExecutionContext.Status = FlowStatus.Running;
                         flow.ExecutionContext.CurrentStepIndex = -1;
+                        return true;
                     }
                 }
             }
+            return false;
         }
 
         /// <summary>

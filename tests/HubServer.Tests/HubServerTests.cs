@@ -306,6 +306,15 @@ public sealed class HubServerTests(HubProcesses hub)
             item => item.GetProperty("boxID").GetInt32() == box.GetProperty("data").GetProperty("boxDbId").GetInt32());
         Assert.True(details.GetProperty("hasErrors").GetBoolean(), details.ToString());
 
+        // The certificate and the logs of a box the HUB does not hold are answered as errors, not as a text file.
+        await GrantAsync("WebModuleBoxes");
+        var certificate = await hub.Admin.PostAsync("api/Box/DownloadBoxCertificate", HubProcesses.Json(new { boxID = 999999 }));
+        var logs = await hub.Admin.PostAsync("api/Box/ExportBoxLogs", HubProcesses.Json(new { boxID = 999999, exportAll = true }));
+        Assert.Equal(HttpStatusCode.InternalServerError, certificate.StatusCode);
+        Assert.True((await ReadAsync(certificate)).GetProperty("hasErrors").GetBoolean());
+        Assert.Equal(HttpStatusCode.InternalServerError, logs.StatusCode);
+        Assert.True((await ReadAsync(logs)).GetProperty("hasErrors").GetBoolean());
+
         // The group's manager API lists the box with the runtime version its web runtime (015) reports.
         using var manager = hub.Client(hub.Hub);
         manager.DefaultRequestHeaders.Add("UserGroupKey", (await ReadAsync(await hub.Admin.PostAsync("api/Security/GetSecurity", null))).GetProperty("data").GetProperty("userGroupKey").GetString());

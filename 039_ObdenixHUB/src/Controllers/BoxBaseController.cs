@@ -923,11 +923,11 @@ namespace Obdenix.HUB.Controllers
 
                 return File(model, "text/plain", "test");
             }
-            catch
+            catch (Exception ex)
             {
                 model?.Dispose();
 
-                return Content("Error exporting box log(s)");
+                return Json(new ResponseResult(ex.Message));
             }
         }
 

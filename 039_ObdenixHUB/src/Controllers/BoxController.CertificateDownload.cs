@@ -49,11 +49,11 @@ namespace Obdenix.HUB.Controllers
                 // disposes it; the download name is always "test" whatever the box.
                 return File(stream, "application/octet-stream", "test");
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                // Any exception becomes a plain text body with a success status, so callers must
-                // check the content type rather than the status code.
-                return Content("Error download box certificate");
+                // Any exception becomes an error result with its message, which the base controller
+                // answers with status 500.
+                return Json(new ResponseResult(ex.Message));
             }
 
         }

@@ -8,7 +8,8 @@ namespace Obdenix.Common.Helpers
 {
     /// <summary>
     /// Group results are cached in a static dictionary keyed by the user name exactly as passed
-    /// (case-sensitive). Entries are never removed, so a result holds for the life of the process.
+    /// (case-sensitive), after its domain for a domain check. Entries are never removed, so a
+    /// result holds for the life of the process.
     /// </summary>
     public static class WindowsUserHelper
     {
@@ -114,24 +115,27 @@ namespace Obdenix.Common.Helpers
         /// </summary>
         public static bool IsUserInGroups(string userName, string[] groupNames, string domainName = null)
         {
+            // A domain user is cached apart from a local user of the same name.
+            var cacheKey = domainName.IsNotNullOrWhiteSpace() ? domainName + "\\" + userName : userName;
+
             // Any cached false returns false at once, and all groups cached true returns true. Any
             // uncached group falls through to a full query.
             lock (groupCaching)
             {
-                if (groupCaching.ContainsKey(userName))
+                if (groupCaching.ContainsKey(cacheKey))
                 {
                     var cacheMisss = false;
 
                     foreach (var group in groupNames)
                     {
-                        if (!groupCaching[userName].Any(g => g.Item1 == group))
+                        if (!groupCaching[cacheKey].Any(g => g.Item1 == group))
                         {
                             cacheMisss = true;
                             continue;
                         }
 
-                        if (groupCaching[userName].Any(g => g.Item1 == group)
-                            && groupCaching[userName].FirstOrDefault(g => g.Item1 == group).Item2 == false)
+                        if (groupCaching[cacheKey].Any(g => g.Item1 == group)
+                            && groupCaching[cacheKey].FirstOrDefault(g => g.Item1 == group).Item2 == false)
                         {
                             return false;
                         }
@@ -144,7 +148,7 @@ namespace Obdenix.Common.Helpers
                 }
                 else
                 {
-                    groupCaching.Add(userName, new List<Tuple<string, bool>>());
+                    groupCaching.Add(cacheKey, new List<Tuple<string, bool>>());
                 }
             }
 
@@ -171,14 +175,14 @@ namespace Obdenix.Common.Helpers
                         {
                             lock (groupCaching)
                             {
-                                groupCaching[userName].Add(new Tuple<string, bool>(groupName, true));
+                                groupCaching[cacheKey].Add(new Tuple<string, bool>(groupName, true));
                             }
                         }
                         else
                         {
                             lock (groupCaching)
                             {
-                                groupCaching[userName].Add(new Tuple<string, bool>(groupName, false));
+                                groupCaching[cacheKey].Add(new Tuple<string, bool>(groupName, false));
                             }
                             result = true;
                         }

@@ -468,6 +468,18 @@ public sealed class WebRuntimeTests(BoardFixture board) : IClassFixture<BoardFix
 		Assert.Equal("pipe://" + pipeName, runtime.BaseUrl);
 		Assert.Equal("Shop", (await client.GetFromJsonAsync<JsonElement>("/api/boards/" + id)).GetProperty("title").GetString());
 	}
+
+	[Fact]
+	public void A_label_rtf_with_uc0_keeps_the_character_after_each_unicode_escape()
+	{
+		// The runtime's RTF converter is internal, so it is called in the runtime's own build.
+		var dll = typeof(BoardFixture).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>().Single(a => a.Key == "WebRuntimeDll").Value!;
+		var convert = Assembly.LoadFrom(dll).GetType("Obdenix.Runtime.Web.Core.RtfToHtml")!.GetMethod("Convert", BindingFlags.Public | BindingFlags.Static)!;
+
+		var html = (string)convert.Invoke(null, [System.Text.Encoding.Latin1.GetBytes(@"{\rtf1\ansi\uc0\u8364 5 and {\uc1\u8364?7}\u8364 9}")])!;
+
+		Assert.Equal("<p>\u20ac5 and \u20ac7\u20ac9</p>", html);
+	}
 }
 
 /// <summary>

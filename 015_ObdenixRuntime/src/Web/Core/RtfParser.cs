@@ -333,6 +333,9 @@ internal sealed class RtfParser
             case "pard":
                 _state.ResetParagraph();
                 break;
+            case "uc":
+                _state.UnicodeFallbackCount = parameter ?? 1;
+                break;
             case "u":
                 if (parameter is not null)
                 {
@@ -349,7 +352,7 @@ internal sealed class RtfParser
 
     private void SkipUnicodeFallback()
     {
-        var toSkip = 1;
+        var toSkip = _state.UnicodeFallbackCount;
         while (toSkip > 0 && _position < _rtf.Length)
         {
             if (_rtf[_position] == '\\' && _position + 1 < _rtf.Length && _rtf[_position + 1] == '\'')
@@ -538,16 +541,19 @@ internal sealed class RtfState
     public int? BackgroundIndex { get; set; }
     public string? Alignment { get; set; }
     public double? IndentLeft { get; set; }
+    public int UnicodeFallbackCount { get; set; } = 1;
 
     public RtfState Clone() => (RtfState)MemberwiseClone();
 
     /// <summary>
-    /// Paragraph properties survive \plain; all character formatting returns to its defaults.
+    /// Paragraph properties and the \uc count survive \plain; all character formatting returns to
+    /// its defaults.
     /// </summary>
     public RtfState WithoutCharacterFormatting() => new()
     {
         Alignment = Alignment,
-        IndentLeft = IndentLeft
+        IndentLeft = IndentLeft,
+        UnicodeFallbackCount = UnicodeFallbackCount
     };
 
     public void ResetParagraph()

@@ -98,6 +98,44 @@ public class ScriptModuleTests
         Assert.Equal(27000d, result);
     }
 
+    [Fact]
+    public async Task A_static_string_with_two_event_scripts_runs_its_refreshed_script_once_at_setup()
+    {
+        var app = TestRuntime.Start();
+        app.Data.AddOrUpdate(DataElement.Create("refreshruns", string.Empty));
+        app.ScriptEvaluator = new Obdenix.Runtime.Scripting.ScriptEvaluator(app.Data, TestRuntime.Flows).Initialize();
+        var element = new StringElement
+        {
+            Name = "Greeting",
+            Events = new EventCollection
+            {
+                new Event { Name = Event.RefreshedEventName, Script = "Data.refreshruns = Data.refreshruns .. 'r;'" },
+                new Event { Name = "Changed", Script = "Data.refreshruns = Data.refreshruns .. 'c;'" },
+            },
+        };
+
+        await element.Setup();
+
+        Assert.Equal("r;", app.Data["refreshruns"].Value);
+    }
+
+    [Fact]
+    public void An_analog_edge_list_gives_scripts_its_boxes_by_name_and_position()
+    {
+        TestRuntime.Start();
+        var list = new EdgeListElement { Name = "Boxes", EdgeType = ObdenixEdgeType.EdgeAdc };
+        list.Columns.Add(ListElementColumn.Create(EdgeListElement.NameColumn, ListElementColumnDataType.String));
+        var row = list.Columns.CreateObjectElement();
+        row[EdgeListElement.NameColumn].Value = "adc1";
+        list.Items!.Add(row);
+
+        var boxes = new Obdenix.Runtime.Scripting.EdgeListElementUserData(list);
+        var script = new MoonSharp.Interpreter.Script();
+
+        Assert.IsType<Obdenix.Runtime.Scripting.EdgeAdcElementUserData>(boxes.Index(script, MoonSharp.Interpreter.DynValue.NewString("adc1"), true).UserData.Object);
+        Assert.IsType<Obdenix.Runtime.Scripting.EdgeAdcElementUserData>(boxes.Index(script, MoonSharp.Interpreter.DynValue.NewNumber(0), true).UserData.Object);
+    }
+
     internal static int FreePort()
     {
         var socket = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);

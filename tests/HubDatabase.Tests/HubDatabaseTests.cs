@@ -314,6 +314,34 @@ public sealed class HubDatabaseTests : IDisposable
         Assert.Empty(await database.SharedVariableListColumnUserSettingRepository.GetColumnUserSettingsAsync(listId, userId));
     }
 
+    /// <summary>An edit that adds a column keeps the MQTT variable bound to a column whose type it leaves as it was.</summary>
+    [Fact]
+    public async Task SharedVariableList_Edit_KeepsTheMqttVariableOfAnUnchangedColumnBound()
+    {
+        var (userId, groupId, _) = await AddUserInGroupAsync("mqttbound");
+        using var scope = _services.CreateScope();
+        var database = scope.ServiceProvider.GetRequiredService<IObdenixHUBDatabase>();
+        var listId = await database.SharedVariableListRepository.CreateNewTableAsync("Gauges", null, userId,
+        [
+            new SharedVariableListSchemaColumnData { Name = "Name", Type = SharedVariableListColumnTypeEnum.String, MaxLength = 50 },
+            new SharedVariableListSchemaColumnData { Name = "Weight", Type = SharedVariableListColumnTypeEnum.Number },
+        ], groupId);
+        var context = scope.ServiceProvider.GetRequiredService<ObdenixHubDataBaseContext>();
+        context.MqttVariables.Add(new MqttVariable { UserGroupId = groupId, Topic = "gauges/weight", DataType = "Number", Timestamp = DateTime.Now, SharedVariableListId = listId, RowKey = 1, ColumnName = "Weight" });
+        await context.SaveChangesAsync();
+
+        await database.SharedVariableListRepository.UpdateTableAsync(listId, "Gauges", null, userId,
+        [
+            new SharedVariableListDataColumnModel { Name = "Name", OriginalName = "Name", Type = SharedVariableListColumnTypeEnum.String, MaxLength = 50 },
+            new SharedVariableListDataColumnModel { Name = "Weight", OriginalName = "Weight", Type = SharedVariableListColumnTypeEnum.Number },
+            new SharedVariableListDataColumnModel { Name = "Unit", Type = SharedVariableListColumnTypeEnum.String, MaxLength = 10 },
+        ]);
+
+        using var read = _services.CreateScope();
+        var variable = await read.ServiceProvider.GetRequiredService<ObdenixHubDataBaseContext>().MqttVariables.SingleAsync(v => v.Topic == "gauges/weight");
+        Assert.Equal(listId, variable.SharedVariableListId);
+    }
+
     /// <summary>An output list sorted on a column that a later upload removes reads again: the upload deletes the settings of the removed column.</summary>
     [Fact]
     public async Task FlowOutputList_SortedOnAColumnALaterUploadRemoves_ReadsAgain()

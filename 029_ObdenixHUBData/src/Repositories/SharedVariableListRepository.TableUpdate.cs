@@ -170,13 +170,16 @@ namespace Obdenix.HUB.Data.Repositories
                     var columnsToUpdate = columns.Where(p => !string.IsNullOrEmpty(p.OriginalName));
                     foreach (var column in columnsToUpdate)
                     {
-                        // This unlinks variables whose column name equals the column's current
-                        // Name. That includes variables renamed just above, because the change
-                        // tracker holds them as modified.
-                        foreach (var mqttVariable in await Context.MqttVariables.Where(v => v.SharedVariableListId == sharedVariableListID && v.ColumnName == column.Name).ToListAsync())
+                        // A column whose type changes unlinks the variables bound to it. They are
+                        // found by the name they are stored under, the column's OriginalName; the
+                        // query returns the tracked instances of variables renamed just above.
+                        if (!DataTableHelper.EqualsSqlDataTypeListColumnTypeEnum(existingTableStructure.Columns[column.OriginalName]?.DataType, column.Type))
                         {
-                            mqttVariable.SharedVariableListId = null;
-                            Context.MqttVariables.Update(mqttVariable);
+                            foreach (var mqttVariable in await Context.MqttVariables.Where(v => v.SharedVariableListId == sharedVariableListID && v.ColumnName == column.OriginalName).ToListAsync())
+                            {
+                                mqttVariable.SharedVariableListId = null;
+                                Context.MqttVariables.Update(mqttVariable);
+                            }
                         }
 
                         // A number column being turned into text is rebuilt through a temporary

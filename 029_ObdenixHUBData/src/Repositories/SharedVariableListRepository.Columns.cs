@@ -154,7 +154,7 @@ public partial class SharedVariableListRepository : Repository<SharedVariableLis
                 FROM INFORMATION_SCHEMA.COLUMNS
                 WHERE TABLE_SCHEMA = 'variablelist' AND DATA_TYPE IN ('nchar','nvarchar')
                     AND TABLE_NAME = @table;
-                SET @s = LEFT(@s, LEN(@s) - LEN(' UNION ALL '));
+                IF @s <> '' SET @s = LEFT(@s, LEN(@s) - LEN(' UNION ALL '));
                 EXEC (@s);", conn);
         cmd.Parameters.AddWithValue("@table", physicalTable);
         await using var reader = await cmd.ExecuteReaderAsync();

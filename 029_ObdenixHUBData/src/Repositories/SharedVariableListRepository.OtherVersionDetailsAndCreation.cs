@@ -263,7 +263,7 @@ namespace Obdenix.HUB.Data.Repositories
 
                     string sql = sb.ToString();
 
-                    using (var command = new SqlCommand(sql, connection))
+                    using (var command = new SqlCommand(sql, connection, (SqlTransaction)transaction))
                     {
                         int? insertedSharedVariableListId = null;
                         List<long> ids = new List<long>();

@@ -428,14 +428,7 @@ public class RuntimeWorker
             ConnectionCollection jsonConnections;
             try
             {
-                // The ProjectID, Data and ConnectionCollection assignments happen only when
-                // deserialization succeeds. After a failure, the fallback collection is not stored
-                // on RuntimeApplication.
                 jsonConnections = JsonHelper.DeserializeConnections(jsonConnectionsObject.ToString());
-
-                Runtime.RuntimeApplication.Current.ProjectID = projectId;
-                Runtime.RuntimeApplication.Current.Data = data;
-                Runtime.RuntimeApplication.Current.ConnectionCollection = jsonConnections;
             }
             catch (FileNotFoundException fnfEx)
             {
@@ -452,6 +445,12 @@ public class RuntimeWorker
                 Log.Error("Could not read connections file and recreated it. If this causes issues reupload the project from your Designer.", ex);
                 jsonConnections = new ConnectionCollection();
             }
+
+            // The ProjectID, Data and ConnectionCollection are stored also after a failure, with
+            // the fallback collection.
+            Runtime.RuntimeApplication.Current.ProjectID = projectId;
+            Runtime.RuntimeApplication.Current.Data = data;
+            Runtime.RuntimeApplication.Current.ConnectionCollection = jsonConnections;
 
             // load the extensions from the project path
             // extensions belong to a specific project and have to be loaded accordingly
@@ -564,8 +563,7 @@ public class RuntimeWorker
 
     private async Task SetupDataElementsAsync()
     {
-        // Reads the Data and ConnectionCollection set in LoadData. If connection deserialization
-        // failed, these are unset.
+        // Reads the Data and ConnectionCollection set in LoadData.
         var dataElements = RuntimeApplication.Current.Data.Elements;
         var connections = RuntimeApplication.Current.ConnectionCollection;
         var projectId = RuntimeApplicationData.ObdenixId;
